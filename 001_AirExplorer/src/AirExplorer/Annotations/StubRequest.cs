@@ -1,0 +1,55 @@
+namespace AirExplorer.Annotations
+{
+	/// <summary>
+	/// Command-line "rename": gives a file or folder a new name in place.
+	/// </summary>
+	class StubRequest
+	{
+
+		public static string Description = "Renames a file or a folder in a cloud server.";
+		public static string Name = "rename";
+		public static CloudClient.CmdLine.CmdError PrintItem (string arg1, string arg2, string arg3)
+		{
+			CloudClient.CmdLine.CmdError lError = CloudClient.CmdLine.CmdError.OK;
+
+			// Cloud, path and new name are all required; otherwise usage help is printed and OK is
+			// returned.
+			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1) && !string.IsNullOrEmpty (arg3)) {
+				Renci.Common.DefinitionTokenizer lProvider = AirExplorer.Resolver.WorkerListenerResolver.CountSpecification (arg1);
+
+				if (lProvider != null) {
+					AirExplorer.Annotations.PrototypeCode lFolder = lProvider.LoginAuthentication (arg2);
+					if (lFolder != null) {
+						// As in delete, Stop is skipped if DeleteGetter or the later calls throw.
+						AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Start ();
+						
+						// arg3 is passed as the new name; the result code is read from
+						// RemoveSpecification, not from this call.
+						lProvider.DeleteGetter (lFolder, arg3);
+						
+						AirExplorer.Resolver.WorkerListenerResolver.CollectSpecification ();
+						lError = AirExplorer.Resolver.WorkerListenerResolver.RemoveSpecification ();
+						AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Stop (false);
+					} else {
+						AirExplorer.Resolver.WorkerListenerResolver.PushItem ("Path not found {0}", arg2);
+						
+						return CloudClient.CmdLine.CmdError.ERROR;
+					}
+				} else
+					return CloudClient.CmdLine.CmdError.ERROR;
+				
+			} else {
+				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem (Description);
+
+				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem (AirExplorer.Resolver.WorkerListenerResolver.m_InvocationRequest + " rename cloud path newname");
+
+				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem ("\tcloud\t" + AirExplorer.Resolver.WorkerListenerResolver._AuthenticationRequest);
+
+				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem ("\tpath\tPath to the source file or folder to rename");
+				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem ("\tnewname\tNew name for the file or folder");
+			}
+
+			return lError;
+		}
+	}
+}

@@ -1,0 +1,72 @@
+using ICSharpCode.SharpZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip.Compression;
+
+namespace AirExplorer.Classes
+{
+    /// <summary>
+    /// Options for one compression run. An empty password means the entries are written without
+    /// encryption.
+    /// </summary>
+    class PageObject
+    {
+        private string m_CreatorObject;
+        private CompressionLevels customerObject;
+        public string Password
+        {
+            get { return m_CreatorObject; }
+            set { m_CreatorObject = value; }
+        }
+        /// <summary>
+        /// These values go straight to the deflater as its level, so they must stay valid levels: 1
+        /// is fastest, 9 is smallest, and DEFAULT_COMPRESSION lets the library choose.
+        /// </summary>
+        public enum CompressionLevels
+        {
+            BestSpeed = 1,
+            Normal = Deflater.DEFAULT_COMPRESSION,
+            BestCompression = Deflater.BEST_COMPRESSION,
+        }
+        public CompressionLevels RateExporter()
+        { return customerObject; }
+        public void ConcatExporter(CompressionLevels reference)
+        { customerObject = reference; }
+        /// <summary>
+        /// Maps the stored text "1", "2" or "3" to a level. Any other text, including null, falls
+        /// back to Normal.
+        /// </summary>
+        internal static CompressionLevels RemoveFilter(string res)
+        {
+            switch (res)
+            {
+                case "1":
+                    return PageObject.CompressionLevels.BestSpeed;
+                case "2":
+                    return PageObject.CompressionLevels.Normal;
+                case "3":
+                    return PageObject.CompressionLevels.BestCompression;
+            }
+            return PageObject.CompressionLevels.Normal;
+        }
+        /// <summary>
+        /// Inverse of RemoveFilter, so every level round-trips through its stored text.
+        /// </summary>
+        internal static string ResolveFilter(PageObject.CompressionLevels setup)
+        {
+            switch (setup)
+            {
+                case PageObject.CompressionLevels.BestCompression:
+                    return "3";
+                case PageObject.CompressionLevels.BestSpeed:
+                    return "1";
+                case PageObject.CompressionLevels.Normal:
+                    return "2";
+            }
+            return "2";
+        }
+        public PageObject()
+        {
+            this.Password = "";
+            this.ConcatExporter(CompressionLevels.Normal);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+namespace AirExplorer.Composer
+{
+    class CandidateClassComp : RichTextBox
+    {
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams ctp = base.CreateParams;
+                ctp.ExStyle |= 0x20;
+                return ctp;
+            }
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using Renci.Common;
+using Renci.Instances;
+
+namespace AirExplorer.Licensing
+{
+    #region  SchemaAdvisor
+    class SchemaAdvisor
+    {
+        long _StrategyAdvisor;
+        Renci.Schemes.ConnectionObserverSchema m_CodeAdvisor;
+
+        #region Singleton 
+        private static SchemaAdvisor ChangeAdvisableStrategy;
+
+        public long InitReader()
+        {
+            return _StrategyAdvisor;
+        }
+
+        private static SchemaAdvisor m_PredicateAdvisor = new SchemaAdvisor();
+
+        public static SchemaAdvisor RegisterReader() { return m_PredicateAdvisor; }
+
+        internal static bool RegisterAdvisableStrategy()
+        {
+            return SchemaAdvisor.ChangeAdvisableStrategy == null;
+        }
+
+        private SchemaAdvisor()
+        {
+            var brs = CustomerClient.CheckBroadcaster();
+            long vstart = brs.ResolveBroadcaster();
+            m_CodeAdvisor = new Renci.Schemes.ConnectionObserverSchema(vstart, 4096);
+        }
+        #endregion
+
+        public void IncludeReader(int positionkey)
+        {
+            m_CodeAdvisor.CloneReader(positionkey);
+        }
+
+        public void PrintReader(bool readparam, int mean_connection)
+        {
+            _StrategyAdvisor = mean_connection;
+            if (!readparam) _StrategyAdvisor = 0;
+            m_CodeAdvisor.DefineReader(_StrategyAdvisor);
+        }
+    }
+    #endregion  
+}

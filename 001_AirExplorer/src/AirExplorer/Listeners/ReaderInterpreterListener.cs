@@ -1,0 +1,84 @@
+using AirExplorer.Annotations;
+using AirExplorer.Lists;
+using AirExplorer.Properties;
+using AirExplorer.Resolver;
+using AirExplorer.Shell;
+using CloudClient;
+using CloudClient.CmdLine;
+using Renci.Common;
+using System.Collections.Generic;
+
+namespace AirExplorer.Listeners
+{
+    /// <summary>
+    /// Command-line "download" command. Name is the word typed on the command line and Description
+    /// heads the usage text.
+    /// </summary>
+    class ReaderInterpreterListener
+    {
+        public static string Name = "download";
+        public static string Description = "Downloads a file or a folder to a local folder.";
+
+        /// <summary>
+        /// Returns OK, or ERROR when the cloud, the source path or the transfer fails. Any of the
+        /// first three arguments being null or empty prints usage instead and still returns OK.
+        /// </summary>
+        public static CmdError CloneItem(string value, string pol, string util, string var12)
+        {
+            CmdError result = CmdError.OK;
+
+            if (!string.IsNullOrEmpty(pol) && !string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(util))
+            {
+                DefinitionTokenizer server;
+                try
+                {
+                    server = WorkerListenerResolver.CountSpecification(value);
+                    if (server == null)
+                    {
+                        return CmdError.ERROR;
+                    }
+
+                    PrototypeCode item = server.LoginAuthentication(pol);
+                    if (item == null)
+                    {
+                        WorkerListenerResolver.PushItem("Source path not found {0}", pol);
+                        return CmdError.ERROR;
+                    }
+
+                    // The task queue is started before queuing and stopped on both the success and
+                    // the exception path, so it is never left running after this call.
+                    PredicateCandidateProperty.PublishConfig().Start();
+                    // The last argument picks the conflict rule (the usage lists /O, /R and /S)
+                    // and is passed to the download as it is resolved.
+                    ConflictOptions options = WorkerListenerResolver.ResolveSpecification(var12);
+                    DefinitionTokenizer.ComputeGetter(new List<PrototypeCode>() { item }, util, false, options);
+
+                    WorkerListenerResolver.CollectSpecification();
+
+                    // The status is read only after CollectSpecification returns, so it reflects
+                    // the finished transfers.
+                    result = WorkerListenerResolver.RemoveSpecification();
+                    PredicateCandidateProperty.PublishConfig().Stop(false);
+                }
+                catch
+                {
+                    PredicateCandidateProperty.PublishConfig().Stop(false);
+                    return CmdError.ERROR;
+                }
+            }
+            else
+            {
+                WorkerListenerResolver.PrepareItem(Description, false);
+                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " download cloud path destinationPath [/O | /R | /S]", false);
+                WorkerListenerResolver.PrepareItem("\tcloud\tSource " + WorkerListenerResolver._AuthenticationRequest, false);
+                WorkerListenerResolver.PrepareItem("\tpath\tPath to the source folder or file in the cloud", false);
+                WorkerListenerResolver.PrepareItem("\tdestinationPath\tPath to a folder where the file(s) will be downloaded, , if the path is not found it will be created", false);
+                WorkerListenerResolver.PrepareItem("\t/O\t overwrite if the file exists, default", false);
+                WorkerListenerResolver.PrepareItem("\t/R\t rename if the file exists", false);
+                WorkerListenerResolver.PrepareItem("\t/S\t skip if the file exists", false);
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,115 @@
+namespace AirExplorer.Listeners {
+	using System;
+	using System.IO;
+	using AirExplorer.Annotations;
+	using AirExplorer.Lists;
+	using AirExplorer.Properties;
+	using AirExplorer.Resolver;
+	using CloudClient.CmdLine;
+	using Renci.Common;
+
+	/// <summary>
+	/// The "copy" command, working either on the local file system or within a single cloud
+	/// account.
+	/// </summary>
+	class StructInterpreterListener {
+		public static string Description = "Copies a file or a folder to another location in a cloud server.";
+
+		public static string Name = "copy";
+
+		public static CmdError QueryItem(string value, string counter, string temp, string connection2) {
+			CmdError res = CmdError.OK;
+			if (!string.IsNullOrEmpty(counter) && !string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(temp)) {
+				// "Local" or "0" as the account name means both paths are local disk paths.
+				if (value == "Local" || value == "0") {
+					try {
+						if (System.IO.Directory.Exists(counter)) {
+							// A folder is copied into the destination under its own name, so the
+							// target is destination\sourceName.
+							string subFolder2 = System.IO.Path.Combine(temp, new DirectoryInfo(counter).Name);
+							System.IO.Directory.CreateDirectory(subFolder2);
+							RestartItem(new DirectoryInfo(counter), new DirectoryInfo(subFolder2), connection2 != "/S");
+						} else if (System.IO.File.Exists(counter)) {
+							string targetFilePath = System.IO.Path.Combine(temp, System.IO.Path.GetFileName(counter));
+							// Any switch other than "/S" allows overwriting an existing file; with
+							// "/S" File.Copy throws on an existing file and the whole command
+							// fails.
+							System.IO.File.Copy(counter, targetFilePath, connection2 != "/S");
+						} else {
+							WorkerListenerResolver.PrepareItem(counter + " not found.", false);
+
+							return CmdError.ERROR;
+						}
+					} catch (Exception e) {
+						WorkerListenerResolver.PrepareItem(counter + "could not be copied to " + temp + " : " + e.Message, false);
+
+						return CmdError.ERROR;
+					}
+
+					WorkerListenerResolver.PrepareItem(counter + " copied to " + temp, false);
+					return CmdError.OK;
+				} else {
+					DefinitionTokenizer ti = WorkerListenerResolver.CountSpecification(value);
+					if (ti == null) {
+						return CmdError.ERROR;
+					}
+
+					PrototypeCode pi = ti.LoginAuthentication(counter);
+					if (pi == null) {
+						WorkerListenerResolver.PushItem("Path not found {0}", counter);
+						return CmdError.ERROR;
+					}
+
+					// A destination folder that does not exist is created before the copy is
+					// queued.
+					AccountTokenList li = ti.PushAuthentication(temp);
+					if (li == null) {
+						li = ti.PrintAuthentication(temp);
+					}
+
+					if (li != null) {
+						// The task queue must be running before the copy is queued, and it is
+						// stopped only after every task has finished.
+						PredicateCandidateProperty.PublishConfig().Start();
+
+						ti.MoveGetter(pi, li);
+						WorkerListenerResolver.CollectSpecification();
+						res = WorkerListenerResolver.RemoveSpecification();
+						PredicateCandidateProperty.PublishConfig().Stop(false);
+					} else {
+						WorkerListenerResolver.PushItem("Could not find or create the destination folder {0}", temp);
+						return CmdError.ERROR;
+					}
+				}
+			} else {
+				WorkerListenerResolver.PrepareItem(Description);
+				WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " copy cloud path destinationPath [/O | /S]");
+				WorkerListenerResolver.PrepareItem("\tcloud\t" + WorkerListenerResolver._AuthenticationRequest);
+				WorkerListenerResolver.PrepareItem("\tpath\tPath to the source file or folder to copy");
+				WorkerListenerResolver.PrepareItem("\tdestinationPath\tFolder where the file or folder will be copied");
+			}
+
+			return res;
+		}
+
+		/// <summary>
+		/// Copies a folder tree recursively, subfolders first. When overwriting is off an existing
+		/// target file is logged and skipped, not treated as an error.
+		/// </summary>
+		public static void RestartItem(DirectoryInfo info, DirectoryInfo visitor, bool ishelper) {
+			foreach (DirectoryInfo subInfo in info.GetDirectories()) {
+				RestartItem(subInfo, visitor.CreateSubdirectory(subInfo.Name), ishelper);
+			}
+
+			foreach (FileInfo file in info.GetFiles()) {
+				string filename = System.IO.Path.Combine(visitor.FullName, file.Name);
+				if (!System.IO.File.Exists(filename) | ishelper) {
+					file.CopyTo(filename, ishelper);
+					WorkerListenerResolver.PrepareItem(file.FullName + " copied to " + filename, false);
+				} else {
+					WorkerListenerResolver.PrepareItem(file.FullName + " not copied to " + filename + ". File already exists", false);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,755 @@
+using System;
+using System.Net;
+using System.IO;
+using System.Web;
+using System.Web.Script.Serialization;
+using System.Collections;
+using System.Collections.Generic;
+
+using Renci.Common;
+using Renci.Instances;
+using Renci.Consumers;
+using Renci.Serializers;
+
+using CloudClient.Model;
+
+using AirExplorer.Composer;
+
+using AirExplorer.Code;
+using AirExplorer.Expressions;
+using AirExplorer.Listeners;
+
+using AirExplorer.Lists;
+using AirExplorer.Items;
+using AirExplorer.Annotations;
+
+using AirExplorer.Roles;
+
+using AirExplorer.Licensing;
+
+using AirExplorer.Resolver;
+
+using AirExplorer.Dictionaries;
+
+using AirExplorer.Classes;
+
+namespace AirExplorer.Serialization
+{
+	internal class MappingDispatcherSerializer: MapperCode
+	{
+		private string paramsRule;
+		private string m_RefRule;
+		private string methodRule;
+		private string m_CollectionRule;
+		private string m_SchemaRule;
+		private string _StrategyRule;
+		private string predicateRule;
+		
+		private byte[] m_CodeRule;
+		internal string InstantiateProperty(){ return paramsRule;} internal string CallProperty(){ return m_CollectionRule;} internal string PrintProperty(){ return m_SchemaRule;} internal string NewProperty(){ return _StrategyRule;} internal string SelectProperty(){ return methodRule;} internal string CloneProperty(){ return m_RefRule;}  public override string CalculateBatchDescriptor(){ return predicateRule;}
+		
+		public MappingDispatcherSerializer(Dictionary<string, object> item, AccountTokenList visitor)
+		{
+			_ServiceCode = visitor;
+			EnableMap(visitor.SetupMap());
+			
+			ExcludeBatchCreator(item);
+		}
+		
+		public MappingDispatcherSerializer (Dictionary<string, object> info, FieldRule result)
+		{
+			_ServiceCode = null;
+			EnableMap(result);
+			
+			ExcludeBatchCreator(info);
+		}
+		
+		public override void RateBatchCreator(PrototypeCode setup)
+		{
+			base.RateBatchCreator(setup);
+			
+			// The source must be a MappingDispatcherSerializer; any other type makes the "as" cast
+			// null and throws on the first access.
+			paramsRule = (setup as MappingDispatcherSerializer).InstantiateProperty();
+			methodRule = (setup as MappingDispatcherSerializer).SelectProperty();
+			
+			m_CollectionRule = (setup as MappingDispatcherSerializer).CallProperty();
+			m_SchemaRule = (setup as MappingDispatcherSerializer).PrintProperty();
+			
+			_StrategyRule = (setup as MappingDispatcherSerializer).NewProperty();
+			
+			m_RefRule = (setup as MappingDispatcherSerializer).CloneProperty();
+			
+			predicateRule = (setup as MappingDispatcherSerializer).CalculateBatchDescriptor();
+		}
+		
+		public override string OrderBatchCreator()
+		{
+			// If only the parent id is known, a parent list object is created on demand so the
+			// path can be built through it.
+			if (_ServiceCode == null && AwakeMap() != null) {
+				_ServiceCode = new ProxyAnnotationRole (AwakeMap(), (FieldRule)SetupMap());
+			}
+			
+			if (_ServiceCode != null)
+				return _ServiceCode.OrderBatchCreator() + "/" + Name;
+			
+			
+			// With no parent id, the file is first looked up as a listed entry, where its bare
+			// name is its path. Otherwise a parent is searched for, and when one is found it is
+			// cached together with its id so later calls take the fast branch above.
+			if (AwakeMap() == null || AwakeMap().Length == 0) {
+				AccountTokenList visitor = ((FieldRule)SetupMap()).ListProperty(Id);
+				if (visitor != null)
+					return Name;
+				
+				visitor = ((FieldRule)SetupMap()).PublishProperty(Id);
+				if (visitor != null) {
+					CalculateMap(visitor.Id);
+					_ServiceCode = visitor;
+					return visitor.Name + "/" + Name;
+				}
+			}
+			
+			return Name;
+		}
+		
+		public override Dictionary<string, object> InsertBatchDescriptor()
+		{
+			string apip = ((this.SetupMap() as FieldRule) ).ConnectProperty("files/" + Id + "?supportsAllDrives=true", false, "2");
+			
+			Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (apip );
+			
+			Dictionary<string, object> info = new Dictionary<string, object>();
+
+			// more properties
+			if (objs.ContainsKey("lastModifyingUserName"))
+			{
+				info.Add("Last modifying user", objs["lastModifyingUserName"]);
+			}
+			
+			if (objs.ContainsKey("mimeType"))
+			{
+				info.Add("Type", objs["mimeType"]);
+			}
+			
+			if (objs.ContainsKey("shared"))
+			{
+				info.Add("Shared", objs["shared"]);
+			}
+
+			if (objs.ContainsKey("ownerNames"))
+			{
+				string co = "";
+				foreach (object ov in FieldRule.StartProperty( (ArrayList) objs["ownerNames"]) )
+				{
+					// Each owner name is followed by a space, so the text always ends with a
+					// trailing space when there is at least one owner; no owners gives "".
+					co += (string)ov + " ";
+				}
+
+				info.Add("Owners", co);
+			}
+
+			if (objs.ContainsKey("md5Checksum"))
+			{
+				info.Add("MD5", objs["md5Checksum"]);
+			}
+			
+			if (objs.ContainsKey("imageMediaMetadata"))
+			{
+				foreach (KeyValuePair<string, object> oov in (Dictionary<string, object>) objs["imageMediaMetadata"] )
+				{
+					// The metadata keys are added unchanged, so a key that clashes with one added
+					// earlier, such as "Type", throws ArgumentException.
+					info.Add(oov.Key, oov.Value);
+				}
+			}
+
+			if (objs.ContainsKey("videoMediaMetadata"))
+			{
+				foreach (KeyValuePair<string, object> oov in (Dictionary<string, object>) objs["videoMediaMetadata"] )
+				{
+					if (oov.Key == "durationMillis") {
+						// durationMillis is parsed as int, so durations over about 24.8 days
+						// overflow and throw. Because the result is formatted as a time of day,
+						// anything of 24 hours or more wraps, for example 90,000,000 ms (25 h)
+						// shows as "01:00:00".
+						int durationMillis = int.Parse (oov.Value.ToString ());
+
+						var durationMills = TimeSpan.FromMilliseconds (durationMillis);
+						info.Add("Duration", new DateTime (durationMills.Ticks).ToString ("HH:mm:ss"));
+					} else {
+						info.Add (oov.Key, oov.Value);
+					}
+				}
+
+			}
+
+			return info;
+		}
+
+		internal static string AssetProperty(string reference, Dictionary<string, object> caller)
+		{
+			if (caller.ContainsKey(reference)) {
+				return caller[reference] as string;
+			}
+			
+			return null;
+		}
+
+		protected virtual void ExcludeBatchCreator(Dictionary<string, object> reference)
+		{
+			m_SchemaRule = AssetProperty("alternateLink", reference);
+			m_CollectionRule = AssetProperty("thumbnailLink", reference);
+			_StrategyRule = AssetProperty( "webContentLink", reference);
+			methodRule = AssetProperty( "md5Checksum", reference);
+			
+			// This is reset on every parse so a file that switches from exported to direct
+			// download after a rename or move does not keep a stale extension.
+			m_RefRule = "";
+			
+			this.Name = (string) reference["title"];
+			// A "/" in a title would split the path built by OrderBatchCreator, so it is swapped
+			// for the full-width slash, which looks the same but is not a separator.
+			Name = Name.Replace("/", "／");
+			
+			this.Id = (string) reference["id"];
+
+			if (reference.ContainsKey("fileSize")) {
+				Size = long.Parse(reference["fileSize"].ToString());
+			}
+			
+			if (reference.ContainsKey("downloadUrl"))
+			{
+				paramsRule = (string) reference["downloadUrl"];
+				if (paramsRule.StartsWith("https://www.googleapis.comhttps:")) {
+					paramsRule = paramsRule.Replace("https://www.googleapis.comhttps:", "https://www.googleapis.com");
+				}
+			}
+			else if (reference.ContainsKey("exportLinks"))
+			{
+				Dictionary<string, object> luq = (Dictionary<string, object>) reference["exportLinks"];
+				// Export formats are tried in a fixed preference order and the first match wins,
+				// so reordering these branches changes which format and extension a native
+				// document downloads as.
+				if (luq.ContainsKey("application/vnd.openxmlformats-officedocument.wordprocessingml.document")) {
+					paramsRule = (string) luq["application/vnd.openxmlformats-officedocument.wordprocessingml.document"];
+					m_RefRule = ".docx";
+				} else if (luq.ContainsKey("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")) {
+					paramsRule = (string) luq["application/vnd.openxmlformats-officedocument.spreadsheetml.sheet"];
+					m_RefRule = ".xlsx";
+				} else if (luq.ContainsKey("application/x-vnd.oasis.opendocument.spreadsheet")) {
+					paramsRule = (string) luq["application/x-vnd.oasis.opendocument.spreadsheet"];
+					m_RefRule = ".odt";
+				} else if (luq.ContainsKey("application/vnd.oasis.opendocument.text")) {
+					paramsRule = (string) luq["application/vnd.oasis.opendocument.text"];
+					m_RefRule = ".odt";
+				} else if (luq.ContainsKey("application/vnd.openxmlformats-officedocument.presentationml.presentation")) {
+					paramsRule = (string) luq["application/vnd.openxmlformats-officedocument.presentationml.presentation"];
+					m_RefRule = ".pptx";
+				} else if (luq.ContainsKey("application/vnd.oasis.opendocument.presentation")) {
+					paramsRule = (string) luq["application/vnd.oasis.opendocument.presentation"];
+					m_RefRule = ".odp";
+				} else if (luq.ContainsKey("application/rtf")) {
+					paramsRule = (string) luq["application/rtf"];
+					m_RefRule = ".rtf";
+				} else if (luq.ContainsKey("application/pdf")) {
+					paramsRule = (string) luq["application/pdf"];
+					m_RefRule = ".pdf";
+				} else if (luq.ContainsKey("text/html")) {
+					paramsRule = (string) luq["text/html"];
+					m_RefRule = "html";
+				} else if (luq.ContainsKey("text/plain")) {
+					paramsRule = (string) luq["text/plain"];
+					m_RefRule = ".txt";
+				} 
+				
+				// When no preferred format is present, the first export link in dictionary order
+				// is taken; m_RefRule then stays "", so no extension is appended and
+				// LogoutProperty returns Size without a HEAD request.
+				if (paramsRule == null || paramsRule.Length == 0) {
+					foreach (KeyValuePair<string, object> kep in luq)
+					{
+						paramsRule = (string) kep.Value;
+						break;
+					}
+				}
+				
+			}
+			
+			if (reference.ContainsKey("parents"))
+			{
+				ArrayList sa = FieldRule.StartProperty( (ArrayList) reference["parents"]);
+				if (sa.Count > 0) {
+					Dictionary<string, object> dsf = (Dictionary<string, object>) sa[0];
+					CalculateMap((string) dsf["id"]);
+				}
+			}
+			
+			DateTime parsed;
+			
+			// If a date is missing or unparsable, TryParse leaves parsed at DateTime.MinValue and
+			// that value is stored, so callers can see MinValue rather than an exception. A
+			// missing "createdDate" or "modifiedDate" key still throws, because the indexer is
+			// used directly.
+			DateTime.TryParse((string) reference["createdDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
+			RemoveMock(parsed);
+			
+			DateTime.TryParse((string) reference["modifiedDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
+			CheckMock(parsed);
+			
+			
+			predicateRule = "";
+			// The owner and modifier tooltip is optional, so any cast or parse failure here leaves
+			// whatever text was built so far and never blocks loading the file.
+			try {
+				if (reference.ContainsKey("lastModifyingUserName")) {
+					predicateRule = "Modified by: " + reference["lastModifyingUserName"]?.ToString();
+				}
+				if (reference.ContainsKey("ownerNames")) {
+					string co = "";
+					foreach (object ov in FieldRule.StartProperty( (ArrayList) reference["ownerNames"]) )
+					{
+						co += (string)ov + " ";
+					}
+					if (!string.IsNullOrEmpty(predicateRule)) {
+						predicateRule += Environment.NewLine;
+					}
+					predicateRule += "Owner: " + co;
+				}
+			} catch {}
+			
+		}
+		
+		public override ServerModelConsumer Rename (string newName)
+		{
+			if (_ServiceCode != null)
+			{
+				try
+				{
+					// The title is JSON-escaped because the body is built by string concatenation;
+					// quotes or backslashes in a name would otherwise break the request.
+					string req = "{\"title\": \"" + HttpUtility.JavaScriptStringEncode(newName) + "\"}";
+					string resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "?supportsAllDrives=true", "PUT", req, false, "2");
+					
+					Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
+					// The server response is parsed back in so the name, links and dates match
+					// what the server actually stored.
+					this.ExcludeBatchCreator(objs);
+					
+					return (ServerModelConsumer)true;
+				}
+				catch (Exception ex)
+				{
+					return new SerializerWrapperItem (ex.Message);
+				}
+			}
+			
+			return (ServerModelConsumer)false;
+		}
+		
+		public override bool ValidateBatchCreator (DateTime instance, DateTime attr)
+		{
+			if (_ServiceCode != null)
+			{
+				using (WebClient wc = new WebClient())
+				{
+					try
+					{
+						// The round-trip "o" format keeps the offset and fractional seconds;
+						// setModifiedDate=true is needed or the server replaces the date with the
+						// current time. Only attr is sent; instance is not used.
+						string req = "{\"modifiedDate\": \"" + attr.ToString("o") + "\"}";
+						wc.Encoding = System.Text.Encoding.UTF8;
+						wc.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
+						
+						// This request goes through WebClient with the token in the query string
+						// rather than through InvokeProperty, and any failure is reported only as
+						// false.
+						string resp = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + Id + "?setModifiedDate=true&supportsAllDrives=true&access_token=" + (((ProxyAnnotationRole)_ServiceCode).SetupMap() as FieldRule).AccessToken, "PUT", req);
+						
+						Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
+						this.ExcludeBatchCreator(objs);
+						
+						return true;
+					} catch {}
+				}
+			}
+			
+			return false;
+		}
+		
+		public override ServerModelConsumer Delete ()
+		{
+			if (_ServiceCode == null)
+			{
+				return (ServerModelConsumer) false;
+			}
+			
+			try {
+				// The setting defaults to "True", so files are moved to the trash unless permanent
+				// delete is configured; a non-boolean value throws inside the try and comes back
+				// as an error item.
+				if (bool.Parse(this.SetupMap().RevertMap().FillServer("GoogleDrive.DeleteToThrash", "True") )) {
+					//https://developers.google.com/drive/v2/reference/files/trash
+					(this.SetupMap() as FieldRule).InvokeProperty("files/" + Id + "/trash?supportsAllDrives=true", "POST", "", false, "2");
+				} else {
+					//https://developers.google.com/drive/v2/reference/files/delete
+					(this.SetupMap() as FieldRule).InvokeProperty("files/" + Id + "?supportsAllDrives=true", "DELETE", "", false, "2");
+				}
+
+				// The local list is updated only after the server call succeeds, so a failed
+				// delete leaves the cached listing unchanged.
+				if (_ServiceCode != null && _ServiceCode.Files != null)
+				{
+					_ServiceCode.Files.Remove(this);
+				}
+
+				((FieldRule)SetupMap()).TestProperty();
+				
+				return (ServerModelConsumer) true;
+			} catch (Exception ex) {
+				return new SerializerWrapperItem( ex.Message);
+			}
+		}
+		
+		/// <summary>
+		/// Move to another folder. This instance won't be a descendent of the current directory
+		/// </summary>
+		/// <param name="value">The file should descend from this directory</param>
+		/// <returns>The statement associated with the move operation</returns>
+		public override ServerModelConsumer GetBatchCreator (AccountTokenList value)
+		{
+			if (_ServiceCode == null)
+			{
+				return (ServerModelConsumer) false;
+			}
+			
+			// Moving into the current parent is treated as a no-op failure so that no redundant
+			// request is sent.
+			if (value == PostMap())
+			{
+				return (ServerModelConsumer) false;
+			}
+			
+			try
+			{
+				// The modified date is sent with setModifiedDate=true so that moving does not
+				// change the file's timestamp. Setting "parents" replaces every existing parent
+				// with the single destination.
+				string req = "{\"parents\": [{\"id\":\"" + value.Id + "\"}], \"modifiedDate\": \"" + WriteMock().ToString("o") + "\" }";
+				string resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "?supportsAllDrives=true&setModifiedDate=true", "PUT", req, false, "2");
+
+				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > ( resp );
+				this.ExcludeBatchCreator( objs);
+				
+				if (_ServiceCode != null && _ServiceCode.Files != null)
+				{
+					_ServiceCode.Files.Remove(this);
+				}
+				
+				// The parent link is changed only after the server accepts the move, which keeps
+				// the in-memory tree in step with the server.
+				_ServiceCode = value;
+				if (value.Files != null)
+				{
+					value.Files.Add( this);
+				}
+				
+				return (ServerModelConsumer) true;
+			}
+			catch (Exception ex)
+			{
+				return new SerializerWrapperItem( ex.Message);
+			}
+		}
+		
+		public override ServerModelConsumer DisableBatchDescriptor()
+		{
+			if (_ServiceCode == null)
+			{
+				return (ServerModelConsumer) false;
+			}
+			
+			AccountTokenList root = PostMap();
+			
+			// This creates a copy in the same folder under a name from
+			// FacadeIdentifier.RemoveIndexer; the new object is built from the server's reply so
+			// it has the copy's own id.
+			string dName = FacadeIdentifier.RemoveIndexer(_ServiceCode, Name);
+			
+			try
+			{
+				string req = "{\"parents\": [{\"id\":\"" + root.Id + "\"}], \"title\":\"" + HttpUtility.JavaScriptStringEncode(dName) + "\", \"modifiedDate\": \"" + WriteMock().ToString("o") + "\" }";
+				string resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "/copy?supportsAllDrives=true", "POST", req, false, "2");
+				
+				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp );
+				MappingDispatcherSerializer dsGCC = new MappingDispatcherSerializer(objs, root);
+				
+				if (root.Files != null)
+				{
+					root.Files.Add( dsGCC);
+				}
+				return (ServerModelConsumer) true;
+			}
+			catch (Exception ex)
+			{
+				return new SerializerWrapperItem( ex.Message);
+			}
+		}
+		
+		/// <summary>
+		/// Copy to another folder, replacing an item of the same name there
+		/// </summary>
+		/// <param name="destination">The copy should descend from this directory</param>
+		/// <returns>The statement associated with the copy operation</returns>
+		public override ServerModelConsumer Copy (AccountTokenList destination)
+		{
+			if (_ServiceCode == null)
+			{
+				return (ServerModelConsumer) false;
+			}
+			
+			if (destination == PostMap())
+			{
+				return (ServerModelConsumer) false;
+			}
+			
+			try
+			{	
+				// Any existing item of the same name is looked up before the copy and deleted only
+				// after the copy succeeds, so a failed copy never loses the old item.
+				MapperCode cc = destination.InitMap( Name);
+				{
+					string req = "{\"parents\": [{\"id\":\"" + destination.Id + "\"}], \"modifiedDate\": \"" + WriteMock().ToString("o") + "\" }";
+					string resp = (this.SetupMap() as FieldRule).InvokeProperty("files/" + Id + "/copy?supportsAllDrives=true", "POST", req, false, "2");
+					
+					Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> >( resp);
+					MappingDispatcherSerializer dsGCC = new MappingDispatcherSerializer(objs, destination);
+					
+					if (destination.Files != null)
+					{
+						destination.Files.Add( dsGCC);
+					}
+				}
+				
+				if (cc != null) {
+					// The return value of Delete is ignored, so if removing the replaced item
+					// fails, the copy is still reported as successful.
+					cc.Delete();
+				}
+				
+				return (ServerModelConsumer) true;
+			}
+			catch (Exception ex)
+			{
+				return new SerializerWrapperItem( ex.Message);
+			}
+		}
+
+
+		public override StatusPredicate WriteBatchCreator (ref string value)
+		{
+			if (m_RefRule != null && m_RefRule.Length > 0)
+			{
+				// Exported documents need their format extension appended to the local file name,
+				// for example "Report" becomes "Report.docx".
+				value += m_RefRule;
+			}
+			
+			return new AdvisorAnnotationClass(this);
+		}
+		
+		public override byte[] SelectBatchCreator()
+		{
+			// The thumbnail is cached after the first successful download; a failed download is
+			// not cached, so it is retried on every call.
+			if (m_CodeRule != null)
+				return m_CodeRule;
+			
+			if ( !string.IsNullOrEmpty(m_CollectionRule) ) {
+				try
+				{
+					string uri = m_CollectionRule;
+					using (WebClient wc = new WebClient()) {
+						m_CodeRule = wc.DownloadData(uri);
+						
+						return m_CodeRule;
+					}
+				} catch {
+				}
+			}
+			
+			return null;
+		}
+		
+		public override void FindBatchCreator()
+		{
+			if ( string.IsNullOrEmpty(m_SchemaRule) ) {
+				return;
+			}
+			
+			try
+			{
+				AuthenticationInterpreterListener.InstantiateProducer( m_SchemaRule);
+			}
+			catch {
+			}
+		}
+		
+		public override string VisitBatchCreator()
+		{
+			return AuthenticationInterpreterListener.PushProducer( InstantiateProperty(), new List<KeyValuePair<string, string>>()
+			                                                      {
+			                                                      	new KeyValuePair<string, string>("Authorization", "Bearer " + (this.SetupMap() as FieldRule).AccessToken),
+			                                                      	new KeyValuePair<string, string>("user-agent", "airexplorer")
+			                                                      }
+			                                                     );
+		}
+
+		public override string CancelBatchCreator()
+		{
+			try
+			{
+				//https://www.googleapis.com/drive/v2/files/fileId/permissions
+				// get file permissions
+				string resp =( this.SetupMap() as FieldRule ).ConnectProperty("files/" + Id + "/permissions?supportsAllDrives=true", false, "2");
+				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
+				foreach (Dictionary<string, object> objv in FieldRule.StartProperty( (ArrayList)objs["items"]) )
+				{
+					// An existing anyone/reader permission means the file is already public, so
+					// the stored web content link is returned without creating a duplicate
+					// permission.
+					if (objv.ContainsKey("type") && (string)objv["type"] == "anyone"
+					   && objv.ContainsKey("role") && (string)objv["role"] == "reader")
+					{
+					}
+					else
+					{
+						continue;
+					}
+					
+					return _StrategyRule;
+				}
+				
+				// create file url public
+				string req = "{\"role\": \"reader\", \"type\": \"anyone\", \"withLink\": true }";
+				resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "/permissions?supportsAllDrives=true", "POST", req, false, "2");
+				objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
+				
+				// If the server's reply is not an anyone/reader permission, "" is returned; an
+				// empty string means failure, as it does in the catch below.
+				if (objs.ContainsKey("type") && (string)objs["type"] == "anyone"
+				   && objs.ContainsKey("role") && (string)objs["role"] == "reader")
+				{
+				}
+				else
+				{
+					return "";
+				}
+				
+				return _StrategyRule;
+			}
+			catch {
+				return "";
+			}
+		}
+		
+		public override SetterPredicate LogoutBatchCreator (HashEnum spec)
+		{
+			if (spec == HashEnum.MD5)
+			{
+				if (!String.IsNullOrEmpty(methodRule)) {
+					return new SetterPredicate (HashEnum.MD5, methodRule);
+				}
+			}
+			
+			return null;
+		}
+		
+		public long LogoutProperty ()
+		{
+			try {
+				if (string.IsNullOrEmpty(m_RefRule)) {
+					return Size;
+				} else {
+					// Exported files have no stored size, so a HEAD request on the export link is
+					// used to get it; when the server gives no length (-1 or 0) the stored Size is
+					// used instead.
+					HttpWebRequest hr = (HttpWebRequest) WebRequest.Create(this.InstantiateProperty());
+					hr.Method = "HEAD";
+					hr.KeepAlive = true;
+					hr.ReadWriteTimeout = 160000;
+					hr.Timeout = 160000;
+					hr.Headers.Add("Authorization", "Bearer " + (this.SetupMap() as FieldRule).AccessToken);
+					
+					HttpWebResponse webResponse = (HttpWebResponse) hr.GetResponse();
+					long length = webResponse.ContentLength;
+					webResponse.Close();
+
+					if (length > 0) {
+						return length;
+					} else {
+						return Size;
+					}
+				}
+			} catch {
+				
+			}
+			
+			return Size;
+		}
+
+		/// <summary>
+		/// Method loads revisions
+		/// </summary>
+		/// <returns></returns>
+		public override ServerModelConsumer CustomizeBatchDescriptor()
+		{
+			List<ClassClassComp> sl = new List<ClassClassComp>();
+			try {
+				// Only one page of up to 1000 revisions is read; any revision that fails to parse
+				// is skipped rather than aborting the whole list.
+				string resp = ( this.SetupMap() as FieldRule ).ConnectProperty("files/" + Id + "/revisions?maxResults=1000", false, "2");
+
+				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp );
+				if (objs.ContainsKey("items"))
+				{
+					foreach (Dictionary<string, object> objv in FieldRule.StartProperty( (ArrayList) objs["items"]) )
+					{
+						try
+						{
+							DefinitionTokenLicense gri = new DefinitionTokenLicense( objv, this);
+							sl.Add(gri);
+						}
+						catch{}
+					}
+				}
+				
+				ParserPredicate re = new ParserPredicate();
+				re.StartMock(sl);
+				
+				return re;
+			}
+			catch (Exception ex) {
+				return new SerializerWrapperItem( ex.Message);
+			}
+		}
+		
+		public override StatusPredicate ChangeBatchDescriptor (ClassClassComp info)
+		{
+			return new ConfigurationRule( this, info);
+		}
+		
+		public override List<VisitorUtilsInstance> PopBatchDescriptor()
+		{
+			List<VisitorUtilsInstance> reset = new List<VisitorUtilsInstance>();
+			
+			InfoListenerResolver ia = new InfoListenerResolver(AuthenticationInterpreterListener.CheckSetter("VERSIONSHISTORY"), this, false);
+			reset.Add(ia);
+			
+			return reset;
+		}
+	}
+}

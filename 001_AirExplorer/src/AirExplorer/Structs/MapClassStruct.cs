@@ -1,0 +1,76 @@
+using System;
+using AirExplorer.Resolver;
+
+namespace AirExplorer.Structs
+{
+	/// <summary>
+	/// Prints the general help: usage, one row per command with its Name and Description, and the
+	/// global options.
+	/// </summary>
+	class MapClassStruct
+	{
+		public static CloudClient.CmdLine.CmdError InstantiateItem ()
+		{
+
+			WorkerListenerResolver.PrepareItem (AirExplorer.Listeners.FacadeIdentifier.CalcStub() + " command line client help.");
+			WorkerListenerResolver.PrepareItem ("");
+			WorkerListenerResolver.PrepareItem ("Usage: " + AirExplorer.Listeners.FacadeIdentifier.CreateStub() + "Cmd <command> [parameters] /password=<password>");
+			WorkerListenerResolver.PrepareItem ("");
+			WorkerListenerResolver.PrepareItem ("Available commands:");
+			System.Collections.Generic.List<string[]> rows = new System.Collections.Generic.List<string[]> ();
+
+			// Each command class exposes static Name and Description; a new command shows up here
+			// only if a row is added for it.
+			rows.Add (new string[] { AirExplorer.Resolver.PolicyListenerResolver.Name, AirExplorer.Resolver.PolicyListenerResolver.Description });
+
+			rows.Add (new string[] { AirExplorer.Listeners.StructInterpreterListener.Name, AirExplorer.Listeners.StructInterpreterListener.Description });
+			
+			rows.Add (new string[] { Renci.Schemes.FactoryModelSchema.Name, Renci.Schemes.FactoryModelSchema.Description });
+			
+			rows.Add (new string[] { Renci.Common.ComparatorRequest.Name, Renci.Common.ComparatorRequest.Description });
+			
+			rows.Add (new string[] { AirExplorer.Listeners.ReaderInterpreterListener.Name, AirExplorer.Listeners.ReaderInterpreterListener.Description });
+		
+			rows.Add (new string[] { AirExplorer.Licensing.InterceptorTokenLicense.Name, AirExplorer.Licensing.InterceptorTokenLicense.Description });
+						
+			rows.Add (new string[] { AirExplorer.Composer.WrapperClassComp.Name, AirExplorer.Composer.WrapperClassComp.Description });
+						
+			rows.Add (new string[] { AirExplorer.Structs.IndexerRequest.Name, AirExplorer.Structs.IndexerRequest.Description });
+			
+			rows.Add (new string[] { AirExplorer.Annotations.StubRequest.Name, AirExplorer.Annotations.StubRequest.Description });
+									
+			rows.Add (new string[] { AirExplorer.Structs.ListClassStruct.Name, AirExplorer.Structs.ListClassStruct.Description });
+			
+			rows.Add (new string[] { Renci.Consumers.MapModelConsumer.Name, Renci.Consumers.MapModelConsumer.Description });
+			
+			rows.Add (new string[] { Renci.Schemes.ValRequest.Name, Renci.Schemes.ValRequest.Description });
+			
+			rows.Add (new string[] { AirExplorer.Serialization.MerchantDispatcherSerializer.Name, AirExplorer.Serialization.MerchantDispatcherSerializer.Description });
+			
+			rows.Add (new string[] { AirExplorer.Services.StatusAttributeService.Name, AirExplorer.Services.StatusAttributeService.Description });
+			
+			
+			// The rows are formatted as a table through RevertSpecification with 1, as in the dir
+			// listing.
+			WorkerListenerResolver.PrepareItem (WorkerListenerResolver.RevertSpecification (rows, 1));
+			WorkerListenerResolver.PrepareItem ("");
+			WorkerListenerResolver.PrepareItem ("/password=<password>\tPassword for the command line configured in the " + AirExplorer.Listeners.FacadeIdentifier.CalcStub() + " preferences.");
+			WorkerListenerResolver.PrepareItem ("");
+			// The date macros are expanded only where the logfile option is processed; this line
+			// only describes them.
+			WorkerListenerResolver.PrepareItem ("/logfile=<logFileName>\tWrite the log lines to a file. It can include the macros {DATE} or {DATETIME} or {DATETIMESECONDS} to include the current date (and time) in the log file name, for example: /logfile=\"C:\\MyLogFolder\\MyLogFile-{DATE}.txt\"");
+			WorkerListenerResolver.PrepareItem ("");
+			WorkerListenerResolver.PrepareItem ("/emailresult\tSends an email with the result of the operation");
+			WorkerListenerResolver.PrepareItem ("");
+			
+			// Exit code description
+			WorkerListenerResolver.PrepareItem ("The command exit codes are listed in www.cloudfiles.example/help ");
+			WorkerListenerResolver.PrepareItem ("");
+
+			WorkerListenerResolver.PrepareItem ("Type " + AirExplorer.Listeners.FacadeIdentifier.CreateStub() + "Cmd <command> to get more help about each command specific parameters.");
+			// Help always returns OK.
+			return CloudClient.CmdLine.CmdError.OK;
+
+		}
+	}
+}

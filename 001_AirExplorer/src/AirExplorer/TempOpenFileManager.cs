@@ -1,0 +1,93 @@
+namespace AirExplorer
+{
+	internal class TempOpenFileManager
+	{
+		public static TempOpenFileManager GetInstance()
+		{
+			return TempOpenFileManager.instance;
+		}
+
+		public TempOpenFileManager()
+		{
+			this.openedFiles = new global::System.Collections.Generic.List<TempOpenFileManager.OpenedFile>();
+		}
+
+		/// <summary>
+		/// Marks the file read-only before opening, so the program that opens it cannot save
+		/// changes back to this copy.
+		/// </summary>
+		public void OpenFile(string destination)
+		{
+			global::System.IO.File.SetAttributes(destination, global::System.IO.FileAttributes.ReadOnly);
+			global::System.Diagnostics.ProcessStartInfo processStartInfo = new global::System.Diagnostics.ProcessStartInfo(destination);
+			processStartInfo.UseShellExecute = true;
+			// Process.Start can return null when the shell hands the file to an already running
+			// process. Such a file is then only removed by DeleteAll.
+			global::System.Diagnostics.Process process = global::System.Diagnostics.Process.Start(processStartInfo);
+			TempOpenFileManager.OpenedFile openedFile = default(TempOpenFileManager.OpenedFile);
+			openedFile.FilePath = destination;
+			openedFile.Process = process;
+			this.openedFiles.Add(openedFile);
+			if (process != null)
+			{
+				process.EnableRaisingEvents = true;
+				process.Exited += delegate(object sender, global::System.EventArgs e)
+				{
+					// Remove matches the struct by value, that is, by the same path and process.
+					this.openedFiles.Remove(openedFile);
+					try
+					{
+						global::System.IO.FileInfo fileInfo = new global::System.IO.FileInfo(destination);
+						// File.Delete fails on read-only files, so the flag is cleared first. Any
+						// failure, such as the file still being locked, is ignored.
+						fileInfo.IsReadOnly = false;
+						global::System.IO.File.Delete(destination);
+					}
+					catch
+					{
+					}
+				};
+			}
+		}
+
+		/// <summary>
+		/// Deletes every tracked file but leaves the list as it is. One file failing does not stop
+		/// the rest.
+		/// </summary>
+		public void DeleteAll()
+		{
+			using (global::System.Collections.Generic.List<TempOpenFileManager.OpenedFile>.Enumerator enumerator = this.openedFiles.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					TempOpenFileManager.OpenedFile item = enumerator.Current;
+					try
+					{
+						global::System.IO.FileInfo fileInfo = new global::System.IO.FileInfo(item.FilePath);
+						fileInfo.IsReadOnly = false;
+						global::System.IO.File.Delete(item.FilePath);
+					}
+					catch
+					{
+					}
+				}
+			}
+		}
+
+		static TempOpenFileManager()
+		{
+			global::AirExplorer.TempOpenFileManager.instance = new global::AirExplorer.TempOpenFileManager();
+		}
+
+		private static global::AirExplorer.TempOpenFileManager instance;
+
+		private global::System.Collections.Generic.List<TempOpenFileManager.OpenedFile> openedFiles;
+
+		private struct OpenedFile
+		{
+			public global::System.Diagnostics.Process Process;
+
+			public string FilePath;
+		}
+	}
+}

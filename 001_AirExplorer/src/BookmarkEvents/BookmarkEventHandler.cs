@@ -1,0 +1,7 @@
+namespace BookmarkEvents
+{
+    /// <summary>
+    /// Signature for handlers that receive a Bookmark together with its sender.
+    /// </summary>
+    internal delegate void BookmarkEventHandler(object sender, Bookmark bookmark);
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+using CloudClient.Model;
+
+namespace CloudClient.FoldersTree
+{
+    public class NodeSorter : IComparer
+    {
+        /// <summary>
+        /// Casts without a null check, so both arguments must be TreeNode instances or this throws.
+        /// </summary>
+        public int Compare(object a, object c)
+        {
+            TreeNode a_TreeNode = a as TreeNode;
+            TreeNode c_TreeNode = c as TreeNode;
+
+            // Returning 0 for the first root node keeps it from being ordered by text against any
+            // other node.
+            if (a_TreeNode.Parent == null && a_TreeNode.Level == 0 && a_TreeNode.Index == 0)
+                return 0; // account node
+            // The second root node gets the same treatment when its tag is a RecycleBin.
+            if (a_TreeNode.Parent == null && a_TreeNode.Level == 0 && a_TreeNode.Index == 1 && a_TreeNode.Tag is RecycleBin)
+                return 0; // recycle bin node
+         
+            // Culture-sensitive compare of the node text; only the first argument is checked for
+            // the pinned cases.
+            return String.Compare(a_TreeNode.Text, c_TreeNode.Text);
+        }
+    }
+}

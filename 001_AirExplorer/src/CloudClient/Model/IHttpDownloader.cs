@@ -1,0 +1,780 @@
+using CloudClient.Export;
+using NpLlbtUoXmUQeXuaWW0;
+using SegmentTypes;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace CloudClient.Model
+{
+	public abstract class IHttpDownloader : IDownloader
+	{
+		protected void m_ContinueDownload()
+		{
+			if (m_OutputStream is FileStream && m_UseSegments)
+			{
+				m_ContinueDownloadSegmented(3);
+			}
+			else
+			{
+				m_ContinueDownloadSingleChunk();
+			}
+		}
+
+		protected void m_ContinueDownloadSingleChunk()
+		{
+			m_ReceiveBuffer = new byte[BUFFERSIZE];
+			m_TotalReaded = 0L;
+			m_SessionReceived = 0L;
+			m_Cancelled = false;
+			m_Filesize = m_HTTPResponse.ContentLength;
+			bool flag = false;
+			if (m_HTTPResponse.StatusCode == HttpStatusCode.PartialContent)
+			{
+				flag = true;
+				m_TotalReaded += m_StartPoint;
+			}
+			// When Content-Length is missing, the total comes from the Content-Range header. When
+			// Content-Length is present on a 206 reply, it covers only the remainder, so the
+			// offset is added back.
+			if (m_Filesize <= 0)
+			{
+				string text = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
+				if (text != null && text.Length > 0)
+				{
+					m_Filesize = ParseContentRangeLength(text);
+				}
+			}
+			else if (m_StartPoint > 0 && flag)
+			{
+				m_Filesize += m_StartPoint;
+			}
+			if (m_Filesize <= 0)
+			{
+				m_Filesize = 0L;
+			}
+			if (flag)
+			{
+				m_OutputStream.Seek(m_StartPoint, SeekOrigin.Begin);
+				// Drop any bytes past the resume point so that stale data beyond it cannot survive
+				// in the file.
+				if (m_OutputStream.Length > m_StartPoint)
+				{
+					m_OutputStream.SetLength(m_StartPoint);
+				}
+			}
+			m_ResponseStream = GetDownloadStream();
+			ThreadPool.RegisterWaitForSingleObject(
+				m_ResponseStream.BeginRead(
+					m_ReceiveBuffer, 
+					0, 
+					m_ReceiveBuffer.Length, 
+					m_ReadCallback, 
+					null
+				).AsyncWaitHandle, 
+				TimeoutCallback, 
+				m_HTTPRequest, 
+				TIMEOUT, 
+				true
+			);
+		}
+
+		private void m_ReadCallback(IAsyncResult a)
+		{
+			try
+			{
+				int num = m_ResponseStream.EndRead(a);
+				m_TotalReaded += num;
+				m_SessionReceived += num;
+				OnDownloadProgressChanged(this, new TransferProgressChangedEventArgs(m_TotalReaded, m_Filesize, m_SessionReceived));
+				// Progress is reported before the write. A read of zero bytes marks end of stream
+				// and falls through to completion.
+				m_OutputStream.Write(m_ReceiveBuffer, 0, num);
+				ThrottleSpeed(num);
+				if (num > 0)
+				{
+					ThreadPool.RegisterWaitForSingleObject(
+						m_ResponseStream.BeginRead(
+							m_ReceiveBuffer, 
+							0, 
+							m_ReceiveBuffer.Length, 
+							m_ReadCallback, 
+							null
+						).AsyncWaitHandle, 
+						TimeoutCallback, 
+						m_HTTPRequest, 
+						TIMEOUT, 
+						true
+					);
+				}
+				else
+				{
+					m_HTTPResponse.Close();
+					m_ResponseStream.Close();
+					m_ResponseStream = null;
+					m_Completefile();
+				}
+			}
+			catch (Exception ex)
+			{
+				if (!m_Cancelled)
+				{
+					try
+					{
+						string text = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
+						long num = -1L;
+						if (text != null && text.Length > 0)
+						{
+							text = StringUtils.SizeFormatter.jg5eTN2QV2(text, "bytes .*/(\\d+)", "${1}");
+							if (text.Length > 0)
+							{
+								num = long.Parse(text);
+							}
+						}
+						// After a read error, the transfer still counts as complete when the bytes
+						// received match the Content-Range total or this session's Content-Length.
+						if (num == m_TotalReaded || m_SessionReceived == m_HTTPResponse.ContentLength)
+						{
+							m_Completefile();
+							return;
+						}
+					}
+					catch
+					{
+						m_AsyncError(ex);
+						return;
+					}
+				}
+				m_AsyncError(ex);
+			}
+		}
+
+		protected void m_Completefile()
+		{
+			OnDownloadFileCompleted(new AsyncCompletedEventArgs(null, false, this));
+		}
+
+		private static void TimeoutCallback(object a, bool c)
+		{
+			// The flag is true only when the wait timed out. Aborting the request then makes the
+			// pending EndRead throw, which routes to m_AsyncError.
+			if (!c)
+			{
+				return;
+			}
+			HttpWebRequest httpWebRequest = a as HttpWebRequest;
+			if (httpWebRequest != null)
+			{
+				try
+				{
+					httpWebRequest.Abort();
+				}
+				catch
+				{
+				}
+			}
+		}
+
+		protected void m_AsyncError(Exception a)
+		{
+			try
+			{
+				if (m_ResponseStream != null)
+				{
+					m_ResponseStream.Close();
+					m_ResponseStream = null;
+				}
+				if (m_HTTPRequest != null)
+				{
+					m_HTTPRequest.Abort();
+				}
+				if (m_HTTPResponse != null)
+				{
+					m_HTTPResponse.Close();
+				}
+			}
+			catch
+			{
+			}
+			OnDownloadFileCompleted(new AsyncCompletedEventArgs(a, m_Cancelled, this));
+			// Reset only after reporting, so the event still carries the cancelled state.
+			m_Cancelled = false;
+		}
+
+		public override void Cancel()
+		{
+			try
+			{
+				// For a segmented download, each segment is cancelled by its own code, and
+				// m_Cancelled is left untouched.
+				if (m_SegmentedDownload != null)
+				{
+					m_SegmentedDownload.CancelAll();
+				}
+				else if (m_HTTPRequest != null)
+				{
+					m_Cancelled = true;
+					m_HTTPRequest.Abort();
+				}
+			}
+			catch (Exception ex)
+			{
+				if (ex is OutOfMemoryException || ex is StackOverflowException || ex is ThreadAbortException)
+				{
+					throw;
+				}
+			}
+		}
+
+		private long ParseContentRangeLength(string a)
+		{
+			System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("bytes (?<start>\\d+)-(?<end>\\d+)/(?<length>\\d+)");
+			System.Text.RegularExpressions.Match match = regex.Match(a);
+			if (match.Success)
+			{
+				return long.Parse(match.Result("${length}"));
+			}
+			return 0L;
+		}
+
+		private void m_ContinueDownloadSegmented(int a)
+		{
+			try
+			{
+				bool flag = false;
+				if (m_HTTPResponse.StatusCode == HttpStatusCode.PartialContent)
+				{
+					flag = true;
+				}
+				// Resuming needs a 206 reply. If the server ignored the Range header, no parallel
+				// ranges are attempted.
+				if (!flag && m_StartPoint > 0L)
+				{
+					m_ContinueDownloadSingleChunk();
+					return;
+				}
+				bool flag2 = false;
+				try
+				{
+					if (m_HTTPResponse.ResponseUri.Host.Contains("userstorage.mega.co.nz") || m_HTTPResponse.ResponseUri.Host.Contains("filenium.com"))
+					{
+						flag2 = true;
+					}
+				}
+				catch
+				{
+				}
+				// Split only when the server advertises byte ranges, already answered with 206, or
+				// is one of the listed hosts.
+				if (!flag && string.Compare(m_HTTPResponse.Headers["Accept-Ranges"], "bytes", true) != 0 && !flag2)
+				{
+					m_ContinueDownloadSingleChunk();
+					return;
+				}
+				long num = 10485760L;
+				long num2 = m_HTTPResponse.ContentLength;
+				if (num2 <= 0L)
+				{
+					string text = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
+					if (text != null && text.Length > 0)
+					{
+						num2 = ParseContentRangeLength(text);
+					}
+				}
+				int value;
+				// Reduce the segment count until each part is at least 10 MiB. At 25 MiB with 3
+				// segments this gives 2 parts of 12.5 MiB. The count never drops below 1.
+				while (num2 / a < num)
+				{
+					value = a - 1;
+					a = value;
+					if (value == 1)
+					{
+						break;
+					}
+				}
+				// The total passed is the full file size: the remaining length plus the resume
+				// offset.
+				m_SegmentedDownload = new IHttpDownloader.SegmentedDownload(
+					this, 
+					m_HTTPRequest, 
+					m_HTTPResponse, 
+					m_OutputStream as FileStream, 
+					a, 
+					num2 + m_StartPoint, 
+					m_StartPoint, 
+					m_Headers
+				);
+			}
+			catch (Exception ex)
+			{
+				m_AsyncError(ex);
+			}
+		}
+
+		protected bool _startDownload(Stream a, long c, string d, Dictionary<string,string> headers, long e)
+		{
+			m_StartPoint = c;
+			m_OutputStream = a;
+			m_HTTPRequest = null;
+			m_HTTPResponse = null;
+			m_HTTPRequest = (HttpWebRequest)WebRequest.Create(d);
+			m_Headers = headers;
+			foreach(KeyValuePair<string,string> header in m_Headers)
+				m_HTTPRequest.Headers.Add(header.Key,header.Value);
+			// An existing ".segments" file means a parallel download was interrupted. Its first
+			// saved position overrides the offset the caller passed in.
+			if (c >= 0 && a is FileStream && File.Exists((a as FileStream).Name + ".segments"))
+			{
+				m_StartPoint = IHttpDownloader.SegmentedDownload.ReadSegmentStart((a as FileStream).Name + ".segments");
+				m_UseSegments = true;
+			}
+			else
+			{
+				// New parallel downloads are used only for files over 100 MiB, with a FileStream
+				// target, starting from zero and when the setting is on.
+				m_UseSegments = e > 104857600 && a is FileStream && m_StartPoint == 0 && AppServices.AppContext.uHpFD5mwYW().WKeFC9sTpq.eHh8Zswlxr("EnableParallelChunks");
+				if (m_UseSegments)
+				{
+					NativeIo.FileHandles.cY1OtkEAQ8((a as FileStream).SafeFileHandle);
+				}
+			}
+			if (m_StartPoint > 0L)
+			{
+				Export.Utils.AddRangeToHttpRequest(m_StartPoint, m_HTTPRequest);
+			}
+			m_HTTPRequest.Method = "GET";
+			m_HTTPRequest.KeepAlive = true;
+			m_HTTPRequest.ReadWriteTimeout = 160000;
+			m_HTTPRequest.Timeout = 160000;
+			m_HTTPResponse = (HttpWebResponse)m_HTTPRequest.GetResponse();
+			m_ContinueDownload();
+			return true;
+		}
+
+		protected virtual Stream GetDownloadStream()
+		{
+			return m_HTTPResponse.GetResponseStream();
+		}
+
+		protected override void OnDownloadFileCompleted(AsyncCompletedEventArgs a)
+		{
+			base.OnDownloadFileCompleted(a);
+		}
+
+		protected override void OnDownloadProgressChanged(object a, TransferProgressChangedEventArgs c)
+		{
+			base.OnDownloadProgressChanged(a, c);
+		}
+
+		public const int TIMEOUT = 160000;
+
+		protected HttpWebResponse m_HTTPResponse;
+
+		protected HttpWebRequest m_HTTPRequest;
+
+		protected Stream m_ResponseStream;
+
+		protected byte[] m_ReceiveBuffer;
+
+		protected long m_TotalReaded;
+
+		protected long m_SessionReceived;
+
+		protected bool m_Cancelled;
+
+		protected long m_Filesize;
+
+		private IHttpDownloader.SegmentedDownload m_SegmentedDownload;
+
+		private Dictionary<string,string> m_Headers;
+
+		private bool m_UseSegments;
+
+		private class SegmentedDownload
+		{
+			internal SegmentedDownload(IHttpDownloader a, HttpWebRequest c, HttpWebResponse d, FileStream e, int f, long h, long i, Dictionary<string,string> headers)
+			{
+				IsFinished = false;
+				m_SessionReceived = 0L;
+				m_LastSave = DateTime.MinValue;
+				m_Segments = new List<DownloadSegment>();
+				m_Headers = headers;
+				m_TotalSize = h;
+				m_Owner = a;
+				m_StatePath = e.Name + ".segments";
+				if (File.Exists(m_StatePath))
+				{
+					ResumeSegments(c, d, e, f, i);
+				}
+				else
+				{
+					CreateSegments(c, d, e, f, i);
+				}
+				m_PendingCount = m_Segments.Count;
+			}
+
+			private void ResumeSegments(HttpWebRequest a, HttpWebResponse c, FileStream d, int e, long f)
+			{
+				StreamReader streamReader;
+				try
+				{
+					m_StateFile = new FileStream(m_StatePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read);
+					streamReader = new StreamReader(m_StateFile);
+					int num = int.Parse(streamReader.ReadLine());
+					for (int i = 0; i < num; i++)
+					{
+						long num2 = long.Parse(streamReader.ReadLine());
+						long num3 = long.Parse(streamReader.ReadLine());
+						long num4 = long.Parse(streamReader.ReadLine());
+						// Only the first segment reuses the response that is already open. The
+						// other segments get null.
+						DownloadSegment segment = new DownloadSegment(num2, num3, num4, a, i == 0 ? c : null, d, m_Headers);
+						m_Segments.Add(segment);
+						segment.YQFdnAmKSl += OnSegmentProgress;
+						segment.uu2diPprg4 += OnSegmentCompleted;
+					}
+				}
+				catch
+				{
+					try
+					{
+						if (m_StateFile != null)
+						{
+							m_StateFile.Close();
+						}
+						m_StateFile = null;
+					}
+					catch
+					{
+					}
+					try
+					{
+						File.Delete(m_StatePath);
+					}
+					catch
+					{
+					}
+					m_Segments.Clear();
+					CreateSegments(a, c, d, e, f);
+					return;
+				}
+				if (m_Segments.Count == 0)
+				{
+					if (m_StateFile != null)
+					{
+						m_StateFile.Close();
+					}
+					m_StateFile = null;
+					CreateSegments(a, c, d, e, f);
+					return;
+				}
+				lock (this)
+				{
+					foreach (DownloadSegment segment2 in m_Segments)
+					{
+						segment2.c4RdJA0fwF();
+					}
+				}
+			}
+
+			private void CreateSegments(HttpWebRequest a, HttpWebResponse c, FileStream d, int e, long f)
+			{
+				m_StateFile = new FileStream(m_StatePath, FileMode.Create, FileAccess.Write, FileShare.Read);
+				m_TotalReceived = f;
+				// Segment length is the remaining span divided by the count plus one, so the last
+				// segment is clamped to the final byte. Example: size 30, start 0, 3 segments
+				// gives length 11: ranges 0-10, 11-21, 22-29.
+				long num = (m_TotalSize - f) / e + 1L;
+				long num2 = f;
+				long num5 = f;
+				int num6 = 0;
+				while (num6 < e)
+				{
+					long num3 = num2 + num - 1L;
+					long num7 = num2;
+					if (num3 >= m_TotalSize)
+					{
+						num3 = m_TotalSize - 1L;
+					}
+					DownloadSegment segment = new DownloadSegment(num7, num3, num5, a, (num6 == 0) ? c : null, d, m_Headers);
+					num2 = num3 + 1L;
+					num5 = num2;
+					segment.YQFdnAmKSl += OnSegmentProgress;
+					segment.uu2diPprg4 += OnSegmentCompleted;
+					m_Segments.Add(segment);
+					num6++;
+				}
+				lock (this)
+				{
+					foreach (DownloadSegment segment2 in m_Segments)
+					{
+						segment2.c4RdJA0fwF();
+					}
+				}
+			}
+
+			private void OnSegmentCompleted(object a, AsyncCompletedEventArgs c)
+			{
+				lock (this)
+				{
+					SaveState();
+					if (!IsFinished)
+					{
+						Exception exception = null;
+						bool flag = false;
+						bool flag2 = false;
+						using (List<DownloadSegment>.Enumerator enumerator = m_Segments.GetEnumerator())
+						{
+							while (enumerator.MoveNext())
+							{
+								DownloadSegment current = enumerator.Current;
+								// Any segment still downloading means the whole transfer is not
+								// finished. Completion is reported only once, by the last segment
+								// to end.
+								if (current.LpndOxqiXo == SegmentStatus.Downloading)
+								{
+									return;
+								}
+								if (current.LpndOxqiXo == SegmentStatus.Failed)
+								{
+									exception = current.uYndWWyIKd;
+									flag2 = true;
+								}
+								else if (current.LpndOxqiXo == SegmentStatus.Cancelled)
+								{
+									flag = true;
+								}
+							}
+						}
+						IsFinished = true;
+						try
+						{
+							m_StateFile.Close();
+						}
+						catch
+						{
+						}
+						m_StateFile = null;
+						// On failure or cancellation the state file is kept so the download can
+						// resume later. It is deleted only after success.
+						if (flag || flag2)
+						{
+							m_Owner.OnDownloadFileCompleted(new AsyncCompletedEventArgs(exception, flag, m_Owner));
+							m_Owner.m_SegmentedDownload = null;
+						}
+						else
+						{
+							m_Owner.m_Completefile();
+							try
+							{
+								File.Delete(m_StatePath);
+							}
+							catch
+							{
+							}
+						}
+					}
+				}
+			}
+
+			private void OnSegmentProgress(object a, TransferProgressChangedEventArgs c)
+			{
+				lock (this)
+				{
+					long b = 0L;
+					long num = 0L;
+					long num2 = 0L;
+					foreach (DownloadSegment segment in m_Segments)
+					{
+						num += segment.cXVdof8KuY();
+						// Bytes between the previous segment's end and this segment's start are
+						// counted as already received, because they are not covered by any pending
+						// range.
+						long num3 = segment.lK8dE8QxTr() - num2;
+						b += segment.eJAdAnUn2d() + num3;
+						num2 = segment.wQPdTo0e7p();
+					}
+					// Everything after the last listed segment's end counts as received too. The
+					// result can only be right if segments are kept in ascending order without
+					// overlap.
+					b += m_TotalSize - num2;
+					m_TotalReceived = b;
+					m_SessionReceived = num;
+					if (DateTime.UtcNow - m_LastSave > new TimeSpan(0, 0, 0, 1))
+					{
+						m_LastSave = DateTime.UtcNow;
+						SaveState();
+					}
+					m_Owner.OnDownloadProgressChanged(this, new TransferProgressChangedEventArgs(m_TotalReceived, m_TotalSize, m_SessionReceived));
+				}
+			}
+
+			public void CancelAll()
+			{
+				for (int i = 0; i < m_Segments.Count; i++)
+				{
+					DownloadSegment segment = null;
+					try
+					{
+						segment = m_Segments[i];
+						if (segment != null)
+						{
+							segment.O23dalYTgp();
+						}
+					}
+					catch
+					{
+					}
+				}
+			}
+
+			private void SaveState()
+			{
+				try
+				{
+					if (m_StateFile != null)
+					{
+						lock (this)
+						{
+							StringBuilder stringBuilder = new StringBuilder();
+							int num = 0;
+							int num2 = 0;
+							foreach (DownloadSegment segment in m_Segments)
+							{
+								// Only unfinished segments (current position before end) are
+								// written, so the first line holds the count of ranges still to
+								// fetch. A count of "0" means nothing remains.
+								if (segment.EK4dVWK1VQ() < segment.wQPdTo0e7p())
+								{
+									stringBuilder.AppendLine(segment.lK8dE8QxTr().ToString());
+									stringBuilder.AppendLine(segment.wQPdTo0e7p().ToString());
+									stringBuilder.AppendLine(segment.EK4dVWK1VQ().ToString());
+									num++;
+									if (segment.LpndOxqiXo == SegmentStatus.Downloading)
+									{
+										num2++;
+									}
+								}
+							}
+							m_PendingCount = num2;
+							m_StateFile.Seek(0L, SeekOrigin.Begin);
+							StreamWriter streamWriter = new StreamWriter(m_StateFile);
+							// File layout: a count line, then three lines per segment: start, end,
+							// current position. ResumeSegments, ReadSegmentStart and
+							// CountRemainingBytes all read this order.
+							streamWriter.Write(num.ToString() + Environment.NewLine + stringBuilder.ToString());
+							// Truncate after writing so that a shorter state does not leave stale
+							// lines from an earlier, longer write at the tail of the file.
+							m_StateFile.SetLength(m_StateFile.Position);
+							streamWriter.Flush();
+						}
+					}
+				}
+				catch
+				{
+				}
+			}
+
+			public static long ReadSegmentStart(string a)
+			{
+				StreamReader streamReader = null;
+				try
+				{
+					streamReader = new StreamReader(a);
+					if (streamReader.ReadLine() == "0")
+					{
+						streamReader.Close();
+						return 0L;
+					}
+					streamReader.ReadLine();
+					streamReader.ReadLine();
+					// The fourth line is the first segment's current position. It becomes the
+					// resume offset for the initial ranged request.
+					string text = streamReader.ReadLine();
+					streamReader.Close();
+					return long.Parse(text);
+				}
+				catch
+				{
+					if (streamReader != null)
+					{
+						streamReader.Close();
+					}
+					return 0L;
+				}
+			}
+
+			public static long CountRemainingBytes(string a, long c)
+			{
+				StreamReader streamReader = null;
+				try
+				{
+					long num = 0L;
+					streamReader = new StreamReader(a);
+					int num2 = int.Parse(streamReader.ReadLine());
+					if (num2 == 0)
+					{
+						streamReader.Close();
+						return 0L;
+					}
+					long num3 = 0L;
+					for (int i = 0; i < num2; i++)
+					{
+						long num4 = long.Parse(streamReader.ReadLine());
+						long num5 = long.Parse(streamReader.ReadLine());
+						long num6 = long.Parse(streamReader.ReadLine());
+						long num7 = num4 - num3;
+						// Remaining bytes per segment are its end minus its position, plus any gap
+						// since the previous segment's end. Example: segments (0,9,4) and
+						// (10,19,15) with total 20 give 5+0 + 4+0 + 0 = 9.
+						num += num6 - num4 + num7;
+						num3 = num5;
+					}
+					num += c - num3;
+					streamReader.Close();
+					return num;
+				}
+				catch
+				{
+					if (streamReader != null)
+					{
+						streamReader.Close();
+					}
+					return 0L;
+				}
+			}
+
+			internal int GetPendingCount()
+			{
+				return m_PendingCount;
+			}
+
+			private IHttpDownloader m_Owner;
+
+			private List<DownloadSegment> m_Segments;
+
+			private long m_SessionReceived;
+
+			private long m_TotalSize;
+
+			private long m_TotalReceived;
+
+			public bool IsFinished;
+
+			private FileStream m_StateFile;
+
+			private string m_StatePath;
+
+			private DateTime m_LastSave;
+
+			private int m_PendingCount;
+
+			private Dictionary<string,string> m_Headers;
+		}
+	}
+}

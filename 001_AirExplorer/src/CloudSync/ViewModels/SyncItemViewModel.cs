@@ -1,0 +1,942 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Threading;
+
+using CloudClient.Model;
+using FEfwgBulibRbToeFlTW;
+using uhuyNqu2PsOxmtJkI68;
+using jJTBWjuRVbGX6F55q2k;
+using WoVgjfXFcRlLdqeHEol;
+using JRmlBxuh1yJ9xolQepj;
+using rBaOxKOUHv9MiUBdw8R;
+using PdM6HUuUFKPk2UsRPw6;
+using RaZEqEhRIT0iR7DEtxl;
+using s3S2RvObBFcxcudVrOF;
+using xR4LHMq2e85jRch5xvt;
+using tKqUWsXtCw663ExLEl2;
+using qphCY0Xo6bEbv24kNbP;
+using d14Nq6qvgiQTi1TCr0n;
+using k2en2jhoCOrqyur97iZ;
+using lE93NQXRplbOgkSJ4TD;
+using jTTiHVXCFga5rIcAcOR;
+using MfuZtpXHUIWiphiSkgx;
+using SwNMQyhC107hQ86LnwJ;
+using eAfZJ2uqw9kR0xohQtE;
+using uNHSUAuA5VQK97JFAM7;
+using zpUiOYXgHIObjm6kaNq;
+using oaMp5OO5rnWtFsENyZK;
+using ksSnFrXfDL4xWYhKSq0;
+using WDMTw0OA5VWYbgItIoC;
+using GcgRXDXj2uIoSsE2RC6;
+
+namespace CloudSync.ViewModels
+{
+	internal class SyncItemViewModel : INotifyPropertyChanged
+	{
+		private IFileSystemItem leftItem;
+		private IFileSystemItem rightItem;
+		private IFileSystemItem leftRoot;
+		private IFileSystemItem rightRoot;
+		private string leftRootPath;
+		private string rightRootPath;
+        private string relativePath; // Relative path
+		private SyncAction syncAction = SyncAction.SYNC_NOTHING;
+		private bool isEqual;
+		private bool filesAreSame = false;
+		private string errorMessage;
+		private CloudTask currentJob;
+		private TaskState state;
+		private PropertyChangedEventHandler propertyChanged;
+		private JobEventHandler jobChanged;
+
+        public string GetRelativePath()
+	    {
+		    return relativePath;
+	    }
+
+        private void SetRelativePath(string a)
+	    {
+		    relativePath = a;
+	    }
+
+        public CloudTask GetCurrentJob()
+	    {
+		    return currentJob;
+	    }
+
+        public void SetCurrentJob(CloudTask a)
+	    {
+		    currentJob = a;
+	    }
+
+        /// <summary>
+        /// Handlers are added and removed with a compare-and-swap loop, so concurrent subscribe
+        /// calls do not lose each other.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged
+		{
+			add
+			{
+				PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+				PropertyChangedEventHandler propertyChangedEventHandler2;
+				do
+				{
+					propertyChangedEventHandler2 = propertyChangedEventHandler;
+					PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
+					propertyChangedEventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChanged, value2, propertyChangedEventHandler2);
+				}
+				while (propertyChangedEventHandler != propertyChangedEventHandler2);
+			}
+			remove {
+				PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+				PropertyChangedEventHandler propertyChangedEventHandler2;
+				do
+				{
+					propertyChangedEventHandler2 = propertyChangedEventHandler;
+					PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
+					propertyChangedEventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChanged, value2, propertyChangedEventHandler2);
+				}
+				while (propertyChangedEventHandler != propertyChangedEventHandler2);
+		      }
+	    }
+
+        public event JobEventHandler JobChanged {
+			add
+			{
+			    JobEventHandler jobEventHandler = jobChanged;
+				JobEventHandler jobEventHandler2;
+				do
+				{
+					jobEventHandler2 = jobEventHandler;
+					JobEventHandler combinedHandler = (JobEventHandler)Delegate.Combine(jobEventHandler2, value);
+					jobEventHandler = Interlocked.CompareExchange<JobEventHandler>(ref jobChanged, combinedHandler, jobEventHandler2);
+				}
+				while (jobEventHandler != jobEventHandler2);
+			}
+			remove {
+			    JobEventHandler jobEventHandler = jobChanged;
+				JobEventHandler jobEventHandler2;
+				do
+				{
+					jobEventHandler2 = jobEventHandler;
+					JobEventHandler combinedHandler = (JobEventHandler)Delegate.Remove(jobEventHandler2, value);
+					jobEventHandler = Interlocked.CompareExchange<JobEventHandler>(ref jobChanged, combinedHandler, jobEventHandler2);
+				}
+				while (jobEventHandler != jobEventHandler2);
+			}
+		}
+
+        /// <summary>
+        /// While a job is attached, its state hides the stored one. Setting the property only
+        /// notifies the "StateStr" change, and any exception from a handler is swallowed.
+        /// </summary>
+        public TaskState State {
+			get {
+				if (GetCurrentJob() != null)
+				{
+					return GetCurrentJob().State;
+				}
+				return state;
+			}
+			set {
+				state = value;
+				try {
+					if (propertyChanged != null) {
+						propertyChanged(this, new PropertyChangedEventArgs("StateStr"));
+					}
+				} catch {
+				}
+			}
+		}
+
+        /// <summary>
+        /// The text is shown as progress plus speed while running, or as an error with its message,
+        /// or as "files are same" after a hash match. Otherwise it is just the state name.
+        /// </summary>
+        public string StateStr
+		{
+			get {
+			    if (GetCurrentJob() != null)
+				{
+					if (GetCurrentJob().State == TaskState.PROGRESS) {
+						string text = GetCurrentJob().Progress + "%";
+						if (GetCurrentJob().Speed > 0.0) {
+							text = text + " - " + PathHelper.vUSMm309vw(GetCurrentJob().Speed);
+						}
+						return text;
+					}
+					if (GetCurrentJob().State == TaskState.ERROR) 
+					{
+					    return PathHelper.y5qM8uGrQn(State) + " -" + GetCurrentJob().SlADBagQ0R();
+					}
+				} else if (State == TaskState.ERROR && !System.String.IsNullOrEmpty(errorMessage))
+				{
+				    return PathHelper.y5qM8uGrQn(State) + " -" + errorMessage;
+				}
+				if (State == TaskState.SUCCESS && filesAreSame) 
+				{
+					return Localizer.DEB9PNn6qi().KjC9VROrg2("FILESARESAME");
+				}
+				return PathHelper.y5qM8uGrQn(State);
+			}
+		}
+
+        public string ModifiedLeft
+		{
+			get {
+				if (leftItem != null && !(leftItem is LocalFolder) && !(leftItem is ICloudFolder))
+				{
+					return leftItem.UpdatedTime.ToLocalTime().ToString();
+				}
+				return null;
+			}
+		}
+
+        public string ModifiedRight
+		{
+			get {
+				if (rightItem != null && !(rightItem is LocalFolder) && !(rightItem is ICloudFolder))
+				{
+					return rightItem.UpdatedTime.ToLocalTime().ToString();
+				}
+				return null;
+			}
+		}
+
+        public long GetActionSize()
+	    {
+	        if (syncAction == SyncAction.SYNC_TO_LOCAL) {
+			    if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
+				    return rightItem.Size;
+			    }
+		    }
+	        else {
+			    if (syncAction == SyncAction.SYNC_TO_REMOTE && leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
+				       return leftItem.Size;
+			    }
+		    }
+		    return 0L;
+	    }
+
+        /// <summary>
+        /// For the transfer directions, the size is taken only from the source side. With no
+        /// direction, the right side is preferred, then the left. Folders count as 0.
+        /// </summary>
+        public long Size
+		{
+			get {
+				if (syncAction == SyncAction.SYNC_TO_LOCAL) {
+					if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
+						return rightItem.Size;
+					}
+					return 0L;
+				}
+				if (syncAction == SyncAction.SYNC_TO_REMOTE) {
+					if (leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
+						return leftItem.Size;
+					}
+					return 0L;
+				}
+				if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
+					return rightItem.Size;
+				}
+				if (leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
+					return leftItem.Size;
+				}
+				return 0L;
+			}
+		}
+
+        public string SizeLeft
+		{
+			get {
+			    if (leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
+					return PathHelper.DPIM6dqqVG(leftItem.Size);
+				}
+				return null;
+			}
+		}
+
+        public string SizeRight
+		{
+			get {
+				if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
+					return PathHelper.DPIM6dqqVG(rightItem.Size);
+				}
+				return null;
+			}
+		}
+
+        public string RelativePathLeft
+		{
+			get {
+				if (leftItem != null)
+				{
+					return GetRelativePath();
+				}
+				return null;
+			}
+		}
+
+        public string RelativePathRight
+		{
+			get {
+				if (rightItem != null)
+				{
+					return GetRelativePath();
+				}
+				return null;
+			}
+		}
+
+        public string GetSyncActionName()
+		{
+		    return PathHelper.sVCMaSE2tA(syncAction);
+        }
+
+        public SyncAction SyncActionValue
+		{
+			get
+			{
+				return syncAction;
+			}
+			set
+			{
+				syncAction = value;
+			}
+		}
+
+        public bool Equal
+		{
+			get
+			{
+				return isEqual;
+			}
+		}
+
+        /// <summary>
+        /// Local items are switched to forward slashes so that local and cloud paths can be
+        /// compared and cut with the same separator.
+        /// </summary>
+        public static string NormalizePath(IFileSystemItem a)
+		{
+			if (a is FileSystemItem)
+			{
+				return a.FullPath.Replace('\\', '/');
+			}
+			return a.FullPath;
+		}
+
+        public SyncItemViewModel(IFileSystemItem a, bool c, IFileSystemItem d)
+		{
+			State = TaskState.IN_QUEUE;
+			isEqual = false;
+			filesAreSame = false;
+            if (c) 
+            {
+				leftItem = a;
+				leftRoot = d;
+				leftRootPath = NormalizePath(d);
+				// The trailing slash is removed from the root first, so the relative path above
+				// keeps its leading '/' whether or not the root ended with one.
+				if (leftRootPath.EndsWith("/")) {
+					leftRootPath = leftRootPath.Remove(leftRootPath.Length - 1);
+				}
+				// The relative path keeps its leading slash, for example root "C:/Data/" and item
+				// "C:/Data/a/b.txt" give "/a/b.txt". The root itself gives "/", which is cleared
+				// to "" so that joining it to another root adds nothing.
+				SetRelativePath(NormalizePath(a).Remove(0, leftRootPath.Length));
+				if (GetRelativePath() == "/")
+				{
+				    SetRelativePath("");
+				}
+
+			}
+            else 
+            {
+				rightItem = a;
+				rightRoot = d;
+				rightRootPath = NormalizePath(d);
+				if (rightRootPath.EndsWith("/")) {
+					rightRootPath = rightRootPath.Remove(rightRootPath.Length - 1);
+				}
+				SetRelativePath(NormalizePath(a).Remove(0, rightRootPath.Length));
+				if (GetRelativePath() == "/")
+				{
+				    SetRelativePath("");
+				}
+			}
+			syncAction = SyncAction.SYNC_NOTHING;
+		}
+
+        /// <summary>
+        /// Only the right item and its root are replaced. The relative path stays as computed from
+        /// the side given to the constructor, so both sides must share the same relative path.
+        /// </summary>
+        internal void UpdateRight(IFileSystemItem a, IFileSystemItem c)
+		{
+			rightItem = a;
+			rightRoot = c;
+			rightRootPath = NormalizePath(rightRoot);
+			if (rightRootPath.EndsWith("/")) {
+				rightRootPath = rightRootPath.Remove(rightRootPath.Length - 1);
+			}
+		}
+
+        public bool IsFolderInvolved()
+		{
+			return leftItem is LocalFolder || rightItem is LocalFolder || leftItem is ICloudFolder || rightItem is ICloudFolder;
+		}
+
+        private bool HashesMatch(HashEnum a)
+		{
+			Hash d = (leftItem as HashProvider).GetHash(a);
+			Hash c = (rightItem as HashProvider).GetHash(a);
+			return d == c;
+		}
+
+        public void Compare(CompareOptions a) 
+		{
+			PathFilter c = new PathFilter(a.V0LwbrdYdn);
+			// A path matched by the filter ends the comparison immediately as equal. The left side
+			// is tested first, then the right.
+			if (leftItem != null && c.p3JwO0JUyX(RelativePathLeft)) 
+			{
+				isEqual = true;
+				syncAction = SyncAction.SYNC_NOTHING;
+				state = TaskState.SUCCESS;
+				return;
+			}
+            if (rightItem != null && c.p3JwO0JUyX(RelativePathRight)) 
+            {
+				isEqual = true;
+				syncAction = SyncAction.SYNC_NOTHING;
+				state = TaskState.SUCCESS;
+				return;
+			}
+            // Items older than the configured age are treated as equal and skipped. This check
+            // runs before the one-sided checks, so an old item present on only one side is never
+            // created or deleted.
+            if (leftItem != null && a.EA5wJUwEMn && (DateTime.Now - leftItem.UpdatedTime) > a.wITddZ1p1E()) 
+            {
+				isEqual = true;
+				syncAction = SyncAction.SYNC_NOTHING;
+				state = TaskState.SUCCESS;
+				return;
+			}
+            if (rightItem != null && a.EA5wJUwEMn && (DateTime.Now - rightItem.UpdatedTime) > a.wITddZ1p1E()) 
+            {
+				isEqual = true;
+				syncAction = SyncAction.SYNC_NOTHING;
+				state = TaskState.SUCCESS;
+				return;
+			}
+            // When an item exists on only one side, the direction comes straight from the options
+            // with no size or time check.
+            if (leftItem != null && rightItem == null) 
+            {
+				syncAction = a.AgWd1lUBYI;
+			}
+            else if (leftItem == null && rightItem != null) 
+            {
+				syncAction = a.PY2dl85p6u;
+			}
+            else if (!IsFolderInvolved()) 
+            {
+				if (a.wUawuLUdTy && leftItem.Size == rightItem.Size)
+				{
+					// Hashes are compared only when sizes match and a common hash kind exists. A
+					// null kind skips straight to the timestamp comparison, so two identical files
+					// with different times can still be marked for sync.
+					HashEnum? d = CloudAccount.yEEpVLXdyN(leftItem, rightItem);
+                    if (d != null && HashesMatch(d.Value))
+                    {
+						isEqual = true;
+						syncAction = SyncAction.SYNC_NOTHING;
+						state = TaskState.SUCCESS;
+						filesAreSame = true;
+						return;
+					}
+				}
+                // Both timestamps are truncated to whole seconds before comparing, so differences
+                // under one second count as equal. For example, 12:00:00.9 and 12:00:00.2 on the
+                // two sides both become 12:00:00, and no sync direction is picked.
+                if (leftItem.UpdatedTime.AddTicks(-leftItem.UpdatedTime.Ticks % 10000000).ToLocalTime() > rightItem.UpdatedTime.AddTicks(-rightItem.UpdatedTime.Ticks % 10000000).ToLocalTime()) 
+                {
+					syncAction = a.iHgd0EBsFi;
+                }
+                else if (rightItem.UpdatedTime.AddTicks(-rightItem.UpdatedTime.Ticks % 10000000).ToLocalTime() > leftItem.UpdatedTime.AddTicks(-leftItem.UpdatedTime.Ticks % 10000000).ToLocalTime()) 
+                {
+					syncAction = a.zgUdGbaBHF;
+                }
+                else {
+					isEqual = true;
+					syncAction = SyncAction.SYNC_NOTHING;
+					state = TaskState.SUCCESS;
+				}
+			}
+            else {
+				isEqual = true;
+				syncAction = SyncAction.SYNC_NOTHING;
+				state = TaskState.SUCCESS;
+			}
+			// This runs after every branch that did not return early, so the state always follows
+			// the final action: SUCCESS for SYNC_NOTHING, IN_QUEUE for anything else.
+			if (syncAction == SyncAction.SYNC_NOTHING)
+			{
+			    state = TaskState.SUCCESS;
+			}
+			else
+			{
+			    state = TaskState.IN_QUEUE;
+			}
+		}
+
+        internal void CycleSyncAction()
+		{
+			List<SyncAction> list = new List<SyncAction>();
+            // If both items are null, the list stays empty and list[0] below throws.
+            if (leftItem != null && rightItem != null) {
+				if (IsFolderInvolved())
+				{
+					// For a pair that involves a folder, cycling does nothing, and the action and
+					// state are left unchanged.
+					return;
+				}
+				list.Add(SyncAction.SYNC_TO_LOCAL);
+				list.Add(SyncAction.SYNC_TO_REMOTE);
+				list.Add(SyncAction.SYNC_NOTHING);
+			}
+            else if (leftItem != null && rightItem == null) 
+            {
+				list.Add(SyncAction.CREATE_REMOTE_ITEM);
+				list.Add(SyncAction.SYNC_TO_REMOTE);
+				list.Add(SyncAction.SYNC_NOTHING);
+			}
+            else if (leftItem == null && rightItem != null) 
+            {
+				list.Add(SyncAction.CREATE_LOCAL_ITEM);
+				list.Add(SyncAction.SYNC_TO_LOCAL);
+				list.Add(SyncAction.SYNC_NOTHING);
+			}
+			// If the current action is not in the list, IndexOf returns -1, and the increment
+			// makes that 0, so cycling starts at the first entry. Each branch lists three choices
+			// that wrap around.
+			int num = list.IndexOf(syncAction);
+			num++;
+			if (num >= list.Count)
+			{
+			    num = 0;
+			}
+			syncAction = list[num];
+		    State = TaskState.IN_QUEUE;
+		}
+
+        /// <summary>
+        /// The job's final state is copied into the stored state before the job is detached,
+        /// because State reads from the job while one is attached.
+        /// </summary>
+        internal void FinishJob()
+		{
+			if (GetCurrentJob() != null)
+			{
+				State = GetCurrentJob().State;
+				SetCurrentJob(null);
+			}
+		}
+
+        /// <summary>
+        /// The job is retried up to the configured "Retries" count, default 6. The wait grows by
+        /// one second per failed attempt: 2 s, 3 s, 4 s and so on. The job is polled every 500 ms
+        /// and blocks the calling thread throughout.
+        /// </summary>
+        private void RunItemJobWithRetries(ICloudFolder a, CloudAccount c)
+		{
+			int num = AppConfig.QkONQLwvb8().hxrNeL94U9.ngNNmE2wmQ("Retries", 6);
+			int num2 = 1;
+			bool flag = false;
+			while (num > 0) {
+				ItemTransferJob transfer = new ItemTransferJob(new ICloudItem[]
+				{
+					a
+				}, c);
+				transfer.Start();
+				while (transfer.State != TaskState.SUCCESS) {
+					if (transfer.State == TaskState.ERROR) {
+						break;
+					}
+					if (transfer.State == TaskState.CANCELED) {
+						break;
+					}
+					Thread.Sleep(500);
+				}
+				if (transfer.State == TaskState.SUCCESS) {
+					flag = true;
+					break;
+				}
+				num2++;
+				num--;
+				Thread.Sleep(num2 * 1000);
+			}
+			if (flag) 
+			{
+				State = TaskState.SUCCESS;
+				OnJobCompleted(null);
+			}
+            else
+            {
+				State = TaskState.ERROR;
+			}
+		}
+
+        /// <summary>
+        /// An existing subfolder with that name counts as success without any call. Failures keep
+        /// the last ResultInfo in errorMessage so that StateStr can show it.
+        /// </summary>
+        private void CreateCloudFolder(CloudAccount a, ICloudFolder c, string d)
+		{
+			State = TaskState.STARTED;
+			if (c.GetSubfolderByName(d) != null) {
+				State = TaskState.SUCCESS;
+				OnJobCompleted(null);
+				return;
+			}
+			
+			int num = AppConfig.QkONQLwvb8().hxrNeL94U9.ngNNmE2wmQ("Retries", 6);
+			int num2 = 1;
+			while (num > 0) 
+            {
+                CloudResult item = a.uVxp3J75Gm(c, d);
+				if ((bool)item)
+				{
+					errorMessage = null;
+					State = TaskState.SUCCESS;
+					OnJobCompleted(null);
+					return;
+				}
+				errorMessage = item.ResultInfo;
+				num2++;
+				num--;
+				// The backoff is the same as in RunItemJobWithRetries: 2 s after the first
+				// failure, rising by one second each time.
+				Thread.Sleep(num2*1000);
+			}
+			State = TaskState.ERROR;
+		}
+        
+        /// <summary>
+        /// The first argument is the left root and the second is the right root. A returned task
+        /// has progress and completion handlers attached and must still be run by the caller. A
+        /// null result means the work, if any, was already done synchronously and State is already
+        /// set.
+        /// </summary>
+        public CloudTask Execute(IFileSystemItem a, IFileSystemItem c)
+		{
+		    CloudTask result;
+            try 
+            {
+                if (syncAction == SyncAction.SYNC_NOTHING) 
+                {
+                    State = TaskState.SUCCESS;
+                    result = null;
+                }
+                else
+                {
+				    // Here a CREATE_* action falls through to the shared block below, and any
+				    // other non-nothing action copies, moves or uploads. The inner else branch
+				    // further down handles the same CREATE_* logic but can only be reached when
+				    // the action is CREATE_LOCAL_ITEM.
+				    if (syncAction != SyncAction.CREATE_REMOTE_ITEM) 
+				    {
+					    if (syncAction != SyncAction.CREATE_LOCAL_ITEM) {
+					        IFileSystemItem item;
+					        IFileSystemItem sourceRoot;
+					        IFileSystemItem targetRoot;
+    						if (syncAction == SyncAction.SYNC_TO_REMOTE) {
+						        item = leftItem;
+						        sourceRoot = a;
+						        targetRoot = c;
+						    }
+						    else {
+    						    item = rightItem;
+						        sourceRoot = c;
+						        targetRoot = a;
+						    }
+                            if (item is ICloudItem) 
+                            {
+                                // Both cloud and local paths here end in the forward-slash
+                                // relative path. Local targets get back-slashes only in the
+                                // cloud-folder case.
+                                string text = targetRoot.FullPath + GetRelativePath();
+                                if (targetRoot is FileSystemItem) {
+                                    if (item is ICloudFolder) {
+                                        try {
+                                            text = text.Replace('/', '\\');
+                                            Directory.CreateDirectory(text);
+                                            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), "", text, "");
+                                            State = TaskState.SUCCESS;
+                                            OnJobCompleted(null);
+                                        }
+                                        catch (Exception e) {
+                                            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), e.Message, text, "");
+                                            State = TaskState.ERROR;
+                                        }
+                                        result = null;
+                                    }
+                                    else {
+                                        try {
+                                            // The download target is the parent directory; the
+                                            // file name is supplied by the cloud file.
+                                            text = Path.GetDirectoryName(text);
+                                            DownloadJob bundleToDownload = new DownloadJob(text, new List<ICloudItem>(), default(TransferMode));
+                                            DownloadFileTask value = new DownloadFileTask(item as ICloudFile, text, bundleToDownload, null, false);
+                                            SetCurrentJob(value);
+                                            GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
+                                            GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                            result = value;
+                                        }
+                                        catch {
+                                            State = TaskState.ERROR;
+                                            result = null;
+                                        }
+                                    }
+                                }
+                                else {
+                                    CloudAccount targetAccount = AppHost.YWN3Iv4PS2().UyB3MwxaVX(targetRoot as ICloudItem);
+                                    if (item is ICloudFolder) {
+                                        string name = item.Name;
+                                        // The text after the last '/' is dropped to get the parent
+                                        // folder path, and the folder name is passed separately to
+                                        // CreateCloudFolder.
+                                        text = text.Substring(0, text.LastIndexOf('/'));
+                                        ICloudFolder folderPath = targetAccount.B0epSlEmlH(text);
+                                        CreateCloudFolder(targetAccount, folderPath, name);
+                                        result = null;
+                                    }
+                                    else {
+                                        CloudAccount sourceAccount = AppHost.YWN3Iv4PS2().UyB3MwxaVX(sourceRoot as ICloudItem);
+                                        text = text.Substring(0, text.LastIndexOf('/'));
+                                        ICloudFolder cloudFolder = targetAccount.B0epSlEmlH(text);
+                                        // A missing target parent folder is created before the
+                                        // transfer.
+                                        if (cloudFolder == null) {
+                                            cloudFolder = targetAccount.MirpQnDwxD(text);
+                                        }
+                                        // Within one account the file is moved rather than
+                                        // uploaded, so the copy on the source side does not stay
+                                        // at its old place.
+                                        if (sourceAccount == targetAccount) {
+                                            FileMoveJob transfer = new FileMoveJob(item as ICloudFile, cloudFolder, sourceAccount);
+                                            SetCurrentJob(transfer);
+                                            GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
+                                            GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                            result = transfer;
+                                        }
+                                        else {
+                                            TransferJob folder = new TransferJob(cloudFolder, new List<ICloudItem>(), default(TransferMode));
+                                            FileUploadJob value2 = new FileUploadJob(item as ICloudFile, cloudFolder, folder, targetAccount, null, false, null);
+                                            SetCurrentJob(value2);
+                                            GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
+                                            GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                            result = value2;
+                                        }
+                                    }
+                                }
+                            }
+                            else 
+                            {
+						        string text2 = targetRoot.FullPath + GetRelativePath();
+						        if (targetRoot is FileSystemItem) 
+						        {
+							        if (item is LocalFolder) {
+								        try {
+									        Directory.CreateDirectory(text2);
+									        State = TaskState.SUCCESS;
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), "", text2, "");
+									        OnJobCompleted(null);
+								        }
+								        catch (Exception e2) {
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), e2.Message, text2, "");
+									        State = TaskState.ERROR;
+								        }
+								        result = null;
+							        }
+							        else {
+								        try {
+    									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", PathHelper.y5qM8uGrQn(TaskState.STARTED), "", item.FullPath, text2);
+								            // An existing target file is overwritten.
+								            File.Copy(item.FullPath, text2, true);
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), "", item.FullPath, text2);
+									        State = TaskState.SUCCESS;
+									        State = TaskState.SUCCESS;
+									        OnJobCompleted(null);
+								        }
+								        catch (Exception e3) {
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), e3.Message, item.FullPath, text2);
+									        State = TaskState.ERROR;
+									        result = null;
+								        }
+								        result = null;
+							        }
+						        }
+						        else {
+							        CloudAccount targetAccount2 = AppHost.YWN3Iv4PS2().UyB3MwxaVX(targetRoot as ICloudItem);
+							        if (item is LocalFolder) 
+							        {
+                                        string name2 = item.Name;
+								        text2 = text2.Substring(0, text2.LastIndexOf('/'));
+								        ICloudFolder folderPath2 = targetAccount2.B0epSlEmlH(text2);
+								        CreateCloudFolder(targetAccount2, folderPath2, name2);
+								        result = null;
+							        }
+						        	else {
+								        text2 = text2.Substring(0, text2.LastIndexOf('/'));
+								        ICloudFolder parentFolder = targetAccount2.B0epSlEmlH(text2);
+								        FolderLocation source2 = new FolderLocation(text2);
+								        FileUploadTask transfer2 = new FileUploadTask(parentFolder, item.FullPath, source2, targetAccount2, null, false, false, false, null);
+								        SetCurrentJob(transfer2);
+								        GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
+								        GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+								        result = transfer2;
+							        }
+						        }
+						    }
+					    }
+					    else 
+					    {
+						    // The CREATE_* actions reach this code only for the item on the side
+						    // where the other is missing. Cloud items go through ItemTransferJob,
+						    // and local items take the delete path below.
+						    object obj = (syncAction == SyncAction.CREATE_REMOTE_ITEM) ? leftItem : rightItem;
+						    if (obj is ICloudItem) {
+							    ICloudItem cloudItem = obj as ICloudItem;
+							    CloudAccount account = AppHost.YWN3Iv4PS2().UyB3MwxaVX(cloudItem);
+							    // When no account is found for the item, this counts as success
+							    // and nothing is done.
+							    if (account == null) {
+								    State = TaskState.SUCCESS;
+								    result = null;
+							    }
+                                else if (cloudItem is ICloudFolder) {
+                                    RunItemJobWithRetries(cloudItem as ICloudFolder, account);
+                                    result = null;
+                                }
+                                else {
+                                    ItemTransferJob itemJob = new ItemTransferJob(new ICloudItem[]
+                                    {
+                                        cloudItem
+                                    }, account);
+                                    SetCurrentJob(itemJob);
+                                    GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
+                                    GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                    result = itemJob;
+                                }
+							}
+						    else {
+							    // A local item that is already gone counts as a success.
+							    if (!Directory.Exists((obj as FileSystemItem).FullPath) && !File.Exists((obj as FileSystemItem).FullPath))
+							    {
+									State = TaskState.SUCCESS;
+									OnJobCompleted(null);
+									result = null;
+								}
+								else {
+									if ((obj as FileSystemItem).PBJuu7PyLD3()) {
+									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), null, (obj as FileSystemItem).FullPath, "");
+									    State = TaskState.SUCCESS;
+									    OnJobCompleted(null);
+								    }
+								    else {
+									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), null, (obj as FileSystemItem).FullPath, "");
+									    State = TaskState.ERROR;
+								    }
+								    result = null;
+							    }
+						    }
+					    }
+					    return result;
+				    }
+				    // This is the same logic as the block above, but reached with
+				    // CREATE_REMOTE_ITEM and CREATE_LOCAL_ITEM.
+				    object obj2 = (syncAction == SyncAction.CREATE_REMOTE_ITEM) ? leftItem : rightItem;
+				    if (obj2 is ICloudItem) {
+					    ICloudItem cloudItem2 = obj2 as ICloudItem;
+					    CloudAccount account2 = AppHost.YWN3Iv4PS2().UyB3MwxaVX(cloudItem2);
+					    if (account2 == null) {
+						    State = TaskState.SUCCESS;
+						    result = null;
+						} else if (cloudItem2 is ICloudFolder) {
+						    RunItemJobWithRetries(cloudItem2 as ICloudFolder, account2);
+						    result = null;
+						}
+						else {
+						    ItemTransferJob itemJob2 = new ItemTransferJob(new ICloudItem[]
+						    {
+							    cloudItem2
+						    }, account2);
+						    SetCurrentJob(itemJob2);
+						    GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
+						    GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+						    result = itemJob2;
+						}
+					}
+                    else {
+					    if (!Directory.Exists((obj2 as FileSystemItem).FullPath) && !File.Exists((obj2 as FileSystemItem).FullPath))
+					    {
+							State = TaskState.SUCCESS;
+							OnJobCompleted(null);
+							result = null;
+						}
+						else 
+						{
+							if ((obj2 as FileSystemItem).PBJuu7PyLD3()) {
+							    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), null, (obj2 as FileSystemItem).FullPath, "");
+							    State = TaskState.SUCCESS;
+							    OnJobCompleted(null);
+							}
+							else {
+							    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), null, (obj2 as FileSystemItem).FullPath, "");
+							    State = TaskState.ERROR;
+							}
+							result = null;
+						}
+					}
+				    return result;
+				}
+			}
+			catch {
+				State = TaskState.ERROR;
+				result = null;
+			}
+			return result;
+		}
+
+        private void OnJobCompleted(CloudTask task)
+        {
+            if (jobChanged != null)
+            {
+                jobChanged(this);
+            }
+        }
+
+        /// <summary>
+        /// Canceled jobs do not trigger a refresh of the row text.
+        /// </summary>
+        private void OnJobProgress(CloudTask task)
+        {
+	        if (task.State == TaskState.CANCELED)
+	        {
+	            return;
+	        }
+	        try {
+			    if (propertyChanged != null) {
+				    propertyChanged(this, new PropertyChangedEventArgs("StateStr"));
+			    }
+		    }
+		    catch {
+		    }
+		}
+    }
+}

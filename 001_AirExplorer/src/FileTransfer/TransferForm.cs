@@ -1,0 +1,278 @@
+namespace FileTransfer
+{
+    using JBKSL5pemJuVlEFV1b9;
+    using CloudClient.Properties;
+    using KRBTabControl;
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    partial class TransferForm : Form
+    {
+        int tickCounter;
+        Point lastMouseLocation;
+        bool contextMenuScaled;
+        IContainer components;
+        Timer timerRefresh;
+        SplitContainer splitContainer1;
+        TasksPanel panelTasks1;
+        TableLayoutPanel tableLayoutPanel1;
+        Panel panel1;
+        Button buttonRightToLeft;
+        Button buttonLeftToRight;
+        KRBTabControl krbTabControlLeft;
+        KRBTabControl krbTabControlRight;
+        TabPageEx tabPageExAddLeft;
+        TabPageEx tabPageExAddRight;
+        ContextMenuStrip contextMenuSelectAccount;
+        ToolStripMenuItem toolStripMenuItemEditAccounts;
+        CheckBox checkBoxLink;
+        Label labelChooseServiceRight;
+        FlowLayoutPanel flowLayoutPanelRight;
+        FlowLayoutPanel flowLayoutPanelLeft;
+        Label labelChooseServiceLeft;
+        ToolTip toolTip;
+
+        /// <summary>
+        /// Only the component container is disposed here. It owns the timer, the context menu and
+        /// the tooltip.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Designer-built layout. The split container's lower task panel starts collapsed, so only
+        /// the two tab panes and the 40-pixel middle column show.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            components = new Container();
+            timerRefresh = new Timer(components);
+            splitContainer1 = new SplitContainer();
+            tableLayoutPanel1 = new TableLayoutPanel();
+            krbTabControlRight = new KRBTabControl();
+            tabPageExAddRight = new TabPageEx();
+            flowLayoutPanelRight = new FlowLayoutPanel();
+            labelChooseServiceRight = new Label();
+            panel1 = new Panel();
+            checkBoxLink = new CheckBox();
+            buttonRightToLeft = new Button();
+            buttonLeftToRight = new Button();
+            krbTabControlLeft = new KRBTabControl();
+            tabPageExAddLeft = new TabPageEx();
+            flowLayoutPanelLeft = new FlowLayoutPanel();
+            labelChooseServiceLeft = new Label();
+            panelTasks1 = new TasksPanel();
+            contextMenuSelectAccount = new ContextMenuStrip(components);
+            toolStripMenuItemEditAccounts = new ToolStripMenuItem();
+            toolTip = new ToolTip(components);
+            splitContainer1.Panel1.SuspendLayout();
+            splitContainer1.Panel2.SuspendLayout();
+            splitContainer1.SuspendLayout();
+            tableLayoutPanel1.SuspendLayout();
+            krbTabControlRight.SuspendLayout();
+            tabPageExAddRight.SuspendLayout();
+            panel1.SuspendLayout();
+            krbTabControlLeft.SuspendLayout();
+            tabPageExAddLeft.SuspendLayout();
+            contextMenuSelectAccount.SuspendLayout();
+            SuspendLayout();
+            timerRefresh.Enabled = true;
+            timerRefresh.Tick += new EventHandler(timerRefresh_Tick);
+            splitContainer1.Dock = DockStyle.Fill;
+            splitContainer1.FixedPanel = FixedPanel.Panel2;
+            splitContainer1.Location = new Point(0, 0);
+            splitContainer1.Name = "splitContainer1";
+            splitContainer1.Orientation = Orientation.Horizontal;
+            splitContainer1.Panel1.Controls.Add(tableLayoutPanel1);
+            splitContainer1.Panel2.Controls.Add(panelTasks1);
+            splitContainer1.Panel2Collapsed = true;
+            splitContainer1.Size = new Size(1036, 504);
+            splitContainer1.SplitterDistance = 385;
+            splitContainer1.TabIndex = 2;
+            tableLayoutPanel1.ColumnCount = 3;
+            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50f));
+            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 40f));
+            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50f));
+            tableLayoutPanel1.Controls.Add(krbTabControlRight, 2, 0);
+            tableLayoutPanel1.Controls.Add(panel1, 1, 0);
+            tableLayoutPanel1.Controls.Add(krbTabControlLeft, 0, 0);
+            tableLayoutPanel1.Dock = DockStyle.Fill;
+            tableLayoutPanel1.Location = new Point(0, 0);
+            tableLayoutPanel1.Name = "tableLayoutPanel1";
+            tableLayoutPanel1.RowCount = 1;
+            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Percent, 100f));
+            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 504f));
+            tableLayoutPanel1.Size = new Size(1036, 504);
+            tableLayoutPanel1.TabIndex = 0;
+            krbTabControlRight.AllowDrop = true;
+            krbTabControlRight.BackgroundHatcher.HatchType = System.Drawing.Drawing2D.HatchStyle.DashedVertical;
+            krbTabControlRight.Controls.Add(tabPageExAddRight);
+            krbTabControlRight.Dock = DockStyle.Fill;
+            krbTabControlRight.IsCaptionVisible = false;
+            krbTabControlRight.IsDocumentTabStyle = true;
+            krbTabControlRight.IsDrawHeader = false;
+            krbTabControlRight.IsUserInteraction = false;
+            krbTabControlRight.ItemSize = new Size(0, 26);
+            krbTabControlRight.Location = new Point(541, 3);
+            krbTabControlRight.Name = "krbTabControlRight";
+            krbTabControlRight.SelectedIndex = 0;
+            krbTabControlRight.Size = new Size(492, 498);
+            krbTabControlRight.TabGradient.ColorEnd = Color.Gainsboro;
+            krbTabControlRight.TabIndex = 2;
+            krbTabControlRight.TabStyles = KRBTabControl.TabStyle.VS2010;
+            krbTabControlRight.UpDownStyle = KRBTabControl.UpDown32Style.OfficeOlive;
+            krbTabControlRight.TabPageClosing += new EventHandler<KRBTabControl.SelectedIndexChangingEventArgs>(krbTabControl_TabPageClosing);
+            krbTabControlRight.SelectedIndexChanging += new EventHandler<KRBTabControl.SelectedIndexChangingEventArgs>(krbTabControlRight_SelectedIndexChanging);
+            krbTabControlRight.Selected += new TabControlEventHandler(krbTabControlRight_Selected);
+            krbTabControlRight.MouseDown += new MouseEventHandler(krbTabControl_MouseDown);
+            krbTabControlRight.MouseUp += new MouseEventHandler(krbTabControl_MouseUp);
+            tabPageExAddRight.BackColor = Color.White;
+            tabPageExAddRight.CanDrag = false;
+            tabPageExAddRight.Controls.Add(flowLayoutPanelRight);
+            tabPageExAddRight.Controls.Add(labelChooseServiceRight);
+            tabPageExAddRight.Font = new Font("Arial", 10f);
+            tabPageExAddRight.IsClosable = false;
+            tabPageExAddRight.Location = new Point(1, 32);
+            tabPageExAddRight.Name = "tabPageExAddRight";
+            tabPageExAddRight.Size = new Size(490, 461);
+            tabPageExAddRight.TabIndex = 0;
+            tabPageExAddRight.Text = "";
+            flowLayoutPanelRight.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            flowLayoutPanelRight.AutoScroll = true;
+            flowLayoutPanelRight.FlowDirection = FlowDirection.TopDown;
+            flowLayoutPanelRight.Location = new Point(15, 29);
+            flowLayoutPanelRight.Name = "flowLayoutPanelRight";
+            flowLayoutPanelRight.Size = new Size(467, 428);
+            flowLayoutPanelRight.TabIndex = 1;
+            flowLayoutPanelRight.WrapContents = false;
+            labelChooseServiceRight.AutoSize = true;
+            labelChooseServiceRight.Location = new Point(12, 9);
+            labelChooseServiceRight.Name = "labelChooseServiceRight";
+            labelChooseServiceRight.Size = new Size(192, 16);
+            labelChooseServiceRight.TabIndex = 0;
+            labelChooseServiceRight.Text = "Choose a service to connect:";
+            panel1.Controls.Add(checkBoxLink);
+            panel1.Controls.Add(buttonRightToLeft);
+            panel1.Controls.Add(buttonLeftToRight);
+            panel1.Dock = DockStyle.Fill;
+            panel1.Location = new Point(501, 3);
+            panel1.Name = "panel1";
+            panel1.Size = new Size(34, 498);
+            panel1.TabIndex = 0;
+            checkBoxLink.Appearance = System.Windows.Forms.Appearance.Button;
+            checkBoxLink.Enabled = false;
+            checkBoxLink.Image = Resources.LinkOff;
+            checkBoxLink.Location = new Point(6, 32);
+            checkBoxLink.Name = "checkBoxLink";
+            checkBoxLink.Size = new Size(24, 25);
+            checkBoxLink.TabIndex = 3;
+            checkBoxLink.UseVisualStyleBackColor = true;
+            checkBoxLink.CheckStateChanged += new EventHandler(checkBoxLink_CheckStateChanged);
+            buttonRightToLeft.Enabled = false;
+            buttonRightToLeft.Image = Resources.ArrowLeft;
+            buttonRightToLeft.Location = new Point(5, 157);
+            buttonRightToLeft.Name = "buttonRightToLeft";
+            buttonRightToLeft.Size = new Size(26, 27);
+            buttonRightToLeft.TabIndex = 1;
+            buttonRightToLeft.UseVisualStyleBackColor = true;
+            buttonRightToLeft.Click += new EventHandler(buttonRightToLeft_Click);
+            buttonLeftToRight.Enabled = false;
+            buttonLeftToRight.Image = Resources.ArrowRight;
+            buttonLeftToRight.Location = new Point(5, 124);
+            buttonLeftToRight.Name = "buttonLeftToRight";
+            buttonLeftToRight.Size = new Size(26, 27);
+            buttonLeftToRight.TabIndex = 0;
+            buttonLeftToRight.UseVisualStyleBackColor = true;
+            buttonLeftToRight.Click += new EventHandler(buttonLeftToRight_Click);
+            krbTabControlLeft.AllowDrop = true;
+            krbTabControlLeft.BackgroundHatcher.HatchType = System.Drawing.Drawing2D.HatchStyle.DashedVertical;
+            krbTabControlLeft.Controls.Add(tabPageExAddLeft);
+            krbTabControlLeft.Dock = DockStyle.Fill;
+            krbTabControlLeft.IsCaptionVisible = false;
+            krbTabControlLeft.IsDocumentTabStyle = true;
+            krbTabControlLeft.IsDrawHeader = false;
+            krbTabControlLeft.IsUserInteraction = false;
+            krbTabControlLeft.ItemSize = new Size(0, 26);
+            krbTabControlLeft.Location = new Point(3, 3);
+            krbTabControlLeft.Name = "krbTabControlLeft";
+            krbTabControlLeft.SelectedIndex = 0;
+            krbTabControlLeft.Size = new Size(492, 498);
+            krbTabControlLeft.TabGradient.ColorEnd = Color.Gainsboro;
+            krbTabControlLeft.TabIndex = 1;
+            krbTabControlLeft.TabStyles = KRBTabControl.TabStyle.VS2010;
+            krbTabControlLeft.UpDownStyle = KRBTabControl.UpDown32Style.OfficeOlive;
+            krbTabControlLeft.TabPageClosing += new EventHandler<KRBTabControl.SelectedIndexChangingEventArgs>(krbTabControl_TabPageClosing);
+            krbTabControlLeft.SelectedIndexChanging += new EventHandler<KRBTabControl.SelectedIndexChangingEventArgs>(krbTabControlLeft_SelectedIndexChanging);
+            krbTabControlLeft.DraggingOverTab += new EventHandler<KRBTabControl.SelectedIndexDraggingEventArgs>(krbTabControlLeft_DraggingOverTab);
+            krbTabControlLeft.Selected += new TabControlEventHandler(krbTabControlLeft_Selected);
+            krbTabControlLeft.DragOver += new DragEventHandler(krbTabControlLeft_DragOver);
+            krbTabControlLeft.MouseDown += new MouseEventHandler(krbTabControl_MouseDown);
+            krbTabControlLeft.MouseUp += new MouseEventHandler(krbTabControl_MouseUp);
+            tabPageExAddLeft.BackColor = Color.White;
+            tabPageExAddLeft.CanDrag = false;
+            tabPageExAddLeft.Controls.Add(flowLayoutPanelLeft);
+            tabPageExAddLeft.Controls.Add(labelChooseServiceLeft);
+            tabPageExAddLeft.Font = new Font("Arial", 10f);
+            tabPageExAddLeft.IsClosable = false;
+            tabPageExAddLeft.Location = new Point(1, 32);
+            tabPageExAddLeft.Name = "tabPageExAddLeft";
+            tabPageExAddLeft.Size = new Size(490, 461);
+            tabPageExAddLeft.TabIndex = 0;
+            tabPageExAddLeft.Text = "";
+            flowLayoutPanelLeft.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            flowLayoutPanelLeft.AutoScroll = true;
+            flowLayoutPanelLeft.FlowDirection = FlowDirection.TopDown;
+            flowLayoutPanelLeft.Location = new Point(13, 26);
+            flowLayoutPanelLeft.Name = "flowLayoutPanelLeft";
+            flowLayoutPanelLeft.Size = new Size(467, 428);
+            flowLayoutPanelLeft.TabIndex = 3;
+            flowLayoutPanelLeft.WrapContents = false;
+            labelChooseServiceLeft.AutoSize = true;
+            labelChooseServiceLeft.Location = new Point(10, 6);
+            labelChooseServiceLeft.Name = "labelChooseServiceLeft";
+            labelChooseServiceLeft.Size = new Size(192, 16);
+            labelChooseServiceLeft.TabIndex = 2;
+            labelChooseServiceLeft.Text = "Choose a service to connect:";
+            panelTasks1.Dock = DockStyle.Fill;
+            panelTasks1.Location = new Point(0, 0);
+            panelTasks1.Margin = new Padding(4, 5, 4, 5);
+            panelTasks1.Name = "panelTasks1";
+            panelTasks1.Size = new Size(150, 46);
+            panelTasks1.TabIndex = 2;
+            contextMenuSelectAccount.Items.AddRange(new ToolStripItem[] { toolStripMenuItemEditAccounts });
+            contextMenuSelectAccount.Name = "contextMenuSelectAccount";
+            contextMenuSelectAccount.Size = new Size(160, 26);
+            toolStripMenuItemEditAccounts.Name = "toolStripMenuItemEditAccounts";
+            toolStripMenuItemEditAccounts.Size = new Size(159, 22);
+            toolStripMenuItemEditAccounts.Text = "Edit Accounts ...";
+            AutoScaleDimensions = new SizeF(6f, 13f);
+            AutoScaleMode = AutoScaleMode.Font;
+            ClientSize = new Size(1036, 504);
+            Controls.Add(splitContainer1);
+            FormBorderStyle = FormBorderStyle.None;
+            Name = "FormTransfer";
+            Text = "Form1";
+            splitContainer1.Panel1.ResumeLayout(false);
+            splitContainer1.Panel2.ResumeLayout(false);
+            splitContainer1.ResumeLayout(false);
+            tableLayoutPanel1.ResumeLayout(false);
+            krbTabControlRight.ResumeLayout(false);
+            tabPageExAddRight.ResumeLayout(false);
+            tabPageExAddRight.PerformLayout();
+            panel1.ResumeLayout(false);
+            krbTabControlLeft.ResumeLayout(false);
+            tabPageExAddLeft.ResumeLayout(false);
+            tabPageExAddLeft.PerformLayout();
+            contextMenuSelectAccount.ResumeLayout(false);
+            ResumeLayout(false);
+        }
+    }
+}

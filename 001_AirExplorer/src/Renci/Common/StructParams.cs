@@ -1,0 +1,35 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+using AirExplorer.Items;
+
+namespace Renci.Common
+{
+    /// <summary>
+    /// Comparer for TreeView.TreeViewNodeSorter, which hands it TreeNode objects; nodes order by
+    /// label text except the two special top-level nodes.
+    /// </summary>
+    public class StructParams : IComparer
+    {
+
+        public int Compare(object x, object y)
+        {
+            var tnThisx = x as TreeNode;
+            var tnThisy = y as TreeNode;
+
+            // Only x is checked, so a special node compares equal when first but not when second.
+            if (tnThisx.Parent == null && tnThisx.Level == 0 && tnThisx.Index == 0)
+            {
+                return 0; //Parameters System Node
+            }
+
+            if (tnThisx.Parent == null && tnThisx.Level == 0 && tnThisx.Index == 1 && tnThisx.Tag is ParamWrapperItem)
+            {
+                return 0; //Parameters Wrapper Node
+            }
+
+            // string.Compare uses the current culture.
+            return string.Compare(tnThisx.Text, tnThisy.Text);
+        }
+    }
+}

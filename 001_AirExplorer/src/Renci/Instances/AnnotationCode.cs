@@ -1,0 +1,31 @@
+using System;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Renci.Instances
+{
+    public static class AnnotationCode
+    {
+
+        /// <summary>
+        /// Waits on another pool thread and throws a WebException with status Timeout if the task
+        /// is not done within the span. The inner task is not cancelled, and faults come back
+        /// wrapped in AggregateException.
+        /// </summary>
+        public static Task<T> CompareCallback<T>(this Task<T> param, TimeSpan counter)
+        {
+
+            return Task.Factory.StartNew(() =>
+            {
+                if (!param.Wait((int)counter.TotalMilliseconds))
+                {
+                    TimeoutException te = new TimeoutException();
+                    throw new WebException(te.Message, te, WebExceptionStatus.Timeout, null);
+                }
+
+                return param.Result;
+            });
+        }
+    }
+}

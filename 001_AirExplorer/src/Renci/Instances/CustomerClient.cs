@@ -1,0 +1,125 @@
+using System.IO;
+using AirExplorer.Properties;
+using AirExplorer.Services;
+using AirExplorer.Listeners;
+using AirExplorer.Licensing;
+
+namespace Renci.Instances
+{
+    /// <summary>
+    /// Holds the active bandwidth tables and pushes the limit in effect to the upload and download
+    /// services.
+    /// </summary>
+    class CustomerClient
+    {
+        private RequestCandidateProperty m_Tables;
+        private bool m_ForceScheduler;
+        private static CustomerClient s_Instance = new CustomerClient();
+        private static CustomerClient s_Override;
+        /// <summary>
+        /// True only while no override instance is set.
+        /// </summary>
+        internal static bool CallAdvisableDatabase() { return s_Override == null; }
+        #region Properties
+        [System.Runtime.CompilerServices.SpecialName]
+        public RequestCandidateProperty CancelBroadcaster()
+        {
+            return m_Tables;
+        }
+        /// <summary>
+        /// Setting new tables applies the current hour's limits right away.
+        /// </summary>
+        [System.Runtime.CompilerServices.SpecialName]
+        public void RunBroadcaster(RequestCandidateProperty spec)
+        {
+            m_Tables = spec;
+            ReadBroadcaster();
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static CustomerClient CheckBroadcaster()
+        {
+            return s_Instance;
+        }
+        #endregion
+
+        /// <summary>
+        /// Loads bandwidth.xml from the settings folder; a missing or unreadable file gives an
+        /// empty week, meaning unlimited.
+        /// </summary>
+        public CustomerClient()
+        {
+            this.m_ForceScheduler = false;
+            var localPath = Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "bandwidth.xml");
+            this.m_Tables = RequestCandidateProperty.PrintIssuer(localPath);
+        }
+
+        /// <summary>
+        /// When ispred is true the schedule wins over the fixed limits in the settings until this
+        /// is called again with false.
+        /// </summary>
+        public void ComputeBroadcaster(string value, bool ispred)
+        {
+            this.m_ForceScheduler = ispred;
+            // RunBroadcaster already applies the limits, so the ReadBroadcaster call below repeats
+            // it; that is harmless because nothing changes when the limits already match.
+            this.RunBroadcaster(RequestCandidateProperty.PrintIssuer(value));
+            this.ReadBroadcaster();
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public int CollectBroadcaster()
+        {
+            if (this.m_ForceScheduler)
+                return this.CancelBroadcaster().RegisterIssuer();
+
+            // Precedence: forced schedule, then fixed upload limit, then the scheduler if enabled,
+            // otherwise 0 (unlimited).
+            var bandwidthLimit = 0;
+            if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableUploadSpeedLimit"))
+                bandwidthLimit = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CancelAuthentication("UploadSpeedLimit");
+            else if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableBandwidthScheduller"))
+                bandwidthLimit = this.CancelBroadcaster().RegisterIssuer();
+
+            return bandwidthLimit;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public int ResolveBroadcaster()
+        {
+            if (this.m_ForceScheduler)
+                return this.CancelBroadcaster().NewIssuer();
+
+            // Same precedence as the upload limit, using the download settings.
+            int downloadLimit = 0;
+            if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableDownloadSpeedLimit"))
+                downloadLimit = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CancelAuthentication("DownloadSpeedLimit");
+            else if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableBandwidthScheduller"))
+                downloadLimit = this.CancelBroadcaster().NewIssuer();
+
+            return downloadLimit;
+        }
+
+        /// <summary>
+        /// Must run again when the hour changes, since limits are read only for the current hour.
+        /// </summary>
+        public void ReadBroadcaster()
+        {
+            var bandwidthLimit = this.CollectBroadcaster();
+            // Changes and logs the limit only when it differs, so repeated calls stay quiet.
+            if (WriterAttributeService.CompareReader().LogoutReader() != bandwidthLimit)
+            {
+                // A limit of 0 or less turns the limit off.
+                WriterAttributeService.CompareReader().AssetReader(bandwidthLimit > 0, bandwidthLimit);
+                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Normal, $"Changing upload speed limit to {(bandwidthLimit <= 0 ? "unlimited" : FacadeIdentifier.InterruptIndexer(bandwidthLimit))}");
+            }
+
+            var downloadLimit = this.ResolveBroadcaster();
+            if (SchemaAdvisor.RegisterReader().InitReader() != downloadLimit)
+            {
+                SchemaAdvisor.RegisterReader().PrintReader(downloadLimit > 0, downloadLimit);
+                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Normal, $"Changing download speed limit to {(downloadLimit <= 0 ? "Unlimited" : FacadeIdentifier.InterruptIndexer(downloadLimit))}");
+            }
+        }
+    }
+}

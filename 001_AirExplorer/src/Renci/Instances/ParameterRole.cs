@@ -1,0 +1,480 @@
+namespace Renci.Instances
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
+    using System.IO;
+    using System.Security.Cryptography;
+    using System.Net;
+    using System.Text.RegularExpressions;
+    using System.Web;
+    using System.Web.Script.Serialization;
+    using Renci.Writers;
+    using Renci.Schemes;
+
+
+    /// <summary>
+    /// Uploads one file through a resumable upload session, sending it as a series of PUT requests
+    /// whose byte ranges follow each other.
+    /// </summary>
+    class ParameterRole : AirExplorer.Properties.TagPredicate
+    {    
+        private AirExplorer.Lists.AccountTokenList m_RegistryRole;
+        private string m_WatcherRole;
+        private DateTime _InstanceRole;
+        private long _DatabaseRole;
+        private string m_UrlRole;
+        private long m_TokenizerRole;
+        private readonly long _IdentifierRole;
+
+        public ParameterRole(AirExplorer.Lists.AccountTokenList item, Stream ord, string res, long key2start,
+            DateTime x3, DateTime vis4, string config5) : base(ord, res, key2start, x3, vis4, config5)
+        {
+            // Chunk size depends on the total length: over 1 GiB sends 50 MiB per request, over
+            // 512 MiB sends 20 MiB, anything smaller sends 10 MiB.
+            if (m_ClassCode > 1024L * 1024L * 1024L)
+            {
+                _IdentifierRole = 50L * 1024L * 1024L;
+            }
+            else if (m_ClassCode > 1024L * 1024L * 512L)
+            {
+                _IdentifierRole = 20L * 1024L * 1024L;
+            }
+            else
+            {
+                _IdentifierRole = 10L * 1024L * 1024L;
+            }
+
+            m_RegistryRole = item;
+            m_WatcherRole = ((m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).UserID);
+            // MaxValue until a new session is created and its expiration time is parsed.
+            _InstanceRole = DateTime.MaxValue;
+            State = config5;
+
+            // A non-empty state is a session URL kept from an earlier attempt, so the upload tries
+            // to resume from it.
+            if (!string.IsNullOrEmpty(State))
+            {
+                try
+                {
+                    // Resuming needs a seekable stream, because reading has to start at the offset
+                    // the server expects next. Without one the upload starts over from byte 0.
+                    if (valueCode.CanSeek)
+                    {
+                        if (!CountMapper())
+                        {
+                            State = "";
+                            _DatabaseRole = 0;
+                        }
+                    }
+                    else
+                    {
+                        State = "";
+                        _DatabaseRole = 0;
+                    }                    
+                }
+                catch
+                {
+                }
+            }
+            else
+            {                                
+
+                _DatabaseRole = 0;                
+            }
+        }
+
+        /// <summary>
+        /// Asks the session URL for its status. Only the leading number of the first
+        /// "nextExpectedRanges" entry is used, so "5242880-" resumes at byte 5242880. Any failure
+        /// returns false, which makes the constructor start a fresh session.
+        /// </summary>
+        private bool CountMapper()
+        {
+            try
+            {
+                using (WebClient c = new WebClient())
+                {                    
+                    c.Encoding = System.Text.Encoding.UTF8;
+
+                    string s = c.DownloadString(State);
+
+                    Dictionary<string, object> d = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }
+                        .Deserialize<Dictionary<string, object>>(s);
+
+                    string range = new Regex("(^\\d+)").Match(((System.Collections.ArrayList)d["nextExpectedRanges"])[0] as string).Result("${1}");
+
+                    _DatabaseRole = Int64.Parse(range);
+                    // The stream is moved to the resume offset so that the bytes read match the
+                    // Content-Range header sent.
+                    valueCode.Seek(_DatabaseRole, SeekOrigin.Begin);
+                    m_UrlRole = State;
+
+                    return true;
+                }
+            }
+            catch (WebException ep)
+            {                
+                using (Stream errstream = ep.Response.GetResponseStream())
+                {
+                    using (StreamReader errreader = new StreamReader(errstream))
+                    {
+                    }
+                }
+
+                return false;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Creates a new upload session that replaces any file already at the target path and
+        /// carries the creation and modification times in round-trip format.
+        /// </summary>
+        private bool RevertMapper()
+        {
+            try
+            {
+                string body = "{\"item\": {\"@name.conflictBehavior\": \"replace\" , \"fileSystemInfo\": {\"createdDateTime\" : \"" + _WrapperCode.ToString("o") + "\", \"lastModifiedDateTime\" : \"" + m_DefinitionCode.ToString("o") + "\"}}}";
+
+                string rpath = m_RegistryRole.OrderBatchCreator();
+
+                // Removes a leading "root" and "/" and adds a trailing slash to any path that is
+                // left. The value is not used after this.
+                if (rpath.StartsWith("root")) rpath = rpath.Substring(4);
+                if (rpath.StartsWith("/")) rpath = rpath.Substring(1);
+                if (rpath.Length > 0) rpath += "/";
+
+                Dictionary<string, object> d = (m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic)
+                    .ValidateGlobal((m_RegistryRole as ModelObserverWriter).SelectGlobal() + ":/" + _CandidateCode + ":/" +
+                                 (m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).ManageGlobal() + "createUploadSession",
+                       body, "POST");
+
+                m_UrlRole = (string)d["uploadUrl"];
+                DateTime dt;
+                DateTime.TryParse((string)d["expirationDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dt);
+                _InstanceRole = dt;
+                State = m_UrlRole;
+                // Stores the session URL in a static map shared by all instances, keyed by account
+                // id and target name, so the session can be found again later.
+                m_AdvisorRole[m_RegistryRole.Id + ":/" + _CandidateCode] = m_UrlRole;
+
+                return true;
+            }            
+            catch (WebException ep)
+            {
+                string id = m_RegistryRole.Id + ":/" + _CandidateCode;
+
+                // On a 409 response, deletes the stale session recorded for the same target and
+                // tries again. The retry depends on the delete having succeeded and having removed
+                // the entry from the map, which keeps it from looping on one key.
+                if (ep.Message.Contains("409") && m_AdvisorRole.ContainsKey(id) && PushGlobal(m_AdvisorRole[id]))
+                {
+                    return RevertMapper();
+                }
+
+                using (Stream errstream = ep.Response.GetResponseStream())
+                {
+                    using (StreamReader errreader = new StreamReader(errstream))
+                    {
+                    }
+                }
+
+                // Other web errors are rethrown so the caller sees them; they are not reported as
+                // a plain false.
+                throw;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Creates a session only when none is known, either from the constructor or from an
+        /// earlier chunk.
+        /// </summary>
+        public override bool SortBatchCreator()
+        {
+            if (string.IsNullOrEmpty(m_UrlRole ))
+            {
+                if (!RevertMapper()) return false;
+            }
+
+            return RateGlobal();
+        }
+
+        /// <summary>
+        /// Opens the PUT for the next chunk, covering bytes start to start+chunk-1, capped at the
+        /// last byte. For example, with 25 MiB total and 10 MiB chunks, the last chunk is bytes
+        /// 20971520-26214399/26214400.
+        /// </summary>
+        private bool RateGlobal()
+        {            
+            m_FactoryCode = null;
+            utilsCode = null;
+
+            try
+            {
+                m_TokenizerRole = _DatabaseRole + _IdentifierRole - 1;
+                if (m_TokenizerRole > m_ClassCode - 1) m_TokenizerRole = m_ClassCode - 1;
+
+                expressionCode = _DatabaseRole;
+                listenerCode = _DatabaseRole;
+
+                Uri uri = new Uri(m_UrlRole);
+
+                ServicePoint sp = ServicePointManager.FindServicePoint(uri);
+                // Turns off Expect: 100-continue so the chunk body is sent straight away without
+                // waiting for an interim reply.
+                sp.Expect100Continue = false;
+
+                NameValueCollection nvc = HttpUtility.ParseQueryString(uri.Query);
+
+                string prooftoken = nvc["prooftoken"];
+                string access_token = nvc["access_token"];
+
+                string clearurl = m_UrlRole;
+
+                // The tokens are removed from the URL only when they appear as "&name=value", and
+                // are sent again as headers below.
+                if (!string.IsNullOrEmpty(prooftoken))
+                {
+                    clearurl = clearurl.Replace("&prooftoken=" + prooftoken, "");
+                }
+                if (!string.IsNullOrEmpty(access_token))
+                {
+                    clearurl = clearurl.Replace("&access_token=" + access_token, "");
+                }
+
+                m_FactoryCode = WebRequest.Create(clearurl) as HttpWebRequest;
+
+                if (!string.IsNullOrEmpty(access_token))
+                {
+                    m_FactoryCode.Headers.Add("Authorization", "bearer " + access_token);
+                }
+                if (!string.IsNullOrEmpty(prooftoken))
+                {
+                    m_FactoryCode.Headers.Add("X-PROOF_TOKEN", prooftoken);
+                }
+                                
+                m_FactoryCode.ContentLength = m_TokenizerRole - _DatabaseRole + 1;
+                
+                m_FactoryCode.Headers.Add("Content-Range", "bytes " + _DatabaseRole.ToString() + "-" + 
+                    m_TokenizerRole.ToString() + "/" + m_ClassCode.ToString());
+                m_FactoryCode.Method = "PUT";
+                m_FactoryCode.KeepAlive = true;                
+                m_FactoryCode.ReadWriteTimeout = 260000;
+                m_FactoryCode.Timeout = 86400000; //24h
+
+                // Turning off buffering streams the chunk straight to the connection and requires
+                // the ContentLength set above.
+                m_FactoryCode.AllowWriteStreamBuffering = false;
+
+                utilsCode = m_FactoryCode.GetRequestStream();
+
+                AssetCallback();
+            }
+            catch
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Never reads past the current chunk's end. Reads are capped at 40 KiB, and 0 is returned
+        /// once the chunk is exhausted.
+        /// </summary>
+        override protected int CreateBatchCreator()
+        {
+            long available = m_TokenizerRole - valueCode.Position + 1;
+
+            if (available > 0)
+            {
+                return valueCode.Read(_TokenCode, 0, available > 40 * 1024 ? 40 * 1024 : (int)available);
+            }
+            else
+            {
+                return 0;
+            }
+        }        
+
+        /// <summary>
+        /// The final response describes the uploaded item. Any listing entry with the same name is
+        /// replaced by it while the file list is locked.
+        /// </summary>
+        override protected bool CompareBatchDescriptor(string first)
+        {
+            StrategyUtilsInstance listModel = new StrategyUtilsInstance(new System.Web.Script.Serialization.JavaScriptSerializer() { 
+               MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(first), m_RegistryRole);
+
+            if (m_RegistryRole.Files != null)
+            {
+                lock (m_RegistryRole.Files)
+                {
+                    AirExplorer.Lists.MapperCode target = m_RegistryRole.InitMap(listModel.Name);
+
+                    if (target != null)
+                    {
+                        m_RegistryRole.InsertMap(target);
+                    }
+
+                    m_RegistryRole.CloneMap(listModel);
+                }
+            }
+
+            InitCallback(false);
+
+            return true;
+        }
+
+        internal static string ConcatGlobal(string ident, string attr, string template)
+        {
+            Regex patternRole = new Regex(attr, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            var match = patternRole.Match(ident);
+
+            if (match.Success)
+            {
+                return match.Result(template);
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// A JSON error body that holds a "code" value is turned into an exception of the form
+        /// "code: message".
+        /// </summary>
+        override protected void InitBatchDescriptor(string init, WebResponse cust)
+        {
+            base.InitBatchDescriptor(init, cust);
+
+            string n = ConcatGlobal(init, "\"code\":\\s*\"([^\"]+)", "${1}");
+            string m = ConcatGlobal(init, "\"message\":\\s*\"([^\"]+)", "${1}");
+
+            if (n.Length > 0)
+            {
+                throw new Exception(n + ": " + m);
+            }
+        }
+
+        /// <summary>
+        /// Called when a chunk's bytes have all been written. It either completes the upload or
+        /// closes this chunk's request and opens the next one.
+        /// </summary>
+        protected override void EnableBatchCreator()
+        {
+            try
+            {
+                // The next chunk starts on the byte after the end of the one just sent.
+                _DatabaseRole = m_TokenizerRole + 1;
+
+                if (_DatabaseRole >= m_ClassCode) //finished
+                {                    
+                    // Once the upload is complete the stored session is no longer needed, so it is
+                    // removed from the shared map.
+                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + _CandidateCode))
+                    {
+                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + _CandidateCode);
+                    }
+
+                    base.EnableBatchCreator();
+                }
+                else
+                {
+                    System.Net.WebResponse response = null;
+
+                    try
+                    {                        
+                        // The request stream has to be closed before GetResponse sends the chunk,
+                        // and the response has to be read fully before the next chunk can start.
+                        utilsCode.Close();
+                        response = m_FactoryCode.GetResponse();                        
+                        System.IO.Stream respGet = response.GetResponseStream();
+                        System.IO.StreamReader readerGet = new System.IO.StreamReader(respGet);
+                        readerGet.ReadToEnd();
+                        response.Close();
+                        readerGet.Close();
+                        respGet.Close();
+
+                        if (!RateGlobal())
+                        {
+                            LogoutBatchDescriptor(new Exception("chunk error"));                            
+                        }
+                    }
+                    catch (WebException ep)
+                    {
+                        using (Stream errstream = ep.Response.GetResponseStream())
+                        {
+                            using (StreamReader errreader = new StreamReader(errstream))
+                            {
+                                string m = errreader.ReadToEnd();
+                                InitBatchDescriptor(m, ep.Response);
+                                Console.WriteLine(m);
+
+                                // The session is cleared after a failed chunk so that a later
+                                // attempt does not resume from it.
+                                m_UrlRole = "";
+                                _DatabaseRole = 0;
+                                State = "";
+                            }
+                        }
+
+                        throw;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogoutBatchDescriptor(ex);
+            }
+        }
+
+        /// <summary>
+        /// Deletes an upload session on the server and removes its entry from the shared map. Any
+        /// failure returns false.
+        /// </summary>
+        private bool PushGlobal(string res)
+        {            
+            try
+            {
+                using (WebClient c = new WebClient())
+                {                    
+                    c.Encoding = System.Text.Encoding.UTF8;
+                    c.Headers.Add("Authorization", "Bearer " + (m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).AccessToken);
+                    c.UploadString(res, "DELETE", "");
+
+                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + _CandidateCode))
+                    {
+                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + _CandidateCode);
+                    }
+
+                    return true;
+                }
+            }            
+            catch 
+            {
+                return false;
+            }
+        }
+
+        public override void Cancel()
+        {
+            // Only sessions for non-seekable streams are deleted here, because those cannot be
+            // resumed. For seekable streams the session is kept so it can be resumed.
+            if (!valueCode.CanSeek)
+            {
+                PushGlobal(m_UrlRole);
+            }
+
+            base.Cancel();
+        }
+
+        static private Dictionary<string, string> m_AdvisorRole = new Dictionary<string, string>();
+    }
+}

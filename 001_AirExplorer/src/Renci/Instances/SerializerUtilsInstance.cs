@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Web.Script.Serialization;
+
+namespace Renci.Instances
+{
+    /// <summary>
+    /// One uploaded chunk of a file, identified by part_id and sha1; instances order by byte offset
+    /// so a list of parts can be sorted before the commit request.
+    /// </summary>
+    class SerializerUtilsInstance : IComparable<SerializerUtilsInstance>
+    {
+        // Fields
+        private string m_IndexerRegistry;
+        private string m_StubRegistry;
+        private long filterRegistry;
+        private long _ExporterRegistry;
+
+        // Methods
+        public SerializerUtilsInstance(Dictionary<string, object> param)
+        {
+            this.sha1 = (string)param["sha1"];
+            this.part_id = (string)param["part_id"];
+            // size and offset go through ToString and Parse because the deserializer may hand back
+            // an int, long or decimal depending on the magnitude.
+            this.size = long.Parse(param["size"].ToString());
+            this.offset = long.Parse(param["offset"].ToString());
+        }
+
+        /// <summary>
+        /// Only offset is compared, so two parts at the same offset rank as equal whatever their
+        /// size or hash.
+        /// </summary>
+        public int CompareTo(SerializerUtilsInstance item)
+        {
+            if (this.offset == item.offset)
+            {
+                return 0;
+            }
+            if (this.offset < item.offset)
+            {
+                return -1;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// Accepts either a bare part object or one wrapped in a "part" member; a missing key or a
+        /// non-string sha1 or part_id throws.
+        /// </summary>
+        public static SerializerUtilsInstance AssetEvent(string task)
+        {
+            var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
+
+            Dictionary<string, object> obj = serializer.Deserialize<Dictionary<string, object>>(task);
+            Dictionary<string, object> param;
+            if (obj.ContainsKey("part"))
+            {
+                param = (Dictionary<string, object>)obj["part"];
+            }
+            else
+            {
+                param = obj;
+            }
+
+            return new SerializerUtilsInstance(param);
+        }
+        public string LogoutEvent()
+        {
+            // Built by hand with no escaping, so part_id and sha1 are written as they stand; a
+            // quote or backslash in either would break the JSON.
+            return "{\"part_id\":\"" + this.part_id + "\",\"offset\":" + this.offset.ToString() + ",\"size\":" + this.size.ToString() + ",\"sha1\":\"" + this.sha1 + "\"}";
+        }
+
+        // Properties
+        public string sha1 { get { return this.m_IndexerRegistry; } set { this.m_IndexerRegistry = value; } }
+        public string part_id { get { return this.m_StubRegistry; } set { this.m_StubRegistry = value; } }
+
+        public long offset { get { return this.filterRegistry; } set { this.filterRegistry = value; } }
+
+        public long size { get { return this._ExporterRegistry; } set { this._ExporterRegistry = value; } }
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Renci.Schemes
+{
+    /// <summary>
+    /// Collects the uploaded parts of one chunked upload, keeping at most one part per offset, and
+    /// renders them as the commit request body.
+    /// </summary>
+    internal class MapObserverSchema
+    {
+        // Fields
+        private List<Renci.Instances.SerializerUtilsInstance> valRegistry;
+
+        // Methods
+        public MapObserverSchema()
+        {
+            this.List = new List<Renci.Instances.SerializerUtilsInstance>();
+        }
+
+        public void SelectEvent(List<Renci.Instances.SerializerUtilsInstance> res)
+        {
+            foreach (Renci.Instances.SerializerUtilsInstance instance in res)
+            {
+                this.CloneEvent(instance);
+            }
+        }
+
+        public void DefineEvent(string spec)
+        {
+            Renci.Instances.SerializerUtilsInstance info = Renci.Instances.SerializerUtilsInstance.AssetEvent(spec);
+            this.CloneEvent(info);
+        }
+
+        private void CloneEvent(Renci.Instances.SerializerUtilsInstance value)
+        {
+            // Replacing any part at the same offset keeps a retried chunk from being listed twice.
+            this.List.RemoveAll(d => d.offset == value.offset);
+
+            this.List.Add(value);
+        }
+
+        /// <summary>
+        /// True when a part starting at the given offset has already been recorded, which lets an
+        /// upload skip it.
+        /// </summary>
+        public bool InsertEvent(long version_i)
+        {
+            return this.List.Any(delegate(Renci.Instances.SerializerUtilsInstance c) {
+                return c.offset == version_i;
+            });
+        }
+
+        public long PopEvent()
+        {
+            // Total bytes across the recorded parts; an empty list gives 0.
+            return this.List.Sum(c => c.size);
+        }
+
+        public string SearchEvent(DateTime config)
+        {
+            string str = "{\"parts\": [";
+            // The timestamp is written in local time with its UTC offset, for example
+            // 2024-03-05T14:07:09+01:00.
+            string str2 = "], \"attributes\": {\"content_modified_at\":\"" + config.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz") + "\"} }";
+            // Sorting by offset puts the parts in file order, whatever order they finished in.
+            this.List.Sort();
+            bool flag = true;
+            foreach (Renci.Instances.SerializerUtilsInstance instance in this.List)
+            {
+                // A separator goes before every part except the first, so an empty list gives
+                // "parts": [].
+                if (!flag)
+                {
+                    str = str + ", ";
+                }
+                flag = false;
+                str = str + instance.LogoutEvent();
+            }
+            return (str + str2);
+        }
+
+        // Properties
+        public List<Renci.Instances.SerializerUtilsInstance> List { get { return this.valRegistry; } private set { this.valRegistry = value; } }
+
+    }
+}

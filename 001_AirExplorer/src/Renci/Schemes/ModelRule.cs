@@ -1,0 +1,597 @@
+using System;
+using System.Collections.Generic;
+using Renci.Consumers;
+using Renci.Common;
+using AirExplorer.Lists;
+using AirExplorer.Items;
+
+
+namespace Renci.Schemes
+{
+
+    /// <summary>
+    /// Folder node for the storage service. _ServiceCode holds the parent folder and stays null for
+    /// a root or for a node built from an id alone; parent-dependent operations refuse to run while
+    /// it is null.
+    /// </summary>
+    class ModelRule : AccountTokenList
+    {
+        private string _TokenRule;
+        private Dictionary<string, object> m_AttributeRule;
+
+        /// <summary>
+        /// Root constructor: col is kept in _TokenRule and appended in brackets to the display name
+        /// once PublishService sees no parent id.
+        /// </summary>
+        public ModelRule(string reference, string col, ConfigModelConsumer util)
+        {
+            this._ServiceCode = null;
+            base.EnableMap(util);
+
+            base.Id = reference;
+            _TokenRule = col;
+        }
+
+        /// <summary>
+        /// Builds a node from an id and fetches it at once, so the constructor makes network calls
+        /// and fills Name and the children before it returns.
+        /// </summary>
+        public ModelRule(string i, ConfigModelConsumer counter)
+        {
+            this._ServiceCode = null;
+            base.EnableMap(counter);
+
+            base.Id = i;
+            Refresh();
+        }
+
+        /// <summary>
+        /// Child constructor: the second argument must be a ModelRule, because the cast here throws
+        /// for any other AccountTokenList.
+        /// </summary>
+        public ModelRule(Dictionary<string, object> def, AccountTokenList counter)
+        {
+            this._ServiceCode = counter;
+            base.EnableMap(((ModelRule)counter).SetupMap());
+
+            PublishService(def);
+        }
+
+        public ModelRule(Dictionary<string, object> spec, ConfigModelConsumer token)
+        {
+            this._ServiceCode = null;
+            base.EnableMap(token);
+
+            PublishService(spec);
+        }
+
+        /// <summary>
+        /// Builds the path by walking up the parents. When no parent is linked but a parent id is
+        /// known, a parent node is fetched and cached first, so the first call on each level can
+        /// hit the network.
+        /// </summary>
+        override public string OrderBatchCreator()
+        {
+            if (this._ServiceCode == null && AwakeMap() != null)
+                this._ServiceCode = new ModelRule(AwakeMap(), (ConfigModelConsumer)base.SetupMap());
+
+            if (_ServiceCode == null)
+                return this.Name;
+
+            return this._ServiceCode.OrderBatchCreator() + "/" + Name;
+        }
+
+
+        /// <summary>
+        /// Copies one JSON folder object into this node. "name" and "id" are required and throw if
+        /// absent; the other keys are optional.
+        /// </summary>
+        void PublishService(Dictionary<string, object> instance)
+        {
+            m_AttributeRule = instance;
+
+            // The API returns names URL-encoded, so they are decoded before display.
+            base.Name = System.Web.HttpUtility.UrlDecode((string)instance["name"]);
+
+
+			base.Id = (string)instance["id"];
+            if (instance.ContainsKey("parent_id") && instance["parent_id"] != null)
+                CalculateMap((string)instance["parent_id"]);
+            else
+                CalculateMap(null);
+
+            // ctime and mtime are Unix seconds, converted to local time by ForgotService.
+            if (instance.ContainsKey("ctime"))
+                RemoveMock(ConfigModelConsumer.ForgotService(long.Parse(instance["ctime"].ToString())));
+
+            if (instance.ContainsKey("mtime"))
+                CheckMock(ConfigModelConsumer.ForgotService(long.Parse(instance["mtime"].ToString())));
+
+            if (instance.ContainsKey("size"))
+                base.Size = long.Parse(instance["size"].ToString());
+
+            // A node with no parent id is the account root. It shows the account alias (for
+            // example "name[alias]") or else the name of the matching top-level entry.
+            if (base.AwakeMap() == null || base.AwakeMap().Length == 0)
+            {
+                if (this._TokenRule != null)
+                    this.Name = this.Name + "[" + _TokenRule + "]";
+                else
+                {
+                    AccountTokenList a = ((ConfigModelConsumer)SetupMap()).GetService(base.Id);
+                    if (a != null)
+                        this.Name = a.Name;
+
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Turns one listing entry into a child folder or a file, based on "type". Any other type
+        /// is dropped silently. Null lists fall back to this node's own collections.
+        /// </summary>
+        void TestService(Dictionary<string, object> value, List<AccountTokenList> cont = null, List<MapperCode> proc = null)
+        {
+            if (cont == null)
+                cont = base.DestroyMap();
+
+            if (proc == null)
+                proc = base.Files;
+
+            if (((string)value["type"]) == "dir")
+            {
+                ModelRule d = new ModelRule(value, this);
+                // Only the folder list is locked; the file list is appended to without a lock.
+                lock (cont)
+                    cont.Add(d);
+            }
+            else if (((string)value["type"]) == "file")
+            {
+                FactoryRule d = new FactoryRule(value, this);
+                proc.Add(d);
+            }
+        }
+
+        /// <summary>
+        /// Parses a listing whose children sit under "entries", unlike Refresh, which reads
+        /// "members".
+        /// </summary>
+        void FillService(string v)
+        {
+            System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
+            jss.MaxJsonLength = Int32.MaxValue;
+            Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>((v));
+
+            List<AccountTokenList> listDirs = new List<AccountTokenList>();
+            List<MapperCode> listFiles = new List<MapperCode>();
+
+            if (jsonResult.ContainsKey("entries"))
+            {
+                foreach (Dictionary<string, object> dirEntryObject in ConfigModelConsumer.DeleteService((System.Collections.ArrayList)jsonResult["entries"]))
+                    TestService(dirEntryObject, listDirs, listFiles);
+
+                base.NewMap(listDirs);
+                base.RegisterMap(listFiles);
+            }
+            else
+            {
+                base.DisableMap(listDirs);
+                base.Files = listFiles;
+            }
+        }
+
+
+
+        /// <summary>
+        /// Pages through the folder with limit=offset,count. Example: 9000 entries give requests at
+        /// 0,4000, then 4000,4000, then 8000,4000. The third page returns 1000 items, which is less
+        /// than 4000, so the loop stops.
+        /// </summary>
+        public override ServerModelConsumer Refresh()
+        {
+            bool contParent = true;
+            int limit_offset = 0;
+            int limit_step = 4000;
+            string responseFromServer = "";
+            try
+            {
+
+                // Asks for the same fields on the folder and on its members, so one response both
+                // refreshes this node and lists its children.
+                string queryProp1 = "&members=dir,file&fields=ctime,mtime,name,parent_id,size,id,members,members.ctime,members.mtime,members.id,members.name,members.parent_id,members.size,members.type";
+
+                string query = "";
+                // An empty Id means the account root, which is addressed by path instead of pid.
+                if (Id.Length != 0)
+                    query = "?pid=" + Id + queryProp1;
+                else
+                    query = "?path=/" + queryProp1;
+
+
+                List<AccountTokenList> contNewFolders = new List<AccountTokenList>();
+                List<MapperCode> processNewFiles = new List<MapperCode>();
+
+
+                System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
+                jss.MaxJsonLength = Int32.MaxValue;
+
+                int itemNo = 0;
+                do
+                {
+                    using (System.Net.WebClient wc = new System.Net.WebClient())
+                    {
+                        string limitQuery = query + "&limit=" + limit_offset + "," + limit_step;
+
+                        wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                        wc.Encoding = System.Text.Encoding.UTF8;
+
+                        responseFromServer = wc.DownloadString("https://api.hidrive.strato.com/2.1/dir" + limitQuery);
+
+
+                        Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(responseFromServer);
+
+                        // Only the first page updates this node's own attributes; later pages only
+                        // add children.
+                        if (contParent)
+                        {
+                            contParent = false;
+                            PublishService(jsonResult);
+
+
+                        }
+
+                        // A folder with no "members" key is treated as empty and succeeds early,
+                        // replacing the child lists with empty ones.
+                        if (!(jsonResult.ContainsKey("members")))
+                        {
+                            DisableMap(contNewFolders);
+                            Files = processNewFiles;
+                            return true;
+                        }
+
+                        System.Collections.ArrayList dirEntryObjects = (System.Collections.ArrayList)jsonResult["members"];
+
+                        dirEntryObjects = ConfigModelConsumer.DeleteService(dirEntryObjects);
+                        itemNo = 0;
+                        foreach (Dictionary<string, object> dirEntryObject in dirEntryObjects)
+                        {
+                            TestService(dirEntryObject, contNewFolders, processNewFiles);
+                            itemNo++;
+                        }
+                        // The offset moves by the number actually returned, not by limit_step, so
+                        // a short page still lines up the next request.
+                        limit_offset += itemNo;
+                    }
+                } while (itemNo >= limit_step);
+
+
+
+                // Children are published only after every page has loaded, so a failure partway
+                // through leaves the previous listing in place.
+                base.NewMap(contNewFolders);
+                base.RegisterMap(processNewFiles);
+
+            }
+            catch (Exception e)
+            {
+                AirExplorer.Licensing.BridgeTokenLicense.CalcProducer().SearchProducer(AirExplorer.Licensing.BridgeTokenLicense.LogImportance.Status, "Error refreshing HiDrive folder " + Name + ". Error: " + e.Message);
+                // Errors are logged and returned as a failure result instead of being thrown.
+                return new SerializerWrapperItem(e.Message);
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Re-links this node to its parent's id and recurses into every file and subfolder, so
+        /// cached parent ids follow a move or an id change.
+        /// </summary>
+        internal void ViewService()
+        {
+            CalculateMap(PostMap().Id);
+
+            if (this.Files != null)
+                foreach (FactoryRule information in this.Files)
+                    information.FlushService();
+
+            if (this.DestroyMap() != null)
+                foreach (ModelRule directory in this.DestroyMap())
+                    directory.ViewService();
+        }
+
+        /// <summary>
+        /// The root cannot be renamed. The server may return a new id, and in that case the whole
+        /// subtree is re-linked.
+        /// </summary>
+        public override ServerModelConsumer Rename(string newName)
+        {
+            if (this._ServiceCode == null)
+                return false;
+
+            using (System.Net.WebClient wc = new System.Net.WebClient())
+            {
+                wc.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                wc.Encoding = System.Text.Encoding.UTF8;
+
+                try
+                {
+                    newName = System.Web.HttpUtility.UrlEncode(newName);
+                    string url = "pid=" + Id + "&name=" + newName;
+
+                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+
+                    String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/rename", "POST", url);
+
+                    System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
+                    jss.MaxJsonLength = Int32.MaxValue;
+                    Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
+                    string oldId = Id;
+                    PublishService(jsonResult);
+
+
+                    if (Id != oldId)
+                        ViewService();
+
+                    return true;
+                }
+                catch (Exception e)
+                {
+                    return new SerializerWrapperItem(e.Message);
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Moves this folder under ident. Refused for the root, and when ident is already the
+        /// parent. on_exist=autoname lets the server pick a new name on a clash instead of failing.
+        /// </summary>
+        public override ServerModelConsumer GetBatchCreator(AccountTokenList ident)
+        {
+            if (_ServiceCode != null)
+            {
+                if (ident == PostMap())
+                    return false;
+
+                using (System.Net.WebClient wc = new System.Net.WebClient())
+                {
+                    wc.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    wc.Encoding = System.Text.Encoding.UTF8;
+
+                    try
+                    {
+                        string url = "on_exist=autoname&src_id=" + Id + "&dst=" + System.Web.HttpUtility.UrlEncode(Name) + "&dst_id=" + ident.Id;
+
+                        wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+
+                        String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/move", "POST", url);
+
+
+                        System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
+                        jss.MaxJsonLength = Int32.MaxValue;
+                        Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
+                        PublishService(jsonResult);
+
+
+                        // The local tree is updated only after the server confirms the move: the
+                        // node is taken out of the old parent and added to the new one.
+                        if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
+                            _ServiceCode.DestroyMap().Remove(this);
+
+                        _ServiceCode = ident;
+                        if (ident.DestroyMap() != null)
+                            ident.DestroyMap().Add(this);
+
+                        ViewService();
+                        return true;
+                    }
+                    catch (Exception e)
+                    {
+                        return new SerializerWrapperItem(e.Message);
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Creates the subfolder asset under this folder. If a child with that name already exists,
+        /// success is reported with no request.
+        /// </summary>
+        public override ServerModelConsumer InsertBatchCreator(string asset)
+        {
+
+            if (PrintMap(asset) != null)
+                return true;
+            using (System.Net.WebClient wc = new System.Net.WebClient())
+            {
+                wc.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                wc.Encoding = System.Text.Encoding.UTF8;
+
+                try
+                {
+                    asset = System.Web.HttpUtility.UrlEncode(asset);
+                    string url = "pid=" + Id + "&path=" + asset;
+
+                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+
+                    String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir", "POST", url);
+
+                    System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
+                    jss.MaxJsonLength = Int32.MaxValue;
+                    Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
+
+                    TestService(jsonResult, null, null);
+                    return true;
+                }
+                catch
+                {
+                    return false;
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Deletes recursively on the server, then removes the node from its parent's cached list.
+        /// The root cannot be deleted.
+        /// </summary>
+        public override ServerModelConsumer Delete()
+        {
+            if (this._ServiceCode == null)
+                return false;
+
+            using (System.Net.WebClient wc = new System.Net.WebClient())
+            {
+                try
+                {
+                    string url = "pid=" + Id + "&recursive=true";
+
+                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                    wc.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    wc.Encoding = System.Text.Encoding.UTF8;
+
+                    wc.UploadString("https://api.hidrive.strato.com/2.1/dir", "DELETE", url);
+
+                    if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
+                        _ServiceCode.DestroyMap().Remove(this);
+
+                    return true;
+                }
+                catch (Exception e)
+                {
+                    return new SerializerWrapperItem(e.Message);
+                }
+            }
+        }
+
+        public override ServerModelConsumer Copy(AccountTokenList destination)
+        {
+            try
+            {
+
+                // The children must be loaded before copying, so an unlisted folder is refreshed
+                // first.
+                if (Files == null || DestroyMap() == null)
+                    if (Refresh() == false)
+                        return false;
+
+                using (System.Net.WebClient wc = new System.Net.WebClient())
+                {
+                    wc.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    wc.Encoding = System.Text.Encoding.UTF8;
+
+                    string url = "on_exist=autoname&src_id=" + Id + "&dst=" + System.Web.HttpUtility.UrlEncode(Name) + "&dst_id=" + destination.Id;
+
+                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+
+                    String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/copy", "POST", url);
+
+
+
+                    System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
+                    jss.MaxJsonLength = Int32.MaxValue;
+                    Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
+                    // The server's reply describes the new copy, which is added under destination.
+                    // This needs destination's child list to be non-null.
+                    ModelRule Temp2 = new ModelRule(jsonResult, destination);
+                    destination.DestroyMap().Add(Temp2);
+                    return true;
+
+                }
+            }
+            catch (Exception e)
+            {
+                return new SerializerWrapperItem(e.Message);
+            }
+
+        }
+
+        /// <summary>
+        /// Picks an uploader by size. Below 1572864000 bytes one uploader is used, otherwise the
+        /// other. The children are loaded first so the upload target is known.
+        /// </summary>
+        public override AirExplorer.Dictionaries.ProcessErrorDic CompareBatchCreator(System.IO.Stream task, string ivk, long flags_field, DateTime asset2, DateTime v3, string reg4 = "")
+        {
+            if (Files == null && Refresh() == false)
+                return null;
+
+            if (flags_field < 1572864000)
+                return new RegModelConsumer(this, task, ivk, flags_field, asset2, v3);
+
+            return new AirExplorer.Expressions.ManagerBaseExpression(this, task, ivk, flags_field, asset2, v3, null);
+
+        }
+
+        public override void FindBatchCreator()
+        {
+        }
+
+        /// <summary>
+        /// Returns a share link. It reuses an existing valid folder share whose ttl is over three
+        /// days (259200 seconds); otherwise it creates a new share. Any failure gives an empty
+        /// string.
+        /// </summary>
+        public override string CancelBatchCreator()
+        {
+            using (System.Net.WebClient wc = new System.Net.WebClient())
+            {
+                Dictionary<string, object> jsonResult;
+
+                System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
+                jss.MaxJsonLength = Int32.MaxValue;
+
+                try
+                {
+                    string query = "?pid=" + Id + "&fields=rshare";
+
+                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+
+                    wc.Encoding = System.Text.Encoding.UTF8;
+
+                    string strLink = "https://api.hidrive.strato.com/2.1/dir" + query;
+                    string jsonString = wc.DownloadString(strLink);
+
+                    jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
+
+                    if (jsonResult.ContainsKey("rshare"))
+                        foreach (Dictionary<string, object> dirEntryObject in ConfigModelConsumer.DeleteService((System.Collections.ArrayList)jsonResult["rshare"]))
+                            if (dirEntryObject.ContainsKey("status") && (string)dirEntryObject["status"] == "valid"
+                                && dirEntryObject.ContainsKey("share_type") && (string)dirEntryObject["share_type"] == "sharedir"
+                                && dirEntryObject.ContainsKey("ttl") && (int)dirEntryObject["ttl"] > 60 * 60 * 24 * 3)
+                            {
+                                using (System.Net.WebClient webclient = new System.Net.WebClient())
+                                {
+                                    string shareId = (string)dirEntryObject["id"];
+                                    webclient.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                                    jsonString = webclient.DownloadString("https://api.hidrive.strato.com/2.1/share?id=" + shareId);
+                                    jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
+
+                                    if (jsonResult.ContainsKey("uri"))
+                                        return jsonResult["uri"] as string;
+                                }
+                            }
+
+                    using (System.Net.WebClient webclient = new System.Net.WebClient())
+                    {
+                        webclient.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                        webclient.Encoding = System.Text.Encoding.UTF8;
+                        webclient.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+
+                        string sPostData = "pid=" + Id;
+                        jsonString = webclient.UploadString("https://api.hidrive.strato.com/2.1/share", sPostData);
+                        jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
+                        return jsonResult["uri"] as string;
+                    }
+                }
+                catch
+                {
+                    return "";
+                }
+            }
+
+        }
+    }
+}

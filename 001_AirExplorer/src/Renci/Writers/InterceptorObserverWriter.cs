@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using AirExplorer.Properties;
+
+namespace Renci.Writers
+{
+    /// <summary>
+    /// Search history
+    /// </summary>
+    internal class InterceptorObserverWriter
+    {
+        private List<string> m_MockStrategy;
+        internal static InterceptorObserverWriter TestAdvisableParameter;
+        /// <summary>
+        /// This is a single shared instance, loaded from the "CacheSearchs" setting when the type
+        /// is first used.
+        /// </summary>
+        private static InterceptorObserverWriter m_ResolverStrategy = new InterceptorObserverWriter();
+        internal static bool RemoveAdvisableParameter()
+        {
+            return TestAdvisableParameter == null;
+        }
+
+        public static InterceptorObserverWriter MapAdapter()
+        {
+            return m_ResolverStrategy;
+        }
+
+        public InterceptorObserverWriter()
+        {
+            // The saved array is copied into a new list, so edits reach the settings only through
+            // the explicit save calls.
+            this.m_MockStrategy = new List<string>(AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.IncludeInvocation("CacheSearchs"));
+        }
+
+        public List<string> Items
+        {
+            get
+            {
+                return m_MockStrategy;
+            }
+        }
+
+        /// <summary>
+        /// add one search key
+        /// </summary>
+        /// <param name="setup">query key</param>
+        public void InvokeAdapter(string setup)
+        {
+            // Removing an existing copy first keeps entries distinct. A repeated query moves to
+            // the front instead of appearing twice. The match is case-sensitive.
+            if (this.m_MockStrategy.Contains(setup))
+            {
+                this.m_MockStrategy.Remove(setup);
+            }
+
+            this.m_MockStrategy.Insert(0, setup);
+
+            // At most one entry is added per call, so dropping the last one (the oldest) is enough
+            // to keep the limit of 15.
+            if (this.m_MockStrategy.Count > 15)
+            {
+                this.m_MockStrategy.RemoveAt(this.m_MockStrategy.Count - 1);
+            }
+
+            //save to settings
+            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("CacheSearchs", this.m_MockStrategy.ToArray());
+            // Writes the updated settings so the history survives a restart.
+            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.FillAuthentication();
+        }
+
+        public void Clear()
+        {
+            this.m_MockStrategy.Clear();
+            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("CacheSearchs", this.m_MockStrategy.ToArray());
+            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.FillAuthentication();
+        }
+
+        public void ChangeAdapter(int first_length)
+        {
+            // An index outside the list throws before anything is saved, so the stored settings
+            // stay unchanged.
+            this.m_MockStrategy.RemoveAt(first_length);
+
+            //save to settings
+            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("CacheSearchs", this.m_MockStrategy.ToArray());
+            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.FillAuthentication();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+namespace Renci.Writers
+{
+    [SuppressUnmanagedCodeSecurity, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("148BD528-A2AB-11CE-B11F-00AA00530503")]
+    interface SetterUtilsWriter
+    {
+        /// <summary>
+        /// PreserveSig returns the raw HRESULT instead of throwing. Check it before reading cust
+        /// and comp.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.PreserveSig)]
+        int InterruptBatchCollection([In] uint lastY, out IntPtr cust, out uint comp);
+
+        void RemoveBatchCollection([In] uint info_high);
+
+        void LoginBatchCollection();
+
+        [return: MarshalAs(UnmanagedType.Interface)]
+        SetterUtilsWriter RegisterBatchCollection();
+    }
+}

@@ -1,0 +1,61 @@
+using System.Runtime.CompilerServices;
+
+namespace Throttling
+{
+	/// <summary>
+	/// One process-wide throttle shared by every download segment.
+	/// </summary>
+	internal class BandwidthLimiter
+	{
+		private long _limit;
+
+		private static BandwidthLimiter _instance;
+
+		private RateLimiter _rateLimiter;
+
+		[SpecialName]
+		public long GetLimit()
+		{
+			return _limit;
+		}
+
+		[SpecialName]
+		public static BandwidthLimiter GetInstance()
+		{
+			return _instance;
+		}
+
+		/// <summary>
+		/// The initial limit comes from the application settings; data is consumed in 4096-byte
+		/// units, matching the read buffer.
+		/// </summary>
+		private BandwidthLimiter()
+		{
+			long limit = AppSettings.GetInstance().GetBandwidthLimit();
+			_rateLimiter = new RateLimiter(limit, 4096);
+		}
+
+		public void Consume(int a)
+		{
+			_rateLimiter.Consume(a);
+		}
+
+		/// <summary>
+		/// Passing false turns throttling off by setting the limit to 0, whatever the given value.
+		/// </summary>
+		public void SetLimit(bool a, int c)
+		{
+			_limit = c;
+			if (!a)
+			{
+				_limit = 0L;
+			}
+			_rateLimiter.SetLimit(_limit);
+		}
+
+		static BandwidthLimiter()
+		{
+			_instance = new BandwidthLimiter();
+		}
+	}
+}

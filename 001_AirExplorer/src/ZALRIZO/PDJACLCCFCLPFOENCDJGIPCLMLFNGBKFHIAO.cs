@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace ZALRIZO
+{
+    /// <summary>
+    /// Decides, per copied source path, what to do with a name clash in the target cloud folder.
+    /// The clash list is built on first query and each entry is asked about at most once.
+    /// </summary>
+    class PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO
+    {
+
+        private List<IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA> conflicts;
+        private CloudClient.Model.ICloudFolder targetFolder;
+        private List<string> sourcePaths;
+        private string targetPath;
+
+        public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(CloudClient.Model.ICloudFolder folder, List<string> sources)
+        {
+            // Unlike the path-based constructor, this one leaves targetPath unset.
+            CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
+
+            targetFolder = folder;
+            sourcePaths = sources;
+        }
+
+        public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(string path)
+        {
+            CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
+
+            targetPath = path;
+            sourcePaths = new List<string>();
+        }
+
+        public void GDMFHLNNEEAEEJKJBBIHGKMOAOCGJLHNKILN(string source)
+        {
+            sourcePaths.Add(source);
+        }
+
+        /// <summary>
+        /// The first folder given wins. Later calls never replace a folder that is already set.
+        /// </summary>
+        public void EIONLGDBPAACNHICDENBJMMPCIJJGPBLJKCL(CloudClient.Model.ICloudFolder folder)
+        {
+            if (targetFolder == null)
+            {
+                targetFolder = folder;
+            }
+        }
+
+        /// <summary>
+        /// A plain source file clashes only when the target folder already holds that file name. A
+        /// source folder is walked recursively, and only its files can clash. Sources whose folder
+        /// does not exist remotely add nothing.
+        /// </summary>
+        private void BuildConflicts()
+        {
+            conflicts = new List<IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA>();
+            foreach (string source in sourcePaths)
+            {
+                if (!LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.BFHMPOKFJJKNOPPOGGBJMHIMHDFIFMMMAHKG(source))
+                {
+                    var fileName = System.IO.Path.GetFileName(source);
+                    if (targetFolder.GetFileByName(fileName) != null)
+                    {
+                        IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict = new IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA(targetFolder, source);
+                        conflicts.Add(conflict);
+                    }
+                }
+                else
+                {
+                    if (LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.BFHMPOKFJJKNOPPOGGBJMHIMHDFIFMMMAHKG(source))
+                        AddFolderConflicts(targetFolder, source);
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Matches localPath's name under parent, then looks for same-named files inside it. Any
+        /// exception ends this branch quietly, so the list may be incomplete rather than failing
+        /// the copy.
+        /// </summary>
+        private void AddFolderConflicts(CloudClient.Model.ICloudFolder parent, string localPath)
+        {
+            try
+            {
+                DirectoryInfo localDir = new DirectoryInfo(localPath);
+                // Contents are loaded only when not yet known, so a second pass does not refetch.
+                if (parent.SubDirectories == null)
+                    parent.Refresh();
+
+                CloudClient.Model.ICloudFolder remoteDir = parent.GetSubfolderByName(localDir.Name);
+                if (remoteDir == null)
+                    return;
+                if (remoteDir.SubDirectories == null)
+                    remoteDir.Refresh();
+                IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict;
+                foreach (FileInfo file in localDir.GetFiles())
+                {
+                    if (remoteDir.GetFileByName(file.Name) != null)
+                    {
+                        conflict = new IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA(remoteDir, file.FullName);
+                        conflicts.Add(conflict);
+                    }
+                }
+                foreach (DirectoryInfo subDir in localDir.GetDirectories())
+                {
+                    // This resolves the same subfolder as remoteDir, so each nested local folder
+                    // is compared against the matching remote level.
+                    AddFolderConflicts(parent.GetSubfolderByName(localDir.Name), subDir.FullName);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Counts the entries still in the state that triggers a prompt. Callers use it to word the
+        /// apply-to-all checkbox.
+        /// </summary>
+        private int CountUnresolved()
+        {
+            int count = 0;
+            foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict in conflicts)
+            {
+                if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.POMFHIKCOELLINOFACGGGDKJHNAPANMPFBOEM)
+                    count++;
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// Locked so concurrent copy workers share one lazily built list and see one answer per
+        /// file. Paths match with case-sensitive ordinal ==, so the caller must pass the same
+        /// string form used when the sources were added. A path that is not in the list gets the
+        /// fallback state below.
+        /// </summary>
+        public HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(string path)
+        {
+            lock (this)
+            {
+                if (conflicts == null)
+                {
+                    BuildConflicts();
+                }
+
+                foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict in conflicts)
+                {
+                    if (conflict.NLJACLLNOOMIJDEJECHIKMFJMKMOGJIOLMKJ == path)
+                    {
+                        if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.POMFHIKCOELLINOFACGGGDKJHNAPANMPFBOEM)
+                        {
+                            // Only the first query for a path shows a dialog. Later queries return
+                            // the stored answer.
+                            try
+                            {
+                                AskUser(conflict, false);
+                            }
+                            catch (Exception)
+                            {
+                                // If the native task dialog throws, the same prompt is retried
+                                // once with PSTaskDialog's emulated dialog. An exception from that
+                                // retry reaches the caller while the lock is held.
+                                AskUser(conflict, true);
+                            }
+                        }
+                        return conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF;
+                    }
+                }
+                return HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.OOPBKIBNANNNEGONOBICLIDOKMMJOLMPLBGP;
+            }
+        }
+
+        private void AskUser(IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict, bool forceEmulation)
+        {
+            FileInfo localFile = new FileInfo(conflict.NLJACLLNOOMIJDEJECHIKMFJMKMOGJIOLMKJ);
+            CloudClient.Model.ICloudFile remoteFile = conflict.JCCIDLBCBADAMHBAPBCLBOAAEPNBEOHGOOFM.GetFileByName(localFile.Name);
+            string localBigger = "";
+            string remoteBigger = "";
+            string localNewer = "";
+            string remoteNewer = "";
+            // Equal sizes or equal times mark neither side, so both suffixes stay empty.
+            if (localFile.Length > remoteFile.Size)
+                localBigger = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("BIGGER") + ")";
+            else if (localFile.Length < remoteFile.Size)
+                remoteBigger = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("BIGGER") + ")";
+            if (localFile.LastWriteTime > remoteFile.UpdatedTime)
+                localNewer = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("NEWER") + ")";
+            else if (localFile.LastWriteTime < remoteFile.UpdatedTime)
+                remoteNewer = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("NEWER") + ")";
+            string localDetails = localFile.Name + "\n" + localFile.FullName + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILESIZE") + ": " + LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.AEOCCMAHHPJJPPHOCMHHFOABPJINMKFIBPGN(localFile.Length) + localBigger + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILEDATE") + ": " + localFile.LastWriteTime + localNewer;
+            string remoteDetails = remoteFile.Name + "\n" + remoteFile.FullPath + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILESIZE") + ": " + LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.AEOCCMAHHPJJPPHOCMHHFOABPJINMKFIBPGN(remoteFile.Size) + remoteBigger + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILEDATE") + ": " + remoteFile.UpdatedTime + remoteNewer;
+            // The file name offered for the keep-both choice is computed against the remote folder
+            // holding the clash.
+            string newName = LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.OFCDIBJEIHJJNAEKNJPOCAPIOCHJCJPFNNCA(conflict.JCCIDLBCBADAMHBAPBCLBOAAEPNBEOHGOOFM, localFile.Name);
+            // This is a static setting, so it also affects every later dialog in the process.
+            PSTaskDialog.cTaskDialog.ForceEmulationMode = forceEmulation;
+            int choice = PSTaskDialog.cTaskDialog.ShowCommandBox(
+                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("COPYFILE"),
+                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("ALREADYCONTAINS"),
+                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("CLICKKEEP"),
+                "",
+                "",
+                CountUnresolved() <= 1 ? "" : EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().DLFIDJIMBIAIHBMBGBCIPCCDBDBPEGBEBNOG("DOACTIONFORALL", new Object[] { CountUnresolved().ToString() }),
+                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("COPYANDREPLACE") + "\n" + localDetails + "|" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("DONTCOPY") + "\n" + remoteDetails + "|" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("COPYKEEP") + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().DLFIDJIMBIAIHBMBGBCIPCCDBDBPEGBEBNOG("COPYRENAMETO", new Object[] { newName }),
+                true,
+                (PSTaskDialog.eSysIcons)4,
+                PSTaskDialog.eSysIcons.Warning
+                );
+            // Button indexes follow the order of the "|"-separated list above. Closing the dialog
+            // (-1) is treated the same as the second button. Any other value leaves the entry in
+            // its prompting state.
+            switch (choice)
+            {
+                case 0:
+                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.EPNCCLAGHLNAELMOJBGPLMMKFNMBAMPJCIOJ;
+                    break;
+                case -1:
+                case 1:
+                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.EPPOGEIINBAKAOFOAIJGCDBAJDHCPEJOGHME;
+                    break;
+                case 2:
+                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.NFCJEHDKGLKDOABGNMPOHIDKFGELNEIBHIPN;
+                    break;
+            }
+            // Copies this answer to every entry still waiting, so no further dialogs appear for
+            // this batch.
+            if (PSTaskDialog.cTaskDialog.VerificationChecked)
+            {
+                foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA other in conflicts)
+                {
+                    if (other.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.POMFHIKCOELLINOFACGGGDKJHNAPANMPFBOEM)
+                        other.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF;
+                }
+            }
+        }
+
+    }
+}

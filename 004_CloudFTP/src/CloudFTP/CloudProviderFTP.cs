@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using CloudClient.Plugins;
+using CloudClient.Model;
+using CloudClient.Export;
+using System.Net.FtpClient;
+using System.Reflection;
+
+namespace CloudFTP
+{
+    [PluginName("FTP")]
+    [PluginDescription("FTP plugin")]
+    public class CloudProviderFTP : ICloudProvider
+    {
+        private string _UserName;
+        private string _Password;
+        private string _Server;
+        private int _Port;
+        private bool _Passive;
+        private bool _SSL;
+        private Account _Account;
+
+        [System.Runtime.InteropServices.DllImport("mscoree.dll", EntryPoint = "StrongNameSignatureVerificationEx", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        #pragma warning disable 1591
+        extern static bool StrongNameSignatureVerificationEx(string wszFilePath,
+            bool fForceVerification, ref bool pfWasVerified);
+        #pragma warning restore 1591
+        
+        public CloudProviderFTP()
+        {
+            Name = "FTP";
+            Icon16x16 = Properties.Resources.ftp16;
+            Icon32x32 = Properties.Resources.icon32x32;
+            Icon48x48 = Properties.Resources.icon48x48;
+        }
+
+        private FtpClient _Client;
+
+        public FtpClient GetFtpClient()
+        {
+            if (_Client != null && _Client.Port == _Port && _Client.Host == _Server && _Client.Credentials.UserName == _UserName
+                && _Client.Credentials.Password == _Password && _Client.DataConnectionType == (_Passive ? FtpDataConnectionType.AutoPassive : FtpDataConnectionType.AutoActive))
+            {
+                return _Client;
+            }
+
+            _Client = new FtpClient();
+            _Client.Port = _Port;
+            _Client.Host = _Server;
+            _Client.Credentials = new System.Net.NetworkCredential(_UserName, _Password);
+            _Client.DataConnectionType = _Passive ? FtpDataConnectionType.AutoPassive : FtpDataConnectionType.AutoActive;
+            return _Client;
+        }
+
+        public override void EditParameters(Account e)
+        {
+            _Account = e;
+            _UserName = Utils.UnProtectString(e.GetPropertyString(Name + ".UserName", ""));
+            _Password = Utils.UnProtectString(e.GetPropertyString(Name + ".Password", ""));
+            _Server = Utils.UnProtectString(e.GetPropertyString(Name + ".Server", ""));
+            _Port = int.Parse(e.GetPropertyString(Name + ".Port", "21"));
+            _SSL = bool.Parse(e.GetPropertyString(Name + ".SSL", bool.FalseString));
+            _Passive = bool.Parse(e.GetPropertyString(Name + ".Passive", bool.TrueString));
+
+            FormLoginFTP dlg = new FormLoginFTP(_Server, _UserName, _Password, _Port, _Passive, _SSL);
+            var dr = dlg.ShowDialog();
+            if (dr == System.Windows.Forms.DialogResult.OK)
+            {
+                // Validate
+                _Server = dlg.Server;
+                if (_Server.Length < 2)
+                {
+                    return;
+                }
+
+                if (_Server.EndsWith("/"))
+                {
+                    _Server = _Server.Substring(0, _Server.Length - 1);
+                }
+
+                if (_Server.StartsWith("ftp://"))
+                {
+                    _Server = _Server.Substring(6, _Server.Length - 6);
+                }
+
+                _UserName = dlg.UserName;
+                _Password = dlg.Password;
+                _Port = dlg.Port;
+                _Passive = dlg.Passive;
+                _SSL = dlg.SSL;
+
+                _Account.SetProperty(Name + ".UserName", Utils.ProtectString(_UserName));
+                _Account.SetProperty(Name + ".Password", Utils.ProtectString(_Password));
+                _Account.SetProperty(Name + ".Server", Utils.ProtectString(_Server));
+                _Account.SetProperty(Name + ".SSL", _SSL.ToString());
+                _Account.SetProperty(Name + ".Passive", _Passive.ToString());
+                _Account.SetProperty(Name + ".Port", _Port.ToString());
+            }
+        }
+
+        public override Account AddAccount()
+        {
+            _Account = new Account();
+            _Account.Provider = Name;
+            if (DoLogin(_Account))
+            {
+                _Account.Name = _UserName + "@" + _Server;
+                return _Account;
+            }
+
+            return null;
+        }
+
+        bool TryLogin()
+        {
+            try
+            {
+                FtpClient fc = GetFtpClient();
+                fc.Connect();
+                _Account.SetProperty(Name + ".UserName", Utils.ProtectString(_UserName));
+                _Account.SetProperty(Name + ".Password", Utils.ProtectString(_Password));
+                _Account.SetProperty(Name + ".Server", Utils.ProtectString(_Server));
+                _Account.SetProperty(Name + ".SSL", _SSL.ToString());
+                _Account.SetProperty(Name + ".Passive", _Passive.ToString());
+                _Account.SetProperty(Name + ".Port", _Port.ToString());
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public override bool DoLogin(Account e)
+        {
+            _Account = e;
+            _UserName = Utils.UnProtectString(e.GetPropertyString(Name + ".UserName", ""));
+            _Password = Utils.UnProtectString(e.GetPropertyString(Name + ".Password", ""));
+            _Server = Utils.UnProtectString(e.GetPropertyString(Name + ".Server", ""));
+            _Port = int.Parse(e.GetPropertyString(Name + ".Port", "21"));
+            _SSL = bool.Parse(e.GetPropertyString(Name + ".SSL", bool.FalseString));
+            _Passive = bool.Parse(e.GetPropertyString(Name + ".Passive", bool.TrueString));
+
+            bool res = false;
+            // Atemp to login
+
+            if (_UserName.Length > 0 && _Password.Length > 0 && _Server.Length > 0)
+            {
+                res = TryLogin();
+            }
+
+            if (!res)
+            {
+                bool res2 = true;
+                Utils.RunOnUIThread(new System.Windows.Forms.MethodInvoker(delegate()
+                    {
+                        res2 = Login();
+                    }));
+
+                return res2;
+            }
+
+            return true;
+        }
+
+        private bool Login()
+        {
+            FormLoginFTP dlg = new FormLoginFTP(_Server, _UserName, _Password, _Port, _Passive, _SSL);
+            System.Windows.Forms.DialogResult dr = dlg.ShowDialog();
+            if (dr == System.Windows.Forms.DialogResult.OK)
+            {
+                // Validate
+                _Server = dlg.Server;
+                if (_Server.Length < 2)
+                {
+                    return false;
+                }
+
+                if (_Server.EndsWith("/"))
+                {
+                    _Server = _Server.Substring(0, _Server.Length - 1);
+                }
+
+                if (_Server.StartsWith("ftp://"))
+                {
+                    _Server = _Server.Substring(6, _Server.Length - 6);
+                }
+
+                _UserName = dlg.UserName;
+                _Password = dlg.Password;
+                _Port = dlg.Port;
+                _Passive = dlg.Passive;
+                _SSL = dlg.SSL;
+
+                return TryLogin();
+            }
+
+            return false;
+        }
+
+        public override bool Initialize()
+        {
+            try
+            {
+                // We can't trust assemblies signed with invalid keys so check them first
+                Assembly ca = Assembly.GetAssembly(typeof(CloudProviderFTP));
+                Assembly cloudclient = Assembly.GetCallingAssembly();
+                byte[] d = ca.GetName().GetPublicKeyToken();
+                byte[] e = cloudclient.GetName().GetPublicKeyToken();
+
+                if (e[0] != 0xd9 || e[1] != 0xf6 || e[2] != 0x30 || e[3] != 0x9d || e[4] != 0xb2 || e[5] != 0x54 || e[6] != 0x48 || e[7] != 0xa6) throw new InvalidProgramException();
+                if (d[0] != 0xfe || d[1] != 0xe2 || d[2] != 0x46 || d[3] != 0x93 || d[4] != 0x8b || d[5] != 0x9d || d[6] != 0xe1 || d[7] != 0x94) throw new InvalidProgramException();
+
+                // Validate strong name signature
+                bool wasVerified = false;
+                string filename = cloudclient.Location;
+                bool res = StrongNameSignatureVerificationEx(filename, true, ref wasVerified);
+
+                if (!res) throw new InvalidProgramException();
+
+                _Roots = new List<ICloudFolder>();
+                CloudFolderFTP f = new CloudFolderFTP("/", null, this);
+                if (f.Refresh())
+                {
+                    _Roots.Add(f);
+                    return true;
+                }
+
+                return false;
+            }
+            catch (System.InvalidProgramException e)
+            {
+                throw e;
+            }
+            catch
+            {
+                _Roots = null;
+                return false;
+            }
+        }
+
+        public override bool RefreshQuota()
+        {
+            return false;
+        }
+
+        public override bool SupportsFeature(CloudFeatures e)
+        {
+            switch (e)
+            {
+                case CloudFeatures.HavePath:
+                case CloudFeatures.SupportsThumbnails:
+                    return true;
+                case CloudFeatures.HaveQuota:
+                case CloudFeatures.HaveTrash:
+                case CloudFeatures.HaveUserId:
+                case CloudFeatures.SupportsRemote:
+                case CloudFeatures.SupportsWMA:
+                    return false;
+                default:
+                    break;
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Web.Script.Serialization;
+using System.Windows.Forms;
+using CloudClient.Export;
+
+namespace CloudGoogleDrive {
+    public class FormConfigGoogleDrive : Form {
+        private IContainer components;
+
+        private Button buttonOk;
+
+        private Button buttonCancel;
+
+        private CheckBox checkBoxShowOthersDrives;
+        public bool ShowOthersDrives { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FormConfigGoogleDrive(bool showOthersDrives)
+        {
+            InitializeComponent();
+            checkBoxShowOthersDrives.Checked = ShowOthersDrives;
+            buttonOk.Text = Utils.GetGlobalizationString(AppFeatures.LookupHelper.MMJ(5640));
+            buttonCancel.Text = Utils.GetGlobalizationString(AppFeatures.LookupHelper.MMJ(5648));
+            checkBoxShowOthersDrives.Text = Utils.GetGlobalizationString(AppFeatures.LookupHelper.MMJ(5664));
+            ShowOthersDrives = showOthersDrives;
+            checkBoxShowOthersDrives.Checked = ShowOthersDrives;
+            this.Text = AppFeatures.LookupHelper.MMJ(5700) + Utils.GetGlobalizationString(AppFeatures.LookupHelper.MMJ(5734));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void buttonOk_Click(object sender, EventArgs e)
+        {
+            // The setting is read back only on OK. Cancel keeps the value given to the
+            // constructor.
+            ShowOthersDrives = checkBoxShowOthersDrives.Checked;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void Dispose(bool disposing)
+        {
+            if(disposing && components != null) {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InitializeComponent()
+        {
+            buttonOk = new Button();
+            buttonCancel = new Button();
+            checkBoxShowOthersDrives = new CheckBox();
+            this.SuspendLayout();
+            buttonOk.Anchor = (AnchorStyles.Bottom | AnchorStyles.Right);
+            buttonOk.DialogResult = DialogResult.OK;
+            buttonOk.Location = new System.Drawing.Point(198, 64);
+            buttonOk.Name = AppFeatures.LookupHelper.MMJ(5758);
+            buttonOk.Size = new System.Drawing.Size(75, 23);
+            buttonOk.TabIndex = 13;
+            buttonOk.Text = AppFeatures.LookupHelper.MMJ(5640);
+            buttonOk.UseVisualStyleBackColor = true;
+            buttonOk.Click += new EventHandler(buttonOk_Click);
+            buttonCancel.Anchor = (AnchorStyles.Bottom | AnchorStyles.Right);
+            buttonCancel.DialogResult = DialogResult.Cancel;
+            buttonCancel.Location = new System.Drawing.Point(279, 64);
+            buttonCancel.Name = AppFeatures.LookupHelper.MMJ(5778);
+            buttonCancel.Size = new System.Drawing.Size(75, 23);
+            buttonCancel.TabIndex = 12;
+            buttonCancel.Text = AppFeatures.LookupHelper.MMJ(5806);
+            buttonCancel.UseVisualStyleBackColor = true;
+            checkBoxShowOthersDrives.AutoSize = true;
+            checkBoxShowOthersDrives.Location = new System.Drawing.Point(12, 12);
+            checkBoxShowOthersDrives.Name = AppFeatures.LookupHelper.MMJ(5822);
+            checkBoxShowOthersDrives.Size = new System.Drawing.Size(225, 17);
+            checkBoxShowOthersDrives.TabIndex = 14;
+            checkBoxShowOthersDrives.Text = AppFeatures.LookupHelper.MMJ(5844);
+            checkBoxShowOthersDrives.UseVisualStyleBackColor = true;
+            this.AcceptButton = buttonOk;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.CancelButton = buttonCancel;
+            this.ClientSize = new System.Drawing.Size(366, 99);
+            this.Controls.Add(checkBoxShowOthersDrives);
+            this.Controls.Add(buttonOk);
+            this.Controls.Add(buttonCancel);
+            this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = AppFeatures.LookupHelper.MMJ(5928);
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.StartPosition = FormStartPosition.CenterParent;
+            this.Text = AppFeatures.LookupHelper.MMJ(5974);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}
+
+namespace CloudClientGoogleDrive {
+    public class FormLoginGoogleDrive : Form {
+        public Dictionary<string, string> Tokens;
+        private IContainer components;
+        private WebBrowser webBrowser;
+
+        [DllImport("wininet.dll", EntryPoint = "InternetSetOption", SetLastError = true)]
+        private static extern bool InternetSetOption(IntPtr hInternet, int option, IntPtr buffer, int bufferLength);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FormLoginGoogleDrive()
+        {
+            InitializeComponent();
+            // The login page starts loading when the form is built, so showing the form is enough
+            // to begin sign-in.
+            StartLogin();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public unsafe void StartLogin()
+        {
+            InternetSetOption(IntPtr.Zero, 42, IntPtr.Zero, 0);
+            int option = 3;
+            int* optionPointer = &option;
+            // The option value is passed by pointer with its 4-byte size, so the int must stay on
+            // this stack frame until the call returns.
+            InternetSetOption(IntPtr.Zero, 81, new IntPtr((void*)optionPointer), 4);
+            // Browser options are set before navigating so they apply to the login request.
+            webBrowser.Navigate(new Uri(AppFeatures.LookupHelper.MMJ(6030) + CloudProviderGoogleDrive.clientId + AppFeatures.LookupHelper.MMJ(6138) + CloudProviderGoogleDrive.encodedScope + AppFeatures.LookupHelper.MMJ(6156)));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void webBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+        {
+            string title = webBrowser.Document.Title;
+            // The provider's completion page puts the authorization code in the document title, so
+            // the title is checked after each page load.
+            if(title.Contains(AppFeatures.LookupHelper.MMJ(6276))) {
+                string code = title.Replace(AppFeatures.LookupHelper.MMJ(6276), AppFeatures.LookupHelper.MMJ(2853));
+                WebClient client = new WebClient();
+                try {
+                    client.Headers[HttpRequestHeader.ContentType] = AppFeatures.LookupHelper.MMJ(3464);
+                    client.Encoding = Encoding.UTF8;
+                    string response = client.UploadString(AppFeatures.LookupHelper.MMJ(3534), AppFeatures.LookupHelper.MMJ(6306) + code + AppFeatures.LookupHelper.MMJ(6320) + CloudProviderGoogleDrive.clientId + AppFeatures.LookupHelper.MMJ(3646) + CloudProviderGoogleDrive.clientSecret + AppFeatures.LookupHelper.MMJ(6346));
+                    Tokens = new Dictionary<string, string>();
+                    // The limit is raised so a long token response is not rejected by the
+                    // serializer's default size check.
+                    var serializer = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue };
+                    Dictionary<string, object> values = serializer.Deserialize<Dictionary<string, object>>(response);
+                    foreach(string key in values.Keys) {
+                        Tokens.Add(key, values[key].ToString());
+                    }
+                } catch {
+                }
+                this.Close();
+                return;
+            }
+            // This title closes the window without tokens, leaving Tokens null.
+            if(title.Contains(AppFeatures.LookupHelper.MMJ(6488))) {
+                this.Close();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void Dispose(bool disposing)
+        {
+            if(disposing && components != null) {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormLoginGoogleDrive));
+            webBrowser = new WebBrowser();
+            this.SuspendLayout();
+            webBrowser.Dock = DockStyle.Fill;
+            webBrowser.Location = new System.Drawing.Point(0, 0);
+            webBrowser.MinimumSize = new System.Drawing.Size(20, 20);
+            webBrowser.Name = AppFeatures.LookupHelper.MMJ(6502);
+            webBrowser.Size = new System.Drawing.Size(416, 634);
+            webBrowser.TabIndex = 1;
+            webBrowser.DocumentCompleted += webBrowser_DocumentCompleted;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(416, 634);
+            this.Controls.Add(webBrowser);
+            this.Icon = (System.Drawing.Icon)resources.GetObject(AppFeatures.LookupHelper.MMJ(6528));
+            this.Name = AppFeatures.LookupHelper.MMJ(6552);
+            this.StartPosition = FormStartPosition.CenterParent;
+            this.Text = AppFeatures.LookupHelper.MMJ(6596);
+            this.ResumeLayout(false);
+        }
+    }
+}

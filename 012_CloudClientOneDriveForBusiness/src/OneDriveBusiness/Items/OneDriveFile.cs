@@ -1,0 +1,457 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudClientOneDriveForBusiness;
+using DownloadHandlers;
+using RH;
+
+namespace OneDriveBusiness.Items {
+    internal class OneDriveFile : ICloudFile {
+        byte[] thumbnailData;
+        string webUrl;
+        string thumbnailUrl;
+        string driveId;
+        string resourcePath;
+
+
+        public string GetWebUrl() {
+            return webUrl;
+        }
+
+        private void SetWebUrl(string d) {
+            webUrl = d;
+        }
+
+        public string GetThumbnailUrl() {
+            return thumbnailUrl;
+        }
+
+        private void SetThumbnailUrl(string d) {
+            thumbnailUrl = d;
+        }
+
+        public string GetDriveId() {
+            return driveId;
+        }
+
+        private void SetDriveId(string d) {
+            driveId = d;
+        }
+
+
+        public OneDriveFile(Dictionary<string, object> properties, ICloudFolder d) {
+            // The provider is taken from the parent folder.
+            _Parent = d;
+            CloudProvider = d.CloudProvider;
+            LoadProperties(properties);
+        }
+
+        public OneDriveFile(Dictionary<string, object> properties, CloudProviderOneDriveForBusiness d) {
+            _Parent = null;
+            CloudProvider = d;
+            LoadProperties(properties);
+        }
+
+        public override void CopyFrom(ICloudItem d) {
+            base.CopyFrom(d);
+            // Assumes d is a OneDriveFile; any other item causes a NullReferenceException.
+            resourcePath = (d as OneDriveFile).GetResourcePath();
+            SetWebUrl((d as OneDriveFile).GetWebUrl());
+            SetThumbnailUrl((d as OneDriveFile).GetThumbnailUrl());
+            SetDriveId((d as OneDriveFile).GetDriveId());
+        }
+
+        internal string GetResourcePath() {
+            // resourcePath is null until LoadProperties runs, so the Id-based form is used as a
+            // fallback.
+            return resourcePath ?? "Id|" + Id;
+        }
+
+        /// <summary>
+        /// Builds the form used to address this item in requests. With drive id "D" and Id "7" it
+        /// gives "path:D/7"; without a drive id it gives "Id|7".
+        /// </summary>
+        private string BuildResourcePath(Dictionary<string, object> properties) {
+            if (properties.ContainsKey("ListItemAllFields")) {
+                Dictionary<string, object> props;
+                if (properties.ContainsKey("ParentReference")) {
+                    props = properties["ParentReference"] as Dictionary<string, object>;
+                } else
+                    return "Id|" + Id;
+
+                // The drive id is read again from ParentReference, which replaces any value set
+                // earlier in LoadProperties.
+                SetDriveId(props["path"] as string);
+
+                return "path:" + GetDriveId() + "/" + Id;
+            }
+
+            if (!string.IsNullOrEmpty(GetDriveId()))
+                return "path:" + GetDriveId() + "/" + Id;
+
+            return "Id|" + Id;
+        }
+
+        public override string FullPath {
+            get {
+                if (_Parent == null && Parent_Id != null)
+                    _Parent = new OneDriveFolder(Parent_Id, (CloudProviderOneDriveForBusiness)CloudProvider, GetDriveId());
+
+                if (_Parent != null)
+                    return _Parent.FullPath + @"/" + Name;
+
+                return Name;
+            }
+        }
+
+        public override Dictionary<string, object> GetDetails() {
+            return (CloudProvider as CloudProviderOneDriveForBusiness).cl(GetResourcePath() + @"/", "");
+        }
+
+        private void LoadProperties(Dictionary<string, object> d) {
+            Name = (string)d["name"];
+            Id = (string)d["id"];
+            if (d.ContainsKey("ParentReference")) {
+                var props = (Dictionary<string, object>)d["ParentReference"];
+                Parent_Id = props["id"] as string;
+                if (props.ContainsKey("path")) {
+                    SetDriveId(props["path"] as string);
+                }
+            }
+
+            // Without a fileSystemInfo object, the dates are read from the top-level properties.
+            Dictionary<string, object> fileSystemInfo = d;
+            if (d.ContainsKey("fileSystemInfo")) {
+                fileSystemInfo = (Dictionary<string, object>)d["fileSystemInfo"];
+            }
+            DateTime dt;
+            // RoundtripKind keeps the kind given by the string's zone marker. If parsing fails, dt
+            // stays default(DateTime), so the time becomes DateTime.MinValue.
+            DateTime.TryParse((string)fileSystemInfo["createdDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dt);
+            CreatedTime = dt;
+            DateTime.TryParse((string)fileSystemInfo["lastModifiedDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dt);
+            UpdatedTime = dt;
+            // "name", "id" and "size" are required; a missing key throws KeyNotFoundException.
+            Size = long.Parse(d["size"].ToString());
+
+
+            if (d.ContainsKey("webUrl")) {
+                SetWebUrl(d["webUrl"] as string);
+            }
+            SetThumbnailUrl(ExtractThumbnailUrl(d));
+            // Runs last, after the drive id has been taken from ParentReference.
+            resourcePath = BuildResourcePath(d);
+        }
+
+        /// <summary>
+        /// Files built with the provider-only constructor have no _Parent until FullPath creates
+        /// one from Parent_Id. Until then, this method, Delete, Move and Copy return false without
+        /// calling the service.
+        /// </summary>
+        public override CloudResult Rename(string d) {
+            if (_Parent == null)
+                return false;
+
+            try {
+                // The new name is wrapped in quotes to form a JSON string value.
+                d = @"""" + d + @"""";
+
+                string j = "{\"name\": " + d + @"}";
+                string k = GetResourcePath();
+                var r = (CloudProvider as CloudProviderOneDriveForBusiness).dz(k, j, "PATCH");
+                // Reloading from the response keeps Name and resourcePath in step with the
+                // service.
+                LoadProperties(r);
+                return true;
+            }
+            catch (Exception ex) {
+                return new CloudResultError(ex.Message);
+            }
+        }
+
+        public override bool Touch(DateTime d, DateTime d1) {
+            try {
+                // The format has no fraction or zone marker, so sub-second precision and
+                // DateTime.Kind are not sent.
+                string s = "{\"fileSystemInfo\" : {\"CreatedDateTime\": \"" + d.ToString("yyyy-MM-ddTHH:mm:ss") + "\", \"LastModifiedDateTime\": \"" + d1.ToString("yyyy-MM-ddTHH:mm:ss") + "\"}}";
+                var d3 =  (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath(), s, "PATCH");
+                LoadProperties(d3);
+            }
+            catch (WebException e) {
+                if (e.Response == null)
+                    return false;
+
+                using (Stream stream = e.Response.GetResponseStream())
+                using (StreamReader sr = new StreamReader(stream)) {
+                    string r = sr.ReadToEnd();
+                    return false;
+                }
+            }
+            catch {
+                return false;
+            }
+
+            return true;
+        }
+
+        public override CloudResult Delete() {
+            if (_Parent == null)
+                return false;
+
+            try {
+                (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath(), "", "DELETE");
+                // The parent's local list is changed only after the service call succeeds.
+                if (_Parent != null)
+                    if (_Parent.Files != null)
+                        _Parent.Files.Remove(this);
+
+                return true;
+            }
+            catch (Exception ex) {
+                return new CloudResultError(ex.Message);
+            }
+        }
+
+        public override CloudResult Move(ICloudFolder d) {
+            if (_Parent == null)
+                return false;
+
+            if (d == Parent)
+                return false;
+
+            try {
+                string s;
+
+                // A target folder with no drive id is addressed by id; otherwise it is addressed
+                // by "driveId/Id" path. A target that is not a OneDriveFolder ends in the catch
+                // and gives an error result.
+                if (string.IsNullOrEmpty((d as OneDriveFolder).GetDriveId()))
+                    s = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)d).Id + "\"}}";
+                else
+                    s = "{\"parentReference\":{\"path\":\"" + (d as OneDriveFolder).GetDriveId() + "/" + ((ICloudItem)d).Id + "\"}}";
+
+                var r = (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath(), s, "PATCH");
+                LoadProperties(r);
+                // Local lists are moved only after the PATCH succeeds, so a failed move leaves
+                // them as they were.
+                if (_Parent != null)
+                    if (_Parent.Files != null)
+                        _Parent.Files.Remove(this);
+
+
+                _Parent = d;
+                if (d.Files != null)
+                    d.Files.Add(this);
+
+                return true;
+            }
+            catch (Exception ex) {
+                return new CloudResultError(ex.Message);
+            }
+        }
+
+        public override CloudResult Copy(ICloudFolder d) {
+            if (_Parent == null)
+                return false;
+
+            if (d == Parent)
+                return false;
+
+            try {
+                string s;
+
+                if (string.IsNullOrEmpty((d as OneDriveFolder).GetDriveId()))
+                    s = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)d).Id + "\"}}";
+                else
+                    s = "{\"parentReference\":{\"path\":\"" + (d as OneDriveFolder).GetDriveId() + "/" + ((ICloudItem)d).Id + "\"}}";
+
+                using (WebClient w = new WebClient()) {
+                    w.Encoding = Encoding.UTF8;
+
+                    w.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).iDj());
+                    w.Headers.Add(HttpRequestHeader.ContentType, "application/json");
+                    w.UploadString((CloudProvider as CloudProviderOneDriveForBusiness).xDq + GetResourcePath() + "/copy", "POST", s);
+                    string s3 = w.ResponseHeaders["Location"];
+                    try {
+                        // The Location response header is polled every 2 seconds, at most 1200
+                        // times, so the wait is capped at about 40 minutes. Errors while polling
+                        // are swallowed, and the target folder is refreshed either way.
+                        int timeout = 1200;
+                        using (WebClient w2 = new WebClient()) {
+                            string res;
+                            do {
+                                System.Threading.Thread.Sleep(2000);
+                                res = w2.DownloadString(s3);
+                                timeout--;
+                            } while (!res.Contains("\"percentageComplete\":100") && timeout > 0);
+                            // Pause after completion before refreshing the target folder.
+                            System.Threading.Thread.Sleep(1500);
+                        }
+                    }
+                    catch {
+                    }
+                }
+
+                d.Refresh();
+                return true;
+            }
+            catch (WebException ex) {
+                return new CloudResultError(CloudProviderOneDriveForBusiness.GW(ex).Message);
+            }
+            catch (Exception ex) {
+                return new CloudResultError(ex.Message);
+            }
+        }
+
+        public override IDownloader CreateDownloader(ref string d) {
+            return new SharePointDownloader(this, null);
+        }
+
+        private Dictionary<string, object> FetchThumbnails() {
+            return (CloudProvider as CloudProviderOneDriveForBusiness).cl(GetResourcePath() + "/thumbnails", "");
+        }
+
+        private string ExtractThumbnailUrl(Dictionary<string, object> properties) {
+            // Only the first thumbnail set is used, taking large, then small, then medium. A
+            // malformed structure gives null.
+            if (properties.ContainsKey("thumbnails")) {
+                try {
+                    var thumbnails = CloudProviderOneDriveForBusiness.si(properties["thumbnails"]);
+                    string url = "";
+                    if (thumbnails.Count > 0) {
+                        var s3 = (Dictionary<string, object>)thumbnails[0];
+                        if (s3.ContainsKey("large"))
+                            url = (string)(s3["large"] as Dictionary<string, object>)["url"];
+                        else if (s3.ContainsKey("small"))
+                            url = (string)(s3["small"] as Dictionary<string, object>)["url"];
+                        else if (s3.ContainsKey("medium"))
+                            url = (string)(s3["medium"] as Dictionary<string, object>)["url"];
+                        else
+                            return null;
+                    }
+                    else
+                        return null;
+
+                    return url;
+                }
+                catch {
+                    return null;
+                }
+            }
+
+            return null;
+        }
+
+        public override byte[] GetThumbnail() {
+            // Only a successful download is cached. A failure returns null and is tried again on
+            // the next call.
+            if (thumbnailData != null) return thumbnailData;
+
+            try {
+                if (string.IsNullOrEmpty(GetThumbnailUrl())) {
+                    Dictionary<string, object> r1 = FetchThumbnails();
+                    // The fetched "value" array is wrapped under a "thumbnails" key so
+                    // ExtractThumbnailUrl can read it the same way as item properties.
+                    Dictionary<string, object> d3 = new Dictionary<string, object>();
+                    d3.Add("thumbnails", r1["value"]);
+                    SetThumbnailUrl( ExtractThumbnailUrl(d3));
+                }
+
+                if (!string.IsNullOrEmpty(GetThumbnailUrl())) {
+                    using (WebClient w = new WebClient()) {
+                        w.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).iDj());
+                        thumbnailData = w.DownloadData(GetThumbnailUrl());
+
+                        return thumbnailData;
+                    }
+                }
+            }
+            catch {
+            }
+
+            return null;
+        }
+
+        public override void OpenInWebBrowser() {
+            try {
+                Process.Start(GetWebUrl());
+            }
+            catch {
+            }
+        }
+
+        public override string GetDownloadUrl() {
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((CloudProvider as CloudProviderOneDriveForBusiness).xDq + GetResourcePath() + "/content");
+            httpWebRequest.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).iDj());
+            // Redirects are not followed, so the Location header of the redirect can be read as
+            // the download URL. Failures here are not caught and reach the caller.
+            httpWebRequest.AllowAutoRedirect = false;
+            HttpWebResponse webResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+            string s3 = webResponse.Headers["Location"];
+            webResponse.Close();
+            return s3;
+        }
+
+        public override string GetShareLink() {
+            try {
+                // Asks for an anonymous view link. Any failure returns an empty string, not null.
+                string s = "{\"type\":\"view\",\"scope\":\"anonymous\"}";
+                return ((CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath() + "/createLink", s, "POST")["link"] as Dictionary<string, object>)["webUrl"] as string;
+            }
+            catch {
+                return "";
+            }
+        }
+
+        public override CloudResult GetVersions() {
+            List<FileVersion> list = new List<FileVersion>();
+            try {
+                var r = (CloudProvider as CloudProviderOneDriveForBusiness).cl(GetResourcePath() + "/versions", "");
+                // A response without "value" gives an OK result with an empty list.
+                if (r.ContainsKey("value")) {
+                    var versions = CloudProviderOneDriveForBusiness.si(r["value"]);
+                    foreach (Dictionary<string, object> item in versions) {
+                        // Each version is built on its own, so one bad entry is skipped without
+                        // dropping the rest.
+                        try {
+                            FileVersionItem version = new FileVersionItem(item, this);
+                            list.Add(version);
+                        } catch {
+                        }
+                    }
+                }
+
+                return new CloudResultOk() { ResultObject = list };
+            }
+            catch (Exception ex) {
+                return new CloudResultError(ex.Message);
+            }
+        }
+
+        public override IDownloader GetVersionDownloader(FileVersion d) {
+            return new SharePointDownloader(this, d.Id);
+        }
+
+        public override List<PropertiesPage> GetPropertiesPages() {
+            var r = new List<PropertiesPage>();
+            var r1 = new VersionsPropertiesPage(Utils.GetGlobalizationString("Versions"), this, false);
+            r.Add(r1);
+            return r;
+        }
+
+        public override CloudResult RestoreVersion(FileVersion d) {
+            try {
+                (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath() + "/versions/" + d.Id + "/restoreVersion", "", "POST");
+                return new CloudResultOk();
+            }
+            catch (Exception ex) {
+                return new CloudResultError(ex.Message);
+            }
+        }
+    }
+}
