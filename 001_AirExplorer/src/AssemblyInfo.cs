@@ -31,3 +31,7 @@ using System.Runtime.InteropServices;
 //
 [assembly: AssemblyVersion("5.4.3.0")]
 [assembly: AssemblyFileVersion("5.4.3.0")]
+
+// The tests call the program's own classes (the plug-in loader, the account store) as the program does.
+[assembly: InternalsVisibleTo("Model.Tests")]
+[assembly: InternalsVisibleTo("FtpSftp.Tests")]

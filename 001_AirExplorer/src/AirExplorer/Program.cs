@@ -4,6 +4,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using AppConfiguration;
+using ApplicationLauncher;
 
 namespace AirExplorer
 {
@@ -34,7 +36,8 @@ namespace AirExplorer
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            Settings.Default.Load();
+            AppSettings.GetInstance().configStore.Load();
+            CloudClient.Export.ServiceRedirect.Apply(AppSettings.GetInstance().configStore.GetString("ServiceRedirects", ""));
             // The mutex name is also the window property name checked in EnumWindowCallback, so
             // both strings must stay identical.
             Program.singleInstanceMutex = new Mutex(true, "airexplorer-BCB6EDAA-1696-4801-80A1-67E0A04A69C5");
@@ -124,8 +127,8 @@ namespace AirExplorer
                 if (DateTime.Now - Program.lastErrorReportTime > new TimeSpan(1, 0, 0))
                 {
                     Program.lastErrorReportTime = DateTime.Now;
-                    Forms.ErrorReportForm t_report = new Forms.ErrorReportForm();
-                    t_report.SetErrorInfo(exceptionType, stackTrace, innerException, message);
+                    BugReporting.BugReportForm t_report = new BugReporting.BugReportForm();
+                    t_report.ShowError(exceptionType, stackTrace, innerException, message);
                     t_report.ShowDialog();
                     t_report.Dispose();
                 }
@@ -159,7 +162,7 @@ namespace AirExplorer
             try
             {
                 EventLog log = new EventLog();
-                log.Source = Utils.GetApplicationName();
+                log.Source = AppInfo.GetProductName();
                 log.WriteEntry(excInfo, EventLogEntryType.Warning);
             }
             catch

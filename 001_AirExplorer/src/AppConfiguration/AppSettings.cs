@@ -16,7 +16,7 @@ namespace AppConfiguration
 		/// <summary>
 		/// Settings manager
 		/// </summary>
-		public ConfigStoreLibrary.ConfigStore configStore;
+		public AirExplorer.XmlSettings configStore;
 		public bool IsLoaded, IsDirty, IsBusy, IsPaused;
 
 		/// <summary>
@@ -34,15 +34,15 @@ namespace AppConfiguration
 			this.IsPaused = false;
 
 			// The settings file name is the lower-cased product name plus ".xml".
-			this.configStore = new ConfigStoreLibrary.ConfigStore("", ComboItemConverter.GetProductName().ToLower() + ".xml");
-			this.configStore.SettingRequested += this.OnSettingRequested;
-			this.configStore.SettingChanged += this.OnSettingChanged;
+			this.configStore = new AirExplorer.XmlSettings("", AppInfo.GetProductName().ToLower() + ".xml");
+			this.configStore.ValueRequested += this.OnSettingRequested;
+			this.configStore.ValueChanged += this.OnSettingChanged;
 		}
 
 		/// <summary>
 		/// Setting manager setting changed handler
 		/// </summary>
-		void OnSettingChanged(object sender, SettingChangedArgs e)
+		void OnSettingChanged(object sender, AirExplorer.XmlSettings.ValueChangedEventArgs e)
 		{
 			// Each speed-limit change reconfigures its throttle with both the enable flag and the
 			// limit, reading whichever one did not change from the store.
@@ -53,7 +53,7 @@ namespace AppConfiguration
 				// Any change to proxy authentication or credentials reapplies the proxy at once.
 				case "ProxyUser":
 				case "ProxyPass":
-					ComboItemConverter.UpdateProxy();
+					AppInfo.UpdateProxy();
 					break;
 				case "EnableDownloadSpeedLimit":
 					// Update token bucket
@@ -79,7 +79,7 @@ namespace AppConfiguration
 		/// <summary>
 		/// Setting value was read handler 
 		/// </summary>
-		void OnSettingRequested(object sender, SettingRequestArgs e)
+		void OnSettingRequested(object sender, AirExplorer.XmlSettings.ValueRequestedEventArgs e)
 		{
 			// Supplies the default for a key the store has no value for; keys not listed here are
 			// left unset.
@@ -164,6 +164,14 @@ namespace AppConfiguration
 			}
 		}
 		
+		/// <summary>
+		/// The download speed limit in bytes per second; 0 when it is off.
+		/// </summary>
+		public long GetBandwidthLimit()
+		{
+			return this.configStore.GetBool("EnableDownloadSpeedLimit", false) ? this.configStore.GetInt("DownloadSpeedLimit", 0) * 1024L : 0L;
+		}
+
 		/// <summary>
 		/// Runs before first use of the class, so the singleton exists before any caller asks for
 		/// it.

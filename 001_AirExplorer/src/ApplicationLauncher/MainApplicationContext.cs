@@ -6,6 +6,10 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.IO;
 using AppConfiguration;
+using AirExplorer.Core;
+using CloudClient;
+using jvTgeOIspFOJ3YdwsGB;
+using Localization2;
 
 namespace ApplicationLauncher
 {
@@ -74,7 +78,7 @@ namespace ApplicationLauncher
 			}
 			catch
 			{
-				MessageBox.Show("Language files not found, please reinstall the application to fix the problem", ComboItemConverter.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show("Language files not found, please reinstall the application to fix the problem", AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				// Exit is only requested here; construction continues and the main form is still
 				// created.
 				Application.Exit();
@@ -83,9 +87,9 @@ namespace ApplicationLauncher
 			this.forms = new List<MainForm>();
 
 			// Check passowrd
-			if (AppSettings.GetInstance().configStore.ReadBool("EnablePassword", false) && AppSettings.GetInstance().configStore.ReadString("StartupPassword", "").Length > 0)
+			if (AppSettings.GetInstance().configStore.GetBool("EnablePassword", false) && AppSettings.GetInstance().configStore.GetString("StartupPassword", "").Length > 0)
 			{
-				if (new PasswordForm().ShowDialog() == DialogResult.Cancel)
+				if (new Renci.Schemes.InitializerSingleton().ShowDialog() == DialogResult.Cancel)
 				{
 					// Leaves before any form exists or transfers start.
 					Application.ExitThread();
@@ -100,7 +104,7 @@ namespace ApplicationLauncher
 			f.FormClosed += new FormClosedEventHandler(OnFormClosed);
 			f.Show();
 
-			TransferManager.GetInstance().Start();
+			Kernel.Instance.Start();
 		}
 		
 		/// <summary>
@@ -115,9 +119,9 @@ namespace ApplicationLauncher
 				bool keepPending = false;
 
 				// If there are pending transfers, show prompt!
-				if (TransferManager.GetInstance().Tasks.GetAll().Any(t => (t.State != TaskState.Completed && t.State != TaskState.Failed)))
+				if (Kernel.Instance.Tasks.GetList().Any(t => (t.State != TaskState.Completed && t.State != TaskState.Error)))
 				{
-					using (ExitConfirmForm w = new ExitConfirmForm())
+					using (Renci.Common.SingletonRequest w = new Renci.Common.SingletonRequest())
 					{
 						if (w.ShowDialog() == DialogResult.No)
 						{
@@ -126,17 +130,17 @@ namespace ApplicationLauncher
 							return;
 						}
 
-						keepPending = w.GetKeepPending();
+						keepPending = w.UpdateSpecification();
 					}
 				}
 
 				MainForm form = ((MainForm)sender);
-				form.SaveState();
+				form.SaveAndDisconnect();
 
 				// Transfers stop after the window state is saved and before the update offer.
-				TransferManager.GetInstance().Shutdown(keepPending);
+				Kernel.Instance.Stop(keepPending);
 
-				string newVersion = form.GetNewVersion();
+				string newVersion = form.NewVersionUrl;
 				if (string.IsNullOrEmpty(newVersion) == false)
 				{
 					bool upgrade = false;
@@ -144,7 +148,7 @@ namespace ApplicationLauncher
 					{
 						// Registered users with no update flag file upgrade without a prompt;
 						// everyone else is asked.
-						upgrade = LicenseManager.IsRegistered() && File.Exists(AppSettings.GetInstance().configStore.GetUpdateFlagPath()) == false ? true : MessageBox.Show(form, Localizer.GetInstance().GetString( "NEWVERSION" ) + ", " + Localizer.GetInstance().GetString( "UPGRADENOW" ), ComboItemConverter.GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+						upgrade = LicenseChecker.IsLicensed() && File.Exists(AppSettings.GetInstance().configStore.GetUpdateFlagPath()) == false ? true : MessageBox.Show(form, Localizer.GetInstance().Translate( "NEWVERSION" ) + ", " + Localizer.GetInstance().Translate( "UPGRADENOW" ), AppInfo.GetProductName(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
 					}
 					catch
 					{
@@ -162,7 +166,7 @@ namespace ApplicationLauncher
 				ExitThread();
 			} else
 			{
-				((MainForm)sender).SaveState();
+				((MainForm)sender).SaveAndDisconnect();
 			}
 		}
 
@@ -200,9 +204,9 @@ namespace ApplicationLauncher
 			bool f;
 			DateTime t;
 			// Without a valid license, the registration form is shown and the command is not run.
-			if (LicenseManager.CheckLicense(out f, out t) == false)
+			if (LicenseChecker.CheckLicense(out f, out t) == false)
 			{
-				RegistrationForm f1 = new RegistrationForm();
+				RegistrationDialog f1 = new RegistrationDialog();
 				f1.ShowDialog();
 				return;
 			}
@@ -221,7 +225,7 @@ namespace ApplicationLauncher
 
 				if (si == null)
 				{
-					MessageBox.Show("Synchronization " + s + " not found", ComboItemConverter.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					MessageBox.Show("Synchronization " + s + " not found", AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					return;
 				}
 

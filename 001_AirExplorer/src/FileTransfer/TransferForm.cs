@@ -1,6 +1,5 @@
 namespace FileTransfer
 {
-    using JBKSL5pemJuVlEFV1b9;
     using CloudClient.Properties;
     using KRBTabControl;
     using System;

@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
-using Common.Utilities;
+
 
 /// <summary>
 /// Loaded once per process; the constructor reads the culture and scans the Language folder a
@@ -55,7 +55,7 @@ internal class Localizer
 		entries = new SortedList();
 		languageFiles = new SortedList();
 		languageFolder = Path.Combine(Application.StartupPath, "Language");
-		filePrefix = CommonUtilities.AppFolderName().ToLower() + "_";
+		filePrefix = StringUtils.SizeFormatter.ProgramNameShort.ToLower() + "_";
 		fileExtension = "xml";
 		systemCulture = CultureInfo.CurrentCulture.Name;
 		// Localization is on only when an en-US file exists, because every missing key and unknown
@@ -217,7 +217,7 @@ internal class Localizer
 		return result;
 	}
 
-	public string TranslateFormat(string word, object[] p)
+	public string TranslateFormat(string word, params object[] p)
 	{
 		return string.Format(Translate(word), p);
 	}

@@ -11,12 +11,18 @@ using CloudClient;
 using CloudClient.Model;
 using CloudClient.Export;
 using System.Globalization;
+using AirExplorer;
+using AirExplorer.Core;
+using AppConfiguration;
+using ApplicationLauncher;
+using FileTransfer;
+using Localization2;
 
 namespace jvTgeOIspFOJ3YdwsGB
 {
-	internal class FormMain : Form
+	internal class MainForm : Form
 	{
-        private ExplorerPanel explorerPanel;
+        private TransferForm explorerPanel;
         private SearchPanel searchPanel;
         private FormSchedule schedulePanel;
         private WebClient versionClient = null;
@@ -73,7 +79,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             private set { newVersionUrl = value; }
         }
 
-        public FormMain(bool checkForUpdates)
+        public MainForm(bool checkForUpdates)
         {
             this.checkForUpdates = checkForUpdates;
             InitializeComponent();
@@ -81,7 +87,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             toolStripContainer1.TopToolStripPanel.BackColor = Color.White;
             ToolStripManager.Renderer = new Win10ToolStripRenderer();
 
-            FileHelper.Initialize();
+            AppInfo.Initialize();
 
             // Drag & Drop
             toolStripButtonExplore.AllowDrop = true;
@@ -90,10 +96,10 @@ namespace jvTgeOIspFOJ3YdwsGB
 
             p2pPatch();
 
-            Text = FileHelper.GetProductName() + " v" + FileHelper.GetVersion();
+            Text = AppInfo.GetProductName() + " v" + AppInfo.GetVersion();
 
             
-            FileHelper.InitializeFolders();
+            AppInfo.InitializeFolders();
 
             // Icons toolstrip
             ImageLoader.PrepareToolStrip(toolStrip1);
@@ -142,37 +148,37 @@ namespace jvTgeOIspFOJ3YdwsGB
         /// </summary>
         private void p2pPatch()
         {
-            toolStripButtonExplore.Text = Translator.Instance().Translate("EXPLORE");
-            toolStripButtonAccounts.Text = Translator.Instance().Translate("ACCOUNTS");
-            toolStripButtonOptions.Text = Translator.Instance().Translate("OPTIONS");
-            toolStripButtonSearch.Text = Translator.Instance().Translate("SEARCH");
-            toolStripDropDownButtonHelp.Text = Translator.Instance().Translate("HELP");
-            toolStripDropDownButtonView.Text = Translator.Instance().Translate("VIEW");
-            toolStripDropDownButtonSyncMenu.Text = Translator.Instance().Translate("SYNCHRONIZE");
-            commandLineToolStripMenuItem.Text = Translator.Instance().Translate("COMMANDLINE");
+            toolStripButtonExplore.Text = Localizer.GetInstance().Translate("EXPLORE");
+            toolStripButtonAccounts.Text = Localizer.GetInstance().Translate("ACCOUNTS");
+            toolStripButtonOptions.Text = Localizer.GetInstance().Translate("OPTIONS");
+            toolStripButtonSearch.Text = Localizer.GetInstance().Translate("SEARCH");
+            toolStripDropDownButtonHelp.Text = Localizer.GetInstance().Translate("HELP");
+            toolStripDropDownButtonView.Text = Localizer.GetInstance().Translate("VIEW");
+            toolStripDropDownButtonSyncMenu.Text = Localizer.GetInstance().Translate("SYNCHRONIZE");
+            commandLineToolStripMenuItem.Text = Localizer.GetInstance().Translate("COMMANDLINE");
 
-            onePanelToolStripMenuItem.Text = Translator.Instance().Translate("ONEPANEL");
-            twoPanelsToolStripMenuItem.Text = Translator.Instance().Translate("TWOPANELS");
-            newWindowToolStripMenuItem.Text = Translator.Instance().Translate("NEWWINDOW");
+            onePanelToolStripMenuItem.Text = Localizer.GetInstance().Translate("ONEPANEL");
+            twoPanelsToolStripMenuItem.Text = Localizer.GetInstance().Translate("TWOPANELS");
+            newWindowToolStripMenuItem.Text = Localizer.GetInstance().Translate("NEWWINDOW");
 
-            sendUsBugsAndRequestsToolStripMenuItem.Text = Translator.Instance().Translate("SENDERROR");
-            aboutToolStripMenuItem.Text = Translator.Instance().Translate("ABOUT") + "...";
-            helpWebToolStripMenuItem.Text = Translator.Instance().Translate("HELP");
-            checkUpdatesToolStripMenuItem.Text = Translator.Instance().Translate("CHECKVERSION");
-            followUsInTwitterToolStripMenuItem.Text = Translator.Instance().Translate("TWITTERFOLLOW");
-            facebookPageToolStripMenuItem.Text = Translator.Instance().Translate("FACEBOOKPAGE");
+            sendUsBugsAndRequestsToolStripMenuItem.Text = Localizer.GetInstance().Translate("SENDERROR");
+            aboutToolStripMenuItem.Text = Localizer.GetInstance().Translate("ABOUT") + "...";
+            helpWebToolStripMenuItem.Text = Localizer.GetInstance().Translate("HELP");
+            checkUpdatesToolStripMenuItem.Text = Localizer.GetInstance().Translate("CHECKVERSION");
+            followUsInTwitterToolStripMenuItem.Text = Localizer.GetInstance().Translate("TWITTERFOLLOW");
+            facebookPageToolStripMenuItem.Text = Localizer.GetInstance().Translate("FACEBOOKPAGE");
 
-            loadSavedSynchronizationToolStripMenuItem.Text = Translator.Instance().Translate("LOADSYNC");
-            currentFoldersToolStripMenuItem.Text = Translator.Instance().Translate("CURRENTFOLDERS");
-            buyProVersionToolStripMenuItem.Text = Translator.Instance().Translate("GETPROVERSION");
-            toolStripDropDownButtonPro.Text = Translator.Instance().Translate("PROVERSION");
-            enterActivationCodeToolStripMenuItem.Text = Translator.Instance().Translate("ENTERACTIVATION");
+            loadSavedSynchronizationToolStripMenuItem.Text = Localizer.GetInstance().Translate("LOADSYNC");
+            currentFoldersToolStripMenuItem.Text = Localizer.GetInstance().Translate("CURRENTFOLDERS");
+            buyProVersionToolStripMenuItem.Text = Localizer.GetInstance().Translate("GETPROVERSION");
+            toolStripDropDownButtonPro.Text = Localizer.GetInstance().Translate("PROVERSION");
+            enterActivationCodeToolStripMenuItem.Text = Localizer.GetInstance().Translate("ENTERACTIVATION");
 
-            logsToolStripMenuItem.Text = Translator.Instance().Translate("LOGS");
+            logsToolStripMenuItem.Text = Localizer.GetInstance().Translate("LOGS");
 
-            toolStripButtonScheduler.Text = Translator.Instance().Translate("SCHEDULER");
+            toolStripButtonScheduler.Text = Localizer.GetInstance().Translate("SCHEDULER");
 
-            mountCloudDriveToolStripMenuItem.Text = Translator.Instance().Translate("MOUNTCLOUDDRIVES");
+            mountCloudDriveToolStripMenuItem.Text = Localizer.GetInstance().Translate("MOUNTCLOUDDRIVES");
         }
 
         private void toolStripButtonExplore_DragEnter(object sender, DragEventArgs e)
@@ -201,7 +207,7 @@ namespace jvTgeOIspFOJ3YdwsGB
         }
         public void OpenAccountFolder(Account account, string folder)
         {
-            this.explorerPanel.OpenFolder(account, folder);
+            this.explorerPanel.OpenAccount(account, folder);
         }
         private void FormMain_Load(object sender, EventArgs e)
         {
@@ -211,7 +217,7 @@ namespace jvTgeOIspFOJ3YdwsGB
 
             SingleInstance.Register(this.Handle, "airexplorer-BCB6EDAA-1696-4801-80A1-67E0A04A69C5", 1);
 
-            explorerPanel = new ExplorerPanel();
+            explorerPanel = new TransferForm();
             explorerPanel.TopLevel = false;
             this.toolStripContainer1.ContentPanel.Controls.Add(explorerPanel);
             explorerPanel.Dock = DockStyle.Fill;
@@ -229,16 +235,16 @@ namespace jvTgeOIspFOJ3YdwsGB
             schedulePanel.Dock = DockStyle.Fill;
             schedulePanel.Hide();        
 
-            if (ConfigAccess.Instance().Settings.IsEnabled("OnePanel"))
+            if (AppSettings.GetInstance().configStore.IsEnabled("OnePanel"))
             {
-                this.explorerPanel.ShowOnePanel();
+                this.explorerPanel.CollapseLayoutToLeft();
             }
 
-            this.explorerPanel.LoadPanels();
+            this.explorerPanel.LoadTabLayout();
             
 
 
-            AccountLookup.Instance().Tasks.QueueSizeChanged += new QueueSizeChangedHandler(this.Tasks_QueueSizeChanged);
+            Kernel.Instance.Tasks.QueueSizeChanged += new QueueSizeChangedHandler(this.Tasks_QueueSizeChanged);
 
             Log.Instance.OnLog += new LogDelegate(Instance_OnLog);
 
@@ -251,20 +257,20 @@ namespace jvTgeOIspFOJ3YdwsGB
             // Init size
             try
             {
-                if (ConfigAccess.Instance().Settings.GetInt("WindowWidth", size.Width) > 0 & ConfigAccess.Instance().Settings.GetInt("WindowHeight", size.Height) > 0)
+                if (AppSettings.GetInstance().configStore.GetInt("WindowWidth", size.Width) > 0 & AppSettings.GetInstance().configStore.GetInt("WindowHeight", size.Height) > 0)
                 {
 				    System.Console.WriteLine("Startup: setting size");
-				    size.Width = ConfigAccess.Instance().Settings.GetInt("WindowWidth", size.Width);
-                    size.Height = ConfigAccess.Instance().Settings.GetInt("WindowHeight", size.Height);
+				    size.Width = AppSettings.GetInstance().configStore.GetInt("WindowWidth", size.Width);
+                    size.Height = AppSettings.GetInstance().configStore.GetInt("WindowHeight", size.Height);
                 }
-                if (ConfigAccess.Instance().Settings.GetInt("WindowLocationX", location.X) < Screen.PrimaryScreen.WorkingArea.Width & ConfigAccess.Instance().Settings.GetInt("WindowLocationX", location.X) > 0 &
-                    ConfigAccess.Instance().Settings.GetInt("WindowLocationY", location.Y) < Screen.PrimaryScreen.WorkingArea.Height & ConfigAccess.Instance().Settings.GetInt("WindowLocationY", location.Y) > 0)
+                if (AppSettings.GetInstance().configStore.GetInt("WindowLocationX", location.X) < Screen.PrimaryScreen.WorkingArea.Width & AppSettings.GetInstance().configStore.GetInt("WindowLocationX", location.X) > 0 &
+                    AppSettings.GetInstance().configStore.GetInt("WindowLocationY", location.Y) < Screen.PrimaryScreen.WorkingArea.Height & AppSettings.GetInstance().configStore.GetInt("WindowLocationY", location.Y) > 0)
                 {
 				    System.Console.WriteLine("Startup: setting location");
-				    location.X = ConfigAccess.Instance().Settings.GetInt("WindowLocationX", location.X);
-                    location.Y = ConfigAccess.Instance().Settings.GetInt("WindowLocationY", location.Y);
+				    location.X = AppSettings.GetInstance().configStore.GetInt("WindowLocationX", location.X);
+                    location.Y = AppSettings.GetInstance().configStore.GetInt("WindowLocationY", location.Y);
                 }
-                if (ConfigAccess.Instance().Settings.GetBool("StartMaximized", false))
+                if (AppSettings.GetInstance().configStore.GetBool("StartMaximized", false))
                 {
                     this.WindowState = FormWindowState.Maximized;
                 }
@@ -281,7 +287,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             
             if (checkForUpdates)
             {
-                Log.Instance.DoLog(Log.LogImportance.Normal, FileHelper.GetProductName() + " " + FileHelper.GetVersion());
+                Log.Instance.DoLog(Log.LogImportance.Normal, AppInfo.GetProductName() + " " + AppInfo.GetVersion());
 
             }
             if (checkForUpdates)
@@ -335,8 +341,8 @@ namespace jvTgeOIspFOJ3YdwsGB
 
             if (this.explorerPanel != null)
             {
-                this.explorerPanel.SaveState();
-                this.explorerPanel.CloseConnections();
+                this.explorerPanel.SaveTabLayout();
+                this.explorerPanel.Shutdown();
             }
             if (searchPanel != null)
             {
@@ -346,7 +352,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             {
                 this.schedulePanel.Disconnect();
             }
-            AccountLookup.Instance().Tasks.QueueSizeChanged -= new QueueSizeChangedHandler(this.Tasks_QueueSizeChanged);
+            Kernel.Instance.Tasks.QueueSizeChanged -= new QueueSizeChangedHandler(this.Tasks_QueueSizeChanged);
             Log.Instance.OnLog -= new LogDelegate(Instance_OnLog);
 
             if (this.WindowState != FormWindowState.Minimized)
@@ -354,15 +360,15 @@ namespace jvTgeOIspFOJ3YdwsGB
                 
                 if (this.WindowState == FormWindowState.Maximized)
                 {
-                    ConfigAccess.Instance().Settings.SetValue("StartMaximized", true);
+                    AppSettings.GetInstance().configStore.SetValue("StartMaximized", true);
                 }
                 else
                 {
-                    ConfigAccess.Instance().Settings.SetValue("WindowWidth", this.Width);
-                    ConfigAccess.Instance().Settings.SetValue("WindowHeight", this.Height);
-                    ConfigAccess.Instance().Settings.SetValue("WindowLocationX", this.Left);
-                    ConfigAccess.Instance().Settings.SetValue("WindowLocationY", this.Top);
-                    ConfigAccess.Instance().Settings.SetValue("StartMaximized", false);
+                    AppSettings.GetInstance().configStore.SetValue("WindowWidth", this.Width);
+                    AppSettings.GetInstance().configStore.SetValue("WindowHeight", this.Height);
+                    AppSettings.GetInstance().configStore.SetValue("WindowLocationX", this.Left);
+                    AppSettings.GetInstance().configStore.SetValue("WindowLocationY", this.Top);
+                    AppSettings.GetInstance().configStore.SetValue("StartMaximized", false);
                 }                
             }
            
@@ -379,28 +385,28 @@ namespace jvTgeOIspFOJ3YdwsGB
         
         private void onePanelToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            explorerPanel.ShowOnePanel();
-            ConfigAccess.Instance().Settings.SetValue("OnePanel", true);
+            explorerPanel.CollapseLayoutToLeft();
+            AppSettings.GetInstance().configStore.SetValue("OnePanel", true);
         }
 
         private void twoPanelsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            explorerPanel.ShowTwoPanels();
-            ConfigAccess.Instance().Settings.SetValue("OnePanel", false);
+            explorerPanel.RestoreSplitLayout();
+            AppSettings.GetInstance().configStore.SetValue("OnePanel", false);
         }
 
         private void newWindowToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            WindowManager.Instance().OpenNewWindow();
+            MainApplicationContext.GetInstance().OpenWindow();
         }
 
         private void toolStripButtonAccounts_Click(object sender, EventArgs e)
         {
             GC.Collect();
-            AccountsForm form = new AccountsForm();
+            FormAccounts form = new FormAccounts();
             form.ShowDialog();
             form.Dispose();
-            explorerPanel.RefreshAccounts();
+            explorerPanel.RefreshServicePanels();
         }
 
         private void toolStripButtonExplore_Click(object sender, EventArgs e)
@@ -457,11 +463,11 @@ namespace jvTgeOIspFOJ3YdwsGB
             if (expired)
             {
                 DateTime lastExpirationmessage;
-                DateTime.TryParse(ConfigAccess.Instance().Settings.GetString("LastExpiredMsg", DateTime.MinValue.ToString()), out lastExpirationmessage);
+                DateTime.TryParse(AppSettings.GetInstance().configStore.GetString("LastExpiredMsg", DateTime.MinValue.ToString()), out lastExpirationmessage);
                 if (DateTime.Now - lastExpirationmessage > new TimeSpan(3,0,0,0)) // at most once every 3 days
                 {
-                    ConfigAccess.Instance().Settings.SetValue("LastExpiredMsg", DateTime.Now.ToString());
-                    MessageBox.Show(Translator.Instance().TranslateFormat("LICENSEEXPIRED", expiredTime), FileHelper.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    AppSettings.GetInstance().configStore.SetValue("LastExpiredMsg", DateTime.Now.ToString());
+                    MessageBox.Show(Localizer.GetInstance().TranslateFormat("LICENSEEXPIRED", expiredTime), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
 
@@ -478,7 +484,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             }
             try
             {
-                string str = ConfigAccess.Instance().Settings.GetDataFolder() + "updates" + "/";
+                string str = AppSettings.GetInstance().configStore.GetDataFolder() + "updates" + "/";
                 if (Directory.Exists(str))
                 {
                     Directory.Delete(str, true);
@@ -495,7 +501,7 @@ namespace jvTgeOIspFOJ3YdwsGB
                 DateTime expiredTime;
                 bool expired;
                 if(LicenseChecker.CheckLicense(out expired, out expiredTime) && !expired) s += "&p=1";
-                versionClient.DownloadStringAsync(new System.Uri(s + "&v=" + FileHelper.GetVersion() + "&l=" + System.Globalization.CultureInfo.CurrentCulture.Name + "&s=" + FileHelper.GetProgramId()));
+                versionClient.DownloadStringAsync(new System.Uri(s + "&v=" + AppInfo.GetVersion() + "&l=" + System.Globalization.CultureInfo.CurrentCulture.Name + "&s=" + AppInfo.GetProgramId()));
             }
             catch
             {
@@ -535,10 +541,10 @@ namespace jvTgeOIspFOJ3YdwsGB
                     if (version != "ok")
                     {
                         DateTime lastVersioncheck = new DateTime();
-                        DateTime.TryParse(ConfigAccess.Instance().Settings.GetValue("LastVersioncheck"), out lastVersioncheck);
+                        DateTime.TryParse(AppSettings.GetInstance().configStore.GetString("LastVersioncheck"), out lastVersioncheck);
                         if (DateTime.Now - lastVersioncheck < new TimeSpan(0, 4, 0, 0)) // 4 horas minimo
                         {
-                            Log.Instance.DoLog(Log.LogImportance.Status, Translator.Instance().Translate("NEWVERSION") + ": " + e.Result);
+                            Log.Instance.DoLog(Log.LogImportance.Status, Localizer.GetInstance().Translate("NEWVERSION") + ": " + e.Result);
                             return;
                         }
                         else
@@ -547,20 +553,20 @@ namespace jvTgeOIspFOJ3YdwsGB
 
                             if (url.StartsWith("http://www.filesapp.example") || url.StartsWith("http://download.filesapp.example") || url.StartsWith("http://www.vendorsite.example"))
                             {
-                                ConfigAccess.Instance().Settings.SetValue("LastVersioncheck", DateTime.Now.ToString());
-                                ConfigAccess.Instance().Settings.Save();
+                                AppSettings.GetInstance().configStore.SetValue("LastVersioncheck", DateTime.Now.ToString());
+                                AppSettings.GetInstance().configStore.Save();
                                 NewVersionUrl = url;
-                                MessageBox.Show(this, Translator.Instance().Translate("NEWVERSION") + ". " + Translator.Instance().Translate("RESTARTTOINSTALL"), FileHelper.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                MessageBox.Show(this, Localizer.GetInstance().Translate("NEWVERSION") + ". " + Localizer.GetInstance().Translate("RESTARTTOINSTALL"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             }
                         }
                     }
                     else if (!this.manualVersionCheck)
                     {
-                        Log.Instance.DoLog(Log.LogImportance.Status, Translator.Instance().Translate("NONEWVERSION"));
+                        Log.Instance.DoLog(Log.LogImportance.Status, Localizer.GetInstance().Translate("NONEWVERSION"));
                     }
                     else
                     {
-                        MessageBox.Show(Translator.Instance().Translate("NONEWVERSION"), FileHelper.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        MessageBox.Show(Localizer.GetInstance().Translate("NONEWVERSION"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
                     if (!string.IsNullOrEmpty(promo) && !this.manualVersionCheck && AccountList.Instance().List.Count > 2)
                     {
@@ -582,8 +588,8 @@ namespace jvTgeOIspFOJ3YdwsGB
 
         private void checkUpdatesToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ConfigAccess.Instance().Settings.SetValue("LastVersioncheck", DateTime.MinValue.ToString());
-            ConfigAccess.Instance().Settings.Save();
+            AppSettings.GetInstance().configStore.SetValue("LastVersioncheck", DateTime.MinValue.ToString());
+            AppSettings.GetInstance().configStore.Save();
             this.manualVersionCheck = true;
             this.CheckVersion();
         }
@@ -599,10 +605,10 @@ namespace jvTgeOIspFOJ3YdwsGB
                 string linkedClickedString = System.Text.Encoding.Default.GetString(managedArray);
                 if (linkedClickedString != null)
                 {
-                    string[] data = FileHelper.SplitArguments(linkedClickedString);
+                    string[] data = AppInfo.SplitArguments(linkedClickedString);
                     if (data.Length >= 2)
                     {
-                        WindowManager.Instance().ProcessArguments(data);
+                        MainApplicationContext.GetInstance().HandleCommandLine(data);
                     }
                 }
                 if (this.WindowState == FormWindowState.Minimized)
@@ -662,13 +668,13 @@ namespace jvTgeOIspFOJ3YdwsGB
         
         private void currentFoldersToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            IFileSystemItem localItem = explorerPanel.GetLeftItem();
-            IFileSystemItem remoteItem = explorerPanel.GetRightItem();
+            IFileSystemItem localItem = explorerPanel.LeftSelectedItem();
+            IFileSystemItem remoteItem = explorerPanel.RightSelectedItem();
             if (localItem != null && remoteItem != null)
             {
                 if ((localItem.FullPath.Length == 0 && localItem is LocalFolderItem) || (remoteItem.FullPath.Length == 0 && remoteItem is LocalFolderItem))
                 {
-                    MessageBox.Show(Translator.Instance().Translate("CANNOTSYNCFOLDER"), Translator.Instance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(Localizer.GetInstance().Translate("CANNOTSYNCFOLDER"), Localizer.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
                 else
                 {
@@ -678,7 +684,7 @@ namespace jvTgeOIspFOJ3YdwsGB
 
                         if (localItem.FullPath == path)
                         {
-                            MessageBox.Show(Translator.Instance().Translate("CANNOTSYNCFOLDER"), Translator.Instance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                            MessageBox.Show(Localizer.GetInstance().Translate("CANNOTSYNCFOLDER"), Localizer.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             return;
                         }
                     }
@@ -692,7 +698,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             }
             else
             {
-                MessageBox.Show(Translator.Instance().Translate("SYNC2FOLDERS"), Translator.Instance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(Localizer.GetInstance().Translate("SYNC2FOLDERS"), Localizer.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
         private void loadSavedSynchronizationToolStripMenuItem_Click(object sender, EventArgs e)
@@ -727,7 +733,7 @@ namespace jvTgeOIspFOJ3YdwsGB
         {
             if (LicenseChecker.IsLicensed())
             {
-                if (MessageBox.Show(Translator.Instance().TranslateFormat("REACTIVATE", new string[] { LicenseChecker.LicensedTo }), FileHelper.GetProductName() + " Pro", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
+                if (MessageBox.Show(Localizer.GetInstance().TranslateFormat("REACTIVATE", new string[] { LicenseChecker.LicensedTo }), AppInfo.GetProductName() + " Pro", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                 {
                     return;
                 }
@@ -740,7 +746,7 @@ namespace jvTgeOIspFOJ3YdwsGB
         {
             try
             {
-                System.Diagnostics.Process.Start(FileHelper.GetPricingUrl());
+                System.Diagnostics.Process.Start(AppInfo.GetPricingUrl());
             }
             catch
             {
@@ -751,9 +757,9 @@ namespace jvTgeOIspFOJ3YdwsGB
         {
             if (this.statusStrip1.Visible)
             {
-                this.toolStripStatusLabelSpeedUp.Text = FileHelper.FormatSpeed(AccountLookup.Instance().Tasks.GetUploadSpeed());
-                this.toolStripStatusSpeedDown.Text = FileHelper.FormatSpeed(AccountLookup.Instance().Tasks.GetDownloadSpeed());
-                double d = ((double)AccountLookup.Instance().Tasks.GetTransferredBytes() / (double)AccountLookup.Instance().Tasks.GetTotalBytes()) * 100d;
+                this.toolStripStatusLabelSpeedUp.Text = AppInfo.FormatSpeed(Kernel.Instance.Tasks.GetUploadSpeed());
+                this.toolStripStatusSpeedDown.Text = AppInfo.FormatSpeed(Kernel.Instance.Tasks.GetDownloadSpeed());
+                double d = ((double)Kernel.Instance.Tasks.GetTransferredBytes() / (double)Kernel.Instance.Tasks.GetTotalBytes()) * 100d;
                 if (!double.IsNaN(d) && !double.IsInfinity(d))
                 {   // When no tasks, we receive NaN and produce OverflowException for some sizes
                     int num = 0;
@@ -762,7 +768,7 @@ namespace jvTgeOIspFOJ3YdwsGB
                         num = Convert.ToInt32(d);
                         if(num <= this.toolStripProgressBar1.Maximum && num >= this.toolStripProgressBar1.Minimum)
                             this.toolStripProgressBar1.Value = num;
-                        toolStripStatusLabelTotal.Text = Translator.Instance().Translate("TOTAL") + ": " + FileHelper.FormatProgress(AccountLookup.Instance().Tasks.GetTransferredBytes(), AccountLookup.Instance().Tasks.GetTotalBytes());
+                        toolStripStatusLabelTotal.Text = Localizer.GetInstance().Translate("TOTAL") + ": " + AppInfo.FormatProgress(Kernel.Instance.Tasks.GetTransferredBytes(), Kernel.Instance.Tasks.GetTotalBytes());
                     }
                     catch { }
                 }
@@ -788,7 +794,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             try
             {
 
-                string exeLocation = Path.Combine(System.Windows.Forms.Application.StartupPath, FileHelper.GetProgramId() + "Cmd");
+                string exeLocation = Path.Combine(System.Windows.Forms.Application.StartupPath, AppInfo.GetProgramId() + "Cmd");
 
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.WorkingDirectory = System.Windows.Forms.Application.StartupPath;
@@ -824,7 +830,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             }
             catch { }
             // install before
-            System.Windows.Forms.MessageBox.Show(Translator.Instance().Translate("INSTALLAIRLIVEDRIVE"), FileHelper.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            System.Windows.Forms.MessageBox.Show(Localizer.GetInstance().Translate("INSTALLAIRLIVEDRIVE"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             try
             {
                 System.Diagnostics.Process.Start("https://www.clouddriveapp.example/");
@@ -854,7 +860,7 @@ namespace jvTgeOIspFOJ3YdwsGB
             {
                 this.lastWindowState = this.WindowState;
             }
-            if (this.WindowState == FormWindowState.Minimized && ConfigAccess.Instance().Settings.IsEnabled("MinimizeToTray"))
+            if (this.WindowState == FormWindowState.Minimized && AppSettings.GetInstance().configStore.IsEnabled("MinimizeToTray"))
             {
                 this.notifyIcon1.Visible = true;
                 this.Hide();
@@ -893,7 +899,7 @@ namespace jvTgeOIspFOJ3YdwsGB
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormMain));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.toolStripContainer1 = new ToolStripContainer();
             this.statusStrip1 = new StatusStrip();
             this.toolStripStatusLabelLog = new ToolStripStatusLabel();
@@ -1365,7 +1371,7 @@ namespace jvTgeOIspFOJ3YdwsGB
         private void UpdateLicenseInfo()
         {
             // Update version info. Render 'pro' on title as a remainer
-            this.Text = FileHelper.GetProductName() + " v" + FileHelper.GetVersion() + " Pro";
+            this.Text = AppInfo.GetProductName() + " v" + AppInfo.GetVersion() + " Pro";
 
             if (this.toolStripDropDownButtonPro.DropDownItems.Count < 3)
             {
@@ -1374,13 +1380,13 @@ namespace jvTgeOIspFOJ3YdwsGB
                 {
                     // Express notification about remaining days until license expiration.
                     RegistrationDialog form = new RegistrationDialog();
-                    form.SetMessage(Translator.Instance().TranslateFormat("LICENSEABOUTEXPIRE", LicenseChecker.ExpirationDate.ToShortDateString()));
+                    form.SetMessage(Localizer.GetInstance().TranslateFormat("LICENSEABOUTEXPIRE", LicenseChecker.ExpirationDate.ToShortDateString()));
                     form.ShowDialog();
                 }
 
                 this.toolStripDropDownButtonPro.DropDownItems.Add("-");
                 this.toolStripDropDownButtonPro.DropDownItems.Add(
-                    Translator.Instance().TranslateFormat("LICENSEDTO", LicenseChecker.LicensedTo),
+                    Localizer.GetInstance().TranslateFormat("LICENSEDTO", LicenseChecker.LicensedTo),
                     global::CloudClient.Properties.Resources.User(),
                     new System.EventHandler((o, e) =>
                     {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using CloudClient.Model;
 using StringProtection;
+using KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN;
 
 namespace CloudClientCloudCopy
 {
@@ -48,7 +49,7 @@ namespace CloudClientCloudCopy
                 // in _Parent. After that, Rename, Delete and Move stop returning false early.
                 if (_Parent == null && Parent_Id !=null)
                 {
-                    _Parent = new CloudFolderCopy(Parent_Id, (CloudProviderCopy)CloudProvider);
+                    _Parent = new CloudCopyFolder(Parent_Id, (CloudProviderCopy)CloudProvider);
                 }
                 if (_Parent != null)
                 {
@@ -75,8 +76,8 @@ namespace CloudClientCloudCopy
                 // The listing value is unboxed directly as an int, so it must arrive as a JSON
                 // number. It is read as seconds and scaled to milliseconds, so 60 becomes 60000.
                 // Created and updated times both come from this one field.
-                CreatedTime = CloudProviderCopy.MillisecondsToDateTime((int)d[StringTable.Get(208)]*1000.0f);
-                UpdatedTime = CloudProviderCopy.MillisecondsToDateTime((int)d[StringTable.Get(208)]*1000.0f);
+                CreatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000.0f);
+                UpdatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000.0f);
             }
 
             if (d.ContainsKey(StringTable.Get(238)) && d[StringTable.Get(238)] !=null)
@@ -92,7 +93,7 @@ namespace CloudClientCloudCopy
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public override bool Rename(string new_name)
+        public override CloudResult Rename(string new_name)
         {
             // Files without a known parent folder cannot be renamed.
             if (_Parent == null)
@@ -105,7 +106,7 @@ namespace CloudClientCloudCopy
                 // Only the id is URI-escaped. The new name is appended as given.
                 string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(250) + new_name + StringTable.Get(266);
 
-                var a = OAuthHelper.GetAuthorizationHeader(((CloudProviderCopy)this.CloudProvider).GetToken(), ((CloudProviderCopy)this.CloudProvider).GetTokenSecret(), URL, StringTable.Get(300));
+                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)this.CloudProvider).GetAccessToken(), ((CloudProviderCopy)this.CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
 
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
@@ -131,8 +132,8 @@ namespace CloudClientCloudCopy
                         // Unlike Load, here the timestamp is expected as a string and parsed. A
                         // non-string value makes the cast throw, and the outer catch then returns
                         // false.
-                        CreatedTime = CloudProviderCopy.MillisecondsToDateTime(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
-                        UpdatedTime = CloudProviderCopy.MillisecondsToDateTime(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
+                        CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
+                        UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
                     }
                 }
                 catch (WebException w2)
@@ -158,7 +159,7 @@ namespace CloudClientCloudCopy
             return false;
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             if (_Parent == null)
             {
@@ -169,7 +170,7 @@ namespace CloudClientCloudCopy
             {
                 string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id);
 
-                var a = OAuthHelper.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetToken(), ((CloudProviderCopy)CloudProvider).GetTokenSecret(), URL, StringTable.Get(342));
+                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(342));
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                 w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
@@ -190,7 +191,7 @@ namespace CloudClientCloudCopy
             }
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public override bool Move(ICloudFolder new_parent)
+        public override CloudResult Move(ICloudFolder new_parent)
         {
             if (_Parent == null)
             {
@@ -207,9 +208,9 @@ namespace CloudClientCloudCopy
             {
                 // The target is the destination folder id plus the separator. That part is
                 // URL-encoded, while the name is appended after it unencoded.
-                string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(358) + OAuthHelper.UrlEncode(new_parent.Id + StringTable.Get(178)) + this.Name;
+                string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(358) + OAuthSigner.UrlEncode(new_parent.Id + StringTable.Get(178)) + this.Name;
 
-                var a = OAuthHelper.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetToken(), ((CloudProviderCopy)CloudProvider).GetTokenSecret(), URL, StringTable.Get(300));
+                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                 w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
@@ -226,8 +227,8 @@ namespace CloudClientCloudCopy
                     Id = (string)parsedjson[StringTable.Get(196)];
                     if (parsedjson.ContainsKey(StringTable.Get(208)) && parsedjson[StringTable.Get(208)] != null)
                     {
-                        CreatedTime = CloudProviderCopy.MillisecondsToDateTime(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
-                        UpdatedTime = CloudProviderCopy.MillisecondsToDateTime(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
+                        CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
+                        UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
                     }
                 }
                 catch (WebException w2)
@@ -258,14 +259,14 @@ namespace CloudClientCloudCopy
             }
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public override bool Copy(ICloudFolder new_parent)
+        public override CloudResult Copy(ICloudFolder new_parent)
         {
             return false;
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public override IDownloader CreateDownloader(ref string p)
         {
-            DownloaderCopy d = new DownloaderCopy(this);
+            CopyHttpDownloader d = new CopyHttpDownloader(this);
             return d;
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -289,7 +290,7 @@ namespace CloudClientCloudCopy
                     base.Id.Replace(StringTable.Get(472), StringTable.Get(486));
                     WebClient w = new WebClient();
 
-                    var a = OAuthHelper.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetToken(), ((CloudProviderCopy)CloudProvider).GetTokenSecret(), path, StringTable.Get(66));
+                    var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), path, StringTable.Get(66));
                     w.Encoding = Encoding.UTF8;
                     w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                     w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
@@ -355,7 +356,7 @@ namespace CloudClientCloudCopy
                 WebClient w = new WebClient();
                 string URL = StringTable.Get(524);
 
-                var a = OAuthHelper.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetToken(), ((CloudProviderCopy)CloudProvider).GetTokenSecret(), URL, StringTable.Get(590));
+                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(590));
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                 w.Headers.Add(StringTable.Get(310), StringTable.Get(112));

@@ -93,8 +93,8 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 				// The info response is expected to hold create_time as a number, so it is cast
 				// straight to int. It is multiplied by 1000 before conversion, so 1000 becomes
 				// 1000000f. Both times use the same value.
-				base.CreatedTime = CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH((int)properties["create_time"] * 1000f);
-				base.UpdatedTime = CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH((int)properties["create_time"] * 1000f);
+				base.CreatedTime = CloudProviderCopy.DecodeDate((int)properties["create_time"] * 1000f);
+				base.UpdatedTime = CloudProviderCopy.DecodeDate((int)properties["create_time"] * 1000f);
 			}
 			if (properties.ContainsKey("size") && properties["size"] != null)
 			{
@@ -111,7 +111,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 					return;
 				}
 				// A null result from the provider leaves the name from the response in place.
-				ICloudFolder icloudFolder = ((CloudProviderCopy)base.CloudProvider).FKKMEIOEMAMDLEONCFGLBMEDHDIJAELIELKG(base.Id);
+				ICloudFolder icloudFolder = ((CloudProviderCopy)base.CloudProvider).GetRootFolder(base.Id);
 				if (icloudFolder != null)
 				{
 					base.Name = icloudFolder.Name;
@@ -143,7 +143,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			}
 			if ((string)folderOrFile["type"] == "file")
 			{
-				DGCMCDCNOLICNHHPJAEMHENGPCJKIOFDBOED file = new DGCMCDCNOLICNHHPJAEMHENGPCJKIOFDBOED(folderOrFile, this);
+				CloudFileCopy file = new CloudFileCopy(folderOrFile, this);
 				files.Add(file);
 			}
 		}
@@ -185,7 +185,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 				string uri = "https://api.cloudme.com/v1/files/info?path=" + base.Id;
 				// The authorization value is built from the exact URL and method sent below. Any
 				// change to the URL must be made before this call.
-				string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((base.CloudProvider as CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (base.CloudProvider as CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), uri, "GET");
+				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), uri, "GET");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");
 				webClient.Headers.Add("Content-Type", "application/json");
@@ -231,9 +231,9 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			base.Id = base.Parent.Id + "/" + base.Name;
 			if (base.Files != null)
 			{
-				foreach (DGCMCDCNOLICNHHPJAEMHENGPCJKIOFDBOED file in base.Files)
+				foreach (CloudFileCopy file in base.Files)
 				{
-					file.IPHILIFHOGEMHIHEOGAACPAGKHHNANBJFADE();
+					file.UpdateFullPath();
 				}
 			}
 			if (base.SubDirectories != null)
@@ -247,7 +247,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override bool Rename(string newName)
+		public override CloudResult Rename(string newName)
 		{
 			// A folder without a parent is a root and cannot be renamed, moved or deleted.
 			if (this._Parent == null)
@@ -260,7 +260,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 				string text = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id) + "?target=" + newName + "&operation=RENAME&force=true&recursive=true&newer=false&older=false";
 				// The signature covers the full query string, including newName, so it must be
 				// computed after the URL is complete.
-				string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((base.CloudProvider as CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (base.CloudProvider as CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), text, "POST");
+				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), text, "POST");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");
 				webClient.Headers.Add("Content-Type", "application/json");
@@ -279,8 +279,8 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 					{
 						// This response is expected to give create_time as a string, unlike the
 						// info response, so it is parsed.
-						base.CreatedTime = CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)dictionary["create_time"]) * 1000f);
-						base.UpdatedTime = CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)dictionary["create_time"]) * 1000f);
+						base.CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
+						base.UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
 					}
 					this.UpdatePath();
 				}
@@ -301,7 +301,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override bool Move(ICloudFolder target)
+		public override CloudResult Move(ICloudFolder target)
 		{
 			if (this._Parent == null)
 			{
@@ -315,8 +315,8 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			WebClient webClient = new WebClient();
 			try
 			{
-				string text = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id) + "?target=" + FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.NPBKPNCGMBJJBKPKFHEMFJPBCCHDOJADJEFM(target.Id + "/") + base.Name;
-				string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((base.CloudProvider as CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (base.CloudProvider as CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), text, "POST");
+				string text = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id) + "?target=" + OAuthSigner.UrlEncode(target.Id + "/") + base.Name;
+				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), text, "POST");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");
 				webClient.Headers.Add("Content-Type", "application/json");
@@ -332,8 +332,8 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 					base.Id = (string)dictionary["id"];
 					if (dictionary.ContainsKey("create_time") && dictionary["create_time"] != null)
 					{
-						base.CreatedTime = CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)dictionary["create_time"]) * 1000f);
-						base.UpdatedTime = CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)dictionary["create_time"]) * 1000f);
+						base.CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
+						base.UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
 					}
 				}
 				catch (WebException ex)
@@ -365,7 +365,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override bool CreateSubfolder(string name)
+		public override CloudResult CreateSubfolder(string name)
 		{
 			// An existing name counts as success with no request sent. This check sees only
 			// subfolders already loaded.
@@ -377,7 +377,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			try
 			{
 				string text = "https://api.cloudme.com/v1/files/move/" + base.Id + "/" + Uri.EscapeUriString(name) + "&type=folder&create=true";
-				string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((base.CloudProvider as CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (base.CloudProvider as CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), text, "POST");
+				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), text, "POST");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");
 				webClient.Headers.Add("Content-Type", "application/json");
@@ -397,7 +397,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override bool Delete()
+		public override CloudResult Delete()
 		{
 			if (this._Parent == null)
 			{
@@ -407,7 +407,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			try
 			{
 				string uri = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id);
-				string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((base.CloudProvider as CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (base.CloudProvider as CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), uri, "POST");
+				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), uri, "POST");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");
 				webClient.Headers.Add("Content-Type", "application/json");
@@ -441,7 +441,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override bool Copy(ICloudFolder target)
+		public override CloudResult Copy(ICloudFolder target)
 		{
 			try
 			{
@@ -466,7 +466,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			{
 				this.Refresh();
 			}
-			EDIOKNBOBOCNIKHONLJEJDJDHDFFKPEHNLFL uploader = new EDIOKNBOBOCNIKHONLJEJDJDHDFFKPEHNLFL(this, stream, fileName, length, inputCreated, inputUpdated);
+			CopyFileUploader uploader = new CopyFileUploader(this, stream, fileName, length, inputCreated, inputUpdated);
 			return uploader;
 		}
 
@@ -482,7 +482,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			{
 				WebClient webClient = new WebClient();
 				string uri = "https://api.cloudme.com/v1/files/links";
-				string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((base.CloudProvider as CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (base.CloudProvider as CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), uri, "POST");
+				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), uri, "POST");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");
 				webClient.Headers.Add("Content-Type", "application/json");

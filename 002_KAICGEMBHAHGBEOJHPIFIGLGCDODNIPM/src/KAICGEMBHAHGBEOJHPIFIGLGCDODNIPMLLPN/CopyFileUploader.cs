@@ -25,7 +25,7 @@ internal class CopyFileUploader : CloudClient.Model.IHttpUploader {
         this.m_UploadStream = null;
         try {
             string url = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(0) + this.m_Folder.Id + PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1598);
-            string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((this.m_Folder.CloudProvider as CloudClientCloudCopy.CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (this.m_Folder.CloudProvider as CloudClientCloudCopy.CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), url, PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(590));
+            string authorization = OAuthSigner.GetAuthorizationHeader((this.m_Folder.CloudProvider as CloudClientCloudCopy.CloudProviderCopy).GetAccessToken(), (this.m_Folder.CloudProvider as CloudClientCloudCopy.CloudProviderCopy).GetAccessTokenSecret(), url, PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(590));
             // The tick count makes the boundary differ between uploads. The same value must be
             // used in ContentType and in both boundary lines.
             this.m_Boundary = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1634) + DateTime.Now.Ticks.ToString(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1692));
@@ -83,7 +83,7 @@ internal class CopyFileUploader : CloudClient.Model.IHttpUploader {
         ArrayList arrayList = (ArrayList)dictionary[PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2012)];
         // Only the first element of the returned list is used. An empty list makes this throw.
         Dictionary<string, object> dictionary2 = (Dictionary<string, object>)arrayList[0];
-        DGCMCDCNOLICNHHPJAEMHENGPCJKIOFDBOED newFile = new DGCMCDCNOLICNHHPJAEMHENGPCJKIOFDBOED(dictionary2, this.m_Folder);
+        CloudClientCloudCopy.CloudFileCopy newFile = new CloudClientCloudCopy.CloudFileCopy(dictionary2, this.m_Folder);
         // Files is locked while the old entry is swapped for the new one, so no other user of the
         // same lock sees the name missing or listed twice.
         lock (this.m_Folder.Files) {

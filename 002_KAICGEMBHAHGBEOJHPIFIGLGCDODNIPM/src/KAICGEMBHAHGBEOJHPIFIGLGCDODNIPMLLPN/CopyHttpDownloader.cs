@@ -37,7 +37,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
                 // The signature covers the full URL including the file id and is built for the
                 // same method string used below, so the URL and method must not change after
                 // signing.
-                string authorization = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD((m_CloudFile.CloudProvider as CloudProviderCopy).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), (m_CloudFile.CloudProvider as CloudProviderCopy).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), url, PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(66));
+                string authorization = OAuthSigner.GetAuthorizationHeader((m_CloudFile.CloudProvider as CloudProviderCopy).GetAccessToken(), (m_CloudFile.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), url, PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(66));
 
                 // Instantiate http request
                 m_HTTPRequest = (HttpWebRequest)WebRequest.Create(url);

@@ -398,9 +398,9 @@ namespace  CloudFiles
         {
             // Only MD5 is offered, taken from the "hash" property. Every other hash type, or a
             // missing property, gives null.
-            if (hashType == HashEnum.Md5 && properties.ContainsKey("hash"))
+            if (hashType == HashEnum.MD5 && properties.ContainsKey("hash"))
             {
-                return new Hash(HashEnum.Md5, properties["hash"] as string);
+                return new Hash(HashEnum.MD5, properties["hash"] as string);
             }
             return null;
         }

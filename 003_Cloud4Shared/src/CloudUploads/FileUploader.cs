@@ -31,7 +31,7 @@ namespace CloudUploads
 			this.m_UploadStream = null;
 
             string mhdReq = "POST";
-			string url = "/files/upload/commit?folderId=" + this.DestinationFolder.Id + "&name=" + OAuthSigner.PercentEncode(this.m_Filename);
+			string url = "https://api.cloud4shared.com/v1/files/upload/commit?folderId=" + this.DestinationFolder.Id + "&name=" + OAuthSigner.PercentEncode(this.m_Filename);
 			// Kept for m_ProcessResponse, which uses it to choose between updating the listing and
 			// refreshing it.
 			this.existingFile = this.DestinationFolder.GetFileByName(this.m_Filename);

@@ -20,12 +20,6 @@ namespace CloudFTP
         private bool _SSL;
         private Account _Account;
 
-        [System.Runtime.InteropServices.DllImport("mscoree.dll", EntryPoint = "StrongNameSignatureVerificationEx", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-        #pragma warning disable 1591
-        extern static bool StrongNameSignatureVerificationEx(string wszFilePath,
-            bool fForceVerification, ref bool pfWasVerified);
-        #pragma warning restore 1591
-        
         public CloudProviderFTP()
         {
             Name = "FTP";
@@ -202,22 +196,6 @@ namespace CloudFTP
         {
             try
             {
-                // We can't trust assemblies signed with invalid keys so check them first
-                Assembly ca = Assembly.GetAssembly(typeof(CloudProviderFTP));
-                Assembly cloudclient = Assembly.GetCallingAssembly();
-                byte[] d = ca.GetName().GetPublicKeyToken();
-                byte[] e = cloudclient.GetName().GetPublicKeyToken();
-
-                if (e[0] != 0xd9 || e[1] != 0xf6 || e[2] != 0x30 || e[3] != 0x9d || e[4] != 0xb2 || e[5] != 0x54 || e[6] != 0x48 || e[7] != 0xa6) throw new InvalidProgramException();
-                if (d[0] != 0xfe || d[1] != 0xe2 || d[2] != 0x46 || d[3] != 0x93 || d[4] != 0x8b || d[5] != 0x9d || d[6] != 0xe1 || d[7] != 0x94) throw new InvalidProgramException();
-
-                // Validate strong name signature
-                bool wasVerified = false;
-                string filename = cloudclient.Location;
-                bool res = StrongNameSignatureVerificationEx(filename, true, ref wasVerified);
-
-                if (!res) throw new InvalidProgramException();
-
                 _Roots = new List<ICloudFolder>();
                 CloudFolderFTP f = new CloudFolderFTP("/", null, this);
                 if (f.Refresh())
@@ -246,17 +224,19 @@ namespace CloudFTP
 
         public override bool SupportsFeature(CloudFeatures e)
         {
+            // The feature names as the program's feature set spells them (from the plain copy of
+            // this provider).
             switch (e)
             {
-                case CloudFeatures.HavePath:
-                case CloudFeatures.SupportsThumbnails:
-                    return true;
-                case CloudFeatures.HaveQuota:
-                case CloudFeatures.HaveTrash:
-                case CloudFeatures.HaveUserId:
-                case CloudFeatures.SupportsRemote:
-                case CloudFeatures.SupportsWMA:
+                case CloudFeatures.OpenFileInBrowser:
+                case CloudFeatures.PlayVideo:
+                case CloudFeatures.ContinueUpload:
+                case CloudFeatures.ShowSizeInFolders:
+                case CloudFeatures.CreateSharedLink:
                     return false;
+                case CloudFeatures.ContinueDownload:
+                case CloudFeatures.EditParameters:
+                    return true;
                 default:
                     break;
             }

@@ -130,7 +130,7 @@ namespace CloudFTP
                 {
                     try
                     {
-                        (m_Parent.CloudProvider as CloudProviderFTP).GetFtpClient().Execute("MFMT", m_UpdatedTime.ToString("YYYYMMddHHmmss"), m_Parent.Id + "/" + m_Filename);
+                        (m_Parent.CloudProvider as CloudProviderFTP).GetFtpClient().Execute("MFMT {0} {1}", m_UpdatedTime.ToString("yyyyMMddHHmmss"), m_Parent.Id + "/" + m_Filename);
                     }
                     catch
                     {

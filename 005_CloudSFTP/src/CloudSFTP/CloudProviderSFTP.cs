@@ -254,24 +254,24 @@ namespace CloudSFTP
             {
                 return false;
             }
-            return false;
+            return true;
         }
 
         public override bool SupportsFeature(CloudFeatures f)
         {
             switch (f)
             {
-                case CloudFeatures.REMOTE_UPLOAD:
-                    return true;
-                case CloudFeatures.UPLOAD_RESUME:
-                    return true;
-                case CloudFeatures.AVAILABLE_SPACE:
-                case CloudFeatures.REMOTE_DOWNLOAD:
-                case CloudFeatures.THUMBNAILS:
-                case CloudFeatures.TEMPORARY_LINK:
-                case CloudFeatures.DOWNLOAD_RESUME:
-                case CloudFeatures.SHARE_LINK:
+                // The feature names as the program's feature set spells them (from the plain copy
+                // of this provider).
+                case CloudFeatures.OpenFileInBrowser:
+                case CloudFeatures.ContinueUpload:
+                case CloudFeatures.ShowSizeInFolders:
+                case CloudFeatures.CreateSharedLink:
                     return false;
+                case CloudFeatures.PlayVideo:
+                case CloudFeatures.ContinueDownload:
+                case CloudFeatures.EditParameters:
+                    return true;
                 default:
                     return false;
             }

@@ -211,14 +211,10 @@ namespace CloudMediaFire
                         Dictionary<string, object> jsonUser = jss.Deserialize<Dictionary<string, object>>(json);
                         Dictionary<string, object> founder8 = (Dictionary<string, object>)jsonUser["response"];
                         founder8 = (Dictionary<string, object>)founder8["folder_content"];
-                        // more_chunks is read from every page and overwrites the previous value;
-                        // the loop condition below compares it against the item count of the
-                        // current page only.
-                        founder_akey1 = int.Parse(founder8["more_chunks"].ToString());
+                        // chunk_size is the page size; the loop ends once a chunk holds fewer
+                        // items than a full page.
+                        founder_akey1 = int.Parse(founder8["chunk_size"].ToString());
 
-                        // The loop ends once a chunk holds fewer items than the value parsed from
-                        // more_chunks, so with more_chunks 0 it keeps requesting chunk 2, 3 and so
-                        // on while each page still has at least one item.
                         totalItems = (ArrayList)founder8[fragmentFilename1];
 
                         foreach (var item in totalItems)
@@ -288,7 +284,7 @@ namespace CloudMediaFire
             return true;
         }
 
-        public override bool Rename(string name)
+        public override CloudResult Rename(string name)
         {
             // A folder without a loaded parent, such as a root, cannot be renamed, moved or
             // deleted.
@@ -323,7 +319,7 @@ namespace CloudMediaFire
 
         }
 
-        public override bool Move(ICloudFolder p)
+        public override CloudResult Move(ICloudFolder p)
         {
             if (_Parent == null)
             {
@@ -368,7 +364,7 @@ namespace CloudMediaFire
 
         }
 
-        public override bool CreateSubfolder(string name)
+        public override CloudResult CreateSubfolder(string name)
         {
             // An existing subfolder with the same name counts as success and no request is sent.
             if (GetSubfolderByName(name) != null)
@@ -418,7 +414,7 @@ namespace CloudMediaFire
 
         }
 
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             if (_Parent == null)
             {
@@ -431,9 +427,7 @@ namespace CloudMediaFire
             {
 
                 //Create Request
-                string URL = "https://www.mediafire.com/api/folder/delete.php?folder_key=" + ((CloudProviderMediaFire)CloudProvider).GetSessionToken() + "&response_format=json";
-                // folder_key also appears earlier in this query with a different value, so the
-                // request carries two folder_key parameters.
+                string URL = "https://www.mediafire.com/api/folder/delete.php?session_token=" + ((CloudProviderMediaFire)CloudProvider).GetSessionToken() + "&response_format=json";
                 URL += Id.Length > 0 ? "&folder_key=" + Id : "";
 
 
@@ -487,7 +481,7 @@ namespace CloudMediaFire
             return t != null;
         }
 
-        public override bool Copy(ICloudFolder targetFolder)
+        public override CloudResult Copy(ICloudFolder targetFolder)
         {
             try
             {

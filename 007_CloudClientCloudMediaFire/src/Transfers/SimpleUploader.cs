@@ -38,7 +38,7 @@ namespace Transfers
             {
 
                 String r = "https://www.mediafire.com/api/upload/add_web_upload.php";
-                string querystring2 = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + m_ParentFolder.Id+ "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+                string querystring2 = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + m_ParentFolder.Id+ "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 
                 WebClient c = new WebClient();
                 string st = c.UploadString(r, querystring2);
@@ -67,7 +67,7 @@ namespace Transfers
             {
 
                 String r = "https://www.mediafire.com/api/upload/solo_file_upload.php";
-                String querystring2 = "filename=" + HttpUtility.UrlEncode(m_Filename)+"&folder_key="+m_ParentFolder.Id+ "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+                String querystring2 = "filename=" + HttpUtility.UrlEncode(m_Filename)+"&folder_key="+m_ParentFolder.Id+ "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 
                 WebClient c = new WebClient();
                 string st = c.UploadString(r, querystring2);
@@ -91,7 +91,7 @@ namespace Transfers
             }
             // Keeps at least 4 seconds between uploads started through the same provider, checking
             // for cancel every 200 ms.
-            while (DateTime.Now - (m_ParentFolder.CloudProvider as CloudProviderMediaFire).zH() < new System.TimeSpan(0, 0, 0, 4, 0))
+            while (DateTime.Now - (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetLastRequestTime() < new System.TimeSpan(0, 0, 0, 4, 0))
             {
                 System.Threading.Thread.Sleep(200); if (m_Cancelled)
                 {
@@ -99,7 +99,7 @@ namespace Transfers
                 }
 
             }
-            (m_ParentFolder.CloudProvider as CloudProviderMediaFire).fq(DateTime.Now);
+            (m_ParentFolder.CloudProvider as CloudProviderMediaFire).SetLastRequestTime(DateTime.Now);
             if (m_Cancelled)
             {
                 return false;
@@ -115,7 +115,7 @@ namespace Transfers
                 string UTCTime = UTCtime.ToString("dd/MM/yyyy HH:mm:ss");
                 String r = "https://www.mediafire.com/api/upload/upload.php";
                 // The time here is not URL-encoded, unlike in the resumable path.
-                string querystring2 = "?folder_key=" + m_ParentFolder.Id+  "&created=" + UTCTime  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+                string querystring2 = "?folder_key=" + m_ParentFolder.Id+  "&created=" + UTCTime  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 r = r + querystring2;
                 // This boundary adds "--" before the ticks. Each boundary line then adds another
                 // "--".
@@ -185,7 +185,7 @@ namespace Transfers
         /// </summary>
         protected override void m_ProcessErrorResponse(string r)
         {
-            (m_ParentFolder.CloudProvider as CloudProviderMediaFire).fq(DateTime.MinValue);
+            (m_ParentFolder.CloudProvider as CloudProviderMediaFire).SetLastRequestTime(DateTime.MinValue);
             base.m_ProcessErrorResponse(r);
         }
 
@@ -216,7 +216,7 @@ namespace Transfers
             System.Threading.Thread.Sleep(500);
             WebClient wc = new WebClient();
             string instantUploadURL = "https://www.mediafire.com/api/upload/poll_upload.php";
-            String instantParams = "quick_key=" + uploadKey + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+            String instantParams = "?quick_key=" + uploadKey + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             bool finished = false;
             int count = 1;
             while (!finished)

@@ -83,7 +83,7 @@ namespace Uploads
 
 
                 String resumableUploadUrl = "https://www.mediafire.com/api/resumable/upload/resumable_resize_post.php";
-                String resumableParams = "file_size=" +m_Size + "filename=" + HttpUtility.UrlEncode(m_Filename)+"&created="+HttpUtility.UrlEncode(UTCTime)+ "&unit_hash="+hash+ "&folder_key=" +m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+                String resumableParams = "file_size=" +m_Size + "filename=" + HttpUtility.UrlEncode(m_Filename)+"&created="+HttpUtility.UrlEncode(UTCTime)+ "&unit_hash="+hash+ "&folder_key=" +m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 WebClient c = new WebClient();
                 string st = c.UploadString(resumableUploadUrl, resumableParams);
                 // Any response that lacks the text "Success" counts as failure, and the caller
@@ -112,7 +112,7 @@ namespace Uploads
         {
             WebClient wc = new WebClient();
             string instantUploadURL = "https://www.mediafire.com/api/resumable/poll_upload.php";
-            String resumableParams = "quick_key=" + paramsQuickKey + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+            String resumableParams = "?quick_key=" + paramsQuickKey + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             bool finished = false;
             int count = 1;
             // Polls until the server reports status 200. The wait grows by one second per try, so
@@ -199,12 +199,12 @@ namespace Uploads
             if (m_HashString.Length > 0)
             {
                 url = "https://www.mediafire.com/api/upload/upload_check.php";
-                postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&key=" + m_HashString + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+                postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&key=" + m_HashString + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             }
             else
             {
                  url = "https://www.mediafire.com/api/upload/upload_check.php";
-                 postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+                 postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             }
             WebClient c = new WebClient();
             string st = c.UploadString(url, postfields);
@@ -276,7 +276,7 @@ namespace Uploads
                 m_End = chunk_start + chunk_size - 1;
                 long unit_size = chunk_size;
                 // m_End is an inclusive index, so the last unit is cut at m_Size.
-                if (m_End > m_Size)
+                if (m_End >= m_Size)
                 {
                     m_End = m_Size;
                     unit_size = m_End - chunk_start;
@@ -288,7 +288,7 @@ namespace Uploads
                 DateTime UTCtime = m_UpdatedTime;
                 UTCtime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(UTCtime, "UTC");
                 string UTCTime = UTCtime.ToString("dd/MM/yyyy HH:mm:ss");
-                string querystring2 = "?folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id+ "&created=" + HttpUtility.UrlEncode(UTCTime)  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).oQ() + "&debug=1";
+                string querystring2 = "?folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id+ "&created=" + HttpUtility.UrlEncode(UTCTime)  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 r = r + querystring2;
                 // The boundary is based on the clock tick count, so it changes on every request.
                 m_Boundary = "----------" + DateTime.Now.Ticks.ToString("x");

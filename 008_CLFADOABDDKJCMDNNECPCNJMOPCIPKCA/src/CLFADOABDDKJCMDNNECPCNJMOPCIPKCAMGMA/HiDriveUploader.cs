@@ -10,14 +10,9 @@ using System.Web.Script.Serialization;
 
 using CloudClient;
 using CloudClient.Model;
-using CloudClient.Model.Api;
-using CloudClient.Model.Criteria;
-using CloudClient.Model.Exception;
-using CloudClient.Model.Options;
 using CloudClientHiDrive;
 using System.Runtime.CompilerServices;
 using CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA;
-using HHMKAJJOAKDMCGNPMHCDIPELCDEHNPGACODI;
 
 
 namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
@@ -57,7 +52,7 @@ public override Boolean StartUpload()
 
 				// If the provider is not a CloudProviderHiDrive, the as-cast yields null and the
 				// call throws, which the catch turns into false.
-				m_HTTPRequest.Headers.Add(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (this.m_TargetFolder.CloudProvider as CloudClientHiDrive.CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+				m_HTTPRequest.Headers.Add(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (this.m_TargetFolder.CloudProvider as CloudClientHiDrive.CloudProviderHiDrive).GetAccessToken());
 				m_HTTPRequest.Method = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1660);
 
 				m_HTTPRequest.KeepAlive = false;
@@ -89,7 +84,7 @@ public override Boolean StartUpload()
 			serializer.MaxJsonLength = System.Int32.MaxValue;
 
             Dictionary<String, Object> values = serializer.Deserialize<Dictionary<String, Object>>(response); 
-			JBEGCBDANHGGJBAIIFELNAJFOEEOBCCCDMFC newFile = new JBEGCBDANHGGJBAIIFELNAJFOEEOBCCCDMFC(values, this.m_TargetFolder); 
+			HiDriveFile newFile = new HiDriveFile(values, this.m_TargetFolder); 
 			// A null list means the files are not cached; only the times are then set.
 			if (this.m_TargetFolder.Files != null) 
 			{

@@ -17,11 +17,11 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
     /// demand. Each operation sends its request first and changes the local tree only after the
     /// request returns without an exception.
     /// </summary>
-    class JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK : CloudClient.Model.ICloudFolder {
+    class HiDriveFolder : CloudClient.Model.ICloudFolder {
         string rootSuffix;
         Dictionary<string, object> properties;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK(string folderId, string suffix, CloudProviderHiDrive provider) {
+        public HiDriveFolder(string folderId, string suffix, CloudProviderHiDrive provider) {
             FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.KLCFGEHMHHFMLHCDGLLEMGFIHJKFFGALDNMO();
             _Parent = null;
             this.CloudProvider = provider;
@@ -29,7 +29,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             this.rootSuffix = suffix;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime. CompilerServices.MethodImplOptions.NoInlining)] 
-        public JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK(string folderId, CloudClientHiDrive.CloudProviderHiDrive provider) {
+        public HiDriveFolder(string folderId, CloudClientHiDrive.CloudProviderHiDrive provider) {
             FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.KLCFGEHMHHFMLHCDGLLEMGFIHJKFFGALDNMO();
             _Parent = null;
             CloudProvider = provider;
@@ -37,16 +37,16 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             Refresh();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime. CompilerServices.MethodImplOptions.NoInlining)] 
-        public JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK(Dictionary<string, object> properties, ICloudFolder parent) {
+        public HiDriveFolder(Dictionary<string, object> properties, ICloudFolder parent) {
             FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.KLCFGEHMHHFMLHCDGLLEMGFIHJKFFGALDNMO();
             _Parent = parent;
             // The parent must be an instance of this class or the cast throws; the new folder
             // shares the parent's provider.
-            CloudProvider = ((JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK) parent).CloudProvider;
+            CloudProvider = ((HiDriveFolder) parent).CloudProvider;
             LoadProperties(properties);
         }
         [System.Runtime.CompilerServices. MethodImpl(System.Runtime.CompilerServices. MethodImplOptions.NoInlining)]
-        public JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK(Dictionary<string, object> properties, CloudProviderHiDrive provider) {
+        public HiDriveFolder(Dictionary<string, object> properties, CloudProviderHiDrive provider) {
             FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.KLCFGEHMHHFMLHCDGLLEMGFIHJKFFGALDNMO();
             _Parent = null;
             CloudProvider = provider;
@@ -59,7 +59,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 // calls Refresh. So the first FullPath read costs one listing request per ancestor
                 // level that has no parent object. After that, _Parent is kept. The path ends at a
                 // folder with no Parent_Id.
-                if (_Parent == null) if (Parent_Id != null) _Parent = new JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK(Parent_Id, (CloudProviderHiDrive) CloudProvider);
+                if (_Parent == null) if (Parent_Id != null) _Parent = new HiDriveFolder(Parent_Id, (CloudProviderHiDrive) CloudProvider);
                 if (_Parent != null) return _Parent.FullPath + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(152) + Name;
                 return Name;
             }
@@ -79,8 +79,8 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 }
                 // The timestamps go through ToString and long.Parse, so they parse whether the
                 // deserializer produced an int or a long.
-                CreatedTime = CloudProviderHiDrive.OCAJPMEGIMOAPIIENLOLNOJBCJEKPJCMBJJM(long.Parse(d[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(426)].ToString()));
-                UpdatedTime = CloudProviderHiDrive.OCAJPMEGIMOAPIIENLOLNOJBCJEKPJCMBJJM(long.Parse(d[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(440)].ToString()));
+                CreatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(d[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(426)].ToString()));
+                UpdatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(d[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(440)].ToString()));
                 // Size is optional; when the key is missing, Size keeps its previous value.
                 if (d.ContainsKey(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(454))) Size = long.Parse(d[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(454)].ToString());
                 // A folder with a null or empty Parent_Id gets its display name adjusted. With a
@@ -90,7 +90,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                     if (rootSuffix != null) {
                         Name += MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1804) + rootSuffix + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1812);
                     } else {
-                        var cloudItem = ((CloudProviderHiDrive) CloudProvider).FKKMEIOEMAMDLEONCFGLBMEDHDIJAELIELKG(Id);
+                        var cloudItem = ((CloudProviderHiDrive) CloudProvider).GetRootFolder(Id);
                         if (cloudItem != null) Name = cloudItem.Name;
                     }
                 }
@@ -104,10 +104,10 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             if (files == null) files = Files;
             // Entries whose type field matches neither value are skipped.
             if ((string)folderOrFile[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1818)] == MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1830)) {
-                var subdir = new JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK(folderOrFile, this);
+                var subdir = new HiDriveFolder(folderOrFile, this);
                 folders.Add(subdir);
             } else if ((string)folderOrFile[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1818)] == MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1840)) {
-                var f = new JBEGCBDANHGGJBAIIFELNAJFOEEOBCCCDMFC(folderOrFile, this);
+                var f = new HiDriveFile(folderOrFile, this);
                 files.Add(f);
             }
         }
@@ -156,7 +156,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 do {
                     using (WebClient webclient = new WebClient()) {
                         string finalCommand = cmd + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2218) + start.ToString() + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2236) + limit.ToString();
-                        webclient.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                        webclient.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                         webclient.Encoding = System.Text.Encoding.UTF8;
                         data = webclient.DownloadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2242) + finalCommand);
                         var results = s.Deserialize<Dictionary<string, Object>>(data);
@@ -196,21 +196,21 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             return true;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal void IPHILIFHOGEMHIHEOGAACPAGKHHNANBJFADE() {
+        internal void UpdateParentId() {
             Parent_Id = Parent.Id;
             if (Files != null) {
-                foreach (JBEGCBDANHGGJBAIIFELNAJFOEEOBCCCDMFC f in Files) {
-                    f.IPHILIFHOGEMHIHEOGAACPAGKHHNANBJFADE();
+                foreach (HiDriveFile f in Files) {
+                    f.UpdateParentId();
                 }
             }
             if (SubDirectories != null) {
-                foreach (JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK subDir in SubDirectories) {
-                    subDir.IPHILIFHOGEMHIHEOGAACPAGKHHNANBJFADE();
+                foreach (HiDriveFolder subDir in SubDirectories) {
+                    subDir.UpdateParentId();
                 }
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override bool Rename(string newName) {
+        public override CloudResult Rename(string newName) {
             // Only a folder created with a parent object can be renamed. Folders built from an Id
             // or from a provider alone return false without a request.
             if (_Parent == null) {
@@ -222,7 +222,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             try {
                 newName = HttpUtility.UrlEncode(newName);
                 string cmd = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(536) + Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(548) + newName;
-                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                 string data = client.UploadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2430), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(660), cmd);
                 JavaScriptSerializer s = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
                 var results = s.Deserialize<Dictionary<string, Object>>(data);
@@ -231,7 +231,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 string currentId = Id;
                 LoadProperties(results);
                 if (Id != currentId) {
-                    IPHILIFHOGEMHIHEOGAACPAGKHHNANBJFADE();
+                    UpdateParentId();
                 }
                 return true;
             } catch {
@@ -239,7 +239,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override bool Move(ICloudFolder destinationFolder) {
+        public override CloudResult Move(ICloudFolder destinationFolder) {
             if (_Parent == null) {
                 return false;
             }
@@ -257,7 +257,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                     + Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(940) 
                     + HttpUtility.UrlEncode(Name) + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(954) 
                     + destinationFolder.Id;
-                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                 string data = client.UploadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2578), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(660), cmd);
                 JavaScriptSerializer s = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
                 Dictionary<string, Object> results = s.Deserialize<Dictionary<string, Object>>(data);
@@ -274,7 +274,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 }
                 // Runs after _Parent is replaced, updating Parent_Id here and in every loaded
                 // descendant.
-                IPHILIFHOGEMHIHEOGAACPAGKHHNANBJFADE();
+                UpdateParentId();
                 return true;
             } catch (WebException e) {
                 if (e.Response != null) {
@@ -287,7 +287,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override bool CreateSubfolder(string name) {
+        public override CloudResult CreateSubfolder(string name) {
             // An existing subfolder of that name in the loaded listing counts as success, and no
             // request is sent.
             if (GetSubfolderByName(name) != null) return true;
@@ -298,7 +298,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 name = HttpUtility.UrlEncode(name);
                 string cmd = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(536) 
                     + Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2668) + name;
-                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                 string data = client.UploadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2242), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(660), cmd);
                 JavaScriptSerializer s = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
                 var results = s.Deserialize<Dictionary<string, Object>>(data);
@@ -311,7 +311,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override bool Delete() {
+        public override CloudResult Delete() {
             if (_Parent == null) {
                 return false;
             }
@@ -320,7 +320,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 // The folder is removed from the parent's loaded list only after the request
                 // returns without an exception; the response body is not read.
                 string cmd = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(536) + Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2684);
-                webclient.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                webclient.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                 webclient.Headers[HttpRequestHeader.ContentType] = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(466);
                 webclient.Encoding = System.Text.Encoding.UTF8;
                 string data = webclient.UploadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2242), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(868), cmd);
@@ -343,7 +343,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             return obj != null;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override bool Copy(ICloudFolder destinationFolder) {
+        public override CloudResult Copy(ICloudFolder destinationFolder) {
             string data = "";
             try {
                 // The listing is loaded before copying; a failed Refresh ends the copy with false.
@@ -357,13 +357,13 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 client.Encoding = System.Text.Encoding.UTF8;
                 string cmd = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2524) + Id
                     + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(940) + HttpUtility.UrlEncode(Name) + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(954) + destinationFolder.Id;
-                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                 data = client.UploadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2718), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(660), cmd);
                 JavaScriptSerializer s = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
                 var results = s.Deserialize<Dictionary<string, object>>(data);
                 // The copy becomes a new object under the destination, built from the server's
                 // answer; this folder is left unchanged.
-                var item = new JPJJKKCJOCAMOLANBADDMANNKIPECMBGOIGK(results, destinationFolder);
+                var item = new HiDriveFolder(results, destinationFolder);
                 destinationFolder.SubDirectories.Add(item);
                 return true;
             } catch {
@@ -375,7 +375,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
             // Loads the file listing first if it has not been loaded, and returns null when that
             // fails.
             if (Files == null) if (!Refresh()) return null;
-            IIDNPHLNGCKDOOMDMPGHGCFLDDJNDHGHBFFF uploader = new IIDNPHLNGCKDOOMDMPGHGCFLDDJNDHGHBFFF(this, stream, fileName, fileSize, creationTime, lastWriteTime);
+            HiDriveUploader uploader = new HiDriveUploader(this, stream, fileName, fileSize, creationTime, lastWriteTime);
             return uploader;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -389,7 +389,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 // First lists the shares that already exist for this Id, looking for one that can
                 // be reused.
                 string cmd = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1422) + Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1436);
-                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                 client.Encoding = System.Text.Encoding.UTF8;
                 string data = client.DownloadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2242) + cmd);
                 var results = s.Deserialize<Dictionary<string, object>>(data);
@@ -408,7 +408,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                                 client = new WebClient();
                                 string path = (string) values[MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(396)];
                                 client.Headers.
-                                    Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                                    Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                                 // The reusable entry's link is fetched by its path in a second
                                 // request. If that answer has no link field, the loop moves on to
                                 // the next entry.
@@ -425,7 +425,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 // No existing share qualified, so a new one is created for this Id and its link is
                 // returned.
                 client = new WebClient();
-                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
+                client.Headers.Add(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(94), MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(124) + (CloudProvider as CloudProviderHiDrive).GetAccessToken());
                 client.Encoding = System.Text.Encoding.UTF8;
                 client.Headers[HttpRequestHeader.ContentType] = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(466);
                 string keepAliveCmd = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(536) + Id;

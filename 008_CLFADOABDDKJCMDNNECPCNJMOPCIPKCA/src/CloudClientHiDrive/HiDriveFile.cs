@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System.Text;
 using System.Net;
 using CloudClient;
-using CloudClient.IO;
 using CloudClient.Model;
 using System.Web;
 using System.Web.Script.Serialization;
 using CloudClientHiDrive;
+using CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA;
 using System.IO;
 
 namespace CloudClientHiDrive
@@ -119,7 +119,7 @@ namespace CloudClientHiDrive
         }
 
         #region over
-        public override bool Rename(string newName)
+        public override CloudResult Rename(string newName)
         {
             // Requires a parent object; see FullPath.
             if (_Parent == null)
@@ -175,7 +175,7 @@ namespace CloudClientHiDrive
             return false;
         }
 
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             if (_Parent == null)
                 return false;
@@ -199,7 +199,7 @@ namespace CloudClientHiDrive
             }
         }
 
-        public override bool Move(ICloudFolder destination)
+        public override CloudResult Move(ICloudFolder destination)
         {
             if (_Parent == null)
                 return false;
@@ -237,7 +237,7 @@ namespace CloudClientHiDrive
             }
         }
 
-        public override bool Copy(ICloudFolder destination)
+        public override CloudResult Copy(ICloudFolder destination)
         {
             if (_Parent == null)
                 return false;

@@ -9,7 +9,7 @@ using System.Net;
 using System.Windows.Forms;
 using System.Web;
 using System.Web.Script.Serialization;
-using Dialogs;
+using qo;
 using Folders;
 
 namespace CloudAmazon
@@ -83,7 +83,7 @@ namespace CloudAmazon
             // succeeded.
             if (DoLogin(_Account))
             {
-                if (InputBox.ShowInputDialog("Amazon drive", Utils.GetGlobalizationString("Name:"), ref _userName, false) == DialogResult.Cancel)
+                if (InputDialog.PromptTextWithMask("Amazon drive", Utils.GetGlobalizationString("Name:"), ref _userName, false) == DialogResult.Cancel)
                     return null;
                 _Account.Name = _userName;
                 RefreshQuota();
@@ -214,7 +214,7 @@ namespace CloudAmazon
                 // If the second parse fails, Quota is already updated while Available keeps its
                 // previous value.
                 Quota = long.Parse(pjresult["max_bytes_available"].ToString());
-                Available = long.Parse(pjresult["total_bytes_used"].ToString());
+                Available = Quota - long.Parse(pjresult["total_bytes_used"].ToString());
                 // Negative values are clamped to zero.
                 if (Available < 0)
                     Available = 0;
@@ -239,15 +239,11 @@ namespace CloudAmazon
         {
             switch (feature)
             {
-                case CloudFeatures.PartialDownload:
+                case CloudFeatures.ContinueDownload:
                     return true;
-                case CloudFeatures.PartialUpload:
+                case CloudFeatures.ContinueUpload:
                     return false;
-                case CloudFeatures.FileHash:
-                    return true;
-                case CloudFeatures.Thumbnail:
-                    return false;
-                case CloudFeatures.AnonymousLink:
+                case CloudFeatures.CreateSharedLink:
                     return true;
             }
             // Features not listed in the switch report false.
@@ -325,7 +321,7 @@ namespace CloudAmazon
             {
                 string root = "";
                 client.Headers.Add("Authorization", "Bearer " + this.GetAccessToken());
-                root = client.DownloadString(_MetadataUrl + "nodes?tempLink=true&filters=kind%3aFILE");
+                root = client.DownloadString(_MetadataUrl + "nodes?tempLink=true&filters=isRoot%3atrue");
                 JavaScriptSerializer jsobj = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue };
                 Dictionary<string, object> pjresult = jsobj.Deserialize<Dictionary<string, object>>(root);
                 ArrayList da = (ArrayList)pjresult["data"];

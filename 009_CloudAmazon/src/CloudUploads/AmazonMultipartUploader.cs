@@ -66,7 +66,7 @@ namespace CloudUploads
                 this.m_HTTPRequest.SendChunked = true;
                 this.m_HTTPRequest.AllowWriteStreamBuffering = false;
                 this.m_HTTPRequest.ContentType = eN.EncodedStrings.qZH(3022) + this.boundary;
-                this.m_HTTPRequest.Headers.Add(eN.EncodedStrings.qZH(36), eN.EncodedStrings.qZH(66) + (this.parentFolder.CloudProvider as CloudProviderAmazon).eN());
+                this.m_HTTPRequest.Headers.Add(eN.EncodedStrings.qZH(36), eN.EncodedStrings.qZH(66) + (this.parentFolder.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 this.m_HTTPRequest.Method = item2;
                 this.m_HTTPRequest.KeepAlive = false;
                 this.m_HTTPRequest.ReadWriteTimeout = 260000;

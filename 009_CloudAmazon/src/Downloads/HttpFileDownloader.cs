@@ -28,7 +28,7 @@ namespace Downloads
             try
             {
                 m_HTTPRequest = (HttpWebRequest)WebRequest.Create(((CloudAmazon.CloudProviderAmazon)file.CloudProvider).ContentUrl + "/nodes/" + file.Id + "#");
-                m_HTTPRequest.Headers.Add("Authorization", "Bearer " + ((CloudAmazon.CloudProviderAmazon)file.CloudProvider).eN());
+                m_HTTPRequest.Headers.Add("Authorization", "Bearer " + ((CloudAmazon.CloudProviderAmazon)file.CloudProvider).GetAccessToken());
                 // A start point of zero fetches the whole file; any positive offset adds a Range
                 // header so the server sends only the remaining bytes.
                 if (m_StartPoint > 0L)

@@ -161,7 +161,7 @@ namespace Folders
             {
 
                 String nodeId = this.Id;
-                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 wClient.Encoding = Encoding.UTF8;
                 response = wClient.DownloadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + nodeId + "?tempLink=true");
 
@@ -211,7 +211,7 @@ namespace Folders
                         if (marker.Length > 0)
                             queryParams = queryParams + "&startToken=" + marker;
 
-                        wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                        wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                         wClient.Encoding = Encoding.UTF8;
                         response = wClient.DownloadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + this.Id + "/children" + queryParams);
 
@@ -261,7 +261,7 @@ namespace Folders
         }
 
 
-        public override bool Rename(String newName)
+        public override CloudResult Rename(String newName)
         {
 
             if (_Parent == null)
@@ -275,7 +275,7 @@ namespace Folders
                 String data = "{\"name\": " + newName + "}";
 
                 wClient.Encoding = Encoding.UTF8;
-                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 String response = wClient.UploadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + this.Id, "PATCH", data);
 
                 JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
@@ -291,7 +291,7 @@ namespace Folders
             }
         }
 
-        public override bool Move(ICloudFolder destination)
+        public override CloudResult Move(ICloudFolder destination)
         {
 
             if (_Parent == null)
@@ -308,7 +308,7 @@ namespace Folders
                                  "\"childId\":" + "\"" + this.Id + "\"}";
 
                 wClient.Encoding = Encoding.UTF8;
-                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 String response = wClient.UploadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + destination.Id + "/children", "POST", data);
                 JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
                 jsSerializer.MaxJsonLength = int.MaxValue;
@@ -327,7 +327,7 @@ namespace Folders
                 return false;
             }
         }
-        public override bool CreateSubfolder(String name)
+        public override CloudResult CreateSubfolder(String name)
         {
 
             // An existing subfolder with that name counts as success, so no duplicate is created;
@@ -343,7 +343,7 @@ namespace Folders
                 // new folder under this one.
                 String data = "{\"name\": \"" + name + "\", \"kind\": \"FOLDER\", \"parents\": [\"" + this.Id + "\"]}";
                 wClient.Encoding = Encoding.UTF8;
-                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 String response = wClient.UploadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes?resource=metadata", "POST", data);
 
                 JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
@@ -361,7 +361,7 @@ namespace Folders
             }
         }
 
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             if (_Parent == null)
                 return false;
@@ -369,7 +369,7 @@ namespace Folders
             WebClient wcli = new WebClient();
             try
             {
-                wcli.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wcli.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 wcli.UploadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/trash/" + this.Id, "POST", "");
 
                 if (_Parent != null && _Parent.SubDirectories != null)
@@ -395,7 +395,7 @@ namespace Folders
             return fileByName != null;
         }
 
-        public override bool Copy(ICloudFolder destination)
+        public override CloudResult Copy(ICloudFolder destination)
         {
 
             try

@@ -126,7 +126,7 @@ namespace Items
             }
         }
 
-        public override bool Rename(String newName)
+        public override CloudResult Rename(String newName)
         {
 
             // Items without a loaded parent refuse to change, so the local folder lists never go
@@ -144,7 +144,7 @@ namespace Items
                 String data = "{\"name\": " + newName + "}";
 
                 wClient.Encoding = Encoding.UTF8;
-                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 String response = wClient.UploadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + this.Id, "PATCH", data);
 
                 JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
@@ -166,7 +166,7 @@ namespace Items
             return false;
         }
 
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             if (_Parent == null)
                 return false;
@@ -174,7 +174,7 @@ namespace Items
             WebClient wcli = new WebClient();
             try
             {
-                wcli.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wcli.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 // Posting to the trash endpoint moves the node to the trash instead of deleting it
                 // for good.
                 wcli.UploadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/trash/" + this.Id, "POST", "");
@@ -192,7 +192,7 @@ namespace Items
             }
         }
 
-        public override bool Move(ICloudFolder destination)
+        public override CloudResult Move(ICloudFolder destination)
         {
             if (_Parent == null)
                 return false;
@@ -211,7 +211,7 @@ namespace Items
                                  "\"childId\":" + "\"" + this.Id + "\"}";
 
                 wClient.Encoding = Encoding.UTF8;
-                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                wClient.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                 String response = wClient.UploadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + destination.Id + "/children", "POST", data);
 
                 JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
@@ -235,7 +235,7 @@ namespace Items
                 return false;
             }
         }
-        public override bool Copy(ICloudFolder destination)
+        public override CloudResult Copy(ICloudFolder destination)
         {
             return false;
         }
@@ -285,7 +285,7 @@ namespace Items
                     using (WebClient client2 = new WebClient())
                     {
                         client2.Encoding = Encoding.UTF8;
-                        client2.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                        client2.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                         string r1 = client2.DownloadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + this.Id + "?tempLink=true");
                         JavaScriptSerializer js1 = new JavaScriptSerializer();
                         js1.MaxJsonLength = int.MaxValue;
@@ -359,7 +359,7 @@ namespace Items
                     using (WebClient client = new WebClient())
                     {
                         client.Encoding = Encoding.UTF8;
-                        client.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).eN());
+                        client.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderAmazon).GetAccessToken());
                         string r = client.DownloadString(((CloudProviderAmazon)this.CloudProvider).MetadataUrl + "/nodes/" + this.Id + "?tempLink=true");
                         JavaScriptSerializer js = new JavaScriptSerializer();
                         js.MaxJsonLength = int.MaxValue;

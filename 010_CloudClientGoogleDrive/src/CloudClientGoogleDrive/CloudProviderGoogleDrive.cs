@@ -40,6 +40,13 @@ namespace CloudClientGoogleDrive
 
         string myDriveId = null;
 
+        // Missing in the part; written from the folder's calls: a prefix put before the relative
+        // paths it passes to SendGet/SendRequestWithRetry (which add the versioned API base), the
+        // query its single-item lookup appends, and the id prefix of nodes that are not real folders.
+        internal const string BASE_URI = "";
+        internal const string FILES_HTTPGET = "?fields=*";
+        internal const string SHARED_NODE = "shared:";
+
         internal string GetAccessToken()
         {
             lock (this)
@@ -580,15 +587,10 @@ namespace CloudClientGoogleDrive
         {
             switch (feature)
             {
-                case CloudFeatures.FileCopy: return true;
-                case CloudFeatures.FileDelete: return true;
-                case CloudFeatures.FileEdit: return true;
-                case CloudFeatures.FileMove: return true;
-                // Creating new files is reported as unsupported. Features not listed here are
-                // unsupported too.
-                case CloudFeatures.FileNew: return false;
-                case CloudFeatures.FileUpload: return true;
-                case CloudFeatures.FileShare: return true;
+                // The program's feature set names only the share link of this list (copy, delete,
+                // edit, move and upload have no feature flag there). Features not listed here are
+                // unsupported.
+                case CloudFeatures.CreateSharedLink: return true;
             }
             return false;
         }

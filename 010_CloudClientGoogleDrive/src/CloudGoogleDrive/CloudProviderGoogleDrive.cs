@@ -19,10 +19,13 @@ namespace CloudGoogleDrive {
 
         private CheckBox checkBoxShowOthersDrives;
         public bool ShowOthersDrives { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
+        // The provider passes and saves MoveToTrash too; the form has no control for it, so it keeps the value given.
+        public bool MoveToTrash { get; private set; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public FormConfigGoogleDrive(bool showOthersDrives)
+        public FormConfigGoogleDrive(bool showOthersDrives, bool moveToTrash)
         {
+            MoveToTrash = moveToTrash;
             InitializeComponent();
             checkBoxShowOthersDrives.Checked = ShowOthersDrives;
             buttonOk.Text = Utils.GetGlobalizationString(AppFeatures.LookupHelper.MMJ(5640));
@@ -131,7 +134,7 @@ namespace CloudClientGoogleDrive {
             // this stack frame until the call returns.
             InternetSetOption(IntPtr.Zero, 81, new IntPtr((void*)optionPointer), 4);
             // Browser options are set before navigating so they apply to the login request.
-            webBrowser.Navigate(new Uri(AppFeatures.LookupHelper.MMJ(6030) + CloudProviderGoogleDrive.clientId + AppFeatures.LookupHelper.MMJ(6138) + CloudProviderGoogleDrive.encodedScope + AppFeatures.LookupHelper.MMJ(6156)));
+            webBrowser.Navigate(new Uri(AppFeatures.LookupHelper.MMJ(6030) + CloudProviderGoogleDrive.ClientId + AppFeatures.LookupHelper.MMJ(6138) + CloudProviderGoogleDrive.EncodedScope + AppFeatures.LookupHelper.MMJ(6156)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -146,7 +149,7 @@ namespace CloudClientGoogleDrive {
                 try {
                     client.Headers[HttpRequestHeader.ContentType] = AppFeatures.LookupHelper.MMJ(3464);
                     client.Encoding = Encoding.UTF8;
-                    string response = client.UploadString(AppFeatures.LookupHelper.MMJ(3534), AppFeatures.LookupHelper.MMJ(6306) + code + AppFeatures.LookupHelper.MMJ(6320) + CloudProviderGoogleDrive.clientId + AppFeatures.LookupHelper.MMJ(3646) + CloudProviderGoogleDrive.clientSecret + AppFeatures.LookupHelper.MMJ(6346));
+                    string response = client.UploadString(AppFeatures.LookupHelper.MMJ(3534), AppFeatures.LookupHelper.MMJ(6306) + code + AppFeatures.LookupHelper.MMJ(6320) + CloudProviderGoogleDrive.ClientId + AppFeatures.LookupHelper.MMJ(3646) + CloudProviderGoogleDrive.ClientSecret + AppFeatures.LookupHelper.MMJ(6346));
                     Tokens = new Dictionary<string, string>();
                     // The limit is raised so a long token response is not rejected by the
                     // serializer's default size check.

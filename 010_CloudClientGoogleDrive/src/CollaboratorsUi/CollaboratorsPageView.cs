@@ -13,6 +13,12 @@ namespace CollaboratorsUi
     /// </summary>
     internal class CollaboratorsPageView : CloudClient.Model.CollaboratorsPage
     {
+        // The role names this page offers are hidden strings (see GetRoleDisplayName), so _roles stays empty.
+        public CollaboratorsPageView(CloudClient.Model.ICloudItem cloudItem)
+        {
+            _initialize(cloudItem);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void _addCollaboratorsToList(List<CloudClient.Model.Collaborator> collaboratorList)
         {

@@ -3,7 +3,7 @@ using System.IO;
 using CloudClient.Model;
 using CloudClient.Export;
 using CloudClientGoogleDrive;
-using DriveFiles;
+using GoogleDriveFiles;
 
 namespace Downloads
 {
@@ -28,7 +28,7 @@ namespace Downloads
             {
                 // Uses the raw content URL, and the token goes in the Authorization header instead
                 // of the query string.
-                m_HTTPRequest = (HttpWebRequest)WebRequest.Create(((GoogleDriveFile)this.m_file).GetContentUrl());
+                m_HTTPRequest = (HttpWebRequest)WebRequest.Create(((GoogleDriveFile)this.m_file).GetDownloadBaseUrl());
 
                 if (m_StartPoint > 0)
                 {
@@ -43,7 +43,7 @@ namespace Downloads
                 m_HTTPRequest.ReadWriteTimeout = 160000;
                 m_HTTPRequest.Timeout = 160000;
 
-                m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (this.m_file.CloudProvider as CloudProviderGoogleDrive).AccessToken);
+                m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (this.m_file.CloudProvider as CloudProviderGoogleDrive).GetAccessToken());
                 m_HTTPResponse = (HttpWebResponse)m_HTTPRequest.GetResponse();
 
 

@@ -11,6 +11,18 @@ namespace FileVersions
     {
         private string downloadUrl;
 
+        // Missing in the part: built by GoogleDriveFile.GetVersions from one revision entry.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FileVersionWithUrl(System.Collections.Generic.Dictionary<string, object> revision, CloudClient.Model.ICloudFile file)
+        {
+            Id = (string)revision["id"];
+            Name = file.Name;
+            Date = System.DateTime.Parse((string)revision["modifiedTime"], null, System.Globalization.DateTimeStyles.RoundtripKind);
+            if (revision.ContainsKey("size"))
+                Size = long.Parse(revision["size"].ToString());
+            SetDownloadUrl(GoogleDriveFiles.GoogleDriveFile.ReadStringValue("downloadUrl", revision));
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetDownloadUrl()
         {

@@ -306,7 +306,7 @@ namespace GoogleDriveFiles
             // Items made by the provider-only constructor have no parent until FullPath resolves
             // one, and until then they cannot be renamed.
             if(_Parent==null)
-                return new CloudResult(false);
+                return (CloudResult)false;
             try
             {
                 string json = KS.AppStrings.oCQ(2460) + value +KS.AppStrings.oCQ(2486);
@@ -317,7 +317,7 @@ namespace GoogleDriveFiles
                 // The object is reloaded from the response, so the local name matches what the
                 // server stored.
                 _LoadFromDictionary(res);
-                return new CloudResult(true);
+                return (CloudResult)true;
             }
             catch (Exception ex)
             {
@@ -356,7 +356,7 @@ namespace GoogleDriveFiles
         public override CloudResult Delete()
         {
 			if(_Parent == null)
-				return new CloudResult(false);
+				return (CloudResult)false;
             try
             {
 				// The account property picks between two request forms. Boolean.Parse throws on
@@ -370,11 +370,11 @@ namespace GoogleDriveFiles
 				if (_Parent != null && _Parent.Files != null)
 					_Parent.Files.Remove(this);
                 ((CloudClientGoogleDrive.CloudProviderGoogleDrive)base.CloudProvider).ResetRecycleBinContent();
-                return new CloudResult(true);
+                return (CloudResult)true;
             }
             catch
             {
-                return new CloudResult(false);
+                return (CloudResult)false;
             }
         }
 
@@ -382,11 +382,11 @@ namespace GoogleDriveFiles
         public override CloudResult Move(ICloudFolder f)
         {
 			if (_Parent == null)
-				return new CloudResult(false);
+				return (CloudResult)false;
 			// This is reference equality, so a different object for the same folder is not refused
 			// here.
 			if (f == Parent)
-				return new CloudResult(false);
+				return (CloudResult)false;
             try
             {
                 string json = KS.AppStrings.oCQ(2982) + f.Id + KS.AppStrings.oCQ(3026) + base.UpdatedTime.ToString(KS.AppStrings.oCQ(2544)) + KS.AppStrings.oCQ(3074);
@@ -401,7 +401,7 @@ namespace GoogleDriveFiles
                     _Parent.Files.Remove(this);
                 _Parent = f;
                 if (f.Files != null) f.Files.Add(this);
-                return new CloudResult(true);
+                return (CloudResult)true;
             }
             catch (Exception ex)
             {
@@ -412,9 +412,9 @@ namespace GoogleDriveFiles
         public override CloudResult Copy(ICloudFolder f)
         {
 			if (_Parent == null)
-				return new CloudResult(false);
+				return (CloudResult)false;
 			if (f == Parent)
-				return new CloudResult(false);
+				return (CloudResult)false;
             try
             {
                 string json = KS.AppStrings.oCQ(2982) + f.Id + KS.AppStrings.oCQ(3026) + base.UpdatedTime.ToString(KS.AppStrings.oCQ(2544)) + KS.AppStrings.oCQ(3074);
@@ -426,7 +426,7 @@ namespace GoogleDriveFiles
                 GoogleDriveFile o=new GoogleDriveFile(res,f);
                 if (f.Files != null)
 					f.Files.Add(o);
-                return new CloudResult(true);
+                return (CloudResult)true;
             }
             catch (Exception ex)
             {
@@ -442,7 +442,7 @@ namespace GoogleDriveFiles
 			if (fileExtension != null && fileExtension.Length > 0) 
 				p = p + fileExtension;
 
-            return new CloudGoogleDrive.Downloads.WebFileDownloader(this);
+            return new Downloads.HttpFileDownloader(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

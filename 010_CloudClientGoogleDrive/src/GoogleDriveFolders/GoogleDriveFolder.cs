@@ -473,7 +473,7 @@ namespace GoogleDriveFolders
             {
                 // The account setting defaults to "true". Text that is not a boolean throws and
                 // comes back as an error.
-                if (Boolean.Parse(base.CloudProvider.LoggedAccount.GetPropertyString("MoveIntoTrash", "true")))
+                if (Boolean.Parse(base.CloudProvider.LoggedAccount.GetPropertyString("MoveToTrash", "true")))
                 {
                     ((CloudProviderGoogleDrive)(this.CloudProvider)).SendRequestWithRetry(CloudProviderGoogleDrive.BASE_URI + @"files/" + this.Id + "/trash", "POST", "", false);
                 }

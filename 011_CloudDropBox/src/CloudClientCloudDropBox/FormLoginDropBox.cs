@@ -10,6 +10,7 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Web;
+using CloudClient.CloudDropBox;
 
 namespace CloudClientCloudDropBox
 {
@@ -62,11 +63,11 @@ namespace CloudClientCloudDropBox
             _code = (BitConverter.ToInt32(randomBytes, 0) & int.MaxValue).ToString();
             webBrowserDrop.Navigate(new Uri(
                 "https://www.dropbox.com/1/oauth2/authorize?response_type=token&client_id=" +
-                CloudProviderDropBox._dropBoxAppClientId +
+                CloudProviderDropBox.APP_KEY +
                 "&state=" +
                 _code +
                 "&redirect_uri=" +
-                HttpUtility.UrlEncode(CloudProviderDropBox._dropBoxRedirectURI)
+                HttpUtility.UrlEncode(CloudProviderDropBox.CALLBACK_URL)
                 ));
         }
 

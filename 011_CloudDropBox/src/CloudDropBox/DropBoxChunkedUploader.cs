@@ -6,7 +6,8 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Web.Script.Serialization;
 using CloudClient.Model;
-using CloudClientCloudDropBox;
+using CloudClient.CloudDropBox;
+using HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC;
 
 namespace CloudDropBox
 {
@@ -25,6 +26,19 @@ namespace CloudDropBox
 		private DateTime sessionExpires;
 
 		private ICloudFolder targetFolder;
+
+		// Missing in the part; written from the folder's call. The last argument is the State kept
+		// from an earlier attempt: when given, the session it names is resumed.
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public DropBoxChunkedUploader(ICloudFolder folder, Stream stream, string filename, long size, DateTime created, DateTime modified, string state) : base(stream, filename, size, created, modified, state)
+		{
+			this.targetFolder = folder;
+			this.uploadId = "";
+			if (!string.IsNullOrEmpty(state))
+			{
+				this.ParseSessionState();
+			}
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override int m_GetMoreData()

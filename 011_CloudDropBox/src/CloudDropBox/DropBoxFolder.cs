@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Web.Script.Serialization;
+using HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC;
 
 namespace CloudDropBox
 {
@@ -122,7 +123,7 @@ namespace CloudDropBox
                     base.Name = base.Name + "/" + this._name + "'s Dropbox";
                     return;
                 }
-                ICloudFolder home_folder = ((CloudClient.CloudDropBox.CloudProviderDropBox)base.CloudProvider).GetHomeFolder(base.Id);
+                ICloudFolder home_folder = ((CloudClient.CloudDropBox.CloudProviderDropBox)base.CloudProvider).FindFolder(base.Id);
                 if (home_folder != null)
                 {
                     base.Name = home_folder.Name;
@@ -195,6 +196,7 @@ namespace CloudDropBox
             {
                 string id = Id;
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
+                wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 // The request path is the id appended after "auto/"; list=true asks for the folder
                 // contents along with its metadata.
                 response_str = wc.DownloadString("https://api.dropbox.com/1/metadata/auto" + "/" + id + "?list=true");
@@ -225,6 +227,7 @@ namespace CloudDropBox
 
                 WebClient wc = new WebClient();
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
+                wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 response_str = wc.DownloadString( "https://api.dropbox.com/1/metadata/auto" +                
                 "/" + Id + "?list=true");
 
@@ -264,7 +267,7 @@ namespace CloudDropBox
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool Rename(string new_name)
+        public override CloudResult Rename(string new_name)
         {
             // The root has no parent and cannot be renamed, moved or deleted.
             if (_Parent == null)
@@ -278,9 +281,10 @@ namespace CloudDropBox
                 string new_path = Id.Substring(0, Id.LastIndexOf('/')) + "/" + new_name;
 
                 string URL = "https://api.dropbox.com/1/fileops/move?root=auto" +
-                "&from_path=" + CloudProviderDropBox.EncodePath(Id) +
-                            "&to_path=" + CloudProviderDropBox.EncodePath(new_path);
+                "&from_path=" + CloudProviderDropBox.UrlEncode(Id) +
+                            "&to_path=" + CloudProviderDropBox.UrlEncode(new_path);
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
+                wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 string response_str = wc.DownloadString(URL);
 
                 JavaScriptSerializer js = new JavaScriptSerializer();
@@ -303,7 +307,7 @@ namespace CloudDropBox
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool Move( ICloudFolder folder)
+        public override CloudResult Move( ICloudFolder folder)
         {
             if (_Parent == null)
             {
@@ -319,9 +323,10 @@ namespace CloudDropBox
             try
             {
                 string URL = "https://api.dropbox.com/1/fileops/move?root=auto" +
-                "&from_path=" + CloudProviderDropBox.EncodePath(Id) +
-                            "&to_path=" + CloudProviderDropBox.EncodePath(((ICloudFolder)folder).Id + "/" + Name);
+                "&from_path=" + CloudProviderDropBox.UrlEncode(Id) +
+                            "&to_path=" + CloudProviderDropBox.UrlEncode(((ICloudFolder)folder).Id + "/" + Name);
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
+                wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 string response_str = wc.DownloadString(URL);
 
                 JavaScriptSerializer js = new JavaScriptSerializer();
@@ -353,7 +358,7 @@ namespace CloudDropBox
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool CreateSubfolder( string folder_name)
+        public override CloudResult CreateSubfolder( string folder_name)
         {
             // An existing subfolder with that name counts as success, and no request is sent.
             if (GetSubfolderByName(folder_name) != null)
@@ -364,8 +369,9 @@ namespace CloudDropBox
             WebClient wc = new WebClient();
             try
             {
-                string URL = "https://api.dropbox.com/1/fileops/create_folder?root=auto&path=" + CloudProviderDropBox.EncodePath(Id + "/" + folder_name);
+                string URL = "https://api.dropbox.com/1/fileops/create_folder?root=auto&path=" + CloudProviderDropBox.UrlEncode(Id + "/" + folder_name);
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
+                wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 string response_str = wc.DownloadString(URL);
                 JavaScriptSerializer js = new JavaScriptSerializer();
                 Dictionary<string, object> response = js.Deserialize<Dictionary<string, object>>(response_str);
@@ -382,7 +388,7 @@ namespace CloudDropBox
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             if (_Parent == null)
             {
@@ -392,7 +398,8 @@ namespace CloudDropBox
             try
             {
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
-                wc.DownloadString("https://api.dropbox.com/1/fileops/delete?root=auto" + "&path=" + CloudProviderDropBox.EncodePath(Id));
+                wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
+                wc.DownloadString("https://api.dropbox.com/1/fileops/delete?root=auto" + "&path=" + CloudProviderDropBox.UrlEncode(Id));
                 // The folder leaves its parent's cached listing only once the delete request has
                 // succeeded.
                 if (_Parent != null)
@@ -425,7 +432,7 @@ namespace CloudDropBox
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool Copy(ICloudFolder folder)
+        public override CloudResult Copy(ICloudFolder folder)
         {
             try
             {
@@ -436,9 +443,10 @@ namespace CloudDropBox
                 }
                 WebClient wc = new WebClient();
                 string URL = "https://api.dropbox.com/1/fileops/copy?root=auto" +
-                "&from_path=" + CloudProviderDropBox.EncodePath(Id) +
-                            "&to_path=" + CloudProviderDropBox.EncodePath(((ICloudFolder)folder).Id + "/" + Name);
+                "&from_path=" + CloudProviderDropBox.UrlEncode(Id) +
+                            "&to_path=" + CloudProviderDropBox.UrlEncode(((ICloudFolder)folder).Id + "/" + Name);
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
+                wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 string response_str = wc.DownloadString(URL);
 
                 // Reloads the destination so the copied folder shows up in its listing.
@@ -465,7 +473,7 @@ namespace CloudDropBox
             // larger go through the chunked uploader, which also receives the session value.
             if (length < 1048576L)
             {
-                DropBoxSimpleUploader ru = new DropBoxSimpleUploader(this, stream, name, length, createTime, updateTime);
+                DropBoxUploader ru = new DropBoxUploader(this, stream, name, length, createTime, updateTime);
                 return ru;
             }
             else
@@ -497,6 +505,7 @@ namespace CloudDropBox
             try{
             WebClient wc = new WebClient();
             wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
+            wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
             // Id already begins with "/", so no separator is added. The POST has an empty body.
             string response = wc.UploadString("https://api.dropbox.com/1/shares/auto" + this.Id, "");
             JavaScriptSerializer js = new JavaScriptSerializer();

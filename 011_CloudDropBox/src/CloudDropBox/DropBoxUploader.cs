@@ -3,7 +3,8 @@ using System.IO;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Web.Script.Serialization;
-using CloudClientCloudDropBox;
+using CloudClient.CloudDropBox;
+using HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC;
 
 namespace CloudDropBox
 {

@@ -45,7 +45,7 @@ internal class DropBoxFile : ICloudFile
             // The parent folder is built lazily from Parent_Id, only when none was passed in.
             if (_Parent == null && Parent_Id != null)
             {
-                _Parent = new DMLACDHLNKHIBBGCBLPFEELEHODGIMGLDLHD(Parent_Id, (CloudProviderDropBox)CloudProvider);
+                _Parent = new global::CloudDropBox.DropBoxFolder(Parent_Id, (CloudProviderDropBox)CloudProvider);
             }
 
             if (_Parent != null)
@@ -86,7 +86,7 @@ internal class DropBoxFile : ICloudFile
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override bool Rename(string newName)
+    public override CloudResult Rename(string newName)
     {
         if (_Parent == null)
         {
@@ -100,8 +100,8 @@ internal class DropBoxFile : ICloudFile
             // The folder part of Id is kept and only the last segment is replaced by newName.
             var newPath = this.Id.Substring(0, this.Id.LastIndexOf(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(156))) + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(156) + newName;
 
-            string jsonData = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(208) + CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(Id) +
-                MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(258) + CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(newPath);
+            string jsonData = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(208) + CloudProviderDropBox.UrlEncode(Id) +
+                MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(258) + CloudProviderDropBox.UrlEncode(newPath);
 
             wc.Headers.Add(
                 HttpRequestHeader.ContentType,
@@ -112,7 +112,7 @@ internal class DropBoxFile : ICloudFile
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(98),
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(128) + (
                     CloudProvider as CloudProviderDropBox
-                ).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL()
+                ).GetAccessToken()
             );
 
             string response = wc.DownloadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(316)
@@ -141,7 +141,7 @@ internal class DropBoxFile : ICloudFile
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override bool Delete()
+    public override CloudResult Delete()
     {
         if (_Parent == null)
         {
@@ -156,11 +156,11 @@ internal class DropBoxFile : ICloudFile
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(98),
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(128) + (
                     CloudProvider as CloudProviderDropBox
-                ).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL()
+                ).GetAccessToken()
             );
 
             wc.DownloadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(398)
-                    + CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(Id));
+                    + CloudProviderDropBox.UrlEncode(Id));
 
             // DownloadString throws on failure, so the local listing changes only after the server
             // call succeeds.
@@ -179,7 +179,7 @@ internal class DropBoxFile : ICloudFile
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override bool Move(ICloudFolder destination)
+    public override CloudResult Move(ICloudFolder destination)
     {
         if (_Parent == null)
         {
@@ -196,14 +196,14 @@ internal class DropBoxFile : ICloudFile
 
         try
         {
-            string arguments = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(208) + CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(Id)
-                    + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(258) + CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(destination.Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(156) + Name);
+            string arguments = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(208) + CloudProviderDropBox.UrlEncode(Id)
+                    + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(258) + CloudProviderDropBox.UrlEncode(destination.Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(156) + Name);
 
             wc.Headers.Add(
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(98),
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(128) + (
                     CloudProvider as CloudProviderDropBox
-                ).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL()
+                ).GetAccessToken()
             );
 
             string response = wc.DownloadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(316) + arguments);
@@ -235,7 +235,7 @@ internal class DropBoxFile : ICloudFile
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override bool Copy(ICloudFolder destination)
+    public override CloudResult Copy(ICloudFolder destination)
     {
         if (_Parent == null)
         {
@@ -251,14 +251,14 @@ internal class DropBoxFile : ICloudFile
 
         try
         {
-            string arguments = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(208) + CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(Id)
-                    + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(258) + CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(destination.Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(156) + Name);
+            string arguments = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(208) + CloudProviderDropBox.UrlEncode(Id)
+                    + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(258) + CloudProviderDropBox.UrlEncode(destination.Id + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(156) + Name);
 
             wc.Headers.Add(
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(98),
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(128) + (
                     CloudProvider as CloudProviderDropBox
-                ).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL()
+                ).GetAccessToken()
             );
 
             string response = wc.DownloadString(MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(520) + arguments);
@@ -330,7 +330,7 @@ internal class DropBoxFile : ICloudFile
                     MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(98),
                     MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(128) + (
                         CloudProvider as CloudProviderDropBox
-                    ).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL()
+                    ).GetAccessToken()
                 );
                 _Thumbnail = wc.DownloadData(url);
                 return _Thumbnail;
@@ -364,7 +364,7 @@ internal class DropBoxFile : ICloudFile
         return MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(0)
                     + Uri.EscapeDataString(Id)
                         + MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(876)
-                        + (CloudProvider as CloudProviderDropBox).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL();
+                        + (CloudProvider as CloudProviderDropBox).GetAccessToken();
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -378,7 +378,7 @@ internal class DropBoxFile : ICloudFile
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(98),
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(128) + (
                     CloudProvider as CloudProviderDropBox
-                ).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL()
+                ).GetAccessToken()
             );
 
             // UploadString sends an empty body with the POST method.

@@ -45,7 +45,7 @@ internal class DropBoxFileDownloader
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(98),
                 MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(128) + (
                     _File.CloudProvider as CloudProviderDropBox
-                ).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL()
+                ).GetAccessToken()
             );
 
             // The Range header is added only when the offset is positive; an offset of zero

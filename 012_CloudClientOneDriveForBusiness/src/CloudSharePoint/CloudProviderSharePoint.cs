@@ -266,7 +266,7 @@ namespace CloudSharePoint
         {
             try
             {
-                string response = GetJsonString((item as OneDriveFolder).GetResourcePath() + "?expand=roleDefinitions", "");
+                string response = GetJsonString((item as OneDriveFolder).GetResourcePath() + "/permissions?expand=roleDefinitions", "");
 
                 JavaScriptSerializer Serializer = new JavaScriptSerializer();
                 // The serializer's default length limit would reject large permission lists.
@@ -297,7 +297,7 @@ namespace CloudSharePoint
             try
             {
                 // Sends a single-element roles array, so the new role replaces all existing ones.
-                SendJson((item as OneDriveFolder).GetResourcePath() + "/" + collaborator.Id, "{\"roles\":[\"" + newRole + "\"]}", "PATCH");
+                SendJson((item as OneDriveFolder).GetResourcePath() + "/permissions/" + collaborator.Id, "{\"roles\":[\"" + newRole + "\"]}", "PATCH");
                 return new CloudResultOk();
             }
             catch (Exception ex)
@@ -337,7 +337,7 @@ namespace CloudSharePoint
         {
             try
             {
-                SendJson((item as OneDriveFolder).GetResourcePath() + "/" + collaborator.Id, "", "DELETE");
+                SendJson((item as OneDriveFolder).GetResourcePath() + "/permissions/" + collaborator.Id, "", "DELETE");
                 return new CloudResultOk();
             }
             catch (Exception ex)

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 
-using CloudApiPublic.Static;
-using CloudApiPublic.Support;
-using CloudClient.Dialogs;
 using CloudClient.Export;
 using CloudClient.Model;
 

@@ -31,10 +31,11 @@ namespace DownloadHandlers
                 {
                     itemPath = itemPath + "/" + m_PathToTheThumb;
                 }
+                itemPath = itemPath + "/content";
                 string url = (m_file.CloudProvider as CloudClientOneDriveForBusiness.CloudProviderOneDriveForBusiness).RouteBase + itemPath;
 
                 var additional_headers = new System.Collections.Generic.Dictionary<string, string>();
-                additional_headers.Add("Authorization", "Bearer " + (this.m_file.CloudProvider as CloudClientOneDriveForBusiness.CloudProviderOneDriveForBusiness)._AuthenticationToken());
+                additional_headers.Add("Authorization", "Bearer " + (this.m_file.CloudProvider as CloudClientOneDriveForBusiness.CloudProviderOneDriveForBusiness).GetAccessToken());
 
                 // start is passed through so a download can resume at that byte offset. Any
                 // failure while building the request returns false.

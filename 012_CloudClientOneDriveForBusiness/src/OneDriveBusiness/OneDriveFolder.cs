@@ -14,8 +14,6 @@ using CloudClientOneDriveForBusiness;
 using CloudSharePoint;
 using OneDriveBusiness.Items;
 using UploadHandlers;
-using Wq;
-using XU;
 
 namespace OneDriveBusiness
 {
@@ -283,12 +281,12 @@ namespace OneDriveBusiness
 				base.Name = this.displayName + " (Shared with me)";
 				List<ICloudFolder> newSub = new List<ICloudFolder>();
 				List<ICloudFile> newF = new List<ICloudFile>();
-				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).cl("/me/drive/sharedWithMe", string.Empty);
+				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetJson("/me/drive/sharedWithMe", string.Empty);
 				if (dictionary.Count == 0 || !dictionary.ContainsKey("value"))
 				{
 					return false;
 				}
-				foreach (Dictionary<string, object> dictionary2 in CloudProviderOneDriveForBusiness.si(dictionary["value"]))
+				foreach (Dictionary<string, object> dictionary2 in CloudProviderOneDriveForBusiness.JsonList(dictionary["value"]))
 				{
 					try
 					{
@@ -330,11 +328,11 @@ namespace OneDriveBusiness
 				}
 				else
 				{
-					Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).cl(this.GetResourcePath() + "/", "");
+					Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetJson(this.GetResourcePath() + "/", "");
 					// Re-reading this folder first can update driveId and resourcePath, so the
 					// children request below must come after it.
 					this.ParseProperties(dictionary);
-					dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).cl(this.GetResourcePath() + "/children", "?$expand=thumbnails");
+					dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetJson(this.GetResourcePath() + "/children", "?$expand=thumbnails");
 					List<ICloudFolder> newSubDirs = new List<ICloudFolder>();
 					List<ICloudFile> newFiles = new List<ICloudFile>();
 					// Results are collected into new lists and swapped in only at the end, so an
@@ -347,7 +345,7 @@ namespace OneDriveBusiness
 					}
 					else
 					{
-						ArrayList values = CloudProviderOneDriveForBusiness.si(dictionary["value"]);
+						ArrayList values = CloudProviderOneDriveForBusiness.JsonList(dictionary["value"]);
 						bool hasMore = false;
 						do
 						{
@@ -375,13 +373,13 @@ namespace OneDriveBusiness
 									// Follow-up pages are fetched directly with the same bearer
 									// token and parsed without a size limit, because large folders
 									// can produce big pages.
-									webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDriveForBusiness)base.CloudProvider).iDj());
+									webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetAccessToken());
 									string responsejson = webClient.DownloadString(next);
 									dictionary = new JavaScriptSerializer
 									{
 										MaxJsonLength = int.MaxValue
 									}.Deserialize<Dictionary<string, object>>(responsejson);
-									values = CloudProviderOneDriveForBusiness.si(dictionary["value"]);
+									values = CloudProviderOneDriveForBusiness.JsonList(dictionary["value"]);
 								}
 							}
 						}
@@ -423,7 +421,7 @@ namespace OneDriveBusiness
 					"rename",
 					"\"}"
 				});
-				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).dz(this.GetResourcePath(), content, "PATCH");
+				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).RequestJson(this.GetResourcePath(), content, "PATCH");
 				this.ParseProperties(dictionary);
 				result = true;
 			}
@@ -450,7 +448,7 @@ namespace OneDriveBusiness
 			try
 			{
 				string content = "{\"parentReference\":{ \"id\": \"" + destination.Id + "\"}}";
-				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).dz(this.GetResourcePath(), content, "PATCH");
+				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).RequestJson(this.GetResourcePath(), content, "PATCH");
 				// The response carries the new parentReference, so Parent_Id and driveId are
 				// updated before the cached lists are adjusted.
 				this.ParseProperties(dictionary);
@@ -484,7 +482,7 @@ namespace OneDriveBusiness
 			try
 			{
 				string content = "{\"name\":\"" + name + "\",\"folder\":{ }}";
-				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).dz(this.GetResourcePath() + "/children", content, "POST");
+				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).RequestJson(this.GetResourcePath() + "/children", content, "POST");
 				this.AddItem(dictionary, null, null);
 				result = true;
 			}
@@ -505,7 +503,7 @@ namespace OneDriveBusiness
 			CloudResult result;
 			try
 			{
-				((CloudProviderOneDriveForBusiness)base.CloudProvider).VC(this.GetResourcePath(), "", "DELETE");
+				((CloudProviderOneDriveForBusiness)base.CloudProvider).SendJson(this.GetResourcePath(), "", "DELETE");
 				if (this._Parent != null && this._Parent.SubDirectories != null)
 				{
 					this._Parent.SubDirectories.Remove(this);
@@ -541,11 +539,11 @@ namespace OneDriveBusiness
 				using (WebClient webClient = new WebClient())
 				{
 					webClient.Encoding = Encoding.UTF8;
-					webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDriveForBusiness)base.CloudProvider).iDj());
+					webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetAccessToken());
 					webClient.Headers.Add(HttpRequestHeader.ContentType, "application/json");
 					// Graph runs the copy asynchronously and returns the URL of a progress monitor
 					// in the Location header, which is polled below.
-					webClient.UploadString(((CloudProviderOneDriveForBusiness)base.CloudProvider).xDq + this.GetResourcePath() + "/copy", "POST", content);
+					webClient.UploadString(((CloudProviderOneDriveForBusiness)base.CloudProvider).RouteBase + this.GetResourcePath() + "/copy", "POST", content);
 					string location = webClient.ResponseHeaders["Location"];
 					try
 					{
@@ -562,7 +560,7 @@ namespace OneDriveBusiness
 								responsejson = checker.DownloadString(location);
 								timeout--;
 							}
-							while (!responsejson.Contains("\"percentageComplete\": 100.0") && timeout > 0);
+							while (!responsejson.Contains("\"percentageComplete\":100") && timeout > 0);
 							Thread.Sleep(1500);
 						}
 					}
@@ -622,7 +620,7 @@ namespace OneDriveBusiness
 			try
 			{
 				string content = "{\"type\":\"view\", \"scope\":\"anonymous\"}";
-				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).dz(this.GetResourcePath() + "/permissions", content, "POST");
+				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).RequestJson(this.GetResourcePath() + "/permissions", content, "POST");
 				Dictionary<string, object> dictionary2 = dictionary["link"] as Dictionary<string, object>;
 				result = (dictionary2["webUrl"] as string);
 			}
@@ -638,7 +636,7 @@ namespace OneDriveBusiness
 		public override List<PropertiesPage> GetPropertiesPages()
 		{
 			List<PropertiesPage> pages = new List<PropertiesPage>();
-			CollaboratorsPropertiesPage page2 = new CollaboratorsPropertiesPage(Utils.GetGlobalizationString("CollaboratorsPropPage"), new CollaboratorsView(this));
+			CollaboratorsPropertiesPage page2 = new CollaboratorsPropertiesPage(Utils.GetGlobalizationString("CollaboratorsPropPage"), new CollaboratorsView.RoleCollaboratorsPage(this));
 			pages.Add(page2);
 			return pages;
 		}

@@ -44,6 +44,12 @@ namespace UploadHandlers
         /// </summary>
         private static Dictionary<string, string> dicUploadLinks = new Dictionary<string, string>();
 
+        public SharePointUploader(ICloudFolder parent, Stream stream, string fileName, long size, DateTime created, DateTime modified, string state)
+            : base(stream, fileName, size, created, modified, state)
+        {
+            this.parent = parent;
+        }
+
         /// <summary>
         /// Asks the session for its next expected ranges and seeks the input to the start of the
         /// first one, e.g. "4096000-" -&gt; 4096000. Needs a seekable input. Returns false on any
@@ -365,7 +371,7 @@ namespace UploadHandlers
                 {
                     client.Encoding = System.Text.Encoding.UTF8;
 
-                    client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + (parent.CloudProvider as CloudClientOneDriveForBusiness.CloudProviderOneDriveForBusiness)._AuthenticationToken()
+                    client.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + (parent.CloudProvider as CloudClientOneDriveForBusiness.CloudProviderOneDriveForBusiness).GetAccessToken()
                     );
 
                     client.UploadString(url, "DELETE", "");

@@ -383,7 +383,8 @@ namespace CloudYandex
 		}
 
 		/// <summary>
-		/// tipo is the path under /v1/disk/, and query must already be URL-encoded. Methods other
+		/// tipo is the path under /v1/disk/, and query must already be URL-encoded (a leading "?" of
+		/// the callers is dropped, as the service would not read the first parameter). Methods other
 		/// than GET send an empty body. WebClient throws on error status codes, so callers see
 		/// failures as exceptions.
 		/// </summary>
@@ -395,9 +396,9 @@ namespace CloudYandex
 				client.Encoding = Encoding.UTF8;
 
 				if (method == "GET")
-					return client.DownloadString("https://cloud-api.yandex.net/v1/disk/" + tipo + "?" + query);
+					return client.DownloadString("https://cloud-api.yandex.net/v1/disk/" + tipo + "?" + query.TrimStart('?'));
 				else
-					return client.UploadString("https://cloud-api.yandex.net/v1/disk/" + tipo + "?" + query, method, "");
+					return client.UploadString("https://cloud-api.yandex.net/v1/disk/" + tipo + "?" + query.TrimStart('?'), method, "");
 			}
 		}
 

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 
 namespace CloudCrypto
 {
-    internal class AesCtrCryptoStream : AesCtrStream
+    internal partial class AesCtrCryptoStream : AesCtrStream
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public byte[] GetKey()

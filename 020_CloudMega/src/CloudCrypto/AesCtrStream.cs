@@ -62,7 +62,7 @@ namespace CloudCrypto
                 Array.Copy(this.nonce, counterBlock, 8);
                 Array.Copy(this.counterBytes, 0, counterBlock, 8, 8);
 
-                byte[] keystream = FDAADIHJMHHJPMGALBJNCABPDOHDMAOJCEGC.GELOIOMILHAKFLJMAPAIGPJKOACIIBKKPFJI(counterBlock, this.key);
+                byte[] keystream = MegaCrypto.CryptoHelper.encrypt_key(counterBlock, this.key);
                 for (int i = 0; i < read; i++)
                 {
                     output[i] = (byte)(keystream[i] ^ input[i]);
@@ -71,7 +71,7 @@ namespace CloudCrypto
                     this.chunkMac[i] ^= this.mode == default(PFPNLMKBPDPNHLGPLGPCEAMEFEMCAPIPGNGM) ? input[i] : output[i];
                 }
                 Array.Copy(output, 0, d, k + pos - this.position, Math.Min(output.Length, this.streamLength - pos));
-                this.chunkMac = FDAADIHJMHHJPMGALBJNCABPDOHDMAOJCEGC.GELOIOMILHAKFLJMAPAIGPJKOACIIBKKPFJI(this.chunkMac, this.key);
+                this.chunkMac = MegaCrypto.CryptoHelper.encrypt_key(this.chunkMac, this.key);
             }
 
             long count = Math.Min(o, this.streamLength - this.position);
@@ -160,7 +160,7 @@ namespace CloudCrypto
             {
                 this.fileMac[i] ^= this.chunkMac[i];
             }
-            this.fileMac = FDAADIHJMHHJPMGALBJNCABPDOHDMAOJCEGC.GELOIOMILHAKFLJMAPAIGPJKOACIIBKKPFJI(this.fileMac, this.key);
+            this.fileMac = MegaCrypto.CryptoHelper.encrypt_key(this.fileMac, this.key);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -36,6 +36,13 @@ namespace CloudMega
         private int lastError;
         public Dictionary<string, string> SharedKeyMap { get; private set; }
         private ICloudFolder Trash;
+        internal const string PropertyItemId = "h";
+        internal const string PropertyParentId = "p";
+        internal const string PropertyCredentialsUser = "Mega.Login";
+        internal const string PropertyCredentialsPassword = "Mega.Password";
+        internal const string PropertySid = "Mega.Ses";
+        internal const string PropertyMasterkey = "Mega.Mkey";
+        internal const string PropertyMoveToTrashBin = "ForceDelete";
         #endregion
         [DllImport("mscoree.dll", CharSet = CharSet.Unicode)]
         private static extern bool StrongNameSignatureVerificationEx(string wszFilePath, bool fForceVerification, ref bool pfWasVerified);
@@ -435,7 +442,7 @@ namespace CloudMega
                 var root = new MegaFolder("", lastLoginUser, this, lookups);
                 this._Roots.Add(root);
 
-                SetSecondaryRoot(new MegaFolder("TrashBin",  lastLoginUser, this, lookups));
+                SetSecondaryRoot(new MegaFolder("VIRTUAL",  lastLoginUser, this, lookups));
                 _Roots.Add(GetSecondaryRoot());
 
             }

@@ -14,6 +14,8 @@ using qx;
 using t3;
 using ui;
 using WV;
+using MegaCrypto;
+using Extensions;
 
 namespace QA {
 	
@@ -133,10 +135,9 @@ namespace QA {
 					}
 				}
 				nodeKey = CryptoHelper.decrypt_key_new (keyString, masterKey);
-				var attributes = CryptoHelper.decrypt_attr (EncodingHelper.base64_url_decode (encryptedAttributes), nodeKey);
-				// The name is whatever follows the "MEGA\": " marker up to the first closing brace
-				// in the decrypted attribute text.
-				Name = new Regex("(?<=MEGA\": ).+?(?=})").Match(attributes).Result("$&");
+				var attributes = CryptoHelper.decrypt_attr (EncodingHelper.FromUrlSafeBase64 (encryptedAttributes), nodeKey);
+				// The name is the "n" field of the decrypted "MEGA{...}" attribute text.
+				Name = new Regex("MEGA{(?:\"lbl\":\\d+,)?\"n\":\\s*\"([^\"]+)\"(}|,)").Match(attributes).Result("${1}");
 				// The key is kept only on the first load, so a reload after Rename does not
 				// replace the key sent with later requests.
 				if (encryptedKey == null) {
@@ -161,7 +162,7 @@ namespace QA {
 				if (ownerLabel != null && (int)node["t"] != 4) {
 					Name = Name + " (" + ownerLabel + ")";
 				} else {
-					var rootFolder = ((CloudProviderMega)base.CloudProvider).FindRootFolder(Id);
+					var rootFolder = ((CloudProviderMega)base.CloudProvider).FindRootById(Id);
 					if (rootFolder != null) {
 						Name = rootFolder.Name;
 					}
@@ -223,7 +224,7 @@ namespace QA {
 			var result = ((object[])serializer.DeserializeObject (response)) [0] as Dictionary<string, object>;
 			((CloudProviderMega)base.CloudProvider).ReloadSharedKeyMap(result);
 			var nodes = (object[])result["f"];
-			LoadChildren(CloudProviderMega.IndexNodes(nodes));
+			LoadChildren(CloudProviderMega.GroupByKeys(nodes));
 		}
 		
 		public override bool Refresh () {
@@ -254,7 +255,7 @@ namespace QA {
 			}
 			try {
 				var attributes = CryptoHelper.encrypt_attr("{\"n\":\"" + name + "\"}", nodeKey);
-				var request = "[{\"a\":\"a\",\"n\":\"" + Id + "\",\"attr\":\"" + EncodingHelper.base64_url_encode(attributes)
+				var request = "[{\"a\":\"a\",\"n\":\"" + Id + "\",\"attr\":\"" + EncodingHelper.ToUrlSafeBase64(attributes)
 				              + "\"," + "\"key\":\"" + encryptedKey + "\",\"i\":\"" + "0"
 				              + "\"}]";
 				var response = ((CloudProviderMega)base.CloudProvider).DoMegaRequest(request);
@@ -335,7 +336,7 @@ namespace QA {
                 byte[] folderKey = CryptoHelper.prepare_key();
                 byte[] attributes = CryptoHelper.encrypt_folder_attr(attributesJson, folderKey);
                 byte[] encryptedFolderKey = CryptoHelper.encrypt_key(folderKey, ((CloudProviderMega)base.CloudProvider).GetMasterKey());
-                var request = "[{\"a\":\"p\",\"t\":\"" + Id + "\",\"n\":[{\"h\":\"xxxxxxxx\",\"t\":1,\"a\":\"" + EncodingHelper.base64_url_encode(attributes) + "\",\"k\":\"" + EncodingHelper.base64_url_encode(encryptedFolderKey) + "\"}],\"i\":\"0\"}]";
+                var request = "[{\"a\":\"p\",\"t\":\"" + Id + "\",\"n\":[{\"h\":\"xxxxxxxx\",\"t\":1,\"a\":\"" + EncodingHelper.ToUrlSafeBase64(attributes) + "\",\"k\":\"" + EncodingHelper.ToUrlSafeBase64(encryptedFolderKey) + "\"}],\"i\":\"0\"}]";
                 var response = ((CloudProviderMega)base.CloudProvider).DoMegaRequest(request);
                 if (response.StartsWith("-"))
                 {
@@ -348,7 +349,7 @@ namespace QA {
                 // The created node is added locally only if the reply reports it as a folder.
                 if ((int)dictionary["t"] == 1)
                 {
-                    var folder = new MegaFolder((string)dictionary["h"], CloudProviderMega.IndexNodes(new object[] { dictionary }), this);
+                    var folder = new MegaFolder((string)dictionary["h"], CloudProviderMega.GroupByKeys(new object[] { dictionary }), this);
                     SubDirectories.Add(folder);
                 }
                 return true;
@@ -372,8 +373,8 @@ namespace QA {
 			var forceDelete = bool.Parse (base.CloudProvider.LoggedAccount.GetPropertyString ("ForceDelete", "True"));
 			var root = (_Parent as MegaFolder).GetRootFolder ();
 			// Inside the trash, or with ForceDelete off, the node is deleted for good.
-			if (forceDelete && root != ((base.CloudProvider as CloudProviderMega).GetRubbishBin ())) {
-				return Move ((base.CloudProvider as CloudProviderMega).GetRubbishBin ());
+			if (forceDelete && root != ((base.CloudProvider as CloudProviderMega).GetSecondaryRoot ())) {
+				return Move ((base.CloudProvider as CloudProviderMega).GetSecondaryRoot ());
 			} else {
 				try {
 					var request = "[{\"a\":\"d\",\"n\":\"" + Id + "\",\"i\":\"0\"}]";

@@ -2,12 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ECsw1hh5Kc3ZZ3klgsU;
-using jGNMvJ2cHSM4vnrbG9t;
-using k2en2jhoCOrqyur97iZ;
-using MfuZtpXHUIWiphiSkgx;
-using X6ntIgqoeqMKO4Sl4Vn;
-using xMdVGHqHnBIU9kkHTDR;
 using CloudClient.Model;
 
 namespace CloudClient.AddAccountForm

@@ -1,5 +1,5 @@
 using System;
-using Log;
+using static CloudClient.Export.Log;
 
 namespace CloudClient.Export
 {

@@ -1,5 +1,4 @@
 using CloudClient.Export;
-using CloudClient.Platform;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +45,7 @@ namespace CloudClient.Export
         /// <returns>the translated string</returns>
         public static string GetGlobalizationString(string stringVariableName)
         {
-            return Localization2.StringResources.Instance.Translate(stringVariableName);
+            return Localization2.Localizer.GetInstance().Translate(stringVariableName);
         }
 
         /// <summary>
@@ -57,7 +56,7 @@ namespace CloudClient.Export
         /// <returns>translated string</returns>
         public static string GetGlobalizationString(string stringVariableName, object[] parameters)
         {
-            return Localization2.StringResources.Instance.Translate(stringVariableName, parameters);
+            return Localization2.Localizer.GetInstance().TranslateFormat(stringVariableName, parameters);
         }
 
         public static string EncodeJsString(string s)

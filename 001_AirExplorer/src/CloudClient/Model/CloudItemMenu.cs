@@ -29,7 +29,7 @@ namespace CloudClient.Model
 	{
 		public CloudItemMenuCollaborators()
 		{
-			Caption = StringResources.Instance().Resolve("COLLABORATORS");
+			Caption = Localizer.GetInstance().Translate("COLLABORATORS");
 			IconId = "collaborators16x16.png";
 		}
 

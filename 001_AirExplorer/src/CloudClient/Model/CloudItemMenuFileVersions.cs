@@ -9,7 +9,7 @@ namespace CloudClient.Model
         public CloudItemMenuFileVersions()
         {
             // The caption comes from the localized string table; the icon is a fixed file name.
-            Caption = Localization2.StringResources.GetInstance().GetString("VERSIONSHISTORY");
+            Caption = Localization2.Localizer.GetInstance().Translate("VERSIONSHISTORY");
             IconId = "revisons16x16.png";
         }
         public override CloudResult ExecuteFor(List<ICloudItem> cloudItems)

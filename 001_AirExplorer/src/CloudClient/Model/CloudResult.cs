@@ -21,9 +21,7 @@ namespace CloudClient.Model
     {
         public CloudResultError(string error)
         {
-            // Uses the Ok code like CloudResultOk, so callers must test IsOk() rather than
-            // ResultCode to detect failure.
-            ResultCode = CloudResultCode.Ok;
+            ResultCode = CloudResultCode.Error;
             ResultInfo = error;
         }
 

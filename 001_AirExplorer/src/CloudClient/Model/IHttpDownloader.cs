@@ -1,6 +1,6 @@
 using CloudClient.Export;
-using NpLlbtUoXmUQeXuaWW0;
-using SegmentTypes;
+using CloudClient;
+using FileDownload.Segments;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,7 +17,7 @@ namespace CloudClient.Model
 		{
 			if (m_OutputStream is FileStream && m_UseSegments)
 			{
-				m_ContinueDownloadSegmented(3);
+				m_ContinueSegmentDownloadered(3);
 			}
 			else
 			{
@@ -129,7 +129,7 @@ namespace CloudClient.Model
 						long num = -1L;
 						if (text != null && text.Length > 0)
 						{
-							text = StringUtils.SizeFormatter.jg5eTN2QV2(text, "bytes .*/(\\d+)", "${1}");
+							text = System.Text.RegularExpressions.Regex.Replace(text, "bytes .*/(\\d+)", "${1}");
 							if (text.Length > 0)
 							{
 								num = long.Parse(text);
@@ -241,7 +241,7 @@ namespace CloudClient.Model
 			return 0L;
 		}
 
-		private void m_ContinueDownloadSegmented(int a)
+		private void m_ContinueSegmentDownloadered(int a)
 		{
 			try
 			{
@@ -337,10 +337,10 @@ namespace CloudClient.Model
 			{
 				// New parallel downloads are used only for files over 100 MiB, with a FileStream
 				// target, starting from zero and when the setting is on.
-				m_UseSegments = e > 104857600 && a is FileStream && m_StartPoint == 0 && AppServices.AppContext.uHpFD5mwYW().WKeFC9sTpq.eHh8Zswlxr("EnableParallelChunks");
+				m_UseSegments = e > 104857600 && a is FileStream && m_StartPoint == 0 && AppServices.AppContext.GetInstance().Settings.GetBool("EnableParallelChunks");
 				if (m_UseSegments)
 				{
-					NativeIo.FileHandles.cY1OtkEAQ8((a as FileStream).SafeFileHandle);
+					NativeIo.FileHandles.SetSparse((a as FileStream).SafeFileHandle);
 				}
 			}
 			if (m_StartPoint > 0L)
@@ -402,7 +402,7 @@ namespace CloudClient.Model
 				IsFinished = false;
 				m_SessionReceived = 0L;
 				m_LastSave = DateTime.MinValue;
-				m_Segments = new List<DownloadSegment>();
+				m_Segments = new List<SegmentDownloader>();
 				m_Headers = headers;
 				m_TotalSize = h;
 				m_Owner = a;
@@ -433,10 +433,10 @@ namespace CloudClient.Model
 						long num4 = long.Parse(streamReader.ReadLine());
 						// Only the first segment reuses the response that is already open. The
 						// other segments get null.
-						DownloadSegment segment = new DownloadSegment(num2, num3, num4, a, i == 0 ? c : null, d, m_Headers);
+						SegmentDownloader segment = new SegmentDownloader(num2, num3, num4, a, i == 0 ? c : null, d, m_Headers);
 						m_Segments.Add(segment);
-						segment.YQFdnAmKSl += OnSegmentProgress;
-						segment.uu2diPprg4 += OnSegmentCompleted;
+						segment.ProgressChanged += OnSegmentProgress;
+						segment.Completed += OnSegmentCompleted;
 					}
 				}
 				catch
@@ -475,9 +475,9 @@ namespace CloudClient.Model
 				}
 				lock (this)
 				{
-					foreach (DownloadSegment segment2 in m_Segments)
+					foreach (SegmentDownloader segment2 in m_Segments)
 					{
-						segment2.c4RdJA0fwF();
+						segment2.Start();
 					}
 				}
 			}
@@ -501,19 +501,19 @@ namespace CloudClient.Model
 					{
 						num3 = m_TotalSize - 1L;
 					}
-					DownloadSegment segment = new DownloadSegment(num7, num3, num5, a, (num6 == 0) ? c : null, d, m_Headers);
+					SegmentDownloader segment = new SegmentDownloader(num7, num3, num5, a, (num6 == 0) ? c : null, d, m_Headers);
 					num2 = num3 + 1L;
 					num5 = num2;
-					segment.YQFdnAmKSl += OnSegmentProgress;
-					segment.uu2diPprg4 += OnSegmentCompleted;
+					segment.ProgressChanged += OnSegmentProgress;
+					segment.Completed += OnSegmentCompleted;
 					m_Segments.Add(segment);
 					num6++;
 				}
 				lock (this)
 				{
-					foreach (DownloadSegment segment2 in m_Segments)
+					foreach (SegmentDownloader segment2 in m_Segments)
 					{
-						segment2.c4RdJA0fwF();
+						segment2.Start();
 					}
 				}
 			}
@@ -528,24 +528,24 @@ namespace CloudClient.Model
 						Exception exception = null;
 						bool flag = false;
 						bool flag2 = false;
-						using (List<DownloadSegment>.Enumerator enumerator = m_Segments.GetEnumerator())
+						using (List<SegmentDownloader>.Enumerator enumerator = m_Segments.GetEnumerator())
 						{
 							while (enumerator.MoveNext())
 							{
-								DownloadSegment current = enumerator.Current;
+								SegmentDownloader current = enumerator.Current;
 								// Any segment still downloading means the whole transfer is not
 								// finished. Completion is reported only once, by the last segment
 								// to end.
-								if (current.LpndOxqiXo == SegmentStatus.Downloading)
+								if (current.State == SegmentState.Downloading)
 								{
 									return;
 								}
-								if (current.LpndOxqiXo == SegmentStatus.Failed)
+								if (current.State == SegmentState.Failed)
 								{
-									exception = current.uYndWWyIKd;
+									exception = current.Error;
 									flag2 = true;
 								}
-								else if (current.LpndOxqiXo == SegmentStatus.Cancelled)
+								else if (current.State == SegmentState.Cancelled)
 								{
 									flag = true;
 								}
@@ -589,15 +589,15 @@ namespace CloudClient.Model
 					long b = 0L;
 					long num = 0L;
 					long num2 = 0L;
-					foreach (DownloadSegment segment in m_Segments)
+					foreach (SegmentDownloader segment in m_Segments)
 					{
-						num += segment.cXVdof8KuY();
+						num += segment.BytesWritten;
 						// Bytes between the previous segment's end and this segment's start are
 						// counted as already received, because they are not covered by any pending
 						// range.
-						long num3 = segment.lK8dE8QxTr() - num2;
-						b += segment.eJAdAnUn2d() + num3;
-						num2 = segment.wQPdTo0e7p();
+						long num3 = segment.StartPosition - num2;
+						b += segment.Downloaded + num3;
+						num2 = segment.EndPosition;
 					}
 					// Everything after the last listed segment's end counts as received too. The
 					// result can only be right if segments are kept in ascending order without
@@ -618,13 +618,13 @@ namespace CloudClient.Model
 			{
 				for (int i = 0; i < m_Segments.Count; i++)
 				{
-					DownloadSegment segment = null;
+					SegmentDownloader segment = null;
 					try
 					{
 						segment = m_Segments[i];
 						if (segment != null)
 						{
-							segment.O23dalYTgp();
+							segment.Cancel();
 						}
 					}
 					catch
@@ -644,18 +644,18 @@ namespace CloudClient.Model
 							StringBuilder stringBuilder = new StringBuilder();
 							int num = 0;
 							int num2 = 0;
-							foreach (DownloadSegment segment in m_Segments)
+							foreach (SegmentDownloader segment in m_Segments)
 							{
 								// Only unfinished segments (current position before end) are
 								// written, so the first line holds the count of ranges still to
 								// fetch. A count of "0" means nothing remains.
-								if (segment.EK4dVWK1VQ() < segment.wQPdTo0e7p())
+								if (segment.Position < segment.EndPosition)
 								{
-									stringBuilder.AppendLine(segment.lK8dE8QxTr().ToString());
-									stringBuilder.AppendLine(segment.wQPdTo0e7p().ToString());
-									stringBuilder.AppendLine(segment.EK4dVWK1VQ().ToString());
+									stringBuilder.AppendLine(segment.StartPosition.ToString());
+									stringBuilder.AppendLine(segment.EndPosition.ToString());
+									stringBuilder.AppendLine(segment.Position.ToString());
 									num++;
-									if (segment.LpndOxqiXo == SegmentStatus.Downloading)
+									if (segment.State == SegmentState.Downloading)
 									{
 										num2++;
 									}
@@ -756,7 +756,7 @@ namespace CloudClient.Model
 
 			private IHttpDownloader m_Owner;
 
-			private List<DownloadSegment> m_Segments;
+			private List<SegmentDownloader> m_Segments;
 
 			private long m_SessionReceived;
 

@@ -191,6 +191,14 @@ namespace CloudClient.Model
 
         protected virtual void m_ProcessErrorResponse(string responseString, WebResponse response)
         {
+            m_ProcessErrorResponse(responseString);
+        }
+
+        /// <summary>
+        /// The form of m_ProcessErrorResponse that some uploaders override: the error body alone.
+        /// </summary>
+        protected virtual void m_ProcessErrorResponse(string responseString)
+        {
         }
 
         /// <summary>

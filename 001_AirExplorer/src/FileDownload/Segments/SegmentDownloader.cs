@@ -5,6 +5,8 @@ using System.Threading;
 using System.Collections.Generic;
 using System.ComponentModel;
 
+using CloudClient;
+
 namespace FileDownload.Segments
 {
     /// <summary>
@@ -225,7 +227,7 @@ namespace FileDownload.Segments
                 int num = this.responseStream.EndRead (result);
                 if (num > 0)
                 {
-                    BandwidthLimiter.eE6ECvBW2G().Y2KERjxeeW (num);
+                    Throttling.BandwidthLimiter.GetInstance().Consume(num);
                     // Seek and write must stay under one lock, or another segment could move the
                     // shared stream's position between them.
                     Monitor.Enter (this.fileStream);

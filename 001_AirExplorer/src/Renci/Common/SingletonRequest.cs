@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
-using AirExplorer.Filter;
-using AirExplorer.Listeners;
+using AppConfiguration;
+using Localization2;
 
 namespace Renci.Common
 {
@@ -45,12 +45,12 @@ namespace Renci.Common
 		{
 			SearchSpecification();
 			refRequest.Image = System.Drawing.SystemIcons.Question.ToBitmap();
-			Text = FacadeIdentifier.CalcStub();
-			identifierRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("NO");
-			objectRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("YES");
-			methodRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("SAVETASKS");
+			Text = AppInfo.GetProductName();
+			identifierRequest.Text = Localizer.GetInstance().Translate("NO");
+			objectRequest.Text = Localizer.GetInstance().Translate("YES");
+			methodRequest.Text = Localizer.GetInstance().Translate("SAVETASKS");
 			// The message joins two localized parts with ". " between them.
-			_ParamsRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("PENDINGTRANSFERS") + ". " + RuleListenerFilter.MoveTest().InterruptTest("CLOSESURE");
+			_ParamsRequest.Text = Localizer.GetInstance().Translate("PENDINGTRANSFERS") + ". " + Localizer.GetInstance().Translate("CLOSESURE");
 		}
 
 		/// <summary>

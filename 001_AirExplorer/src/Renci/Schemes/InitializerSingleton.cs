@@ -2,10 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using AirExplorer.Filter;
-using Renci.Instances;
-using AirExplorer.Properties;
-using AirExplorer.Listeners;
+using AppConfiguration;
+using Localization2;
 
 namespace Renci.Schemes
 {
@@ -26,10 +24,10 @@ namespace Renci.Schemes
             InitializeComponent();
             // Each caption goes through the shared language lookup, so a key missing from the
             // current language falls back to English and then to the key text itself.
-            cancelBtn.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            okBtn.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            label.Text = RuleListenerFilter.MoveTest().InterruptTest("PASSPROTECTED");
-            Text = FacadeIdentifier.CalcStub() + @" - " + RuleListenerFilter.MoveTest().InterruptTest("PASSWORD");
+            cancelBtn.Text = Localizer.GetInstance().Translate("CANCEL");
+            okBtn.Text = Localizer.GetInstance().Translate("OK");
+            label.Text = Localizer.GetInstance().Translate("PASSPROTECTED");
+            Text = AppInfo.GetProductName() + @" - " + Localizer.GetInstance().Translate("PASSWORD");
         }
 
         // Handle Cancel button click
@@ -46,16 +44,16 @@ namespace Renci.Schemes
         {
             // The typed text is hashed before the comparison, so the stored "StartupPassword"
             // setting must hold the hash and not the plain password.
-            if (FacadeIdentifier.AssetStub(passwordTextBox.Text) ==
-                StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.AssetInvocation("StartupPassword", ""))
+            if (AppInfo.ComputeMd5Hash(passwordTextBox.Text) ==
+                AppSettings.GetInstance().configStore.GetString("StartupPassword", ""))
             {
                 DialogResult = DialogResult.OK;
                 Close();
             }
             else
             {
-                MessageBox.Show(RuleListenerFilter.MoveTest().InterruptTest("WRONGPASSWORD"),
-                                FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(Localizer.GetInstance().Translate("WRONGPASSWORD"),
+                                AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 // Clearing the box makes the user type the whole password again after a wrong
                 // attempt.
                 passwordTextBox.Text = "";

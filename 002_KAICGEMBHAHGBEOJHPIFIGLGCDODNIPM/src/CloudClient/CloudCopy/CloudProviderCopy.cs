@@ -8,8 +8,10 @@ using CloudClient;
 using CloudClient.CloudCopy.CopyApi;
 using System.Web.Script.Serialization;
 using CloudClient.Model;
+using CloudClient.Export;
+using CloudClient.Plugins;
 
-namespace CloudClient.CloudCopy
+namespace CloudClientCloudCopy
 {
     [PluginNameAttribute("Copy")]
     [PluginDescriptionAttribute("Copy.com plugin")]
@@ -77,10 +79,10 @@ namespace CloudClient.CloudCopy
             f.ShowDialog();
             Dictionary<string, string> tokens = f.Tokens;
             // Closing the dialog without tokens returns false and changes nothing on the account.
-            if (tokens != null && tokens.ContainsKey("tokenWeb"))
+            if (tokens != null && tokens.ContainsKey("code"))
             {
-                tokenWeb = tokens["tokenWeb"];
-                tokenWeap0 = tokens["weap"];
+                tokenWeb = tokens["code"];
+                tokenWeap0 = tokens["device_token"];
                 // Saving both tokens in protected form lets a later DoLogin reuse them without a
                 // dialog.
                 newAccount.SetProperty("web", Utils.ProtectString(tokenWeb));
@@ -170,6 +172,16 @@ namespace CloudClient.CloudCopy
             return true;
         }
 
+        // The OAuth consumer key, its second form and the consumer secret that the signer sends;
+        // the files hold no value for them.
+        internal static string CGOLOAJOPEGGNLKNJNBMPEDKLOCEGBMICCDP;
+        internal static string EKABJDONPPCJKECCMCMJCIIBJPENHDAPJHJO;
+        internal static string CNPFKHJMIPPJPDFLCDBLHOAAIADLILEEOPMM;
+
+        internal string GetAccessToken() { return _AToken; }
+
+        internal string GetAccessTokenSecret() { return tokenWeap; }
+
         internal ICloudFolder GetRootFolder(string foldId)
         {
             foreach (ICloudFolder f in _Roots)
@@ -184,16 +196,9 @@ namespace CloudClient.CloudCopy
         {
             switch (feature)
             {
-                case CloudFeatures.SupportsOpenWeb:
-                    return false;
-
-                case CloudFeatures.Quota:
-                case CloudFeatures.SpecialFolders:
-                case CloudFeatures.Download:
-                    return true;
-
-                case CloudFeatures.ChangeChunkSize:
-                case CloudFeatures.ChangeParallelism:
+                // Of this list the program's feature set names only opening in the browser; the
+                // quota, special folders, download, chunk size and parallelism have no flag there.
+                case CloudFeatures.OpenFileInBrowser:
                     return false;
 
                 default:

@@ -316,6 +316,11 @@ namespace App.Folders
         }
 
 
+        internal bool ExistSubfolder(string name)
+        {
+            return GetSubfolderByName(name) != null;
+        }
+
         /// <summary>
         /// Rebuilds the tree under target: a same-named subfolder is ensured, each file is copied
         /// into it, then each subfolder is recursed. Only subfolder results set the return value,

@@ -1,5 +1,7 @@
 using AirExplorer;
+using CloudClient.Export;
 using CloudClient.Model;
+using CloudClient.Plugins;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,10 +12,10 @@ using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using CloudMediaFire;
-using CloudMediaFire.Items;
+using MediaFire.Files;
 using CloudMediaFire.Properties;
 
-namespace CloudClient.CloudMediaFire
+namespace CloudClientCloudMediaFire
 {
 	[PluginName("MediaFire"), PluginDescription("MediaFire plugin")]
 	public class CloudProviderMediaFire : ICloudProvider
@@ -33,6 +35,23 @@ namespace CloudClient.CloudMediaFire
 		internal static WebClient sWebClient;
 
 		private Account account;
+
+		private DateTime _lastRequestTime = DateTime.MinValue;
+
+		internal string GetSessionToken()
+		{
+			return this._sessionid;
+		}
+
+		internal DateTime GetLastRequestTime()
+		{
+			return this._lastRequestTime;
+		}
+
+		internal void SetLastRequestTime(DateTime time)
+		{
+			this._lastRequestTime = time;
+		}
 
 		internal string _sessionid
 		{
@@ -202,7 +221,7 @@ namespace CloudClient.CloudMediaFire
 			return true;
 		}
 
-		internal ICloudFolder IfIKeepCodingInFoldersWillBeDeepOne(string key)
+		internal ICloudFolder GetRootFolder(string key)
 		{
 			foreach (ICloudFolder root in _Roots)
 			{
@@ -218,9 +237,7 @@ namespace CloudClient.CloudMediaFire
 		{
 			switch (feature)
 			{
-			case CloudFeatures.Quota:
-			case CloudFeatures.Shares:
-			case CloudFeatures.Search:
+			case CloudFeatures.CreateSharedLink:
 				return true;
 			default:
 				return false;

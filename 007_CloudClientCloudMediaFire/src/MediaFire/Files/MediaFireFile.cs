@@ -134,7 +134,7 @@ namespace MediaFire.Files
             base.Size = long.Parse(properties["size"].ToString());
         }
 
-        public override bool Rename(string name)
+        public override CloudResult Rename(string name)
         {
             if (_Parent == null)
             {
@@ -144,7 +144,7 @@ namespace MediaFire.Files
             {
                 try
                 {
-                    string prefix = "In=";
+                    string prefix = "filename=";
                     string encodedName = HttpUtility.UrlEncode(name);
                     string text = prefix + encodedName + "&session_token=" + (base.CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken() + "&curl=&content=";
                     text = text + "&quick_key=" + base.Id;
@@ -172,7 +172,7 @@ namespace MediaFire.Files
             return false;
         }
 
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             if (_Parent == null)
             {
@@ -205,7 +205,7 @@ namespace MediaFire.Files
             return false;
         }
         
-        public override bool Move(CloudClient.Model.ICloudFolder folder)
+        public override CloudResult Move(CloudClient.Model.ICloudFolder folder)
         {
             if (_Parent == null)
             {
@@ -258,7 +258,7 @@ namespace MediaFire.Files
         /// Copying leaves this object unchanged. On success, a new MediaFireFile built from the
         /// server's file info is added to the target's cached listing.
         /// </summary>
-        public override bool Copy(CloudClient.Model.ICloudFolder folder)
+        public override CloudResult Copy(CloudClient.Model.ICloudFolder folder)
         {
             if (_Parent == null)
             {
@@ -283,7 +283,7 @@ namespace MediaFire.Files
                 {
                     return false;
                 }
-                Regex regex = new Regex("(?<=<new_quickkey>).*?(?=</new_quickkey>)");
+                Regex regex = new Regex("(?<=\"new_quickkey\":\").*?(?=\")");
                 // Match.Result throws on a failed match. The catch then turns that into a false
                 // return.
                 string text2 = regex.Match(xML).Result("$0");
@@ -351,7 +351,7 @@ namespace MediaFire.Files
                 {
                     string text = "https://www.mediafire.com/api/file/move.php?quick_key=" + base.Id + "&link_type=direct_download&response_format=xml&session_token=" + (base.CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken() + "&curl=&content=";
                     string text2 = webClient.UploadString("https://www.mediafire.com/api/1.0/file/get_links.php", text);
-                    if (!text2.Contains("\"result\":\"Success\""))
+                    if (!text2.Contains("<result>Success</result>"))
                     {
                         return "";
                     }
@@ -376,7 +376,7 @@ namespace MediaFire.Files
                 {
                     string text = "https://www.mediafire.com/api/file/move.php?quick_key=" + base.Id + "&link_type=share_files_one_link&response_format=xml&session_token=" + (base.CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken() + "&curl=&content=";
                     string text2 = webClient.UploadString("https://www.mediafire.com/api/1.0/file/get_links.php", text);
-                    if (!text2.Contains("\"result\":\"Success\""))
+                    if (!text2.Contains("<result>Success</result>"))
                     {
                         return "";
                     }

@@ -10,7 +10,7 @@ namespace CloudAmazon.Properties
 {
 	[DebuggerNonUserCode]
 	[GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
-	internal class Resources
+	internal partial class Resources
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal Resources()

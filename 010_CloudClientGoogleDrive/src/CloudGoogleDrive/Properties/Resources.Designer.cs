@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 
 namespace CloudGoogleDrive.Properties {
     [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0"), DebuggerNonUserCode]
-    internal class Resources {
+    internal partial class Resources {
         private static ResourceManager resourceMan;
 
         private static CultureInfo resourceCulture;

@@ -4,6 +4,8 @@ using System.Net;
 using System.Windows.Forms;
 using System.Web;
 using CloudClient.Model;
+using CloudClient.Export;
+using CloudClient.Plugins;
 
 using System.Security.Cryptography;
 using System.Web.Script.Serialization;
@@ -44,6 +46,18 @@ namespace CloudClient.CloudDropBox
         }
 
         internal static WebClient wc;
+
+        // Missing in the part; written from the folder, file and uploaders, which ask for the token
+        // and for the program's version (their user agent).
+        internal string GetAccessToken()
+        {
+            return Token;
+        }
+
+        internal string GetVersion()
+        {
+            return Utils.Version;
+        }
 
         Account _account;
         public CloudProviderDropBox()
@@ -116,7 +130,7 @@ namespace CloudClient.CloudDropBox
                 RefreshQuota();
                 // The root has an empty id and takes its name from _displayName, so RefreshQuota
                 // must run first to fill it.
-                CloudClient.CloudDropBox.CloudFolderDropBox folder = new CloudFolderDropBox("", _displayName, this);
+                global::CloudDropBox.DropBoxFolder folder = new global::CloudDropBox.DropBoxFolder("", _displayName, this);
                 if (!folder.Refresh())
                 {
                     return false;
@@ -181,9 +195,6 @@ namespace CloudClient.CloudDropBox
         {
             switch (feature)
             {
-                case CloudFeatures.AccountQuota:
-                case CloudFeatures.Search:
-                    return true;
                 default:
                     return false;
             }
@@ -208,12 +219,12 @@ namespace CloudClient.CloudDropBox
                     // is_dir decides whether the entry becomes a folder or a file.
                     if ((bool)itemData["is_dir"])
                     {
-                        CloudFolderDropBox item = new CloudFolderDropBox(itemData, this);
+                        global::CloudDropBox.DropBoxFolder item = new global::CloudDropBox.DropBoxFolder(itemData, this);
                         items.Add(item);
                     }
                     else
                     {
-                        CloudFileDropBox item = new CloudFileDropBox(itemData, this);
+                        HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC.DropBoxFile item = new HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC.DropBoxFile(itemData, this);
                         items.Add(item);
                     }
                 }

@@ -78,5 +78,20 @@ namespace CloudClientOneDriveForBusiness.Properties {
             object obj = ResourceManager.GetObject("_OneDrive", resourceCulture);
             return ((System.Drawing.Icon)(obj));
         }
+
+        /// <summary>
+        ///   The SharePoint icons. No image files came with the part: blank placeholders.
+        /// </summary>
+        internal static System.Drawing.Bitmap SharePoint16x16 {
+            get { return new System.Drawing.Bitmap(16, 16); }
+        }
+
+        internal static System.Drawing.Bitmap SharePoint32x32 {
+            get { return new System.Drawing.Bitmap(32, 32); }
+        }
+
+        internal static System.Drawing.Bitmap SharePoint48x48 {
+            get { return new System.Drawing.Bitmap(48, 48); }
+        }
     }
 }

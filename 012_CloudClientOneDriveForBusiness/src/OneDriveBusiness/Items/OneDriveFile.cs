@@ -8,7 +8,6 @@ using CloudClient.Export;
 using CloudClient.Model;
 using CloudClientOneDriveForBusiness;
 using DownloadHandlers;
-using RH;
 
 namespace OneDriveBusiness.Items {
     internal class OneDriveFile : ICloudFile {
@@ -67,34 +66,20 @@ namespace OneDriveBusiness.Items {
         }
 
         internal string GetResourcePath() {
-            // resourcePath is null until LoadProperties runs, so the Id-based form is used as a
+            // resourcePath is null until LoadProperties runs, so the own-drive form is used as a
             // fallback.
-            return resourcePath ?? "Id|" + Id;
+            return resourcePath ?? "https://graph.microsoft.com/beta/me/drive/items/" + Id;
         }
 
         /// <summary>
-        /// Builds the form used to address this item in requests. With drive id "D" and Id "7" it
-        /// gives "path:D/7"; without a drive id it gives "Id|7".
+        /// Builds the URL used to address this item in requests, as the folders do. With drive id
+        /// "D" and Id "7" it gives ".../beta/drives/D/items/7"; without one ".../beta/me/drive/items/7".
         /// </summary>
         private string BuildResourcePath(Dictionary<string, object> properties) {
-            if (properties.ContainsKey("ListItemAllFields")) {
-                Dictionary<string, object> props;
-                if (properties.ContainsKey("ParentReference")) {
-                    props = properties["ParentReference"] as Dictionary<string, object>;
-                } else
-                    return "Id|" + Id;
-
-                // The drive id is read again from ParentReference, which replaces any value set
-                // earlier in LoadProperties.
-                SetDriveId(props["path"] as string);
-
-                return "path:" + GetDriveId() + "/" + Id;
-            }
-
             if (!string.IsNullOrEmpty(GetDriveId()))
-                return "path:" + GetDriveId() + "/" + Id;
+                return "https://graph.microsoft.com/beta/drives/" + GetDriveId() + "/items/" + Id;
 
-            return "Id|" + Id;
+            return "https://graph.microsoft.com/beta/me/drive/items/" + Id;
         }
 
         public override string FullPath {
@@ -110,17 +95,17 @@ namespace OneDriveBusiness.Items {
         }
 
         public override Dictionary<string, object> GetDetails() {
-            return (CloudProvider as CloudProviderOneDriveForBusiness).cl(GetResourcePath() + @"/", "");
+            return (CloudProvider as CloudProviderOneDriveForBusiness).GetJson(GetResourcePath() + @"/", "");
         }
 
         private void LoadProperties(Dictionary<string, object> d) {
             Name = (string)d["name"];
             Id = (string)d["id"];
-            if (d.ContainsKey("ParentReference")) {
-                var props = (Dictionary<string, object>)d["ParentReference"];
+            if (d.ContainsKey("parentReference")) {
+                var props = (Dictionary<string, object>)d["parentReference"];
                 Parent_Id = props["id"] as string;
-                if (props.ContainsKey("path")) {
-                    SetDriveId(props["path"] as string);
+                if (props.ContainsKey("driveId")) {
+                    SetDriveId(props["driveId"] as string);
                 }
             }
 
@@ -163,7 +148,7 @@ namespace OneDriveBusiness.Items {
 
                 string j = "{\"name\": " + d + @"}";
                 string k = GetResourcePath();
-                var r = (CloudProvider as CloudProviderOneDriveForBusiness).dz(k, j, "PATCH");
+                var r = (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(k, j, "PATCH");
                 // Reloading from the response keeps Name and resourcePath in step with the
                 // service.
                 LoadProperties(r);
@@ -179,7 +164,7 @@ namespace OneDriveBusiness.Items {
                 // The format has no fraction or zone marker, so sub-second precision and
                 // DateTime.Kind are not sent.
                 string s = "{\"fileSystemInfo\" : {\"CreatedDateTime\": \"" + d.ToString("yyyy-MM-ddTHH:mm:ss") + "\", \"LastModifiedDateTime\": \"" + d1.ToString("yyyy-MM-ddTHH:mm:ss") + "\"}}";
-                var d3 =  (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath(), s, "PATCH");
+                var d3 =  (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), s, "PATCH");
                 LoadProperties(d3);
             }
             catch (WebException e) {
@@ -204,7 +189,7 @@ namespace OneDriveBusiness.Items {
                 return false;
 
             try {
-                (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath(), "", "DELETE");
+                (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), "", "DELETE");
                 // The parent's local list is changed only after the service call succeeds.
                 if (_Parent != null)
                     if (_Parent.Files != null)
@@ -227,15 +212,15 @@ namespace OneDriveBusiness.Items {
             try {
                 string s;
 
-                // A target folder with no drive id is addressed by id; otherwise it is addressed
-                // by "driveId/Id" path. A target that is not a OneDriveFolder ends in the catch
+                // A target folder with no drive id is addressed by id; otherwise by its drive id
+                // and id. A target that is not a OneDriveFolder ends in the catch
                 // and gives an error result.
                 if (string.IsNullOrEmpty((d as OneDriveFolder).GetDriveId()))
                     s = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)d).Id + "\"}}";
                 else
-                    s = "{\"parentReference\":{\"path\":\"" + (d as OneDriveFolder).GetDriveId() + "/" + ((ICloudItem)d).Id + "\"}}";
+                    s = "{\"parentReference\":{\"driveId\":\"" + (d as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)d).Id + "\"}}";
 
-                var r = (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath(), s, "PATCH");
+                var r = (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), s, "PATCH");
                 LoadProperties(r);
                 // Local lists are moved only after the PATCH succeeds, so a failed move leaves
                 // them as they were.
@@ -268,14 +253,14 @@ namespace OneDriveBusiness.Items {
                 if (string.IsNullOrEmpty((d as OneDriveFolder).GetDriveId()))
                     s = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)d).Id + "\"}}";
                 else
-                    s = "{\"parentReference\":{\"path\":\"" + (d as OneDriveFolder).GetDriveId() + "/" + ((ICloudItem)d).Id + "\"}}";
+                    s = "{\"parentReference\":{\"driveId\":\"" + (d as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)d).Id + "\"}}";
 
                 using (WebClient w = new WebClient()) {
                     w.Encoding = Encoding.UTF8;
 
-                    w.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).iDj());
+                    w.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).GetAccessToken());
                     w.Headers.Add(HttpRequestHeader.ContentType, "application/json");
-                    w.UploadString((CloudProvider as CloudProviderOneDriveForBusiness).xDq + GetResourcePath() + "/copy", "POST", s);
+                    w.UploadString((CloudProvider as CloudProviderOneDriveForBusiness).RouteBase + GetResourcePath() + "/copy", "POST", s);
                     string s3 = w.ResponseHeaders["Location"];
                     try {
                         // The Location response header is polled every 2 seconds, at most 1200
@@ -301,7 +286,7 @@ namespace OneDriveBusiness.Items {
                 return true;
             }
             catch (WebException ex) {
-                return new CloudResultError(CloudProviderOneDriveForBusiness.GW(ex).Message);
+                return new CloudResultError(CloudProviderOneDriveForBusiness.GetWebError(ex).Message);
             }
             catch (Exception ex) {
                 return new CloudResultError(ex.Message);
@@ -313,7 +298,7 @@ namespace OneDriveBusiness.Items {
         }
 
         private Dictionary<string, object> FetchThumbnails() {
-            return (CloudProvider as CloudProviderOneDriveForBusiness).cl(GetResourcePath() + "/thumbnails", "");
+            return (CloudProvider as CloudProviderOneDriveForBusiness).GetJson(GetResourcePath() + "/thumbnails", "");
         }
 
         private string ExtractThumbnailUrl(Dictionary<string, object> properties) {
@@ -321,7 +306,7 @@ namespace OneDriveBusiness.Items {
             // malformed structure gives null.
             if (properties.ContainsKey("thumbnails")) {
                 try {
-                    var thumbnails = CloudProviderOneDriveForBusiness.si(properties["thumbnails"]);
+                    var thumbnails = CloudProviderOneDriveForBusiness.JsonList(properties["thumbnails"]);
                     string url = "";
                     if (thumbnails.Count > 0) {
                         var s3 = (Dictionary<string, object>)thumbnails[0];
@@ -364,7 +349,7 @@ namespace OneDriveBusiness.Items {
 
                 if (!string.IsNullOrEmpty(GetThumbnailUrl())) {
                     using (WebClient w = new WebClient()) {
-                        w.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).iDj());
+                        w.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).GetAccessToken());
                         thumbnailData = w.DownloadData(GetThumbnailUrl());
 
                         return thumbnailData;
@@ -386,8 +371,8 @@ namespace OneDriveBusiness.Items {
         }
 
         public override string GetDownloadUrl() {
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((CloudProvider as CloudProviderOneDriveForBusiness).xDq + GetResourcePath() + "/content");
-            httpWebRequest.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).iDj());
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((CloudProvider as CloudProviderOneDriveForBusiness).RouteBase + GetResourcePath() + "/content");
+            httpWebRequest.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).GetAccessToken());
             // Redirects are not followed, so the Location header of the redirect can be read as
             // the download URL. Failures here are not caught and reach the caller.
             httpWebRequest.AllowAutoRedirect = false;
@@ -401,7 +386,7 @@ namespace OneDriveBusiness.Items {
             try {
                 // Asks for an anonymous view link. Any failure returns an empty string, not null.
                 string s = "{\"type\":\"view\",\"scope\":\"anonymous\"}";
-                return ((CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath() + "/createLink", s, "POST")["link"] as Dictionary<string, object>)["webUrl"] as string;
+                return ((CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath() + "/createLink", s, "POST")["link"] as Dictionary<string, object>)["webUrl"] as string;
             }
             catch {
                 return "";
@@ -411,10 +396,10 @@ namespace OneDriveBusiness.Items {
         public override CloudResult GetVersions() {
             List<FileVersion> list = new List<FileVersion>();
             try {
-                var r = (CloudProvider as CloudProviderOneDriveForBusiness).cl(GetResourcePath() + "/versions", "");
+                var r = (CloudProvider as CloudProviderOneDriveForBusiness).GetJson(GetResourcePath() + "/versions", "");
                 // A response without "value" gives an OK result with an empty list.
                 if (r.ContainsKey("value")) {
-                    var versions = CloudProviderOneDriveForBusiness.si(r["value"]);
+                    var versions = CloudProviderOneDriveForBusiness.JsonList(r["value"]);
                     foreach (Dictionary<string, object> item in versions) {
                         // Each version is built on its own, so one bad entry is skipped without
                         // dropping the rest.
@@ -434,7 +419,7 @@ namespace OneDriveBusiness.Items {
         }
 
         public override IDownloader GetVersionDownloader(FileVersion d) {
-            return new SharePointDownloader(this, d.Id);
+            return new SharePointDownloader(this, "versions/" + d.Id);
         }
 
         public override List<PropertiesPage> GetPropertiesPages() {
@@ -446,7 +431,7 @@ namespace OneDriveBusiness.Items {
 
         public override CloudResult RestoreVersion(FileVersion d) {
             try {
-                (CloudProvider as CloudProviderOneDriveForBusiness).dz(GetResourcePath() + "/versions/" + d.Id + "/restoreVersion", "", "POST");
+                (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath() + "/versions/" + d.Id + "/restoreVersion", "", "POST");
                 return new CloudResultOk();
             }
             catch (Exception ex) {

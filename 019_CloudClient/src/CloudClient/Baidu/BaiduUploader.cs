@@ -42,13 +42,13 @@ namespace CloudClient.Baidu
             m_UploadStream = null;
             try
             {
-                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + m_Filename + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).GetAccessToken();
+                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + m_Filename + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).AccessToken;
                 string url = StringTable.Default.Get(2628) + path;
                 NameValueCollection fields = new NameValueCollection();
                 fields.Add(StringTable.Default.Get(2716), StringTable.Default.Get(2732));
                 fields.Add(StringTable.Default.Get(2748), StringTable.Default.Get(2762));
                 fields.Add(StringTable.Default.Get(174), HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + m_Filename);
-                fields.Add(StringTable.Default.Get(1566), ((CloudProviderBaidu)m_Folder.CloudProvider).GetAccessToken());
+                fields.Add(StringTable.Default.Get(1566), ((CloudProviderBaidu)m_Folder.CloudProvider).AccessToken);
                 string fieldTemplate = StringTable.Default.Get(2784);
                 // The tick count makes the boundary differ per upload, so it is unlikely to appear
                 // inside the file data.
@@ -114,7 +114,7 @@ namespace CloudClient.Baidu
             m_UploadStream = null;
             try
             {
-                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + m_Filename + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).GetAccessToken();
+                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + m_Filename + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).AccessToken;
                 string url = StringTable.Default.Get(2628) + path;
                 m_Boundary = StringTable.Default.Get(2886) + DateTime.Now.Ticks.ToString(StringTable.Default.Get(2944));
 
@@ -170,7 +170,7 @@ namespace CloudClient.Baidu
             System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             Dictionary<string, object> values = serializer.Deserialize<Dictionary<string, object>>(response);
 
-            BaiduFile file = new BaiduFile(values, m_Folder);
+            CloudBaiduFile file = new CloudBaiduFile(values, m_Folder);
             m_Folder.Files.Add(file);
             RefreshFolderOnFinish = false;
 

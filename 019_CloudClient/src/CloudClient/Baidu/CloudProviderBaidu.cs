@@ -5,6 +5,8 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using CloudClient.Model;
 using CloudClient;
+using CloudClient.Export;
+using CloudClient.Plugins;
 using System.Windows.Forms;
 using System.Web;
 using System.Web.Script.Serialization;
@@ -60,6 +62,8 @@ namespace CloudClient.Baidu
         internal static string key = "YOUR_KEY";
         internal static string appKey = "YOUR_APP_KEY";
         internal static string secretKey = "YOUR_SECRET_KEY";
+        internal static string ClientId = appKey;
+        internal static string RedirectUri = "YOUR_REDIRECT_URI";
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override Account AddAccount()
         {

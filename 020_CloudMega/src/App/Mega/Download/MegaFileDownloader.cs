@@ -10,6 +10,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using qx;
 using ui;
+using MegaCrypto;
 
 namespace App.Mega.Download
 {
@@ -79,7 +80,7 @@ namespace App.Mega.Download
 				}
 				else
 				{
-					nodeKeyBytes = CryptoHelper.AaE((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).HuC());
+					nodeKeyBytes = CryptoHelper.decrypt_key_new((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).GetMasterKey());
 				}
 				byte[] key;
 				byte[] iv;
@@ -110,7 +111,7 @@ namespace App.Mega.Download
 					}
 					else
 					{
-						array = CryptoHelper.AaE((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).HuC());
+						array = CryptoHelper.decrypt_key_new((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).GetMasterKey());
 					}
 
 					// The node key is folded by XOR of its two halves into the AES key; words 4
@@ -124,7 +125,7 @@ namespace App.Mega.Download
 					byte[] key = CryptoHelper.lap(new[] { array3[0], array3[1], array3[2], array3[3] });
 					byte[] iv = CryptoHelper.lap(new[] { array3[4], array3[5], 0, 0 });
 					int lastPercent = -1;
-					@as.AesCtrTransform decrypting = new @as.AesCtrTransform(key, iv);
+					ZALRIZO.AesCtrCipher decrypting = new ZALRIZO.AesCtrCipher(key, iv);
 					int num3 = 0;
 					var buffer = new System.Byte[131072];
 					do
@@ -144,7 +145,7 @@ namespace App.Mega.Download
 								buffer = buffer2;
 							}
 
-							byte[] array4 = decrypting.NY(buffer);
+							byte[] array4 = decrypting.Transform(buffer);
 							// Each chunk is written back over the ciphertext it came from, then
 							// the position returns to where the next read starts.
 							m_OutputStream.Seek(startPosition, SeekOrigin.Begin);

@@ -1,0 +1,100 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Web.Script.Serialization;
+using App.Folders;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudClient.Plugins;
+using RecycleBinRoots;
+
+// Missing in the part; written from what its files call on it: the method calls of the service's
+// API (GetMethodResult, pD) with the account's auth token (GetAuthString), the list conversion of
+// the replies (ConvertList, L2) and the trash reset after a delete (wQ). The part holds no sign-in
+// form: an account signs in with the auth token it keeps. The name is the one the program's
+// accounts use for this service.
+namespace CloudPCloud
+{
+    [PluginName("pCloud")]
+    [PluginDescription("pCloud plugin")]
+    public class CloudProviderPCloud : ICloudProvider
+    {
+        private const string ApiBase = "https://api.pcloud.com/";
+
+        private string auth = "";
+        private RootRecycleBin recycleBin;
+
+        public CloudProviderPCloud()
+        {
+            Name = "pCloud";
+        }
+
+        internal string GetAuthString() { return auth; }
+
+        internal static ArrayList ConvertList(object list) { return (ArrayList)list; }
+
+        internal static ArrayList L2(object list) { return ConvertList(list); }
+
+        /// <summary>
+        /// Calls one method of the API with the account's token and returns the JSON reply; a reply
+        /// whose result is not 0 throws with the service's error text.
+        /// </summary>
+        internal string GetMethodResult(string method, string parameters)
+        {
+            using (WebClient client = new WebClient())
+            {
+                client.Encoding = Encoding.UTF8;
+                string reply = client.DownloadString(ApiBase + method + "?auth=" + Uri.EscapeDataString(auth) + (parameters.Length > 0 ? "&" + parameters : ""));
+                Dictionary<string, object> json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(reply);
+                if (Convert.ToInt32(json["result"]) != 0)
+                {
+                    throw new Exception(json.ContainsKey("error") ? (string)json["error"] : "pCloud error " + json["result"]);
+                }
+                return reply;
+            }
+        }
+
+        internal string pD(string method, string parameters)
+        {
+            return GetMethodResult(method, parameters);
+        }
+
+        /// <summary>A deleted item lands in the trash, so its listing is loaded again when next shown.</summary>
+        internal void wQ()
+        {
+            if (recycleBin != null) recycleBin.ResetContent();
+        }
+
+        public override Account AddAccount()
+        {
+            return null;
+        }
+
+        public override bool DoLogin(Account account)
+        {
+            LoggedAccount = account;
+            auth = Utils.UnProtectString(account.GetPropertyString("auth", ""));
+            return auth.Length > 0;
+        }
+
+        public override bool Initialize()
+        {
+            recycleBin = new RootRecycleBin(this);
+            // The account's top folder has the id 0 and no parent.
+            _Roots = new List<ICloudFolder> { new CloudFolder("0", null, this), recycleBin };
+            return true;
+        }
+
+        public override bool RefreshQuota()
+        {
+            return false;
+        }
+
+        public override bool SupportsFeature(CloudFeatures feature)
+        {
+            return false;
+        }
+    }
+}

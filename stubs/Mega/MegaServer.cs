@@ -1,0 +1,301 @@
+// Stand-in for the MEGA command API (POST https://g.api.mega.co.nz/cs?id=N[&sid=S] with a JSON
+// array of commands), for part 020. It holds one account whose keys it made with the service's
+// scheme: a salt, a password key and user hash derived with PBKDF2-HMAC-SHA512, a master key
+// stored encrypted with the password key, an RSA key pair whose private half is stored encrypted
+// with the master key, and session ids sent RSA-encrypted. The account's nodes mirror the Root
+// folder: every folder and file there is a node with its own key and encrypted name; the trash
+// is Root/.trash. Commands: us0 (salt), us (login), uq (quota from the folder's size), f (all
+// nodes), p (new folder), a (new attributes = rename), m (move), d (delete). Errors come back as
+// a bare "-N" as the client reads them (-9 not found / refused login, -15 bad session, -2 bad
+// arguments).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Numerics;
+using System.Security.Cryptography;
+using System.Text;
+using System.Web.Script.Serialization;
+
+namespace Stubs
+{
+    public class MegaServer : StubServer
+    {
+        public const string Email = "user@example.com";
+        public const string Password = "secret";
+        public const long QuotaBytes = 50L * 1024 * 1024 * 1024;
+
+        private class Node
+        {
+            public string Handle, Parent, Attributes, Key;
+            public int Type, Time;
+            public byte[] NodeKey;
+        }
+
+        private readonly object sync = new object();
+        private readonly Dictionary<string, Node> nodes = new Dictionary<string, Node>();
+        private readonly HashSet<string> sessions = new HashSet<string>();
+        private readonly JavaScriptSerializer json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
+        private readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
+        private readonly string userHandle;
+        private readonly byte[] salt, passwordKey, masterKey;
+        private readonly string userHash;
+        private readonly RSAParameters rsa;
+        private string rootHandle, trashHandle;
+
+        public MegaServer(string root) : base(root)
+        {
+            userHandle = UrlBase64(Random(8));
+            salt = Random(32);
+            var derived = new Rfc2898DeriveBytes(PackPassword(Password), salt, 100000, HashAlgorithmName.SHA512).GetBytes(32);
+            passwordKey = derived.Take(16).ToArray();
+            userHash = UrlBase64(derived.Skip(16).ToArray());
+            masterKey = Random(16);
+            using (var r = new RSACryptoServiceProvider(2048)) rsa = r.ExportParameters(true);
+            Directory.CreateDirectory(TrashPath);
+            Load();
+        }
+
+        /// <summary>The folder that holds the account's trash.</summary>
+        public string TrashPath { get { return Path.Combine(Root, ".trash"); } }
+
+        /// <summary>Ends every session, as the service does when one expires.</summary>
+        public void ExpireSessions()
+        {
+            lock (sync) sessions.Clear();
+        }
+
+        protected override void Handle(HttpListenerContext context)
+        {
+            if (context.Request.Url.AbsolutePath != "/cs" || context.Request.HttpMethod != "POST")
+            {
+                WriteText(context, 404, "");
+                return;
+            }
+            var commands = (object[])json.DeserializeObject(ReadBody(context));
+            var results = new List<object>();
+            lock (sync)
+            {
+                bool signedIn = sessions.Contains(context.Request.QueryString["sid"] ?? "");
+                foreach (Dictionary<string, object> command in commands)
+                {
+                    string a = (string)command["a"];
+                    object result = a == "us0" || a == "us" ? Login(a, command) : !signedIn ? -15 : Run(a, command);
+                    if (result is int && (int)result < 0)
+                    {
+                        WriteText(context, 200, result.ToString());
+                        return;
+                    }
+                    results.Add(result);
+                }
+            }
+            WriteJson(context, 200, json.Serialize(results));
+        }
+
+        private object Login(string a, Dictionary<string, object> command)
+        {
+            if ((string)command["user"] != Email) return -9;
+            if (a == "us0") return new Dictionary<string, object> { { "result", "SUCCESS" }, { "v", 2 }, { "s", UrlBase64(salt) } };
+            if ((string)command["uh"] != userHash) return -9;
+            // The session id is the first 43 bytes of the number that the client decrypts with its private key.
+            var sid = Random(43);
+            sid[0] |= 1;
+            var plain = sid.Concat(Random(rsa.Modulus.Length - 1 - sid.Length)).ToArray();
+            var c = BigInteger.ModPow(ToBig(plain), ToBig(rsa.Exponent), ToBig(rsa.Modulus));
+            sessions.Add(UrlBase64(sid));
+            var privk = new[] { rsa.P, rsa.Q, rsa.D, rsa.InverseQ }.SelectMany(Mpi).ToList();
+            while (privk.Count % 16 != 0) privk.Add(0);
+            return new Dictionary<string, object> {
+                { "u", userHandle },
+                { "k", UrlBase64(Aes(masterKey, passwordKey, true)) },
+                { "privk", UrlBase64(Aes(privk.ToArray(), masterKey, true)) },
+                { "csid", UrlBase64(Mpi(FromBig(c)).ToArray()) } };
+        }
+
+        private object Run(string a, Dictionary<string, object> command)
+        {
+            Node node;
+            switch (a)
+            {
+                case "uq":
+                    long used = new DirectoryInfo(Root).EnumerateFiles("*", SearchOption.AllDirectories).Sum(f => f.Length);
+                    return new Dictionary<string, object> { { "mstrg", QuotaBytes }, { "cstrg", used } };
+                case "f":
+                    return new Dictionary<string, object> { { "f", nodes.Values.Select(Describe).ToArray() }, { "ok", new object[0] } };
+                case "p":
+                    Node parent;
+                    if (!nodes.TryGetValue((string)command["t"], out parent)) return -9;
+                    var created = new List<object>();
+                    foreach (Dictionary<string, object> n in (object[])command["n"])
+                    {
+                        if ((int)n["t"] != 1) return -2;
+                        var key = Aes(FromUrlBase64((string)n["k"]), masterKey, false);
+                        string name = NameOf((string)n["a"], key);
+                        if (name == null) return -2;
+                        node = Add(parent.Handle, 1, name, key, (string)n["a"]);
+                        Directory.CreateDirectory(PathOf(node));
+                        created.Add(Describe(node));
+                    }
+                    return new Dictionary<string, object> { { "f", created.ToArray() } };
+                case "a":
+                    if (!nodes.TryGetValue((string)command["n"], out node) || node.NodeKey == null) return -9;
+                    string newName = NameOf((string)command["attr"], node.NodeKey);
+                    if (newName == null) return -2;
+                    string from = PathOf(node);
+                    node.Attributes = (string)command["attr"];
+                    MoveOnDisk(from, Path.Combine(Path.GetDirectoryName(from), newName));
+                    return 0;
+                case "m":
+                    Node target;
+                    if (!nodes.TryGetValue((string)command["n"], out node) || !nodes.TryGetValue((string)command["t"], out target) || node.NodeKey == null) return -9;
+                    string old = PathOf(node);
+                    node.Parent = target.Handle;
+                    MoveOnDisk(old, PathOf(node));
+                    return 0;
+                case "d":
+                    if (!nodes.TryGetValue((string)command["n"], out node) || node.NodeKey == null) return -9;
+                    string path = PathOf(node);
+                    if (Directory.Exists(path)) Directory.Delete(path, true); else File.Delete(path);
+                    Remove(node);
+                    return 0;
+                default:
+                    return -2;
+            }
+        }
+
+        private void Load()
+        {
+            var root = Add("", 2, null, null, "");
+            rootHandle = root.Handle;
+            trashHandle = Add("", 4, null, null, "").Handle;
+            Scan(Root, rootHandle);
+            Scan(TrashPath, trashHandle);
+        }
+
+        private void Scan(string folder, string parent)
+        {
+            foreach (var dir in Directory.GetDirectories(folder))
+                if (dir != TrashPath) Scan(dir, Add(parent, 1, Path.GetFileName(dir), Random(16), null).Handle);
+            foreach (var file in Directory.GetFiles(folder))
+                Add(parent, 0, Path.GetFileName(file), Random(32), null);
+        }
+
+        private Node Add(string parent, int type, string name, byte[] key, string attributes)
+        {
+            var node = new Node { Handle = UrlBase64(Random(6)), Parent = parent, Type = type, NodeKey = key, Time = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Attributes = attributes };
+            if (key != null)
+            {
+                node.Key = userHandle + ":" + UrlBase64(Aes(key, masterKey, true));
+                node.Attributes = attributes ?? UrlBase64(Aes(Pad(Encoding.UTF8.GetBytes("MEGA" + json.Serialize(new Dictionary<string, object> { { "n", name } }))), AttributeKey(key), true, CipherMode.CBC));
+            }
+            nodes[node.Handle] = node;
+            return node;
+        }
+
+        private void Remove(Node node)
+        {
+            foreach (var child in nodes.Values.Where(n => n.Parent == node.Handle).ToList()) Remove(child);
+            nodes.Remove(node.Handle);
+        }
+
+        private Dictionary<string, object> Describe(Node node)
+        {
+            var d = new Dictionary<string, object> { { "h", node.Handle }, { "p", node.Parent }, { "u", userHandle }, { "t", node.Type }, { "a", node.Attributes }, { "ts", node.Time } };
+            if (node.Key != null) d["k"] = node.Key;
+            if (node.Type == 0) d["s"] = new FileInfo(PathOf(node)).Length;
+            return d;
+        }
+
+        /// <summary>The node's place in Root: its ancestors' names under Root (the root) or Root/.trash (the trash).</summary>
+        private string PathOf(Node node)
+        {
+            if (node.Handle == rootHandle) return Root;
+            if (node.Handle == trashHandle) return TrashPath;
+            return Path.Combine(PathOf(nodes[node.Parent]), NameOf(node.Attributes, node.NodeKey));
+        }
+
+        private string NameOf(string attributes, byte[] key)
+        {
+            string text = Encoding.UTF8.GetString(Aes(FromUrlBase64(attributes), AttributeKey(key), false, CipherMode.CBC)).TrimEnd('\0');
+            if (!text.StartsWith("MEGA{")) return null;
+            var attr = json.DeserializeObject(text.Substring(4)) as Dictionary<string, object>;
+            return attr != null && attr.ContainsKey("n") ? attr["n"] as string : null;
+        }
+
+        private static void MoveOnDisk(string from, string to)
+        {
+            if (from == to) return;
+            if (Directory.Exists(from)) Directory.Move(from, to); else File.Move(from, to);
+        }
+
+        private static byte[] AttributeKey(byte[] key)
+        {
+            return key.Length == 32 ? Enumerable.Range(0, 16).Select(i => (byte)(key[i] ^ key[i + 16])).ToArray() : key;
+        }
+
+        private static byte[] Aes(byte[] data, byte[] key, bool encrypt, CipherMode mode = CipherMode.ECB)
+        {
+            using (var aes = new AesManaged { Mode = mode, Padding = PaddingMode.None, Key = key, IV = new byte[16] })
+            using (var t = encrypt ? aes.CreateEncryptor() : aes.CreateDecryptor())
+                return t.TransformFinalBlock(data, 0, data.Length);
+        }
+
+        private static byte[] Pad(byte[] data)
+        {
+            var padded = new byte[(data.Length + 15) / 16 * 16];
+            Array.Copy(data, padded, data.Length);
+            return padded;
+        }
+
+        /// <summary>The password as big-endian 32-bit words, four characters to a word.</summary>
+        private static byte[] PackPassword(string text)
+        {
+            var bytes = new byte[(text.Length + 3) / 4 * 4];
+            for (int i = 0; i < text.Length; i++) bytes[i] = (byte)text[i];
+            return bytes;
+        }
+
+        private static IEnumerable<byte> Mpi(byte[] bigEndian)
+        {
+            var big = ToBig(bigEndian);
+            int bits = 0;
+            for (var v = big; v > 0; v >>= 1) bits++;
+            return new[] { (byte)(bits >> 8), (byte)bits }.Concat(FromBig(big));
+        }
+
+        private static BigInteger ToBig(byte[] bigEndian)
+        {
+            return new BigInteger(bigEndian.Reverse().Concat(new byte[] { 0 }).ToArray());
+        }
+
+        private static byte[] FromBig(BigInteger value)
+        {
+            var bytes = value.ToByteArray().Reverse().SkipWhile(b => b == 0).ToArray();
+            return bytes.Length == 0 ? new byte[1] : bytes;
+        }
+
+        private byte[] Random(int length)
+        {
+            var bytes = new byte[length];
+            random.GetBytes(bytes);
+            return bytes;
+        }
+
+        private static string UrlBase64(byte[] data)
+        {
+            return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        }
+
+        private static byte[] FromUrlBase64(string data)
+        {
+            data = data.Replace('-', '+').Replace('_', '/');
+            return Convert.FromBase64String(data + new string('=', (4 - data.Length % 4) % 4));
+        }
+
+        public static void Main(string[] args)
+        {
+            Run(root => new MegaServer(root), args);
+        }
+    }
+}

@@ -1,0 +1,207 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using CloudClient.Export;
+using CloudClient.Model;
+using Stubs;
+using Xunit;
+
+namespace Dropbox.Tests
+{
+    /// <summary>One stand-in for the class; the service's hosts point at it (process-wide, once).</summary>
+    public class DropboxFixture : IDisposable
+    {
+        public DropboxServer Server { get; private set; }
+
+        public DropboxFixture()
+        {
+            Server = new DropboxServer(Path.Combine(Path.GetTempPath(), "dropbox-stub-" + Guid.NewGuid().ToString("N")));
+            Server.Start();
+            ServiceRedirect.Apply("https://api.dropbox.com/=" + Server.BaseUrl + ";https://api-content.dropbox.com/=" + Server.BaseUrl + ";https://www.dropbox.com/=" + Server.BaseUrl);
+        }
+
+        /// <summary>Creates the provider as the program does: its loader, by the plug-in's name.</summary>
+        public ICloudProvider CreateProvider()
+        {
+            var loaderType = typeof(ICloudProvider).Assembly.GetType("AirExplorer.PluginManager");
+            var loader = Activator.CreateInstance(loaderType, true);
+            var provider = (ICloudProvider)loaderType.GetMethod("CreateProvider").Invoke(loader, new object[] { "DropBox" });
+            Assert.NotNull(provider);
+            return provider;
+        }
+
+        /// <summary>An account as the program keeps it, holding a token the stand-in issued.</summary>
+        public Account NewAccount(string token)
+        {
+            var account = new Account { Provider = "DropBox", Name = "Stand-in User" };
+            account.SetProperty("Token", Utils.ProtectString(token));
+            return account;
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            Directory.Delete(Server.Root, true);
+        }
+    }
+
+    public class DropboxTests : IClassFixture<DropboxFixture>
+    {
+        private readonly DropboxFixture fixture;
+        private readonly string root;
+
+        public DropboxTests(DropboxFixture fixture)
+        {
+            this.fixture = fixture;
+            root = fixture.Server.Root;
+        }
+
+        private string OnServer(string path)
+        {
+            return Path.Combine(root, path.Replace('/', Path.DirectorySeparatorChar));
+        }
+
+        /// <summary>Logs in with a stored token and initializes, as the program does when it opens the account.</summary>
+        private ICloudProvider Open()
+        {
+            var provider = fixture.CreateProvider();
+            Assert.True(provider.DoLogin(fixture.NewAccount(fixture.Server.IssueToken())));
+            Assert.True(provider.Initialize());
+            return provider;
+        }
+
+        private ICloudFolder NewFolderOnServer(ICloudProvider provider, string name)
+        {
+            Directory.CreateDirectory(OnServer(name));
+            var home = provider.Roots[0];
+            Assert.True(home.Refresh());
+            return home.GetSubfolderByName(name);
+        }
+
+        private static void Upload(ICloudFolder folder, string name, byte[] data)
+        {
+            var done = new ManualResetEvent(false);
+            AsyncCompletedEventArgs result = null;
+            var uploader = folder.CreateUploader(new MemoryStream(data), name, data.Length, DateTime.Now, DateTime.Now);
+            uploader.UploadFileCompleted += (s, e) => { result = e; done.Set(); };
+            Assert.True(uploader.StartUpload());
+            Assert.True(done.WaitOne(60000));
+            Assert.Null(result.Error);
+        }
+
+        [Fact]
+        public void InitializeReadsQuotaAndListsTheHomeFolder()
+        {
+            File.WriteAllBytes(OnServer("quota.bin"), new byte[1000]);
+            Directory.CreateDirectory(OnServer("Listed"));
+
+            var provider = Open();
+
+            Assert.Equal(DropboxServer.QuotaBytes, provider.Quota);
+            Assert.True(provider.Available <= DropboxServer.QuotaBytes - 1000);
+            Assert.NotNull(provider.Roots[0].GetSubfolderByName("Listed"));
+        }
+
+        [Fact]
+        public void CreateSubfolder()
+        {
+            var home = Open().Roots[0];
+            Assert.True(home.CreateSubfolder("Created").IsOk());
+            Assert.True(Directory.Exists(OnServer("Created")));
+            Assert.NotNull(home.GetSubfolderByName("Created"));
+        }
+
+        [Fact]
+        public void RenameFolder()
+        {
+            var folder = NewFolderOnServer(Open(), "BeforeRename");
+            Assert.True(folder.Rename("AfterRename").IsOk());
+            Assert.True(Directory.Exists(OnServer("AfterRename")));
+            Assert.False(Directory.Exists(OnServer("BeforeRename")));
+        }
+
+        [Fact]
+        public void MoveFolder()
+        {
+            var provider = Open();
+            var target = NewFolderOnServer(provider, "MoveTarget");
+            var folder = NewFolderOnServer(provider, "Moving");
+            Assert.True(folder.Move(target).IsOk());
+            Assert.True(Directory.Exists(OnServer("MoveTarget/Moving")));
+            Assert.False(Directory.Exists(OnServer("Moving")));
+        }
+
+        [Fact]
+        public void CopyFolder()
+        {
+            var provider = Open();
+            var target = NewFolderOnServer(provider, "CopyTarget");
+            Directory.CreateDirectory(OnServer("Copied"));
+            File.WriteAllText(OnServer("Copied/inside.txt"), "content");
+            var folder = NewFolderOnServer(provider, "Copied");
+            Assert.True(folder.Copy(target).IsOk());
+            Assert.Equal("content", File.ReadAllText(OnServer("CopyTarget/Copied/inside.txt")));
+            Assert.True(Directory.Exists(OnServer("Copied")));
+        }
+
+        [Fact]
+        public void DeleteFolder()
+        {
+            var folder = NewFolderOnServer(Open(), "Deleted");
+            Assert.True(folder.Delete().IsOk());
+            Assert.False(Directory.Exists(OnServer("Deleted")));
+        }
+
+        [Fact]
+        public void ShareLinkOfFolder()
+        {
+            var folder = NewFolderOnServer(Open(), "Shared");
+            File.WriteAllText(OnServer("Shared/doc.txt"), "x");
+            string link = folder.GetShareLink();
+            Assert.StartsWith(fixture.Server.BaseUrl, link);
+            Assert.Contains("doc.txt", new WebClient().DownloadString(link));
+        }
+
+        [Fact]
+        public void SearchFindsFolders()
+        {
+            var provider = Open();
+            Directory.CreateDirectory(OnServer("Deep/NeedleFolder"));
+            var found = provider.Search("needle");
+            Assert.Contains(found, item => item.Name == "NeedleFolder" && item is ICloudFolder);
+        }
+
+        [Fact]
+        public void SimpleUploadBelowOneMiB()
+        {
+            var folder = NewFolderOnServer(Open(), "SimpleUp");
+            var data = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+            Upload(folder, "small.bin", data);
+            Assert.Equal(data, File.ReadAllBytes(OnServer("SimpleUp/small.bin")));
+        }
+
+        [Fact]
+        public void ChunkedUploadFromOneMiB()
+        {
+            var folder = NewFolderOnServer(Open(), "ChunkedUp");
+            var data = Enumerable.Range(0, 5 * 1024 * 1024 + 123).Select(i => (byte)(i * 7)).ToArray();
+            Upload(folder, "large.bin", data);
+            Assert.Equal(data, File.ReadAllBytes(OnServer("ChunkedUp/large.bin")));
+        }
+
+        // A token the service no longer accepts: the home folder can't be read, so opening the
+        // account fails instead of showing an empty drive.
+        [Fact]
+        public void RefusedTokenFailsInitialize()
+        {
+            string token = fixture.Server.IssueToken();
+            fixture.Server.RevokeToken(token);
+            var provider = fixture.CreateProvider();
+            Assert.True(provider.DoLogin(fixture.NewAccount(token)));
+            Assert.False(provider.Initialize());
+        }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using CloudClient.Export;
+using CloudClient.Model;
+using Xunit;
+
+namespace FtpSftp.Tests
+{
+    /// <summary>Part 004 (FTP) against pyftpdlib on 127.0.0.1, one test per job.</summary>
+    public class FtpTests : IClassFixture<FtpServer>
+    {
+        readonly FtpServer S;
+
+        public FtpTests(FtpServer server)
+        {
+            S = server;
+        }
+
+        /// <summary>An account as the login form stores it.</summary>
+        Account Account(string password)
+        {
+            var a = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
+            a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
+            a.SetProperty("FTP.Password", Utils.ProtectString(password));
+            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
+            a.SetProperty("FTP.Port", S.Port.ToString());
+            a.SetProperty("FTP.SSL", "False");
+            a.SetProperty("FTP.Passive", "True");
+            return a;
+        }
+
+        /// <summary>Logs in as the program does at start, and opens the account's root folder.</summary>
+        ICloudFolder Root()
+        {
+            ICloudProvider p = Plugin.Create("FTP");
+            Assert.True(p.DoLogin(Account(LocalServer.Password)));
+            Assert.True(p.Initialize());
+            return p.Roots[0];
+        }
+
+        void FillLogin(Form f, string password)
+        {
+            Plugin.Field(f, "textBoxServer").Text = "127.0.0.1";
+            ((NumericUpDown)Plugin.Field(f, "numericUpDownPort")).Value = S.Port;
+            Plugin.Field(f, "textBoxUserName").Text = LocalServer.User;
+            Plugin.Field(f, "textBoxPassword").Text = password;
+        }
+
+        [Fact]
+        public void AddAccount_ThroughTheLoginDialog()
+        {
+            ICloudProvider p = Plugin.Create("FTP");
+            var dialog = Plugin.Answer("FormLoginFTP", f => FillLogin(f, LocalServer.Password), "btnOk");
+            Account a = p.AddAccount();
+            Assert.True(dialog.Result);
+            Assert.Equal("airtest@127.0.0.1", a.Name);
+            Assert.Equal(LocalServer.Password, Utils.UnProtectString(a.GetPropertyString("FTP.Password", "")));
+            Assert.Equal(S.Port.ToString(), a.GetPropertyString("FTP.Port", ""));
+        }
+
+        [Fact]
+        public void WrongPassword_IsRefused()
+        {
+            ICloudProvider p = Plugin.Create("FTP");
+            // The stored password fails, so the dialog opens; a wrong one typed there fails too.
+            var dialog = Plugin.Answer("FormLoginFTP", f => FillLogin(f, "wrong"), "btnOk");
+            Assert.False(p.DoLogin(Account("also-wrong")));
+            Assert.True(dialog.Result);
+        }
+
+        [Fact]
+        public void EditParameters_StoresWhatTheDialogHolds()
+        {
+            ICloudProvider p = Plugin.Create("FTP");
+            Account a = Account("old");
+            var dialog = Plugin.Answer("FormLoginFTP", f => FillLogin(f, LocalServer.Password), "btnOk");
+            p.EditParameters(a);
+            Assert.True(dialog.Result);
+            Assert.Equal(LocalServer.Password, Utils.UnProtectString(a.GetPropertyString("FTP.Password", "")));
+            Assert.True(Plugin.Create("FTP").DoLogin(a));
+        }
+
+        [Fact]
+        public void Browse_ListsFoldersAndFiles()
+        {
+            Directory.CreateDirectory(S.Disk("browse/inner"));
+            File.WriteAllBytes(S.Disk("browse/inner/b.bin"), new byte[1234]);
+            ICloudFolder browse = Root().GetSubfolderByName("browse");
+            Assert.True(browse.Refresh());
+            ICloudFolder inner = browse.GetSubfolderByName("inner");
+            Assert.True(inner.Refresh());
+            Assert.Equal(1234, inner.GetFileByName("b.bin").Size);
+        }
+
+        [Fact]
+        public void ListingAFolderGoneFromTheServer_Fails()
+        {
+            Directory.CreateDirectory(S.Disk("gone"));
+            ICloudFolder gone = Root().GetSubfolderByName("gone");
+            Directory.Delete(S.Disk("gone"));
+            Assert.False(gone.Refresh());
+        }
+
+        [Fact]
+        public void CreateFolder()
+        {
+            ICloudFolder root = Root();
+            Assert.True(root.CreateSubfolder("made"));
+            Assert.True(Directory.Exists(S.Disk("made")));
+            Assert.NotNull(root.GetSubfolderByName("made"));
+        }
+
+        [Fact]
+        public void Rename_FileAndFolder()
+        {
+            Directory.CreateDirectory(S.Disk("ren-dir"));
+            File.WriteAllText(S.Disk("ren.txt"), "x");
+            ICloudFolder root = Root();
+            Assert.True(root.GetFileByName("ren.txt").Rename("renamed.txt"));
+            Assert.True(root.GetSubfolderByName("ren-dir").Rename("ren-dir2"));
+            Assert.True(File.Exists(S.Disk("renamed.txt")));
+            Assert.True(Directory.Exists(S.Disk("ren-dir2")));
+            Assert.False(File.Exists(S.Disk("ren.txt")));
+        }
+
+        [Fact]
+        public void Move_FileAndFolder()
+        {
+            Directory.CreateDirectory(S.Disk("mv-target"));
+            Directory.CreateDirectory(S.Disk("mv-dir"));
+            File.WriteAllText(S.Disk("mv.txt"), "x");
+            ICloudFolder root = Root();
+            ICloudFolder target = root.GetSubfolderByName("mv-target");
+            Assert.True(root.GetFileByName("mv.txt").Move(target));
+            Assert.True(root.GetSubfolderByName("mv-dir").Move(target));
+            Assert.True(File.Exists(S.Disk("mv-target/mv.txt")));
+            Assert.True(Directory.Exists(S.Disk("mv-target/mv-dir")));
+        }
+
+        [Fact]
+        public void Delete_FileAndFolderWithContent()
+        {
+            Directory.CreateDirectory(S.Disk("del-dir/sub"));
+            File.WriteAllText(S.Disk("del-dir/sub/f.txt"), "x");
+            File.WriteAllText(S.Disk("del.txt"), "x");
+            ICloudFolder root = Root();
+            Assert.True(root.GetFileByName("del.txt").Delete());
+            Assert.True(root.GetSubfolderByName("del-dir").Delete());
+            Assert.False(File.Exists(S.Disk("del.txt")));
+            Assert.False(Directory.Exists(S.Disk("del-dir")));
+        }
+
+        [Fact]
+        public void Upload_StoresTheContentAndTheTime()
+        {
+            byte[] data = Plugin.Bytes(100000, 1);
+            var modified = new DateTime(2020, 1, 2, 3, 4, 5);
+            Plugin.Upload(Root(), "up.bin", data, modified);
+            Assert.Equal(data, File.ReadAllBytes(S.Disk("up.bin")));
+            Assert.Equal(modified, File.GetLastWriteTimeUtc(S.Disk("up.bin")));
+        }
+
+        [Fact]
+        public void Download_AndResume()
+        {
+            byte[] data = Plugin.Bytes(100000, 2);
+            File.WriteAllBytes(S.Disk("down.bin"), data);
+            ICloudFile file = Root().GetFileByName("down.bin");
+            Assert.Equal(data, Plugin.Download(file, new byte[0]));
+            byte[] head = new byte[30000];
+            Array.Copy(data, head, head.Length);
+            Assert.Equal(data, Plugin.Download(file, head));
+        }
+    }
+}

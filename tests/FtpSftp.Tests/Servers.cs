@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace FtpSftp.Tests
+{
+    /// <summary>A real server from Debian's packages on 127.0.0.1, serving a fresh temporary folder.</summary>
+    public abstract class LocalServer : IDisposable
+    {
+        public const string User = "airtest";
+        public const string Password = "air-test-pw";
+        public string Root { get; }
+        public int Port { get; }
+        Process m_Process;
+
+        protected LocalServer(string file, Func<int, string, string> args)
+        {
+            Root = Path.Combine(Path.GetTempPath(), "ftpsftp-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Root);
+            Port = FreePort();
+            m_Process = Process.Start(new ProcessStartInfo(file, args(Port, Root)) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
+            m_Process.BeginErrorReadLine();
+            m_Process.BeginOutputReadLine();
+            for (int i = 0; ; i++)
+            {
+                try { using (new TcpClient("127.0.0.1", Port)) return; }
+                catch (SocketException) when (i < 100 && !m_Process.HasExited) { Thread.Sleep(100); }
+            }
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public string Disk(string relative) => Path.Combine(Root, relative.TrimStart('/'));
+
+        public void Dispose()
+        {
+            try { m_Process.Kill(); } catch { }
+            try { Directory.Delete(Root, true); } catch { }
+        }
+    }
+
+    /// <summary>pyftpdlib (python3-pyftpdlib) with one user, write access and passive mode.</summary>
+    public class FtpServer : LocalServer
+    {
+        public FtpServer() : base("/usr/bin/python3", (port, root) =>
+            $"-m pyftpdlib -i 127.0.0.1 -p {port} -d {root} -u {User} -P {Password} -w -r 30000-39999") { }
+    }
+
+    /// <summary>OpenSSH's sshd (openssh-server) with sftp and exec, started by sftp-server.sh.</summary>
+    public class SftpServer : LocalServer
+    {
+        public SftpServer() : base("/bin/sh", (port, root) =>
+            $"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sftp-server.sh")} {port} {Password} {root}") { }
+
+        /// <summary>The private key that the server takes for the user.</summary>
+        public string KeyFile => Root + ".key";
+
+        /// <summary>Hands what the test wrote into the folder to the server's user.</summary>
+        public void Own()
+        {
+            Process.Start("chown", "-R " + User + " " + Root).WaitForExit();
+        }
+    }
+}
