@@ -3,11 +3,11 @@
 // scheme: a salt, a password key and user hash derived with PBKDF2-HMAC-SHA512, a master key
 // stored encrypted with the password key, an RSA key pair whose private half is stored encrypted
 // with the master key, and session ids sent RSA-encrypted. The account's nodes mirror the Root
-// folder: every folder and file there is a node with its own key and encrypted name; the trash
-// is Root/.trash. Commands: us0 (salt), us (login), uq (quota from the folder's size), f (all
-// nodes), p (new folder), a (new attributes = rename), m (move), d (delete). Errors come back as
-// a bare "-N" as the client reads them (-9 not found / refused login, -15 bad session, -2 bad
-// arguments).
+// folder: every folder and file there is a node with its own key and encrypted name (the nodes
+// follow the disk again at each listing); the trash is Root/.trash. Commands: us0 (salt), us
+// (login), uq (quota from the folder's size), f (all nodes), p (new folder), a (new attributes
+// = rename), m (move), d (delete). Errors come back as a bare "-N" as the client reads them (-9
+// not found / refused login, -15 bad session, -2 bad arguments).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,6 +60,9 @@ namespace Stubs
         /// <summary>The folder that holds the account's trash.</summary>
         public string TrashPath { get { return Path.Combine(Root, ".trash"); } }
 
+        /// <summary>How many logins (us) the stand-in accepted.</summary>
+        public int LoginsAccepted { get; private set; }
+
         /// <summary>Ends every session, as the service does when one expires.</summary>
         public void ExpireSessions()
         {
@@ -104,6 +107,7 @@ namespace Stubs
             var plain = sid.Concat(Random(rsa.Modulus.Length - 1 - sid.Length)).ToArray();
             var c = BigInteger.ModPow(ToBig(plain), ToBig(rsa.Exponent), ToBig(rsa.Modulus));
             sessions.Add(UrlBase64(sid));
+            LoginsAccepted++;
             var privk = new[] { rsa.P, rsa.Q, rsa.D, rsa.InverseQ }.SelectMany(Mpi).ToList();
             while (privk.Count % 16 != 0) privk.Add(0);
             return new Dictionary<string, object> {
@@ -122,6 +126,8 @@ namespace Stubs
                     long used = new DirectoryInfo(Root).EnumerateFiles("*", SearchOption.AllDirectories).Sum(f => f.Length);
                     return new Dictionary<string, object> { { "mstrg", QuotaBytes }, { "cstrg", used } };
                 case "f":
+                    Sync(Root, rootHandle);
+                    Sync(TrashPath, trashHandle);
                     return new Dictionary<string, object> { { "f", nodes.Values.Select(Describe).ToArray() }, { "ok", new object[0] } };
                 case "p":
                     Node parent;
@@ -169,15 +175,23 @@ namespace Stubs
             var root = Add("", 2, null, null, "");
             rootHandle = root.Handle;
             trashHandle = Add("", 4, null, null, "").Handle;
-            Scan(Root, rootHandle);
-            Scan(TrashPath, trashHandle);
         }
 
-        private void Scan(string folder, string parent)
+        /// <summary>Brings the nodes under a folder in line with the disk: new entries get nodes, vanished ones lose theirs.</summary>
+        private void Sync(string folder, string parent)
         {
-            foreach (var dir in Directory.GetDirectories(folder))
-                if (dir != TrashPath) Scan(dir, Add(parent, 1, Path.GetFileName(dir), Random(16), null).Handle);
-            foreach (var file in Directory.GetFiles(folder))
+            var children = nodes.Values.Where(n => n.Parent == parent).ToDictionary(n => n, n => Path.Combine(folder, NameOf(n.Attributes, n.NodeKey)));
+            foreach (var child in children.Where(c => c.Key.Type == 1 ? !Directory.Exists(c.Value) : !File.Exists(c.Value)).ToList())
+            {
+                Remove(child.Key);
+                children.Remove(child.Key);
+            }
+            foreach (var dir in Directory.GetDirectories(folder).Where(d => d != TrashPath))
+            {
+                var node = children.FirstOrDefault(c => c.Key.Type == 1 && c.Value == dir).Key ?? Add(parent, 1, Path.GetFileName(dir), Random(16), null);
+                Sync(dir, node.Handle);
+            }
+            foreach (var file in Directory.GetFiles(folder).Where(f => !children.Any(c => c.Key.Type == 0 && c.Value == f)))
                 Add(parent, 0, Path.GetFileName(file), Random(32), null);
         }
 

@@ -1,9 +1,11 @@
 /*
  * Stand-in for the Windows system DLL functions that AirExplorer.exe calls through P/Invoke
- * (user32.dll here). These DLLs don't exist under Mono on Linux; AirExplorer.exe.config maps them
- * to this library with Mono's dllmap. Each function does what lets the program run in one process:
- * window properties are kept in a table, EnumWindows walks the windows that carry one, and a
- * message can't reach another process, so SendMessage delivers nothing.
+ * (user32, shell32, uxtheme). These DLLs don't exist under Mono on Linux; AirExplorer.exe.config
+ * maps them to this library with Mono's dllmap. Each function does what lets the program run in
+ * one process: window properties are kept in a table, EnumWindows walks the windows that carry
+ * one, a message can't reach another process (SendMessage delivers nothing), a special folder's
+ * item id is its CSIDL number and its display name comes from a small table, and there are no
+ * visual themes to set.
  */
 #include <stdint.h>
 #include <stdlib.h>
@@ -43,3 +45,39 @@ int EnumWindows(enum_proc proc, intptr_t lparam)
 }
 
 intptr_t SendMessage(intptr_t hwnd, int msg, intptr_t wparam, intptr_t lparam) { return 0; }
+
+/* shell32: the item id of a special folder is its CSIDL number plus one (never 0). */
+int SHGetFolderLocation(intptr_t hwnd, int csidl, intptr_t token, unsigned reserved, intptr_t *pidl)
+{
+    *pidl = (intptr_t)csidl + 1;
+    return 0;
+}
+
+struct shfileinfo { intptr_t hIcon; int iIcon; unsigned dwAttributes; char szDisplayName[260]; char szTypeName[80]; };
+
+#define SHGFI_PIDL 0x8
+#define SHGFI_DISPLAYNAME 0x200
+
+static const char *folder_name(int csidl)
+{
+    switch (csidl) {
+    case 0: return "Desktop";
+    case 5: return "Documents";
+    case 17: return "Computer";
+    case 18: return "Network";
+    default: return "Folder";
+    }
+}
+
+intptr_t SHGetFileInfo(intptr_t path, unsigned attributes, struct shfileinfo *info, unsigned size, unsigned flags)
+{
+    memset(info, 0, sizeof *info);
+    if ((flags & (SHGFI_PIDL | SHGFI_DISPLAYNAME)) == (SHGFI_PIDL | SHGFI_DISPLAYNAME)) {
+        strncpy(info->szDisplayName, folder_name((int)path - 1), sizeof info->szDisplayName - 1);
+        return 1;
+    }
+    return 0;
+}
+
+/* uxtheme */
+int SetWindowTheme(intptr_t hwnd, const char *app, const char *idlist) { return 0; }

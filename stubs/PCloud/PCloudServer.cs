@@ -4,7 +4,9 @@
 // Root/.trash: each deleted item sits in .trash/<id>/ beside .trash/<id>.parent, which names the
 // folder it came from. Methods: listdeleted (the trash), undeletefile (fileid or folderid: back to
 // where it was), deletefilepermanently (fileid or folderid; fileid=0 empties the trash). Every
-// call wants an auth token issued here. The folder, file and upload calls of the part go through
+// call wants an auth token issued here, by IssueToken or by the sign-in
+// userinfo?getauth=1&username=U&password=P of the one account (Email, Password), which the part
+// itself doesn't call (it signs in with a kept token) but a start script can. The folder, file and upload calls of the part go through
 // hidden strings and never reach a server, so they have no methods here.
 using System;
 using System.Collections.Generic;
@@ -18,6 +20,9 @@ namespace Stubs
 {
     public class PCloudServer : StubServer
     {
+        public const string Email = "user@example.com";
+        public const string Password = "secret";
+
         private readonly object sync = new object();
         private readonly HashSet<string> tokens = new HashSet<string>();
         private readonly List<string> folderIds = new List<string> { "" };   // index = folder id, value = path under Root
@@ -63,7 +68,14 @@ namespace Stubs
             string method = context.Request.Url.AbsolutePath.Trim('/');
             lock (sync)
             {
-                if (!tokens.Contains(query["auth"] ?? ""))
+                if (method == "userinfo" && query["getauth"] == "1")
+                {
+                    if (query["username"] == Email && query["password"] == Password)
+                        Reply(context, 0, null, new Dictionary<string, object> { { "auth", IssueToken() } });
+                    else
+                        Reply(context, 2000, "Log in failed.", null);
+                }
+                else if (!tokens.Contains(query["auth"] ?? ""))
                 {
                     Reply(context, 2000, "Log in failed.", null);
                 }

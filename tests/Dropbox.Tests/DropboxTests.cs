@@ -23,14 +23,28 @@ namespace Dropbox.Tests
             ServiceRedirect.Apply("https://api.dropbox.com/=" + Server.BaseUrl + ";https://api-content.dropbox.com/=" + Server.BaseUrl + ";https://www.dropbox.com/=" + Server.BaseUrl);
         }
 
-        /// <summary>Creates the provider as the program does: its loader, by the plug-in's name.</summary>
+        /// <summary>
+        /// Creates the provider as the program's loader (AirExplorer.PluginManager.CreateProvider) does:
+        /// the DLLs one folder below Plugins/, the ICloudProvider subclass whose PluginName is the
+        /// account's provider. (Under the test host Application.StartupPath is the host's folder, so
+        /// the Plugins/ folder beside the test assembly is scanned here.)
+        /// </summary>
         public ICloudProvider CreateProvider()
         {
-            var loaderType = typeof(ICloudProvider).Assembly.GetType("AirExplorer.PluginManager");
-            var loader = Activator.CreateInstance(loaderType, true);
-            var provider = (ICloudProvider)loaderType.GetMethod("CreateProvider").Invoke(loader, new object[] { "DropBox" });
-            Assert.NotNull(provider);
-            return provider;
+            foreach (string dir in Directory.GetDirectories(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins")))
+                foreach (string dll in Directory.GetFiles(dir, "*.dll"))
+                {
+                    Type[] types;
+                    try { types = System.Reflection.Assembly.LoadFile(dll).GetTypes(); }
+                    catch { continue; } // as the loader does: a DLL that doesn't load is skipped
+                    foreach (Type type in types)
+                    {
+                        var names = type.GetCustomAttributes(typeof(CloudClient.Plugins.PluginNameAttribute), false);
+                        if (type.IsSubclassOf(typeof(ICloudProvider)) && names.Length > 0 && names[0].ToString() == "DropBox")
+                            return (ICloudProvider)Activator.CreateInstance(type);
+                    }
+                }
+            throw new InvalidOperationException("plug-in DropBox not found in Plugins/");
         }
 
         /// <summary>An account as the program keeps it, holding a token the stand-in issued.</summary>
@@ -112,6 +126,15 @@ namespace Dropbox.Tests
             Assert.True(home.CreateSubfolder("Created").IsOk());
             Assert.True(Directory.Exists(OnServer("Created")));
             Assert.NotNull(home.GetSubfolderByName("Created"));
+        }
+
+        // The service refuses a folder that already exists there but isn't listed yet: reported as a failure.
+        [Fact]
+        public void CreateSubfolderReportsRefusal()
+        {
+            var home = Open().Roots[0];
+            Directory.CreateDirectory(OnServer("Taken"));
+            Assert.False(home.CreateSubfolder("Taken").IsOk());
         }
 
         [Fact]

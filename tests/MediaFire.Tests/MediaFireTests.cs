@@ -6,6 +6,7 @@ using System.Net;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading;
+using System.Windows.Forms;
 using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
@@ -93,6 +94,50 @@ namespace MediaFire.Tests
             Assert.Equal(MediaFireServer.StorageLimit, provider.Quota);
             Assert.Equal(MediaFireServer.StorageLimit - used, provider.Available);
             Assert.Equal("My Files", provider.Roots[0].Name);
+        }
+
+        /// <summary>Answers the sign-in form when it opens, as the user would: e-mail, the given password, OK.</summary>
+        static void AnswerLoginForm(string password)
+        {
+            new Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FormLoginMediaFire" && f.Visible);
+                    if (form != null)
+                    {
+                        form.Invoke(new Action(() =>
+                        {
+                            form.Controls["textBoxLogin"].Text = MediaFireServer.Email;
+                            form.Controls["textBoxPassword"].Text = password;
+                            ((Button)form.Controls["btnOk"]).PerformClick();
+                        }));
+                        return;
+                    }
+                    Thread.Sleep(100);
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        [Fact]
+        public void AddAccount_SignsInThroughTheLoginForm()
+        {
+            ICloudProvider provider = Plugins.CreateProvider("MediaFire");
+            AnswerLoginForm(MediaFireServer.Password);
+            Account account = provider.AddAccount();
+            Assert.NotNull(account);
+            Assert.Equal(MediaFireServer.Email, account.Name);
+            Assert.Equal(MediaFireServer.Password, Utils.UnProtectString(account.GetPropertyString("OauthToken", "")));
+        }
+
+        [Fact]
+        public void RefusedPassword_FailsTheSignIn()
+        {
+            ICloudProvider provider = Plugins.CreateProvider("MediaFire");
+            int refused = Server.LoginsRefused;
+            AnswerLoginForm("wrong too");
+            Assert.False(provider.DoLogin(NewAccount("wrong")));
+            Assert.Equal(refused + 2, Server.LoginsRefused);
         }
 
         [Fact]
@@ -215,6 +260,17 @@ namespace MediaFire.Tests
             Assert.Equal(data, File.ReadAllBytes(Disk("plain.bin")));
             Assert.Null(Upload(folder, new MemoryStream(), "empty.txt", 0));
             Assert.Equal(0, new FileInfo(Disk("empty.txt")).Length);
+        }
+
+        [Fact]
+        public void RefusedUpload_IsReportedAndDoesNotHoldBackTheNextOne()
+        {
+            ICloudProvider provider = SignedIn();
+            ICloudFolder folder = Folder(provider);
+            Directory.Delete(Disk(), true);
+            Assert.NotNull(Upload(folder, new OneWayStream(Bytes(100)), "gone.bin", 100));
+            // The error answer clears the time of the last upload, so the next one need not wait.
+            Assert.Equal(DateTime.MinValue, provider.GetType().GetField("_lastRequestTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(provider));
         }
 
         static byte[] Download(ICloudFile file, byte[] already)

@@ -33,13 +33,18 @@ namespace OneDriveForBusiness.Tests
             string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins");
             foreach (string dir in Directory.GetDirectories(plugins))
                 foreach (string dll in Directory.GetFiles(dir, "*.dll"))
-                    foreach (Type type in Assembly.LoadFile(dll).GetTypes())
+                {
+                    Type[] types;
+                    try { types = Assembly.LoadFile(dll).GetTypes(); }
+                    catch { continue; } // as PluginManager: a DLL that does not load is skipped
+                    foreach (Type type in types)
                         if (type.IsSubclassOf(typeof(ICloudProvider)))
                         {
                             object[] a = type.GetCustomAttributes(typeof(PluginNameAttribute), false);
                             if (a.Length > 0 && a[0].ToString() == name)
                                 return (ICloudProvider)Activator.CreateInstance(type);
                         }
+                }
             return null;
         }
 

@@ -32,13 +32,18 @@ namespace YandexDisk.Tests
         {
             foreach (string dir in Directory.GetDirectories(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins")))
                 foreach (string dll in Directory.GetFiles(dir, "*.dll"))
-                    foreach (Type type in Assembly.LoadFile(dll).GetTypes())
+                {
+                    Type[] types;
+                    try { types = Assembly.LoadFile(dll).GetTypes(); }
+                    catch { continue; } // as PluginManager: a DLL that does not load is skipped
+                    foreach (Type type in types)
                         if (type.IsSubclassOf(typeof(ICloudProvider)))
                         {
                             object[] a = type.GetCustomAttributes(typeof(PluginNameAttribute), false);
                             if (a.Length > 0 && a[0].ToString() == name)
                                 return (ICloudProvider)Activator.CreateInstance(type);
                         }
+                }
             return null;
         }
 

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using AirExplorer.Utils;
+using AppConfiguration;
+using Localization2;
 
 namespace AirExplorer
 {
@@ -10,38 +13,38 @@ namespace AirExplorer
 	{
 		public FormAccounts()
 		{
-			Bootstrap.Startup.Initialize();
+			AppBootstrap.Loader.Initialize();
 			InitializeComponent();
 			// Double buffering and the explorer theme only change appearance, so any failure here
 			// is ignored.
 			try
 			{
-				Core.ControlHelper.SetDoubleBuffered(listViewAccounts, true);
-				Core.NativeMethods.SetWindowTheme(listViewAccounts.Handle, "explorer", null);
+				ImageLoader.SetDoubleBuffered(listViewAccounts, true);
+				NativeMethods.SetWindowTheme(listViewAccounts.Handle, "explorer", null);
 			}
 			catch
 			{
 			}
 			ApplyLanguage();
 			// Called before LoadAccounts fills the image list.
-			Core.UiHelper.AdjustImageList(imageList, this);
+			ImageLoader.ScaleImageList(imageList, this);
 			LoadAccounts();
 		}
 
 		private void ApplyLanguage()
 		{
-			Text = Core.Language.GetInstance().GetText("CLOUDACCOUNTS");
-			listViewAccounts.Columns[0].Text = Core.Language.GetInstance().GetText("NAME");
-			columnHeaderName.Text = Core.Language.GetInstance().GetText("NAME");
-			buttonRemove.Text = Core.Language.GetInstance().GetText("REMOVE");
-			buttonAdd.Text = Core.Language.GetInstance().GetText("ADD");
-			buttonClose.Text = Core.Language.GetInstance().GetText("CLOSE");
-			buttonEdit.Text = Core.Language.GetInstance().GetText("EDIT");
-			columnHeaderAlias.Text = Core.Language.GetInstance().GetText("ALIAS");
-			columnHeaderDescription.Text = Core.Language.GetInstance().GetText("DESCRIPTION");
-			columnHeaderCloud.Text = Core.Language.GetInstance().GetText("CLOUD");
-			buttonImport.Text = Core.Language.GetInstance().GetText("IMPORT");
-			buttonExport.Text = Core.Language.GetInstance().GetText("EXPORT");
+			Text = Localizer.GetInstance().Translate("CLOUDACCOUNTS");
+			listViewAccounts.Columns[0].Text = Localizer.GetInstance().Translate("NAME");
+			columnHeaderName.Text = Localizer.GetInstance().Translate("NAME");
+			buttonRemove.Text = Localizer.GetInstance().Translate("REMOVE");
+			buttonAdd.Text = Localizer.GetInstance().Translate("ADD");
+			buttonClose.Text = Localizer.GetInstance().Translate("CLOSE");
+			buttonEdit.Text = Localizer.GetInstance().Translate("EDIT");
+			columnHeaderAlias.Text = Localizer.GetInstance().Translate("ALIAS");
+			columnHeaderDescription.Text = Localizer.GetInstance().Translate("DESCRIPTION");
+			columnHeaderCloud.Text = Localizer.GetInstance().Translate("CLOUD");
+			buttonImport.Text = Localizer.GetInstance().Translate("IMPORT");
+			buttonExport.Text = Localizer.GetInstance().Translate("EXPORT");
 		}
 
 		private void LoadAccounts()
@@ -50,7 +53,7 @@ namespace AirExplorer
 			// added just before it.
 			listViewAccounts.Items.Clear();
 			imageList.Images.Clear();
-			foreach (CloudClient.Model.Account account in Core.AccountManager.GetInstance().List)
+			foreach (CloudClient.Model.Account account in ZALRIZO.AccountManager.GetInstance().List)
 			{
 				ListViewItem listViewItem = new ListViewItem(new string[]
 				{
@@ -60,7 +63,7 @@ namespace AirExplorer
 					account.Description
 				});
 				listViewItem.Tag = account;
-				CloudClient.Model.ICloudProvider cloudProvider = Core.PluginManager.GetInstance().Plugins.FindProvider(account.Provider);
+				CloudClient.Model.ICloudProvider cloudProvider = Core.Kernel.Instance.Plugins.CreateProvider(account.Provider);
 				// An account whose provider plugin is not found gets no icon and no row.
 				if (cloudProvider != null)
 				{
@@ -82,10 +85,10 @@ namespace AirExplorer
 			foreach (object obj in listViewAccounts.SelectedItems)
 			{
 				ListViewItem listViewItem = (ListViewItem)obj;
-				if (MessageBox.Show(Core.Language.GetInstance().GetFormattedText("REMOVEACCOUNTSURE", new object[]
+				if (MessageBox.Show(Localizer.GetInstance().TranslateFormat("REMOVEACCOUNTSURE", new object[]
 				{
 					listViewItem.Text + "(" + listViewItem.SubItems[2].Text + ")"
-				}), Core.Language.GetInstance().GetText("ACCOUNTS"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes && Core.AccountManager.GetInstance().RemoveAccount(listViewItem.SubItems[1].Text, listViewItem.SubItems[2].Text))
+				}), Localizer.GetInstance().Translate("ACCOUNTS"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes && ZALRIZO.AccountManager.GetInstance().RemoveAccount(listViewItem.SubItems[1].Text, listViewItem.SubItems[2].Text))
 				{
 					list.Add(listViewItem);
 				}
@@ -98,7 +101,7 @@ namespace AirExplorer
 
 		private void buttonAdd_Click(object sender, EventArgs e)
 		{
-			FormSelectCloud formSelectCloud = new FormSelectCloud();
+			CloudClient.AddAccountForm.AddAccountForm2 formSelectCloud = new CloudClient.AddAccountForm.AddAccountForm2();
 			formSelectCloud.ShowDialog();
 			string provider = formSelectCloud.GetSelectedProvider();
 			formSelectCloud.Dispose();
@@ -108,18 +111,18 @@ namespace AirExplorer
 			}
 			// Counted before the new account exists, so the first account of a provider is always
 			// allowed and only further ones need the licensed version.
-			int num = Core.AccountManager.GetInstance().CountAccounts(provider);
-			if (num > 0 && !Core.LicenseInfo.IsProVersion())
+			int num = ZALRIZO.AccountManager.GetInstance().GetCountByCloudName(provider);
+			if (num > 0 && !LicenseChecker.IsLicensed())
 			{
 				FormProVersion formProVersion = new FormProVersion();
-				formProVersion.SetMessage(Core.Language.GetInstance().GetFormattedText("ADDACCOUNTSPRO", new object[]
+				formProVersion.SetMessage(Localizer.GetInstance().TranslateFormat("ADDACCOUNTSPRO", new object[]
 				{
 					provider
 				}));
 				formProVersion.ShowDialog();
 				return;
 			}
-			CloudClient.Model.ICloudProvider cloudProvider = Core.PluginManager.GetInstance().Plugins.FindProvider(provider);
+			CloudClient.Model.ICloudProvider cloudProvider = Core.Kernel.Instance.Plugins.CreateProvider(provider);
 			if (cloudProvider == null)
 			{
 				return;
@@ -134,12 +137,12 @@ namespace AirExplorer
 				}
 				// A new account starts with its display name equal to its account name.
 				account.DisplayName = account.Name;
-				Core.AccountManager.GetInstance().List.Add(account);
-				Core.AccountManager.GetInstance().Save();
+				ZALRIZO.AccountManager.GetInstance().List.Add(account);
+				ZALRIZO.AccountManager.GetInstance().Save();
 				LoadAccounts();
 				return;
 			}
-			MessageBox.Show(this, Core.Language.GetInstance().GetText("ACCOUNTNOTVERIFIED"), Core.Language.GetInstance().GetText("CLOUDACCOUNTS"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+			MessageBox.Show(this, Localizer.GetInstance().Translate("ACCOUNTNOTVERIFIED"), Localizer.GetInstance().Translate("CLOUDACCOUNTS"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 		}
 
 		private void listViewAccounts_SelectedIndexChanged(object sender, EventArgs e)
@@ -189,7 +192,7 @@ namespace AirExplorer
 			{
 				listViewAccounts.SelectedItems[0].SubItems[0].Text = account.DisplayName;
 				listViewAccounts.SelectedItems[0].SubItems[3].Text = account.Description;
-				Core.AccountManager.GetInstance().Save();
+				ZALRIZO.AccountManager.GetInstance().Save();
 			}
 			formEditAccount.Dispose();
 		}
@@ -204,7 +207,7 @@ namespace AirExplorer
 			CloudClient.Model.Account account = listViewAccounts.SelectedItems[0].Tag as CloudClient.Model.Account;
 			// LoadAccounts rebuilds the list and drops the selection, so it is restored at the new
 			// index. At index 0 nothing is reselected.
-			Core.AccountManager.GetInstance().MoveAccount(account.Name, account.Provider, true);
+			ZALRIZO.AccountManager.GetInstance().MoveAccount(account.Name, account.Provider, true);
 			LoadAccounts();
 			if (num > 0)
 			{
@@ -220,7 +223,7 @@ namespace AirExplorer
 			}
 			int num = listViewAccounts.SelectedIndices[0];
 			CloudClient.Model.Account account = listViewAccounts.SelectedItems[0].Tag as CloudClient.Model.Account;
-			Core.AccountManager.GetInstance().MoveAccount(account.Name, account.Provider, false);
+			ZALRIZO.AccountManager.GetInstance().MoveAccount(account.Name, account.Provider, false);
 			LoadAccounts();
 			// On the last row nothing is reselected after moving down.
 			if (num < listViewAccounts.Items.Count - 1)
@@ -231,67 +234,67 @@ namespace AirExplorer
 
 		private void buttonExport_Click(object sender, EventArgs e)
 		{
-			if (!Core.LicenseInfo.IsProVersion())
+			if (!LicenseChecker.IsLicensed())
 			{
 				new FormProVersion().ShowDialog();
 				return;
 			}
 			SaveFileDialog saveFileDialog = new SaveFileDialog();
 			saveFileDialog.FileName = "accounts.airexp";
-			saveFileDialog.Filter = Core.Language.GetInstance().GetText("AIRACCOUNTS") + " (*.airexp)|*.airexp|" + Core.Language.GetInstance().GetText("ALL") + " (*.*)|*.*";
+			saveFileDialog.Filter = Localizer.GetInstance().Translate("AIRACCOUNTS") + " (*.airexp)|*.airexp|" + Localizer.GetInstance().Translate("ALL") + " (*.*)|*.*";
 			if (saveFileDialog.ShowDialog() == DialogResult.OK)
 			{
 				string text = "";
 				// Cancel aborts the export. An empty password is refused, so an export file always
 				// carries a password.
-				if (InputBox.Show(Core.Language.GetInstance().GetText("EXPORTPASSWORD"), Core.Language.GetInstance().GetText("EXPORTPASSWORDCONFIGURE"), ref text, true) == DialogResult.Cancel)
+				if (InputBox.Show(Localizer.GetInstance().Translate("EXPORTPASSWORD"), Localizer.GetInstance().Translate("EXPORTPASSWORDCONFIGURE"), ref text, true) == DialogResult.Cancel)
 				{
 					return;
 				}
 				if (string.IsNullOrEmpty(text))
 				{
-					MessageBox.Show(Core.Language.GetInstance().GetText("EXPORTPASSWORDNEEDED"));
+					MessageBox.Show(Localizer.GetInstance().Translate("EXPORTPASSWORDNEEDED"));
 					return;
 				}
-				Core.AccountManager.GetInstance().ExportAccounts(saveFileDialog.FileName, text);
+				ZALRIZO.AccountManager.GetInstance().ExportAccounts(saveFileDialog.FileName, text);
 			}
 		}
 
 		private void buttonImport_Click(object sender, EventArgs e)
 		{
-			if (!Core.LicenseInfo.IsProVersion())
+			if (!LicenseChecker.IsLicensed())
 			{
 				new FormProVersion().ShowDialog();
 				return;
 			}
 			OpenFileDialog openFileDialog = new OpenFileDialog();
-			openFileDialog.Filter = Core.Language.GetInstance().GetText("AIRACCOUNTS") + " (*.airexp)|*.airexp|" + Core.Language.GetInstance().GetText("ALL") + " (*.*)|*.*";
+			openFileDialog.Filter = Localizer.GetInstance().Translate("AIRACCOUNTS") + " (*.airexp)|*.airexp|" + Localizer.GetInstance().Translate("ALL") + " (*.*)|*.*";
 			if (openFileDialog.ShowDialog() == DialogResult.OK)
 			{
 				string text = "";
-				if (InputBox.Show(Core.Language.GetInstance().GetText("IMPORTPASSWORD"), Core.Language.GetInstance().GetText("IMPORTPASSWORDENTER"), ref text, true) == DialogResult.Cancel)
+				if (InputBox.Show(Localizer.GetInstance().Translate("IMPORTPASSWORD"), Localizer.GetInstance().Translate("IMPORTPASSWORDENTER"), ref text, true) == DialogResult.Cancel)
 				{
 					return;
 				}
 				if (string.IsNullOrEmpty(text))
 				{
-					MessageBox.Show(Core.Language.GetInstance().GetText("IMPORTPASSWORDNEED"), Core.UiHelper.GetApplicationTitle(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					MessageBox.Show(Localizer.GetInstance().Translate("IMPORTPASSWORDNEED"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					return;
 				}
-				Core.AccountManager.GetInstance().ImportAccounts(openFileDialog.FileName, text);
+				ZALRIZO.AccountManager.GetInstance().ImportAccounts(openFileDialog.FileName, text);
 				// Reloads so imported accounts show up in the list.
 				LoadAccounts();
-				MessageBox.Show(Core.Language.GetInstance().GetText("SUCCESSIMPORT"), Core.UiHelper.GetApplicationTitle(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				MessageBox.Show(Localizer.GetInstance().Translate("SUCCESSIMPORT"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
 		}
 
 		private bool IsLicenseValid()
 		{
-			if (!System.IO.File.Exists(System.IO.Path.Combine(Core.Settings.GetInstance().Paths.GetDataFolder(), "license.xml")))
+			if (!System.IO.File.Exists(System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml")))
 			{
 				return true;
 			}
-			string text = System.IO.File.ReadAllText(System.IO.Path.Combine(Core.Settings.GetInstance().Paths.GetDataFolder(), "license.xml"));
+			string text = System.IO.File.ReadAllText(System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml"));
 			string publicKey = "MIIBKjCB4wYHKoZIzj0CATCB1wIBATAsBgcqhkjOPQEBAiEA/////wAAAAEAAAAAAAAAAAAAAAD///////////////8wWwQg/////wAAAAEAAAAAAAAAAAAAAAD///////////////wEIFrGNdiqOpPns+u9VXaYhrxlHQawzFOw9jvOPD4n0mBLAxUAxJ02CIbnBJNqZnjhE50mt4GffpAEIQNrF9Hy4SxCR/i85uVjpEDydwN9gS3rM6D0oTlF2JjClgIhAP////8AAAAA//////////+85vqtpxeehPO5ysL8YyVRAgEBA0IABN57je36nCXXbQJsj/oNMqLU0wVnhw2prFtEImm8btBfmUZUbJDflR7Hul/V5oeJBqP27UAG91VnsDIjrp0LJKc=";
 			Licensing.License license = Licensing.License.Load(text);
 			// Any validation failure, whether from the structure check, expiration or signature,

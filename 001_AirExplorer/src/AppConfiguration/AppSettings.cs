@@ -37,6 +37,7 @@ namespace AppConfiguration
 			this.configStore = new AirExplorer.XmlSettings("", AppInfo.GetProductName().ToLower() + ".xml");
 			this.configStore.ValueRequested += this.OnSettingRequested;
 			this.configStore.ValueChanged += this.OnSettingChanged;
+			AppServices.AppContext.Instance.Settings = this.configStore;
 		}
 
 		/// <summary>

@@ -125,7 +125,7 @@ namespace Bookmarks
         /// </summary>
         public Account FindAccount()
         {
-            txKmydi0PK0spo4iRrU.CloudSession mgr = o7NkeopNa0eZUqtLoCZ.AppContext.Jc7rlpcmjO().hrGrX2Dthb(Provider, Account);
+            AirExplorer.Core.AccountManager mgr = AirExplorer.Core.Kernel.Instance.GetManager(Provider, Account);
             if (mgr != null)
             {
                 return mgr.Account;

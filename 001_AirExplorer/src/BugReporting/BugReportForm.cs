@@ -73,7 +73,7 @@ namespace BugReporting
 				string text = "http://bugreports.example/bugReport/sendbug.php";
 				var webClient = new WebClient();
 				var nameValueCollection = new NameValueCollection();
-				nameValueCollection.Add("version", Support.AppInfo.GetVersion() + " " + Support.AppInfo.GetEdition());
+				nameValueCollection.Add("version", AppInfo.GetVersion() + " " + LicenseChecker.GetEdition());
 				nameValueCollection.Add("exception", exception);
 				nameValueCollection.Add("data", data);
 				nameValueCollection.Add("inner", inner);
@@ -83,7 +83,7 @@ namespace BugReporting
 				{
 					// Settings lookup failures are swallowed so a missing language still lets the
 					// report go out without a lang field.
-					string language = Configuration.AppContext.GetInstance().Settings.GetValue("Language");
+					string language = AppServices.AppContext.GetInstance().Settings.GetString("Language");
 					nameValueCollection.Add("lang", language);
 				}
 				catch
@@ -145,12 +145,12 @@ namespace BugReporting
 		{
 			try
 			{
-				titleLabel.Text = Localization.LocalizationHost.GetInstance().Translate("ERRDETECTED");
-				detailsLabel.Text = Localization.LocalizationHost.GetInstance().Translate("ERRDETAILS");
-				sendButton.Text = Localization.LocalizationHost.GetInstance().Translate("ERRSEND");
-				closeButton.Text = Localization.LocalizationHost.GetInstance().Translate("CLOSE");
-				resultCloseButton.Text = Localization.LocalizationHost.GetInstance().Translate("CLOSE");
-				copyButton.Text = Localization.LocalizationHost.GetInstance().Translate("ERRCOPY");
+				titleLabel.Text = Localization2.Localizer.GetInstance().Translate("ERRDETECTED");
+				detailsLabel.Text = Localization2.Localizer.GetInstance().Translate("ERRDETAILS");
+				sendButton.Text = Localization2.Localizer.GetInstance().Translate("ERRSEND");
+				closeButton.Text = Localization2.Localizer.GetInstance().Translate("CLOSE");
+				resultCloseButton.Text = Localization2.Localizer.GetInstance().Translate("CLOSE");
+				copyButton.Text = Localization2.Localizer.GetInstance().Translate("ERRCOPY");
 			}
 			catch
 			{

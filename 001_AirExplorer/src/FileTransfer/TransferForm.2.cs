@@ -1,11 +1,10 @@
-using Common.Utilities;
 using Localization2;
-using AccountStore;
 using Bookmarks;
-using CloudExplorer;
 using CloudClient.Model;
 using CloudClient.Properties;
-using CloudClient.Forms;
+using AppConfiguration;
+using CloudClient.AccountPanels;
+using ProviderIcons;
 using KRBTabControl;
 using System;
 using System.Collections.Generic;
@@ -25,13 +24,13 @@ namespace FileTransfer
 			InitializeComponent();
 			tickCounter = 0;
 			contextMenuScaled = false;
-			CommonUtilities.ScaleImageList(ProviderIconRegistry.GetInstance().ImageList, this);
-			krbTabControlLeft.ImageList = ProviderIconRegistry.GetInstance().ImageList;
-			krbTabControlRight.ImageList = ProviderIconRegistry.GetInstance().ImageList;
+			ImageLoader.ScaleImageList(ProviderImageList.GetInstance().ImageList, this);
+			krbTabControlLeft.ImageList = ProviderImageList.GetInstance().ImageList;
+			krbTabControlRight.ImageList = ProviderImageList.GetInstance().ImageList;
 			// Each pane starts with only its add page. Every opened tab is inserted before it, so
 			// the add page always stays last.
-			tabPageExAddRight.ImageIndex = ProviderIconRegistry.GetInstance().IndexOf("+");
-			tabPageExAddLeft.ImageIndex = ProviderIconRegistry.GetInstance().IndexOf("+");
+			tabPageExAddRight.ImageIndex = ProviderImageList.GetInstance().IndexOf("+");
+			tabPageExAddLeft.ImageIndex = ProviderImageList.GetInstance().IndexOf("+");
 			ApplyTranslations();
 			RefreshServicePanels();
 		}
@@ -99,31 +98,31 @@ namespace FileTransfer
 		private void FillServicePanel(bool left)
 		{
 			FlowLayoutPanel panel;
-			ServiceButton button;
-			AccountClickHandler accountClick = null;
+			AccountPanel button;
+			AccountSelectedHandler accountClick = null;
 
 			panel = left ? flowLayoutPanelLeft : flowLayoutPanelRight;
 			panel.Controls.Clear();
-			button = new ServiceButton();
+			button = new AccountPanel();
 			button.SetAccount(null);
-			button.AccountClick += new AccountClickHandler(OnAddServiceClick);
+			button.AccountSelected += new AccountSelectedHandler(OnAddServiceClick);
 			panel.Controls.Add(button);
-			button = new ServiceButton();
-			button.SetLocal();
-			button.AccountClick += new AccountClickHandler(delegate(Account account) {
+			button = new AccountPanel();
+			button.ShowMyComputer();
+			button.AccountSelected += new AccountSelectedHandler(delegate(Account account) {
 				OpenTab(null, left, null);
 			});
 			panel.Controls.Add(button);
-			foreach (Account storedAccount in AccountStore2.GetInstance().List)
+			foreach (Account storedAccount in ZALRIZO.AccountManager.GetInstance().List)
 			{
-				button = new ServiceButton();
+				button = new AccountPanel();
 				// Accounts are listed only when SetAccount accepts them. Rejected ones get no
 				// button.
 				if (button.SetAccount(storedAccount))
 				{
 					// One handler is created lazily and shared by every account button in this
 					// pane. The clicked account comes in as its argument.
-					button.AccountClick += accountClick ?? (accountClick = delegate(Account clickaccount) {
+					button.AccountSelected += accountClick ?? (accountClick = delegate(Account clickaccount) {
 						OpenTab(clickaccount, left, null);
 					});
 					panel.Controls.Add(button);
@@ -143,7 +142,7 @@ namespace FileTransfer
 				panelTasks1.RefreshTasks(tickCounter == 15);
 				// This assumes the form sits exactly three parents below the MainWindow. Other
 				// nesting makes the cast throw.
-				MainWindow mainWindow = (MainWindow) Parent.Parent.Parent;
+				jvTgeOIspFOJ3YdwsGB.MainForm mainWindow = (jvTgeOIspFOJ3YdwsGB.MainForm) Parent.Parent.Parent;
 				mainWindow.UpdateTransferStatus();
 			}
 			tickCounter++;
@@ -200,7 +199,7 @@ namespace FileTransfer
 				return;
 			}
 
-			ToolStripMenuItem localItem = new ToolStripMenuItem(NativeMethods.GetSpecialFolderName(Environment.SpecialFolder.MyComputer));
+			ToolStripMenuItem localItem = new ToolStripMenuItem(AirExplorer.NativeMethods.GetSpecialFolderName(Environment.SpecialFolder.MyComputer));
 			localItem.Tag = null;
 			localItem.Image = IconProvider.GetInstance().GetIcon(".MYCOMPUTER", IconSize.Small).ToBitmap();
 			localItem.Click += delegate(object sender, EventArgs e) {
@@ -222,15 +221,15 @@ namespace FileTransfer
 			};
 			// Accounts whose provider has no registered icon (index below 0) are left out of the
 			// menu.
-			foreach (Account account in AccountStore2.GetInstance().List)
+			foreach (Account account in ZALRIZO.AccountManager.GetInstance().List)
 			{
 				ToolStripMenuItem accountItem = new ToolStripMenuItem(account.DisplayName + " - " + account.Provider);
 				accountItem.Tag = account;
 				accountItem.Click += accountClick;
-				int imageIndex = ProviderIconRegistry.GetInstance().IndexOf(account.Provider);
+				int imageIndex = ProviderImageList.GetInstance().IndexOf(account.Provider);
 				if (imageIndex >= 0)
 				{
-					accountItem.Image = ProviderIconRegistry.GetInstance().ImageList.Images[imageIndex];
+					accountItem.Image = ProviderImageList.GetInstance().ImageList.Images[imageIndex];
 					contextMenuSelectAccount.Items.Add(accountItem);
 				}
 			}
@@ -244,7 +243,7 @@ namespace FileTransfer
 			if (!contextMenuScaled)
 			{
 				contextMenuScaled = true;
-				CommonUtilities.ScaleContextMenu(contextMenuSelectAccount);
+				ImageLoader.ScaleContextMenu(contextMenuSelectAccount);
 			}
 		}
 
@@ -273,10 +272,10 @@ namespace FileTransfer
 				}
 				else
 				{
-					int imageIndex = ProviderIconRegistry.GetInstance().IndexOf(bookmark.Provider);
+					int imageIndex = ProviderImageList.GetInstance().IndexOf(bookmark.Provider);
 					if (imageIndex >= 0)
 					{
-						item.Image = ProviderIconRegistry.GetInstance().ImageList.Images[imageIndex];
+						item.Image = ProviderImageList.GetInstance().ImageList.Images[imageIndex];
 					}
 				}
 				item.Click += bookmarkClick;
@@ -326,8 +325,8 @@ namespace FileTransfer
 			{
 				LocalExplorerControl localExplorer = new LocalExplorerControl();
 				localExplorer.Location = new Point(0, 0);
-				page = new TabPageEx(NativeMethods.GetSpecialFolderName(Environment.SpecialFolder.MyComputer));
-				page.ImageIndex = ProviderIconRegistry.GetInstance().IndexOf("local");
+				page = new TabPageEx(AirExplorer.NativeMethods.GetSpecialFolderName(Environment.SpecialFolder.MyComputer));
+				page.ImageIndex = ProviderImageList.GetInstance().IndexOf("local");
 				page.Font = new Font(page.Font.FontFamily, 8.25f, page.Font.Style);
 				page.Tag = localExplorer;
 				page.Controls.Add(localExplorer);
@@ -345,11 +344,11 @@ namespace FileTransfer
 			{
 				// Without a license file, or when its check fails, the session counts as
 				// unlicensed.
-				bool licenseExists = System.IO.File.Exists(SettingsProvider.GetInstance().Settings.GetLicenseFilePath());
+				bool licenseExists = System.IO.File.Exists(AppSettings.GetInstance().configStore.GetLicenseFilePath());
 				bool licensed = licenseExists;
 				if (licenseExists)
 				{
-					string licenseText = System.IO.File.ReadAllText(SettingsProvider.GetInstance().Settings.GetLicenseFilePath());
+					string licenseText = System.IO.File.ReadAllText(AppSettings.GetInstance().configStore.GetLicenseFilePath());
 					string publicKey = "MIIBKjCB4wYHKoZIzj0CATCB1wIBATAsBgcqhkjOPQEBAiEA/////wAAAAEAAAAAAAAAAAAAAAD///////////////8wWwQg/////wAAAAEAAAAAAAAAAAAAAAD///////////////wEIFrGNdiqOpPns+u9VXaYhrxlHQawzFOw9jvOPD4n0mBLAxUAxJ02CIbnBJNqZnjhE50mt4GffpAEIQNrF9Hy4SxCR/i85uVjpEDydwN9gS3rM6D0oTlF2JjClgIhAP////8AAAAA//////////+85vqtpxeehPO5ysL8YyVRAgEBA0IABN57je36nCXXbQJsj/oNMqLU0wVnhw2prFtEImm8btBfmUZUbJDflR7Hul/V5oeJBqP27UAG91VnsDIjrp0LJKc=";
 					License license = License.Load(licenseText);
 					IEnumerable<ValidationIssue> failures = LicenseCrypto.Signature(LicenseCrypto.ExpirationDate(LicenseCrypto.Validate(license)).And(), publicKey).AssertValidLicense();
@@ -409,7 +408,7 @@ namespace FileTransfer
 				CloudExplorerControl cloudExplorer = new CloudExplorerControl();
 				cloudExplorer.Location = new Point(0, 0);
 				page = new TabPageEx(account.DisplayName);
-				page.ImageIndex = ProviderIconRegistry.GetInstance().IndexOf(account.Provider);
+				page.ImageIndex = ProviderImageList.GetInstance().IndexOf(account.Provider);
 				page.Font = new Font(page.Font.FontFamily, 8.25f, page.Font.Style);
 				page.Tag = cloudExplorer;
 				page.Controls.Add(cloudExplorer);
@@ -774,9 +773,9 @@ namespace FileTransfer
 					}
 				}
 			}
-			SettingsProvider.GetInstance().Settings.SetStringArray(prefix + "PanelPages-accounts", accounts.ToArray());
-			SettingsProvider.GetInstance().Settings.SetStringArray(prefix + "PanelPages-providers", providers.ToArray());
-			SettingsProvider.GetInstance().Settings.SetStringArray(prefix + "PanelPages-path", paths.ToArray());
+			AppSettings.GetInstance().configStore.SetValue(prefix + "PanelPages-accounts", accounts.ToArray());
+			AppSettings.GetInstance().configStore.SetValue(prefix + "PanelPages-providers", providers.ToArray());
+			AppSettings.GetInstance().configStore.SetValue(prefix + "PanelPages-path", paths.ToArray());
 		}
 
 
@@ -784,16 +783,16 @@ namespace FileTransfer
 		{
 			SavePanelLayout(true);
 			SavePanelLayout(false);
-			SettingsProvider.GetInstance().Settings.Save();
+			AppSettings.GetInstance().configStore.Save();
 		}
 
 
 		private void LoadPanelLayout(bool left)
 		{
 			string prefix = left ? "left" : "right";
-			string[] accounts = SettingsProvider.GetInstance().Settings.GetStringArray(prefix + "PanelPages-accounts");
-			string[] providers = SettingsProvider.GetInstance().Settings.GetStringArray(prefix + "PanelPages-providers");
-			string[] paths = SettingsProvider.GetInstance().Settings.GetStringArray(prefix + "PanelPages-path");
+			string[] accounts = AppSettings.GetInstance().configStore.GetStrings(prefix + "PanelPages-accounts");
+			string[] providers = AppSettings.GetInstance().configStore.GetStrings(prefix + "PanelPages-providers");
+			string[] paths = AppSettings.GetInstance().configStore.GetStrings(prefix + "PanelPages-path");
 			if (accounts == null || providers == null)
 			{
 				return;
@@ -812,7 +811,7 @@ namespace FileTransfer
 				else
 				{
 					// Saved accounts that no longer exist are skipped without a message.
-					Account account = AccountStore2.GetInstance().Find(providers[index], accounts[index]);
+					Account account = ZALRIZO.AccountManager.GetInstance().GetAccount(providers[index], accounts[index]);
 					if (account != null)
 					{
 						OpenTab(account, left, paths[index]);
@@ -898,7 +897,7 @@ namespace FileTransfer
 		/// </summary>
 		private void OnAddServiceClick(CloudClient.Model.Account account)
 		{
-			AccountsDialog dialog = new AccountsDialog();
+			AirExplorer.FormAccounts dialog = new AirExplorer.FormAccounts();
 			dialog.ShowDialog();
 			RefreshServicePanels();
 		}
@@ -906,7 +905,7 @@ namespace FileTransfer
 
 		private void editAccountsMenuItem_Click(object sender, EventArgs e)
 		{
-			AccountsDialog dialog = new AccountsDialog();
+			AirExplorer.FormAccounts dialog = new AirExplorer.FormAccounts();
 			dialog.ShowDialog();
 			RefreshServicePanels();
 		}

@@ -1,10 +1,7 @@
 using CloudClient.Export;
 using System.Collections;
 using System.Windows.Forms;
-using wyd4KWCyuGfI6ZToRXb;
-using x6jxB56y3m5NOeCubAq;
-using  JaK8HICNH0bYqoDO6Tr;
-using zJ9tvlCqe0A7A6sDJ8m;
+using AirExplorer.Core;
 
 namespace ProviderIcons
 {
@@ -17,9 +14,9 @@ namespace ProviderIcons
         Hashtable iconIndexes;
         static ProviderImageList instance;
 
-        public ImageList FLLyRlMj51;
+        public ImageList ImageList;
 
-        public static ProviderImageList QiYyLfntaH()
+        public static ProviderImageList GetInstance()
         {
             return instance;
         }
@@ -31,14 +28,14 @@ namespace ProviderIcons
 
         public ProviderImageList()
         {
-            FLLyRlMj51 = new ImageList();
+            ImageList = new ImageList();
             iconIndexes = new Hashtable();
 
-            FLLyRlMj51.ColorDepth = ColorDepth.Depth32Bit;
+            ImageList.ColorDepth = ColorDepth.Depth32Bit;
             // Indexes 0 and 1 are fixed and reserved for the "+" and "local" keys, in this order.
-            FLLyRlMj51.Images.Add(FolderIconProvider.aYyKsN1oYu("plus16x16.png", 16));
+            ImageList.Images.Add(ImageLoader.LoadIcon("plus16x16.png", 16, null, null));
             iconIndexes.Add("+", 0);
-            FLLyRlMj51.Images.Add(ShellIconProvider.HfNgmlaOso().QWdgyuNMfe(".MYCOMPUTER", IconSize.small).ToBitmap());
+            ImageList.Images.Add(IconProvider.GetInstance().GetIcon(".MYCOMPUTER", IconSize.Small).ToBitmap());
             iconIndexes.Add("local", 1);
         }
         /// <summary>
@@ -46,18 +43,18 @@ namespace ProviderIcons
         /// plugin has that name. Nothing is cached for an unknown name, so it is looked up again on
         /// every call.
         /// </summary>
-        public int xT9yZWphup(string providerName)
+        public int IndexOf(string providerName)
         {
             if (!iconIndexes.ContainsKey(providerName))
             {
-                var provider = ApplicationHost.UsqCCehuHN().Plugins.oBmezPSoBb(providerName);
+                var provider = Kernel.Instance.Plugins.CreateProvider(providerName);
                 if (provider != null)
                 {
-                    FLLyRlMj51.Images.Add(FolderIconProvider.zxLKWOAreZ(provider, 16));
+                    ImageList.Images.Add(provider.Icon16x16);
                     // The new image is last, so its index is Count - 1.
-                    iconIndexes.Add(providerName, FLLyRlMj51.Images.Count - 1);
+                    iconIndexes.Add(providerName, ImageList.Images.Count - 1);
 
-                    return FLLyRlMj51.Images.Count - 1;
+                    return ImageList.Images.Count - 1;
                 }
                 else
                 {

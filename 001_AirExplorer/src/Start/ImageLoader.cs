@@ -9,6 +9,10 @@ internal static class ImageLoader
 {
     static float Scale(Control control)
     {
+        if (control == null)
+        {
+            return 1f;
+        }
         using (Graphics graphics = control.CreateGraphics())
         {
             return graphics.DpiX / 96f;

@@ -41,6 +41,7 @@ namespace CloudClient.Properties
         internal static Bitmap Updates() { return Blank(16); }
         internal static Bitmap User() { return Blank(16); }
         internal static Bitmap WinLep() { return Blank(16); }
+        internal static Bitmap GetAddAccountImage() { return Blank(32); }
         internal static Bitmap GetArrowDown() { return Blank(16); }
         internal static Bitmap GetArrowUp() { return Blank(16); }
         internal static Bitmap LinkOn { get { return Blank(16); } }

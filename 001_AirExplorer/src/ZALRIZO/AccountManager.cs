@@ -1,7 +1,8 @@
 using System;
 using System.Xml;
 using System.IO;
-using System.Windows;
+using System.Windows.Forms;
+using Localization2;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
@@ -132,11 +133,11 @@ namespace ZALRIZO
 					string data = doc.OuterXml;
 					data = CloudClient.StringCipher.Encrypt(data,EncryptionPassword);
 					File.WriteAllText(ExportPath, data);
-					MessageBox.Show(Localizer.GetInstance().GetString("ACCOUNTSEXPORTED"), AppInfo.GetAppTitle(), MessageBoxButton.OK, MessageBoxImage.Information);
+					MessageBox.Show(Localizer.GetInstance().Translate("ACCOUNTSEXPORTED"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
 				}
 			}
 			catch (Exception ee) {
-				MessageBox.Show(Localizer.GetInstance().GetString("EXPORTERROR") + @": " + ee.ToString());
+				MessageBox.Show(Localizer.GetInstance().Translate("EXPORTERROR") + @": " + ee.ToString());
 			}
 		}
 
@@ -163,10 +164,10 @@ namespace ZALRIZO
 				Save();
 			}
 			catch (CryptographicException) {
-				MessageBox.Show(Localizer.GetInstance().GetString("IMPORTINVALIDPASSWORD"), AppInfo.GetAppTitle(), MessageBoxButton.OK, MessageBoxImage.Warning);
+				MessageBox.Show(Localizer.GetInstance().Translate("IMPORTINVALIDPASSWORD"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 			catch (Exception ee) {
-				MessageBox.Show(Localizer.GetInstance().GetString("IMPORTERROR") + @": " + ee.ToString());
+				MessageBox.Show(Localizer.GetInstance().Translate("IMPORTERROR") + @": " + ee.ToString());
 			}
 		}
 

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace ZALRIZO
 {
-	internal class AesCtrCipher
+	public class AesCtrCipher
 	{
 		private long counter;
 		private byte[] keyBytes;

@@ -471,7 +471,7 @@ namespace jvTgeOIspFOJ3YdwsGB
                 }
             }
 
-            if (AccountList.Instance().List.Count == 0)
+            if (ZALRIZO.AccountManager.GetInstance().List.Count == 0)
             {
                 toolStripButtonAccounts_Click(null, null);
             }
@@ -568,7 +568,7 @@ namespace jvTgeOIspFOJ3YdwsGB
                     {
                         MessageBox.Show(Localizer.GetInstance().Translate("NONEWVERSION"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
-                    if (!string.IsNullOrEmpty(promo) && !this.manualVersionCheck && AccountList.Instance().List.Count > 2)
+                    if (!string.IsNullOrEmpty(promo) && !this.manualVersionCheck && ZALRIZO.AccountManager.GetInstance().List.Count > 2)
                     {
                         try
                         {

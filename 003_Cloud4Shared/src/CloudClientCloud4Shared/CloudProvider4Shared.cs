@@ -72,6 +72,7 @@ namespace CloudClientCloud4Shared
 
         public override bool Initialize()
         {
+            // The account's top folder: the files give it no id of its own; its listing loads it.
             Cloud4SharedFolder root = new Cloud4SharedFolder("", "", this);
             _Roots = new List<ICloudFolder> { root };
             return root.Refresh();

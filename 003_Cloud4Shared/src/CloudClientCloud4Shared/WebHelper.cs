@@ -3,7 +3,8 @@ using System.Runtime.InteropServices;
 
 // Missing in the part; written from the login form's calls: the User-Agent of its requests to the
 // sign-in page (the second one carries the login page's t and the challenge), and the clearing of
-// the embedded browser's cache before the sign-in.
+// the embedded browser's state before the sign-in (it ends the browser session, so no cookie of an
+// earlier sign-in is sent).
 namespace CloudClientCloud4Shared
 {
     internal static class WebHelper

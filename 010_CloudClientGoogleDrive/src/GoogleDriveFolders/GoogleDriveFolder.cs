@@ -228,6 +228,12 @@ namespace GoogleDriveFolders
             }
         }
 
+        // Missing in the part; written from Copy, which asks whether a subfolder of that name is listed.
+        internal bool ExistSubfolder(string name)
+        {
+            return GetSubfolderByName(name) != null;
+        }
+
         private void GetInfo()
         {
             String folderId = this.Id;

@@ -236,7 +236,7 @@ namespace CloudDropBox
             }
             catch
             {
-                CloudClient.Log.Instance.DoLog(CloudClient.Log.LogImportance.High, "Error refreshing: " + (Name != null ? Name : ""));
+                CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.High, "Error refreshing: " + (Name != null ? Name : ""));
                 return false;
             }
             return true;
@@ -254,7 +254,7 @@ namespace CloudDropBox
             {
                 foreach (DropBoxFile f in base.Files)
                 {
-                    f.UpdatePaths();
+                    f.UpdatePathFromParent();
                 }
             }
             if (base.SubDirectories != null)

@@ -52,7 +52,7 @@ internal class DropBoxFileDownloader
             // fetches the whole file.
             if (startPoint > 0)
             {
-                CloudClient.Utils.AddRangeToHttpRequest(startPoint, m_HTTPRequest);
+                CloudClient.Export.Utils.AddRangeToHttpRequest(startPoint, m_HTTPRequest);
             }
 
             m_HTTPRequest.Method = MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(146);

@@ -151,11 +151,12 @@ namespace CloudMega
 
                     int retries = 13;
                     // The whole body is read as an error code only when it is a minus sign
-                    // followed by one to three digits. A JSON array never matches.
+                    // followed by one to three digits, and the code keeps its sign. A JSON array
+                    // never matches.
                     var match = (Regex.Match(res, @"^-(?<error>\d{1,3})$", RegexOptions.Singleline));
                     if (match != null && match.Success)
                     {
-                        int error = int.Parse(match.Result("${error}"));
+                        int error = -int.Parse(match.Result("${error}"));
                         if (error == -3 || error == -18 || error == -6)
                         {
                             counter++;
@@ -533,16 +534,10 @@ namespace CloudMega
         {
             switch (cloudFeature)
             {
-                case CloudFeatures.Copy:
+                // Copy, move and rename (offered) and create, download and upload are not features
+                // the program asks about; the account's settings dialog is its EditParameters.
+                case CloudFeatures.EditParameters:
                     return true;
-                case CloudFeatures.Move:
-                    return true;
-                case CloudFeatures.Rename:
-                    return true;
-                case CloudFeatures.CreateDirectory:
-                case CloudFeatures.Download:
-                case CloudFeatures.Upload:
-                    return false;
                 default:
                     return false;
             }

@@ -3,6 +3,8 @@ using global::System.Collections.Generic;
 using global::System.Linq;
 using global::System.Net;
 using global::System.Threading;
+using global::AppConfiguration;
+using global::CloudClient;
 using global::CloudClient.Model;
 
 namespace AirExplorer.Core
@@ -135,9 +137,9 @@ namespace AirExplorer.Core
 					delay = 333;
 					filter.downloadingTasks = CountDownloadingTasks(null);
 					filter.uploadingTasks = CountUploadingTasks(null);
-					filter.maxdownloads = Settings.Instance.Options.GetInt("SimultaneousDownloads", 5);
-					filter.maxuploads = Settings.Instance.Options.GetInt("SimultaneousUploads", 5);
-					filter.maxretries = Settings.Instance.Options.GetInt("Retries", 6);
+					filter.maxdownloads = AppSettings.GetInstance().configStore.GetInt("SimultaneousDownloads", 5);
+					filter.maxuploads = AppSettings.GetInstance().configStore.GetInt("SimultaneousUploads", 5);
+					filter.maxretries = AppSettings.GetInstance().configStore.GetInt("Retries", 6);
 					lock (Tasks.GetList())
 					{
 						// At most one task starts per pass, which keeps the running counts
@@ -148,7 +150,7 @@ namespace AirExplorer.Core
 					{
 						task.Start();
 					}
-					int changed = Tasks.Update(Settings.Instance.Options.GetInt("ClearCompleted") == 1);
+					int changed = Tasks.Update(AppSettings.GetInstance().configStore.GetInt("ClearCompleted") == 1);
 					if (changed > 0)
 					{
 						delay = 15;
@@ -159,8 +161,8 @@ namespace AirExplorer.Core
 			// discard tasks.
 			Tasks.Update(false);
 			Tasks.Save(!keepTasks);
-			AccountStore.Instance.Save();
-			Settings.Instance.Options.Save();
+			ZALRIZO.AccountManager.GetInstance().Save();
+			AppSettings.GetInstance().configStore.Save();
 		}
 
 		/// <summary>
@@ -176,7 +178,7 @@ namespace AirExplorer.Core
 					return manager;
 				}
 			}
-			ICloudProvider provider = plugins.GetProvider(account.Provider);
+			ICloudProvider provider = plugins.CreateProvider(account.Provider);
 			if (provider != null)
 			{
 				AccountManager manager = new AccountManager(provider, account);
@@ -188,7 +190,7 @@ namespace AirExplorer.Core
 
 		public AccountManager GetManager(string provider, string accountName)
 		{
-			Account account = AccountStore.Instance.FindAccount(provider, accountName);
+			Account account = ZALRIZO.AccountManager.GetInstance().GetAccount(provider, accountName);
 			if (account == null)
 			{
 				return null;
@@ -216,7 +218,7 @@ namespace AirExplorer.Core
 
 		public object Invoke(Delegate method)
 		{
-			MainForm form = UserInterface.Instance.GetMainForm();
+			jvTgeOIspFOJ3YdwsGB.MainForm form = ApplicationLauncher.MainApplicationContext.GetInstance().GetFirstWindow();
 			if (form.InvokeRequired)
 			{
 				return form.Invoke(method);

@@ -32,8 +32,8 @@ namespace AirExplorer.Utils
 			}
 			textBox.Text = value;
 
-			buttonOk.Text = Language.Instance.GetText("OK");
-			buttonCancel.Text = Language.Instance.GetText("CANCEL");
+			buttonOk.Text = Localization2.Localizer.GetInstance().Translate("OK");
+			buttonCancel.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
 			buttonOk.DialogResult = DialogResult.OK;
 			buttonCancel.DialogResult = DialogResult.Cancel;
 

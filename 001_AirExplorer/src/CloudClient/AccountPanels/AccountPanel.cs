@@ -2,12 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ELWt9iutF6q6HMYXSvK;
-using FJpsMhXvS4nkQjO77b6;
-using frW5evX8nuavPVZny3O;
-using k2en2jhoCOrqyur97iZ;
-using MfuZtpXHUIWiphiSkgx;
-using xMdVGHqHnBIU9kkHTDR;
+using AirExplorer.Core;
+using Localization2;
 using CloudClient.Model;
 
 namespace CloudClient.AccountPanels
@@ -39,9 +35,9 @@ namespace CloudClient.AccountPanels
 
         public void ShowMyComputer()
         {
-            linkLabelHost.Text = NativeMethods.GetSpecialFolderName(Environment.SpecialFolder.MyComputer);
+            linkLabelHost.Text = AirExplorer.NativeMethods.GetSpecialFolderName(Environment.SpecialFolder.MyComputer);
             labelAccountName.Text = "";
-            pictureBoxHost.Image = FileIconResolver.GetInstance().GetIcon(".MYCOMPUTER", IconSize.Large).ToBitmap();
+            pictureBoxHost.Image = IconProvider.GetInstance().GetIcon(".MYCOMPUTER", IconSize.Large).ToBitmap();
         }
 
         /// <summary>
@@ -55,7 +51,7 @@ namespace CloudClient.AccountPanels
             // stored account as it was, so a later link click still reports the previous one.
             if (a == null)
             {
-                linkLabelHost.Text = Localizer.GetInstance().GetString("REGISTERACCOUNT");
+                linkLabelHost.Text = Localizer.GetInstance().Translate("REGISTERACCOUNT");
                 labelAccountName.Text = "";
                 pictureBoxHost.Image = CloudClient.Properties.Resources.GetAddAccountImage();
             }
@@ -64,7 +60,7 @@ namespace CloudClient.AccountPanels
                 account = a;
                 linkLabelHost.Text = a.Provider;
                 labelAccountName.Text = a.DisplayName;
-                ICloudProvider cloudProvider = AppHost.GetInstance().Plugins.Item(a.Provider);
+                ICloudProvider cloudProvider = Kernel.Instance.Plugins.CreateProvider(a.Provider);
                 if (cloudProvider != null)
                 {
                     pictureBoxHost.Image = cloudProvider.Icon32x32;

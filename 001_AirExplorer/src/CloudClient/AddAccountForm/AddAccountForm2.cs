@@ -2,7 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using AirExplorer.Core;
 using CloudClient.Model;
+using Localization2;
 
 namespace CloudClient.AddAccountForm
 {
@@ -44,13 +46,13 @@ namespace CloudClient.AddAccountForm
             // kept.
             try
             {
-                ExplorerHelper.ApplyStyle(listViewProviders, true);
-                NativeMethods.SetWindowTheme(listViewProviders.Handle, "explorer", null);
+                ImageLoader.SetDoubleBuffered(listViewProviders, true);
+                AirExplorer.NativeMethods.SetWindowTheme(listViewProviders.Handle, "explorer", null);
             }
             catch
             {
             }
-            Text = Localizer.GetInstance().GetString("REGISTERACCOUNT");
+            Text = Localizer.GetInstance().Translate("REGISTERACCOUNT");
             LoadProviders();
         }
 
@@ -67,7 +69,7 @@ namespace CloudClient.AddAccountForm
         {
             // 4149 is sent with the packed cx/cy pair as lParam to set the spacing between large
             // icons.
-            NativeMethods.SendMessage(listView.Handle, 4149u, IntPtr.Zero, (IntPtr)MakeLong(cx, cy));
+            AirExplorer.NativeMethods.SendMessage(listView.Handle, 4149u, IntPtr.Zero, (IntPtr)MakeLong(cx, cy));
         }
 
         private void LoadProviders()
@@ -75,9 +77,9 @@ namespace CloudClient.AddAccountForm
             // num tracks the image index, so it advances only when an icon was actually added and
             // item and image stay paired.
             int num = 0;
-            foreach (string key in AppHost.GetInstance().Plugins.PluginsDict.Keys)
+            foreach (string key in Kernel.Instance.Plugins.Plugins.Keys)
             {
-                ICloudProvider cloudProvider = AppHost.GetInstance().Plugins.Item(key);
+                ICloudProvider cloudProvider = Kernel.Instance.Plugins.CreateProvider(key);
                 if (cloudProvider != null)
                 {
                     imageListProviders.Images.Add(cloudProvider.Icon48x48);
@@ -123,7 +125,7 @@ namespace CloudClient.AddAccountForm
         {
             // 4158 is sent with the hand cursor handle on load, when the list view's handle
             // exists.
-            NativeMethods.SendMessage(listViewProviders.Handle, 4158u, IntPtr.Zero, Cursors.Hand.Handle);
+            AirExplorer.NativeMethods.SendMessage(listViewProviders.Handle, 4158u, IntPtr.Zero, Cursors.Hand.Handle);
         }
 
         private void ListViewProviders_SelectedIndexChanged(object sender, EventArgs e)
@@ -138,7 +140,7 @@ namespace CloudClient.AddAccountForm
         {
             // Without a Pro licence this provider shows an explanation dialog and keeps the picker
             // open instead of returning it.
-            if (provider == "OneDrive For Business" && !Licensing.IsPro())
+            if (provider == "OneDrive For Business" && !LicenseChecker.IsLicensed())
             {
                 BusinessAccountDialog businessAccountDialog = new BusinessAccountDialog();
                 businessAccountDialog.ShowDialog();

@@ -77,6 +77,15 @@ namespace CloudClient.Model
         }
 
         /// <summary>
+        /// Same as SetProperty(config, b); the plug-ins that pass a third argument (save the accounts
+        /// at once when true) get no more than that here.
+        /// </summary>
+        public void SetProperty(string config, Object b, bool save)
+        {
+            SetProperty(config, b);
+        }
+
+        /// <summary>
         /// Returns the stored value. On a missing key it stores pred as the default and returns it,
         /// so reading also writes. A null default is returned but never stored.
         /// </summary>

@@ -26,6 +26,8 @@ namespace CloudClient.Model
         CreateSharedLink,
         EditParameters,
         NeedsFullDownload,
-        CaseInsensitive
+        CaseInsensitive,
+        // Named by the plug-ins 012, 014 and 018 in their SupportsFeature (the program asks only the ones above).
+        FullTextSearch, PathSearch, Collaborators, Versions, PublicURL, FileUpload, MD5, Sha256, CloudFileLink, DistributiveItemLink, OpenInWebBrowser, ShareLink, COPY, DELETE, MOVE, RENAME, SEARCH
     }
 }

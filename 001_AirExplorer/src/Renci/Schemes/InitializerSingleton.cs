@@ -76,7 +76,6 @@ namespace Renci.Schemes
 
         private void SetLang()
         {
-            DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
         }
 
         private void FormPasswordInitial_Load(object sender, EventArgs e)

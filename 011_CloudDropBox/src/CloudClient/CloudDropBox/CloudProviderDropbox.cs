@@ -6,6 +6,7 @@ using System.Web;
 using CloudClient.Model;
 using CloudClient.Export;
 using CloudClient.Plugins;
+using CloudClientCloudDropBox;
 
 using System.Security.Cryptography;
 using System.Web.Script.Serialization;

@@ -259,14 +259,9 @@ namespace CloudClient.Baidu
         {
             switch (feature)
             {
-                case CloudFeatures.Search:
-                case CloudFeatures.FileMove:
-                case CloudFeatures.Rename:
-                    return true;
-                
-                case CloudFeatures.Share:
-                case CloudFeatures.IncrementSync:
-                case CloudFeatures.DirectoryMove:
+                // Search, file move and rename (offered) and folder move (not offered) are not
+                // features the program asks about; sharing is its CreateSharedLink.
+                case CloudFeatures.CreateSharedLink:
                     return false;
 
                 // Any feature not listed is reported as unsupported.

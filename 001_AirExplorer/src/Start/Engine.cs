@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using CloudClient;
+using CloudClient.Model;
+
+namespace AirExplorer.Core
+{
+    // What the task engine (Kernel) and the main window call on the transfer queue, written from
+    // those calls: the queue itself, the task base and the task kinds the kernel tells apart, the
+    // per-account manager, the scheduler it stops. The transfers themselves and tasks.xml belong
+    // to the transfer-queue issue, which fills these in.
+
+    internal delegate void QueueSizeChangedHandler(int newSize);
+
+    internal abstract class CloudTask
+    {
+        public TaskState State { get; protected set; }
+
+        public int Retries { get; protected set; }
+
+        public long Size { get; protected set; }
+
+        public long Transferred { get; protected set; }
+
+        public long Speed { get; protected set; }
+
+        protected DateTime errorTime;
+
+        public DateTime GetErrorTime()
+        {
+            return errorTime;
+        }
+
+        public abstract void Start();
+    }
+
+    internal abstract class DownloadTask : CloudTask { }
+
+    internal abstract class UploadTask : CloudTask { }
+
+    internal abstract class CloudTransferTask : CloudTask { }
+
+    internal abstract class CopyTask : CloudTask { }
+
+    internal abstract class MoveTask : CloudTask { }
+
+    internal abstract class CreateFolderTask : CloudTask { }
+
+    internal abstract class RenameTask : CloudTask { }
+
+    internal abstract class DeleteTask : CloudTask { }
+
+    internal abstract class ServerCopyTask : CloudTask { }
+
+    internal abstract class ShareLinkTask : CloudTask { }
+
+    /// <summary>
+    /// The queue of transfer tasks; the list object is the lock every reader and writer takes.
+    /// </summary>
+    internal class TaskList
+    {
+        private readonly List<CloudTask> tasks = new List<CloudTask>();
+
+        private int lastSize;
+
+        public event QueueSizeChangedHandler QueueSizeChanged;
+
+        public List<CloudTask> GetList()
+        {
+            return tasks;
+        }
+
+        /// <summary>
+        /// Drops completed tasks when asked and reports a new queue size; returns how many tasks
+        /// left the queue.
+        /// </summary>
+        public int Update(bool clearCompleted)
+        {
+            int removed = 0;
+            int size;
+            lock (tasks)
+            {
+                if (clearCompleted)
+                {
+                    removed = tasks.RemoveAll(task => task.State == TaskState.Completed);
+                }
+                size = tasks.Count;
+            }
+            if (size != lastSize)
+            {
+                lastSize = size;
+                QueueSizeChanged?.Invoke(size);
+            }
+            return removed;
+        }
+
+        public void Load()
+        {
+        }
+
+        public void Save(bool discard)
+        {
+        }
+
+        private long Sum(Func<CloudTask, bool> filter, Func<CloudTask, long> value)
+        {
+            long total = 0;
+            lock (tasks)
+            {
+                foreach (CloudTask task in tasks)
+                {
+                    if (filter(task))
+                    {
+                        total += value(task);
+                    }
+                }
+            }
+            return total;
+        }
+
+        public long GetUploadSpeed()
+        {
+            return Sum(task => task.State == TaskState.Running && task is UploadTask, task => task.Speed);
+        }
+
+        public long GetDownloadSpeed()
+        {
+            return Sum(task => task.State == TaskState.Running && task is DownloadTask, task => task.Speed);
+        }
+
+        public long GetTransferredBytes()
+        {
+            return Sum(task => true, task => task.Transferred);
+        }
+
+        public long GetTotalBytes()
+        {
+            return Sum(task => true, task => task.Size);
+        }
+    }
+
+    /// <summary>
+    /// One connected account: the provider object the plug-in created for it.
+    /// </summary>
+    internal class AccountManager
+    {
+        public AccountManager(ICloudProvider provider, Account account)
+        {
+            Provider = provider;
+            Account = account;
+        }
+
+        public ICloudProvider Provider { get; private set; }
+
+        public Account Account { get; private set; }
+    }
+
+    /// <summary>
+    /// The scheduled-task runner the kernel stops on exit.
+    /// </summary>
+    internal class Scheduler
+    {
+        public static Scheduler Instance { get; } = new Scheduler();
+
+        public bool Stopped { get; private set; }
+
+        public void Stop()
+        {
+            Stopped = true;
+        }
+    }
+
+    /// <summary>
+    /// Prepares the kernel thread; it needs nothing beyond the defaults.
+    /// </summary>
+    internal static class ThreadSetup
+    {
+        public static void Initialize()
+        {
+        }
+    }
+}

@@ -1,0 +1,267 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using CloudClient.Model;
+
+// Places on the start chain whose job belongs to a later issue: the main window, the context and
+// the explorer window name them, and no file holds a class under that name that fits. Each holds
+// only the members its callers use and does no more than the comment says; the issue of its job
+// joins the candidate named there (by renaming) and drops the entry here.
+
+namespace jvTgeOIspFOJ3YdwsGB
+{
+    /// <summary>Search view (search issue; candidates CloudClient/PanelSearch, AirExplorer/Composer/InterpreterClassComp).</summary>
+    internal class SearchPanel : Form
+    {
+        public void StopSearch() { }
+
+        public void SetSearchRoot(ICloudFolder rootFolder) { }
+    }
+
+    /// <summary>Scheduler view (scheduler issue; candidate Renci/Consumers/ManagerModelConsumer).</summary>
+    internal class FormSchedule : Form
+    {
+        public void Disconnect() { }
+
+        public bool SelectTask(ScheduledTask task) { return false; }
+    }
+
+    internal class ScheduledTask { }
+
+    /// <summary>Options dialog (options issue; candidate OptionsDialog/OptionsForm).</summary>
+    internal class OptionsForm : Form { }
+
+    /// <summary>About dialog (licence issue; candidate AirExplorer/Properties/FormAbout).</summary>
+    internal class AboutForm : Form { }
+
+    /// <summary>Promotion page (licence issue; candidate Renci/Writers/AdvisorInstance).</summary>
+    internal class FormInfo : Form
+    {
+        public FormInfo(Uri uri) { }
+    }
+
+    /// <summary>Pro-version prompt (licence issue; candidate Renci/Schemes/ServiceRequest).</summary>
+    internal class RegistrationDialog : Form
+    {
+        public void SetMessage(string message) { Text = message; }
+    }
+
+    /// <summary>Activation dialog (licence issue; candidates Renci/Common/FormActivation, CloudClient/FormActivation).</summary>
+    internal class ActivationForm : Form { }
+
+    /// <summary>Logs viewer (no candidate in the tree).</summary>
+    internal class LogsForm : Form { }
+
+    /// <summary>Saved synchronizations (sync issue; candidate Renci/Schemes/DescriptorRef).</summary>
+    internal class LoadSyncDialog : Form
+    {
+        public object GetSelectedSync() { return null; }
+    }
+
+    /// <summary>Synchronization window (sync issue; candidate SyncForm.cs).</summary>
+    internal class SyncForm : Form
+    {
+        public void StartSyncSession(IFileSystemItem left, IFileSystemItem right, object options) { }
+
+        public void StartCompare(object sync, bool start) { }
+    }
+
+}
+
+namespace ApplicationLauncher
+{
+    /// <summary>Update download on exit (licence issue; candidate Renci/Consumers/MappingSystem).</summary>
+    internal class UpdateForm : Form
+    {
+        public UpdateForm(string url, string notes) { }
+    }
+
+    /// <summary>Saved synchronizations by name, for -runsync (sync issue).</summary>
+    internal class SyncManager
+    {
+        static readonly SyncManager instance = new SyncManager();
+
+        public static SyncManager GetInstance() { return instance; }
+
+        public SynchroItem FindByName(string name) { return null; }
+    }
+
+    internal class SynchroItem { }
+
+    /// <summary>Synchronization progress for -runsync (sync issue).</summary>
+    internal class frmSyncProgress : Form
+    {
+        public void Start(SynchroItem item, bool start) { }
+    }
+}
+
+namespace AirExplorer
+{
+    /// <summary>Pro-version prompt of the accounts dialog (licence issue; candidate Renci/Schemes/ServiceRequest).</summary>
+    internal class FormProVersion : Form
+    {
+        public void SetMessage(string message) { Text = message; }
+    }
+
+    /// <summary>Account editor (accounts issue; candidate AirExplorer/Containers/QueueExpressionContainer).</summary>
+    internal class FormEditAccount : Form
+    {
+        public void SetAccount(Account account) { }
+    }
+}
+
+namespace CloudClient.AddAccountForm
+{
+    /// <summary>OneDrive for Business needs Pro (licence issue; candidate ProUpgrade).</summary>
+    internal class BusinessAccountDialog : Form { }
+}
+
+namespace FileTransfer
+{
+    internal delegate void PathChangedHandler(object sender, string path);
+
+    internal delegate void CountChangedHandler(int count);
+
+    internal delegate void FolderRequestedHandler(object sender, Bookmarks.Bookmark bookmark);
+
+    /// <summary>Transfer queue view under the panes (transfer-queue issue; candidate Renci/Common/SetterObject).</summary>
+    internal class TasksPanel : UserControl
+    {
+        public void RefreshTasks(bool full) { }
+
+        public void StopTasks() { }
+    }
+
+    /// <summary>Pro-version prompt of the explorer (licence issue; candidate Renci/Schemes/ServiceRequest).</summary>
+    internal class EncryptionSetupDialog : Form
+    {
+        public void SetMessage(string message) { Text = message; }
+    }
+
+    /// <summary>Bookmark editor (bookmarks issue; candidate Renci/Consumers/FormEditBookmark).</summary>
+    internal class FormManageBookmarks : Form { }
+
+    /// <summary>Where a cloud pane downloads to (transfer-queue issue).</summary>
+    internal class TransferTarget
+    {
+        public string Path { get; set; }
+    }
+
+    /// <summary>
+    /// A cloud account's pane (explorer issue; candidate CloudClient/PanelExplorer with its list and
+    /// tree). It shows the account it was opened for and lists nothing yet.
+    /// </summary>
+    internal class CloudExplorerControl : UserControl
+    {
+        private Account account;
+
+        private string currentPath;
+
+        public event PathChangedHandler PathChanged;
+
+        public event CountChangedHandler CountChanged;
+
+        public event FolderRequestedHandler FolderRequested;
+
+        public event Action<object> CloseRequested;
+
+        public void BeginConnect(Account account, string path)
+        {
+            this.account = account;
+            currentPath = path ?? "";
+            Controls.Add(new Label { Text = account.DisplayName + " - " + account.Provider, Dock = DockStyle.Top });
+        }
+
+        public Account GetAccount() { return account; }
+
+        public string GetCurrentPath() { return currentPath; }
+
+        public IFileSystemItem GetSelectedFolder() { return null; }
+
+        public System.Collections.Generic.List<ICloudItem> GetSelectedItems() { return new System.Collections.Generic.List<ICloudItem>(); }
+
+        public bool HasSelectedItems() { return false; }
+
+        public void TryNavigateRelative(string path) { }
+
+        public void DropLocalFiles(string[] paths) { }
+
+        public void TransferSelectedItems(TransferTarget target) { }
+
+        public void TransferItemsToCurrent(System.Collections.Generic.List<ICloudItem> items) { }
+
+        public void DisconnectSession() { }
+    }
+}
+
+namespace Bookmarks
+{
+    /// <summary>The saved bookmarks, Bookmarks.xml (bookmarks issue; candidate AirExplorer/Expressions/ErrorInstance).</summary>
+    internal class BookmarkStore
+    {
+        static readonly BookmarkStore instance = new BookmarkStore();
+
+        public static BookmarkStore GetInstance() { return instance; }
+
+        public System.Collections.Generic.List<Bookmark> List { get; } = new System.Collections.Generic.List<Bookmark>();
+    }
+}
+
+namespace CloudClient.AccountPanels
+{
+    internal delegate void AccountSelectedHandler(Account account);
+}
+
+/// <summary>
+/// Licence state for the main window (licence issue; it joins the root LicenseManager, whose
+/// licence library is missing). Until then the program is the free edition: nothing is licensed.
+/// </summary>
+internal static class LicenseChecker
+{
+    public static event LicenseActivatedHandler LicenseActivated;
+
+    public static string LicensedTo { get { return ""; } }
+
+    public static DateTime ExpirationDate { get { return DateTime.MinValue; } }
+
+    public static bool IsLicensed() { return false; }
+
+    public static string GetEdition() { return IsLicensed() ? "Pro" : "Free"; }
+
+    public static bool CheckLicense(out bool expired, out DateTime expiration)
+    {
+        expired = false;
+        expiration = DateTime.MinValue;
+        return false;
+    }
+}
+
+internal delegate void LicenseActivatedHandler();
+
+internal enum IconSize
+{
+    Small,
+    Large,
+    ExtraLarge,
+    Jumbo
+}
+
+/// <summary>
+/// Shell icons by extension or special name (explorer issue; candidate AirExplorer/IconCache,
+/// whose shell calls give no icons here). Blank icons of the asked size.
+/// </summary>
+internal class IconProvider
+{
+    static readonly IconProvider instance = new IconProvider();
+
+    public static IconProvider GetInstance() { return instance; }
+
+    public Icon GetIcon(string name, IconSize size)
+    {
+        int pixels = size == IconSize.Small ? 16 : size == IconSize.Large ? 32 : size == IconSize.ExtraLarge ? 48 : 256;
+        using (Bitmap bitmap = new Bitmap(pixels, pixels))
+        {
+            return Icon.FromHandle(bitmap.GetHicon());
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CloudClient.Export;
+using CloudClient.Model;
+using Stubs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Mega.Tests
+{
+    /// <summary>
+    /// Part 020 (MEGA) through the plug-in as the program loads it, against the stand-in
+    /// stubs/Mega: the sign-in runs the part's own key derivation and RSA session against an account
+    /// the stand-in made. Each test works in a folder of its own under the stand-in's root.
+    /// </summary>
+    public class MegaTests
+    {
+        static readonly MegaServer Server = StartServer();
+
+        static MegaServer StartServer()
+        {
+            var server = new MegaServer(Path.Combine(Path.GetTempPath(), "mega-" + Guid.NewGuid().ToString("N")));
+            server.Start();
+            ServiceRedirect.Apply("https://g.api.mega.co.nz/=" + server.BaseUrl);
+            return server;
+        }
+
+        readonly string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        string Disk(params string[] parts)
+        {
+            return Path.Combine(new[] { Server.Root, name }.Concat(parts).ToArray());
+        }
+
+        static Account NewAccount(string password = MegaServer.Password)
+        {
+            var account = new Account { Provider = "Mega" };
+            account.SetProperty("Mega.Login", Utils.ProtectString(MegaServer.Email));
+            account.SetProperty("Mega.Password", Utils.ProtectString(password));
+            return account;
+        }
+
+        static ICloudProvider SignedIn(Account account = null)
+        {
+            ICloudProvider provider = Plugins.CreateProvider("Mega");
+            Assert.True(provider.DoLogin(account ?? NewAccount()));
+            Assert.True(provider.Initialize());
+            return provider;
+        }
+
+        /// <summary>The test's own folder, as the tree loaded at sign-in holds it.</summary>
+        ICloudFolder Folder(ICloudProvider provider)
+        {
+            return provider.Roots[0].GetSubfolderByName(name);
+        }
+
+        [Fact]
+        public void SignIn_WithPassword_OpensASessionAndLoadsTheTree()
+        {
+            Directory.CreateDirectory(Disk());
+            File.WriteAllBytes(Disk("q.bin"), new byte[1000]);
+            Account account = NewAccount();
+            ICloudProvider provider = SignedIn(account);
+            long used = Directory.GetFiles(Server.Root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+            Assert.Equal(MegaServer.QuotaBytes, provider.Quota);
+            Assert.Equal(MegaServer.QuotaBytes - used, provider.Available);
+            Assert.Equal(MegaServer.Email, account.Name);
+            Assert.NotEqual("", Utils.UnProtectString(account.GetPropertyString("Mega.Ses", "")));
+            Assert.Equal(16, Convert.FromBase64String(Utils.UnProtectString(account.GetPropertyString("Mega.Mkey", ""))).Length);
+            Assert.Equal(2, provider.Roots.Count);
+            Assert.NotNull(provider.Roots[0].GetSubfolderByName(name));
+        }
+
+        /// <summary>Cancels the login dialog when it opens.</summary>
+        static void CancelLoginDialog()
+        {
+            new Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+                    if (form != null)
+                    {
+                        form.Invoke(new Action(() => { form.DialogResult = DialogResult.Cancel; form.Close(); }));
+                        return;
+                    }
+                    Thread.Sleep(100);
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        [Fact]
+        public void RefusedPassword_FailsTheSignIn()
+        {
+            int logins = Server.LoginsAccepted;
+            CancelLoginDialog();
+            Account account = NewAccount("wrong");
+            Assert.False(Plugins.CreateProvider("Mega").DoLogin(account));
+            Assert.Equal(logins, Server.LoginsAccepted);
+            Assert.Equal("", account.GetPropertyString("Mega.Ses", ""));
+        }
+
+        [Fact]
+        public void StoredSession_IsReused_AndAnExpiredOneRenewedWithTheStoredPassword()
+        {
+            Account account = NewAccount();
+            SignedIn(account);
+            int logins = Server.LoginsAccepted;
+            ICloudProvider provider = SignedIn(account);
+            Assert.Equal(logins, Server.LoginsAccepted);
+            Server.ExpireSessions();
+            Assert.True(provider.RefreshQuota());
+            Assert.Equal(logins + 1, Server.LoginsAccepted);
+        }
+
+        [Fact]
+        public void Browse_DecryptsTheFolderNames()
+        {
+            Directory.CreateDirectory(Disk("sub", "inner"));
+            ICloudFolder folder = Folder(SignedIn());
+            Assert.Equal(new[] { "sub" }, folder.SubDirectories.Select(f => f.Name));
+            Assert.Equal(new[] { "inner" }, folder.SubDirectories[0].SubDirectories.Select(f => f.Name));
+        }
+
+        [Fact]
+        public void CreateMoveAndCopyFolder()
+        {
+            Directory.CreateDirectory(Disk("b"));
+            Directory.CreateDirectory(Disk("c", "inner"));
+            ICloudFolder folder = Folder(SignedIn());
+            Assert.True(folder.CreateSubfolder("a"));
+            Assert.True(Directory.Exists(Disk("a")));
+            ICloudFolder b = folder.GetSubfolderByName("b");
+            Assert.True(folder.GetSubfolderByName("a").Move(b));
+            Assert.True(Directory.Exists(Disk("b", "a")));
+            Assert.False(Directory.Exists(Disk("a")));
+            Assert.True(folder.GetSubfolderByName("c").Copy(b));
+            Assert.True(Directory.Exists(Disk("b", "c", "inner")));
+        }
+
+        [Fact]
+        public void Delete_MovesToTheTrash_ThenDeletesFromThere()
+        {
+            Directory.CreateDirectory(Disk("gone"));
+            ICloudProvider provider = SignedIn();
+            ICloudFolder folder = Folder(provider);
+            ICloudFolder gone = folder.GetSubfolderByName("gone");
+            Assert.True(gone.Delete());
+            Assert.False(Directory.Exists(Disk("gone")));
+            Assert.True(Directory.Exists(Path.Combine(Server.TrashPath, "gone")));
+            Assert.True(gone.Delete());
+            Assert.False(Directory.Exists(Path.Combine(Server.TrashPath, "gone")));
+        }
+
+        [Fact]
+        public void RefusedCommand_IsReportedAsAFailure()
+        {
+            Directory.CreateDirectory(Disk("a"));
+            Directory.CreateDirectory(Disk("b"));
+            ICloudFolder folder = Folder(SignedIn());
+            ICloudFolder b = folder.GetSubfolderByName("b");
+            Assert.True(b.Delete());
+            Assert.True(b.Delete());
+            Assert.False(folder.GetSubfolderByName("a").Move(b));
+            Assert.True(Directory.Exists(Disk("a")));
+        }
+
+        [Fact]
+        public void Rename_ReachesTheServiceThenStopsAtAHiddenString()
+        {
+            Directory.CreateDirectory(Disk("old"));
+            CloudResult result = Folder(SignedIn()).GetSubfolderByName("old").Rename("new");
+            Assert.True(Directory.Exists(Disk("new")));
+            Assert.False(result);
+            Assert.Contains("hidden string 2400", (string)result.ResultInfo);
+        }
+
+        [Fact]
+        public void Search_FindsFoldersInTheTree()
+        {
+            Directory.CreateDirectory(Disk("x", "a-needle"));
+            var handler = new SearchHandler("NEEDLE");
+            var found = new List<ICloudItem>();
+            handler.ResultsFound += (s, e) => found.AddRange(e.CloudItems);
+            ICloudProvider provider = SignedIn();
+            provider.Search(handler);
+            Assert.Contains(found, i => i.Name == "a-needle" && i.Parent.Name == "x");
+        }
+    }
+}
