@@ -35,5 +35,3 @@ using System.Runtime.InteropServices;
 // The tests call the program's own classes (the plug-in loader, the account store) as the program does.
 [assembly: InternalsVisibleTo("Model.Tests")]
 [assembly: InternalsVisibleTo("FtpSftp.Tests")]
-[assembly: InternalsVisibleTo("Mega.Tests")]
-[assembly: InternalsVisibleTo("Baidu.Tests")]

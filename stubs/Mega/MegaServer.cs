@@ -4,10 +4,13 @@
 // stored encrypted with the password key, an RSA key pair whose private half is stored encrypted
 // with the master key, and session ids sent RSA-encrypted. The account's nodes mirror the Root
 // folder: every folder and file there is a node with its own key and encrypted name (the nodes
-// follow the disk again at each listing); the trash is Root/.trash. Commands: us0 (salt), us
-// (login), uq (quota from the folder's size), f (all nodes), p (new folder), a (new attributes
-// = rename), m (move), d (delete). Errors come back as a bare "-N" as the client reads them (-9
-// not found / refused login, -15 bad session, -2 bad arguments).
+// follow the disk again at each listing); the trash is Root/.trash. A file's key holds a random
+// AES key and counter nonce and the file's meta-MAC (CBC-MACs of its chunks), and the file is
+// served AES-CTR encrypted with it. Commands: us0 (salt), us (login), uq (quota from the
+// folder's size), f (all nodes), p (new folder, or a copy of a file node), a (new attributes =
+// rename), m (move), d (delete), g (download link: GET /dl/HANDLE, with ranges), l (public link
+// handle). Errors come back as a bare "-N" as the client reads them (-9 not found / refused
+// login, -15 bad session, -2 bad arguments).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,7 +31,7 @@ namespace Stubs
 
         private class Node
         {
-            public string Handle, Parent, Attributes, Key;
+            public string Handle, Parent, Attributes, Key, PublicHandle;
             public int Type, Time;
             public byte[] NodeKey;
         }
@@ -71,6 +74,11 @@ namespace Stubs
 
         protected override void Handle(HttpListenerContext context)
         {
+            if (context.Request.Url.AbsolutePath.StartsWith("/dl/"))
+            {
+                Download(context, context.Request.Url.AbsolutePath.Substring(4));
+                return;
+            }
             if (context.Request.Url.AbsolutePath != "/cs" || context.Request.HttpMethod != "POST")
             {
                 WriteText(context, 404, "");
@@ -135,12 +143,22 @@ namespace Stubs
                     var created = new List<object>();
                     foreach (Dictionary<string, object> n in (object[])command["n"])
                     {
-                        if ((int)n["t"] != 1) return -2;
-                        var key = Aes(FromUrlBase64((string)n["k"]), masterKey, false);
+                        var key = Aes(FromUrlBase64(((string)n["k"]).Substring(((string)n["k"]).IndexOf(':') + 1)), masterKey, false);
                         string name = NameOf((string)n["a"], key);
+                        Node source;
                         if (name == null) return -2;
-                        node = Add(parent.Handle, 1, name, key, (string)n["a"]);
-                        Directory.CreateDirectory(PathOf(node));
+                        if ((int)n["t"] == 1)
+                        {
+                            node = Add(parent.Handle, 1, name, key, (string)n["a"]);
+                            Directory.CreateDirectory(PathOf(node));
+                        }
+                        else if ((int)n["t"] == 0 && nodes.TryGetValue((string)n["h"], out source) && source.Type == 0)
+                        {
+                            string copied = Path.Combine(PathOf(parent), name);
+                            File.Copy(PathOf(source), copied, true);
+                            node = Add(parent.Handle, 0, name, key, (string)n["a"]);
+                        }
+                        else return -2;
                         created.Add(Describe(node));
                     }
                     return new Dictionary<string, object> { { "f", created.ToArray() } };
@@ -159,6 +177,12 @@ namespace Stubs
                     node.Parent = target.Handle;
                     MoveOnDisk(old, PathOf(node));
                     return 0;
+                case "g":
+                    if (!nodes.TryGetValue((string)command["n"], out node) || node.Type != 0) return -9;
+                    return new Dictionary<string, object> { { "g", BaseUrl + "dl/" + node.Handle }, { "s", new FileInfo(PathOf(node)).Length } };
+                case "l":
+                    if (!nodes.TryGetValue((string)command["n"], out node) || node.NodeKey == null) return -9;
+                    return node.PublicHandle ?? (node.PublicHandle = UrlBase64(Random(6)));
                 case "d":
                     if (!nodes.TryGetValue((string)command["n"], out node) || node.NodeKey == null) return -9;
                     string path = PathOf(node);
@@ -192,7 +216,7 @@ namespace Stubs
                 Sync(dir, node.Handle);
             }
             foreach (var file in Directory.GetFiles(folder).Where(f => !children.Any(c => c.Key.Type == 0 && c.Value == f)))
-                Add(parent, 0, Path.GetFileName(file), Random(32), null);
+                Add(parent, 0, Path.GetFileName(file), FileKey(File.ReadAllBytes(file)), null);
         }
 
         private Node Add(string parent, int type, string name, byte[] key, string attributes)
@@ -205,6 +229,79 @@ namespace Stubs
             }
             nodes[node.Handle] = node;
             return node;
+        }
+
+        /// <summary>
+        /// A file key: the AES key XOR (nonce, meta-MAC), then the nonce, then the meta-MAC. The
+        /// meta-MAC folds the CBC-MACs of the file's chunks (128 KiB, 256 KiB … 1 MiB, then 1 MiB
+        /// each), each started from the nonce twice.
+        /// </summary>
+        private byte[] FileKey(byte[] data)
+        {
+            byte[] key = Random(16), nonce = Random(8), fileMac = new byte[16], mac = new byte[8];
+            var bounds = new List<long> { 0 };
+            for (int i = 1; i <= 8 && bounds.Last() < data.Length - i * 131072; i++) bounds.Add(bounds.Last() + i * 131072);
+            while (bounds.Last() + 1048576 < data.Length) bounds.Add(bounds.Last() + 1048576);
+            bounds.Add(data.Length);
+            for (int c = 0; c + 1 < bounds.Count && data.Length > 0; c++)
+            {
+                byte[] chunkMac = nonce.Concat(nonce).ToArray();
+                for (long pos = bounds[c]; pos < bounds[c + 1]; pos += 16)
+                {
+                    for (int i = 0; i < 16 && pos + i < bounds[c + 1]; i++) chunkMac[i] ^= data[pos + i];
+                    chunkMac = Aes(chunkMac, key, true);
+                }
+                for (int i = 0; i < 16; i++) fileMac[i] ^= chunkMac[i];
+                fileMac = Aes(fileMac, key, true);
+            }
+            if (data.Length > 0)
+                for (int i = 0; i < 4; i++)
+                {
+                    mac[i] = (byte)(fileMac[i] ^ fileMac[i + 4]);
+                    mac[i + 4] = (byte)(fileMac[i + 8] ^ fileMac[i + 12]);
+                }
+            var fileKey = new byte[32];
+            for (int i = 0; i < 16; i++) fileKey[i] = (byte)(key[i] ^ (i < 8 ? nonce[i] : mac[i - 8]));
+            Array.Copy(nonce, 0, fileKey, 16, 8);
+            Array.Copy(mac, 0, fileKey, 24, 8);
+            return fileKey;
+        }
+
+        /// <summary>Serves a file AES-CTR encrypted with its key (the nonce, then the block number), honouring a "Range: bytes=N-[M]" header.</summary>
+        private void Download(HttpListenerContext context, string handle)
+        {
+            Node node;
+            byte[] data;
+            lock (sync)
+            {
+                if (!nodes.TryGetValue(handle, out node) || node.Type != 0)
+                {
+                    WriteText(context, 404, "");
+                    return;
+                }
+                data = File.ReadAllBytes(PathOf(node));
+            }
+            byte[] key = AttributeKey(node.NodeKey), block = new byte[16];
+            for (long pos = 0; pos < data.Length; pos++)
+            {
+                if (pos % 16 == 0)
+                {
+                    Array.Copy(node.NodeKey, 16, block, 0, 8);
+                    Array.Copy(BitConverter.GetBytes(pos / 16).Reverse().ToArray(), 0, block, 8, 8);
+                    block = Aes(block, key, true);
+                }
+                data[pos] ^= block[pos % 16];
+            }
+            string range = context.Request.Headers["Range"];
+            if (range == null || !range.StartsWith("bytes="))
+            {
+                WriteBytes(context, 200, data);
+                return;
+            }
+            string[] parts = range.Substring(6).Split('-');
+            long from = long.Parse(parts[0]), to = parts[1] != "" ? long.Parse(parts[1]) : data.Length - 1;
+            context.Response.Headers["Content-Range"] = "bytes " + from + "-" + to + "/" + data.Length;
+            WriteBytes(context, 206, data.Skip((int)from).Take((int)(to - from + 1)).ToArray());
         }
 
         private void Remove(Node node)

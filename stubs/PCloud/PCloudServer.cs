@@ -1,13 +1,19 @@
 // Stand-in for the pCloud method API (https://api.pcloud.com/<method>?auth=TOKEN&...), for part 006.
-// Replies are JSON with "result" (0 = done, otherwise an error code with "error"), as the part
-// reads them. The account's files are the Root folder (the top folder has the id 0); its trash is
-// Root/.trash: each deleted item sits in .trash/<id>/ beside .trash/<id>.parent, which names the
-// folder it came from. Methods: listdeleted (the trash), undeletefile (fileid or folderid: back to
-// where it was), deletefilepermanently (fileid or folderid; fileid=0 empties the trash). Every
-// call wants an auth token issued here, by IssueToken or by the sign-in
-// userinfo?getauth=1&username=U&password=P of the one account (Email, Password), which the part
-// itself doesn't call (it signs in with a kept token) but a start script can. The folder, file and upload calls of the part go through
-// hidden strings and never reach a server, so they have no methods here.
+// Replies are JSON with "result" (0 = done, otherwise an error code with "error"), written as the
+// service writes them ("result": 0, which the part's delete checks look for in the raw text). The
+// account's files are the Root folder (the top folder has the id 0, the name "/"); folders and
+// files get numeric ids (folderid, fileid) that follow them through renames and moves. Methods:
+// listfolder, createfolder, renamefolder (toname or tofolderid), deletefolderrecursive,
+// renamefile, deletefile, copyfile, uploadfile (POST, the raw body is the file), getfilelink
+// (hosts + path of a download link on the content host c1.pcloud.com, served here with ranges),
+// checksumfile, getfilepublink/getfolderpublink (a link served here), getthumb (an image file's
+// own bytes). Its trash is Root/.trash: each deleted item sits in .trash/<id>/ beside
+// .trash/<id>.parent, which names the folder it came from. Trash methods: listdeleted,
+// undeletefile (fileid or folderid: back to where it was), deletefilepermanently (fileid or
+// folderid; fileid=0 empties the trash). Every API call wants an auth token issued here, by
+// IssueToken or by the sign-in userinfo?getauth=1&username=U&password=P of the one account
+// (Email, Password), which the part itself doesn't call (it signs in with a kept token) but a
+// start script can.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +32,8 @@ namespace Stubs
         private readonly object sync = new object();
         private readonly HashSet<string> tokens = new HashSet<string>();
         private readonly List<string> folderIds = new List<string> { "" };   // index = folder id, value = path under Root
+        private readonly List<string> fileIds = new List<string> { null };   // index = file id, value = path under Root
+        private readonly Dictionary<string, string> links = new Dictionary<string, string>();   // download or public link code -> path
         private readonly JavaScriptSerializer json = new JavaScriptSerializer();
         private long nextTrashId = 1;
 
@@ -37,7 +45,10 @@ namespace Stubs
         public string TrashPath { get { return Path.Combine(Root, ".trash"); } }
 
         /// <summary>The ServiceRedirects value that sends the part's host here.</summary>
-        public string Redirects { get { return "https://api.pcloud.com/=" + BaseUrl; } }
+        public string Redirects { get { return "https://api.pcloud.com/=" + BaseUrl + ";https://" + ContentHost + "/=" + BaseUrl; } }
+
+        /// <summary>The host of the download links.</summary>
+        public const string ContentHost = "c1.pcloud.com";
 
         /// <summary>Issues an auth token, as the service's sign-in does.</summary>
         public string IssueToken()
@@ -68,7 +79,18 @@ namespace Stubs
             string method = context.Request.Url.AbsolutePath.Trim('/');
             lock (sync)
             {
-                if (method == "userinfo" && query["getauth"] == "1")
+                string[] segments = method.Split('/');
+                if (segments.Length == 2 && links.ContainsKey(segments[0]) && File.Exists(Path.Combine(Root, links[segments[0]])))
+                {
+                    WriteFile(context, Path.Combine(Root, links[segments[0]]));
+                }
+                else if (method == "publink/show" && links.ContainsKey(query["code"] ?? ""))
+                {
+                    string shared = Path.Combine(Root, links[query["code"]]);
+                    if (File.Exists(shared)) WriteFile(context, shared);
+                    else WriteText(context, 200, string.Join("\n", Directory.GetFileSystemEntries(shared).Select(Path.GetFileName)));
+                }
+                else if (method == "userinfo" && query["getauth"] == "1")
                 {
                     if (query["username"] == Email && query["password"] == Password)
                         Reply(context, 0, null, new Dictionary<string, object> { { "auth", IssueToken() } });
@@ -78,6 +100,9 @@ namespace Stubs
                 else if (!tokens.Contains(query["auth"] ?? ""))
                 {
                     Reply(context, 2000, "Log in failed.", null);
+                }
+                else if (ItemCall(context, method, query))
+                {
                 }
                 else if (method == "listdeleted")
                 {
@@ -111,6 +136,182 @@ namespace Stubs
                     Reply(context, 2001, "Unknown method.", null);
                 }
             }
+        }
+
+        /// <summary>Answers the folder and file methods; false for any other method.</summary>
+        private bool ItemCall(HttpListenerContext context, string method, System.Collections.Specialized.NameValueCollection query)
+        {
+            string folder = ItemPath(folderIds, query["folderid"], true), file = ItemPath(fileIds, query["fileid"], false);
+            string target = ItemPath(folderIds, query["tofolderid"], true);
+            switch (method)
+            {
+                case "listfolder":
+                case "createfolder":
+                case "renamefolder":
+                case "deletefolderrecursive":
+                case "getfolderpublink":
+                case "uploadfile":
+                    if (folder == null) { Reply(context, 2005, "Directory does not exist.", null); return true; }
+                    break;
+                case "renamefile":
+                case "deletefile":
+                case "copyfile":
+                case "getfilelink":
+                case "checksumfile":
+                case "getfilepublink":
+                case "getthumb":
+                    if (file == null) { Reply(context, 2009, "File not found.", null); return true; }
+                    break;
+                default:
+                    return false;
+            }
+            if ((method == "renamefolder" || method == "renamefile" || method == "copyfile") && query["tofolderid"] != null && target == null)
+            {
+                Reply(context, 2005, "Directory does not exist.", null);
+                return true;
+            }
+            switch (method)
+            {
+                case "listfolder":
+                    Reply(context, 0, null, Metadata(FolderMeta(folder, true)));
+                    break;
+                case "createfolder":
+                    string created = Join(folder, query["name"]);
+                    if (Exists(created)) { Reply(context, 2004, "File or folder alredy exists.", null); break; }
+                    Directory.CreateDirectory(Path.Combine(Root, created));
+                    Reply(context, 0, null, Metadata(FolderMeta(created, false)));
+                    break;
+                case "renamefolder":
+                case "renamefile":
+                    string from = folder ?? file;
+                    string to = Join(query["tofolderid"] != null ? target : Parent(from), query["toname"] ?? Path.GetFileName(from));
+                    if (folder != null && (to + "/").StartsWith(from + "/") || Exists(to)) { Reply(context, 2004, "File or folder alredy exists.", null); break; }
+                    if (folder != null) Directory.Move(Path.Combine(Root, from), Path.Combine(Root, to)); else File.Move(Path.Combine(Root, from), Path.Combine(Root, to));
+                    Renamed(folderIds, from, to);
+                    Renamed(fileIds, from, to);
+                    Reply(context, 0, null, Metadata(folder != null ? FolderMeta(to, false) : FileMeta(to)));
+                    break;
+                case "deletefolderrecursive":
+                case "deletefile":
+                    if (folder == "") { Reply(context, 2003, "Access denied.", null); break; }
+                    string gone = folder ?? file;
+                    bool isFolder = folder != null;
+                    int files = isFolder ? Directory.GetFiles(Path.Combine(Root, gone), "*", SearchOption.AllDirectories).Length : 1;
+                    int folders = isFolder ? Directory.GetDirectories(Path.Combine(Root, gone), "*", SearchOption.AllDirectories).Length + 1 : 0;
+                    var meta = isFolder ? null : FileMeta(gone);
+                    MoveToTrash(gone);
+                    Reply(context, 0, null, isFolder ? new Dictionary<string, object> { { "deletedfiles", files }, { "deletedfolders", folders } } : Metadata(meta));
+                    break;
+                case "copyfile":
+                    string copy = Join(target ?? Parent(file), query["toname"] ?? Path.GetFileName(file));
+                    File.Copy(Path.Combine(Root, file), Path.Combine(Root, copy), true);
+                    Reply(context, 0, null, Metadata(FileMeta(copy)));
+                    break;
+                case "uploadfile":
+                    string uploaded = Join(folder, query["filename"]);
+                    File.WriteAllBytes(Path.Combine(Root, uploaded), ReadBytes(context));
+                    Reply(context, 0, null, new Dictionary<string, object> { { "metadata", new List<object> { FileMeta(uploaded) } }, { "fileids", new List<object> { FileMeta(uploaded)["fileid"] } } });
+                    break;
+                case "getfilelink":
+                    Reply(context, 0, null, new Dictionary<string, object> { { "path", "/" + Link(file) + "/" + Uri.EscapeDataString(Path.GetFileName(file)) }, { "hosts", new List<object> { ContentHost } } });
+                    break;
+                case "checksumfile":
+                    byte[] data = File.ReadAllBytes(Path.Combine(Root, file));
+                    using (var sha1 = SHA1.Create())
+                    using (var md5 = MD5.Create())
+                        Reply(context, 0, null, new Dictionary<string, object> { { "sha1", Hex(sha1.ComputeHash(data)) }, { "md5", Hex(md5.ComputeHash(data)) }, { "metadata", FileMeta(file) } });
+                    break;
+                case "getfilepublink":
+                case "getfolderpublink":
+                    Reply(context, 0, null, new Dictionary<string, object> { { "link", BaseUrl + "publink/show?code=" + Link(folder ?? file) } });
+                    break;
+                case "getthumb":
+                    WriteFile(context, Path.Combine(Root, file));
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>The path under Root of the folder or file with that id, or null.</summary>
+        private string ItemPath(List<string> ids, string id, bool folder)
+        {
+            long index;
+            if (!long.TryParse(id, out index) || index < 0 || index >= ids.Count || ids[(int)index] == null) return null;
+            string path = ids[(int)index], full = Path.Combine(Root, path);
+            return (folder ? Directory.Exists(full) : File.Exists(full)) ? path : null;
+        }
+
+        private bool Exists(string path)
+        {
+            return File.Exists(Path.Combine(Root, path)) || Directory.Exists(Path.Combine(Root, path));
+        }
+
+        private static string Join(string folder, string name)
+        {
+            return folder == "" ? name : folder + "/" + name;
+        }
+
+        private static string Parent(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            return slash < 0 ? "" : path.Substring(0, slash);
+        }
+
+        /// <summary>The ids of a renamed or moved item (and of all below it) follow it.</summary>
+        private static void Renamed(List<string> ids, string from, string to)
+        {
+            for (int i = 0; i < ids.Count; i++)
+            {
+                if (ids[i] == null) continue;
+                if (ids[i] == from) ids[i] = to;
+                else if (ids[i].StartsWith(from + "/")) ids[i] = to + ids[i].Substring(from.Length);
+            }
+        }
+
+        private string Link(string path)
+        {
+            string code = NewToken().Substring(0, 16);
+            links[code] = path;
+            return code;
+        }
+
+        private static Dictionary<string, object> Metadata(Dictionary<string, object> meta)
+        {
+            return new Dictionary<string, object> { { "metadata", meta } };
+        }
+
+        private Dictionary<string, object> FolderMeta(string path, bool contents)
+        {
+            string full = Path.Combine(Root, path);
+            var meta = new Dictionary<string, object> {
+                { "name", path == "" ? "/" : Path.GetFileName(path) }, { "isfolder", true }, { "folderid", FolderId(path) },
+                { "created", Directory.GetCreationTimeUtc(full).ToString("r") }, { "modified", Directory.GetLastWriteTimeUtc(full).ToString("r") } };
+            if (path != "") meta["parentfolderid"] = FolderId(Parent(path));
+            if (contents)
+            {
+                var list = new List<object>();
+                foreach (string dir in Directory.GetDirectories(full).OrderBy(d => d))
+                    if (path != "" || Path.GetFileName(dir) != ".trash") list.Add(FolderMeta(Join(path, Path.GetFileName(dir)), false));
+                foreach (string f in Directory.GetFiles(full).OrderBy(f => f))
+                    list.Add(FileMeta(Join(path, Path.GetFileName(f))));
+                meta["contents"] = list;
+            }
+            return meta;
+        }
+
+        private Dictionary<string, object> FileMeta(string path)
+        {
+            var info = new FileInfo(Path.Combine(Root, path));
+            int index = fileIds.IndexOf(path);
+            if (index < 0) { fileIds.Add(path); index = fileIds.Count - 1; }
+            return new Dictionary<string, object> {
+                { "name", info.Name }, { "isfolder", false }, { "fileid", index }, { "parentfolderid", FolderId(Parent(path)) }, { "size", info.Length },
+                { "created", info.CreationTimeUtc.ToString("r") }, { "modified", info.LastWriteTimeUtc.ToString("r") } };
+        }
+
+        private static string Hex(byte[] hash)
+        {
+            return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
         }
 
         /// <summary>The file or folder kept under .trash/id, or null.</summary>
@@ -147,10 +348,11 @@ namespace Stubs
 
         private void Reply(HttpListenerContext context, int result, string error, Dictionary<string, object> fields)
         {
-            var reply = new Dictionary<string, object> { { "result", result } };
+            var reply = new Dictionary<string, object>();
             if (error != null) reply["error"] = error;
             if (fields != null) foreach (var field in fields) reply[field.Key] = field.Value;
-            WriteJson(context, 200, json.Serialize(reply));
+            string rest = json.Serialize(reply).Substring(1);
+            WriteJson(context, 200, "{\"result\": " + result + (rest == "}" ? "" : ", ") + rest);
         }
 
         private static string NewToken()

@@ -55,6 +55,7 @@ namespace FtpSftp.Tests
             Account a = p.AddAccount();
             Assert.True(dialog.Result);
             Assert.Equal("airtest@127.0.0.1", a.Name);
+            Assert.Same(a, p.LoggedAccount);
             Assert.Equal(LocalServer.Password, Utils.UnProtectString(a.GetPropertyString("FTP.Password", "")));
             Assert.Equal(S.Port.ToString(), a.GetPropertyString("FTP.Port", ""));
         }
@@ -114,14 +115,20 @@ namespace FtpSftp.Tests
         [Fact]
         public void Rename_FileAndFolder()
         {
-            Directory.CreateDirectory(S.Disk("ren-dir"));
-            File.WriteAllText(S.Disk("ren.txt"), "x");
-            ICloudFolder root = Root();
-            Assert.True(root.GetFileByName("ren.txt").Rename("renamed.txt"));
-            Assert.True(root.GetSubfolderByName("ren-dir").Rename("ren-dir2"));
-            Assert.True(File.Exists(S.Disk("renamed.txt")));
-            Assert.True(Directory.Exists(S.Disk("ren-dir2")));
-            Assert.False(File.Exists(S.Disk("ren.txt")));
+            Directory.CreateDirectory(S.Disk("ren/dir"));
+            File.WriteAllText(S.Disk("ren/dir/in.txt"), "x");
+            File.WriteAllText(S.Disk("ren/f.txt"), "x");
+            ICloudFolder ren = Root().GetSubfolderByName("ren");
+            Assert.True(ren.Refresh());
+            Assert.True(ren.GetFileByName("f.txt").Rename("g.txt"));
+            ICloudFolder dir = ren.GetSubfolderByName("dir");
+            Assert.True(dir.Rename("dir2"));
+            Assert.True(File.Exists(S.Disk("ren/g.txt")));
+            Assert.False(File.Exists(S.Disk("ren/f.txt")));
+            Assert.True(Directory.Exists(S.Disk("ren/dir2")));
+            // The renamed folder is listed again under its new path.
+            Assert.True(dir.Refresh());
+            Assert.NotNull(dir.GetFileByName("in.txt"));
         }
 
         [Fact]
@@ -129,13 +136,18 @@ namespace FtpSftp.Tests
         {
             Directory.CreateDirectory(S.Disk("mv-target"));
             Directory.CreateDirectory(S.Disk("mv-dir"));
+            File.WriteAllText(S.Disk("mv-dir/in.txt"), "x");
             File.WriteAllText(S.Disk("mv.txt"), "x");
             ICloudFolder root = Root();
             ICloudFolder target = root.GetSubfolderByName("mv-target");
             Assert.True(root.GetFileByName("mv.txt").Move(target));
-            Assert.True(root.GetSubfolderByName("mv-dir").Move(target));
+            ICloudFolder dir = root.GetSubfolderByName("mv-dir");
+            Assert.True(dir.Move(target));
             Assert.True(File.Exists(S.Disk("mv-target/mv.txt")));
-            Assert.True(Directory.Exists(S.Disk("mv-target/mv-dir")));
+            Assert.True(File.Exists(S.Disk("mv-target/mv-dir/in.txt")));
+            // The moved folder is listed again under its new path.
+            Assert.True(dir.Refresh());
+            Assert.NotNull(dir.GetFileByName("in.txt"));
         }
 
         [Fact]

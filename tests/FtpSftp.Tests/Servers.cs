@@ -46,6 +46,7 @@ namespace FtpSftp.Tests
         {
             try { m_Process.Kill(); } catch { }
             try { Directory.Delete(Root, true); } catch { }
+            try { Directory.Delete(Root + ".sshd", true); } catch { }
         }
     }
 
@@ -63,7 +64,7 @@ namespace FtpSftp.Tests
             $"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sftp-server.sh")} {port} {Password} {root}") { }
 
         /// <summary>The private key that the server takes for the user.</summary>
-        public string KeyFile => Root + ".key";
+        public string KeyFile => Root + ".sshd/key";
 
         /// <summary>Hands what the test wrote into the folder to the server's user.</summary>
         public void Own()

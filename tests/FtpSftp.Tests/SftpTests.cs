@@ -129,14 +129,20 @@ namespace FtpSftp.Tests
         [Fact]
         public void Rename_FileAndFolder()
         {
-            Directory.CreateDirectory(S.Disk("ren-dir"));
-            File.WriteAllText(S.Disk("ren.txt"), "x");
-            ICloudFolder home = Home();
-            Assert.True(home.GetFileByName("ren.txt").Rename("renamed.txt"));
-            Assert.True(home.GetSubfolderByName("ren-dir").Rename("ren-dir2"));
-            Assert.True(File.Exists(S.Disk("renamed.txt")));
-            Assert.True(Directory.Exists(S.Disk("ren-dir2")));
-            Assert.False(File.Exists(S.Disk("ren.txt")));
+            Directory.CreateDirectory(S.Disk("ren/dir"));
+            File.WriteAllText(S.Disk("ren/dir/in.txt"), "x");
+            File.WriteAllText(S.Disk("ren/f.txt"), "x");
+            ICloudFolder ren = Home().GetSubfolderByName("ren");
+            Assert.True(ren.Refresh());
+            Assert.True(ren.GetFileByName("f.txt").Rename("g.txt"));
+            ICloudFolder dir = ren.GetSubfolderByName("dir");
+            Assert.True(dir.Rename("dir2"));
+            Assert.True(File.Exists(S.Disk("ren/g.txt")));
+            Assert.False(File.Exists(S.Disk("ren/f.txt")));
+            Assert.True(Directory.Exists(S.Disk("ren/dir2")));
+            // The renamed folder is listed again under its new path.
+            Assert.True(dir.Refresh());
+            Assert.NotNull(dir.GetFileByName("in.txt"));
         }
 
         [Fact]
@@ -144,13 +150,18 @@ namespace FtpSftp.Tests
         {
             Directory.CreateDirectory(S.Disk("mv-target"));
             Directory.CreateDirectory(S.Disk("mv-dir"));
+            File.WriteAllText(S.Disk("mv-dir/in.txt"), "x");
             File.WriteAllText(S.Disk("mv.txt"), "x");
             ICloudFolder home = Home();
             ICloudFolder target = home.GetSubfolderByName("mv-target");
             Assert.True(home.GetFileByName("mv.txt").Move(target));
-            Assert.True(home.GetSubfolderByName("mv-dir").Move(target));
+            ICloudFolder dir = home.GetSubfolderByName("mv-dir");
+            Assert.True(dir.Move(target));
             Assert.True(File.Exists(S.Disk("mv-target/mv.txt")));
-            Assert.True(Directory.Exists(S.Disk("mv-target/mv-dir")));
+            Assert.True(File.Exists(S.Disk("mv-target/mv-dir/in.txt")));
+            // The moved folder is listed again under its new path.
+            Assert.True(dir.Refresh());
+            Assert.NotNull(dir.GetFileByName("in.txt"));
         }
 
         [Fact]

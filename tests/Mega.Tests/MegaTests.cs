@@ -119,12 +119,76 @@ namespace Mega.Tests
         }
 
         [Fact]
-        public void Browse_DecryptsTheFolderNames()
+        public void Browse_DecryptsTheNames()
         {
             Directory.CreateDirectory(Disk("sub", "inner"));
+            File.WriteAllText(Disk("sub", "a.txt"), "abc");
             ICloudFolder folder = Folder(SignedIn());
             Assert.Equal(new[] { "sub" }, folder.SubDirectories.Select(f => f.Name));
-            Assert.Equal(new[] { "inner" }, folder.SubDirectories[0].SubDirectories.Select(f => f.Name));
+            ICloudFolder sub = folder.SubDirectories[0];
+            Assert.Equal(new[] { "inner" }, sub.SubDirectories.Select(f => f.Name));
+            Assert.Equal(new[] { "a.txt" }, sub.Files.Select(f => f.Name));
+            Assert.Equal(3, sub.Files[0].Size);
+        }
+
+        [Fact]
+        public void RenameCopyMoveAndDeleteFile()
+        {
+            Directory.CreateDirectory(Disk("dst"));
+            File.WriteAllText(Disk("one.txt"), "one");
+            ICloudFolder folder = Folder(SignedIn());
+            ICloudFolder dst = folder.GetSubfolderByName("dst");
+            ICloudFile file = folder.GetFileByName("one.txt");
+            Assert.True(file.Rename("two.txt"));
+            Assert.Equal("one", File.ReadAllText(Disk("two.txt")));
+            Assert.True(file.Copy(dst));
+            Assert.Equal("one", File.ReadAllText(Disk("dst", "two.txt")));
+            Assert.NotNull(dst.GetFileByName("two.txt"));
+            Assert.True(dst.GetFileByName("two.txt").Delete());
+            Assert.False(File.Exists(Disk("dst", "two.txt")));
+            Assert.True(File.Exists(Path.Combine(Server.TrashPath, "two.txt")));
+            Assert.False(file.Move(folder));
+            Assert.True(file.Move(dst));
+            Assert.Equal("one", File.ReadAllText(Disk("dst", "two.txt")));
+            Assert.False(File.Exists(Disk("two.txt")));
+        }
+
+        static byte[] Download(ICloudFile file, byte[] already)
+        {
+            string error = "";
+            IDownloader downloader = file.CreateDownloader(ref error);
+            var output = new MemoryStream();
+            output.Write(already, 0, already.Length);
+            var done = new ManualResetEvent(false);
+            Exception failure = null;
+            downloader.DownloadFileCompleted += (s, e) => { failure = e.Error; done.Set(); };
+            Assert.True(downloader.StartDownload(output, already.Length));
+            Assert.True(done.WaitOne(60000));
+            Assert.Null(failure);
+            return output.ToArray();
+        }
+
+        [Fact]
+        public void Download_DecryptsWholeAndResumed()
+        {
+            Directory.CreateDirectory(Disk());
+            var data = new byte[300000];
+            new Random(2).NextBytes(data);
+            File.WriteAllBytes(Disk("d.bin"), data);
+            ICloudFile file = Folder(SignedIn()).GetFileByName("d.bin");
+            Assert.Equal(data, Download(file, new byte[0]));
+            Assert.Equal(data, Download(file, data.Take(123457).ToArray()));
+        }
+
+        [Fact]
+        public void ShareLink_CarriesThePublicHandleAndTheFileKey()
+        {
+            Directory.CreateDirectory(Disk());
+            File.WriteAllText(Disk("s.txt"), "shared");
+            ICloudFile file = Folder(SignedIn()).GetFileByName("s.txt");
+            string link = file.GetShareLink();
+            Assert.Matches("^https://mega.nz/file/[A-Za-z0-9_-]{8}#[A-Za-z0-9_-]{43}$", link);
+            Assert.Equal(link, file.GetShareLink());
         }
 
         [Fact]

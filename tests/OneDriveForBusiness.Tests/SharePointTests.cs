@@ -51,13 +51,15 @@ namespace OneDriveForBusiness.Tests
             return result.Error == null;
         }
 
-        private static byte[] Download(IDownloader downloader, long offset)
+        /// <summary>Downloads into a stream that already holds the first bytes (a resumed download), from their end.</summary>
+        private static byte[] Download(IDownloader downloader, params byte[] existing)
         {
             var done = new ManualResetEvent(false);
             AsyncCompletedEventArgs result = null;
             var output = new MemoryStream();
+            output.Write(existing, 0, existing.Length);
             downloader.DownloadFileCompleted += (s, e) => { result = e; done.Set(); };
-            Assert.True(downloader.StartDownload(output, offset));
+            Assert.True(downloader.StartDownload(output, existing.Length));
             Assert.True(done.WaitOne(60000));
             Assert.Null(result.Error);
             return output.ToArray();
@@ -148,8 +150,9 @@ namespace OneDriveForBusiness.Tests
         {
             ICloudFile file = File("a.bin", new byte[] { 1, 2, 3, 4, 5 });
             string error = null;
-            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, Download(file.CreateDownloader(ref error), 0));
-            Assert.Equal(new byte[] { 4, 5 }, Download(file.CreateDownloader(ref error), 3));
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, Download(file.CreateDownloader(ref error)));
+            System.IO.File.WriteAllBytes(Path.Combine(disk, "a.bin"), new byte[] { 9, 9, 9, 4, 5 });
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, Download(file.CreateDownloader(ref error), 1, 2, 3));
         }
 
         [Fact]
@@ -196,7 +199,7 @@ namespace OneDriveForBusiness.Tests
             var versions = (List<FileVersion>)file.GetVersions().ResultObject;
             Assert.Equal(2, versions.Count);
             FileVersion old = versions.Single(v => v.Size == 1);
-            Assert.Equal(new byte[] { 1 }, Download(file.GetVersionDownloader(old), 0));
+            Assert.Equal(new byte[] { 1 }, Download(file.GetVersionDownloader(old)));
             Assert.True(file.RestoreVersion(old));
             Assert.Equal(new byte[] { 1 }, System.IO.File.ReadAllBytes(Path.Combine(disk, "v.txt")));
         }
@@ -236,9 +239,9 @@ namespace OneDriveForBusiness.Tests
         [Fact]
         public void AFailedRequestIsReported()
         {
-            ICloudFolder sub = Folder("Gone");
-            Directory.Delete(Path.Combine(disk, "Gone"));
-            CloudResult result = sub.CreateSubfolder("x");
+            ICloudFile file = File("gone.txt", new byte[] { 1 });
+            System.IO.File.Delete(Path.Combine(disk, "gone.txt"));
+            CloudResult result = file.Rename("other.txt");
             Assert.False(result);
             Assert.Contains("itemNotFound", result.ResultInfo);
         }

@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Start.Tests")]
+
 namespace AirExplorer
 {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace ZALRIZO
 {
-	public class AesCtrCipher
+	internal class AesCtrCipher
 	{
 		private long counter;
 		private byte[] keyBytes;

@@ -156,12 +156,12 @@ namespace CloudFTP
 
         /// <summary>
         /// After a rename or move, rebuilds Ids down the whole subtree so children keep matching
-        /// paths.
+        /// paths. A listed parent's Id has no trailing "/", one renamed or moved has.
         /// </summary>
         internal void UpdatePaths()
         {
             Parent_Id = Parent.Id;
-            Id = Parent.Id + Name + "/";
+            Id = Parent.Id.TrimEnd('/') + "/" + Name + "/";
             if (Files != null)
                 foreach (ICloudFile item in Files)
                 {

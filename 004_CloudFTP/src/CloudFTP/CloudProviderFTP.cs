@@ -48,7 +48,7 @@ namespace CloudFTP
 
         public override void EditParameters(Account e)
         {
-            _Account = e;
+            _Account = LoggedAccount = e;
             _UserName = Utils.UnProtectString(e.GetPropertyString(Name + ".UserName", ""));
             _Password = Utils.UnProtectString(e.GetPropertyString(Name + ".Password", ""));
             _Server = Utils.UnProtectString(e.GetPropertyString(Name + ".Server", ""));
@@ -127,7 +127,7 @@ namespace CloudFTP
 
         public override bool DoLogin(Account e)
         {
-            _Account = e;
+            _Account = LoggedAccount = e;
             _UserName = Utils.UnProtectString(e.GetPropertyString(Name + ".UserName", ""));
             _Password = Utils.UnProtectString(e.GetPropertyString(Name + ".Password", ""));
             _Server = Utils.UnProtectString(e.GetPropertyString(Name + ".Server", ""));

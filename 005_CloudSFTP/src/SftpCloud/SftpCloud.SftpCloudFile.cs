@@ -24,9 +24,9 @@ namespace SftpCloud
 				}
 				if (_Parent != null)
 				{
-					return Parent.FullPath + "/" + Name;
+					return Parent.FullPath + Dbu.StringLookup.GetString(12698) + Name;
 				}
-				if (Name != "/")
+				if (Name != Dbu.StringLookup.GetString(12698))
 				{
 					return Name;
 				}
@@ -71,7 +71,7 @@ namespace SftpCloud
 			try
 			{
 				string newId = base.Id;
-				newId = newId.Substring(0, newId.LastIndexOf("/")) + "/" + newName;
+				newId = newId.Substring(0, newId.LastIndexOf(Dbu.StringLookup.GetString(12698))) + Dbu.StringLookup.GetString(12698) + newName;
 				((CloudProviderSFTP)base.CloudProvider).GetFtpClient().RenameFile(base.Id, newId);
 				base.Name = newName;
 				base.Id = newId;
@@ -132,7 +132,7 @@ namespace SftpCloud
 			}
 			try
 			{
-				string newId = folder.Id + "/" + Name;
+				string newId = folder.Id + Dbu.StringLookup.GetString(12698) + Name;
 				((CloudProviderSFTP)base.CloudProvider).GetFtpClient().RenameFile(base.Id, newId);
 				base.Id = newId;
 				if (_Parent != null && _Parent.Files != null)
@@ -156,7 +156,7 @@ namespace SftpCloud
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override CloudResult Copy(ICloudFolder folder)
 		{
-			SshCommand command = ((CloudProviderSFTP)base.CloudProvider).GetSshClient().RunCommand("cp " + QuoteShellArgument(base.Id) + " " + QuoteShellArgument(folder.Id));
+			SshCommand command = ((CloudProviderSFTP)base.CloudProvider).GetSshClient().RunCommand(Dbu.StringLookup.GetString(25850) + base.Id + Dbu.StringLookup.GetString(25862) + folder.Id + Dbu.StringLookup.GetString(25872));
 			bool success = command.ExitStatus == 0;
 			if (success)
 			{
@@ -167,13 +167,6 @@ namespace SftpCloud
 				throw new Exception(command.Error);
 			}
 			return success;
-		}
-
-		private static string QuoteShellArgument(string value)
-		{
-			// Wraps the value in single quotes and replaces each embedded quote with '\''. For
-			// example, it's becomes 'it'\''s', and null becomes ''.
-			return "'" + (value ?? "").Replace("'", "'\\''") + "'";
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

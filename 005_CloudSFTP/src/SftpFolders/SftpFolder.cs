@@ -150,13 +150,13 @@ namespace SftpFolders
         }
 
         /// <summary>
-        /// Rebuilds ids downward from the parent with a trailing slash, e.g. parent "/a/" and Name
-        /// "b" give "/a/b/". Only children already loaded are updated.
+        /// Rebuilds ids downward from the parent with a trailing slash, e.g. parent "/a" or "/a/" and
+        /// Name "b" give "/a/b/". Only children already loaded are updated.
         /// </summary>
         internal void UpdateDescendantIds()
         {
             Parent_Id = Parent.Id;
-            Id = Parent.Id + Name + "/";
+            Id = Parent.Id.TrimEnd('/') + "/" + Name + "/";
 
             if (Files != null)
             {

@@ -11,7 +11,8 @@ using CloudClient.Plugins;
 using RecycleBinRoots;
 
 // Missing in the part; written from what its files call on it: the method calls of the service's
-// API (GetMethodResult, pD) with the account's auth token (GetAuthString), the list conversion of
+// API (GetMethodResult, pD) with the account's auth token (GetAuthString, GetAuthQuery), the
+// thumbnail host (Host), the list conversion of
 // the replies (ConvertList, L2) and the trash reset after a delete (wQ). The part holds no sign-in
 // form: an account signs in with the auth token it keeps. The name is the one the program's
 // accounts use for this service.
@@ -32,6 +33,12 @@ namespace CloudPCloud
         }
 
         internal string GetAuthString() { return auth; }
+
+        /// <summary>The API host, for the calls the files build themselves (thumbnails).</summary>
+        internal string Host { get { return new Uri(ApiBase).Host; } }
+
+        /// <summary>The account's token as a query parameter.</summary>
+        internal string GetAuthQuery() { return "auth=" + Uri.EscapeDataString(auth); }
 
         internal static ArrayList ConvertList(object list) { return (ArrayList)list; }
 

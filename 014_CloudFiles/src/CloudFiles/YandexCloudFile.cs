@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using FrameworkAE;
 using System.Runtime.Serialization.Json;
 using System.Web.Script.Serialization;
 using System.Web;

@@ -51,7 +51,7 @@ namespace CloudUpload
             m_HTTPRequest = null;
             m_UploadStream = null;
             
-            m_HTTPRequest = (System.Net.HttpWebRequest)WebRequest.Create("https://u8001.naver.com" + u);
+            m_HTTPRequest = (System.Net.HttpWebRequest)WebRequest.Create("https://u8001.naver.com/" + u);
 
             (folder.CloudProvider as CloudNaver.CloudProviderNaver).tl(m_HTTPRequest);
 
@@ -67,8 +67,8 @@ namespace CloudUpload
             // is m_Size.
             m_HTTPRequest.AllowWriteStreamBuffering = false;
             m_HTTPRequest.Headers.Add("Origin", "https://mybox.naver.com");
-            m_HTTPRequest.Headers.Add("Referer", "https://mybox.naver.com/upload/index.html?path=%2F");
-            m_HTTPRequest.Headers.Add("Accept", "application/json, text/javascript, */*; q=0.01");
+            m_HTTPRequest.Referer = "https://mybox.naver.com/upload/index.html?path=%2F";
+            m_HTTPRequest.Accept = "application/json, text/javascript, */*; q=0.01";
             m_HTTPRequest.Headers.Add("Cache-Control", "no-cache");
             m_HTTPRequest.ContentType = "multipart/form-data; boundary=----WebKitFormBoundaryV2oR2vOCvm4wFlOb";
             // The modification time is sent as local time in 14 digits, from year down to second.

@@ -103,7 +103,7 @@ namespace NaverCloudItems
         internal void UpdatePathFromParent()
         {
             this.Parent_Id = this.Parent.Id;
-            this.Id = this.Parent.Id + "/" + this.Name;
+            this.Id = this.Parent.Id + this.Name;
         }
 
         public override bool Touch(DateTime lastModifiedTime, DateTime createTime)

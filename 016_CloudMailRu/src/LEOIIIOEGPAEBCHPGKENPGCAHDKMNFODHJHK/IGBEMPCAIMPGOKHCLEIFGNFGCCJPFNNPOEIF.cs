@@ -10,16 +10,15 @@ using CloudMailRu;
 
 namespace LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK
 {
-    internal class IGBEMPCAIMPGOKHCLEIFGNFGCCJPFNNPOEIF : IHttpUploader
+    internal class MailRuUploader : IHttpUploader
     {
         private ICloudFolder parentFolder;
         private String boundary;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IGBEMPCAIMPGOKHCLEIFGNFGCCJPFNNPOEIF(ICloudFolder folder, Stream stream, String fileName, Int64 size, DateTime created, DateTime modified)
+        public MailRuUploader(ICloudFolder folder, Stream stream, String fileName, Int64 size, DateTime created, DateTime modified)
             : base(stream, fileName, size, created, modified, "")
         {
-            CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FNMKANLDLMJOPJKDDOGKBKJOIGNMDDIEMIDB();
             this.parentFolder = folder;
         }
 
@@ -35,8 +34,8 @@ namespace LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK
             this.m_UploadStream = null;
             try
             {
-                string uploadServer = ((CloudProviderMailRu)this.parentFolder.CloudProvider).MLACKLNGFJPCNHEOAFBCAGOGCGGCBNDDLGAK(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2612));
-                Uri uploadUri = new Uri(String.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2628), uploadServer, ((CloudProviderMailRu)this.parentFolder.CloudProvider).BKEFJLCAACNPJIDCAOEHEADALOFAIJLAHGIK()));
+                string uploadServer = ((CloudProviderMailRu)this.parentFolder.CloudProvider).GetDispatcher(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2612));
+                Uri uploadUri = new Uri(String.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2628), uploadServer, ((CloudProviderMailRu)this.parentFolder.CloudProvider).GetDomain()));
                 // Current ticks vary the boundary from one upload to the next.
                 this.boundary = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2676) + DateTime.Now.Ticks.ToString(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2734));
                 byte[] boundaryBytes = Encoding.ASCII.GetBytes((PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2740) + this.boundary + PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2752)));
@@ -65,7 +64,7 @@ namespace LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK
                 // 1000-byte file with a 40-byte boundary and a 150-byte header gives 1000 + 40 +
                 // 150 + 40 + 2 = 1232.
                 this.m_HTTPRequest.ContentLength = this.m_Size + boundaryBytes.Length + headerBytes.Length + boundaryBytes.Length + 2L;
-                this.m_HTTPRequest.CookieContainer = ((CloudProviderMailRu)this.parentFolder.CloudProvider).MJBIAKAPBIEFOLGHGGALDHMHMJPBKAPKKDEG;
+                this.m_HTTPRequest.CookieContainer = ((CloudProviderMailRu)this.parentFolder.CloudProvider).Cookies;
                 this.m_UploadStream = this.m_HTTPRequest.GetRequestStream();
                 this.m_UploadStream.Write(boundaryBytes, 0, boundaryBytes.Length);
                 this.m_UploadStream.Write(headerBytes, 0, headerBytes.Length);
@@ -116,10 +115,10 @@ namespace LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK
                     }
                 }
                 string folderName = HttpUtility.UrlEncode(this.parentFolder.Id + PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(36) + this.m_Filename);
-                string postData = String.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(3066), folderName, 2, ((CloudProviderMailRu)this.parentFolder.CloudProvider).DGKKAFFGDBNHBMPDGFOMHIJFJMEHIPOMGEOE);
+                string postData = String.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(3066), folderName, 2, ((CloudProviderMailRu)this.parentFolder.CloudProvider).AccessToken);
                 string fileData = String.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(3154), fileHash, fileSize);
                 string apiUrl = String.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1732), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2926));
-                String apiResponse = ((CloudProviderMailRu)this.parentFolder.CloudProvider).IBJMILLONEJDDABFJKJADPDIADKOFLJOPENM(apiUrl, postData + fileData, "");
+                String apiResponse = ((CloudProviderMailRu)this.parentFolder.CloudProvider).HttpPost(apiUrl, postData + fileData, "");
                 // Success only when the API reply contains the expected marker; any exception also
                 // yields false.
                 if (apiResponse.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))

@@ -31,14 +31,12 @@ namespace CloudClientOneDrive
 
         public FormLoginOneDrive()
         {
-            Vw.Bc.pOKe4z();
             InitializeComponent();
             StartLogin();            
         }
 
         public void StartLogin()
         {
-            if(nH.U4.gWF(48)) { return; }
             // end the current browser session
             InternetSetOption(IntPtr.Zero, INTERNET_OPTION_END_BROWSER_SESSION, IntPtr.Zero, 0);
 
@@ -50,12 +48,11 @@ namespace CloudClientOneDrive
             {
                 InternetSetOption(IntPtr.Zero, INTERNET_OPTION_SUPPRESS_BEHAVIOR, new IntPtr(&option), sizeof(int));
             }
-            this.webBrowser.Navigate(new Uri(nH.U4.qWy(4904) + CloudProviderOneDrive.VP + nH.U4.qWy(5018) + CloudProviderOneDrive.wh + nH.U4.qWy(5036) + CloudProviderOneDrive.OU));
+            this.webBrowser.Navigate(new Uri(nH.U4.qWy(4904) + CloudProviderOneDrive.ClientId + nH.U4.qWy(5018) + CloudProviderOneDrive.Scope + nH.U4.qWy(5036) + CloudProviderOneDrive.RedirectUri));
         }
 
         private void webBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
-            if(nH.U4.gWF(52)) { return; }
             if (e.Url.ToString().Contains(nH.U4.qWy(5106)))
             {
                 // Replace strips every occurrence of the fixed text, so any other query parameters
@@ -67,7 +64,7 @@ namespace CloudClientOneDrive
                     wb.Encoding = Encoding.UTF8;
                     // UploadString blocks the UI thread and throws WebException on a failed
                     // response, which escapes this handler.
-                    var data = wb.UploadString(nH.U4.qWy(3364), nH.U4.qWy(3448) + CloudProviderOneDrive.VP + nH.U4.qWy(3472) + CloudProviderOneDrive.o5 + nH.U4.qWy(3506) + HttpUtility.UrlEncode(CloudProviderOneDrive.OU) + nH.U4.qWy(5136) + code + nH.U4.qWy(5152));
+                    var data = wb.UploadString(nH.U4.qWy(3364), nH.U4.qWy(3448) + CloudProviderOneDrive.ClientId + nH.U4.qWy(3472) + CloudProviderOneDrive.ClientSecret + nH.U4.qWy(3506) + HttpUtility.UrlEncode(CloudProviderOneDrive.RedirectUri) + nH.U4.qWy(5136) + code + nH.U4.qWy(5152));
 
                     // Raising MaxJsonLength avoids the serializer's default length limit on large
                     // responses.

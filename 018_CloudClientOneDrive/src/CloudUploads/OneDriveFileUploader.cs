@@ -7,7 +7,6 @@ using CloudClientOneDrive;
 using CloudClient.Model;
 using System.Web.Script.Serialization;
 using System.Threading;
-using CloudClient.HTTPUploader;
 using OneDriveItems;
 using Folders;
 
@@ -17,7 +16,7 @@ namespace CloudUploads
     /// Uploads one file in a single PUT to the parent folder's item path, then records the returned
     /// item in the folder's cached file list.
     /// </summary>
-    class OneDriveFileUploader : HTTPUploaderBase, IHttpUploader
+    class OneDriveFileUploader : IHttpUploader
     {
         ICloudFolder m_ParentFolder;
 
@@ -39,12 +38,12 @@ namespace CloudUploads
            try
             {
                 string currentPath = (m_ParentFolder as OneDriveFolder).GetItemPath();
-                string pathIdentifier = ((m_ParentFolder.CloudProvider as CloudProviderOneDrive).Q8L);
+                string pathIdentifier = ((m_ParentFolder.CloudProvider as CloudProviderOneDrive).RootUri);
               
                 string url = pathIdentifier + currentPath + ":/" + m_Filename.Replace(" ", "?") + ":/content";
 
                 m_HTTPRequest = (HttpWebRequest)WebRequest.Create(url);
-                m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (m_ParentFolder.CloudProvider as CloudProviderOneDrive).v8o());
+                m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (m_ParentFolder.CloudProvider as CloudProviderOneDrive).GetToken());
                 m_HTTPRequest.Method = "PUT";
                 m_HTTPRequest.KeepAlive = true;
                 // 260000 ms is 260 s allowed for each read or write; the overall timeout below is
@@ -62,7 +61,7 @@ namespace CloudUploads
             }
             catch (WebException ex)
             {
-                throw CloudProviderOneDrive.o8J(ex);
+                throw CloudProviderOneDrive.GetWebError(ex);
             }
 
             return true;

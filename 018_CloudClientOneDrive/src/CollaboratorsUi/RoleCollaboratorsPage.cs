@@ -4,7 +4,6 @@ using CloudClient.Model;
 using CloudClient.Export;
 using System.Windows.Forms;
 using System.Web.Script.Serialization;
-using CloudClient.Migration;
 using Microsoft.Win32;
 
 namespace CollaboratorsUi

@@ -30,11 +30,11 @@ namespace Downloads
         if (!String.IsNullOrEmpty(version))
           finalUrl += zl.StringTable.J8m(1042) + version;
 
-        string treeUrl = ((CloudClientOneDrive.CloudProviderOneDrive)file.CloudProvider).Q8L
+        string treeUrl = ((CloudClientOneDrive.CloudProviderOneDrive)file.CloudProvider).RootUri
         + finalUrl + zl.StringTable.J8m(1066);
         Dictionary<string, string> headers = new Dictionary<string, string>();
         // The provider token is sent with the request as a header.
-        headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudClientOneDrive.CloudProviderOneDrive)file.CloudProvider).v8o());
+        headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudClientOneDrive.CloudProviderOneDrive)file.CloudProvider).GetToken());
 
 
         this._startDownload(destStream, resumeAt, treeUrl, headers, file.Size);

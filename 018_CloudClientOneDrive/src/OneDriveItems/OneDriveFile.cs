@@ -108,17 +108,11 @@ namespace OneDriveItems
 
         public override Dictionary<string, object> GetDetails()
         {
-            return ((CloudProviderOneDrive)base.CloudProvider).i85(this.GetResourcePath() + zl.StringTable.J8m(496), "");
+            return ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + zl.StringTable.J8m(496), "");
         }
 
         private void ApplyProperties(Dictionary<string, object> properties)
         {
-            // When H8V(8) is false nothing is applied, so the item keeps its previous values, or
-            // type defaults when called from a constructor.
-            if (!zl.StringTable.H8V(8))
-            {
-                return;
-            }
             // Name, id and size are read with the indexer and long.Parse, so a response missing
             // them throws out of the constructor or of the calling operation.
             base.Name = (string)properties[zl.StringTable.J8m(1222)];
@@ -178,7 +172,7 @@ namespace OneDriveItems
                 newName = zl.StringTable.J8m(1428) + newName + zl.StringTable.J8m(1428);
                 string body = zl.StringTable.J8m(1434) + newName + zl.StringTable.J8m(1456);
                 string text = this.GetResourcePath();
-                Dictionary<string, object> response = ((CloudProviderOneDrive)base.CloudProvider).K8A(text, body, zl.StringTable.J8m(1462));
+                Dictionary<string, object> response = ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesStringApiQuery(text, body, zl.StringTable.J8m(1462));
                 // The server's reply replaces the local name, dates, size and links.
                 this.ApplyProperties(response);
                 return true;
@@ -194,7 +188,7 @@ namespace OneDriveItems
             {
                 // Both dates are formatted with the same J8m(404) format.
                 string body = zl.StringTable.J8m(1476) + createdDateTime.ToString(zl.StringTable.J8m(404)) + zl.StringTable.J8m(410) + modDateTime.ToString(zl.StringTable.J8m(404)) + zl.StringTable.J8m(1562);
-                Dictionary<string, object> response = ((CloudProviderOneDrive)base.CloudProvider).K8A(this.GetResourcePath(), body, zl.StringTable.J8m(1462));
+                Dictionary<string, object> response = ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), body, zl.StringTable.J8m(1462));
                 this.ApplyProperties(response);
             }
             catch (WebException ex)
@@ -224,7 +218,7 @@ namespace OneDriveItems
             }
             try
             {
-                ((CloudProviderOneDrive)base.CloudProvider).K8A(this.GetResourcePath(), "", zl.StringTable.J8m(1026));
+                ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), "", zl.StringTable.J8m(1026));
                 // The file leaves its parent's list only when the delete request did not throw.
                 if (this._Parent != null && this._Parent.Files != null)
                 {
@@ -252,7 +246,7 @@ namespace OneDriveItems
             try
             {
                 string body = zl.StringTable.J8m(1572) + folder.Id + zl.StringTable.J8m(1562);
-                Dictionary<string, object> response = ((CloudProviderOneDrive)base.CloudProvider).K8A(this.GetResourcePath(), body, zl.StringTable.J8m(1462));
+                Dictionary<string, object> response = ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), body, zl.StringTable.J8m(1462));
                 this.ApplyProperties(response);
                 // Local lists change only after the server call succeeded, and the old parent's
                 // list must be updated before _Parent is reassigned.
@@ -288,12 +282,12 @@ namespace OneDriveItems
                 using (WebClient webClient = new WebClient())
                 {
                     webClient.Encoding = Encoding.UTF8;
-                    webClient.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudProviderOneDrive)base.CloudProvider).v8o());
+                    webClient.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudProviderOneDrive)base.CloudProvider).GetToken());
                     webClient.Headers.Add(HttpRequestHeader.ContentType, zl.StringTable.J8m(1634));
                     // The copy request is sent with its own WebClient rather than through K8A so
                     // the response header named by J8m(1712) can be read afterwards; that header's
                     // value is the URL polled below.
-                    webClient.UploadString(((CloudProviderOneDrive)base.CloudProvider).Q8L + this.GetResourcePath() + zl.StringTable.J8m(496) + ((CloudProviderOneDrive)base.CloudProvider).GetPrefix() + zl.StringTable.J8m(1700), zl.StringTable.J8m(552), text);
+                    webClient.UploadString(((CloudProviderOneDrive)base.CloudProvider).RootUri + this.GetResourcePath() + zl.StringTable.J8m(496) + ((CloudProviderOneDrive)base.CloudProvider).GetPrefix() + zl.StringTable.J8m(1700), zl.StringTable.J8m(552), text);
                     string text2 = webClient.ResponseHeaders[zl.StringTable.J8m(1712)];
                     try
                     {
@@ -333,7 +327,7 @@ namespace OneDriveItems
         }
         private Dictionary<string, object> GetThumbnailsInfo()
         {
-            return ((CloudProviderOneDrive)base.CloudProvider).i85(this.GetResourcePath() + zl.StringTable.J8m(1772), "");
+            return ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + zl.StringTable.J8m(1772), "");
         }
         private string ExtractThumbnailUrl(Dictionary<string, object> properties)
         {
@@ -341,7 +335,7 @@ namespace OneDriveItems
             {
                 try
                 {
-                    ArrayList arrayList = CloudProviderOneDrive.U8k(properties[zl.StringTable.J8m(1798)]);
+                    ArrayList arrayList = CloudProviderOneDrive.SudoOneDriveArrayListCast(properties[zl.StringTable.J8m(1798)]);
                     string result = "";
                     // Only the first thumbnail set is used; the three size keys are tried in this
                     // order and the first match wins.
@@ -402,7 +396,7 @@ namespace OneDriveItems
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        webClient.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudProviderOneDrive)base.CloudProvider).v8o());
+                        webClient.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudProviderOneDrive)base.CloudProvider).GetToken());
                         this.thumbnail = webClient.DownloadData(this.ThumbnailUrl());
                         return this.thumbnail;
                     }
@@ -426,8 +420,8 @@ namespace OneDriveItems
         }
         public override string GetDownloadUrl()
         {
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(((CloudProviderOneDrive)base.CloudProvider).Q8L + this.GetResourcePath() + zl.StringTable.J8m(1066));
-            httpWebRequest.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudProviderOneDrive)base.CloudProvider).v8o());
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(((CloudProviderOneDrive)base.CloudProvider).RootUri + this.GetResourcePath() + zl.StringTable.J8m(1066));
+            httpWebRequest.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudProviderOneDrive)base.CloudProvider).GetToken());
             // Redirects are not followed so the target can be read from the response header; a
             // missing header returns null, and request errors are not caught here.
             httpWebRequest.AllowAutoRedirect = false;
@@ -442,7 +436,7 @@ namespace OneDriveItems
             {
                 // Returns an empty string on any failure, never null from the catch.
                 string body = zl.StringTable.J8m(1890);
-                return (((CloudProviderOneDrive)base.CloudProvider).K8A(this.GetResourcePath() + zl.StringTable.J8m(496) + ((CloudProviderOneDrive)base.CloudProvider).GetPrefix() + zl.StringTable.J8m(1926), body, zl.StringTable.J8m(552))[zl.StringTable.J8m(1950)] as Dictionary<string, object>)[zl.StringTable.J8m(1364)] as string;
+                return (((CloudProviderOneDrive)base.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath() + zl.StringTable.J8m(496) + ((CloudProviderOneDrive)base.CloudProvider).GetPrefix() + zl.StringTable.J8m(1926), body, zl.StringTable.J8m(552))[zl.StringTable.J8m(1950)] as Dictionary<string, object>)[zl.StringTable.J8m(1364)] as string;
             }
             catch
             {
@@ -453,9 +447,9 @@ namespace OneDriveItems
         public override Hash GetHash(HashEnum hashType)
         {
             // Only SHA-1 is available, and only when the item data carried a hash.
-            if (hashType == HashEnum.Sha1 && !string.IsNullOrEmpty(this.HashValue()))
+            if (hashType == HashEnum.SHA1 && !string.IsNullOrEmpty(this.HashValue()))
             {
-                return new Hash(HashEnum.Sha1, this.HashValue());
+                return new Hash(HashEnum.SHA1, this.HashValue());
             }
             return null;
         }
@@ -464,12 +458,12 @@ namespace OneDriveItems
             List<FileVersion> list = new List<FileVersion>();
             try
             {
-                Dictionary<string, object> dictionary = ((CloudProviderOneDrive)base.CloudProvider).i85(this.GetResourcePath() + zl.StringTable.J8m(1962), "");
+                Dictionary<string, object> dictionary = ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + zl.StringTable.J8m(1962), "");
                 if (dictionary.ContainsKey(zl.StringTable.J8m(1876)))
                 {
                     // Version entries that fail to parse are skipped; a missing list still gives
                     // an empty successful result.
-                    foreach (Dictionary<string, object> versionProperties in CloudProviderOneDrive.U8k(dictionary[zl.StringTable.J8m(1876)]))
+                    foreach (Dictionary<string, object> versionProperties in CloudProviderOneDrive.SudoOneDriveArrayListCast(dictionary[zl.StringTable.J8m(1876)]))
                     {
                         try
                         {
@@ -506,7 +500,7 @@ namespace OneDriveItems
         {
             try
             {
-                ((CloudProviderOneDrive)base.CloudProvider).K8A(this.GetResourcePath() + zl.StringTable.J8m(1042) + version.Id + zl.StringTable.J8m(2018), "", zl.StringTable.J8m(552));
+                ((CloudProviderOneDrive)base.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath() + zl.StringTable.J8m(1042) + version.Id + zl.StringTable.J8m(2018), "", zl.StringTable.J8m(552));
                 return new CloudResultOk();
             }
             catch (Exception ex)

@@ -34,6 +34,13 @@ namespace OneDriveUploads
     /// </summary>
     private readonly long chunkSize = 520192;
 
+    public ResumableUploader(ICloudFolder folder, Stream stream, string name, long size, DateTime created, DateTime modified, string extraState)
+      : base(stream, name, size, created, modified)
+    {
+      this.folder = folder;
+      this.extraState = extraState;
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private bool ResumeUploadSession()
     {
@@ -80,7 +87,7 @@ namespace OneDriveUploads
         using (var client = new System.Net.WebClient())
         {
           client.Encoding = System.Text.Encoding.UTF8;
-          client.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudClientOneDrive.CloudProviderOneDrive)folder.CloudProvider).v8o());
+          client.Headers.Add(zl.StringTable.J8m(748), zl.StringTable.J8m(1008) + ((CloudClientOneDrive.CloudProviderOneDrive)folder.CloudProvider).GetToken());
           var result = client.UploadString(H4, zl.StringTable.J8m(1026), "");
           // The pending entry is dropped only after the delete request returned without error.
           if (pendingSessions.ContainsKey(folder.Id + zl.StringTable.J8m(502) + m_Filename))
@@ -115,7 +122,7 @@ namespace OneDriveUploads
           path = path + zl.StringTable.J8m(496);
         }
         CloudClientOneDrive.CloudProviderOneDrive provider = (CloudClientOneDrive.CloudProviderOneDrive)folder.CloudProvider;
-        Dictionary<string, object> result = provider.K8A(
+        Dictionary<string, object> result = provider.GetPropertiesStringApiQuery(
           ((Folders.OneDriveFolder)folder).GetItemPath() + zl.StringTable.J8m(502) + m_Filename + zl.StringTable.J8m(502) + provider.GetPrefix() + zl.StringTable.J8m(510)
           , value
           , zl.StringTable.J8m(552));

@@ -24,6 +24,12 @@ namespace CloudCrypto
             this.fileMac = new byte[16];
             this.metaMac = new byte[8];
         }
+
+        /// <summary>Where the file's chunks start after the first (the MAC's chunks, which the uploader sends one by one).</summary>
+        internal long[] ChunkBoundaries
+        {
+            get { return chunkBoundaries; }
+        }
     }
 
     internal partial class AesCtrCryptoStream

@@ -7,8 +7,6 @@ namespace ui
 {
     internal static class StringLookup
     {
-        internal static string DJC(int id) { throw new NotSupportedException("hidden string " + id); }
-
         internal static string GetString(int id) { throw new NotSupportedException("hidden string " + id); }
     }
 }

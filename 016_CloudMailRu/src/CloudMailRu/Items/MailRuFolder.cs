@@ -5,6 +5,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Web;
 using System.Web.Script.Serialization;
+using CloudMailRu.Model;
+using LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK;
 
 namespace CloudMailRu.Items
 {
@@ -204,7 +206,7 @@ namespace CloudMailRu.Items
 			}
 		}
 
-		public override bool Rename(string newName)
+		public override CloudClient.Model.CloudResult Rename(string newName)
 		{
 			try
 			{
@@ -227,7 +229,7 @@ namespace CloudMailRu.Items
 			}
 		}
 
-		public override bool Copy(CloudClient.Model.ICloudFolder destination)
+		public override CloudClient.Model.CloudResult Copy(CloudClient.Model.ICloudFolder destination)
 		{
 			try
 			{
@@ -248,7 +250,7 @@ namespace CloudMailRu.Items
 			}
 		}
 
-		public override bool CreateSubfolder(string name)
+		public override CloudClient.Model.CloudResult CreateSubfolder(string name)
 		{
 			// An existing name counts as success and sends no request.
 			if (GetSubfolderByName(name) != null)
@@ -281,7 +283,7 @@ namespace CloudMailRu.Items
 			return uploader;
 		}
 
-		public override bool Delete()
+		public override CloudClient.Model.CloudResult Delete()
 		{
 			try
 			{
@@ -325,7 +327,7 @@ namespace CloudMailRu.Items
 			}
 		}
 
-		public override bool Move(CloudClient.Model.ICloudFolder destination)
+		public override CloudClient.Model.CloudResult Move(CloudClient.Model.ICloudFolder destination)
 		{
 			try
 			{

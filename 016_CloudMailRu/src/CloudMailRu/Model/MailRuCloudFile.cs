@@ -14,7 +14,7 @@ namespace CloudMailRu.Model
     /// One file on the cloud service. Id is the server-side path, and Parent_Id is the same path
     /// cut at its last separator.
     /// </summary>
-    class MailRuCloudFile : CloudClient.Model.ICloudFile
+    class MailRuFile : CloudClient.Model.ICloudFile
     {
 
         #region Fields
@@ -34,7 +34,7 @@ namespace CloudMailRu.Model
                 // Parent_Id on first use and kept in _Parent.
                 if (this._Parent == null && this.Parent_Id != null)
                 {
-                    this._Parent = new PDHCEGKJHOPEKGGFEJPGGLDNDPMDGGOIPAOH(Parent_Id, (CloudProviderMailRu)this.CloudProvider);
+                    this._Parent = new CloudMailRu.Items.MailRuFolder(Parent_Id, (CloudProviderMailRu)this.CloudProvider);
                 }
 
                 if (this._Parent != null)
@@ -56,14 +56,14 @@ namespace CloudMailRu.Model
         /// <summary>
         /// parentFolder must not be null, since its provider is read straight away.
         /// </summary>
-        public MailRuCloudFile(Dictionary<string, object> properties, CloudClient.Model.ICloudFolder parentFolder)
+        public MailRuFile(Dictionary<string, object> properties, CloudClient.Model.ICloudFolder parentFolder)
         {
             this._Parent = parentFolder;
             this.CloudProvider = parentFolder.CloudProvider;
             Init(properties);
         }
 
-        public MailRuCloudFile(Dictionary<string, object> properties, CloudProviderMailRu provider)
+        public MailRuFile(Dictionary<string, object> properties, CloudProviderMailRu provider)
         {
             this._Parent = null;
             this.CloudProvider = provider;
@@ -103,7 +103,7 @@ namespace CloudMailRu.Model
                 this.Size = long.Parse(d[PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(80)].ToString());
             }
         }
-        public override bool Rename(string newName)
+        public override CloudResult Rename(string newName)
         {
             if (!PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.GNLKGAFNEGNEKMEOPNEFCFOIJPOIKNDDEBOC(4))
             {
@@ -111,28 +111,28 @@ namespace CloudMailRu.Model
                 object[] args = new object[] {
                     HttpUtility.UrlEncode(this.Id),
                     2,
-                    ((CloudProviderMailRu)this.CloudProvider).DGKKAFFGDBNHBMPDGFOMHIJFJMEHIPOMGEOE,
-                    ((CloudProviderMailRu)this.CloudProvider).BKEFJLCAACNPJIDCAOEHEADALOFAIJLAHGIK(),
+                    ((CloudProviderMailRu)this.CloudProvider).AccessToken,
+                    ((CloudProviderMailRu)this.CloudProvider).GetDomain(),
                     HttpUtility.UrlEncode(newName)
                 };
                 string postData = string.Format(dataFormat, args);
                 string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(242), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290));
                 string extra = "";
-                string answer = ((CloudProviderMailRu)this.CloudProvider).IBJMILLONEJDDABFJKJADPDIADKOFLJOPENM(str, postData, extra);
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, extra);
                 // Success is judged by the response containing a marker substring, not by parsing
                 // it.
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
                 {
                     this.Name = newName;
                     // Id is built from Name, so Name must be updated first.
-                    this.UpdateId();
+                    this.UpdatePath();
                     return true;
                 }
             }
             return true;
         }
 
-        public override bool Delete()
+        public override CloudResult Delete()
         {
             try
             {
@@ -140,12 +140,12 @@ namespace CloudMailRu.Model
                 object[] args = new object[] {
                     HttpUtility.UrlEncode(this.Id),
                     2,
-                    ((CloudProviderMailRu)this.CloudProvider).DGKKAFFGDBNHBMPDGFOMHIJFJMEHIPOMGEOE,
-                    ((CloudProviderMailRu)this.CloudProvider).BKEFJLCAACNPJIDCAOEHEADALOFAIJLAHGIK()
+                    ((CloudProviderMailRu)this.CloudProvider).AccessToken,
+                    ((CloudProviderMailRu)this.CloudProvider).GetDomain()
                 };
                 string postData = string.Format(dataFormat, args);
                 string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(464), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).IBJMILLONEJDDABFJKJADPDIADKOFLJOPENM(str, postData, "");
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
                 {
                     // The file is dropped from the parent's cached list only after the server
@@ -165,7 +165,7 @@ namespace CloudMailRu.Model
             catch { return false; }
         }
 
-        public override bool Copy(CloudClient.Model.ICloudFolder target)
+        public override CloudResult Copy(CloudClient.Model.ICloudFolder target)
         {
             try
             {
@@ -173,14 +173,14 @@ namespace CloudMailRu.Model
                 object[] args = new object[] {
                     HttpUtility.UrlEncode(this.Id),
                     2,
-                    ((CloudProviderMailRu)this.CloudProvider).DGKKAFFGDBNHBMPDGFOMHIJFJMEHIPOMGEOE,
-                    ((CloudProviderMailRu)this.CloudProvider).BKEFJLCAACNPJIDCAOEHEADALOFAIJLAHGIK(),
+                    ((CloudProviderMailRu)this.CloudProvider).AccessToken,
+                    ((CloudProviderMailRu)this.CloudProvider).GetDomain(),
                     HttpUtility.UrlEncode(target.Id.Length == 0 ? PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(36) : target.Id)
                 };
                 string postData = string.Format(dataFormat, args);
                 // Copy and Move use the same body format and differ only in this last URL part.
                 string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(708));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).IBJMILLONEJDDABFJKJADPDIADKOFLJOPENM(str, postData, "");
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
                 {
                     // Only the target is refreshed. The source listing does not change on a copy.
@@ -195,7 +195,7 @@ namespace CloudMailRu.Model
             catch { return false; }
         }
 
-        public override bool Move(CloudClient.Model.ICloudFolder target)
+        public override CloudResult Move(CloudClient.Model.ICloudFolder target)
         {
             try
             {
@@ -203,13 +203,13 @@ namespace CloudMailRu.Model
                 object[] args = new object[] {
                     HttpUtility.UrlEncode(this.Id),
                     2,
-                    ((CloudProviderMailRu)this.CloudProvider).DGKKAFFGDBNHBMPDGFOMHIJFJMEHIPOMGEOE,
-                    ((CloudProviderMailRu)this.CloudProvider).BKEFJLCAACNPJIDCAOEHEADALOFAIJLAHGIK(),
+                    ((CloudProviderMailRu)this.CloudProvider).AccessToken,
+                    ((CloudProviderMailRu)this.CloudProvider).GetDomain(),
                     HttpUtility.UrlEncode(target.Id.Length == 0 ? PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(36) : target.Id)
                 };
                 string postData = string.Format(dataFormat, args);
                 string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(720));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).IBJMILLONEJDDABFJKJADPDIADKOFLJOPENM(str, postData, "");
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
                 {
                     // The file is taken out of the old folder's cached list and put into the new
@@ -227,7 +227,7 @@ namespace CloudMailRu.Model
                     }
                     // The server moved the file, so the local Id and Parent_Id now follow the
                     // target folder.
-                    this.UpdateId();
+                    this.UpdatePath();
                     return true;
                 }
                 return false;
@@ -254,14 +254,14 @@ namespace CloudMailRu.Model
             {
                 try
                 {
-                    string dispatcher = ((CloudProviderMailRu)this.CloudProvider).MLACKLNGFJPCNHEOAFBCAGOGCGGCBNDDLGAK(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(854));
+                    string dispatcher = ((CloudProviderMailRu)this.CloudProvider).GetDispatcher(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(854));
                     string urlString = dispatcher + PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(878) + (string)this.properties[PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(888)] + PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(900);
                     Uri url = new Uri(urlString);
 
                     // Get thumbnail
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url.OriginalString);
                     // Getting raw content from web
-                    request.CookieContainer = ((CloudProviderMailRu)this.CloudProvider).MJBIAKAPBIEFOLGHGGALDHMHMJPBKAPKKDEG;
+                    request.CookieContainer = ((CloudProviderMailRu)this.CloudProvider).Cookies;
                     request.Method = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(26);
                     request.Accept = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(912);
                     request.UserAgent = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(922);
@@ -304,13 +304,13 @@ namespace CloudMailRu.Model
                 {
                     HttpUtility.UrlEncode(this.Id),
                     2,
-                    ((CloudProviderMailRu)this.CloudProvider).DGKKAFFGDBNHBMPDGFOMHIJFJMEHIPOMGEOE,
-                    ((CloudProviderMailRu)this.CloudProvider).BKEFJLCAACNPJIDCAOEHEADALOFAIJLAHGIK(),
-                    ((CloudProviderMailRu)this.CloudProvider).BKEFJLCAACNPJIDCAOEHEADALOFAIJLAHGIK(),
+                    ((CloudProviderMailRu)this.CloudProvider).AccessToken,
+                    ((CloudProviderMailRu)this.CloudProvider).GetDomain(),
+                    ((CloudProviderMailRu)this.CloudProvider).GetDomain(),
                     PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(42)
                 });
                 string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1250));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).IBJMILLONEJDDABFJKJADPDIADKOFLJOPENM(str, postData, "");
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
                 JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
                 // This raises the serializer's default length cap to int.MaxValue, so large
                 // responses deserialize.
@@ -346,7 +346,7 @@ namespace CloudMailRu.Model
         /// Rebuilds both ids from the current Parent: a parent Id P and name N give Id P +
         /// separator + N.
         /// </summary>
-        internal void UpdateId()
+        internal void UpdatePath()
         {
             this.Parent_Id = this.Parent.Id;
             this.Id = this.Parent.Id + PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(36) + this.Name;
@@ -371,7 +371,7 @@ namespace CloudMailRu.Model
             string downloadURL;
             try
             {
-                string dispatcher = ((CloudProviderMailRu)this.file.CloudProvider).MLACKLNGFJPCNHEOAFBCAGOGCGGCBNDDLGAK(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(0));
+                string dispatcher = ((CloudProviderMailRu)this.file.CloudProvider).GetDispatcher(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(0));
 
                 downloadURL = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(10),
                     dispatcher, ((CloudClient.Model.ICloudItem)this.file).Id.TrimStart('/'));
@@ -397,7 +397,7 @@ namespace CloudMailRu.Model
                 // 160000 ms, or 160 seconds, applies both to connecting and to each read or write.
                 m_HTTPRequest.ReadWriteTimeout = 160000;
                 m_HTTPRequest.Timeout = 160000;
-                m_HTTPRequest.CookieContainer = ((CloudProviderMailRu)this.file.CloudProvider).MJBIAKAPBIEFOLGHGGALDHMHMJPBKAPKKDEG;
+                m_HTTPRequest.CookieContainer = ((CloudProviderMailRu)this.file.CloudProvider).Cookies;
 
                 // Getting http response
                 m_HTTPResponse = (HttpWebResponse)m_HTTPRequest.GetResponse();

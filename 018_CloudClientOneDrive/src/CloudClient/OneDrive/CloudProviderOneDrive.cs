@@ -5,12 +5,15 @@ using System.Text;
 using System.Collections;
 using AirExplorer;
 using CloudClient.Model;
-using CloudClient.OneDrive.Items;
+using CloudClient.Export;
+using CloudClient.Plugins;
+using Folders;
+using OneDriveItems;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
-namespace CloudClient.OneDrive
+namespace CloudClientOneDrive
 {
     /// <summary>
     /// Plugin Cloud per server basati su OneDrive
@@ -396,6 +399,114 @@ namespace CloudClient.OneDrive
 
         #endregion
 #endregion
+
+#region Members its folders, files, uploaders and login form call (written from those callers)
+
+        /// <summary>
+        /// Scope asked for in the login form's authorize URL.
+        /// </summary>
+        internal static string Scope = "files.readwrite.all%20offline_access";
+
+        /// <summary>
+        /// Base address of the item paths ("items/{id}") of the folders, files and uploaders
+        /// (Microsoft Graph, the signed-in user's drive).
+        /// </summary>
+        internal string RootUri = "https://graph.microsoft.com/v1.0/me/drive/";
+
+        internal string GetToken()
+        {
+            return AccessToken;
+        }
+
+        /// <summary>
+        /// Prefix of the action names (copy, createLink, sharedWithMe); Graph has none.
+        /// </summary>
+        internal string GetPrefix()
+        {
+            return "";
+        }
+
+        internal static ArrayList SudoOneDriveArrayListCast(object value)
+        {
+            return (ArrayList)value;
+        }
+
+        /// <summary>
+        /// Sends one request with the token and returns the response text. Paths of the user
+        /// ("me/...") are relative to the Graph root, item paths to RootUri; for GET, args is the
+        /// query, for other verbs the JSON body.
+        /// </summary>
+        internal string PerformDelete(string path, string args, string method)
+        {
+            using (WebClient client = new WebClient())
+            {
+                client.Encoding = Encoding.UTF8;
+                client.Headers.Add("Authorization", "Bearer " + GetToken());
+                string url = (path.StartsWith("me/") ? "https://graph.microsoft.com/v1.0/" : RootUri) + path;
+                try
+                {
+                    if (method == "GET")
+                        return client.DownloadString(url + (string.IsNullOrEmpty(args) ? "" : "?" + args.TrimStart('?')));
+                    client.Headers.Add(HttpRequestHeader.ContentType, "application/json");
+                    return client.UploadString(url, method, args);
+                }
+                catch (WebException ex)
+                {
+                    throw GetWebError(ex);
+                }
+            }
+        }
+
+        internal Dictionary<string, object> GetPropertiesApiQuery(string path, string query)
+        {
+            return GetPropertiesStringApiQuery(path, query, "GET");
+        }
+
+        internal Dictionary<string, object> GetPropertiesStringApiQuery(string path, string args, string method)
+        {
+            return new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(PerformDelete(path, args, method));
+        }
+
+        /// <summary>
+        /// The item's own properties, read again (a root folder takes its name from them).
+        /// </summary>
+        internal IFileSystemItem GetOtherDetails(string id)
+        {
+            return new ItemDetails((string)GetPropertiesApiQuery("items/" + id, "")["name"]);
+        }
+
+        private class ItemDetails : IFileSystemItem
+        {
+            public ItemDetails(string name)
+            {
+                Name = name;
+            }
+
+            public override string FullPath
+            {
+                get { return Name; }
+            }
+        }
+
+        /// <summary>
+        /// The exception with the service's error "message" added; the original one when the
+        /// response holds no such error.
+        /// </summary>
+        internal static Exception GetWebError(WebException ex)
+        {
+            try
+            {
+                var error = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(ex.ReadWebResult())["error"] as Dictionary<string, object>;
+                return new WebException(ex.Message + ". " + error["message"], ex, ex.Status, ex.Response);
+            }
+            catch
+            {
+                return ex;
+            }
+        }
+
+#endregion
+
     }
 
 }

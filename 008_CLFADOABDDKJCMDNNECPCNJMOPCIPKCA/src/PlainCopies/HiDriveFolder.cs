@@ -6,63 +6,63 @@ using AirExplorer.Lists;
 using AirExplorer.Items;
 
 
-namespace Renci.Schemes
+namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
 {
 
     /// <summary>
-    /// Folder node for the storage service. _ServiceCode holds the parent folder and stays null for
+    /// Folder node for the storage service. _Parent holds the parent folder and stays null for
     /// a root or for a node built from an id alone; parent-dependent operations refuse to run while
     /// it is null.
     /// </summary>
-    class ModelRule : AccountTokenList
+    class HiDriveFolder : ICloudFolder
     {
-        private string _TokenRule;
-        private Dictionary<string, object> m_AttributeRule;
+        private string rootSuffix;
+        private Dictionary<string, object> properties;
 
         /// <summary>
-        /// Root constructor: col is kept in _TokenRule and appended in brackets to the display name
+        /// Root constructor: col is kept in rootSuffix and appended in brackets to the display name
         /// once PublishService sees no parent id.
         /// </summary>
-        public ModelRule(string reference, string col, ConfigModelConsumer util)
+        public HiDriveFolder(string reference, string col, CloudProviderHiDrive util)
         {
-            this._ServiceCode = null;
-            base.EnableMap(util);
+            this._Parent = null;
+            CloudProvider = util;
 
             base.Id = reference;
-            _TokenRule = col;
+            rootSuffix = col;
         }
 
         /// <summary>
         /// Builds a node from an id and fetches it at once, so the constructor makes network calls
         /// and fills Name and the children before it returns.
         /// </summary>
-        public ModelRule(string i, ConfigModelConsumer counter)
+        public HiDriveFolder(string i, CloudProviderHiDrive counter)
         {
-            this._ServiceCode = null;
-            base.EnableMap(counter);
+            this._Parent = null;
+            CloudProvider = counter;
 
             base.Id = i;
             Refresh();
         }
 
         /// <summary>
-        /// Child constructor: the second argument must be a ModelRule, because the cast here throws
-        /// for any other AccountTokenList.
+        /// Child constructor: the second argument must be a HiDriveFolder, because the cast here throws
+        /// for any other ICloudFolder.
         /// </summary>
-        public ModelRule(Dictionary<string, object> def, AccountTokenList counter)
+        public HiDriveFolder(Dictionary<string, object> def, ICloudFolder counter)
         {
-            this._ServiceCode = counter;
-            base.EnableMap(((ModelRule)counter).SetupMap());
+            this._Parent = counter;
+            CloudProvider = ((HiDriveFolder)counter).CloudProvider;
 
-            PublishService(def);
+            LoadProperties(def);
         }
 
-        public ModelRule(Dictionary<string, object> spec, ConfigModelConsumer token)
+        public HiDriveFolder(Dictionary<string, object> spec, CloudProviderHiDrive token)
         {
-            this._ServiceCode = null;
-            base.EnableMap(token);
+            this._Parent = null;
+            CloudProvider = token;
 
-            PublishService(spec);
+            LoadProperties(spec);
         }
 
         /// <summary>
@@ -70,15 +70,15 @@ namespace Renci.Schemes
         /// known, a parent node is fetched and cached first, so the first call on each level can
         /// hit the network.
         /// </summary>
-        override public string OrderBatchCreator()
+        override public string FullPath
         {
-            if (this._ServiceCode == null && AwakeMap() != null)
-                this._ServiceCode = new ModelRule(AwakeMap(), (ConfigModelConsumer)base.SetupMap());
+            if (this._Parent == null && Parent_Id != null)
+                this._Parent = new HiDriveFolder(Parent_Id, (CloudProviderHiDrive)base.CloudProvider);
 
-            if (_ServiceCode == null)
+            if (_Parent == null)
                 return this.Name;
 
-            return this._ServiceCode.OrderBatchCreator() + "/" + Name;
+            return this._Parent.FullPath + "/" + Name;
         }
 
 
@@ -86,9 +86,9 @@ namespace Renci.Schemes
         /// Copies one JSON folder object into this node. "name" and "id" are required and throw if
         /// absent; the other keys are optional.
         /// </summary>
-        void PublishService(Dictionary<string, object> instance)
+        void LoadProperties(Dictionary<string, object> instance)
         {
-            m_AttributeRule = instance;
+            properties = instance;
 
             // The API returns names URL-encoded, so they are decoded before display.
             base.Name = System.Web.HttpUtility.UrlDecode((string)instance["name"]);
@@ -96,29 +96,29 @@ namespace Renci.Schemes
 
 			base.Id = (string)instance["id"];
             if (instance.ContainsKey("parent_id") && instance["parent_id"] != null)
-                CalculateMap((string)instance["parent_id"]);
+                Parent_Id = (string)instance["parent_id"];
             else
-                CalculateMap(null);
+                Parent_Id = null;
 
             // ctime and mtime are Unix seconds, converted to local time by ForgotService.
             if (instance.ContainsKey("ctime"))
-                RemoveMock(ConfigModelConsumer.ForgotService(long.Parse(instance["ctime"].ToString())));
+                CreatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(instance["ctime"].ToString()));
 
             if (instance.ContainsKey("mtime"))
-                CheckMock(ConfigModelConsumer.ForgotService(long.Parse(instance["mtime"].ToString())));
+                UpdatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(instance["mtime"].ToString()));
 
             if (instance.ContainsKey("size"))
                 base.Size = long.Parse(instance["size"].ToString());
 
             // A node with no parent id is the account root. It shows the account alias (for
             // example "name[alias]") or else the name of the matching top-level entry.
-            if (base.AwakeMap() == null || base.AwakeMap().Length == 0)
+            if (base.Parent_Id == null || base.Parent_Id.Length == 0)
             {
-                if (this._TokenRule != null)
-                    this.Name = this.Name + "[" + _TokenRule + "]";
+                if (this.rootSuffix != null)
+                    this.Name = this.Name + "[" + rootSuffix + "]";
                 else
                 {
-                    AccountTokenList a = ((ConfigModelConsumer)SetupMap()).GetService(base.Id);
+                    ICloudFolder a = ((CloudProviderHiDrive)CloudProvider).GetRootFolder(base.Id);
                     if (a != null)
                         this.Name = a.Name;
 
@@ -131,24 +131,24 @@ namespace Renci.Schemes
         /// Turns one listing entry into a child folder or a file, based on "type". Any other type
         /// is dropped silently. Null lists fall back to this node's own collections.
         /// </summary>
-        void TestService(Dictionary<string, object> value, List<AccountTokenList> cont = null, List<MapperCode> proc = null)
+        void AddItem(Dictionary<string, object> value, List<ICloudFolder> cont = null, List<ICloudFile> proc = null)
         {
             if (cont == null)
-                cont = base.DestroyMap();
+                cont = base.SubDirectories;
 
             if (proc == null)
                 proc = base.Files;
 
             if (((string)value["type"]) == "dir")
             {
-                ModelRule d = new ModelRule(value, this);
+                HiDriveFolder d = new HiDriveFolder(value, this);
                 // Only the folder list is locked; the file list is appended to without a lock.
                 lock (cont)
                     cont.Add(d);
             }
             else if (((string)value["type"]) == "file")
             {
-                FactoryRule d = new FactoryRule(value, this);
+                HiDriveFile d = new HiDriveFile(value, this);
                 proc.Add(d);
             }
         }
@@ -157,26 +157,26 @@ namespace Renci.Schemes
         /// Parses a listing whose children sit under "entries", unlike Refresh, which reads
         /// "members".
         /// </summary>
-        void FillService(string v)
+        void ParseListing(string v)
         {
             System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
             jss.MaxJsonLength = Int32.MaxValue;
             Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>((v));
 
-            List<AccountTokenList> listDirs = new List<AccountTokenList>();
-            List<MapperCode> listFiles = new List<MapperCode>();
+            List<ICloudFolder> listDirs = new List<ICloudFolder>();
+            List<ICloudFile> listFiles = new List<ICloudFile>();
 
             if (jsonResult.ContainsKey("entries"))
             {
-                foreach (Dictionary<string, object> dirEntryObject in ConfigModelConsumer.DeleteService((System.Collections.ArrayList)jsonResult["entries"]))
-                    TestService(dirEntryObject, listDirs, listFiles);
+                foreach (Dictionary<string, object> dirEntryObject in (System.Collections.ArrayList)jsonResult["entries"])
+                    AddItem(dirEntryObject, listDirs, listFiles);
 
-                base.NewMap(listDirs);
-                base.RegisterMap(listFiles);
+                base.SetSubDirectories(listDirs);
+                base.SetFiles(listFiles);
             }
             else
             {
-                base.DisableMap(listDirs);
+                SubDirectories = listDirs;
                 base.Files = listFiles;
             }
         }
@@ -188,7 +188,7 @@ namespace Renci.Schemes
         /// 0,4000, then 4000,4000, then 8000,4000. The third page returns 1000 items, which is less
         /// than 4000, so the loop stops.
         /// </summary>
-        public override ServerModelConsumer Refresh()
+        public override CloudResult Refresh()
         {
             bool contParent = true;
             int limit_offset = 0;
@@ -209,8 +209,8 @@ namespace Renci.Schemes
                     query = "?path=/" + queryProp1;
 
 
-                List<AccountTokenList> contNewFolders = new List<AccountTokenList>();
-                List<MapperCode> processNewFiles = new List<MapperCode>();
+                List<ICloudFolder> contNewFolders = new List<ICloudFolder>();
+                List<ICloudFile> processNewFiles = new List<ICloudFile>();
 
 
                 System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
@@ -223,7 +223,7 @@ namespace Renci.Schemes
                     {
                         string limitQuery = query + "&limit=" + limit_offset + "," + limit_step;
 
-                        wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                        wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
                         wc.Encoding = System.Text.Encoding.UTF8;
 
                         responseFromServer = wc.DownloadString("https://api.hidrive.strato.com/2.1/dir" + limitQuery);
@@ -236,7 +236,7 @@ namespace Renci.Schemes
                         if (contParent)
                         {
                             contParent = false;
-                            PublishService(jsonResult);
+                            LoadProperties(jsonResult);
 
 
                         }
@@ -245,18 +245,18 @@ namespace Renci.Schemes
                         // replacing the child lists with empty ones.
                         if (!(jsonResult.ContainsKey("members")))
                         {
-                            DisableMap(contNewFolders);
+                            SubDirectories = contNewFolders;
                             Files = processNewFiles;
                             return true;
                         }
 
                         System.Collections.ArrayList dirEntryObjects = (System.Collections.ArrayList)jsonResult["members"];
 
-                        dirEntryObjects = ConfigModelConsumer.DeleteService(dirEntryObjects);
+                        dirEntryObjects = CloudProviderHiDrive.DeleteService(dirEntryObjects);
                         itemNo = 0;
                         foreach (Dictionary<string, object> dirEntryObject in dirEntryObjects)
                         {
-                            TestService(dirEntryObject, contNewFolders, processNewFiles);
+                            AddItem(dirEntryObject, contNewFolders, processNewFiles);
                             itemNo++;
                         }
                         // The offset moves by the number actually returned, not by limit_step, so
@@ -269,15 +269,15 @@ namespace Renci.Schemes
 
                 // Children are published only after every page has loaded, so a failure partway
                 // through leaves the previous listing in place.
-                base.NewMap(contNewFolders);
-                base.RegisterMap(processNewFiles);
+                base.SetSubDirectories(contNewFolders);
+                base.SetFiles(processNewFiles);
 
             }
             catch (Exception e)
             {
-                AirExplorer.Licensing.BridgeTokenLicense.CalcProducer().SearchProducer(AirExplorer.Licensing.BridgeTokenLicense.LogImportance.Status, "Error refreshing HiDrive folder " + Name + ". Error: " + e.Message);
+                Log.Instance.DoLog(Log.LogImportance.Error, "Error refreshing HiDrive folder " + Name + ". Error: " + e.Message);
                 // Errors are logged and returned as a failure result instead of being thrown.
-                return new SerializerWrapperItem(e.Message);
+                return new CloudResultError(e.Message);
             }
 
             return true;
@@ -287,26 +287,26 @@ namespace Renci.Schemes
         /// Re-links this node to its parent's id and recurses into every file and subfolder, so
         /// cached parent ids follow a move or an id change.
         /// </summary>
-        internal void ViewService()
+        internal void UpdateParentId()
         {
-            CalculateMap(PostMap().Id);
+            Parent_Id = Parent.Id;
 
             if (this.Files != null)
-                foreach (FactoryRule information in this.Files)
-                    information.FlushService();
+                foreach (HiDriveFile information in this.Files)
+                    information.UpdateParentId();
 
-            if (this.DestroyMap() != null)
-                foreach (ModelRule directory in this.DestroyMap())
-                    directory.ViewService();
+            if (this.SubDirectories != null)
+                foreach (HiDriveFolder directory in this.SubDirectories)
+                    directory.UpdateParentId();
         }
 
         /// <summary>
         /// The root cannot be renamed. The server may return a new id, and in that case the whole
         /// subtree is re-linked.
         /// </summary>
-        public override ServerModelConsumer Rename(string newName)
+        public override CloudResult Rename(string newName)
         {
-            if (this._ServiceCode == null)
+            if (this._Parent == null)
                 return false;
 
             using (System.Net.WebClient wc = new System.Net.WebClient())
@@ -319,7 +319,7 @@ namespace Renci.Schemes
                     newName = System.Web.HttpUtility.UrlEncode(newName);
                     string url = "pid=" + Id + "&name=" + newName;
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
 
                     String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/rename", "POST", url);
 
@@ -327,17 +327,17 @@ namespace Renci.Schemes
                     jss.MaxJsonLength = Int32.MaxValue;
                     Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
                     string oldId = Id;
-                    PublishService(jsonResult);
+                    LoadProperties(jsonResult);
 
 
                     if (Id != oldId)
-                        ViewService();
+                        UpdateParentId();
 
                     return true;
                 }
                 catch (Exception e)
                 {
-                    return new SerializerWrapperItem(e.Message);
+                    return new CloudResultError(e.Message);
                 }
             }
 
@@ -347,11 +347,11 @@ namespace Renci.Schemes
         /// Moves this folder under ident. Refused for the root, and when ident is already the
         /// parent. on_exist=autoname lets the server pick a new name on a clash instead of failing.
         /// </summary>
-        public override ServerModelConsumer GetBatchCreator(AccountTokenList ident)
+        public override CloudResult Move(ICloudFolder ident)
         {
-            if (_ServiceCode != null)
+            if (_Parent != null)
             {
-                if (ident == PostMap())
+                if (ident == Parent)
                     return false;
 
                 using (System.Net.WebClient wc = new System.Net.WebClient())
@@ -363,7 +363,7 @@ namespace Renci.Schemes
                     {
                         string url = "on_exist=autoname&src_id=" + Id + "&dst=" + System.Web.HttpUtility.UrlEncode(Name) + "&dst_id=" + ident.Id;
 
-                        wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                        wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
 
                         String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/move", "POST", url);
 
@@ -371,24 +371,24 @@ namespace Renci.Schemes
                         System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
                         jss.MaxJsonLength = Int32.MaxValue;
                         Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
-                        PublishService(jsonResult);
+                        LoadProperties(jsonResult);
 
 
                         // The local tree is updated only after the server confirms the move: the
                         // node is taken out of the old parent and added to the new one.
-                        if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
-                            _ServiceCode.DestroyMap().Remove(this);
+                        if (_Parent != null && _Parent.SubDirectories != null)
+                            _Parent.SubDirectories.Remove(this);
 
-                        _ServiceCode = ident;
-                        if (ident.DestroyMap() != null)
-                            ident.DestroyMap().Add(this);
+                        _Parent = ident;
+                        if (ident.SubDirectories != null)
+                            ident.SubDirectories.Add(this);
 
-                        ViewService();
+                        UpdateParentId();
                         return true;
                     }
                     catch (Exception e)
                     {
-                        return new SerializerWrapperItem(e.Message);
+                        return new CloudResultError(e.Message);
                     }
                 }
             }
@@ -400,10 +400,10 @@ namespace Renci.Schemes
         /// Creates the subfolder asset under this folder. If a child with that name already exists,
         /// success is reported with no request.
         /// </summary>
-        public override ServerModelConsumer InsertBatchCreator(string asset)
+        public override CloudResult CreateSubfolder(string asset)
         {
 
-            if (PrintMap(asset) != null)
+            if (GetSubfolderByName(asset) != null)
                 return true;
             using (System.Net.WebClient wc = new System.Net.WebClient())
             {
@@ -415,7 +415,7 @@ namespace Renci.Schemes
                     asset = System.Web.HttpUtility.UrlEncode(asset);
                     string url = "pid=" + Id + "&path=" + asset;
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
 
                     String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir", "POST", url);
 
@@ -423,7 +423,7 @@ namespace Renci.Schemes
                     jss.MaxJsonLength = Int32.MaxValue;
                     Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
 
-                    TestService(jsonResult, null, null);
+                    AddItem(jsonResult, null, null);
                     return true;
                 }
                 catch
@@ -438,9 +438,9 @@ namespace Renci.Schemes
         /// Deletes recursively on the server, then removes the node from its parent's cached list.
         /// The root cannot be deleted.
         /// </summary>
-        public override ServerModelConsumer Delete()
+        public override CloudResult Delete()
         {
-            if (this._ServiceCode == null)
+            if (this._Parent == null)
                 return false;
 
             using (System.Net.WebClient wc = new System.Net.WebClient())
@@ -449,32 +449,32 @@ namespace Renci.Schemes
                 {
                     string url = "pid=" + Id + "&recursive=true";
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
                     wc.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                     wc.Encoding = System.Text.Encoding.UTF8;
 
                     wc.UploadString("https://api.hidrive.strato.com/2.1/dir", "DELETE", url);
 
-                    if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
-                        _ServiceCode.DestroyMap().Remove(this);
+                    if (_Parent != null && _Parent.SubDirectories != null)
+                        _Parent.SubDirectories.Remove(this);
 
                     return true;
                 }
                 catch (Exception e)
                 {
-                    return new SerializerWrapperItem(e.Message);
+                    return new CloudResultError(e.Message);
                 }
             }
         }
 
-        public override ServerModelConsumer Copy(AccountTokenList destination)
+        public override CloudResult Copy(ICloudFolder destination)
         {
             try
             {
 
                 // The children must be loaded before copying, so an unlisted folder is refreshed
                 // first.
-                if (Files == null || DestroyMap() == null)
+                if (Files == null || SubDirectories == null)
                     if (Refresh() == false)
                         return false;
 
@@ -485,7 +485,7 @@ namespace Renci.Schemes
 
                     string url = "on_exist=autoname&src_id=" + Id + "&dst=" + System.Web.HttpUtility.UrlEncode(Name) + "&dst_id=" + destination.Id;
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
 
                     String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/copy", "POST", url);
 
@@ -496,15 +496,15 @@ namespace Renci.Schemes
                     Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
                     // The server's reply describes the new copy, which is added under destination.
                     // This needs destination's child list to be non-null.
-                    ModelRule Temp2 = new ModelRule(jsonResult, destination);
-                    destination.DestroyMap().Add(Temp2);
+                    HiDriveFolder Temp2 = new HiDriveFolder(jsonResult, destination);
+                    destination.SubDirectories.Add(Temp2);
                     return true;
 
                 }
             }
             catch (Exception e)
             {
-                return new SerializerWrapperItem(e.Message);
+                return new CloudResultError(e.Message);
             }
 
         }
@@ -513,7 +513,7 @@ namespace Renci.Schemes
         /// Picks an uploader by size. Below 1572864000 bytes one uploader is used, otherwise the
         /// other. The children are loaded first so the upload target is known.
         /// </summary>
-        public override AirExplorer.Dictionaries.ProcessErrorDic CompareBatchCreator(System.IO.Stream task, string ivk, long flags_field, DateTime asset2, DateTime v3, string reg4 = "")
+        public override IUploader CreateUploader(System.IO.Stream task, string ivk, long flags_field, DateTime asset2, DateTime v3, string reg4 = "")
         {
             if (Files == null && Refresh() == false)
                 return null;
@@ -525,7 +525,7 @@ namespace Renci.Schemes
 
         }
 
-        public override void FindBatchCreator()
+        public override void OpenInWebBrowser()
         {
         }
 
@@ -534,7 +534,7 @@ namespace Renci.Schemes
         /// days (259200 seconds); otherwise it creates a new share. Any failure gives an empty
         /// string.
         /// </summary>
-        public override string CancelBatchCreator()
+        public override string GetShareLink()
         {
             using (System.Net.WebClient wc = new System.Net.WebClient())
             {
@@ -547,7 +547,7 @@ namespace Renci.Schemes
                 {
                     string query = "?pid=" + Id + "&fields=rshare";
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
 
                     wc.Encoding = System.Text.Encoding.UTF8;
 
@@ -557,7 +557,7 @@ namespace Renci.Schemes
                     jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
 
                     if (jsonResult.ContainsKey("rshare"))
-                        foreach (Dictionary<string, object> dirEntryObject in ConfigModelConsumer.DeleteService((System.Collections.ArrayList)jsonResult["rshare"]))
+                        foreach (Dictionary<string, object> dirEntryObject in (System.Collections.ArrayList)jsonResult["rshare"])
                             if (dirEntryObject.ContainsKey("status") && (string)dirEntryObject["status"] == "valid"
                                 && dirEntryObject.ContainsKey("share_type") && (string)dirEntryObject["share_type"] == "sharedir"
                                 && dirEntryObject.ContainsKey("ttl") && (int)dirEntryObject["ttl"] > 60 * 60 * 24 * 3)
@@ -565,7 +565,7 @@ namespace Renci.Schemes
                                 using (System.Net.WebClient webclient = new System.Net.WebClient())
                                 {
                                     string shareId = (string)dirEntryObject["id"];
-                                    webclient.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                                    webclient.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
                                     jsonString = webclient.DownloadString("https://api.hidrive.strato.com/2.1/share?id=" + shareId);
                                     jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
 
@@ -576,7 +576,7 @@ namespace Renci.Schemes
 
                     using (System.Net.WebClient webclient = new System.Net.WebClient())
                     {
-                        webclient.Headers.Add("Authorization", "Bearer " + (((ConfigModelConsumer)SetupMap()) as ConfigModelConsumer).AccessToken);
+                        webclient.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
                         webclient.Encoding = System.Text.Encoding.UTF8;
                         webclient.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 

@@ -9,46 +9,46 @@ using System.Web;
 using System.Text.RegularExpressions;
 using AirExplorer.Properties;
 
-namespace Renci.Consumers
+namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
 {
     /// <summary>
-    /// Uploads one file into the folder held by _ClassRule and, once the server replies, puts the
+    /// Uploads one file into the folder held by folder and, once the server replies, puts the
     /// returned entry into that folder's file list.
     /// </summary>
-    internal class RegModelConsumer : TagPredicate
+    internal class RegModelConsumer : IHttpUploader
     {
-        private AccountTokenList _ClassRule;
+        private ICloudFolder folder;
 
-        public RegModelConsumer(AccountTokenList item, Stream pol, string field, long task2, DateTime param3, DateTime visitor4)
+        public RegModelConsumer(ICloudFolder item, Stream pol, string field, long task2, DateTime param3, DateTime visitor4)
             : base(pol, field, task2, param3, visitor4, "")
         {
-            _ClassRule = item;
+            folder = item;
         }
 
-        public override bool SortBatchCreator()
+        public override bool StartUpload()
         {
-            m_FactoryCode = null;
-            utilsCode = null;
+            m_HTTPRequest = null;
+            m_UploadStream = null;
 
             try
             {
                 // The upload target is the folder id plus the URL-encoded file name, so a name
                 // with spaces or '&' can't break the query string.
-                m_FactoryCode = (HttpWebRequest)WebRequest.Create("https://api.hidrive.strato.com/2.1/file?dir_id=" + _ClassRule.Id + "&name=" + HttpUtility.UrlEncode(_CandidateCode));
-                m_FactoryCode.Headers.Add("Authorization", "Bearer " + ((_ClassRule.SetupMap() as ConfigModelConsumer).AccessToken));
-                m_FactoryCode.Method = "PUT";
-                m_FactoryCode.KeepAlive = true;
-                m_FactoryCode.ReadWriteTimeout = 260000;
+                m_HTTPRequest = (HttpWebRequest)WebRequest.Create("https://api.hidrive.strato.com/2.1/file?dir_id=" + folder.Id + "&name=" + HttpUtility.UrlEncode(m_Filename));
+                m_HTTPRequest.Headers.Add("Authorization", "Bearer " + ((folder.CloudProvider as CloudProviderHiDrive).GetAccessToken()));
+                m_HTTPRequest.Method = "PUT";
+                m_HTTPRequest.KeepAlive = true;
+                m_HTTPRequest.ReadWriteTimeout = 260000;
                 // The overall timeout is a full day (86,400,000 ms), so a large upload is limited
                 // only by the 260-second stall limit on reads and writes.
-                m_FactoryCode.Timeout = 86400000;
-                m_FactoryCode.ContentLength = m_ClassCode;
+                m_HTTPRequest.Timeout = 86400000;
+                m_HTTPRequest.ContentLength = m_Size;
                 // With buffering off the body streams straight to the socket, so ContentLength
                 // must be set first and exactly that many bytes must be written.
-                m_FactoryCode.AllowWriteStreamBuffering = false;
-                utilsCode = m_FactoryCode.GetRequestStream();
+                m_HTTPRequest.AllowWriteStreamBuffering = false;
+                m_UploadStream = m_HTTPRequest.GetRequestStream();
 
-                AssetCallback();
+                m_ContinueUpload();
             }
             catch
             {
@@ -60,35 +60,35 @@ namespace Renci.Consumers
             return true;
         }
 
-        protected override bool CompareBatchDescriptor(string value)
+        protected override bool m_ProcessResponse(string value)
         {
-            FactoryRule dispatcherSerializer;
+            HiDriveFile dispatcherSerializer;
             // MaxJsonLength is raised because the default limit would reject a long server reply.
             var dic = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(value);
-            dispatcherSerializer = new FactoryRule(dic, _ClassRule);
+            dispatcherSerializer = new HiDriveFile(dic, folder);
 
-            if (_ClassRule.Files != null)
+            if (folder.Files != null)
             {
                 // The list is locked because other code may read or change the same folder list at
                 // the same time.
-                lock (_ClassRule.Files)
+                lock (folder.Files)
                 {
                     // Names are unique in the list: an entry with the same name is replaced, not
                     // duplicated.
-                    var existingitem = _ClassRule.Files.Find(file => file.Name == dispatcherSerializer.Name);
+                    var existingitem = folder.Files.Find(file => file.Name == dispatcherSerializer.Name);
                     if (existingitem != null)
                     {
-                        _ClassRule.Files.Remove(existingitem);
+                        folder.Files.Remove(existingitem);
                     }
 
-                    _ClassRule.Files.Add(dispatcherSerializer);
+                    folder.Files.Add(dispatcherSerializer);
                 }
             }
 
             // This runs even when the folder has no file list loaded.
-            dispatcherSerializer.ValidateBatchCreator(_WrapperCode, m_DefinitionCode);
+            dispatcherSerializer.Touch(m_CreatedTime, m_UpdatedTime);
 
-            InitCallback(false);
+            RefreshFolderOnFinish = false;
 
             return true;
         }
@@ -97,7 +97,7 @@ namespace Renci.Consumers
         /// Returns the first match rewritten by the replacement pattern, or an empty string when
         /// nothing matches.
         /// </summary>
-        internal static string ReadService(string reference, string cfg, string rule)
+        internal static string GetRegexResult(string reference, string cfg, string rule)
         {
             Regex regexObj = new Regex(cfg, RegexOptions.Singleline | RegexOptions.IgnoreCase);
             Match matchResult = regexObj.Match(reference);
@@ -108,14 +108,14 @@ namespace Renci.Consumers
             return "";
         }
 
-        protected override void InitBatchDescriptor(string param, WebResponse counter)
+        protected override void m_ProcessErrorResponse(string param, WebResponse counter)
         {
-            base.InitBatchDescriptor(param, counter);
+            base.m_ProcessErrorResponse(param, counter);
 
             // An error body holds a "code" field, and any non-empty code becomes an exception
             // carrying the code and message.
-            string code = ReadService(param, "\"code\": \"([^\"]+)", "${1}");
-            string msg = ReadService(param, "\"msg\": \"([^\"]+)", "${1}");
+            string code = GetRegexResult(param, "\"code\": \"([^\"]+)", "${1}");
+            string msg = GetRegexResult(param, "\"msg\": \"([^\"]+)", "${1}");
             if (code.Length > 0)
             {
                 throw new Exception(code + ": " + msg);

@@ -4,94 +4,93 @@ using System.Collections.Generic;
 using System.Web;
 using System.Net;
 using System.Web.Script.Serialization;
-using AirExplorer.Annotations;
-using AirExplorer.Items;
-using AirExplorer.Listeners;
-using AirExplorer.Lists;
-using Renci.Consumers;
-using Renci.Instances;
-using Renci.Schemes;
+using CloudClient.Model;
+using CloudPCloud;
+using App.Folders;
 
-namespace AirExplorer.Services
+namespace App.Files
 {
     /// <summary>
     /// A file entry built from the service's metadata dictionary; the dictionary is kept so hashes
     /// fetched later can be cached in it.
     /// </summary>
-    internal class InitializerDefinition : MapperCode
+    class CloudFile : ICloudFile
     {
 
-        protected Dictionary<string, object> m_SetterDefinition;
-        private byte[] producerDefinition;
+        protected Dictionary<string, object> Properties;
+        private byte[] thumbnail;
 
-        internal Dictionary<string, object> VerifyMapper()
+        internal Dictionary<string, object> GetProperties()
         {
-            return m_SetterDefinition;
+            return Properties;
         }
 
         /// <summary>
         /// Parent folder is known here, so the path can be built without a lookup.
         /// </summary>
-        public InitializerDefinition(Dictionary<string, object> def, AccountTokenList selection): base()
+        public CloudFile(Dictionary<string, object> def, ICloudFolder selection): base()
         {
-            _ServiceCode = selection;
-            EnableMap(selection.SetupMap());
-            ExcludeBatchCreator(def);
+            _Parent = selection;
+            CloudProvider = selection.CloudProvider;
+            _LoadFromDictionary(def);
         }
 
         /// <summary>
-        /// No parent object yet; OrderBatchCreator builds one lazily from the parent id when the
+        /// No parent object yet; FullPath builds one lazily from the parent id when the
         /// path is first needed.
         /// </summary>
-        public InitializerDefinition(Dictionary<string, object> def, ResolverDefinition cust) : base()
+        public CloudFile(Dictionary<string, object> def, CloudProviderPCloud cust) : base()
         {
-            _ServiceCode = null;
-            EnableMap(cust);
-            ExcludeBatchCreator(def);
+            _Parent = null;
+            CloudProvider = cust;
+            _LoadFromDictionary(def);
         }
 
         /// <summary>
         /// The metadata dictionary is shared with the source entry, not copied, so later hash
         /// caching affects both.
         /// </summary>
-        public override void RateBatchCreator(PrototypeCode def)
+        public override void CopyFrom(ICloudItem def)
         {
-            base.RateBatchCreator(def);
+            base.CopyFrom(def);
 
-            m_SetterDefinition = ((InitializerDefinition)def).VerifyMapper();
+            Properties = ((CloudFile)def).GetProperties();
         }
 
-        public override string OrderBatchCreator()
+        public override string FullPath
         {
-            // Building the parent from its id issues a folder listing request, once per entry on
-            // first path lookup.
-            if (_ServiceCode == null && AwakeMap() != null)
+            get
             {
-                _ServiceCode = new StructModelConsumer(AwakeMap(), (ResolverDefinition)SetupMap());
-            }
+                // Building the parent from its id issues a folder listing request, once per entry
+                // on first path lookup.
+                if (_Parent == null && Parent_Id != null)
+                {
+                    _Parent = new CloudFolder(Parent_Id, (CloudProviderPCloud)CloudProvider);
+                }
 
-            if (_ServiceCode != null)
-            {
-                return _ServiceCode.OrderBatchCreator() + "/" + Name;
-            }
-            else
-            {
-                return Name;
+                if (_Parent != null)
+                {
+                    return _Parent.FullPath + "/" + Name;
+                }
+                else
+                {
+                    return Name;
+                }
             }
         }
 
-        public override Dictionary<string, object> InsertBatchDescriptor()
+        public override Dictionary<string, object> GetDetails()
         {
-            return m_SetterDefinition;
+            return Properties;
         }
 
         /// <summary>
         /// Requires "name" and "fileid"; a missing key throws KeyNotFoundException, which callers
         /// turn into an error result.
         /// </summary>
-        protected virtual void ExcludeBatchCreator(Dictionary<string, object> asset)
+        protected virtual void _LoadFromDictionary(Dictionary<string, object> asset)
         {
-            m_SetterDefinition = asset;
+            Properties = asset;
 
             Name = (string)asset["name"];
             Id = Convert.ToString(asset["fileid"]);
@@ -99,11 +98,11 @@ namespace AirExplorer.Services
             // A null or absent parent id marks an entry with no parent.
             if (asset.ContainsKey("parentfolderid") && asset["parentfolderid"] != null)
             {
-                CalculateMap(Convert.ToString(asset["parentfolderid"]));
+                Parent_Id = Convert.ToString(asset["parentfolderid"]);
             }
             else
             {
-                CalculateMap(null);
+                Parent_Id = null;
             }
 
             // Dates are set only when both are present; a failed parse leaves DateTime.MinValue.
@@ -111,10 +110,10 @@ namespace AirExplorer.Services
             {
                 DateTime time;
                 DateTime.TryParse((string)asset["created"], null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
-                RemoveMock(time);
+                CreatedTime = time;
 
                 DateTime.TryParse((string)asset["modified"], null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
-                CheckMock(time);
+                UpdatedTime = time;
             }
 
             if (asset.ContainsKey("size"))
@@ -123,10 +122,10 @@ namespace AirExplorer.Services
             }
         }
 
-        public override ServerModelConsumer Rename(string newName)
+        public override CloudResult Rename(string newName)
         {
             // Without a parent the entry is treated as the root and cannot be renamed.
-            if (_ServiceCode == null)
+            if (_Parent == null)
                 return false;
 
             try
@@ -134,30 +133,30 @@ namespace AirExplorer.Services
                 // The new name is URL-encoded so characters such as '&' or '=' cannot break the
                 // query string.
                 String value = String.Format("fileid={0}&toname={1}", Id, HttpUtility.UrlEncode(newName));
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("renamefile", value);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefile", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
                 // The entry is refreshed from the returned metadata rather than only changing
                 // Name, keeping id, dates and size in step with the server.
-                ExcludeBatchCreator(metadata);
+                _LoadFromDictionary(metadata);
                 return true;
             }
             catch (Exception ex)
             {
-                return new SerializerWrapperItem(ex.Message);
+                return new CloudResultError(ex.Message);
             }
         }
 
-        public override bool ValidateBatchCreator(DateTime item, DateTime cfg)
+        public override bool Touch(DateTime item, DateTime cfg)
         {
             return false;
         }
 
 
-        public override ServerModelConsumer Delete()
+        public override CloudResult Delete()
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
                 return false;
 
             using (WebClient wc = new WebClient())
@@ -167,50 +166,50 @@ namespace AirExplorer.Services
                     String value = String.Format("fileid={0}", Id);
                     // Success is detected by a text match on the raw JSON, so it depends on the
                     // exact spacing "result": 0 in the response.
-                    if (!((ResolverDefinition)SetupMap()).AwakeMapper("deletefile", value).Contains("result\": 0"))
+                    if (!((CloudProviderPCloud)CloudProvider).pD("deletefile", value).Contains("result\": 0"))
                     {
                         return false;
                     }
-                    if (_ServiceCode != null && _ServiceCode.Files != null)
+                    if (_Parent != null && _Parent.Files != null)
                     {
                         // Removed from the parent's cached list only after the server confirmed
                         // the delete.
-                        _ServiceCode.Files.Remove(this);
+                        _Parent.Files.Remove(this);
                     }
 
-                    ((ResolverDefinition)SetupMap()).ResetMapper();
+                    ((CloudProviderPCloud)CloudProvider).wQ();
 
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    return new SerializerWrapperItem(ex.Message);
+                    return new CloudResultError(ex.Message);
                 }
             }
         }
 
-        public override ServerModelConsumer GetBatchCreator(AccountTokenList reference)
+        public override CloudResult Move(ICloudFolder reference)
         {
             // Moving into the current parent is a no-op and reports false.
-            if (reference == PostMap())
+            if (reference == Parent)
                 return false;
 
             try
             {
                 String value = String.Format("fileid={0}&tofolderid={1}", Id, reference.Id);
                 // A move uses the rename call with a target folder id instead of a new name.
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("renamefile", value);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefile", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
-                ExcludeBatchCreator(metadata);
+                _LoadFromDictionary(metadata);
                 // The cached lists are updated only after the server reply was parsed, so a failed
                 // request leaves both folders unchanged.
-                if (_ServiceCode != null && _ServiceCode.Files != null)
+                if (_Parent != null && _Parent.Files != null)
                 {
-                    _ServiceCode.Files.Remove(this);
+                    _Parent.Files.Remove(this);
                 }
-                _ServiceCode = reference;
+                _Parent = reference;
                 if (reference.Files != null)
                 {
                     reference.Files.Add(this);
@@ -219,24 +218,24 @@ namespace AirExplorer.Services
             }
             catch (Exception ex)
             {
-                return new SerializerWrapperItem(ex.Message);
+                return new CloudResultError(ex.Message);
             }
         }
 
-        public override ServerModelConsumer Copy(AccountTokenList destination)
+        public override CloudResult Copy(ICloudFolder destination)
         {
-            if (destination == PostMap())
+            if (destination == Parent)
                 return false;
             try
             {
                 String value = String.Format("fileid={0}&tofolderid={1}", Id, destination.Id);
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("copyfile", value);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("copyfile", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
                 // The copy gets a new file id from the server, so a fresh entry is built from the
                 // returned metadata.
-                InitializerDefinition file = new InitializerDefinition(metadata, destination);
+                CloudFile file = new CloudFile(metadata, destination);
                 if (destination.Files != null)
                 {
                     destination.Files.Add(file);
@@ -245,13 +244,13 @@ namespace AirExplorer.Services
             }
             catch (Exception ex)
             {
-                return new SerializerWrapperItem(ex.Message);
+                return new CloudResultError(ex.Message);
             }
         }
 
-        public override StatusPredicate WriteBatchCreator(ref string i)
+        public override IDownloader CreateDownloader(ref string i)
         {
-            return new ProcessDefinition(this);
+            return new App.Downloading.HttpFileDownloader(this);
         }
 
        
@@ -260,13 +259,13 @@ namespace AirExplorer.Services
         /// The thumbnail is cached after the first successful fetch; failures are not cached, so
         /// they are retried on the next call.
         /// </summary>
-        public override byte[] SelectBatchCreator()
+        public override byte[] GetThumbnail()
         {
-            if (producerDefinition == null)
+            if (thumbnail == null)
             {
                 try
                 {
-                    string ext = FacadeIdentifier.RestartStub(Name);
+                    string ext = System.IO.Path.GetExtension(Name);
                     // Each list starts and ends with '.', so matching ".ext." avoids partial hits
                     // such as "jp" inside "jpg".
                     if (".ase.art.bmp.blp.cd5.cit.cpt.cr2.cut.dds.dib.djvu.egt.exif.gif.gpl.grf.icns.ico.iff.jng.jpeg.jpg.jfif.jp2.jps.lbm.max.miff.mng.msp.nitf.ota.pbm.pc1.pc2.pc3.pcf.pcx.pdn.pgm.PI1.PI2.PI3.pict.pct.pnm.pns.ppm.psb.psd.pdd.psp.px.pxm.pxr.qfx.raw.rle.sct.sgi.rgb.int.bw.tga.tiff.tif.vtf.xbm.xcf.xpm.3dv.amf.ai.awg.cgm.cdr.cmx.dxf.e2d.egt.eps.fs.gbr.odg.svg.stl.vrml.x3d.sxd.v2d.vnd.wmf.emf.art.xar.png.webp.jxr.hdp.wdp.cur.ecw.iff.lbm.liff.nrrd.pam.pcx.pgf.sgi.rgb.rgba.bw.int.inta.sid.ras.sun.tga.".Contains(ext.ToLower() + ".") ||
@@ -276,17 +275,17 @@ namespace AirExplorer.Services
                         {
                             // The 256x256 size is fixed; the host and the trailing query part come
                             // from the account object.
-                            String url = String.Format("https://" + ((ResolverDefinition)SetupMap()).Host + "/getthumb?fileid={0}&size=256x256&" + ((Renci.Instances.ResolverDefinition)SetupMap()).CustomizeMapper(), Id);
+                            String url = String.Format("https://" + ((CloudProviderPCloud)CloudProvider).Host + "/getthumb?fileid={0}&size=256x256&" + ((CloudProviderPCloud)CloudProvider).GetAuthQuery(), Id);
 
-                            producerDefinition = wc.DownloadData(url);
+                            thumbnail = wc.DownloadData(url);
                             // A first byte of 78 is treated as a non-image reply; the result is
                             // dropped so the caller gets null.
-                            if (producerDefinition[0] == 78)
+                            if (thumbnail[0] == 78)
                             {
-                                producerDefinition = null;
+                                thumbnail = null;
                                 return null;
                             }
-                            return producerDefinition;
+                            return thumbnail;
                         }
 
                     }
@@ -298,15 +297,15 @@ namespace AirExplorer.Services
                 return null;
             }
 
-            return producerDefinition;
+            return thumbnail;
         }
 
-        public override void FindBatchCreator()
+        public override void OpenInWebBrowser()
         {
         }
 
         //return file download url
-        public override string VisitBatchCreator()
+        public override string GetDownloadUrl()
         {
 
             try
@@ -314,10 +313,10 @@ namespace AirExplorer.Services
                 // Any failure, including an empty host list, yields an empty string instead of an
                 // exception.
                 string param = $"fileid={Id}";
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("getfilelink", param);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("getfilelink", param);
                 Dictionary<string, object> response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string,object>>(result);
                 string path = response["path"] as string;
-                ArrayList hosts = Renci.Instances.ResolverDefinition.VisitMapper((ArrayList)response["hosts"]);
+                ArrayList hosts = CloudProviderPCloud.L2((ArrayList)response["hosts"]);
                 // Only the first returned host is used.
                 string download = "https://" + hosts[0].ToString() + path;
 
@@ -331,12 +330,12 @@ namespace AirExplorer.Services
         }
 
         ///return public link to get
-        public override string CancelBatchCreator()
+        public override string GetShareLink()
         {
             try
             {
                 string param = $"fileid={Id}";
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("getfilepublink", param);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("getfilepublink", param);
                 Dictionary<string, object> response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(result);
                 string link = response["link"] as string;
                 return link;
@@ -348,38 +347,38 @@ namespace AirExplorer.Services
         }      
 
         /// <summary>
-        /// Failures are swallowed, leaving the hashes absent so LogoutBatchCreator returns null.
+        /// Failures are swallowed, leaving the hashes absent so GetHash returns null.
         /// </summary>
-        private void FindMapper()
+        private void LoadChecksums()
         {
             try
             {
                 string param = $"fileid={Id}";
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("checksumfile", param);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("checksumfile", param);
                 Dictionary<string, object> response = new JavaScriptSerializer{ MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(result);
                 string sha1 = response["sha1"] as string;
                 string md5 = response["md5"] as string;
 
-                m_SetterDefinition["sha1"] = sha1;
-                m_SetterDefinition["md5"] = md5;
+                Properties["sha1"] = sha1;
+                Properties["md5"] = md5;
 
             }
             catch
             { }
         }
 
-        public override SetterPredicate LogoutBatchCreator(CloudClient.Model.HashEnum instance)
+        public override Hash GetHash(HashEnum instance)
         {
             // Both hashes come from one request, so the presence of "sha1" stands for both being
             // cached.
-            if (!m_SetterDefinition.ContainsKey("sha1"))
-                FindMapper();
+            if (!Properties.ContainsKey("sha1"))
+                LoadChecksums();
 
-            if (instance == CloudClient.Model.HashEnum.SHA1 && m_SetterDefinition.ContainsKey("sha1"))
-                return new SetterPredicate(CloudClient.Model.HashEnum.SHA1, m_SetterDefinition["sha1"] as string);
+            if (instance == HashEnum.SHA1 && Properties.ContainsKey("sha1"))
+                return new Hash(HashEnum.SHA1, Properties["sha1"] as string);
 
-            if (instance == CloudClient.Model.HashEnum.MD5 && m_SetterDefinition.ContainsKey("md5"))
-                return new SetterPredicate(CloudClient.Model.HashEnum.MD5, m_SetterDefinition["md5"] as string);
+            if (instance == HashEnum.MD5 && Properties.ContainsKey("md5"))
+                return new Hash(HashEnum.MD5, Properties["md5"] as string);
 
             return null;
         }

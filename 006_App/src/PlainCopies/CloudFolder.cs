@@ -1,8 +1,3 @@
-using AirExplorer.Classes;
-using AirExplorer.Dictionaries;
-using AirExplorer.Items;
-using AirExplorer.Lists;
-using AirExplorer.Licensing;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,84 +5,88 @@ using System.Globalization;
 using System.IO;
 using System.Web;
 using System.Web.Script.Serialization;
-using Renci.Instances;
-using AirExplorer.Services;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudPCloud;
 
-namespace Renci.Consumers
+namespace App.Folders
 {
     /// <summary>
     /// A folder entry; child folders and files are loaded by listing and held in the cached lists.
     /// </summary>
-    internal class StructModelConsumer : AccountTokenList
+    class CloudFolder : ICloudFolder
     {
        
-        private string m_StatusDefinition;
-        private Dictionary<string, object> m_AdapterDefinition;
+        private string parentFolderId;
+        private Dictionary<string, object> properties;
 
         /// <summary>
         /// Creates a folder from its id without contacting the server; name and children stay
         /// unset.
         /// </summary>
-        public StructModelConsumer(string setup, string attr, ResolverDefinition temp) : base()
+        public CloudFolder(string setup, string attr, CloudProviderPCloud temp) : base()
         {
-            _ServiceCode = null;
-            EnableMap(temp);
+            _Parent = null;
+            CloudProvider = temp;
 
             Id = setup;
-            m_StatusDefinition = attr;
+            parentFolderId = attr;
         }
 
         /// <summary>
         /// Loads the folder immediately; network or parse errors propagate from the constructor.
         /// </summary>
-        public StructModelConsumer(string task, ResolverDefinition ivk) : base()
+        public CloudFolder(string task, CloudProviderPCloud ivk) : base()
         {
-            _ServiceCode = null;
-            EnableMap(ivk);
+            _Parent = null;
+            CloudProvider = ivk;
 
             Id = task;
-            SetMapper();
+            LoadContents();
         }
 
-        public StructModelConsumer(Dictionary<string, object> info, AccountTokenList result) : base()
+        public CloudFolder(Dictionary<string, object> info, ICloudFolder result) : base()
         {
-            _ServiceCode = result;
-            CalculateMap(result.Id);
+            _Parent = result;
+            Parent_Id = result.Id;
             // The parent is assumed to be this same type, so a different subtype throws
             // InvalidCastException.
-            EnableMap(((StructModelConsumer)result).SetupMap());
-            DisableMapper(info);
+            CloudProvider = ((CloudFolder)result).CloudProvider;
+            LoadFromDictionary(info);
         }
 
-        public StructModelConsumer(Dictionary<string, object> setup, ResolverDefinition map) : base()
+        public CloudFolder(Dictionary<string, object> setup, CloudProviderPCloud map) : base()
         {
-            _ServiceCode = null;
-            EnableMap(map);           
-            DisableMapper(setup);         
+            _Parent = null;
+            CloudProvider = map;           
+            LoadFromDictionary(setup);         
         }   
 
-        public override string OrderBatchCreator()
+        public override string FullPath
         {
-            // Building the parent from its id issues a listing request, once per folder on first
-            // path lookup.
-            if (_ServiceCode == null && AwakeMap() != null)
+            get
             {
-                _ServiceCode = new StructModelConsumer(AwakeMap(), (ResolverDefinition)SetupMap());
-            }
+                // Building the parent from its id issues a listing request, once per folder on
+                // first path lookup.
+                if (_Parent == null && Parent_Id != null)
+                {
+                    _Parent = new CloudFolder(Parent_Id, (CloudProviderPCloud)CloudProvider);
+                }
 
-            if (_ServiceCode != null)
-            {
-                return _ServiceCode.OrderBatchCreator() + "/" + Name;
-            }
-            else
-            {
-                return Name;
+                if (_Parent != null)
+                {
+                    return _Parent.FullPath + "/" + Name;
+                }
+                else
+                {
+                    return Name;
+                }
             }
         }
 
-        private void DisableMapper(Dictionary<string, object> metadata)
+        private void LoadFromDictionary(Dictionary<string, object> metadata)
         {
-            m_AdapterDefinition = metadata;
+            properties = metadata;
             Name = (string)metadata["name"];
 
             // The root reports its name as "/"; blanking it keeps paths built from "/" + name from
@@ -102,21 +101,21 @@ namespace Renci.Consumers
 
             if (metadata.ContainsKey("parentfolderid") && metadata["parentfolderid"] != null)
             {
-                CalculateMap(Convert.ToString(metadata["parentfolderid"]));
+                Parent_Id = Convert.ToString(metadata["parentfolderid"]);
             }
             else
             {
-                CalculateMap(null);
+                Parent_Id = null;
             }
 
             if (metadata.ContainsKey("created") && metadata.ContainsKey("modified"))
             {
                 DateTime time;
                 DateTime.TryParse((string)metadata["created"], null, DateTimeStyles.RoundtripKind, out time);
-                RemoveMock(time);
+                CreatedTime = time;
 
                 DateTime.TryParse((string)metadata["modified"], null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
-                CheckMock(time);
+                UpdatedTime = time;
             }
 
             if (metadata.ContainsKey("size"))
@@ -126,22 +125,22 @@ namespace Renci.Consumers
         }
 
         
-        private void SetMapper()
+        private void LoadContents()
         {
           
             string result = "";
             try
             {
                 //No need for recursive, it would download all tree
-                result = ((ResolverDefinition)SetupMap()).AwakeMapper("listfolder", $"folderid={Id}");
+                result = ((CloudProviderPCloud)CloudProvider).pD("listfolder", $"folderid={Id}");
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
-                DisableMapper(metadata);
+                LoadFromDictionary(metadata);
 
                 // Only one level is listed; children get their own listing when refreshed.
-                var contents = Renci.Instances.ResolverDefinition.VisitMapper((ArrayList)metadata["contents"]);
-                ValidateMapper(contents);
+                var contents = CloudProviderPCloud.L2((ArrayList)metadata["contents"]);
+                SetContents(contents);
             }
             catch (Exception)
             {
@@ -149,36 +148,36 @@ namespace Renci.Consumers
             }
         }
 
-        private bool ValidateMapper(ArrayList item)
+        private bool SetContents(ArrayList item)
         {
             try
             {
-                var folders = new List<AccountTokenList>();
-                var files = new List<MapperCode>();
+                var folders = new List<ICloudFolder>();
+                var files = new List<ICloudFile>();
 
                 foreach (Dictionary<string, object> obj in item)
                 {
                     // The serializer yields a bool, whose string form is "True".
                     if (Convert.ToString(obj["isfolder"]) == "True")
                     {
-                        var memoFolder = new StructModelConsumer(obj, this);
+                        var memoFolder = new CloudFolder(obj, this);
                         folders.Add(memoFolder);
                     }
                     else
                     {
-                        var memoFile = new InitializerDefinition(obj, this);
+                        var memoFile = new App.Files.CloudFile(obj, this);
                         files.Add(memoFile);
                     }
                 }
 
                 // Both lists are replaced only after every child parsed, so one bad entry keeps
                 // the previous lists.
-                NewMap(folders);
-                RegisterMap(files);
+                SetSubDirectories(folders);
+                SetFiles(files);
             }
             catch (Exception)
             {
-                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Status, "Error refreshing pCloud folder " + (Name != null ? Name : ""));
+                Log.Instance.DoLog(Log.LogImportance.Error, "Error refreshing pCloud folder " + (Name != null ? Name : ""));
                 return false;
             }
 
@@ -187,106 +186,106 @@ namespace Renci.Consumers
 
         
 
-        public override ServerModelConsumer Refresh()
+        public override bool Refresh()
         {
             try
             {
                 // Locking on the folder serialises refreshes with each other and with the check in
-                // CompareBatchCreator.
+                // CreateUploader.
                 lock (this)
                 {
-                    SetMapper();
+                    LoadContents();
                 }
             }
             catch (Exception ex)
             {
-                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Status, "Error refreshing PCLoud folder " + (Name != null ? Name : "") + " " + ex.Message);
-                return new SerializerWrapperItem(ex.Message);
+                Log.Instance.DoLog(Log.LogImportance.Error, "Error refreshing PCLoud folder " + (Name != null ? Name : "") + " " + ex.Message);
+                return new CloudResultError(ex.Message);
             }
             return true;
         }
 
-        public override ServerModelConsumer Rename(string newName)
+        public override CloudResult Rename(string newName)
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
                 return false;
 
             try
             {
                 String value = $"folderid={Id}&toname={HttpUtility.UrlEncode(newName)}";
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("renamefolder", value);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefolder", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
 
                 var metadata = (Dictionary<string, object>)response["metadata"];
-                DisableMapper(metadata);
+                LoadFromDictionary(metadata);
                 
 
                 return true;
             }
             catch (Exception ex)
             {
-                return new SerializerWrapperItem(ex.Message);
+                return new CloudResultError(ex.Message);
             }
         }
 
-        public override ServerModelConsumer GetBatchCreator(AccountTokenList instance)
+        public override CloudResult Move(ICloudFolder instance)
         {
             // The root cannot be moved.
-            if (_ServiceCode == null)
+            if (_Parent == null)
                 return false;
 
-            if(instance == PostMap())
+            if(instance == Parent)
                 return false;
 
             try
             {
                 String value = $"folderid={Id}&tofolderid={instance.Id}";
                 // A move uses the rename call with a target folder id.
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("renamefolder", value);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefolder", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
-                DisableMapper(metadata);
-                if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
+                LoadFromDictionary(metadata);
+                if (_Parent != null && _Parent.SubDirectories != null)
                 {
-                    _ServiceCode.DestroyMap().Remove(this);
+                    _Parent.SubDirectories.Remove(this);
                 }
-                _ServiceCode = instance;
-                if (instance.DestroyMap() != null)
+                _Parent = instance;
+                if (instance.SubDirectories != null)
                 {
-                    instance.DestroyMap().Add(this);
+                    instance.SubDirectories.Add(this);
                 }
                 return true;
             }
             catch (Exception ex)
             {
-                return new SerializerWrapperItem(ex.Message);
+                return new CloudResultError(ex.Message);
             }
         }
 
-        public override ServerModelConsumer InsertBatchCreator(string instance)
+        public override CloudResult CreateSubfolder(string instance)
         {
             // An existing child with that name counts as success, without a request.
-            var pCloudFolder = PrintMap(instance);
+            var pCloudFolder = GetSubfolderByName(instance);
             if (pCloudFolder != null)
                 return true;
             try
             {
                 String value = $"folderid={Id}&name={HttpUtility.UrlEncode(instance)}";
-                string result = ((Renci.Instances.ResolverDefinition)SetupMap()).AwakeMapper("createfolder", value);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("createfolder", value);
                 Dictionary<string, object> response = new JavaScriptSerializer{MaxJsonLength = Int32.MaxValue}.Deserialize<Dictionary<string,object>>(result);
                 // The result field is compared as text, so both numeric and string zero match.
                 if (Convert.ToString(response["result"]) == "0")
                 {
                     response = (Dictionary<string, object>)response["metadata"];
-                    StructModelConsumer Folder = new StructModelConsumer(response, this);
+                    CloudFolder Folder = new CloudFolder(response, this);
                     
                     // Adding under the list's lock guards against concurrent additions to the
                     // cached children.
-                    lock (DestroyMap())
+                    lock (SubDirectories)
                     {
-                        DestroyMap().Add(Folder);
+                        SubDirectories.Add(Folder);
                     }
                     return true;
                 }
@@ -301,9 +300,9 @@ namespace Renci.Consumers
             }
         }
 
-        public override ServerModelConsumer Delete()
+        public override CloudResult Delete()
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
                 return false;
 
             try
@@ -311,61 +310,66 @@ namespace Renci.Consumers
                 String value = $"folderid={Id}";
                 // Deletes the whole subtree on the server; success is detected by a text match on
                 // the raw JSON spacing.
-                if (!((ResolverDefinition)SetupMap()).AwakeMapper("deletefolderrecursive", value).Contains("result\": 0"))
+                if (!((CloudProviderPCloud)CloudProvider).pD("deletefolderrecursive", value).Contains("result\": 0"))
                 {
                     return false;
                 }
 
-                if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
+                if (_Parent != null && _Parent.SubDirectories != null)
                 {
-                    _ServiceCode.DestroyMap().Remove(this);
+                    _Parent.SubDirectories.Remove(this);
                 }
 
-                ((ResolverDefinition)SetupMap()).ResetMapper();
+                ((CloudProviderPCloud)CloudProvider).wQ();
 
                 return true;
             }
             catch (Exception ex)
             {
-                return new SerializerWrapperItem(ex.Message);
+                return new CloudResultError(ex.Message);
             }
         }
 
-        public override ServerModelConsumer Copy(AccountTokenList destination)
+        internal bool ExistSubfolder(string name)
+        {
+            return GetSubfolderByName(name) != null;
+        }
+
+        public override CloudResult Copy(ICloudFolder destination)
         {
             try
             {
-                if (_ServiceCode == null)
+                if (_Parent == null)
                     return false;
 
-                if (destination == PostMap())
+                if (destination == Parent)
                     return false;
 
 
                 // Children must be loaded before they can be copied.
-                if (Files == null || DestroyMap() == null)
+                if (Files == null || SubDirectories == null)
                 {
                     Refresh();
                 }
 
                 // The destination folder is reused when a child of that name exists, so copies
                 // merge into it.
-                if (!((StructModelConsumer)destination).SearchMap(Name))
+                if (!((CloudFolder)destination).ExistSubfolder(Name))
                 {
-                    destination.InsertBatchCreator(Name);
+                    destination.CreateSubfolder(Name);
                 }
 
-                AccountTokenList nextSucc = ((StructModelConsumer)destination).PrintMap(Name);
+                ICloudFolder nextSucc = ((CloudFolder)destination).GetSubfolderByName(Name);
 
                 // File copy results are ignored; only subfolder results affect the return value.
-                foreach (MapperCode mapperCode in Files)    //copy files that are not folders
+                foreach (ICloudFile mapperCode in Files)    //copy files that are not folders
                 {
                     mapperCode.Copy(nextSucc);
                 }
 
                 bool success = true;
 
-                foreach (StructModelConsumer node in DestroyMap()) //recursive copy folders
+                foreach (CloudFolder node in SubDirectories) //recursive copy folders
                 {
                     // Short-circuits, so after one failing subfolder the rest are skipped; a
                     // non-bool result throws and becomes an error.
@@ -377,11 +381,11 @@ namespace Renci.Consumers
             }
             catch (Exception ex)
             {
-                return new SerializerWrapperItem(ex.Message);
+                return new CloudResultError(ex.Message);
             }
         }
 
-        public override ProcessErrorDic CompareBatchCreator(Stream task, string token, long size_rule, DateTime v2, DateTime spec3, string col4 = "")
+        public override IUploader CreateUploader(Stream task, string token, long size_rule, DateTime v2, DateTime spec3, string col4 = "")
         {
             lock (this)
             {
@@ -395,28 +399,28 @@ namespace Renci.Consumers
                     }
                 }
             }
-            return new ConnectionDefinition(this, task, token, size_rule, v2, spec3);
+            return new App.Uploads.PCloudFileUploader(this, task, token, size_rule, v2, spec3);
         }
 
-        public override void FindBatchCreator()
+        public override void OpenInWebBrowser()
         {
             // A missing "url" key throws before the try and reaches the caller.
-            string cust = m_AdapterDefinition["url"] as string;
+            string cust = properties["url"] as string;
             try
             {
-                AirExplorer.Listeners.AuthenticationInterpreterListener.InstantiateProducer(cust);
+                System.Diagnostics.Process.Start(cust);
             }
             catch
             { }
         }
 
         ///return public link to get
-        public override string CancelBatchCreator()
+        public override string GetShareLink()
         {
             try
             {
                 string param = $"folderid={Id}";
-                string result = ((ResolverDefinition)SetupMap()).AwakeMapper("getfolderpublink", param);
+                string result = ((CloudProviderPCloud)CloudProvider).pD("getfolderpublink", param);
                 Dictionary<string, object> response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(result);
                 string link = response["link"] as string;
                 return link;

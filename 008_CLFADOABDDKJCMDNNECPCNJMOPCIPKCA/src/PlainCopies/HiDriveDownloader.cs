@@ -1,0 +1,49 @@
+using Renci.Instances;
+using System.IO;
+using System.Net;
+using System.Web.Script.Serialization;
+
+namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
+{
+	/// <summary>
+	/// Opens a GET download of one remote file by id.
+	/// </summary>
+	class ProductBridge : IHttpDownloader
+    {
+		ICloudFile m_File;
+
+		public ProductBridge(ICloudFile config)
+        {
+			m_File = config;
+		}
+
+		/// <summary>
+		/// A positive value applies a start offset to the request through RevertSetter, so a
+		/// download can resume or read a range. Zero or less downloads the file from its beginning.
+		/// </summary>
+		public override bool StartDownload(Stream first, long max_ord)
+        {
+			m_StartPoint = max_ord;
+			m_OutputStream = first;
+			m_HTTPRequest = null;
+			m_HTTPResponse = null;
+			m_HTTPRequest = (HttpWebRequest)HttpWebRequest.Create("https://api.hidrive.strato.com/2.1/file/?pid=" + m_File.Id);
+			m_HTTPRequest.Headers.Add("Authorization", "Bearer " + ((m_File.CloudProvider as CloudProviderHiDrive).GetAccessToken()));
+            if (max_ord > 0)
+            {
+				Utils.AddRangeToHttpRequest(max_ord, m_HTTPRequest);
+			}
+
+			m_HTTPRequest.Method = "GET";
+			m_HTTPRequest.KeepAlive = true;
+			m_HTTPRequest.ReadWriteTimeout = 160000;
+			m_HTTPRequest.Timeout = 160000;
+			// This call throws on HTTP errors, so false is never returned here.
+			m_HTTPResponse = (HttpWebResponse)m_HTTPRequest.GetResponse();
+			
+            m_ContinueDownload();
+            return true;
+		}
+
+	}
+}

@@ -1,0 +1,205 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Web;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudClient.Platform;
+using CloudClient.Plugins;
+using CloudNaver.Folders;
+using WebCookies;
+
+// Missing in the part; written from what its files call on it: the request helper with its two
+// argument orders (method + path, or path + form data), the delete (E7), the top folders (OP),
+// thumbnails (qq), the list conversion of the listings (qj), the cookie session (tl, Jy) and the
+// user id of the download links (V1). The sign-in takes the user name and password and keeps the
+// session cookies the service sets. The name is the one the program's registry uses for Naver.
+namespace CloudNaver
+{
+    [PluginName("Naver")]
+    [PluginDescription("Naver MYBOX plugin")]
+    public class CloudProviderNaver : ICloudProvider
+    {
+        const string Host = "https://mybox.naver.com/";
+        const string LoginUrl = "https://nid.naver.com/nidlogin.login";
+
+        readonly object sync = new object();
+        CookieWebClient client = new CookieWebClient();
+        string user = "";
+        string password = "";
+
+        public CloudProviderNaver()
+        {
+            Name = "Naver";
+        }
+
+        public override Account AddAccount()
+        {
+            string u, p;
+            if (!PlatformUtils.GetUserAndPassword(out u, out p, null, Name + ": Login..."))
+                return null;
+            Account account = new Account { Provider = "Naver", Name = u };
+            account.SetProperty("Username", Utils.ProtectString(u));
+            account.SetProperty("Password", Utils.ProtectString(p));
+            return DoLogin(account) ? account : null;
+        }
+
+        public override bool DoLogin(Account account)
+        {
+            LoggedAccount = account;
+            user = Utils.UnProtectString(account.GetPropertyString("Username", ""));
+            password = Utils.UnProtectString(account.GetPropertyString("Password", ""));
+            return Login();
+        }
+
+        /// <summary>
+        /// Posts the user name and password; the service answers a good pair with the session
+        /// cookies, kept in a fresh cookie container.
+        /// </summary>
+        bool Login()
+        {
+            lock (sync)
+            {
+                client = new CookieWebClient { Encoding = Encoding.UTF8 };
+                try
+                {
+                    client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    client.UploadString(LoginUrl, "id=" + HttpUtility.UrlEncode(user) + "&pw=" + HttpUtility.UrlEncode(password));
+                }
+                catch (WebException ex)
+                {
+                    LastError = ex.Message;
+                    return false;
+                }
+                string cookies = client.ResponseHeaders[HttpResponseHeader.SetCookie];
+                if (cookies == null || !cookies.Contains("NID_SES="))
+                {
+                    LastError = "Login failed: wrong user name or password";
+                    return false;
+                }
+                return true;
+            }
+        }
+
+        public override bool Initialize()
+        {
+            NaverFolder root = new NaverFolder("/", this);
+            _Roots = new List<ICloudFolder> { root };
+            return root.Refresh();
+        }
+
+        public override bool RefreshQuota()
+        {
+            return false;
+        }
+
+        public override bool SupportsFeature(CloudFeatures feature)
+        {
+            return feature == CloudFeatures.CreateSharedLink || feature == CloudFeatures.ContinueDownload;
+        }
+
+        /// <summary>
+        /// Sends one request and returns the answer's text. Called as (method, path) or as (path,
+        /// form data), the latter a POST; paths without a host are the web API's. session sends
+        /// the session cookies; relogin signs in again once when the answer is 401; errorBody
+        /// returns the text of an error answer instead of throwing.
+        /// </summary>
+        internal string xX(string first, string second, bool session, bool relogin, bool errorBody)
+        {
+            bool isMethod = first == "GET" || first == "POST" || first == "PUT";
+            string url = isMethod ? second : first.TrimStart('/');
+            if (!url.StartsWith("https://"))
+                url = Host + url;
+            try
+            {
+                lock (sync)
+                {
+                    WebClient wc = session ? client : new WebClient { Encoding = Encoding.UTF8 };
+                    if (first == "GET")
+                    {
+                        wc.Headers.Remove(HttpRequestHeader.ContentType);
+                        return wc.DownloadString(url);
+                    }
+                    wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    return wc.UploadString(url, isMethod ? first : "POST", isMethod ? "" : second);
+                }
+            }
+            catch (WebException ex) when (relogin && ex.Response is HttpWebResponse && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Unauthorized && Login())
+            {
+                return xX(first, second, session, false, errorBody);
+            }
+            catch (WebException ex) when (errorBody && ex.Response != null)
+            {
+                return ex.ReadWebResult();
+            }
+        }
+
+        /// <summary>
+        /// Deletes a folder ("a/b/") or a file ("a/b.txt"), given without its leading "/".
+        /// </summary>
+        internal string E7(string path)
+        {
+            if (path.EndsWith("/"))
+                return xX("POST", "APDeleteFolder.nhn?folderPath=" + HttpUtility.UrlEncode("/" + path), true, true, false);
+            return xX("api/v1/storage/node/delete", "path=" + HttpUtility.UrlEncode("/" + path), true, true, false);
+        }
+
+        /// <summary>
+        /// The loaded top folder with this id, or null.
+        /// </summary>
+        internal ICloudFolder OP(string id)
+        {
+            return _Roots == null ? null : _Roots.Find(f => f.Id == id);
+        }
+
+        /// <summary>
+        /// A file's thumbnail, by its id path or by a stored preview path; null when there is none.
+        /// </summary>
+        internal byte[] qq(bool byIdPath, string path, string type = "T1")
+        {
+            try
+            {
+                string url = Host + "api/v1/storage/thumbnail?" + (byIdPath ? "idPath=" : "path=") + HttpUtility.UrlEncode(path) + "&type=" + type;
+                lock (sync)
+                {
+                    client.Headers.Remove(HttpRequestHeader.ContentType);
+                    return client.DownloadData(url);
+                }
+            }
+            catch (WebException)
+            {
+                return null;
+            }
+        }
+
+        internal static ArrayList qj(object list)
+        {
+            return (ArrayList)list;
+        }
+
+        /// <summary>
+        /// Sends the session cookies with a request of the uploader or the downloader.
+        /// </summary>
+        internal void tl(HttpWebRequest request)
+        {
+            request.CookieContainer = client.Cookies();
+        }
+
+        /// <summary>
+        /// Renews the session (the download answers 404 once it has lapsed).
+        /// </summary>
+        internal void Jy()
+        {
+            Login();
+        }
+
+        /// <summary>
+        /// The signed-in user's id.
+        /// </summary>
+        internal string V1()
+        {
+            return user;
+        }
+    }
+}
