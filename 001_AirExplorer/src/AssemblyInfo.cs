@@ -35,3 +35,4 @@ using System.Runtime.InteropServices;
 // The tests call the program's own classes (the plug-in loader, the account store) as the program does.
 [assembly: InternalsVisibleTo("Model.Tests")]
 [assembly: InternalsVisibleTo("FtpSftp.Tests")]
+[assembly: InternalsVisibleTo("Sync.Tests")]

@@ -126,6 +126,26 @@ namespace KRBTabControl
 
         public GradientTab TabGradient { get; private set; }
 
+        /// <summary>
+        /// A page inserted at the selected index becomes the selected page: show it in place of
+        /// the one that was shown there (Mono's TabControl keeps showing the old page).
+        /// </summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            // The page takes its index only after this event, so the pages are set right afterwards.
+            if (IsHandleCreated)
+            {
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    foreach (TabPage page in TabPages)
+                    {
+                        if (page == SelectedTab) page.Show(); else page.Hide();
+                    }
+                });
+            }
+        }
+
         protected override void OnSelecting(TabControlCancelEventArgs e)
         {
             if (e.TabPage is TabPageEx && SelectedIndexChanging != null)

@@ -6,10 +6,13 @@
 // folder: every folder and file there is a node with its own key and encrypted name (the nodes
 // follow the disk again at each listing); the trash is Root/.trash. A file's key holds a random
 // AES key and counter nonce and the file's meta-MAC (CBC-MACs of its chunks), and the file is
-// served AES-CTR encrypted with it. Commands: us0 (salt), us (login), uq (quota from the
-// folder's size), f (all nodes), p (new folder, or a copy of a file node), a (new attributes =
-// rename), m (move), d (delete), g (download link: GET /dl/HANDLE, with ranges), l (public link
-// handle). Errors come back as a bare "-N" as the client reads them (-9 not found / refused
+// served AES-CTR encrypted with it. Uploads arrive encrypted (u gives the link; POST
+// /ul/TOKEN/OFFSET per chunk; the chunk that completes the file is answered with a 27-byte
+// upload handle); p with that handle decrypts the upload with the node key it is given, checks
+// the meta-MAC and stores the file. Commands: us0 (salt), us (login), uq (quota from the
+// folder's size), f (all nodes), p (new folder, a finished upload, or a copy of a file node), a
+// (new attributes = rename), m (move), d (delete), g (download link: GET /dl/HANDLE, with
+// ranges), u (upload link), l (public link handle). Errors come back as a bare "-N" as the client reads them (-9 not found / refused
 // login, -15 bad session, -2 bad arguments).
 using System;
 using System.Collections.Generic;
@@ -39,6 +42,14 @@ namespace Stubs
         private readonly object sync = new object();
         private readonly Dictionary<string, Node> nodes = new Dictionary<string, Node>();
         private readonly HashSet<string> sessions = new HashSet<string>();
+        private readonly Dictionary<string, Upload> uploads = new Dictionary<string, Upload>();
+
+        private class Upload
+        {
+            public byte[] Data;
+            public long Received;
+            public string Handle;
+        }
         private readonly JavaScriptSerializer json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
         private readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
         private readonly string userHandle;
@@ -77,6 +88,28 @@ namespace Stubs
             if (context.Request.Url.AbsolutePath.StartsWith("/dl/"))
             {
                 Download(context, context.Request.Url.AbsolutePath.Substring(4));
+                return;
+            }
+            if (context.Request.Url.AbsolutePath.StartsWith("/ul/") && context.Request.HttpMethod == "POST")
+            {
+                string[] parts = context.Request.Url.AbsolutePath.Substring(4).Split('/');
+                byte[] chunk = ReadBytes(context);
+                Upload upload;
+                lock (sync)
+                {
+                    if (parts.Length != 2 || !uploads.TryGetValue(parts[0], out upload) || long.Parse(parts[1]) + chunk.Length > upload.Data.Length)
+                    {
+                        WriteText(context, 200, "-2");
+                        return;
+                    }
+                    Array.Copy(chunk, 0, upload.Data, long.Parse(parts[1]), chunk.Length);
+                    upload.Received += chunk.Length;
+                    if (upload.Received == upload.Data.Length)
+                    {
+                        upload.Handle = UrlBase64(Random(27));
+                    }
+                }
+                WriteText(context, 200, upload.Handle ?? "");
                 return;
             }
             if (context.Request.Url.AbsolutePath != "/cs" || context.Request.HttpMethod != "POST")
@@ -158,6 +191,16 @@ namespace Stubs
                             File.Copy(PathOf(source), copied, true);
                             node = Add(parent.Handle, 0, name, key, (string)n["a"]);
                         }
+                        else if ((int)n["t"] == 0 && uploads.Values.Any(u => u.Handle == (string)n["h"]) && key.Length == 32)
+                        {
+                            var upload = uploads.First(u => u.Value.Handle == (string)n["h"]);
+                            byte[] data = Crypt(upload.Value.Data, key);
+                            // The node key carries the meta-MAC that the client computed over the plain file.
+                            if (!MetaMac(data, AttributeKey(key), key.Skip(16).Take(8).ToArray()).SequenceEqual(key.Skip(24))) return -2;
+                            File.WriteAllBytes(Path.Combine(PathOf(parent), name), data);
+                            uploads.Remove(upload.Key);
+                            node = Add(parent.Handle, 0, name, key, (string)n["a"]);
+                        }
                         else return -2;
                         created.Add(Describe(node));
                     }
@@ -180,6 +223,10 @@ namespace Stubs
                 case "g":
                     if (!nodes.TryGetValue((string)command["n"], out node) || node.Type != 0) return -9;
                     return new Dictionary<string, object> { { "g", BaseUrl + "dl/" + node.Handle }, { "s", new FileInfo(PathOf(node)).Length } };
+                case "u":
+                    string token = UrlBase64(Random(16));
+                    uploads[token] = new Upload { Data = new byte[Convert.ToInt64(command["s"])] };
+                    return new Dictionary<string, object> { { "p", BaseUrl + "ul/" + token } };
                 case "l":
                     if (!nodes.TryGetValue((string)command["n"], out node) || node.NodeKey == null) return -9;
                     return node.PublicHandle ?? (node.PublicHandle = UrlBase64(Random(6)));
@@ -238,7 +285,17 @@ namespace Stubs
         /// </summary>
         private byte[] FileKey(byte[] data)
         {
-            byte[] key = Random(16), nonce = Random(8), fileMac = new byte[16], mac = new byte[8];
+            byte[] key = Random(16), nonce = Random(8), mac = MetaMac(data, key, nonce);
+            var fileKey = new byte[32];
+            for (int i = 0; i < 16; i++) fileKey[i] = (byte)(key[i] ^ (i < 8 ? nonce[i] : mac[i - 8]));
+            Array.Copy(nonce, 0, fileKey, 16, 8);
+            Array.Copy(mac, 0, fileKey, 24, 8);
+            return fileKey;
+        }
+
+        private static byte[] MetaMac(byte[] data, byte[] key, byte[] nonce)
+        {
+            byte[] fileMac = new byte[16], mac = new byte[8];
             var bounds = new List<long> { 0 };
             for (int i = 1; i <= 8 && bounds.Last() < data.Length - i * 131072; i++) bounds.Add(bounds.Last() + i * 131072);
             while (bounds.Last() + 1048576 < data.Length) bounds.Add(bounds.Last() + 1048576);
@@ -260,11 +317,24 @@ namespace Stubs
                     mac[i] = (byte)(fileMac[i] ^ fileMac[i + 4]);
                     mac[i + 4] = (byte)(fileMac[i + 8] ^ fileMac[i + 12]);
                 }
-            var fileKey = new byte[32];
-            for (int i = 0; i < 16; i++) fileKey[i] = (byte)(key[i] ^ (i < 8 ? nonce[i] : mac[i - 8]));
-            Array.Copy(nonce, 0, fileKey, 16, 8);
-            Array.Copy(mac, 0, fileKey, 24, 8);
-            return fileKey;
+            return mac;
+        }
+
+        /// <summary>AES-CTR under a file key: the nonce, then the block number; the same both ways.</summary>
+        private static byte[] Crypt(byte[] input, byte[] fileKey)
+        {
+            byte[] data = (byte[])input.Clone(), key = AttributeKey(fileKey), block = new byte[16];
+            for (long pos = 0; pos < data.Length; pos++)
+            {
+                if (pos % 16 == 0)
+                {
+                    Array.Copy(fileKey, 16, block, 0, 8);
+                    Array.Copy(BitConverter.GetBytes(pos / 16).Reverse().ToArray(), 0, block, 8, 8);
+                    block = Aes(block, key, true);
+                }
+                data[pos] ^= block[pos % 16];
+            }
+            return data;
         }
 
         /// <summary>Serves a file AES-CTR encrypted with its key (the nonce, then the block number), honouring a "Range: bytes=N-[M]" header.</summary>
@@ -279,18 +349,7 @@ namespace Stubs
                     WriteText(context, 404, "");
                     return;
                 }
-                data = File.ReadAllBytes(PathOf(node));
-            }
-            byte[] key = AttributeKey(node.NodeKey), block = new byte[16];
-            for (long pos = 0; pos < data.Length; pos++)
-            {
-                if (pos % 16 == 0)
-                {
-                    Array.Copy(node.NodeKey, 16, block, 0, 8);
-                    Array.Copy(BitConverter.GetBytes(pos / 16).Reverse().ToArray(), 0, block, 8, 8);
-                    block = Aes(block, key, true);
-                }
-                data[pos] ^= block[pos % 16];
+                data = Crypt(File.ReadAllBytes(PathOf(node)), node.NodeKey);
             }
             string range = context.Request.Headers["Range"];
             if (range == null || !range.StartsWith("bytes="))

@@ -1,11 +1,11 @@
 /*
  * Stand-in for the Windows system DLL functions that AirExplorer.exe calls through P/Invoke
- * (user32, shell32, uxtheme). These DLLs don't exist under Mono on Linux; AirExplorer.exe.config
+ * (user32, shell32, uxtheme, kernel32). These DLLs don't exist under Mono on Linux; AirExplorer.exe.config
  * maps them to this library with Mono's dllmap. Each function does what lets the program run in
  * one process: window properties are kept in a table, EnumWindows walks the windows that carry
  * one, a message can't reach another process (SendMessage delivers nothing), a special folder's
  * item id is its CSIDL number and its display name comes from a small table, and there are no
- * visual themes to set.
+ * visual themes to set, and a file needs no marking as sparse (DeviceIoControl succeeds).
  */
 #include <stdint.h>
 #include <stdlib.h>
@@ -81,3 +81,11 @@ intptr_t SHGetFileInfo(intptr_t path, unsigned attributes, struct shfileinfo *in
 
 /* uxtheme */
 int SetWindowTheme(intptr_t hwnd, const char *app, const char *idlist) { return 0; }
+
+/* kernel32: the downloads mark their file sparse; files on Linux need no marking. */
+int DeviceIoControl(intptr_t device, unsigned code, void *in, unsigned in_size, void *out, unsigned out_size, unsigned *returned, void *overlapped)
+{
+    if (returned)
+        *returned = 0;
+    return 1;
+}

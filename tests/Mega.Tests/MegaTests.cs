@@ -181,6 +181,26 @@ namespace Mega.Tests
         }
 
         [Fact]
+        public void Upload_SendsTheFileEncryptedInChunks_AndDownloadsItBack()
+        {
+            Directory.CreateDirectory(Disk());
+            ICloudFolder folder = Folder(SignedIn());
+            var data = new byte[1500000];
+            new Random(3).NextBytes(data);
+            IUploader uploader = folder.CreateUploader(new MemoryStream(data), "up.bin", data.Length, DateTime.Now, DateTime.Now, "");
+            var done = new ManualResetEvent(false);
+            Exception error = null;
+            uploader.UploadFileCompleted += (s, e) => { error = e.Error; done.Set(); };
+            Assert.True(uploader.StartUpload());
+            Assert.True(done.WaitOne(60000));
+            Assert.Null(error);
+            Assert.Equal(data, File.ReadAllBytes(Disk("up.bin")));
+            ICloudFile file = folder.GetFileByName("up.bin");
+            Assert.Equal(data.Length, file.Size);
+            Assert.Equal(data, Download(file, new byte[0]));
+        }
+
+        [Fact]
         public void ShareLink_CarriesThePublicHandleAndTheFileKey()
         {
             Directory.CreateDirectory(Disk());

@@ -121,6 +121,18 @@ namespace PCloud.Tests
         }
 
         [Fact]
+        public void RenamingOntoATakenNameReportsTheServiceError()
+        {
+            string name = Folder("a.txt", 1, "b.txt", 2);
+
+            CloudResult result = Top().GetSubfolderByName(name).GetFileByName("a.txt").Rename("b.txt");
+
+            Assert.False(result);
+            Assert.Equal("File or folder alredy exists.", result.ResultInfo);
+            Assert.Equal(Bytes(1), File.ReadAllBytes(Path.Combine(server.Root, name, "a.txt")));
+        }
+
+        [Fact]
         public void MovingAFileAndAFolder()
         {
             string name = Folder("m.txt", 7);
@@ -217,6 +229,39 @@ namespace PCloud.Tests
 
             Assert.Equal(Bytes(300000), Download(file, new byte[0]));
             Assert.Equal(Bytes(300000), Download(file, Bytes(300000).Take(123456).ToArray()));
+        }
+
+        [Fact]
+        public void SharingAFileGivesALinkToItsContent()
+        {
+            string name = Folder("shared.bin", 77);
+            ICloudFile file = Top().GetSubfolderByName(name).GetFileByName("shared.bin");
+
+            string link = file.GetShareLink();
+
+            using (var client = new System.Net.WebClient())
+                Assert.Equal(Bytes(77), client.DownloadData(link));
+        }
+
+        [Fact]
+        public void AnImageGetsAThumbnailAndOtherFilesNone()
+        {
+            string name = Folder("pic.jpg", 64, "doc.txt", 64);
+            File.WriteAllBytes(Path.Combine(server.Root, name, "pic.jpg"), new byte[] { 0xFF, 0xD8, 1, 2 });
+            ICloudFolder folder = Top().GetSubfolderByName(name);
+
+            Assert.Equal(new byte[] { 0xFF, 0xD8, 1, 2 }, folder.GetFileByName("pic.jpg").GetThumbnail());
+            Assert.Null(folder.GetFileByName("doc.txt").GetThumbnail());
+        }
+
+        [Fact]
+        public void TheHashesComeFromTheService()
+        {
+            string name = Folder("h.bin", 500);
+            ICloudFile file = Top().GetSubfolderByName(name).GetFileByName("h.bin");
+
+            using (var sha1 = System.Security.Cryptography.SHA1.Create())
+                Assert.Equal(BitConverter.ToString(sha1.ComputeHash(Bytes(500))).Replace("-", "").ToLowerInvariant(), file.GetHash(HashEnum.SHA1).Value);
         }
 
         [Fact]

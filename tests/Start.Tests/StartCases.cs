@@ -53,6 +53,8 @@ namespace Start.Tests
 
         static void Context()
         {
+            // The window's version check goes to a closed local port instead of the vendor's site.
+            CloudClient.Export.ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
             using (CloseDialogs())
             {
                 MainApplicationContext context = MainApplicationContext.GetInstance();

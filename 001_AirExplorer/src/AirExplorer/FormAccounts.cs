@@ -114,8 +114,8 @@ namespace AirExplorer
 			int num = ZALRIZO.AccountManager.GetInstance().GetCountByCloudName(provider);
 			if (num > 0 && !LicenseChecker.IsLicensed())
 			{
-				FormProVersion formProVersion = new FormProVersion();
-				formProVersion.SetMessage(Localizer.GetInstance().TranslateFormat("ADDACCOUNTSPRO", new object[]
+				Renci.Schemes.ServiceRequest formProVersion = new Renci.Schemes.ServiceRequest();
+				formProVersion.OrderSpecification(Localizer.GetInstance().TranslateFormat("ADDACCOUNTSPRO", new object[]
 				{
 					provider
 				}));
@@ -236,7 +236,7 @@ namespace AirExplorer
 		{
 			if (!LicenseChecker.IsLicensed())
 			{
-				new FormProVersion().ShowDialog();
+				new Renci.Schemes.ServiceRequest().ShowDialog();
 				return;
 			}
 			SaveFileDialog saveFileDialog = new SaveFileDialog();
@@ -264,7 +264,7 @@ namespace AirExplorer
 		{
 			if (!LicenseChecker.IsLicensed())
 			{
-				new FormProVersion().ShowDialog();
+				new Renci.Schemes.ServiceRequest().ShowDialog();
 				return;
 			}
 			OpenFileDialog openFileDialog = new OpenFileDialog();

@@ -158,7 +158,7 @@ namespace ApplicationLauncher
 
 					if (upgrade == true)
 					{
-						UpdateForm updateForm = new UpdateForm(newVersion, "");
+						Renci.Consumers.MappingSystem updateForm = new Renci.Consumers.MappingSystem(newVersion, "");
 						updateForm.ShowDialog();
 					}
 				}
@@ -206,7 +206,7 @@ namespace ApplicationLauncher
 			// Without a valid license, the registration form is shown and the command is not run.
 			if (LicenseChecker.CheckLicense(out f, out t) == false)
 			{
-				RegistrationDialog f1 = new RegistrationDialog();
+				Renci.Schemes.ServiceRequest f1 = new Renci.Schemes.ServiceRequest();
 				f1.ShowDialog();
 				return;
 			}
@@ -221,7 +221,7 @@ namespace ApplicationLauncher
 					s = s.Substring(1, s.Length - 2);
 				}
 
-				SynchroItem si = SyncManager.GetInstance().FindByName(s);
+				SyncModel.SyncEntry si = BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.FindByName(s);
 
 				if (si == null)
 				{

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
+using SyncModel;
 
 namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
 {
@@ -14,9 +15,9 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
         static SyncTaskManager instance = new SyncTaskManager();
         public static SyncTaskManager Instance { get { return instance; } }
 
-        List<SyncTask> tasks;
+        List<SyncEntry> tasks;
 
-        public List<SyncTask> List
+        public List<SyncEntry> List
         {
             get { return tasks; }
         }
@@ -26,7 +27,7 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
             Load();
         }
 
-        public SyncTask FindByName(string name)
+        public SyncEntry FindByName(string name)
         {
             return tasks.Find(item => (item.Name == name));
         }
@@ -35,9 +36,9 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
         {
             // The list is replaced before reading, so a missing or unreadable file leaves it empty
             // rather than keeping earlier entries.
-            tasks = new List<SyncTask>();
+            tasks = new List<SyncEntry>();
 
-            string path = Path.Combine(ZALRIZO.IMPKEPNLCCHPCCDAICMHHHBHJLJPPBDGMILI.LOHCMHPDKPCDFGACIKGMANCNEFCELKEDFCPK(), "synctasks.xml");
+            string path = Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "synctasks.xml");
             if (!File.Exists(path)) { return; }
 
             try
@@ -54,7 +55,7 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
                 // keeping only the tasks read before it.
                 foreach (XmlNode node in nodes)
                 {
-                    SyncTask prop = new SyncTask(node);
+                    SyncEntry prop = new SyncEntry(node);
                     tasks.Add(prop);
                 }
             }
@@ -75,16 +76,16 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
                         "\n<CloudSyncTasks version = \"1.0\" />");
 
                     XmlElement host = doc.CreateElement("SyncTasks");
-                    foreach (SyncTask prop in tasks)
+                    foreach (SyncEntry prop in tasks)
                     {
-                        prop.WriteTo(host);
+                        prop.WriteXml(host);
                     }
                     doc.DocumentElement.AppendChild(host);
 
                     // FileMode.Create truncates the file first; if writing fails the old contents
                     // are already gone.
                     FileStream sw = new FileStream(
-                        Path.Combine(ZALRIZO.IMPKEPNLCCHPCCDAICMHHHBHJLJPPBDGMILI.LOHCMHPDKPCDFGACIKGMANCNEFCELKEDFCPK(),
+                        Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(),
                         "synctasks.xml"), FileMode.Create);
                     doc.Save(sw);
                     sw.Close();
@@ -100,9 +101,9 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
         /// Only the first task with the same name is replaced; the new task always goes to the
         /// front of the list.
         /// </summary>
-        public void AddOrReplace(SyncTask task)
+        public void AddOrReplace(SyncEntry task)
         {
-            foreach (SyncTask existing in tasks)
+            foreach (SyncEntry existing in tasks)
             {
                 if (existing.Name == task.Name)
                 {
@@ -125,6 +126,7 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
         }
     }
 
+#if BBOOK_SYNCTASK_COPY
     class SyncTask
     {
         public string Name, LeftPath, RightPath,
@@ -212,4 +214,5 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
             parent.AppendChild(host);
         }
     }
+#endif
 }

@@ -1,40 +1,41 @@
 using CloudClient.Model;
 using System.Collections.Generic;
+using CloudSync.ViewModels;
 
 namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
 {
     /// <summary>
-    /// Keyed by the string from GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL, so entries stay sorted by
+    /// Keyed by the string from GetRelativePath, so entries stay sorted by
     /// that key and each key appears once across both sides.
     /// </summary>
-    class SyncItemCollection : SortedDictionary<string, PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA>
+    class SyncItemCollection : SortedDictionary<string, SyncItemViewModel>
     {
         void AddLeftItem(IFileSystemItem item, IFileSystemItem baseFolder)
         {
-            PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA syncItem = new PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA(item, true, baseFolder);
+            SyncItemViewModel syncItem = new SyncItemViewModel(item, true, baseFolder);
             // An empty key is skipped, and a second left item with the same key is dropped, so the
             // first one added wins.
-            if (syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL().Length > 0 && !ContainsKey(syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL()))
+            if (syncItem.GetRelativePath().Length > 0 && !ContainsKey(syncItem.GetRelativePath()))
             {
-                Add(syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL(), syncItem);
+                Add(syncItem.GetRelativePath(), syncItem);
             }
         }
         void AddRightItem(IFileSystemItem item, IFileSystemItem baseFolder)
         {
-            PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA syncItem = new PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA(item, false, baseFolder);
+            SyncItemViewModel syncItem = new SyncItemViewModel(item, false, baseFolder);
 
-            PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA existing;
+            SyncItemViewModel existing;
             // A right item whose key is already present is merged into that entry instead of
             // adding a new one, so left items should be added before their right counterparts.
-            if (TryGetValue(syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL(), out existing))
+            if (TryGetValue(syncItem.GetRelativePath(), out existing))
             {
-                existing.IMIHODNJMMKJHLAPAOKDCIHHCGMPDOAPDNEA(item, baseFolder);
+                existing.UpdateRight(item, baseFolder);
                 return;
             }
 
-            if (syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL().Length > 0)
+            if (syncItem.GetRelativePath().Length > 0)
             {
-                Add(syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL(), syncItem);
+                Add(syncItem.GetRelativePath(), syncItem);
             }
         }
         /// <summary>

@@ -398,8 +398,8 @@ namespace FileTransfer
 					}
 					if (sameProviderOpen)
 					{
-						EncryptionSetupDialog dialog = new EncryptionSetupDialog();
-						dialog.SetMessage(Localizer.GetInstance().TranslateFormat("ADDACCOUNTSPRO", new object[] { account.Provider }));
+						Renci.Schemes.ServiceRequest dialog = new Renci.Schemes.ServiceRequest();
+						dialog.OrderSpecification(Localizer.GetInstance().TranslateFormat("ADDACCOUNTSPRO", new object[] { account.Provider }));
 						dialog.ShowDialog();
 						// The method returns before a page is created, so no tab is added.
 						return;

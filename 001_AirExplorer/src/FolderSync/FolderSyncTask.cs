@@ -13,6 +13,13 @@ using CloudClient.Model;
 using CloudClient.Export;
 
 using SyncModel;
+using SyncSettings;
+using AirExplorer.Synchronization;
+using CloudClient;
+using CloudClient.Sync;
+using CloudSync.ViewModels;
+using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using AirExplorer.Core;
 
 using LogImportance = CloudClient.Export.Log.LogImportance;
 
@@ -23,13 +30,13 @@ namespace FolderSync {
         private string leftName;
         private string rightName;
 
-        private SyncOptions options;
+        private SyncConfig options;
         private bool cancelRequested;
-        private List<SyncItem> activeItems;
+        private List<SyncItemViewModel> activeItems;
         private int runningRefreshes;
         private string title;
 
-        public ItemIndex Items;
+        public SyncItemCollection Items;
 
         private bool isRunning;
         public bool GetIsRunning() {
@@ -131,9 +138,9 @@ namespace FolderSync {
             this.title = title;
             this.leftItem = left;
             this.rightItem = right;
-            leftName = SyncItem.MDB4jo2cRH(left);
-            rightName = SyncItem.MDB4jo2cRH(right);
-            Items = new ItemIndex();
+            leftName = SyncItemViewModel.NormalizePath(left);
+            rightName = SyncItemViewModel.NormalizePath(right);
+            Items = new SyncItemCollection();
             options = new DefaultSyncOptions();
             cancelRequested = false;
             SetIsRunning(false);
@@ -148,7 +155,7 @@ namespace FolderSync {
                 entry.LeftProvider = "Local";
                 entry.LeftAccount = "Local";
             } else {
-                CloudApi.AccountInfo cloudacc = AccountResolver.Y43HzqkYGB().fekH7IbvrY(leftItem as ICloudItem);
+                AccountManager cloudacc = Kernel.Instance.GetManager(leftItem as ICloudItem);
                 entry.LeftProvider = cloudacc.Account.Provider;
                 entry.LeftAccount = cloudacc.Account.Name;
                 entry.LeftAlias = cloudacc.Account.DisplayName;
@@ -157,7 +164,7 @@ namespace FolderSync {
                 entry.RightProvider = "Local";
                 entry.RightAccount = "Local";
             } else {
-                CloudApi.AccountInfo cloudacc0 = AccountResolver.Y43HzqkYGB().fekH7IbvrY(rightItem as ICloudItem);
+                AccountManager cloudacc0 = Kernel.Instance.GetManager(rightItem as ICloudItem);
                 entry.RightProvider = cloudacc0.Account.Provider;
                 entry.RightAccount = cloudacc0.Account.Name;
                 entry.RightAlias = cloudacc0.Account.DisplayName;
@@ -173,7 +180,7 @@ namespace FolderSync {
         public bool RunComparison() {
             SetStartTime(DateTime.Now);
             SetIsComparing(true);
-            Items = new ItemIndex();
+            Items = new SyncItemCollection();
             cancelRequested = false;
             // Each side reports cancellation by returning true. The right side is not scanned
             // after a cancelled left scan.
@@ -206,18 +213,18 @@ namespace FolderSync {
                 // Takes a snapshot of the active list under the lock and cancels outside it.
                 // State-change handlers lock the same list, so cancelling while holding it could
                 // contend with them.
-                List<SyncItem> activeItems_copy;
+                List<SyncItemViewModel> activeItems_copy;
                 lock (activeItems) {
-                    activeItems_copy = new List<SyncItem>(activeItems);
+                    activeItems_copy = new List<SyncItemViewModel>(activeItems);
                 }
-                foreach (SyncItem taskitem in activeItems_copy) {
-                    if (taskitem.a7V4G9ARvQ() != null && taskitem.a7V4G9ARvQ().noS1mNKORs2()) {
-                        taskitem.a7V4G9ARvQ().Cancel();
+                foreach (SyncItemViewModel taskitem in activeItems_copy) {
+                    if (taskitem.GetCurrentJob() != null && taskitem.GetCurrentJob().IsRunning()) {
+                        taskitem.GetCurrentJob().Cancel();
                     }
                 }
             }
         }
-        public void SetOptions(SyncOptions newOptions, bool update = true) {
+        public void SetOptions(SyncConfig newOptions, bool update = true) {
             options = newOptions;
             if (update) {
                 UpdateStatistics(newOptions);
@@ -227,21 +234,21 @@ namespace FolderSync {
         /// Recomputes the pending count (items not ignored) and the pending bytes (copies only;
         /// deletes add no bytes). A cancel stops the loop early and leaves partial totals.
         /// </summary>
-        public void UpdateStatistics(SyncOptions newOptions = null) {
+        public void UpdateStatistics(SyncConfig newOptions = null) {
             int compareditems = 0;
             long totalsize = 0;
 
-            foreach (KeyValuePair<string, SyncItem> keyval in Items) {
+            foreach (KeyValuePair<string, SyncItemViewModel> keyval in Items) {
                 // Item actions are re-evaluated against the stored options only when a new options
                 // object was supplied.
                 if (newOptions != null) {
-                    keyval.Value.mBr4pHEkAs(options);
+                    keyval.Value.Compare(options);
                 }
-                if (keyval.Value.SyncActionValue != SyncAction.Ignore) {
+                if (keyval.Value.SyncActionValue != SyncAction.NoAction) {
                     compareditems++;
                 }
                 if ((keyval.Value.SyncActionValue == SyncAction.CopyToLeft) || (keyval.Value.SyncActionValue == SyncAction.CopyToRight)) {
-                    totalsize += keyval.Value.y4X4kZSV10();
+                    totalsize += keyval.Value.GetActionSize();
                 }
                 if (cancelRequested) {
                     break;
@@ -251,7 +258,7 @@ namespace FolderSync {
             SetPendingBytes(totalsize);
             SetPendingCount(compareditems);
         }
-        public SyncOptions GetOptions() {
+        public SyncConfig GetOptions() {
             return options;
         }
         /// <summary>
@@ -265,7 +272,7 @@ namespace FolderSync {
             Interlocked.Increment(ref this.runningRefreshes);
             ThreadPool.QueueUserWorkItem((x) => {
                 bool refreshed = false;
-                int max_retries = (int)AppServices.AppContext.uHpFD5mwYW().WKeFC9sTpq.KAgFz4dl3b("MaxRetries", 6);
+                int max_retries = (int)AppServices.AppContext.Instance.Settings.GetInt("MaxRetries", 6);
                 // Retries with exponential backoff of 3^i × 300 ms: 900 ms, 2.7 s and 8.1 s for
                 // the first three tries. At the default of 6 tries, the last wait is 3^6 × 300 =
                 // 218,700 ms, about 3.6 minutes.
@@ -287,12 +294,12 @@ namespace FolderSync {
                     }
 
                     lock (Items) {
-                        Items.pRgki7xeYH(folder, root, isLeft);
+                        Items.AddItem(folder, root, isLeft);
                     }
 
                     foreach (ICloudFile file in folder.Files) {
                         lock (Items) {
-                            Items.pRgki7xeYH(file, root, isLeft);
+                            Items.AddItem(file, root, isLeft);
                         }
                     }
 
@@ -331,12 +338,12 @@ namespace FolderSync {
                     ICloudFolder cloudFolder = pending.Pop();
                     if (!cloudFolder.RefreshNeeded()) {
                         lock (Items) {
-                            Items.pRgki7xeYH(cloudFolder, root, isLeft);
+                            Items.AddItem(cloudFolder, root, isLeft);
                         }
 
                         foreach (ICloudFile file in cloudFolder.Files) {
                             lock (Items) {
-                                Items.pRgki7xeYH(file, root, isLeft);
+                                Items.AddItem(file, root, isLeft);
                             }
                         }
 
@@ -394,7 +401,7 @@ namespace FolderSync {
                 while (pending.Count > 0) {
                     cloudloc = pending.Pop();
                     lock (Items) {
-                        Items.pRgki7xeYH(cloudloc, itembase, isLeft);
+                        Items.AddItem(cloudloc, itembase, isLeft);
                     }
 
                     // Cancellation is checked once per folder. The folder itself has already been
@@ -403,12 +410,12 @@ namespace FolderSync {
                         return true;
                     }
 
-                    foreach (LocalFile origin_file in cloudloc.BQowbJGtvgU()) {
+                    foreach (LocalFile origin_file in cloudloc.GetFiles()) {
                         lock (Items) {
-                            Items.pRgki7xeYH(origin_file, itembase, isLeft);
+                            Items.AddItem(origin_file, itembase, isLeft);
                         }
                     }
-                    foreach (LocalFolder dedest_folder in cloudloc.p1xwbwp88yK()) {
+                    foreach (LocalFolder dedest_folder in cloudloc.GetFolders()) {
                         pending.Push(dedest_folder);
                     }
                 }
@@ -431,7 +438,7 @@ namespace FolderSync {
             SetIsRunning(true);
             // The list is created before the thread starts, because the loop locks it on its first
             // pass.
-            activeItems = new List<SyncItem>();
+            activeItems = new List<SyncItemViewModel>();
             Thread threadonthur = new Thread(RunSyncLoop);
             threadonthur.Start();
         }
@@ -442,7 +449,7 @@ namespace FolderSync {
         /// requested.
         /// </summary>
         public void RunSyncLoop() {
-            Log.Instance.DoLog(LogImportance.Normal, "SyncTask", StringUtils.SizeFormatter.U0weBEdkJR(OperationState.Starting), "", leftName, rightName);
+            Log.Instance.DoLog(LogImportance.Normal, "SyncTask", SyncText.StateName(TaskState.Running), "", leftName, rightName);
             while (!cancelRequested) {
                 // A paused loop keeps its running transfers alive and only stops starting new
                 // ones.
@@ -455,28 +462,28 @@ namespace FolderSync {
 
                 int num;
                 lock (activeItems) {
-                    num = activeItems.Count(delegate(SyncItem taskitem) {
-                        return taskitem.State == OperationState.Running || taskitem.State == OperationState.Starting;
+                    num = activeItems.Count(delegate(SyncItemViewModel taskitem) {
+                        return taskitem.State == TaskState.Running || taskitem.State == TaskState.Running;
                     });
                 }
 
-                if (num < AppServices.AppContext.uHpFD5mwYW().WKeFC9sTpq.KAgFz4dl3b("SimultaneousUploads", 5)) {
-                    SyncItem taskitem = Items.Values.FirstOrDefault(item => item.State == OperationState.Queued);
+                if (num < AppServices.AppContext.Instance.Settings.GetInt("SimultaneousUploads", 5)) {
+                    SyncItemViewModel taskitem = Items.Values.FirstOrDefault(item => item.State == TaskState.Queued);
                     if (taskitem == null) {
                         lock (activeItems) {
-                            taskitem = activeItems.FirstOrDefault(taskitem0 => taskitem0.State == OperationState.Failed);
+                            taskitem = activeItems.FirstOrDefault(taskitem0 => taskitem0.State == TaskState.Error);
                         }
                         if (taskitem != null) {
                             // The setting counts retries, so one is added for the first attempt.
                             // With the default of 6, an item gets 7 attempts in total.
-                            int max_retries = AppServices.AppContext.uHpFD5mwYW().WKeFC9sTpq.KAgFz4dl3b("Retries", 6) + 1;
-                            if (taskitem.a7V4G9ARvQ().Retries < max_retries) {
-                                taskitem.State = OperationState.Running;
+                            int max_retries = AppServices.AppContext.Instance.Settings.GetInt("Retries", 6) + 1;
+                            if (taskitem.GetCurrentJob().Retries < max_retries) {
+                                taskitem.State = TaskState.Running;
                                 // The handler is removed before it is re-added, so a retried item
                                 // never raises OnItemStateChanged twice.
-                                taskitem.SNMkvngw3I -= new StateChangedHandler(OnItemStateChanged);
-                                taskitem.SNMkvngw3I += new StateChangedHandler(OnItemStateChanged);
-                                taskitem.a7V4G9ARvQ().Start();
+                                taskitem.JobChanged -= new JobEventHandler(OnItemStateChanged);
+                                taskitem.JobChanged += new JobEventHandler(OnItemStateChanged);
+                                taskitem.GetCurrentJob().Start();
                                 // Skips the idle sleep so the next free slot can be filled at
                                 // once.
                                 continue;
@@ -497,14 +504,14 @@ namespace FolderSync {
                     }
 
                     if (taskitem != null) {
-                        taskitem.SNMkvngw3I += new StateChangedHandler(OnItemStateChanged);
-                        CloudOperation task = taskitem.lA44RTnPWW(this.leftItem, this.rightItem);
-                        taskitem.Lib4g0Enov(task);
+                        taskitem.JobChanged += new JobEventHandler(OnItemStateChanged);
+                        CloudTask task = taskitem.Execute(this.leftItem, this.rightItem);
+                        taskitem.SetCurrentJob(task);
                         if (task != null) {
                             lock (activeItems) {
                                 activeItems.Add(taskitem);
                             }
-                            taskitem.State = OperationState.Running;
+                            taskitem.State = TaskState.Running;
                             task.Start();
                         } else {
                             // The idle sleep is skipped and the next queued item is tried straight
@@ -519,7 +526,7 @@ namespace FolderSync {
                 }
             }
 
-            Log.Instance.DoLog(LogImportance.Normal, "SyncTask", this.cancelRequested ? StringUtils.SizeFormatter.U0weBEdkJR(OperationState.Cancelled) : StringUtils.SizeFormatter.U0weBEdkJR(OperationState.Completed), "", leftName, rightName);
+            Log.Instance.DoLog(LogImportance.Normal, "SyncTask", this.cancelRequested ? SyncText.StateName(TaskState.Cancelled) : SyncText.StateName(TaskState.Completed), "", leftName, rightName);
             SetIsRunning(false);
             SetFinishTime(DateTime.Now);
 
@@ -533,16 +540,16 @@ namespace FolderSync {
         /// and count to the totals and removes it from the active list. A completed delete also
         /// marks its descendants done.
         /// </summary>
-        private void OnItemStateChanged(SyncItem item) {
-            if (item.State == OperationState.Completed) {
-                if (item.a7V4G9ARvQ() != null) {
-                    item.a7V4G9ARvQ().Djrj4iyCpk().jjIhOROvH6(item.a7V4G9ARvQ());
-                    item.n3J4Ou1Sxe();
+        private void OnItemStateChanged(SyncItemViewModel item) {
+            if (item.State == TaskState.Completed) {
+                if (item.GetCurrentJob() != null) {
+                    item.GetCurrentJob().GetGroup().Remove(item.GetCurrentJob());
+                    item.FinishJob();
                 }
                 // The byte and count totals are updated under the list lock, since several
                 // transfers can complete at once.
                 lock (activeItems) {
-                    SetTransferredBytes(GetTransferredBytes() + item.y4X4kZSV10());
+                    SetTransferredBytes(GetTransferredBytes() + item.GetActionSize());
                     int completed = GetCompletedCount();
                     SetCompletedCount(completed + 1);
 
@@ -556,7 +563,7 @@ namespace FolderSync {
 
             // The handler is detached after any state change. The retry branch of RunSyncLoop
             // re-attaches it before restarting a failed item.
-            item.SNMkvngw3I -= new StateChangedHandler(OnItemStateChanged);
+            item.JobChanged -= new JobEventHandler(OnItemStateChanged);
 
             if (ItemCompleted != null) {
                 ItemCompleted(item);
@@ -566,17 +573,17 @@ namespace FolderSync {
         /// Deleting a folder removes its contents too, so child items with the same delete action
         /// are marked completed and counted without running a transfer of their own.
         /// </summary>
-        private void MarkChildrenCompleted(SyncItem item) {
+        private void MarkChildrenCompleted(SyncItemViewModel item) {
             if (item.SyncActionValue != SyncAction.DeleteLeft && item.SyncActionValue != SyncAction.DeleteRight) {
                 return;
             }
 
-            string relativePath = item.nU14Sosuhb();
+            string relativePath = item.GetRelativePath();
 
             // The trailing "/" keeps siblings that share a prefix out of the match. For a path
             // "/a/b", it matches "/a/b/c" but not "/a/bc".
-            foreach (KeyValuePair<string, SyncItem> keyval in Items.Where(keyval => keyval.Key.StartsWith(relativePath + "/") && keyval.Value.SyncActionValue == item.SyncActionValue)) {
-                keyval.Value.State = OperationState.Completed;
+            foreach (KeyValuePair<string, SyncItemViewModel> keyval in Items.Where(keyval => keyval.Key.StartsWith(relativePath + "/") && keyval.Value.SyncActionValue == item.SyncActionValue)) {
+                keyval.Value.State = TaskState.Completed;
 
                 lock (activeItems) {
                     int completed = GetCompletedCount();
@@ -592,10 +599,10 @@ namespace FolderSync {
         /// Applies the item's action to the item itself and to every path under it, using the same
         /// "/"-bounded prefix match.
         /// </summary>
-        internal void SetChildrenAction(SyncItem item) {
-            string relativePath = item.nU14Sosuhb();
+        internal void SetChildrenAction(SyncItemViewModel item) {
+            string relativePath = item.GetRelativePath();
 
-            foreach (KeyValuePair<string, SyncItem> keyval in Items.Where(keyval => keyval.Key == relativePath || keyval.Key.StartsWith(relativePath + "/"))) {
+            foreach (KeyValuePair<string, SyncItemViewModel> keyval in Items.Where(keyval => keyval.Key == relativePath || keyval.Key.StartsWith(relativePath + "/"))) {
                 keyval.Value.SyncActionValue = item.SyncActionValue;
             }
         }
@@ -604,12 +611,12 @@ namespace FolderSync {
         /// each ancestor. For "/a/b/f.txt", it goes to "/a/b", then to "/a", and stops when the
         /// parent path becomes empty.
         /// </summary>
-        internal void PropagateActionToParents(SyncItem item) {
+        internal void PropagateActionToParents(SyncItemViewModel item) {
             if (item.SyncActionValue == SyncAction.CopyToLeft || item.SyncActionValue == SyncAction.CopyToRight) {
-                string parentrelativepath = item.nU14Sosuhb().Substring(0, item.nU14Sosuhb().LastIndexOf('/'));
+                string parentrelativepath = item.GetRelativePath().Substring(0, item.GetRelativePath().LastIndexOf('/'));
 
                 if (parentrelativepath.Length > 0) {
-                    SyncItem parentItem = Items[parentrelativepath];
+                    SyncItemViewModel parentItem = Items[parentrelativepath];
 
                     if (parentItem != null) {
                         parentItem.SyncActionValue = item.SyncActionValue;
@@ -637,13 +644,13 @@ namespace FolderSync {
             }
 
             if (leftItem is LocalFolder) {
-                (leftItem as LocalFolder).gilwwzfOk4W();
+                (leftItem as LocalFolder).ResetContent();
             }
             if (rightItem is LocalFolder) {
-                (rightItem as LocalFolder).gilwwzfOk4W();
+                (rightItem as LocalFolder).ResetContent();
             }
 
-            Items = new ItemIndex();
+            Items = new SyncItemCollection();
             cancelRequested = false;
             return true;
         }
@@ -656,7 +663,7 @@ namespace FolderSync {
         /// name is looked up only once.
         /// </summary>
         private string LoadReportTemplate() {
-            var sb = new StringBuilder(CloudClient.Properties.Resources.ShZlppl2Mb());
+            var sb = new StringBuilder(SyncText.ReportTemplate());
 
             var regex = new Regex("<%=LBL_(?<variable>.[^%]+)%>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace | RegexOptions.Multiline);
             var match = regex.Match(sb.ToString());
@@ -667,7 +674,7 @@ namespace FolderSync {
             while (match.Success) {
                 var value = match.Groups["variable"].ToString();
                 if (!sd.ContainsKey(value)) {
-                    sd.Add(value, Localization2.StringResources.LiEXe6iR4J().YJ4XRC3Ygn(value));
+                    sd.Add(value, Localization2.Localizer.GetInstance().Translate(value));
                 }
                 match = match.NextMatch();
             }
@@ -697,8 +704,8 @@ namespace FolderSync {
             var a0 = (leftItem is ICloudFolder ? (leftItem as ICloudFolder).CloudProvider.Name : "Local");
             var a1 = (rightItem is ICloudFolder ? (rightItem as ICloudFolder).CloudProvider.Name : "Local");
 
-            var a2 = leftItem is ICloudFolder ? AccountResolver.Y43HzqkYGB().fekH7IbvrY(leftItem as ICloudFolder).Account.DisplayName : "-";
-            var a3 = rightItem is ICloudFolder ? AccountResolver.Y43HzqkYGB().fekH7IbvrY(rightItem as ICloudFolder).Account.DisplayName : "-";
+            var a2 = leftItem is ICloudFolder ? Kernel.Instance.GetManager(leftItem as ICloudFolder).Account.DisplayName : "-";
+            var a3 = rightItem is ICloudFolder ? Kernel.Instance.GetManager(rightItem as ICloudFolder).Account.DisplayName : "-";
 
             html = html.Replace("<%=Source%>", a0);
             html = html.Replace("<%=SourceAccount%>", HttpUtility.HtmlEncode(a2));
@@ -708,9 +715,9 @@ namespace FolderSync {
             html = html.Replace("<%=SourcePath%>", HttpUtility.HtmlEncode(leftItem.FullPath));
             html = html.Replace("<%=DestinationPath%>", HttpUtility.HtmlEncode(rightItem.FullPath));
 
-            html = html.Replace("<%=SyncType%>", HttpUtility.HtmlEncode(options.u7I49J45pc) + ": " + HttpUtility.HtmlEncode(options.RuG4MC66K2));
-            html = html.Replace("<%=HashEnabled%>", options.sBu4nZirkH.ToString());
-            html = html.Replace("<%=Filter%>", HttpUtility.HtmlEncode(options.qCx4hkddHI.Replace(Environment.NewLine, "; ")));
+            html = html.Replace("<%=SyncType%>", HttpUtility.HtmlEncode(options.DisplayName) + ": " + HttpUtility.HtmlEncode(options.Note));
+            html = html.Replace("<%=HashEnabled%>", options.CompareHash.ToString());
+            html = html.Replace("<%=Filter%>", HttpUtility.HtmlEncode(options.Filter.Replace(Environment.NewLine, "; ")));
 
             html = html.Replace("<%=Started%>", GetStartTime().ToString());
             html = html.Replace("<%=TransferStarted%>", GetTransferStartTime().ToString());
@@ -720,35 +727,35 @@ namespace FolderSync {
 
             SyncStatistics total_stats = GetStatistics();
             // The total of tasks counts files plus folders.
-            html = html.Replace("<%=TotalTasks%>", (total_stats.J2j7Ehp0Ff() + total_stats.HA3kyfRitS()).ToString());
-            html = html.Replace("<%=TotalSize%>", StringUtils.SizeFormatter.CLAex5KANh(total_stats.wiQ7x6XKg8()));
+            html = html.Replace("<%=TotalTasks%>", (total_stats.TotalFiles + total_stats.TotalFolders).ToString());
+            html = html.Replace("<%=TotalSize%>", SyncText.FormatSize(total_stats.TotalFilesSize));
             // The transfer size adds downloaded, uploaded and failed bytes.
-            html = html.Replace("<%=TransferSize%>", StringUtils.SizeFormatter.CLAex5KANh((total_stats.G0m7YLJ1RO() + total_stats.qfZ7Fxnr6e() + total_stats.Wja7pacbgM())));
+            html = html.Replace("<%=TransferSize%>", SyncText.FormatSize((total_stats.DownloadedFilesSize + total_stats.UploadedFilesSize + total_stats.FailedFilesSize)));
 
-            html = html.Replace("<%=TotalErrors%>", (total_stats.zhM7b9ox2H() + total_stats.XhA7LhDJcu()).ToString());
-            html = html.Replace("<%=TotalFolders%>", total_stats.HA3kyfRitS().ToString());
-            html = html.Replace("<%=IgnoredFolders%>", total_stats.ElFk7FVjuA().ToString());
-            html = html.Replace("<%=ToRightFolders%>", total_stats.f6v7aUXDN8().ToString());
-            html = html.Replace("<%=ToLeftFolders%>", total_stats.HoP7QCNvQR().ToString());
-            html = html.Replace("<%=DeletedFolders%>", total_stats.eYFkzZfj13().ToString());
-            html = html.Replace("<%=FailedFolders%>", total_stats.zhM7b9ox2H().ToString());
-            html = html.Replace("<%=TotalFiles%>", total_stats.J2j7Ehp0Ff().ToString());
-            html = html.Replace("<%=UploadedFiles%>", total_stats.B4M7XcMF4y().ToString());
-            html = html.Replace("<%=DownloadedFiles%>", total_stats.x3X756M7Wu().ToString());
-            html = html.Replace("<%=IgnoredFiles%>", total_stats.rav7Vhqm7V().ToString());
-            html = html.Replace("<%=DeletedFiles%>", total_stats.i337W5MLkO().ToString());
-            html = html.Replace("<%=FailedFiles%>", total_stats.XhA7LhDJcu().ToString());
+            html = html.Replace("<%=TotalErrors%>", (total_stats.FailedFolders + total_stats.FailedFiles).ToString());
+            html = html.Replace("<%=TotalFolders%>", total_stats.TotalFolders.ToString());
+            html = html.Replace("<%=IgnoredFolders%>", total_stats.IgnoredFolders.ToString());
+            html = html.Replace("<%=ToRightFolders%>", total_stats.ToRightFolders.ToString());
+            html = html.Replace("<%=ToLeftFolders%>", total_stats.ToLeftFolders.ToString());
+            html = html.Replace("<%=DeletedFolders%>", total_stats.DeletedFolders.ToString());
+            html = html.Replace("<%=FailedFolders%>", total_stats.FailedFolders.ToString());
+            html = html.Replace("<%=TotalFiles%>", total_stats.TotalFiles.ToString());
+            html = html.Replace("<%=UploadedFiles%>", total_stats.UploadedFiles.ToString());
+            html = html.Replace("<%=DownloadedFiles%>", total_stats.DownloadedFiles.ToString());
+            html = html.Replace("<%=IgnoredFiles%>", total_stats.IgnoredFiles.ToString());
+            html = html.Replace("<%=DeletedFiles%>", total_stats.DeletedFiles.ToString());
+            html = html.Replace("<%=FailedFiles%>", total_stats.FailedFiles.ToString());
 
-            html = html.Replace("<%=TotalFilesSize%>", StringUtils.SizeFormatter.CLAex5KANh(total_stats.wiQ7x6XKg8()));
-            html = html.Replace("<%=UploadedFilesSize%>", StringUtils.SizeFormatter.CLAex5KANh(total_stats.qfZ7Fxnr6e()));
-            html = html.Replace("<%=DownloadedFilesSize%>", StringUtils.SizeFormatter.CLAex5KANh(total_stats.G0m7YLJ1RO()));
-            html = html.Replace("<%=IgnoredFilesSize%>", StringUtils.SizeFormatter.CLAex5KANh(total_stats.hi370Ul8e7()));
-            html = html.Replace("<%=DeletedFilesSize%>", StringUtils.SizeFormatter.CLAex5KANh(total_stats.QIB7ld5t3y()));
-            html = html.Replace("<%=FailedFilesSize%>", StringUtils.SizeFormatter.CLAex5KANh(total_stats.Wja7pacbgM()));
+            html = html.Replace("<%=TotalFilesSize%>", SyncText.FormatSize(total_stats.TotalFilesSize));
+            html = html.Replace("<%=UploadedFilesSize%>", SyncText.FormatSize(total_stats.UploadedFilesSize));
+            html = html.Replace("<%=DownloadedFilesSize%>", SyncText.FormatSize(total_stats.DownloadedFilesSize));
+            html = html.Replace("<%=IgnoredFilesSize%>", SyncText.FormatSize(total_stats.IgnoredFilesSize));
+            html = html.Replace("<%=DeletedFilesSize%>", SyncText.FormatSize(total_stats.DeletedFilesSize));
+            html = html.Replace("<%=FailedFilesSize%>", SyncText.FormatSize(total_stats.FailedFilesSize));
 
             // These placeholders take CSS display values, so exactly one of the error and no-error
             // sections is shown.
-            if (total_stats.XhA7LhDJcu() + total_stats.zhM7b9ox2H() > 0) {
+            if (total_stats.FailedFiles + total_stats.FailedFolders > 0) {
                 html = html.Replace("<%=NOERRORS%>", "none");
                 html = html.Replace("<%=ERRORS%>", "block");
             } else {
@@ -761,8 +768,8 @@ namespace FolderSync {
             // Locked so that the items are not changed by a scan while the failed rows are listed.
             lock (Items) {
                 Boolean toggle_bgcolor = true;
-                foreach (KeyValuePair<string, SyncItem> keyvalue in Items) {
-                    if (keyvalue.Value.State == OperationState.Failed) {
+                foreach (KeyValuePair<string, SyncItemViewModel> keyvalue in Items) {
+                    if (keyvalue.Value.State == TaskState.Error) {
                         string row_template = @"
                 <div class='row' style='background:<%=BACKCOLOR%>; display:table-row'>
                     <div class='cell' style='display:table-cell; margin-bottom:10px; padding:6px 12px'>
@@ -782,11 +789,11 @@ namespace FolderSync {
                     </div>
                 </div>
 ";
-                        row_template = row_template.Replace("<%=Operation%>", ((keyvalue.Value.a7V4G9ARvQ() != null) ? StringUtils.SizeFormatter.K8SeVd1cm4(keyvalue.Value.a7V4G9ARvQ().Operation) : keyvalue.Value.RlekbVS6UH()));
-                        row_template = row_template.Replace("<%=Path%>", HttpUtility.HtmlEncode(keyvalue.Value.nU14Sosuhb()));
+                        row_template = row_template.Replace("<%=Operation%>", ((keyvalue.Value.GetCurrentJob() != null) ? SyncText.OperationName(keyvalue.Value.GetCurrentJob().Operation) : keyvalue.Value.GetSyncActionName()));
+                        row_template = row_template.Replace("<%=Path%>", HttpUtility.HtmlEncode(keyvalue.Value.GetRelativePath()));
                         row_template = row_template.Replace("<%=ErrorMessage%>", HttpUtility.HtmlEncode(keyvalue.Value.StateStr));
-                        row_template = row_template.Replace("<%=ErrorDate%>", ((keyvalue.Value.a7V4G9ARvQ() != null) ? keyvalue.Value.a7V4G9ARvQ().Jf6Law12EK().ToLocalTime().ToString() : "-"));
-                        row_template = row_template.Replace("<%=ErrorSize%>", StringUtils.SizeFormatter.CLAex5KANh(keyvalue.Value.y4X4kZSV10()));
+                        row_template = row_template.Replace("<%=ErrorDate%>", ((keyvalue.Value.GetCurrentJob() != null) ? keyvalue.Value.GetCurrentJob().GetErrorTime().ToLocalTime().ToString() : "-"));
+                        row_template = row_template.Replace("<%=ErrorSize%>", SyncText.FormatSize(keyvalue.Value.GetActionSize()));
                         // Rows alternate between two background colors, starting with white.
                         row_template = row_template.Replace("<%=BACKCOLOR%>", toggle_bgcolor ? "#fff" : "#becfe0");
 

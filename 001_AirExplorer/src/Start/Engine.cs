@@ -12,7 +12,7 @@ namespace AirExplorer.Core
 
     internal delegate void QueueSizeChangedHandler(int newSize);
 
-    internal abstract class CloudTask
+    internal abstract partial class CloudTask
     {
         public TaskState State { get; protected set; }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using CloudClient.Model;
 
@@ -175,11 +176,11 @@ namespace FileTransfer
                 listView.Items.Add(new ListViewItem(new string[] { "..", "", "" }));
                 try
                 {
-                    foreach (DirectoryInfo folder in new DirectoryInfo(path).GetDirectories())
+                    foreach (DirectoryInfo folder in new DirectoryInfo(path).GetDirectories().OrderBy(entry => entry.Name))
                     {
                         listView.Items.Add(new ListViewItem(new string[] { folder.Name, "", folder.LastWriteTime.ToString() }) { Tag = folder.FullName });
                     }
-                    foreach (FileInfo file in new DirectoryInfo(path).GetFiles())
+                    foreach (FileInfo file in new DirectoryInfo(path).GetFiles().OrderBy(entry => entry.Name))
                     {
                         listView.Items.Add(new ListViewItem(new string[] { file.Name, AppInfo.FormatSize(file.Length), file.LastWriteTime.ToString() }) { Tag = file.FullName });
                     }

@@ -40,12 +40,6 @@ namespace jvTgeOIspFOJ3YdwsGB
         public FormInfo(Uri uri) { }
     }
 
-    /// <summary>Pro-version prompt (licence issue; candidate Renci/Schemes/ServiceRequest).</summary>
-    internal class RegistrationDialog : Form
-    {
-        public void SetMessage(string message) { Text = message; }
-    }
-
     /// <summary>Activation dialog (licence issue; candidates Renci/Common/FormActivation, CloudClient/FormActivation).</summary>
     internal class ActivationForm : Form { }
 
@@ -70,50 +64,20 @@ namespace jvTgeOIspFOJ3YdwsGB
 
 namespace ApplicationLauncher
 {
-    /// <summary>Update download on exit (licence issue; candidate Renci/Consumers/MappingSystem).</summary>
-    internal class UpdateForm : Form
-    {
-        public UpdateForm(string url, string notes) { }
-    }
-
-    /// <summary>Saved synchronizations by name, for -runsync (sync issue).</summary>
-    internal class SyncManager
-    {
-        static readonly SyncManager instance = new SyncManager();
-
-        public static SyncManager GetInstance() { return instance; }
-
-        public SynchroItem FindByName(string name) { return null; }
-    }
-
-    internal class SynchroItem { }
-
     /// <summary>Synchronization progress for -runsync (sync issue).</summary>
     internal class frmSyncProgress : Form
     {
-        public void Start(SynchroItem item, bool start) { }
+        public void Start(SyncModel.SyncEntry item, bool start) { }
     }
 }
 
 namespace AirExplorer
 {
-    /// <summary>Pro-version prompt of the accounts dialog (licence issue; candidate Renci/Schemes/ServiceRequest).</summary>
-    internal class FormProVersion : Form
-    {
-        public void SetMessage(string message) { Text = message; }
-    }
-
     /// <summary>Account editor (accounts issue; candidate AirExplorer/Containers/QueueExpressionContainer).</summary>
     internal class FormEditAccount : Form
     {
         public void SetAccount(Account account) { }
     }
-}
-
-namespace CloudClient.AddAccountForm
-{
-    /// <summary>OneDrive for Business needs Pro (licence issue; candidate ProUpgrade).</summary>
-    internal class BusinessAccountDialog : Form { }
 }
 
 namespace FileTransfer
@@ -130,12 +94,6 @@ namespace FileTransfer
         public void RefreshTasks(bool full) { }
 
         public void StopTasks() { }
-    }
-
-    /// <summary>Pro-version prompt of the explorer (licence issue; candidate Renci/Schemes/ServiceRequest).</summary>
-    internal class EncryptionSetupDialog : Form
-    {
-        public void SetMessage(string message) { Text = message; }
     }
 
     /// <summary>Bookmark editor (bookmarks issue; candidate Renci/Consumers/FormEditBookmark).</summary>

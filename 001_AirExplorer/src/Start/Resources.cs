@@ -44,6 +44,7 @@ namespace CloudClient.Properties
         internal static Bitmap GetAddAccountImage() { return Blank(32); }
         internal static Bitmap GetArrowDown() { return Blank(16); }
         internal static Bitmap GetArrowUp() { return Blank(16); }
+        internal static Bitmap pro32x32 { get { return Blank(32); } }
         internal static Bitmap LinkOn { get { return Blank(16); } }
         internal static Bitmap LinkOff { get { return Blank(16); } }
         internal static Bitmap ArrowLeft { get { return Blank(16); } }

@@ -21,5 +21,14 @@ namespace StringUtils
         {
             get { return typeof(SizeFormatter).Assembly.GetName().Version.ToString(); }
         }
+
+        /// <summary>
+        /// A saved sync path read back with its provider (SyncModel/SyncEntry). No file says more than
+        /// the name and the callers: the path is returned as it was saved.
+        /// </summary>
+        public static string Combine(string provider, string path)
+        {
+            return path;
+        }
     }
 }

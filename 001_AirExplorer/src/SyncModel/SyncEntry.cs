@@ -18,7 +18,7 @@ namespace SyncModel
         public string RightAlias;
         public string LeftProvider;
         public string RightProvider;
-        public Settings.SyncOptions Options;
+        public SyncSettings.SyncConfig Options;
 
 
         public SyncEntry(XmlNode node)
@@ -35,7 +35,7 @@ namespace SyncModel
             // Aliases are optional and stay null when the attribute is missing.
             RightAlias = node.SelectSingleNode("property/@RightAlias")?.Value;
             LeftAlias = node.SelectSingleNode("property/@LeftAlias")?.Value;
-            Options = Settings.SyncOptions.GetSetting(node);
+            Options = SyncSettings.SyncConfig.LoadFromXml(node);
             // Runs after the providers are read, because each path is combined with its provider.
             RightPath = SizeFormatter.Combine(RightProvider, RightPath);
             LeftPath = SizeFormatter.Combine(LeftProvider, LeftPath);
@@ -104,7 +104,7 @@ namespace SyncModel
                 property_lp.Attributes.Append(attn);
             }
             sltsetting.AppendChild(property_lp);
-            Options.Write(sltsetting);
+            Options.SaveToXml(sltsetting);
             parent.AppendChild(sltsetting);
         }
     }

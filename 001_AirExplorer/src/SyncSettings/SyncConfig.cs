@@ -3,19 +3,21 @@ using System;
 namespace SyncSettings;
 
 using System.Xml;
+using CloudClient.Sync;
+using AirExplorer.Synchronization;
 
 abstract internal partial class SyncConfig {
   public string DisplayName = "";
   public string Note = "";
-  public CompareResult OnlyExistsOnLeft = CompareResult.HiLNjkJrSfnn3lE8Lad;
-  public CompareResult OnlyExistsOnRight = CompareResult.RlFNVutGh6lGv8qY1Bd;
-  public CompareResult LeftIsNewer = CompareResult.xpyNWMJh22JwnUHUW9p;
-  public CompareResult RightIsNewer = CompareResult.DdENLxJS6Ob3db8fH3T;
+  public SyncAction OnlyExistsOnLeft = SyncAction.CopyToRight;
+  public SyncAction OnlyExistsOnRight = SyncAction.DeleteRight;
+  public SyncAction LeftIsNewer = SyncAction.CopyToRight;
+  public SyncAction RightIsNewer = SyncAction.NoAction;
   public bool CompareHash;
   public string Filter = "";
   public bool DontSyncOldFiles;
   public int OldFilesValue = 7;
-  public TimeUnit OldFilesUnit = TimeUnit.Day;
+  public TimeUnits OldFilesUnit = TimeUnits.Days;
   /// <summary>
   /// Written as the Type attribute. LoadFromXml picks the subclass from it, and any value it does
   /// not list loads as CustomSyncConfig.
@@ -28,11 +30,11 @@ abstract internal partial class SyncConfig {
   /// </summary>
   public TimeSpan OldFilesSpan() {
     switch (OldFilesUnit) {
-      case TimeUnit.Day:
+      case TimeUnits.Days:
         return new TimeSpan(OldFilesValue, 0, 0, 0);
-      case TimeUnit.Hour:
+      case TimeUnits.Hours:
         return new TimeSpan(0, OldFilesValue, 0, 0);
-      case TimeUnit.Minute:
+      case TimeUnits.Minutes:
         return new TimeSpan(0, 0, OldFilesValue, 0);
       default:
         return new TimeSpan(0, OldFilesValue, 0, 0);
@@ -51,7 +53,7 @@ abstract internal partial class SyncConfig {
     e.Attributes.Append(c);
     d = i.CreateElement("property");
     c = i.CreateAttribute("OnlyExistsOnLeft");
-    // Enums are saved as integers, so reordering CompareResult changes what saved files mean.
+    // Enums are saved as integers, so reordering SyncAction changes what saved files mean.
     c.Value = ((int)OnlyExistsOnLeft).ToString();
     d.Attributes.Append(c);
     e.AppendChild(d);
@@ -117,10 +119,10 @@ abstract internal partial class SyncConfig {
         // Only an unrecognised Type reads the four compare results from the file. The named types
         // keep their own class defaults and ignore any saved values. For this branch all four
         // attributes must be present and numeric, or loading throws.
-        OnlyExistsOnLeft = (CompareResult)int.Parse(c.SelectSingleNode("property/@OnlyExistsOnLeft").Value),
-        OnlyExistsOnRight = (CompareResult)int.Parse(c.SelectSingleNode("property/@OnlyExistsOnRight").Value),
-        LeftIsNewer = (CompareResult)int.Parse(c.SelectSingleNode("property/@LeftIsNewer").Value),
-        RightIsNewer = (CompareResult)int.Parse(c.SelectSingleNode("property/@RightIsNewer").Value),
+        OnlyExistsOnLeft = (SyncAction)int.Parse(c.SelectSingleNode("property/@OnlyExistsOnLeft").Value),
+        OnlyExistsOnRight = (SyncAction)int.Parse(c.SelectSingleNode("property/@OnlyExistsOnRight").Value),
+        LeftIsNewer = (SyncAction)int.Parse(c.SelectSingleNode("property/@LeftIsNewer").Value),
+        RightIsNewer = (SyncAction)int.Parse(c.SelectSingleNode("property/@RightIsNewer").Value),
       },
     };
     // Optional attributes fall back to the same values as the field initialisers, so files saved
@@ -147,11 +149,11 @@ abstract internal partial class SyncConfig {
       e.OldFilesValue = 7;
     }
     if (c.SelectSingleNode("property/@OldFilesUnit") != null) {
-      // Units are stored as their integer value, so renumbering TimeUnit changes the meaning of
+      // Units are stored as their integer value, so renumbering TimeUnits changes the meaning of
       // files already saved.
-      e.OldFilesUnit = (TimeUnit)int.Parse(c.SelectSingleNode("property/@OldFilesUnit").Value);
+      e.OldFilesUnit = (TimeUnits)int.Parse(c.SelectSingleNode("property/@OldFilesUnit").Value);
     } else {
-      e.OldFilesUnit = TimeUnit.Day;
+      e.OldFilesUnit = TimeUnits.Days;
     }
     return e;
   }

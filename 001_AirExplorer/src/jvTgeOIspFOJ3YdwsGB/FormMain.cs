@@ -705,7 +705,7 @@ namespace jvTgeOIspFOJ3YdwsGB
         {
             if (!LicenseChecker.IsLicensed())
             {
-                RegistrationDialog form = new RegistrationDialog();
+                Renci.Schemes.ServiceRequest form = new Renci.Schemes.ServiceRequest();
                 form.ShowDialog();
             }
             else
@@ -1379,8 +1379,8 @@ namespace jvTgeOIspFOJ3YdwsGB
                 if (expiredTime < new TimeSpan(7, 0, 0, 0) && expiredTime > new TimeSpan(0))
                 {
                     // Express notification about remaining days until license expiration.
-                    RegistrationDialog form = new RegistrationDialog();
-                    form.SetMessage(Localizer.GetInstance().TranslateFormat("LICENSEABOUTEXPIRE", LicenseChecker.ExpirationDate.ToShortDateString()));
+                    Renci.Schemes.ServiceRequest form = new Renci.Schemes.ServiceRequest();
+                    form.OrderSpecification(Localizer.GetInstance().TranslateFormat("LICENSEABOUTEXPIRE", LicenseChecker.ExpirationDate.ToShortDateString()));
                     form.ShowDialog();
                 }
 

@@ -1,24 +1,26 @@
-using Renci.Instances;
 using System.IO;
 using System.Net;
 using System.Web.Script.Serialization;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudClientHiDrive;
 
 namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
 {
 	/// <summary>
 	/// Opens a GET download of one remote file by id.
 	/// </summary>
-	class ProductBridge : IHttpDownloader
+	class HiDriveDownloader : IHttpDownloader
     {
 		ICloudFile m_File;
 
-		public ProductBridge(ICloudFile config)
+		public HiDriveDownloader(ICloudFile config)
         {
 			m_File = config;
 		}
 
 		/// <summary>
-		/// A positive value applies a start offset to the request through RevertSetter, so a
+		/// A positive value applies a start offset to the request through AddRangeToHttpRequest, so a
 		/// download can resume or read a range. Zero or less downloads the file from its beginning.
 		/// </summary>
 		public override bool StartDownload(Stream first, long max_ord)

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Renci.Consumers;
-using Renci.Common;
-using AirExplorer.Lists;
-using AirExplorer.Items;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudClientHiDrive;
 
 
 namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
@@ -21,7 +20,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
 
         /// <summary>
         /// Root constructor: col is kept in rootSuffix and appended in brackets to the display name
-        /// once PublishService sees no parent id.
+        /// once LoadProperties sees no parent id.
         /// </summary>
         public HiDriveFolder(string reference, string col, CloudProviderHiDrive util)
         {
@@ -72,13 +71,16 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
         /// </summary>
         override public string FullPath
         {
-            if (this._Parent == null && Parent_Id != null)
-                this._Parent = new HiDriveFolder(Parent_Id, (CloudProviderHiDrive)base.CloudProvider);
+            get
+            {
+                if (this._Parent == null && Parent_Id != null)
+                    this._Parent = new HiDriveFolder(Parent_Id, (CloudProviderHiDrive)base.CloudProvider);
 
-            if (_Parent == null)
-                return this.Name;
+                if (_Parent == null)
+                    return this.Name;
 
-            return this._Parent.FullPath + "/" + Name;
+                return this._Parent.FullPath + "/" + Name;
+            }
         }
 
 
@@ -100,7 +102,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
             else
                 Parent_Id = null;
 
-            // ctime and mtime are Unix seconds, converted to local time by ForgotService.
+            // ctime and mtime are Unix seconds, converted to local time by FromUnixTime.
             if (instance.ContainsKey("ctime"))
                 CreatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(instance["ctime"].ToString()));
 
@@ -188,7 +190,7 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
         /// 0,4000, then 4000,4000, then 8000,4000. The third page returns 1000 items, which is less
         /// than 4000, so the loop stops.
         /// </summary>
-        public override CloudResult Refresh()
+        public override bool Refresh()
         {
             bool contParent = true;
             int limit_offset = 0;
@@ -252,7 +254,6 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
 
                         System.Collections.ArrayList dirEntryObjects = (System.Collections.ArrayList)jsonResult["members"];
 
-                        dirEntryObjects = CloudProviderHiDrive.DeleteService(dirEntryObjects);
                         itemNo = 0;
                         foreach (Dictionary<string, object> dirEntryObject in dirEntryObjects)
                         {
@@ -510,19 +511,16 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
         }
 
         /// <summary>
-        /// Picks an uploader by size. Below 1572864000 bytes one uploader is used, otherwise the
-        /// other. The children are loaded first so the upload target is known.
+        /// The children are loaded first so the upload target is known. Files of any size take the
+        /// one uploader the part holds (the copy's chunked uploader for 1572864000 bytes and more
+        /// is not in the part).
         /// </summary>
         public override IUploader CreateUploader(System.IO.Stream task, string ivk, long flags_field, DateTime asset2, DateTime v3, string reg4 = "")
         {
             if (Files == null && Refresh() == false)
                 return null;
 
-            if (flags_field < 1572864000)
-                return new RegModelConsumer(this, task, ivk, flags_field, asset2, v3);
-
-            return new AirExplorer.Expressions.ManagerBaseExpression(this, task, ivk, flags_field, asset2, v3, null);
-
+            return new HiDriveUploader(this, task, ivk, flags_field, asset2, v3);
         }
 
         public override void OpenInWebBrowser()

@@ -1,13 +1,12 @@
-using Renci.Common;
 using System;
 using System.Net;
 using System.IO;
 using System.Web.Script.Serialization;
 using System.Collections.Generic;
-using AirExplorer.Lists;
 using System.Web;
 using System.Text.RegularExpressions;
-using AirExplorer.Properties;
+using CloudClient.Model;
+using CloudClientHiDrive;
 
 namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
 {
@@ -15,11 +14,11 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
     /// Uploads one file into the folder held by folder and, once the server replies, puts the
     /// returned entry into that folder's file list.
     /// </summary>
-    internal class RegModelConsumer : IHttpUploader
+    internal class HiDriveUploader : IHttpUploader
     {
         private ICloudFolder folder;
 
-        public RegModelConsumer(ICloudFolder item, Stream pol, string field, long task2, DateTime param3, DateTime visitor4)
+        public HiDriveUploader(ICloudFolder item, Stream pol, string field, long task2, DateTime param3, DateTime visitor4)
             : base(pol, field, task2, param3, visitor4, "")
         {
             folder = item;

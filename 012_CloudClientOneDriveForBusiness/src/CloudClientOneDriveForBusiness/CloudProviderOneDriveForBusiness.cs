@@ -176,6 +176,7 @@ namespace CloudClientOneDriveForBusiness
             switch (feature)
             {
                 case CloudFeatures.OpenFileInBrowser:
+                case CloudFeatures.PlayVideo:
                 case CloudFeatures.ContinueDownload:
                 case CloudFeatures.ContinueUpload:
                 case CloudFeatures.CreateSharedLink:

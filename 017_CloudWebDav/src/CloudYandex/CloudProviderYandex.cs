@@ -5,11 +5,10 @@ namespace CloudYandex
     using System.Xml;
     using CloudClient.Model;
     using CloudClient.Plugins;
-    using CloudClient.MVP;
     using CloudWebDav;
     using CloudWebDav.Properties;
 
-    [PluginName("Yandex")]
+    [PluginName("Yandex.Webdav")]
     [PluginDescription("Yandex plugin")]
     public class CloudProviderYandex : CloudWebDav.CloudProviderWebDav
     {
@@ -30,8 +29,7 @@ namespace CloudYandex
         {
             switch (o)
             {
-                case CloudFeatures.ShareableLink:
-                case CloudFeatures.DirectoryThumbnails:
+                case CloudFeatures.CreateSharedLink:
                     return true;
                 default:
                     return false;

@@ -10,7 +10,6 @@ using CloudMega;
 using System.Threading;
 using System.Text.RegularExpressions;
 using System.Web;
-using App.Mega.Files;
 
 namespace CloudMega
 {
@@ -33,13 +32,13 @@ namespace CloudMega
     /// Encrypts the input while it streams, then registers the uploaded data as a file in m_Folder,
     /// replacing any file with the same name.
     /// </summary>
-    class MegaUploader : IHttpUploader
+    class MegaFileUploader : IHttpUploader
     {
         private ICloudFolder m_Folder;
         private MegaEncryptStream m_EncryptStream;
         private System.IO.Stream m_OriginalInputStream;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public MegaUploader(ICloudFolder folder, Stream inputStream, string filename, long size, DateTime created, DateTime modified) : base(inputStream, filename, size, created, modified, "") {
+        public MegaFileUploader(ICloudFolder folder, Stream inputStream, string filename, long size, DateTime created, DateTime modified) : base(inputStream, filename, size, created, modified, "") {
             this.m_Folder = folder;
         }
 
@@ -100,18 +99,18 @@ namespace CloudMega
             }
 
             string attributes = StringTable.Get(4324) + this.m_Filename + StringTable.Get(2620);
-            byte[] encryptedAttributes = MegaCrypto.CryptoHelper.encrypt_attr(attributes, this.m_EncryptStream.GetKey());
+            byte[] encryptedAttributes = MegaCrypto.EncryptAttributes(attributes, this.m_EncryptStream.GetFileKey());
 
             // Builds a 32-byte key. Bytes 0-7 are key[0..7] XOR IV[0..7] and bytes 8-15 are
             // key[8..15] XOR metaMac[0..7]. Bytes 16-23 hold the IV and bytes 24-31 the metaMac.
             // For example, byte 0 is key[0]^iv[0] and byte 24 is metaMac[0].
             byte[] fileKey = new byte[32];
             for (int i = 0; i < 8; i++) {
-                fileKey[i] = (byte)(this.m_EncryptStream.GetKey()[i] ^ this.m_EncryptStream.GetNonce()[i]);
-                fileKey[i + 16] = this.m_EncryptStream.GetNonce()[i];
+                fileKey[i] = (byte)(this.m_EncryptStream.GetFileKey()[i] ^ this.m_EncryptStream.GetIV()[i]);
+                fileKey[i + 16] = this.m_EncryptStream.GetIV()[i];
             }
             for (int i = 8; i < 16; i++) {
-                fileKey[i] = (byte)(this.m_EncryptStream.GetKey()[i] ^ this.m_EncryptStream.GetMetaMac()[i - 8]);
+                fileKey[i] = (byte)(this.m_EncryptStream.GetFileKey()[i] ^ this.m_EncryptStream.GetMetaMac()[i - 8]);
                 fileKey[i + 16] = this.m_EncryptStream.GetMetaMac()[i - 8];
             }
 
@@ -120,8 +119,8 @@ namespace CloudMega
             this.m_InputStream = this.m_OriginalInputStream;
 
             var provider = (CloudProviderMega)((ICloudItem)this.m_Folder).CloudProvider;
-            byte[] encryptedKey = MegaCrypto.CryptoHelper.encrypt_key(fileKey, provider.GetMasterKey());
-            string request = StringTable.Get(2878) + ((ICloudItem)this.m_Folder).Id + StringTable.Get(4348) + uploadHandle + StringTable.Get(4378) + Extensions.EncodingHelper.ToUrlSafeBase64(encryptedAttributes) + StringTable.Get(3486) + Extensions.EncodingHelper.ToUrlSafeBase64(encryptedKey) + StringTable.Get(3506);
+            byte[] encryptedKey = MegaCrypto.EncryptKey(fileKey, provider.GetMasterKey());
+            string request = StringTable.Get(2878) + ((ICloudItem)this.m_Folder).Id + StringTable.Get(4348) + uploadHandle + StringTable.Get(4378) + MegaUtils.Base64UrlEncode(encryptedAttributes) + StringTable.Get(3486) + MegaUtils.Base64UrlEncode(encryptedKey) + StringTable.Get(3506);
             string response = provider.DoMegaRequest(request);
             if (response.StartsWith(StringTable.Get(560)) || response.StartsWith(StringTable.Get(2386))) {
                 this.m_AsyncError(new Exception(StringTable.Get(4412)));

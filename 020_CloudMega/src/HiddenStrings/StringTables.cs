@@ -11,14 +11,6 @@ namespace ui
     }
 }
 
-namespace CloudMega
-{
-    internal static class StringTable
-    {
-        internal static string Get(int id) { throw new NotSupportedException("hidden string " + id); }
-    }
-}
-
 namespace PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE
 {
     internal static class MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC

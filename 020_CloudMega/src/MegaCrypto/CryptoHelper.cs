@@ -113,28 +113,17 @@ namespace MegaCrypto
                 return Encoding.UTF8.GetString(t.TransformFinalBlock(data, 0, data.Length)).TrimEnd('\0');
         }
 
-        internal static string MaP(string attributes, string base64Key)
+        internal static string decrypt_attr(string attributes, string base64Key)
         {
             return decrypt_attr(EncodingHelper.FromUrlSafeBase64(attributes), Convert.FromBase64String(base64Key));
         }
 
         /// <summary>Splits a file key into its AES key, counter nonce and meta-MAC.</summary>
-        internal static void SaL(byte[] fileKey, out byte[] key, out byte[] iv, out byte[] mac)
+        internal static void split_file_key(byte[] fileKey, out byte[] key, out byte[] iv, out byte[] mac)
         {
             key = AttributeKey(fileKey);
             iv = EncodingHelper.SubArray(fileKey, 8, 16);
             mac = EncodingHelper.SubArray(fileKey, 8, 24);
-        }
-
-        /// <summary>Bytes to big-endian 32-bit words.</summary>
-        internal static int[] XaQ(byte[] data)
-        {
-            return Enumerable.Range(0, data.Length / 4).Select(i => (data[i * 4] << 24) | (data[i * 4 + 1] << 16) | (data[i * 4 + 2] << 8) | data[i * 4 + 3]).ToArray();
-        }
-
-        internal static byte[] lap(int[] words)
-        {
-            return words.SelectMany(w => new[] { (byte)(w >> 24), (byte)(w >> 16), (byte)(w >> 8), (byte)w }).ToArray();
         }
     }
 }

@@ -124,7 +124,7 @@ namespace App.Mega.Files
             try
             {
                 string nodeKey = Convert.ToBase64String(CryptoHelper.decrypt_key_new(encryptedKey, masterKey));
-                string attributes = CryptoHelper.MaP(encryptedAttributes, nodeKey);
+                string attributes = CryptoHelper.decrypt_attr(encryptedAttributes, nodeKey);
 
                 // The decrypted attributes count as valid only if they hold an "n" name field;
                 // otherwise the shared folder key is tried.
@@ -148,7 +148,7 @@ namespace App.Mega.Files
                 if (sharedKey != null)
                 {
                     string nodeKey = Convert.ToBase64String(CryptoHelper.decrypt_key_new(encryptedKey, sharedKey));
-                    string attributes = CryptoHelper.MaP(encryptedAttributes, nodeKey);
+                    string attributes = CryptoHelper.decrypt_attr(encryptedAttributes, nodeKey);
                     Name = Regex.Match(attributes, @"""n"":\s*""([^""]+)""(}|,)").Result("${1}");
                     base64Key = nodeKey;
                 }

@@ -96,7 +96,7 @@ namespace App.Mega.Download
             byte[] key;
             byte[] iv;
             byte[] mac;
-            CryptoHelper.SaL(nodeKey, out key, out iv, out mac);
+            CryptoHelper.split_file_key(nodeKey, out key, out iv, out mac);
             var decrypting = new InfoRecord(stream, file.Size, iv, key, mac);
             // Tells the stream the requested offset so it can skip to it inside the first block.
             decrypting.CheckDic(m_StartPoint);

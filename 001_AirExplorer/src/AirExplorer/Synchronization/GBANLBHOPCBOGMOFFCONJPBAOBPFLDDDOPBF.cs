@@ -2,7 +2,9 @@ namespace AirExplorer.Synchronization
 {
     using System;
     using System.Xml;
+    using CloudClient.Sync;
 
+#if GBANL_BASE_COPY
     internal abstract class SyncConfiguration
     {
         public SyncAction OnlyExistsOnLeft;
@@ -111,94 +113,96 @@ namespace AirExplorer.Synchronization
     }
 
 
-    internal class MirrorSyncConfiguration : SyncConfiguration
+#endif
+
+    internal class DefaultSyncOptions : SyncSettings.SyncConfig
     {
-        public MirrorSyncConfiguration()
+        public DefaultSyncOptions()
         {
             AirExplorer.Core.RuntimeCheck.Run();
-            this.OnlyExistsOnLeft = SyncAction.CopyLeftToRight;
+            this.OnlyExistsOnLeft = SyncAction.CopyToRight;
             this.OnlyExistsOnRight = SyncAction.DeleteRight;
-            this.LeftIsNewer = SyncAction.CopyLeftToRight;
+            this.LeftIsNewer = SyncAction.CopyToRight;
             // Left always wins: even when the right copy is newer, it is overwritten from the
             // left.
-            this.RightIsNewer = SyncAction.CopyLeftToRight;
-            this.Description = Languages.LanguageManager.GetCurrent().GetText("MIRRORDESC");
-            this.Name = Languages.LanguageManager.GetCurrent().GetText("MIRROR");
-            this.TypeName = "Mirror";
+            this.RightIsNewer = SyncAction.CopyToRight;
+            this.Note = Localization2.Localizer.GetInstance().Translate("MIRRORDESC");
+            this.DisplayName = Localization2.Localizer.GetInstance().Translate("MIRROR");
+            this.ConfigType = "Mirror";
         }
     }
 
 
-    internal class MirrorUpdateSyncConfiguration : SyncConfiguration
+    internal class MirrorUpdateSyncConfig : SyncSettings.SyncConfig
     {
-        public MirrorUpdateSyncConfiguration()
+        public MirrorUpdateSyncConfig()
         {
             AirExplorer.Core.RuntimeCheck.Run();
-            this.OnlyExistsOnLeft = SyncAction.CopyLeftToRight;
+            this.OnlyExistsOnLeft = SyncAction.CopyToRight;
             // Unlike Update, files found only on the right are deleted, so the right side ends up
             // holding only what the left has.
             this.OnlyExistsOnRight = SyncAction.DeleteRight;
-            this.LeftIsNewer = SyncAction.CopyLeftToRight;
+            this.LeftIsNewer = SyncAction.CopyToRight;
             // A newer right copy is kept rather than overwritten, which is the only difference
             // from Mirror.
-            this.RightIsNewer = SyncAction.DoNothing;
-            this.Description = Languages.LanguageManager.GetCurrent().GetText("MIRRORUPDATEDESC");
-            this.Name = Languages.LanguageManager.GetCurrent().GetText("MIRRORUPDATE");
-            this.TypeName = "MirrorUpdate";
+            this.RightIsNewer = SyncAction.NoAction;
+            this.Note = Localization2.Localizer.GetInstance().Translate("MIRRORUPDATEDESC");
+            this.DisplayName = Localization2.Localizer.GetInstance().Translate("MIRRORUPDATE");
+            this.ConfigType = "MirrorUpdate";
         }
     }
 
 
-    internal class UpdateSyncConfiguration : SyncConfiguration
+    internal class UpdateSyncConfig : SyncSettings.SyncConfig
     {
-        public UpdateSyncConfiguration()
+        public UpdateSyncConfig()
         {
             AirExplorer.Core.RuntimeCheck.Run();
-            this.OnlyExistsOnLeft = SyncAction.CopyLeftToRight;
+            this.OnlyExistsOnLeft = SyncAction.CopyToRight;
             // Nothing is ever removed from the right; this mode only adds and refreshes from the
             // left.
-            this.OnlyExistsOnRight = SyncAction.DoNothing;
-            this.LeftIsNewer = SyncAction.CopyLeftToRight;
-            this.RightIsNewer = SyncAction.DoNothing;
-            this.Description = Languages.LanguageManager.GetCurrent().GetText("UPDATEDESC");
-            this.Name = Languages.LanguageManager.GetCurrent().GetText("UPDATE");
-            this.TypeName = "Update";
+            this.OnlyExistsOnRight = SyncAction.NoAction;
+            this.LeftIsNewer = SyncAction.CopyToRight;
+            this.RightIsNewer = SyncAction.NoAction;
+            this.Note = Localization2.Localizer.GetInstance().Translate("UPDATEDESC");
+            this.DisplayName = Localization2.Localizer.GetInstance().Translate("UPDATE");
+            this.ConfigType = "Update";
         }
     }
 
 
-    internal class BidirectionalSyncConfiguration : SyncConfiguration
+    internal class BidirectionalSyncConfig : SyncSettings.SyncConfig
     {
-        public BidirectionalSyncConfiguration()
+        public BidirectionalSyncConfig()
         {
             AirExplorer.Core.RuntimeCheck.Run();
-            this.OnlyExistsOnLeft = SyncAction.CopyLeftToRight;
+            this.OnlyExistsOnLeft = SyncAction.CopyToRight;
             // The only preset that writes to the left side, so either side may be changed by a
             // run.
-            this.OnlyExistsOnRight = SyncAction.CopyRightToLeft;
-            this.LeftIsNewer = SyncAction.CopyLeftToRight;
-            this.RightIsNewer = SyncAction.CopyRightToLeft;
-            this.Description = Languages.LanguageManager.GetCurrent().GetText("BIDIRECTIONALDESC");
-            this.Name = Languages.LanguageManager.GetCurrent().GetText("BIDIRECTIONAL");
-            this.TypeName = "Bidirectional";
+            this.OnlyExistsOnRight = SyncAction.CopyToLeft;
+            this.LeftIsNewer = SyncAction.CopyToRight;
+            this.RightIsNewer = SyncAction.CopyToLeft;
+            this.Note = Localization2.Localizer.GetInstance().Translate("BIDIRECTIONALDESC");
+            this.DisplayName = Localization2.Localizer.GetInstance().Translate("BIDIRECTIONAL");
+            this.ConfigType = "Bidirectional";
         }
     }
 
 
-    internal class CustomSyncConfiguration : SyncConfiguration
+    internal class CustomSyncConfig : SyncSettings.SyncConfig
     {
-        public CustomSyncConfiguration()
+        public CustomSyncConfig()
         {
             AirExplorer.Core.RuntimeCheck.Run();
             // Defaults match MirrorUpdate until Load or the user sets other actions; Name and
             // Description still come from the CUSTOM texts.
-            this.OnlyExistsOnLeft = SyncAction.CopyLeftToRight;
+            this.OnlyExistsOnLeft = SyncAction.CopyToRight;
             this.OnlyExistsOnRight = SyncAction.DeleteRight;
-            this.LeftIsNewer = SyncAction.CopyLeftToRight;
-            this.RightIsNewer = SyncAction.DoNothing;
-            this.Description = Languages.LanguageManager.GetCurrent().GetText("CUSTOMDESC");
-            this.Name = Languages.LanguageManager.GetCurrent().GetText("CUSTOM");
-            this.TypeName = "Custom";
+            this.LeftIsNewer = SyncAction.CopyToRight;
+            this.RightIsNewer = SyncAction.NoAction;
+            this.Note = Localization2.Localizer.GetInstance().Translate("CUSTOMDESC");
+            this.DisplayName = Localization2.Localizer.GetInstance().Translate("CUSTOM");
+            this.ConfigType = "Custom";
         }
     }
 }

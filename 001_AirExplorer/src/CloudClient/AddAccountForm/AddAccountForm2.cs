@@ -142,7 +142,7 @@ namespace CloudClient.AddAccountForm
             // open instead of returning it.
             if (provider == "OneDrive For Business" && !LicenseChecker.IsLicensed())
             {
-                BusinessAccountDialog businessAccountDialog = new BusinessAccountDialog();
+                Renci.Schemes.ServiceRequest businessAccountDialog = new Renci.Schemes.ServiceRequest();
                 businessAccountDialog.ShowDialog();
                 businessAccountDialog.Dispose();
             }

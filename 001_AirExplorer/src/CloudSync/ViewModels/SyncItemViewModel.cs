@@ -5,31 +5,12 @@ using System.IO;
 using System.Threading;
 
 using CloudClient.Model;
-using FEfwgBulibRbToeFlTW;
-using uhuyNqu2PsOxmtJkI68;
-using jJTBWjuRVbGX6F55q2k;
-using WoVgjfXFcRlLdqeHEol;
-using JRmlBxuh1yJ9xolQepj;
-using rBaOxKOUHv9MiUBdw8R;
-using PdM6HUuUFKPk2UsRPw6;
-using RaZEqEhRIT0iR7DEtxl;
-using s3S2RvObBFcxcudVrOF;
-using xR4LHMq2e85jRch5xvt;
-using tKqUWsXtCw663ExLEl2;
-using qphCY0Xo6bEbv24kNbP;
-using d14Nq6qvgiQTi1TCr0n;
-using k2en2jhoCOrqyur97iZ;
-using lE93NQXRplbOgkSJ4TD;
-using jTTiHVXCFga5rIcAcOR;
-using MfuZtpXHUIWiphiSkgx;
-using SwNMQyhC107hQ86LnwJ;
-using eAfZJ2uqw9kR0xohQtE;
-using uNHSUAuA5VQK97JFAM7;
-using zpUiOYXgHIObjm6kaNq;
-using oaMp5OO5rnWtFsENyZK;
-using ksSnFrXfDL4xWYhKSq0;
-using WDMTw0OA5VWYbgItIoC;
-using GcgRXDXj2uIoSsE2RC6;
+using CloudClient;
+using CloudClient.Sync;
+using SyncSettings;
+using AirExplorer.Core;
+using FolderSync;
+using Localization2;
 
 namespace CloudSync.ViewModels
 {
@@ -42,7 +23,7 @@ namespace CloudSync.ViewModels
 		private string leftRootPath;
 		private string rightRootPath;
         private string relativePath; // Relative path
-		private SyncAction syncAction = SyncAction.SYNC_NOTHING;
+		private SyncAction syncAction = SyncAction.NoAction;
 		private bool isEqual;
 		private bool filesAreSame = false;
 		private string errorMessage;
@@ -160,26 +141,26 @@ namespace CloudSync.ViewModels
 			get {
 			    if (GetCurrentJob() != null)
 				{
-					if (GetCurrentJob().State == TaskState.PROGRESS) {
+					if (GetCurrentJob().State == TaskState.Running) {
 						string text = GetCurrentJob().Progress + "%";
 						if (GetCurrentJob().Speed > 0.0) {
-							text = text + " - " + PathHelper.vUSMm309vw(GetCurrentJob().Speed);
+							text = text + " - " + SyncText.FormatSpeed(GetCurrentJob().Speed);
 						}
 						return text;
 					}
-					if (GetCurrentJob().State == TaskState.ERROR) 
+					if (GetCurrentJob().State == TaskState.Error) 
 					{
-					    return PathHelper.y5qM8uGrQn(State) + " -" + GetCurrentJob().SlADBagQ0R();
+					    return SyncText.StateName(State) + " -" + GetCurrentJob().GetErrorMessage();
 					}
-				} else if (State == TaskState.ERROR && !System.String.IsNullOrEmpty(errorMessage))
+				} else if (State == TaskState.Error && !System.String.IsNullOrEmpty(errorMessage))
 				{
-				    return PathHelper.y5qM8uGrQn(State) + " -" + errorMessage;
+				    return SyncText.StateName(State) + " -" + errorMessage;
 				}
-				if (State == TaskState.SUCCESS && filesAreSame) 
+				if (State == TaskState.Completed && filesAreSame) 
 				{
-					return Localizer.DEB9PNn6qi().KjC9VROrg2("FILESARESAME");
+					return Localizer.GetInstance().Translate("FILESARESAME");
 				}
-				return PathHelper.y5qM8uGrQn(State);
+				return SyncText.StateName(State);
 			}
 		}
 
@@ -207,13 +188,13 @@ namespace CloudSync.ViewModels
 
         public long GetActionSize()
 	    {
-	        if (syncAction == SyncAction.SYNC_TO_LOCAL) {
-			    if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
+	        if (syncAction == SyncAction.CopyToLeft) {
+			    if (rightItem != null && (rightItem is LocalFile || rightItem is ICloudFile)) {
 				    return rightItem.Size;
 			    }
 		    }
 	        else {
-			    if (syncAction == SyncAction.SYNC_TO_REMOTE && leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
+			    if (syncAction == SyncAction.CopyToRight && leftItem != null && (leftItem is LocalFile || leftItem is ICloudFile)) {
 				       return leftItem.Size;
 			    }
 		    }
@@ -227,22 +208,22 @@ namespace CloudSync.ViewModels
         public long Size
 		{
 			get {
-				if (syncAction == SyncAction.SYNC_TO_LOCAL) {
-					if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
+				if (syncAction == SyncAction.CopyToLeft) {
+					if (rightItem != null && (rightItem is LocalFile || rightItem is ICloudFile)) {
 						return rightItem.Size;
 					}
 					return 0L;
 				}
-				if (syncAction == SyncAction.SYNC_TO_REMOTE) {
-					if (leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
+				if (syncAction == SyncAction.CopyToRight) {
+					if (leftItem != null && (leftItem is LocalFile || leftItem is ICloudFile)) {
 						return leftItem.Size;
 					}
 					return 0L;
 				}
-				if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
+				if (rightItem != null && (rightItem is LocalFile || rightItem is ICloudFile)) {
 					return rightItem.Size;
 				}
-				if (leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
+				if (leftItem != null && (leftItem is LocalFile || leftItem is ICloudFile)) {
 					return leftItem.Size;
 				}
 				return 0L;
@@ -252,8 +233,8 @@ namespace CloudSync.ViewModels
         public string SizeLeft
 		{
 			get {
-			    if (leftItem != null && (leftItem is CloudFileEntry || leftItem is ICloudFile)) {
-					return PathHelper.DPIM6dqqVG(leftItem.Size);
+			    if (leftItem != null && (leftItem is LocalFile || leftItem is ICloudFile)) {
+					return SyncText.FormatSize(leftItem.Size);
 				}
 				return null;
 			}
@@ -262,8 +243,8 @@ namespace CloudSync.ViewModels
         public string SizeRight
 		{
 			get {
-				if (rightItem != null && (rightItem is CloudFileEntry || rightItem is ICloudFile)) {
-					return PathHelper.DPIM6dqqVG(rightItem.Size);
+				if (rightItem != null && (rightItem is LocalFile || rightItem is ICloudFile)) {
+					return SyncText.FormatSize(rightItem.Size);
 				}
 				return null;
 			}
@@ -293,7 +274,7 @@ namespace CloudSync.ViewModels
 
         public string GetSyncActionName()
 		{
-		    return PathHelper.sVCMaSE2tA(syncAction);
+		    return SyncText.ActionName(syncAction);
         }
 
         public SyncAction SyncActionValue
@@ -331,7 +312,7 @@ namespace CloudSync.ViewModels
 
         public SyncItemViewModel(IFileSystemItem a, bool c, IFileSystemItem d)
 		{
-			State = TaskState.IN_QUEUE;
+			State = TaskState.Queued;
 			isEqual = false;
 			filesAreSame = false;
             if (c) 
@@ -368,7 +349,7 @@ namespace CloudSync.ViewModels
 				    SetRelativePath("");
 				}
 			}
-			syncAction = SyncAction.SYNC_NOTHING;
+			syncAction = SyncAction.NoAction;
 		}
 
         /// <summary>
@@ -392,70 +373,70 @@ namespace CloudSync.ViewModels
 
         private bool HashesMatch(HashEnum a)
 		{
-			Hash d = (leftItem as HashProvider).GetHash(a);
-			Hash c = (rightItem as HashProvider).GetHash(a);
+			Hash d = SyncText.GetHash(leftItem, a);
+			Hash c = SyncText.GetHash(rightItem, a);
 			return d == c;
 		}
 
-        public void Compare(CompareOptions a) 
+        public void Compare(SyncConfig a) 
 		{
-			PathFilter c = new PathFilter(a.V0LwbrdYdn);
+			PathFilter c = new PathFilter(a.Filter);
 			// A path matched by the filter ends the comparison immediately as equal. The left side
 			// is tested first, then the right.
-			if (leftItem != null && c.p3JwO0JUyX(RelativePathLeft)) 
+			if (leftItem != null && c.Matches(RelativePathLeft)) 
 			{
 				isEqual = true;
-				syncAction = SyncAction.SYNC_NOTHING;
-				state = TaskState.SUCCESS;
+				syncAction = SyncAction.NoAction;
+				state = TaskState.Completed;
 				return;
 			}
-            if (rightItem != null && c.p3JwO0JUyX(RelativePathRight)) 
+            if (rightItem != null && c.Matches(RelativePathRight)) 
             {
 				isEqual = true;
-				syncAction = SyncAction.SYNC_NOTHING;
-				state = TaskState.SUCCESS;
+				syncAction = SyncAction.NoAction;
+				state = TaskState.Completed;
 				return;
 			}
             // Items older than the configured age are treated as equal and skipped. This check
             // runs before the one-sided checks, so an old item present on only one side is never
             // created or deleted.
-            if (leftItem != null && a.EA5wJUwEMn && (DateTime.Now - leftItem.UpdatedTime) > a.wITddZ1p1E()) 
+            if (leftItem != null && a.DontSyncOldFiles && (DateTime.Now - leftItem.UpdatedTime) > a.OldFilesSpan()) 
             {
 				isEqual = true;
-				syncAction = SyncAction.SYNC_NOTHING;
-				state = TaskState.SUCCESS;
+				syncAction = SyncAction.NoAction;
+				state = TaskState.Completed;
 				return;
 			}
-            if (rightItem != null && a.EA5wJUwEMn && (DateTime.Now - rightItem.UpdatedTime) > a.wITddZ1p1E()) 
+            if (rightItem != null && a.DontSyncOldFiles && (DateTime.Now - rightItem.UpdatedTime) > a.OldFilesSpan()) 
             {
 				isEqual = true;
-				syncAction = SyncAction.SYNC_NOTHING;
-				state = TaskState.SUCCESS;
+				syncAction = SyncAction.NoAction;
+				state = TaskState.Completed;
 				return;
 			}
             // When an item exists on only one side, the direction comes straight from the options
             // with no size or time check.
             if (leftItem != null && rightItem == null) 
             {
-				syncAction = a.AgWd1lUBYI;
+				syncAction = a.OnlyExistsOnLeft;
 			}
             else if (leftItem == null && rightItem != null) 
             {
-				syncAction = a.PY2dl85p6u;
+				syncAction = a.OnlyExistsOnRight;
 			}
             else if (!IsFolderInvolved()) 
             {
-				if (a.wUawuLUdTy && leftItem.Size == rightItem.Size)
+				if (a.CompareHash && leftItem.Size == rightItem.Size)
 				{
 					// Hashes are compared only when sizes match and a common hash kind exists. A
 					// null kind skips straight to the timestamp comparison, so two identical files
 					// with different times can still be marked for sync.
-					HashEnum? d = CloudAccount.yEEpVLXdyN(leftItem, rightItem);
+					HashEnum? d = SyncText.CommonHash(leftItem, rightItem);
                     if (d != null && HashesMatch(d.Value))
                     {
 						isEqual = true;
-						syncAction = SyncAction.SYNC_NOTHING;
-						state = TaskState.SUCCESS;
+						syncAction = SyncAction.NoAction;
+						state = TaskState.Completed;
 						filesAreSame = true;
 						return;
 					}
@@ -465,32 +446,32 @@ namespace CloudSync.ViewModels
                 // two sides both become 12:00:00, and no sync direction is picked.
                 if (leftItem.UpdatedTime.AddTicks(-leftItem.UpdatedTime.Ticks % 10000000).ToLocalTime() > rightItem.UpdatedTime.AddTicks(-rightItem.UpdatedTime.Ticks % 10000000).ToLocalTime()) 
                 {
-					syncAction = a.iHgd0EBsFi;
+					syncAction = a.LeftIsNewer;
                 }
                 else if (rightItem.UpdatedTime.AddTicks(-rightItem.UpdatedTime.Ticks % 10000000).ToLocalTime() > leftItem.UpdatedTime.AddTicks(-leftItem.UpdatedTime.Ticks % 10000000).ToLocalTime()) 
                 {
-					syncAction = a.zgUdGbaBHF;
+					syncAction = a.RightIsNewer;
                 }
                 else {
 					isEqual = true;
-					syncAction = SyncAction.SYNC_NOTHING;
-					state = TaskState.SUCCESS;
+					syncAction = SyncAction.NoAction;
+					state = TaskState.Completed;
 				}
 			}
             else {
 				isEqual = true;
-				syncAction = SyncAction.SYNC_NOTHING;
-				state = TaskState.SUCCESS;
+				syncAction = SyncAction.NoAction;
+				state = TaskState.Completed;
 			}
 			// This runs after every branch that did not return early, so the state always follows
 			// the final action: SUCCESS for SYNC_NOTHING, IN_QUEUE for anything else.
-			if (syncAction == SyncAction.SYNC_NOTHING)
+			if (syncAction == SyncAction.NoAction)
 			{
-			    state = TaskState.SUCCESS;
+			    state = TaskState.Completed;
 			}
 			else
 			{
-			    state = TaskState.IN_QUEUE;
+			    state = TaskState.Queued;
 			}
 		}
 
@@ -505,21 +486,21 @@ namespace CloudSync.ViewModels
 					// state are left unchanged.
 					return;
 				}
-				list.Add(SyncAction.SYNC_TO_LOCAL);
-				list.Add(SyncAction.SYNC_TO_REMOTE);
-				list.Add(SyncAction.SYNC_NOTHING);
+				list.Add(SyncAction.CopyToLeft);
+				list.Add(SyncAction.CopyToRight);
+				list.Add(SyncAction.NoAction);
 			}
             else if (leftItem != null && rightItem == null) 
             {
-				list.Add(SyncAction.CREATE_REMOTE_ITEM);
-				list.Add(SyncAction.SYNC_TO_REMOTE);
-				list.Add(SyncAction.SYNC_NOTHING);
+				list.Add(SyncAction.DeleteLeft);
+				list.Add(SyncAction.CopyToRight);
+				list.Add(SyncAction.NoAction);
 			}
             else if (leftItem == null && rightItem != null) 
             {
-				list.Add(SyncAction.CREATE_LOCAL_ITEM);
-				list.Add(SyncAction.SYNC_TO_LOCAL);
-				list.Add(SyncAction.SYNC_NOTHING);
+				list.Add(SyncAction.DeleteRight);
+				list.Add(SyncAction.CopyToLeft);
+				list.Add(SyncAction.NoAction);
 			}
 			// If the current action is not in the list, IndexOf returns -1, and the increment
 			// makes that 0, so cycling starts at the first entry. Each branch lists three choices
@@ -531,7 +512,7 @@ namespace CloudSync.ViewModels
 			    num = 0;
 			}
 			syncAction = list[num];
-		    State = TaskState.IN_QUEUE;
+		    State = TaskState.Queued;
 		}
 
         /// <summary>
@@ -552,9 +533,9 @@ namespace CloudSync.ViewModels
         /// one second per failed attempt: 2 s, 3 s, 4 s and so on. The job is polled every 500 ms
         /// and blocks the calling thread throughout.
         /// </summary>
-        private void RunItemJobWithRetries(ICloudFolder a, CloudAccount c)
+        private void RunItemJobWithRetries(ICloudFolder a, AccountManager c)
 		{
-			int num = AppConfig.QkONQLwvb8().hxrNeL94U9.ngNNmE2wmQ("Retries", 6);
+			int num = AppServices.AppContext.Instance.Settings.GetInt("Retries", 6);
 			int num2 = 1;
 			bool flag = false;
 			while (num > 0) {
@@ -563,16 +544,16 @@ namespace CloudSync.ViewModels
 					a
 				}, c);
 				transfer.Start();
-				while (transfer.State != TaskState.SUCCESS) {
-					if (transfer.State == TaskState.ERROR) {
+				while (transfer.State != TaskState.Completed) {
+					if (transfer.State == TaskState.Error) {
 						break;
 					}
-					if (transfer.State == TaskState.CANCELED) {
+					if (transfer.State == TaskState.Cancelled) {
 						break;
 					}
 					Thread.Sleep(500);
 				}
-				if (transfer.State == TaskState.SUCCESS) {
+				if (transfer.State == TaskState.Completed) {
 					flag = true;
 					break;
 				}
@@ -582,12 +563,12 @@ namespace CloudSync.ViewModels
 			}
 			if (flag) 
 			{
-				State = TaskState.SUCCESS;
+				State = TaskState.Completed;
 				OnJobCompleted(null);
 			}
             else
             {
-				State = TaskState.ERROR;
+				State = TaskState.Error;
 			}
 		}
 
@@ -595,24 +576,24 @@ namespace CloudSync.ViewModels
         /// An existing subfolder with that name counts as success without any call. Failures keep
         /// the last ResultInfo in errorMessage so that StateStr can show it.
         /// </summary>
-        private void CreateCloudFolder(CloudAccount a, ICloudFolder c, string d)
+        private void CreateCloudFolder(AccountManager a, ICloudFolder c, string d)
 		{
-			State = TaskState.STARTED;
+			State = TaskState.Running;
 			if (c.GetSubfolderByName(d) != null) {
-				State = TaskState.SUCCESS;
+				State = TaskState.Completed;
 				OnJobCompleted(null);
 				return;
 			}
 			
-			int num = AppConfig.QkONQLwvb8().hxrNeL94U9.ngNNmE2wmQ("Retries", 6);
+			int num = AppServices.AppContext.Instance.Settings.GetInt("Retries", 6);
 			int num2 = 1;
 			while (num > 0) 
             {
-                CloudResult item = a.uVxp3J75Gm(c, d);
+                CloudResult item = a.CreateSubfolder(c, d);
 				if ((bool)item)
 				{
 					errorMessage = null;
-					State = TaskState.SUCCESS;
+					State = TaskState.Completed;
 					OnJobCompleted(null);
 					return;
 				}
@@ -623,7 +604,7 @@ namespace CloudSync.ViewModels
 				// failure, rising by one second each time.
 				Thread.Sleep(num2*1000);
 			}
-			State = TaskState.ERROR;
+			State = TaskState.Error;
 		}
         
         /// <summary>
@@ -637,9 +618,9 @@ namespace CloudSync.ViewModels
 		    CloudTask result;
             try 
             {
-                if (syncAction == SyncAction.SYNC_NOTHING) 
+                if (syncAction == SyncAction.NoAction) 
                 {
-                    State = TaskState.SUCCESS;
+                    State = TaskState.Completed;
                     result = null;
                 }
                 else
@@ -648,13 +629,13 @@ namespace CloudSync.ViewModels
 				    // other non-nothing action copies, moves or uploads. The inner else branch
 				    // further down handles the same CREATE_* logic but can only be reached when
 				    // the action is CREATE_LOCAL_ITEM.
-				    if (syncAction != SyncAction.CREATE_REMOTE_ITEM) 
+				    if (syncAction != SyncAction.DeleteLeft) 
 				    {
-					    if (syncAction != SyncAction.CREATE_LOCAL_ITEM) {
+					    if (syncAction != SyncAction.DeleteRight) {
 					        IFileSystemItem item;
 					        IFileSystemItem sourceRoot;
 					        IFileSystemItem targetRoot;
-    						if (syncAction == SyncAction.SYNC_TO_REMOTE) {
+    						if (syncAction == SyncAction.CopyToRight) {
 						        item = leftItem;
 						        sourceRoot = a;
 						        targetRoot = c;
@@ -675,13 +656,13 @@ namespace CloudSync.ViewModels
                                         try {
                                             text = text.Replace('/', '\\');
                                             Directory.CreateDirectory(text);
-                                            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), "", text, "");
-                                            State = TaskState.SUCCESS;
+                                            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", SyncText.StateName(TaskState.Completed), "", text, "");
+                                            State = TaskState.Completed;
                                             OnJobCompleted(null);
                                         }
                                         catch (Exception e) {
-                                            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), e.Message, text, "");
-                                            State = TaskState.ERROR;
+                                            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", SyncText.StateName(TaskState.Error), e.Message, text, "");
+                                            State = TaskState.Error;
                                         }
                                         result = null;
                                     }
@@ -693,36 +674,36 @@ namespace CloudSync.ViewModels
                                             DownloadJob bundleToDownload = new DownloadJob(text, new List<ICloudItem>(), default(TransferMode));
                                             DownloadFileTask value = new DownloadFileTask(item as ICloudFile, text, bundleToDownload, null, false);
                                             SetCurrentJob(value);
-                                            GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
-                                            GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                            GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
+                                            GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
                                             result = value;
                                         }
                                         catch {
-                                            State = TaskState.ERROR;
+                                            State = TaskState.Error;
                                             result = null;
                                         }
                                     }
                                 }
                                 else {
-                                    CloudAccount targetAccount = AppHost.YWN3Iv4PS2().UyB3MwxaVX(targetRoot as ICloudItem);
+                                    AccountManager targetAccount = Kernel.Instance.GetManager(targetRoot as ICloudItem);
                                     if (item is ICloudFolder) {
                                         string name = item.Name;
                                         // The text after the last '/' is dropped to get the parent
                                         // folder path, and the folder name is passed separately to
                                         // CreateCloudFolder.
                                         text = text.Substring(0, text.LastIndexOf('/'));
-                                        ICloudFolder folderPath = targetAccount.B0epSlEmlH(text);
+                                        ICloudFolder folderPath = targetAccount.GetFolder(text);
                                         CreateCloudFolder(targetAccount, folderPath, name);
                                         result = null;
                                     }
                                     else {
-                                        CloudAccount sourceAccount = AppHost.YWN3Iv4PS2().UyB3MwxaVX(sourceRoot as ICloudItem);
+                                        AccountManager sourceAccount = Kernel.Instance.GetManager(sourceRoot as ICloudItem);
                                         text = text.Substring(0, text.LastIndexOf('/'));
-                                        ICloudFolder cloudFolder = targetAccount.B0epSlEmlH(text);
+                                        ICloudFolder cloudFolder = targetAccount.GetFolder(text);
                                         // A missing target parent folder is created before the
                                         // transfer.
                                         if (cloudFolder == null) {
-                                            cloudFolder = targetAccount.MirpQnDwxD(text);
+                                            cloudFolder = targetAccount.CreateFolderPath(text);
                                         }
                                         // Within one account the file is moved rather than
                                         // uploaded, so the copy on the source side does not stay
@@ -730,16 +711,16 @@ namespace CloudSync.ViewModels
                                         if (sourceAccount == targetAccount) {
                                             FileMoveJob transfer = new FileMoveJob(item as ICloudFile, cloudFolder, sourceAccount);
                                             SetCurrentJob(transfer);
-                                            GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
-                                            GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                            GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
+                                            GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
                                             result = transfer;
                                         }
                                         else {
                                             TransferJob folder = new TransferJob(cloudFolder, new List<ICloudItem>(), default(TransferMode));
                                             FileUploadJob value2 = new FileUploadJob(item as ICloudFile, cloudFolder, folder, targetAccount, null, false, null);
                                             SetCurrentJob(value2);
-                                            GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
-                                            GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                            GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
+                                            GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
                                             result = value2;
                                         }
                                     }
@@ -753,52 +734,52 @@ namespace CloudSync.ViewModels
 							        if (item is LocalFolder) {
 								        try {
 									        Directory.CreateDirectory(text2);
-									        State = TaskState.SUCCESS;
-									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), "", text2, "");
+									        State = TaskState.Completed;
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", SyncText.StateName(TaskState.Completed), "", text2, "");
 									        OnJobCompleted(null);
 								        }
 								        catch (Exception e2) {
-									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), e2.Message, text2, "");
-									        State = TaskState.ERROR;
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", SyncText.StateName(TaskState.Error), e2.Message, text2, "");
+									        State = TaskState.Error;
 								        }
 								        result = null;
 							        }
 							        else {
 								        try {
-    									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", PathHelper.y5qM8uGrQn(TaskState.STARTED), "", item.FullPath, text2);
+    									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", SyncText.StateName(TaskState.Running), "", item.FullPath, text2);
 								            // An existing target file is overwritten.
 								            File.Copy(item.FullPath, text2, true);
-									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), "", item.FullPath, text2);
-									        State = TaskState.SUCCESS;
-									        State = TaskState.SUCCESS;
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", SyncText.StateName(TaskState.Completed), "", item.FullPath, text2);
+									        State = TaskState.Completed;
+									        State = TaskState.Completed;
 									        OnJobCompleted(null);
 								        }
 								        catch (Exception e3) {
-									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), e3.Message, item.FullPath, text2);
-									        State = TaskState.ERROR;
+									        CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CopyLocalItem", SyncText.StateName(TaskState.Error), e3.Message, item.FullPath, text2);
+									        State = TaskState.Error;
 									        result = null;
 								        }
 								        result = null;
 							        }
 						        }
 						        else {
-							        CloudAccount targetAccount2 = AppHost.YWN3Iv4PS2().UyB3MwxaVX(targetRoot as ICloudItem);
+							        AccountManager targetAccount2 = Kernel.Instance.GetManager(targetRoot as ICloudItem);
 							        if (item is LocalFolder) 
 							        {
                                         string name2 = item.Name;
 								        text2 = text2.Substring(0, text2.LastIndexOf('/'));
-								        ICloudFolder folderPath2 = targetAccount2.B0epSlEmlH(text2);
+								        ICloudFolder folderPath2 = targetAccount2.GetFolder(text2);
 								        CreateCloudFolder(targetAccount2, folderPath2, name2);
 								        result = null;
 							        }
 						        	else {
 								        text2 = text2.Substring(0, text2.LastIndexOf('/'));
-								        ICloudFolder parentFolder = targetAccount2.B0epSlEmlH(text2);
+								        ICloudFolder parentFolder = targetAccount2.GetFolder(text2);
 								        FolderLocation source2 = new FolderLocation(text2);
 								        FileUploadTask transfer2 = new FileUploadTask(parentFolder, item.FullPath, source2, targetAccount2, null, false, false, false, null);
 								        SetCurrentJob(transfer2);
-								        GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
-								        GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+								        GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
+								        GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
 								        result = transfer2;
 							        }
 						        }
@@ -809,14 +790,14 @@ namespace CloudSync.ViewModels
 						    // The CREATE_* actions reach this code only for the item on the side
 						    // where the other is missing. Cloud items go through ItemTransferJob,
 						    // and local items take the delete path below.
-						    object obj = (syncAction == SyncAction.CREATE_REMOTE_ITEM) ? leftItem : rightItem;
+						    object obj = (syncAction == SyncAction.DeleteLeft) ? leftItem : rightItem;
 						    if (obj is ICloudItem) {
 							    ICloudItem cloudItem = obj as ICloudItem;
-							    CloudAccount account = AppHost.YWN3Iv4PS2().UyB3MwxaVX(cloudItem);
+							    AccountManager account = Kernel.Instance.GetManager(cloudItem);
 							    // When no account is found for the item, this counts as success
 							    // and nothing is done.
 							    if (account == null) {
-								    State = TaskState.SUCCESS;
+								    State = TaskState.Completed;
 								    result = null;
 							    }
                                 else if (cloudItem is ICloudFolder) {
@@ -829,8 +810,8 @@ namespace CloudSync.ViewModels
                                         cloudItem
                                     }, account);
                                     SetCurrentJob(itemJob);
-                                    GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
-                                    GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+                                    GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
+                                    GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
                                     result = itemJob;
                                 }
 							}
@@ -838,19 +819,19 @@ namespace CloudSync.ViewModels
 							    // A local item that is already gone counts as a success.
 							    if (!Directory.Exists((obj as FileSystemItem).FullPath) && !File.Exists((obj as FileSystemItem).FullPath))
 							    {
-									State = TaskState.SUCCESS;
+									State = TaskState.Completed;
 									OnJobCompleted(null);
 									result = null;
 								}
 								else {
-									if ((obj as FileSystemItem).PBJuu7PyLD3()) {
-									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), null, (obj as FileSystemItem).FullPath, "");
-									    State = TaskState.SUCCESS;
+									if ((obj as FileSystemItem).Delete()) {
+									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", SyncText.StateName(TaskState.Completed), null, (obj as FileSystemItem).FullPath, "");
+									    State = TaskState.Completed;
 									    OnJobCompleted(null);
 								    }
 								    else {
-									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), null, (obj as FileSystemItem).FullPath, "");
-									    State = TaskState.ERROR;
+									    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", SyncText.StateName(TaskState.Error), null, (obj as FileSystemItem).FullPath, "");
+									    State = TaskState.Error;
 								    }
 								    result = null;
 							    }
@@ -860,12 +841,12 @@ namespace CloudSync.ViewModels
 				    }
 				    // This is the same logic as the block above, but reached with
 				    // CREATE_REMOTE_ITEM and CREATE_LOCAL_ITEM.
-				    object obj2 = (syncAction == SyncAction.CREATE_REMOTE_ITEM) ? leftItem : rightItem;
+				    object obj2 = (syncAction == SyncAction.DeleteLeft) ? leftItem : rightItem;
 				    if (obj2 is ICloudItem) {
 					    ICloudItem cloudItem2 = obj2 as ICloudItem;
-					    CloudAccount account2 = AppHost.YWN3Iv4PS2().UyB3MwxaVX(cloudItem2);
+					    AccountManager account2 = Kernel.Instance.GetManager(cloudItem2);
 					    if (account2 == null) {
-						    State = TaskState.SUCCESS;
+						    State = TaskState.Completed;
 						    result = null;
 						} else if (cloudItem2 is ICloudFolder) {
 						    RunItemJobWithRetries(cloudItem2 as ICloudFolder, account2);
@@ -877,28 +858,28 @@ namespace CloudSync.ViewModels
 							    cloudItem2
 						    }, account2);
 						    SetCurrentJob(itemJob2);
-						    GetCurrentJob().rqdeRWTXrG += new FileTaskEventHandler(OnJobProgress);
-						    GetCurrentJob().wEqeunbsZX += new FileTaskEventHandler(OnJobCompleted);
+						    GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
+						    GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
 						    result = itemJob2;
 						}
 					}
                     else {
 					    if (!Directory.Exists((obj2 as FileSystemItem).FullPath) && !File.Exists((obj2 as FileSystemItem).FullPath))
 					    {
-							State = TaskState.SUCCESS;
+							State = TaskState.Completed;
 							OnJobCompleted(null);
 							result = null;
 						}
 						else 
 						{
-							if ((obj2 as FileSystemItem).PBJuu7PyLD3()) {
-							    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.SUCCESS), null, (obj2 as FileSystemItem).FullPath, "");
-							    State = TaskState.SUCCESS;
+							if ((obj2 as FileSystemItem).Delete()) {
+							    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", SyncText.StateName(TaskState.Completed), null, (obj2 as FileSystemItem).FullPath, "");
+							    State = TaskState.Completed;
 							    OnJobCompleted(null);
 							}
 							else {
-							    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", PathHelper.y5qM8uGrQn(TaskState.ERROR), null, (obj2 as FileSystemItem).FullPath, "");
-							    State = TaskState.ERROR;
+							    CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "DeleteLocalItem", SyncText.StateName(TaskState.Error), null, (obj2 as FileSystemItem).FullPath, "");
+							    State = TaskState.Error;
 							}
 							result = null;
 						}
@@ -907,7 +888,7 @@ namespace CloudSync.ViewModels
 				}
 			}
 			catch {
-				State = TaskState.ERROR;
+				State = TaskState.Error;
 				result = null;
 			}
 			return result;
@@ -926,7 +907,7 @@ namespace CloudSync.ViewModels
         /// </summary>
         private void OnJobProgress(CloudTask task)
         {
-	        if (task.State == TaskState.CANCELED)
+	        if (task.State == TaskState.Cancelled)
 	        {
 	            return;
 	        }

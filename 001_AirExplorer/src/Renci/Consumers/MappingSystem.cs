@@ -3,9 +3,8 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using AirExplorer.Listeners;
-using AirExplorer.Properties;
-using Renci.Instances;
+using AppConfiguration;
+using Localization2;
 using System.Windows.Forms;
 
 namespace Renci.Consumers
@@ -26,13 +25,12 @@ namespace Renci.Consumers
             _ContainerSystem = value;
             m_ConfigurationSystem = second;
             CustomizeState();
-            _ConsumerSystem.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("UPDATING");
+            _ConsumerSystem.Text = Localizer.GetInstance().Translate("CANCEL");
+            Text = Localizer.GetInstance().Translate("UPDATING");
         }
 
         private void VerifyState()
         {
-            DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
         }
 
         private void DestroyState(object task, EventArgs vis)
@@ -45,7 +43,7 @@ namespace Renci.Consumers
         {
             Uri uri = new Uri(_ContainerSystem);
             String filename = Path.GetFileName(uri.LocalPath);
-            String dir = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation() + "updates/";
+            String dir = AppSettings.GetInstance().configStore.GetDataFolder() + "updates/";
             if (!Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
@@ -86,7 +84,7 @@ namespace Renci.Consumers
             }
             else
             {
-                MessageBox.Show("Error downloading the newer version: " + ivk.Error.Message, FacadeIdentifier.CreateStub());
+                MessageBox.Show("Error downloading the newer version: " + ivk.Error.Message, AppInfo.GetProductName());
             }
             Close();
         }
@@ -167,7 +165,7 @@ namespace Renci.Consumers
 
         private void VisitState(object instance, DownloadProgressChangedEventArgs cont)
         {
-            printerSystem.Text = FacadeIdentifier.ViewIndexer(cont.BytesReceived, cont.TotalBytesToReceive);
+            printerSystem.Text = AppInfo.FormatProgress(cont.BytesReceived, cont.TotalBytesToReceive);
             attrSystem.Value = cont.ProgressPercentage;
         }
     }

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
-using Renci.Common;
-using Renci.Instances;
 using CloudClient;
-using AirExplorer.Listeners;
+using Localization2;
 
 namespace Renci.Schemes
 {
@@ -22,9 +20,9 @@ namespace Renci.Schemes
         {
             MapSpecification();
 
-            this.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("PROREQUIRED");
-            this.m_QueueRequest.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("ONLYPRO");
-            this.rulesRequest.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("PROUPGRADE");
+            this.Text = Localizer.GetInstance().Translate("PROREQUIRED");
+            this.m_QueueRequest.Text = Localizer.GetInstance().Translate("ONLYPRO");
+            this.rulesRequest.Text = Localizer.GetInstance().Translate("PROUPGRADE");
         }
 
         /// <summary>
@@ -43,7 +41,7 @@ namespace Renci.Schemes
         {
             try
             {
-                AuthenticationInterpreterListener.CompareProducer(AirExplorer.Listeners.FacadeIdentifier.DisableStub());
+                System.Diagnostics.Process.Start(AppInfo.GetPricingUrl());
             }
             catch
             {
@@ -53,7 +51,6 @@ namespace Renci.Schemes
         private void InvokeSpecification()
         {
             // Applied on Load, once the form has a handle.
-            DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
         }
 
         private void VisitSpecification(object reference, EventArgs reg)

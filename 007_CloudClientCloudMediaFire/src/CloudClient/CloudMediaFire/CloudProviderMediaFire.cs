@@ -73,6 +73,7 @@ namespace CloudClientCloudMediaFire
 			this.Name = "MediaFire";
 			this.Icon16x16 = Resources.MediaFire16;
 			this.Icon32x32 = Resources.MediaFire32;
+			this.Icon48x48 = Resources.MediaFire32;
 			sWebClient = new WebClient();
 			// MinValue forces a sign-in on first token use.
 			this._sessionExpiration = DateTime.MinValue;

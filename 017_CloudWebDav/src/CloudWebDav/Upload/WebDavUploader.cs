@@ -10,7 +10,6 @@ namespace CloudWebDav.Upload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public WebDavUploader(CloudClient.Model.ICloudFolder targetFolder, Stream stream, string filename, long size, DateTime created, DateTime modified) : base(stream, filename, size, created, modified, "")
 		{
-			CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FDICBJOLBBHOABCFCMCGFEDHMFMKKNOMFPKI();
 			this.m_TargetFolder = targetFolder;
 		}
 
@@ -29,7 +28,7 @@ namespace CloudWebDav.Upload
 				try
 				{
 					this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create(((this.m_TargetFolder as CloudClient.Model.ICloudItem).CloudProvider as CloudWebDav.CloudProviderWebDav).Server + PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(10));
-					this.m_HTTPRequest.Credentials = ((this.m_TargetFolder as CloudClient.Model.ICloudItem).CloudProvider as CloudWebDav.CloudProviderWebDav).HHCKLEALDFJDNFOHPFINDPONMNODDFCHLMHA();
+					this.m_HTTPRequest.Credentials = ((this.m_TargetFolder as CloudClient.Model.ICloudItem).CloudProvider as CloudWebDav.CloudProviderWebDav).GetCredentials();
 					this.m_HTTPRequest.PreAuthenticate = true;
 					this.m_HTTPRequest.Method = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2006);
 					this.m_HTTPRequest.Timeout = 10000;
@@ -40,7 +39,7 @@ namespace CloudWebDav.Upload
 				{
 				}
 				this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create(uploadUrl);
-				this.m_HTTPRequest.Credentials = ((this.m_TargetFolder as CloudClient.Model.ICloudItem).CloudProvider as CloudWebDav.CloudProviderWebDav).HHCKLEALDFJDNFOHPFINDPONMNODDFCHLMHA();
+				this.m_HTTPRequest.Credentials = ((this.m_TargetFolder as CloudClient.Model.ICloudItem).CloudProvider as CloudWebDav.CloudProviderWebDav).GetCredentials();
 				this.m_HTTPRequest.Method = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2018);
 				this.m_HTTPRequest.PreAuthenticate = true;
 				this.m_HTTPRequest.KeepAlive = false;

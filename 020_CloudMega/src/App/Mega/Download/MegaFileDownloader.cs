@@ -10,7 +10,6 @@ using CloudClient.Export;
 using CloudClient.Model;
 using qx;
 using ui;
-using MegaCrypto;
 
 namespace App.Mega.Download
 {
@@ -80,7 +79,7 @@ namespace App.Mega.Download
 				}
 				else
 				{
-					nodeKeyBytes = CryptoHelper.decrypt_key_new((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).GetMasterKey());
+					nodeKeyBytes = CryptoHelper.AaE((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).HuC());
 				}
 				byte[] key;
 				byte[] iv;
@@ -111,7 +110,7 @@ namespace App.Mega.Download
 					}
 					else
 					{
-						array = CryptoHelper.decrypt_key_new((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).GetMasterKey());
+						array = CryptoHelper.AaE((file as MegaFile).NodeKey, (file.CloudProvider as CloudMega.CloudProviderMega).HuC());
 					}
 
 					// The node key is folded by XOR of its two halves into the AES key; words 4
@@ -125,7 +124,7 @@ namespace App.Mega.Download
 					byte[] key = CryptoHelper.lap(new[] { array3[0], array3[1], array3[2], array3[3] });
 					byte[] iv = CryptoHelper.lap(new[] { array3[4], array3[5], 0, 0 });
 					int lastPercent = -1;
-					ZALRIZO.AesCtrCipher decrypting = new ZALRIZO.AesCtrCipher(key, iv);
+					@as.AesCtrTransform decrypting = new @as.AesCtrTransform(key, iv);
 					int num3 = 0;
 					var buffer = new System.Byte[131072];
 					do
@@ -145,7 +144,7 @@ namespace App.Mega.Download
 								buffer = buffer2;
 							}
 
-							byte[] array4 = decrypting.Transform(buffer);
+							byte[] array4 = decrypting.NY(buffer);
 							// Each chunk is written back over the ciphertext it came from, then
 							// the position returns to where the next read starts.
 							m_OutputStream.Seek(startPosition, SeekOrigin.Begin);

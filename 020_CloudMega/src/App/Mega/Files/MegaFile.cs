@@ -9,8 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using t3;
 using ui;
-using MegaCrypto;
-using Extensions;
 
 namespace App.Mega.Files
 {
@@ -76,8 +74,8 @@ namespace App.Mega.Files
       // The timestamp is unboxed straight to int, so a long or string value throws
       // InvalidCastException.
       int nTiemstamp = (int) properties[StringLookup.DJC(2502)];
-      this.CreatedTime = EncodingHelper.timestamp_to_datetime(nTiemstamp);
-      this.UpdatedTime = EncodingHelper.timestamp_to_datetime(nTiemstamp);
+      this.CreatedTime = EncodingHelper.uaC(nTiemstamp);
+      this.UpdatedTime = EncodingHelper.uaC(nTiemstamp);
       string source = properties[StringLookup.DJC(2510)] as string;
       // When the key field has several entries separated by this marker, only the first one is
       // used.
@@ -90,7 +88,7 @@ namespace App.Mega.Files
       // key is needed.
       string str1 = source.Substring(0, source.IndexOf(':'));
       string str2 = properties[StringLookup.DJC(2516)] as string;
-      byte[] internalPSW = (this.CloudProvider as CloudMega.CloudProviderMega).GetMasterKey();
+      byte[] internalPSW = (this.CloudProvider as CloudMega.CloudProviderMega).HuC();
       byte[] sharedKey = (byte[]) null;
       bool flag = false;
       if (str1.Length > 0 && str1 != str2)
@@ -110,13 +108,13 @@ namespace App.Mega.Files
         }
         // The shared key is kept only as a fallback; the account key is tried first.
         if (flag)
-          sharedKey = CryptoHelper.decrypt_key_new(pkey, internalPSW);
+          sharedKey = CryptoHelper.AaE(pkey, internalPSW);
       }
       this.encryptedAttributes = properties[StringLookup.DJC(2522)] as string;
       bool flag1 = false;
       try
       {
-        string inString = Convert.ToBase64String(CryptoHelper.decrypt_key_new(nodeKey, internalPSW));
+        string inString = Convert.ToBase64String(CryptoHelper.AaE(nodeKey, internalPSW));
         string str3 = CryptoHelper.MaP(encryptedAttributes, inString);
         // A pattern match is the only sign that the key was right, since a wrong key still yields
         // bytes without an error.
@@ -137,7 +135,7 @@ namespace App.Mega.Files
       {
         if (sharedKey != null)
         {
-          string inString = Convert.ToBase64String(CryptoHelper.decrypt_key_new(nodeKey, sharedKey));
+          string inString = Convert.ToBase64String(CryptoHelper.AaE(nodeKey, sharedKey));
           string str3 = CryptoHelper.MaP(encryptedAttributes, inString);
           this.Name = Regex.Match(str3, StringLookup.DJC(2528)).Result(StringLookup.DJC(2462));
           this.base64Key = inString;
@@ -176,9 +174,9 @@ namespace App.Mega.Files
         string attributesText = StringLookup.DJC(2608) + sNewName + StringLookup.DJC(2634);
         // Attributes are encrypted again with the node key decrypted by the account key only, even
         // for files that needed the shared key.
-        byte[] key = CryptoHelper.decrypt_key_new(this.nodeKey, (this.CloudProvider as CloudMega.CloudProviderMega).GetMasterKey());
-        byte[] attributes = CryptoHelper.encrypt_attr(attributesText, key);
-        string request = StringLookup.DJC(2642) + this.Id + StringLookup.DJC(2676) + EncodingHelper.ToUrlSafeBase64(attributes) + StringLookup.DJC(2702) + this.nodeKey + StringLookup.DJC(2726);
+        byte[] key = CryptoHelper.AaE(this.nodeKey, (this.CloudProvider as CloudMega.CloudProviderMega).HuC());
+        byte[] attributes = CryptoHelper.naY(attributesText, key);
+        string request = StringLookup.DJC(2642) + this.Id + StringLookup.DJC(2676) + EncodingHelper.eaD(attributes) + StringLookup.DJC(2702) + this.nodeKey + StringLookup.DJC(2726);
         string response = (this.CloudProvider as CloudMega.CloudProviderMega).DoMegaRequest(request);
         // An error reply leaves Name unchanged; it is set only after the server accepts.
         if (response.StartsWith(StringLookup.DJC(574)) || response.StartsWith(StringLookup.DJC(2400)))
@@ -207,9 +205,9 @@ namespace App.Mega.Files
             bool flag = bool.Parse(base.CloudProvider.LoggedAccount.GetPropertyString(StringLookup.DJC(2738), StringLookup.DJC(2780)));
             ICloudFolder parent = ((_Parent as MegaFolder).GetRootFolder() as ICloudFolder);
             // Files already under that folder's root are deleted for good instead of moved again.
-            if (flag && parent != (base.CloudProvider as CloudMega.CloudProviderMega).GetSecondaryRoot() as ICloudFolder)
+            if (flag && parent != (base.CloudProvider as CloudMega.CloudProviderMega).Cuq() as ICloudFolder)
             {
-                return Move((base.CloudProvider as CloudMega.CloudProviderMega).GetSecondaryRoot());
+                return Move((base.CloudProvider as CloudMega.CloudProviderMega).Cuq());
             }
 
             try

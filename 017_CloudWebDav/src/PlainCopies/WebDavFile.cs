@@ -1,87 +1,87 @@
 using System;
 using System.Net;
 using System.Xml;
-using AirExplorer.Items;
-using AirExplorer.Lists;
-using AirExplorer.Resolver;
-using AirExplorer.Services;
-using Renci.Consumers;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudWebDavItems;
 
-namespace AirExplorer.Listeners
+namespace CloudWebDav
 {
-    using Renci.Instances;
 
     /// <summary>
     /// A file or folder parsed from one WebDAV multistatus response node.
     /// </summary>
-    internal class ParamsAttribute : MapperCode
+    internal class WebDavFile : ICloudFile
     {
-        private byte[] m_CachedData;
+        private byte[] _thumbnail;
 
-        public ParamsAttribute(XmlNode node, AccountTokenList parent)
+        public WebDavFile(XmlNode node, ICloudFolder parent)
             : base()
         {
-            _ServiceCode = parent;
-            CalculateMap(parent.Id);
+            _Parent = parent;
+            Parent_Id = parent.Id;
 
-            EnableMap(parent.SetupMap());
-            ExcludeBatchCreator(node);
+            CloudProvider = parent.CloudProvider;
+            LoadFromXml(node);
         }
 
-        public ParamsAttribute(XmlNode node, AttrAttributeService service)
+        public WebDavFile(XmlNode node, CloudProviderWebDav service)
             : base()
         {
-            _ServiceCode = null;
+            _Parent = null;
 
-            EnableMap(service);
-            ExcludeBatchCreator(node);
+            CloudProvider = service;
+            LoadFromXml(node);
         }
 
         /// <summary>
         /// Path shown for the item: the parent path plus "/" plus Name, or Name alone without a
         /// parent; a root named "/" yields an empty string.
         /// </summary>
-        public override string OrderBatchCreator()
+        public override string FullPath
         {
-            // A missing parent is rebuilt once from the parent id and cached for later calls.
-            if (_ServiceCode == null && AwakeMap() != null)
+            get
             {
-                _ServiceCode = new TaskListenerResolver(AwakeMap(), SetupMap());
-            }
+                // A missing parent is rebuilt once from the parent id and cached for later calls.
+                if (_Parent == null && Parent_Id != null)
+                {
+                    _Parent = new WebDavFolder(Parent_Id, ((CloudProviderWebDav)CloudProvider));
+                }
 
-            if (_ServiceCode != null)
-            {
-                return _ServiceCode.OrderBatchCreator() + "/" + Name;
-            }
+                if (_Parent != null)
+                {
+                    return _Parent.FullPath + "/" + Name;
+                }
 
-            if (Name != "/")
-            {
-                return Name;
-            }
+                if (Name != "/")
+                {
+                    return Name;
+                }
 
-            return "";
+                return "";
+            }
         }
 
         /// <summary>
         /// Fills Id, parent id, Name, Size and dates from the DAV href and properties.
         /// </summary>
-        protected virtual void ExcludeBatchCreator(XmlNode node)
+        protected virtual void LoadFromXml(XmlNode node)
         {
             var nsmgr = new XmlNamespaceManager(node.OwnerDocument.NameTable);
             nsmgr.AddNamespace("d", "DAV:");
 
             var href = node.SelectSingleNode("d:href", nsmgr);
-            Id = SetupMap().PostWrapper(href.InnerText);
+            Id = ((CloudProviderWebDav)CloudProvider).GetIdFromHref(href.InnerText);
 
             // The root has no parent; for anything else the parent is the text before the last
             // "/", so "/a/b.txt" gives "/a".
             if (Id == "/")
             {
-                CalculateMap(null);
+                Parent_Id = null;
             }
             else
             {
-                CalculateMap(Id.Substring(0, Id.LastIndexOf("/")));
+                Parent_Id = Id.Substring(0, Id.LastIndexOf("/"));
             }
 
             var displayProperty = node.SelectSingleNode(".//d:displayname", nsmgr);
@@ -89,7 +89,7 @@ namespace AirExplorer.Listeners
             // The display name is used only when the service allows it and it is non-empty;
             // otherwise the last path segment is taken, with a trailing "/" dropped first, so
             // "/a/dir/" gives "dir".
-            if (!SetupMap().AddWrapper() && displayProperty != null && !String.IsNullOrEmpty(displayProperty.InnerText))
+            if (!((CloudProviderWebDav)CloudProvider).UseIdForName && displayProperty != null && !String.IsNullOrEmpty(displayProperty.InnerText))
             {
                 Name = displayProperty.InnerText;
             }
@@ -132,49 +132,49 @@ namespace AirExplorer.Listeners
             DateTime w;
             DateTime.TryParse(date != null ? date.InnerText : null, null, System.Globalization.DateTimeStyles.RoundtripKind, out w);
 
-            RemoveMock(w);
-            CheckMock(w);
+            CreatedTime = w;
+            UpdatedTime = w;
         }
 
         /// <summary>
         /// MOVE within the same folder; the top-level item (no parent) cannot be renamed.
         /// </summary>
-        public override ServerModelConsumer Rename(string newName)
+        public override CloudResult Rename(string newName)
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
             {
                 return false;
             }
 
-            using (var http = SetupMap().StartWrapper())
+            using (var http = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
-                    string target = Id.Substring(0, Id.LastIndexOf("/")) + "/" + AttrAttributeService.ResetWrapper(newName);
+                    string target = Id.Substring(0, Id.LastIndexOf("/")) + "/" + Uri.EscapeUriString(newName);
 
                     string destinationServer;
                     // Destination is either the account server with its trailing "/" dropped, or
-                    // the alternative address from SetupWrapper.
-                    if (SetupMap().ChangeWrapper())
+                    // the base path from GetDestinationBase.
+                    if (((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        var z = SetupMap().Server;
+                        var z = ((CloudProviderWebDav)CloudProvider).Server;
                         if (z.EndsWith("/")) z = z.Substring(0, z.Length - 1);
                         destinationServer = z + target;
                     }
                     else
                     {
-                        destinationServer = SetupMap().SetupWrapper() + target;
+                        destinationServer = ((CloudProviderWebDav)CloudProvider).GetDestinationBase() + target;
                     }
 
                     // Turned off so the request body is sent without waiting for a 100-continue
                     // reply.
                     ServicePointManager.Expect100Continue = false;
 
-                    http.Credentials = SetupMap().TestWrapper();
+                    http.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     http.Headers.Add("Destination", destinationServer);
                     http.Headers.Add("Accept", "*/*");
                     http.Headers.Add("Overwrite", "T");
-                    http.UploadString(SetupMap().Server + Id, "MOVE", "");
+                    http.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "MOVE", "");
 
                     // Local Name and Id change only after the server accepted the MOVE.
                     Name = newName;
@@ -186,18 +186,18 @@ namespace AirExplorer.Listeners
                 {
                     // A 400 while using the alternative destination switches to the server address
                     // and retries once; the flag stops further retries.
-                    if (ex.Message.Contains("400") && !SetupMap().ChangeWrapper())
+                    if (ex.Message.Contains("400") && !((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        SetupMap().MapWrapper(true);
+                        ((CloudProviderWebDav)CloudProvider).FullDestination = true;
                         return Rename(newName);
                         
                     }
 
-                    return new SerializerWrapperItem(ex.Message);
+                    return new CloudResultError(ex.Message);
                 }
                 catch (Exception ex)
                 {
-                    return new SerializerWrapperItem(ex.Message);
+                    return new CloudResultError(ex.Message);
                 }
             }
         }
@@ -206,21 +206,21 @@ namespace AirExplorer.Listeners
         /// Sends the stored modified time as Unix seconds through PROPPATCH; the arguments are not
         /// used, and any error gives false.
         /// </summary>
-        public override bool ValidateBatchCreator(DateTime spec, DateTime selection)
+        public override bool Touch(DateTime spec, DateTime selection)
         {
 
-            using (var http = SetupMap().StartWrapper())
+            using (var http = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
                     // Seconds since 1970-01-01 UTC, e.g. 2000-01-01 00:00 UTC gives 946684800.
                     DateTime dtUTC = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                    TimeSpan tsDate = WriteMock() - dtUTC;
+                    TimeSpan tsDate = UpdatedTime - dtUTC;
                     long dateTime = Convert.ToInt64(tsDate.TotalSeconds);
 
                     ServicePointManager.Expect100Continue = false;
 
-                    http.Credentials = SetupMap().TestWrapper();
+                    http.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     http.Headers.Add("Depth", "0");
                     http.Headers.Add("Accept", "*/*");
                     string request =
@@ -231,7 +231,7 @@ namespace AirExplorer.Listeners
                         "   </D:prop>\r\n" +
                         " </D:set>\r\n" +
                         "</D:propertyupdate>";
-                    string strResult = http.UploadString(SetupMap().Server + Id, "PROPPATCH", request);
+                    string strResult = http.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "PROPPATCH", request);
 
                     XmlDocument result = new XmlDocument()
                     {
@@ -257,26 +257,26 @@ namespace AirExplorer.Listeners
         /// The top-level item cannot be deleted; after a successful DELETE the item leaves the
         /// parent's cached file list.
         /// </summary>
-        public override ServerModelConsumer Delete()
+        public override CloudResult Delete()
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
             {
                 return false;
             }
 
-            using (var http = SetupMap().StartWrapper())
+            using (var http = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
                     ServicePointManager.Expect100Continue = false;
 
-                    http.Credentials = SetupMap().TestWrapper();
+                    http.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     http.Headers.Add("Accept", "*/*");
-                    http.UploadString(SetupMap().Server + Id, "DELETE", "");
+                    http.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "DELETE", "");
 
-                    if (_ServiceCode != null && _ServiceCode.Files != null)
+                    if (_Parent != null && _Parent.Files != null)
                     {
-                        _ServiceCode.Files.Remove(this);
+                        _Parent.Files.Remove(this);
                     }
 
                     return true;
@@ -292,29 +292,29 @@ namespace AirExplorer.Listeners
         /// Moves the item into folder; moving into its current parent or from the top level is
         /// refused.
         /// </summary>
-        public override ServerModelConsumer GetBatchCreator(AccountTokenList folder)
+        public override CloudResult Move(ICloudFolder folder)
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
             {
                 return false;
             }
 
-            if (folder == PostMap())
+            if (folder == Parent)
             {
                 return false;
             }
 
-            using (var http = SetupMap().StartWrapper())
+            using (var http = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
                     // folder.Id is used as is, so it is expected to end with "/".
-                    string target = folder.Id + AttrAttributeService.ResetWrapper(Name);
+                    string target = folder.Id + Uri.EscapeUriString(Name);
 
                     string destinationServer;
-                    if (SetupMap().ChangeWrapper())
+                    if (((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        var z = SetupMap().Server;
+                        var z = ((CloudProviderWebDav)CloudProvider).Server;
 
                         if (z.EndsWith("/")) z = z.Substring(0, z.Length - 1);
 
@@ -322,28 +322,28 @@ namespace AirExplorer.Listeners
                     }
                     else
                     {
-                        destinationServer = SetupMap().SetupWrapper() + target;
+                        destinationServer = ((CloudProviderWebDav)CloudProvider).GetDestinationBase() + target;
                     }
 
                     ServicePointManager.Expect100Continue = false;
 
-                    http.Credentials = SetupMap().TestWrapper();
+                    http.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     http.Headers.Add("Destination", destinationServer);
                     http.Headers.Add("Accept", "*/*");
                     http.Headers.Add("Overwrite", "T");
-                    http.UploadString(SetupMap().Server + Id, "MOVE", "");
+                    http.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "MOVE", "");
 
                     // Id, parent link and both folders' cached lists are updated only after the
                     // MOVE succeeded.
                     Id = target;
 
-                    if (_ServiceCode != null && _ServiceCode.Files != null)
+                    if (_Parent != null && _Parent.Files != null)
                     {
-                        _ServiceCode.Files.Remove(this);
+                        _Parent.Files.Remove(this);
                     }
 
-                    _ServiceCode = folder;
-                    CalculateMap(folder.Id);
+                    _Parent = folder;
+                    Parent_Id = folder.Id;
 
                     if (folder.Files != null)
                     {
@@ -354,18 +354,18 @@ namespace AirExplorer.Listeners
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Message.Contains("400") && !SetupMap().ChangeWrapper())
+                    if (ex.Message.Contains("400") && !((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        SetupMap().MapWrapper(true);
-                        return GetBatchCreator(folder);
+                        ((CloudProviderWebDav)CloudProvider).FullDestination = true;
+                        return Move(folder);
 
                     }
 
-                    return new SerializerWrapperItem(ex.Message);
+                    return new CloudResultError(ex.Message);
                 }
                 catch (Exception ex2)
                 {
-                    return new SerializerWrapperItem(ex2.Message);
+                    return new CloudResultError(ex2.Message);
                 }
             }
         }
@@ -374,37 +374,37 @@ namespace AirExplorer.Listeners
         /// COPY into destination, then the destination is refreshed to list the new copy; the same
         /// 400 retry as the move applies.
         /// </summary>
-        public override ServerModelConsumer Copy(AccountTokenList destination)
+        public override CloudResult Copy(ICloudFolder destination)
         {
             try
             {
-                if (_ServiceCode == null || destination == PostMap())
+                if (_Parent == null || destination == Parent)
                 {
                     return false;
                 }
 
-                using (var http = SetupMap().StartWrapper())
+                using (var http = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
                 {
-                    string destinationServer = destination.Id + AttrAttributeService.ResetWrapper(Name);
+                    string destinationServer = destination.Id + Uri.EscapeUriString(Name);
 
-                    if (!SetupMap().ChangeWrapper())
+                    if (!((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        destinationServer = SetupMap().SetupWrapper() + destinationServer;
+                        destinationServer = ((CloudProviderWebDav)CloudProvider).GetDestinationBase() + destinationServer;
                     }
                     else
                     {
-                        var z = SetupMap().Server;
+                        var z = ((CloudProviderWebDav)CloudProvider).Server;
                         if (z.EndsWith("/")) z = z.Substring(0, z.Length - 1);
                         destinationServer = z + destinationServer;
                     }
 
                     ServicePointManager.Expect100Continue = false;
 
-                    http.Credentials = SetupMap().TestWrapper();
+                    http.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     http.Headers.Add("Destination", destinationServer);
                     http.Headers.Add("Accept", "*/*");
                     http.Headers.Add("Overwrite", "T");
-                    http.UploadString(SetupMap().Server + Id, "COPY", "");
+                    http.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "COPY", "");
 
                     destination.Refresh();
 
@@ -414,65 +414,66 @@ namespace AirExplorer.Listeners
             }
             catch (WebException ex)
             {
-                if (ex.Message.Contains("400") && !SetupMap().ChangeWrapper())
+                if (ex.Message.Contains("400") && !((CloudProviderWebDav)CloudProvider).FullDestination)
                 {
-                    SetupMap().MapWrapper(true);
+                    ((CloudProviderWebDav)CloudProvider).FullDestination = true;
                     return Copy(destination);
                 }
-                AuthenticationInterpreterListener.ConcatProducer(ex);
-                return new SerializerWrapperItem(ex.Message);
+                ex.ReadWebResult();
+                return new CloudResultError(ex.Message);
             }
             catch (Exception ex2)
             {
-                return new SerializerWrapperItem(ex2.Message);
+                return new CloudResultError(ex2.Message);
             }
         }
 
-        public override StatusPredicate WriteBatchCreator(ref string ident)
+        public override IDownloader CreateDownloader(ref string ident)
         {
-            return new IdentifierAttribute(this);
+            return new WebDavDownloader(this);
         }
 
         /// <summary>
         /// Fetched once and cached for the life of the object.
         /// </summary>
-        public override byte[] SelectBatchCreator()
+        public override byte[] GetThumbnail()
         {
-            if (m_CachedData == null)
+            if (_thumbnail == null)
             {
-                m_CachedData = SetupMap().SelectBatchCreator(this);
+                _thumbnail = ((CloudProviderWebDav)CloudProvider).GetThumbnail(this);
             }
 
-            return m_CachedData;
+            return _thumbnail;
         }
 
-        public override void FindBatchCreator()
+        public override void OpenInWebBrowser()
         {
         }
 
-        public override string VisitBatchCreator()
+        /// <summary>
+        /// As the part's own copy of this member (src/CloudWebDav/WebDavFile.cs): no URL. This copy
+        /// handed Server + Id with the credentials to the program's local streaming relay, which the
+        /// program's build does not hold.
+        /// </summary>
+        public override string GetDownloadUrl()
         {
-            string specification_URI = SetupMap().Server + Id;
-
-            var credential = SetupMap().TestWrapper();
-
-            return AuthenticationInterpreterListener.PushProducer(specification_URI, null, credential, null);
+            return "";
         }
 
-        public override string CancelBatchCreator()
+        public override string GetShareLink()
         {
-            return SetupMap().FillBatchCreator(this);
+            return ((CloudProviderWebDav)CloudProvider).GetSharedLink(this);
 
         }
 
 
         /// <summary>
-        /// Sets the wrapper.
+        /// Rebuilds Id and Parent_Id from the parent after it moved or was renamed.
         /// </summary>
-        internal void SetWrapper()
+        internal void UpdateIdFromParent()
         {
-            CalculateMap(PostMap().Id);
-            Id = PostMap().Id + Name;
+            Parent_Id = Parent.Id;
+            Id = Parent.Id + Name;
         }
     }
 }

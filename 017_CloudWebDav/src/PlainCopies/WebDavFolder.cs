@@ -1,12 +1,7 @@
-using AirExplorer.Items;
-using AirExplorer.Listeners;
-using AirExplorer.Lists;
-using AirExplorer.Services;
-using AirExplorer.Classes;
-using AirExplorer.Dictionaries;
-using AirExplorer.Licensing;
-using Renci.Consumers;
-using Renci.Schemes;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudWebDav;
+using CloudWebDav.Upload;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,26 +12,26 @@ using System.Text;
 using System.Web;
 using System.Xml;
 
-namespace AirExplorer.Resolver
+namespace CloudWebDavItems
 {
     /// <summary>
     /// A WebDAV folder (collection) in the account tree; Id is the server-relative path and always
     /// ends with "/" once built from a PROPFIND response.
     /// </summary>
-    class TaskListenerResolver : AccountTokenList
+    class WebDavFolder : ICloudFolder
     {
-        string methodAttribute;
+        string _rootLabel;
        
         /// <summary>
         /// Builds a root entry for a fixed path without contacting the server; cust is appended to
         /// the display name in brackets when the node is parsed later.
         /// </summary>
-        public TaskListenerResolver(string def, string cust, AttrAttributeService tag)
+        public WebDavFolder(string def, string cust, CloudProviderWebDav tag)
         {
-            _ServiceCode = null;
-            EnableMap(tag);
+            _Parent = null;
+            CloudProvider = tag;
             Id = def;
-            methodAttribute = cust;
+            _rootLabel = cust;
             Name = "";
         }
 
@@ -44,73 +39,76 @@ namespace AirExplorer.Resolver
         /// Builds a folder from a path and lists it right away with a PROPFIND, so the constructor
         /// blocks on the network.
         /// </summary>
-        public TaskListenerResolver(string last, AttrAttributeService map)
+        public WebDavFolder(string last, CloudProviderWebDav map)
         {
-            _ServiceCode = null;
-            EnableMap(map);
+            _Parent = null;
+            CloudProvider = map;
             Id = last;
             Refresh();
         }
 
         /// <summary>
         /// Builds a child folder from one d:response element; the parent must be a
-        /// TaskListenerResolver because its account object is reused.
+        /// WebDavFolder because its account object is reused.
         /// </summary>
-        public TaskListenerResolver(XmlNode res, AccountTokenList connection)
+        public WebDavFolder(XmlNode res, ICloudFolder connection)
         {
-            _ServiceCode = connection;
-            CalculateMap(connection.Id);
-            EnableMap(((TaskListenerResolver)connection).SetupMap());
-            ValidateWrapper(res);
+            _Parent = connection;
+            Parent_Id = connection.Id;
+            CloudProvider = connection.CloudProvider;
+            LoadFromXml(res);
         }
 
-        public TaskListenerResolver(XmlNode init, AttrAttributeService token)
+        public WebDavFolder(XmlNode init, CloudProviderWebDav token)
         {
-            _ServiceCode = null;
-            EnableMap(token);
-            ValidateWrapper(init);
+            _Parent = null;
+            CloudProvider = token;
+            LoadFromXml(init);
         }
 
         /// <summary>
         /// Builds the display path by walking up through parents and joining their names with "/".
         /// A root named "/" gives "" so children do not start with a doubled slash.
         /// </summary>
-        public override string OrderBatchCreator()
+        public override string FullPath
         {
-            if (_ServiceCode == null)
+            get
             {
-                // A folder made without a parent object rebuilds one from the stored parent path,
-                // so it may make a network listing.
-                if (AwakeMap() != null)
+                if (_Parent == null)
                 {
-                    _ServiceCode = new TaskListenerResolver(AwakeMap(), SetupMap());
+                    // A folder made without a parent object rebuilds one from the stored parent path,
+                    // so it may make a network listing.
+                    if (Parent_Id != null)
+                    {
+                        _Parent = new WebDavFolder(Parent_Id, ((CloudProviderWebDav)CloudProvider));
+                    }
                 }
-            }
 
-            if (_ServiceCode != null)
-            {
-                return _ServiceCode.OrderBatchCreator() + "/" + Name;
-            }
+                if (_Parent != null)
+                {
+                    return _Parent.FullPath + "/" + Name;
+                }
 
-            if (Name == "/")
-            {
-                return "";
-            }
+                if (Name == "/")
+                {
+                    return "";
+                }
 
-            return Name;
+                return Name;
+            }
         }
 
         /// <summary>
         /// Fills Id, parent path, name, size and date from one PROPFIND d:response element. The
         /// element must contain d:href.
         /// </summary>
-        private void ValidateWrapper(XmlNode key)
+        private void LoadFromXml(XmlNode key)
         {
             XmlNamespaceManager manager = new XmlNamespaceManager(key.OwnerDocument.NameTable);
             manager.AddNamespace("d", "DAV:");
 
             XmlNode href = key.SelectSingleNode("d:href", manager);
-            string href_text = SetupMap().PostWrapper(href.InnerText); 
+            string href_text = ((CloudProviderWebDav)CloudProvider).GetIdFromHref(href.InnerText); 
             Id = href_text;
 
             // Collections are keyed with a trailing slash so that Id == parent Id + name + "/"
@@ -122,7 +120,7 @@ namespace AirExplorer.Resolver
 
             if (Id == "/")
             {
-                CalculateMap(null);
+                Parent_Id = null;
             }
             else
             {
@@ -134,13 +132,13 @@ namespace AirExplorer.Resolver
                     asName = Id.Substring(0, Id.Length - 1);
                 }
 
-                CalculateMap(asName.Substring(0, asName.LastIndexOf("/") + 1));
+                Parent_Id = asName.Substring(0, asName.LastIndexOf("/") + 1);
             }
 
             XmlNode name = key.SelectSingleNode(".//d:displayname", manager);
             // Uses displayname only when the account allows it; otherwise the name is the last
             // path segment, URL-decoded, e.g. "/dav/My%20Docs/" gives "My Docs".
-            if (!SetupMap().AddWrapper() && name != null && !String.IsNullOrEmpty(name.InnerText))
+            if (!((CloudProviderWebDav)CloudProvider).UseIdForName && name != null && !String.IsNullOrEmpty(name.InnerText))
             {
                 Name = name.InnerText;
                 if (Name.StartsWith("/"))
@@ -189,21 +187,21 @@ namespace AirExplorer.Resolver
                 DateTime date;
                 // When the date does not parse, DateTime.MinValue is stored.
                 DateTime.TryParse(lastModified.InnerText, null, DateTimeStyles.RoundtripKind, out date);
-                RemoveMock(date);
-                CheckMock(date);
+                CreatedTime = date;
+                UpdatedTime = date;
             }
 
             // Only for a top-level entry: a bracket label is added, or the name is taken from the
             // account's own entry for this Id.
-            if (AwakeMap() == null || AwakeMap().Length == 0)
+            if (Parent_Id == null || Parent_Id.Length == 0)
             {
-                if (methodAttribute != null)
+                if (_rootLabel != null)
                 {
-                    Name = Name + " [" + methodAttribute + "]";
+                    Name = Name + " [" + _rootLabel + "]";
                 }
                 else
                 {
-                    AccountTokenList parent = SetupMap().ManageWrapper(Id);
+                    ICloudFolder parent = ((CloudProviderWebDav)CloudProvider).FindRootFolder(Id);
                     if (parent != null)
                     {
                         Name = parent.Name;
@@ -216,7 +214,7 @@ namespace AirExplorer.Resolver
         /// Lists the folder with PROPFIND Depth 1 and replaces the child lists. Any failure is
         /// logged and returned as an error result, not thrown.
         /// </summary>
-        public override ServerModelConsumer Refresh()
+        public override bool Refresh()
         {
             try
             {
@@ -224,9 +222,9 @@ namespace AirExplorer.Resolver
                 // servers reject it.
                 ServicePointManager.Expect100Continue = false;
 
-                using (WebClient client = SetupMap().StartWrapper())
+                using (WebClient client = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
                 {
-                    client.Credentials = SetupMap().TestWrapper();
+                    client.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     client.Headers.Add("Depth", "1");
                     client.Headers.Add("Accept", "*/*");
 
@@ -237,10 +235,10 @@ namespace AirExplorer.Resolver
                     lock (this)
                     {
                         client.Encoding = Encoding.UTF8;
-                        response = client.UploadString(SetupMap().Server + Id, "PROPFIND", "");
+                        response = client.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "PROPFIND", "");
 
-                        List<MapperCode> files = new List<MapperCode>();
-                        List<AccountTokenList> directories = new List<AccountTokenList>();
+                        List<ICloudFile> files = new List<ICloudFile>();
+                        List<ICloudFolder> directories = new List<ICloudFolder>();
 
                         XmlDocument xmlDocument = new XmlDocument();
                         // Stops the response XML from resolving external entities.
@@ -257,42 +255,42 @@ namespace AirExplorer.Resolver
                             // The server lists the folder itself among its children, with or
                             // without the trailing slash. That entry refreshes this node's own
                             // properties and is not added as a child.
-                            if (Id == SetupMap().PostWrapper(node.InnerText) || Id == (SetupMap().PostWrapper(node.InnerText) + "/"))
+                            if (Id == ((CloudProviderWebDav)CloudProvider).GetIdFromHref(node.InnerText) || Id == (((CloudProviderWebDav)CloudProvider).GetIdFromHref(node.InnerText) + "/"))
                             {
-                                ValidateWrapper(elem);
+                                LoadFromXml(elem);
                                 continue;
                             }
 
                             var resourceType = elem.SelectSingleNode(".//d:resourcetype", manager);
                             if (resourceType != null && resourceType.InnerXml.Contains("collection"))
                             {
-                                TaskListenerResolver directory = new TaskListenerResolver(elem, this);
+                                WebDavFolder directory = new WebDavFolder(elem, this);
                                 // Items that the account filter reports are left out of the
                                 // listing.
-                                if (!SetupMap().ConnectBatchCreator(directory))
+                                if (!((CloudProviderWebDav)CloudProvider).IsHidden(directory))
                                 {
                                     directories.Add(directory);
                                 }
                             }
                             else
                             {
-                                ParamsAttribute file = new ParamsAttribute(elem, this);
-                                if (!SetupMap().ConnectBatchCreator(file))
+                                WebDavFile file = new WebDavFile(elem, this);
+                                if (!((CloudProviderWebDav)CloudProvider).IsHidden(file))
                                 {
                                     files.Add(file);
                                 }
                             }
                         }
 
-                        NewMap(directories);
-                        RegisterMap(files);
+                        SetSubDirectories(directories);
+                        SetFiles(files);
                     }
                 }
             }
             catch (Exception e)
             {
-                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Status, "Error refreshing Webdav folder " + (Name ?? "") + " " + e.Message);
-                return new SerializerWrapperItem(e.Message);
+                Log.Instance.DoLog(Log.LogImportance.Status, "Error refreshing Webdav folder " + (Name ?? "") + " " + e.Message);
+                return new CloudResultError(e.Message);
             }
 
             return true;
@@ -302,24 +300,24 @@ namespace AirExplorer.Resolver
         /// Recomputes Id from the parent after a rename or move, then repeats this down through
         /// already-loaded children so that their paths follow.
         /// </summary>
-        internal void CustomizeWrapper()
+        internal void UpdatePaths()
         {
-            CalculateMap(PostMap().Id);
-            Id = PostMap().Id + Name + "/";
+            Parent_Id = Parent.Id;
+            Id = Parent.Id + Name + "/";
 
             if (Files != null)
             {
                 foreach (var file in Files)
                 {
-                    ((ParamsAttribute)file).SetWrapper();
+                    ((WebDavFile)file).UpdateIdFromParent();
                 }
             }
 
-            if (DestroyMap() != null)
+            if (SubDirectories != null)
             {
-                foreach (var directory in DestroyMap())
+                foreach (var directory in SubDirectories)
                 {
-                    ((TaskListenerResolver)directory).CustomizeWrapper();
+                    ((WebDavFolder)directory).UpdatePaths();
                 }
             }
         }
@@ -328,33 +326,33 @@ namespace AirExplorer.Resolver
         /// Renames through a WebDAV MOVE inside the same parent. The root (no parent) cannot be
         /// renamed.
         /// </summary>
-        public override ServerModelConsumer Rename(string newName)
+        public override CloudResult Rename(string newName)
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
             {
                 return false;
             }
 
-            using (WebClient client = SetupMap().StartWrapper())
+            using (WebClient client = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
                     // Drops the trailing slash, then swaps the last segment: "/dav/a/old/" with
                     // new name "b" gives "/dav/a/b".
                     string destination = Id.Remove(Id.Length - 1);
-                    destination = destination.Substring(0, destination.LastIndexOf("/")) + "/" + AttrAttributeService.ResetWrapper(newName);
+                    destination = destination.Substring(0, destination.LastIndexOf("/")) + "/" + Uri.EscapeUriString(newName);
 
                     string dest;
-                    // The Destination header is built either from the base URL in SetupWrapper or
+                    // The Destination header is built either from the base path from GetDestinationBase or
                     // from Server with its trailing slash removed, depending on the account's
                     // flag.
-                    if (!SetupMap().ChangeWrapper())
+                    if (!((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        dest = SetupMap().SetupWrapper() + destination;
+                        dest = ((CloudProviderWebDav)CloudProvider).GetDestinationBase() + destination;
                     }
                     else
                     {
-                        string root = SetupMap().Server;
+                        string root = ((CloudProviderWebDav)CloudProvider).Server;
                         if (root.EndsWith("/"))
                         {
                             root = root.Substring(0, root.Length - 1);
@@ -364,32 +362,32 @@ namespace AirExplorer.Resolver
                     }
 
                     ServicePointManager.Expect100Continue = false;
-                    client.Credentials = SetupMap().TestWrapper();
+                    client.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     client.Headers.Add("Destination", dest);
                     client.Headers.Add("Accept", "*/*");
                     client.Headers.Add("Overwrite", "T");
-                    client.UploadString(SetupMap().Server + Id, "MOVE", "");
+                    client.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "MOVE", "");
 
                     Name = newName;
                     Id = destination + "/";
-                    CustomizeWrapper();
+                    UpdatePaths();
                     return true;
                 }
                 catch (WebException e)
                 {
                     // After a 400 the other Destination form is tried once. The flag is switched
                     // to true first, so the retry cannot loop.
-                    if (e.Message.Contains("400") && !SetupMap().ChangeWrapper())
+                    if (e.Message.Contains("400") && !((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        SetupMap().MapWrapper(true);
+                        ((CloudProviderWebDav)CloudProvider).FullDestination = true;
                         return Rename(newName);
                     }
 
-                    return new SerializerWrapperItem(e.Message);
+                    return new CloudResultError(e.Message);
                 }
                 catch (Exception e)
                 {
-                    return new SerializerWrapperItem(e.Message);
+                    return new CloudResultError(e.Message);
                 }
             }
         }
@@ -398,29 +396,29 @@ namespace AirExplorer.Resolver
         /// Moves this folder under setup via MOVE. The root cannot be moved, and moving into the
         /// current parent is a no-op that returns false.
         /// </summary>
-        public override ServerModelConsumer GetBatchCreator(AccountTokenList setup)
+        public override CloudResult Move(ICloudFolder setup)
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
             {
                 return false;
             }
 
-            if (setup == PostMap())
+            if (setup == Parent)
             {
                 return false;
             }
 
-            using (WebClient client = SetupMap().StartWrapper())
+            using (WebClient client = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
-                    string destination = setup.Id + AttrAttributeService.ResetWrapper(Name);
+                    string destination = setup.Id + Uri.EscapeUriString(Name);
 
                     string dest;
 
-                    if (SetupMap().ChangeWrapper())
+                    if (((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        string root = SetupMap().Server;
+                        string root = ((CloudProviderWebDav)CloudProvider).Server;
                         if (root.EndsWith("/"))
                         {
                             root = root.Substring(0, root.Length - 1);
@@ -430,52 +428,52 @@ namespace AirExplorer.Resolver
                     }
                     else
                     {
-                        dest = SetupMap().SetupWrapper() + destination;
+                        dest = ((CloudProviderWebDav)CloudProvider).GetDestinationBase() + destination;
                     }
 
                     ServicePointManager.Expect100Continue = false;
-                    client.Credentials = SetupMap().TestWrapper();
+                    client.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     client.Headers.Add("Destination", dest);
                     client.Headers.Add("Accept", "*/*");
                     client.Headers.Add("Overwrite", "T");
-                    client.UploadString(SetupMap().Server + Id, "MOVE", "");
+                    client.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "MOVE", "");
 
                     // The local tree is updated only after the server has accepted the move: the
                     // folder is taken out of the old parent's list, added to the new one, and the
                     // paths below it are rebuilt.
                     Id = destination;
 
-                    if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
+                    if (_Parent != null && _Parent.SubDirectories != null)
                     {
-                        _ServiceCode.DestroyMap().Remove(this);
+                        _Parent.SubDirectories.Remove(this);
                     }
 
-                    _ServiceCode = setup;
+                    _Parent = setup;
 
-                    CalculateMap(setup.Id);
+                    Parent_Id = setup.Id;
 
-                    if (setup.DestroyMap() != null)
+                    if (setup.SubDirectories != null)
                     {
-                        setup.DestroyMap().Add(this);
+                        setup.SubDirectories.Add(this);
                     }
 
-                    CustomizeWrapper();
+                    UpdatePaths();
 
                     return true;
                 }
                 catch (WebException e)
                 {
-                    if (e.Message.Contains("400") && !SetupMap().ChangeWrapper())
+                    if (e.Message.Contains("400") && !((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        SetupMap().MapWrapper(true);
-                        return GetBatchCreator(setup);
+                        ((CloudProviderWebDav)CloudProvider).FullDestination = true;
+                        return Move(setup);
                     }
 
-                    return new SerializerWrapperItem(e.Message);
+                    return new CloudResultError(e.Message);
                 }
                 catch (Exception e)
                 {
-                    return new SerializerWrapperItem(e.Message);
+                    return new CloudResultError(e.Message);
                 }
             }
         }
@@ -484,23 +482,23 @@ namespace AirExplorer.Resolver
         /// Creates a subfolder with MKCOL. An existing child with that name counts as success, and
         /// any failure returns false without detail.
         /// </summary>
-        public override ServerModelConsumer InsertBatchCreator(string last)
+        public override CloudResult CreateSubfolder(string last)
         {
-            if (PrintMap(last) != null)
+            if (GetSubfolderByName(last) != null)
             {
                 return true;
             }
 
-            using (WebClient client = SetupMap().StartWrapper())
+            using (WebClient client = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
-                    string destination = Id + AttrAttributeService.ResetWrapper(last);
+                    string destination = Id + Uri.EscapeUriString(last);
 
                     ServicePointManager.Expect100Continue = false;
-                    client.Credentials = SetupMap().TestWrapper();
+                    client.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     client.Headers.Add("Accept", "*/*");
-                    client.UploadString(SetupMap().Server + destination, "MKCOL", "");
+                    client.UploadString(((CloudProviderWebDav)CloudProvider).Server + destination, "MKCOL", "");
 
                     // Lists the folder again so that the new subfolder appears with the server's
                     // own properties.
@@ -519,32 +517,32 @@ namespace AirExplorer.Resolver
         /// Deletes the folder on the server, then removes it from the parent's loaded list. The
         /// root cannot be deleted.
         /// </summary>
-        public override ServerModelConsumer Delete()
+        public override CloudResult Delete()
         {
-            if (_ServiceCode == null)
+            if (_Parent == null)
             {
                 return false;
             }
 
-            using (WebClient client = SetupMap().StartWrapper())
+            using (WebClient client = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
             {
                 try
                 {
                     ServicePointManager.Expect100Continue = false;
-                    client.Credentials = SetupMap().TestWrapper();
+                    client.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     client.Headers.Add("Accept", "*/*");
-                    client.UploadString(SetupMap().Server + Id, "DELETE", "");
+                    client.UploadString(((CloudProviderWebDav)CloudProvider).Server + Id, "DELETE", "");
 
-                    if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
+                    if (_Parent != null && _Parent.SubDirectories != null)
                     {
-                        _ServiceCode.DestroyMap().Remove(this);
+                        _Parent.SubDirectories.Remove(this);
                     }
 
                     return true;
                 }
                 catch (Exception e)
                 {
-                    return new SerializerWrapperItem(e.Message);
+                    return new CloudResultError(e.Message);
                 }
             }
 
@@ -554,13 +552,13 @@ namespace AirExplorer.Resolver
         /// Copies the folder with COPY into destination under the same name, overwriting what is
         /// there, then lists destination again.
         /// </summary>
-        public override ServerModelConsumer Copy(AccountTokenList destination)
+        public override CloudResult Copy(ICloudFolder destination)
         {
             try
             {
                 // The folder is listed first if its contents are not loaded, and the copy is
                 // abandoned if that listing fails.
-                if (Files == null || DestroyMap() == null)
+                if (Files == null || SubDirectories == null)
                 {
                     if (!Refresh())
                     {
@@ -568,17 +566,17 @@ namespace AirExplorer.Resolver
                     }
                 }
 
-                using (WebClient client = SetupMap().StartWrapper())
+                using (WebClient client = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
                 {
-                    string dest = destination.Id + AttrAttributeService.ResetWrapper(Name);
+                    string dest = destination.Id + Uri.EscapeUriString(Name);
 
-                    if (!SetupMap().ChangeWrapper())
+                    if (!((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        dest = SetupMap().SetupWrapper() + dest;
+                        dest = ((CloudProviderWebDav)CloudProvider).GetDestinationBase() + dest;
                     }
                     else
                     {
-                        string root = SetupMap().Server;
+                        string root = ((CloudProviderWebDav)CloudProvider).Server;
                         if (root.EndsWith("/"))
                         {
                             root = root.Substring(0, root.Length - 1);
@@ -588,11 +586,11 @@ namespace AirExplorer.Resolver
                     }
 
                     ServicePointManager.Expect100Continue = false;
-                    client.Credentials = SetupMap().TestWrapper();
+                    client.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
                     client.Headers.Add("Destination", dest);
                     client.Headers.Add("Accept", "*/*");
                     client.Headers.Add("Overwrite", "T");
-                    string source = SetupMap().Server + Id;
+                    string source = ((CloudProviderWebDav)CloudProvider).Server + Id;
                     client.UploadString(source, "COPY", "");
 
                     destination.Refresh();
@@ -603,17 +601,17 @@ namespace AirExplorer.Resolver
             }
             catch (WebException e)
             {
-                if (e.Message.Contains("400") && !SetupMap().ChangeWrapper())
+                if (e.Message.Contains("400") && !((CloudProviderWebDav)CloudProvider).FullDestination)
                 {
-                    SetupMap().MapWrapper(true);
+                    ((CloudProviderWebDav)CloudProvider).FullDestination = true;
                     return Copy(destination);
                 }
 
-                return new SerializerWrapperItem(e.Message);
+                return new CloudResultError(e.Message);
             }
             catch (Exception e)
             {
-                return new SerializerWrapperItem(e.Message);
+                return new CloudResultError(e.Message);
 
             }
 }
@@ -622,7 +620,7 @@ namespace AirExplorer.Resolver
         /// Makes sure the folder is listed before an upload processor is created. Returns null when
         /// the listing fails.
         /// </summary>
-        public override ProcessErrorDic CompareBatchCreator(Stream key, string ord, long previous_template, DateTime create, DateTime modified, string config = "")
+        public override IUploader CreateUploader(Stream key, string ord, long previous_template, DateTime create, DateTime modified, string config = "")
         {
             lock (this)
             {
@@ -632,16 +630,16 @@ namespace AirExplorer.Resolver
 	            }
             }
 
-            return new ProcessorAttribute(this, key, ord, previous_template, create, modified);
+            return new WebDavUploader(this, key, ord, previous_template, create, modified);
         }
-        public override void FindBatchCreator()
+        public override void OpenInWebBrowser()
         {
 
         }
 
-        public override string CancelBatchCreator()
+        public override string GetShareLink()
         {
-            return SetupMap().FillBatchCreator(this);
+            return ((CloudProviderWebDav)CloudProvider).GetSharedLink(this);
         }
     }
 }

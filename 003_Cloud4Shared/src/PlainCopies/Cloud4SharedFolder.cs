@@ -5,68 +5,66 @@ using System.Net;
 using System.Text;
 using System.Globalization;
 using System.Web.Script.Serialization;
-using AirExplorer.Lists;
-using AirExplorer.Structs;
-using AirExplorer.Instances;
-using Renci.Consumers;
-using Renci.Common;
-using AirExplorer.Dictionaries;
-using AirExplorer.Annotations;
-using Renci.Instances;
-using AirExplorer.Filters;
-using AirExplorer.Items;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudClientCloud4Shared;
+using CloudFiles;
+using CloudUploads;
+using OAuthSigning;
 
-namespace AirExplorer.Roles
+namespace Cloud4Shared.Folders
 {
-	//concrete Class: 4shared Folder
-	class TagAnnotationRole : AccountTokenList
+	/// <summary>
+	/// Folder in Cloud4Shared CloudProvider
+	/// </summary>
+	internal class Cloud4SharedFolder : ICloudFolder
 	{
-		string m_DetectDescriptor = null;
+		string path = null;
 
-		Dictionary<string, object> m_StubWatcher;
+		Dictionary<string, object> itemProperties;
 
-		public TagAnnotationRole(string id, string cust, MockClassStruct state)
+		public Cloud4SharedFolder(string id, string cust, CloudProvider4Shared state)
 		{
-			_ServiceCode = null;
+			_Parent = null;
 
-			EnableMap(state);
+			CloudProvider = state;
 
 			Id = id;
 
-			m_DetectDescriptor = cust;
+			path = cust;
 		}
 
-		public TagAnnotationRole(string id2, MockClassStruct prod)
+		public Cloud4SharedFolder(string id2, CloudProvider4Shared prod)
 		{
-			_ServiceCode = null;
-			EnableMap(prod);
+			_Parent = null;
+			CloudProvider = prod;
 			Id = id2;
 
 			// This constructor loads its fields right away with a blocking GET, and any
 			// WebException is rethrown to the caller.
-			this.TestPrinter();
+			this.LoadInfo();
 		}
 
-		public TagAnnotationRole(Dictionary<string, object> values, AccountTokenList cont)
+		public Cloud4SharedFolder(Dictionary<string, object> values, ICloudFolder cont)
 		{
-			_ServiceCode = cont;
+			_Parent = cont;
 
-			this.CalculateMap(cont.Id);
+			Parent_Id = cont.Id;
 
-			// The cast assumes the parent is also a TagAnnotationRole; any other AccountTokenList
+			// The cast assumes the parent is also a Cloud4SharedFolder; any other ICloudFolder
 			// type throws InvalidCastException.
-			this.EnableMap(((TagAnnotationRole)cont).SetupMap());
+			CloudProvider = ((Cloud4SharedFolder)cont).CloudProvider;
 
-			this.FlushPrinter(values);
+			this.LoadProperties(values);
 		}
 
-		public TagAnnotationRole(Dictionary<string, object> param, MockClassStruct col)
+		public Cloud4SharedFolder(Dictionary<string, object> param, CloudProvider4Shared col)
 		{
-			_ServiceCode = null;
+			_Parent = null;
 
-			EnableMap(col);
+			CloudProvider = col;
 
-			FlushPrinter(param);
+			LoadProperties(param);
 		}
 
 		/// <summary>
@@ -75,33 +73,36 @@ namespace AirExplorer.Roles
 		/// call can block on the network. For example, root "" plus "Docs" plus "2020" gives
 		/// "/Docs/2020".
 		/// </summary>
-		public override string OrderBatchCreator()
+		public override string FullPath
 		{
-			if (_ServiceCode == null && this.AwakeMap() != null)
+			get
 			{
-				_ServiceCode = new TagAnnotationRole(this.AwakeMap(), (MockClassStruct)this.SetupMap());
-			}
+				if (_Parent == null && this.Parent_Id != null)
+				{
+					_Parent = new Cloud4SharedFolder(this.Parent_Id, (CloudProvider4Shared)this.CloudProvider);
+				}
 
-			if (_ServiceCode != null)
-				return _ServiceCode.OrderBatchCreator() + "/" + Name;
-			else
-				return "";
+				if (_Parent != null)
+					return _Parent.FullPath + "/" + Name;
+				else
+					return "";
+			}
 		}
 
 		/// <summary>
 		/// Fills this node from one folder object returned by the folders API. "name", "id", "path"
 		/// and "parentId" must be present, or the indexer throws KeyNotFoundException; "modified"
-		/// and "size" are optional. The raw dictionary is kept so FindBatchCreator and
-		/// CancelBatchCreator can read "folderLink" later.
+		/// and "size" are optional. The raw dictionary is kept so OpenInWebBrowser and
+		/// GetShareLink can read "folderLink" later.
 		/// </summary>
-		void FlushPrinter(Dictionary<string, object> value)
+		void LoadProperties(Dictionary<string, object> value)
 		{
-			m_StubWatcher = value;
+			itemProperties = value;
 
 			Name = (string)value["name"];
 			Id = (string)value["id"];
 			string tmpPath = (string)value["path"];
-			CalculateMap((string)value["parentId"]); 
+			Parent_Id = (string)value["parentId"]; 
 
 			if (value.ContainsKey("modified") && value["modified"] != null)
 			{
@@ -119,9 +120,9 @@ namespace AirExplorer.Roles
 					DateTime.TryParseExact((string)value["modified"], "ddd MMM dd HH:mm:ss UTC yyyy", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out mTime);
 				}
 
-				RemoveMock(mTime);
+				CreatedTime = mTime;
 				
-				CheckMock(mTime);
+				UpdatedTime = mTime;
 			}
 
 			if (value.ContainsKey("size") && value["size"] != null)
@@ -130,22 +131,22 @@ namespace AirExplorer.Roles
 			}
 
 			// A folder with no parent id is treated as the root and gets an empty name, so
-			// OrderBatchCreator builds paths like "/Docs" rather than repeating the root's own
+			// FullPath builds paths like "/Docs" rather than repeating the root's own
 			// name.
-			if (this.AwakeMap() == null || this.AwakeMap().Length == 0)
+			if (this.Parent_Id == null || this.Parent_Id.Length == 0)
 			{
 				Name = "";
 			}
 		}
 
-		void AddPrinter(Dictionary<string, object> reference, List<AccountTokenList> b = null)
+		void AddSubfolder(Dictionary<string, object> reference, List<ICloudFolder> b = null)
 		{
 			if (b == null)
 			{
-				b = DestroyMap();
+				b = SubDirectories;
 			}
 
-			TagAnnotationRole tmpNode = new TagAnnotationRole(reference, this);
+			Cloud4SharedFolder tmpNode = new Cloud4SharedFolder(reference, this);
 
 			// The lock uses the list itself, so every other writer to this list must lock on the
 			// same object.
@@ -155,14 +156,14 @@ namespace AirExplorer.Roles
 			}
 		}
 
-		void ListPrinter(Dictionary<string, object> item, List<MapperCode> reg = null)
+		void AddFile(Dictionary<string, object> item, List<ICloudFile> reg = null)
 		{
 			if (reg == null)
 			{
 				reg = Files;
 			}
 
-			ItemTokenList _node = new ItemTokenList(item, this);
+			Cloud4SharedFile _node = new Cloud4SharedFile(item, this);
 			reg.Add(_node);
 		}
 
@@ -171,10 +172,10 @@ namespace AirExplorer.Roles
 		/// locally and only assigned at the end, so a parse error partway through leaves the old
 		/// lists in place.
 		/// </summary>
-		void PublishPrinter(string info, string vis)
+		void ParseListing(string info, string vis)
 		{
-			List<AccountTokenList> bloks = new List<AccountTokenList>();
-			List<MapperCode> files = new List<MapperCode>();
+			List<ICloudFolder> bloks = new List<ICloudFolder>();
+			List<ICloudFile> files = new List<ICloudFile>();
 
 			JavaScriptSerializer _js = new JavaScriptSerializer();
 			// The default JavaScriptSerializer limit is too small for large folder listings, so
@@ -184,9 +185,9 @@ namespace AirExplorer.Roles
 
 			if (v1.ContainsKey("files"))
 			{
-				foreach (Dictionary<string, object> emp in MockClassStruct.ViewPrinter((System.Collections.ArrayList)v1["files"]))
+				foreach (Dictionary<string, object> emp in CloudProvider4Shared.Lu((System.Collections.ArrayList)v1["files"]))
 				{
-					ListPrinter(emp, files);
+					AddFile(emp, files);
 				}
 			}
 			else
@@ -202,9 +203,9 @@ namespace AirExplorer.Roles
 
 			if (v1.ContainsKey("folders"))
 			{
-				foreach (Dictionary<string, object> emp in MockClassStruct.ViewPrinter((System.Collections.ArrayList)v1["folders"]))
+				foreach (Dictionary<string, object> emp in CloudProvider4Shared.Lu((System.Collections.ArrayList)v1["folders"]))
 				{
-					AddPrinter(emp, bloks);
+					AddSubfolder(emp, bloks);
 				}
 			}
 			else
@@ -212,11 +213,11 @@ namespace AirExplorer.Roles
 				Files = files;
 			}
 
-			NewMap(bloks);
-			RegisterMap(files);
+			SetSubDirectories(bloks);
+			SetFiles(files);
 		}
 
-		string TestPrinter()
+		string LoadInfo()
 		{
 			using (WebClient wc = new WebClient())
 			{
@@ -226,7 +227,7 @@ namespace AirExplorer.Roles
 					string Id2 = Id;
 
 					string url = "https://api.4shared.com/v1_2/folders/" + Id2;
-					string creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), url, "GET");
+					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "GET");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -235,7 +236,7 @@ namespace AirExplorer.Roles
 					respo = wc.DownloadString(url);
 
 					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					FlushPrinter(_main);
+					LoadProperties(_main);
 
 					return respo;
 				}
@@ -258,18 +259,18 @@ namespace AirExplorer.Roles
 		/// Makes three requests in order: the folder details, then its subfolders, then its files.
 		/// Any failure is logged and reported as false, and the child lists are left as they were.
 		/// </summary>
-		public override ServerModelConsumer Refresh()
+		public override bool Refresh()
 		{
 			try
 			{
-				TestPrinter();
+				LoadInfo();
 
 				string folderJson;
 				using (WebClient wc = new WebClient())
 				{
 					//directories
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/children";
-					string creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), url, "GET");
+					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "GET");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -283,7 +284,7 @@ namespace AirExplorer.Roles
 					//files
 
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/files";
-					string creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), url, "GET");
+					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "GET");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -291,12 +292,12 @@ namespace AirExplorer.Roles
 
 					string fileJson = wc.DownloadString(url);
 
-					PublishPrinter(fileJson, folderJson);
+					ParseListing(fileJson, folderJson);
 				}
 			}
 			catch
 			{
-				Licensing.BridgeTokenLicense.CalcProducer().SearchProducer(Licensing.BridgeTokenLicense.LogImportance.Status, "Error refreshing 4Shared folder " + Name);
+				Log.Instance.DoLog(Log.LogImportance.Error, "Error refreshing 4Shared folder " + Name);
 				return false;
 			}
 
@@ -308,24 +309,24 @@ namespace AirExplorer.Roles
 		/// the same for every loaded subfolder recursively. Parents must be updated before their
 		/// children, which is why the recursion goes downward.
 		/// </summary>
-		internal void FillPrinter()
+		internal void RebuildPaths()
 		{
-			CalculateMap(PostMap().Id);
-			this.Id = this.PostMap().Id + "/" + Name;
+			Parent_Id = Parent.Id;
+			this.Id = this.Parent.Id + "/" + Name;
 
-			if (DestroyMap() != null)
+			if (SubDirectories != null)
 			{
-				foreach (AccountTokenList node in DestroyMap())
+				foreach (ICloudFolder node in SubDirectories)
 				{
-					((TagAnnotationRole)node).FillPrinter();
+					((Cloud4SharedFolder)node).RebuildPaths();
 				}
 			}
 		}
 
-		public override ServerModelConsumer Rename(string newName)
+		public override CloudResult Rename(string newName)
 		{
 			// The root has no parent, so it cannot be renamed, moved or copied.
-			if (_ServiceCode == null)
+			if (_Parent == null)
 				return false;
 
 			using (WebClient wc = new WebClient())
@@ -335,12 +336,12 @@ namespace AirExplorer.Roles
 					// The PUT body goes in the request, but the same parameters are also appended
 					// to urlTemp because the Authorization value is computed over the full URL
 					// including the query. The same pattern is used for move, create and copy.
-					string body = "name=" + StructValueAnnotation.RateAttr(newName);
+					string body = "name=" + OAuthSigner.PercentEncode(newName);
 
 					string url = "https://api.4shared.com/v1_2/folders/" + Id;
 					string urlTemp = url + "?" + body;
 
-					String creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), urlTemp, "PUT");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "PUT");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -350,7 +351,7 @@ namespace AirExplorer.Roles
 					string respo = wc.UploadString(url, "PUT", body);
 
 					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					this.FlushPrinter(_main);
+					this.LoadProperties(_main);
 
 					return true;
 				}
@@ -361,9 +362,9 @@ namespace AirExplorer.Roles
 			}
 		}
 
-		public override ServerModelConsumer GetBatchCreator(AccountTokenList config)
+		public override CloudResult Move(ICloudFolder config)
 		{
-			if (_ServiceCode == null)
+			if (_Parent == null)
 				return false;
 
 			using (WebClient wc = new WebClient())
@@ -375,7 +376,7 @@ namespace AirExplorer.Roles
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/move";
 					string urlTemp = url + "?" + body;
 
-					String creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), urlTemp, "POST");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "POST");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -385,42 +386,42 @@ namespace AirExplorer.Roles
 					string respo = wc.UploadString(url, "POST", body);
 
 					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					FlushPrinter(_main);
+					LoadProperties(_main);
 
 					// The service has already moved the folder at this point, so the local tree is
 					// updated to match: the node is removed from the old parent's children and
 					// added to the new parent's.
-					if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
-						_ServiceCode.DestroyMap().Remove(this);
+					if (_Parent != null && _Parent.SubDirectories != null)
+						_Parent.SubDirectories.Remove(this);
 
-					_ServiceCode = config;
-					if (config.DestroyMap() != null)
-						config.DestroyMap().Add(this);
+					_Parent = config;
+					if (config.SubDirectories != null)
+						config.SubDirectories.Add(this);
 
 					return true;
 				}
 				catch(Exception ex)
 				{
-					return new SerializerWrapperItem(ex.Message);
+					return new CloudResultError(ex.Message);
 				}
 			}
 		}
 
-		public override ServerModelConsumer InsertBatchCreator(string i)
+		public override CloudResult CreateSubfolder(string i)
 		{
 			// If a subfolder with this name already exists locally, the call succeeds without
 			// sending a request.
-			if (PrintMap(i) != null)
+			if (GetSubfolderByName(i) != null)
 				return true;
 
 			using (WebClient wc = new WebClient())
 			{
-				string body = "parentId=" + Id + "&name=" + StructValueAnnotation.RateAttr(i);
+				string body = "parentId=" + Id + "&name=" + OAuthSigner.PercentEncode(i);
 
 				string url = "https://api.4shared.com/v1_2/folders";
 				string urlTemp = url + "?" + body;
 
-				String creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), urlTemp, "POST");
+				String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "POST");
 
 				wc.Encoding = System.Text.Encoding.UTF8;
 				wc.Headers.Add("Accept", "application/json");
@@ -432,7 +433,7 @@ namespace AirExplorer.Roles
 					string respo = wc.UploadString(url, "POST", body);
 
 					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					AddPrinter(_main);
+					AddSubfolder(_main);
 
 					return true;
 				}
@@ -448,7 +449,7 @@ namespace AirExplorer.Roles
 			}
 		}
 
-		public override ServerModelConsumer Delete()
+		public override CloudResult Delete()
 		{
 			using (WebClient wc = new WebClient())
 			{
@@ -456,7 +457,7 @@ namespace AirExplorer.Roles
 				{
 					string url = "https://api.4shared.com/v1_2/folders/" + Id;
 
-					String creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), url, "DELETE");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "DELETE");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -466,8 +467,8 @@ namespace AirExplorer.Roles
 					// returned content is treated as a failure.
 					if (wc.UploadString(url, "DELETE", "").Length == 0)
 					{
-						if (_ServiceCode != null && _ServiceCode.DestroyMap() != null)
-							_ServiceCode.DestroyMap().Remove(this);
+						if (_Parent != null && _Parent.SubDirectories != null)
+							_Parent.SubDirectories.Remove(this);
 
 						return true;
 					}
@@ -481,9 +482,9 @@ namespace AirExplorer.Roles
 			}
 		}
 
-		public override ServerModelConsumer Copy(AccountTokenList destination)
+		public override CloudResult Copy(ICloudFolder destination)
 		{
-			if (_ServiceCode == null)
+			if (_Parent == null)
 				return false;
 
 			using (WebClient wc = new WebClient())
@@ -493,7 +494,7 @@ namespace AirExplorer.Roles
 					// Loads the children first if they are not loaded yet. The result of Refresh
 					// is ignored. After the copy, the destination is refreshed so it shows the new
 					// folder.
-					if (Files == null || this.DestroyMap() == null)
+					if (Files == null || this.SubDirectories == null)
 						Refresh();
 					
 					string body = "folderId=" + destination.Id;
@@ -501,7 +502,7 @@ namespace AirExplorer.Roles
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/copy";
 					string urlTemp = url + "?" + body;
 
-					String creds = StructValueAnnotation.CheckPrinter(((MockClassStruct)this.SetupMap()).AccessToken, ((MockClassStruct)this.SetupMap()).ComputePrinter(), urlTemp, "POST");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "POST");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -515,43 +516,36 @@ namespace AirExplorer.Roles
 				}
 				catch(Exception ex)
 				{
-					return new SerializerWrapperItem(ex.Message);
+					return new CloudResultError(ex.Message);
 				}
 			}
 		}
 
-		public override ProcessErrorDic CompareBatchCreator(Stream asset, string cfg, long length, DateTime firstTime, DateTime secondTime, string extra = "")
+		public override IUploader CreateUploader(Stream asset, string cfg, long length, DateTime firstTime, DateTime secondTime, string extra = "")
 		{
 			if (Files == null)
 				this.Refresh();
 
-			// Files larger than 150 MB (157,286,400 bytes) take the MerchantWatcher upload path;
-			// smaller files use ProcessorUtilsInstance.
-			if (length > 150 * 1024 * 1024)
-			{//150MB
-				return new MerchantWatcher(this, asset, cfg, length, firstTime, secondTime, "");
-			}
-			else
-			{ 
-				return new ProcessorUtilsInstance(this, asset, cfg, length, firstTime, secondTime);
-			}
+			// Files of any size take the part's uploader (the copy's ranged uploader for files over
+			// 150 MB and its small-file uploader are not in the part).
+			return new FileUploader(this, asset, cfg, length, firstTime, secondTime);
 		}
 
 		/// <summary>
 		/// Opens the folder's web link, if one was returned. If no folder data has been loaded, or
 		/// it has no link, nothing happens, and errors from opening the link are ignored.
 		/// </summary>
-		public override void FindBatchCreator()
+		public override void OpenInWebBrowser()
 		{
-			if (m_StubWatcher != null)
+			if (itemProperties != null)
 			{
-				if (m_StubWatcher.ContainsKey("folderLink"))
+				if (itemProperties.ContainsKey("folderLink"))
 				{
-					if (m_StubWatcher["folderLink"] != null)
+					if (itemProperties["folderLink"] != null)
 					{
 						try
 						{
-							Listeners.AuthenticationInterpreterListener.InstantiateProducer(m_StubWatcher["folderLink"] as string);
+							System.Diagnostics.Process.Start(itemProperties["folderLink"] as string);
 						}
 						catch
 						{
@@ -564,17 +558,17 @@ namespace AirExplorer.Roles
 		/// <summary>
 		/// Returns the folder's web link, or an empty string if there is none.
 		/// </summary>
-		public override string CancelBatchCreator()
+		public override string GetShareLink()
 		{
-			if (m_StubWatcher != null)
+			if (itemProperties != null)
 			{
-				if (m_StubWatcher.ContainsKey("folderLink"))
+				if (itemProperties.ContainsKey("folderLink"))
 				{
-					if (m_StubWatcher["folderLink"] != null)
+					if (itemProperties["folderLink"] != null)
 					{
 						try
 						{
-							return m_StubWatcher["folderLink"] as string;
+							return itemProperties["folderLink"] as string;
 						}
 						catch
 						{ }

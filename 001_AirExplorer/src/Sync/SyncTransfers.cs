@@ -1,0 +1,338 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using CloudClient;
+using CloudClient.Model;
+
+// The transfers a sync row starts (CloudSync/ViewModels/SyncItemViewModel.Execute), written from those calls on
+// the task base of the transfer queue (src/Start/Engine.cs): download a cloud file into a local folder, upload a
+// local file or copy a cloud file into a cloud folder, move a file within one account, delete cloud items. The
+// arguments the row passes as null or false (the queue's options) are taken and not used. The transfer-queue issue
+// may join them with its own task classes.
+
+namespace AirExplorer.Core
+{
+    internal delegate void FileTaskEventHandler(CloudTask task);
+
+    /// <summary>What the sync classes call on a task beside what the queue's base holds (src/Start/Engine.cs).</summary>
+    internal abstract partial class CloudTask
+    {
+        private TaskGroup group = new TaskGroup();
+
+        protected string errorMessage;
+
+        public int Progress { get; protected set; }
+
+        public TaskOperation Operation { get; protected set; }
+
+        public event FileTaskEventHandler ProgressChanged;
+
+        public event FileTaskEventHandler Completed;
+
+        public string GetErrorMessage()
+        {
+            return errorMessage;
+        }
+
+        public bool IsRunning()
+        {
+            return State == TaskState.Running;
+        }
+
+        public virtual void Cancel()
+        {
+        }
+
+        public TaskGroup GetGroup()
+        {
+            return group;
+        }
+
+        protected void SetGroup(TaskGroup value)
+        {
+            group = value;
+            group.Add(this);
+        }
+
+        protected void Fail(string message)
+        {
+            errorMessage = message;
+            errorTime = DateTime.UtcNow;
+            Retries++;
+            State = TaskState.Error;
+            Completed?.Invoke(this);
+        }
+
+        protected void Finish(AsyncCompletedEventArgs e)
+        {
+            if (e.Error != null || e.Cancelled)
+            {
+                Fail(e.Error != null ? e.Error.Message : null);
+                return;
+            }
+            Transferred = Size;
+            Progress = 100;
+            State = TaskState.Completed;
+            Completed?.Invoke(this);
+        }
+
+        protected void Finish(CloudResult result)
+        {
+            Finish(new AsyncCompletedEventArgs(result ? null : new Exception(result.ToString()), false, null));
+        }
+
+        protected void Upload(ICloudFolder folder, Stream stream, string name, long size, DateTime created, DateTime modified)
+        {
+            IUploader uploader = folder.CreateUploader(stream, name, size, created, modified, "");
+            uploader.UploadProgressChanged += delegate(object sender, CloudClient.Export.TransferProgressChangedEventArgs e)
+            {
+                Progress = e.ProgressPercentage;
+                ProgressChanged?.Invoke(this);
+            };
+            uploader.UploadFileCompleted += delegate(object sender, AsyncCompletedEventArgs e)
+            {
+                stream.Close();
+                folder.ResetContent();
+                Finish(e);
+            };
+            if (!uploader.StartUpload())
+            {
+                stream.Close();
+                Fail(uploader.State);
+            }
+        }
+    }
+
+    internal enum TransferMode
+    {
+        Normal
+    }
+
+    /// <summary>The tasks started for one target; a task leaves it when it is done.</summary>
+    internal class TaskGroup
+    {
+        private readonly List<CloudTask> tasks = new List<CloudTask>();
+
+        public void Add(CloudTask task)
+        {
+            lock (tasks) tasks.Add(task);
+        }
+
+        public void Remove(CloudTask task)
+        {
+            lock (tasks) tasks.Remove(task);
+        }
+    }
+
+    internal class DownloadJob : TaskGroup
+    {
+        public DownloadJob(string folder, List<ICloudItem> items, TransferMode mode) { }
+    }
+
+    internal class TransferJob : TaskGroup
+    {
+        public TransferJob(ICloudFolder folder, List<ICloudItem> items, TransferMode mode) { }
+    }
+
+    internal class FolderLocation : TaskGroup
+    {
+        public FolderLocation(string folder) { }
+    }
+
+    internal class DownloadFileTask : DownloadTask
+    {
+        private readonly ICloudFile file;
+        private readonly string folder;
+
+        public DownloadFileTask(ICloudFile file, string folder, DownloadJob group, object parent, bool resume)
+        {
+            this.file = file;
+            this.folder = folder;
+            Size = file.Size;
+            Operation = TaskOperation.Download;
+            SetGroup(group);
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            string error = null;
+            IDownloader downloader = file.CreateDownloader(ref error);
+            if (downloader == null)
+            {
+                Fail(error);
+                return;
+            }
+            FileStream stream = new FileStream(Path.Combine(folder, file.Name), FileMode.Create);
+            downloader.DownloadFileCompleted += delegate(object sender, AsyncCompletedEventArgs e)
+            {
+                stream.Close();
+                Finish(e);
+            };
+            if (!downloader.StartDownload(stream, 0))
+            {
+                stream.Close();
+                Fail(null);
+            }
+        }
+    }
+
+    internal class FileUploadTask : UploadTask
+    {
+        private readonly ICloudFolder folder;
+        private readonly string localPath;
+
+        public FileUploadTask(ICloudFolder folder, string localPath, FolderLocation group, AccountManager account, object parent, bool a, bool b, bool c, object d)
+        {
+            this.folder = folder;
+            this.localPath = localPath;
+            Size = new FileInfo(localPath).Length;
+            Operation = TaskOperation.Upload;
+            SetGroup(group);
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            FileInfo info = new FileInfo(localPath);
+            Upload(folder, File.OpenRead(localPath), info.Name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
+        }
+    }
+
+    /// <summary>A cloud file copied into a folder of another account: read from the one, written to the other.</summary>
+    internal class FileUploadJob : CloudTransferTask
+    {
+        private readonly ICloudFile file;
+        private readonly ICloudFolder folder;
+
+        public FileUploadJob(ICloudFile file, ICloudFolder folder, TransferJob group, AccountManager account, object parent, bool resume, object state)
+        {
+            this.file = file;
+            this.folder = folder;
+            Size = file.Size;
+            Operation = TaskOperation.Transfer;
+            SetGroup(group);
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            string error = null;
+            IDownloader downloader = file.CreateDownloader(ref error);
+            if (downloader == null)
+            {
+                Fail(error);
+                return;
+            }
+            MemoryStream buffer = new MemoryStream();
+            downloader.DownloadFileCompleted += delegate(object sender, AsyncCompletedEventArgs e)
+            {
+                if (e.Error != null || e.Cancelled)
+                {
+                    Finish(e);
+                    return;
+                }
+                buffer.Position = 0;
+                Upload(folder, buffer, file.Name, buffer.Length, file.CreatedTime, file.UpdatedTime);
+            };
+            if (!downloader.StartDownload(buffer, 0))
+            {
+                Fail(null);
+            }
+        }
+    }
+
+    internal class FileMoveJob : MoveTask
+    {
+        private readonly ICloudFile file;
+        private readonly ICloudFolder folder;
+
+        public FileMoveJob(ICloudFile file, ICloudFolder folder, AccountManager account)
+        {
+            this.file = file;
+            this.folder = folder;
+            Operation = TaskOperation.Move;
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            Finish(file.Move(folder));
+        }
+    }
+
+    /// <summary>Deletes the given cloud items (the row's delete actions).</summary>
+    internal class ItemTransferJob : DeleteTask
+    {
+        private readonly ICloudItem[] items;
+
+        public ItemTransferJob(ICloudItem[] items, AccountManager account)
+        {
+            this.items = items;
+            Operation = TaskOperation.Delete;
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            CloudResult result = new CloudResultOk();
+            foreach (ICloudItem item in items)
+            {
+                result = item.Delete();
+                if (!result)
+                {
+                    break;
+                }
+            }
+            Finish(result);
+        }
+    }
+
+    /// <summary>The folder look-ups of an account that the sync row calls.</summary>
+    internal static class AccountFolders
+    {
+        /// <summary>The folder at a path of the account ("/a/b"), or null.</summary>
+        public static ICloudFolder GetFolder(this AccountManager account, string path)
+        {
+            ICloudFolder folder = account.Provider.Roots[0];
+            foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                folder.RefreshIfNeeded();
+                folder = folder.GetSubfolderByName(name);
+                if (folder == null)
+                {
+                    return null;
+                }
+            }
+            return folder;
+        }
+
+        /// <summary>Creates the folders of a path that don't exist yet and gives the last one.</summary>
+        public static ICloudFolder CreateFolderPath(this AccountManager account, string path)
+        {
+            ICloudFolder folder = account.Provider.Roots[0];
+            foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                folder.RefreshIfNeeded();
+                if (folder.GetSubfolderByName(name) == null)
+                {
+                    account.CreateSubfolder(folder, name);
+                }
+                folder = folder.GetSubfolderByName(name);
+                if (folder == null)
+                {
+                    return null;
+                }
+            }
+            return folder;
+        }
+
+        public static CloudResult CreateSubfolder(this AccountManager account, ICloudFolder folder, string name)
+        {
+            CloudResult result = folder.CreateSubfolder(name);
+            folder.Refresh();
+            return result;
+        }
+    }
+}
