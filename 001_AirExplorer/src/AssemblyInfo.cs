@@ -36,3 +36,4 @@ using System.Runtime.InteropServices;
 [assembly: InternalsVisibleTo("Model.Tests")]
 [assembly: InternalsVisibleTo("FtpSftp.Tests")]
 [assembly: InternalsVisibleTo("Sync.Tests")]
+[assembly: InternalsVisibleTo("Accounts.Tests")]

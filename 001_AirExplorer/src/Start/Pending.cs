@@ -71,15 +71,6 @@ namespace ApplicationLauncher
     }
 }
 
-namespace AirExplorer
-{
-    /// <summary>Account editor (accounts issue; candidate AirExplorer/Containers/QueueExpressionContainer).</summary>
-    internal class FormEditAccount : Form
-    {
-        public void SetAccount(Account account) { }
-    }
-}
-
 namespace FileTransfer
 {
     internal delegate void PathChangedHandler(object sender, string path);

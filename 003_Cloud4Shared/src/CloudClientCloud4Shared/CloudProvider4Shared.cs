@@ -31,6 +31,10 @@ namespace CloudClientCloud4Shared
         public CloudProvider4Shared()
         {
             Name = "4Shared";
+            // The part holds no icons: blank placeholders.
+            Icon16x16 = new System.Drawing.Bitmap(16, 16);
+            Icon32x32 = new System.Drawing.Bitmap(32, 32);
+            Icon48x48 = new System.Drawing.Bitmap(48, 48);
         }
 
         internal string sf() { return token; }

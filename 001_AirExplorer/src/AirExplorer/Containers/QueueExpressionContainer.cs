@@ -1,18 +1,15 @@
 using System;
 using System.Windows.Forms;
-using AirExplorer.Filter;
-using AirExplorer.Items;
-using AirExplorer.Properties;
-using AirExplorer.Roles;
+using Localization2;
 
-namespace AirExplorer.Containers
+namespace AirExplorer
 {
 	/// <summary>
 	///   Summary description for FormEditAccount.
 	/// </summary>
-	internal class QueueExpressionContainer : Form
+	internal class FormEditAccount : Form
 	{
-		private SerializerPredicate m_CollectionRequest;
+		private CloudClient.Model.Account m_CollectionRequest;
 
 		private System.ComponentModel.IContainer m_SchemaRequest;
 
@@ -38,17 +35,17 @@ namespace AirExplorer.Containers
 
 		private Button fieldRequest;
 
-		private void ValidateSpecification(SerializerPredicate res)
+		private void ValidateSpecification(CloudClient.Model.Account res)
 		{
 			m_CollectionRequest = res;
 		}
 
-		public SerializerPredicate SetSpecification()
+		public CloudClient.Model.Account SetSpecification()
 		{
 			return m_CollectionRequest;
 		}
 
-		public QueueExpressionContainer()
+		public FormEditAccount()
 		{
 			DisableSpecification();
 		}
@@ -57,16 +54,16 @@ namespace AirExplorer.Containers
 		/// Must be called before showing the dialog. item must not be null, because item.Name is
 		/// read first.
 		/// </summary>
-		public void CalcSpecification(SerializerPredicate item)
+		public void SetAccount(CloudClient.Model.Account item)
 		{
-			Text = RuleListenerFilter.MoveTest().InterruptTest("EDIT") + " " + item.Name;
-			strategyRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("NAME");
-			_ImporterRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("DESCRIPTION");
-			m_RequestRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("ALIAS");
-			m_AlgoRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-			threadRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-			fieldRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("PARAMETERS") + "...";
-			m_TemplateRequest.Text = RuleListenerFilter.MoveTest().InterruptTest("CLOUD");
+			Text = Localizer.GetInstance().Translate("EDIT") + " " + item.Name;
+			strategyRequest.Text = Localizer.GetInstance().Translate("NAME");
+			_ImporterRequest.Text = Localizer.GetInstance().Translate("DESCRIPTION");
+			m_RequestRequest.Text = Localizer.GetInstance().Translate("ALIAS");
+			m_AlgoRequest.Text = Localizer.GetInstance().Translate("OK");
+			threadRequest.Text = Localizer.GetInstance().Translate("CANCEL");
+			fieldRequest.Text = Localizer.GetInstance().Translate("PARAMETERS") + "...";
+			m_TemplateRequest.Text = Localizer.GetInstance().Translate("CLOUD");
 			// Stored before the fields are filled, because the reads below and the later OK and
 			// Parameters handlers all use the stored object.
 			ValidateSpecification(item);
@@ -76,8 +73,8 @@ namespace AirExplorer.Containers
 			codeRequest.Text = SetSpecification().Provider;
 			// Parameters shows only when the provider lookup returns a result and that result
 			// supports EditParameters. A null lookup hides the button.
-			MappingCode mappingCode = PredicateCandidateProperty.PublishConfig().SortConfig().DefineStruct(item.Provider);
-			if (mappingCode != null && mappingCode.TestBatchCreator(CloudClient.Model.CloudFeatures.EditParameters))
+			CloudClient.Model.ICloudProvider cloudProvider = Core.Kernel.Instance.Plugins.CreateProvider(item.Provider);
+			if (cloudProvider != null && cloudProvider.SupportsFeature(CloudClient.Model.CloudFeatures.EditParameters))
 			{
 				fieldRequest.Visible = true;
 			}
@@ -110,19 +107,18 @@ namespace AirExplorer.Containers
 
 		/// <summary>
 		/// Opens the provider's own parameter editing for the stored account. It needs
-		/// CalcSpecification to have run first.
+		/// SetAccount to have run first.
 		/// </summary>
 		private void FindSpecification(object key, EventArgs ord)
 		{
-			PredicateCandidateProperty.PublishConfig().EnableConfig(SetSpecification()).Provider.InitBatchCreator(SetSpecification());
+			Core.Kernel.Instance.GetOrCreateManager(SetSpecification()).Provider.EditParameters(SetSpecification());
 		}
 
 		/// <summary>
-		/// Runs on Load, passing this form and true.
+		/// Runs on Load: the colour theme, which the program's forms do not apply.
 		/// </summary>
 		private void VerifySpecification()
 		{
-			Renci.Instances.DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
 		}
 
 		private void DestroySpecification(object def, EventArgs ivk)

@@ -99,7 +99,7 @@ namespace CloudClient.Platform
 			// requested, so Yes/No callers see neither Yes nor No.
 			if (AppServices.AppContext.GetInstance().IsTestMode)
             {
-				Shell.ConsoleOutput.Print(text, false);
+				Shell.ConsoleOutput.Show(text, false);
 				return DialogResult.OK;
 			}
 				return MessageBox.Show(text, caption, buttons, icon);
@@ -124,7 +124,7 @@ namespace CloudClient.Platform
 			// Sticky flag: once a request satisfies the callback, later requests cannot clear it.
 			bool exit=false;
 
-			CloudClient.Forms.FormWait waitWindow = new CloudClient.Forms.FormWait(name, StringResources.GetInstance().GetString("WEBBROWSERCREDENTIALS", name));
+			CloudClient.Forms.FormWait waitWindow = new CloudClient.Forms.FormWait(name, Localizer.GetInstance().TranslateFormat("WEBBROWSERCREDENTIALS", name));
 
 			ExternalBrowserWatcher httpServer = new ExternalBrowserWatcher(port);
 			httpServer.OnUrlRequest += (sender, e) => {
@@ -142,7 +142,7 @@ namespace CloudClient.Platform
 				waitWindow.ShowDialog();
 			}
 			catch {
-				MessageBox.Show("Unable to open default browser to show the login window", SizeFormatter.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show("Unable to open default browser to show the login window", SizeFormatter.ProgramNameShort, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 
 
@@ -151,7 +151,7 @@ namespace CloudClient.Platform
 
 			// The main window is brought back to the front only after a successful login.
 			if (exit) {
-				SessionManager.GetInstance().GetWindow().ActivateWindow();
+				ApplicationLauncher.MainApplicationContext.GetInstance().GetFirstWindow().Activate();
 			}
 		}
 
@@ -168,14 +168,14 @@ namespace CloudClient.Platform
 		public static bool InputBox(string title, string promptText, ref string value, bool ispassword)
 		{
 			if (AppServices.AppContext.GetInstance().IsTestMode) {
-				Shell.ConsoleOutput.Print(promptText, false);
+				Shell.ConsoleOutput.Show(promptText, false);
 				// Test mode reports a cancel and leaves the value untouched.
 				return false;
 			}
 			DialogResult result = DialogResult.None;
 			string invalue = value;
 			CloudClient.Export.Utils.RunOnUIThread(()=>{ 
-				result = InputDialogs.Show(title, promptText, ref invalue, ispassword); 
+				result = AirExplorer.Utils.InputBox.Show(title, promptText, ref invalue, ispassword); 
 			});
 			// Written even on cancel, with whatever the dialog left in it.
 			value = invalue;
@@ -188,9 +188,9 @@ namespace CloudClient.Platform
 		/// </summary>
 		public static object GetFormMainParent(Control control)
 		{
-			if (control.Parent is MainForm)
+			if (control.Parent is jvTgeOIspFOJ3YdwsGB.MainForm)
 			{
-				return control.Parent as MainForm;
+				return control.Parent as jvTgeOIspFOJ3YdwsGB.MainForm;
 			}
 			if (control.Parent == null)
 			{

@@ -38,6 +38,7 @@ namespace CloudClientCloudCopy
             Name = "Copy";
             Icon16x16 = global::CloudCopy.Properties.Resources.copy_16x16;
             Icon32x32 = global::CloudCopy.Properties.Resources.copy_32x32;
+            Icon48x48 = global::CloudCopy.Properties.Resources.copy_32x32;
             // This static client is replaced on every construction, so all instances share the
             // latest one.
             SdkWebClient = new WebClient();
