@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using CloudClient.Export;
@@ -26,6 +27,8 @@ namespace Mega.Tests
         {
             var server = new MegaServer(Path.Combine(Path.GetTempPath(), "mega-" + Guid.NewGuid().ToString("N")));
             server.Start();
+            // As the program's start does, so that the uploader's parallel chunks each get a connection.
+            ServicePointManager.DefaultConnectionLimit = 300;
             ServiceRedirect.Apply("https://g.api.mega.co.nz/=" + server.BaseUrl);
             return server;
         }

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using AppConfiguration;
 using CloudClient;
 using CloudClient.Model;
 
@@ -7,14 +10,21 @@ namespace AirExplorer.Core
 {
     // What the task engine (Kernel) and the main window call on the transfer queue, written from
     // those calls: the queue itself, the task base and the task kinds the kernel tells apart, the
-    // per-account manager, the scheduler it stops. The transfers themselves and tasks.xml belong
-    // to the transfer-queue issue, which fills these in.
+    // per-account manager, the scheduler it stops. The queue keeps its pending transfers in
+    // tasks.xml beside the settings (the transfers: src/Explorer/QueuedTransfers.cs).
 
     internal delegate void QueueSizeChangedHandler(int newSize);
 
     internal abstract partial class CloudTask
     {
-        public TaskState State { get; protected set; }
+        public TaskState State { get; protected internal set; }
+
+        /// <summary>What tasks.xml keeps of a transfer: where it reads, where it writes, whose account.</summary>
+        public string Source { get; set; }
+
+        public string Destination { get; set; }
+
+        public Account Account { get; set; }
 
         public int Retries { get; protected set; }
 
@@ -71,6 +81,18 @@ namespace AirExplorer.Core
         }
 
         /// <summary>
+        /// A task enters the queue waiting for its turn; the kernel starts it.
+        /// </summary>
+        public void Add(CloudTask task)
+        {
+            task.State = TaskState.Queued;
+            lock (tasks)
+            {
+                tasks.Add(task);
+            }
+        }
+
+        /// <summary>
         /// Drops completed tasks when asked and reports a new queue size; returns how many tasks
         /// left the queue.
         /// </summary>
@@ -94,12 +116,58 @@ namespace AirExplorer.Core
             return removed;
         }
 
-        public void Load()
+        private static string GetFilePath()
         {
+            return Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "tasks.xml");
         }
 
+        /// <summary>
+        /// Queues again the transfers tasks.xml holds; one whose item is gone is dropped.
+        /// </summary>
+        public void Load()
+        {
+            if (!File.Exists(GetFilePath()))
+            {
+                return;
+            }
+            XmlDocument document = new XmlDocument();
+            document.Load(GetFilePath());
+            foreach (XmlElement element in document.SelectNodes("tasks/task"))
+            {
+                CloudTask task = QueuedTransfers.Restore((TaskOperation)Enum.Parse(typeof(TaskOperation), element.GetAttribute("operation")), element.GetAttribute("source"), element.GetAttribute("destination"), element.GetAttribute("provider"), element.GetAttribute("account"));
+                if (task != null)
+                {
+                    Add(task);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the transfers not yet done; with discard the file keeps none.
+        /// </summary>
         public void Save(bool discard)
         {
+            XmlDocument document = new XmlDocument();
+            XmlElement root = document.CreateElement("tasks");
+            document.AppendChild(root);
+            lock (tasks)
+            {
+                foreach (CloudTask task in tasks)
+                {
+                    if (!discard && task.Source != null && task.State != TaskState.Completed && task.State != TaskState.Cancelled)
+                    {
+                        XmlElement element = document.CreateElement("task");
+                        element.SetAttribute("operation", task.Operation.ToString());
+                        element.SetAttribute("source", task.Source);
+                        element.SetAttribute("destination", task.Destination);
+                        element.SetAttribute("provider", task.Account.Provider);
+                        element.SetAttribute("account", task.Account.Name);
+                        root.AppendChild(element);
+                    }
+                }
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(GetFilePath()));
+            document.Save(GetFilePath());
         }
 
         private long Sum(Func<CloudTask, bool> filter, Func<CloudTask, long> value)
@@ -153,6 +221,17 @@ namespace AirExplorer.Core
         public ICloudProvider Provider { get; private set; }
 
         public Account Account { get; private set; }
+
+        /// <summary>
+        /// Logs in once; a provider whose roots are loaded counts as connected.
+        /// </summary>
+        public bool Connect()
+        {
+            lock (this)
+            {
+                return Provider.Roots != null || (Provider.DoLogin(Account) && Provider.Initialize());
+            }
+        }
     }
 
     /// <summary>

@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using AirExplorer.Core;
+using CloudClient.Model;
+using Localization2;
+
+namespace FileTransfer
+{
+    /// <summary>
+    /// A cloud account's pane in an explorer tab, written from what the explorer window calls on it
+    /// (the fuller pane, CloudClient/PanelExplorer, stands on a list, tree, WPF address bar and
+    /// session that no file holds). It logs in through the account's manager, shows the folders and
+    /// files of the folder being shown (".." goes up), makes, renames and deletes items, and hands
+    /// transfers to the queue.
+    /// </summary>
+    internal class CloudExplorerControl : UserControl
+    {
+        private readonly ListView listView;
+
+        private Account account;
+
+        private AccountManager manager;
+
+        private ICloudFolder currentFolder;
+
+        private string startPath;
+
+        public event PathChangedHandler PathChanged;
+
+        public event CountChangedHandler CountChanged;
+
+        public event FolderRequestedHandler FolderRequested;
+
+        public event Action<object> CloseRequested;
+
+        public CloudExplorerControl()
+        {
+            listView = new ListView();
+            listView.Dock = DockStyle.Fill;
+            listView.View = View.Details;
+            listView.FullRowSelect = true;
+            listView.LabelEdit = true;
+            listView.Columns.Add(Localizer.GetInstance().Translate("NAME"), 260);
+            listView.Columns.Add(Localizer.GetInstance().Translate("SIZE"), 90);
+            listView.Columns.Add(Localizer.GetInstance().Translate("MODIFIED"), 140);
+            listView.ItemActivate += new EventHandler(OnItemActivate);
+            listView.AfterLabelEdit += new LabelEditEventHandler(OnAfterLabelEdit);
+            listView.SelectedIndexChanged += delegate { CountChanged?.Invoke(listView.SelectedItems.Count); };
+            listView.ContextMenuStrip = new ContextMenuStrip();
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("NEWFOLDER"), null, new EventHandler(OnNewFolderClick));
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("RENAME"), null, delegate { if (listView.SelectedItems.Count > 0) listView.SelectedItems[0].BeginEdit(); });
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("DELETE"), null, new EventHandler(OnDeleteClick));
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("REFRESH"), null, delegate { RefreshFolder(); });
+            Controls.Add(listView);
+        }
+
+        /// <summary>
+        /// Logs in on a worker; the pane shows the folder at the path (the first root when it is
+        /// empty or gone) once the login ends.
+        /// </summary>
+        public void BeginConnect(Account account, string path)
+        {
+            this.account = account;
+            startPath = path ?? "";
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += delegate(object sender, DoWorkEventArgs e)
+            {
+                manager = Kernel.Instance.GetOrCreateManager(account);
+                if (manager != null && manager.Connect())
+                {
+                    ICloudFolder folder = startPath.Length == 0 ? null : manager.GetFolder(startPath);
+                    folder = folder ?? manager.Provider.Roots[0];
+                    folder.RefreshIfNeeded();
+                    e.Result = folder;
+                }
+            };
+            worker.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
+            {
+                if (e.Error != null || e.Result == null)
+                {
+                    listView.Items.Clear();
+                    listView.Items.Add(Localizer.GetInstance().TranslateFormat("CONNECTERROR", new object[] { account.Name }));
+                    return;
+                }
+                ShowFolder((ICloudFolder)e.Result);
+            };
+            worker.RunWorkerAsync();
+        }
+
+        public Account GetAccount()
+        {
+            return account;
+        }
+
+        public string GetCurrentPath()
+        {
+            return currentFolder == null ? startPath : currentFolder.FullPath;
+        }
+
+        public IFileSystemItem GetSelectedFolder()
+        {
+            return currentFolder;
+        }
+
+        public List<ICloudItem> GetSelectedItems()
+        {
+            List<ICloudItem> items = new List<ICloudItem>();
+            foreach (ListViewItem item in listView.SelectedItems)
+            {
+                if (item.Tag is ICloudItem)
+                {
+                    items.Add((ICloudItem)item.Tag);
+                }
+            }
+            return items;
+        }
+
+        public bool HasSelectedItems()
+        {
+            return GetSelectedItems().Count > 0;
+        }
+
+        /// <summary>
+        /// Follows the other pane: the relative path is taken below the folder being shown.
+        /// </summary>
+        public void TryNavigateRelative(string path)
+        {
+            if (currentFolder != null && !string.IsNullOrEmpty(path))
+            {
+                ICloudFolder folder = manager.GetFolder(currentFolder.FullPath.TrimEnd('/') + "/" + path.Replace('\\', '/').TrimStart('/'));
+                if (folder != null)
+                {
+                    ShowFolder(folder);
+                }
+            }
+        }
+
+        public void DropLocalFiles(string[] paths)
+        {
+            foreach (string path in paths)
+            {
+                QueuedTransfers.Upload(manager, currentFolder, path);
+            }
+        }
+
+        public void TransferSelectedItems(TransferTarget target)
+        {
+            foreach (ICloudItem item in GetSelectedItems())
+            {
+                QueuedTransfers.Download(manager, item, target.Path);
+            }
+        }
+
+        public void TransferItemsToCurrent(List<ICloudItem> items)
+        {
+            foreach (ICloudItem item in items)
+            {
+                QueuedTransfers.Copy(manager, item, currentFolder);
+            }
+        }
+
+        public void DisconnectSession()
+        {
+            listView.Items.Clear();
+            currentFolder = null;
+        }
+
+        public void CreateFolder(string name)
+        {
+            ShowResult(manager.CreateSubfolder(currentFolder, name));
+        }
+
+        public void RenameItem(ICloudItem item, string name)
+        {
+            ShowResult(item.Rename(name));
+        }
+
+        public void DeleteItems(List<ICloudItem> items)
+        {
+            foreach (ICloudItem item in items)
+            {
+                if (!ShowResult(item.Delete()))
+                {
+                    return;
+                }
+            }
+        }
+
+        public void RefreshFolder()
+        {
+            currentFolder.Refresh();
+            ShowFolder(currentFolder);
+        }
+
+        /// <summary>
+        /// Reloads the folder after a change; a refused one tells the user why.
+        /// </summary>
+        private bool ShowResult(CloudResult result)
+        {
+            RefreshFolder();
+            if (!result)
+            {
+                MessageBox.Show(result.ToString(), account.Name, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            }
+            return result;
+        }
+
+        private void OnNewFolderClick(object sender, EventArgs e)
+        {
+            string name = Localizer.GetInstance().Translate("NEWFOLDER");
+            if (AirExplorer.Utils.InputBox.Show(Localizer.GetInstance().Translate("NEWFOLDER"), Localizer.GetInstance().Translate("NAME"), ref name) == DialogResult.OK && name.Length > 0)
+            {
+                CreateFolder(name);
+            }
+        }
+
+        private void OnDeleteClick(object sender, EventArgs e)
+        {
+            List<ICloudItem> items = GetSelectedItems();
+            if (items.Count > 0 && MessageBox.Show(Localizer.GetInstance().Translate("DELETECONFIRM"), account.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            {
+                DeleteItems(items);
+            }
+        }
+
+        private void OnAfterLabelEdit(object sender, LabelEditEventArgs e)
+        {
+            ICloudItem item = listView.Items[e.Item].Tag as ICloudItem;
+            e.CancelEdit = true;
+            if (item != null && !string.IsNullOrEmpty(e.Label) && e.Label != item.Name)
+            {
+                RenameItem(item, e.Label);
+            }
+        }
+
+        private void OnItemActivate(object sender, EventArgs e)
+        {
+            if (listView.SelectedItems.Count == 0)
+            {
+                return;
+            }
+            ListViewItem item = listView.SelectedItems[0];
+            if (item.Tag is ICloudFolder)
+            {
+                ((ICloudFolder)item.Tag).RefreshIfNeeded();
+                ShowFolder((ICloudFolder)item.Tag);
+            }
+            else if (item.Tag == null && currentFolder.Parent != null)
+            {
+                ShowFolder(currentFolder.Parent);
+            }
+        }
+
+        private void ShowFolder(ICloudFolder folder)
+        {
+            listView.BeginUpdate();
+            listView.Items.Clear();
+            if (folder.Parent != null)
+            {
+                listView.Items.Add(new ListViewItem(new string[] { "..", "", "" }));
+            }
+            foreach (ICloudItem item in QueuedTransfers.Children(folder))
+            {
+                listView.Items.Add(new ListViewItem(new string[] { item.Name, item is ICloudFile ? AppInfo.FormatSize(item.Size) : "", item.UpdatedTime.ToString() }) { Tag = item });
+            }
+            listView.EndUpdate();
+            currentFolder = folder;
+            PathChanged?.Invoke(this, folder.FullPath);
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using System.IO;
+using CloudClient.Model;
+
+namespace AirExplorer.Core
+{
+    /// <summary>
+    /// The transfers an explorer pane hands to the queue (src/Start/Engine.cs), with the file tasks of
+    /// src/Sync/SyncTransfers.cs: one task per file; a folder is made on the other side first and its
+    /// content follows. tasks.xml brings uploads and downloads back through Restore.
+    /// </summary>
+    internal static class QueuedTransfers
+    {
+        public static CloudTask UploadFile(AccountManager manager, ICloudFolder folder, string path)
+        {
+            return new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null) { Source = path, Destination = folder.FullPath, Account = manager.Account };
+        }
+
+        public static CloudTask DownloadFile(AccountManager manager, ICloudFile file, string folder)
+        {
+            return new DownloadFileTask(file, folder, new DownloadJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), null, false) { Source = file.FullPath, Destination = folder, Account = manager.Account };
+        }
+
+        /// <summary>Local files and folders into a cloud folder.</summary>
+        public static void Upload(AccountManager manager, ICloudFolder folder, string path)
+        {
+            if (Directory.Exists(path))
+            {
+                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, Path.GetFileName(path.TrimEnd(Path.DirectorySeparatorChar)));
+                foreach (string entry in Directory.GetFileSystemEntries(path))
+                {
+                    Upload(manager, subfolder, entry);
+                }
+                return;
+            }
+            Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path));
+        }
+
+        /// <summary>Cloud files and folders into a local folder.</summary>
+        public static void Download(AccountManager manager, ICloudItem item, string folder)
+        {
+            if (item is ICloudFolder)
+            {
+                string path = Path.Combine(folder, item.Name);
+                Directory.CreateDirectory(path);
+                ((ICloudFolder)item).RefreshIfNeeded();
+                foreach (ICloudItem child in Children((ICloudFolder)item))
+                {
+                    Download(manager, child, path);
+                }
+                return;
+            }
+            Kernel.Instance.Tasks.Add(DownloadFile(manager, (ICloudFile)item, folder));
+        }
+
+        /// <summary>Cloud files and folders into a folder of another account (read from the one, written to the other).</summary>
+        public static void Copy(AccountManager manager, ICloudItem item, ICloudFolder folder)
+        {
+            if (item is ICloudFolder)
+            {
+                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, item.Name);
+                ((ICloudFolder)item).RefreshIfNeeded();
+                foreach (ICloudItem child in Children((ICloudFolder)item))
+                {
+                    Copy(manager, child, subfolder);
+                }
+                return;
+            }
+            Kernel.Instance.Tasks.Add(new FileUploadJob((ICloudFile)item, folder, new TransferJob(folder, new List<ICloudItem> { item }, TransferMode.Normal), manager, null, false, null));
+        }
+
+        /// <summary>
+        /// A transfer of tasks.xml, queued again: the account is logged in and the item looked up;
+        /// null when one of them is gone.
+        /// </summary>
+        public static CloudTask Restore(TaskOperation operation, string source, string destination, string provider, string accountName)
+        {
+            AccountManager manager = Kernel.Instance.GetManager(provider, accountName);
+            if (manager == null || !manager.Connect())
+            {
+                return null;
+            }
+            if (operation == TaskOperation.Upload)
+            {
+                ICloudFolder folder = manager.GetFolder(destination);
+                return folder == null || !File.Exists(source) ? null : UploadFile(manager, folder, source);
+            }
+            int slash = source.LastIndexOf('/');
+            ICloudFolder parent = manager.GetFolder(source.Substring(0, slash + 1));
+            ICloudFile file = parent == null || !parent.RefreshIfNeeded() ? null : parent.GetFileByName(source.Substring(slash + 1));
+            return operation != TaskOperation.Download || file == null ? null : DownloadFile(manager, file, destination);
+        }
+
+        private static ICloudFolder GetOrCreateSubfolder(AccountManager manager, ICloudFolder folder, string name)
+        {
+            folder.RefreshIfNeeded();
+            if (folder.GetSubfolderByName(name) == null)
+            {
+                manager.CreateSubfolder(folder, name);
+            }
+            return folder.GetSubfolderByName(name);
+        }
+
+        public static List<ICloudItem> Children(ICloudFolder folder)
+        {
+            List<ICloudItem> items = new List<ICloudItem>();
+            if (folder.SubDirectories != null)
+            {
+                items.AddRange(folder.SubDirectories);
+            }
+            if (folder.Files != null)
+            {
+                items.AddRange(folder.Files);
+            }
+            return items;
+        }
+    }
+}
