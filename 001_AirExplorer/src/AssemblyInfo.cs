@@ -36,4 +36,5 @@ using System.Runtime.InteropServices;
 [assembly: InternalsVisibleTo("Model.Tests")]
 [assembly: InternalsVisibleTo("FtpSftp.Tests")]
 [assembly: InternalsVisibleTo("Sync.Tests")]
+[assembly: InternalsVisibleTo("Explorer.Tests")]
 [assembly: InternalsVisibleTo("Accounts.Tests")]

@@ -5,7 +5,7 @@ using System.Web;
 using System.IO;
 using System.Windows.Forms;
 
-class LicenseManager
+internal class LicenseChecker
 {
     #region Members
 
@@ -16,9 +16,9 @@ class LicenseManager
 
     #region Properties
 
-    internal static string customerInfo;
-    internal static DateTime licenseExpiration = DateTime.MinValue;
-    public static LicenseCheckCallback validationCallback;
+    public static string LicensedTo;
+    public static DateTime ExpirationDate = DateTime.MinValue;
+    public static LicenseActivatedHandler LicenseActivated;
 
     #endregion Properties
 
@@ -32,14 +32,19 @@ class LicenseManager
         }
     }
 
+    public static string GetEdition()
+    {
+        return IsLicensed() ? "Pro" : "Free";
+    }
+
     public static void CheckLicenseState()
     {
         licenseState = LicenseState.Unlicensed;
         if (VerifyLicenseOnline())
         {
             licenseState = LicenseState.Licensed;
-            if (validationCallback != null)
-                validationCallback();
+            if (LicenseActivated != null)
+                LicenseActivated();
         }
         else
         {
@@ -47,18 +52,18 @@ class LicenseManager
         }
     }
 
-    internal static bool TryGetLicenseExpiry(out bool expired, out DateTime expiration)
+    internal static bool CheckLicense(out bool expired, out DateTime expiration)
     {
         expired = false;
         expiration = DateTime.MinValue;
 
-        if (!System.IO.File.Exists(Path.Combine(SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.nptOde53gx(), "license.xml")))
+        if (!System.IO.File.Exists(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml")))
             return true;
 
-        string fileLicense = System.IO.File.ReadAllText(Path.Combine(SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.nptOde53gx(), "license.xml"));
+        string fileLicense = System.IO.File.ReadAllText(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml"));
         string publicKey = "MIIBKjCB4wYHKoZIzj0CATCB1wIBATAsBgcqhkjOPQEBAiEA/////wAAAAEAAAAAAAAAAAAAAAD///////////////8wWwQg/////wAAAAEAAAAAAAAAAAAAAAD///////////////wEIFrGNdiqOpPns+u9VXaYhrxlHQawzFOw9jvOPD4n0mBLAxUAxJ02CIbnBJNqZnjhE50mt4GffpAEIQNrF9Hy4SxCR/i85uVjpEDydwN9gS3rM6D0oTlF2JjClgIhAP////8AAAAA//////////+85vqtpxeehPO5ysL8YyVRAgEBA0IABN57je36nCXXbQJsj/oNMqLU0wVnhw2prFtEImm8btBfmUZUbJDflR7Hul/V5oeJBqP27UAG91VnsDIjrp0LJKc=";
-        License license = License.nRFvroWcIx(fileLicense);
-        IEnumerable<ValidationIssue> validationErrors = LicenseCrypto.aRhoFPT6ML(LicenseCrypto.fBRodHhYP8(LicenseCrypto.CtjoDkIpY0(license)).HXekprD6W0(), publicKey).ay5kTbJtM8();
+        License license = License.Load(fileLicense);
+        IEnumerable<ValidationIssue> validationErrors = LicenseCrypto.Signature(LicenseCrypto.ExpirationDate(LicenseCrypto.Validate(license)).And(), publicKey).AssertValidLicense();
         bool valid = true;
         foreach (var validationError in validationErrors)
         {
@@ -79,13 +84,13 @@ class LicenseManager
         expired = false;
         expiration = DateTime.MinValue;
 
-        if (!System.IO.File.Exists(Path.Combine(SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.nptOde53gx(), "license.xml")))
+        if (!System.IO.File.Exists(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml")))
             return true;
 
-        string fileLicense = System.IO.File.ReadAllText(Path.Combine(SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.nptOde53gx(), "license.xml"));
+        string fileLicense = System.IO.File.ReadAllText(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml"));
         string publicKey = "MIIBKjCB4wYHKoZIzj0CATCB1wIBATAsBgcqhkjOPQEBAiEA/////wAAAAEAAAAAAAAAAAAAAAD///////////////8wWwQg/////wAAAAEAAAAAAAAAAAAAAAD///////////////wEIFrGNdiqOpPns+u9VXaYhrxlHQawzFOw9jvOPD4n0mBLAxUAxJ02CIbnBJNqZnjhE50mt4GffpAEIQNrF9Hy4SxCR/i85uVjpEDydwN9gS3rM6D0oTlF2JjClgIhAP////8AAAAA//////////+85vqtpxeehPO5ysL8YyVRAgEBA0IABN57je36nCXXbQJsj/oNMqLU0wVnhw2prFtEImm8btBfmUZUbJDflR7Hul/V5oeJBqP27UAG91VnsDIjrp0LJKc=";
-        License license = License.nRFvroWcIx(fileLicense);
-        IEnumerable<ValidationIssue> validationErrors = LicenseCrypto.aRhoFPT6ML(LicenseCrypto.fBRodHhYP8(LicenseCrypto.CtjoDkIpY0(license)).HXekprD6W0(), publicKey).ay5kTbJtM8();
+        License license = License.Load(fileLicense);
+        IEnumerable<ValidationIssue> validationErrors = LicenseCrypto.Signature(LicenseCrypto.ExpirationDate(LicenseCrypto.Validate(license)).And(), publicKey).AssertValidLicense();
         bool valid = true;
         foreach (var validationError in validationErrors)
         {
@@ -101,8 +106,8 @@ class LicenseManager
 
         if (valid)
         {
-            string hardwareId = HardwareId.YvxqQhm4I1();
-            if (license.ProductFeatures.lAVJzdiA0d("uhid") != hardwareId)
+            string hardwareId = HardwareId.GetId();
+            if (license.ProductFeatures.GetValue("uhid") != hardwareId)
                 valid = false;
         }
         
@@ -115,41 +120,41 @@ class LicenseManager
         string serviceUrl = "http://licensing.example/store/checklic.php?hd=";
         lock (syncRoot)
         {
-            if (!System.IO.File.Exists(Path.Combine(SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.nptOde53gx(), "license.xml")))
+            if (!System.IO.File.Exists(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml")))
                 return true;
 
-            string fileLicense = System.IO.File.ReadAllText(Path.Combine(SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.nptOde53gx(), "license.xml"));
-            License license = License.nRFvroWcIx(fileLicense);
-            IEnumerable<ValidationIssue> validationErrors = LicenseCrypto.aRhoFPT6ML(LicenseCrypto.fBRodHhYP8(LicenseCrypto.CtjoDkIpY0(license)).HXekprD6W0(), publicKey).ay5kTbJtM8();
+            string fileLicense = System.IO.File.ReadAllText(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml"));
+            License license = License.Load(fileLicense);
+            IEnumerable<ValidationIssue> validationErrors = LicenseCrypto.Signature(LicenseCrypto.ExpirationDate(LicenseCrypto.Validate(license)).And(), publicKey).AssertValidLicense();
             bool valid = true;
             foreach (var validationError in validationErrors)
             {
                 valid = false;
-                licenseExpiration = license.Expiration;
+                ExpirationDate = license.Expiration;
 
                 if (validationError is ExpiredIssue)
                 {
                     CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Status, "The license expired on " + license.Expiration.ToString() + ". " +
-                        "To continue using " + Common.Utilities.CommonUtilities.AppName() + " Pro you must buy a new license");
+                        "To continue using " + AppInfo.GetProductName() + " Pro you must buy a new license");
                 }
 
             }
             if (valid)
             {
-                string hardwareId = HardwareId.YvxqQhm4I1();
-                if (license.ProductFeatures.lAVJzdiA0d("uhid") != hardwareId)
+                string hardwareId = HardwareId.GetId();
+                if (license.ProductFeatures.GetValue("uhid") != hardwareId)
                     return false;
 
                 try
                 {
                     TimeoutWebClient webClient = new TimeoutWebClient();
-                    string val = Common.Utilities.CommonUtilities.ComputeMd5Hash(hardwareId + license.ProductFeatures.lAVJzdiA0d("uacid") + "{LICENSE-CHECK-SALT}");
-                    string check = webClient.DownloadString(serviceUrl + hardwareId + "&act=" + license.ProductFeatures.lAVJzdiA0d("uacid") + "&val=" + val);
+                    string val = AppInfo.ComputeMd5Hash(hardwareId + license.ProductFeatures.GetValue("uacid") + "{LICENSE-CHECK-SALT}");
+                    string check = webClient.DownloadString(serviceUrl + hardwareId + "&act=" + license.ProductFeatures.GetValue("uacid") + "&val=" + val);
                     if (check == "4")
                         return false;
 
-                    customerInfo = HttpUtility.UrlDecode(license.Customer.Name) + " - " + HttpUtility.UrlDecode(license.Customer.Email);
-                    licenseExpiration = license.Expiration;
+                    LicensedTo = HttpUtility.UrlDecode(license.Customer.Name) + " - " + HttpUtility.UrlDecode(license.Customer.Email);
+                    ExpirationDate = license.Expiration;
                 }
                 catch
                 {

@@ -9,7 +9,8 @@
 // served AES-CTR encrypted with it. Uploads arrive encrypted (u gives the link; POST
 // /ul/TOKEN/OFFSET per chunk; the chunk that completes the file is answered with a 27-byte
 // upload handle); p with that handle decrypts the upload with the node key it is given, checks
-// the meta-MAC and stores the file. Commands: us0 (salt), us (login), uq (quota from the
+// the meta-MAC and stores the file (a file node that a new one of the same name joins is kept
+// on disk as NAME~HANDLE). Commands: us0 (salt), us (login), uq (quota from the
 // folder's size), f (all nodes), p (new folder, a finished upload, or a copy of a file node), a
 // (new attributes = rename), m (move), d (delete), g (download link: GET /dl/HANDLE, with
 // ranges), u (upload link), l (public link handle). Errors come back as a bare "-N" as the client reads them (-9 not found / refused
@@ -34,7 +35,7 @@ namespace Stubs
 
         private class Node
         {
-            public string Handle, Parent, Attributes, Key, PublicHandle;
+            public string Handle, Parent, Attributes, Key, PublicHandle, DiskName;
             public int Type, Time;
             public byte[] NodeKey;
         }
@@ -74,8 +75,10 @@ namespace Stubs
         /// <summary>The folder that holds the account's trash.</summary>
         public string TrashPath { get { return Path.Combine(Root, ".trash"); } }
 
-        /// <summary>How many logins (us) the stand-in accepted.</summary>
+        /// <summary>How many logins (us) the stand-in accepted and refused.</summary>
         public int LoginsAccepted { get; private set; }
+
+        public int LoginsRefused { get; private set; }
 
         /// <summary>Ends every session, as the service does when one expires.</summary>
         public void ExpireSessions()
@@ -141,7 +144,11 @@ namespace Stubs
         {
             if ((string)command["user"] != Email) return -9;
             if (a == "us0") return new Dictionary<string, object> { { "result", "SUCCESS" }, { "v", 2 }, { "s", UrlBase64(salt) } };
-            if ((string)command["uh"] != userHash) return -9;
+            if ((string)command["uh"] != userHash)
+            {
+                LoginsRefused++;
+                return -9;
+            }
             // The session id is the first 43 bytes of the number that the client decrypts with its private key.
             var sid = Random(43);
             sid[0] |= 1;
@@ -188,7 +195,8 @@ namespace Stubs
                         else if ((int)n["t"] == 0 && nodes.TryGetValue((string)n["h"], out source) && source.Type == 0)
                         {
                             string copied = Path.Combine(PathOf(parent), name);
-                            File.Copy(PathOf(source), copied, true);
+                            SetAside(parent, name);
+                            File.Copy(PathOf(source), copied);
                             node = Add(parent.Handle, 0, name, key, (string)n["a"]);
                         }
                         else if ((int)n["t"] == 0 && uploads.Values.Any(u => u.Handle == (string)n["h"]) && key.Length == 32)
@@ -197,6 +205,7 @@ namespace Stubs
                             byte[] data = Crypt(upload.Value.Data, key);
                             // The node key carries the meta-MAC that the client computed over the plain file.
                             if (!MetaMac(data, AttributeKey(key), key.Skip(16).Take(8).ToArray()).SequenceEqual(key.Skip(24))) return -2;
+                            SetAside(parent, name);
                             File.WriteAllBytes(Path.Combine(PathOf(parent), name), data);
                             uploads.Remove(upload.Key);
                             node = Add(parent.Handle, 0, name, key, (string)n["a"]);
@@ -211,6 +220,7 @@ namespace Stubs
                     if (newName == null) return -2;
                     string from = PathOf(node);
                     node.Attributes = (string)command["attr"];
+                    node.DiskName = null;
                     MoveOnDisk(from, Path.Combine(Path.GetDirectoryName(from), newName));
                     return 0;
                 case "m":
@@ -251,7 +261,7 @@ namespace Stubs
         /// <summary>Brings the nodes under a folder in line with the disk: new entries get nodes, vanished ones lose theirs.</summary>
         private void Sync(string folder, string parent)
         {
-            var children = nodes.Values.Where(n => n.Parent == parent).ToDictionary(n => n, n => Path.Combine(folder, NameOf(n.Attributes, n.NodeKey)));
+            var children = nodes.Values.Where(n => n.Parent == parent).ToDictionary(n => n, n => Path.Combine(folder, n.DiskName ?? NameOf(n.Attributes, n.NodeKey)));
             foreach (var child in children.Where(c => c.Key.Type == 1 ? !Directory.Exists(c.Value) : !File.Exists(c.Value)).ToList())
             {
                 Remove(child.Key);
@@ -382,7 +392,20 @@ namespace Stubs
         {
             if (node.Handle == rootHandle) return Root;
             if (node.Handle == trashHandle) return TrashPath;
-            return Path.Combine(PathOf(nodes[node.Parent]), NameOf(node.Attributes, node.NodeKey));
+            return Path.Combine(PathOf(nodes[node.Parent]), node.DiskName ?? NameOf(node.Attributes, node.NodeKey));
+        }
+
+        /// <summary>
+        /// Names may repeat among a folder's nodes but not on disk: a file node that a new one of the
+        /// same name joins is kept on disk as NAME~HANDLE.
+        /// </summary>
+        private void SetAside(Node parent, string name)
+        {
+            var old = nodes.Values.FirstOrDefault(n => n.Parent == parent.Handle && n.Type == 0 && PathOf(n) == Path.Combine(PathOf(parent), name));
+            if (old == null) return;
+            string from = PathOf(old);
+            old.DiskName = name + "~" + old.Handle;
+            File.Move(from, PathOf(old));
         }
 
         private string NameOf(string attributes, byte[] key)

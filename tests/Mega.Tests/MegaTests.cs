@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CloudClient.Export;
@@ -79,17 +80,22 @@ namespace Mega.Tests
             Assert.NotNull(provider.Roots[0].GetSubfolderByName(name));
         }
 
-        /// <summary>Cancels the login dialog when it opens.</summary>
-        static void CancelLoginDialog()
+        /// <summary>Answers the login dialog when it opens, as the user would: e-mail, the given password, OK.</summary>
+        static void AnswerLoginDialog(string password)
         {
             new Thread(() =>
             {
                 for (int i = 0; i < 300; i++)
                 {
-                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FormSimpleLogin" && f.Visible);
                     if (form != null)
                     {
-                        form.Invoke(new Action(() => { form.DialogResult = DialogResult.Cancel; form.Close(); }));
+                        form.Invoke(new Action(() =>
+                        {
+                            Field(form, "textBoxUser").Text = MegaServer.Email;
+                            Field(form, "textBoxPassword").Text = password;
+                            ((Button)form.AcceptButton).PerformClick();
+                        }));
                         return;
                     }
                     Thread.Sleep(100);
@@ -97,14 +103,30 @@ namespace Mega.Tests
             }) { IsBackground = true }.Start();
         }
 
+        static TextBox Field(Form form, string name)
+        {
+            return (TextBox)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        [Fact]
+        public void AddAccount_SignsInThroughTheLoginDialog()
+        {
+            AnswerLoginDialog(MegaServer.Password);
+            Account account = Plugins.CreateProvider("Mega").AddAccount();
+            Assert.NotNull(account);
+            Assert.Equal(MegaServer.Email, account.Name);
+            Assert.Equal(MegaServer.Password, Utils.UnProtectString(account.GetPropertyString("Mega.Password", "")));
+        }
+
         [Fact]
         public void RefusedPassword_FailsTheSignIn()
         {
-            int logins = Server.LoginsAccepted;
-            CancelLoginDialog();
+            int accepted = Server.LoginsAccepted, refused = Server.LoginsRefused;
+            AnswerLoginDialog("wrong too");
             Account account = NewAccount("wrong");
             Assert.False(Plugins.CreateProvider("Mega").DoLogin(account));
-            Assert.Equal(logins, Server.LoginsAccepted);
+            Assert.Equal(accepted, Server.LoginsAccepted);
+            Assert.Equal(refused + 2, Server.LoginsRefused);
             Assert.Equal("", account.GetPropertyString("Mega.Ses", ""));
         }
 

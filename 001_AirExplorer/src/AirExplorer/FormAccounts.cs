@@ -296,20 +296,20 @@ namespace AirExplorer
 			}
 			string text = System.IO.File.ReadAllText(System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml"));
 			string publicKey = "MIIBKjCB4wYHKoZIzj0CATCB1wIBATAsBgcqhkjOPQEBAiEA/////wAAAAEAAAAAAAAAAAAAAAD///////////////8wWwQg/////wAAAAEAAAAAAAAAAAAAAAD///////////////wEIFrGNdiqOpPns+u9VXaYhrxlHQawzFOw9jvOPD4n0mBLAxUAxJ02CIbnBJNqZnjhE50mt4GffpAEIQNrF9Hy4SxCR/i85uVjpEDydwN9gS3rM6D0oTlF2JjClgIhAP////8AAAAA//////////+85vqtpxeehPO5ysL8YyVRAgEBA0IABN57je36nCXXbQJsj/oNMqLU0wVnhw2prFtEImm8btBfmUZUbJDflR7Hul/V5oeJBqP27UAG91VnsDIjrp0LJKc=";
-			Licensing.License license = Licensing.License.Load(text);
+			License license = License.Load(text);
 			// Any validation failure, whether from the structure check, expiration or signature,
 			// rejects the license.
-			using (IEnumerator<Licensing.Validation.ValidationFailure> enumerator = Licensing.Validation.LicenseValidator.CheckSignature(Licensing.Validation.LicenseValidator.CheckExpiration(Licensing.Validation.LicenseValidator.Validate(license)).And(), publicKey).GetFailures().GetEnumerator())
+			using (IEnumerator<ValidationIssue> enumerator = LicenseCrypto.Signature(LicenseCrypto.ExpirationDate(LicenseCrypto.Validate(license)).And(), publicKey).AssertValidLicense().GetEnumerator())
 			{
 				if (enumerator.MoveNext())
 				{
 					return false;
 				}
 			}
-			string licenseUUID = Core.MachineId.GetHardwareId();
+			string licenseUUID = HardwareId.GetId();
 			// The license is bound to one machine: its "uhid" feature must equal this machine's
 			// hardware id.
-			if (license.ProductFeatures.Get("uhid") != licenseUUID)
+			if (license.ProductFeatures.GetValue("uhid") != licenseUUID)
 			{
 				return false;
 			}

@@ -11,7 +11,7 @@ namespace CloudClient
     /// license checks and been written to disk; any other outcome leaves the form open with a
     /// warning, or ends in Cancel.
     /// </summary>
-    class FormActivation : Form
+    class ActivationForm : Form
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Label labelPlease;
@@ -28,19 +28,17 @@ namespace CloudClient
         private System.Windows.Forms.Label labelEmail;
         private System.Windows.Forms.TextBox textBoxName;
         private System.Windows.Forms.TextBox textBoxEmail;
-        public FormActivation()
+        public ActivationForm()
         {
-            // Runs before any translated string is read below.
-            Startup.Initializer.Initialize ();
             InitializeComponent ();
             // Translated texts must be set after InitializeComponent, because the designer code
             // assigns English defaults that would otherwise overwrite them.
-            Text = ClientCore.Translations.GetInstance ().GetString ("ACTIVATEPRO");
-            labelActivating.Text = ClientCore.Translations.GetInstance ().GetString ("ACTIVATING");
-            buttonCancel.Text = ClientCore.Translations.GetInstance ().GetString ("CANCEL");
-            buttonOK.Text = ClientCore.Translations.GetInstance ().GetString ("OK");
-            labelPlease.Text = ClientCore.Translations.GetInstance ().GetString ("PLEASEAACTIVATE");
-            linkLabel1.Text = ClientCore.Translations.GetInstance ().GetString ("GETPROVERSION");
+            Text = Localization2.Localizer.GetInstance ().Translate ("ACTIVATEPRO");
+            labelActivating.Text = Localization2.Localizer.GetInstance ().Translate ("ACTIVATING");
+            buttonCancel.Text = Localization2.Localizer.GetInstance ().Translate ("CANCEL");
+            buttonOK.Text = Localization2.Localizer.GetInstance ().Translate ("OK");
+            labelPlease.Text = Localization2.Localizer.GetInstance ().Translate ("PLEASEAACTIVATE");
+            linkLabel1.Text = Localization2.Localizer.GetInstance ().Translate ("GETPROVERSION");
         }
         void buttonCancel_Click (object e, System.EventArgs f)
         {
@@ -67,11 +65,11 @@ namespace CloudClient
             // Stays empty only while no error has been found; the save step below runs only if it
             // is still empty.
             string message = "";
-            string hardwareId = ClientCore.HardwareInfo.GetHardwareId ();
+            string hardwareId = HardwareId.GetId ();
             string activationCode = (string) f.Argument;
             // The code, the hardware id and the fixed suffix are joined in this order before
             // hashing; changing the order or the suffix changes the value sent as val.
-            string validation = ClientCore.AppInfo.ComputeHash (hardwareId + activationCode + "{YOUR-ACTIVATION-SALT}");
+            string validation = AppInfo.ComputeMd5Hash (hardwareId + activationCode + "{YOUR-ACTIVATION-SALT}");
             WebClient client = new WebClient ();
             try	
             {
@@ -80,8 +78,8 @@ namespace CloudClient
         	    // catch below.
         	    string content = client.DownloadString ("http://www.vendor.example/store/activate.php?hd=" + hardwareId + "&act=" + activationCode + "&val=" + validation);
                 if (content == "2") message = "Activation Code is invalid, please check it or contact support@vendor.example";
-                else if (content == "3") message = ClientCore.Translations.GetInstance ().GetString ("ALREADYACTIVATED");
-                else if (content == "4") message = ClientCore.Translations.GetInstance ().GetString ("WRONGACTIVATION");
+                else if (content == "3") message = Localization2.Localizer.GetInstance ().Translate ("ALREADYACTIVATED");
+                else if (content == "4") message = Localization2.Localizer.GetInstance ().Translate ("WRONGACTIVATION");
                 else if (content == "5") message = "Internal error while activating the license, contact support@vendor.example";
                 else if (content == "6") message = "There was an error activating the license contact support@vendor.example or try it again later";
                 else if (content.StartsWith ("err")) message = "There was an error activating the license contact support@vendor.example or try it again later";
@@ -89,16 +87,16 @@ namespace CloudClient
                 {
                     // Public key used only for the signature check below.
                     string key = "MIIBKjCB4wYHKoZIzj0CATCB1wIBATAsBgcqhkjOPQEBAiEA/////wAAAAEAAAAAAAAAAAAAAAD///////////////8wWwQg/////wAAAAEAAAAAAAAAAAAAAAD///////////////wEIFrGNdiqOpPns+u9VXaYhrxlHQawzFOw9jvOPD4n0mBLAxUAxJ02CIbnBJNqZnjhE50mt4GffpAEIQNrF9Hy4SxCR/i85uVjpEDydwN9gS3rM6D0oTlF2JjClgIhAP////8AAAAA//////////+85vqtpxeehPO5ysL8YyVRAgEBA0IABN57je36nCXXbQJsj/oNMqLU0wVnhw2prFtEImm8btBfmUZUbJDflR7Hul/V5oeJBqP27UAG91VnsDIjrp0LJKc=";
-                    LicenseCore.License license = LicenseCore.License.Load (content);
+                    License license = License.Load (content);
                     // Checks both expiry and signature, then yields one entry per failed check; an
                     // empty sequence means the license is accepted.
-                    IEnumerable <LicenseCore.Validation.IValidationFailure> failures = LicenseCore.Validation.LicenseValidationExtensions.Signature (LicenseCore.Validation.LicenseValidationExtensions.ExpirationDate (LicenseCore.Validation.LicenseValidationExtensions.Validate (license)).And (), key).AssertValidLicense ();
+                    IEnumerable <ValidationIssue> failures = LicenseCrypto.Signature (LicenseCrypto.ExpirationDate (LicenseCrypto.Validate (license)).And (), key).AssertValidLicense ();
                     // Each failure overwrites message, so when several fail, the last one listed
                     // is what the user sees. An expiry failure shows the license's expiry date.
-                    foreach (LicenseCore.Validation.IValidationFailure myResult in failures)
+                    foreach (ValidationIssue myResult in failures)
                     {
-                        if (myResult is LicenseCore.Validation.LicenseExpiredValidationFailure) message = ClientCore.Translations.GetInstance ().GetFormattedString ("LICENSEEXPIRED", new object[] { license.Expiration.ToShortDateString () });
-                        else message = ClientCore.Translations.GetInstance ().GetString ("INVALIDLICENSE");
+                        if (myResult is ExpiredIssue) message = Localization2.Localizer.GetInstance ().TranslateFormat ("LICENSEEXPIRED", new object[] { license.Expiration.ToShortDateString () });
+                        else message = Localization2.Localizer.GetInstance ().Translate ("INVALIDLICENSE");
                     }
                     // Only a license with no failures is written, so a rejected reply never
                     // replaces the stored license file.
@@ -106,9 +104,9 @@ namespace CloudClient
                     {
                         // The file must be written before ReloadLicense so the reload reads the
                         // new license.
-                        File.WriteAllText (Path.Combine(ClientCore.Settings.GetInstance ().Paths.GetDataFolder (),"license.xml"),content);
-                        ClientCore.LicenseManager.ReloadLicense ();
-                        if (ClientCore.LicenseManager.IsProVersion ()) message = "OK";
+                        File.WriteAllText (Path.Combine(AppConfiguration.AppSettings.GetInstance ().configStore.GetDataFolder (),"license.xml"),content);
+                        LicenseChecker.CheckLicenseState ();
+                        if (LicenseChecker.IsLicensed ()) message = "OK";
                         else message = "OK";
                     }
                 }
@@ -130,14 +128,14 @@ namespace CloudClient
             // Exact match on "OK"; every other result is error text to display.
             if (result == "OK")
             {
-                MessageBox.Show (ClientCore.Translations.GetInstance ().GetString ("ACTIVATESUCCESS"),ClientCore.AppInfo.GetApplicationName (), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show (Localization2.Localizer.GetInstance ().Translate ("ACTIVATESUCCESS"),AppInfo.GetProductName (), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 DialogResult = DialogResult.OK;
                 Close ();
             }
             else
             {
                 // The form stays open so the user can correct the code and retry.
-                MessageBox.Show (result,ClientCore.AppInfo.GetApplicationName (), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show (result,AppInfo.GetProductName (), MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
         void linkLabel1_LinkClicked (object e, LinkLabelLinkClickedEventArgs f)
@@ -145,7 +143,7 @@ namespace CloudClient
            // Failures to open the purchase page are ignored, so the dialog stays usable.
            try	
            {
-        		System.Diagnostics.Process.Start (ClientCore.AppInfo.GetBuyUrl ());
+        		System.Diagnostics.Process.Start (AppInfo.GetPricingUrl ());
     	   }
 		   catch 
 		   {
@@ -160,7 +158,7 @@ namespace CloudClient
         }
         void InitializeComponent ()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager (typeof (FormActivation));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager (typeof (ActivationForm));
             labelPlease = new System.Windows.Forms.Label ();
             pictureBox1 = new System.Windows.Forms.PictureBox ();
             textBox1 = new System.Windows.Forms.TextBox ();

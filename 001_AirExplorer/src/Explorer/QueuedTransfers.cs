@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using CloudClient;
 using CloudClient.Model;
 
 namespace AirExplorer.Core

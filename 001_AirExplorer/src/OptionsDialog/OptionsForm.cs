@@ -9,9 +9,7 @@ using System.Globalization;
 using System.Collections.Generic;
 using Localization;
 using Localization2;
-using Common.Utilities;
-using UmGFIYiiEHwkANciSpc;
-using UJEjSN0OtlMyRmjC95n;
+using AppConfiguration;
 
 namespace OptionsDialog {
     class OptionsForm : Form {
@@ -102,10 +100,10 @@ namespace OptionsDialog {
             }
             
             // List all file languages
-            foreach(FileSystemInfo fileSystemInfo in directoryInfo.GetFiles(CommonUtilities.AppFolderName().ToLower() + "*.xml")){
+            foreach(FileSystemInfo fileSystemInfo in directoryInfo.GetFiles(AppInfo.GetAppFolderName().ToLower() + "*.xml")){
                 // Get culture lang of file
                 Regex regex = new Regex(
-                    CommonUtilities.AppFolderName().ToLower() + @"_(?<lang>.*)\.xml",
+                    AppInfo.GetAppFolderName().ToLower() + @"_(?<lang>.*)\.xml",
                     RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace | RegexOptions.Multiline);
                 string value = "";
                 
@@ -132,34 +130,34 @@ namespace OptionsDialog {
             comboBoxLanguage.DataSource = languages;
             comboBoxLanguage.ValueMember = "CultureInfo";
             comboBoxLanguage.DisplayMember = "NativeLanguage";
-            string language = ValidateLanguage(SettingsProvider.GetInstance().Properties.GetString("Language"));
+            string language = ValidateLanguage(AppSettings.GetInstance().configStore.GetString("Language"));
             
             comboBoxLanguage.SelectedValue = language;
-            numericUpDownDownloads.Value = SettingsProvider.GetInstance().Properties.GetInt("SimultaneousDownloads", 5);
-            numericUpDownUploads.Value = SettingsProvider.GetInstance().Properties.GetInt("SimultaneousUploads");
-            numericUpDownRetries.Value = SettingsProvider.GetInstance().Properties.GetInt("Retries", 6);
+            numericUpDownDownloads.Value = AppSettings.GetInstance().configStore.GetInt("SimultaneousDownloads", 5);
+            numericUpDownUploads.Value = AppSettings.GetInstance().configStore.GetInt("SimultaneousUploads");
+            numericUpDownRetries.Value = AppSettings.GetInstance().configStore.GetInt("Retries", 6);
 
-            checkBoxProtect.Checked = SettingsProvider.GetInstance().Properties.GetBool("EnablePassword", false);
+            checkBoxProtect.Checked = AppSettings.GetInstance().configStore.GetBool("EnablePassword", false);
 
-            checkBoxHidden.Checked = SettingsProvider.GetInstance().Properties.GetBool("ShowHiddenFiles", false);
-            checkBoxClearCompleted.Checked = !(SettingsProvider.GetInstance().Properties.GetInt("ClearCompleted") == 1);
+            checkBoxHidden.Checked = AppSettings.GetInstance().configStore.GetBool("ShowHiddenFiles", false);
+            checkBoxClearCompleted.Checked = !(AppSettings.GetInstance().configStore.GetInt("ClearCompleted") == 1);
 
-            if(SettingsProvider.GetInstance().Properties.GetString("StartupPassword", "").Length > 0) {
+            if(AppSettings.GetInstance().configStore.GetString("StartupPassword", "").Length > 0) {
                 textBoxPassword.Text = "*********";
             }
 
-            checkBoxDownloadSpeedLimit.Checked = SettingsProvider.GetInstance().Properties.GetBool("EnableDownloadSpeedLimit");
-            checkBoxUploadSpeedLimit.Checked = SettingsProvider.GetInstance().Properties.GetBool("EnableUploadSpeedLimit");
+            checkBoxDownloadSpeedLimit.Checked = AppSettings.GetInstance().configStore.GetBool("EnableDownloadSpeedLimit");
+            checkBoxUploadSpeedLimit.Checked = AppSettings.GetInstance().configStore.GetBool("EnableUploadSpeedLimit");
 
-            numericUpDownDownloadSpeed.Value = SettingsProvider.GetInstance().Properties.GetInt("DownloadSpeedLimit");
-            numericUpDownUploadSpeed.Value = SettingsProvider.GetInstance().Properties.GetInt("UploadSpeedLimit");
+            numericUpDownDownloadSpeed.Value = AppSettings.GetInstance().configStore.GetInt("DownloadSpeedLimit");
+            numericUpDownUploadSpeed.Value = AppSettings.GetInstance().configStore.GetInt("UploadSpeedLimit");
 
-            checkBoxLogLevel.Checked = SettingsProvider.GetInstance().Properties.GetBool("DetailedLog");
-            checkBoxLogToFile.Checked = SettingsProvider.GetInstance().Properties.GetBool("SaveLogs");
-            textBoxLogPath.Text = SettingsProvider.GetInstance().Properties.GetString("LogFolder");
+            checkBoxLogLevel.Checked = AppSettings.GetInstance().configStore.GetBool("DetailedLog");
+            checkBoxLogToFile.Checked = AppSettings.GetInstance().configStore.GetBool("SaveLogs");
+            textBoxLogPath.Text = AppSettings.GetInstance().configStore.GetString("LogFolder");
 
-            checkBoxCommandLine.Checked = SettingsProvider.GetInstance().Properties.GetBool("EnableCommandLine");
-            if(SettingsProvider.GetInstance().Properties.GetString("CommandLinePassword").Length > 0) {
+            checkBoxCommandLine.Checked = AppSettings.GetInstance().configStore.GetBool("EnableCommandLine");
+            if(AppSettings.GetInstance().configStore.GetString("CommandLinePassword").Length > 0) {
                 textBoxCommandLine.Text = "*********";
             }
             
@@ -180,32 +178,32 @@ namespace OptionsDialog {
             }catch {
                 language = "en-US";
             }
-            SettingsProvider.GetInstance().Properties.SetValue("Language", language);
-            SettingsProvider.GetInstance().Properties.SetValue("SimultaneousDownloads", (int) numericUpDownDownloads.Value);
-            SettingsProvider.GetInstance().Properties.SetValue("SimultaneousUploads", (int) numericUpDownUploads.Value);
-            SettingsProvider.GetInstance().Properties.SetValue("Retries", (int) numericUpDownRetries.Value);
-            SettingsProvider.GetInstance().Properties.SetValue("EnablePassword", checkBoxProtect.Checked);
-            SettingsProvider.GetInstance().Properties.SetValue("ShowHiddenFiles", checkBoxHidden.Checked);
-            SettingsProvider.GetInstance().Properties.SetValue("ClearCompleted", checkBoxClearCompleted.Checked ? 0 : 1);
+            AppSettings.GetInstance().configStore.SetValue("Language", language);
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousDownloads", (int) numericUpDownDownloads.Value);
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", (int) numericUpDownUploads.Value);
+            AppSettings.GetInstance().configStore.SetValue("Retries", (int) numericUpDownRetries.Value);
+            AppSettings.GetInstance().configStore.SetValue("EnablePassword", checkBoxProtect.Checked);
+            AppSettings.GetInstance().configStore.SetValue("ShowHiddenFiles", checkBoxHidden.Checked);
+            AppSettings.GetInstance().configStore.SetValue("ClearCompleted", checkBoxClearCompleted.Checked ? 0 : 1);
             
             if(textBoxPassword.Text.Length > 0 && textBoxPassword.Text != "*********") {
-                SettingsProvider.GetInstance().Properties.SetValue("StartupPassword", CommonUtilities.ComputeMd5Hash(textBoxPassword.Text));
+                AppSettings.GetInstance().configStore.SetValue("StartupPassword", AppInfo.ComputeMd5Hash(textBoxPassword.Text));
             }
 
-            SettingsProvider.GetInstance().Properties.SetValue("DownloadSpeedLimit", (int) numericUpDownDownloadSpeed.Value);
-            SettingsProvider.GetInstance().Properties.SetValue("UploadSpeedLimit", (int) numericUpDownUploadSpeed.Value);
-            SettingsProvider.GetInstance().Properties.SetValue("EnableDownloadSpeedLimit", checkBoxDownloadSpeedLimit.Checked);
-            SettingsProvider.GetInstance().Properties.SetValue("EnableUploadSpeedLimit", checkBoxUploadSpeedLimit.Checked);
+            AppSettings.GetInstance().configStore.SetValue("DownloadSpeedLimit", (int) numericUpDownDownloadSpeed.Value);
+            AppSettings.GetInstance().configStore.SetValue("UploadSpeedLimit", (int) numericUpDownUploadSpeed.Value);
+            AppSettings.GetInstance().configStore.SetValue("EnableDownloadSpeedLimit", checkBoxDownloadSpeedLimit.Checked);
+            AppSettings.GetInstance().configStore.SetValue("EnableUploadSpeedLimit", checkBoxUploadSpeedLimit.Checked);
             
-            SettingsProvider.GetInstance().Properties.SetValue("DetailedLog", checkBoxLogLevel.Checked);
-            SettingsProvider.GetInstance().Properties.SetValue("SaveLogs", checkBoxLogToFile.Checked);
-            SettingsProvider.GetInstance().Properties.SetValue("LogFolder", textBoxLogPath.Text);
+            AppSettings.GetInstance().configStore.SetValue("DetailedLog", checkBoxLogLevel.Checked);
+            AppSettings.GetInstance().configStore.SetValue("SaveLogs", checkBoxLogToFile.Checked);
+            AppSettings.GetInstance().configStore.SetValue("LogFolder", textBoxLogPath.Text);
 
-            SettingsProvider.GetInstance().Properties.SetValue("EnableCommandLine", checkBoxCommandLine.Checked);
+            AppSettings.GetInstance().configStore.SetValue("EnableCommandLine", checkBoxCommandLine.Checked);
             if(textBoxCommandLine.Text.Length > 0 && textBoxCommandLine.Text != "*********") {
-                SettingsProvider.GetInstance().Properties.SetValue("CommandLinePassword", CommonUtilities.ComputeMd5Hash(textBoxCommandLine.Text));
+                AppSettings.GetInstance().configStore.SetValue("CommandLinePassword", AppInfo.ComputeMd5Hash(textBoxCommandLine.Text));
             }
-            SettingsProvider.GetInstance().Properties.Save();
+            AppSettings.GetInstance().configStore.Save();
         }
         
         private string ValidateLanguage(string language) {
@@ -245,43 +243,43 @@ namespace OptionsDialog {
         }
         
         void CheckBoxProtectClick(object sender, EventArgs e) {
-            if(!Licensing2.LicenseManager.IsLicensed()){
+            if(!LicenseChecker.IsLicensed()){
                 checkBoxProtect.Checked = false;
-                EncryptionSetupDialog formUpgrade = new EncryptionSetupDialog();
+                Renci.Schemes.ServiceRequest formUpgrade = new Renci.Schemes.ServiceRequest();
                 formUpgrade.ShowDialog();
             }
         }
         
         void NumericUpDownUploadsValueChanged(object sender, EventArgs e) {
-            if(numericUpDownUploads.Value > 5 && !Licensing2.LicenseManager.IsLicensed()){
+            if(numericUpDownUploads.Value > 5 && !LicenseChecker.IsLicensed()){
                 numericUpDownUploads.Value = 5;
-                EncryptionSetupDialog formUpgrade = new EncryptionSetupDialog();
-                formUpgrade.SetFeature(Localizer.GetInstance().Translate("PROSIMLIMITED"));
+                Renci.Schemes.ServiceRequest formUpgrade = new Renci.Schemes.ServiceRequest();
+                formUpgrade.OrderSpecification(Localizer.GetInstance().Translate("PROSIMLIMITED"));
                 formUpgrade.ShowDialog();
             }
         }
         
         void NumericUpDownDownloadsValueChanged(object sender, EventArgs e) {
-            if(numericUpDownDownloads.Value > 5 && !Licensing2.LicenseManager.IsLicensed()){
+            if(numericUpDownDownloads.Value > 5 && !LicenseChecker.IsLicensed()){
                 numericUpDownDownloads.Value = 5;
-                EncryptionSetupDialog formUpgrade = new EncryptionSetupDialog();
-                formUpgrade.SetFeature(Localizer.GetInstance().Translate("PROSIMLIMITED"));
+                Renci.Schemes.ServiceRequest formUpgrade = new Renci.Schemes.ServiceRequest();
+                formUpgrade.OrderSpecification(Localizer.GetInstance().Translate("PROSIMLIMITED"));
                 formUpgrade.ShowDialog();
             }
         }
         
         void CheckBoxDownloadSpeedLimitClick(object sender, EventArgs e) {
-            if(!Licensing2.LicenseManager.IsLicensed()){
+            if(!LicenseChecker.IsLicensed()){
                 checkBoxDownloadSpeedLimit.Checked = false;
-                EncryptionSetupDialog formUpgrade = new EncryptionSetupDialog();
+                Renci.Schemes.ServiceRequest formUpgrade = new Renci.Schemes.ServiceRequest();
                 formUpgrade.ShowDialog();
             }
         }
         
         void CheckBoxUploadSpeedLimitClick(object sender, EventArgs e) {
-            if(!Licensing2.LicenseManager.IsLicensed()){
+            if(!LicenseChecker.IsLicensed()){
                 checkBoxUploadSpeedLimit.Checked = false;
-                EncryptionSetupDialog formUpgrade = new EncryptionSetupDialog();
+                Renci.Schemes.ServiceRequest formUpgrade = new Renci.Schemes.ServiceRequest();
                 formUpgrade.ShowDialog();
             }
         }
@@ -298,9 +296,9 @@ namespace OptionsDialog {
         }
         
         void CheckBoxLogToFileClick(object sender, EventArgs e) {
-            if(!Licensing2.LicenseManager.IsLicensed()){
+            if(!LicenseChecker.IsLicensed()){
                 checkBoxLogToFile.Checked = false;
-                EncryptionSetupDialog formUpgrade = new EncryptionSetupDialog();
+                Renci.Schemes.ServiceRequest formUpgrade = new Renci.Schemes.ServiceRequest();
                 formUpgrade.ShowDialog();
             }
         }
@@ -314,9 +312,9 @@ namespace OptionsDialog {
         }
         
         void CheckBoxCommandLineClick(object sender, EventArgs e) {
-            if(!Licensing2.LicenseManager.IsLicensed()){
+            if(!LicenseChecker.IsLicensed()){
                 checkBoxCommandLine.Checked = false;
-                EncryptionSetupDialog formUpgrade = new EncryptionSetupDialog();
+                Renci.Schemes.ServiceRequest formUpgrade = new Renci.Schemes.ServiceRequest();
                 formUpgrade.ShowDialog();
             }
             textBoxCommandLine.Enabled = checkBoxCommandLine.Checked;

@@ -28,9 +28,6 @@ namespace jvTgeOIspFOJ3YdwsGB
 
     internal class ScheduledTask { }
 
-    /// <summary>Options dialog (options issue; candidate OptionsDialog/OptionsForm).</summary>
-    internal class OptionsForm : Form { }
-
     /// <summary>About dialog (licence issue; candidate AirExplorer/Properties/FormAbout).</summary>
     internal class AboutForm : Form { }
 
@@ -95,52 +92,6 @@ namespace FileTransfer
     {
         public string Path { get; set; }
     }
-
-    /// <summary>
-    /// A cloud account's pane (explorer issue; candidate CloudClient/PanelExplorer with its list and
-    /// tree). It shows the account it was opened for and lists nothing yet.
-    /// </summary>
-    internal class CloudExplorerControl : UserControl
-    {
-        private Account account;
-
-        private string currentPath;
-
-        public event PathChangedHandler PathChanged;
-
-        public event CountChangedHandler CountChanged;
-
-        public event FolderRequestedHandler FolderRequested;
-
-        public event Action<object> CloseRequested;
-
-        public void BeginConnect(Account account, string path)
-        {
-            this.account = account;
-            currentPath = path ?? "";
-            Controls.Add(new Label { Text = account.DisplayName + " - " + account.Provider, Dock = DockStyle.Top });
-        }
-
-        public Account GetAccount() { return account; }
-
-        public string GetCurrentPath() { return currentPath; }
-
-        public IFileSystemItem GetSelectedFolder() { return null; }
-
-        public System.Collections.Generic.List<ICloudItem> GetSelectedItems() { return new System.Collections.Generic.List<ICloudItem>(); }
-
-        public bool HasSelectedItems() { return false; }
-
-        public void TryNavigateRelative(string path) { }
-
-        public void DropLocalFiles(string[] paths) { }
-
-        public void TransferSelectedItems(TransferTarget target) { }
-
-        public void TransferItemsToCurrent(System.Collections.Generic.List<ICloudItem> items) { }
-
-        public void DisconnectSession() { }
-    }
 }
 
 namespace Bookmarks
@@ -159,30 +110,6 @@ namespace Bookmarks
 namespace CloudClient.AccountPanels
 {
     internal delegate void AccountSelectedHandler(Account account);
-}
-
-/// <summary>
-/// Licence state for the main window (licence issue; it joins the root LicenseManager, whose
-/// licence library is missing). Until then the program is the free edition: nothing is licensed.
-/// </summary>
-internal static class LicenseChecker
-{
-    public static event LicenseActivatedHandler LicenseActivated;
-
-    public static string LicensedTo { get { return ""; } }
-
-    public static DateTime ExpirationDate { get { return DateTime.MinValue; } }
-
-    public static bool IsLicensed() { return false; }
-
-    public static string GetEdition() { return IsLicensed() ? "Pro" : "Free"; }
-
-    public static bool CheckLicense(out bool expired, out DateTime expiration)
-    {
-        expired = false;
-        expiration = DateTime.MinValue;
-        return false;
-    }
 }
 
 internal delegate void LicenseActivatedHandler();

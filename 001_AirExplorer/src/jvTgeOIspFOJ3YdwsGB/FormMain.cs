@@ -17,6 +17,7 @@ using AppConfiguration;
 using ApplicationLauncher;
 using FileTransfer;
 using Localization2;
+using OptionsDialog;
 
 namespace jvTgeOIspFOJ3YdwsGB
 {

@@ -36,6 +36,10 @@ namespace CloudMailRu
         public CloudProviderMailRu()
         {
             Name = "Mail.ru";
+            // The part holds no icons: blank placeholders.
+            Icon16x16 = new System.Drawing.Bitmap(16, 16);
+            Icon32x32 = new System.Drawing.Bitmap(32, 32);
+            Icon48x48 = new System.Drawing.Bitmap(48, 48);
         }
 
         public override Account AddAccount()

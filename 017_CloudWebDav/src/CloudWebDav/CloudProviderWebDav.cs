@@ -41,6 +41,10 @@ namespace CloudWebDav
         public CloudProviderWebDav()
         {
             Name = "WebDav";
+            // The part holds no icons: blank placeholders.
+            Icon16x16 = new System.Drawing.Bitmap(16, 16);
+            Icon32x32 = new System.Drawing.Bitmap(32, 32);
+            Icon48x48 = new System.Drawing.Bitmap(48, 48);
             Server = "";
             IncludeHostInAccountName = true;
         }

@@ -66,6 +66,8 @@ namespace CloudClient.CloudDropBox
             this.Name = "DropBox";
             Icon16x16 = Resources._16dropbox;
             Icon32x32 = Resources._32dropbox;
+            // The program's account dialog shows every provider's 48x48 icon; the part has none, so a blank one.
+            Icon48x48 = Resources._48dropbox;
             wc = new WebClient();
         }
 

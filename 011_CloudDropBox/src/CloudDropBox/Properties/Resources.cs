@@ -7,5 +7,6 @@ namespace CloudDropBox.Properties
     {
         internal static Bitmap _16dropbox { get { return new Bitmap(16, 16); } }
         internal static Bitmap _32dropbox { get { return new Bitmap(32, 32); } }
+        internal static Bitmap _48dropbox { get { return new Bitmap(48, 48); } }
     }
 }

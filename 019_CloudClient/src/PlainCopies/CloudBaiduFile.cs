@@ -10,8 +10,8 @@ namespace CloudClient.Baidu
 {
     /// <summary>
     /// A file of the drive, built from one entry of a listing whose "path" key holds the full
-    /// slash-separated path. This is the plug-in's copy of the file class that stands renamed in the
-    /// program (001 Renci/Schemes/ManagerRegistry.cs), on the shared model's names.
+    /// slash-separated path. Moved here from the program's filler (001
+    /// Renci/Schemes/ManagerRegistry.cs) onto the shared model's names.
     /// </summary>
     internal class CloudBaiduFile : ICloudFile
     {

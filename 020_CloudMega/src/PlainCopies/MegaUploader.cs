@@ -18,8 +18,8 @@ namespace CloudMega
     /// Uploads a file encrypted as it is read, in the MAC's chunks, up to 10 at a time, then
     /// registers the upload as a file node of the folder. The part's own copy
     /// (CloudMega/MegaHTTPRequest.cs) builds its requests from hidden strings; this is the plain
-    /// copy that stands renamed in the program (001 AirExplorer/Items/ClientWrapperItem.cs), on the
-    /// shared model's and the part's names. The copy's fingerprint attribute ("c", from a class that
+    /// copy, moved here from the program's filler (001 AirExplorer/Items/ClientWrapperItem.cs) onto
+    /// the shared model's and the part's names. The copy's fingerprint attribute ("c", from a class that
     /// stands nowhere) and its thumbnail upload are not carried over.
     /// </summary>
     internal class MegaUploader : IUploader

@@ -14,9 +14,9 @@ namespace App.Mega.Files
     /// <summary>
     /// A file node built from an API dictionary, holding its encrypted key and attributes and the
     /// decrypted key once found. The part's own copy of this class (App/Mega/Files/MegaFile.cs)
-    /// reads every field through hidden strings; this is the plain copy that stands renamed in the
-    /// program (001 Renci/Writers/ExpressionObserverWriter.cs), on the shared model's and the
-    /// part's names.
+    /// reads every field through hidden strings; this is the plain copy, moved here from the
+    /// program's filler (001 Renci/Writers/ExpressionObserverWriter.cs) onto the shared model's and
+    /// the part's names.
     /// </summary>
     internal class MegaFile : ICloudFile
     {

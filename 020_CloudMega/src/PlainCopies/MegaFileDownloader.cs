@@ -14,8 +14,8 @@ namespace App.Mega.Download
     /// <summary>
     /// Download for one stored file: asks the API for a link, then wraps the response stream in a
     /// decrypting stream. The part's own copy (App/Mega/Download/MegaFileDownloader.cs) asks for the
-    /// link through hidden strings; this is the plain copy that stands renamed in the program (001
-    /// AirExplorer/Annotations/ParserValueAnnotation.cs), on the shared model's and the part's names.
+    /// link through hidden strings; this is the plain copy, moved here from the program's filler (001
+    /// AirExplorer/Annotations/ParserValueAnnotation.cs) onto the shared model's and the part's names.
     /// </summary>
     internal class MegaFileDownloader : IHttpDownloader
     {

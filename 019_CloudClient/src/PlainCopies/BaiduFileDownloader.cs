@@ -7,9 +7,9 @@ using CloudClient.Model;
 namespace CloudClient.Baidu
 {
     /// <summary>
-    /// Opens a download stream for one file, starting at a given byte position. This is the
-    /// plug-in's copy of the downloader that stands renamed in the program (001
-    /// AirExplorer/Annotations/CustomerRegistry.cs), on the shared model's names.
+    /// Opens a download stream for one file, starting at a given byte position. Moved here from the
+    /// program's filler (001 AirExplorer/Annotations/CustomerRegistry.cs) onto the shared model's
+    /// names.
     /// </summary>
     internal class BaiduFileDownloader : IHttpDownloader
     {

@@ -10,8 +10,8 @@ namespace CloudMega
 {
     /// <summary>
     /// Sends one upload chunk as a single POST, retrying the connection and the whole chunk on
-    /// failure. The plain copy that stands renamed in the program (001
-    /// Renci/Writers/AttributeObserverWriter.cs), on the shared model's names.
+    /// failure. Moved here from the program's filler (001 Renci/Writers/AttributeObserverWriter.cs)
+    /// onto the shared model's names.
     /// </summary>
     internal class MegaChunkUploader : IHttpUploader
     {

@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using AirExplorer.Core;
+using AppConfiguration;
+using CloudClient;
+using CloudClient.Export;
+using CloudClient.Model;
+using FileTransfer;
+using FtpSftp.Tests;
+using Localization2;
+
+namespace Explorer.Tests
+{
+    /// <summary>
+    /// The cases, each in a process of its own (Explorer.Tests.exe CASE PORT ROOT LOCAL) so that the program's
+    /// start folder is this folder: the explorer window with the FTP account in its left pane and the local
+    /// folder in its right one. A case prints what it found; an exception fails it.
+    /// </summary>
+    public static class ExplorerCases
+    {
+        static string root;
+        static string local;
+        static jvTgeOIspFOJ3YdwsGB.MainForm main;
+        static TransferForm form;
+
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            root = args[2];
+            local = args[3];
+            Localizer.GetInstance().Language = AppSettings.GetInstance().configStore.GetString("Language");
+            Account account = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
+            account.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
+            account.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
+            account.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
+            account.SetProperty("FTP.Port", args[1]);
+            account.SetProperty("FTP.SSL", "False");
+            account.SetProperty("FTP.Passive", "True");
+            ZALRIZO.AccountManager.GetInstance().List.Add(account);
+            // The window's version check goes to a closed local port instead of the vendor's site.
+            ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
+            main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
+            main.Show();
+            form = Field<TransferForm>(main, "explorerPanel");
+            if (args[0] != "restart")
+            {
+                form.OpenAccount(account, "");
+                Call("OpenTab", null, false, local);
+                WaitFor(() => Cloud().GetSelectedFolder() != null);
+            }
+            switch (args[0])
+            {
+                case "upload": Upload(); break;
+                case "download": Download(); break;
+                case "fileops": FileOps(); break;
+                case "queue": Queue(); break;
+                case "restart": Restart(); break;
+                case "retry": Retry(); break;
+                case "limit": Limit(account); break;
+            }
+            return 0;
+        }
+
+        static object Call(string method, params object[] args)
+        {
+            return typeof(TransferForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        static CloudExplorerControl Cloud()
+        {
+            return (CloudExplorerControl)Field<KRBTabControl.KRBTabControl>(form, "krbTabControlLeft").SelectedTab.Tag;
+        }
+
+        static LocalExplorerControl Local()
+        {
+            return (LocalExplorerControl)Field<KRBTabControl.KRBTabControl>(form, "krbTabControlRight").SelectedTab.Tag;
+        }
+
+        /// <summary>Selects the named entries of a pane's list as the user clicks them.</summary>
+        static void Select(Control pane, params string[] names)
+        {
+            foreach (ListViewItem item in Field<ListView>(pane, "listView").Items)
+            {
+                item.Selected = names.Contains(item.Text);
+            }
+        }
+
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; !done(); i++)
+            {
+                if (i > 1200)
+                {
+                    throw new TimeoutException();
+                }
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Waits until the queue has run every task, then prints each one's end.</summary>
+        static void WaitQueue()
+        {
+            List<CloudTask> tasks = Kernel.Instance.Tasks.GetList();
+            WaitFor(() => { lock (tasks) return tasks.All(t => t.State == TaskState.Completed || t.State == TaskState.Error); });
+            foreach (CloudTask task in tasks)
+            {
+                Console.WriteLine("task " + task.Operation + " " + task.State + " " + task.GetErrorMessage());
+            }
+            Thread.Sleep(600);
+            Application.DoEvents();
+            Console.WriteLine("status " + Field<ToolStripStatusLabel>(main, "toolStripStatusLabelTotal").Text);
+        }
+
+        static void Print(string folder)
+        {
+            foreach (string path in Directory.GetFileSystemEntries(folder, "*", SearchOption.AllDirectories).OrderBy(p => p))
+            {
+                Console.WriteLine("entry " + path.Substring(folder.Length).Replace('\\', '/') + (File.Exists(path) ? " " + File.ReadAllText(path) : "/"));
+            }
+        }
+
+        /// <summary>A file and a folder of the right (local) pane, copied with the ← button into the account's root.</summary>
+        static void Upload()
+        {
+            Select(Local(), "a.txt", "dir");
+            Kernel.Instance.Start();
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            WaitQueue();
+            Print(root);
+        }
+
+        /// <summary>A file and a folder of the left (cloud) pane, copied with the → button into the local folder.</summary>
+        static void Download()
+        {
+            Select(Cloud(), "r.txt", "rdir");
+            Kernel.Instance.Start();
+            Call("buttonLeftToRight_Click", null, EventArgs.Empty);
+            WaitQueue();
+            Print(local);
+        }
+
+        /// <summary>New folder, rename and delete in the cloud pane, then what the pane lists.</summary>
+        static void FileOps()
+        {
+            Cloud().CreateFolder("made");
+            Select(Cloud(), "r.txt");
+            Cloud().RenameItem(Cloud().GetSelectedItems()[0], "renamed.txt");
+            Select(Cloud(), "gone.txt", "rdir");
+            Cloud().DeleteItems(Cloud().GetSelectedItems());
+            Print(root);
+            Console.WriteLine("listed " + string.Join(",", Field<ListView>(Cloud(), "listView").Items.Cast<ListViewItem>().Select(i => i.Text)));
+        }
+
+        /// <summary>An upload queued and the program closed before it ran, keeping pending tasks (tasks.xml).</summary>
+        static void Queue()
+        {
+            Select(Local(), "a.txt");
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            Kernel.Instance.Tasks.Save(false);
+            Console.WriteLine(File.ReadAllText(Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "tasks.xml")));
+        }
+
+        /// <summary>The next start: the kernel loads tasks.xml and runs what it holds.</summary>
+        static void Restart()
+        {
+            Kernel.Instance.Start();
+            WaitFor(() => Kernel.Instance.Tasks.GetList().Count > 0);
+            WaitQueue();
+            Print(root);
+        }
+
+        /// <summary>An upload into a folder removed on the server fails; once the folder is back the kernel tries again.</summary>
+        static void Retry()
+        {
+            Cloud().CreateFolder("target");
+            Cloud().TryNavigateRelative("target");
+            Directory.Delete(Path.Combine(root, "target"));
+            Select(Local(), "a.txt");
+            Kernel.Instance.Start();
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            CloudTask task = Kernel.Instance.Tasks.GetList()[0];
+            WaitFor(() => task.State == TaskState.Error);
+            Console.WriteLine("failed " + task.Retries);
+            Directory.CreateDirectory(Path.Combine(root, "target"));
+            WaitQueue();
+            Print(root);
+        }
+
+        /// <summary>The free edition opens one account per provider: a second FTP account is refused (Pro dialog).</summary>
+        static void Limit(Account first)
+        {
+            Account second = new Account { Provider = "FTP", Name = "other@127.0.0.1" };
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                {
+                    Console.WriteLine("dialog " + dialog.GetType().Name);
+                    dialog.DialogResult = DialogResult.Cancel;
+                }
+            };
+            timer.Start();
+            form.OpenAccount(second, "");
+            timer.Stop();
+            Console.WriteLine("tabs " + Field<KRBTabControl.KRBTabControl>(form, "krbTabControlLeft").TabPages.Count);
+        }
+    }
+}

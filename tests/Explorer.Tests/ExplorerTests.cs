@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using FtpSftp.Tests;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Explorer.Tests
+{
+    /// <summary>
+    /// The explorer window's jobs between the local panel and an FTP account (pyftpdlib on 127.0.0.1), and the
+    /// branches of the transfer queue they rest on. Each case runs in a process of its own (ExplorerCases).
+    /// </summary>
+    public class ExplorerTests : IClassFixture<FtpServer>
+    {
+        static readonly string folder = Path.GetDirectoryName(new Uri(typeof(ExplorerTests).Assembly.CodeBase).LocalPath);
+
+        readonly FtpServer server;
+
+        readonly string local = Path.Combine(Path.GetTempPath(), "explorer-tests-" + Guid.NewGuid().ToString("N"));
+
+        readonly string data = Path.Combine(Path.GetTempPath(), "explorer-data-" + Guid.NewGuid().ToString("N"));
+
+        public ExplorerTests(FtpServer server)
+        {
+            this.server = server;
+            foreach (string entry in Directory.GetFileSystemEntries(server.Root))
+            {
+                if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
+            }
+            Directory.CreateDirectory(Path.Combine(local, "dir"));
+            File.WriteAllText(Path.Combine(local, "a.txt"), "local a");
+            File.WriteAllText(Path.Combine(local, "dir", "b.txt"), "local b");
+            Directory.CreateDirectory(server.Disk("rdir"));
+            File.WriteAllText(server.Disk("r.txt"), "remote r");
+            File.WriteAllText(server.Disk("gone.txt"), "remote gone");
+            File.WriteAllText(server.Disk("rdir/s.txt"), "remote s");
+        }
+
+        /// <summary>Runs Explorer.Tests.exe CASE from this folder with the per-user folder of this test; returns its output.</summary>
+        string Run(string name)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Explorer.Tests.exe") + "\" " + name + " " + server.Port + " \"" + server.Root + "\" \"" + local + "\"");
+            info.WorkingDirectory = folder;
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = data;
+            using (Process process = Process.Start(info))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(180000), name + " did not end");
+                Assert.True(process.ExitCode == 0, output + error.Result);
+                return output;
+            }
+        }
+
+        [Fact]
+        public void CopyToLeft_UploadsLocalFileAndFolder()
+        {
+            string output = Run("upload");
+            Assert.DoesNotContain(" Error", output);
+            Assert.Contains("entry /a.txt local a", output);
+            Assert.Contains("entry /dir/b.txt local b", output);
+        }
+
+        [Fact]
+        public void CopyToRight_DownloadsCloudFileAndFolder()
+        {
+            string output = Run("download");
+            Assert.DoesNotContain(" Error", output);
+            Assert.Contains("entry /r.txt remote r", output);
+            Assert.Contains("entry /rdir/s.txt remote s", output);
+        }
+
+        [Fact]
+        public void CloudPane_NewFolderRenameDelete()
+        {
+            string output = Run("fileops");
+            Assert.Contains("entry /made/", output);
+            Assert.Contains("entry /renamed.txt remote r", output);
+            Assert.DoesNotContain("entry /r.txt", output);
+            Assert.DoesNotContain("gone.txt", output);
+            Assert.DoesNotContain("entry /rdir", output);
+            Assert.Contains("listed made,renamed.txt", output);
+        }
+
+        [Fact]
+        public void PendingUpload_SurvivesRestart()
+        {
+            string output = Run("queue");
+            Assert.Contains("operation=\"Upload\"", output);
+            Assert.DoesNotContain("entry /a.txt", Run("restart").Replace("entry /a.txt local a", "done"));
+            Assert.True(File.Exists(server.Disk("a.txt")));
+            Assert.Equal("local a", File.ReadAllText(server.Disk("a.txt")));
+        }
+
+        [Fact]
+        public void FailedUpload_IsRetried()
+        {
+            string output = Run("retry");
+            Assert.Contains("failed 1", output);
+            Assert.Contains("task Upload Completed", output);
+            Assert.Contains("entry /target/a.txt local a", output);
+        }
+
+        [Fact]
+        public void FreeEdition_RefusesSecondAccountOfProvider()
+        {
+            string output = Run("limit");
+            Assert.Contains("dialog ServiceRequest", output);
+            Assert.Contains("tabs 2", output);
+        }
+    }
+}
