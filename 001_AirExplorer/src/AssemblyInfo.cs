@@ -38,3 +38,8 @@ using System.Runtime.InteropServices;
 [assembly: InternalsVisibleTo("Sync.Tests")]
 [assembly: InternalsVisibleTo("Explorer.Tests")]
 [assembly: InternalsVisibleTo("Accounts.Tests")]
+[assembly: InternalsVisibleTo("Licence.Tests")]
+[assembly: InternalsVisibleTo("Options.Tests")]
+[assembly: InternalsVisibleTo("AirExplorerCmd")]
+[assembly: InternalsVisibleTo("Cli.Tests")]
+[assembly: InternalsVisibleTo("Search.Tests")]

@@ -212,17 +212,27 @@ namespace Mega.Tests
             ICloudFolder folder = Folder(SignedIn());
             var data = new byte[1500000];
             new Random(3).NextBytes(data);
-            IUploader uploader = folder.CreateUploader(new MemoryStream(data), "up.bin", data.Length, DateTime.Now, DateTime.Now, "");
+            Assert.Null(Upload(folder, data, "up.bin"));
+            Assert.Equal(data, File.ReadAllBytes(Disk("up.bin")));
+            ICloudFile file = folder.GetFileByName("up.bin");
+            Assert.Equal(data.Length, file.Size);
+            Assert.Equal(data, Download(file, new byte[0]));
+            // A second upload of the name replaces the file; the first goes to the trash.
+            Assert.Null(Upload(folder, new byte[] { 1, 2, 3 }, "up.bin"));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Disk("up.bin")));
+            Assert.Single(folder.Files, f => f.Name == "up.bin");
+            Assert.Single(Directory.GetFiles(Server.TrashPath, "up.bin~*"), f => new FileInfo(f).Length == data.Length);
+        }
+
+        static Exception Upload(ICloudFolder folder, byte[] data, string fileName)
+        {
+            IUploader uploader = folder.CreateUploader(new MemoryStream(data), fileName, data.Length, DateTime.Now, DateTime.Now, "");
             var done = new ManualResetEvent(false);
             Exception error = null;
             uploader.UploadFileCompleted += (s, e) => { error = e.Error; done.Set(); };
             Assert.True(uploader.StartUpload());
             Assert.True(done.WaitOne(60000));
-            Assert.Null(error);
-            Assert.Equal(data, File.ReadAllBytes(Disk("up.bin")));
-            ICloudFile file = folder.GetFileByName("up.bin");
-            Assert.Equal(data.Length, file.Size);
-            Assert.Equal(data, Download(file, new byte[0]));
+            return error;
         }
 
         [Fact]
@@ -253,9 +263,10 @@ namespace Mega.Tests
         }
 
         [Fact]
-        public void Delete_MovesToTheTrash_ThenDeletesFromThere()
+        public void Delete_MovesToTheTrash_ThenDeletesFromThere_OrAtOnceWithTheSettingOff()
         {
             Directory.CreateDirectory(Disk("gone"));
+            Directory.CreateDirectory(Disk("direct"));
             ICloudProvider provider = SignedIn();
             ICloudFolder folder = Folder(provider);
             ICloudFolder gone = folder.GetSubfolderByName("gone");
@@ -264,6 +275,11 @@ namespace Mega.Tests
             Assert.True(Directory.Exists(Path.Combine(Server.TrashPath, "gone")));
             Assert.True(gone.Delete());
             Assert.False(Directory.Exists(Path.Combine(Server.TrashPath, "gone")));
+            // With the account's trash setting off, a delete is for good at once.
+            provider.LoggedAccount.SetProperty("ForceDelete", "False");
+            Assert.True(folder.GetSubfolderByName("direct").Delete());
+            Assert.False(Directory.Exists(Disk("direct")));
+            Assert.False(Directory.Exists(Path.Combine(Server.TrashPath, "direct")));
         }
 
         [Fact]

@@ -23,8 +23,8 @@ namespace RemoteFileOpener
         public OpenRemoteForm()
         {
             this.InitializeComponent();
-			this.Text = Localization2.StringResources.GetInstance().GetString("OPEN");
-			this.buttonCancel.Text = Localization2.StringResources.GetInstance().GetString("CANCEL");
+			this.Text = Localization2.Localizer.GetInstance().Translate("OPEN");
+			this.buttonCancel.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
         }
 
 		public bool BeginDownload(IDownloader downloader, FileVersion version, string destinationPath = null)
@@ -35,7 +35,7 @@ namespace RemoteFileOpener
 			this.labelOpening.Text = this.fileVersion.Name + " version: " + this.fileVersion.Date.ToLocalTime().ToString();
 			if (destinationPath == null)
 			{
-				string path = Path.Combine(Path.GetTempPath(), StringUtils.SizeFormatter.GetApplicationName() + "Temp");
+				string path = Path.Combine(Path.GetTempPath(), AppInfo.GetProductName() + "Temp");
 				if (!Directory.Exists(path))
 				{
 					Directory.CreateDirectory(path);
@@ -200,7 +200,7 @@ namespace RemoteFileOpener
 						num = (int)(e.BytesTransferred * 100L / this.fileVersion.Size);
 					}
 					this.progressBar1.Value = num;
-					this.labelProgress.Text = StringUtils.SizeFormatter.FormatProgress(e.BytesTransferred, (e.TotalBytesToTransfer > 0L) ? e.TotalBytesToTransfer : this.fileVersion.Size);
+					this.labelProgress.Text = AppInfo.FormatProgress(e.BytesTransferred, (e.TotalBytesToTransfer > 0L) ? e.TotalBytesToTransfer : this.fileVersion.Size);
 				}
 			}
 			catch

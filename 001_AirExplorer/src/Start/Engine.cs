@@ -93,16 +93,17 @@ namespace AirExplorer.Core
         }
 
         /// <summary>
-        /// Drops completed tasks when asked and reports a new queue size; returns how many tasks
-        /// left the queue.
+        /// Drops completed tasks unless asked to keep them (the ClearCompleted setting is 1 when the
+        /// options dialog's "clear completed" box is off) and reports a new queue size; returns how
+        /// many tasks left the queue.
         /// </summary>
-        public int Update(bool clearCompleted)
+        public int Update(bool keepCompleted)
         {
             int removed = 0;
             int size;
             lock (tasks)
             {
-                if (clearCompleted)
+                if (!keepCompleted)
                 {
                     removed = tasks.RemoveAll(task => task.State == TaskState.Completed);
                 }

@@ -37,9 +37,6 @@ namespace jvTgeOIspFOJ3YdwsGB
         public FormInfo(Uri uri) { }
     }
 
-    /// <summary>Activation dialog (licence issue; candidates Renci/Common/FormActivation, CloudClient/FormActivation).</summary>
-    internal class ActivationForm : Form { }
-
     /// <summary>Logs viewer (no candidate in the tree).</summary>
     internal class LogsForm : Form { }
 
@@ -94,19 +91,6 @@ namespace FileTransfer
     }
 }
 
-namespace Bookmarks
-{
-    /// <summary>The saved bookmarks, Bookmarks.xml (bookmarks issue; candidate AirExplorer/Expressions/ErrorInstance).</summary>
-    internal class BookmarkStore
-    {
-        static readonly BookmarkStore instance = new BookmarkStore();
-
-        public static BookmarkStore GetInstance() { return instance; }
-
-        public System.Collections.Generic.List<Bookmark> List { get; } = new System.Collections.Generic.List<Bookmark>();
-    }
-}
-
 namespace CloudClient.AccountPanels
 {
     internal delegate void AccountSelectedHandler(Account account);
@@ -131,6 +115,12 @@ internal class IconProvider
     static readonly IconProvider instance = new IconProvider();
 
     public static IconProvider GetInstance() { return instance; }
+
+    /// <summary>A toolbar or menu image by file name at the asked size (the images are not in the tree: blank).</summary>
+    public static Image GetIconFromName(string name, int size, Control control, Image fallback)
+    {
+        return fallback ?? new Bitmap(size, size);
+    }
 
     public Icon GetIcon(string name, IconSize size)
     {

@@ -21,12 +21,16 @@ namespace AppConfiguration
         {
             Enabled = enabled;
             Limit = limit;
+            Throttling.BandwidthLimiter.GetInstance().SetLimit(enabled, limit * 1024);
         }
     }
 
     internal class UploadThrottle
     {
         static readonly UploadThrottle instance = new UploadThrottle();
+
+        // Starts at the saved limit, as the download throttle (Throttling.BandwidthLimiter) does.
+        readonly Throttling.RateLimiter limiter = new Throttling.RateLimiter(AppSettings.GetInstance().configStore.GetBool("EnableUploadSpeedLimit", false) ? AppSettings.GetInstance().configStore.GetInt("UploadSpeedLimit", 0) * 1024L : 0, 4096);
 
         public bool Enabled { get; private set; }
 
@@ -41,6 +45,12 @@ namespace AppConfiguration
         {
             Enabled = enabled;
             Limit = limit;
+            limiter.SetLimit(enabled ? limit * 1024L : 0);
+        }
+
+        public void Consume(int bytes)
+        {
+            limiter.Consume(bytes);
         }
     }
 }

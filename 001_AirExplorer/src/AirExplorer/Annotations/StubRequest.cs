@@ -15,13 +15,13 @@ namespace AirExplorer.Annotations
 			// Cloud, path and new name are all required; otherwise usage help is printed and OK is
 			// returned.
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1) && !string.IsNullOrEmpty (arg3)) {
-				Renci.Common.DefinitionTokenizer lProvider = AirExplorer.Resolver.WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = AirExplorer.Resolver.WorkerListenerResolver.CountSpecification (arg1);
 
 				if (lProvider != null) {
-					AirExplorer.Annotations.PrototypeCode lFolder = lProvider.LoginAuthentication (arg2);
+					CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
 					if (lFolder != null) {
 						// As in delete, Stop is skipped if DeleteGetter or the later calls throw.
-						AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Start ();
+						AirExplorer.Core.Kernel.Instance.Start ();
 						
 						// arg3 is passed as the new name; the result code is read from
 						// RemoveSpecification, not from this call.
@@ -29,7 +29,7 @@ namespace AirExplorer.Annotations
 						
 						AirExplorer.Resolver.WorkerListenerResolver.CollectSpecification ();
 						lError = AirExplorer.Resolver.WorkerListenerResolver.RemoveSpecification ();
-						AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Stop (false);
+						AirExplorer.Core.Kernel.Instance.Stop (false);
 					} else {
 						AirExplorer.Resolver.WorkerListenerResolver.PushItem ("Path not found {0}", arg2);
 						

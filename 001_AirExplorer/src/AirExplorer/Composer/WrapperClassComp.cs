@@ -19,18 +19,18 @@ namespace AirExplorer.Composer
 			// All three arguments are required; otherwise usage help is printed and OK is
 			// returned.
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1) && !string.IsNullOrEmpty (arg3)) {
-				Renci.Common.DefinitionTokenizer lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
 				if (lProvider == null)
 					return CloudClient.CmdLine.CmdError.ERROR;
 
-				AirExplorer.Annotations.PrototypeCode lFolder = lProvider.LoginAuthentication (arg2);
+				CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
 
 				if (lFolder == null) {
 					WorkerListenerResolver.PushItem ("Path not found {0}", arg2);
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 
-				AirExplorer.Lists.AccountTokenList lNewParent = lProvider.PushAuthentication (arg3);
+				CloudClient.Model.ICloudFolder lNewParent = lProvider.PushAuthentication (arg3);
 
 				// The destination is looked up first and created only if it is absent; if neither
 				// works, ERROR is returned before anything is started.
@@ -42,7 +42,7 @@ namespace AirExplorer.Composer
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 
-				AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Start ();
+				AirExplorer.Core.Kernel.Instance.Start ();
 
 				// Stop runs on both the success and the failure path here, so the Start/Stop pair
 				// stays balanced if the move throws.
@@ -51,9 +51,9 @@ namespace AirExplorer.Composer
 					lProvider.SortGetter (lFolder, lNewParent);
 					WorkerListenerResolver.CollectSpecification ();
 					lError = WorkerListenerResolver.RemoveSpecification ();
-					AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Stop (false);
+					AirExplorer.Core.Kernel.Instance.Stop (false);
 				} catch {
-					AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Stop (false);
+					AirExplorer.Core.Kernel.Instance.Stop (false);
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 				

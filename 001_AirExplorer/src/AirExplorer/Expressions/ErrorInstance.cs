@@ -1,16 +1,14 @@
-namespace AirExplorer.Expressions
+namespace Bookmarks
 {
     using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Xml;
-    using Filter;
-    using Listeners;
-    internal class ErrorInstance
+    internal class BookmarkStore
     {
-        static private ErrorInstance _value = new ErrorInstance();
-        static private ErrorInstance TestAdvisableDispatcher;
-        static public ErrorInstance ViewAttr()
+        static private BookmarkStore _value = new BookmarkStore();
+        static private BookmarkStore TestAdvisableDispatcher;
+        static public BookmarkStore GetInstance()
         {
             return _value;
         }
@@ -18,8 +16,8 @@ namespace AirExplorer.Expressions
         {
             return TestAdvisableDispatcher == null;
         }
-        private List<Renci.Common.ModelInstance> dispatcherInstance;
-        public List<Renci.Common.ModelInstance> List 
+        private List<Bookmark> dispatcherInstance;
+        public List<Bookmark> List 
         {
             get { return dispatcherInstance; }
             private set { dispatcherInstance = value; }
@@ -35,14 +33,14 @@ namespace AirExplorer.Expressions
 
         protected string m_ClassInstance;
 
-        public ErrorInstance()
+        public BookmarkStore()
         {
-            annotationInstance = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + FacadeIdentifier.CreateStub() + Path.DirectorySeparatorChar;
+            annotationInstance = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + AppInfo.GetAppFolderName() + Path.DirectorySeparatorChar;
             m_BaseInstance = "Bookmarks.xml";
             m_InterpreterInstance = "1.0";
             m_CandidateInstance = "1.0";
             m_ClassInstance = "Bookmarks";
-            List = new List<Renci.Common.ModelInstance>();
+            List = new List<Bookmark>();
             EnableAttr();
         }
 
@@ -67,8 +65,8 @@ namespace AirExplorer.Expressions
                 {
                     if (element.Name == "Bookmark")
                     {
-                        Renci.Common.ModelInstance bookmark = new Renci.Common.ModelInstance();
-                        bool blRet = bookmark.ValidateAttr(element);
+                        Bookmark bookmark = new Bookmark();
+                        bool blRet = bookmark.LoadFromXml(element);
                         if (blRet)
                         {
                             List.Add(bookmark);
@@ -99,7 +97,7 @@ namespace AirExplorer.Expressions
                     var pubRoot = xmlDocument.CreateElement("bookmarks");
                     foreach (var bookmark in List)
                     {
-                        var element = bookmark.CustomizeAttr(pubRoot);
+                        var element = bookmark.ToXml(pubRoot);
                         if (element != null)
                         {
                             pubRoot.AppendChild(element);
@@ -119,13 +117,13 @@ namespace AirExplorer.Expressions
         {
             if (!string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(attr) && !string.IsNullOrEmpty(serv) && !string.IsNullOrEmpty(map2))
             {
-                Renci.Common.ModelInstance bookmarkItem = new Renci.Common.ModelInstance(value, attr, serv, map2);
+                Bookmark bookmarkItem = new Bookmark(value, attr, serv, map2);
                 List.Add(bookmarkItem);
                 return true;
             }
             return false;
         }
-        public void ChangeAttr(Renci.Common.ModelInstance reference)
+        public void ChangeAttr(Bookmark reference)
         {
             var item = List.Find(bookmark => bookmark.Provider == reference.Provider && bookmark.Account == reference.Account && bookmark.Path == reference.Path);
             if (item != null)
@@ -145,20 +143,20 @@ namespace AirExplorer.Expressions
             var listenerItem = List.Find(bookmark => bookmark.Provider == task && bookmark.Account == ivk && bookmark.Path == field);
             return listenerItem != null;
         }
-        public Renci.Common.ModelInstance FlushAttr(string reference, string vis, string role)
+        public Bookmark FlushAttr(string reference, string vis, string role)
         {
             var auxiliaryItem = List.Find(bookmark => bookmark.Provider == reference && bookmark.Account == vis && bookmark.Path == role);
             if (auxiliaryItem == null)
             {
-                auxiliaryItem = new Renci.Common.ModelInstance(reference, vis, role, "");
+                auxiliaryItem = new Bookmark(reference, vis, role, "");
             }
             return auxiliaryItem;
         }
-        public Renci.Common.ModelInstance AddAttr(string asset)
+        public Bookmark AddAttr(string asset)
         {
             return List.Find(bookmark => bookmark.DisplayName == asset);
         }
-        public void ListAttr(Renci.Common.ModelInstance setup)
+        public void ListAttr(Bookmark setup)
         {
             var listenerItem = List.Find(bookmark => bookmark.Provider == setup.Provider && bookmark.Account == setup.Account && bookmark.Path == setup.Path);
             if (listenerItem != null)
@@ -167,7 +165,7 @@ namespace AirExplorer.Expressions
             }
         }
 
-        public void PublishAttr(Renci.Common.ModelInstance instance, bool ivkclose)
+        public void PublishAttr(Bookmark instance, bool ivkclose)
         {
             if (instance == null)
             {

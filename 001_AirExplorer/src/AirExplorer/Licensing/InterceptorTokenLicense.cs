@@ -15,9 +15,9 @@ namespace AirExplorer.Licensing
 		{
 			CloudClient.CmdLine.CmdError lError = CloudClient.CmdLine.CmdError.OK;
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1)) {
-				Renci.Common.DefinitionTokenizer lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
 				if (lProvider != null) {
-					AirExplorer.Annotations.PrototypeCode lFolder = lProvider.LoginAuthentication (arg2);
+					CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
 					// A folder is created only when nothing exists yet at the path.
 					if (lFolder == null) {
 						// PrintAuthentication returning null means creation failed, which yields

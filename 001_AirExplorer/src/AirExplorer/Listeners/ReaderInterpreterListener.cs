@@ -1,8 +1,5 @@
 using AirExplorer.Annotations;
-using AirExplorer.Lists;
-using AirExplorer.Properties;
 using AirExplorer.Resolver;
-using AirExplorer.Shell;
 using CloudClient;
 using CloudClient.CmdLine;
 using Renci.Common;
@@ -29,7 +26,7 @@ namespace AirExplorer.Listeners
 
             if (!string.IsNullOrEmpty(pol) && !string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(util))
             {
-                DefinitionTokenizer server;
+                AirExplorer.Core.AccountManager server;
                 try
                 {
                     server = WorkerListenerResolver.CountSpecification(value);
@@ -38,7 +35,7 @@ namespace AirExplorer.Listeners
                         return CmdError.ERROR;
                     }
 
-                    PrototypeCode item = server.LoginAuthentication(pol);
+                    CloudClient.Model.ICloudItem item = server.LoginAuthentication(pol);
                     if (item == null)
                     {
                         WorkerListenerResolver.PushItem("Source path not found {0}", pol);
@@ -47,22 +44,22 @@ namespace AirExplorer.Listeners
 
                     // The task queue is started before queuing and stopped on both the success and
                     // the exception path, so it is never left running after this call.
-                    PredicateCandidateProperty.PublishConfig().Start();
+                    AirExplorer.Core.Kernel.Instance.Start();
                     // The last argument picks the conflict rule (the usage lists /O, /R and /S)
                     // and is passed to the download as it is resolved.
                     ConflictOptions options = WorkerListenerResolver.ResolveSpecification(var12);
-                    DefinitionTokenizer.ComputeGetter(new List<PrototypeCode>() { item }, util, false, options);
+                    CommandSession.ComputeGetter(new List<CloudClient.Model.ICloudItem>() { item }, util, false, options);
 
                     WorkerListenerResolver.CollectSpecification();
 
                     // The status is read only after CollectSpecification returns, so it reflects
                     // the finished transfers.
                     result = WorkerListenerResolver.RemoveSpecification();
-                    PredicateCandidateProperty.PublishConfig().Stop(false);
+                    AirExplorer.Core.Kernel.Instance.Stop(false);
                 }
                 catch
                 {
-                    PredicateCandidateProperty.PublishConfig().Stop(false);
+                    AirExplorer.Core.Kernel.Instance.Stop(false);
                     return CmdError.ERROR;
                 }
             }

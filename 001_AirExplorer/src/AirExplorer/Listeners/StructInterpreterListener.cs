@@ -2,8 +2,6 @@ namespace AirExplorer.Listeners {
 	using System;
 	using System.IO;
 	using AirExplorer.Annotations;
-	using AirExplorer.Lists;
-	using AirExplorer.Properties;
 	using AirExplorer.Resolver;
 	using CloudClient.CmdLine;
 	using Renci.Common;
@@ -49,12 +47,12 @@ namespace AirExplorer.Listeners {
 					WorkerListenerResolver.PrepareItem(counter + " copied to " + temp, false);
 					return CmdError.OK;
 				} else {
-					DefinitionTokenizer ti = WorkerListenerResolver.CountSpecification(value);
+					AirExplorer.Core.AccountManager ti = WorkerListenerResolver.CountSpecification(value);
 					if (ti == null) {
 						return CmdError.ERROR;
 					}
 
-					PrototypeCode pi = ti.LoginAuthentication(counter);
+					CloudClient.Model.ICloudItem pi = ti.LoginAuthentication(counter);
 					if (pi == null) {
 						WorkerListenerResolver.PushItem("Path not found {0}", counter);
 						return CmdError.ERROR;
@@ -62,7 +60,7 @@ namespace AirExplorer.Listeners {
 
 					// A destination folder that does not exist is created before the copy is
 					// queued.
-					AccountTokenList li = ti.PushAuthentication(temp);
+					CloudClient.Model.ICloudFolder li = ti.PushAuthentication(temp);
 					if (li == null) {
 						li = ti.PrintAuthentication(temp);
 					}
@@ -70,12 +68,12 @@ namespace AirExplorer.Listeners {
 					if (li != null) {
 						// The task queue must be running before the copy is queued, and it is
 						// stopped only after every task has finished.
-						PredicateCandidateProperty.PublishConfig().Start();
+						AirExplorer.Core.Kernel.Instance.Start();
 
 						ti.MoveGetter(pi, li);
 						WorkerListenerResolver.CollectSpecification();
 						res = WorkerListenerResolver.RemoveSpecification();
-						PredicateCandidateProperty.PublishConfig().Stop(false);
+						AirExplorer.Core.Kernel.Instance.Stop(false);
 					} else {
 						WorkerListenerResolver.PushItem("Could not find or create the destination folder {0}", temp);
 						return CmdError.ERROR;

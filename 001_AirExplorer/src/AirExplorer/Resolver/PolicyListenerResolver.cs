@@ -1,4 +1,3 @@
-using AirExplorer.Items;
 using AirExplorer.Listeners;
 using CloudClient.CmdLine;
 using System.Collections.Generic;
@@ -7,7 +6,7 @@ namespace AirExplorer.Resolver
 {
     class PolicyListenerResolver
     {
-        public static string Description = "Lists all the accounts defined in " + FacadeIdentifier.CalcStub() + ".";
+        public static string Description = "Lists all the accounts defined in " + AppInfo.GetProductName() + ".";
         public static string Name = "accounts";
 
         // Lists the accounts defined in Air Explorer
@@ -34,7 +33,7 @@ namespace AirExplorer.Resolver
                 list.Add(separator);
 
                 // Adds one row per configured account, in the order the list holds them.
-                foreach (SerializerPredicate db in AirExplorer.Properties.SchemaCandidateProperty.InitParser().List)
+                foreach (CloudClient.Model.Account db in ZALRIZO.AccountManager.GetInstance().List)
                 {
                     var arr = new[] { db.Provider, db.DisplayName, db.Name, db.Description };
                     list.Add(arr);

@@ -11,11 +11,8 @@ namespace AirExplorer.Resolver {
     using AirExplorer.Annotations;
     using AirExplorer.Composer;
     using AirExplorer.Expressions;
-    using AirExplorer.Items;
     using AirExplorer.Licensing;
     using AirExplorer.Listeners;
-    using AirExplorer.Lists;
-    using AirExplorer.Properties;
     using AirExplorer.Serialization;
     using AirExplorer.Services;
     using AirExplorer.Structs;
@@ -38,7 +35,7 @@ namespace AirExplorer.Resolver {
         /// </summary>
         private static Stream _RegRequest;
 
-        internal static string _AuthenticationRequest = "cloud account alias as definded in " + FacadeIdentifier.CalcStub() + " GUI, check \"accounts\" command to get a list of configured clouds";
+        internal static string _AuthenticationRequest = "cloud account alias as definded in " + AppInfo.GetProductName() + " GUI, check \"accounts\" command to get a list of configured clouds";
         internal static string m_InvocationRequest = "AirExplorerCmd";
         /// <summary>
         /// Rotation counter, incremented before each reopen, so the first rotated file gets suffix
@@ -74,12 +71,12 @@ namespace AirExplorer.Resolver {
         /// read by position: command, up to four arguments, conflict option, then three trailing
         /// options.
         /// </summary>
-        private static CmdError WriteSpecification(string[] setup) {
+        internal static CmdError RunSpecification(string[] setup) {
             CmdError res = CmdError.OK;
             bool flag = false;
-            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication().paramsTokenizer = true;
+            AppServices.AppContext.Instance.AuthenticationRequired = true;
 
-            BridgeTokenLicense.CalcProducer().CreateProducer(new CallbackClassStruct(ExcludeSpecification));
+            CloudClient.Export.Log.Instance.OnLog += ExcludeSpecification;
             string password = "";
             string preExecutionCommandFilename = "";
             LogCompareEvents activationItem = LogCompareEvents.No;
@@ -131,8 +128,8 @@ namespace AirExplorer.Resolver {
             // "help" and "runscheduledtask" skip the password check here; a scheduled task's own
             // command runs without it.
             if (commandName != "help" && commandName != "runscheduledtask") {
-                if (AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableCommandLine")) {
-                    string text5 = AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.LogoutInvocation("CommandLinePassword");
+                if (AppConfiguration.AppSettings.GetInstance().configStore.GetBool("EnableCommandLine")) {
+                    string text5 = AppConfiguration.AppSettings.GetInstance().configStore.GetString("CommandLinePassword");
                     if (password.Length == 0 && !string.IsNullOrEmpty(text5)) {
                         PrepareItem("Please include the configured command line password using the argument /password=[password]", false);
                         return CmdError.ERROR;
@@ -140,19 +137,19 @@ namespace AirExplorer.Resolver {
                     // The supplied password is transformed before comparison with the stored
                     // value, so the stored setting holds the transformed form, not the plain text.
                     if (!string.IsNullOrEmpty(text5) || !string.IsNullOrEmpty(password)) {
-                        password = FacadeIdentifier.AssetStub(password);
+                        password = AppInfo.ComputeMd5Hash(password);
                         if (text5.Length != 0) {
                             if (password != text5) {
                                 PrepareItem("Invalid password.", false);
                                 return CmdError.ERROR;
                             }
                         } else {
-                            PrepareItem("Please enter a password for the command line interface in the " + FacadeIdentifier.CalcStub() + " preferences.", false);
+                            PrepareItem("Please enter a password for the command line interface in the " + AppInfo.GetProductName() + " preferences.", false);
                             return CmdError.ERROR;
                         }
                     }
                 } else {
-                    PrepareItem("Command line support is disabled. To execute command line commands you must enable it in the " + FacadeIdentifier.CalcStub() + " preferences.", false);
+                    PrepareItem("Command line support is disabled. To execute command line commands you must enable it in the " + AppInfo.GetProductName() + " preferences.", false);
                     return CmdError.ERROR;
                 }
             }
@@ -202,12 +199,12 @@ namespace AirExplorer.Resolver {
                     argument6 = scheduledTaskSetup.Count > 7 ? scheduledTaskSetup[7] : "";
                     argument7 = scheduledTaskSetup.Count > 8 ? scheduledTaskSetup[8] : "";
                 } else {
-                    PrepareItem("Invalid scheduled task definition, please check it in " + FacadeIdentifier.CalcStub(), false);
+                    PrepareItem("Invalid scheduled task definition, please check it in " + AppInfo.GetProductName(), false);
                     res = CmdError.ERROR;
                 }
             }
 
-            PrepareItem(FacadeIdentifier.CalcStub() + " " + FacadeIdentifier.VerifyStub()
+            PrepareItem(AppInfo.GetProductName() + " " + AppInfo.GetVersion()
                 + " command line", false);
 
             // The pre-command runs after the password check and before the cloud command, so its
@@ -299,7 +296,7 @@ namespace AirExplorer.Resolver {
             // Skipped for help, accounts and unknown commands, which have no cloud work to
             // finalize.
             if (setupLoggingLevel2) {
-                AirExplorer.Properties.SchemaCandidateProperty.InitParser().CollectException();
+                ZALRIZO.AccountManager.GetInstance().Save();
             }
 
             ConcatItem();
@@ -313,7 +310,7 @@ namespace AirExplorer.Resolver {
         /// </summary>
         private static void CheckSpecification(string last) {
             try {
-                List<string> setup = (from line in TestsModelConsumer.InsertCreator(last)
+                List<string> setup = (from line in AppInfo.SplitArguments(last)
                     select line).ToList();
                 string fileName = setup[0];
                 setup.RemoveAt(0);
@@ -376,9 +373,9 @@ namespace AirExplorer.Resolver {
         /// Callback for library log messages: NotLog is dropped and OnlyToFile messages are kept
         /// off the console when no log file is open.
         /// </summary>
-        private static void ExcludeSpecification(BridgeTokenLicense.LogImportance v, string b) {
-            if (v != BridgeTokenLicense.LogImportance.NotLog) {
-                PrepareItem(b, v == BridgeTokenLicense.LogImportance.OnlyToFile);
+        private static void ExcludeSpecification(CloudClient.Export.Log.LogImportance v, string b) {
+            if (v != CloudClient.Export.Log.LogImportance.NotLog) {
+                PrepareItem(b, v == CloudClient.Export.Log.LogImportance.OnlyToFile);
             }
         }
 
@@ -388,11 +385,11 @@ namespace AirExplorer.Resolver {
         /// </summary>
         internal static void CollectSpecification() {
             ManualResetEvent mreKey = new ManualResetEvent(false);
-            List<InitializerBaseExpression> currTasks;
+            List<AirExplorer.Core.CloudTask> currTasks;
 
             do {
                 mreKey.WaitOne(800);
-                currTasks = PredicateCandidateProperty.PublishConfig().Tasks.CalculateComparator();
+                currTasks = AirExplorer.Core.Kernel.Instance.Tasks.CalculateComparator();
             } while (!currTasks.All(task => task.State == TaskState.Completed || task.State == TaskState.Error || task.State == TaskState.Cancelled));
         }
 
@@ -401,7 +398,7 @@ namespace AirExplorer.Resolver {
         /// not all failed, otherwise OK; cancelled tasks never change the result.
         /// </summary>
         internal static CmdError RemoveSpecification() {
-            PredicateCandidateProperty.PublishConfig().Tasks.UpdateComparator(out var completedCount, out var _, out var cancelledCount, out var errorCount);
+            AirExplorer.Core.Kernel.Instance.Tasks.UpdateComparator(out var completedCount, out var _, out var cancelledCount, out var errorCount);
             if (errorCount > 0) {
                 if (errorCount == completedCount) {
                     return CmdError.ERROR;
@@ -431,14 +428,14 @@ namespace AirExplorer.Resolver {
         /// Returns null, after logging the reason, when the alias matches no account, more than one
         /// account, or an account that cannot be connected.
         /// </summary>
-        internal static DefinitionTokenizer CountSpecification(string ident) {
-            List<SerializerPredicate> models = AirExplorer.Properties.SchemaCandidateProperty.InitParser().QueryParser(ident);
+        internal static AirExplorer.Core.AccountManager CountSpecification(string ident) {
+            List<CloudClient.Model.Account> models = ZALRIZO.AccountManager.GetInstance().List.FindAll(account => account.DisplayName == ident);
             if (models.Count != 0) {
                 if (models.Count > 1) {
                     PushItem("There are several cloud accounts with the same alias {0} defined, please rename them to be unique", ident);
                     return null;
                 } else {
-                    DefinitionTokenizer password = PredicateCandidateProperty.PublishConfig().ConnectConfig(models[0].Provider, models[0].Name, models[0].DisplayName);
+                    AirExplorer.Core.AccountManager password = AirExplorer.Core.Kernel.Instance.ConnectConfig(models[0].Provider, models[0].Name, models[0].DisplayName);
                     if (password == null) {
                         PushItem("Cloud account not found {0}", ident);
                         return null;
@@ -541,12 +538,12 @@ namespace AirExplorer.Resolver {
         /// </summary>
         internal static void PrepareItem(string v = "", bool requiresivk = false) {
             if (WorkerListenerResolver._ReaderRequest != null) {
-                if (AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CheckAuthentication("LogToNewFile", false)) {
+                if (AppConfiguration.AppSettings.GetInstance().configStore.GetBool("LogToNewFile", false)) {
                     lock (WorkerListenerResolver._RegRequest) {
                         try {
                             // The limit setting is in megabytes: the default 100 gives 104,857,600
                             // bytes.
-                            long settingConst = AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ReadAuthentication("LogFileSize", 100) * 1024 * 1024;
+                            long settingConst = AppConfiguration.AppSettings.GetInstance().configStore.GetLong("LogFileSize", 100) * 1024 * 1024;
                             // Rotation is checked before writing, so the line that crosses the
                             // limit still goes into the old file.
                             if (WorkerListenerResolver._RegRequest.Length > settingConst) {
@@ -625,7 +622,7 @@ namespace AirExplorer.Resolver {
 
             try {
                 EventLog eventLog = new EventLog();
-                eventLog.Source = FacadeIdentifier.CreateStub();
+                eventLog.Source = AppInfo.GetProgramId();
                 eventLog.WriteEntry(text5, EventLogEntryType.Warning);
             } catch {
                 try {

@@ -1,6 +1,5 @@
 using AirExplorer.Annotations;
 using AirExplorer.Expressions;
-using AirExplorer.Lists;
 using AirExplorer.Resolver;
 using AirExplorer.Structs;
 using Renci.Common;
@@ -9,7 +8,6 @@ using Renci.Schemes;
 using System;
 using System.IO;
 using System.Threading;
-using AirExplorer.Properties;
 using CloudClient;
 using CloudClient.CmdLine;
 using System.Linq;
@@ -31,7 +29,7 @@ namespace AirExplorer.Serialization
             bool at_least_one_success = false;
             if (!String.IsNullOrEmpty(reference) && !String.IsNullOrEmpty(result) && !String.IsNullOrEmpty(state))
             {
-                DefinitionTokenizer destinationParser = WorkerListenerResolver.CountSpecification(result);
+                AirExplorer.Core.AccountManager destinationParser = WorkerListenerResolver.CountSpecification(result);
                 if (destinationParser != null)
                 {
                     // As with transfer, an encryption switch in the first optional argument takes
@@ -83,12 +81,12 @@ namespace AirExplorer.Serialization
                     }
 
                     ManualResetEvent event_ = new ManualResetEvent(false);
-                    AccountTokenList item = null;
+                    CloudClient.Model.ICloudFolder item = null;
                     try
                     {
-                        // The cast assumes the looked-up folder is an AccountTokenList. Any
+                        // The cast assumes the looked-up folder is an CloudClient.Model.ICloudFolder. Any
                         // exception while resolving or creating it returns ERROR.
-                        item = (AccountTokenList)destinationParser.LoginAuthentication(state);
+                        item = (CloudClient.Model.ICloudFolder)destinationParser.LoginAuthentication(state);
                         if (item == null)
                             item = destinationParser.PrintAuthentication(state);
                         if (item == null)
@@ -121,7 +119,7 @@ namespace AirExplorer.Serialization
                            // which is not counted as an error.
                            if ((TaskState)array[1] == TaskState.Cancelled)
                            {
-                               WorkerListenerResolver.PushItem("File already exists, ignoring upload {0} to {1}", new object[] { sPath, item_.OrderBatchCreator() });
+                               WorkerListenerResolver.PushItem("File already exists, ignoring upload {0} to {1}", new object[] { sPath, item_.FullPath });
                            }
                            else
                            {
@@ -135,13 +133,13 @@ namespace AirExplorer.Serialization
 
                        // The event is set once every task in the session has finished, failed or
                        // been cancelled.
-                       if (PredicateCandidateProperty.PublishConfig().Tasks.CalculateComparator().All(t => t.State == TaskState.Completed || t.State == TaskState.Error || t.State == TaskState.Cancelled))
+                       if (AirExplorer.Core.Kernel.Instance.Tasks.CalculateComparator().All(t => t.State == TaskState.Completed || t.State == TaskState.Error || t.State == TaskState.Cancelled))
                        {
                            event_.Set();
                        }
                    }));
 
-                    PredicateCandidateProperty sessionService = PredicateCandidateProperty.PublishConfig();
+                    AirExplorer.Core.Kernel sessionService = AirExplorer.Core.Kernel.Instance;
                     sessionService.Start();
 
                     try
@@ -176,11 +174,11 @@ namespace AirExplorer.Serialization
                         // Waits for the session to finish the queued uploads before stopping.
                         // event_ is set by the callback but is never waited on here.
                         WorkerListenerResolver.CollectSpecification();
-                        sessionService.Stop();                       
+                        sessionService.Stop(false);                       
                     }
                     catch
                     {
-                        sessionService.Stop();
+                        sessionService.Stop(false);
                         return CmdError.ERROR;
                     }                                                                       
                 }

@@ -17,21 +17,21 @@ namespace AirExplorer.Structs
 			CloudClient.CmdLine.CmdError lError = CloudClient.CmdLine.CmdError.OK;
 
 			if (!string.IsNullOrEmpty (arg1)) {
-				Renci.Common.DefinitionTokenizer lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
 				if (lProvider == null)
 					return CloudClient.CmdLine.CmdError.ERROR;
 				
 				// Connect(true) is required before the provider's Quota and Available values are
 				// read.
-				if (!lProvider.Connect (true)) {
+				if (!lProvider.Connect ()) {
 					WorkerListenerResolver.PushItem ("Error connecting to {0}", arg1);
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 
 				// Each value is printed raw and then formatted by FacadeIdentifier.FillIndexer.
-				WorkerListenerResolver.PushItem ("Quota: \t{0} - {1}", lProvider.Provider.Quota, FacadeIdentifier.FillIndexer (lProvider.Provider.Quota));
+				WorkerListenerResolver.PushItem ("Quota: \t{0} - {1}", lProvider.Provider.Quota, AppInfo.FormatSize (lProvider.Provider.Quota));
 
-				WorkerListenerResolver.PushItem ("Free space: \t{0} - {1}", lProvider.Provider.Available, FacadeIdentifier.FillIndexer (lProvider.Provider.Available));
+				WorkerListenerResolver.PushItem ("Free space: \t{0} - {1}", lProvider.Provider.Available, AppInfo.FormatSize (lProvider.Provider.Available));
 				
 			} else {
 				// Without a cloud argument, usage help is printed and OK is returned.

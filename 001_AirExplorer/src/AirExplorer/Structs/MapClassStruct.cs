@@ -12,9 +12,9 @@ namespace AirExplorer.Structs
 		public static CloudClient.CmdLine.CmdError InstantiateItem ()
 		{
 
-			WorkerListenerResolver.PrepareItem (AirExplorer.Listeners.FacadeIdentifier.CalcStub() + " command line client help.");
+			WorkerListenerResolver.PrepareItem (AppInfo.GetProductName() + " command line client help.");
 			WorkerListenerResolver.PrepareItem ("");
-			WorkerListenerResolver.PrepareItem ("Usage: " + AirExplorer.Listeners.FacadeIdentifier.CreateStub() + "Cmd <command> [parameters] /password=<password>");
+			WorkerListenerResolver.PrepareItem ("Usage: " + AppInfo.GetProgramId() + "Cmd <command> [parameters] /password=<password>");
 			WorkerListenerResolver.PrepareItem ("");
 			WorkerListenerResolver.PrepareItem ("Available commands:");
 			System.Collections.Generic.List<string[]> rows = new System.Collections.Generic.List<string[]> ();
@@ -54,7 +54,7 @@ namespace AirExplorer.Structs
 			// listing.
 			WorkerListenerResolver.PrepareItem (WorkerListenerResolver.RevertSpecification (rows, 1));
 			WorkerListenerResolver.PrepareItem ("");
-			WorkerListenerResolver.PrepareItem ("/password=<password>\tPassword for the command line configured in the " + AirExplorer.Listeners.FacadeIdentifier.CalcStub() + " preferences.");
+			WorkerListenerResolver.PrepareItem ("/password=<password>\tPassword for the command line configured in the " + AppInfo.GetProductName() + " preferences.");
 			WorkerListenerResolver.PrepareItem ("");
 			// The date macros are expanded only where the logfile option is processed; this line
 			// only describes them.
@@ -67,7 +67,7 @@ namespace AirExplorer.Structs
 			WorkerListenerResolver.PrepareItem ("The command exit codes are listed in www.cloudfiles.example/help ");
 			WorkerListenerResolver.PrepareItem ("");
 
-			WorkerListenerResolver.PrepareItem ("Type " + AirExplorer.Listeners.FacadeIdentifier.CreateStub() + "Cmd <command> to get more help about each command specific parameters.");
+			WorkerListenerResolver.PrepareItem ("Type " + AppInfo.GetProgramId() + "Cmd <command> to get more help about each command specific parameters.");
 			// Help always returns OK.
 			return CloudClient.CmdLine.CmdError.OK;
 

@@ -25,7 +25,7 @@ namespace CloudClient.Forms
 			// The legend squares take the ring's colours, keeping legend and chart in step.
 			this.panelUsed.BackColor = this.circularProgressBar1.OuterColor;
 			this.panelFree.BackColor = this.circularProgressBar1.ProgressColor;
-			this.linkLabelMoreSpace.Text = StringResources.GetInstance().GetString("GETMORESPACE");
+			this.linkLabelMoreSpace.Text = Localizer.GetInstance().Translate("GETMORESPACE");
 		}
 		internal void SetAccount(AccountInfo a)
 		{
@@ -62,9 +62,9 @@ namespace CloudClient.Forms
 				return;
 			}
 			this.circularProgressBar1.Style = ProgressBarStyle.Continuous;
-			this.labelTotal.Text = StringResources.GetInstance().GetString("TOTAL") + ": " + SizeFormatter.FormatSize(this.account.Provider.Quota);
-			this.labelFree.Text = StringResources.GetInstance().GetString("SPACEFREE") + ": " + SizeFormatter.FormatSize(this.account.Provider.Available);
-			this.labelUsed.Text = StringResources.GetInstance().GetString("SPACEUSED") + ": " + SizeFormatter.FormatSize(this.account.Provider.Quota - this.account.Provider.Available);
+			this.labelTotal.Text = Localizer.GetInstance().Translate("TOTAL") + ": " + AppInfo.FormatSize(this.account.Provider.Quota);
+			this.labelFree.Text = Localizer.GetInstance().Translate("SPACEFREE") + ": " + AppInfo.FormatSize(this.account.Provider.Available);
+			this.labelUsed.Text = Localizer.GetInstance().Translate("SPACEUSED") + ": " + AppInfo.FormatSize(this.account.Provider.Quota - this.account.Provider.Available);
 			try
 			{
 				// Value is the free share, not the used one, so the progress arc tracks free

@@ -51,15 +51,15 @@ namespace CloudClient.Model
         {
             InitializeComponent();
 
-            columnHeaderUserName.Text = Localization2.StringResources.GetInstance().GetString("NAME");
-            columnHeaderEmail.Text = Localization2.StringResources.GetInstance().GetString("EMAIL");
-            columnHeaderPermissions.Text = Localization2.StringResources.GetInstance().GetString("PERMISSIONS");
-            columnHeaderStatus.Text = Localization2.StringResources.GetInstance().GetString("STATUS");
-            buttonRemove.Text = Localization2.StringResources.GetInstance().GetString("REMOVE");
-            buttonAdd.Text = Localization2.StringResources.GetInstance().GetString("ADD");
-            labelEmail.Text = Localization2.StringResources.GetInstance().GetString("EMAIL");
-            labelRole.Text = Localization2.StringResources.GetInstance().GetString("PERMISSIONS");
-            groupBoxAdd.Text = Localization2.StringResources.GetInstance().GetString("ADDCOLLABORATOR");
+            columnHeaderUserName.Text = Localization2.Localizer.GetInstance().Translate("NAME");
+            columnHeaderEmail.Text = Localization2.Localizer.GetInstance().Translate("EMAIL");
+            columnHeaderPermissions.Text = Localization2.Localizer.GetInstance().Translate("PERMISSIONS");
+            columnHeaderStatus.Text = Localization2.Localizer.GetInstance().Translate("STATUS");
+            buttonRemove.Text = Localization2.Localizer.GetInstance().Translate("REMOVE");
+            buttonAdd.Text = Localization2.Localizer.GetInstance().Translate("ADD");
+            labelEmail.Text = Localization2.Localizer.GetInstance().Translate("EMAIL");
+            labelRole.Text = Localization2.Localizer.GetInstance().Translate("PERMISSIONS");
+            groupBoxAdd.Text = Localization2.Localizer.GetInstance().Translate("ADDCOLLABORATOR");
 
             this.SetStyle(ControlStyles.SupportsTransparentBackColor, true);  
 

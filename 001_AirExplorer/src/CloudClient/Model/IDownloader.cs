@@ -129,6 +129,7 @@ namespace CloudClient.Model
         /// </summary>
         protected void ThrottleSpeed(int min_setup)
         {
+            Throttling.BandwidthLimiter.GetInstance().Consume(min_setup);
         }
 
         #endregion

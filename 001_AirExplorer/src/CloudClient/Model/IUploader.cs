@@ -164,6 +164,7 @@ namespace CloudClient.Model
         /// </summary>
         protected void ThrottleSpeed(int valueoffset)
         {
+            AppConfiguration.UploadThrottle.GetInstance().Consume(valueoffset);
         }
     }
 }

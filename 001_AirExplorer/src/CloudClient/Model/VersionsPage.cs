@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using CloudClient.Model;
 using Localization2;
-using IconUtils;
 using StringUtils;
 using RemoteFileOpener;
 
@@ -37,17 +36,17 @@ namespace CloudClient.Model
                 this.SetStyle(ControlStyles.SupportsTransparentBackColor, true);
                 this.BackColor = Color.Transparent;
                 
-                columnHeaderName.Text = StringResources.Instance().GetText("NAME");
-                columnHeaderSize.Text = StringResources.Instance().GetText("SIZE");
-                columnHeaderModification.Text = StringResources.Instance().GetText("DATE");
-                columnHeaderUser.Text = StringResources.Instance().GetText("USER");
+                columnHeaderName.Text = Localizer.GetInstance().Translate("NAME");
+                columnHeaderSize.Text = Localizer.GetInstance().Translate("SIZE");
+                columnHeaderModification.Text = Localizer.GetInstance().Translate("DATE");
+                columnHeaderUser.Text = Localizer.GetInstance().Translate("USER");
 
                 _cloudItem = cloudItem;
 
                 ContextMenuStrip menu = new ContextMenuStrip();
-                menu.Items.Add(StringResources.Instance().GetText("OPEN"), null, openVersionMenu_Click);
-                menu.Items.Add(StringResources.Instance().GetText("DOWNLOAD"), IconProvider.GetIconFromName("actualizaciones16x16.png", 16, this, null), downloadVersionMenu_Click);
-                _restoreMenu = new ToolStripMenuItem(StringResources.Instance().GetText("RESTOREVERSION"), IconProvider.GetIconFromName("revisons16x16.png", 16, this, null), restoreVersionMenu_Click);
+                menu.Items.Add(Localizer.GetInstance().Translate("OPEN"), null, openVersionMenu_Click);
+                menu.Items.Add(Localizer.GetInstance().Translate("DOWNLOAD"), IconProvider.GetIconFromName("actualizaciones16x16.png", 16, this, null), downloadVersionMenu_Click);
+                _restoreMenu = new ToolStripMenuItem(Localizer.GetInstance().Translate("RESTOREVERSION"), IconProvider.GetIconFromName("revisons16x16.png", 16, this, null), restoreVersionMenu_Click);
                 menu.Items.Add(_restoreMenu);
 
                 listViewCollaboratos.ContextMenuStrip = menu;
@@ -81,7 +80,7 @@ namespace CloudClient.Model
             // the user.
             if (!r)
             {
-                MessageBox.Show(StringResources.Instance().GetText("ERRORRESTORINGVERSION") + " " + r.ResultInfo);
+                MessageBox.Show(Localizer.GetInstance().Translate("ERRORRESTORINGVERSION") + " " + r.ResultInfo);
             }
 
             // Reloads the list after a restore, whether or not it worked, so it matches the
@@ -145,7 +144,7 @@ namespace CloudClient.Model
                 List<FileVersion> coll = cr.ResultObject as List<FileVersion>;
                 foreach (FileVersion ver in coll)
                 {
-                    ListViewItem item = new ListViewItem(new string[] { ver.Name, SizeFormatter.FormatSize(ver.Size), ver.Date.ToLocalTime().ToString(), ver.User});
+                    ListViewItem item = new ListViewItem(new string[] { ver.Name, AppInfo.FormatSize(ver.Size), ver.Date.ToLocalTime().ToString(), ver.User});
                     item.Tag = ver;
                     listViewCollaboratos.Items.Add(item);
 

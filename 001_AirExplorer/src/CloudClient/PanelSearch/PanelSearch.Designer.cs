@@ -1,3 +1,5 @@
+using CloudClient.Controls;
+
 namespace CloudClient.PanelSearch
 {
     partial class PanelSearch

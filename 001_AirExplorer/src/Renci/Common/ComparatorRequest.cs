@@ -34,23 +34,23 @@ namespace Renci.Common
 			bool lSubFolders = (arg3.ToLower () == "/s" || arg4.ToLower () == "/s");
 			bool lShowIds = (arg3.ToLower () == "/id" || arg4.ToLower () == "/id");
 
-			Renci.Common.DefinitionTokenizer lProvider = WorkerListenerResolver.CountSpecification (arg1);
+			AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
 			if (lProvider != null) {
-				AirExplorer.Lists.AccountTokenList lCurrentFolder = lProvider.PushAuthentication (arg2);
+				CloudClient.Model.ICloudFolder lCurrentFolder = lProvider.PushAuthentication (arg2);
 
 				if (lCurrentFolder != null) {
 					try {	
 
 						// read the folders recursively with a queue
-						Queue<AirExplorer.Lists.AccountTokenList> lFolderQueue =
-		                    new Queue<AirExplorer.Lists.AccountTokenList> ();
+						Queue<CloudClient.Model.ICloudFolder> lFolderQueue =
+		                    new Queue<CloudClient.Model.ICloudFolder> ();
 
 						// Breadth-first walk: each folder is printed fully before its subfolders,
 						// which are printed in the order they were found.
 						lFolderQueue.Enqueue (lCurrentFolder);
 
 						while (lFolderQueue.Count > 0) {
-							AirExplorer.Lists.AccountTokenList lFolderLoop = lFolderQueue.Dequeue ();
+							CloudClient.Model.ICloudFolder lFolderLoop = lFolderQueue.Dequeue ();
 							// Refresh runs before reading children; any failure stops the whole
 							// listing and sets ERROR, but blocks already printed stay printed.
 							lFolderLoop.Refresh ();
@@ -58,21 +58,21 @@ namespace Renci.Common
 							// The folder header is printed only in recursive mode, because a
 							// single listing has only one folder.
 							if (lSubFolders) {
-								WorkerListenerResolver.PrepareItem (lFolderLoop.OrderBatchCreator ());
+								WorkerListenerResolver.PrepareItem (lFolderLoop.FullPath);
 							}
 
 							List<string[]> lRows = new List<string[]> ();
 
-							foreach (AirExplorer.Lists.AccountTokenList lOneFolder in
-			                         lFolderLoop.DestroyMap()) {
+							foreach (CloudClient.Model.ICloudFolder lOneFolder in
+			                         lFolderLoop.SubDirectories) {
 
 								string[] zz;
 								// Folder rows have the columns date, "<DIR>", name and, with /id,
 								// the Id; file rows put the size in the second column.
 								if (!lShowIds)
-									zz = new string[] { lOneFolder.WriteMock ().ToLocalTime ().ToString (), "<DIR>", lOneFolder.Name };
+									zz = new string[] { lOneFolder.UpdatedTime.ToLocalTime ().ToString (), "<DIR>", lOneFolder.Name };
 								else {
-									string[] zzz = { lOneFolder.WriteMock ().ToLocalTime ().ToString (), "<DIR>", lOneFolder.Name, lOneFolder.Id };
+									string[] zzz = { lOneFolder.UpdatedTime.ToLocalTime ().ToString (), "<DIR>", lOneFolder.Name, lOneFolder.Id };
 									zz = zzz;
 								}
 
@@ -84,12 +84,12 @@ namespace Renci.Common
 								lRows.Add (zz);
 							}
 
-							foreach (AirExplorer.Lists.MapperCode lOneFile in lFolderLoop.Files) {
+							foreach (CloudClient.Model.ICloudFile lOneFile in lFolderLoop.Files) {
 								string[] zz;
 								if (lShowIds)
-									zz = new string[] { lOneFile.WriteMock ().ToLocalTime ().ToString (), lOneFile.Size.ToString (), lOneFile.Name, lOneFile.Id };
+									zz = new string[] { lOneFile.UpdatedTime.ToLocalTime ().ToString (), lOneFile.Size.ToString (), lOneFile.Name, lOneFile.Id };
 								else
-									zz = new string[] { lOneFile.WriteMock ().ToLocalTime ().ToString (), lOneFile.Size.ToString (), lOneFile.Name };
+									zz = new string[] { lOneFile.UpdatedTime.ToLocalTime ().ToString (), lOneFile.Size.ToString (), lOneFile.Name };
 								lRows.Add (zz);
 							}
 

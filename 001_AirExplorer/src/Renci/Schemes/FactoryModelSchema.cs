@@ -18,20 +18,20 @@ namespace Renci.Schemes
 			// Both the cloud and the path are required; if either is null or empty, usage help is
 			// printed and OK is returned.
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1)) {
-				Renci.Common.DefinitionTokenizer lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
 				if (lProvider != null) {
-					AirExplorer.Annotations.PrototypeCode lFolder = lProvider.LoginAuthentication (arg2);
+					CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
 
 					if (lFolder != null) {
 						// Start and Stop bracket the queued operation; Stop is skipped if
 						// FillGetter or the later calls throw.
-						AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Start ();
+						AirExplorer.Core.Kernel.Instance.Start ();
 						lProvider.FillGetter (lFolder);
 						WorkerListenerResolver.CollectSpecification ();
 						// The command's result comes from RemoveSpecification after
 						// CollectSpecification, not from FillGetter itself.
 						lError = WorkerListenerResolver.RemoveSpecification ();
-						AirExplorer.Properties.PredicateCandidateProperty.PublishConfig ().Stop (false);
+						AirExplorer.Core.Kernel.Instance.Stop (false);
 					} else {
 						WorkerListenerResolver.PushItem ("Path not found {0}", arg2);
 						return CloudClient.CmdLine.CmdError.ERROR;

@@ -1,13 +1,11 @@
 using AirExplorer.Annotations;
 using AirExplorer.Expressions;
-using AirExplorer.Lists;
 using AirExplorer.Resolver;
 using Renci.Common;
 using Renci.Consumers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AirExplorer.Properties;
 using CloudClient;
 using CloudClient.CmdLine;
 
@@ -27,11 +25,11 @@ namespace Renci.Schemes
             var returnCode = CmdError.OK;
             if (!String.IsNullOrEmpty(ivk) && !String.IsNullOrEmpty(asset) && !String.IsNullOrEmpty(filter) && !String.IsNullOrEmpty(ivk2))
             {
-                DefinitionTokenizer sourceParser = WorkerListenerResolver.CountSpecification(asset);
+                AirExplorer.Core.AccountManager sourceParser = WorkerListenerResolver.CountSpecification(asset);
 
                 if (sourceParser != null)
                 {
-                    PrototypeCode invocationSource = sourceParser.LoginAuthentication(ivk);
+                    CloudClient.Model.ICloudItem invocationSource = sourceParser.LoginAuthentication(ivk);
                     if (invocationSource == null)
                     {
                         WorkerListenerResolver.PushItem("Source path not found {0}", ivk);
@@ -87,24 +85,24 @@ namespace Renci.Schemes
                                 }
                             }
 
-                            PredicateCandidateProperty sessionService = PredicateCandidateProperty.PublishConfig();
+                            AirExplorer.Core.Kernel sessionService = AirExplorer.Core.Kernel.Instance;
                             sessionService.Start();
 
                             try
                             {
                                 ConflictOptions overwrite = WorkerListenerResolver.ResolveSpecification(second3);
-                                destParser.CancelGetter(new List<PrototypeCode>() { invocationSource }, item, false, encryptContent, encryptContentAndName, encryptContentAndFileName, encryptionPassword, overwrite);
+                                destParser.CancelGetter(new List<CloudClient.Model.ICloudItem>() { invocationSource }, item, false, encryptContent, encryptContentAndName, encryptContentAndFileName, encryptionPassword, overwrite);
 
                                 // Waits for the queued transfers before the result is read.
                                 WorkerListenerResolver.CollectSpecification();
 
                                 returnCode = WorkerListenerResolver.RemoveSpecification();                                
 
-                                sessionService.Stop();                                
+                                sessionService.Stop(false);                                
                             }
                             catch
                             {
-                                sessionService.Stop();
+                                sessionService.Stop(false);
                                 return CmdError.ERROR;
                             }
                         }

@@ -54,6 +54,7 @@ namespace CloudClient.Baidu
 
             Icon16x16 = CloudBaidu.Properties.Resources.Baidu;
             Icon32x32 = CloudBaidu.Properties.Resources.BaiduLarge;
+            Icon48x48 = CloudBaidu.Properties.Resources.BaiduLarge;
 
             wc = new WebClient();
 

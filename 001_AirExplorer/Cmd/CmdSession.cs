@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CloudClient;
+using CloudClient.Model;
+using AirExplorer.Core;
+
+// What the command handlers call on the renamed copy's per-account session (Renci/Common/DefinitionTokenizer) and
+// task engine, which stay out of the build (they rest on the renamed copy's missing hubs): written from those calls
+// on the program's own per-account manager (src/Start/Engine.cs AccountManager), its folder look-ups
+// (src/Sync/SyncTransfers.cs AccountFolders), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
+// The handlers' encryption and conflict switches are read and handed on; the queue's tasks take none of them.
+// In the global namespace, so that the handlers of every namespace reach these calls.
+internal static class CommandSession
+{
+    private static AirExplorer.Expressions.TestsBaseExpression taskCallback;
+
+    /// <summary>The account's manager, logged in; null when no plug-in holds its provider or the login fails.</summary>
+    public static AccountManager ConnectConfig(this Kernel kernel, string provider, string name, string displayName)
+    {
+        AccountManager manager = kernel.GetManager(provider, name);
+        try
+        {
+            return manager != null && manager.Connect() ? manager : null;
+        }
+        catch (Exception e)
+        {
+            AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(e.Message);
+            return null;
+        }
+    }
+
+    /// <summary>The file or folder at a path of the account ("/a/b.txt"), or null.</summary>
+    public static ICloudItem LoginAuthentication(this AccountManager account, string path)
+    {
+        path = path.Replace('\\', '/').TrimEnd('/');
+        if (path.Length == 0)
+        {
+            return account.GetFolder("");
+        }
+        int slash = path.LastIndexOf('/');
+        ICloudFolder parent = account.GetFolder(path.Substring(0, slash + 1));
+        if (parent == null || !parent.RefreshIfNeeded())
+        {
+            return null;
+        }
+        string name = path.Substring(slash + 1);
+        return (ICloudItem)parent.GetSubfolderByName(name) ?? parent.GetFileByName(name);
+    }
+
+    public static ICloudFolder PushAuthentication(this AccountManager account, string path)
+    {
+        return account.GetFolder(path.Replace('\\', '/'));
+    }
+
+    public static ICloudFolder PrintAuthentication(this AccountManager account, string path)
+    {
+        return account.CreateFolderPath(path.Replace('\\', '/'));
+    }
+
+    /// <summary>Queues the deletion of an item.</summary>
+    public static void FillGetter(this AccountManager account, ICloudItem item)
+    {
+        Kernel.Instance.Tasks.Add(new ItemTransferJob(new[] { item }, account));
+    }
+
+    /// <summary>Queues the renaming of an item.</summary>
+    public static void DeleteGetter(this AccountManager account, ICloudItem item, string newName)
+    {
+        Kernel.Instance.Tasks.Add(new ItemTask(TaskOperation.Rename, () => item.Rename(newName)));
+    }
+
+    /// <summary>Queues the copy of an item into a folder of the same account.</summary>
+    public static void MoveGetter(this AccountManager account, ICloudItem item, ICloudFolder folder)
+    {
+        QueuedTransfers.Copy(account, item, folder);
+    }
+
+    /// <summary>Queues the move of an item into a folder of the same account.</summary>
+    public static void SortGetter(this AccountManager account, ICloudItem item, ICloudFolder folder)
+    {
+        Kernel.Instance.Tasks.Add(new ItemTask(TaskOperation.Move, () => item.Move(folder)));
+    }
+
+    /// <summary>Queues the upload of local files and folders into a folder.</summary>
+    public static void InterruptGetter(this AccountManager account, string[] paths, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options)
+    {
+        int queued = Kernel.Instance.Tasks.GetList().Count;
+        foreach (string path in paths)
+        {
+            QueuedTransfers.Upload(account, folder, path);
+        }
+        AirExplorer.Expressions.TestsBaseExpression callback = taskCallback;
+        if (callback != null)
+        {
+            foreach (CloudTask task in Kernel.Instance.Tasks.GetList().Skip(queued).ToList())
+            {
+                task.Completed += t => callback(folder, t.State == TaskState.Completed, new object[] { t.Source, t.State });
+            }
+        }
+    }
+
+    /// <summary>Queues the download of cloud items into a local folder, which is created when missing.</summary>
+    public static void ComputeGetter(List<ICloudItem> items, string folder, bool unused, ConflictOptions options)
+    {
+        Directory.CreateDirectory(folder);
+        foreach (ICloudItem item in items)
+        {
+            QueuedTransfers.Download(Kernel.Instance.GetManager(item), item, folder);
+        }
+    }
+
+    /// <summary>Queues the copy of cloud items of another account into a folder of this one.</summary>
+    public static void CancelGetter(this AccountManager account, List<ICloudItem> items, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options)
+    {
+        foreach (ICloudItem item in items)
+        {
+            QueuedTransfers.Copy(account, item, folder);
+        }
+    }
+
+    /// <summary>The callback each upload queued afterwards reports to when it ends.</summary>
+    public static void DisableAuthentication(this AccountManager account, AirExplorer.Expressions.TestsBaseExpression callback)
+    {
+        taskCallback = callback;
+    }
+
+    /// <summary>Counts the finished tasks of the queue, and of them the cancelled and the failed ones.</summary>
+    public static void UpdateComparator(this TaskList tasks, out int completedCount, out int runningCount, out int cancelledCount, out int errorCount)
+    {
+        List<CloudTask> list = CalculateComparator(tasks);
+        completedCount = list.Count(t => t.State == TaskState.Completed || t.State == TaskState.Error);
+        runningCount = list.Count(t => t.State == TaskState.Running);
+        cancelledCount = list.Count(t => t.State == TaskState.Cancelled);
+        errorCount = list.Count(t => t.State == TaskState.Error);
+    }
+
+    public static List<CloudTask> CalculateComparator(this TaskList tasks)
+    {
+        lock (tasks.GetList())
+        {
+            return tasks.GetList().ToList();
+        }
+    }
+
+    /// <summary>A rename or move of one item as a task of the queue.</summary>
+    private class ItemTask : CloudTask
+    {
+        private readonly Func<CloudResult> action;
+
+        public ItemTask(TaskOperation operation, Func<CloudResult> action)
+        {
+            Operation = operation;
+            this.action = action;
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            Finish(action());
+        }
+    }
+}
+
+namespace AirExplorer.Expressions
+{
+    /// <summary>What an upload reports when it ends: the target folder, success, and its source path and state.</summary>
+    internal delegate void TestsBaseExpression(ICloudFolder item, bool success, object tag);
+}
+
+namespace CloudClient.CmdLine
+{
+    // Taken unchanged from Amazon/S3/IO/++.cs (a collection of enums of many namespaces beside interfaces that need
+    // the renamed classes, which stays out of the build).
+    /// <summary>
+    /// The non-zero codes are distinct bits, so several outcomes can be ORed into one result. For
+    /// example, OKSOMEFILESIGNORED | PARTIALERROR is 9. OK is 0 only when no bit is set.
+    /// </summary>
+    internal enum CmdError
+{
+        OK = 0,
+        OKSOMEFILESIGNORED = 1,
+        NOCOPYDONE = 2,
+        ERROR = 4,
+        PARTIALERROR = 8
+}
+}
+
+namespace CloudClient.Sync
+{
+    // Taken unchanged from Amazon/S3/IO/++.cs, as CmdError above.
+    internal enum LogCompareEvents
+{
+        No,
+        ShowAll,
+        ShowDifferences
+}
+}

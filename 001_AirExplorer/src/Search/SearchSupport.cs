@@ -1,0 +1,25 @@
+using System.Diagnostics;
+
+// What the version download form (RemoteFileOpener/OpenRemoteForm) names and no file of the tree holds.
+
+namespace FileShell
+{
+    /// <summary>Opens a downloaded file with the program the system has for it.</summary>
+    internal class ShellIntegration
+    {
+        static readonly ShellIntegration instance = new ShellIntegration();
+
+        public static ShellIntegration GetInstance() { return instance; }
+
+        public void OpenFile(string path)
+        {
+            Process.Start(path);
+        }
+    }
+}
+
+namespace Resources2
+{
+    /// <summary>Names the form resources (Search/FormResources.resx, a blank icon) for the designer's resource manager.</summary>
+    internal class FormResources { }
+}

@@ -1,0 +1,291 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using CloudClient.Export;
+using CloudClient.Model;
+using FtpSftp.Tests;
+using Xunit;
+
+namespace Cli.Tests
+{
+    /// <summary>
+    /// The real servers and a settings folder of the program's own (XDG_CONFIG_HOME, shared with the program's runs so
+    /// that the accounts' protected passwords open there): command line enabled with a password, and the accounts
+    /// "ftp", "sftp" and "badftp" (a wrong password) as the program keeps them in Accounts.xml.
+    /// </summary>
+    public class CliFixture : IDisposable
+    {
+        public const string CmdPassword = "cli-pw";
+        public readonly FtpServer Ftp = new FtpServer();
+        public readonly SftpServer Sftp = new SftpServer();
+        public static readonly string Config = Path.Combine(Path.GetTempPath(), "cli-" + Guid.NewGuid().ToString("N"));
+
+        static CliFixture()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Config);
+        }
+
+        public CliFixture()
+        {
+            string folder = Path.Combine(Config, AppInfo.GetProductName());
+            Directory.CreateDirectory(folder);
+            var settings = new AirExplorer.XmlSettings(folder, AppInfo.GetProductName().ToLower() + ".xml");
+            settings.SetValue("EnableCommandLine", true);
+            settings.SetValue("CommandLinePassword", AppInfo.ComputeMd5Hash(CmdPassword));
+            settings.Save();
+            var doc = new XmlDocument();
+            doc.LoadXml("<?xml version=\"1.0\"?>\n<CloudAccounts version = \"1.0\" />");
+            XmlElement accounts = doc.CreateElement("accounts");
+            foreach (Account a in new[] { FtpAccount("ftp", LocalServer.Password), FtpAccount("badftp", "wrong"), SftpAccount("sftp") })
+                accounts.AppendChild(a.ExportToXmlElement(accounts));
+            doc.DocumentElement.AppendChild(accounts);
+            doc.Save(Path.Combine(folder, "Accounts.xml"));
+        }
+
+        Account FtpAccount(string alias, string password)
+        {
+            var a = new Account { Provider = "FTP", Name = alias + "@127.0.0.1", DisplayName = alias, Description = "" };
+            a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
+            a.SetProperty("FTP.Password", Utils.ProtectString(password));
+            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
+            a.SetProperty("FTP.Port", Ftp.Port.ToString());
+            a.SetProperty("FTP.SSL", "False");
+            a.SetProperty("FTP.Passive", "True");
+            return a;
+        }
+
+        Account SftpAccount(string alias)
+        {
+            var a = new Account { Provider = "SFTP", Name = alias + "@127.0.0.1", DisplayName = alias, Description = "" };
+            a.SetProperty("SFTP.Username", Utils.ProtectString(LocalServer.User));
+            a.SetProperty("SFTP.Password", Utils.ProtectString(LocalServer.Password));
+            a.SetProperty("SFTP.Host", Utils.ProtectString("127.0.0.1"));
+            a.SetProperty("SFTP.Port", Sftp.Port.ToString());
+            a.SetProperty("SFTP.ssh_key_file", Utils.ProtectString(""));
+            a.SetProperty("SFTP.ssh_pass_file", Utils.ProtectString(""));
+            return a;
+        }
+
+        /// <summary>Runs build/app/AirExplorerCmd.exe under mono as a user does; gives its exit code and what it printed.</summary>
+        public static (int Code, string Output) Run(params string[] args)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "build/app/AirExplorerCmd.exe")))
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            var psi = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(dir, "build/app/AirExplorerCmd.exe") }.Concat(args).Select(a => "\"" + a + "\"")))
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+            };
+            psi.EnvironmentVariables["XDG_CONFIG_HOME"] = Config;
+            using (Process p = Process.Start(psi))
+            {
+                var error = p.StandardError.ReadToEndAsync();
+                string output = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(120000));
+                return (p.ExitCode, output.Replace("\uFEFF", "") + error.Result);
+            }
+        }
+
+        public void Dispose()
+        {
+            Ftp.Dispose();
+            Sftp.Dispose();
+            try { Directory.Delete(Config, true); } catch { }
+        }
+    }
+
+    /// <summary>One test per command, through the dispatcher of the program as a user runs it.</summary>
+    public class CliTests : IClassFixture<CliFixture>
+    {
+        readonly CliFixture F;
+        const string Pw = "/password=" + CliFixture.CmdPassword;
+
+        public CliTests(CliFixture fixture)
+        {
+            F = fixture;
+        }
+
+        static (int Code, string Output) Run(params string[] args) => CliFixture.Run(args);
+
+        string Local(string name)
+        {
+            string path = Path.Combine(CliFixture.Config, "local-" + Guid.NewGuid().ToString("N"), name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            return path;
+        }
+
+        [Fact]
+        public void Help_ListsTheCommands()
+        {
+            var r = Run("help");
+            Assert.Equal(0, r.Code);
+            foreach (string c in new[] { "accounts", "dir", "quota", "mkdir", "upload", "zipupload", "download", "transfer", "copy", "move", "rename", "delete", "startsync", "runsavedsync" })
+                Assert.Contains(c + " ", r.Output);
+        }
+
+        [Fact]
+        public void Accounts_ListsTheAliases()
+        {
+            var r = Run("accounts", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Contains("FTP", r.Output);
+            Assert.Contains("sftp@127.0.0.1", r.Output);
+            Assert.Contains("badftp", r.Output);
+        }
+
+        [Fact]
+        public void Dir_ListsAFolderAndItsSubfolders()
+        {
+            Directory.CreateDirectory(F.Ftp.Disk("dir/sub"));
+            File.WriteAllText(F.Ftp.Disk("dir/a.txt"), "12345");
+            File.WriteAllText(F.Ftp.Disk("dir/sub/b.txt"), "1");
+            var r = Run("dir", "ftp", "/dir", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Contains("<DIR>", r.Output);
+            Assert.Contains("a.txt", r.Output);
+            Assert.DoesNotContain("b.txt", r.Output);
+            Assert.Contains("b.txt", Run("dir", "ftp", "/dir", "/s", Pw).Output);
+        }
+
+        [Fact]
+        public void Quota_Shows()
+        {
+            var r = Run("quota", "sftp", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Contains("Free space:", r.Output);
+        }
+
+        [Fact]
+        public void Mkdir_CreatesTheFolderOnce()
+        {
+            var r = Run("mkdir", "ftp", "/made/deep", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.True(Directory.Exists(F.Ftp.Disk("made/deep")));
+            var again = Run("mkdir", "ftp", "/made/deep", Pw);
+            Assert.Equal(2, again.Code);
+            Assert.Contains("Folder already exists", again.Output);
+        }
+
+        [Fact]
+        public void Upload_PutsAFileAndAFolder()
+        {
+            string file = Local("up.txt");
+            File.WriteAllText(file, "uploaded");
+            Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(file), "tree"));
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "tree", "t.txt"), "tree");
+            var r = Run("upload", file, "sftp", "/upl", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Contains("uploaded successfully", r.Output);
+            Assert.Equal("uploaded", File.ReadAllText(F.Sftp.Disk("upl/up.txt")));
+            Assert.Equal(0, Run("upload", Path.Combine(Path.GetDirectoryName(file), "tree"), "sftp", "/upl", Pw).Code);
+            Assert.Equal("tree", File.ReadAllText(F.Sftp.Disk("upl/tree/t.txt")));
+        }
+
+        [Fact]
+        public void Download_FetchesAFolder()
+        {
+            Directory.CreateDirectory(F.Ftp.Disk("down/in"));
+            File.WriteAllText(F.Ftp.Disk("down/in/d.txt"), "downloaded");
+            string target = Path.GetDirectoryName(Local("x"));
+            var r = Run("download", "ftp", "/down", Path.Combine(target, "new"), Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Equal("downloaded", File.ReadAllText(Path.Combine(target, "new", "down", "in", "d.txt")));
+        }
+
+        [Fact]
+        public void Copy_WithinTheAccount()
+        {
+            Directory.CreateDirectory(F.Ftp.Disk("cp"));
+            File.WriteAllText(F.Ftp.Disk("cp/c.txt"), "copied");
+            var r = Run("copy", "ftp", "/cp/c.txt", "/cpto", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Equal("copied", File.ReadAllText(F.Ftp.Disk("cpto/c.txt")));
+            Assert.True(File.Exists(F.Ftp.Disk("cp/c.txt")));
+        }
+
+        [Fact]
+        public void Move_WithinTheAccount()
+        {
+            Directory.CreateDirectory(F.Ftp.Disk("mv"));
+            File.WriteAllText(F.Ftp.Disk("mv/m.txt"), "moved");
+            var r = Run("move", "ftp", "/mv/m.txt", "/mvto", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Equal("moved", File.ReadAllText(F.Ftp.Disk("mvto/m.txt")));
+            Assert.False(File.Exists(F.Ftp.Disk("mv/m.txt")));
+        }
+
+        [Fact]
+        public void Rename_AFile()
+        {
+            File.WriteAllText(F.Ftp.Disk("old.txt"), "r");
+            var r = Run("rename", "ftp", "/old.txt", "new.txt", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.True(File.Exists(F.Ftp.Disk("new.txt")));
+            Assert.False(File.Exists(F.Ftp.Disk("old.txt")));
+        }
+
+        [Fact]
+        public void Delete_AFolder()
+        {
+            Directory.CreateDirectory(F.Ftp.Disk("del/x"));
+            File.WriteAllText(F.Ftp.Disk("del/x/y.txt"), "d");
+            var r = Run("delete", "ftp", "/del", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.False(Directory.Exists(F.Ftp.Disk("del")));
+        }
+
+        [Fact]
+        public void Transfer_FromSftpToFtp()
+        {
+            File.WriteAllText(F.Sftp.Disk("tr.txt"), "transferred");
+            F.Sftp.Own();
+            var r = Run("transfer", "sftp", "/tr.txt", "ftp", "/trto", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Equal("transferred", File.ReadAllText(F.Ftp.Disk("trto/tr.txt")));
+        }
+
+        [Fact]
+        public void Errors_UnknownAccountMissingPathWrongAccountPassword()
+        {
+            var unknown = Run("dir", "nosuch", "/", Pw);
+            Assert.Equal(4, unknown.Code);
+            Assert.Contains("Account alias nosuch not found", unknown.Output);
+            var missing = Run("delete", "ftp", "/not/there", Pw);
+            Assert.Equal(4, missing.Code);
+            Assert.Contains("Path /not/there not found", missing.Output);
+            var refused = Run("mkdir", "badftp", "/x", Pw);
+            Assert.Equal(4, refused.Code);
+            Assert.Contains("Cloud account not found badftp", refused.Output);
+            Assert.False(Directory.Exists(F.Ftp.Disk("x")));
+        }
+
+        [Fact]
+        public void CommandLinePassword_IsRequiredAndChecked()
+        {
+            var none = Run("accounts");
+            Assert.Equal(4, none.Code);
+            Assert.Contains("/password=[password]", none.Output);
+            var wrong = Run("accounts", "/password=nope");
+            Assert.Equal(4, wrong.Code);
+            Assert.Contains("Invalid password.", wrong.Output);
+        }
+
+        [Fact]
+        public void UnknownCommand_PointsAtHelp()
+        {
+            var r = Run("frobnicate", Pw);
+            Assert.Equal(4, r.Code);
+            Assert.Contains("Unknown command frobnicate", r.Output);
+        }
+
+        [Fact]
+        public void MissingArguments_PrintUsage()
+        {
+            var r = Run("upload", Pw);
+            Assert.Equal(0, r.Code);
+            Assert.Contains("AirExplorerCmd upload source cloud destination", r.Output);
+        }
+    }
+}

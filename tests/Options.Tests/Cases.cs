@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using AirExplorer.Core;
+using AppConfiguration;
+using CloudClient;
+using ApplicationLauncher;
+using OptionsDialog;
+
+namespace Options.Tests
+{
+    /// <summary>
+    /// The cases, each run in a process of its own (Options.Tests.exe CASE); a case prints what it found,
+    /// an exception fails it.
+    /// </summary>
+    public static class Cases
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            switch (args[0])
+            {
+                case "save": Save(); break;
+                case "read": Read(); break;
+                case "pro": Pro(); break;
+                case "password": Password(); break;
+                case "clear": Clear(); break;
+            }
+            return 0;
+        }
+
+        static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        /// <summary>Prints each modal dialog as it opens and lets <paramref name="answer"/> close it (else Cancel).</summary>
+        static System.Windows.Forms.Timer Dialogs(Func<Form, bool> answer)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (form.Modal && form.Visible && form.DialogResult == DialogResult.None)
+                    {
+                        Console.WriteLine("dialog " + form.GetType().Name);
+                        if (!answer(form))
+                        {
+                            form.DialogResult = DialogResult.Cancel;
+                        }
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>The free edition's choices through the dialog, saved with OK.</summary>
+        static void Save()
+        {
+            AppSettings.GetInstance().configStore.Load();
+            using (OptionsForm form = new OptionsForm())
+            {
+                form.Shown += delegate
+                {
+                    Field<NumericUpDown>(form, "numericUpDownRetries").Value = 9;
+                    Field<NumericUpDown>(form, "numericUpDownDownloads").Value = 3;
+                    Field<NumericUpDown>(form, "numericUpDownUploads").Value = 4;
+                    Field<CheckBox>(form, "checkBoxHidden").Checked = true;
+                    Field<CheckBox>(form, "checkBoxClearCompleted").Checked = true;
+                    Field<CheckBox>(form, "checkBoxLogLevel").Checked = true;
+                    Field<Button>(form, "buttonOK").PerformClick();
+                };
+                Console.WriteLine("result " + form.ShowDialog());
+            }
+        }
+
+        /// <summary>The dialog at the next start, and the values the program reads.</summary>
+        static void Read()
+        {
+            AppSettings.GetInstance().configStore.Load();
+            using (OptionsForm form = new OptionsForm())
+            {
+                Console.WriteLine("dialog language " + Field<ComboBox>(form, "comboBoxLanguage").SelectedValue + " retries " + Field<NumericUpDown>(form, "numericUpDownRetries").Value +
+                    " downloads " + Field<NumericUpDown>(form, "numericUpDownDownloads").Value + " uploads " + Field<NumericUpDown>(form, "numericUpDownUploads").Value +
+                    " hidden " + Field<CheckBox>(form, "checkBoxHidden").Checked + " clear " + Field<CheckBox>(form, "checkBoxClearCompleted").Checked +
+                    " detailed " + Field<CheckBox>(form, "checkBoxLogLevel").Checked);
+            }
+            AirExplorer.XmlSettings settings = AppSettings.GetInstance().configStore;
+            Console.WriteLine("store Retries " + settings.GetInt("Retries", 6) + " SimultaneousDownloads " + settings.GetInt("SimultaneousDownloads", 5) +
+                " SimultaneousUploads " + settings.GetInt("SimultaneousUploads", 5) + " ClearCompleted " + settings.GetInt("ClearCompleted"));
+        }
+
+        /// <summary>Each Pro-only choice of the dialog, made without a licence.</summary>
+        static void Pro()
+        {
+            using (Dialogs(form => false))
+            using (OptionsForm form = new OptionsForm())
+            {
+                form.Shown += delegate
+                {
+                    foreach (string name in new[] { "checkBoxProtect", "checkBoxDownloadSpeedLimit", "checkBoxUploadSpeedLimit", "checkBoxLogToFile", "checkBoxCommandLine" })
+                    {
+                        CheckBox box = Field<CheckBox>(form, name);
+                        box.Checked = true;
+                        box.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
+                        Console.WriteLine(name + " " + box.Checked);
+                    }
+                    NumericUpDown downloads = Field<NumericUpDown>(form, "numericUpDownDownloads");
+                    downloads.Value = 8;
+                    Console.WriteLine("downloads " + downloads.Value);
+                    form.Close();
+                };
+                form.ShowDialog();
+            }
+        }
+
+        /// <summary>The start with a startup password: a wrong one first, then the right one.</summary>
+        static void Password()
+        {
+            string[] typed = { "wrong", "secret" };
+            int tries = 0;
+            using (Dialogs(form =>
+            {
+                if (!(form is Renci.Schemes.InitializerSingleton) || tries == typed.Length)
+                {
+                    return false;
+                }
+                Field<TextBox>(form, "passwordTextBox").Text = typed[tries++];
+                Field<Button>(form, "okBtn").PerformClick();
+                Console.WriteLine("after " + typed[tries - 1] + " " + form.DialogResult);
+                return true;
+            }))
+            {
+                MainApplicationContext context = new MainApplicationContext();
+                Console.WriteLine("windows " + context.GetWindowCount());
+            }
+        }
+
+        /// <summary>A finished transfer in the engine's queue, as the saved ClearCompleted setting treats it.</summary>
+        static void Clear()
+        {
+            AppSettings.GetInstance().configStore.Load();
+            Kernel.Instance.Tasks.Add(new DoneTask());
+            Kernel.Instance.Start();
+            Thread.Sleep(4000);
+            Console.WriteLine("tasks " + Kernel.Instance.Tasks.GetList().Count);
+        }
+
+        class DoneTask : UploadTask
+        {
+            public override void Start()
+            {
+                State = TaskState.Completed;
+            }
+        }
+    }
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using AppConfiguration;
+using CloudClient.Export;
+using CloudClient.Model;
+using FtpSftp.Tests;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Options.Tests
+{
+    /// <summary>
+    /// Each setting of the options dialog the main window opens: saved, read back at the next start, and
+    /// taking effect where the program applies it.
+    /// </summary>
+    public class OptionsTests : IClassFixture<FtpServer>
+    {
+        static readonly string folder = Path.GetDirectoryName(new Uri(typeof(OptionsTests).Assembly.CodeBase).LocalPath);
+
+        readonly FtpServer ftp;
+
+        public OptionsTests(FtpServer ftp)
+        {
+            this.ftp = ftp;
+        }
+
+        /// <summary>Runs Options.Tests.exe CASE from this folder with the given per-user folder; returns its output.</summary>
+        static string Run(string name, string data, params string[] environment)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Options.Tests.exe") + "\" " + name);
+            info.WorkingDirectory = folder;
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = data;
+            using (Process process = Process.Start(info))
+            {
+                string error = process.StandardError.ReadToEndAsync().Result;
+                string output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(120000), name + " did not end");
+                Assert.True(process.ExitCode == 0, output + error);
+                return output;
+            }
+        }
+
+        static string NewData()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "options-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            return data;
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndReadBackAtTheNextStart()
+        {
+            string data = NewData();
+            Assert.Contains("result OK", Run("save", data));
+            string output = Run("read", data);
+            Assert.Contains("dialog language en-US retries 9 downloads 3 uploads 4 hidden True clear True detailed True", output);
+            // The keys the transfer engine reads on each pass (Kernel.Run).
+            Assert.Contains("store Retries 9 SimultaneousDownloads 3 SimultaneousUploads 4 ClearCompleted 0", output);
+        }
+
+        [Fact]
+        public void ClearCompletedRemovesFinishedTransfersOnlyWhenChecked()
+        {
+            string data = NewData();
+            Assert.Contains("tasks 1", Run("clear", data));
+            Run("save", data);
+            Assert.Contains("tasks 0", Run("clear", data));
+        }
+
+        [Fact]
+        public void ProOptionsShowTheProDialogWithoutALicence()
+        {
+            string output = Run("pro", NewData());
+            foreach (string name in new[] { "checkBoxProtect", "checkBoxDownloadSpeedLimit", "checkBoxUploadSpeedLimit", "checkBoxLogToFile", "checkBoxCommandLine" })
+            {
+                Assert.Contains(name + " False", output);
+            }
+            Assert.Contains("downloads 5", output);
+            Assert.Equal(6, output.Split(new[] { "dialog ServiceRequest" }, StringSplitOptions.None).Length - 1);
+        }
+
+        [Fact]
+        public void StartupPasswordIsAskedAndAWrongOneRefused()
+        {
+            string data = NewData();
+            Directory.CreateDirectory(Path.Combine(data, "AirExplorer"));
+            // As a licensed user's options dialog saves it.
+            AirExplorer.XmlSettings saved = new AirExplorer.XmlSettings(Path.Combine(data, "AirExplorer"), "airexplorer.xml");
+            saved.SetValue("EnablePassword", true);
+            saved.SetValue("StartupPassword", AppInfo.ComputeMd5Hash("secret"));
+            saved.Save();
+            string output = Run("password", data);
+            Assert.Contains("after wrong None", output);
+            Assert.Contains("after secret OK", output);
+            Assert.Contains("windows 1", output);
+        }
+
+        ICloudFolder FtpRoot()
+        {
+            ICloudProvider provider = Plugin.Create("FTP");
+            Account account = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
+            account.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
+            account.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
+            account.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
+            account.SetProperty("FTP.Port", ftp.Port.ToString());
+            account.SetProperty("FTP.SSL", "False");
+            account.SetProperty("FTP.Passive", "True");
+            Assert.True(provider.DoLogin(account));
+            Assert.True(provider.Initialize());
+            return provider.Roots[0];
+        }
+
+        static double Time(Action action)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            action();
+            return watch.Elapsed.TotalSeconds;
+        }
+
+        [Fact]
+        public void UploadSpeedLimitThrottlesUploads()
+        {
+            AirExplorer.XmlSettings settings = AppSettings.GetInstance().configStore;
+            byte[] data = Plugin.Bytes(300 * 1024, 3);
+            ICloudFolder root = FtpRoot();
+            double free = Time(() => Plugin.Upload(root, "free.bin", data, DateTime.Now));
+            settings.SetValue("UploadSpeedLimit", 100);
+            settings.SetValue("EnableUploadSpeedLimit", true);
+            try
+            {
+                double limited = Time(() => Plugin.Upload(root, "limited.bin", data, DateTime.Now));
+                Assert.True(limited >= 2.8 && limited > 3 * free, "limited " + limited + " s, free " + free + " s");
+            }
+            finally
+            {
+                settings.SetValue("EnableUploadSpeedLimit", false);
+            }
+            Assert.Equal(data, File.ReadAllBytes(ftp.Disk("limited.bin")));
+        }
+
+        [Fact]
+        public void DownloadSpeedLimitThrottlesDownloads()
+        {
+            AirExplorer.XmlSettings settings = AppSettings.GetInstance().configStore;
+            byte[] data = Plugin.Bytes(300 * 1024, 4);
+            File.WriteAllBytes(ftp.Disk("down.bin"), data);
+            ICloudFile file = FtpRoot().GetFileByName("down.bin");
+            double free = Time(() => Assert.Equal(data, Plugin.Download(file, new byte[0])));
+            settings.SetValue("DownloadSpeedLimit", 100);
+            settings.SetValue("EnableDownloadSpeedLimit", true);
+            try
+            {
+                double limited = Time(() => Assert.Equal(data, Plugin.Download(file, new byte[0])));
+                Assert.True(limited >= 2.8 && limited > 3 * free, "limited " + limited + " s, free " + free + " s");
+            }
+            finally
+            {
+                settings.SetValue("EnableDownloadSpeedLimit", false);
+            }
+        }
+    }
+}
