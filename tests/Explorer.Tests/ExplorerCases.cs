@@ -63,6 +63,8 @@ namespace Explorer.Tests
                 case "retry": Retry(); break;
                 case "limit": Limit(account); break;
             }
+            // The kernel's thread and the window's would keep the process alive.
+            Environment.Exit(0);
             return 0;
         }
 

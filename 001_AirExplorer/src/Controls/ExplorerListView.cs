@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using System.ComponentModel;
-using UmGFIYiiEHwkANciSpc;
-using ak9ybqe1DMGbMEecMG2;
 
 namespace Controls
 {
@@ -18,7 +16,7 @@ namespace Controls
 
             DoubleBuffered = true;
             // 0x127 = WM_CHANGEUISTATE, 0x10001 = UIS_SET | UISF_HIDEFOCUS
-            NativeMethods.ARQk16QvW3(Handle, 0x127, 0x10001, 0);
+            AirExplorer.NativeMethods.SendMessage(Handle, 0x127, (System.IntPtr)0x10001, System.IntPtr.Zero);
         }
 
         public ExplorerListView(IContainer container)
@@ -36,7 +34,7 @@ namespace Controls
             // default look.
             try
             {
-                NativeMethods.SQBkPZE0vr(this.Handle, "explorer", null);
+                AirExplorer.NativeMethods.SetWindowTheme(this.Handle, "explorer", null);
             }
             catch
             {
@@ -48,19 +46,19 @@ namespace Controls
             base.OnGotFocus(e);
             // The hide-focus state is re-sent on focus, selection and enter because the control
             // can show focus cues again after these events.
-            NativeMethods.ARQk16QvW3(Handle, 0x127, 0x10001, 0);
+            AirExplorer.NativeMethods.SendMessage(Handle, 0x127, (System.IntPtr)0x10001, System.IntPtr.Zero);
         }
 
         protected override void OnSelectedIndexChanged(System.EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
-            NativeMethods.ARQk16QvW3(Handle, 0x127, 0x10001, 0);
+            AirExplorer.NativeMethods.SendMessage(Handle, 0x127, (System.IntPtr)0x10001, System.IntPtr.Zero);
         }
 
         protected override void OnEnter(System.EventArgs e)
         {
             base.OnEnter(e);
-            NativeMethods.ARQk16QvW3(Handle, 0x127, 0x10001, 0);
+            AirExplorer.NativeMethods.SendMessage(Handle, 0x127, (System.IntPtr)0x10001, System.IntPtr.Zero);
         }
 
         /// <summary>
@@ -71,17 +69,17 @@ namespace Controls
         {
             for (int iColumnIndex = 0; iColumnIndex < this.Columns.Count; iColumnIndex++)
             {
-                SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.OptOc5Fwv8(prefix + "ColumnWidth-" + iColumnIndex, this.Columns[iColumnIndex].Width);
-                SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.OptOc5Fwv8(prefix + "ColumnPosition-" + iColumnIndex, this.Columns[iColumnIndex].DisplayIndex);
+                AppConfiguration.AppSettings.GetInstance().configStore.SetValue(prefix + "ColumnWidth-" + iColumnIndex, this.Columns[iColumnIndex].Width);
+                AppConfiguration.AppSettings.GetInstance().configStore.SetValue(prefix + "ColumnPosition-" + iColumnIndex, this.Columns[iColumnIndex].DisplayIndex);
             }
-            SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.UHs848xZf1();
+            AppConfiguration.AppSettings.GetInstance().configStore.Save();
         }
 
         protected void RestoreColumnWidths(string prefix)
         {
             for (int iColumnIndex = 0; iColumnIndex < Columns.Count; iColumnIndex++)
             {
-                int width = SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.s298gPkGVs(prefix + "ColumnWidth-" + iColumnIndex, -1);
+                int width = AppConfiguration.AppSettings.GetInstance().configStore.GetInt(prefix + "ColumnWidth-" + iColumnIndex, -1);
                 // Missing, zero, negative or 2000-plus widths are ignored and keep the designer
                 // width.
                 if (width != -1 && width < 2000 && width > 0)
@@ -98,7 +96,7 @@ namespace Controls
             System.Collections.SortedList byPos = new System.Collections.SortedList();
             for (int iColumnIndex = 0; iColumnIndex < this.Columns.Count; iColumnIndex++)
             {
-                pos = SettingsProvider.XiC8eqUno9().ADr8QcJ5GA.s298gPkGVs(prefix + "ColumnPosition-" + iColumnIndex, -1);
+                pos = AppConfiguration.AppSettings.GetInstance().configStore.GetInt(prefix + "ColumnPosition-" + iColumnIndex, -1);
                 // If any column has no saved position the whole order is left untouched, so
                 // partial layouts are never applied.
                 if (pos < 0)

@@ -23,3 +23,12 @@ namespace Resources2
     /// <summary>Names the form resources (Search/FormResources.resx, a blank icon) for the designer's resource manager.</summary>
     internal class FormResources { }
 }
+
+namespace CloudClient.Properties
+{
+    /// <summary>The folder properties window's busy image (not in the tree: blank).</summary>
+    internal static partial class Resources
+    {
+        internal static System.Drawing.Bitmap Loading { get { return Blank(16); } }
+    }
+}

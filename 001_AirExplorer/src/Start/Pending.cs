@@ -122,6 +122,12 @@ internal class IconProvider
         return fallback ?? new Bitmap(size, size);
     }
 
+    /// <summary>The type shown for a name: its extension (the shell's type names are not here).</summary>
+    public string GetAssociatedType(string name)
+    {
+        return System.IO.Path.GetExtension(name).TrimStart('.').ToUpper();
+    }
+
     public Icon GetIcon(string name, IconSize size)
     {
         int pixels = size == IconSize.Small ? 16 : size == IconSize.Large ? 32 : size == IconSize.ExtraLarge ? 48 : 256;

@@ -6,28 +6,28 @@ using System.IO;
 using System.Globalization;
 using System.Windows.Forms;
 using Renci.Consumers;
-using Renci.Instances;
 using Renci.Common;
 using Renci.Schemes;
 using System.Diagnostics;
 using System.Linq;
 using AirExplorer.Classes;
-using AirExplorer.Expressions;
-using AirExplorer.Filter;
 using AirExplorer.Properties;
-using AirExplorer.Serialization;
-using AirExplorer.Listeners;
 using AirExplorer.Annotations;
-using AirExplorer.Items;
+using Localization2;
+using Microsoft.Win32.TaskScheduler;
+using ZALRIZO;
+using ProviderIcons;
 using AirExplorer.Lists;
+using AirExplorer.Listeners;
 using AirExplorer.Services;
-using static AirExplorer.Filter.RuleListenerFilter;
+using jvTgeOIspFOJ3YdwsGB;
+using CloudClient.Model;
 
 namespace AirExplorer.Annotations
 {
     internal class ContainerValueAnnotation : UserControl
     {
-        private TestsModelConsumer task;
+        private ScheduledTask task;
 
         private string lastLogName;
 
@@ -202,66 +202,66 @@ namespace AirExplorer.Annotations
             // AccountMenuItem_Click depends on it.
             menuButtonSource.OrderStatus = new ContextMenuStrip();
             menuButtonSource.OrderStatus.Tag = menuButtonSource;
-            RuleStrategy.PrintStatus(menuButtonSource.OrderStatus);
+            ImageLoader.ScaleContextMenu(menuButtonSource.OrderStatus);
             FillAccountsMenu(menuButtonSource.OrderStatus);
             menuButtonDestination.OrderStatus = new ContextMenuStrip();
             menuButtonDestination.OrderStatus.Tag = menuButtonDestination;
-            RuleStrategy.PrintStatus(menuButtonDestination.OrderStatus);
+            ImageLoader.ScaleContextMenu(menuButtonDestination.OrderStatus);
             FillAccountsMenu(menuButtonDestination.OrderStatus);
             zipOptions = new PageObject();
             menuButtonSourceZip.OrderStatus = new ContextMenuStrip();
             menuButtonSourceZip.OrderStatus.Tag = menuButtonSourceZip;
-            RuleStrategy.PrintStatus(menuButtonSourceZip.OrderStatus);
+            ImageLoader.ScaleContextMenu(menuButtonSourceZip.OrderStatus);
             FillAccountsMenu(menuButtonSourceZip.OrderStatus, localOnly: true);
             menuButtonDestinationZip.OrderStatus = new ContextMenuStrip();
             menuButtonDestinationZip.OrderStatus.Tag = menuButtonDestinationZip;
-            RuleStrategy.PrintStatus(menuButtonDestinationZip.OrderStatus);
+            ImageLoader.ScaleContextMenu(menuButtonDestinationZip.OrderStatus);
             FillAccountsMenu(menuButtonDestinationZip.OrderStatus);
         }
 
         private void LocalizeControls()
         {
-            tabPageConfiguration.Text = MoveTest().InterruptTest("CONFIGURATION");
-            tabPageStatus.Text = MoveTest().InterruptTest("STATUS");
-            labelName.Text = MoveTest().InterruptTest("NAME") + ":";
-            labelOperation.Text = MoveTest().InterruptTest("OPERATION") + ":";
-            groupBoxParameters.Text = MoveTest().InterruptTest("PARAMETERS");
-            groupBoxSchedule.Text = MoveTest().InterruptTest("SCHEDULE");
-            labelSynchronization.Text = MoveTest().InterruptTest("SYNCHRONIZATION") + ":";
-            labelSource.Text = MoveTest().InterruptTest("SOURCE") + ":";
-            labelDestination.Text = MoveTest().InterruptTest("DESTINATION") + ":";
-            buttonBrowseDestination.Text = MoveTest().InterruptTest("BROWSE") + "...";
-            buttonBrowseSource.Text = MoveTest().InterruptTest("BROWSE") + "...";
-            buttonBrowseSync.Text = MoveTest().InterruptTest("BROWSE") + "...";
-            buttonBrowseLog.Text = MoveTest().InterruptTest("BROWSE") + "...";
-            checkBoxOverwrite.Text = MoveTest().InterruptTest("OVERWRITEIFEXISTS");
-            checkBoxTaskEnabled.Text = MoveTest().InterruptTest("ENABLED");
-            buttonEditSchedule.Text = MoveTest().InterruptTest("EDIT") + "...";
-            groupBoxLog.Text = MoveTest().InterruptTest("LOGTOFILE");
-            checkBoxEnableLog.Text = MoveTest().InterruptTest("ENABLELOG");
-            labelLogLocation.Text = MoveTest().InterruptTest("LOGFILE") + ":";
-            labelLastExecutionTime.Text = MoveTest().InterruptTest("LASTEXECUTION") + ":";
-            labelNextExecutionTime.Text = MoveTest().InterruptTest("NEXTEXECUTION") + ":";
-            buttonOpenLogFile.Text = MoveTest().InterruptTest("OPENLOGFILE");
-            labelLastLogLines.Text = MoveTest().InterruptTest("LASTLOGLINES") + ":";
-            radioButtonNotLoggedOn.Text = MoveTest().InterruptTest("RUNNOTLOGGEDON") + " " + MoveTest().InterruptTest("PASSWORDREQUIRED");
-            radioButtonOnlyLoggedOn.Text = MoveTest().InterruptTest("RUNONLYLOGGEDON");
-            labelDateInName.Text = MoveTest().InterruptTest("DATEINNAME");
-            checkBoxSaveReport.Text = MoveTest().InterruptTest("SAVESYNCREPORT");
-            labelReportFile.Text = MoveTest().InterruptTest("REPORTFILE");
-            buttonBrowseReportFile.Text = MoveTest().InterruptTest("BROWSE") + "...";
-            labelRunSysCommand.Text = MoveTest().InterruptTest("RUNCOMMANDBEFORETASK") + ":";
-            buttonEditSysCommand.Text = MoveTest().InterruptTest("EDIT") + "...";
-            checkBoxEmail.Text = MoveTest().InterruptTest("SENDRESULTSEMAIL");
-            checkBoxLimitBandWidth.Text = MoveTest().InterruptTest("ENABLEBANDWIDTHLIMIT");
-            buttonEditBandwidth.Text = MoveTest().InterruptTest("EDIT") + "...";
-            checkBoxEncrypt.Text = MoveTest().InterruptTest("ENCRYPTUPLOADS");
-            labelTaskPriority.Text = MoveTest().InterruptTest("TASKPRIORITY");
-            labelSourceZip.Text = MoveTest().InterruptTest("SOURCE") + ":";
-            labelDestinationZip.Text = MoveTest().InterruptTest("DESTINATION") + ":";
-            buttonBrowseDestinationZip.Text = MoveTest().InterruptTest("BROWSE") + "...";
-            buttonBrowseSourceZip.Text = MoveTest().InterruptTest("BROWSE") + "...";
-            buttonZipParameters.Text = MoveTest().InterruptTest("ZIPCONFIGURATION") + "...";
+            tabPageConfiguration.Text = Localizer.GetInstance().Translate("CONFIGURATION");
+            tabPageStatus.Text = Localizer.GetInstance().Translate("STATUS");
+            labelName.Text = Localizer.GetInstance().Translate("NAME") + ":";
+            labelOperation.Text = Localizer.GetInstance().Translate("OPERATION") + ":";
+            groupBoxParameters.Text = Localizer.GetInstance().Translate("PARAMETERS");
+            groupBoxSchedule.Text = Localizer.GetInstance().Translate("SCHEDULE");
+            labelSynchronization.Text = Localizer.GetInstance().Translate("SYNCHRONIZATION") + ":";
+            labelSource.Text = Localizer.GetInstance().Translate("SOURCE") + ":";
+            labelDestination.Text = Localizer.GetInstance().Translate("DESTINATION") + ":";
+            buttonBrowseDestination.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            buttonBrowseSource.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            buttonBrowseSync.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            buttonBrowseLog.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            checkBoxOverwrite.Text = Localizer.GetInstance().Translate("OVERWRITEIFEXISTS");
+            checkBoxTaskEnabled.Text = Localizer.GetInstance().Translate("ENABLED");
+            buttonEditSchedule.Text = Localizer.GetInstance().Translate("EDIT") + "...";
+            groupBoxLog.Text = Localizer.GetInstance().Translate("LOGTOFILE");
+            checkBoxEnableLog.Text = Localizer.GetInstance().Translate("ENABLELOG");
+            labelLogLocation.Text = Localizer.GetInstance().Translate("LOGFILE") + ":";
+            labelLastExecutionTime.Text = Localizer.GetInstance().Translate("LASTEXECUTION") + ":";
+            labelNextExecutionTime.Text = Localizer.GetInstance().Translate("NEXTEXECUTION") + ":";
+            buttonOpenLogFile.Text = Localizer.GetInstance().Translate("OPENLOGFILE");
+            labelLastLogLines.Text = Localizer.GetInstance().Translate("LASTLOGLINES") + ":";
+            radioButtonNotLoggedOn.Text = Localizer.GetInstance().Translate("RUNNOTLOGGEDON") + " " + Localizer.GetInstance().Translate("PASSWORDREQUIRED");
+            radioButtonOnlyLoggedOn.Text = Localizer.GetInstance().Translate("RUNONLYLOGGEDON");
+            labelDateInName.Text = Localizer.GetInstance().Translate("DATEINNAME");
+            checkBoxSaveReport.Text = Localizer.GetInstance().Translate("SAVESYNCREPORT");
+            labelReportFile.Text = Localizer.GetInstance().Translate("REPORTFILE");
+            buttonBrowseReportFile.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            labelRunSysCommand.Text = Localizer.GetInstance().Translate("RUNCOMMANDBEFORETASK") + ":";
+            buttonEditSysCommand.Text = Localizer.GetInstance().Translate("EDIT") + "...";
+            checkBoxEmail.Text = Localizer.GetInstance().Translate("SENDRESULTSEMAIL");
+            checkBoxLimitBandWidth.Text = Localizer.GetInstance().Translate("ENABLEBANDWIDTHLIMIT");
+            buttonEditBandwidth.Text = Localizer.GetInstance().Translate("EDIT") + "...";
+            checkBoxEncrypt.Text = Localizer.GetInstance().Translate("ENCRYPTUPLOADS");
+            labelTaskPriority.Text = Localizer.GetInstance().Translate("TASKPRIORITY");
+            labelSourceZip.Text = Localizer.GetInstance().Translate("SOURCE") + ":";
+            labelDestinationZip.Text = Localizer.GetInstance().Translate("DESTINATION") + ":";
+            buttonBrowseDestinationZip.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            buttonBrowseSourceZip.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            buttonZipParameters.Text = Localizer.GetInstance().Translate("ZIPCONFIGURATION") + "...";
         }
 
         private void SelectAccount(ContextStrategy menuButton, uint accountId)
@@ -282,7 +282,7 @@ namespace AirExplorer.Annotations
             AccountMenuItem_Click(menuButton.OrderStatus.Items[0], null);
         }
 
-        public void GetCandidate(TestsModelConsumer def)
+        public void GetCandidate(ScheduledTask def)
         {
             // Accounts are selected before any path is filled in, because selecting a different
             // account clears its path box (see AccountMenuItem_Click). Reversing the order would
@@ -294,12 +294,12 @@ namespace AirExplorer.Annotations
             SelectAccount(menuButtonSourceZip, 0u);
             SelectAccount(menuButtonDestinationZip, def.PublishCreator());
             comboBoxOperation.SelectedValue = def.Operation;
-            if (def.Operation == TestsModelConsumer.OperationTypes.Copy)
+            if (def.Operation == ScheduledTask.OperationTypes.Copy)
             {
                 textBoxSourcePath.Text = def.DisableCreator();
                 textBoxDestinationPath.Text = def.VisitCreator();
             }
-            else if (def.Operation == TestsModelConsumer.OperationTypes.ZipUpload)
+            else if (def.Operation == ScheduledTask.OperationTypes.ZipUpload)
             {
                 textBoxSourceZip.Text = def.DisableCreator();
                 textBoxDestinationZip.Text = def.VisitCreator();
@@ -309,8 +309,8 @@ namespace AirExplorer.Annotations
             checkBoxEnableLog.Checked = def.EnableLog;
             textBoxLogLocation.Text = def.PostCreator();
             textBoxSchedule.Text = def.Trigger?.ToString();
-            textBoxNextExecutionTime.Text = TestsModelConsumer.FindCreator(def.PopCustomer());
-            textBoxLastExecutionTime.Text = TestsModelConsumer.FindCreator(def.UpdateCustomer());
+            textBoxNextExecutionTime.Text = ScheduledTask.FindCreator(def.PopCustomer());
+            textBoxLastExecutionTime.Text = ScheduledTask.FindCreator(def.UpdateCustomer());
             checkBoxOverwrite.Checked = def.Overwrite;
             textBoxName.Text = def.Name;
             textBoxSync.Text = def.StopCreator();
@@ -334,7 +334,7 @@ namespace AirExplorer.Annotations
             // ""C:\a b"" becomes "C:\a b".
             if (def.RemoveCreator() != null && def.RemoveCreator().StartsWith("net use"))
             {
-                textBoxRunSysCommand.Text = MoveTest().InterruptTest("CONNECTNETWORKDRIVE");
+                textBoxRunSysCommand.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
             }
             else
             {
@@ -356,7 +356,7 @@ namespace AirExplorer.Annotations
                             // FileShare.ReadWrite lets this read a log that a running task may
                             // still have open for writing. Reversing puts the newest of the lines
                             // read at the top.
-                            richTextBoxLog.Lines = FacadeIdentifier.RegisterStub(streamReader, 17).Reverse().ToArray();
+                            richTextBoxLog.Lines = ReadLastLines(streamReader, 17).Reverse().ToArray();
                         }
                     }
                 }
@@ -366,7 +366,22 @@ namespace AirExplorer.Annotations
             }
         }
 
-        private static string GetLogFilePath(TestsModelConsumer task)
+        /// <summary>The last count lines of the reader, in file order.</summary>
+        private static string[] ReadLastLines(StreamReader reader, int count)
+        {
+            Queue<string> lines = new Queue<string>();
+            for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+            {
+                lines.Enqueue(line);
+                if (lines.Count > count)
+                {
+                    lines.Dequeue();
+                }
+            }
+            return lines.ToArray();
+        }
+
+        private static string GetLogFilePath(ScheduledTask task)
         {
             // The "yyyMMdd" pattern gives a four-digit year for any year from 1000 on, so the
             // stamp is always eight digits. For example, 5 March 2024 becomes "20240305". That
@@ -409,22 +424,22 @@ namespace AirExplorer.Annotations
 
         private void FillComboBoxes()
         {
-            Dictionary<TestsModelConsumer.OperationTypes, string> dictionary = new Dictionary<TestsModelConsumer.OperationTypes, string>();
-            dictionary.Add(TestsModelConsumer.OperationTypes.Copy, MoveTest().InterruptTest("COPY"));
-            dictionary.Add(TestsModelConsumer.OperationTypes.Sync, MoveTest().InterruptTest("SYNCHRONIZE"));
-            dictionary.Add(TestsModelConsumer.OperationTypes.ZipUpload, MoveTest().InterruptTest("ZIPUPLOADS"));
+            Dictionary<ScheduledTask.OperationTypes, string> dictionary = new Dictionary<ScheduledTask.OperationTypes, string>();
+            dictionary.Add(ScheduledTask.OperationTypes.Copy, Localizer.GetInstance().Translate("COPY"));
+            dictionary.Add(ScheduledTask.OperationTypes.Sync, Localizer.GetInstance().Translate("SYNCHRONIZE"));
+            dictionary.Add(ScheduledTask.OperationTypes.ZipUpload, Localizer.GetInstance().Translate("ZIPUPLOADS"));
             // With ValueMember set to "Key", SelectedValue is the enum itself. GetCandidate and
             // Save rely on that for the operation and the priority.
             comboBoxOperation.DataSource = new BindingSource(dictionary, null);
             comboBoxOperation.DisplayMember = "Value";
             comboBoxOperation.ValueMember = "Key";
             Dictionary<ProcessPriorityClass, string> dictionary2 = new Dictionary<ProcessPriorityClass, string>();
-            dictionary2.Add(ProcessPriorityClass.RealTime, MoveTest().InterruptTest("REALTIME"));
-            dictionary2.Add(ProcessPriorityClass.High, MoveTest().InterruptTest("HIGH"));
-            dictionary2.Add(ProcessPriorityClass.AboveNormal, MoveTest().InterruptTest("AVOBENORMAL"));
-            dictionary2.Add(ProcessPriorityClass.Normal, MoveTest().InterruptTest("NORMAL"));
-            dictionary2.Add(ProcessPriorityClass.BelowNormal, MoveTest().InterruptTest("BELOWNORMAL"));
-            dictionary2.Add(ProcessPriorityClass.Idle, MoveTest().InterruptTest("LOW"));
+            dictionary2.Add(ProcessPriorityClass.RealTime, Localizer.GetInstance().Translate("REALTIME"));
+            dictionary2.Add(ProcessPriorityClass.High, Localizer.GetInstance().Translate("HIGH"));
+            dictionary2.Add(ProcessPriorityClass.AboveNormal, Localizer.GetInstance().Translate("AVOBENORMAL"));
+            dictionary2.Add(ProcessPriorityClass.Normal, Localizer.GetInstance().Translate("NORMAL"));
+            dictionary2.Add(ProcessPriorityClass.BelowNormal, Localizer.GetInstance().Translate("BELOWNORMAL"));
+            dictionary2.Add(ProcessPriorityClass.Idle, Localizer.GetInstance().Translate("LOW"));
             comboBoxTaskPriority.DataSource = new BindingSource(dictionary2, null);
             comboBoxTaskPriority.DisplayMember = "Value";
             comboBoxTaskPriority.ValueMember = "Key";
@@ -463,7 +478,7 @@ namespace AirExplorer.Annotations
             {
                 EventToken filePathControl = new EventToken
                 {
-                    Description = (allowFiles ? MoveTest().InterruptTest("SELECTFILEORFOLDER") : MoveTest().InterruptTest("SELECTFOLDER"))
+                    Description = (allowFiles ? Localizer.GetInstance().Translate("SELECTFILEORFOLDER") : Localizer.GetInstance().Translate("SELECTFOLDER"))
                 };
                 filePathControl.ReflectClass(true);
                 filePathControl.PostClass(allowFiles);
@@ -477,14 +492,14 @@ namespace AirExplorer.Annotations
                 }
                 return null;
             }
-            SerializerPredicate serializerPredicate = SchemaCandidateProperty.InitParser().AssetParser(accountId);
+            Account serializerPredicate = AccountManager.GetInstance().List.Find(account => account.Id == accountId);
             if (serializerPredicate != null)
             {
                 using (ParserDispatcherSerializer parserDispatcherSerializer = new ParserDispatcherSerializer(serializerPredicate, currentPath, allowFiles, true))
                 {
                     if (parserDispatcherSerializer.ShowDialog() == DialogResult.OK)
                     {
-                        return parserDispatcherSerializer.SelectedItem.OrderBatchCreator();
+                        return parserDispatcherSerializer.SelectedItem.FullPath;
                     }
                     return null;
                 }
@@ -533,8 +548,8 @@ namespace AirExplorer.Annotations
         {
             // Only ZipUpload reads the zip controls. Copy and Sync both take source and
             // destination from the copy panel.
-            task.Operation = (TestsModelConsumer.OperationTypes)comboBoxOperation.SelectedValue;
-            if (task.Operation == TestsModelConsumer.OperationTypes.ZipUpload)
+            task.Operation = (ScheduledTask.OperationTypes)comboBoxOperation.SelectedValue;
+            if (task.Operation == ScheduledTask.OperationTypes.ZipUpload)
             {
                 task.ValidateCreator(textBoxSourceZip.Text);
                 task.AwakeCreator(textBoxDestinationZip.Text);
@@ -585,7 +600,7 @@ namespace AirExplorer.Annotations
 
         private void FillAccountsMenu(ContextMenuStrip menu, bool localOnly = false)
         {
-            ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(StatusBaseExpression.ConcatFilter(Environment.SpecialFolder.MyComputer), HelperAdvisor.VisitReader().VerifyReader(".MYCOMPUTER", CloudClient.ThumbSize.Small).ToBitmap());
+            ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(NativeMethods.GetSpecialFolderName(Environment.SpecialFolder.MyComputer), IconProvider.GetInstance().GetIcon(".MYCOMPUTER", IconSize.Small).ToBitmap());
             // Tag 0 stands for the local computer. BrowsePath checks for 0 to choose the local
             // file dialog instead of an account browser.
             toolStripMenuItem.Tag = (uint)0;
@@ -595,12 +610,13 @@ namespace AirExplorer.Annotations
             {
                 return;
             }
-            foreach (SerializerPredicate account in SchemaCandidateProperty.InitParser().List)
+            foreach (Account account in AccountManager.GetInstance().List)
             {
-                Renci.Common.DefinitionTokenizer definitionTokenizer = PredicateCandidateProperty.PublishConfig().ConnectConfig(account.Provider, account.Name, account.DisplayName);
-                if (definitionTokenizer != null)
+                // Accounts whose plug-in is not loaded are left out (no provider icon).
+                int providerIcon = ProviderImageList.GetInstance().IndexOf(account.Provider);
+                if (providerIcon >= 0)
                 {
-                    ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem(account.DisplayName + " - " + account.Provider, Renci.Common.RuleStrategy.SearchStatus(definitionTokenizer.Provider, 16));
+                    ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem(account.DisplayName + " - " + account.Provider, ProviderImageList.GetInstance().ImageList.Images[providerIcon]);
                     toolStripMenuItem2.Tag = account.Id;
                     menu.Items.Add(toolStripMenuItem2);
                     toolStripMenuItem2.Click += AccountMenuItem_Click;
@@ -660,11 +676,11 @@ namespace AirExplorer.Annotations
 
         private void buttonBrowseSync_Click(object sender, EventArgs e)
         {
-            using (DescriptorRef descriptorRef = new DescriptorRef())
+            using (LoadSyncDialog descriptorRef = new LoadSyncDialog())
             {
                 if (descriptorRef.ShowDialog() == DialogResult.OK)
                 {
-                    textBoxSync.Text = descriptorRef.StopCustomer().Name;
+                    textBoxSync.Text = ((SyncModel.SyncEntry)descriptorRef.GetSelectedSync()).Name;
                 }
             }
         }
@@ -710,7 +726,7 @@ namespace AirExplorer.Annotations
             {
                 // An empty log path is first filled with the default path. It is then renamed to
                 // include the task name.
-                textBoxLogLocation.Text = TestsModelConsumer.RegisterCreator();
+                textBoxLogLocation.Text = ScheduledTask.RegisterCreator();
                 UpdateLogFileName();
             }
         }
@@ -758,7 +774,7 @@ namespace AirExplorer.Annotations
             {
                 // An empty report path is first filled with the default path. It is then renamed
                 // to include the task name.
-                textBoxReportFile.Text = TestsModelConsumer.SelectCreator();
+                textBoxReportFile.Text = ScheduledTask.SelectCreator();
                 UpdateReportFileName();
             }
         }
@@ -773,7 +789,7 @@ namespace AirExplorer.Annotations
                     task.ResolveCreator(codeCandidateProperty.InstantiateCreator());
                     if (task.RemoveCreator() != null && task.RemoveCreator().StartsWith("net use"))
                     {
-                        textBoxRunSysCommand.Text = MoveTest().InterruptTest("CONNECTNETWORKDRIVE");
+                        textBoxRunSysCommand.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
                     }
                     else
                     {

@@ -22,6 +22,7 @@ namespace AirExplorer.Classes
         /// </summary>
         public enum CompressionLevels
         {
+            None = Deflater.NO_COMPRESSION,
             BestSpeed = 1,
             Normal = Deflater.DEFAULT_COMPRESSION,
             BestCompression = Deflater.BEST_COMPRESSION,

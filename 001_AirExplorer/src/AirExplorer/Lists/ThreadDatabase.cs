@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
-using AirExplorer.Filter;
-using AirExplorer.Listeners;
-using Renci.Instances;
+using Localization2;
 
 namespace AirExplorer.Lists
 {
@@ -59,23 +57,23 @@ namespace AirExplorer.Lists
             // Setting mode hides the save option and swaps the prompt text.
             if (skipinstance3) {
                 _PrototypeDatabase.Visible = false;
-                m_ParamDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("SETPASS");
+                m_ParamDatabase.Text = Localizer.GetInstance().Translate("SETPASS");
             } else {
-                m_ParamDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("ENCRYPTALL");
+                m_ParamDatabase.Text = Localizer.GetInstance().Translate("ENCRYPTALL");
             }
             // SetTexts does not touch m_ParamDatabase, so the prompt chosen above is kept.
             SetTexts();
         }
 
         private void SetTexts() {
-            this.Text = RuleListenerFilter.MoveTest().InterruptTest("ENCRYPTUPLOADS");
-            m_DescriptorDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("PASSWORDLOST");
-            helperDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            _ProcessorDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            mapperDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("TYPEPASSAGAIN");
-            _IteratorDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("ENCRYPTFILENAMES");
-            _DicDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("ENCRYPTFOLDERNAMES");
-            _PrototypeDatabase.Text = RuleListenerFilter.MoveTest().InterruptTest("SAVEPASSWORD");
+            this.Text = Localizer.GetInstance().Translate("ENCRYPTUPLOADS");
+            m_DescriptorDatabase.Text = Localizer.GetInstance().Translate("PASSWORDLOST");
+            helperDatabase.Text = Localizer.GetInstance().Translate("CANCEL");
+            _ProcessorDatabase.Text = Localizer.GetInstance().Translate("OK");
+            mapperDatabase.Text = Localizer.GetInstance().Translate("TYPEPASSAGAIN");
+            _IteratorDatabase.Text = Localizer.GetInstance().Translate("ENCRYPTFILENAMES");
+            _DicDatabase.Text = Localizer.GetInstance().Translate("ENCRYPTFOLDERNAMES");
+            _PrototypeDatabase.Text = Localizer.GetInstance().Translate("SAVEPASSWORD");
         }
 
         /// <summary>
@@ -90,13 +88,12 @@ namespace AirExplorer.Lists
             }
 
             if (serializerDatabase.Text != m_GlobalDatabase.Text) {
-                MessageBox.Show(RuleListenerFilter.MoveTest().InterruptTest("PASSVERIFICATIONFAIL"), FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(Localizer.GetInstance().Translate("PASSVERIFICATIONFAIL"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 DialogResult = DialogResult.None;
             }
         }
 
         private void CallMerchant() {
-            DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
         }
 
         /// <summary>

@@ -1,12 +1,10 @@
-using AirExplorer.Filter;
-using AirExplorer.Listeners;
 using Renci.Consumers;
-using Renci.Instances;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Localization2;
 
 namespace AirExplorer.Properties
 {
@@ -33,15 +31,15 @@ namespace AirExplorer.Properties
         {
             InitializeComponent();
 
-            Text = RuleListenerFilter.MoveTest().InterruptTest("RUNCOMMANDBEFORETASK");
-            radioButtonNetWorkDrive.Text = RuleListenerFilter.MoveTest().InterruptTest("CONNECTNETWORKDRIVE");
-            radioButtonSystemCommand.Text = RuleListenerFilter.MoveTest().InterruptTest("EXECUTESYSCOMMAND");
-            labelDriveLetter.Text = RuleListenerFilter.MoveTest().InterruptTest("DRIVELETTER") + ":";
-            labelNetworkPath.Text = RuleListenerFilter.MoveTest().InterruptTest("NETWORKPATH") + ":";
-            labelUser.Text = RuleListenerFilter.MoveTest().InterruptTest("USER") + ":";
-            labelPassword.Text = RuleListenerFilter.MoveTest().InterruptTest("PASSWORD") + ":";
-            buttonOK.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            buttonCancel.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
+            Text = Localizer.GetInstance().Translate("RUNCOMMANDBEFORETASK");
+            radioButtonNetWorkDrive.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
+            radioButtonSystemCommand.Text = Localizer.GetInstance().Translate("EXECUTESYSCOMMAND");
+            labelDriveLetter.Text = Localizer.GetInstance().Translate("DRIVELETTER") + ":";
+            labelNetworkPath.Text = Localizer.GetInstance().Translate("NETWORKPATH") + ":";
+            labelUser.Text = Localizer.GetInstance().Translate("USER") + ":";
+            labelPassword.Text = Localizer.GetInstance().Translate("PASSWORD") + ":";
+            buttonOK.Text = Localizer.GetInstance().Translate("OK");
+            buttonCancel.Text = Localizer.GetInstance().Translate("CANCEL");
 
             if (ident == null)
             {
@@ -57,7 +55,7 @@ namespace AirExplorer.Properties
         }
         private void LoadCommand()
         {
-            List<string> initCommandParts = TestsModelConsumer.InsertCreator(InstantiateCreator()).ToList();
+            List<string> initCommandParts = ScheduledTask.InsertCreator(InstantiateCreator()).ToList();
             // Only text that splits into at least "net", "use", a drive and a path is shown as a
             // network drive; anything else goes into the raw command box.
             if (initCommandParts.Count >= 4 && initCommandParts[0] == "net" && initCommandParts[1] == "use")
@@ -119,7 +117,6 @@ namespace AirExplorer.Properties
         }
         private void ApplyTheme()
         {
-            DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
         }
         private void Form_Load(object sender, EventArgs e)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 using AirExplorer.Classes;
+using Localization2;
 
 namespace AirExplorer.Services
 {
@@ -42,13 +43,13 @@ namespace AirExplorer.Services
         public StructSystem(PageObject key)
         {
             InvokeState();
-            this.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("ZIPCONFIGURATION");
-            creatorSystem.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("COMPRESSIONLEVEL");
-            _FilterSystem.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("ENCRYPTZIP");
-            _ComparatorSystem.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("TYPEPASSAGAIN");
-            _IndexerSystem.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("PASSWORDLOSTZIP");
-            exporterSystem.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("OK");
-            m_ValSystem.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
+            this.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("ZIPCONFIGURATION");
+            creatorSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("COMPRESSIONLEVEL");
+            _FilterSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("ENCRYPTZIP");
+            _ComparatorSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("TYPEPASSAGAIN");
+            _IndexerSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("PASSWORDLOSTZIP");
+            exporterSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("OK");
+            m_ValSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("CANCEL");
 
             MapState(key);
             if (ChangeState() == null)
@@ -57,9 +58,9 @@ namespace AirExplorer.Services
             // The order of these items is the mapping used both here and in OrderState: index 0 is
             // BestCompression, 1 is Normal and 2 is BestSpeed. Reordering them changes the level
             // that gets saved.
-            _CustomerSystem.Items.Add(AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("BESTCOMPRESSION"));
-            _CustomerSystem.Items.Add(AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("NORMAL"));
-            _CustomerSystem.Items.Add(AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("BESTSPEED"));
+            _CustomerSystem.Items.Add(AirExplorer.Filter.Localizer.GetInstance().Translate("BESTCOMPRESSION"));
+            _CustomerSystem.Items.Add(AirExplorer.Filter.Localizer.GetInstance().Translate("NORMAL"));
+            _CustomerSystem.Items.Add(AirExplorer.Filter.Localizer.GetInstance().Translate("BESTSPEED"));
 
             // Encryption starts checked only when a non-empty password already exists. Both boxes
             // are filled with it so that they match when the dialog opens.
@@ -82,7 +83,6 @@ namespace AirExplorer.Services
 
         private void SetupState()
         {
-            Renci.Instances.DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
         }
 
         private void EnableState(object sender, EventArgs second)
@@ -99,7 +99,7 @@ namespace AirExplorer.Services
         {
             if (m_StubSystem.Text != m_RegSystem.Text)
             {
-                MessageBox.Show(AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("PASSVERIFICATIONFAIL"), AirExplorer.Listeners.FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(AirExplorer.Filter.Localizer.GetInstance().Translate("PASSVERIFICATIONFAIL"), AirExplorer.Listeners.FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 // Setting DialogResult back to None cancels the OK that the button would otherwise
                 // return, so the dialog stays open after the warning.
                 DialogResult = DialogResult.None;

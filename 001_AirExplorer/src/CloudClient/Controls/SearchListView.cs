@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using CloudClient.Model;
 using System.Drawing;
+using Controls;
 
 namespace CloudClient.Controls
 {
@@ -86,7 +87,7 @@ namespace CloudClient.Controls
          
             this.resolvedFolders = new Dictionary<string, ICloudFolder>();          
 
-            this.SetListName("SearchList");
+            this.RestoreColumnOrder("SearchList");
 
             this.InitImageList();
         }
@@ -94,19 +95,19 @@ namespace CloudClient.Controls
 
         public void UpdateLanguage()
         {
-            this.columnName.Text = StringCatalog.GetInstance().GetString("NAME");
-            this.columnSize.Text = StringCatalog.GetInstance().GetString("SIZE");
-            this.columnDate.Text = StringCatalog.GetInstance().GetString("DATE");
-            this.columnFolder.Text = StringCatalog.GetInstance().GetString("FOLDER");
-            this.columnCloud.Text = StringCatalog.GetInstance().GetString("CLOUD");
-            this.columnType.Text = StringCatalog.GetInstance().GetString("TYPE");
-            this.toolStripMenuItemDelete.Text = StringCatalog.GetInstance().GetString("DELETE");
-            this.toolStripMenuItemCopy.Text = StringCatalog.GetInstance().GetString("COPY");
-            this.toolStripMenuItemPaste.Text = StringCatalog.GetInstance().GetString("PASTE");
-            this.toolStripMenuItemCut.Text = StringCatalog.GetInstance().GetString("CUT");
-            this.toolStripMenuItemRename.Text = StringCatalog.GetInstance().GetString("RENAME");
-            this.toolStripMenuItemOpenWebBrowser.Text = StringCatalog.GetInstance().GetString("OPENINBROWSER");
-            this.toolStripMenuItemOpenLocation.Text = StringCatalog.GetInstance().GetString("OPENLOCATION");
+            this.columnName.Text = Localization2.Localizer.GetInstance().Translate("NAME");
+            this.columnSize.Text = Localization2.Localizer.GetInstance().Translate("SIZE");
+            this.columnDate.Text = Localization2.Localizer.GetInstance().Translate("DATE");
+            this.columnFolder.Text = Localization2.Localizer.GetInstance().Translate("FOLDER");
+            this.columnCloud.Text = Localization2.Localizer.GetInstance().Translate("CLOUD");
+            this.columnType.Text = Localization2.Localizer.GetInstance().Translate("TYPE");
+            this.toolStripMenuItemDelete.Text = Localization2.Localizer.GetInstance().Translate("DELETE");
+            this.toolStripMenuItemCopy.Text = Localization2.Localizer.GetInstance().Translate("COPY");
+            this.toolStripMenuItemPaste.Text = Localization2.Localizer.GetInstance().Translate("PASTE");
+            this.toolStripMenuItemCut.Text = Localization2.Localizer.GetInstance().Translate("CUT");
+            this.toolStripMenuItemRename.Text = Localization2.Localizer.GetInstance().Translate("RENAME");
+            this.toolStripMenuItemOpenWebBrowser.Text = Localization2.Localizer.GetInstance().Translate("OPENINBROWSER");
+            this.toolStripMenuItemOpenLocation.Text = Localization2.Localizer.GetInstance().Translate("OPENLOCATION");
         }
 
         private void toolStripMenuItemOpenLocation_Click(object o_, EventArgs __)
@@ -143,13 +144,11 @@ namespace CloudClient.Controls
                 this.UpdatePendingFolders(info.Id, info.FullPath);
             }
 
-            CloudConnection iface = ProviderManager.GetInstance().GetProvider(info);
+            AirExplorer.Core.AccountManager iface = AirExplorer.Core.Kernel.Instance.GetManager(info);
 
-            // This assumes the control sits exactly four parents below the MainForm; the cast
-            // throws if the layout changes.
-            MainForm app = (MainForm)this.Parent.Parent.Parent.Parent;
-            app.NavigateTo(iface.Account, fullPath);
-            app.CloseSearch();
+            jvTgeOIspFOJ3YdwsGB.MainForm app = (jvTgeOIspFOJ3YdwsGB.MainForm)this.TopLevelControl;
+            app.OpenAccountFolder(iface.Account, fullPath);
+            app.ShowExplorer();
         }
 
         private void toolStripMenuItemOpenWebBrowser_Click(object o_, EventArgs __)
@@ -175,14 +174,14 @@ namespace CloudClient.Controls
 
             if (this.SelectedIndices.Count == 1)
             {
-                msg = StringCatalog.GetInstance().GetFormattedString("DELETESURE", new object[] { this.Items[this.SelectedIndices[0]].Text });
+                msg = Localization2.Localizer.GetInstance().TranslateFormat("DELETESURE", new object[] { this.Items[this.SelectedIndices[0]].Text });
             }
             else
             {
-                msg = StringCatalog.GetInstance().GetFormattedString("DELETESUREITEMS", new object[] { this.SelectedIndices.Count.ToString() });
+                msg = Localization2.Localizer.GetInstance().TranslateFormat("DELETESUREITEMS", new object[] { this.SelectedIndices.Count.ToString() });
             }
 
-            if (MessageBox.Show(msg, StringCatalog.GetInstance().GetString("DELETE"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.No)
+            if (MessageBox.Show(msg, Localization2.Localizer.GetInstance().Translate("DELETE"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.No)
             {
                 return;
             }
@@ -200,7 +199,7 @@ namespace CloudClient.Controls
             }
 
             // Only the provider of the first selected item is used for the whole batch.
-            CloudConnection provider = ProviderManager.GetInstance().GetProvider(info[0]);
+            AirExplorer.Core.AccountManager provider = AirExplorer.Core.Kernel.Instance.GetManager(info[0]);
             // Removing the handler before adding it keeps exactly one subscription, so repeated
             // deletes do not run OnDeleteCompleted more than once per item.
             provider.DeleteCompleted -= new ItemOperationHandler(this.OnDeleteCompleted);
@@ -226,7 +225,7 @@ namespace CloudClient.Controls
             }
             else
             {
-                ProviderManager.GetInstance().GetProvider(item);
+                AirExplorer.Core.Kernel.Instance.GetManager(item);
 
                 foreach (ListViewItem i in this.Items)
                 {
@@ -267,7 +266,7 @@ namespace CloudClient.Controls
             ListViewItem item = this.Items[e.Item];
             ICloudItem info = (ICloudItem)item.Tag;
 
-            CloudConnection provider = ProviderManager.GetInstance().GetProvider(info);
+            AirExplorer.Core.AccountManager provider = AirExplorer.Core.Kernel.Instance.GetManager(info);
             // Each rename adds a handler, and OnRenameCompleted removes one when it runs.
             provider.RenameCompleted += new ItemOperationHandler(this.OnRenameCompleted);
             provider.RenameItem(info, e.Label);
@@ -289,7 +288,7 @@ namespace CloudClient.Controls
             }
             else
             {
-                CloudConnection provider = ProviderManager.GetInstance().GetProvider(item);
+                AirExplorer.Core.AccountManager provider = AirExplorer.Core.Kernel.Instance.GetManager(item);
                 // Unsubscribing here pairs with the subscription added in OnAfterLabelEdit.
                 provider.RenameCompleted -= new ItemOperationHandler(this.OnRenameCompleted);
 
@@ -377,7 +376,7 @@ namespace CloudClient.Controls
             {
                 // This runs inside a try because it needs the window handle and native calls, and
                 // a failure here should only cost the styling.
-                NativeMethods.SetWindowTheme(this.Handle, "explorer", null);
+                AirExplorer.NativeMethods.SetWindowTheme(this.Handle, "explorer", null);
                 ListViewHelper.SetSortIcon(this, this.sortColumn, this.sortAscending ? SortOrder.Ascending : SortOrder.Descending);
             }
             catch (Exception)
@@ -405,11 +404,11 @@ namespace CloudClient.Controls
         {
             ListViewItem item = new ListViewItem(new String[] { 
                     info.Name,                  
-                    Utilities.FormatFileSize(info.Size),
+                    AppInfo.FormatSize(info.Size),
                     info.UpdatedTime.ToString(),    
-                    info is ICloudFolder ? FileTypes.GetInstance().GetTypeDescription(".FOLDER") : FileTypes.GetInstance().GetTypeDescription(info.Name),
+                    info is ICloudFolder ? IconProvider.GetInstance().GetAssociatedType(".FOLDER") : IconProvider.GetInstance().GetAssociatedType(info.Name),
                     info.CloudProvider.Name,
-                    StringCatalog.GetInstance().GetString("VIEWFOLDER")
+                    Localization2.Localizer.GetInstance().Translate("VIEWFOLDER")
                 });
 
             // When the parent folder has already been resolved, the cell shows its path right

@@ -59,6 +59,14 @@ namespace CloudClient.Export
             return Localization2.Localizer.GetInstance().TranslateFormat(stringVariableName, parameters);
         }
 
+        /// <summary>
+        /// Gives a read-only text box of a properties window the window's background, so it reads as a label
+        /// </summary>
+        public static void FormatReadOnlyTextBox(System.Windows.Forms.TextBox textBox)
+        {
+            textBox.BackColor = System.Drawing.SystemColors.Control;
+        }
+
         public static string EncodeJsString(string s)
         {
             StringBuilder sb = new StringBuilder();

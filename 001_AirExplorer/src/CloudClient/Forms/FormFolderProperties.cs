@@ -1,5 +1,6 @@
 namespace CloudClient.Forms
 {
+  using CloudClient.Export;
   using CloudClient.Model;
   using System;
   using System.Collections.Generic;
@@ -211,7 +212,7 @@ namespace CloudClient.Forms
       Utils.FormatReadOnlyTextBox(this.textBoxCloud);
       Utils.FormatReadOnlyTextBox(this.textBoxAccount);
       // The lookup uses the folder name with ".FOLDER" appended, rather than the bare name.
-      this.Icon = IconHelper.GetInstance().GetAssociatedIcon(this.cloudFolder.Name + ".FOLDER", IconSize.Small);
+      this.Icon = IconProvider.GetInstance().GetIcon(this.cloudFolder.Name + ".FOLDER", IconSize.Small);
       this.InitializeStrings();
       this.InitializeForm();
     }
@@ -237,16 +238,16 @@ namespace CloudClient.Forms
     /// </summary>
     private void InitializeStrings()
     {
-      this.buttonOK.Text = Localization.GetInstance().GetString("OK");
-      this.labelCreated.Text = Localization.GetInstance().GetString("CREATED") + ":";
-      this.labelContains.Text = Localization.GetInstance().GetString("CONTAINS") + ":";
-      this.labelLocation.Text = Localization.GetInstance().GetString("PATH") + ":";
-      this.labelSize.Text = Localization.GetInstance().GetString("SIZE") + ":";
-      this.labelType.Text = Localization.GetInstance().GetString("TYPE") + ":";
-      this.tabPage1.Text = Localization.GetInstance().GetString("GENERAL");
-      this.buttonCancel.Text = Localization.GetInstance().GetString("CANCEL");
-      this.labelAccount.Text = Localization.GetInstance().GetString("ACCOUNT") + ":";
-      this.labelCloud.Text = Localization.GetInstance().GetString("CLOUD") + ":";
+      this.buttonOK.Text = Localization2.Localizer.GetInstance().Translate("OK");
+      this.labelCreated.Text = Localization2.Localizer.GetInstance().Translate("CREATED") + ":";
+      this.labelContains.Text = Localization2.Localizer.GetInstance().Translate("CONTAINS") + ":";
+      this.labelLocation.Text = Localization2.Localizer.GetInstance().Translate("PATH") + ":";
+      this.labelSize.Text = Localization2.Localizer.GetInstance().Translate("SIZE") + ":";
+      this.labelType.Text = Localization2.Localizer.GetInstance().Translate("TYPE") + ":";
+      this.tabPage1.Text = Localization2.Localizer.GetInstance().Translate("GENERAL");
+      this.buttonCancel.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
+      this.labelAccount.Text = Localization2.Localizer.GetInstance().Translate("ACCOUNT") + ":";
+      this.labelCloud.Text = Localization2.Localizer.GetInstance().Translate("CLOUD") + ":";
     }
 
     /// <summary>
@@ -256,10 +257,10 @@ namespace CloudClient.Forms
     {
       // The window title includes the folder name as it was when the form opened. Editing the name
       // does not change the title.
-      this.Text = Localization.GetInstance().GetString("PROPERTIES") + ": " + this.cloudFolder.Name;
-      this.buttonOK.Text = Localization.GetInstance().GetString("OK");
+      this.Text = Localization2.Localizer.GetInstance().Translate("PROPERTIES") + ": " + this.cloudFolder.Name;
+      this.buttonOK.Text = Localization2.Localizer.GetInstance().Translate("OK");
       this.textBoxFileName.Text = this.cloudFolder.Name;
-      this.pictureBoxIcon.Image = IconHelper.GetInstance().GetAssociatedIcon(this.cloudFolder.Name + ".FOLDER", IconSize.Large).ToBitmap();
+      this.pictureBoxIcon.Image = IconProvider.GetInstance().GetIcon(this.cloudFolder.Name + ".FOLDER", IconSize.Large).ToBitmap();
       // The stored time is converted to local time and shown with the full date and long time
       // pattern.
       this.textBoxCreated.Text = this.cloudFolder.CreatedTime.ToLocalTime().ToString("F");
@@ -267,11 +268,11 @@ namespace CloudClient.Forms
       this.textBoxLocation.Text = this.cloudFolder.FullPath;
       // Shows the folder's own size until the first progress report replaces it with the running
       // total of its files.
-      this.textBoxSize.Text = Utils.SizetoString(this.cloudFolder.Size) + " (" + this.cloudFolder.Size.ToString() + " bytes)";
-      this.textBoxType.Text = IconHelper.GetInstance().GetAssociatedType(this.cloudFolder.Name);
+      this.textBoxSize.Text = AppInfo.FormatSize(this.cloudFolder.Size) + " (" + this.cloudFolder.Size.ToString() + " bytes)";
+      this.textBoxType.Text = IconProvider.GetInstance().GetAssociatedType(this.cloudFolder.Name);
       this.textBoxCloud.Text = this.cloudFolder.CloudProvider.Name;
       // The account box stays empty when no parent folder is found.
-      var parentFolder = PluginManager.GetInstance().GetParentFolder(this.cloudFolder);
+      var parentFolder = AirExplorer.Core.Kernel.Instance.GetManager(this.cloudFolder);
       if (parentFolder != null)
       {
         this.textBoxAccount.Text = parentFolder.Account.DisplayName;
@@ -344,7 +345,7 @@ namespace CloudClient.Forms
         bool success = false;
         // 6 is the fallback passed in if no MaxRetries setting is present. A value below 1 means
         // no refresh is attempted.
-        int maxRetries = AppConfig.GetInstance().Settings.GetValue<int>("MaxRetries", 6);
+        int maxRetries = AppConfiguration.AppSettings.GetInstance().configStore.GetInt("MaxRetries", 6);
         int retryCount = 1;
 
         while (!success)
@@ -474,10 +475,10 @@ namespace CloudClient.Forms
       // flag keeps the text from changing while the form closes.
       if (!this.canceled)
       {
-        this.textBoxSize.Text = Utils.SizetoString(this.size) + " (" + this.size.ToString() + " bytes)";
+        this.textBoxSize.Text = AppInfo.FormatSize(this.size) + " (" + this.size.ToString() + " bytes)";
         // The counts are read as they stand at this moment, so they keep growing until the walk
         // ends.
-        this.textBoxContains.Text = this.fileCount.ToString() + " " + Localization.GetInstance().GetString("FILES") + ", " + this.directoryCount.ToString() + " " + Localization.GetInstance().GetString("FOLDERS");
+        this.textBoxContains.Text = this.fileCount.ToString() + " " + Localization2.Localizer.GetInstance().Translate("FILES") + ", " + this.directoryCount.ToString() + " " + Localization2.Localizer.GetInstance().Translate("FOLDERS");
       }
     }
 
@@ -497,10 +498,10 @@ namespace CloudClient.Forms
       // folder is found.
       if (this.textBoxFileName.Text.Length > 0 && this.textBoxFileName.Text != this.cloudFolder.Name)
       {
-        var accountFolder = PluginManager.GetInstance().GetParentFolder(this.cloudFolder);
+        var accountFolder = AirExplorer.Core.Kernel.Instance.GetManager(this.cloudFolder);
         if (accountFolder != null)
         {
-          accountFolder.RenameCloudFolder(this.cloudFolder, this.textBoxFileName.Text);
+          this.cloudFolder.Rename(this.textBoxFileName.Text);
         }
       }
       this.Close();

@@ -2,7 +2,7 @@ using CloudClient.Controls;
 
 namespace CloudClient.PanelSearch
 {
-    partial class PanelSearch
+    partial class SearchPanel
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -128,6 +128,7 @@ namespace CloudClient.PanelSearch
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.tableLayoutPanel1);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "PanelSearch";
             this.Size = new System.Drawing.Size(860, 476);
             this.toolStrip1.ResumeLayout(false);

@@ -8,7 +8,7 @@ using CloudClient.Model;
 
 namespace CloudClient.PanelSearch
 {
-    public partial class PanelSearch : UserControl
+    public partial class SearchPanel : Form
     {
         public event EventHandler<SearchStartedEventArgs> OnSearchStarted;
 
@@ -36,15 +36,15 @@ namespace CloudClient.PanelSearch
         SearchHandler _searchHandler;
         Model.ICloudFolder _cloudFolder;
 
-        public PanelSearch(ICloudFolder cloudFolder = null)
+        public SearchPanel(ICloudFolder cloudFolder = null)
         {
             InitializeComponent();
 
             IconProvider.ToolStripRender(toolStrip1);
 
-            toolStripDropDownButtonSearch.Image = IconProvider.GetIconThemed("all16x16.png", 16, this, toolStripDropDownButtonSearch.Image);
-            buttonSearch.Image = IconProvider.GetIconThemed("lupa16x16.png", 16, this, buttonSearch.Image);
-            toolStripButtonCancelSearch.Image = IconProvider.GetIconThemed("cancel16x16.png", 16, this, toolStripButtonCancelSearch.Image);
+            toolStripDropDownButtonSearch.Image = IconProvider.GetIconFromName("all16x16.png", 16, this, toolStripDropDownButtonSearch.Image);
+            buttonSearch.Image = IconProvider.GetIconFromName("lupa16x16.png", 16, this, buttonSearch.Image);
+            toolStripButtonCancelSearch.Image = IconProvider.GetIconFromName("cancel16x16.png", 16, this, toolStripButtonCancelSearch.Image);
             
             LoadAccounts();
 
@@ -59,9 +59,18 @@ namespace CloudClient.PanelSearch
             _textBox = textBox.ToolStripTextBox;
             _textBox.KeyDown += new KeyEventHandler(_textBox_KeyDown); 
 
-            // With a folder given, the account picker is set to that folder's account and
-            // disabled, so search_Click runs only the folder search.
             if (cloudFolder != null)
+            {
+                SetSearchRoot(cloudFolder);
+            }
+        }
+
+        /// <summary>
+        /// With a folder given, the account picker is set to that folder's account and
+        /// disabled, so search_Click runs only the folder search.
+        /// </summary>
+        public void SetSearchRoot(ICloudFolder cloudFolder)
+        {
             {
                 _cloudFolder = cloudFolder;
 
@@ -85,11 +94,11 @@ namespace CloudClient.PanelSearch
 
         public void Globalize()
         {
-            buttonSearch.Text = Localization2.StringResources.Instance.Translate("SEARCH");
-            toolStripDropDownButtonSearch.Text = Localization2.StringResources.Instance.Translate("ALL");
-            toolStripButtonCancelSearch.Text = Localization2.StringResources.Instance.Translate("CANCEL");
+            buttonSearch.Text = Localization2.Localizer.GetInstance().Translate("SEARCH");
+            toolStripDropDownButtonSearch.Text = Localization2.Localizer.GetInstance().Translate("ALL");
+            toolStripButtonCancelSearch.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
 
-            listViewSearch1.OwnerDrawColumns();
+            listViewSearch1.UpdateLanguage();
         }
 
         private void LoadAccounts()
@@ -98,14 +107,14 @@ namespace CloudClient.PanelSearch
             // open appear; the first item is always "All" with a null Tag.
             toolStripDropDownButtonSearch.DropDownItems.Clear();
 
-            ToolStripMenuItem item = new ToolStripMenuItem(Localization2.StringResources.Instance.Translate("ALL"), Properties.Resources.all16);
+            ToolStripMenuItem item = new ToolStripMenuItem(Localization2.Localizer.GetInstance().Translate("ALL"), Properties.Resources.all16);
             item.Click += new EventHandler(toolStripMenuItemButton_Click);
             toolStripDropDownButtonSearch.DropDownItems.Add(item);
 
-            var accountList = AccountList.Instance;
+            var accountList = ZALRIZO.AccountManager.GetInstance();
             foreach (Account account in accountList.List)
             {
-                var provider = AccountResolver.Instance.GetProvider(account.Provider, account.Name, account.DisplayName);
+                var provider = AirExplorer.Core.Kernel.Instance.GetManager(account.Provider, account.Name);
                 if (provider != null)
                 {
                     item = new ToolStripMenuItem(account.DisplayName + " - " + account.Provider, provider.Provider.Icon16x16);
@@ -153,10 +162,10 @@ namespace CloudClient.PanelSearch
 
             if (_cloudFolder == null)
             {
-                var accountList = AccountList.Instance;
+                var accountList = ZALRIZO.AccountManager.GetInstance();
                 foreach (Account account in accountList.List)
                 {
-                    var provider = AccountResolver.Instance.GetProvider(account.Provider, account.Name, account.DisplayName);
+                    var provider = AirExplorer.Core.Kernel.Instance.GetManager(account.Provider, account.Name);
                     if (provider != null)
                     {
                         // The chosen account is found by comparing the button text with the same
@@ -219,7 +228,7 @@ namespace CloudClient.PanelSearch
                         if (_activeSearches <= 0)
                         {
                             toolStripButtonCancelSearch.Visible = false;
-                            toolStripButtonCancelSearch.Text = Localization2.StringResources.Instance.Translate("CANCEL");
+                            toolStripButtonCancelSearch.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
                             buttonSearch.Enabled = true;
                             _textBox.Enabled = true;
                             // Stays disabled in folder mode so the scope cannot be changed away
@@ -253,7 +262,7 @@ namespace CloudClient.PanelSearch
             LoadAccounts();
         }
 
-        internal void CancelSearch()
+        internal void StopSearch()
         {
             // Unsubscribes and drops the handler so any later results from providers still running
             // are not added to the list.
@@ -263,12 +272,12 @@ namespace CloudClient.PanelSearch
                 _searchHandler.ResultsFound -= new EventHandler<SearchHandler.ItemsListEventArgs>(searchHandler_ResultsFound);
                 _searchHandler = null;
             }
-            listViewSearch1.GenericSortSettingsSave("SearchList");
+            listViewSearch1.SaveColumnLayout("SearchList");
         }
 
         private void toolStripButtonCancelSearch_Click(object sender, EventArgs e)
         {
-            toolStripButtonCancelSearch.Text = Localization2.StringResources.Instance.Translate("CANCELLING") + "...";
+            toolStripButtonCancelSearch.Text = Localization2.Localizer.GetInstance().Translate("CANCELLING") + "...";
             // Only sets the flag; the controls are restored once each search has reported
             // SearchEnded.
             _searchHandler.Cancelled = true;

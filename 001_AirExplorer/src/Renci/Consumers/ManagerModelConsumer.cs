@@ -4,14 +4,10 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using AirExplorer.Composer;
-using AirExplorer.Expressions;
-using AirExplorer.Filter;
-using AirExplorer.Listeners;
-using AirExplorer.Services;
 using Microsoft.Win32.TaskScheduler;
 using Renci.Common;
-using Renci.Writers;
+using Localization2;
+using Controls;
 
 #endregion
 
@@ -21,11 +17,11 @@ namespace Renci.Consumers
     /// Lists the scheduled tasks in the app's own Task Scheduler folder and lets the user add,
     /// edit, run, stop or delete them.
     /// </summary>
-    public class ManagerModelConsumer : Form
+    public class FormSchedule : Form
     {
         private IContainer components;
         private ToolStrip toolStrip;
-        private CollectionDatabase listViewTasks;
+        private ExplorerListView listViewTasks;
         private ColumnHeader columnName;
         private ColumnHeader columnStatus;
         private ColumnHeader columnSchedule;
@@ -40,57 +36,55 @@ namespace Renci.Consumers
         private ImageList imageListTasks;
         private ToolStripMenuItem menuStop;
 
-        public ManagerModelConsumer()
+        public FormSchedule()
         {
             InitializeComponent();
             // The toolbar is set up before the list is placed, because the list's Top is taken
             // from toolStrip.Bottom.
-            FacadeIdentifier.PopStub(toolStrip, 32);
-            RuleStrategy.IncludeStatus(toolStrip);
+            ImageLoader.PrepareToolStrip(toolStrip);
 
             listViewTasks.Top = toolStrip.Bottom + 5;
-            buttonAdd.Image = RuleStrategy.InsertStatus("addschedule16x16.png", 16, this, buttonAdd.Image);
-            buttonRefresh.Image = RuleStrategy.InsertStatus("again16x16.png", 16, this, buttonRefresh.Image);
-            RuleStrategy.PrintStatus(contextMenuTasks);
+            buttonAdd.Image = ImageLoader.LoadIcon("addschedule16x16.png", 16, this, buttonAdd.Image);
+            buttonRefresh.Image = ImageLoader.LoadIcon("again16x16.png", 16, this, buttonRefresh.Image);
+            ImageLoader.ScaleContextMenu(contextMenuTasks);
 
-            menuRunNow.Image = RuleStrategy.InsertStatus("continuar16x16.png", 16, this, menuRunNow.Image);
-            menuEdit.Image = RuleStrategy.InsertStatus("rename16x16.png", 16, this, menuEdit.Image);
-            menuDelete.Image = RuleStrategy.InsertStatus("borrar16x16.png", 16, this, menuDelete.Image);
-            menuStop.Image = RuleStrategy.InsertStatus("cancel16x16.png", 16, this, menuStop.Image);
-            RuleStrategy.InitStatus(imageListTasks, this);
-            RuleStrategy.PopStatus(listViewTasks);
+            menuRunNow.Image = ImageLoader.LoadIcon("continuar16x16.png", 16, this, menuRunNow.Image);
+            menuEdit.Image = ImageLoader.LoadIcon("rename16x16.png", 16, this, menuEdit.Image);
+            menuDelete.Image = ImageLoader.LoadIcon("borrar16x16.png", 16, this, menuDelete.Image);
+            menuStop.Image = ImageLoader.LoadIcon("cancel16x16.png", 16, this, menuStop.Image);
+            ImageLoader.ScaleImageList(imageListTasks, this);
             // The three images are added only if InitStatus left the list empty. Their order must
             // match the ImageIndex values in CreateTaskItem: 0 sync, 1 transfer, 2 zip upload.
             if (imageListTasks.Images.Count == 0)
             {
-                imageListTasks.Images.Add(RuleStrategy.InsertStatus("sinchronize16x16.png", 16, this, null));
-                imageListTasks.Images.Add(RuleStrategy.InsertStatus("transfer16x16.png", 16, this, null));
-                imageListTasks.Images.Add(RuleStrategy.InsertStatus("upzip16x16.png", 16, this, null));
+                imageListTasks.Images.Add(ImageLoader.LoadIcon("sinchronize16x16.png", 16, this, null));
+                imageListTasks.Images.Add(ImageLoader.LoadIcon("transfer16x16.png", 16, this, null));
+                imageListTasks.Images.Add(ImageLoader.LoadIcon("upzip16x16.png", 16, this, null));
             }
 
             toolStrip.BackColor = Color.Transparent;
             BackColor = Color.White;
-            listViewTasks.MoveParser("ScheduledTasksList");
+            listViewTasks.RestoreColumnOrder("ScheduledTasksList");
             ApplyTranslations();
         }
 
-        public void CompareException()
+        public void Disconnect()
         {
-            listViewTasks.ViewParser("ScheduledTasksList");
+            listViewTasks.SaveColumnLayout("ScheduledTasksList");
         }
         private void ApplyTranslations()
         {
-            columnName.Text = RuleListenerFilter.MoveTest().InterruptTest("NAME");
-            columnStatus.Text = RuleListenerFilter.MoveTest().InterruptTest("STATUS");
-            columnNextRun.Text = RuleListenerFilter.MoveTest().InterruptTest("NEXTEXECUTION");
-            columnLastRun.Text = RuleListenerFilter.MoveTest().InterruptTest("LASTEXECUTION");
-            columnSchedule.Text = RuleListenerFilter.MoveTest().InterruptTest("SCHEDULE");
-            buttonRefresh.Text = RuleListenerFilter.MoveTest().InterruptTest("REFRESH");
-            buttonAdd.Text = RuleListenerFilter.MoveTest().InterruptTest("NEWTASK");
-            menuDelete.Text = RuleListenerFilter.MoveTest().InterruptTest("DELETE");
-            menuEdit.Text = RuleListenerFilter.MoveTest().InterruptTest("EDIT");
-            menuRunNow.Text = RuleListenerFilter.MoveTest().InterruptTest("RUNNOW");
-            menuStop.Text = RuleListenerFilter.MoveTest().InterruptTest("STOP");
+            columnName.Text = Localizer.GetInstance().Translate("NAME");
+            columnStatus.Text = Localizer.GetInstance().Translate("STATUS");
+            columnNextRun.Text = Localizer.GetInstance().Translate("NEXTEXECUTION");
+            columnLastRun.Text = Localizer.GetInstance().Translate("LASTEXECUTION");
+            columnSchedule.Text = Localizer.GetInstance().Translate("SCHEDULE");
+            buttonRefresh.Text = Localizer.GetInstance().Translate("REFRESH");
+            buttonAdd.Text = Localizer.GetInstance().Translate("NEWTASK");
+            menuDelete.Text = Localizer.GetInstance().Translate("DELETE");
+            menuEdit.Text = Localizer.GetInstance().Translate("EDIT");
+            menuRunNow.Text = Localizer.GetInstance().Translate("RUNNOW");
+            menuStop.Text = Localizer.GetInstance().Translate("STOP");
         }
 
         /// <summary>
@@ -98,23 +92,23 @@ namespace Renci.Consumers
         /// Triggers[0] throws when a task has no trigger; RefreshTasks catches that and leaves the
         /// row out.
         /// </summary>
-        private ListViewItem CreateTaskItem(PrinterAttributeService task)
+        private ListViewItem CreateTaskItem(Task task)
         {
             var columns = new[]
             {
-                task.Name, FacadeIdentifier.SelectStub(task.CloneProc),
-                task.ConcatModel().Triggers[0]?.ToString(), TestsModelConsumer.FindCreator(task.PrintModel()), TestsModelConsumer.FindCreator(task.LogoutModel())
+                task.Name, task.State.ToString(),
+                task.Definition.Triggers[0]?.ToString(), ScheduledTask.FindCreator(task.NextRunTime), ScheduledTask.FindCreator(task.LastRunTime)
             };
             var item = new ListViewItem(columns);
             item.Tag = task;
-            var definition = new TestsModelConsumer(task);
+            var definition = new ScheduledTask(task);
 
             switch (definition.Operation)
             {
-                case TestsModelConsumer.OperationTypes.Sync:
+                case ScheduledTask.OperationTypes.Sync:
                     item.ImageIndex = 0;
                     break;
-                case TestsModelConsumer.OperationTypes.ZipUpload:
+                case ScheduledTask.OperationTypes.ZipUpload:
                     item.ImageIndex = 2;
                     break;
                 // Any operation that is neither Sync nor ZipUpload gets the transfer icon.
@@ -137,7 +131,7 @@ namespace Renci.Consumers
             try
             {
                 // Only tasks whose folder name matches the app's folder name are listed.
-                var tasks = InfoCandidateComp.CollectListener().AwakeListener(t => t.Folder.Name == FacadeIdentifier.CreateStub(), true);
+                var tasks = TaskService.Instance.FindAllTasks(t => t.Folder.Name == AppInfo.GetAppFolderName(), true);
                 foreach (var task in tasks)
                 {
                     try
@@ -167,7 +161,7 @@ namespace Renci.Consumers
 
         private void OnAddClick(object sender, EventArgs e)
         {
-            using (var form = new ProcessModelConsumer(new TestsModelConsumer()))
+            using (var form = new ProcessModelConsumer(new ScheduledTask()))
             {
                 form.ShowDialog();
             }
@@ -180,16 +174,16 @@ namespace Renci.Consumers
             var hit = listViewTasks.HitTest(e.Location);
             if (hit.Item != null)
             {
-                var task = hit.Item.Tag as PrinterAttributeService;
+                var task = hit.Item.Tag as Task;
                 EditTask(task);
             }
         }
 
-        private void EditTask(PrinterAttributeService task)
+        private void EditTask(Task task)
         {
             try
             {
-                using (var form = new ProcessModelConsumer(new TestsModelConsumer(task)))
+                using (var form = new ProcessModelConsumer(new ScheduledTask(task)))
                 {
                     form.ShowDialog();
                 }
@@ -206,7 +200,7 @@ namespace Renci.Consumers
         {
             if (listViewTasks.SelectedItems.Count > 0)
             {
-                EditTask(listViewTasks.SelectedItems[0].Tag as PrinterAttributeService);
+                EditTask(listViewTasks.SelectedItems[0].Tag as Task);
             }
         }
 
@@ -220,10 +214,10 @@ namespace Renci.Consumers
             {
                 try
                 {
-                    var task = item.Tag as PrinterAttributeService;
+                    var task = item.Tag as Task;
                     // The path has to be built the same way as the folder filter in RefreshTasks,
                     // or the task will not be found.
-                    InfoCandidateComp.CollectListener().ConcatError.FlushExpression(FacadeIdentifier.CreateStub() + "\\" + task.Name, true);
+                    TaskService.Instance.RootFolder.DeleteTask(AppInfo.GetAppFolderName() + "\\" + task.Name, true);
                 }
                 catch
                 {
@@ -239,7 +233,7 @@ namespace Renci.Consumers
             {
                 try
                 {
-                    (item.Tag as PrinterAttributeService).InterruptObserver(new string[0]);
+                    (item.Tag as Task).Run(new string[0]);
                 }
                 catch
                 {
@@ -256,16 +250,15 @@ namespace Renci.Consumers
         }
 
         /// <summary>
-        /// Opens the task editor for a definition built from key. It returns true only when the
-        /// user confirms with OK; a null definition or any error shows the scheduling error message
-        /// and returns false.
+        /// Opens the task editor on the given task (built from a transfer with ScheduledTask.From).
+        /// It returns true only when the user confirms with OK; a null task or any error shows the
+        /// scheduling error message and returns false.
         /// </summary>
-        internal bool UpdateException(InitializerBaseExpression key)
+        internal bool SelectTask(ScheduledTask taskDialog)
         {
             var flag = false;
             try
             {
-                var taskDialog = TestsModelConsumer.From(key);
                 if (taskDialog != null)
                 {
                     using (var form = new ProcessModelConsumer(taskDialog))
@@ -285,7 +278,7 @@ namespace Renci.Consumers
 
             if (!flag)
             {
-                MessageBox.Show(RuleListenerFilter.MoveTest().InterruptTest("ERRORSCHEDULED"));
+                MessageBox.Show(Localizer.GetInstance().Translate("ERRORSCHEDULED"));
             }
 
             return flag;
@@ -310,12 +303,12 @@ namespace Renci.Consumers
             {
                 try
                 {
-                    var task = item.Tag as PrinterAttributeService;
-                    if (task.CloneProc == TaskState.Running)
+                    var task = item.Tag as Task;
+                    if (task.State == TaskState.Running)
                     {
                         flag = true;
                     }
-                    else if (task.CloneProc != TaskState.Disabled)
+                    else if (task.State != TaskState.Disabled)
                     {
                         flag2 = true;
                     }
@@ -335,9 +328,9 @@ namespace Renci.Consumers
             {
                 try
                 {
-                    var task = item.Tag as PrinterAttributeService;
+                    var task = item.Tag as Task;
                     // Only running tasks are stopped, so selecting a mix of tasks is allowed.
-                    if (task.CloneProc == TaskState.Running)
+                    if (task.State == TaskState.Running)
                     {
                         task.Stop();
                     }
@@ -363,7 +356,6 @@ namespace Renci.Consumers
         private void InitializeComponent()
         {
             components = new Container();
-            var resources = new System.ComponentModel.ComponentResourceManager(typeof(ManagerModelConsumer));
             toolStrip = new ToolStrip();
             buttonAdd = new ToolStripButton();
             buttonRefresh = new ToolStripButton();
@@ -372,7 +364,7 @@ namespace Renci.Consumers
             menuEdit = new ToolStripMenuItem();
             menuDelete = new ToolStripMenuItem();
             imageListTasks = new ImageList(this.components);
-            listViewTasks = new CollectionDatabase(components);
+            listViewTasks = new ExplorerListView(components);
             columnName = new ColumnHeader();
             columnStatus = new ColumnHeader();
             columnSchedule = new ColumnHeader();
@@ -425,7 +417,7 @@ namespace Renci.Consumers
             menuEdit.Size = new Size(121, 22);
             menuEdit.Text = "Edit...";
             menuEdit.Click += OnEditClick;
-            menuDelete.Image = (Image)resources.GetObject("deleteToolStripMenuItem.Image");
+            menuDelete.Image = CloudClient.Properties.Resources.borrar16x16;
             menuDelete.Name = "deleteToolStripMenuItem";
             menuDelete.Size = new Size(180, 22);
             menuDelete.Text = "Delete";

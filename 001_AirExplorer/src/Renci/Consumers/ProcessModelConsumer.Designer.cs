@@ -73,7 +73,7 @@ namespace Renci.Consumers
             this.Controls.Add(this.buttonCancel);
             this.Controls.Add(this.buttonOK);
             this.Controls.Add(this.schedulledTaskControl1);
-            this.Icon = ((Icon)(resources.GetObject("$this.Icon")));
+            this.Icon = IconProvider.GetInstance().GetIcon("schedule", IconSize.Small);
             this.Name = "FormTaskEditor";
             this.ShowInTaskbar = false;
             this.StartPosition = FormStartPosition.CenterParent;

@@ -1,29 +1,27 @@
 using AirExplorer.Annotations;
-using AirExplorer.Filter;
-using AirExplorer.Listeners;
-using Renci.Instances;
 using System;
 using System.Windows.Forms;
+using Localization2;
 
 namespace Renci.Consumers
 {
     partial class ProcessModelConsumer : Form
     {
-        TestsModelConsumer task;
+        ScheduledTask task;
 
-        public ProcessModelConsumer(TestsModelConsumer item)
+        public ProcessModelConsumer(ScheduledTask item)
         {
             InitializeComponent();
 
-            buttonOK.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            buttonCancel.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            this.Text = RuleListenerFilter.MoveTest().InterruptTest("SCHEDULEDTASK");
+            buttonOK.Text = Localizer.GetInstance().Translate("OK");
+            buttonCancel.Text = Localizer.GetInstance().Translate("CANCEL");
+            this.Text = Localizer.GetInstance().Translate("SCHEDULEDTASK");
 
             // A null item is replaced by a new task, but the control below still receives the
             // original item.
             if (item == null)
             {
-                task = new TestsModelConsumer();
+                task = new ScheduledTask();
             }
             else
             {
@@ -36,7 +34,7 @@ namespace Renci.Consumers
         {
             // When ValidateStruct fails the ServiceRequest dialog is shown and the edit is not
             // saved.
-            if (!WriterModelConsumer.ValidateStruct())
+            if (!LicenseChecker.IsLicensed())
             {
                 Schemes.ServiceRequest fileLegacyPackage = new Schemes.ServiceRequest();
                 fileLegacyPackage.ShowDialog();
@@ -50,7 +48,7 @@ namespace Renci.Consumers
             }
             else
             {
-                MessageBox.Show(RuleListenerFilter.MoveTest().InterruptTest("PLEASEENTERPARAMETERS"), FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(Localizer.GetInstance().Translate("PLEASEENTERPARAMETERS"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
         private void Form_Load(object sender, EventArgs e)

@@ -1,19 +1,13 @@
 #nullable disable
 using CloudClient;
+using CloudClient.Export;
 using Microsoft.Win32.TaskScheduler;
 using Renci.Common;
-using Renci.Instances;
-using Renci.Schemes;
 using AirExplorer.Classes;
-using AirExplorer.Composer;
-using AirExplorer.Expressions;
-using AirExplorer.Filter;
-using AirExplorer.Listeners;
-using AirExplorer.Lists;
-using AirExplorer.Properties;
-using AirExplorer.Resolver;
-using AirExplorer.Services;
-using AirExplorer.Structs;
+using AirExplorer.Core;
+using AirExplorer.Utils;
+using AppConfiguration;
+using Localization2;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,9 +17,9 @@ using System.Windows.Forms;
 
 namespace Renci.Consumers
 {
-    internal class TestsModelConsumer
+    internal class ScheduledTask
     {
-        private TestsModelConsumer.OperationTypes _operation;
+        private ScheduledTask.OperationTypes _operation;
         private string _source;
         private string _destination;
         private string _syncName;
@@ -49,10 +43,10 @@ namespace Renci.Consumers
         private string _zipPassword;
         private PageObject.CompressionLevels _compressionLevel;
         private System.Diagnostics.ProcessPriorityClass _priority;
-        private Decorator _definition;
-        private PrinterAttributeService _task;
+        private TaskDefinition _definition;
+        private Task _task;
 
-        public TestsModelConsumer.OperationTypes Operation
+        public ScheduledTask.OperationTypes Operation
         {
             get
             {
@@ -312,7 +306,7 @@ namespace Renci.Consumers
         /// Reads and writes the first trigger only. New instances always add one. A loaded task
         /// with no triggers would throw here.
         /// </summary>
-        public ExporterUtils Trigger
+        public Trigger Trigger
         {
             get
             {
@@ -329,7 +323,7 @@ namespace Renci.Consumers
         /// </summary>
         public DateTime? UpdateCustomer()
         {
-            return this._task?.LogoutModel();
+            return this._task?.LastRunTime;
         }
 
         /// <summary>
@@ -337,7 +331,7 @@ namespace Renci.Consumers
         /// </summary>
         public DateTime? PopCustomer()
         {
-            return this._task?.PrintModel();
+            return this._task?.NextRunTime;
         }
 
         /// <summary>
@@ -345,11 +339,11 @@ namespace Renci.Consumers
         /// on both sides (account 0), overwrite, logging, enabled, the definition's priority and
         /// Normal compression.
         /// </summary>
-        public TestsModelConsumer()
+        public ScheduledTask()
         {
-            this._definition = InfoCandidateComp.CollectListener().SetupListener();
-            this._definition.InvokeModel().Description = FacadeIdentifier.CalcStub();
-            ExporterUtils productInstance = new ProductInstance((short)1);
+            this._definition = TaskService.Instance.NewTask();
+            this._definition.RegistrationInfo.Description = AppInfo.GetProductName();
+            Trigger productInstance = new DailyTrigger((short)1);
             productInstance.StartBoundary = DateTime.Today.AddHours(1.0);
             this._definition.Triggers.Add(productInstance);
             this.AddCreator(0U);
@@ -358,14 +352,14 @@ namespace Renci.Consumers
             this.SetIsNew(true);
             this.EnableLog = true;
             this.Enabled = true;
-            this.Priority = this._definition.MapModel().Priority;
+            this.Priority = this._definition.Settings.Priority;
             this.SortCreator(false);
             this.PushCustomer(false);
             this.QueryCustomer("");
             // The log and report paths keep the literal "{DATE}" text in the file name.
-            this.ResetCreator(TestsModelConsumer.RegisterCreator());
+            this.ResetCreator(ScheduledTask.RegisterCreator());
             this.RunCreator(false);
-            this.ExcludeCreator(TestsModelConsumer.SelectCreator());
+            this.ExcludeCreator(ScheduledTask.SelectCreator());
             this.SendEmail = false;
             this.LogoutCustomer(0);
             this.EncryptionPassword = "";
@@ -375,31 +369,31 @@ namespace Renci.Consumers
 
         public static string RegisterCreator()
         {
-            return System.IO.Path.Combine(System.IO.Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "Logs"), "ScheduledTasksLog-{DATE}.txt");
+            return System.IO.Path.Combine(System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "Logs"), "ScheduledTasksLog-{DATE}.txt");
         }
 
         public static string SelectCreator()
         {
-            return System.IO.Path.Combine(System.IO.Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "Logs"), "SyncReport-{DATE}.html");
+            return System.IO.Path.Combine(System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "Logs"), "SyncReport-{DATE}.html");
         }
 
         /// <summary>
         /// Loads an existing task. Options are parsed only when the first action is an executable.
         /// Otherwise the defaults of the fields apply, mostly false, 0 or null.
         /// </summary>
-        public TestsModelConsumer(PrinterAttributeService value)
+        public ScheduledTask(Task value)
         {
             this._task = value;
-            this._definition = value.ConcatModel();
-            this.Name = this._definition.InvokeModel().Description;
+            this._definition = value.Definition;
+            this.Name = this._definition.RegistrationInfo.Description;
             this.Enabled = this._task.Enabled;
             // Password logon is recorded through SortCreator. This value picks the registration
             // branch in CreateCreator.
-            this.SortCreator(this._task.ConcatModel().Principal.LogonType == TaskLogonType.Password);
-            this.Priority = this._definition.MapModel().Priority;
+            this.SortCreator(this._task.Definition.Principal.LogonType == TaskLogonType.Password);
+            this.Priority = this._definition.Settings.Priority;
             if (this._definition.Actions.Count > 0 && this._definition.Actions[0].ActionType == TaskActionType.Execute)
             {
-                PageClassStruct actions = this._definition.Actions[0] as PageClassStruct;
+                ExecAction actions = this._definition.Actions[0] as ExecAction;
                 this.ParseArguments(actions.Arguments);
             }
             this.SetIsNew(false);
@@ -409,16 +403,16 @@ namespace Renci.Consumers
         /// Maps a client task to a scheduled task. Returns null for operations not listed.
         /// Overwrite is always true here.
         /// </summary>
-        public static TestsModelConsumer From(InitializerBaseExpression task)
+        public static ScheduledTask From(CloudTask task)
         {
-            TestsModelConsumer testsModelConsumer = null;
+            ScheduledTask testsModelConsumer = null;
             if (task.Operation == CloudClient.TaskOperation.Copy)
             {
-                testsModelConsumer = new TestsModelConsumer();
-                testsModelConsumer.Operation = TestsModelConsumer.OperationTypes.Copy;
+                testsModelConsumer = new ScheduledTask();
+                testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
                 // A copy stays in one account, so both sides use the same id.
-                testsModelConsumer.AddCreator(task.CalcReg().Account.Id.Value);
-                testsModelConsumer.TestCreator(task.CalcReg().Account.Id.Value);
+                testsModelConsumer.AddCreator(task.Account.Id.Value);
+                testsModelConsumer.TestCreator(task.Account.Id.Value);
                 testsModelConsumer.AwakeCreator(task.Destination);
                 testsModelConsumer.ValidateCreator(task.Source);
                 testsModelConsumer.Overwrite = true;
@@ -427,37 +421,11 @@ namespace Renci.Consumers
             {
                 if (task.Operation == CloudClient.TaskOperation.Upload)
                 {
-                    testsModelConsumer = new TestsModelConsumer();
-                    testsModelConsumer.Operation = TestsModelConsumer.OperationTypes.Copy;
+                    testsModelConsumer = new ScheduledTask();
+                    testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
                     // Upload reads from local disk, so the source account is 0.
                     testsModelConsumer.AddCreator(0U);
-                    testsModelConsumer.TestCreator(task.CalcReg().Account.Id.Value);
-                    testsModelConsumer.AwakeCreator(task.Destination);
-                    testsModelConsumer.ValidateCreator(task.Source);
-                    testsModelConsumer.Overwrite = true;
-                }
-                else if (task.Operation == CloudClient.TaskOperation.ZipUpload)
-                {
-                    testsModelConsumer = new TestsModelConsumer();
-                    testsModelConsumer.Operation = TestsModelConsumer.OperationTypes.ZipUpload;
-                    testsModelConsumer.AddCreator(0U);
-                    testsModelConsumer.TestCreator(task.CalcReg().Account.Id.Value);
-                    testsModelConsumer.AwakeCreator(task.Destination);
-                    testsModelConsumer.ValidateCreator(task.Source);
-                    testsModelConsumer.Overwrite = true;
-                    testsModelConsumer.RegisterCustomer(((ConfigurationInstance)task).ManageException().RateExporter());
-                    testsModelConsumer.PrintCustomer(((ConfigurationInstance)task).ManageException().Password);
-                }
-                else if (task.Operation == CloudClient.TaskOperation.Transfer)
-                {
-                    testsModelConsumer = new TestsModelConsumer();
-                    testsModelConsumer.Operation = TestsModelConsumer.OperationTypes.Copy;
-                    // The source account of a transfer comes from whichever subtype the task is.
-                    if (task is ClientIdentifier)
-                        testsModelConsumer.AddCreator(((ClientIdentifier) task).SortComparator().Account.Id.Value);
-                    else
-                        testsModelConsumer.AddCreator(((PropertyIdentifier) task).CountComparator().Account.Id.Value);
-                    testsModelConsumer.TestCreator(task.CalcReg().Account.Id.Value);
+                    testsModelConsumer.TestCreator(task.Account.Id.Value);
                     testsModelConsumer.AwakeCreator(task.Destination);
                     testsModelConsumer.ValidateCreator(task.Source);
                     testsModelConsumer.Overwrite = true;
@@ -465,21 +433,12 @@ namespace Renci.Consumers
             }
             else
             {
-                testsModelConsumer = new TestsModelConsumer();
-                testsModelConsumer.Operation = TestsModelConsumer.OperationTypes.Copy;
-                testsModelConsumer.AddCreator(task.CalcReg().Account.Id.Value);
+                testsModelConsumer = new ScheduledTask();
+                testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
+                testsModelConsumer.AddCreator(task.Account.Id.Value);
                 // Download writes to local disk, so the destination account is 0.
                 testsModelConsumer.TestCreator(0U);
-                if (!(task is IssuerTokenList))
-                {
-                    testsModelConsumer.AwakeCreator(task.Destination);
-                }
-                else
-                {
-                    // For this task type the destination is stored as the parent directory of the
-                    // path held by the task.
-                    testsModelConsumer.AwakeCreator(Path.GetDirectoryName(task.Destination));
-                }
+                testsModelConsumer.AwakeCreator(task.Destination);
                 testsModelConsumer.ValidateCreator(task.Source);
                 testsModelConsumer.Overwrite = true;
             }
@@ -532,12 +491,12 @@ namespace Renci.Consumers
             bool inQuotes = false;
             // inQuotes is captured by the lambda and flips on every quote character, so an
             // unbalanced quote keeps the rest of the string in one piece.
-            return TestsModelConsumer.DefineCreator(res, c =>
+            return ScheduledTask.DefineCreator(res, c =>
             {
                 if (c == '"')
                     inQuotes = !inQuotes;
                 return !inQuotes && c == ' ';
-            }).Select(s => TestsModelConsumer.CloneCreator(s.Trim(), '"')).Where(s => !string.IsNullOrEmpty(s));
+            }).Select(s => ScheduledTask.CloneCreator(s.Trim(), '"')).Where(s => !string.IsNullOrEmpty(s));
         }
 
         /// <summary>
@@ -549,7 +508,7 @@ namespace Renci.Consumers
             List<string> list = InsertCreator(ident).ToList<string>();
             if (list.Count < 3 || !(list[0] == "runscheduledtask"))
                 return;
-            List<string> stringList = TestsModelConsumer.CalcCreator(list[1], list[2]);
+            List<string> stringList = ScheduledTask.CalcCreator(list[1], list[2]);
             if (stringList == null)
                 return;
             // Logging and speed limit start off, so only the flags actually present switch them
@@ -625,12 +584,12 @@ namespace Renci.Consumers
             // throws on a malformed id.
             if (stringList[0] == "runsavedsync")
             {
-                this.Operation = TestsModelConsumer.OperationTypes.Sync;
+                this.Operation = ScheduledTask.OperationTypes.Sync;
                 this.StartCreator(stringList[1]);
             }
             else if (stringList[0] == "upload")
             {
-                this.Operation = TestsModelConsumer.OperationTypes.Copy;
+                this.Operation = ScheduledTask.OperationTypes.Copy;
                 this.AddCreator(0U);
                 this.ValidateCreator(stringList[1]);
                 this.TestCreator(uint.Parse(stringList[2]));
@@ -638,7 +597,7 @@ namespace Renci.Consumers
             }
             else if (stringList[0] == "zipupload")
             {
-                this.Operation = TestsModelConsumer.OperationTypes.ZipUpload;
+                this.Operation = ScheduledTask.OperationTypes.ZipUpload;
                 this.AddCreator(0U);
                 this.ValidateCreator(stringList[1]);
                 this.TestCreator(uint.Parse(stringList[2]));
@@ -649,7 +608,7 @@ namespace Renci.Consumers
             }
             else if (stringList[0] == "download")
             {
-                this.Operation = TestsModelConsumer.OperationTypes.Copy;
+                this.Operation = ScheduledTask.OperationTypes.Copy;
                 this.TestCreator(0U);
                 this.AddCreator(uint.Parse(stringList[1]));
                 this.ValidateCreator(stringList[2]);
@@ -657,7 +616,7 @@ namespace Renci.Consumers
             }
             else if (stringList[0] == "transfer")
             {
-                this.Operation = TestsModelConsumer.OperationTypes.Copy;
+                this.Operation = ScheduledTask.OperationTypes.Copy;
                 this.AddCreator(uint.Parse(stringList[1]));
                 this.ValidateCreator(stringList[2]);
                 this.TestCreator(uint.Parse(stringList[3]));
@@ -668,7 +627,7 @@ namespace Renci.Consumers
                 // Any unknown verb leaves Operation and paths at their defaults.
                 if (!(stringList[0] == "copy"))
                     return;
-                this.Operation = TestsModelConsumer.OperationTypes.Copy;
+                this.Operation = ScheduledTask.OperationTypes.Copy;
                 this.AddCreator(uint.Parse(stringList[1]));
                 this.ValidateCreator(stringList[2]);
                 // "copy" stays within one account, so the destination account is the same as the
@@ -706,13 +665,13 @@ namespace Renci.Consumers
         private string BuildArguments()
         {
             string str = "";
-            if (this.Operation == TestsModelConsumer.OperationTypes.Sync)
+            if (this.Operation == ScheduledTask.OperationTypes.Sync)
             {
                 str = str + "runsavedsync " + AnnotationObject.InvokeStub(this.StopCreator());
                 if (this.CancelCreator())
                     str = str + " " + AnnotationObject.InvokeStub("/reportfile=" + this.CheckCreator());
             }
-            else if (this.Operation == TestsModelConsumer.OperationTypes.Copy)
+            else if (this.Operation == ScheduledTask.OperationTypes.Copy)
             {
                 if (!string.IsNullOrEmpty(this.DisableCreator()) && !string.IsNullOrEmpty(this.VisitCreator()))
                 {
@@ -736,7 +695,7 @@ namespace Renci.Consumers
                 else
                     throw new System.Exception("Invalid task");
             }
-            else if (this.Operation == TestsModelConsumer.OperationTypes.ZipUpload)
+            else if (this.Operation == ScheduledTask.OperationTypes.ZipUpload)
             {
                 if (!string.IsNullOrEmpty(this.DisableCreator()) && !string.IsNullOrEmpty(this.VisitCreator()))
                 {
@@ -773,9 +732,9 @@ namespace Renci.Consumers
                 str = str + " " + AnnotationObject.InvokeStub("/speedlimit=" + this.LoginCustomer());
             if (str.Length == 0)
                 throw new System.Exception("Invalid task");
-            string str1 = TestsModelConsumer.EncryptArguments(str);
-            string s = FacadeIdentifier.AssetStub(str);
-            string key = TestsModelConsumer.ReflectCreator() + "<ARGUMENTS_KEY>";
+            string str1 = ScheduledTask.EncryptArguments(str);
+            string s = AppInfo.ComputeMd5Hash(str);
+            string key = ScheduledTask.ReflectCreator() + "<ARGUMENTS_KEY>";
             // The scheduled command is "runscheduledtask", then the encrypted option string, then
             // a check value. The check value is AssetStub of the plain options, encrypted with
             // this install's token plus the arguments key. CalcCreator rebuilds both to verify the
@@ -792,11 +751,11 @@ namespace Renci.Consumers
         internal static List<string> CalcCreator(string instance, string result)
         {
             string reader = FieldAdvisor.PopReader(instance, "<ARGUMENTS_KEY>", false);
-            string s = FacadeIdentifier.AssetStub(reader);
+            string s = AppInfo.ComputeMd5Hash(reader);
             // Returns null, so nothing is parsed, when the check value does not match the
             // AssetStub of the decrypted options. This covers arguments that were edited by hand
             // and tasks written under a different "Sntoken".
-            return !(FieldAdvisor.PopReader(result, TestsModelConsumer.ReflectCreator() + "<ARGUMENTS_KEY>", false) != s) ? TestsModelConsumer.InsertCreator(reader).ToList<string>() : null;
+            return !(FieldAdvisor.PopReader(result, ScheduledTask.ReflectCreator() + "<ARGUMENTS_KEY>", false) != s) ? ScheduledTask.InsertCreator(reader).ToList<string>() : null;
         }
 
         /// <summary>
@@ -806,14 +765,14 @@ namespace Renci.Consumers
         /// </summary>
         internal static string ReflectCreator()
         {
-            string str = AuthenticationInterpreterListener.CountSetter(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.AssetInvocation("Sntoken", ""));
+            string str = Utils.UnProtectString(AppSettings.GetInstance().configStore.GetString("Sntoken", ""));
             if (string.IsNullOrEmpty(str))
             {
-                str = FacadeIdentifier.NewStub(15);
-                StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("Sntoken", AuthenticationInterpreterListener.ResolveSetter(str));
+                str = Guid.NewGuid().ToString("N").Substring(0, 15);
+                AppSettings.GetInstance().configStore.SetValue("Sntoken", Utils.ProtectString(str));
                 // The token is saved straight away so that a task built in this session can still
                 // be verified after a restart.
-                StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.FillAuthentication();
+                AppSettings.GetInstance().configStore.Save();
             }
             return str;
         }
@@ -824,23 +783,24 @@ namespace Renci.Consumers
             {
                 if (string.IsNullOrEmpty(this.Name))
                     return false;
-                // The task reruns the current executable with the signed arguments. Only action 0
-                // is replaced, so any further actions are kept.
-                PageClassStruct action = new PageClassStruct(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName, this.BuildArguments(), (string)null);
+                // The task runs the command-line program beside the executable (it reads
+                // "runscheduledtask") with the signed arguments. Only action 0 is replaced, so any
+                // further actions are kept.
+                ExecAction action = new ExecAction(Path.Combine(Application.StartupPath, AppInfo.GetProgramId() + "Cmd.exe"), this.BuildArguments(), (string)null);
                 if (this._definition.Actions.Count == 0)
                     this._definition.Actions.Add(action);
                 else
                     this._definition.Actions[0] = action;
-                this._definition.InvokeModel().Date = DateTime.Now;
-                this._definition.InvokeModel().ConcatToken = FacadeIdentifier.CalcStub();
-                this._definition.InvokeModel().Description = this.Name;
+                this._definition.RegistrationInfo.Date = DateTime.Now;
+                this._definition.RegistrationInfo.Source = AppInfo.GetProductName();
+                this._definition.RegistrationInfo.Description = this.Name;
                 // A zero limit lets the task run without a time cap.
-                this._definition.MapModel().ExecutionTimeLimit = TimeSpan.Zero;
+                this._definition.Settings.ExecutionTimeLimit = TimeSpan.Zero;
                 // If setting the priority fails, the exception is swallowed and the task is saved
                 // with whatever priority the definition already had.
                 try
                 {
-                    this._definition.MapModel().Priority = this.Priority;
+                    this._definition.Settings.Priority = this.Priority;
                 }
                 catch
                 {
@@ -849,8 +809,8 @@ namespace Renci.Consumers
                 // stored values.
                 if (this.InterruptCreator())
                 {
-                    this._definition.MapModel().StopToken = false;
-                    this._definition.MapModel().RateAttribute = false;
+                    this._definition.Settings.DisallowStartIfOnBatteries = false;
+                    this._definition.Settings.StopIfGoingOnBatteries = false;
                 }
                 // A logon trigger always runs in the user's session, so no password is requested.
                 if (this._definition.Triggers[0].TriggerType == TaskTriggerType.Logon)
@@ -868,38 +828,34 @@ namespace Renci.Consumers
                     {
                         // With an interactive token and no password, the task runs only while this
                         // user is logged on.
-                        this._task = InfoCandidateComp.CollectListener().ConcatError.ForgotExpression(FacadeIdentifier.CreateStub() + "\\" + this.Name, this._definition, TaskCreation.CreateOrUpdate, WindowsIdentity.GetCurrent().Name, (string)null, TaskLogonType.InteractiveToken, (string)null);
+                        this._task = TaskService.Instance.RootFolder.RegisterTaskDefinition(AppInfo.GetAppFolderName() + "\\" + this.Name, this._definition, TaskCreation.CreateOrUpdate, WindowsIdentity.GetCurrent().Name, (string)null, TaskLogonType.InteractiveToken, (string)null);
                     }
                     else
                     {
                         // Otherwise the Windows password is needed so the task can run with a
                         // stored logon. If the dialog is cancelled, nothing is registered and
                         // false is returned.
-                        using (ListenerClassComp listenerClassComp = new ListenerClassComp(RuleListenerFilter.MoveTest().InterruptTest("SAVESCHEDULEDTASK"), RuleListenerFilter.MoveTest().InterruptTest("ENTERWINDOWSUSER"), WindowsIdentity.GetCurrent().Name))
+                        string password = "";
+                        if (InputBox.Show(Localizer.GetInstance().Translate("SAVESCHEDULEDTASK"), Localizer.GetInstance().Translate("ENTERWINDOWSUSER") + " " + WindowsIdentity.GetCurrent().Name, ref password, true) == DialogResult.OK)
                         {
-                            listenerClassComp.CollectContext = true;
-                            if (listenerClassComp.ShowDialog() == DialogResult.OK)
-                            {
-                                string password = listenerClassComp.Password;
-                                this._task = InfoCandidateComp.CollectListener().ConcatError.ForgotExpression(FacadeIdentifier.CreateStub() + "\\" + this.Name, this._definition, TaskCreation.CreateOrUpdate, WindowsIdentity.GetCurrent().Name, password, TaskLogonType.Password, (string)null);
-                            }
-                            else
-                            {
-                                MessageBox.Show(RuleListenerFilter.MoveTest().InterruptTest("IMPORTINVALIDPASSWORD"), FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                                return false;
-                            }
+                            this._task = TaskService.Instance.RootFolder.RegisterTaskDefinition(AppInfo.GetAppFolderName() + "\\" + this.Name, this._definition, TaskCreation.CreateOrUpdate, WindowsIdentity.GetCurrent().Name, password, TaskLogonType.Password, (string)null);
+                        }
+                        else
+                        {
+                            MessageBox.Show(Localizer.GetInstance().Translate("IMPORTINVALIDPASSWORD"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            return false;
                         }
                     }
                     if (flag && !string.IsNullOrEmpty(text))
-                        InfoCandidateComp.CollectListener().ConcatError.FlushExpression(FacadeIdentifier.CreateStub() + "\\" + text, true);
+                        TaskService.Instance.RootFolder.DeleteTask(AppInfo.GetAppFolderName() + "\\" + text, true);
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Error saving task: " + ex.Message, FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show("Error saving task: " + ex.Message, AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     // Access-denied errors get an extra message suggesting the program be run as
                     // administrator.
                     if (ex.Message.Contains("E_ACCESSDENIED"))
-                        MessageBox.Show(RuleListenerFilter.MoveTest().InterruptTest("RUNASADMIN"), FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(Localizer.GetInstance().Translate("RUNASADMIN"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
                 // Enabled is applied to the registered task after registration, and only when it

@@ -1,0 +1,194 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Localization2;
+using Microsoft.Win32.TaskScheduler;
+
+// What the scheduled-task classes (Renci/Consumers/ManagerModelConsumer = the scheduler view FormSchedule,
+// ProcessModelConsumer and AirExplorer/Annotations/ContainerValueAnnotation = the task editor,
+// TestsModelConsumer = ScheduledTask) call and no file of the tree holds, written from those calls.
+
+namespace Renci.Common
+{
+    /// <summary>A button that drops its menu (OrderStatus) below itself when clicked (the editor's account pickers).</summary>
+    internal class ContextStrategy : Button
+    {
+        public ContextMenuStrip OrderStatus { get; set; }
+
+        protected override void OnClick(EventArgs e)
+        {
+            base.OnClick(e);
+            if (OrderStatus != null)
+            {
+                OrderStatus.Show(this, new Point(0, Height));
+            }
+        }
+    }
+}
+
+namespace Renci.Schemes
+{
+    /// <summary>
+    /// The editor's schedule dialog: one trigger, once, daily, weekly or at log on, starting at a date and time;
+    /// a daily trigger repeats every N days, a weekly one every N weeks on the checked days.
+    /// </summary>
+    internal class ContainerObserverSchema : Form
+    {
+        readonly ComboBox comboBoxType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
+        readonly DateTimePicker pickerStart = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "g", Width = 160 };
+        readonly NumericUpDown numericInterval = new NumericUpDown { Minimum = 1, Maximum = 365, Width = 60 };
+        readonly CheckBox[] checkBoxDays = new CheckBox[7];
+        readonly Button buttonOK = new Button { DialogResult = DialogResult.OK };
+        readonly Button buttonCancel = new Button { DialogResult = DialogResult.Cancel };
+
+        public Trigger Trigger { get; private set; }
+
+        public ContainerObserverSchema(Trigger trigger, bool viewonly)
+        {
+            Text = Localizer.GetInstance().Translate("SCHEDULE");
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MinimizeBox = MaximizeBox = false;
+            ClientSize = new Size(420, 190);
+            comboBoxType.Items.AddRange(new object[] { TaskTriggerType.Time, TaskTriggerType.Daily, TaskTriggerType.Weekly, TaskTriggerType.Logon });
+            comboBoxType.SelectedIndexChanged += (s, e) => UpdateControls();
+            FlowLayoutPanel days = new FlowLayoutPanel { Width = 400, Height = 30 };
+            for (int i = 0; i < 7; i++)
+            {
+                checkBoxDays[i] = new CheckBox { Text = ((DayOfWeek)i).ToString().Substring(0, 3), Width = 52, Tag = (DaysOfTheWeek)(1 << i) };
+                days.Controls.Add(checkBoxDays[i]);
+            }
+            buttonOK.Text = Localizer.GetInstance().Translate("OK");
+            buttonCancel.Text = Localizer.GetInstance().Translate("CANCEL");
+            buttonOK.Click += ButtonOK_Click;
+            FlowLayoutPanel panel = new FlowLayoutPanel { Dock = DockStyle.Fill, Padding = new Padding(8) };
+            panel.Controls.AddRange(new Control[] { comboBoxType, pickerStart, numericInterval, days, buttonOK, buttonCancel });
+            Controls.Add(panel);
+            AcceptButton = buttonOK;
+            CancelButton = buttonCancel;
+
+            Trigger = trigger;
+            comboBoxType.SelectedItem = trigger == null ? TaskTriggerType.Daily : trigger.TriggerType;
+            pickerStart.Value = trigger == null ? DateTime.Today.AddHours(1) : trigger.StartBoundary;
+            if (trigger is DailyTrigger daily)
+                numericInterval.Value = daily.DaysInterval;
+            if (trigger is WeeklyTrigger weekly)
+            {
+                numericInterval.Value = weekly.WeeksInterval;
+                foreach (CheckBox box in checkBoxDays)
+                    box.Checked = (weekly.DaysOfWeek & (DaysOfTheWeek)box.Tag) != 0;
+            }
+            panel.Enabled = !viewonly;
+            buttonCancel.Enabled = true;
+            UpdateControls();
+        }
+
+        void UpdateControls()
+        {
+            TaskTriggerType type = (TaskTriggerType)comboBoxType.SelectedItem;
+            pickerStart.Enabled = type != TaskTriggerType.Logon;
+            numericInterval.Enabled = type == TaskTriggerType.Daily || type == TaskTriggerType.Weekly;
+            foreach (CheckBox box in checkBoxDays)
+                box.Enabled = type == TaskTriggerType.Weekly;
+        }
+
+        /// <summary>Builds the trigger from the controls; a weekly trigger with no day checked keeps the dialog open.</summary>
+        void ButtonOK_Click(object sender, EventArgs e)
+        {
+            DaysOfTheWeek daysOfWeek = 0;
+            foreach (CheckBox box in checkBoxDays)
+                if (box.Checked)
+                    daysOfWeek |= (DaysOfTheWeek)box.Tag;
+            switch ((TaskTriggerType)comboBoxType.SelectedItem)
+            {
+                case TaskTriggerType.Daily:
+                    Trigger = new DailyTrigger((short)numericInterval.Value);
+                    break;
+                case TaskTriggerType.Weekly:
+                    if (daysOfWeek == 0)
+                    {
+                        DialogResult = DialogResult.None;
+                        return;
+                    }
+                    Trigger = new WeeklyTrigger(daysOfWeek, (short)numericInterval.Value);
+                    break;
+                case TaskTriggerType.Logon:
+                    Trigger = new LogonTrigger();
+                    break;
+                default:
+                    Trigger = new TimeTrigger();
+                    break;
+            }
+            Trigger.StartBoundary = pickerStart.Value;
+        }
+    }
+}
+
+namespace CloudClient.Properties
+{
+    /// <summary>Blank placeholders for the scheduler view's images, which are not in the tree.</summary>
+    internal static partial class Resources
+    {
+        internal static Bitmap addschedule16x16 { get { return Blank(16); } }
+        internal static Bitmap again16x16 { get { return Blank(16); } }
+        internal static Bitmap continuar16x16 { get { return Blank(16); } }
+        internal static Bitmap rename16x16 { get { return Blank(16); } }
+        internal static Bitmap cancel16x16 { get { return Blank(16); } }
+        internal static Bitmap borrar16x16 { get { return Blank(16); } }
+    }
+}
+
+namespace Renci.Common
+{
+    /// <summary>The editor's local file-or-folder picker (the folder dialog; a file is typed in the path box).</summary>
+    internal class EventToken : IDisposable
+    {
+        readonly FolderBrowserDialog dialog = new FolderBrowserDialog();
+
+        public string Description { get { return dialog.Description; } set { dialog.Description = value; } }
+
+        public void ReflectClass(bool newStyle) { }
+
+        public void PostClass(bool showFiles) { }
+
+        public void VerifyClass(bool showEditBox) { }
+
+        public void SetClass(bool showFullPathInEditBox) { }
+
+        public void PatchClass(string path) { dialog.SelectedPath = path; }
+
+        public void StopClass(bool showNewFolderButton) { dialog.ShowNewFolderButton = showNewFolderButton; }
+
+        public DialogResult ShowDialog() { return dialog.ShowDialog(); }
+
+        public string UpdateClass() { return dialog.SelectedPath; }
+
+        public void Dispose() { dialog.Dispose(); }
+    }
+
+    /// <summary>
+    /// The editor's cloud folder picker (explorer issue: no file of the tree holds it). It offers nothing to pick,
+    /// so it closes with Cancel and the cloud path is typed in the path box.
+    /// </summary>
+    internal class ParserDispatcherSerializer : Form
+    {
+        public ParserDispatcherSerializer(CloudClient.Model.Account account, string path, bool allowFiles, bool allowFolders) { }
+
+        public CloudClient.Model.IFileSystemItem SelectedItem { get; private set; }
+
+        public new DialogResult ShowDialog() { return DialogResult.Cancel; }
+    }
+}
+
+namespace AirExplorer.Listeners
+{
+    /// <summary>The editor's speed-limit dialog (bandwidth issue; candidate AirExplorer/Listeners/MockClient on the
+    /// bandwidth scheduler AirExplorer/Licensing/ParameterTokenLicense): keeps the limit it was given.</summary>
+    internal class MockClient : Form
+    {
+        readonly string limit;
+
+        public MockClient(bool editable, string limit) { this.limit = limit; }
+
+        public string StartIssuer() { return limit; }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using CloudClient.Export;
+using CloudClient.Forms;
+using CloudClient.Model;
+using FtpSftp.Tests;
+using Xunit;
+
+namespace Search.Tests
+{
+    /// <summary>The main window's jobs on an FTP account (pyftpdlib on 127.0.0.1), as the program's windows do them.</summary>
+    public class FtpTests : IClassFixture<FtpServer>
+    {
+        readonly FtpServer server;
+
+        public FtpTests(FtpServer server)
+        {
+            this.server = server;
+            foreach (string entry in Directory.GetFileSystemEntries(server.Root))
+            {
+                if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
+            }
+            Directory.CreateDirectory(server.Disk("docs/reports/2020"));
+            File.WriteAllBytes(server.Disk("docs/a.txt"), new byte[100]);
+            File.WriteAllBytes(server.Disk("docs/reports/b.txt"), new byte[20]);
+            File.WriteAllBytes(server.Disk("docs/reports/2020/report-c.txt"), new byte[3]);
+            File.WriteAllBytes(server.Disk("report-top.txt"), new byte[7]);
+        }
+
+        /// <summary>An account as the login form stores it, logged in as the program does at start.</summary>
+        ICloudProvider Login()
+        {
+            var a = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
+            a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
+            a.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
+            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
+            a.SetProperty("FTP.Port", server.Port.ToString());
+            a.SetProperty("FTP.SSL", "False");
+            a.SetProperty("FTP.Passive", "True");
+            ICloudProvider p = Plugin.Create("FTP");
+            Assert.True(p.DoLogin(a));
+            Assert.True(p.Initialize());
+            return p;
+        }
+
+        static void Pump(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++) { Application.DoEvents(); Thread.Sleep(50); }
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void FolderProperties_CountsTheFolderTree()
+        {
+            ICloudFolder root = Login().Roots[0];
+            root.Refresh();
+            ICloudFolder docs = root.GetSubfolderByName("docs");
+            using (var form = new FormFolderProperties(docs))
+            {
+                form.Show();
+                TextBox contains = (TextBox)Plugin.Field(form, "textBoxContains");
+                Pump(() => contains.Text.Length > 0);
+                Assert.Equal("3 FILES, 2 FOLDERS", contains.Text);
+                Assert.EndsWith("(123 bytes)", Plugin.Field(form, "textBoxSize").Text);
+            }
+        }
+    }
+}
