@@ -70,7 +70,7 @@ namespace FileTransfer
                 manager = Kernel.Instance.GetOrCreateManager(account);
                 if (manager != null && manager.Connect())
                 {
-                    ICloudFolder folder = startPath.Length == 0 ? null : manager.GetFolder(startPath);
+                    ICloudFolder folder = QueuedTransfers.FindFolder(manager, startPath);
                     folder = folder ?? manager.Provider.Roots[0];
                     folder.RefreshIfNeeded();
                     e.Result = folder;
@@ -129,7 +129,7 @@ namespace FileTransfer
         {
             if (currentFolder != null && !string.IsNullOrEmpty(path))
             {
-                ICloudFolder folder = manager.GetFolder(currentFolder.FullPath.TrimEnd('/') + "/" + path.Replace('\\', '/').TrimStart('/'));
+                ICloudFolder folder = QueuedTransfers.FindFolder(manager, currentFolder.FullPath.TrimEnd('/') + "/" + path.Replace('\\', '/').TrimStart('/'));
                 if (folder != null)
                 {
                     ShowFolder(folder);

@@ -83,13 +83,37 @@ namespace AirExplorer.Core
             }
             if (operation == TaskOperation.Upload)
             {
-                ICloudFolder folder = manager.GetFolder(destination);
+                ICloudFolder folder = FindFolder(manager, destination);
                 return folder == null || !File.Exists(source) ? null : UploadFile(manager, folder, source);
             }
             int slash = source.LastIndexOf('/');
-            ICloudFolder parent = manager.GetFolder(source.Substring(0, slash + 1));
+            ICloudFolder parent = FindFolder(manager, source.Substring(0, slash));
             ICloudFile file = parent == null || !parent.RefreshIfNeeded() ? null : parent.GetFileByName(source.Substring(slash + 1));
             return operation != TaskOperation.Download || file == null ? null : DownloadFile(manager, file, destination);
+        }
+
+        /// <summary>
+        /// The folder at a full path as the items give it (the root's own path first), or null.
+        /// </summary>
+        public static ICloudFolder FindFolder(AccountManager manager, string path)
+        {
+            foreach (ICloudFolder root in manager.Provider.Roots)
+            {
+                if (path == root.FullPath || path.StartsWith(root.FullPath + "/"))
+                {
+                    ICloudFolder folder = root;
+                    foreach (string name in path.Substring(root.FullPath.Length).Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        folder = folder.GetSubfolderByName(name);
+                        if (folder == null)
+                        {
+                            return null;
+                        }
+                    }
+                    return folder;
+                }
+            }
+            return null;
         }
 
         private static ICloudFolder GetOrCreateSubfolder(AccountManager manager, ICloudFolder folder, string name)

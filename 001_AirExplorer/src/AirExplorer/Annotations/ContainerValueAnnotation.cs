@@ -20,7 +20,6 @@ using ProviderIcons;
 using AirExplorer.Lists;
 using AirExplorer.Listeners;
 using AirExplorer.Services;
-using jvTgeOIspFOJ3YdwsGB;
 using CloudClient.Model;
 
 namespace AirExplorer.Annotations
@@ -676,7 +675,7 @@ namespace AirExplorer.Annotations
 
         private void buttonBrowseSync_Click(object sender, EventArgs e)
         {
-            using (LoadSyncDialog descriptorRef = new LoadSyncDialog())
+            using (jvTgeOIspFOJ3YdwsGB.LoadSyncDialog descriptorRef = new jvTgeOIspFOJ3YdwsGB.LoadSyncDialog())
             {
                 if (descriptorRef.ShowDialog() == DialogResult.OK)
                 {

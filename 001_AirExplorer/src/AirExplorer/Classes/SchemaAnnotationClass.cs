@@ -1,8 +1,6 @@
-using PSTaskDialog;
 using System.Drawing;
 using System.Windows.Forms;
 using Renci.Common;
-using Renci.Instances;
 
 namespace AirExplorer.Classes
 {

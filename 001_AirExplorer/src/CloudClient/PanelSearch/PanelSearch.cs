@@ -53,10 +53,10 @@ namespace CloudClient.PanelSearch
 
             Globalize();
 
-            var textBox = new Platform.ToolStripTextBoxOwnerDraw();
-            textBox.BorderColor = Color.FromArgb(204, 232, 255);
+            var textBox = new AirExplorer.Classes.SchemaAnnotationClass();
+            textBox.CallAdapter(Color.FromArgb(204, 232, 255));
             toolStrip1.Items.Insert(0, textBox);
-            _textBox = textBox.ToolStripTextBox;
+            _textBox = textBox.RestartAdapter();
             _textBox.KeyDown += new KeyEventHandler(_textBox_KeyDown); 
 
             if (cloudFolder != null)

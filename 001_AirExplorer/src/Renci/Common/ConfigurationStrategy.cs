@@ -1,5 +1,4 @@
 using System;
-using Renci.Instances;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
