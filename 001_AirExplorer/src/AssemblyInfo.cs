@@ -43,3 +43,4 @@ using System.Runtime.InteropServices;
 [assembly: InternalsVisibleTo("AirExplorerCmd")]
 [assembly: InternalsVisibleTo("Cli.Tests")]
 [assembly: InternalsVisibleTo("Search.Tests")]
+[assembly: InternalsVisibleTo("Scheduler.Tests")]

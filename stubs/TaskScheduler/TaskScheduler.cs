@@ -58,17 +58,23 @@ namespace Microsoft.Win32.TaskScheduler
         internal List<Task> Load()
         {
             List<Task> list = new List<Task>();
-            if (!File.Exists(StorePath))
-                return list;
-            foreach (XElement e in XDocument.Load(StorePath).Root.Elements("Task"))
-                list.Add(Task.FromXml(this, e));
+            lock (running)
+            {
+                if (!File.Exists(StorePath))
+                    return list;
+                foreach (XElement e in XDocument.Load(StorePath).Root.Elements("Task"))
+                    list.Add(Task.FromXml(this, e));
+            }
             return list;
         }
 
         internal void Save(List<Task> tasks)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(StorePath));
-            new XDocument(new XElement("Tasks", tasks.Select(t => t.ToXml()))).Save(StorePath);
+            lock (running)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(StorePath));
+                new XDocument(new XElement("Tasks", tasks.Select(t => t.ToXml()))).Save(StorePath);
+            }
         }
 
         internal static string Normalize(string path)
@@ -78,10 +84,13 @@ namespace Microsoft.Win32.TaskScheduler
 
         internal void Update(Task task)
         {
-            List<Task> tasks = Load();
-            int i = tasks.FindIndex(t => string.Equals(t.Path, task.Path, StringComparison.OrdinalIgnoreCase));
-            if (i >= 0) tasks[i] = task; else tasks.Add(task);
-            Save(tasks);
+            lock (running)
+            {
+                List<Task> tasks = Load();
+                int i = tasks.FindIndex(t => string.Equals(t.Path, task.Path, StringComparison.OrdinalIgnoreCase));
+                if (i >= 0) tasks[i] = task; else tasks.Add(task);
+                Save(tasks);
+            }
         }
     }
 
@@ -118,7 +127,12 @@ namespace Microsoft.Win32.TaskScheduler
             definition.Principal.UserId = userId;
             Task task = new Task(service, full, TaskDefinition.FromXml(definition.ToXml()));
             task.enabled = old == null || old.enabled;
-            task.lastRunTime = old == null ? DateTime.MinValue : old.lastRunTime;
+            if (old != null)
+            {
+                task.lastRunTime = old.lastRunTime;
+                task.lastRunCommand = old.lastRunCommand;
+                task.lastTaskResult = old.lastTaskResult;
+            }
             service.Update(task);
             return task;
         }
@@ -147,6 +161,8 @@ namespace Microsoft.Win32.TaskScheduler
         readonly TaskService service;
         internal bool enabled = true;
         internal DateTime lastRunTime = DateTime.MinValue;
+        internal string lastRunCommand = "";
+        internal int lastTaskResult = 0x41303;
 
         internal Task(TaskService service, string path, TaskDefinition definition)
         {
@@ -183,6 +199,9 @@ namespace Microsoft.Win32.TaskScheduler
 
         public DateTime LastRunTime { get { return lastRunTime; } }
 
+        /// <summary>The exit code of the last run once it ended (0x41303 before any run, 0x41301 while running).</summary>
+        public int LastTaskResult { get { return lastTaskResult; } }
+
         /// <summary>The earliest next start of an enabled trigger; MinValue when none will fire on time.</summary>
         public DateTime NextRunTime
         {
@@ -205,11 +224,29 @@ namespace Microsoft.Win32.TaskScheduler
             ProcessStartInfo info = new ProcessStartInfo(action.Path, action.Arguments ?? "") { UseShellExecute = false };
             if (!string.IsNullOrEmpty(action.WorkingDirectory))
                 info.WorkingDirectory = action.WorkingDirectory;
-            Process process = Process.Start(info);
+            Process process = new Process { StartInfo = info, EnableRaisingEvents = true };
+            // The run's end is written to the store as the exit code of the task (if the task still exists).
+            process.Exited += delegate
+            {
+                lock (TaskService.running)
+                {
+                    Task stored = service.Load().FirstOrDefault(t => t.Path == Path);
+                    if (stored != null)
+                    {
+                        stored.lastTaskResult = process.ExitCode;
+                        service.Update(stored);
+                    }
+                }
+            };
             lock (TaskService.running)
+            {
+                process.Start();
                 TaskService.running[Path] = process;
-            lastRunTime = DateTime.Now;
-            service.Update(this);
+                lastRunTime = DateTime.Now;
+                lastRunCommand = info.FileName + " " + info.Arguments;
+                lastTaskResult = 0x41301;
+                service.Update(this);
+            }
             return new RunningTask(process);
         }
 
@@ -225,7 +262,8 @@ namespace Microsoft.Win32.TaskScheduler
         {
             XElement e = Definition.ToXml();
             e.Name = "Task";
-            e.Add(new XAttribute("Path", Path), new XAttribute("Enabled", enabled), new XAttribute("LastRun", lastRunTime.ToString("o")));
+            e.Add(new XAttribute("Path", Path), new XAttribute("Enabled", enabled), new XAttribute("LastRun", lastRunTime.ToString("o")),
+                new XAttribute("LastRunCommand", lastRunCommand), new XAttribute("LastResult", lastTaskResult));
             return e;
         }
 
@@ -234,6 +272,8 @@ namespace Microsoft.Win32.TaskScheduler
             Task task = new Task(service, (string)e.Attribute("Path"), TaskDefinition.FromXml(e));
             task.enabled = (bool)e.Attribute("Enabled");
             task.lastRunTime = DateTime.Parse((string)e.Attribute("LastRun"), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+            task.lastRunCommand = (string)e.Attribute("LastRunCommand");
+            task.lastTaskResult = (int)e.Attribute("LastResult");
             return task;
         }
     }
@@ -430,7 +470,8 @@ namespace Microsoft.Win32.TaskScheduler
         internal override DateTime NextAfter(DateTime time)
         {
             DateTime weekStart = StartBoundary.Date.AddDays(-(int)StartBoundary.DayOfWeek);
-            for (DateTime day = StartBoundary.Date; day < time.Date.AddDays(7 * WeeksInterval + 7); day = day.AddDays(1))
+            DateTime end = (StartBoundary > time ? StartBoundary.Date : time.Date).AddDays(7 * WeeksInterval + 7);
+            for (DateTime day = StartBoundary.Date; day < end; day = day.AddDays(1))
             {
                 DateTime start = day + StartBoundary.TimeOfDay;
                 bool week = ((int)(day - weekStart).TotalDays / 7) % WeeksInterval == 0;

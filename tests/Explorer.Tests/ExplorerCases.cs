@@ -63,8 +63,9 @@ namespace Explorer.Tests
                 case "retry": Retry(); break;
                 case "limit": Limit(account); break;
             }
-            // The kernel's thread and the window's would keep the process alive.
-            Environment.Exit(0);
+            // Closed as the user closes it: the window goes, the kernel's thread ends.
+            main.Close();
+            Kernel.Instance.Stop(true);
             return 0;
         }
 
@@ -195,7 +196,8 @@ namespace Explorer.Tests
             WaitFor(() => task.State == TaskState.Error);
             Console.WriteLine("failed " + task.Retries);
             Directory.CreateDirectory(Path.Combine(root, "target"));
-            WaitQueue();
+            WaitFor(() => task.State == TaskState.Completed);
+            Console.WriteLine("task " + task.Operation + " " + task.State + " " + task.Retries);
             Print(root);
         }
 

@@ -148,6 +148,7 @@ namespace Options.Tests
             Kernel.Instance.Start();
             Thread.Sleep(4000);
             Console.WriteLine("tasks " + Kernel.Instance.Tasks.GetList().Count);
+            Kernel.Instance.Stop(true);
         }
 
         class DoneTask : UploadTask

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -13,7 +14,11 @@ namespace Search.Tests
     /// <summary>The main window's jobs on an FTP account (pyftpdlib on 127.0.0.1), as the program's windows do them.</summary>
     public class FtpTests : IClassFixture<FtpServer>
     {
+        static readonly string folder = Path.GetDirectoryName(new Uri(typeof(FtpTests).Assembly.CodeBase).LocalPath);
+
         readonly FtpServer server;
+
+        readonly string data = Path.Combine(Path.GetTempPath(), "search-data-" + Guid.NewGuid().ToString("N"));
 
         public FtpTests(FtpServer server)
         {
@@ -43,6 +48,49 @@ namespace Search.Tests
             Assert.True(p.DoLogin(a));
             Assert.True(p.Initialize());
             return p;
+        }
+
+        /// <summary>Runs Search.Tests.exe CASE from this folder with the per-user folder of this test; returns its output.</summary>
+        string Run(string name)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Search.Tests.exe") + "\" " + name + " " + server.Port);
+            info.WorkingDirectory = folder;
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = data;
+            using (Process process = Process.Start(info))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(180000), name + " did not end");
+                Assert.True(process.ExitCode == 0, output + error.Result);
+                return output;
+            }
+        }
+
+        [Fact]
+        public void SearchAllAccounts_FindsFilesAndFoldersByName()
+        {
+            string output = Run("all");
+            Assert.Contains("result ROOT/report-top.txt", output);
+            Assert.Contains("result ROOT/docs/reports\n", output.Replace("\r", ""));
+            Assert.Contains("result ROOT/docs/reports/2020/report-c.txt", output);
+            Assert.DoesNotContain("a.txt", output);
+        }
+
+        [Fact]
+        public void SearchInFolder_FindsOnlyBelowTheFolder()
+        {
+            string output = Run("folder");
+            Assert.Contains("result ROOT/docs/reports/2020/report-c.txt", output);
+            Assert.DoesNotContain("report-top.txt", output);
+        }
+
+        [Fact]
+        public void SearchResult_OpenLocation_ShowsItsFolderInTheExplorer()
+        {
+            Assert.Contains("opened 2020", Run("open"));
         }
 
         static void Pump(Func<bool> done)

@@ -15,7 +15,7 @@ namespace FileTransfer
     /// files of the folder being shown (".." goes up), makes, renames and deletes items, and hands
     /// transfers to the queue.
     /// </summary>
-    internal class CloudExplorerControl : UserControl
+    internal partial class CloudExplorerControl : UserControl
     {
         private readonly ListView listView;
 
@@ -54,6 +54,7 @@ namespace FileTransfer
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("DELETE"), null, new EventHandler(OnDeleteClick));
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("REFRESH"), null, delegate { RefreshFolder(); });
             Controls.Add(listView);
+            AddSearchMenus();
         }
 
         /// <summary>
@@ -244,7 +245,6 @@ namespace FileTransfer
             ListViewItem item = listView.SelectedItems[0];
             if (item.Tag is ICloudFolder)
             {
-                ((ICloudFolder)item.Tag).RefreshIfNeeded();
                 ShowFolder((ICloudFolder)item.Tag);
             }
             else if (item.Tag == null && currentFolder.Parent != null)
@@ -255,6 +255,7 @@ namespace FileTransfer
 
         private void ShowFolder(ICloudFolder folder)
         {
+            folder.RefreshIfNeeded();
             listView.BeginUpdate();
             listView.Items.Clear();
             if (folder.Parent != null)

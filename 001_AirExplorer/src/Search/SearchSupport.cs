@@ -32,3 +32,6 @@ namespace CloudClient.Properties
         internal static System.Drawing.Bitmap Loading { get { return Blank(16); } }
     }
 }
+
+/// <summary>The account's space figures changed (AirExplorer.Core.AccountManager.QuotaChanged).</summary>
+internal delegate void QuotaChangedHandler();

@@ -223,6 +223,69 @@ namespace AirExplorer.Core
 
         public Account Account { get; private set; }
 
+        public event ItemOperationHandler DeleteCompleted;
+
+        public event ItemOperationHandler RenameCompleted;
+
+        public event QuotaChangedHandler QuotaChanged;
+
+        /// <summary>
+        /// Reads the account's space on a worker once it is logged in, then tells the listeners.
+        /// </summary>
+        public void RefreshQuota()
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                if (Connect())
+                {
+                    Provider.RefreshQuota();
+                }
+                QuotaChanged?.Invoke();
+            });
+        }
+
+        /// <summary>
+        /// Searches the account on a worker once it is logged in; a failed login ends the search empty.
+        /// </summary>
+        public void Search(SearchHandler handler)
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                if (Connect())
+                {
+                    Provider.Search(handler);
+                }
+                else
+                {
+                    handler.InvokeResultsFound(new List<ICloudItem>(), true);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Deletes the items on a worker; each one reports whether it went.
+        /// </summary>
+        public void DeleteItems(ICloudItem[] items)
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                foreach (ICloudItem item in items)
+                {
+                    bool deleted = item.Delete();
+                    DeleteCompleted?.Invoke(item, deleted, null);
+                }
+            });
+        }
+
+        public void RenameItem(ICloudItem item, string name)
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                bool renamed = item.Rename(name);
+                RenameCompleted?.Invoke(item, renamed, null);
+            });
+        }
+
         /// <summary>
         /// Logs in once; a provider whose roots are loaded counts as connected.
         /// </summary>

@@ -10,24 +10,6 @@ using CloudClient.Model;
 
 namespace jvTgeOIspFOJ3YdwsGB
 {
-    /// <summary>Search view (search issue; candidates CloudClient/PanelSearch, AirExplorer/Composer/InterpreterClassComp).</summary>
-    internal class SearchPanel : Form
-    {
-        public void StopSearch() { }
-
-        public void SetSearchRoot(ICloudFolder rootFolder) { }
-    }
-
-    /// <summary>Scheduler view (scheduler issue; candidate Renci/Consumers/ManagerModelConsumer).</summary>
-    internal class FormSchedule : Form
-    {
-        public void Disconnect() { }
-
-        public bool SelectTask(ScheduledTask task) { return false; }
-    }
-
-    internal class ScheduledTask { }
-
     /// <summary>About dialog (licence issue; candidate AirExplorer/Properties/FormAbout).</summary>
     internal class AboutForm : Form { }
 
@@ -117,6 +99,11 @@ internal class IconProvider
     public static IconProvider GetInstance() { return instance; }
 
     /// <summary>A toolbar or menu image by file name at the asked size (the images are not in the tree: blank).</summary>
+    public static void ToolStripRender(ToolStrip toolStrip)
+    {
+        toolStrip.Renderer = new CloudClient.Win10ToolStripRenderer();
+    }
+
     public static Image GetIconFromName(string name, int size, Control control, Image fallback)
     {
         return fallback ?? new Bitmap(size, size);

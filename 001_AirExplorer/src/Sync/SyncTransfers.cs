@@ -85,6 +85,13 @@ namespace AirExplorer.Core
         protected void Upload(ICloudFolder folder, Stream stream, string name, long size, DateTime created, DateTime modified)
         {
             IUploader uploader = folder.CreateUploader(stream, name, size, created, modified, "");
+            if (uploader == null)
+            {
+                // The plug-in gives no uploader when it can't list the folder (gone, refused).
+                stream.Close();
+                Fail(null);
+                return;
+            }
             uploader.UploadProgressChanged += delegate(object sender, CloudClient.Export.TransferProgressChangedEventArgs e)
             {
                 Progress = e.ProgressPercentage;

@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.Text;
 using CloudClient;
 using CloudClient.Model;
+using CloudClient.PanelSearch;
 using CloudClient.Export;
 using System.Globalization;
 using AirExplorer;
@@ -18,6 +19,7 @@ using ApplicationLauncher;
 using FileTransfer;
 using Localization2;
 using OptionsDialog;
+using Renci.Consumers;
 
 namespace jvTgeOIspFOJ3YdwsGB
 {

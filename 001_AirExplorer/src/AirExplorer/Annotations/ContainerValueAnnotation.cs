@@ -366,7 +366,7 @@ namespace AirExplorer.Annotations
         }
 
         /// <summary>The last count lines of the reader, in file order.</summary>
-        private static string[] ReadLastLines(StreamReader reader, int count)
+        private static IEnumerable<string> ReadLastLines(StreamReader reader, int count)
         {
             Queue<string> lines = new Queue<string>();
             for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
@@ -377,7 +377,7 @@ namespace AirExplorer.Annotations
                     lines.Dequeue();
                 }
             }
-            return lines.ToArray();
+            return lines;
         }
 
         private static string GetLogFilePath(ScheduledTask task)

@@ -43,13 +43,13 @@ namespace AirExplorer.Services
         public StructSystem(PageObject key)
         {
             InvokeState();
-            this.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("ZIPCONFIGURATION");
-            creatorSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("COMPRESSIONLEVEL");
-            _FilterSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("ENCRYPTZIP");
-            _ComparatorSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("TYPEPASSAGAIN");
-            _IndexerSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("PASSWORDLOSTZIP");
-            exporterSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("OK");
-            m_ValSystem.Text = AirExplorer.Filter.Localizer.GetInstance().Translate("CANCEL");
+            this.Text = Localizer.GetInstance().Translate("ZIPCONFIGURATION");
+            creatorSystem.Text = Localizer.GetInstance().Translate("COMPRESSIONLEVEL");
+            _FilterSystem.Text = Localizer.GetInstance().Translate("ENCRYPTZIP");
+            _ComparatorSystem.Text = Localizer.GetInstance().Translate("TYPEPASSAGAIN");
+            _IndexerSystem.Text = Localizer.GetInstance().Translate("PASSWORDLOSTZIP");
+            exporterSystem.Text = Localizer.GetInstance().Translate("OK");
+            m_ValSystem.Text = Localizer.GetInstance().Translate("CANCEL");
 
             MapState(key);
             if (ChangeState() == null)
@@ -58,9 +58,9 @@ namespace AirExplorer.Services
             // The order of these items is the mapping used both here and in OrderState: index 0 is
             // BestCompression, 1 is Normal and 2 is BestSpeed. Reordering them changes the level
             // that gets saved.
-            _CustomerSystem.Items.Add(AirExplorer.Filter.Localizer.GetInstance().Translate("BESTCOMPRESSION"));
-            _CustomerSystem.Items.Add(AirExplorer.Filter.Localizer.GetInstance().Translate("NORMAL"));
-            _CustomerSystem.Items.Add(AirExplorer.Filter.Localizer.GetInstance().Translate("BESTSPEED"));
+            _CustomerSystem.Items.Add(Localizer.GetInstance().Translate("BESTCOMPRESSION"));
+            _CustomerSystem.Items.Add(Localizer.GetInstance().Translate("NORMAL"));
+            _CustomerSystem.Items.Add(Localizer.GetInstance().Translate("BESTSPEED"));
 
             // Encryption starts checked only when a non-empty password already exists. Both boxes
             // are filled with it so that they match when the dialog opens.
@@ -99,7 +99,7 @@ namespace AirExplorer.Services
         {
             if (m_StubSystem.Text != m_RegSystem.Text)
             {
-                MessageBox.Show(AirExplorer.Filter.Localizer.GetInstance().Translate("PASSVERIFICATIONFAIL"), AirExplorer.Listeners.FacadeIdentifier.CalcStub(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(Localizer.GetInstance().Translate("PASSVERIFICATIONFAIL"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 // Setting DialogResult back to None cancels the OK that the button would otherwise
                 // return, so the dialog stays open after the warning.
                 DialogResult = DialogResult.None;

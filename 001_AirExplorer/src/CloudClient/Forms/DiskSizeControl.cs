@@ -1,4 +1,3 @@
-using CloudApi;
 using Localization2;
 using StringUtils;
 using System;
@@ -9,7 +8,7 @@ namespace CloudClient.Forms
 	public class DiskSizeControl : UserControl
 	{
 		private DateTime lastRefresh;
-		private AccountInfo account;
+		private AirExplorer.Core.AccountManager account;
 		private IContainer components;
 		private Label labelTotal;
 		private Label labelFree;
@@ -27,7 +26,7 @@ namespace CloudClient.Forms
 			this.panelFree.BackColor = this.circularProgressBar1.ProgressColor;
 			this.linkLabelMoreSpace.Text = Localizer.GetInstance().Translate("GETMORESPACE");
 		}
-		internal void SetAccount(AccountInfo a)
+		internal void SetAccount(AirExplorer.Core.AccountManager a)
 		{
 			this.account = a;
 			this.UpdateDisplay();

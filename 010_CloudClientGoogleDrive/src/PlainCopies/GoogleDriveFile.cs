@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Net;
 using System.IO;
 using System.Web;
@@ -6,36 +7,19 @@ using System.Web.Script.Serialization;
 using System.Collections;
 using System.Collections.Generic;
 
-using Renci.Common;
-using Renci.Instances;
-using Renci.Consumers;
-using Renci.Serializers;
-
+using CloudClient.Export;
 using CloudClient.Model;
+using CloudClientGoogleDrive;
 
-using AirExplorer.Composer;
-
-using AirExplorer.Code;
-using AirExplorer.Expressions;
-using AirExplorer.Listeners;
-
-using AirExplorer.Lists;
-using AirExplorer.Items;
-using AirExplorer.Annotations;
-
-using AirExplorer.Roles;
-
-using AirExplorer.Licensing;
-
-using AirExplorer.Resolver;
-
-using AirExplorer.Dictionaries;
-
-using AirExplorer.Classes;
-
-namespace AirExplorer.Serialization
+namespace GoogleDriveFiles
 {
-	internal class MappingDispatcherSerializer: MapperCode
+	/// <summary>
+	/// A drive file (API v2 entry). The part's own copy (GoogleDriveFiles/GoogleDriveFile.cs) reads
+	/// its keys and addresses from hidden strings; this is the plain copy, moved here from the
+	/// program's filler (001 AirExplorer/Serialization/MappingDispatcherSerializer.cs) onto the
+	/// shared model's and the part's names.
+	/// </summary>
+	internal class GoogleDriveFile: ICloudFile
 	{
 		private string paramsRule;
 		private string m_RefRule;
@@ -46,77 +30,77 @@ namespace AirExplorer.Serialization
 		private string predicateRule;
 		
 		private byte[] m_CodeRule;
-		internal string InstantiateProperty(){ return paramsRule;} internal string CallProperty(){ return m_CollectionRule;} internal string PrintProperty(){ return m_SchemaRule;} internal string NewProperty(){ return _StrategyRule;} internal string SelectProperty(){ return methodRule;} internal string CloneProperty(){ return m_RefRule;}  public override string CalculateBatchDescriptor(){ return predicateRule;}
+		internal string GetDownloadBaseUrl(){ return paramsRule;} internal string GetThumbnailLink(){ return m_CollectionRule;} internal string GetWebViewLink(){ return m_SchemaRule;} internal string GetStoredShareLink(){ return _StrategyRule;} internal string GetMd5Checksum(){ return methodRule;} internal string GetFileExtension(){ return m_RefRule;}  internal string GetToolTip(){ return predicateRule;}
 		
-		public MappingDispatcherSerializer(Dictionary<string, object> item, AccountTokenList visitor)
+		public GoogleDriveFile(Dictionary<string, object> item, ICloudFolder visitor)
 		{
-			_ServiceCode = visitor;
-			EnableMap(visitor.SetupMap());
+			_Parent = visitor;
+			CloudProvider = visitor.CloudProvider;
 			
-			ExcludeBatchCreator(item);
+			_LoadFromDictionary(item);
 		}
 		
-		public MappingDispatcherSerializer (Dictionary<string, object> info, FieldRule result)
+		public GoogleDriveFile (Dictionary<string, object> info, CloudProviderGoogleDrive result)
 		{
-			_ServiceCode = null;
-			EnableMap(result);
+			_Parent = null;
+			CloudProvider = result;
 			
-			ExcludeBatchCreator(info);
+			_LoadFromDictionary(info);
 		}
 		
-		public override void RateBatchCreator(PrototypeCode setup)
+		public override void CopyFrom(ICloudItem setup)
 		{
-			base.RateBatchCreator(setup);
+			base.CopyFrom(setup);
 			
-			// The source must be a MappingDispatcherSerializer; any other type makes the "as" cast
+			// The source must be a GoogleDriveFile; any other type makes the "as" cast
 			// null and throws on the first access.
-			paramsRule = (setup as MappingDispatcherSerializer).InstantiateProperty();
-			methodRule = (setup as MappingDispatcherSerializer).SelectProperty();
+			paramsRule = (setup as GoogleDriveFile).GetDownloadBaseUrl();
+			methodRule = (setup as GoogleDriveFile).GetMd5Checksum();
 			
-			m_CollectionRule = (setup as MappingDispatcherSerializer).CallProperty();
-			m_SchemaRule = (setup as MappingDispatcherSerializer).PrintProperty();
+			m_CollectionRule = (setup as GoogleDriveFile).GetThumbnailLink();
+			m_SchemaRule = (setup as GoogleDriveFile).GetWebViewLink();
 			
-			_StrategyRule = (setup as MappingDispatcherSerializer).NewProperty();
+			_StrategyRule = (setup as GoogleDriveFile).GetStoredShareLink();
 			
-			m_RefRule = (setup as MappingDispatcherSerializer).CloneProperty();
+			m_RefRule = (setup as GoogleDriveFile).GetFileExtension();
 			
-			predicateRule = (setup as MappingDispatcherSerializer).CalculateBatchDescriptor();
+			predicateRule = (setup as GoogleDriveFile).GetToolTip();
 		}
 		
-		public override string OrderBatchCreator()
-		{
+		public override string FullPath
+		{ get {
 			// If only the parent id is known, a parent list object is created on demand so the
 			// path can be built through it.
-			if (_ServiceCode == null && AwakeMap() != null) {
-				_ServiceCode = new ProxyAnnotationRole (AwakeMap(), (FieldRule)SetupMap());
+			if (_Parent == null && Parent_Id != null) {
+				_Parent = new GoogleDriveFolders.GoogleDriveFolder (Parent_Id, (CloudProviderGoogleDrive)CloudProvider);
 			}
 			
-			if (_ServiceCode != null)
-				return _ServiceCode.OrderBatchCreator() + "/" + Name;
+			if (_Parent != null)
+				return _Parent.FullPath + "/" + Name;
 			
 			
 			// With no parent id, the file is first looked up as a listed entry, where its bare
 			// name is its path. Otherwise a parent is searched for, and when one is found it is
 			// cached together with its id so later calls take the fast branch above.
-			if (AwakeMap() == null || AwakeMap().Length == 0) {
-				AccountTokenList visitor = ((FieldRule)SetupMap()).ListProperty(Id);
+			if (Parent_Id == null || Parent_Id.Length == 0) {
+				ICloudFolder visitor = ((CloudProviderGoogleDrive)CloudProvider).FindRoot(Id);
 				if (visitor != null)
 					return Name;
 				
-				visitor = ((FieldRule)SetupMap()).PublishProperty(Id);
+				visitor = ((CloudProviderGoogleDrive)CloudProvider).FindRootContaining(Id);
 				if (visitor != null) {
-					CalculateMap(visitor.Id);
-					_ServiceCode = visitor;
+					Parent_Id = visitor.Id;
+					_Parent = visitor;
 					return visitor.Name + "/" + Name;
 				}
 			}
 			
 			return Name;
-		}
+		} }
 		
-		public override Dictionary<string, object> InsertBatchDescriptor()
+		public override Dictionary<string, object> GetDetails()
 		{
-			string apip = ((this.SetupMap() as FieldRule) ).ConnectProperty("files/" + Id + "?supportsAllDrives=true", false, "2");
+			string apip = ((this.CloudProvider as CloudProviderGoogleDrive) ).SendGet("files/" + Id + "?supportsAllDrives=true", false, "2");
 			
 			Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (apip );
 			
@@ -141,7 +125,7 @@ namespace AirExplorer.Serialization
 			if (objs.ContainsKey("ownerNames"))
 			{
 				string co = "";
-				foreach (object ov in FieldRule.StartProperty( (ArrayList) objs["ownerNames"]) )
+				foreach (object ov in CloudProviderGoogleDrive.ToArrayList( (ArrayList) objs["ownerNames"]) )
 				{
 					// Each owner name is followed by a space, so the text always ends with a
 					// trailing space when there is at least one owner; no owners gives "".
@@ -189,7 +173,7 @@ namespace AirExplorer.Serialization
 			return info;
 		}
 
-		internal static string AssetProperty(string reference, Dictionary<string, object> caller)
+		internal static string ReadStringValue(string reference, Dictionary<string, object> caller)
 		{
 			if (caller.ContainsKey(reference)) {
 				return caller[reference] as string;
@@ -198,12 +182,12 @@ namespace AirExplorer.Serialization
 			return null;
 		}
 
-		protected virtual void ExcludeBatchCreator(Dictionary<string, object> reference)
+		protected virtual void _LoadFromDictionary(Dictionary<string, object> reference)
 		{
-			m_SchemaRule = AssetProperty("alternateLink", reference);
-			m_CollectionRule = AssetProperty("thumbnailLink", reference);
-			_StrategyRule = AssetProperty( "webContentLink", reference);
-			methodRule = AssetProperty( "md5Checksum", reference);
+			m_SchemaRule = ReadStringValue("alternateLink", reference);
+			m_CollectionRule = ReadStringValue("thumbnailLink", reference);
+			_StrategyRule = ReadStringValue( "webContentLink", reference);
+			methodRule = ReadStringValue( "md5Checksum", reference);
 			
 			// This is reset on every parse so a file that switches from exported to direct
 			// download after a rename or move does not keep a stale extension.
@@ -280,10 +264,10 @@ namespace AirExplorer.Serialization
 			
 			if (reference.ContainsKey("parents"))
 			{
-				ArrayList sa = FieldRule.StartProperty( (ArrayList) reference["parents"]);
+				ArrayList sa = CloudProviderGoogleDrive.ToArrayList( (ArrayList) reference["parents"]);
 				if (sa.Count > 0) {
 					Dictionary<string, object> dsf = (Dictionary<string, object>) sa[0];
-					CalculateMap((string) dsf["id"]);
+					Parent_Id = (string) dsf["id"];
 				}
 			}
 			
@@ -294,10 +278,10 @@ namespace AirExplorer.Serialization
 			// missing "createdDate" or "modifiedDate" key still throws, because the indexer is
 			// used directly.
 			DateTime.TryParse((string) reference["createdDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
-			RemoveMock(parsed);
+			CreatedTime = parsed;
 			
 			DateTime.TryParse((string) reference["modifiedDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
-			CheckMock(parsed);
+			UpdatedTime = parsed;
 			
 			
 			predicateRule = "";
@@ -309,7 +293,7 @@ namespace AirExplorer.Serialization
 				}
 				if (reference.ContainsKey("ownerNames")) {
 					string co = "";
-					foreach (object ov in FieldRule.StartProperty( (ArrayList) reference["ownerNames"]) )
+					foreach (object ov in CloudProviderGoogleDrive.ToArrayList( (ArrayList) reference["ownerNames"]) )
 					{
 						co += (string)ov + " ";
 					}
@@ -322,36 +306,36 @@ namespace AirExplorer.Serialization
 			
 		}
 		
-		public override ServerModelConsumer Rename (string newName)
+		public override CloudResult Rename (string newName)
 		{
-			if (_ServiceCode != null)
+			if (_Parent != null)
 			{
 				try
 				{
 					// The title is JSON-escaped because the body is built by string concatenation;
 					// quotes or backslashes in a name would otherwise break the request.
 					string req = "{\"title\": \"" + HttpUtility.JavaScriptStringEncode(newName) + "\"}";
-					string resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "?supportsAllDrives=true", "PUT", req, false, "2");
+					string resp = ( this.CloudProvider as CloudProviderGoogleDrive ).SendRequestWithRetry("files/" + Id + "?supportsAllDrives=true", "PUT", req, false, "2");
 					
 					Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
 					// The server response is parsed back in so the name, links and dates match
 					// what the server actually stored.
-					this.ExcludeBatchCreator(objs);
+					this._LoadFromDictionary(objs);
 					
-					return (ServerModelConsumer)true;
+					return (CloudResult)true;
 				}
 				catch (Exception ex)
 				{
-					return new SerializerWrapperItem (ex.Message);
+					return new CloudResultError (ex.Message);
 				}
 			}
 			
-			return (ServerModelConsumer)false;
+			return (CloudResult)false;
 		}
 		
-		public override bool ValidateBatchCreator (DateTime instance, DateTime attr)
+		public override bool Touch (DateTime instance, DateTime attr)
 		{
-			if (_ServiceCode != null)
+			if (_Parent != null)
 			{
 				using (WebClient wc = new WebClient())
 				{
@@ -367,10 +351,10 @@ namespace AirExplorer.Serialization
 						// This request goes through WebClient with the token in the query string
 						// rather than through InvokeProperty, and any failure is reported only as
 						// false.
-						string resp = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + Id + "?setModifiedDate=true&supportsAllDrives=true&access_token=" + (((ProxyAnnotationRole)_ServiceCode).SetupMap() as FieldRule).AccessToken, "PUT", req);
+						string resp = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + Id + "?setModifiedDate=true&supportsAllDrives=true&access_token=" + (((GoogleDriveFolders.GoogleDriveFolder)_Parent).CloudProvider as CloudProviderGoogleDrive).GetAccessToken(), "PUT", req);
 						
 						Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
-						this.ExcludeBatchCreator(objs);
+						this._LoadFromDictionary(objs);
 						
 						return true;
 					} catch {}
@@ -380,37 +364,37 @@ namespace AirExplorer.Serialization
 			return false;
 		}
 		
-		public override ServerModelConsumer Delete ()
+		public override CloudResult Delete ()
 		{
-			if (_ServiceCode == null)
+			if (_Parent == null)
 			{
-				return (ServerModelConsumer) false;
+				return (CloudResult) false;
 			}
 			
 			try {
 				// The setting defaults to "True", so files are moved to the trash unless permanent
 				// delete is configured; a non-boolean value throws inside the try and comes back
 				// as an error item.
-				if (bool.Parse(this.SetupMap().RevertMap().FillServer("GoogleDrive.DeleteToThrash", "True") )) {
+				if (bool.Parse(this.CloudProvider.LoggedAccount.GetPropertyString("GoogleDrive.DeleteToThrash", "True") )) {
 					//https://developers.google.com/drive/v2/reference/files/trash
-					(this.SetupMap() as FieldRule).InvokeProperty("files/" + Id + "/trash?supportsAllDrives=true", "POST", "", false, "2");
+					(this.CloudProvider as CloudProviderGoogleDrive).SendRequestWithRetry("files/" + Id + "/trash?supportsAllDrives=true", "POST", "", false, "2");
 				} else {
 					//https://developers.google.com/drive/v2/reference/files/delete
-					(this.SetupMap() as FieldRule).InvokeProperty("files/" + Id + "?supportsAllDrives=true", "DELETE", "", false, "2");
+					(this.CloudProvider as CloudProviderGoogleDrive).SendRequestWithRetry("files/" + Id + "?supportsAllDrives=true", "DELETE", "", false, "2");
 				}
 
 				// The local list is updated only after the server call succeeds, so a failed
 				// delete leaves the cached listing unchanged.
-				if (_ServiceCode != null && _ServiceCode.Files != null)
+				if (_Parent != null && _Parent.Files != null)
 				{
-					_ServiceCode.Files.Remove(this);
+					_Parent.Files.Remove(this);
 				}
 
-				((FieldRule)SetupMap()).TestProperty();
+				((CloudProviderGoogleDrive)CloudProvider).ResetRecycleBinContent();
 				
-				return (ServerModelConsumer) true;
+				return (CloudResult) true;
 			} catch (Exception ex) {
-				return new SerializerWrapperItem( ex.Message);
+				return new CloudResultError( ex.Message);
 			}
 		}
 		
@@ -419,18 +403,18 @@ namespace AirExplorer.Serialization
 		/// </summary>
 		/// <param name="value">The file should descend from this directory</param>
 		/// <returns>The statement associated with the move operation</returns>
-		public override ServerModelConsumer GetBatchCreator (AccountTokenList value)
+		public override CloudResult Move (ICloudFolder value)
 		{
-			if (_ServiceCode == null)
+			if (_Parent == null)
 			{
-				return (ServerModelConsumer) false;
+				return (CloudResult) false;
 			}
 			
 			// Moving into the current parent is treated as a no-op failure so that no redundant
 			// request is sent.
-			if (value == PostMap())
+			if (value == Parent)
 			{
-				return (ServerModelConsumer) false;
+				return (CloudResult) false;
 			}
 			
 			try
@@ -438,64 +422,30 @@ namespace AirExplorer.Serialization
 				// The modified date is sent with setModifiedDate=true so that moving does not
 				// change the file's timestamp. Setting "parents" replaces every existing parent
 				// with the single destination.
-				string req = "{\"parents\": [{\"id\":\"" + value.Id + "\"}], \"modifiedDate\": \"" + WriteMock().ToString("o") + "\" }";
-				string resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "?supportsAllDrives=true&setModifiedDate=true", "PUT", req, false, "2");
+				string req = "{\"parents\": [{\"id\":\"" + value.Id + "\"}], \"modifiedDate\": \"" + UpdatedTime.ToString("o") + "\" }";
+				string resp = ( this.CloudProvider as CloudProviderGoogleDrive ).SendRequestWithRetry("files/" + Id + "?supportsAllDrives=true&setModifiedDate=true", "PUT", req, false, "2");
 
 				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > ( resp );
-				this.ExcludeBatchCreator( objs);
+				this._LoadFromDictionary( objs);
 				
-				if (_ServiceCode != null && _ServiceCode.Files != null)
+				if (_Parent != null && _Parent.Files != null)
 				{
-					_ServiceCode.Files.Remove(this);
+					_Parent.Files.Remove(this);
 				}
 				
 				// The parent link is changed only after the server accepts the move, which keeps
 				// the in-memory tree in step with the server.
-				_ServiceCode = value;
+				_Parent = value;
 				if (value.Files != null)
 				{
 					value.Files.Add( this);
 				}
 				
-				return (ServerModelConsumer) true;
+				return (CloudResult) true;
 			}
 			catch (Exception ex)
 			{
-				return new SerializerWrapperItem( ex.Message);
-			}
-		}
-		
-		public override ServerModelConsumer DisableBatchDescriptor()
-		{
-			if (_ServiceCode == null)
-			{
-				return (ServerModelConsumer) false;
-			}
-			
-			AccountTokenList root = PostMap();
-			
-			// This creates a copy in the same folder under a name from
-			// FacadeIdentifier.RemoveIndexer; the new object is built from the server's reply so
-			// it has the copy's own id.
-			string dName = FacadeIdentifier.RemoveIndexer(_ServiceCode, Name);
-			
-			try
-			{
-				string req = "{\"parents\": [{\"id\":\"" + root.Id + "\"}], \"title\":\"" + HttpUtility.JavaScriptStringEncode(dName) + "\", \"modifiedDate\": \"" + WriteMock().ToString("o") + "\" }";
-				string resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "/copy?supportsAllDrives=true", "POST", req, false, "2");
-				
-				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp );
-				MappingDispatcherSerializer dsGCC = new MappingDispatcherSerializer(objs, root);
-				
-				if (root.Files != null)
-				{
-					root.Files.Add( dsGCC);
-				}
-				return (ServerModelConsumer) true;
-			}
-			catch (Exception ex)
-			{
-				return new SerializerWrapperItem( ex.Message);
+				return new CloudResultError( ex.Message);
 			}
 		}
 		
@@ -504,29 +454,29 @@ namespace AirExplorer.Serialization
 		/// </summary>
 		/// <param name="destination">The copy should descend from this directory</param>
 		/// <returns>The statement associated with the copy operation</returns>
-		public override ServerModelConsumer Copy (AccountTokenList destination)
+		public override CloudResult Copy (ICloudFolder destination)
 		{
-			if (_ServiceCode == null)
+			if (_Parent == null)
 			{
-				return (ServerModelConsumer) false;
+				return (CloudResult) false;
 			}
 			
-			if (destination == PostMap())
+			if (destination == Parent)
 			{
-				return (ServerModelConsumer) false;
+				return (CloudResult) false;
 			}
 			
 			try
 			{	
 				// Any existing item of the same name is looked up before the copy and deleted only
 				// after the copy succeeds, so a failed copy never loses the old item.
-				MapperCode cc = destination.InitMap( Name);
+				ICloudFile cc = destination.GetFileByName( Name);
 				{
-					string req = "{\"parents\": [{\"id\":\"" + destination.Id + "\"}], \"modifiedDate\": \"" + WriteMock().ToString("o") + "\" }";
-					string resp = (this.SetupMap() as FieldRule).InvokeProperty("files/" + Id + "/copy?supportsAllDrives=true", "POST", req, false, "2");
+					string req = "{\"parents\": [{\"id\":\"" + destination.Id + "\"}], \"modifiedDate\": \"" + UpdatedTime.ToString("o") + "\" }";
+					string resp = (this.CloudProvider as CloudProviderGoogleDrive).SendRequestWithRetry("files/" + Id + "/copy?supportsAllDrives=true", "POST", req, false, "2");
 					
 					Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> >( resp);
-					MappingDispatcherSerializer dsGCC = new MappingDispatcherSerializer(objs, destination);
+					GoogleDriveFile dsGCC = new GoogleDriveFile(objs, destination);
 					
 					if (destination.Files != null)
 					{
@@ -540,16 +490,16 @@ namespace AirExplorer.Serialization
 					cc.Delete();
 				}
 				
-				return (ServerModelConsumer) true;
+				return (CloudResult) true;
 			}
 			catch (Exception ex)
 			{
-				return new SerializerWrapperItem( ex.Message);
+				return new CloudResultError( ex.Message);
 			}
 		}
 
 
-		public override StatusPredicate WriteBatchCreator (ref string value)
+		public override IDownloader CreateDownloader (ref string value)
 		{
 			if (m_RefRule != null && m_RefRule.Length > 0)
 			{
@@ -558,10 +508,10 @@ namespace AirExplorer.Serialization
 				value += m_RefRule;
 			}
 			
-			return new AdvisorAnnotationClass(this);
+			return new Downloads.HttpFileDownloader(this);
 		}
 		
-		public override byte[] SelectBatchCreator()
+		public override byte[] GetThumbnail()
 		{
 			// The thumbnail is cached after the first successful download; a failed download is
 			// not cached, so it is retried on every call.
@@ -584,7 +534,7 @@ namespace AirExplorer.Serialization
 			return null;
 		}
 		
-		public override void FindBatchCreator()
+		public override void OpenInWebBrowser()
 		{
 			if ( string.IsNullOrEmpty(m_SchemaRule) ) {
 				return;
@@ -592,31 +542,29 @@ namespace AirExplorer.Serialization
 			
 			try
 			{
-				AuthenticationInterpreterListener.InstantiateProducer( m_SchemaRule);
+				Process.Start( m_SchemaRule);
 			}
 			catch {
 			}
 		}
 		
-		public override string VisitBatchCreator()
+		public override string GetDownloadUrl()
 		{
-			return AuthenticationInterpreterListener.PushProducer( InstantiateProperty(), new List<KeyValuePair<string, string>>()
-			                                                      {
-			                                                      	new KeyValuePair<string, string>("Authorization", "Bearer " + (this.SetupMap() as FieldRule).AccessToken),
-			                                                      	new KeyValuePair<string, string>("user-agent", "airexplorer")
-			                                                      }
-			                                                     );
+			// The filler hands the content URL and its Authorization header to the program's local
+			// relay (AuthenticationInterpreterListener.PushProducer), which the files don't hold;
+			// without it no URL a player can open is built, and this job stops here.
+			return "";
 		}
 
-		public override string CancelBatchCreator()
+		public override string GetShareLink()
 		{
 			try
 			{
 				//https://www.googleapis.com/drive/v2/files/fileId/permissions
 				// get file permissions
-				string resp =( this.SetupMap() as FieldRule ).ConnectProperty("files/" + Id + "/permissions?supportsAllDrives=true", false, "2");
+				string resp =( this.CloudProvider as CloudProviderGoogleDrive ).SendGet("files/" + Id + "/permissions?supportsAllDrives=true", false, "2");
 				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
-				foreach (Dictionary<string, object> objv in FieldRule.StartProperty( (ArrayList)objs["items"]) )
+				foreach (Dictionary<string, object> objv in CloudProviderGoogleDrive.ToArrayList( (ArrayList)objs["items"]) )
 				{
 					// An existing anyone/reader permission means the file is already public, so
 					// the stored web content link is returned without creating a duplicate
@@ -635,7 +583,7 @@ namespace AirExplorer.Serialization
 				
 				// create file url public
 				string req = "{\"role\": \"reader\", \"type\": \"anyone\", \"withLink\": true }";
-				resp = ( this.SetupMap() as FieldRule ).InvokeProperty("files/" + Id + "/permissions?supportsAllDrives=true", "POST", req, false, "2");
+				resp = ( this.CloudProvider as CloudProviderGoogleDrive ).SendRequestWithRetry("files/" + Id + "/permissions?supportsAllDrives=true", "POST", req, false, "2");
 				objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp);
 				
 				// If the server's reply is not an anyone/reader permission, "" is returned; an
@@ -656,12 +604,12 @@ namespace AirExplorer.Serialization
 			}
 		}
 		
-		public override SetterPredicate LogoutBatchCreator (HashEnum spec)
+		public override Hash GetHash (HashEnum spec)
 		{
 			if (spec == HashEnum.MD5)
 			{
 				if (!String.IsNullOrEmpty(methodRule)) {
-					return new SetterPredicate (HashEnum.MD5, methodRule);
+					return new Hash (HashEnum.MD5, methodRule);
 				}
 			}
 			
@@ -677,12 +625,12 @@ namespace AirExplorer.Serialization
 					// Exported files have no stored size, so a HEAD request on the export link is
 					// used to get it; when the server gives no length (-1 or 0) the stored Size is
 					// used instead.
-					HttpWebRequest hr = (HttpWebRequest) WebRequest.Create(this.InstantiateProperty());
+					HttpWebRequest hr = (HttpWebRequest) WebRequest.Create(this.GetDownloadBaseUrl());
 					hr.Method = "HEAD";
 					hr.KeepAlive = true;
 					hr.ReadWriteTimeout = 160000;
 					hr.Timeout = 160000;
-					hr.Headers.Add("Authorization", "Bearer " + (this.SetupMap() as FieldRule).AccessToken);
+					hr.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderGoogleDrive).GetAccessToken());
 					
 					HttpWebResponse webResponse = (HttpWebResponse) hr.GetResponse();
 					long length = webResponse.ContentLength;
@@ -705,48 +653,48 @@ namespace AirExplorer.Serialization
 		/// Method loads revisions
 		/// </summary>
 		/// <returns></returns>
-		public override ServerModelConsumer CustomizeBatchDescriptor()
+		public override CloudResult GetVersions()
 		{
-			List<ClassClassComp> sl = new List<ClassClassComp>();
+			List<FileVersion> sl = new List<FileVersion>();
 			try {
 				// Only one page of up to 1000 revisions is read; any revision that fails to parse
 				// is skipped rather than aborting the whole list.
-				string resp = ( this.SetupMap() as FieldRule ).ConnectProperty("files/" + Id + "/revisions?maxResults=1000", false, "2");
+				string resp = ( this.CloudProvider as CloudProviderGoogleDrive ).SendGet("files/" + Id + "/revisions?maxResults=1000", false, "2");
 
 				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (resp );
 				if (objs.ContainsKey("items"))
 				{
-					foreach (Dictionary<string, object> objv in FieldRule.StartProperty( (ArrayList) objs["items"]) )
+					foreach (Dictionary<string, object> objv in CloudProviderGoogleDrive.ToArrayList( (ArrayList) objs["items"]) )
 					{
 						try
 						{
-							DefinitionTokenLicense gri = new DefinitionTokenLicense( objv, this);
+							FileVersions.FileVersionWithUrl gri = new FileVersions.FileVersionWithUrl( objv, this);
 							sl.Add(gri);
 						}
 						catch{}
 					}
 				}
 				
-				ParserPredicate re = new ParserPredicate();
-				re.StartMock(sl);
+				CloudResultOk re = new CloudResultOk();
+				re.ResultObject = sl;
 				
 				return re;
 			}
 			catch (Exception ex) {
-				return new SerializerWrapperItem( ex.Message);
+				return new CloudResultError( ex.Message);
 			}
 		}
 		
-		public override StatusPredicate ChangeBatchDescriptor (ClassClassComp info)
+		public override IDownloader GetVersionDownloader (FileVersion info)
 		{
-			return new ConfigurationRule( this, info);
+			return new Downloads.FileDownloader( this, info);
 		}
 		
-		public override List<VisitorUtilsInstance> PopBatchDescriptor()
+		public override List<PropertiesPage> GetPropertiesPages()
 		{
-			List<VisitorUtilsInstance> reset = new List<VisitorUtilsInstance>();
+			List<PropertiesPage> reset = new List<PropertiesPage>();
 			
-			InfoListenerResolver ia = new InfoListenerResolver(AuthenticationInterpreterListener.CheckSetter("VERSIONSHISTORY"), this, false);
+			VersionsPropertiesPage ia = new VersionsPropertiesPage(Utils.GetGlobalizationString("VERSIONSHISTORY"), this, false);
 			reset.Add(ia);
 			
 			return reset;

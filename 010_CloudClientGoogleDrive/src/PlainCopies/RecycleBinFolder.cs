@@ -1,28 +1,28 @@
-using AirExplorer.Classes;
-using AirExplorer.Composer;
-using AirExplorer.Dictionaries;
-using AirExplorer.Expressions;
-using AirExplorer.Listeners;
-using AirExplorer.Serialization;
-using Renci.Common;
+using CloudClient.Export;
+using CloudClient.Model;
+using CloudClientGoogleDrive;
+using RecycleBinItems;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Web.Script.Serialization;
 
-namespace Renci.Consumers
+namespace RecycleBins
 {
     /// <summary>
     /// Virtual Trash folder listing every trashed item across the account, including items in
     /// shared drives.
+    /// The part's own copy (RecycleBins/RecycleBinFolder.cs) builds its requests from hidden
+    /// strings; this is the plain copy, moved here from the program's filler (001
+    /// Renci/Consumers/IndexerModelConsumer.cs) onto the shared model's and the part's names.
     /// </summary>
-    class IndexerModelConsumer : AirExplorer.Items.ParamWrapperItem
+    class RecycleBinFolder : RecycleBin
     {
-        public IndexerModelConsumer(FieldRule last)
+        public RecycleBinFolder(CloudProviderGoogleDrive last)
         {
-            Name = AuthenticationInterpreterListener.CheckSetter("TRASH");
-            DisableMap(new List<AirExplorer.Lists.AccountTokenList>());
-            EnableMap(last);
+            Name = Utils.GetGlobalizationString("TRASH");
+            SubDirectories = new List<ICloudFolder>();
+            CloudProvider = last;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Renci.Consumers
             if (def.ContainsKey("parents"))
             {
                 ArrayList parents = ((ArrayList)def["parents"]);
-                parents = FieldRule.StartProperty(parents);
+                parents = CloudProviderGoogleDrive.ToArrayList(parents);
                 if (parents.Count > 0)
                 {
                     pId = ((Dictionary<string, object>)parents[0])["id"] as string;
@@ -43,29 +43,29 @@ namespace Renci.Consumers
             return pId;
         }
 
-        public override ServerModelConsumer Refresh()
+        public override bool Refresh()
         {
-            List<AirExplorer.Lists.MapperCode> files = new List<AirExplorer.Lists.MapperCode>();
+            List<ICloudFile> files = new List<ICloudFile>();
             string rawResponse = "";
             try
             {
-                rawResponse = (SetupMap() as FieldRule).ConnectProperty("files?q=trashed=true&maxResults=1000&supportsAllDrives=true&includeItemsFromAllDrives=true", false, "2");
+                rawResponse = (CloudProvider as CloudProviderGoogleDrive).SendGet("files?q=trashed=true&maxResults=1000&supportsAllDrives=true&includeItemsFromAllDrives=true", false, "2");
                 System.Web.Script.Serialization.JavaScriptSerializer jsonSerFilesSerializer = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = int.MaxValue };
                 Dictionary<string, object> json = jsonSerFilesSerializer.Deserialize<Dictionary<string, Object>>(rawResponse);
                 if (json.ContainsKey("items"))
                 {
                     // Pages are followed through nextLink. A failure partway keeps the pages
                     // already fetched rather than discarding them.
-                    ArrayList FilesList = FieldRule.StartProperty(((ArrayList)json["items"]));
+                    ArrayList FilesList = CloudProviderGoogleDrive.ToArrayList(((ArrayList)json["items"]));
                     try
                     {
                         while (json.ContainsKey("nextLink"))
                         {
                             string nextpage = json["nextLink"] as string;
-                            rawResponse = (SetupMap() as FieldRule).ConnectProperty(nextpage, true, "2");
+                            rawResponse = (CloudProvider as CloudProviderGoogleDrive).SendGet(nextpage, true, "2");
 
                             json = jsonSerFilesSerializer.Deserialize<Dictionary<string, Object>>(rawResponse);
-                            ArrayList newFilesList = FieldRule.StartProperty(((ArrayList)json["items"]));
+                            ArrayList newFilesList = CloudProviderGoogleDrive.ToArrayList(((ArrayList)json["items"]));
                             FilesList.AddRange(newFilesList);
                         }
                     }
@@ -93,14 +93,14 @@ namespace Renci.Consumers
                         }
                         if (!exists)
                         {
-                            files.Add(new ContainerDispatcherSerializer((Dictionary<string, object>)item1, SetupMap(), this));
+                            files.Add(new RecycleBinFile((Dictionary<string, object>)item1, CloudProvider, this));
                         }
                     }
 
-                    RegisterMap(files);
+                    SetFiles(files);
                 }
                 else
-                    Files = new List<AirExplorer.Lists.MapperCode>();
+                    Files = new List<ICloudFile>();
             }
             catch
             {
@@ -108,20 +108,20 @@ namespace Renci.Consumers
             // Errors while listing are swallowed, and the call still reports success.
             return true;
         }
-        public override string OrderBatchCreator()
+        public override string FullPath
         {
-            return Name;
+            get { return Name; }
         }
 
         /// <summary>
         /// Empties the trash on the server, then reloads the listing; it returns false on any
         /// failure.
         /// </summary>
-        public override ServerModelConsumer Empty()
+        public override CloudResult Empty()
         {
             try
             {
-                (SetupMap() as FieldRule).InvokeProperty("files/trash", "DELETE", "", false, "2");
+                (CloudProvider as CloudProviderGoogleDrive).SendRequestWithRetry("files/trash", "DELETE", "", false, "2");
                 this.Refresh();
                 return true;
             }

@@ -1,19 +1,21 @@
-using AirExplorer.Composer;
-using AirExplorer.Serialization;
+using CloudClient.Model;
 using System;
 using System.Collections.Generic;
 
-namespace AirExplorer.Licensing
+namespace FileVersions
 {
     /// <summary>
     /// Metadata for a file version. Name and size fall back to the owning file when the entry lacks
     /// them.
+    /// The part lacks this class (FileVersions/FileVersionWithUrl.cs was written from its callers);
+    /// this is the plain copy, moved here from the program's filler (001
+    /// AirExplorer/Licensing/DefinitionTokenLicense.cs) onto the shared model's and the part's names.
     /// </summary>
-    class DefinitionTokenLicense : ClassClassComp
+    class FileVersionWithUrl : FileVersion
     {
         private string printerRule;
         
-        public string InterruptProperty()
+        public string GetDownloadUrl()
         {
             return this.printerRule;
         }
@@ -23,9 +25,9 @@ namespace AirExplorer.Licensing
             this.printerRule = value;
         }
 
-        public DefinitionTokenLicense(Dictionary<string, object> spec, AirExplorer.Lists.MapperCode pred) : base()
+        public FileVersionWithUrl(Dictionary<string, object> spec, ICloudFile pred) : base()
         {
-            OrderCallback(false);
+            RestoreSupported = false;
 
             if (spec.ContainsKey("originalFilename"))
                 Name = spec["originalFilename"] as string;

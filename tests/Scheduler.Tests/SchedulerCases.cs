@@ -1,0 +1,306 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using AirExplorer.Annotations;
+using ApplicationLauncher;
+using CloudClient;
+using Microsoft.Win32.TaskScheduler;
+using Renci.Consumers;
+using Renci.Schemes;
+using AirExplorer.Core;
+using jvTgeOIspFOJ3YdwsGB;
+
+namespace Scheduler.Tests
+{
+    /// <summary>
+    /// The cases, each run in a process of its own (Scheduler.Tests.exe CASE) so that the program's start folder is
+    /// this folder. A case prints what it found; an exception fails it. The tests read the task store afterwards.
+    /// </summary>
+    public static class SchedulerCases
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            switch (args[0])
+            {
+                case "view": View(); break;
+                case "savedsync": SavedSync(); break;
+                case "transfer": Transfer(); break;
+                case "triggers": Triggers(); break;
+                case "enable": Enable(); break;
+                case "delete": Delete(); break;
+                case "runnow": RunNow(); break;
+                case "rules": Rules(); break;
+                case "licence": Licence(); break;
+            }
+            return 0;
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        static void Call(object owner, string name)
+        {
+            owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>Acts on each modal dialog as it opens (the action returns true when it closed it), else cancels it; prints its class.</summary>
+        static System.Windows.Forms.Timer OnDialogs(Func<Form, bool> act)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (form.Modal && form.DialogResult == DialogResult.None)
+                    {
+                        Console.WriteLine("dialog " + form.GetType().Name);
+                        if (!act(form))
+                        {
+                            form.DialogResult = DialogResult.Cancel;
+                        }
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>The task editor on a task, shown in a window as the editor dialog shows it.</summary>
+        static ContainerValueAnnotation Editor(ScheduledTask task)
+        {
+            Form host = new Form();
+            ContainerValueAnnotation editor = new ContainerValueAnnotation();
+            host.Controls.Add(editor);
+            host.Show();
+            editor.GetCandidate(task);
+            return editor;
+        }
+
+        /// <summary>Fills the editor as the user does for a saved sync run only while logged on, and saves.</summary>
+        static bool SaveSync(ContainerValueAnnotation editor, string name, string sync)
+        {
+            Field<TextBox>(editor, "textBoxName").Text = name;
+            Field<ComboBox>(editor, "comboBoxOperation").SelectedValue = ScheduledTask.OperationTypes.Sync;
+            Field<TextBox>(editor, "textBoxSync").Text = sync;
+            Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
+            return editor.Save();
+        }
+
+        static Task Stored(string name)
+        {
+            return TaskService.Instance.FindAllTasks(t => t.Name == name, true).Single();
+        }
+
+        /// <summary>The scheduled program's arguments as the command-line program decodes them.</summary>
+        static string Decoded(Task task)
+        {
+            string[] arguments = ScheduledTask.InsertCreator(((ExecAction)task.Definition.Actions[0]).Arguments).ToArray();
+            return string.Join("|", ScheduledTask.CalcCreator(arguments[1], arguments[2]));
+        }
+
+        static string Rows(FormSchedule view)
+        {
+            return string.Join(";", Field<ListView>(view, "listViewTasks").Items.Cast<ListViewItem>().Select(item => item.Text + "," + item.SubItems[1].Text));
+        }
+
+        static FormSchedule OpenView()
+        {
+            FormSchedule view = new FormSchedule();
+            view.Show();
+            return view;
+        }
+
+        static void Select(FormSchedule view, string name)
+        {
+            foreach (ListViewItem item in Field<ListView>(view, "listViewTasks").Items)
+            {
+                item.Selected = item.Text == name;
+            }
+        }
+
+        static void View()
+        {
+            Console.WriteLine("saved " + SaveSync(Editor(new ScheduledTask()), "Nightly", "Photos"));
+            CloudClient.Export.ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
+            using (OnDialogs(form => false))
+            {
+                MainForm window = MainApplicationContext.GetInstance().GetFirstWindow();
+                Call(window, "toolStripButtonScheduler_Click");
+                FormSchedule view = Field<FormSchedule>(window, "schedulePanel");
+                Console.WriteLine("view visible " + view.Visible + " rows " + Rows(view));
+                window.Close();
+            }
+        }
+
+        static void SavedSync()
+        {
+            Console.WriteLine("saved " + SaveSync(Editor(new ScheduledTask()), "Nightly", "Photos"));
+            Task task = Stored("Nightly");
+            Console.WriteLine("decoded " + Decoded(task));
+            ScheduledTask loaded = new ScheduledTask(task);
+            Console.WriteLine("loaded " + loaded.Operation + " " + loaded.StopCreator() + " " + loaded.Enabled);
+        }
+
+        static void Transfer()
+        {
+            string local = Path.Combine(Path.GetTempPath(), "scheduler-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(local, "report");
+            CloudClient.Model.Account account = ZALRIZO.AccountManager.GetInstance().List.Single();
+            FileUploadTask upload = new FileUploadTask(null, local, new FolderLocation("/Backups"), null, null, false, false, false, null) { Source = local, Destination = "/Backups", Account = account };
+            ScheduledTask task = ScheduledTask.From(upload);
+            CloudClient.Export.ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
+            MainForm window = MainApplicationContext.GetInstance().GetFirstWindow();
+            using (OnDialogs(form =>
+            {
+                if (!(form is ProcessModelConsumer))
+                {
+                    return false;
+                }
+                ContainerValueAnnotation editor = Field<ContainerValueAnnotation>(form, "schedulledTaskControl1");
+                Field<TextBox>(editor, "textBoxName").Text = "Upload report";
+                Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
+                Console.WriteLine("saved " + editor.Save());
+                form.DialogResult = DialogResult.OK;
+                return true;
+            }))
+            {
+                window.OnTaskScheduleChanged(task);
+                Console.WriteLine("scheduler shown " + Field<ToolStripButton>(window, "toolStripButtonScheduler").Checked);
+            }
+            Console.WriteLine("decoded " + Decoded(Stored("Upload report")).Replace(local, "LOCAL"));
+            window.Close();
+        }
+
+        /// <summary>The schedule button: a weekly trigger on Monday and Wednesday every second week at 07:30.</summary>
+        static void Triggers()
+        {
+            ContainerValueAnnotation editor = Editor(new ScheduledTask());
+            using (OnDialogs(form =>
+            {
+                if (!(form is ContainerObserverSchema))
+                {
+                    return false;
+                }
+                Field<ComboBox>(form, "comboBoxType").SelectedItem = TaskTriggerType.Weekly;
+                Field<DateTimePicker>(form, "pickerStart").Value = new DateTime(2030, 1, 7, 7, 30, 0);
+                Field<NumericUpDown>(form, "numericInterval").Value = 2;
+                CheckBox[] days = Field<CheckBox[]>(form, "checkBoxDays");
+                days[(int)DayOfWeek.Monday].Checked = true;
+                days[(int)DayOfWeek.Wednesday].Checked = true;
+                Field<Button>(form, "buttonOK").PerformClick();
+                return true;
+            }))
+            {
+                Call(editor, "buttonEditSchedule_Click");
+            }
+            Console.WriteLine("schedule " + Field<TextBox>(editor, "textBoxSchedule").Text);
+            Console.WriteLine("saved " + SaveSync(editor, "Weekly", "Photos"));
+            Console.WriteLine("next " + Stored("Weekly").NextRunTime.ToString("yyyy-MM-dd HH:mm"));
+        }
+
+        /// <summary>Disables a task in the editor; the view then offers no "Run now" for it; enabling it again does.</summary>
+        static void Enable()
+        {
+            SaveSync(Editor(new ScheduledTask()), "Nightly", "Photos");
+            foreach (bool enabled in new[] { false, true })
+            {
+                ContainerValueAnnotation editor = Editor(new ScheduledTask(Stored("Nightly")));
+                Field<CheckBox>(editor, "checkBoxTaskEnabled").Checked = enabled;
+                editor.Save();
+                FormSchedule view = OpenView();
+                Select(view, "Nightly");
+                view.GetType().GetMethod("OnContextMenuOpening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { null, new System.ComponentModel.CancelEventArgs() });
+                Console.WriteLine("enabled " + enabled + " rows " + Rows(view) + " runnow " + Field<ToolStripMenuItem>(view, "menuRunNow").Enabled);
+                view.Close();
+            }
+        }
+
+        static void Delete()
+        {
+            SaveSync(Editor(new ScheduledTask()), "Nightly", "Photos");
+            SaveSync(Editor(new ScheduledTask()), "Weekly", "Music");
+            FormSchedule view = OpenView();
+            Select(view, "Nightly");
+            Call(view, "OnDeleteClick");
+            Console.WriteLine("rows " + Rows(view));
+        }
+
+        static void RunNow()
+        {
+            SaveSync(Editor(new ScheduledTask()), "Nightly", "Photos");
+            FormSchedule view = OpenView();
+            Select(view, "Nightly");
+            Call(view, "OnRunNowClick");
+            for (int i = 0; i < 600 && Stored("Nightly").LastTaskResult == 0x41301; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Console.WriteLine("ended " + (Stored("Nightly").LastTaskResult != 0x41301));
+        }
+
+        /// <summary>The rules the editor rests on: the new task's default schedule, the verb each pair of accounts
+        /// gives, "overwrite" off, a hand-edited task refused, a weekly schedule without a day refused, a log-on
+        /// trigger saved without asking for the Windows password.</summary>
+        static void Rules()
+        {
+            Console.WriteLine("default " + new ScheduledTask().Trigger.TriggerType + " " + new ScheduledTask().Trigger.StartBoundary.ToString("HH:mm"));
+            foreach (uint[] pair in new[] { new uint[] { 0, 5 }, new uint[] { 5, 0 }, new uint[] { 5, 7 }, new uint[] { 5, 5 } })
+            {
+                ScheduledTask task = new ScheduledTask { Name = "Copy " + pair[0] + " " + pair[1], Overwrite = pair[0] != 5 || pair[1] != 5 };
+                task.AddCreator(pair[0]);
+                task.TestCreator(pair[1]);
+                task.ValidateCreator("/from");
+                task.AwakeCreator("/to");
+                task.SortCreator(true);
+                Console.WriteLine("saved " + task.CreateCreator() + " " + Decoded(Stored(task.Name)));
+            }
+            string[] arguments = ScheduledTask.InsertCreator(((ExecAction)Stored("Copy 0 5").Definition.Actions[0]).Arguments).ToArray();
+            Console.WriteLine("edited " + (ScheduledTask.CalcCreator(ScheduledTask.InsertCreator(((ExecAction)Stored("Copy 5 0").Definition.Actions[0]).Arguments).ToArray()[1], arguments[2]) == null));
+
+            using (OnDialogs(form =>
+            {
+                if (!(form is ContainerObserverSchema))
+                {
+                    return false;
+                }
+                Field<ComboBox>(form, "comboBoxType").SelectedItem = TaskTriggerType.Weekly;
+                Field<Button>(form, "buttonOK").PerformClick();
+                Console.WriteLine("weekly without a day open " + (form.DialogResult == DialogResult.None));
+                return false;
+            }))
+            using (ContainerObserverSchema dialog = new ContainerObserverSchema(new DailyTrigger(1), false))
+            {
+                dialog.ShowDialog();
+            }
+
+            using (OnDialogs(form => false))
+            {
+                ScheduledTask logon = new ScheduledTask { Name = "At logon", Operation = ScheduledTask.OperationTypes.Sync };
+                logon.StartCreator("Photos");
+                logon.Trigger = new LogonTrigger();
+                Console.WriteLine("logon saved " + logon.CreateCreator() + " " + Stored("At logon").Definition.Principal.LogonType);
+            }
+        }
+
+        /// <summary>OK in the editor dialog without a licence: the Pro dialog, nothing saved.</summary>
+        static void Licence()
+        {
+            using (OnDialogs(form => false))
+            {
+                ProcessModelConsumer dialog = new ProcessModelConsumer(new ScheduledTask());
+                dialog.Show();
+                ContainerValueAnnotation editor = Field<ContainerValueAnnotation>(dialog, "schedulledTaskControl1");
+                Field<TextBox>(editor, "textBoxName").Text = "Nightly";
+                Field<TextBox>(editor, "textBoxSync").Text = "Photos";
+                Call(dialog, "ButtonOK_Click");
+                Console.WriteLine("tasks " + TaskService.Instance.FindAllTasks(null, true).Length);
+            }
+        }
+    }
+}
