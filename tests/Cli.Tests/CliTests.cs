@@ -254,7 +254,7 @@ namespace Cli.Tests
             Assert.Contains("Account alias nosuch not found", unknown.Output);
             var missing = Run("delete", "ftp", "/not/there", Pw);
             Assert.Equal(4, missing.Code);
-            Assert.Contains("Path /not/there not found", missing.Output);
+            Assert.Contains("Path not found /not/there", missing.Output);
             var refused = Run("mkdir", "badftp", "/x", Pw);
             Assert.Equal(4, refused.Code);
             Assert.Contains("Cloud account not found badftp", refused.Output);
