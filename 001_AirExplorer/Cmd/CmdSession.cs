@@ -5,6 +5,7 @@ using System.Linq;
 using CloudClient;
 using CloudClient.Model;
 using AirExplorer.Core;
+using CloudClient.CmdLine;
 
 // What the command handlers call on the renamed copy's per-account session (Renci/Common/DefinitionTokenizer) and
 // task engine, which stay out of the build (they rest on the renamed copy's missing hubs): written from those calls
@@ -68,7 +69,7 @@ internal static class CommandSession
     /// <summary>Queues the renaming of an item.</summary>
     public static void DeleteGetter(this AccountManager account, ICloudItem item, string newName)
     {
-        Kernel.Instance.Tasks.Add(new ItemTask(TaskOperation.Rename, () => item.Rename(newName)));
+        Kernel.Instance.Tasks.Add(new RenameItemTask(() => item.Rename(newName)));
     }
 
     /// <summary>Queues the copy of an item into a folder of the same account.</summary>
@@ -80,7 +81,7 @@ internal static class CommandSession
     /// <summary>Queues the move of an item into a folder of the same account.</summary>
     public static void SortGetter(this AccountManager account, ICloudItem item, ICloudFolder folder)
     {
-        Kernel.Instance.Tasks.Add(new ItemTask(TaskOperation.Move, () => item.Move(folder)));
+        Kernel.Instance.Tasks.Add(new MoveItemTask(() => item.Move(folder)));
     }
 
     /// <summary>Queues the upload of local files and folders into a folder.</summary>
@@ -144,14 +145,32 @@ internal static class CommandSession
         }
     }
 
-    /// <summary>A rename or move of one item as a task of the queue.</summary>
-    private class ItemTask : CloudTask
+    /// <summary>A rename of one item as a task of the queue.</summary>
+    private class RenameItemTask : RenameTask
     {
         private readonly Func<CloudResult> action;
 
-        public ItemTask(TaskOperation operation, Func<CloudResult> action)
+        public RenameItemTask(Func<CloudResult> action)
         {
-            Operation = operation;
+            Operation = TaskOperation.Rename;
+            this.action = action;
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            Finish(action());
+        }
+    }
+
+    /// <summary>A move of one item (file or folder) as a task of the queue.</summary>
+    private class MoveItemTask : MoveTask
+    {
+        private readonly Func<CloudResult> action;
+
+        public MoveItemTask(Func<CloudResult> action)
+        {
+            Operation = TaskOperation.Move;
             this.action = action;
         }
 
@@ -196,4 +215,24 @@ namespace CloudClient.Sync
         ShowAll,
         ShowDifferences
 }
+}
+
+namespace CloudSyncCli
+{
+    /// <summary>
+    /// What "startsync" (CloudSyncCli/SyncCommand) calls to write its report and its result, on the sync task's own
+    /// report (FolderSyncTask.CreateReport) and statistics: an error when an item failed.
+    /// </summary>
+    internal static class ReportWriter
+    {
+        public static void SaveReport(string path, FolderSync.FolderSyncTask session)
+        {
+            File.WriteAllText(path, session.CreateReport());
+        }
+
+        public static CmdError ToExitCode(FolderSync.SyncStatistics statistics)
+        {
+            return statistics.FailedFiles + statistics.FailedFolders > 0 ? CmdError.ERROR : CmdError.OK;
+        }
+    }
 }

@@ -38,14 +38,6 @@ namespace Renci.Consumers
         }
     }
 
-    /// <summary>The scheduled task's decoder (scheduler issue; Renci/Consumers/TestsModelConsumer.cs, a task model on the task-scheduler library).</summary>
-    internal class TestsModelConsumer
-    {
-        internal static System.Collections.Generic.List<string> CalcCreator(string instance, string result)
-        {
-            return null;
-        }
-    }
 }
 
 namespace AirExplorer.Services

@@ -17,6 +17,7 @@ internal class LicenseChecker
     #region Properties
 
     public static string LicensedTo;
+    public static string ActivationCode;
     public static DateTime ExpirationDate = DateTime.MinValue;
     public static LicenseActivatedHandler LicenseActivated;
 
@@ -153,6 +154,7 @@ internal class LicenseChecker
                     if (check == "4")
                         return false;
 
+                    ActivationCode = license.ProductFeatures.GetValue("uacid");
                     LicensedTo = HttpUtility.UrlDecode(license.Customer.Name) + " - " + HttpUtility.UrlDecode(license.Customer.Email);
                     ExpirationDate = license.Expiration;
                 }

@@ -1,5 +1,7 @@
 // Replacement for the TaskScheduler package (Microsoft.Win32.TaskScheduler), which drives the Windows Task Scheduler
-// through COM: no COM and no Task Scheduler service here. Only the members the program calls, written from its calls.
+// through COM: no COM and no Task Scheduler service here (under Mono the package's TaskService.Instance already throws
+// NotSupportedException "The Task Scheduler library version for this system cannot be determined").
+// Only the members the program calls, written from its calls.
 // The tasks are kept in one XML file (TASKSCHEDULER_STORE, else <LocalApplicationData>/TaskScheduler/tasks.xml),
 // folders as path prefixes; running a task starts its first action's program with its arguments.
 using System;

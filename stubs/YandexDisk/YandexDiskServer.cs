@@ -2,7 +2,7 @@
 // (oauth.yandex.ru), for part 014. Not the real service: it does the real work on its Root folder
 // (the disk; deleted items go to Root/.trash), issues authorization codes, access and refresh tokens,
 // and refuses requests without a valid "Authorization: OAuth <token>". Links it hands out (upload,
-// download, operation status, public links) point at itself.
+// download, operation status, public links, image previews) point at itself.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -121,6 +121,8 @@ namespace Stubs
                 d["md5"] = Hash(MD5.Create(), full);
                 d["sha256"] = Hash(SHA256.Create(), full);
                 d["mime_type"] = "application/octet-stream";
+                if (new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(Path.GetExtension(full).ToLowerInvariant()))
+                    d["preview"] = BaseUrl + "preview?size=M&path=" + HttpUtility.UrlEncode(path);
             }
             return d;
         }
@@ -147,6 +149,7 @@ namespace Stubs
             if (p.StartsWith("/upload/") && m == "PUT") { Upload(c, p.Substring(8)); return; }
             if (p.StartsWith("/download/")) { string f; lock (sync) uploads.TryGetValue("d" + p.Substring(10), out f); if (f == null || !File.Exists(f)) Error(c, 404, "DiskNotFoundError", "Resource not found."); else WriteFile(c, f); return; }
             if (p.StartsWith("/d/")) { string f; lock (sync) published.TryGetValue(p.Substring(3), out f); if (f == null || !File.Exists(f)) Error(c, 404, "DiskNotFoundError", "Resource not found."); else WriteFile(c, f); return; }
+            if (p == "/preview" && m == "GET") { Preview(c, Full(q["path"])); return; }
             if (!p.StartsWith("/v1/disk")) { Error(c, 404, "NotFound", "Unknown route"); return; }
             if (!Authorized(c)) { Error(c, 401, "UnauthorizedError", "Unauthorized"); return; }
             string r = p.Substring(8).Trim('/');
@@ -228,6 +231,23 @@ namespace Stubs
                 return;
             }
             Error(c, 405, "MethodNotAllowed", "Unsupported request " + m + " " + r);
+        }
+
+        /// <summary>The image scaled down to at most 150 pixels a side (size M), as JPEG; only with the token.</summary>
+        private void Preview(HttpListenerContext c, string full)
+        {
+            if (!Authorized(c)) { Error(c, 401, "UnauthorizedError", "Unauthorized"); return; }
+            if (full == null || !File.Exists(full)) { Error(c, 404, "DiskNotFoundError", "Resource not found."); return; }
+            using (var image = System.Drawing.Image.FromFile(full))
+            {
+                double scale = Math.Min(1.0, 150.0 / Math.Max(image.Width, image.Height));
+                using (var small = new System.Drawing.Bitmap(image, Math.Max(1, (int)(image.Width * scale)), Math.Max(1, (int)(image.Height * scale))))
+                using (var output = new MemoryStream())
+                {
+                    small.Save(output, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    WriteBytes(c, 200, output.ToArray(), "image/jpeg");
+                }
+            }
         }
 
         private void Upload(HttpListenerContext c, string id)

@@ -69,7 +69,9 @@ namespace Cli.Tests
         }
 
         /// <summary>Runs build/app/AirExplorerCmd.exe under mono as a user does; gives its exit code and what it printed.</summary>
-        public static (int Code, string Output) Run(params string[] args)
+        public static (int Code, string Output) Run(params string[] args) => RunIn(Config, args);
+
+        public static (int Code, string Output) RunIn(string config, params string[] args)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "build/app/AirExplorerCmd.exe")))
@@ -78,7 +80,7 @@ namespace Cli.Tests
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
             };
-            psi.EnvironmentVariables["XDG_CONFIG_HOME"] = Config;
+            psi.EnvironmentVariables["XDG_CONFIG_HOME"] = config;
             using (Process p = Process.Start(psi))
             {
                 var error = p.StandardError.ReadToEndAsync();
@@ -96,7 +98,7 @@ namespace Cli.Tests
         }
     }
 
-    /// <summary>One test per command, through the dispatcher of the program as a user runs it.</summary>
+    /// <summary>One test per command (an SFTP account's root is the server's whole file system: its paths start at the server's folder), through the dispatcher of the program as a user runs it.</summary>
     public class CliTests : IClassFixture<CliFixture>
     {
         readonly CliFixture F;
@@ -120,7 +122,7 @@ namespace Cli.Tests
         public void Help_ListsTheCommands()
         {
             var r = Run("help");
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             foreach (string c in new[] { "accounts", "dir", "quota", "mkdir", "upload", "zipupload", "download", "transfer", "copy", "move", "rename", "delete", "startsync", "runsavedsync" })
                 Assert.Contains(c + " ", r.Output);
         }
@@ -129,7 +131,7 @@ namespace Cli.Tests
         public void Accounts_ListsTheAliases()
         {
             var r = Run("accounts", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Contains("FTP", r.Output);
             Assert.Contains("sftp@127.0.0.1", r.Output);
             Assert.Contains("badftp", r.Output);
@@ -142,7 +144,7 @@ namespace Cli.Tests
             File.WriteAllText(F.Ftp.Disk("dir/a.txt"), "12345");
             File.WriteAllText(F.Ftp.Disk("dir/sub/b.txt"), "1");
             var r = Run("dir", "ftp", "/dir", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Contains("<DIR>", r.Output);
             Assert.Contains("a.txt", r.Output);
             Assert.DoesNotContain("b.txt", r.Output);
@@ -153,7 +155,7 @@ namespace Cli.Tests
         public void Quota_Shows()
         {
             var r = Run("quota", "sftp", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Contains("Free space:", r.Output);
         }
 
@@ -161,7 +163,7 @@ namespace Cli.Tests
         public void Mkdir_CreatesTheFolderOnce()
         {
             var r = Run("mkdir", "ftp", "/made/deep", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.True(Directory.Exists(F.Ftp.Disk("made/deep")));
             var again = Run("mkdir", "ftp", "/made/deep", Pw);
             Assert.Equal(2, again.Code);
@@ -175,11 +177,11 @@ namespace Cli.Tests
             File.WriteAllText(file, "uploaded");
             Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(file), "tree"));
             File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "tree", "t.txt"), "tree");
-            var r = Run("upload", file, "sftp", "/upl", Pw);
-            Assert.Equal(0, r.Code);
+            var r = Run("upload", file, "sftp", F.Sftp.Root + "/upl", Pw);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Contains("uploaded successfully", r.Output);
             Assert.Equal("uploaded", File.ReadAllText(F.Sftp.Disk("upl/up.txt")));
-            Assert.Equal(0, Run("upload", Path.Combine(Path.GetDirectoryName(file), "tree"), "sftp", "/upl", Pw).Code);
+            Assert.Equal(0, Run("upload", Path.Combine(Path.GetDirectoryName(file), "tree"), "sftp", F.Sftp.Root + "/upl", Pw).Code);
             Assert.Equal("tree", File.ReadAllText(F.Sftp.Disk("upl/tree/t.txt")));
         }
 
@@ -190,7 +192,7 @@ namespace Cli.Tests
             File.WriteAllText(F.Ftp.Disk("down/in/d.txt"), "downloaded");
             string target = Path.GetDirectoryName(Local("x"));
             var r = Run("download", "ftp", "/down", Path.Combine(target, "new"), Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Equal("downloaded", File.ReadAllText(Path.Combine(target, "new", "down", "in", "d.txt")));
         }
 
@@ -200,7 +202,7 @@ namespace Cli.Tests
             Directory.CreateDirectory(F.Ftp.Disk("cp"));
             File.WriteAllText(F.Ftp.Disk("cp/c.txt"), "copied");
             var r = Run("copy", "ftp", "/cp/c.txt", "/cpto", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Equal("copied", File.ReadAllText(F.Ftp.Disk("cpto/c.txt")));
             Assert.True(File.Exists(F.Ftp.Disk("cp/c.txt")));
         }
@@ -211,7 +213,7 @@ namespace Cli.Tests
             Directory.CreateDirectory(F.Ftp.Disk("mv"));
             File.WriteAllText(F.Ftp.Disk("mv/m.txt"), "moved");
             var r = Run("move", "ftp", "/mv/m.txt", "/mvto", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Equal("moved", File.ReadAllText(F.Ftp.Disk("mvto/m.txt")));
             Assert.False(File.Exists(F.Ftp.Disk("mv/m.txt")));
         }
@@ -221,7 +223,7 @@ namespace Cli.Tests
         {
             File.WriteAllText(F.Ftp.Disk("old.txt"), "r");
             var r = Run("rename", "ftp", "/old.txt", "new.txt", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.True(File.Exists(F.Ftp.Disk("new.txt")));
             Assert.False(File.Exists(F.Ftp.Disk("old.txt")));
         }
@@ -232,7 +234,7 @@ namespace Cli.Tests
             Directory.CreateDirectory(F.Ftp.Disk("del/x"));
             File.WriteAllText(F.Ftp.Disk("del/x/y.txt"), "d");
             var r = Run("delete", "ftp", "/del", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.False(Directory.Exists(F.Ftp.Disk("del")));
         }
 
@@ -241,8 +243,8 @@ namespace Cli.Tests
         {
             File.WriteAllText(F.Sftp.Disk("tr.txt"), "transferred");
             F.Sftp.Own();
-            var r = Run("transfer", "sftp", "/tr.txt", "ftp", "/trto", Pw);
-            Assert.Equal(0, r.Code);
+            var r = Run("transfer", "sftp", F.Sftp.Root + "/tr.txt", "ftp", "/trto", Pw);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Equal("transferred", File.ReadAllText(F.Ftp.Disk("trto/tr.txt")));
         }
 
@@ -273,6 +275,30 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void CommandLineDisabled_RefusesAllButHelp()
+        {
+            string config = Path.Combine(CliFixture.Config, "disabled");
+            var r = CliFixture.RunIn(config, "accounts");
+            Assert.Equal(4, r.Code);
+            Assert.Contains("Command line support is disabled", r.Output);
+            Assert.Equal(0, CliFixture.RunIn(config, "help").Code);
+        }
+
+        [Fact]
+        public void Switches_LogFileAndPreCommand()
+        {
+            string log = Local("cli-{DATE}.log");
+            string marker = Local("pre-ran");
+            var r = Run("accounts", Pw, "/logfile=" + log, "/pre=touch " + marker);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.DoesNotContain("badftp", r.Output);
+            string written = File.ReadAllText(log.Replace("{DATE}", DateTime.Now.ToString("yyyMMdd")));
+            Assert.Contains("badftp", written);
+            Assert.Contains("Executing command: touch", written);
+            Assert.True(File.Exists(marker));
+        }
+
+        [Fact]
         public void UnknownCommand_PointsAtHelp()
         {
             var r = Run("frobnicate", Pw);
@@ -284,7 +310,7 @@ namespace Cli.Tests
         public void MissingArguments_PrintUsage()
         {
             var r = Run("upload", Pw);
-            Assert.Equal(0, r.Code);
+            Assert.True(r.Code == 0, r.Output);
             Assert.Contains("AirExplorerCmd upload source cloud destination", r.Output);
         }
     }

@@ -63,9 +63,10 @@ namespace Explorer.Tests
                 case "retry": Retry(); break;
                 case "limit": Limit(account); break;
             }
-            // Closed as the user closes it: the window goes, the kernel's thread ends.
-            main.Close();
+            // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
+            main.SaveAndDisconnect();
             Kernel.Instance.Stop(true);
+            main.Close();
             return 0;
         }
 

@@ -29,6 +29,7 @@ namespace Licence.Tests
                 case "window": Window(); break;
                 case "activate": Activate(); break;
                 case "errors": Errors(); break;
+                case "about": About(); break;
             }
             return 0;
         }
@@ -104,6 +105,18 @@ namespace Licence.Tests
                 Console.WriteLine("result " + work.Result);
             }
             Console.WriteLine("licensefile " + File.Exists(AppSettings.GetInstance().configStore.GetLicenseFilePath()) + " licensed " + LicenseChecker.IsLicensed());
+        }
+
+        /// <summary>The about dialog of the free edition.</summary>
+        static void About()
+        {
+            using (AirExplorer.Properties.AboutForm form = new AirExplorer.Properties.AboutForm())
+            {
+                foreach (string name in new[] { "labelVersion", "labelLicense", "labelValidUntil" })
+                {
+                    Console.WriteLine(name + " [" + ((Label)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text + "]");
+                }
+            }
         }
 
         /// <summary>Two unhandled errors in a row, as Program's handlers pass them on.</summary>

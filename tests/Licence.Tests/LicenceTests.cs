@@ -162,5 +162,14 @@ namespace Licence.Tests
             Assert.Contains("exceptionmsg=failure 0", report);
             Assert.Contains("version=" + typeof(AppConfiguration.AppSettings).Assembly.GetName().Version + " Free", report);
         }
+    
+        [Fact]
+        public void AboutShowsTheAssemblyVersion()
+        {
+            string output = Run("about");
+            // The label's word comes from the language file (which has no VERSION entry yet: the key shows).
+            Assert.Matches("labelVersion \\[\\S+ " + typeof(AppConfiguration.AppSettings).Assembly.GetName().Version.ToString().Replace(".", "\\.") + "\\]", output);
+            Assert.Contains("labelLicense []", output);
+        }
     }
 }

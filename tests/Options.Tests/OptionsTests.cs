@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -19,15 +20,18 @@ namespace Options.Tests
     /// Each setting of the options dialog the main window opens: saved, read back at the next start, and
     /// taking effect where the program applies it.
     /// </summary>
-    public class OptionsTests : IClassFixture<FtpServer>
+    public class OptionsTests : IClassFixture<FtpServer>, IClassFixture<SftpServer>
     {
         static readonly string folder = Path.GetDirectoryName(new Uri(typeof(OptionsTests).Assembly.CodeBase).LocalPath);
 
         readonly FtpServer ftp;
 
-        public OptionsTests(FtpServer ftp)
+        readonly SftpServer sftp;
+
+        public OptionsTests(FtpServer ftp, SftpServer sftp)
         {
             this.ftp = ftp;
+            this.sftp = sftp;
         }
 
         /// <summary>Runs Options.Tests.exe CASE from this folder with the given per-user folder; returns its output.</summary>
@@ -119,6 +123,29 @@ namespace Options.Tests
             return provider.Roots[0];
         }
 
+        /// <summary>The test folder on the SFTP server (the account's root is the server's whole file system).</summary>
+        ICloudFolder SftpHome()
+        {
+            sftp.Own();
+            ICloudProvider provider = Plugin.Create("SFTP");
+            Account account = new Account { Provider = "SFTP", Name = LocalServer.User + "@127.0.0.1" };
+            account.SetProperty("SFTP.Username", Utils.ProtectString(LocalServer.User));
+            account.SetProperty("SFTP.Password", Utils.ProtectString(LocalServer.Password));
+            account.SetProperty("SFTP.Host", Utils.ProtectString("127.0.0.1"));
+            account.SetProperty("SFTP.Port", sftp.Port.ToString());
+            account.SetProperty("SFTP.ssh_key_file", Utils.ProtectString(""));
+            account.SetProperty("SFTP.ssh_pass_file", Utils.ProtectString(""));
+            Assert.True(provider.DoLogin(account));
+            Assert.True(provider.Initialize());
+            ICloudFolder folder = provider.Roots[0];
+            foreach (string part in sftp.Root.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                folder = folder.GetSubfolderByName(part);
+                Assert.True(folder.Refresh());
+            }
+            return folder;
+        }
+
         static double Time(Action action)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -131,7 +158,7 @@ namespace Options.Tests
         {
             AirExplorer.XmlSettings settings = AppSettings.GetInstance().configStore;
             byte[] data = Plugin.Bytes(300 * 1024, 3);
-            ICloudFolder root = FtpRoot();
+            ICloudFolder root = SftpHome();
             double free = Time(() => Plugin.Upload(root, "free.bin", data, DateTime.Now));
             settings.SetValue("UploadSpeedLimit", 100);
             settings.SetValue("EnableUploadSpeedLimit", true);
@@ -144,7 +171,7 @@ namespace Options.Tests
             {
                 settings.SetValue("EnableUploadSpeedLimit", false);
             }
-            Assert.Equal(data, File.ReadAllBytes(ftp.Disk("limited.bin")));
+            Assert.Equal(data, File.ReadAllBytes(sftp.Disk("limited.bin")));
         }
 
         [Fact]
@@ -165,6 +192,70 @@ namespace Options.Tests
             finally
             {
                 settings.SetValue("EnableDownloadSpeedLimit", false);
+            }
+        }
+    
+        /// <summary>
+        /// A proxy on 127.0.0.1 that asks for Basic credentials (407) and then answers with the
+        /// credentials it was given; returns them, or what it answered without any.
+        /// </summary>
+        static string ProxyAnswer(string request)
+        {
+            string[] lines = request.Split(new[] { "\r\n" }, StringSplitOptions.None);
+            string authorization = lines.FirstOrDefault(line => line.StartsWith("Proxy-Authorization: Basic "));
+            return authorization == null ? null : Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(27)));
+        }
+
+        static void ServeProxy(TcpListener listener)
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = listener.AcceptTcpClient(); }
+                catch { return; }
+                using (client)
+                {
+                    NetworkStream stream = client.GetStream();
+                    StringBuilder request = new StringBuilder();
+                    byte[] buffer = new byte[4096];
+                    while (!request.ToString().Contains("\r\n\r\n"))
+                    {
+                        int read = stream.Read(buffer, 0, buffer.Length);
+                        if (read == 0) break;
+                        request.Append(Encoding.ASCII.GetString(buffer, 0, read));
+                    }
+                    string credentials = ProxyAnswer(request.ToString());
+                    string body = credentials == null ? "" : request.ToString().Split(' ')[1] + " as " + credentials;
+                    string response = credentials == null
+                        ? "HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"proxy\"\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"
+                        : "HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: " + Encoding.UTF8.GetByteCount(body) + "\r\nConnection: close\r\n\r\n" + body;
+                    byte[] bytes = Encoding.UTF8.GetBytes(response);
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+            }
+        }
+
+        [Fact]
+        public void ProxyCredentialsReachTheProgramsRequests()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() => ServeProxy(listener)) { IsBackground = true }.Start();
+            IWebProxy system = WebRequest.DefaultWebProxy;
+            // The system's proxy, as the program finds it; the settings give its credentials.
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
+            try
+            {
+                AirExplorer.XmlSettings settings = AppSettings.GetInstance().configStore;
+                settings.SetValue("ProxyUser", "proxyuser");
+                settings.SetValue("ProxyPass", "proxy-pw");
+                settings.SetValue("DefailtProxyAuth", false);
+                Assert.Equal("http://www.filesapp.example/checkversion/ as proxyuser:proxy-pw", new WebClient().DownloadString("http://www.filesapp.example/checkversion/"));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = system;
+                listener.Stop();
             }
         }
     }

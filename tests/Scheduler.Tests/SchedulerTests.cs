@@ -23,7 +23,12 @@ namespace Scheduler.Tests
         /// <summary>Runs Scheduler.Tests.exe CASE with a new per-user folder (holding these accounts) and task store; returns its output and the store.</summary>
         static string Run(string name, out XElement store, params string[] accounts)
         {
-            string data = Path.Combine(Path.GetTempPath(), "scheduler-tests-" + Guid.NewGuid().ToString("N"));
+            return Run(name, out store, out string data, accounts);
+        }
+
+        static string Run(string name, out XElement store, out string data, params string[] accounts)
+        {
+            data = Path.Combine(Path.GetTempPath(), "scheduler-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(data, "AirExplorer"));
             if (accounts.Length > 0)
             {
@@ -122,11 +127,13 @@ namespace Scheduler.Tests
         [Fact]
         public void RunNow_StartsTheCommandLineProgramWithTheTaskArguments()
         {
-            string output = Run("runnow", out XElement store);
+            string output = Run("runnow", out XElement store, out string data);
             Assert.Contains("ended True", output);
             XElement task = Task(store, "Nightly");
             Assert.Equal((string)Exec(task).Attribute("Path") + " " + (string)Exec(task).Attribute("Arguments"), (string)task.Attribute("LastRunCommand"));
             Assert.NotEqual(DateTime.MinValue, DateTime.Parse((string)task.Attribute("LastRun")));
+            // The command-line program decoded the task's arguments: it writes to the log file they name.
+            Assert.True(File.Exists(Path.Combine(data, "AirExplorer", "Logs", "ScheduledTasksLog-" + DateTime.Now.ToString("yyyyMMdd") + "-Nightly.txt")));
         }
 
         [Fact]

@@ -32,7 +32,8 @@ namespace Sync.Tests
         public SyncTests(FtpServer server)
         {
             S = server;
-            AppDomain.CurrentDomain.UnhandledException += (s, e) => File.AppendAllText("/tmp/sync-unhandled.txt", e.ExceptionObject.ToString());
+            // The settings the program loads at start (the sync reads its retry counts from them).
+            AppSettings.GetInstance();
             var a = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
             a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
             a.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));

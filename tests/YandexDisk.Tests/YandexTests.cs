@@ -166,6 +166,92 @@ namespace YandexDisk.Tests
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(disk, "up.bin")));
         }
 
+        private ICloudFile Put(string name, byte[] data)
+        {
+            File.WriteAllBytes(Path.Combine(disk, name), data);
+            Assert.True(folder.Refresh());
+            return folder.GetFileByName(name);
+        }
+
+        [Fact]
+        public void ListingShowsFilesWithSizeAndMd5()
+        {
+            var data = new byte[1234];
+            new Random(3).NextBytes(data);
+            ICloudFile file = Put("l.bin", data);
+            Assert.Equal(1234, file.Size);
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                Assert.Equal(BitConverter.ToString(md5.ComputeHash(data)).Replace("-", "").ToLowerInvariant(), file.GetHash(HashEnum.MD5).Value);
+        }
+
+        [Fact]
+        public void DownloadWholeAndResumed()
+        {
+            var data = new byte[200000];
+            new Random(4).NextBytes(data);
+            ICloudFile file = Put("d.bin", data);
+            foreach (int already in new[] { 0, 76543 })
+            {
+                string error = "";
+                IDownloader downloader = file.CreateDownloader(ref error);
+                var output = new MemoryStream();
+                output.Write(data, 0, already);
+                var done = new ManualResetEvent(false);
+                Exception failure = null;
+                downloader.DownloadFileCompleted += (s, e) => { failure = e.Error; done.Set(); };
+                Assert.True(downloader.StartDownload(output, already));
+                Assert.True(done.WaitOne(60000));
+                Assert.Null(failure);
+                Assert.Equal(data, output.ToArray());
+            }
+        }
+
+        [Fact]
+        public void RenameMoveAndCopyAFile()
+        {
+            ICloudFolder target = Sub("Target");
+            ICloudFolder other = Sub("Other");
+            ICloudFile file = Put("f.txt", new byte[] { 1, 2, 3 });
+            Assert.True(file.Rename("g.txt"));
+            Assert.True(File.Exists(Path.Combine(disk, "g.txt")));
+            Assert.True(file.Copy(target));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(disk, "Target", "g.txt")));
+            Assert.True(file.Move(other));
+            Assert.True(File.Exists(Path.Combine(disk, "Other", "g.txt")));
+            Assert.False(File.Exists(Path.Combine(disk, "g.txt")));
+        }
+
+        [Fact]
+        public void DeleteMovesTheFileToTheTrashAndRestoreBringsItBack()
+        {
+            Assert.True(Put("back.txt", new byte[12]).Delete());
+            Assert.False(File.Exists(Path.Combine(disk, "back.txt")));
+            var trash = (RecycleBin)provider.Roots[1];
+            Assert.True(trash.Refresh());
+            var entry = (RecycleBinItem)trash.Files.Single(f => f.Name == "back.txt");
+            Assert.True(entry.Restore());
+            Assert.True(File.Exists(Path.Combine(disk, "back.txt")));
+        }
+
+        [Fact]
+        public void ShareLinkPublishesTheFile()
+        {
+            ICloudFile file = Put("s.bin", new byte[] { 9, 8, 7 });
+            using (var client = new WebClient())
+                Assert.Equal(new byte[] { 9, 8, 7 }, client.DownloadData(file.GetShareLink()));
+        }
+
+        [Fact]
+        public void AnImageGetsAThumbnailAndOtherFilesNone()
+        {
+            using (var picture = new System.Drawing.Bitmap(400, 200))
+                picture.Save(Path.Combine(disk, "pic.png"), System.Drawing.Imaging.ImageFormat.Png);
+            Put("doc.txt", new byte[10]);
+            using (var thumbnail = System.Drawing.Image.FromStream(new MemoryStream(folder.GetFileByName("pic.png").GetThumbnail())))
+                Assert.Equal(150, thumbnail.Width);
+            Assert.Null(folder.GetFileByName("doc.txt").GetThumbnail());
+        }
+
         [Fact]
         public void AFailedRequestIsReported()
         {

@@ -1,6 +1,12 @@
 using System;
 using System.IO;
 using System.Threading;
+using AirExplorer.Core;
+using AirExplorer.Resolver;
+using AirExplorer.Synchronization;
+using FolderSync;
+using CloudClient.CmdLine;
+using Localization2;
 
 namespace CloudSyncCli
 {
@@ -11,7 +17,7 @@ namespace CloudSyncCli
     internal class SyncCommand
     {
         private static ManualResetEvent finishedEvent;
-        private static SyncSession session;
+        private static FolderSyncTask session;
 
         public static string Description;
 
@@ -30,9 +36,9 @@ namespace CloudSyncCli
         /// Returns Error on bad arguments, unknown accounts or missing folders; if any of the five
         /// required arguments is null or empty, it prints usage and returns Success.
         /// </summary>
-        public static ExitCode StartSync(string sourceAccount, string sourcePath, string targetAccount, string targetPath, string syncType, string hashOption, string filterOption, string reportOption)
+        public static CmdError StartSync(string sourceAccount, string sourcePath, string targetAccount, string targetPath, string syncType, string hashOption, string filterOption, string reportOption)
         {
-            ExitCode result = ExitCode.Success;
+            CmdError result = CmdError.OK;
             if (!string.IsNullOrEmpty(sourcePath) && !string.IsNullOrEmpty(sourceAccount) && !string.IsNullOrEmpty(targetAccount) && !string.IsNullOrEmpty(targetPath) && !string.IsNullOrEmpty(syncType))
             {
                 // Only the exact, case-sensitive token "/enablehash" turns hashing on; any other
@@ -42,13 +48,13 @@ namespace CloudSyncCli
                 // close.
                 if (syncType != "Mirror" && syncType != "MirrorUpdate" && syncType != "Bidirectional" && syncType != "Update")
                 {
-                    ApplicationContext.WriteConsole("Invalid synchronization type {0}, it must be Mirror, Bidirectional, MirrorUpdate or Update", new object[]
+                    WorkerListenerResolver.PushItem("Invalid synchronization type {0}, it must be Mirror, Bidirectional, MirrorUpdate or Update", new object[]
                     {
                         syncType
                     });
-                    return ExitCode.Error;
+                    return CmdError.ERROR;
                 }
-                AppHost.GetInstance().Initialize();
+                Kernel.Instance.Start();
                 string error = null;
                 CloudClient.Model.IFileSystemItem ftSource = null;
                 CloudClient.Model.IFileSystemItem fsTarget = null;
@@ -58,7 +64,7 @@ namespace CloudSyncCli
                 {
                     if (Directory.Exists(sourcePath))
                     {
-                        ftSource = new LocalFolder(sourcePath, null);
+                        ftSource = new LocalFolder(sourcePath);
                     }
                     else
                     {
@@ -67,14 +73,14 @@ namespace CloudSyncCli
                 }
                 else
                 {
-                    CloudAccount saccount = ApplicationContext.FindAccount(sourceAccount);
+                    AccountManager saccount = WorkerListenerResolver.CountSpecification(sourceAccount);
                     if (saccount == null)
                     {
                         error = "Saved hoster or account not found: " + sourceAccount;
                     }
                     else
                     {
-                        ftSource = saccount.GetItemByPath(sourcePath);
+                        ftSource = saccount.PushAuthentication(sourcePath);
                         if (ftSource == null)
                         {
                             error = "Folder not found " + sourcePath;
@@ -89,7 +95,7 @@ namespace CloudSyncCli
                     {
                         if (Directory.Exists(targetPath))
                         {
-                            fsTarget = new LocalFolder(targetPath, null);
+                            fsTarget = new LocalFolder(targetPath);
                         }
                         else
                         {
@@ -98,14 +104,14 @@ namespace CloudSyncCli
                     }
                     else
                     {
-                        CloudAccount account = ApplicationContext.FindAccount(targetAccount);
+                        AccountManager account = WorkerListenerResolver.CountSpecification(targetAccount);
                         if (account == null)
                         {
                             error = "Saved hoster or account not found: " + targetAccount;
                         }
                         else
                         {
-                            fsTarget = account.GetItemByPath(targetPath);
+                            fsTarget = account.PushAuthentication(targetPath);
                             if (fsTarget == null)
                             {
                                 error = "Folder not found " + targetPath;
@@ -116,12 +122,12 @@ namespace CloudSyncCli
                 // AppHost was initialized above, so every exit from here on must close it.
                 if (error != null)
                 {
-                    ApplicationContext.WriteConsole(error, false);
-                    AppHost.GetInstance().Close(false);
-                    return ExitCode.Error;
+                    WorkerListenerResolver.PrepareItem(error, false);
+                    Kernel.Instance.Stop(false);
+                    return CmdError.ERROR;
                 }
-                session = new SyncSession(ftSource, fsTarget, null);
-                CompareOptions synchronizationMethod = null;
+                session = new FolderSyncTask(ftSource, fsTarget, null);
+                SyncSettings.SyncConfig synchronizationMethod = null;
                 string text = syncType;
                 if (text != "Mirror")
                 {
@@ -131,32 +137,32 @@ namespace CloudSyncCli
                         {
                             if (text == "Update")
                             {
-                                synchronizationMethod = new UpdateOnlyStrategy();
+                                synchronizationMethod = new UpdateSyncConfig();
                             }
                         }
                         else
                         {
-                            synchronizationMethod = new BidirectionalStrategy();
+                            synchronizationMethod = new BidirectionalSyncConfig();
                         }
                     }
                     else
                     {
-                        synchronizationMethod = new MirrorUpdateStrategy();
+                        synchronizationMethod = new MirrorUpdateSyncConfig();
                     }
                 }
                 else
                 {
-                    synchronizationMethod = new MirrorStrategy();
+                    synchronizationMethod = new DefaultSyncOptions();
                 }
                 // Unreachable while the type check above lists the same four names; it guards
                 // against the two lists drifting apart.
                 if (synchronizationMethod == null)
                 {
-                    ApplicationContext.WriteConsole("Invalid synchronization configuration", false);
-                    AppHost.GetInstance().Close(false);
-                    return ExitCode.Error;
+                    WorkerListenerResolver.PrepareItem("Invalid synchronization configuration", false);
+                    Kernel.Instance.Stop(false);
+                    return CmdError.ERROR;
                 }
-                synchronizationMethod.UseHash = enableHash;
+                synchronizationMethod.CompareHash = enableHash;
                 if (!string.IsNullOrEmpty(filterOption) && filterOption.StartsWith("/filter="))
                 {
                     // Drops the 8-character "/filter=" prefix and turns each ';' into a line
@@ -170,26 +176,26 @@ namespace CloudSyncCli
                         filterOption = filterOption.Substring(1);
                         filterOption = filterOption.Substring(0, filterOption.Length - 1);
                     }
-                    synchronizationMethod.ExcludeFilter = filterOption;
+                    synchronizationMethod.Filter = filterOption;
                 }
-                session.SetStrategy(synchronizationMethod, true);
-                if (session.HasFailed())
+                session.SetOptions(synchronizationMethod, true);
+                if (session.RunComparison())
                 {
-                    AppHost.GetInstance().Close(false);
-                    return ExitCode.Error;
+                    Kernel.Instance.Stop(false);
+                    return CmdError.ERROR;
                 }
                 // Analysis runs before the handlers are attached, so no progress lines are printed
                 // during analysis.
                 if (session != null)
                 {
-                    session.Analyze(null);
-                    ApplicationContext.WriteConsole("Sync tasks: " + session.GetTaskCount().ToString() + " " + Localizer.GetInstance().GetString("SYNCTASKS") + ". " + PathHelper.FormatSize(session.GetTotalSize()), false);
+                    session.UpdateStatistics(null);
+                    WorkerListenerResolver.PrepareItem("Sync tasks: " + session.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetPendingBytes()), false);
                 }
                 // Handlers are attached before Start so an early Finished event still signals the
                 // wait below.
-                session.Finished += new SyncSessionHandler(OnSyncFinished);
-                session.ProgressChanged += new SyncSessionHandler(OnSyncProgress);
-                session.Start();
+                session.Finished += new FinishedHandler(OnSyncFinished);
+                session.ItemCompleted += new ItemCompletedHandler(OnSyncProgress);
+                session.Start2();
                 // Blocks this thread until OnSyncFinished sets the event; if Finished never fires,
                 // the command hangs.
                 finishedEvent.WaitOne();
@@ -200,22 +206,22 @@ namespace CloudSyncCli
                     reportOption = reportOption.Substring(12);
                     ReportWriter.SaveReport(reportOption, session);
                 }
-                result = ReportWriter.ToExitCode(session.GetResult());
-                AppHost.GetInstance().Close(false);
+                result = ReportWriter.ToExitCode(session.GetStatistics());
+                Kernel.Instance.Stop(false);
             }
             else
             {
-                ApplicationContext.WriteConsole(Description, false);
-                ApplicationContext.WriteConsole(ApplicationContext.ExecutableName + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/reportfile=<ReportFilePath>]", false);
-                ApplicationContext.WriteConsole("\tLocal | sourceCloud\tChoose Local Computer or Source " + ApplicationContext.AccountDescription, false);
-                ApplicationContext.WriteConsole("\tsourcePath\tPath to the source folder or file in the cloud", false);
-                ApplicationContext.WriteConsole("\tLocal | destinationCloud\tChoose Local Computer or Destination " + ApplicationContext.AccountDescription, false);
-                ApplicationContext.WriteConsole("\tdestinationPath\tTarget directory in the destination cloud", false);
-                ApplicationContext.WriteConsole("\tsyncType\t Synchronization type, can be: Mirror Bidirectional MirrorUpdate or Update.", false);
-                ApplicationContext.WriteConsole("\t/enablehash\t Enable hash comparison", false);
-                ApplicationContext.WriteConsole("\t/filter=\t Do not sync some files, for example /filter=*.tmp;*.jpg will exclued .tmp and .jpg files", false);
-                ApplicationContext.WriteConsole("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} to include the current date in the log file name", false);
-                ApplicationContext.WriteConsole("\tEXAMPLE: startsync local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);
+                WorkerListenerResolver.PrepareItem(Description, false);
+                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/reportfile=<ReportFilePath>]", false);
+                WorkerListenerResolver.PrepareItem("\tLocal | sourceCloud\tChoose Local Computer or Source " + WorkerListenerResolver._AuthenticationRequest, false);
+                WorkerListenerResolver.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud", false);
+                WorkerListenerResolver.PrepareItem("\tLocal | destinationCloud\tChoose Local Computer or Destination " + WorkerListenerResolver._AuthenticationRequest, false);
+                WorkerListenerResolver.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud", false);
+                WorkerListenerResolver.PrepareItem("\tsyncType\t Synchronization type, can be: Mirror Bidirectional MirrorUpdate or Update.", false);
+                WorkerListenerResolver.PrepareItem("\t/enablehash\t Enable hash comparison", false);
+                WorkerListenerResolver.PrepareItem("\t/filter=\t Do not sync some files, for example /filter=*.tmp;*.jpg will exclued .tmp and .jpg files", false);
+                WorkerListenerResolver.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} to include the current date in the log file name", false);
+                WorkerListenerResolver.PrepareItem("\tEXAMPLE: startsync local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);
             }
             return result;
         }
@@ -224,15 +230,15 @@ namespace CloudSyncCli
         /// Reports success only if every counted task completed; it must always set the event, or
         /// StartSync stays blocked.
         /// </summary>
-        private static void OnSyncFinished(SyncSession finishedSession)
+        private static void OnSyncFinished(FolderSyncTask finishedSession)
         {
-            if (finishedSession.GetCompletedTaskCount() >= finishedSession.GetTaskCount())
+            if (finishedSession.GetCompletedCount() >= finishedSession.GetPendingCount())
             {
-                ApplicationContext.WriteConsole(Localizer.GetInstance().GetString("SYNCENEDOK"), false);
+                WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDOK"), false);
             }
             else
             {
-                ApplicationContext.WriteConsole(Localizer.GetInstance().GetString("SYNCENEDERROR"), false);
+                WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDERROR"), false);
             }
             finishedEvent.Set();
         }
@@ -241,9 +247,9 @@ namespace CloudSyncCli
         /// Reads the static session rather than the argument; both refer to the same session while
         /// only one sync runs.
         /// </summary>
-        private static void OnSyncProgress(SyncSession progressSession)
+        private static void OnSyncProgress(CloudSync.ViewModels.SyncItemViewModel progressSession)
         {
-            ApplicationContext.WriteConsole(session.GetCompletedTaskCount().ToString() + "/" + session.GetTaskCount() + " " + Localizer.GetInstance().GetString("SYNCTASKS") + ". " + PathHelper.FormatSize(session.GetProcessedSize()) + "/" + PathHelper.FormatSize(session.GetTotalSize()), false);
+            WorkerListenerResolver.PrepareItem(session.GetCompletedCount().ToString() + "/" + session.GetPendingCount() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetTransferredBytes()) + "/" + AppInfo.FormatSize(session.GetPendingBytes()), false);
         }
     }
 }

@@ -10,9 +10,6 @@ using CloudClient.Model;
 
 namespace jvTgeOIspFOJ3YdwsGB
 {
-    /// <summary>About dialog (licence issue; candidate AirExplorer/Properties/FormAbout).</summary>
-    internal class AboutForm : Form { }
-
     /// <summary>Promotion page (licence issue; candidate Renci/Writers/AdvisorInstance).</summary>
     internal class FormInfo : Form
     {

@@ -299,40 +299,45 @@ namespace AirExplorer.Core
     /// <summary>The folder look-ups of an account that the sync row calls.</summary>
     internal static class AccountFolders
     {
-        /// <summary>The folder at a path of the account ("/a/b"), or null.</summary>
+        /// <summary>The folder of the account whose FullPath is the given one, or null.</summary>
         public static ICloudFolder GetFolder(this AccountManager account, string path)
         {
-            ICloudFolder folder = account.Provider.Roots[0];
-            foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                folder.RefreshIfNeeded();
-                folder = folder.GetSubfolderByName(name);
-                if (folder == null)
-                {
-                    return null;
-                }
-            }
-            return folder;
+            return Walk(account, path, false);
         }
 
         /// <summary>Creates the folders of a path that don't exist yet and gives the last one.</summary>
         public static ICloudFolder CreateFolderPath(this AccountManager account, string path)
         {
-            ICloudFolder folder = account.Provider.Roots[0];
-            foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            return Walk(account, path, true);
+        }
+
+        /// <summary>From the root the path starts with, down the names that follow it.</summary>
+        private static ICloudFolder Walk(AccountManager account, string path, bool create)
+        {
+            foreach (ICloudFolder root in account.Provider.Roots)
             {
-                folder.RefreshIfNeeded();
-                if (folder.GetSubfolderByName(name) == null)
+                string rootPath = root.FullPath.TrimEnd('/');
+                if (path.TrimEnd('/') != rootPath && !path.StartsWith(rootPath + "/"))
                 {
-                    account.CreateSubfolder(folder, name);
+                    continue;
                 }
-                folder = folder.GetSubfolderByName(name);
-                if (folder == null)
+                ICloudFolder folder = root;
+                foreach (string name in path.Substring(rootPath.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    return null;
+                    folder.RefreshIfNeeded();
+                    if (create && folder.GetSubfolderByName(name) == null)
+                    {
+                        account.CreateSubfolder(folder, name);
+                    }
+                    folder = folder.GetSubfolderByName(name);
+                    if (folder == null)
+                    {
+                        return null;
+                    }
                 }
+                return folder;
             }
-            return folder;
+            return null;
         }
 
         public static CloudResult CreateSubfolder(this AccountManager account, ICloudFolder folder, string name)

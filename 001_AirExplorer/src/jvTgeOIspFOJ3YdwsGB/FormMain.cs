@@ -19,6 +19,7 @@ using ApplicationLauncher;
 using FileTransfer;
 using Localization2;
 using OptionsDialog;
+using AirExplorer.Properties;
 using Renci.Consumers;
 
 namespace jvTgeOIspFOJ3YdwsGB

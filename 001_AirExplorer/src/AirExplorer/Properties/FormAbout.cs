@@ -2,13 +2,12 @@ using System;
 using System.Windows.Forms;
 using Renci.Writers;
 using Renci.Consumers;
-using AirExplorer.Filter;
 using AirExplorer.Composer;
-using AirExplorer.Listeners;
+using Localization2;
 
 namespace AirExplorer.Properties
 {
-    internal class FormAbout : Form
+    internal class AboutForm : Form
     {
         private System.ComponentModel.IContainer components;
         private VisitorStrategy translucentPanel1;
@@ -17,32 +16,32 @@ namespace AirExplorer.Properties
         private Label labelValidUntil;
         private Label labelLicense;
         private Label labelVersion;
-        public FormAbout()
+        public AboutForm()
         {
             this.LoadInfo();
         }
         private void LoadInfo()
         {
             this.InitializeComponent();
-            this.Text = RuleListenerFilter.MoveTest().InterruptTest("ABOUT");
-            this.labelVersion.Text = RuleListenerFilter.MoveTest().InterruptTest("VERSION") + " " + FacadeIdentifier.VerifyStub();
-            if (WriterModelConsumer.ValidateStruct())
+            this.Text = Localizer.GetInstance().Translate("ABOUT");
+            this.labelVersion.Text = Localizer.GetInstance().Translate("VERSION") + " " + AppInfo.GetVersion();
+            if (LicenseChecker.IsLicensed())
             {
                 this.labelVersion.Text += " Pro";
-                this.labelLicense.Text = WriterModelConsumer.m_ProcTokenizer;
-                if (WriterModelConsumer.m_FactoryAdvisor - DateTime.Now > new TimeSpan(5000, 0, 0, 0))
+                this.labelLicense.Text = LicenseChecker.LicensedTo;
+                if (LicenseChecker.ExpirationDate - DateTime.Now > new TimeSpan(5000, 0, 0, 0))
                 {
-                    this.labelValidUntil.Text = RuleListenerFilter.MoveTest().InterruptTest("UNLIMITEDTIMEPRO");
+                    this.labelValidUntil.Text = Localizer.GetInstance().Translate("UNLIMITEDTIMEPRO");
                 }
                 else
                 {
-                    this.labelValidUntil.Text = RuleListenerFilter.MoveTest().ViewTest("PROUNTIL", new object[]
+                    this.labelValidUntil.Text = Localizer.GetInstance().TranslateFormat("PROUNTIL", new object[]
 					{
-						WriterModelConsumer.m_FactoryAdvisor.ToShortDateString()
+						LicenseChecker.ExpirationDate.ToShortDateString()
 					});
                 }
                 Label label = this.labelValidUntil;
-                label.Text = label.Text + Environment.NewLine + "Activation Code: " + WriterModelConsumer.StartStruct();
+                label.Text = label.Text + Environment.NewLine + "Activation Code: " + LicenseChecker.ActivationCode;
                 return;
             }
             this.labelLicense.Text = "";
@@ -56,7 +55,7 @@ namespace AirExplorer.Properties
         {
             try
             {
-                AuthenticationInterpreterListener.CompareProducer("https://www.filehub.example/");
+                System.Diagnostics.Process.Start("https://www.filehub.example/");
             }
             catch
             {
@@ -66,7 +65,7 @@ namespace AirExplorer.Properties
         {
             try
             {
-                AuthenticationInterpreterListener.CompareProducer(e.LinkText);
+                System.Diagnostics.Process.Start(e.LinkText);
             }
             catch
             {
@@ -82,7 +81,7 @@ namespace AirExplorer.Properties
         }
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormAbout));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AboutForm));
             this.translucentPanel1 = new VisitorStrategy();
             this.linkLabel1 = new LinkLabel();
             this.labelValidUntil = new Label();

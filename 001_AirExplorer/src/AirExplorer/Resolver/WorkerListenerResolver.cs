@@ -159,7 +159,7 @@ namespace AirExplorer.Resolver {
             // its own /logfile, /pre and /emailresult entries override the ones given on the
             // command line.
             if (commandName == "runscheduledtask") {
-                scheduledTaskSetup = TestsModelConsumer.CalcCreator(argument1, argument2);
+                scheduledTaskSetup = ScheduledTask.CalcCreator(argument1, argument2);
                 if (scheduledTaskSetup != null) {
                     commandName = scheduledTaskSetup[0];
                     List<string> argumentsToRemove = new List<string>();
@@ -268,7 +268,7 @@ namespace AirExplorer.Resolver {
                     text11 = argument7;
                 }
 
-                res = MapModelConsumer.InitItem(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11, flag, activationItem, donotreadfiltered, syncRootOnly);
+                res = CloudSyncCli.SyncCommand.StartSync(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11);
             } else if (commandName == "help") {
                 setupLoggingLevel2 = false;
                 res = MapClassStruct.InstantiateItem();

@@ -41,7 +41,7 @@ namespace AirExplorer.Structs
 									
 			rows.Add (new string[] { AirExplorer.Structs.ListClassStruct.Name, AirExplorer.Structs.ListClassStruct.Description });
 			
-			rows.Add (new string[] { Renci.Consumers.MapModelConsumer.Name, Renci.Consumers.MapModelConsumer.Description });
+			rows.Add (new string[] { CloudSyncCli.SyncCommand.CommandName, CloudSyncCli.SyncCommand.Description });
 			
 			rows.Add (new string[] { Renci.Schemes.ValRequest.Name, Renci.Schemes.ValRequest.Description });
 			

@@ -1,17 +1,23 @@
-namespace Renci.Schemes
+namespace Downloads
 {
-    using AirExplorer.Lists;
     using System;
     using System.IO;
     using System.Collections.Generic;
-    using Renci.Instances;
+    using CloudClient.Model;
+    using CloudClientOneDrive;
 
-    class InitializerObserverSchema : ComposerUtilsInstance
+    /// <summary>
+    /// Downloads a file's content, or one of its earlier versions. The part's own copy of this class
+    /// (Downloads/DownloadFile.cs.cs) builds its request from hidden strings; this is the plain copy,
+    /// moved here from the program's filler (001 Renci/Schemes/InitializerObserverSchema.cs) onto the
+    /// shared model's and the part's names.
+    /// </summary>
+    class FileDownloader : IHttpDownloader
     {
-        private AirExplorer.Lists.MapperCode m_ObjectRole;
+        private ICloudFile m_ObjectRole;
         private string m_ParamsRole;
 
-        public InitializerObserverSchema(AirExplorer.Lists.MapperCode ident, string caller = null) : base()
+        public FileDownloader(ICloudFile ident, string caller = null) : base()
         {
             m_ObjectRole = ident;
             m_ParamsRole = caller;
@@ -21,23 +27,23 @@ namespace Renci.Schemes
         /// Downloads the item's content from the given offset. When a version id was supplied, it
         /// downloads that earlier version instead.
         /// </summary>
-        public override bool ViewBatchCreator(Stream last, long removeTOKENAt)
+        public override bool StartDownload(Stream last, long removeTOKENAt)
         {
             try
             {                
-                string body = (m_ObjectRole as  StrategyUtilsInstance).PrepareGlobal();
+                string body = (m_ObjectRole as OneDriveItems.OneDriveFile).GetResourcePath();
 
                 if (!string.IsNullOrEmpty(m_ParamsRole))
                 {                                
                     body = body + "/versions/" + m_ParamsRole;
                 }
 
-                string attr = (m_ObjectRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).algoRole + body + "/content";
+                string attr = (m_ObjectRole.CloudProvider as CloudProviderOneDrive).RootUri + body + "/content";
 
                 Dictionary<string, string> d = new Dictionary<string, string>();
-                d.Add("Authorization", "Bearer " + (m_ObjectRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).AccessToken);
+                d.Add("Authorization", "Bearer " + (m_ObjectRole.CloudProvider as CloudProviderOneDrive).GetToken());
 
-                RestartCallback(last, removeTOKENAt, attr, d, m_ObjectRole.Size);
+                _startDownload(last, removeTOKENAt, attr, d, m_ObjectRole.Size);
             }
             catch (System.Net.WebException ep)
             {
@@ -46,7 +52,7 @@ namespace Renci.Schemes
                 // happen twice.
                 if (ep.Message.Contains("416") && removeTOKENAt > 0)
                 {
-                    return ViewBatchCreator(last, 0);
+                    return StartDownload(last, 0);
                 }
 
                 throw;

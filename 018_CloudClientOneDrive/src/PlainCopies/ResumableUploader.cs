@@ -1,4 +1,4 @@
-namespace Renci.Instances
+namespace OneDriveUploads
 {
     using System;
     using System.Collections;
@@ -10,34 +10,36 @@ namespace Renci.Instances
     using System.Text.RegularExpressions;
     using System.Web;
     using System.Web.Script.Serialization;
-    using Renci.Writers;
-    using Renci.Schemes;
+    using CloudClient.Model;
+    using CloudClientOneDrive;
 
 
     /// <summary>
     /// Uploads one file through a resumable upload session, sending it as a series of PUT requests
-    /// whose byte ranges follow each other.
+    /// whose byte ranges follow each other. The part's own copy of this class
+    /// (OneDriveUploads/UploadFile.cs.cs) builds its requests from hidden strings; this is the plain
+    /// copy, moved here from the program's filler (001 Renci/Instances/ParameterRole.cs) onto the
+    /// shared model's and the part's names.
     /// </summary>
-    class ParameterRole : AirExplorer.Properties.TagPredicate
+    class ResumableUploader : IHttpUploader
     {    
-        private AirExplorer.Lists.AccountTokenList m_RegistryRole;
-        private string m_WatcherRole;
+        private ICloudFolder m_RegistryRole;
         private DateTime _InstanceRole;
         private long _DatabaseRole;
         private string m_UrlRole;
         private long m_TokenizerRole;
         private readonly long _IdentifierRole;
 
-        public ParameterRole(AirExplorer.Lists.AccountTokenList item, Stream ord, string res, long key2start,
+        public ResumableUploader(ICloudFolder item, Stream ord, string res, long key2start,
             DateTime x3, DateTime vis4, string config5) : base(ord, res, key2start, x3, vis4, config5)
         {
             // Chunk size depends on the total length: over 1 GiB sends 50 MiB per request, over
             // 512 MiB sends 20 MiB, anything smaller sends 10 MiB.
-            if (m_ClassCode > 1024L * 1024L * 1024L)
+            if (m_Size > 1024L * 1024L * 1024L)
             {
                 _IdentifierRole = 50L * 1024L * 1024L;
             }
-            else if (m_ClassCode > 1024L * 1024L * 512L)
+            else if (m_Size > 1024L * 1024L * 512L)
             {
                 _IdentifierRole = 20L * 1024L * 1024L;
             }
@@ -47,7 +49,6 @@ namespace Renci.Instances
             }
 
             m_RegistryRole = item;
-            m_WatcherRole = ((m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).UserID);
             // MaxValue until a new session is created and its expiration time is parsed.
             _InstanceRole = DateTime.MaxValue;
             State = config5;
@@ -60,7 +61,7 @@ namespace Renci.Instances
                 {
                     // Resuming needs a seekable stream, because reading has to start at the offset
                     // the server expects next. Without one the upload starts over from byte 0.
-                    if (valueCode.CanSeek)
+                    if (m_InputStream.CanSeek)
                     {
                         if (!CountMapper())
                         {
@@ -108,7 +109,7 @@ namespace Renci.Instances
                     _DatabaseRole = Int64.Parse(range);
                     // The stream is moved to the resume offset so that the bytes read match the
                     // Content-Range header sent.
-                    valueCode.Seek(_DatabaseRole, SeekOrigin.Begin);
+                    m_InputStream.Seek(_DatabaseRole, SeekOrigin.Begin);
                     m_UrlRole = State;
 
                     return true;
@@ -139,9 +140,9 @@ namespace Renci.Instances
         {
             try
             {
-                string body = "{\"item\": {\"@name.conflictBehavior\": \"replace\" , \"fileSystemInfo\": {\"createdDateTime\" : \"" + _WrapperCode.ToString("o") + "\", \"lastModifiedDateTime\" : \"" + m_DefinitionCode.ToString("o") + "\"}}}";
+                string body = "{\"item\": {\"@name.conflictBehavior\": \"replace\" , \"fileSystemInfo\": {\"createdDateTime\" : \"" + m_CreatedTime.ToString("o") + "\", \"lastModifiedDateTime\" : \"" + m_UpdatedTime.ToString("o") + "\"}}}";
 
-                string rpath = m_RegistryRole.OrderBatchCreator();
+                string rpath = m_RegistryRole.FullPath;
 
                 // Removes a leading "root" and "/" and adds a trailing slash to any path that is
                 // left. The value is not used after this.
@@ -149,9 +150,9 @@ namespace Renci.Instances
                 if (rpath.StartsWith("/")) rpath = rpath.Substring(1);
                 if (rpath.Length > 0) rpath += "/";
 
-                Dictionary<string, object> d = (m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic)
-                    .ValidateGlobal((m_RegistryRole as ModelObserverWriter).SelectGlobal() + ":/" + _CandidateCode + ":/" +
-                                 (m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).ManageGlobal() + "createUploadSession",
+                Dictionary<string, object> d = (m_RegistryRole.CloudProvider as CloudProviderOneDrive)
+                    .GetPropertiesStringApiQuery((m_RegistryRole as Folders.OneDriveFolder).GetItemPath() + ":/" + m_Filename + ":/" +
+                                 (m_RegistryRole.CloudProvider as CloudProviderOneDrive).GetPrefix() + "createUploadSession",
                        body, "POST");
 
                 m_UrlRole = (string)d["uploadUrl"];
@@ -161,13 +162,13 @@ namespace Renci.Instances
                 State = m_UrlRole;
                 // Stores the session URL in a static map shared by all instances, keyed by account
                 // id and target name, so the session can be found again later.
-                m_AdvisorRole[m_RegistryRole.Id + ":/" + _CandidateCode] = m_UrlRole;
+                m_AdvisorRole[m_RegistryRole.Id + ":/" + m_Filename] = m_UrlRole;
 
                 return true;
             }            
             catch (WebException ep)
             {
-                string id = m_RegistryRole.Id + ":/" + _CandidateCode;
+                string id = m_RegistryRole.Id + ":/" + m_Filename;
 
                 // On a 409 response, deletes the stale session recorded for the same target and
                 // tries again. The retry depends on the delete having succeeded and having removed
@@ -198,7 +199,7 @@ namespace Renci.Instances
         /// Creates a session only when none is known, either from the constructor or from an
         /// earlier chunk.
         /// </summary>
-        public override bool SortBatchCreator()
+        public override bool StartUpload()
         {
             if (string.IsNullOrEmpty(m_UrlRole ))
             {
@@ -215,16 +216,16 @@ namespace Renci.Instances
         /// </summary>
         private bool RateGlobal()
         {            
-            m_FactoryCode = null;
-            utilsCode = null;
+            m_HTTPRequest = null;
+            m_UploadStream = null;
 
             try
             {
                 m_TokenizerRole = _DatabaseRole + _IdentifierRole - 1;
-                if (m_TokenizerRole > m_ClassCode - 1) m_TokenizerRole = m_ClassCode - 1;
+                if (m_TokenizerRole > m_Size - 1) m_TokenizerRole = m_Size - 1;
 
-                expressionCode = _DatabaseRole;
-                listenerCode = _DatabaseRole;
+                m_TotalWritten = _DatabaseRole;
+                m_SessionReceived = _DatabaseRole;
 
                 Uri uri = new Uri(m_UrlRole);
 
@@ -251,33 +252,33 @@ namespace Renci.Instances
                     clearurl = clearurl.Replace("&access_token=" + access_token, "");
                 }
 
-                m_FactoryCode = WebRequest.Create(clearurl) as HttpWebRequest;
+                m_HTTPRequest = WebRequest.Create(clearurl) as HttpWebRequest;
 
                 if (!string.IsNullOrEmpty(access_token))
                 {
-                    m_FactoryCode.Headers.Add("Authorization", "bearer " + access_token);
+                    m_HTTPRequest.Headers.Add("Authorization", "bearer " + access_token);
                 }
                 if (!string.IsNullOrEmpty(prooftoken))
                 {
-                    m_FactoryCode.Headers.Add("X-PROOF_TOKEN", prooftoken);
+                    m_HTTPRequest.Headers.Add("X-PROOF_TOKEN", prooftoken);
                 }
                                 
-                m_FactoryCode.ContentLength = m_TokenizerRole - _DatabaseRole + 1;
+                m_HTTPRequest.ContentLength = m_TokenizerRole - _DatabaseRole + 1;
                 
-                m_FactoryCode.Headers.Add("Content-Range", "bytes " + _DatabaseRole.ToString() + "-" + 
-                    m_TokenizerRole.ToString() + "/" + m_ClassCode.ToString());
-                m_FactoryCode.Method = "PUT";
-                m_FactoryCode.KeepAlive = true;                
-                m_FactoryCode.ReadWriteTimeout = 260000;
-                m_FactoryCode.Timeout = 86400000; //24h
+                m_HTTPRequest.Headers.Add("Content-Range", "bytes " + _DatabaseRole.ToString() + "-" + 
+                    m_TokenizerRole.ToString() + "/" + m_Size.ToString());
+                m_HTTPRequest.Method = "PUT";
+                m_HTTPRequest.KeepAlive = true;                
+                m_HTTPRequest.ReadWriteTimeout = 260000;
+                m_HTTPRequest.Timeout = 86400000; //24h
 
                 // Turning off buffering streams the chunk straight to the connection and requires
                 // the ContentLength set above.
-                m_FactoryCode.AllowWriteStreamBuffering = false;
+                m_HTTPRequest.AllowWriteStreamBuffering = false;
 
-                utilsCode = m_FactoryCode.GetRequestStream();
+                m_UploadStream = m_HTTPRequest.GetRequestStream();
 
-                AssetCallback();
+                m_ContinueUpload();
             }
             catch
             {
@@ -291,13 +292,13 @@ namespace Renci.Instances
         /// Never reads past the current chunk's end. Reads are capped at 40 KiB, and 0 is returned
         /// once the chunk is exhausted.
         /// </summary>
-        override protected int CreateBatchCreator()
+        override protected int m_GetMoreData()
         {
-            long available = m_TokenizerRole - valueCode.Position + 1;
+            long available = m_TokenizerRole - m_InputStream.Position + 1;
 
             if (available > 0)
             {
-                return valueCode.Read(_TokenCode, 0, available > 40 * 1024 ? 40 * 1024 : (int)available);
+                return m_InputStream.Read(m_SendBuffer, 0, available > 40 * 1024 ? 40 * 1024 : (int)available);
             }
             else
             {
@@ -309,27 +310,27 @@ namespace Renci.Instances
         /// The final response describes the uploaded item. Any listing entry with the same name is
         /// replaced by it while the file list is locked.
         /// </summary>
-        override protected bool CompareBatchDescriptor(string first)
+        override protected bool m_ProcessResponse(string first)
         {
-            StrategyUtilsInstance listModel = new StrategyUtilsInstance(new System.Web.Script.Serialization.JavaScriptSerializer() { 
+            OneDriveItems.OneDriveFile listModel = new OneDriveItems.OneDriveFile(new System.Web.Script.Serialization.JavaScriptSerializer() { 
                MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(first), m_RegistryRole);
 
             if (m_RegistryRole.Files != null)
             {
                 lock (m_RegistryRole.Files)
                 {
-                    AirExplorer.Lists.MapperCode target = m_RegistryRole.InitMap(listModel.Name);
+                    ICloudFile target = m_RegistryRole.GetFileByName(listModel.Name);
 
                     if (target != null)
                     {
-                        m_RegistryRole.InsertMap(target);
+                        m_RegistryRole.Files.Remove(target);
                     }
 
-                    m_RegistryRole.CloneMap(listModel);
+                    m_RegistryRole.Files.Add(listModel);
                 }
             }
 
-            InitCallback(false);
+            RefreshFolderOnFinish = false;
 
             return true;
         }
@@ -350,9 +351,9 @@ namespace Renci.Instances
         /// A JSON error body that holds a "code" value is turned into an exception of the form
         /// "code: message".
         /// </summary>
-        override protected void InitBatchDescriptor(string init, WebResponse cust)
+        override protected void m_ProcessErrorResponse(string init, WebResponse cust)
         {
-            base.InitBatchDescriptor(init, cust);
+            base.m_ProcessErrorResponse(init, cust);
 
             string n = ConcatGlobal(init, "\"code\":\\s*\"([^\"]+)", "${1}");
             string m = ConcatGlobal(init, "\"message\":\\s*\"([^\"]+)", "${1}");
@@ -367,23 +368,23 @@ namespace Renci.Instances
         /// Called when a chunk's bytes have all been written. It either completes the upload or
         /// closes this chunk's request and opens the next one.
         /// </summary>
-        protected override void EnableBatchCreator()
+        protected override void m_FinishUpload()
         {
             try
             {
                 // The next chunk starts on the byte after the end of the one just sent.
                 _DatabaseRole = m_TokenizerRole + 1;
 
-                if (_DatabaseRole >= m_ClassCode) //finished
+                if (_DatabaseRole >= m_Size) //finished
                 {                    
                     // Once the upload is complete the stored session is no longer needed, so it is
                     // removed from the shared map.
-                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + _CandidateCode))
+                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + m_Filename))
                     {
-                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + _CandidateCode);
+                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + m_Filename);
                     }
 
-                    base.EnableBatchCreator();
+                    base.m_FinishUpload();
                 }
                 else
                 {
@@ -393,8 +394,8 @@ namespace Renci.Instances
                     {                        
                         // The request stream has to be closed before GetResponse sends the chunk,
                         // and the response has to be read fully before the next chunk can start.
-                        utilsCode.Close();
-                        response = m_FactoryCode.GetResponse();                        
+                        m_UploadStream.Close();
+                        response = m_HTTPRequest.GetResponse();                        
                         System.IO.Stream respGet = response.GetResponseStream();
                         System.IO.StreamReader readerGet = new System.IO.StreamReader(respGet);
                         readerGet.ReadToEnd();
@@ -404,7 +405,7 @@ namespace Renci.Instances
 
                         if (!RateGlobal())
                         {
-                            LogoutBatchDescriptor(new Exception("chunk error"));                            
+                            m_AsyncError(new Exception("chunk error"));                            
                         }
                     }
                     catch (WebException ep)
@@ -414,7 +415,7 @@ namespace Renci.Instances
                             using (StreamReader errreader = new StreamReader(errstream))
                             {
                                 string m = errreader.ReadToEnd();
-                                InitBatchDescriptor(m, ep.Response);
+                                m_ProcessErrorResponse(m, ep.Response);
                                 Console.WriteLine(m);
 
                                 // The session is cleared after a failed chunk so that a later
@@ -431,7 +432,7 @@ namespace Renci.Instances
             }
             catch (Exception ex)
             {
-                LogoutBatchDescriptor(ex);
+                m_AsyncError(ex);
             }
         }
 
@@ -446,12 +447,12 @@ namespace Renci.Instances
                 using (WebClient c = new WebClient())
                 {                    
                     c.Encoding = System.Text.Encoding.UTF8;
-                    c.Headers.Add("Authorization", "Bearer " + (m_RegistryRole.SetupMap() as AirExplorer.Dictionaries.CreatorErrorDic).AccessToken);
+                    c.Headers.Add("Authorization", "Bearer " + (m_RegistryRole.CloudProvider as CloudProviderOneDrive).GetToken());
                     c.UploadString(res, "DELETE", "");
 
-                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + _CandidateCode))
+                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + m_Filename))
                     {
-                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + _CandidateCode);
+                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + m_Filename);
                     }
 
                     return true;
@@ -467,7 +468,7 @@ namespace Renci.Instances
         {
             // Only sessions for non-seekable streams are deleted here, because those cannot be
             // resumed. For seekable streams the session is kept so it can be resumed.
-            if (!valueCode.CanSeek)
+            if (!m_InputStream.CanSeek)
             {
                 PushGlobal(m_UrlRole);
             }

@@ -1,105 +1,95 @@
-using AirExplorer.Annotations;
-using AirExplorer.Composer;
-using AirExplorer.Dictionaries;
-using AirExplorer.Items;
-using AirExplorer.Lists;
-using AirExplorer.Listeners;
-using AirExplorer.Properties;
-using AirExplorer.Resolver;
-using Renci.Commands;
-using Renci.Common;
-using Renci.Consumers;
-using Renci.Predicates;
-using Renci.Schemes;
-using Renci.Utils;
-using Renci.Writers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
+using CloudClient.Export;
 using CloudClient.Model;
-using Renci.Instances;
+using CloudClientOneDrive;
 
-namespace Renci.Instances
+namespace OneDriveItems
 {
 	/// <summary>
 	/// One drive file. Its metadata comes from a JSON dictionary. Its operations call the drive
-	/// REST API through the CreatorErrorDic returned by SetupMap.
+	/// REST API through the provider. The part's own copy of this class (OneDriveItems/OneDriveFile.cs)
+	/// reads every key through hidden strings; this is the plain copy, moved here from the program's
+	/// filler (001 Renci/Instances/OneDriveFile.cs) onto the shared model's and the part's
+	/// names; item paths are relative to the provider's RootUri, as in the part's folder.
 	/// </summary>
-	internal class StrategyUtilsInstance : MapperCode
+	internal class OneDriveFile : ICloudFile
 	{
 		[SpecialName]
-		public string LogoutGlobal()
+		public string WebUrl()
 		{
 			return this.methodRole;
 		}
 
 		[SpecialName]
-		private void InstantiateGlobal(string webUrl)
+		private void SetWebUrl(string webUrl)
 		{
 			this.methodRole = webUrl;
 		}
 
 		[SpecialName]
-		public string CallGlobal()
+		public string ThumbnailUrl()
 		{
 			return this._CollectionRole;
 		}
 
 		[SpecialName]
-		private void IncludeGlobal(string v)
+		private void SetThumbnailUrl(string v)
 		{
 			this._CollectionRole = v;
 		}
 
 		[SpecialName]
-		public string InitGlobal()
+		public string HashValue()
 		{
 			return this.strategyRole;
 		}
 
 		[SpecialName]
-		private void NewGlobal(string spec)
+		private void SetHashValue(string spec)
 		{
 			this.strategyRole = spec;
 		}
 
-		public StrategyUtilsInstance(Dictionary<string, object> instance, AccountTokenList reg)
+		public OneDriveFile(Dictionary<string, object> instance, ICloudFolder reg)
 		{
-			this._ServiceCode = reg;
-			this.EnableMap(reg.SetupMap());
-			this.QueryGlobal(instance);
+			this._Parent = reg;
+			this.CloudProvider = reg.CloudProvider;
+			this.ApplyProperties(instance);
 		}
 
-		public StrategyUtilsInstance(Dictionary<string, object> key, CreatorErrorDic visitor)
+		public OneDriveFile(Dictionary<string, object> key, CloudProviderOneDrive visitor)
 		{
-			this._ServiceCode = null;
-			this.EnableMap(visitor);
-			this.QueryGlobal(key);
+			this._Parent = null;
+			this.CloudProvider = visitor;
+			this.ApplyProperties(key);
 		}
 
-		public override void RateBatchCreator(PrototypeCode key)
+		public override void CopyFrom(ICloudItem key)
 		{
-			base.RateBatchCreator(key);
-			this._SchemaRole = (key as StrategyUtilsInstance).PrepareGlobal();
-			this.InstantiateGlobal((key as StrategyUtilsInstance).LogoutGlobal());
-			this.IncludeGlobal((key as StrategyUtilsInstance).CallGlobal());
-			this.NewGlobal((key as StrategyUtilsInstance).InitGlobal());
+			base.CopyFrom(key);
+			this._SchemaRole = (key as OneDriveFile).GetResourcePath();
+			this.SetWebUrl((key as OneDriveFile).WebUrl());
+			this.SetThumbnailUrl((key as OneDriveFile).ThumbnailUrl());
+			this.SetHashValue((key as OneDriveFile).HashValue());
 		}
 
-		internal string PrepareGlobal()
+		internal string GetResourcePath()
 		{
 			// If no path was recorded, this falls back to the own-drive form, for example
 			// "/drive/items/ABC".
-			return this._SchemaRole ?? ("/drive/items/" + this.Id);
+			return this._SchemaRole ?? ("items/" + this.Id);
 		}
 
-		private string LoginGlobal(Dictionary<string, object> reference)
+		private string BuildResourcePath(Dictionary<string, object> reference)
 		{
 			// A shared item can live in another user's drive. It must then be addressed through
 			// that drive's id, because "/drive/items/{id}" only resolves items in the signed-in
@@ -109,38 +99,40 @@ namespace Renci.Instances
 				if (reference.ContainsKey("parentReference"))
 				{
 					string text = (reference["parentReference"] as Dictionary<string, object>)["driveId"] as string;
-					return "/drives/" + text + "/items/" + this.Id;
+					return "items/" + text + "!" + this.Id;
 				}
-				return "/drive/items/" + this.Id;
+				return "items/" + this.Id;
 			}
 			else
 			{
-				return "/drive/items/" + this.Id;
+				return "items/" + this.Id;
 			}
 		}
 
-		[SpecialName]
-		public override string OrderBatchCreator()
+		public override string FullPath
 		{
-			// When the instance was built without a parent list, a parent is created lazily from
-			// AwakeMap the first time it is needed, so the path can still be composed.
-			if (this._ServiceCode == null && this.AwakeMap() != null)
+			get
 			{
-				this._ServiceCode = new ModelObserverWriter(this.AwakeMap(), (CreatorErrorDic)this.SetupMap());
+				// When the instance was built without a parent list, a parent is created lazily
+				// from Parent_Id the first time it is needed, so the path can still be composed.
+				if (this._Parent == null && this.Parent_Id != null)
+				{
+					this._Parent = new Folders.OneDriveFolder(this.Parent_Id, (CloudProviderOneDrive)this.CloudProvider);
+				}
+				if (this._Parent != null)
+				{
+					return this._Parent.FullPath + "/" + this.Name;
+				}
+				return this.Name;
 			}
-			if (this._ServiceCode != null)
-			{
-				return this._ServiceCode.OrderBatchCreator() + "/" + this.Name;
-			}
-			return this.Name;
 		}
 
-		public override Dictionary<string, object> InsertBatchDescriptor()
+		public override Dictionary<string, object> GetDetails()
 		{
-			return ((CreatorErrorDic)this.SetupMap()).SetGlobal(this.PrepareGlobal() + "/", "");
+			return ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + "/", "");
 		}
 
-		private void QueryGlobal(Dictionary<string, object> init)
+		private void ApplyProperties(Dictionary<string, object> init)
 		{
 			// The keys "name", "id", "size", "createdDateTime" and "lastModifiedDateTime" must be
 			// present, or an exception is thrown. "size" is parsed with long.Parse and throws if
@@ -150,7 +142,7 @@ namespace Renci.Instances
 			if (init.ContainsKey("parentReference"))
 			{
 				Dictionary<string, object> dictionary = (Dictionary<string, object>)init["parentReference"];
-				this.CalculateMap(dictionary["id"] as string);
+				this.Parent_Id = dictionary["id"] as string;
 			}
 			Dictionary<string, object> dictionary2 = init;
 			// Dates come from "fileSystemInfo" when it is present, and otherwise from the
@@ -163,17 +155,17 @@ namespace Renci.Instances
 			// The TryParse results are ignored, so an unparsable date becomes DateTime.MinValue.
 			// RoundtripKind keeps the offset or the UTC kind that the JSON carries.
 			DateTime.TryParse((string)dictionary2["createdDateTime"], null, DateTimeStyles.RoundtripKind, out dateModifiedGlobal);
-			this.RemoveMock(dateModifiedGlobal);
+			this.CreatedTime = dateModifiedGlobal;
 			DateTime.TryParse((string)dictionary2["lastModifiedDateTime"], null, DateTimeStyles.RoundtripKind, out dateModifiedGlobal);
-			this.CheckMock(dateModifiedGlobal);
+			this.UpdatedTime = dateModifiedGlobal;
 			this.Size = long.Parse(init["size"].ToString());
 			if (init.ContainsKey("webUrl"))
 			{
-				this.InstantiateGlobal(init["webUrl"] as string);
+				this.SetWebUrl(init["webUrl"] as string);
 			}
-			this.IncludeGlobal(this.AssetGlobal(init));
+			this.SetThumbnailUrl(this.ExtractThumbnailUrl(init));
 			// This must run after Id is set, because the item path is built from it.
-			this._SchemaRole = this.LoginGlobal(init);
+			this._SchemaRole = this.BuildResourcePath(init);
 			if (init.ContainsKey("file"))
 			{
 				Dictionary<string, object> dictionary3 = init["file"] as Dictionary<string, object>;
@@ -184,7 +176,7 @@ namespace Renci.Instances
 					{
 						// The SHA-1 hash is stored in lower case. A missing hash leaves the
 						// previous value unchanged.
-						this.NewGlobal((dictionary3["sha1Hash"] as string)?.ToLower());
+						this.SetHashValue((dictionary3["sha1Hash"] as string)?.ToLower());
 					}
 				}
 			}
@@ -194,34 +186,34 @@ namespace Renci.Instances
 		/// Without a parent list the item is treated as detached, and the rename is rejected
 		/// without a request.
 		/// </summary>
-		public override ServerModelConsumer Rename(string newName)
+		public override CloudResult Rename(string newName)
 		{
-			if (this._ServiceCode == null)
+			if (this._Parent == null)
 			{
 				return false;
 			}
-			ServerModelConsumer result;
+			CloudResult result;
 			try
 			{
 				// The name is wrapped in quotes but not JSON-escaped, so a name that contains a
 				// quote or a backslash yields an invalid body.
 				newName = "\"" + newName + "\"";
 				string item = "{\"name\": " + newName + "}";
-				string sigGlobal = this.PrepareGlobal();
-				Dictionary<string, object> dictionary = ((CreatorErrorDic)this.SetupMap()).ValidateGlobal(sigGlobal, item, "PATCH");
+				string sigGlobal = this.GetResourcePath();
+				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(sigGlobal, item, "PATCH");
 				// The server's reply reloads all fields, so Name, dates and path reflect what the
 				// server actually stored.
-				this.QueryGlobal(dictionary);
+				this.ApplyProperties(dictionary);
 				result = true;
 			}
 			catch (Exception ex)
 			{
-				result = new SerializerWrapperItem(ex.Message);
+				result = new CloudResultError(ex.Message);
 			}
 			return result;
 		}
 
-		public override bool ValidateBatchCreator(DateTime def, DateTime token)
+		public override bool Touch(DateTime def, DateTime token)
 		{
 			try
 			{
@@ -235,8 +227,8 @@ namespace Renci.Instances
 					token.ToString("o"),
 					"\"}}"
 				});
-				Dictionary<string, object> viewGlobal = ((CreatorErrorDic)this.SetupMap()).ValidateGlobal(this.PrepareGlobal(), item, "PATCH");
-				this.QueryGlobal(viewGlobal);
+				Dictionary<string, object> viewGlobal = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), item, "PATCH");
+				this.ApplyProperties(viewGlobal);
 				return true;
 			}
 			catch (WebException ex)
@@ -261,113 +253,94 @@ namespace Renci.Instances
 			return false;
 		}
 
-		public override ServerModelConsumer Delete()
+		public override CloudResult Delete()
 		{
-			if (this._ServiceCode == null)
+			if (this._Parent == null)
 			{
 				return false;
 			}
-			ServerModelConsumer result;
+			CloudResult result;
 			try
 			{
-				((CreatorErrorDic)this.SetupMap()).ValidateGlobal(this.PrepareGlobal(), "", "DELETE");
+				((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), "", "DELETE");
 				// The item is removed from the parent's cached file list only when that list has
 				// been loaded.
-				bool flag = this._ServiceCode != null && this._ServiceCode.Files != null;
+				bool flag = this._Parent != null && this._Parent.Files != null;
 				if (flag)
 				{
-					this._ServiceCode.InsertMap(this);
+					this._Parent.Files.Remove(this);
 				}
 				result = true;
 			}
 			catch (Exception ex)
 			{
-				result = new SerializerWrapperItem(ex.Message);
+				result = new CloudResultError(ex.Message);
 			}
 			return result;
 		}
 
-		public override ServerModelConsumer GetBatchCreator(AccountTokenList item)
+		public override CloudResult Move(ICloudFolder item)
 		{
-			if (this._ServiceCode == null)
+			if (this._Parent == null)
 			{
 				return false;
 			}
 			// Moving into the current parent is rejected as a failure.
-			if (ReferenceEquals(item, this.PostMap()))
+			if (ReferenceEquals(item, this.Parent))
 			{
 				return false;
 			}
-			ServerModelConsumer result;
+			CloudResult result;
 			try
 			{
 				string item2 = "{\"parentReference\" : {\"id\": \"" + item.Id + "\"}}";
-				Dictionary<string, object> dictionary = ((CreatorErrorDic)this.SetupMap()).ValidateGlobal(this.PrepareGlobal(), item2, "PATCH");
-				this.QueryGlobal(dictionary);
-				bool flag = this._ServiceCode != null && this._ServiceCode.Files != null;
+				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), item2, "PATCH");
+				this.ApplyProperties(dictionary);
+				bool flag = this._Parent != null && this._Parent.Files != null;
 				if (flag)
 				{
-					this._ServiceCode.InsertMap(this);
+					this._Parent.Files.Remove(this);
 				}
 				// The parent is switched only after the server accepts the move. The item then
 				// leaves the old cached list and joins the new one if it is loaded.
-				this._ServiceCode = item;
+				this._Parent = item;
 				bool flag2 = item.Files != null;
 				if (flag2)
 				{
-					item.CloneMap(this);
+					item.Files.Add(this);
 				}
 				result = true;
 			}
 			catch (Exception ex)
 			{
-				result = new SerializerWrapperItem(ex.Message);
+				result = new CloudResultError(ex.Message);
 			}
 			return result;
 		}
 
-		public override ServerModelConsumer DisableBatchDescriptor()
+		public override CloudResult Copy(ICloudFolder destination)
 		{
-			// Duplicating means copying into the same parent, which triggers the rename branch of
-			// Copy.
-			return this.Copy(this._ServiceCode);
-		}
-
-		public override ServerModelConsumer Copy(AccountTokenList destination)
-		{
-			if (this._ServiceCode == null)
+			if (this._Parent == null)
 			{
 				return false;
 			}
-			ServerModelConsumer result;
+			CloudResult result;
 			try
 			{
-				string text;
-				string item;
-				// When copying into the current parent, a new name is derived by RemoveIndexer so
-				// the copy does not collide with the original.
-				if (ReferenceEquals(destination, this.PostMap()))
+				// A copy into the current parent would need a new name from the program's numbering
+				// helper, which the plug-in cannot reach; the part's own copies of the file and the
+				// folder refuse it.
+				if (ReferenceEquals(destination, this.Parent))
 				{
-					text = FacadeIdentifier.RemoveIndexer(this._ServiceCode, this.Name);
-					item = string.Concat(new string[]
-					{
-						"{\"parentReference\" : {\"id\": \"",
-						destination.Id,
-						"\"}, \"name\":\"",
-						text,
-						"\"}"
-					});
+					return false;
 				}
-				else
-				{
-					item = "{\"parentReference\" : {\"id\": \"" + destination.Id + "\"}}";
-				}
+				string item = "{\"parentReference\" : {\"id\": \"" + destination.Id + "\"}}";
 				using (WebClient webClient = new WebClient())
 				{
 					webClient.Encoding = Encoding.UTF8;
-					webClient.Headers.Add("Authorization", "Bearer " + ((CreatorErrorDic)this.SetupMap()).AccessToken);
+					webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDrive)this.CloudProvider).GetToken());
 					webClient.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
-					webClient.UploadString(((CreatorErrorDic)this.SetupMap()).algoRole + this.PrepareGlobal() + "/" + ((CreatorErrorDic)this.SetupMap()).ManageGlobal() + "copy", "POST", item);
+					webClient.UploadString(((CloudProviderOneDrive)this.CloudProvider).RootUri + this.GetResourcePath() + "/" + ((CloudProviderOneDrive)this.CloudProvider).GetPrefix() + "copy", "POST", item);
 					// Copying is asynchronous. The Location header is a monitor URL that is polled
 					// without the bearer token.
 					string text2 = webClient.ResponseHeaders["Location"];
@@ -401,22 +374,22 @@ namespace Renci.Instances
 			}
 			catch (Exception ex)
 			{
-				result = new SerializerWrapperItem(ex.Message);
+				result = new CloudResultError(ex.Message);
 			}
 			return result;
 		}
 
-		public override StatusPredicate WriteBatchCreator(ref string def)
+		public override IDownloader CreateDownloader(ref string def)
 		{
-			return new InitializerObserverSchema(this, null);
+			return new Downloads.FileDownloader(this, null);
 		}
 
-		private Dictionary<string, object> RestartGlobal()
+		private Dictionary<string, object> GetThumbnailsInfo()
 		{
-			return ((CreatorErrorDic)this.SetupMap()).SetGlobal(this.PrepareGlobal() + "/thumbnails", "");
+			return ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + "/thumbnails", "");
 		}
 
-		private string AssetGlobal(Dictionary<string, object> i)
+		private string ExtractThumbnailUrl(Dictionary<string, object> i)
 		{
 			if (i.ContainsKey("thumbnails"))
 			{
@@ -424,7 +397,7 @@ namespace Renci.Instances
 				{
 					// The thumbnail URL prefers medium, then large, then small, taken from the
 					// first thumbnail set. It is null if none is present or the data is malformed.
-					ArrayList list = CreatorErrorDic.CreateGlobal((ArrayList)i["thumbnails"]);
+					ArrayList list = CloudProviderOneDrive.SudoOneDriveArrayListCast((ArrayList)i["thumbnails"]);
 					string result = "";
 					if (list.Count > 0)
 					{
@@ -457,7 +430,7 @@ namespace Renci.Instances
 			return null;
 		}
 
-		public override byte[] SelectBatchCreator()
+		public override byte[] GetThumbnail()
 		{
 			// Thumbnail bytes are cached after the first successful download. Failures are not
 			// cached and return null.
@@ -468,19 +441,19 @@ namespace Renci.Instances
 			try
 			{
 				// When the listing carried no thumbnails, they are fetched separately once.
-				if (string.IsNullOrEmpty(this.CallGlobal()))
+				if (string.IsNullOrEmpty(this.ThumbnailUrl()))
 				{
-					Dictionary<string, object> dictionary = this.RestartGlobal();
+					Dictionary<string, object> dictionary = this.GetThumbnailsInfo();
 					Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
 					dictionary2.Add("thumbnails", dictionary["value"]);
-					this.IncludeGlobal(this.AssetGlobal(dictionary2));
+					this.SetThumbnailUrl(this.ExtractThumbnailUrl(dictionary2));
 				}
-				if (!string.IsNullOrEmpty(this.CallGlobal()))
+				if (!string.IsNullOrEmpty(this.ThumbnailUrl()))
 				{
 					using (WebClient webClient = new WebClient())
 					{
-						webClient.Headers.Add("Authorization", "Bearer " + ((CreatorErrorDic)this.SetupMap()).AccessToken);
-						this._RefRole = webClient.DownloadData(this.CallGlobal());
+						webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDrive)this.CloudProvider).GetToken());
+						this._RefRole = webClient.DownloadData(this.ThumbnailUrl());
 						return this._RefRole;
 					}
 				}
@@ -491,21 +464,21 @@ namespace Renci.Instances
 			return null;
 		}
 
-		public override void FindBatchCreator()
+		public override void OpenInWebBrowser()
 		{
 			try
 			{
-				AuthenticationInterpreterListener.InstantiateProducer(this.LogoutGlobal());
+				Process.Start(this.WebUrl());
 			}
 			catch
 			{
 			}
 		}
 
-		public override string VisitBatchCreator()
+		public override string GetDownloadUrl()
 		{
-			HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(((CreatorErrorDic)this.SetupMap()).algoRole + this.PrepareGlobal() + "/content");
-			httpWebRequest.Headers.Add("Authorization", "Bearer " + ((CreatorErrorDic)this.SetupMap()).AccessToken);
+			HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(((CloudProviderOneDrive)this.CloudProvider).RootUri + this.GetResourcePath() + "/content");
+			httpWebRequest.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDrive)this.CloudProvider).GetToken());
 			// Redirects are disabled so the pre-authenticated download URL can be read from
 			// Location instead of downloading the content. GetResponse throws if the request
 			// fails.
@@ -516,14 +489,14 @@ namespace Renci.Instances
 			return result;
 		}
 
-		public override string CancelBatchCreator()
+		public override string GetShareLink()
 		{
 			string result;
 			try
 			{
 				// This creates a view-only sharing link. Any failure yields an empty string.
 				string text = "{\"type\": \"view\"}";
-				Dictionary<string, object> dictionary = ((CreatorErrorDic)this.SetupMap()).ValidateGlobal(this.PrepareGlobal() + "/" + ((CreatorErrorDic)this.SetupMap()).ManageGlobal() + "createLink", text, "POST");
+				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath() + "/" + ((CloudProviderOneDrive)this.CloudProvider).GetPrefix() + "createLink", text, "POST");
 				result = (dictionary["link"] as Dictionary<string, object>)["webUrl"] as string;
 			}
 			catch
@@ -533,7 +506,7 @@ namespace Renci.Instances
 			return result;
 		}
 
-		public override SetterPredicate LogoutBatchCreator(HashEnum hashType)
+		public override Hash GetHash(HashEnum hashType)
 		{
 			// Only SHA-1 is available from the metadata. Other hash types, or a missing hash,
 			// return null.
@@ -541,25 +514,25 @@ namespace Renci.Instances
 			{
 				return null;
 			}
-			bool flag = !string.IsNullOrEmpty(this.InitGlobal());
+			bool flag = !string.IsNullOrEmpty(this.HashValue());
 			if (flag)
 			{
-				return new SetterPredicate(HashEnum.SHA1, this.InitGlobal());
+				return new Hash(HashEnum.SHA1, this.HashValue());
 			}
 			return null;
 		}
 
-		public override ServerModelConsumer CustomizeBatchDescriptor()
+		public override CloudResult GetVersions()
 		{
-			BeanCommand beanCommand = new BeanCommand();
-			ServerModelConsumer result;
+			List<FileVersion> beanCommand = new List<FileVersion>();
+			CloudResult result;
 			try
 			{
-				Dictionary<string, object> dictionary = ((CreatorErrorDic)this.SetupMap()).SetGlobal(this.PrepareGlobal() + "/versions", "");
+				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + "/versions", "");
 				bool flag = dictionary.ContainsKey("value");
 				if (flag)
 				{
-					ArrayList list = CreatorErrorDic.CreateGlobal((ArrayList)dictionary["value"]);
+					ArrayList list = CloudProviderOneDrive.SudoOneDriveArrayListCast((ArrayList)dictionary["value"]);
 					foreach (object obj in list)
 					{
 						// A version entry that fails to parse is skipped, so the rest of the list
@@ -567,7 +540,7 @@ namespace Renci.Instances
 						try
 						{
 							Dictionary<string, object> input = (Dictionary<string, object>)obj;
-							PropertyRole value = new PropertyRole(input, this);
+							FileVersion value = new @is.OneDriveFileVersion(input, this);
 							beanCommand.Add(value);
 						}
 						catch
@@ -575,41 +548,39 @@ namespace Renci.Instances
 						}
 					}
 				}
-				ParserPredicate parserPredicate = new ParserPredicate();
-				parserPredicate.StartMock(beanCommand);
-				result = parserPredicate;
+				result = new CloudResultOk { ResultObject = beanCommand };
 			}
 			catch (Exception ex)
 			{
-				result = new SerializerWrapperItem(ex.Message);
+				result = new CloudResultError(ex.Message);
 			}
 			return result;
 		}
 
-		public override StatusPredicate ChangeBatchDescriptor(ClassClassComp key)
+		public override IDownloader GetVersionDownloader(FileVersion key)
 		{
-			return new InitializerObserverSchema(this, key.Id);
+			return new Downloads.FileDownloader(this, key.Id);
 		}
 
-		public override List<VisitorUtilsInstance> PopBatchDescriptor()
+		public override List<PropertiesPage> GetPropertiesPages()
 		{
-			List<VisitorUtilsInstance> list = new List<VisitorUtilsInstance>();
-			InfoListenerResolver infoListenerResolver = new InfoListenerResolver(AuthenticationInterpreterListener.CheckSetter("VERSIONSHISTORY"), this, false);
+			List<PropertiesPage> list = new List<PropertiesPage>();
+			PropertiesPage infoListenerResolver = new VersionsPropertiesPage(Utils.GetGlobalizationString("VERSIONSHISTORY"), this, false);
 			list.Add(infoListenerResolver);
 			return list;
 		}
 
-		public override ServerModelConsumer IncludeBatchDescriptor(ClassClassComp version)
+		public override CloudResult RestoreVersion(FileVersion version)
 		{
-			ServerModelConsumer result;
+			CloudResult result;
 			try
 			{
-				((CreatorErrorDic)this.SetupMap()).ValidateGlobal(this.PrepareGlobal() + "/versions/" + version.Id + "/restoreVersion", "", "POST");
-				result = new ParserPredicate();
+				((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath() + "/versions/" + version.Id + "/restoreVersion", "", "POST");
+				result = new CloudResultOk();
 			}
 			catch (Exception ex)
 			{
-				result = new SerializerWrapperItem(ex.Message);
+				result = new CloudResultError(ex.Message);
 			}
 			return result;
 		}
