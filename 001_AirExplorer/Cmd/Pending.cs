@@ -3,7 +3,7 @@ using CloudClient.Sync;
 
 // Places of the command-line program whose job belongs to another issue: the dispatcher
 // (AirExplorer/Resolver/WorkerListenerResolver) and the help name them, and their files rest on the renamed copy's
-// missing hubs (sync engine, zip library, bandwidth scheduler, scheduled-task model, mail). Each holds only the
+// missing hubs (saved syncs, zip library, bandwidth scheduler, mail). Each holds only the
 // members its callers use and says that the job is not available; the issue of its job builds the class named there
 // and drops the entry here.
 
@@ -21,23 +21,6 @@ namespace AirExplorer.Structs
             return CmdError.ERROR;
         }
     }
-}
-
-namespace Renci.Consumers
-{
-    /// <summary>"startsync" (sync issue; Renci/Consumers/MapModelConsumer.cs, clean copy CloudSyncCli/SyncCommand.cs).</summary>
-    internal class MapModelConsumer
-    {
-        public static string Description = "Starts a synchronization of two folders";
-        public static string Name = "startsync";
-
-        public static CmdError InitItem(string value, string ord, string c, string token2, string init3, string key4, string setup5, string asset6, bool wantdef7, LogCompareEvents init8, bool isident9, bool isx10)
-        {
-            AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(Name + " is not available in this build");
-            return CmdError.ERROR;
-        }
-    }
-
 }
 
 namespace AirExplorer.Services

@@ -7,8 +7,14 @@ using System.Windows.Forms;
 using CloudClient.Export;
 using CloudClient.Model;
 using CloudClient.Sync;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using SyncSettings;
+using CloudClient.Sync;
+using FolderSync;
+using CloudSync.ViewModels;
+using SyncModel;
+using AirExplorer.Core;
+using AirExplorer.Synchronization;
+using Localization2;
 
 internal class SyncForm : Form
 {
@@ -74,8 +80,8 @@ internal class SyncForm : Form
     private ToolStripMenuItem clearActionFilter;
     private ToolStripButton buttonAutoscroll;
     private ToolStripContainer toolStripContainer1;
-    private SyncTask syncTask;
-    private FolderPair folderPair;
+    private FolderSyncTask syncTask;
+    private SyncEntry folderPair;
     private bool startAfterCompare;
     private bool accountsLinked;
     private DateTime lastLogUpdate;
@@ -160,7 +166,7 @@ internal class SyncForm : Form
                 catch
                 {
                 }
-                this.labelLog.Text = Translator.GetInstance().TranslateFormat("HASHING", new object[] { message });
+                this.labelLog.Text = Localizer.GetInstance().TranslateFormat("HASHING", new object[] { message });
             }
         }
         catch
@@ -170,43 +176,43 @@ internal class SyncForm : Form
 
     private void ApplyTranslations()
     {
-        this.Text = Translator.GetInstance().Translate("SYNCHRONIZE");
-        this.columnPathLeft.HeaderText = Translator.GetInstance().Translate("PATH");
-        this.columnPathRight.HeaderText = Translator.GetInstance().Translate("PATH");
-        this.columnDateLeft.HeaderText = Translator.GetInstance().Translate("DATE");
-        this.columnDateRight.HeaderText = Translator.GetInstance().Translate("DATE");
-        this.columnSizeLeft.HeaderText = Translator.GetInstance().Translate("SIZE");
-        this.columnSizeRight.HeaderText = Translator.GetInstance().Translate("SIZE");
-        this.columnState.HeaderText = Translator.GetInstance().Translate("STATUS");
-        this.buttonClose.Text = Translator.GetInstance().Translate("CLOSE");
-        this.buttonCompare.Text = Translator.GetInstance().Translate("START");
-        this.labelComparing.Text = Translator.GetInstance().Translate("COMPARING") + "...";
-        this.buttonCancelCompare.Text = Translator.GetInstance().Translate("CANCEL");
-        this.buttonSave.Text = Translator.GetInstance().Translate("SAVE") + "...";
-        this.buttonSave.ToolTipText = Translator.GetInstance().Translate("SAVESYNC");
-        this.checkBoxStartAfterCompare.Text = Translator.GetInstance().Translate("STARTAFTERCOMPARE");
-        this.copyToLeftFilter.Text = Translator.GetInstance().Translate("COPYTOLEFT");
-        this.copyToRightFilter.Text = Translator.GetInstance().Translate("COPYTORIGHT");
-        this.deleteLeftFilter.Text = Translator.GetInstance().Translate("DELETELEFT");
-        this.deleteRightFilter.Text = Translator.GetInstance().Translate("DELETERIGHT");
-        this.noActionFilter.Text = Translator.GetInstance().Translate("NOACTION");
-        this.completedFilter.Text = Translator.GetInstance().Translate("COMPLETED");
-        this.queuedFilter.Text = Translator.GetInstance().Translate("QUEUED");
-        this.errorFilter.Text = Translator.GetInstance().Translate("ERROR");
-        this.searchButton.Text = Translator.GetInstance().Translate("SEARCH");
-        this.clearActionFilter.Text = Translator.GetInstance().Translate("CLEARFILTER");
-        this.clearStateFilter.Text = Translator.GetInstance().Translate("CLEARFILTER");
-        this.buttonAutoscroll.Text = Translator.GetInstance().Translate("AUTOSCROLL");
-        this.actionFilterButton.Text = Translator.GetInstance().Translate("ACTIONFILTER");
-        this.stateFilterButton.Text = Translator.GetInstance().Translate("STATEFILTER");
-        this.buttonExchange.Text = Translator.GetInstance().Translate("EXCHANGELEFTRIGHT");
+        this.Text = Localizer.GetInstance().Translate("SYNCHRONIZE");
+        this.columnPathLeft.HeaderText = Localizer.GetInstance().Translate("PATH");
+        this.columnPathRight.HeaderText = Localizer.GetInstance().Translate("PATH");
+        this.columnDateLeft.HeaderText = Localizer.GetInstance().Translate("DATE");
+        this.columnDateRight.HeaderText = Localizer.GetInstance().Translate("DATE");
+        this.columnSizeLeft.HeaderText = Localizer.GetInstance().Translate("SIZE");
+        this.columnSizeRight.HeaderText = Localizer.GetInstance().Translate("SIZE");
+        this.columnState.HeaderText = Localizer.GetInstance().Translate("STATUS");
+        this.buttonClose.Text = Localizer.GetInstance().Translate("CLOSE");
+        this.buttonCompare.Text = Localizer.GetInstance().Translate("START");
+        this.labelComparing.Text = Localizer.GetInstance().Translate("COMPARING") + "...";
+        this.buttonCancelCompare.Text = Localizer.GetInstance().Translate("CANCEL");
+        this.buttonSave.Text = Localizer.GetInstance().Translate("SAVE") + "...";
+        this.buttonSave.ToolTipText = Localizer.GetInstance().Translate("SAVESYNC");
+        this.checkBoxStartAfterCompare.Text = Localizer.GetInstance().Translate("STARTAFTERCOMPARE");
+        this.copyToLeftFilter.Text = Localizer.GetInstance().Translate("COPYTOLEFT");
+        this.copyToRightFilter.Text = Localizer.GetInstance().Translate("COPYTORIGHT");
+        this.deleteLeftFilter.Text = Localizer.GetInstance().Translate("DELETELEFT");
+        this.deleteRightFilter.Text = Localizer.GetInstance().Translate("DELETERIGHT");
+        this.noActionFilter.Text = Localizer.GetInstance().Translate("NOACTION");
+        this.completedFilter.Text = Localizer.GetInstance().Translate("COMPLETED");
+        this.queuedFilter.Text = Localizer.GetInstance().Translate("QUEUED");
+        this.errorFilter.Text = Localizer.GetInstance().Translate("ERROR");
+        this.searchButton.Text = Localizer.GetInstance().Translate("SEARCH");
+        this.clearActionFilter.Text = Localizer.GetInstance().Translate("CLEARFILTER");
+        this.clearStateFilter.Text = Localizer.GetInstance().Translate("CLEARFILTER");
+        this.buttonAutoscroll.Text = Localizer.GetInstance().Translate("AUTOSCROLL");
+        this.actionFilterButton.Text = Localizer.GetInstance().Translate("ACTIONFILTER");
+        this.stateFilterButton.Text = Localizer.GetInstance().Translate("STATEFILTER");
+        this.buttonExchange.Text = Localizer.GetInstance().Translate("EXCHANGELEFTRIGHT");
     }
 
     /// <summary>
     /// Resolving a saved pair's folders may touch cloud accounts, so it runs on loadWorker. The
     /// comparison starts from LoadWorker_RunWorkerCompleted.
     /// </summary>
-    internal void StartCompare(FolderPair pair, bool autoStart = false)
+    internal void StartCompare(SyncEntry pair, bool autoStart = false)
     {
         this.textBoxLeft.Text = pair.LeftPath;
         this.textBoxRight.Text = pair.RightPath;
@@ -236,7 +242,7 @@ internal class SyncForm : Form
         }
         else
         {
-            AccountLink account = AccountLookup.GetInstance().GetAccountForItem(left as ICloudItem);
+            AccountManager account = Kernel.Instance.GetManager(left as ICloudItem);
             this.labelLeftCloud.Image = account.Provider.Icon16x16;
         }
         if (right is LocalFolderItem)
@@ -246,7 +252,7 @@ internal class SyncForm : Form
         }
         else
         {
-            AccountLink account2 = AccountLookup.GetInstance().GetAccountForItem(right as ICloudItem);
+            AccountManager account2 = Kernel.Instance.GetManager(right as ICloudItem);
             this.labelRightCloud.Image = ImageLoader.ScaleImage(account2.Provider.Icon16x16, this);
         }
         // Whether the two sides allow a direct copy mode. This is passed to the options dialog.
@@ -271,10 +277,10 @@ internal class SyncForm : Form
         }
         this.buttonConfig.Text = options.Note;
         // The pair name is only known when the session came from a saved FolderPair.
-        this.syncTask = new SyncTask(left, right, (this.folderPair == null) ? null : this.folderPair.Name);
+        this.syncTask = new FolderSyncTask(left, right, (this.folderPair == null) ? null : this.folderPair.Name);
         this.syncTask.SetOptions(options, true);
         // Reset clears earlier comparison state before compareWorker runs Compare.
-        this.syncTask.Reset();
+        this.syncTask.ResetSyncState();
         this.compareWorker.RunWorkerAsync();
         this.progressBarCompare.Style = ProgressBarStyle.Marquee;
     }
@@ -285,32 +291,32 @@ internal class SyncForm : Form
     /// </summary>
     private void ButtonCompare_Click(object sender, EventArgs e)
     {
-        if ((this.syncTask != null) && this.syncTask.IsRunning() && this.syncTask.IsPaused())
+        if ((this.syncTask != null) && this.syncTask.GetIsRunning() && this.syncTask.GetIsPaused())
         {
-            this.syncTask.SetPaused(false);
-            this.buttonCompare.Text = Translator.GetInstance().Translate("PAUSE");
+            this.syncTask.SetIsPaused(false);
+            this.buttonCompare.Text = Localizer.GetInstance().Translate("PAUSE");
             this.buttonCompare.Image = ImageLoader.LoadImage("pause16x16.png", 0x10, this, null);
             return;
         }
-        if ((this.syncTask != null) && this.syncTask.IsRunning() && !this.syncTask.IsPaused())
+        if ((this.syncTask != null) && this.syncTask.GetIsRunning() && !this.syncTask.GetIsPaused())
         {
-            this.syncTask.SetPaused(true);
-            this.buttonCompare.Text = Translator.GetInstance().Translate("RESUME");
+            this.syncTask.SetIsPaused(true);
+            this.buttonCompare.Text = Localizer.GetInstance().Translate("RESUME");
             this.buttonCompare.Image = ImageLoader.LoadImage("continuar16x16.png", 0x10, this, null);
             return;
         }
-        this.syncTask.Start();
+        this.syncTask.Start2();
         // Handlers are attached on each start. FormClosing detaches them before cancelling.
-        this.syncTask.Finished += new TaskProgressHandler(this.OnTaskCompleted);
-        this.syncTask.ItemProcessed += new TaskCompletedHandler(this.OnTaskProgress);
-        this.buttonCompare.Text = Translator.GetInstance().Translate("PAUSE");
+        this.syncTask.Finished += new FinishedHandler(this.OnTaskCompleted);
+        this.syncTask.ItemCompleted += new ItemCompletedHandler(this.OnTaskProgress);
+        this.buttonCompare.Text = Localizer.GetInstance().Translate("PAUSE");
         this.buttonCompare.Image = ImageLoader.LoadImage("pause16x16.png", 0x10, this, null);
         this.buttonConfig.Enabled = false;
         this.buttonRefresh.Enabled = false;
         this.buttonExchange.Enabled = false;
     }
 
-    private void OnTaskProgress(ComparisonRow row)
+    private void OnTaskProgress(SyncItemViewModel row)
     {
         // Invoke, unlike the BeginInvoke used for log messages, blocks the sync thread until the
         // UI has drawn this row's progress.
@@ -326,14 +332,14 @@ internal class SyncForm : Form
         {
             // Maximum is the larger of processed and total. A ProgressBar throws if Value exceeds
             // Maximum. For example, with 12 processed of 10 tasks, Maximum becomes 12.
-            this.progressBarTasks.Maximum = (this.syncTask.GetProcessedCount() > this.syncTask.GetTaskCount()) ? this.syncTask.GetProcessedCount() : this.syncTask.GetTaskCount();
-            this.progressBarTasks.Value = this.syncTask.GetProcessedCount();
+            this.progressBarTasks.Maximum = (this.syncTask.GetCompletedCount() > this.syncTask.GetPendingCount()) ? this.syncTask.GetCompletedCount() : this.syncTask.GetPendingCount();
+            this.progressBarTasks.Value = this.syncTask.GetCompletedCount();
             if (TaskbarManager.IsPlatformSupported)
             {
                 TaskbarManager.Instance.SetProgressState(TaskbarProgressBarState.Normal, this.Handle);
                 TaskbarManager.Instance.SetProgressValue(this.progressBarTasks.Value, this.progressBarTasks.Maximum, this.Handle);
             }
-            int index = (this.dataGridView.DataSource as BindingList<ComparisonRow>).IndexOf(row);
+            int index = (this.dataGridView.DataSource as BindingList<SyncItemViewModel>).IndexOf(row);
             // Autoscroll targets five rows past the processed one so the next rows stay in view.
             // ScrollToRow ignores indexes past the end, so rows near the bottom do not scroll.
             if (this.buttonAutoscroll.Checked && (index > 0))
@@ -344,10 +350,10 @@ internal class SyncForm : Form
         catch
         {
         }
-        this.labelSyncInfo.Text = string.Concat(new object[] { this.syncTask.GetProcessedCount().ToString(), "/", this.syncTask.GetTaskCount(), " ", Translator.GetInstance().Translate("SYNCTASKS"), ". ", FileHelper.FormatSize(this.syncTask.GetProcessedBytes()), "/", FileHelper.FormatSize(this.syncTask.GetTotalBytes()) });
+        this.labelSyncInfo.Text = string.Concat(new object[] { this.syncTask.GetCompletedCount().ToString(), "/", this.syncTask.GetPendingCount(), " ", Localizer.GetInstance().Translate("SYNCTASKS"), ". ", FileHelper.FormatSize(this.syncTask.GetTransferredBytes()), "/", FileHelper.FormatSize(this.syncTask.GetPendingBytes()) });
     }
 
-    private void OnTaskCompleted(SyncTask task)
+    private void OnTaskCompleted(FolderSyncTask task)
     {
         if (this.InvokeRequired)
         {
@@ -360,22 +366,22 @@ internal class SyncForm : Form
         this.buttonCompare.Enabled = false;
         // Success means every task was processed. Any shortfall, such as failures or a cancel,
         // shows the error message.
-        if (task.GetProcessedCount() >= task.GetTaskCount())
+        if (task.GetCompletedCount() >= task.GetPendingCount())
         {
-            MessageBox.Show(Translator.GetInstance().Translate("SYNCENEDOK"), Translator.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show(Localizer.GetInstance().Translate("SYNCENEDOK"), Localizer.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
         else
         {
-            MessageBox.Show(Translator.GetInstance().Translate("SYNCENEDERROR"), Translator.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            MessageBox.Show(Localizer.GetInstance().Translate("SYNCENEDERROR"), Localizer.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
         this.buttonViewReport.Visible = true;
     }
 
-    private void ShowSummary(SyncTask task)
+    private void ShowSummary(FolderSyncTask task)
     {
         try
         {
-            FormSyncSummary summary = new FormSyncSummary(task.GetCompletedItems(), task.GetFailedItems());
+            FormSyncSummary summary = new FormSyncSummary(task.CreateReport(), task.GetTitle());
             summary.Show();
         }
         catch
@@ -416,22 +422,22 @@ internal class SyncForm : Form
         if ((e.RowIndex >= 0) && (e.ColumnIndex == 3))
         {
             Image image;
-            CompareResult action = (CompareResult) e.Value;
+            SyncAction action = (SyncAction) e.Value;
             switch (action)
             {
-                case CompareResult.Copiar_A_Derecha:
+                case SyncAction.CopyToRight:
                     image = ImageLoader.LoadImage("copiarderecha.png", 0x20, this, null);
                     break;
 
-                case CompareResult.Copiar_A_Izquierda:
+                case SyncAction.CopyToLeft:
                     image = ImageLoader.LoadImage("copiarizquierda.png", 0x20, this, null);
                     break;
 
-                case CompareResult.Borrar_A_Derecha:
+                case SyncAction.DeleteRight:
                     image = ImageLoader.LoadImage("borrarderecha.png", 0x20, this, null);
                     break;
 
-                case CompareResult.Borrar_A_Izquierda:
+                case SyncAction.DeleteLeft:
                     image = ImageLoader.LoadImage("borrarizquierda.png", 0x20, this, null);
                     break;
 
@@ -459,22 +465,22 @@ internal class SyncForm : Form
             // synchronization is running.
             if (e.ColumnIndex == 3)
             {
-                if ((this.syncTask == null) || !this.syncTask.IsRunning())
+                if ((this.syncTask == null) || !this.syncTask.GetIsRunning())
                 {
-                    ComparisonRow row = (ComparisonRow) this.dataGridView.Rows[e.RowIndex].DataBoundItem;
-                    row.CycleAction();
+                    SyncItemViewModel row = (SyncItemViewModel) this.dataGridView.Rows[e.RowIndex].DataBoundItem;
+                    row.CycleSyncAction();
                     // A row whose new action is pending goes back into the queue. Totals are then
                     // recomputed so the label matches the edited plan.
                     if (row.IsActionPending())
                     {
-                        this.syncTask.QueueRow(row);
+                        this.syncTask.PropagateActionToParents(row);
                     }
-                    this.syncTask.UpdateRow(row);
+                    this.syncTask.SetChildrenAction(row);
                     this.dataGridView.Refresh();
                     if (this.syncTask != null)
                     {
-                        this.syncTask.RecalculateTotals(null);
-                        this.labelSyncInfo.Text = ((((this.syncTask.GetTaskCount().ToString() + " ") + Translator.GetInstance().Translate("SYNCTASKS")) + ". ") + FileHelper.FormatSize(this.syncTask.GetTotalBytes()));
+                        this.syncTask.UpdateStatistics(null);
+                        this.labelSyncInfo.Text = ((((this.syncTask.GetPendingCount().ToString() + " ") + Localizer.GetInstance().Translate("SYNCTASKS")) + ". ") + FileHelper.FormatSize(this.syncTask.GetPendingBytes()));
                     }
                 }
             }
@@ -501,12 +507,12 @@ internal class SyncForm : Form
             return;
         }
         this.dataGridView.AutoGenerateColumns = false;
-        TaskCollection rows = this.syncTask.Rows;
+        SyncItemCollection rows = this.syncTask.Items;
         // The grid gets its own list copied from the rows while they are locked. Later filtering
         // rebuilds from syncTask.Rows and does not touch this list.
         lock (rows)
         {
-            BindingList<ComparisonRow> list = new BindingList<ComparisonRow>(this.syncTask.Rows.Values.ToList<ComparisonRow>());
+            BindingList<SyncItemViewModel> list = new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.ToList<SyncItemViewModel>());
             this.dataGridView.DataSource = list;
         }
         // Columns are bound after DataSource is set. AutoGenerateColumns is off, so only these
@@ -533,12 +539,12 @@ internal class SyncForm : Form
         this.buttonAutoscroll.Enabled = true;
         this.stateFilterButton.Enabled = true;
         this.buttonExchange.Enabled = true;
-        this.progressBarTasks.Maximum = this.syncTask.GetTaskCount();
+        this.progressBarTasks.Maximum = this.syncTask.GetPendingCount();
         this.progressBarTasks.Value = 0;
         if (this.syncTask != null)
         {
-            this.syncTask.RecalculateTotals(null);
-            this.labelSyncInfo.Text = ((((this.syncTask.GetTaskCount().ToString() + " ") + Translator.GetInstance().Translate("SYNCTASKS")) + ". ") + FileHelper.FormatSize(this.syncTask.GetTotalBytes()));
+            this.syncTask.UpdateStatistics(null);
+            this.labelSyncInfo.Text = ((((this.syncTask.GetPendingCount().ToString() + " ") + Localizer.GetInstance().Translate("SYNCTASKS")) + ". ") + FileHelper.FormatSize(this.syncTask.GetPendingBytes()));
         }
         // Auto-start happens if either the checkbox or the caller's autoStart flag asks for it.
         // The flag is cleared afterwards so a later Refresh or Exchange does not start by itself.
@@ -557,13 +563,13 @@ internal class SyncForm : Form
 
     private void CompareWorker_DoWork(object sender, DoWorkEventArgs e)
     {
-        bool flag = this.syncTask.Compare();
+        bool flag = this.syncTask.RunComparison();
         e.Cancel = flag;
     }
 
     private void ButtonCancelCompare_Click(object sender, EventArgs e)
     {
-        this.syncTask.Cancel();
+        this.syncTask.CancelTransfers();
     }
 
     private void DataGridView_DataError(object sender, DataGridViewDataErrorEventArgs e)
@@ -586,10 +592,10 @@ internal class SyncForm : Form
         }
         // The current pair's name is offered as the default, so saving again can reuse it.
         string text = (this.folderPair != null) ? this.folderPair.Name : "";
-        if (InputBox.Prompt(Translator.GetInstance().Translate("SAVESYNC"), Translator.GetInstance().Translate("NAME") + ":", ref text) == DialogResult.OK)
+        if (InputBox.Prompt(Localizer.GetInstance().Translate("SAVESYNC"), Localizer.GetInstance().Translate("NAME") + ":", ref text) == DialogResult.OK)
         {
-            FolderPair pair = this.syncTask.CreateFolderPair(text);
-            ConfigStore.GetInstance().SaveFolderPair(pair);
+            SyncEntry pair = this.syncTask.CreateSyncSummary(text);
+            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(pair);
         }
     }
 
@@ -599,13 +605,13 @@ internal class SyncForm : Form
     /// </summary>
     private void LoadWorker_DoWork(object sender, DoWorkEventArgs e)
     {
-        FolderPair argument = (FolderPair) e.Argument;
+        SyncEntry argument = (SyncEntry) e.Argument;
         string str = null;
         IFileSystemItem leftFolder = null;
         IFileSystemItem rightFolder = null;
         // The literal "Local" marks a disk folder. Any other hoster is looked up as a cloud
         // account by hoster, account name and id.
-        if (argument.LeftHoster == "Local")
+        if (argument.LeftProvider == "Local")
         {
             if (Directory.Exists(argument.LeftPath))
             {
@@ -620,10 +626,10 @@ internal class SyncForm : Form
         }
         else
         {
-            AccountLink account = AccountLookup.GetInstance().FindAccount(argument.LeftHoster, argument.LeftAccount, argument.LeftAccountId);
+            AccountManager account = Kernel.Instance.GetManager(argument.LeftProvider, argument.LeftAccount);
             if (account == null)
             {
-                str = ((("Saved hoster or account not found: " + argument.LeftHoster) + " - ") + argument.LeftAccount);
+                str = ((("Saved hoster or account not found: " + argument.LeftProvider) + " - ") + argument.LeftAccount);
             }
             else
             {
@@ -638,7 +644,7 @@ internal class SyncForm : Form
         // reported.
         if (str == null)
         {
-            if (argument.RightHoster == "Local")
+            if (argument.RightProvider == "Local")
             {
                 if (Directory.Exists(argument.RightPath))
                 {
@@ -653,10 +659,10 @@ internal class SyncForm : Form
             }
             else
             {
-                AccountLink account2 = AccountLookup.GetInstance().FindAccount(argument.RightHoster, argument.RightAccount, argument.RightAccountId);
+                AccountManager account2 = Kernel.Instance.GetManager(argument.RightProvider, argument.RightAccount);
                 if (account2 == null)
                 {
-                    str = ((("Saved hoster or account not found: " + argument.RightHoster) + " - ") + argument.RightAccount);
+                    str = ((("Saved hoster or account not found: " + argument.RightProvider) + " - ") + argument.RightAccount);
                 }
                 else
                 {
@@ -698,15 +704,15 @@ internal class SyncForm : Form
     private void SyncForm_FormClosing(object sender, FormClosingEventArgs e)
     {
         // Closing during a comparison or a run needs confirmation.
-        if ((this.syncTask != null) && (this.syncTask.IsRunning() || this.syncTask.IsComparing()))
+        if ((this.syncTask != null) && (this.syncTask.GetIsRunning() || this.syncTask.GetIsComparing()))
         {
-            if (MessageBox.Show(Translator.GetInstance().Translate("SYNCSTOP"), Translator.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            if (MessageBox.Show(Localizer.GetInstance().Translate("SYNCSTOP"), Localizer.GetInstance().Translate("SYNCHRONIZE"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 // Detach the progress handlers before cancelling so late callbacks do not marshal
                 // into a form that is closing.
-                this.syncTask.Finished -= new TaskProgressHandler(this.OnTaskCompleted);
-                this.syncTask.ItemProcessed -= new TaskCompletedHandler(this.OnTaskProgress);
-                this.syncTask.Cancel();
+                this.syncTask.Finished -= new FinishedHandler(this.OnTaskCompleted);
+                this.syncTask.ItemCompleted -= new ItemCompletedHandler(this.OnTaskProgress);
+                this.syncTask.CancelTransfers();
                 e.Cancel = false;
             }
             else
@@ -743,7 +749,7 @@ internal class SyncForm : Form
         this.ClearActionFilter_Click(this, null);
         this.ClearStateFilter_Click(this, null);
         this.progressBarTasks.Value = 0;
-        this.syncTask.Reset();
+        this.syncTask.ResetSyncState();
         this.compareWorker.RunWorkerAsync();
         this.progressBarCompare.Style = ProgressBarStyle.Marquee;
     }
@@ -771,7 +777,7 @@ internal class SyncForm : Form
         // all rows are listed without calling MatchesFilter.
         bool flag = !this.copyToLeftFilter.Checked || !this.noActionFilter.Checked || !this.copyToRightFilter.Checked || !this.deleteRightFilter.Checked || !this.deleteLeftFilter.Checked;
         bool flag2 = !this.completedFilter.Checked || !this.errorFilter.Checked || !this.queuedFilter.Checked;
-        BindingList<ComparisonRow> list = !(flag || flag2) ? new BindingList<ComparisonRow>(this.syncTask.Rows.Values.ToList<ComparisonRow>()) : new BindingList<ComparisonRow>(this.syncTask.Rows.Values.Where<ComparisonRow>(new Func<ComparisonRow, bool>(this.MatchesFilter)).ToList<ComparisonRow>());
+        BindingList<SyncItemViewModel> list = !(flag || flag2) ? new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.ToList<SyncItemViewModel>()) : new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.Where<SyncItemViewModel>(new Func<SyncItemViewModel, bool>(this.MatchesFilter)).ToList<SyncItemViewModel>());
         this.dataGridView.DataSource = list;
         if (flag)
         {
@@ -875,7 +881,7 @@ internal class SyncForm : Form
         this.ClearActionFilter_Click(this, null);
         this.ClearStateFilter_Click(this, null);
         this.progressBarTasks.Value = 0;
-        this.syncTask.Reset();
+        this.syncTask.ResetSyncState();
         this.StartSyncSession(this.rightItem, this.leftItem, this.syncTask.GetOptions());
     }
 
@@ -1441,25 +1447,25 @@ internal class SyncForm : Form
     /// A row is hidden only when its action or state has been unchecked. States other than
     /// Completed, Error and Queued always pass.
     /// </summary>
-    private bool MatchesFilter(ComparisonRow row)
+    private bool MatchesFilter(SyncItemViewModel row)
     {
-        if (!this.noActionFilter.Checked && (row.SyncActionValue == CompareResult.Ninguna))
+        if (!this.noActionFilter.Checked && (row.SyncActionValue == SyncAction.NoAction))
         {
             return false;
         }
-        if (!this.copyToLeftFilter.Checked && (row.SyncActionValue == CompareResult.Copiar_A_Izquierda))
+        if (!this.copyToLeftFilter.Checked && (row.SyncActionValue == SyncAction.CopyToLeft))
         {
             return false;
         }
-        if (!this.copyToRightFilter.Checked && (row.SyncActionValue == CompareResult.Copiar_A_Derecha))
+        if (!this.copyToRightFilter.Checked && (row.SyncActionValue == SyncAction.CopyToRight))
         {
             return false;
         }
-        if (!this.deleteRightFilter.Checked && (row.SyncActionValue == CompareResult.Borrar_A_Derecha))
+        if (!this.deleteRightFilter.Checked && (row.SyncActionValue == SyncAction.DeleteRight))
         {
             return false;
         }
-        if (!this.deleteLeftFilter.Checked && (row.SyncActionValue == CompareResult.Borrar_A_Izquierda))
+        if (!this.deleteLeftFilter.Checked && (row.SyncActionValue == SyncAction.DeleteLeft))
         {
             return false;
         }
@@ -1495,7 +1501,7 @@ internal class SyncForm : Form
     private sealed class TaskProgressContext
     {
         public SyncForm form;
-        public ComparisonRow taskItem;
+        public SyncItemViewModel taskItem;
 
         internal void InvokeTaskProgress()
         {
@@ -1509,7 +1515,7 @@ internal class SyncForm : Form
     private sealed class TaskCompletedContext
     {
         public SyncForm form;
-        public SyncTask task;
+        public FolderSyncTask task;
 
         internal void InvokeTaskCompleted()
         {

@@ -249,6 +249,20 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void StartSync_MirrorsALocalFolderToFtp()
+        {
+            string left = Path.GetDirectoryName(Local("s.txt"));
+            File.WriteAllText(Path.Combine(left, "s.txt"), "synced");
+            Directory.CreateDirectory(F.Ftp.Disk("syncto"));
+            File.WriteAllText(F.Ftp.Disk("syncto/extra.txt"), "gone");
+            var r = Run("startsync", "Local", left, "ftp", "/syncto", "Mirror", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Equal("synced", File.ReadAllText(F.Ftp.Disk("syncto/s.txt")));
+            Assert.False(File.Exists(F.Ftp.Disk("syncto/extra.txt")));
+            Assert.Equal(4, Run("startsync", "Local", left, "ftp", "/syncto", "Sideways", Pw).Code);
+        }
+
+        [Fact]
         public void Errors_UnknownAccountMissingPathWrongAccountPassword()
         {
             var unknown = Run("dir", "nosuch", "/", Pw);

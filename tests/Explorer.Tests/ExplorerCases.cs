@@ -62,6 +62,7 @@ namespace Explorer.Tests
                 case "restart": Restart(); break;
                 case "retry": Retry(); break;
                 case "limit": Limit(account); break;
+                case "conflict": Conflict(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -200,6 +201,32 @@ namespace Explorer.Tests
             WaitFor(() => task.State == TaskState.Completed);
             Console.WriteLine("task " + task.Operation + " " + task.State + " " + task.Retries);
             Print(root);
+        }
+
+        /// <summary>
+        /// Downloads onto files that are there already: the file-exists prompt opens for each, answered by file
+        /// name (s.txt keep both, u.txt skip, r.txt replace).
+        /// </summary>
+        static void Conflict()
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    Button[] buttons = dialog.Controls[0].Controls.OfType<Button>().ToArray();
+                    int choice = buttons[0].Text.Contains("s.txt") ? 2 : buttons[0].Text.Contains("u.txt") ? 1 : 0;
+                    Console.WriteLine("prompt " + buttons[0].Text.Split('\r', '\n')[2] + " " + choice);
+                    buttons[choice].PerformClick();
+                }
+            };
+            timer.Start();
+            Select(Cloud(), "r.txt", "rdir");
+            Kernel.Instance.Start();
+            Call("buttonLeftToRight_Click", null, EventArgs.Empty);
+            timer.Stop();
+            WaitQueue();
+            Print(local);
         }
 
         /// <summary>The free edition opens one account per provider: a second FTP account is refused (Pro dialog).</summary>

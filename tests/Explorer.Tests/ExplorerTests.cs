@@ -107,6 +107,22 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void FileExistsPrompt_ReplaceSkipKeepBoth()
+        {
+            Directory.CreateDirectory(Path.Combine(local, "rdir"));
+            File.WriteAllText(Path.Combine(local, "r.txt"), "local r");
+            File.WriteAllText(Path.Combine(local, "rdir", "s.txt"), "local s");
+            File.WriteAllText(Path.Combine(local, "rdir", "u.txt"), "local u");
+            File.WriteAllText(server.Disk("rdir/u.txt"), "remote u");
+            string output = Run("conflict");
+            Assert.Equal(3, output.Split(new[] { "prompt " }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("entry /r.txt remote r", output);
+            Assert.Contains("entry /rdir/s.txt local s", output);
+            Assert.Contains("entry /rdir/s (1).txt remote s", output);
+            Assert.Contains("entry /rdir/u.txt local u", output);
+        }
+
+        [Fact]
         public void FreeEdition_RefusesSecondAccountOfProvider()
         {
             string output = Run("limit");

@@ -50,10 +50,15 @@ namespace Search.Tests
             return p;
         }
 
-        /// <summary>Runs Search.Tests.exe CASE from this folder with the per-user folder of this test; returns its output.</summary>
         string Run(string name)
         {
-            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Search.Tests.exe") + "\" " + name + " " + server.Port);
+            return Run(name, server.Port.ToString(), data);
+        }
+
+        /// <summary>Runs Search.Tests.exe CASE ARGUMENT [TOKEN] from this folder with a per-user folder of its own; returns its output.</summary>
+        internal static string Run(string name, string argument, string data, string token = "")
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Search.Tests.exe") + "\" " + name + " \"" + argument + "\" " + token);
             info.WorkingDirectory = folder;
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;

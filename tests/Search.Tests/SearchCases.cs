@@ -15,9 +15,9 @@ using Localization2;
 namespace Search.Tests
 {
     /// <summary>
-    /// The main window's search cases, each in a process of its own (Search.Tests.exe CASE PORT) so that the program's
-    /// start folder is this folder: the FTP account in the account list, the search view the window opens. A case
-    /// prints what it found; an exception fails it.
+    /// The main window's cases, each in a process of its own (Search.Tests.exe CASE PORT, or CASE REDIRECTS TOKEN for
+    /// the stand-ins) so that the program's start folder is this folder: the account in the account list, the search
+    /// view the window opens, the account's pane in the explorer. A case prints what it found; an exception fails it.
     /// </summary>
     public static class SearchCases
     {
@@ -28,6 +28,12 @@ namespace Search.Tests
         public static int Main(string[] args)
         {
             Localizer.GetInstance().Language = AppSettings.GetInstance().configStore.GetString("Language");
+            if (args[0] == "trash" || args[0] == "quota")
+            {
+                Pane(args);
+                main.Dispose();
+                Environment.Exit(0);
+            }
             Account account = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1", DisplayName = "ftp" };
             account.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
             account.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
@@ -67,9 +73,77 @@ namespace Search.Tests
                     Console.WriteLine("opened " + ((ICloudFolder)explorer.LeftSelectedItem()).Name);
                     break;
             }
-            // The kernel's thread and the window's would keep the process alive.
+            // The kernel's thread and the window's would keep the process alive. The window is disposed first:
+            // Mono's finalizer of a control's paint buffer fails once the display is gone.
+            main.Dispose();
             Environment.Exit(0);
             return 0;
+        }
+
+        /// <summary>The account's pane in the explorer: the pCloud account's recycle bin, the MediaFire account's space.</summary>
+        static void Pane(string[] args)
+        {
+            Account account = new Account { Provider = args[0] == "trash" ? "pCloud" : "MediaFire", Name = "user@example.com" };
+            if (args[0] == "trash")
+            {
+                account.SetProperty("auth", Utils.ProtectString(args[2]));
+            }
+            else
+            {
+                account.SetProperty("AccountType", Utils.ProtectString("user@example.com"));
+                account.SetProperty("OauthToken", Utils.ProtectString(args[2]));
+            }
+            ZALRIZO.AccountManager.GetInstance().List.Add(account);
+            ServiceRedirect.Apply(args[1] + ";http://www.filesapp.example/=http://127.0.0.1:9/");
+            main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
+            main.Show();
+            TransferForm explorer = Field<TransferForm>(main, "explorerPanel");
+            explorer.OpenAccount(account, "");
+            WaitFor(() => Cloud(explorer) != null && Cloud(explorer).GetSelectedFolder() != null);
+            CloudExplorerControl pane = Cloud(explorer);
+            ListView list = Field<ListView>(pane, "listView");
+            if (args[0] == "trash")
+            {
+                Menu(list, "TRASH");
+                WaitFor(() => pane.GetSelectedFolder() is RecycleBin);
+                foreach (ListViewItem item in list.Items) Console.WriteLine("entry " + item.Text);
+                foreach (ListViewItem item in list.Items) item.Selected = item.Text == "back.txt";
+                Menu(list, "RESTORE");
+                Console.WriteLine("restored");
+                Menu(list, "EMPTYTRASH");
+                Console.WriteLine("emptied " + list.Items.Count);
+            }
+            else
+            {
+                ToolStripMenuItem space = (ToolStripMenuItem)Menu(list, "SPACEINFO", false);
+                space.ShowDropDown();
+                Control disk = ((ToolStripControlHost)space.DropDownItems[0]).Control;
+                Label total = Field<Label>(disk, "labelTotal");
+                Label free = Field<Label>(disk, "labelFree");
+                WaitFor(() => Field<ProgressBar>(disk, "circularProgressBar1").Style == ProgressBarStyle.Continuous && free.Text.Contains(":"));
+                Console.WriteLine(total.Text + "|" + free.Text + "|" + Field<ProgressBar>(disk, "circularProgressBar1").Value);
+            }
+        }
+
+        static CloudExplorerControl Cloud(TransferForm explorer)
+        {
+            TabPage page = Field<KRBTabControl.KRBTabControl>(explorer, "krbTabControlLeft").SelectedTab;
+            return page == null ? null : page.Tag as CloudExplorerControl;
+        }
+
+        /// <summary>Opens the list's context menu as a right click does and clicks the entry with the given key's text.</summary>
+        static ToolStripItem Menu(ListView list, string key, bool click = true)
+        {
+            ContextMenuStrip menu = list.ContextMenuStrip;
+            menu.Show(list, new System.Drawing.Point(5, 5));
+            ToolStripItem item = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == Localizer.GetInstance().Translate(key));
+            if (!item.Available) throw new InvalidOperationException(key + " is not offered");
+            if (click)
+            {
+                menu.Close();
+                item.PerformClick();
+            }
+            return item;
         }
 
         /// <summary>Types the text into the view's box and clicks Search, as the user does; prints each result when it ends.</summary>

@@ -148,9 +148,10 @@ namespace FileTransfer
 
         public void TransferSelectedItems(TransferTarget target)
         {
+            FileConflicts.FileConflictResolver resolver = new FileConflicts.FileConflictResolver(target.Path, GetSelectedItems());
             foreach (ICloudItem item in GetSelectedItems())
             {
-                QueuedTransfers.Download(manager, item, target.Path);
+                QueuedTransfers.Download(manager, item, target.Path, resolver);
             }
         }
 

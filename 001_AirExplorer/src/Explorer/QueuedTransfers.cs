@@ -37,8 +37,11 @@ namespace AirExplorer.Core
             Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path));
         }
 
-        /// <summary>Cloud files and folders into a local folder.</summary>
-        public static void Download(AccountManager manager, ICloudItem item, string folder)
+        /// <summary>
+        /// Cloud files and folders into a local folder; a file that is there already goes as the
+        /// user answers the file-exists prompt (replace, skip, keep both under a free name).
+        /// </summary>
+        public static void Download(AccountManager manager, ICloudItem item, string folder, FileConflicts.FileConflictResolver resolver)
         {
             if (item is ICloudFolder)
             {
@@ -47,11 +50,45 @@ namespace AirExplorer.Core
                 ((ICloudFolder)item).RefreshIfNeeded();
                 foreach (ICloudItem child in Children((ICloudFolder)item))
                 {
-                    Download(manager, child, path);
+                    Download(manager, child, path, resolver);
                 }
                 return;
             }
-            Kernel.Instance.Tasks.Add(DownloadFile(manager, (ICloudFile)item, folder));
+            ConflictOptions action = resolver.ResolveConflict(item);
+            if (action == ConflictOptions.Overwrite || action == ConflictOptions.NoConflict)
+            {
+                Kernel.Instance.Tasks.Add(DownloadFile(manager, (ICloudFile)item, folder));
+            }
+            else if (action == ConflictOptions.Rename)
+            {
+                Kernel.Instance.Tasks.Add(new DownloadFileTask((ICloudFile)item, folder, new DownloadJob(folder, new List<ICloudItem> { item }, TransferMode.Normal), null, false, Path.GetFileName(GetUniqueFileName(Path.Combine(folder, item.Name)))) { Account = manager.Account });
+            }
+        }
+
+        /// <summary>Loads a cloud folder and every folder below it.</summary>
+        public static void LoadTree(ICloudFolder folder)
+        {
+            folder.RefreshIfNeeded();
+            foreach (ICloudFolder subfolder in folder.SubDirectories ?? new List<ICloudFolder>())
+            {
+                LoadTree(subfolder);
+            }
+        }
+
+        /// <summary>
+        /// The path itself when no file is there, else the first free "name (n).ext" beside it
+        /// (AirExplorer/Common.GetUniqueFileName, whose file needs WPF).
+        /// </summary>
+        public static string GetUniqueFileName(string filePath)
+        {
+            string name = Path.GetFileNameWithoutExtension(filePath);
+            string extension = Path.GetExtension(filePath);
+            string path = filePath;
+            for (int count = 1; File.Exists(path); count++)
+            {
+                path = Path.Combine(Path.GetDirectoryName(filePath), name + " (" + count + ")" + extension);
+            }
+            return path;
         }
 
         /// <summary>Cloud files and folders into a folder of another account (read from the one, written to the other).</summary>

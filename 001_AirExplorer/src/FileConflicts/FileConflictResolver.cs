@@ -5,12 +5,9 @@ using PSTaskDialog;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using JI5eSE4IKQI6bpFG4O8;
-using znnQiUvl1Jub9PBaEdL;
-using  SJlTun9vIgat1yYQcYC;
-using chY75IvqGVrqTYKKsRh;
-using OpBcKVvcLfqxbhF0sSw;
-using wjl6G24DNcObEkYqqiP;
+using AirExplorer.Core;
+using Localization2;
+using ZALRIZO;
 
 namespace FileConflicts
 {
@@ -22,12 +19,12 @@ namespace FileConflicts
     {
         string targetFolder;
         List<ICloudItem> sourceItems;
-        ConflictAction defaultAction;
+        ConflictOptions defaultAction;
         private List<ConflictItem> conflicts;
         /// <summary>
         /// A default action other than Unknown is applied to every conflict without asking.
         /// </summary>
-        public FileConflictResolver(string folder, List<ICloudItem> sources, ConflictAction action = ConflictAction.Unknown)
+        public FileConflictResolver(string folder, List<ICloudItem> sources, ConflictOptions action = ConflictOptions.NotSelected)
         {
             targetFolder = folder;
             sourceItems = sources;
@@ -50,7 +47,7 @@ namespace FileConflicts
                 else if (source is ICloudFolder)
                 {
                     // Called before the folder's Files and SubDirectories are read below.
-                    AccountContext.xgIQ1NUU3Q(source as ICloudFolder, false);
+                    QueuedTransfers.LoadTree(source as ICloudFolder);
                     FindFolderConflicts(targetFolder, source as ICloudFolder);
                 }
             }
@@ -89,7 +86,7 @@ namespace FileConflicts
             int count = 0;
             foreach (ConflictItem iconflict in conflicts)
             {
-                if (iconflict.V1jwAvbEXk == ConflictAction.Unknown)
+                if (iconflict.Action == ConflictOptions.NotSelected)
                     count++;
             }
             return count;
@@ -98,7 +95,7 @@ namespace FileConflicts
         /// Returns the action for one item, asking the user the first time a conflict is met. Items
         /// with no conflict get NoConflict.
         /// </summary>
-        public ConflictAction Ndswda5wbj(ICloudItem item)
+        public ConflictOptions ResolveConflict(ICloudItem item)
         {
             // Serializes callers so that the conflict list is built once and only one dialog is
             // shown at a time.
@@ -112,17 +109,17 @@ namespace FileConflicts
                 // to the constructor.
                 foreach (ConflictItem iconflict in conflicts)
                 {
-                    if (iconflict.OZLwpNYHIK == item)
+                    if (iconflict.Item == item)
                     {
-                        if (defaultAction != ConflictAction.Unknown)
+                        if (defaultAction != ConflictOptions.NotSelected)
                         {
-                            iconflict.V1jwAvbEXk = defaultAction;
+                            iconflict.Action = defaultAction;
                         }
                         // An answer already given, directly or through the apply-to-all box, is
                         // reused without asking again.
-                        if (iconflict.V1jwAvbEXk != ConflictAction.Unknown)
+                        if (iconflict.Action != ConflictOptions.NotSelected)
                         {
-                            return iconflict.V1jwAvbEXk;
+                            return iconflict.Action;
                         }
                         try
                         {
@@ -134,10 +131,10 @@ namespace FileConflicts
                             Utils.RunOnUIThread(new MethodInvoker(delegate { ShowConflictDialog(iconflict, true); }));
                         }
                         // Still Unknown if the dialog returned a button index not handled below.
-                        return iconflict.V1jwAvbEXk;
+                        return iconflict.Action;
                     }
                 }
-                return ConflictAction.NoConflict;
+                return ConflictOptions.NoConflict;
             }
         }
         /// <summary>
@@ -145,50 +142,50 @@ namespace FileConflicts
         /// </summary>
         private void ShowConflictDialog(ConflictItem conflict, bool emulate)
         {
-            var lang = Localizer.qICyM85jDi();
-            FileInfo localfile = new FileInfo(Path.Combine(conflict.p9bwTyy4A9, conflict.OZLwpNYHIK.Name));
+            var lang = Localizer.GetInstance();
+            FileInfo localfile = new FileInfo(Path.Combine(conflict.LocalFolder, conflict.Item.Name));
 
             string bigger1 = "";
             string bigger2 = "";
             string newer1 = "";
             string newer2 = "";
             // Equal sizes or equal times mark neither side.
-            if (conflict.OZLwpNYHIK.Size > localfile.Length)
+            if (conflict.Item.Size > localfile.Length)
             {
-                bigger1 = " (" + lang.RdXyEq3dSR("BIGGER") + ")";
+                bigger1 = " (" + lang.Translate("BIGGER") + ")";
             }
-            else if (conflict.OZLwpNYHIK.Size < localfile.Length)
+            else if (conflict.Item.Size < localfile.Length)
             {
-                bigger2 = " (" + lang.RdXyEq3dSR("BIGGER") + ")";
+                bigger2 = " (" + lang.Translate("BIGGER") + ")";
             }
-            if (conflict.OZLwpNYHIK.UpdatedTime > localfile.LastWriteTime)
+            if (conflict.Item.UpdatedTime > localfile.LastWriteTime)
             {
-                newer1 = " (" + lang.RdXyEq3dSR("NEWER") + ")";
+                newer1 = " (" + lang.Translate("NEWER") + ")";
             }
-            else if (conflict.OZLwpNYHIK.UpdatedTime < localfile.LastWriteTime)
+            else if (conflict.Item.UpdatedTime < localfile.LastWriteTime)
             {
-                newer2 = " (" + lang.RdXyEq3dSR("NEWER") + ")";
+                newer2 = " (" + lang.Translate("NEWER") + ")";
             }
-            string str1 = conflict.OZLwpNYHIK.Name + "\n" + conflict.OZLwpNYHIK.FullPath + "\n" + lang.RdXyEq3dSR("FILESIZE") + ": " + AppInfo.rGNpBATYwy(conflict.OZLwpNYHIK.Size) + bigger1 + "\n" + lang.RdXyEq3dSR("FILEDATE") + ": " + conflict.OZLwpNYHIK.UpdatedTime.ToString() + newer1;
-            string str2 = localfile.Name + "\n" + localfile.Directory.FullName + "\n" + lang.RdXyEq3dSR("FILESIZE") + ": " + AppInfo.rGNpBATYwy(localfile.Length) + bigger2 + "\n" + lang.RdXyEq3dSR("FILEDATE") + ": " + localfile.LastWriteTime.ToString() + newer2;
-            string copyas = Path.GetFileName(AppInfo.R7Npj3gPB2(localfile.FullName));
+            string str1 = conflict.Item.Name + "\n" + conflict.Item.FullPath + "\n" + lang.Translate("FILESIZE") + ": " + AppInfo.FormatSize(conflict.Item.Size) + bigger1 + "\n" + lang.Translate("FILEDATE") + ": " + conflict.Item.UpdatedTime.ToString() + newer1;
+            string str2 = localfile.Name + "\n" + localfile.Directory.FullName + "\n" + lang.Translate("FILESIZE") + ": " + AppInfo.FormatSize(localfile.Length) + bigger2 + "\n" + lang.Translate("FILEDATE") + ": " + localfile.LastWriteTime.ToString() + newer2;
+            string copyas = Path.GetFileName(QueuedTransfers.GetUniqueFileName(localfile.FullName));
             cTaskDialog.ForceEmulationMode = emulate;
             // Offered only when more than this conflict is unresolved, since there is nothing else
             // to apply the choice to.
-            int r = cTaskDialog.ShowCommandBox(WindowProvider.WoQmxAAM0Z().lZgm574hkf(), lang.RdXyEq3dSR("COPYFILE"), lang.RdXyEq3dSR("ALREADYCONTAINS"), lang.RdXyEq3dSR("CLICKKEEP"), "", "", (CountUnresolved() > 1 ? lang.WLKySpBx6y("DOACTIONFORALL", CountUnresolved().ToString()) : ""), lang.RdXyEq3dSR("COPYANDREPLACE") + "\n" + str1 + "|" + lang.RdXyEq3dSR("DONTCOPY") + "\n" + str2 + "|" + lang.RdXyEq3dSR("COPYKEEP") + "\n" + lang.WLKySpBx6y("COPYRENAMETO", copyas), true, eSysIcons.None, eSysIcons.Warning);
+            int r = cTaskDialog.ShowCommandBox(Form.ActiveForm, lang.Translate("COPYFILE"), lang.Translate("ALREADYCONTAINS"), lang.Translate("CLICKKEEP"), "", "", (CountUnresolved() > 1 ? lang.TranslateFormat("DOACTIONFORALL", CountUnresolved().ToString()) : ""), lang.Translate("COPYANDREPLACE") + "\n" + str1 + "|" + lang.Translate("DONTCOPY") + "\n" + str2 + "|" + lang.Translate("COPYKEEP") + "\n" + lang.TranslateFormat("COPYRENAMETO", copyas), true, eSysIcons.None, eSysIcons.Warning);
             // Command indexes follow the order of the three "|"-separated entries; -1 means the
             // dialog was closed and counts as Skip.
             if (r == 0)
             {
-                conflict.V1jwAvbEXk = ConflictAction.OverrideAll;
+                conflict.Action = ConflictOptions.Overwrite;
             }
             else if (r == 1 || r == -1)
             {
-                conflict.V1jwAvbEXk = ConflictAction.Skip;
+                conflict.Action = ConflictOptions.Skip;
             }
             else if (r == 2)
             {
-                conflict.V1jwAvbEXk = ConflictAction.Rename;
+                conflict.Action = ConflictOptions.Rename;
             }
             // Copies the answer only onto conflicts still Unknown, leaving earlier choices
             // unchanged.
@@ -196,9 +193,9 @@ namespace FileConflicts
             {
                 foreach (ConflictItem iconflict in conflicts)
                 {
-                    if (iconflict.V1jwAvbEXk == ConflictAction.Unknown)
+                    if (iconflict.Action == ConflictOptions.NotSelected)
                     {
-                        iconflict.V1jwAvbEXk = conflict.V1jwAvbEXk;
+                        iconflict.Action = conflict.Action;
                     }
                 }
             }

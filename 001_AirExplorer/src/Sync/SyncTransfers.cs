@@ -151,11 +151,14 @@ namespace AirExplorer.Core
     {
         private readonly ICloudFile file;
         private readonly string folder;
+        private readonly string name;
 
-        public DownloadFileTask(ICloudFile file, string folder, DownloadJob group, object parent, bool resume)
+        /// <summary>The file goes into the folder under its own name, or under the name given (the file-exists prompt's keep both).</summary>
+        public DownloadFileTask(ICloudFile file, string folder, DownloadJob group, object parent, bool resume, string name = null)
         {
             this.file = file;
             this.folder = folder;
+            this.name = name ?? file.Name;
             Size = file.Size;
             Operation = TaskOperation.Download;
             SetGroup(group);
@@ -171,7 +174,7 @@ namespace AirExplorer.Core
                 Fail(error);
                 return;
             }
-            FileStream stream = new FileStream(Path.Combine(folder, file.Name), FileMode.Create);
+            FileStream stream = new FileStream(Path.Combine(folder, name), FileMode.Create);
             downloader.DownloadFileCompleted += delegate(object sender, AsyncCompletedEventArgs e)
             {
                 stream.Close();

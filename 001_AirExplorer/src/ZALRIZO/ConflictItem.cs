@@ -10,14 +10,13 @@ namespace ZALRIZO
 	{
 		public ICloudItem Item;
 		public String LocalFolder;
-		public HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN Action;
+		public CloudClient.ConflictOptions Action;
 		public ConflictItem(String localFolder, ICloudItem item)
 		{
-			CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
 			this.Item = item;
 			this.LocalFolder = localFolder;
 			// Starts as the undecided value; the resolver treats that value as still pending.
-			this.Action = HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.DLNBCAJDKDMNJFPLHBHFAAKPJHMPHKLPKLPL;
+			this.Action = CloudClient.ConflictOptions.NotSelected;
 		}
 	}
 }
