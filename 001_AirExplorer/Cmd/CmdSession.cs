@@ -10,8 +10,9 @@ using CloudClient.CmdLine;
 // What the command handlers call on the renamed copy's per-account session (Renci/Common/DefinitionTokenizer) and
 // task engine, which stay out of the build (they rest on the renamed copy's missing hubs): written from those calls
 // on the program's own per-account manager (src/Start/Engine.cs AccountManager), its folder look-ups
-// (src/Sync/SyncTransfers.cs AccountFolders), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
-// The handlers' encryption and conflict switches are read and handed on; the queue's tasks take none of them.
+// (src/Sync/SyncTransfers.cs AccountFolders.CreateSubfolder), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
+// The handlers' encryption switches, and the conflict switches of all but download, are handed on and not used: the
+// queue's tasks take none of them.
 // In the global namespace, so that the handlers of every namespace reach these calls.
 internal static class CommandSession
 {
@@ -32,32 +33,82 @@ internal static class CommandSession
         }
     }
 
-    /// <summary>The file or folder at a path of the account ("/a/b.txt"), or null.</summary>
+    /// <summary>
+    /// The file or folder at a path of the account, or null: the first segment names one of the provider's roots, the
+    /// others its folders; the last one is looked up among the files first. Names compare in form C, ignoring case
+    /// where the provider is case-insensitive.
+    /// </summary>
     public static ICloudItem LoginAuthentication(this AccountManager account, string path)
     {
-        path = path.Replace('\\', '/').TrimEnd('/');
-        if (path.Length == 0)
+        string segment = path.Contains('/') ? path.Substring(0, path.IndexOf('/')) : path;
+        string remaining = path.Contains('/') ? path.Substring(path.IndexOf('/') + 1) : "";
+        foreach (ICloudFolder root in account.Provider.Roots)
         {
-            return account.GetFolder("");
+            if (SameName(account, root.Name, segment))
+            {
+                return remaining.Length > 0 ? Find(account, root, remaining) : root;
+            }
         }
-        int slash = path.LastIndexOf('/');
-        ICloudFolder parent = account.GetFolder(path.Substring(0, slash + 1));
-        if (parent == null || !parent.RefreshIfNeeded())
+        return null;
+    }
+
+    private static ICloudItem Find(AccountManager account, ICloudFolder folder, string path)
+    {
+        if (folder.Files == null && !folder.Refresh())
         {
             return null;
         }
-        string name = path.Substring(slash + 1);
-        return (ICloudItem)parent.GetSubfolderByName(name) ?? parent.GetFileByName(name);
+        string segment = path.Contains('/') ? path.Substring(0, path.IndexOf('/')) : path;
+        string remaining = path.Contains('/') ? path.Substring(path.IndexOf('/') + 1) : "";
+        if (remaining.Length > 0)
+        {
+            ICloudFolder subfolder = folder.SubDirectories.FirstOrDefault(f => SameName(account, f.Name, segment));
+            return subfolder == null ? null : Find(account, subfolder, remaining);
+        }
+        return (ICloudItem)folder.Files.FirstOrDefault(f => SameName(account, f.Name, segment)) ?? folder.SubDirectories.FirstOrDefault(f => SameName(account, f.Name, segment));
     }
 
+    private static bool SameName(AccountManager account, string name, string segment)
+    {
+        return string.Equals(name.Normalize(System.Text.NormalizationForm.FormC), segment.Normalize(System.Text.NormalizationForm.FormC), account.Provider.SupportsFeature(CloudFeatures.CaseInsensitive) ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture);
+    }
+
+    /// <summary>Folder-only form of LoginAuthentication.</summary>
     public static ICloudFolder PushAuthentication(this AccountManager account, string path)
     {
-        return account.GetFolder(path.Replace('\\', '/'));
+        return account.LoginAuthentication(path) as ICloudFolder;
     }
 
+    /// <summary>The folder at a path (first segment: a root's name), creating the missing folders below the root.</summary>
     public static ICloudFolder PrintAuthentication(this AccountManager account, string path)
     {
-        return account.CreateFolderPath(path.Replace('\\', '/'));
+        string segment = path.Contains('/') ? path.Substring(0, path.IndexOf('/')) : path;
+        string remaining = path.Contains('/') ? path.Substring(path.IndexOf('/') + 1) : "";
+        foreach (ICloudFolder root in account.Provider.Roots)
+        {
+            if (root.Name == segment)
+            {
+                ICloudFolder folder = root;
+                foreach (string name in remaining.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    if (folder.Files == null && !folder.Refresh())
+                    {
+                        return null;
+                    }
+                    if (folder.GetSubfolderByName(name) == null)
+                    {
+                        account.CreateSubfolder(folder, name);
+                    }
+                    folder = folder.GetSubfolderByName(name);
+                    if (folder == null)
+                    {
+                        return null;
+                    }
+                }
+                return folder;
+            }
+        }
+        return null;
     }
 
     /// <summary>Queues the deletion of an item.</summary>
@@ -102,13 +153,15 @@ internal static class CommandSession
         }
     }
 
-    /// <summary>Queues the download of cloud items into a local folder, which is created when missing.</summary>
+    /// <summary>Queues the download of cloud items into a local folder, which is created when missing; a file that is
+    /// there already goes as the conflict switch says (the file-exists rules of the explorer's downloads).</summary>
     public static void ComputeGetter(List<ICloudItem> items, string folder, bool unused, ConflictOptions options)
     {
         Directory.CreateDirectory(folder);
+        FileConflicts.FileConflictResolver resolver = new FileConflicts.FileConflictResolver(folder, items, options);
         foreach (ICloudItem item in items)
         {
-            QueuedTransfers.Download(Kernel.Instance.GetManager(item), item, folder);
+            QueuedTransfers.Download(Kernel.Instance.GetManager(item), item, folder, resolver);
         }
     }
 

@@ -98,7 +98,8 @@ namespace Cli.Tests
         }
     }
 
-    /// <summary>One test per command (an SFTP account's root is the server's whole file system: its paths start at the server's folder), through the dispatcher of the program as a user runs it.</summary>
+    /// <summary>One test per command. A path's first segment names the account's root folder as the plug-in names it (FTP: "ROOT";
+    /// SFTP: "[root]", the server's whole file system, so that its paths go on with the server's folder), through the dispatcher of the program as a user runs it.</summary>
     public class CliTests : IClassFixture<CliFixture>
     {
         readonly CliFixture F;
@@ -143,12 +144,12 @@ namespace Cli.Tests
             Directory.CreateDirectory(F.Ftp.Disk("dir/sub"));
             File.WriteAllText(F.Ftp.Disk("dir/a.txt"), "12345");
             File.WriteAllText(F.Ftp.Disk("dir/sub/b.txt"), "1");
-            var r = Run("dir", "ftp", "/dir", Pw);
+            var r = Run("dir", "ftp", "ROOT/dir", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Contains("<DIR>", r.Output);
             Assert.Contains("a.txt", r.Output);
             Assert.DoesNotContain("b.txt", r.Output);
-            Assert.Contains("b.txt", Run("dir", "ftp", "/dir", "/s", Pw).Output);
+            Assert.Contains("b.txt", Run("dir", "ftp", "ROOT/dir", "/s", Pw).Output);
         }
 
         [Fact]
@@ -162,10 +163,10 @@ namespace Cli.Tests
         [Fact]
         public void Mkdir_CreatesTheFolderOnce()
         {
-            var r = Run("mkdir", "ftp", "/made/deep", Pw);
+            var r = Run("mkdir", "ftp", "ROOT/made/deep", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.True(Directory.Exists(F.Ftp.Disk("made/deep")));
-            var again = Run("mkdir", "ftp", "/made/deep", Pw);
+            var again = Run("mkdir", "ftp", "ROOT/made/deep", Pw);
             Assert.Equal(2, again.Code);
             Assert.Contains("Folder already exists", again.Output);
         }
@@ -177,11 +178,11 @@ namespace Cli.Tests
             File.WriteAllText(file, "uploaded");
             Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(file), "tree"));
             File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "tree", "t.txt"), "tree");
-            var r = Run("upload", file, "sftp", F.Sftp.Root + "/upl", Pw);
+            var r = Run("upload", file, "sftp", "[root]" + F.Sftp.Root + "/upl", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Contains("uploaded successfully", r.Output);
             Assert.Equal("uploaded", File.ReadAllText(F.Sftp.Disk("upl/up.txt")));
-            Assert.Equal(0, Run("upload", Path.Combine(Path.GetDirectoryName(file), "tree"), "sftp", F.Sftp.Root + "/upl", Pw).Code);
+            Assert.Equal(0, Run("upload", Path.Combine(Path.GetDirectoryName(file), "tree"), "sftp", "[root]" + F.Sftp.Root + "/upl", Pw).Code);
             Assert.Equal("tree", File.ReadAllText(F.Sftp.Disk("upl/tree/t.txt")));
         }
 
@@ -191,7 +192,7 @@ namespace Cli.Tests
             Directory.CreateDirectory(F.Ftp.Disk("down/in"));
             File.WriteAllText(F.Ftp.Disk("down/in/d.txt"), "downloaded");
             string target = Path.GetDirectoryName(Local("x"));
-            var r = Run("download", "ftp", "/down", Path.Combine(target, "new"), Pw);
+            var r = Run("download", "ftp", "ROOT/down", Path.Combine(target, "new"), Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("downloaded", File.ReadAllText(Path.Combine(target, "new", "down", "in", "d.txt")));
         }
@@ -201,7 +202,7 @@ namespace Cli.Tests
         {
             Directory.CreateDirectory(F.Ftp.Disk("cp"));
             File.WriteAllText(F.Ftp.Disk("cp/c.txt"), "copied");
-            var r = Run("copy", "ftp", "/cp/c.txt", "/cpto", Pw);
+            var r = Run("copy", "ftp", "ROOT/cp/c.txt", "ROOT/cpto", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("copied", File.ReadAllText(F.Ftp.Disk("cpto/c.txt")));
             Assert.True(File.Exists(F.Ftp.Disk("cp/c.txt")));
@@ -212,7 +213,7 @@ namespace Cli.Tests
         {
             Directory.CreateDirectory(F.Ftp.Disk("mv"));
             File.WriteAllText(F.Ftp.Disk("mv/m.txt"), "moved");
-            var r = Run("move", "ftp", "/mv/m.txt", "/mvto", Pw);
+            var r = Run("move", "ftp", "ROOT/mv/m.txt", "ROOT/mvto", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("moved", File.ReadAllText(F.Ftp.Disk("mvto/m.txt")));
             Assert.False(File.Exists(F.Ftp.Disk("mv/m.txt")));
@@ -222,7 +223,7 @@ namespace Cli.Tests
         public void Rename_AFile()
         {
             File.WriteAllText(F.Ftp.Disk("old.txt"), "r");
-            var r = Run("rename", "ftp", "/old.txt", "new.txt", Pw);
+            var r = Run("rename", "ftp", "ROOT/old.txt", "new.txt", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.True(File.Exists(F.Ftp.Disk("new.txt")));
             Assert.False(File.Exists(F.Ftp.Disk("old.txt")));
@@ -233,7 +234,7 @@ namespace Cli.Tests
         {
             Directory.CreateDirectory(F.Ftp.Disk("del/x"));
             File.WriteAllText(F.Ftp.Disk("del/x/y.txt"), "d");
-            var r = Run("delete", "ftp", "/del", Pw);
+            var r = Run("delete", "ftp", "ROOT/del", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.False(Directory.Exists(F.Ftp.Disk("del")));
         }
@@ -243,7 +244,7 @@ namespace Cli.Tests
         {
             File.WriteAllText(F.Sftp.Disk("tr.txt"), "transferred");
             F.Sftp.Own();
-            var r = Run("transfer", "sftp", F.Sftp.Root + "/tr.txt", "ftp", "/trto", Pw);
+            var r = Run("transfer", "sftp", "[root]" + F.Sftp.Root + "/tr.txt", "ftp", "ROOT/trto", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("transferred", File.ReadAllText(F.Ftp.Disk("trto/tr.txt")));
         }
@@ -255,11 +256,11 @@ namespace Cli.Tests
             File.WriteAllText(Path.Combine(left, "s.txt"), "synced");
             Directory.CreateDirectory(F.Ftp.Disk("syncto"));
             File.WriteAllText(F.Ftp.Disk("syncto/extra.txt"), "gone");
-            var r = Run("startsync", "Local", left, "ftp", "/syncto", "Mirror", Pw);
+            var r = Run("startsync", "Local", left, "ftp", "ROOT/syncto", "Mirror", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("synced", File.ReadAllText(F.Ftp.Disk("syncto/s.txt")));
             Assert.False(File.Exists(F.Ftp.Disk("syncto/extra.txt")));
-            Assert.Equal(4, Run("startsync", "Local", left, "ftp", "/syncto", "Sideways", Pw).Code);
+            Assert.Equal(4, Run("startsync", "Local", left, "ftp", "ROOT/syncto", "Sideways", Pw).Code);
         }
 
         [Fact]
@@ -268,9 +269,9 @@ namespace Cli.Tests
             var unknown = Run("dir", "nosuch", "/", Pw);
             Assert.Equal(4, unknown.Code);
             Assert.Contains("Account alias nosuch not found", unknown.Output);
-            var missing = Run("delete", "ftp", "/not/there", Pw);
+            var missing = Run("delete", "ftp", "ROOT/not/there", Pw);
             Assert.Equal(4, missing.Code);
-            Assert.Contains("Path not found /not/there", missing.Output);
+            Assert.Contains("Path not found ROOT/not/there", missing.Output);
             var refused = Run("mkdir", "badftp", "/x", Pw);
             Assert.Equal(4, refused.Code);
             Assert.Contains("Cloud account not found badftp", refused.Output);

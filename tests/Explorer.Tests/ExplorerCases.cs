@@ -44,8 +44,16 @@ namespace Explorer.Tests
             ZALRIZO.AccountManager.GetInstance().List.Add(account);
             // The window's version check goes to a closed local port instead of the vendor's site.
             ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
-            main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
-            main.Show();
+            if (args[0] == "exit")
+            {
+                // The program's own start: the context opens the window and starts the kernel.
+                main = ApplicationLauncher.MainApplicationContext.GetInstance().GetFirstWindow();
+            }
+            else
+            {
+                main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
+                main.Show();
+            }
             form = Field<TransferForm>(main, "explorerPanel");
             if (args[0] != "restart")
             {
@@ -58,11 +66,13 @@ namespace Explorer.Tests
                 case "upload": Upload(); break;
                 case "download": Download(); break;
                 case "fileops": FileOps(); break;
-                case "queue": Queue(); break;
+                case "exit": Exit(); return 0;
                 case "restart": Restart(); break;
                 case "retry": Retry(); break;
                 case "limit": Limit(account); break;
                 case "conflict": Conflict(); break;
+                case "between": Between(); break;
+                case "share": Share(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -167,13 +177,32 @@ namespace Explorer.Tests
             Console.WriteLine("listed " + string.Join(",", Field<ListView>(Cloud(), "listView").Items.Cast<ListViewItem>().Select(i => i.Text)));
         }
 
-        /// <summary>An upload queued and the program closed before it ran, keeping pending tasks (tasks.xml).</summary>
-        static void Queue()
+        /// <summary>
+        /// An upload waiting in the queue (no simultaneous uploads allowed) when the user closes the window: the
+        /// program asks first; answered "save pending tasks" and yes, it keeps them in tasks.xml.
+        /// </summary>
+        static void Exit()
         {
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 0);
             Select(Local(), "a.txt");
             Call("buttonRightToLeft_Click", null, EventArgs.Empty);
-            Kernel.Instance.Tasks.Save(false);
-            Console.WriteLine(File.ReadAllText(Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "tasks.xml")));
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    Console.WriteLine("dialog " + dialog.GetType().Name);
+                    Field<CheckBox>(dialog, "methodRequest").Checked = true;
+                    Field<Button>(dialog, "objectRequest").PerformClick();
+                }
+            };
+            timer.Start();
+            main.Close();
+            timer.Stop();
+            string tasks = Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "tasks.xml");
+            WaitFor(() => File.Exists(tasks));
+            Thread.Sleep(500);
+            Console.WriteLine(File.ReadAllText(tasks));
         }
 
         /// <summary>The next start: the kernel loads tasks.xml and runs what it holds.</summary>
@@ -227,6 +256,62 @@ namespace Explorer.Tests
             timer.Stop();
             WaitQueue();
             Print(local);
+        }
+
+        /// <summary>
+        /// A file and a folder of the FTP account (left) copied with the → button into a MediaFire account opened
+        /// in the right pane (the MediaFire stand-in, here in this process).
+        /// </summary>
+        static void Between()
+        {
+            Stubs.MediaFireServer server;
+            OpenMediaFire(out server);
+            Select(Cloud(), "r.txt", "rdir");
+            Kernel.Instance.Start();
+            Call("buttonLeftToRight_Click", null, EventArgs.Empty);
+            WaitQueue();
+            Print(server.Root);
+        }
+
+        /// <summary>The MediaFire stand-in here in this process, its account opened in the right pane.</summary>
+        static CloudExplorerControl OpenMediaFire(out Stubs.MediaFireServer server)
+        {
+            server = new Stubs.MediaFireServer(Path.Combine(Path.GetTempPath(), "explorer-mediafire-" + Guid.NewGuid().ToString("N")));
+            server.Start();
+            File.WriteAllText(Path.Combine(server.Root, "m.txt"), "mediafire m");
+            ServiceRedirect.Apply("https://api.mediafire.com/=" + server.BaseUrl + ";https://www.mediafire.com/=" + server.BaseUrl);
+            Account second = new Account { Provider = "MediaFire", Name = Stubs.MediaFireServer.Email };
+            second.SetProperty("AccountType", Utils.ProtectString(Stubs.MediaFireServer.Email));
+            second.SetProperty("OauthToken", Utils.ProtectString(Stubs.MediaFireServer.Password));
+            ZALRIZO.AccountManager.GetInstance().List.Add(second);
+            Call("OpenTab", second, false, null);
+            CloudExplorerControl right = (CloudExplorerControl)Field<KRBTabControl.KRBTabControl>(form, "krbTabControlRight").SelectedTab.Tag;
+            WaitFor(() => right.GetSelectedFolder() != null);
+            return right;
+        }
+
+        /// <summary>The share-link dialog for a MediaFire file: the link it shows, and what the link serves.</summary>
+        static void Share()
+        {
+            Stubs.MediaFireServer server;
+            CloudExplorerControl right = OpenMediaFire(out server);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    string link = Field<TextBox>(dialog, "textBoxLink").Text;
+                    if (link.Length > 0)
+                    {
+                        Console.WriteLine("link " + link.StartsWith(server.BaseUrl) + " " + new System.Net.WebClient().DownloadString(link));
+                        dialog.Close();
+                    }
+                }
+            };
+            timer.Start();
+            Select(right, "m.txt");
+            right.ShowShareLink(right.GetSelectedItems()[0]);
+            timer.Stop();
         }
 
         /// <summary>The free edition opens one account per provider: a second FTP account is refused (Pro dialog).</summary>

@@ -76,6 +76,21 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void CopyToRight_CopiesBetweenTwoAccounts()
+        {
+            string output = Run("between");
+            Assert.DoesNotContain(" Error", output);
+            Assert.Contains("entry /r.txt remote r", output);
+            Assert.Contains("entry /rdir/s.txt remote s", output);
+        }
+
+        [Fact]
+        public void CloudPane_ShareLink()
+        {
+            Assert.Contains("link True mediafire m", Run("share"));
+        }
+
+        [Fact]
         public void CloudPane_NewFolderRenameDelete()
         {
             string output = Run("fileops");
@@ -88,12 +103,13 @@ namespace Explorer.Tests
         }
 
         [Fact]
-        public void PendingUpload_SurvivesRestart()
+        public void ClosingWithPendingUpload_AsksAndKeepsItForTheNextStart()
         {
-            string output = Run("queue");
+            string output = Run("exit");
+            Assert.Contains("dialog SingletonRequest", output);
             Assert.Contains("operation=\"Upload\"", output);
-            Assert.DoesNotContain("entry /a.txt", Run("restart").Replace("entry /a.txt local a", "done"));
-            Assert.True(File.Exists(server.Disk("a.txt")));
+            Assert.False(File.Exists(server.Disk("a.txt")));
+            Run("restart");
             Assert.Equal("local a", File.ReadAllText(server.Disk("a.txt")));
         }
 

@@ -93,6 +93,15 @@ namespace Search.Tests
         }
 
         [Fact]
+        public void Bookmark_OfTheCurrentFolder_IsSavedAndOpens()
+        {
+            string output = Run("bookmark");
+            Assert.Contains("bookmark FTP - airtest@127.0.0.1 - reports", output);
+            Assert.Contains("opened reports", output);
+            Assert.Contains("reports", File.ReadAllText(Path.Combine(data, "AirExplorer", "Bookmarks.xml")));
+        }
+
+        [Fact]
         public void SearchResult_OpenLocation_ShowsItsFolderInTheExplorer()
         {
             Assert.Contains("opened 2020", Run("open"));

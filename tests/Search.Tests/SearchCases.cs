@@ -47,6 +47,7 @@ namespace Search.Tests
             main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
             main.Show();
             panel = Field<SearchPanel>(main, "searchPanel");
+            TransferForm explorer;
             switch (args[0])
             {
                 case "all":
@@ -54,12 +55,20 @@ namespace Search.Tests
                     Search("report");
                     break;
                 case "folder":
-                    AccountManager manager = Kernel.Instance.GetManager(account.Provider, account.Name);
-                    manager.Connect();
-                    manager.Provider.Roots[0].Refresh();
-                    ICloudFolder docs = manager.Provider.Roots[0].GetSubfolderByName("docs");
-                    main.SearchInFolder(docs);
+                    CloudExplorerControl pane = OpenPane(account, "/docs");
+                    Menu(Field<ListView>(pane, "listView"), "SEARCH");
                     Search("report");
+                    break;
+                case "bookmark":
+                    CloudExplorerControl reports = OpenPane(account, "/docs/reports");
+                    Menu(Field<ListView>(reports, "listView"), "ADDTOBOOKMARKS");
+                    Bookmarks.Bookmark bookmark = Bookmarks.BookmarkStore.GetInstance().List.Single();
+                    Console.WriteLine("bookmark " + bookmark.DisplayName);
+                    // Opens it as its entry in the explorer's account menu does, in the right pane.
+                    explorer = Field<TransferForm>(main, "explorerPanel");
+                    typeof(TransferForm).GetMethod("OpenBookmark", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(explorer, new object[] { bookmark, false });
+                    WaitFor(() => explorer.RightSelectedItem() is ICloudFolder && ((ICloudFolder)explorer.RightSelectedItem()).Name == "reports");
+                    Console.WriteLine("opened " + ((ICloudFolder)explorer.RightSelectedItem()).Name);
                     break;
                 case "open":
                     Field<ToolStripButton>(main, "toolStripButtonSearch").PerformClick();
@@ -67,7 +76,7 @@ namespace Search.Tests
                     ListView list = Field<ListView>(panel, "listViewSearch1");
                     list.Items[0].Selected = true;
                     list.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Name == "toolStripMenuItemOpenLocation").PerformClick();
-                    TransferForm explorer = Field<TransferForm>(main, "explorerPanel");
+                    explorer = Field<TransferForm>(main, "explorerPanel");
                     WaitFor(() => explorer.Visible && !panel.Visible && explorer.LeftSelectedItem() is ICloudFolder);
                     WaitFor(() => ((ICloudFolder)explorer.LeftSelectedItem()).Name == "2020");
                     Console.WriteLine("opened " + ((ICloudFolder)explorer.LeftSelectedItem()).Name);
@@ -123,6 +132,15 @@ namespace Search.Tests
                 WaitFor(() => Field<ProgressBar>(disk, "circularProgressBar1").Style == ProgressBarStyle.Continuous && free.Text.Contains(":"));
                 Console.WriteLine(total.Text + "|" + free.Text + "|" + Field<ProgressBar>(disk, "circularProgressBar1").Value);
             }
+        }
+
+        /// <summary>The account's pane in the explorer's left side, showing the folder at the path.</summary>
+        static CloudExplorerControl OpenPane(Account account, string path)
+        {
+            TransferForm explorer = Field<TransferForm>(main, "explorerPanel");
+            explorer.OpenAccount(account, path);
+            WaitFor(() => Cloud(explorer) != null && Cloud(explorer).GetSelectedFolder() != null);
+            return Cloud(explorer);
         }
 
         static CloudExplorerControl Cloud(TransferForm explorer)

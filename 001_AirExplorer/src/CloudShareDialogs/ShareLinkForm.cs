@@ -43,18 +43,18 @@ namespace CloudShareDialogs
             this.labelName.Text = item.Name;
             this.pictureBoxIcon.Image = item.CloudProvider.Icon32x32;
             // Uses the label text set just above, so the name must be assigned first.
-            this.labelGenerating.Text = Translator.GetInstance().Translate("GETTINGLINKFOR", labelName.Text);
+            this.labelGenerating.Text = Localization2.Localizer.GetInstance().TranslateFormat("GETTINGLINKFOR", labelName.Text);
             SetLanguageLabels();
             this.backgroundWorker1.RunWorkerAsync();
         }
 
         void SetLanguageLabels()
         {
-            labelInfo.Text = Translator.GetInstance().Translate("SHAREINFO");
-            buttonClose.Text = Translator.GetInstance().Translate("CLOSE");
-            buttonCopy.Text = Translator.GetInstance().Translate("COPYCLIPBOARD");
-            buttonSendEmail.Text = Translator.GetInstance().Translate("SENDBYEMAIL");
-            this.Text = Translator.GetInstance().Translate("SHARELINK");
+            labelInfo.Text = Localization2.Localizer.GetInstance().Translate("SHAREINFO");
+            buttonClose.Text = Localization2.Localizer.GetInstance().Translate("CLOSE");
+            buttonCopy.Text = Localization2.Localizer.GetInstance().Translate("COPYCLIPBOARD");
+            buttonSendEmail.Text = Localization2.Localizer.GetInstance().Translate("SENDBYEMAIL");
+            this.Text = Localization2.Localizer.GetInstance().Translate("SHARELINK");
         }
 
         void buttonCopy_Click(object sender, EventArgs e)
@@ -105,7 +105,7 @@ namespace CloudShareDialogs
 			else
 			{
 				this.progressBar1.Visible = false;
-				MessageBox.Show("Shared link could not be created", Translator.GetInstance().Translate("SHARELINK"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				MessageBox.Show("Shared link could not be created", Localization2.Localizer.GetInstance().Translate("SHARELINK"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			    this.Close();
 			}
 		}
@@ -119,9 +119,9 @@ namespace CloudShareDialogs
                 string name = Uri.EscapeDataString(this.source.Name ?? "");
                 string link = Uri.EscapeDataString(this.textBoxLink.Text ?? "");
                 System.Diagnostics.Process.Start("mailto:?subject=" + name + "&body=" + 
-			                                      Translator.GetInstance().Translate("IHAVESHARED") + ":%0D%0A" + name + "%0D%0A%0D%0A" +
-			                                      Translator.GetInstance().Translate("CLICKONLINK") + ":%0D%0A" + link + "%0D%0A%0D%0A" +
-			                                      Translator.GetInstance().Translate("SHAREDUSING"));
+			                                      Localization2.Localizer.GetInstance().Translate("IHAVESHARED") + ":%0D%0A" + name + "%0D%0A%0D%0A" +
+			                                      Localization2.Localizer.GetInstance().Translate("CLICKONLINK") + ":%0D%0A" + link + "%0D%0A%0D%0A" +
+			                                      Localization2.Localizer.GetInstance().Translate("SHAREDUSING"));
 		    }
 		    catch
 		    {

@@ -53,6 +53,14 @@ namespace FileTransfer
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("RENAME"), null, delegate { if (listView.SelectedItems.Count > 0) listView.SelectedItems[0].BeginEdit(); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("DELETE"), null, new EventHandler(OnDeleteClick));
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("REFRESH"), null, delegate { RefreshFolder(); });
+            ToolStripItem openInBrowser = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("OPENINBROWSER"), null, delegate { GetSelectedItems()[0].OpenInWebBrowser(); });
+            ToolStripItem shareLink = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("SHARELINK") + "...", null, delegate { ShowShareLink(GetSelectedItems()[0]); });
+            listView.ContextMenuStrip.Opening += delegate
+            {
+                // As the provider offers them, for one selected entry.
+                openInBrowser.Visible = listView.SelectedItems.Count == 1 && manager.Provider.SupportsFeature(CloudFeatures.OpenFileInBrowser);
+                shareLink.Visible = HasSelectedItems() && manager.Provider.SupportsFeature(CloudFeatures.CreateSharedLink);
+            };
             Controls.Add(listView);
             AddSearchMenus();
         }
@@ -187,6 +195,18 @@ namespace FileTransfer
                 {
                     return;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The share-link dialog: it asks the provider for the item's link and shows it to copy or mail.
+        /// </summary>
+        public void ShowShareLink(ICloudItem item)
+        {
+            using (CloudShareDialogs.ShareLinkForm form = new CloudShareDialogs.ShareLinkForm())
+            {
+                form.Show(item);
+                form.ShowDialog();
             }
         }
 

@@ -37,7 +37,7 @@ namespace jvTgeOIspFOJ3YdwsGB
 
 namespace ApplicationLauncher
 {
-    /// <summary>Synchronization progress for -runsync (sync issue).</summary>
+    /// <summary>Synchronization progress for -runsync (sync issue; candidate SyncForm.cs, StartCompare(entry, autoStart), not built yet).</summary>
     internal class frmSyncProgress : Form
     {
         public void Start(SyncModel.SyncEntry item, bool start) { }
