@@ -18,6 +18,21 @@ internal static class CommandSession
 {
     private static AirExplorer.Expressions.TestsBaseExpression taskCallback;
 
+    /// <summary>
+    /// The accounts an alias names (the renamed copy's account store, SchemaCandidateProperty.QueryParser, on the
+    /// program's): by display name, else by account Id when the alias is a number.
+    /// </summary>
+    public static List<Account> QueryParser(this ZALRIZO.AccountManager store, string alias)
+    {
+        List<Account> accounts = store.List.FindAll(account => account.DisplayName == alias);
+        uint id;
+        if (accounts.Count == 0 && uint.TryParse(alias, out id))
+        {
+            accounts = store.List.FindAll(account => account.Id == id).Take(1).ToList();
+        }
+        return accounts;
+    }
+
     /// <summary>The account's manager, logged in; null when no plug-in holds its provider or the login fails.</summary>
     public static AccountManager ConnectConfig(this Kernel kernel, string provider, string name, string displayName)
     {

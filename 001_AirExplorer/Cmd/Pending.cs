@@ -3,25 +3,9 @@ using CloudClient.Sync;
 
 // Places of the command-line program whose job belongs to another issue: the dispatcher
 // (AirExplorer/Resolver/WorkerListenerResolver) and the help name them, and their files rest on the renamed copy's
-// missing hubs (saved syncs, zip library, bandwidth scheduler, mail). Each holds only the
+// missing hubs (zip library, bandwidth scheduler, mail). Each holds only the
 // members its callers use and says that the job is not available; the issue of its job builds the class named there
 // and drops the entry here.
-
-namespace AirExplorer.Structs
-{
-    /// <summary>"runsavedsync" (sync issue; AirExplorer/Structs/ListClassStruct.cs, clean copy SyncRunner/SavedSyncRunner.cs).</summary>
-    internal class ListClassStruct
-    {
-        public static string Name = "runsavedsync";
-        public static string Description = "Loads and runs a saved synchronization.";
-
-        public static CmdError SearchItem(string task, string reg, bool excluderule, LogCompareEvents value2)
-        {
-            AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(Name + " is not available in this build");
-            return CmdError.ERROR;
-        }
-    }
-}
 
 namespace AirExplorer.Services
 {

@@ -14,6 +14,9 @@ using CloudSync.ViewModels;
 using SyncModel;
 using AirExplorer.Core;
 using AirExplorer.Synchronization;
+using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using Microsoft.WindowsAPICodePack.Taskbar;
+using TaskState = CloudClient.TaskState;
 using Localization2;
 
 internal class SyncForm : Form
@@ -101,20 +104,20 @@ internal class SyncForm : Form
         this.toolStripContainer1.TopToolStripPanel.BackColor = Color.White;
         // The last argument is the image to keep if loading fails. These buttons fall back to
         // their designer image, and the others get null.
-        this.buttonConfig.Image = ImageLoader.LoadImage("tool16x16.png", 0x10, this, this.buttonConfig.Image);
-        this.buttonRefresh.Image = ImageLoader.LoadImage("again16x16.png", 0x10, this, this.buttonRefresh.Image);
-        this.buttonCompare.Image = ImageLoader.LoadImage("continuar16x16.png", 0x10, this, this.buttonCompare.Image);
-        this.searchButton.Image = ImageLoader.LoadImage("lupa16x16.png", 0x10, this, this.searchButton.Image);
-        this.buttonExchange.Image = ImageLoader.LoadImage("intercambiar16x16.png", 0x10, this, null);
-        this.buttonSave.Image = ImageLoader.LoadImage("save16x16.png", 0x10, this, null);
-        this.buttonAutoscroll.Image = ImageLoader.LoadImage("autoscroll16x16.png", 0x10, this, null);
-        this.actionFilterButton.Image = ImageLoader.LoadImage("filteraction16x16.png", 0x10, this, null);
-        this.stateFilterButton.Image = ImageLoader.LoadImage("filterstate16x16.png", 0x10, this, null);
-        this.clearActionFilter.Image = ImageLoader.LoadImage("filterclear16x16.png", 0x10, this, null);
-        this.clearStateFilter.Image = ImageLoader.LoadImage("filterclear16x16.png", 0x10, this, null);
+        this.buttonConfig.Image = ImageLoader.LoadIcon("tool16x16.png", 0x10, this, this.buttonConfig.Image);
+        this.buttonRefresh.Image = ImageLoader.LoadIcon("again16x16.png", 0x10, this, this.buttonRefresh.Image);
+        this.buttonCompare.Image = ImageLoader.LoadIcon("continuar16x16.png", 0x10, this, this.buttonCompare.Image);
+        this.searchButton.Image = ImageLoader.LoadIcon("lupa16x16.png", 0x10, this, this.searchButton.Image);
+        this.buttonExchange.Image = ImageLoader.LoadIcon("intercambiar16x16.png", 0x10, this, null);
+        this.buttonSave.Image = ImageLoader.LoadIcon("save16x16.png", 0x10, this, null);
+        this.buttonAutoscroll.Image = ImageLoader.LoadIcon("autoscroll16x16.png", 0x10, this, null);
+        this.actionFilterButton.Image = ImageLoader.LoadIcon("filteraction16x16.png", 0x10, this, null);
+        this.stateFilterButton.Image = ImageLoader.LoadIcon("filterstate16x16.png", 0x10, this, null);
+        this.clearActionFilter.Image = ImageLoader.LoadIcon("filterclear16x16.png", 0x10, this, null);
+        this.clearStateFilter.Image = ImageLoader.LoadIcon("filterclear16x16.png", 0x10, this, null);
         this.ApplyTranslations();
         // The handler is removed in FormClosing only when the close actually goes ahead.
-        SyncLog.MessageLogged += new LogDelegate(this.OnLogMessage);
+        Log.Instance.OnLog += new LogDelegate(this.OnLogMessage);
         foreach (DataGridViewColumn column in this.dataGridView.Columns)
         {
             // Columns are resized only when DPI scaling changes their width, and then the result
@@ -235,20 +238,20 @@ internal class SyncForm : Form
         this.labelFolderRight.Text = right.FullPath;
         this.leftItem = left;
         this.rightItem = right;
-        if (left is LocalFolderItem)
+        if (!(left is ICloudItem))
         {
-            this.labelLeftCloud.Image = IconService.GetInstance().GetIcon(".MYCOMPUTER", ShellIconSize.Icono16).ToBitmap();
-            ((LocalFolderItem) left).LoadInfo();
+            this.labelLeftCloud.Image = IconProvider.GetInstance().GetIcon(".MYCOMPUTER", IconSize.Small).ToBitmap();
+            this.leftItem = left = new LocalFolder(left.FullPath);
         }
         else
         {
             AccountManager account = Kernel.Instance.GetManager(left as ICloudItem);
             this.labelLeftCloud.Image = account.Provider.Icon16x16;
         }
-        if (right is LocalFolderItem)
+        if (!(right is ICloudItem))
         {
-            this.labelRightCloud.Image = IconService.GetInstance().GetIcon(".MYCOMPUTER", ShellIconSize.Icono16).ToBitmap();
-            ((LocalFolderItem) right).LoadInfo();
+            this.labelRightCloud.Image = IconProvider.GetInstance().GetIcon(".MYCOMPUTER", IconSize.Small).ToBitmap();
+            this.rightItem = right = new LocalFolder(right.FullPath);
         }
         else
         {
@@ -256,7 +259,7 @@ internal class SyncForm : Form
             this.labelRightCloud.Image = ImageLoader.ScaleImage(account2.Provider.Icon16x16, this);
         }
         // Whether the two sides allow a direct copy mode. This is passed to the options dialog.
-        this.accountsLinked = AccountLink.GetDirectCopyMode(left, right).HasValue;
+        this.accountsLinked = SyncText.CommonHash(left, right).HasValue;
         this.pictureBoxUp.Image = this.labelLeftCloud.Image;
         this.pictureBoxDown.Image = this.labelRightCloud.Image;
         // When no options are supplied, the user must confirm them first. Cancelling the dialog
@@ -264,7 +267,7 @@ internal class SyncForm : Form
         if (options == null)
         {
             options = new DefaultSyncOptions();
-            using (SyncOptionsDialog dialog = new SyncOptionsDialog())
+            using (FileSync.UI.SyncConfigForm dialog = new FileSync.UI.SyncConfigForm())
             {
                 dialog.LoadOptions(options, this.accountsLinked);
                 if (dialog.ShowDialog() != DialogResult.OK)
@@ -272,7 +275,7 @@ internal class SyncForm : Form
                     this.Close();
                     return;
                 }
-                options = dialog.Options;
+                options = dialog.currentOptions;
             }
         }
         this.buttonConfig.Text = options.Note;
@@ -295,14 +298,14 @@ internal class SyncForm : Form
         {
             this.syncTask.SetIsPaused(false);
             this.buttonCompare.Text = Localizer.GetInstance().Translate("PAUSE");
-            this.buttonCompare.Image = ImageLoader.LoadImage("pause16x16.png", 0x10, this, null);
+            this.buttonCompare.Image = ImageLoader.LoadIcon("pause16x16.png", 0x10, this, null);
             return;
         }
         if ((this.syncTask != null) && this.syncTask.GetIsRunning() && !this.syncTask.GetIsPaused())
         {
             this.syncTask.SetIsPaused(true);
             this.buttonCompare.Text = Localizer.GetInstance().Translate("RESUME");
-            this.buttonCompare.Image = ImageLoader.LoadImage("continuar16x16.png", 0x10, this, null);
+            this.buttonCompare.Image = ImageLoader.LoadIcon("continuar16x16.png", 0x10, this, null);
             return;
         }
         this.syncTask.Start2();
@@ -310,7 +313,7 @@ internal class SyncForm : Form
         this.syncTask.Finished += new FinishedHandler(this.OnTaskCompleted);
         this.syncTask.ItemCompleted += new ItemCompletedHandler(this.OnTaskProgress);
         this.buttonCompare.Text = Localizer.GetInstance().Translate("PAUSE");
-        this.buttonCompare.Image = ImageLoader.LoadImage("pause16x16.png", 0x10, this, null);
+        this.buttonCompare.Image = ImageLoader.LoadIcon("pause16x16.png", 0x10, this, null);
         this.buttonConfig.Enabled = false;
         this.buttonRefresh.Enabled = false;
         this.buttonExchange.Enabled = false;
@@ -350,7 +353,7 @@ internal class SyncForm : Form
         catch
         {
         }
-        this.labelSyncInfo.Text = string.Concat(new object[] { this.syncTask.GetCompletedCount().ToString(), "/", this.syncTask.GetPendingCount(), " ", Localizer.GetInstance().Translate("SYNCTASKS"), ". ", FileHelper.FormatSize(this.syncTask.GetTransferredBytes()), "/", FileHelper.FormatSize(this.syncTask.GetPendingBytes()) });
+        this.labelSyncInfo.Text = string.Concat(new object[] { this.syncTask.GetCompletedCount().ToString(), "/", this.syncTask.GetPendingCount(), " ", Localizer.GetInstance().Translate("SYNCTASKS"), ". ", SyncText.FormatSize(this.syncTask.GetTransferredBytes()), "/", SyncText.FormatSize(this.syncTask.GetPendingBytes()) });
     }
 
     private void OnTaskCompleted(FolderSyncTask task)
@@ -391,11 +394,11 @@ internal class SyncForm : Form
 
     private void ButtonConfig_Click(object sender, EventArgs e)
     {
-        SyncOptionsDialog dialog = new SyncOptionsDialog();
+        FileSync.UI.SyncConfigForm dialog = new FileSync.UI.SyncConfigForm();
         dialog.LoadOptions(this.syncTask.GetOptions(), this.accountsLinked);
         if (dialog.ShowDialog() == DialogResult.OK)
         {
-            this.syncTask.SetOptions(dialog.Options, false);
+            this.syncTask.SetOptions(dialog.currentOptions, false);
             this.ClearActionFilter_Click(this, null);
             this.ClearStateFilter_Click(this, null);
             this.dataGridView.DataSource = null;
@@ -408,7 +411,7 @@ internal class SyncForm : Form
             this.progressBarTasks.Value = 0;
             this.compareWorker.RunWorkerAsync();
             this.progressBarCompare.Style = ProgressBarStyle.Marquee;
-            this.buttonConfig.Text = dialog.Options.Note;
+            this.buttonConfig.Text = dialog.currentOptions.Note;
         }
         dialog.Dispose();
     }
@@ -426,30 +429,30 @@ internal class SyncForm : Form
             switch (action)
             {
                 case SyncAction.CopyToRight:
-                    image = ImageLoader.LoadImage("copiarderecha.png", 0x20, this, null);
+                    image = ImageLoader.LoadIcon("copiarderecha.png", 0x20, this, null);
                     break;
 
                 case SyncAction.CopyToLeft:
-                    image = ImageLoader.LoadImage("copiarizquierda.png", 0x20, this, null);
+                    image = ImageLoader.LoadIcon("copiarizquierda.png", 0x20, this, null);
                     break;
 
                 case SyncAction.DeleteRight:
-                    image = ImageLoader.LoadImage("borrarderecha.png", 0x20, this, null);
+                    image = ImageLoader.LoadIcon("borrarderecha.png", 0x20, this, null);
                     break;
 
                 case SyncAction.DeleteLeft:
-                    image = ImageLoader.LoadImage("borrarizquierda.png", 0x20, this, null);
+                    image = ImageLoader.LoadIcon("borrarizquierda.png", 0x20, this, null);
                     break;
 
                 // Ninguna and any other value fall back to the neutral 16x16 icon. All other icons
                 // are 32x32.
                 default:
-                    image = ImageLoader.LoadImage("nulo16x16.png", 0x10, this, null);
+                    image = ImageLoader.LoadIcon("nulo16x16.png", 0x10, this, null);
                     break;
             }
             e.Graphics.FillRectangle(Brushes.WhiteSmoke, e.CellBounds);
             e.Paint(e.CellBounds, DataGridViewPaintParts.Border);
-            this.dataGridView[e.ColumnIndex, e.RowIndex].ToolTipText = FileHelper.GetActionDescription(action);
+            this.dataGridView[e.ColumnIndex, e.RowIndex].ToolTipText = SyncText.ActionName(action);
             e.Graphics.DrawImage(image, e.CellBounds.X + ((e.CellBounds.Width / 2) - (image.Width / 2)), e.CellBounds.Y + ((e.CellBounds.Height / 2) - (image.Height / 2)), image.Width, image.Height);
             // LoadImage returns a new image on every paint, so it is disposed here once drawn.
             image.Dispose();
@@ -480,7 +483,7 @@ internal class SyncForm : Form
                     if (this.syncTask != null)
                     {
                         this.syncTask.UpdateStatistics(null);
-                        this.labelSyncInfo.Text = ((((this.syncTask.GetPendingCount().ToString() + " ") + Localizer.GetInstance().Translate("SYNCTASKS")) + ". ") + FileHelper.FormatSize(this.syncTask.GetPendingBytes()));
+                        this.labelSyncInfo.Text = ((((this.syncTask.GetPendingCount().ToString() + " ") + Localizer.GetInstance().Translate("SYNCTASKS")) + ". ") + SyncText.FormatSize(this.syncTask.GetPendingBytes()));
                     }
                 }
             }
@@ -508,15 +511,8 @@ internal class SyncForm : Form
         }
         this.dataGridView.AutoGenerateColumns = false;
         SyncItemCollection rows = this.syncTask.Items;
-        // The grid gets its own list copied from the rows while they are locked. Later filtering
-        // rebuilds from syncTask.Rows and does not touch this list.
-        lock (rows)
-        {
-            BindingList<SyncItemViewModel> list = new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.ToList<SyncItemViewModel>());
-            this.dataGridView.DataSource = list;
-        }
-        // Columns are bound after DataSource is set. AutoGenerateColumns is off, so only these
-        // names are bound to ComparisonRow properties.
+        // The columns get their property names before DataSource is set, so the first binding binds
+        // them. AutoGenerateColumns is off, so only these names are bound to ComparisonRow properties.
         this.columnPathLeft.DataPropertyName = "RelativePathLeft";
         this.columnPathRight.DataPropertyName = "RelativePathRight";
         this.columnDateLeft.DataPropertyName = "ModifiedLeft";
@@ -526,6 +522,13 @@ internal class SyncForm : Form
         this.columnSeparator.DataPropertyName = "SyncActionValue";
         this.columnState.DataPropertyName = "StateStr";
         this.columnEqual.DataPropertyName = "Equal";
+        // The grid gets its own list copied from the rows while they are locked. Later filtering
+        // rebuilds from syncTask.Rows and does not touch this list.
+        lock (rows)
+        {
+            BindingList<SyncItemViewModel> list = new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.ToList<SyncItemViewModel>());
+            this.dataGridView.DataSource = list;
+        }
         // The state and action columns share the same gray tint to set them apart from the path
         // data.
         this.columnState.DefaultCellStyle.BackColor = Color.FromArgb(216, 214, 214);
@@ -544,7 +547,7 @@ internal class SyncForm : Form
         if (this.syncTask != null)
         {
             this.syncTask.UpdateStatistics(null);
-            this.labelSyncInfo.Text = ((((this.syncTask.GetPendingCount().ToString() + " ") + Localizer.GetInstance().Translate("SYNCTASKS")) + ". ") + FileHelper.FormatSize(this.syncTask.GetPendingBytes()));
+            this.labelSyncInfo.Text = ((((this.syncTask.GetPendingCount().ToString() + " ") + Localizer.GetInstance().Translate("SYNCTASKS")) + ". ") + SyncText.FormatSize(this.syncTask.GetPendingBytes()));
         }
         // Auto-start happens if either the checkbox or the caller's autoStart flag asks for it.
         // The flag is cleared afterwards so a later Refresh or Exchange does not start by itself.
@@ -584,15 +587,15 @@ internal class SyncForm : Form
     /// </summary>
     private void ButtonSave_Click(object sender, EventArgs e)
     {
-        if (!LicenseChecker.IsRegistered())
+        if (!LicenseChecker.IsLicensed())
         {
-            RegistrationDialog registration = new RegistrationDialog();
+            Renci.Schemes.ServiceRequest registration = new Renci.Schemes.ServiceRequest();
             registration.ShowDialog();
             return;
         }
         // The current pair's name is offered as the default, so saving again can reuse it.
         string text = (this.folderPair != null) ? this.folderPair.Name : "";
-        if (InputBox.Prompt(Localizer.GetInstance().Translate("SAVESYNC"), Localizer.GetInstance().Translate("NAME") + ":", ref text) == DialogResult.OK)
+        if (AirExplorer.Utils.InputBox.Show(Localizer.GetInstance().Translate("SAVESYNC"), Localizer.GetInstance().Translate("NAME") + ":", ref text) == DialogResult.OK)
         {
             SyncEntry pair = this.syncTask.CreateSyncSummary(text);
             BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(pair);
@@ -615,8 +618,8 @@ internal class SyncForm : Form
         {
             if (Directory.Exists(argument.LeftPath))
             {
-                LocalFolderItem local = new LocalFolderItem(argument.LeftPath, null);
-                local.LoadInfo();
+                LocalFolder local = new LocalFolder(argument.LeftPath);
+                local.ResetContent();
                 leftFolder = local;
             }
             else
@@ -648,8 +651,8 @@ internal class SyncForm : Form
             {
                 if (Directory.Exists(argument.RightPath))
                 {
-                    LocalFolderItem local2 = new LocalFolderItem(argument.RightPath, null);
-                    local2.LoadInfo();
+                    LocalFolder local2 = new LocalFolder(argument.RightPath);
+                    local2.ResetContent();
                     rightFolder = local2;
                 }
                 else
@@ -728,7 +731,7 @@ internal class SyncForm : Form
         // static event would keep this form reachable.
         if (!e.Cancel)
         {
-            SyncLog.MessageLogged -= new LogDelegate(this.OnLogMessage);
+            Log.Instance.OnLog -= new LogDelegate(this.OnLogMessage);
         }
     }
 
@@ -1190,7 +1193,7 @@ internal class SyncForm : Form
         this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50f));
         this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
         this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
-        this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelBottom, 1, 3);
+        this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelBottom, 0, 3);
         this.tableLayoutPanelMain.Controls.Add(this.dataGridView, 0, 2);
         this.tableLayoutPanelMain.Dock = DockStyle.Fill;
         this.tableLayoutPanelMain.Location = new Point(0, 0);
@@ -1271,7 +1274,7 @@ internal class SyncForm : Form
         this.toolStripActions.TabIndex = 3;
         this.toolStripActions.Text = "toolStrip2";
         this.buttonConfig.Enabled = false;
-        this.buttonConfig.Image = (Image) CloudClient.Properties.Resources.GetToolImage();
+        this.buttonConfig.Image = (Image) CloudClient.Properties.Resources.Options();
         this.buttonConfig.ImageTransparentColor = Color.Magenta;
         this.buttonConfig.Margin = new Padding(5, 1, 0, 2);
         this.buttonConfig.Name = "buttonConfig";
@@ -1300,7 +1303,7 @@ internal class SyncForm : Form
         this.buttonSave.Click += new EventHandler(this.ButtonSave_Click);
         this.searchButton.Alignment = ToolStripItemAlignment.Right;
         this.searchButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
-        this.searchButton.Image = (Image) CloudClient.Properties.Resources.GetSearchImage();
+        this.searchButton.Image = (Image) CloudClient.Properties.Resources.Search();
         this.searchButton.ImageTransparentColor = Color.Magenta;
         this.searchButton.Name = "SearchButton";
         this.searchButton.Size = new Size(0x17, 0x16);

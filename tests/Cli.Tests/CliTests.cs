@@ -264,6 +264,42 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void RunSavedSync_RunsTheSyncSavedInSynctasks()
+        {
+            string left = Path.GetDirectoryName(Local("saved.txt"));
+            File.WriteAllText(Path.Combine(left, "saved.txt"), "saved sync");
+            Directory.CreateDirectory(F.Ftp.Disk("saved"));
+            var entry = new SyncModel.SyncEntry("nightly") { LeftProvider = "Local", LeftAccount = "Local", LeftPath = left, RightProvider = "FTP", RightAccount = "ftp@127.0.0.1", RightAlias = "ftp", RightPath = "ROOT/saved", Options = new AirExplorer.Synchronization.DefaultSyncOptions() };
+            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(entry);
+            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.Save();
+            var r = Run("runsavedsync", "nightly", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Equal("saved sync", File.ReadAllText(F.Ftp.Disk("saved/saved.txt")));
+            Assert.Contains("Saved syncrhonization nosuch not found", Run("runsavedsync", "nosuch", Pw).Output);
+        }
+
+        /// <summary>A task line as the scheduler's task editor writes it (ScheduledTask's own arguments and key), run as the task runs it.</summary>
+        [Fact]
+        public void RunScheduledTask_RunsTheDecodedCommand()
+        {
+            string left = Path.GetDirectoryName(Local("planned.txt"));
+            File.WriteAllText(Path.Combine(left, "planned.txt"), "scheduled");
+            Directory.CreateDirectory(F.Ftp.Disk("planned"));
+            var entry = new SyncModel.SyncEntry("planned") { LeftProvider = "Local", LeftAccount = "Local", LeftPath = left, RightProvider = "FTP", RightAccount = "ftp@127.0.0.1", RightAlias = "ftp", RightPath = "ROOT/planned", Options = new AirExplorer.Synchronization.DefaultSyncOptions() };
+            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(entry);
+            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.Save();
+            var task = new Renci.Consumers.ScheduledTask { Operation = Renci.Consumers.ScheduledTask.OperationTypes.Sync };
+            task.StartCreator("planned");
+            string line = (string)typeof(Renci.Consumers.ScheduledTask).GetMethod("BuildArguments", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(task, null);
+            var r = Run(AppInfo.SplitArguments(line));
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Equal("scheduled", File.ReadAllText(F.Ftp.Disk("planned/planned.txt")));
+            var forged = Run("runscheduledtask", "abc", "def");
+            Assert.Equal(4, forged.Code);
+            Assert.Contains("Invalid scheduled task definition", forged.Output);
+        }
+
+        [Fact]
         public void Errors_UnknownAccountMissingPathWrongAccountPassword()
         {
             var unknown = Run("dir", "nosuch", "/", Pw);

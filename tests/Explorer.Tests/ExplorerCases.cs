@@ -66,10 +66,11 @@ namespace Explorer.Tests
                 case "upload": Upload(); break;
                 case "download": Download(); break;
                 case "fileops": FileOps(); break;
+                case "localops": LocalOps(); break;
                 case "exit": Exit(); return 0;
                 case "restart": Restart(); break;
                 case "retry": Retry(); break;
-                case "limit": Limit(account); break;
+                case "limit": Limit(); break;
                 case "conflict": Conflict(); break;
                 case "between": Between(); break;
                 case "share": Share(); break;
@@ -178,6 +179,34 @@ namespace Explorer.Tests
         }
 
         /// <summary>
+        /// The local pane: new folder, rename, copy and paste (through the clipboard), cut and paste into the new
+        /// folder, delete, then select all, sort by name (descending: the list came by name) and the list view, and what the pane lists.
+        /// </summary>
+        static void LocalOps()
+        {
+            Local().CreateFolder("made");
+            Local().CreateFolder("gone");
+            Select(Local(), "a.txt");
+            Local().RenameItem(Local().GetSelectedPaths()[0], "renamed.txt");
+            Select(Local(), "renamed.txt");
+            Local().CopySelected(false);
+            Local().Paste();
+            Select(Local(), "dir");
+            Local().CopySelected(true);
+            Local().NavigateTo(Path.Combine(local, "made"));
+            Local().Paste();
+            Local().NavigateTo(local);
+            Select(Local(), "gone");
+            Local().DeleteItems(Local().GetSelectedPaths());
+            Local().SelectAll();
+            Local().SortBy(0);
+            Local().SetViewMode(View.List);
+            Print(local);
+            ListView list = Field<ListView>(Local(), "listView");
+            Console.WriteLine("listed " + string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)) + " selected " + list.SelectedItems.Count + " " + list.View);
+        }
+
+        /// <summary>
         /// An upload waiting in the queue (no simultaneous uploads allowed) when the user closes the window: the
         /// program asks first; answered "save pending tasks" and yes, it keeps them in tasks.xml.
         /// </summary>
@@ -208,6 +237,8 @@ namespace Explorer.Tests
         /// <summary>The next start: the kernel loads tasks.xml and runs what it holds.</summary>
         static void Restart()
         {
+            // Uploads allowed again (the exit case closed with none allowed).
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 2);
             Kernel.Instance.Start();
             WaitFor(() => Kernel.Instance.Tasks.GetList().Count > 0);
             WaitQueue();
@@ -315,7 +346,7 @@ namespace Explorer.Tests
         }
 
         /// <summary>The free edition opens one account per provider: a second FTP account is refused (Pro dialog).</summary>
-        static void Limit(Account first)
+        static void Limit()
         {
             Account second = new Account { Provider = "FTP", Name = "other@127.0.0.1" };
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };

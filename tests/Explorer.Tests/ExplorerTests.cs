@@ -103,6 +103,19 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void LocalPane_NewFolderRenameCopyCutPasteDeleteSortView()
+        {
+            string output = Run("localops");
+            Assert.Contains("entry /made/dir/b.txt local b", output);
+            Assert.Contains("entry /renamed.txt local a", output);
+            Assert.DoesNotContain("entry /a.txt", output);
+            Assert.DoesNotContain("entry /dir", output);
+            Assert.Contains("entry /Copy of renamed.txt local a", output);
+            Assert.DoesNotContain("gone", output);
+            Assert.Contains("listed ..,made,renamed.txt,Copy of renamed.txt selected 3 List", output);
+        }
+
+        [Fact]
         public void ClosingWithPendingUpload_AsksAndKeepsItForTheNextStart()
         {
             string output = Run("exit");

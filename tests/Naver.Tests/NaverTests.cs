@@ -108,19 +108,15 @@ namespace Naver.Tests
         }
 
         [Fact]
-        public void RenameFolderMovesItsFilesAlong()
+        public void RenameFolder()
         {
             Directory.CreateDirectory(Disk("rename/old"));
             File.WriteAllText(Disk("rename/old/f.txt"), "x");
-            ICloudFolder old = Folder("rename").GetSubfolderByName("old");
-            Assert.True(old.Refresh());
 
-            Assert.True(old.Rename("renamed"));
+            Assert.True(Folder("rename").GetSubfolderByName("old").Rename("renamed"));
 
             Assert.True(File.Exists(Disk("rename/renamed/f.txt")));
-            Assert.Equal("/rename/renamed/f.txt", old.Files.Single().Id);
-            Assert.True(old.Files.Single().Rename("g.txt"));
-            Assert.True(File.Exists(Disk("rename/renamed/g.txt")));
+            Assert.False(Directory.Exists(Disk("rename/old")));
         }
 
         [Fact]

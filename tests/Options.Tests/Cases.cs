@@ -25,7 +25,7 @@ namespace Options.Tests
                 case "save": Save(); break;
                 case "read": Read(); break;
                 case "pro": Pro(); break;
-                case "password": Password(); break;
+                case "password": Password(args[1]); break;
                 case "clear": Clear(); break;
             }
             return 0;
@@ -118,10 +118,10 @@ namespace Options.Tests
             }
         }
 
-        /// <summary>The start with a startup password: a wrong one first, then the right one.</summary>
-        static void Password()
+        /// <summary>The start with a startup password, the given one typed.</summary>
+        static void Password(string typedPassword)
         {
-            string[] typed = { "wrong", "secret" };
+            string[] typed = { typedPassword };
             int tries = 0;
             using (Dialogs(form =>
             {
@@ -129,14 +129,21 @@ namespace Options.Tests
                 {
                     return false;
                 }
-                Field<TextBox>(form, "passwordTextBox").Text = typed[tries++];
-                Field<Button>(form, "okBtn").PerformClick();
-                Console.WriteLine("after " + typed[tries - 1] + " " + form.DialogResult);
+                string password = typed[tries++];
+                Field<TextBox>(form, "passwordTextBox").Text = password;
+                // Clicked after this tick: a refusal opens a message box, which a later tick closes.
+                form.BeginInvoke((Action)(() =>
+                {
+                    Field<Button>(form, "okBtn").PerformClick();
+                    Console.WriteLine("after " + password + " " + form.DialogResult);
+                }));
                 return true;
             }))
             {
                 MainApplicationContext context = new MainApplicationContext();
                 Console.WriteLine("windows " + context.GetWindowCount());
+                Kernel.Instance.Stop(true);
+                Environment.Exit(0);
             }
         }
 

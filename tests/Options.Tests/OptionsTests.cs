@@ -102,9 +102,13 @@ namespace Options.Tests
             saved.SetValue("EnablePassword", true);
             saved.SetValue("StartupPassword", AppInfo.ComputeMd5Hash("secret"));
             saved.Save();
-            string output = Run("password", data);
-            Assert.Contains("after wrong None", output);
-            Assert.Contains("after secret OK", output);
+            // A wrong password is refused: the program does not start.
+            string output = Run("password wrong", data);
+            Assert.Contains("dialog InitializerSingleton", output);
+            Assert.Contains("dialog MessageBoxForm", output);
+            Assert.Contains("windows 0", output);
+            output = Run("password secret", data);
+            Assert.DoesNotContain("dialog MessageBoxForm", output);
             Assert.Contains("windows 1", output);
         }
 

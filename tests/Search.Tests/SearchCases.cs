@@ -55,12 +55,12 @@ namespace Search.Tests
                     Search("report");
                     break;
                 case "folder":
-                    CloudExplorerControl pane = OpenPane(account, "/docs");
+                    CloudExplorerControl pane = OpenPane(account, "ROOT/docs");
                     Menu(Field<ListView>(pane, "listView"), "SEARCH");
                     Search("report");
                     break;
                 case "bookmark":
-                    CloudExplorerControl reports = OpenPane(account, "/docs/reports");
+                    CloudExplorerControl reports = OpenPane(account, "ROOT/docs/reports");
                     Menu(Field<ListView>(reports, "listView"), "ADDTOBOOKMARKS");
                     Bookmarks.Bookmark bookmark = Bookmarks.BookmarkStore.GetInstance().List.Single();
                     Console.WriteLine("bookmark " + bookmark.DisplayName);
@@ -134,7 +134,7 @@ namespace Search.Tests
             }
         }
 
-        /// <summary>The account's pane in the explorer's left side, showing the folder at the path.</summary>
+        /// <summary>The account's pane in the explorer's left side, showing the folder at the path (as the pane gives it).</summary>
         static CloudExplorerControl OpenPane(Account account, string path)
         {
             TransferForm explorer = Field<TransferForm>(main, "explorerPanel");

@@ -23,7 +23,7 @@ namespace Sync.Tests
     /// Each test starts from the same four files: both.txt (newer on the right), leftnew.txt (newer on the
     /// left), onlyleft.txt and onlyright.txt.
     /// </summary>
-    public class SyncTests : IClassFixture<FtpServer>
+    public partial class SyncTests : IClassFixture<FtpServer>
     {
         readonly FtpServer S;
         readonly ICloudFolder Root;

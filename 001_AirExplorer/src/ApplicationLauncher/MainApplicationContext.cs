@@ -229,8 +229,8 @@ namespace ApplicationLauncher
 					return;
 				}
 
-				frmSyncProgress f0 = new frmSyncProgress();
-				f0.Start(si, true);
+				SyncForm f0 = new SyncForm();
+				f0.StartCompare(si, true);
 				f0.Show();
 				// Starts the sync minimized, after it is shown.
 				f0.WindowState = FormWindowState.Minimized;

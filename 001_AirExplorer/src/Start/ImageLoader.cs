@@ -31,6 +31,17 @@ internal static class ImageLoader
         return new Bitmap(image ?? new Bitmap(pixels, pixels), pixels, pixels);
     }
 
+    public static int ScaleWidth(int width, Control control)
+    {
+        return (int)(width * Scale(control));
+    }
+
+    public static Image ScaleImage(Image image, Control control)
+    {
+        float scale = Scale(control);
+        return scale == 1f ? image : new Bitmap(image, (int)(image.Width * scale), (int)(image.Height * scale));
+    }
+
     public static void ScaleImageList(ImageList imageList, Control control)
     {
         float scale = Scale(control);

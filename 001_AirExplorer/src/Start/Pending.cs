@@ -19,29 +19,12 @@ namespace jvTgeOIspFOJ3YdwsGB
     /// <summary>Logs viewer (no candidate in the tree).</summary>
     internal class LogsForm : Form { }
 
-    /// <summary>Saved synchronizations (sync issue; candidate Renci/Schemes/DescriptorRef).</summary>
+    /// <summary>Saved synchronizations (sync issue; candidate Renci/Schemes/DescriptorRef, which lists another store).</summary>
     internal class LoadSyncDialog : Form
     {
-        public object GetSelectedSync() { return null; }
+        public SyncModel.SyncEntry GetSelectedSync() { return null; }
     }
 
-    /// <summary>Synchronization window (sync issue; candidate SyncForm.cs).</summary>
-    internal class SyncForm : Form
-    {
-        public void StartSyncSession(IFileSystemItem left, IFileSystemItem right, object options) { }
-
-        public void StartCompare(object sync, bool start) { }
-    }
-
-}
-
-namespace ApplicationLauncher
-{
-    /// <summary>Synchronization progress for -runsync (sync issue; candidate SyncForm.cs, StartCompare(entry, autoStart), not built yet).</summary>
-    internal class frmSyncProgress : Form
-    {
-        public void Start(SyncModel.SyncEntry item, bool start) { }
-    }
 }
 
 namespace FileTransfer
@@ -95,12 +78,13 @@ internal class IconProvider
 
     public static IconProvider GetInstance() { return instance; }
 
-    /// <summary>A toolbar or menu image by file name at the asked size (the images are not in the tree: blank).</summary>
+    /// <summary>Draws a panel's tool strip as the main window draws its own.</summary>
     public static void ToolStripRender(ToolStrip toolStrip)
     {
         toolStrip.Renderer = new CloudClient.Win10ToolStripRenderer();
     }
 
+    /// <summary>A toolbar or menu image by file name at the asked size (the images are not in the tree: blank).</summary>
     public static Image GetIconFromName(string name, int size, Control control, Image fallback)
     {
         return fallback ?? new Bitmap(size, size);

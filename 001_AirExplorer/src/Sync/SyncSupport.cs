@@ -195,6 +195,12 @@ namespace FolderSync
             return Localization2.Localizer.GetInstance().Translate(action.ToString().ToUpperInvariant());
         }
 
+        /// <summary>The action whose text ActionName gives (the options dialog's combos show those texts).</summary>
+        public static SyncAction ActionFromName(string name)
+        {
+            return Enum.GetValues(typeof(SyncAction)).Cast<SyncAction>().FirstOrDefault(action => ActionName(action) == name);
+        }
+
         /// <summary>The report's HTML template is a resource of the program that the tree doesn't hold: blank.</summary>
         public static string ReportTemplate()
         {

@@ -1,17 +1,15 @@
 using System;
 using System.IO;
 using System.Threading;
-using SyncEngine;
-using SyncModel;
-using SyncRegistry;
-using LocalStorage;
-using Support;
-using Localization;
-using Session;
+using AirExplorer.Core;
+using AirExplorer.Resolver;
+using AppConfiguration;
+using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
 using CloudClient.Model;
-using Accounts;
-using SyncEvents;
-using CloudAccounts;
+using CloudSync.ViewModels;
+using FolderSync;
+using Localization2;
+using SyncModel;
 
 namespace SyncRunner
 {
@@ -28,22 +26,22 @@ namespace SyncRunner
 			// A null or empty name prints usage instead of running anything.
 			if (string.IsNullOrEmpty(syncName))
 			{
-				Output.Console.WriteLine(Description);
-				Output.Console.WriteLine(Output.Console.ExecutableName + " runsavedsync syncname");
-				Output.Console.WriteLine("\tsyncname\tName of a synchronization task as saved in Air Explorer GUI");
+				WorkerListenerResolver.PrepareItem(Description);
+				WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " runsavedsync syncname");
+				WorkerListenerResolver.PrepareItem("\tsyncname\tName of a synchronization task as saved in Air Explorer GUI");
 				return;
 			}
-			SavedSync savedSync = Registry.GetInstance().FindByName(syncName);
+			SyncEntry savedSync = SyncTaskManager.Instance.FindByName(syncName);
 			if (savedSync != null)
 			{
 				SavedSyncRunner runner = new SavedSyncRunner(savedSync);
 				runner.Execute();
 				return;
 			}
-			Output.Console.WriteLineFormat("Saved syncrhonization {0} not found", new object[]{syncName});
+			WorkerListenerResolver.PushItem("Saved syncrhonization {0} not found", new object[]{syncName});
 		}
 
-		public SavedSyncRunner(SavedSync savedSync)
+		public SavedSyncRunner(SyncEntry savedSync)
 		{
 			finishedEvent = new ManualResetEvent(false);
 			this.savedSync = savedSync;
@@ -53,36 +51,36 @@ namespace SyncRunner
 		{
 			// On every early return below, Begin is never matched by End; only a sync that reaches
 			// the wait calls End.
-			ActivityTracker.GetInstance().Begin();
+			AppSettings.GetInstance().IsBusy = true;
 			string text = null;
 			IFileSystemItem fileSystemItem = null;
 			IFileSystemItem fileSystemItem2 = null;
 			// Provider "Local" means a plain directory path; any other value is looked up as a
 			// cloud account by provider, account and key.
-			if (savedSync.SourceProvider == "Local")
+			if (savedSync.LeftProvider == "Local")
 			{
-				if (Directory.Exists(savedSync.SourcePath))
+				if (Directory.Exists(savedSync.LeftPath))
 				{
-					fileSystemItem = new ExplorerItem(savedSync.SourcePath, null);
+					fileSystemItem = new LocalFolder(savedSync.LeftPath);
 				}
 				else
 				{
-					text = "Folder not found " + savedSync.SourcePath;
+					text = "Folder not found " + savedSync.LeftPath;
 				}
 			}
 			else
 			{
-				CloudAccount sourceAccount = AccountManager.GetInstance().FindAccount(savedSync.SourceProvider, savedSync.SourceAccount, savedSync.SourceAccountKey);
+				AccountManager sourceAccount = Kernel.Instance.ConnectConfig(savedSync.LeftProvider, savedSync.LeftAccount, savedSync.LeftAlias);
 				if (sourceAccount == null)
 				{
-					text = string.Concat(new string[]{"Saved hoster or account not found: ", savedSync.SourceProvider, " - ", savedSync.SourceAccount});
+					text = string.Concat(new string[]{"Saved hoster or account not found: ", savedSync.LeftProvider, " - ", savedSync.LeftAccount});
 				}
 				else
 				{
-					fileSystemItem = sourceAccount.GetFolder(savedSync.SourcePath);
+					fileSystemItem = sourceAccount.GetFolder(savedSync.LeftPath);
 					if (fileSystemItem == null)
 					{
-						text = "Folder not found " + savedSync.SourcePath;
+						text = "Folder not found " + savedSync.LeftPath;
 					}
 				}
 			}
@@ -90,43 +88,43 @@ namespace SyncRunner
 			// reported.
 			if (text == null)
 			{
-				if (savedSync.TargetProvider == "Local")
+				if (savedSync.RightProvider == "Local")
 				{
-					if (Directory.Exists(savedSync.TargetPath))
+					if (Directory.Exists(savedSync.RightPath))
 					{
-						fileSystemItem2 = new ExplorerItem(savedSync.TargetPath, null);
+						fileSystemItem2 = new LocalFolder(savedSync.RightPath);
 					}
 					else
 					{
-						text = "Folder not found " + savedSync.TargetPath;
+						text = "Folder not found " + savedSync.RightPath;
 					}
 				}
 				else
 				{
-					CloudAccount targetAccount = AccountManager.GetInstance().FindAccount(savedSync.TargetProvider, savedSync.TargetAccount, savedSync.TargetAccountKey);
+					AccountManager targetAccount = Kernel.Instance.ConnectConfig(savedSync.RightProvider, savedSync.RightAccount, savedSync.RightAlias);
 					if (targetAccount == null)
 					{
-						text = string.Concat(new string[]{"Saved hoster or account not found: ", savedSync.TargetProvider, " - ", savedSync.TargetAccount});
+						text = string.Concat(new string[]{"Saved hoster or account not found: ", savedSync.RightProvider, " - ", savedSync.RightAccount});
 					}
 					else
 					{
-						fileSystemItem2 = targetAccount.GetFolder(savedSync.TargetPath);
+						fileSystemItem2 = targetAccount.GetFolder(savedSync.RightPath);
 						if (fileSystemItem2 == null)
 						{
-							text = "Folder not found " + savedSync.TargetPath;
+							text = "Folder not found " + savedSync.RightPath;
 						}
 					}
 				}
 			}
 			if (text != null)
 			{
-				Output.Console.WriteLine(text);
+				WorkerListenerResolver.PrepareItem(text);
 				return;
 			}
-			syncJob = new SyncJob(fileSystemItem, fileSystemItem2);
-			syncJob.ApplySettings(savedSync.SyncSettings, true);
+			syncJob = new FolderSyncTask(fileSystemItem, fileSystemItem2);
+			syncJob.SetOptions(savedSync.Options, true);
 			// An aborted job returns before Start, so finishedEvent is never awaited.
-			if (syncJob.IsAborted())
+			if (syncJob.RunComparison())
 			{
 				return;
 			}
@@ -134,49 +132,49 @@ namespace SyncRunner
 			{
 				// Compare fills the task list and byte totals that the summary line and progress
 				// output read.
-				syncJob.Compare(null);
-				Output.Console.WriteLine("Sync tasks: " + syncJob.GetTaskCount().ToString() + " " + LocalizationHost.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(syncJob.GetTotalBytes()));
+				syncJob.UpdateStatistics(null);
+				WorkerListenerResolver.PrepareItem("Sync tasks: " + syncJob.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(syncJob.GetPendingBytes()));
 			}
 			// Handlers are attached before Start so no Finished or ProgressChanged raised early is
 			// missed.
 			syncJob.Finished += SyncJob_Finished;
-			syncJob.ProgressChanged += SyncJob_ProgressChanged;
-			syncJob.Start();
+			syncJob.ItemCompleted += SyncJob_ProgressChanged;
+			syncJob.Start2();
 			// Blocks the calling thread until SyncJob_Finished sets the event; if Finished never
 			// fires this never returns.
 			finishedEvent.WaitOne();
-			ActivityTracker.GetInstance().End();
+			AppSettings.GetInstance().IsBusy = false;
 		}
 
-		private void SyncJob_Finished(SyncJob job)
+		private void SyncJob_Finished(FolderSyncTask job)
 		{
 			// Fewer completed than counted tasks is reported as an error ending.
-			if (job.GetCompletedCount() >= job.GetTaskCount())
+			if (job.GetCompletedCount() >= job.GetPendingCount())
 			{
-				Output.Console.WriteLine(LocalizationHost.GetInstance().Translate("SYNCENEDOK"));
+				WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDOK"));
 			}
 			else
 			{
-				Output.Console.WriteLine(LocalizationHost.GetInstance().Translate("SYNCENEDERROR"));
+				WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDERROR"));
 			}
 			// Set last, so the result line is printed before Execute continues.
 			finishedEvent.Set();
 		}
 
-		private void SyncJob_ProgressChanged(SyncJob job)
+		private void SyncJob_ProgressChanged(SyncItemViewModel job)
 		{
 			// Reads the syncJob field rather than the job argument; both refer to the one job this
 			// runner starts.
-			Output.Console.WriteLine(string.Concat(new object[]{syncJob.GetCompletedCount().ToString(), "/", syncJob.GetTaskCount(), " ", LocalizationHost.GetInstance().Translate("SYNCTASKS"), ". ", AppInfo.FormatSize(syncJob.GetTransferredBytes()), "/", AppInfo.FormatSize(syncJob.GetTotalBytes())}));
+			WorkerListenerResolver.PrepareItem(string.Concat(new object[]{syncJob.GetCompletedCount().ToString(), "/", syncJob.GetPendingCount(), " ", Localizer.GetInstance().Translate("SYNCTASKS"), ". ", AppInfo.FormatSize(syncJob.GetTransferredBytes()), "/", AppInfo.FormatSize(syncJob.GetPendingBytes())}));
 		}
 
 		public static string Description;
 
 		public static string CommandName;
 
-		private SyncJob syncJob;
+		private FolderSyncTask syncJob;
 
-		private SavedSync savedSync;
+		private SyncEntry savedSync;
 
 		private ManualResetEvent finishedEvent;
 	}

@@ -35,6 +35,7 @@ namespace CloudClientOneDrive
         /// </summary>
         private void InitializeComponent()
         {
+            if (!nH.U4.gWF(56)) { return; }
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormLoginOneDrive));
             this.webBrowser = new System.Windows.Forms.WebBrowser();

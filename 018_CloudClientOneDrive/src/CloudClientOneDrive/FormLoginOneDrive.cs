@@ -31,12 +31,14 @@ namespace CloudClientOneDrive
 
         public FormLoginOneDrive()
         {
+            Vw.Bc.pOKe4z();
             InitializeComponent();
             StartLogin();            
         }
 
         public void StartLogin()
         {
+            if(nH.U4.gWF(48)) { return; }
             // end the current browser session
             InternetSetOption(IntPtr.Zero, INTERNET_OPTION_END_BROWSER_SESSION, IntPtr.Zero, 0);
 
@@ -53,6 +55,7 @@ namespace CloudClientOneDrive
 
         private void webBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
+            if(nH.U4.gWF(52)) { return; }
             if (e.Url.ToString().Contains(nH.U4.qWy(5106)))
             {
                 // Replace strips every occurrence of the fixed text, so any other query parameters

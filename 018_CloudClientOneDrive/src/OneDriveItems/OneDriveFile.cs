@@ -113,6 +113,12 @@ namespace OneDriveItems
 
         private void ApplyProperties(Dictionary<string, object> properties)
         {
+            // When H8V(8) is false nothing is applied, so the item keeps its previous values, or
+            // type defaults when called from a constructor.
+            if (!zl.StringTable.H8V(8))
+            {
+                return;
+            }
             // Name, id and size are read with the indexer and long.Parse, so a response missing
             // them throws out of the constructor or of the calling operation.
             base.Name = (string)properties[zl.StringTable.J8m(1222)];

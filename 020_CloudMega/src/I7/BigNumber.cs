@@ -11,12 +11,12 @@ namespace I7
 
         internal BigNumber(byte[] bigEndian)
         {
-            Value = new BigInteger(bigEndian.Reverse().Concat(new byte[] { 0 }).ToArray());
+            Value = new BigInteger(Enumerable.Reverse(bigEndian).Concat(new byte[] { 0 }).ToArray());
         }
 
         internal static byte[] ToBytes(BigInteger value)
         {
-            var bytes = value.ToByteArray().Reverse().ToArray();
+            var bytes = Enumerable.Reverse(value.ToByteArray()).ToArray();
             return bytes.Length > 1 && bytes[0] == 0 ? bytes.Skip(1).ToArray() : bytes;
         }
     }

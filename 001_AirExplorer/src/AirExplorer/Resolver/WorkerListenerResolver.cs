@@ -215,7 +215,7 @@ namespace AirExplorer.Resolver {
 
             bool setupLoggingLevel2 = true;
             if (commandName == "runsavedsync") {
-                res = ListClassStruct.SearchItem(argument1, argument2, flag, activationItem);
+                SyncRunner.SavedSyncRunner.Run(argument1);
             } else if (commandName == "upload") {
                 res = MerchantDispatcherSerializer.DefineItem(argument1, argument2, argument3, argument4, conflictOption);
             } else if (commandName == "zipupload") {
@@ -429,7 +429,7 @@ namespace AirExplorer.Resolver {
         /// account, or an account that cannot be connected.
         /// </summary>
         internal static AirExplorer.Core.AccountManager CountSpecification(string ident) {
-            List<CloudClient.Model.Account> models = ZALRIZO.AccountManager.GetInstance().List.FindAll(account => account.DisplayName == ident);
+            List<CloudClient.Model.Account> models = ZALRIZO.AccountManager.GetInstance().QueryParser(ident);
             if (models.Count != 0) {
                 if (models.Count > 1) {
                     PushItem("There are several cloud accounts with the same alias {0} defined, please rename them to be unique", ident);

@@ -39,7 +39,7 @@ namespace AirExplorer.Structs
 			
 			rows.Add (new string[] { AirExplorer.Annotations.StubRequest.Name, AirExplorer.Annotations.StubRequest.Description });
 									
-			rows.Add (new string[] { AirExplorer.Structs.ListClassStruct.Name, AirExplorer.Structs.ListClassStruct.Description });
+			rows.Add (new string[] { SyncRunner.SavedSyncRunner.CommandName, SyncRunner.SavedSyncRunner.Description });
 			
 			rows.Add (new string[] { CloudSyncCli.SyncCommand.CommandName, CloudSyncCli.SyncCommand.Description });
 			

@@ -22,9 +22,9 @@ namespace CloudClient.Sync
             InitializeComponent();
             m_Title = title;
             webBrowser1.DocumentText = report;
-            buttonSave.Text = StringResources.GetInstance().GetString("SAVE") + "...";
-            buttonCancel.Text = StringResources.GetInstance().GetString("CLOSE");
-            Text = StringResources.GetInstance().GetString("SYNCHRONIZATIONREPORT") + ": " + title;
+            buttonSave.Text = Localizer.GetInstance().Translate("SAVE") + "...";
+            buttonCancel.Text = Localizer.GetInstance().Translate("CLOSE");
+            Text = Localizer.GetInstance().Translate("SYNCHRONIZATIONREPORT") + ": " + title;
         }
 
         private void buttonCancel_Click(object sender, EventArgs e)
@@ -49,7 +49,7 @@ namespace CloudClient.Sync
                 dialog.Filter = "HTML Files (*.html)|*.html";
                 dialog.ValidateNames = true;
                 dialog.CheckPathExists = true;
-                dialog.Title = StringResources.GetInstance().GetString("SAVE");
+                dialog.Title = Localizer.GetInstance().Translate("SAVE");
                 // The length check means an empty file name from the dialog writes nothing.
                 if (dialog.ShowDialog() == DialogResult.OK && dialog.FileName.Length > 0)
                 {

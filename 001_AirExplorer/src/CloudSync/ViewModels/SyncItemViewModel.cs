@@ -515,6 +515,12 @@ namespace CloudSync.ViewModels
 		    State = TaskState.Queued;
 		}
 
+        /// <summary>The row has an action left to do (anything but NoAction).</summary>
+        internal bool IsActionPending()
+        {
+            return syncAction != SyncAction.NoAction;
+        }
+
         /// <summary>
         /// The job's final state is copied into the stored state before the job is detached,
         /// because State reads from the job while one is attached.

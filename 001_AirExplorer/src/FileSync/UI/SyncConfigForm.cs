@@ -3,7 +3,11 @@ namespace FileSync.UI
     using System;
     using System.Drawing;
     using System.Windows.Forms;
-    using SyncConfiguration;
+    using SyncSettings;
+    using AirExplorer.Synchronization;
+    using CloudClient.Sync;
+    using FolderSync;
+    using Localization2;
 
     internal class SyncConfigForm : Form
     {
@@ -33,7 +37,7 @@ namespace FileSync.UI
         private Label labelFilter;
         public SyncConfigForm()
         {
-            Bootstrapper
+            AppBootstrap.Loader
             .Initialize();
 
             // Controls must exist before ApplyTranslations writes their texts.
@@ -57,66 +61,66 @@ namespace FileSync.UI
         {
             this.Text = Localizer
               .GetInstance()
-              .GetString("SYNCHRONIZE")
+              .Translate("SYNCHRONIZE")
               + " - " + Localizer
               .GetInstance()
-              .GetString("OPTIONS");
+              .Translate("OPTIONS");
 
             buttonCancel.Text = Localizer
               .GetInstance()
-              .GetString("CANCEL");
+              .Translate("CANCEL");
 
             buttonOK.Text = Localizer
               .GetInstance()
-              .GetString("OK");
+              .Translate("OK");
 
             labelOnlyLeft.Text = Localizer
               .GetInstance()
-              .GetString("ONLYLEFT");
+              .Translate("ONLYLEFT");
 
             labelOnlyRight.Text = Localizer
               .GetInstance()
-              .GetString("ONLYRIGHT");
+              .Translate("ONLYRIGHT");
 
             labelLeftNewer.Text = Localizer
               .GetInstance()
-              .GetString("LEFTNEWER");
+              .Translate("LEFTNEWER");
 
             labelRightNewer.Text = Localizer
               .GetInstance()
-              .GetString("RIGHTNEWER");
+              .Translate("RIGHTNEWER");
 
             radioButtonMirror.Text = Localizer
               .GetInstance()
-              .GetString("MIRROR");
+              .Translate("MIRROR");
 
             radioButtonMirrorUpdate.Text = Localizer
               .GetInstance()
-              .GetString("MIRRORUPDATE");
+              .Translate("MIRRORUPDATE");
 
             radioButtonUpdate.Text = Localizer
               .GetInstance()
-              .GetString("UPDATE");
+              .Translate("UPDATE");
 
             radioButtonBidirectional.Text = Localizer
               .GetInstance()
-              .GetString("BIDIRECTIONAL");
+              .Translate("BIDIRECTIONAL");
 
             radioButtonCustomized.Text = Localizer
               .GetInstance()
-              .GetString("CUSTOM");
+              .Translate("CUSTOM");
 
             checkBoxCompare.Text = Localizer  
               .GetInstance()
-              .GetString("HASHCOMPAREOPTION");
+              .Translate("HASHCOMPAREOPTION");
 
             buttonFilter.Text = Localizer
               .GetInstance()
-              .GetString("FILTER");
+              .Translate("FILTER");
 
             linkLabelHelpHash.Text = Localizer
               .GetInstance()
-              .GetString("HELP");
+              .Translate("HELP");
 
             // Translated text can be longer than the designer text, so the height is recomputed
             // after the label is set.
@@ -132,7 +136,7 @@ namespace FileSync.UI
         {
             if (options == null)
             {
-                options = new MirrorOptions();
+                options = new DefaultSyncOptions();
             }
             currentOptions = options;
             // The items must exist before RefreshOptions sets SelectedItem. Otherwise nothing can
@@ -142,7 +146,7 @@ namespace FileSync.UI
             RefreshOptions();
 
             // This runs after RefreshOptions, so an unavailable hash comparison overrides the
-            // stored HashCompare. While disabled, the box stays unchecked.
+            // stored CompareHash. While disabled, the box stays unchecked.
             checkBoxCompare.Enabled = hashComparisonAvailable;
             if (!hashComparisonAvailable)
             {
@@ -153,31 +157,31 @@ namespace FileSync.UI
         }
         private void SelectModeButton()
         {
-            if (currentOptions is MirrorOptions)
+            if (currentOptions is DefaultSyncOptions)
             {
                 radioButtonMirror.Checked = true;
                 return;
             }
 
-            if (currentOptions is MirrorUpdateOptions)
+            if (currentOptions is MirrorUpdateSyncConfig)
             {
                 radioButtonMirrorUpdate.Checked = true;
                 return;
             }
 
-            if (currentOptions is UpdateOptions)
+            if (currentOptions is UpdateSyncConfig)
             {
                 radioButtonUpdate.Checked = true;
                 return;
             }
 
-            if (currentOptions is BidirectionalOptions)
+            if (currentOptions is BidirectionalSyncConfig)
             {
                 radioButtonBidirectional.Checked = true;
                 return;
             }
 
-            if (currentOptions is CustomOptions)
+            if (currentOptions is CustomSyncConfig)
             {
                 radioButtonCustomized.Checked = true;
                 return;
@@ -191,76 +195,40 @@ namespace FileSync.UI
         private void FillComboBoxes()
         {
             comboBoxLeftNewer.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .CopyLeftToRight));
+              SyncText.ActionName(SyncAction.CopyToRight));
 
             comboBoxLeftNewer.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-              ComparisonKind
-                .NoAction));
+              SyncText.ActionName(SyncAction.NoAction));
 
             comboBoxLeftNewer.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-              ComparisonKind
-                .CopyRightToLeft));
+              SyncText.ActionName(SyncAction.CopyToLeft));
 
             comboBoxRightNewer.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .CopyLeftToRight));
+              SyncText.ActionName(SyncAction.CopyToRight));
 
             comboBoxRightNewer.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .NoAction));
+              SyncText.ActionName(SyncAction.NoAction));
 
             comboBoxRightNewer.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-              ComparisonKind
-                .CopyRightToLeft));
+              SyncText.ActionName(SyncAction.CopyToLeft));
 
             comboBoxOnlyLeft.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .CopyLeftToRight));
+              SyncText.ActionName(SyncAction.CopyToRight));
 
             comboBoxOnlyLeft.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .NoAction));
+              SyncText.ActionName(SyncAction.NoAction));
 
             comboBoxOnlyLeft.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .DeleteLeft));
+              SyncText.ActionName(SyncAction.DeleteLeft));
 
             comboBoxOnlyRight.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .CopyRightToLeft));
+              SyncText.ActionName(SyncAction.CopyToLeft));
 
             comboBoxOnlyRight.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .NoAction));
+              SyncText.ActionName(SyncAction.NoAction));
 
             comboBoxOnlyRight.Items.Add(
-              ComboItemConverter
-              .ToDisplayText(
-                ComparisonKind
-                .DeleteRight));
+              SyncText.ActionName(SyncAction.DeleteRight));
             
 
            
@@ -271,8 +239,8 @@ namespace FileSync.UI
         /// </summary>
         private void RefreshOptions()
         {
-            labelDescription.Text = currentOptions.Label;
-            if (currentOptions is CustomOptions)
+            labelDescription.Text = currentOptions.Note;
+            if (currentOptions is CustomSyncConfig)
             {
                 comboBoxLeftNewer.Enabled = true;
                 comboBoxRightNewer.Enabled = true;
@@ -286,10 +254,10 @@ namespace FileSync.UI
                 comboBoxOnlyLeft.Enabled = false;
                 comboBoxOnlyRight.Enabled = false;
             }
-            comboBoxLeftNewer.SelectedItem = ComboItemConverter.ToDisplayText(currentOptions.LeftIsNewer);  
-            comboBoxRightNewer.SelectedItem = ComboItemConverter.ToDisplayText(currentOptions.RightIsNewer);    
-            comboBoxOnlyLeft.SelectedItem = ComboItemConverter.ToDisplayText(currentOptions.OnlyExistsOnLeft);     
-            comboBoxOnlyRight.SelectedItem = ComboItemConverter.ToDisplayText(currentOptions.OnlyExistsOnRight);
+            comboBoxLeftNewer.SelectedItem = SyncText.ActionName(currentOptions.LeftIsNewer);  
+            comboBoxRightNewer.SelectedItem = SyncText.ActionName(currentOptions.RightIsNewer);    
+            comboBoxOnlyLeft.SelectedItem = SyncText.ActionName(currentOptions.OnlyExistsOnLeft);     
+            comboBoxOnlyRight.SelectedItem = SyncText.ActionName(currentOptions.OnlyExistsOnRight);
 
             // Filter lines are joined with "; " so a multi-line filter fits the one-line label.
             labelFilter.Text = currentOptions.Filter.Replace(Environment.NewLine, "; ");
@@ -298,7 +266,7 @@ namespace FileSync.UI
             // cannot change.
             if (checkBoxCompare.Enabled)
             {
-                checkBoxCompare.Checked = currentOptions.HashCompare;
+                checkBoxCompare.Checked = currentOptions.CompareHash;
             }
         }
         /// <summary>
@@ -310,7 +278,7 @@ namespace FileSync.UI
             Close();
         }
         /// <summary>
-        /// Switching modes creates a fresh options object. Filter and HashCompare are saved first
+        /// Switching modes creates a fresh options object. Filter and CompareHash are saved first
         /// and copied across so the user's choices survive the switch. The Tag values "0" to "4"
         /// set in the designer must match these cases. A tag with no case keeps the current object.
         /// </summary>
@@ -318,27 +286,27 @@ namespace FileSync.UI
         {
             var radioButton = (RadioButton)sender;
             string filter = currentOptions.Filter;
-            bool hashCompare = currentOptions.HashCompare;
+            bool hashCompare = currentOptions.CompareHash;
             switch ((string)radioButton.Tag)
             {
                 case "0":
-                    currentOptions = new MirrorOptions();
+                    currentOptions = new DefaultSyncOptions();
                     break;
                 case "1":
-                    currentOptions = new MirrorUpdateOptions();
+                    currentOptions = new MirrorUpdateSyncConfig();
                     break;
                 case "2":
-                    currentOptions = new UpdateOptions();
+                    currentOptions = new UpdateSyncConfig();
                     break;
                 case "3":
-                    currentOptions = new BidirectionalOptions();
+                    currentOptions = new BidirectionalSyncConfig();
                     break;
                 case "4":
-                    currentOptions = new CustomOptions();
+                    currentOptions = new CustomSyncConfig();
                     break;
             }
             currentOptions.Filter = filter;
-            currentOptions.HashCompare = hashCompare;
+            currentOptions.CompareHash = hashCompare;
             RefreshOptions();
         }
         /// <summary>
@@ -350,13 +318,13 @@ namespace FileSync.UI
         {
             if (radioButtonCustomized.Checked)
             {
-                currentOptions.LeftIsNewer = ComboItemConverter.FromDisplayText(comboBoxLeftNewer.Text);
-                currentOptions.RightIsNewer = ComboItemConverter.FromDisplayText(comboBoxRightNewer.Text);
-                currentOptions.OnlyExistsOnLeft = ComboItemConverter.FromDisplayText(comboBoxOnlyLeft.Text); 
-                currentOptions.OnlyExistsOnRight = ComboItemConverter.FromDisplayText(comboBoxOnlyRight.Text);
+                currentOptions.LeftIsNewer = SyncText.ActionFromName(comboBoxLeftNewer.Text);
+                currentOptions.RightIsNewer = SyncText.ActionFromName(comboBoxRightNewer.Text);
+                currentOptions.OnlyExistsOnLeft = SyncText.ActionFromName(comboBoxOnlyLeft.Text); 
+                currentOptions.OnlyExistsOnRight = SyncText.ActionFromName(comboBoxOnlyRight.Text);
             }
             // The form closes with DialogResult.OK because the designer sets it on buttonOK.
-            currentOptions.HashCompare = checkBoxCompare.Checked;
+            currentOptions.CompareHash = checkBoxCompare.Checked;
             Close();
         }
         private void linkLabelHelpHash_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

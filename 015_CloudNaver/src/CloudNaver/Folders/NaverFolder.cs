@@ -73,6 +73,10 @@ namespace CloudNaver.Folders
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void LoadFolderInfo()
 		{
+			if (global::ge.AppConfig.HBi(4))
+			{
+				return;
+			}
 			try
 			{
 				string pathInfo_contr = "APItemInfo.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id);
@@ -99,6 +103,10 @@ namespace CloudNaver.Folders
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ParseProperties(Dictionary<string, object> properties)
 		{
+			if (global::ge.AppConfig.HBi(8))
+			{
+				return;
+			}
 			base.Id = (string)properties["folderPath"];
 			// The root "/" is handled on its own, because trimming it leaves "" and the split
 			// below would give no name.
@@ -239,6 +247,7 @@ namespace CloudNaver.Folders
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RebuildPaths()
 		{
+			if (global::ge.AppConfig.HBi(12))
 			{
 				base.Parent_Id = base.Parent.Id;
 				// Id is recomputed from the parent's Id and Name: parent "/a/" with name "c" gives
