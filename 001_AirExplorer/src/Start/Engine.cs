@@ -42,6 +42,23 @@ namespace AirExplorer.Core
         }
 
         public abstract void Start();
+
+        /// <summary>A task waiting its turn is held; the kernel starts only queued ones.</summary>
+        public void Stop()
+        {
+            if (State == TaskState.Queued)
+            {
+                State = TaskState.Paused;
+            }
+        }
+
+        public void Resume()
+        {
+            if (State == TaskState.Paused)
+            {
+                State = TaskState.Queued;
+            }
+        }
     }
 
     internal abstract class DownloadTask : CloudTask { }
@@ -115,6 +132,62 @@ namespace AirExplorer.Core
                 QueueSizeChanged?.Invoke(size);
             }
             return removed;
+        }
+
+        /// <summary>
+        /// A task not yet done is cancelled: the queue neither starts nor keeps it.
+        /// </summary>
+        public void Cancel(CloudTask task)
+        {
+            if (task.State != TaskState.Completed)
+            {
+                task.Cancel();
+                task.State = TaskState.Cancelled;
+            }
+        }
+
+        /// <summary>
+        /// A failed task is queued again at once, without waiting for the kernel's next retry.
+        /// </summary>
+        public void Retry(CloudTask task)
+        {
+            if (task.State == TaskState.Error)
+            {
+                task.State = TaskState.Queued;
+            }
+        }
+
+        /// <summary>Drops the completed and cancelled tasks.</summary>
+        public void ClearCompleted()
+        {
+            lock (tasks)
+            {
+                tasks.RemoveAll(task => task.State == TaskState.Completed || task.State == TaskState.Cancelled);
+            }
+        }
+
+        public void ClearFailed()
+        {
+            lock (tasks)
+            {
+                tasks.RemoveAll(task => task.State == TaskState.Error);
+            }
+        }
+
+        /// <summary>
+        /// Moves a task one place (or to an end) of the queue, which the kernel starts in order;
+        /// returns its new index.
+        /// </summary>
+        public int Move(CloudTask task, MoveDirection direction)
+        {
+            lock (tasks)
+            {
+                int index = tasks.IndexOf(task);
+                int target = direction == MoveDirection.Up ? Math.Max(index - 1, 0) : direction == MoveDirection.Down ? Math.Min(index + 1, tasks.Count - 1) : direction == MoveDirection.First ? 0 : tasks.Count - 1;
+                tasks.RemoveAt(index);
+                tasks.Insert(target, task);
+                return target;
+            }
         }
 
         private static string GetFilePath()

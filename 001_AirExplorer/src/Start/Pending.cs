@@ -35,14 +35,6 @@ namespace FileTransfer
 
     internal delegate void FolderRequestedHandler(object sender, Bookmarks.Bookmark bookmark);
 
-    /// <summary>Transfer queue view under the panes (transfer-queue issue; candidate Renci/Common/SetterObject).</summary>
-    internal class TasksPanel : UserControl
-    {
-        public void RefreshTasks(bool full) { }
-
-        public void StopTasks() { }
-    }
-
     /// <summary>Bookmark editor (bookmarks issue; candidate Renci/Consumers/FormEditBookmark).</summary>
     internal class FormManageBookmarks : Form { }
 
