@@ -67,6 +67,8 @@ namespace Explorer.Tests
                 case "download": Download(); break;
                 case "fileops": FileOps(); break;
                 case "localops": LocalOps(); break;
+                case "queue": Queue(); break;
+                case "queueretry": QueueRetry(); break;
                 case "exit": Exit(); return 0;
                 case "restart": Restart(); break;
                 case "retry": Retry(); break;
@@ -204,6 +206,68 @@ namespace Explorer.Tests
             Print(local);
             ListView list = Field<ListView>(Local(), "listView");
             Console.WriteLine("listed " + string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)) + " selected " + list.SelectedItems.Count + " " + list.View);
+        }
+
+        /// <summary>Clicks the entry of the queue view's menu at the index (stop, resume, cancel, retry, clear completed …).</summary>
+        static void QueueMenu(int index, params string[] names)
+        {
+            TasksPanel panel = Field<TasksPanel>(form, "panelTasks1");
+            panel.RefreshTasks(true);
+            Select(panel, names);
+            Console.WriteLine("debug " + Field<ListView>(panel, "listView").Items.Count + " " + Field<ListView>(panel, "listView").SelectedItems.Count + " " + Field<ListView>(panel, "listView").ContextMenuStrip.Items[index].Enabled);
+            Field<ListView>(panel, "listView").ContextMenuStrip.Items[index].PerformClick();
+        }
+
+        static CloudTask Task(string name)
+        {
+            return Kernel.Instance.Tasks.GetList().Find(t => Path.GetFileName(t.Source) == name);
+        }
+
+        /// <summary>
+        /// Three uploads queued before the kernel runs: d.txt moved up (Ctrl +), a.txt stopped, c.txt cancelled;
+        /// the kernel runs d.txt only; a.txt resumed runs; clear completed empties the view.
+        /// </summary>
+        static void Queue()
+        {
+            AppSettings.GetInstance().configStore.SetValue("ClearCompleted", 1);
+            File.WriteAllText(Path.Combine(local, "c.txt"), "local c");
+            File.WriteAllText(Path.Combine(local, "d.txt"), "local d");
+            Local().NavigateTo(local);
+            Select(Local(), "a.txt", "c.txt", "d.txt");
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            QueueMenu(6, "d.txt");
+            Console.WriteLine("order " + string.Join(",", Kernel.Instance.Tasks.GetList().Select(t => Path.GetFileName(t.Source))));
+            QueueMenu(0, "a.txt");
+            QueueMenu(2, "c.txt");
+            Kernel.Instance.Start();
+            WaitFor(() => Task("d.txt").State == TaskState.Completed);
+            Thread.Sleep(1500);
+            Console.WriteLine("states " + string.Join(",", Kernel.Instance.Tasks.GetList().Select(t => t.State)));
+            Print(root);
+            QueueMenu(1, "a.txt");
+            WaitFor(() => Task("a.txt").State == TaskState.Completed);
+            QueueMenu(4);
+            Field<TasksPanel>(form, "panelTasks1").RefreshTasks(true);
+            Console.WriteLine("rows " + Field<ListView>(Field<TasksPanel>(form, "panelTasks1"), "listView").Items.Count);
+            Print(root);
+        }
+
+        /// <summary>An upload that failed (its folder gone) is retried from the queue view at once, not 40 s later.</summary>
+        static void QueueRetry()
+        {
+            Cloud().CreateFolder("target");
+            Cloud().TryNavigateRelative("target");
+            Directory.Delete(Path.Combine(root, "target"));
+            Select(Local(), "a.txt");
+            Kernel.Instance.Start();
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            WaitFor(() => Task("a.txt").State == TaskState.Error);
+            Directory.CreateDirectory(Path.Combine(root, "target"));
+            DateTime failed = DateTime.UtcNow;
+            QueueMenu(3, "a.txt");
+            WaitFor(() => Task("a.txt").State == TaskState.Completed);
+            Console.WriteLine("retried within 20 s " + (DateTime.UtcNow - failed < TimeSpan.FromSeconds(20)));
+            Print(root);
         }
 
         /// <summary>
