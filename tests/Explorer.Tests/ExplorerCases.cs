@@ -68,6 +68,7 @@ namespace Explorer.Tests
                 case "fileops": FileOps(); break;
                 case "localops": LocalOps(); break;
                 case "queue": Queue(); break;
+                case "cloudpaste": CloudPaste(); break;
                 case "queueretry": QueueRetry(); break;
                 case "exit": Exit(); return 0;
                 case "restart": Restart(); break;
@@ -208,13 +209,22 @@ namespace Explorer.Tests
             Console.WriteLine("listed " + string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)) + " selected " + list.SelectedItems.Count + " " + list.View);
         }
 
+        /// <summary>r.txt cut in the cloud pane and pasted into its folder rdir.</summary>
+        static void CloudPaste()
+        {
+            Select(Cloud(), "r.txt");
+            Cloud().CopySelected(true);
+            Cloud().TryNavigateRelative("rdir");
+            Cloud().Paste();
+            Print(root);
+        }
+
         /// <summary>Clicks the entry of the queue view's menu at the index (stop, resume, cancel, retry, clear completed …).</summary>
         static void QueueMenu(int index, params string[] names)
         {
             TasksPanel panel = Field<TasksPanel>(form, "panelTasks1");
             panel.RefreshTasks(true);
             Select(panel, names);
-            Console.WriteLine("debug " + Field<ListView>(panel, "listView").Items.Count + " " + Field<ListView>(panel, "listView").SelectedItems.Count + " " + Field<ListView>(panel, "listView").ContextMenuStrip.Items[index].Enabled);
             Field<ListView>(panel, "listView").ContextMenuStrip.Items[index].PerformClick();
         }
 
@@ -224,7 +234,7 @@ namespace Explorer.Tests
         }
 
         /// <summary>
-        /// Three uploads queued before the kernel runs: d.txt moved up (Ctrl +), a.txt stopped, c.txt cancelled;
+        /// Three uploads queued before the kernel runs: d.txt moved up one place, a.txt stopped, c.txt cancelled;
         /// the kernel runs d.txt only; a.txt resumed runs; clear completed empties the view.
         /// </summary>
         static void Queue()

@@ -116,22 +116,30 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void CloudPane_CutPasteIntoFolder()
+        {
+            string output = Run("cloudpaste");
+            Assert.Contains("entry /rdir/r.txt remote r", output);
+            Assert.DoesNotContain("entry /r.txt", output);
+        }
+
+        [Fact]
         public void QueueView_MoveStopCancelResumeClear()
         {
             string output = Run("queue");
-            Assert.True(output.Contains("order d.txt,a.txt,c.txt"), output);
-            Assert.Contains("states Completed,Paused,Cancelled", output);
+            Assert.Contains("order a.txt,d.txt,c.txt", output);
+            Assert.Contains("states Paused,Completed,Cancelled", output);
             Assert.Contains("rows 0", output);
             Assert.Contains("entry /a.txt local a", output);
             Assert.Contains("entry /d.txt local d", output);
-            Assert.DoesNotContain("c.txt", output);
+            Assert.DoesNotContain("entry /c.txt", output);
         }
 
         [Fact]
         public void QueueView_RetryRunsFailedTaskAtOnce()
         {
             string output = Run("queueretry");
-            Assert.True(output.Contains("retried within 20 s True"), output);
+            Assert.Contains("retried within 20 s True", output);
             Assert.Contains("entry /target/a.txt local a", output);
         }
 

@@ -84,7 +84,7 @@ namespace Sync.Tests
             // Saving the pair needs the licence: without one, the licence dialog opens and nothing is saved.
             Assert.Contains("ServiceRequest", Pump(seen => seen.Count > 0, () => Field<ToolStripButton>(form, "buttonSave").PerformClick()).Single());
             Assert.Null(SyncTaskManager.Instance.FindByName(Path.GetFileName(p.local)));
-            form.Dispose();
+            form.Close();
         }
 
         [Fact]
@@ -110,7 +110,7 @@ namespace Sync.Tests
             Assert.Equal("left new", Read(p.remote, "leftnew.txt"));
             Assert.Equal("only left", Read(p.remote, "onlyleft.txt"));
             Assert.Equal("only right", Read(p.remote, "onlyright.txt"));
-            form.Dispose();
+            form.Close();
         }
     }
 }

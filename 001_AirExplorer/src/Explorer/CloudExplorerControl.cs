@@ -27,6 +27,10 @@ namespace FileTransfer
 
         private string startPath;
 
+        private static List<ICloudItem> clipboardItems = new List<ICloudItem>();
+
+        private static bool clipboardMove;
+
         public event PathChangedHandler PathChanged;
 
         public event CountChangedHandler CountChanged;
@@ -52,6 +56,9 @@ namespace FileTransfer
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("NEWFOLDER"), null, new EventHandler(OnNewFolderClick));
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("RENAME"), null, delegate { if (listView.SelectedItems.Count > 0) listView.SelectedItems[0].BeginEdit(); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("DELETE"), null, new EventHandler(OnDeleteClick));
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("CUT"), null, delegate { CopySelected(true); });
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("COPY"), null, delegate { CopySelected(false); });
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("PASTE"), null, delegate { Paste(); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("REFRESH"), null, delegate { RefreshFolder(); });
             ToolStripItem openInBrowser = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("OPENINBROWSER"), null, delegate { GetSelectedItems()[0].OpenInWebBrowser(); });
             ToolStripItem shareLink = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("SHARELINK") + "...", null, delegate { ShowShareLink(GetSelectedItems()[0]); });
@@ -185,6 +192,31 @@ namespace FileTransfer
         public void RenameItem(ICloudItem item, string name)
         {
             ShowResult(item.Rename(name));
+        }
+
+        /// <summary>
+        /// Keeps the selected items for a paste in a cloud folder (of any pane of the window); a cut
+        /// moves them there, a copy copies them.
+        /// </summary>
+        public void CopySelected(bool cut)
+        {
+            clipboardItems = GetSelectedItems();
+            clipboardMove = cut;
+        }
+
+        public void Paste()
+        {
+            foreach (ICloudItem item in clipboardItems)
+            {
+                if (!ShowResult(clipboardMove ? item.Move(currentFolder) : item.Copy(currentFolder)))
+                {
+                    return;
+                }
+            }
+            if (clipboardMove)
+            {
+                clipboardItems = new List<ICloudItem>();
+            }
         }
 
         public void DeleteItems(List<ICloudItem> items)

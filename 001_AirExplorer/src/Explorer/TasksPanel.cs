@@ -12,7 +12,8 @@ namespace FileTransfer
     /// The transfer queue under the panes, written from what the explorer window calls on it and
     /// the menu of the fuller queue view (Renci/Common/SetterObject, which stands on hubs no file
     /// holds): one row a task, in the queue's order; stop, resume, cancel (Delete), retry, clear
-    /// completed or failed, move up (Ctrl +) and down (Ctrl -).
+    /// completed or failed, move up (Ctrl +) and down (Ctrl -). (The other queue view,
+    /// JMNPFMDJMBBKDNADFNMEAEAJDBDKDNKGFOMI, is a virtual list on obfuscated hubs no file holds.)
     /// </summary>
     internal class TasksPanel : UserControl
     {
@@ -75,6 +76,9 @@ namespace FileTransfer
                 }
             }
             listView.EndUpdate();
+            // The lower pane of the window's split shows while the queue holds tasks (as the
+            // queue view JMNPFMDJMBBKDNADFNMEAEAJDBDKDNKGFOMI does).
+            ((SplitContainer)Parent.Parent).Panel2Collapsed = listView.Items.Count <= 0;
         }
 
         /// <summary>The window closes: the list is no longer shown again.</summary>
