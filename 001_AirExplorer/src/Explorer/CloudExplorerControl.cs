@@ -12,7 +12,7 @@ namespace FileTransfer
     /// A cloud account's pane in an explorer tab, written from what the explorer window calls on it
     /// (the fuller pane, CloudClient/PanelExplorer, stands on a list, tree, WPF address bar and
     /// session that no file holds). It logs in through the account's manager, shows the folders and
-    /// files of the folder being shown (".." goes up), makes, renames and deletes items, and hands
+    /// files of the folder being shown (".." goes up), makes, renames, deletes, cuts, copies and pastes items, and hands
     /// transfers to the queue.
     /// </summary>
     internal partial class CloudExplorerControl : UserControl
