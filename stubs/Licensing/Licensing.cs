@@ -1,3 +1,9 @@
+// Stand-in. Replacement of the licence library the program's licence checks call (LicenseManager, the explorer
+// window, the accounts dialog). Written from those callers only: it reads license.xml (Expiration,
+// Customer Name/Email, ProductFeatures Feature name=value, Signature), checks the expiry and the ECDSA
+// signature (SHA-256, over the License element without its Signature) against the public key the
+// caller passes, and gives this machine's id. It holds no key and creates no licence.
+
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,12 +13,6 @@ using System.Text;
 using System.Xml.Linq;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Security;
-
-// Replacement of the licence library the program's licence checks call (LicenseManager, the explorer
-// window, the accounts dialog). Written from those callers only: it reads license.xml (Expiration,
-// Customer Name/Email, ProductFeatures Feature name=value, Signature), checks the expiry and the ECDSA
-// signature (SHA-256, over the License element without its Signature) against the public key the
-// caller passes, and gives this machine's id. It holds no key and creates no licence.
 
 public class Customer
 {
