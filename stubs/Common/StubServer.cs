@@ -122,7 +122,12 @@ namespace Stubs
         /// <summary>Serves a file, honouring a "Range: bytes=N-[M]" header.</summary>
         protected static void WriteFile(HttpListenerContext context, string path)
         {
-            byte[] data = File.ReadAllBytes(path);
+            WriteRange(context, File.ReadAllBytes(path));
+        }
+
+        /// <summary>Serves data, honouring a "Range: bytes=N-[M]" header.</summary>
+        protected static void WriteRange(HttpListenerContext context, byte[] data)
+        {
             string range = context.Request.Headers["Range"];
             if (range != null && range.StartsWith("bytes="))
             {

@@ -361,16 +361,7 @@ namespace Stubs
                 }
                 data = Crypt(File.ReadAllBytes(PathOf(node)), node.NodeKey);
             }
-            string range = context.Request.Headers["Range"];
-            if (range == null || !range.StartsWith("bytes="))
-            {
-                WriteBytes(context, 200, data);
-                return;
-            }
-            string[] parts = range.Substring(6).Split('-');
-            long from = long.Parse(parts[0]), to = parts[1] != "" ? long.Parse(parts[1]) : data.Length - 1;
-            context.Response.Headers["Content-Range"] = "bytes " + from + "-" + to + "/" + data.Length;
-            WriteBytes(context, 206, data.Skip((int)from).Take((int)(to - from + 1)).ToArray());
+            WriteRange(context, data);
         }
 
         private void Remove(Node node)

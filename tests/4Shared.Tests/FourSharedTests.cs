@@ -4,6 +4,7 @@ using System.Reflection;
 using CloudClient.Model;
 using CloudClient.Plugins;
 using Xunit;
+using Tests.Common;
 
 namespace FourShared.Tests
 {

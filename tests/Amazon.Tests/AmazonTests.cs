@@ -9,6 +9,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
 using Xunit;
+using Tests.Common;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -50,7 +51,7 @@ namespace Amazon.Tests
 
         static ICloudProvider SignedIn()
         {
-            ICloudProvider provider = Plugins.CreateProvider("Amazon");
+            ICloudProvider provider = PluginLoader.CreateProvider("Amazon");
             Assert.True(provider.DoLogin(NewAccount(DateTime.Now.AddHours(1))));
             Assert.True(provider.Initialize());
             return provider;
@@ -83,7 +84,7 @@ namespace Amazon.Tests
         {
             Account account = NewAccount(DateTime.Now.AddMinutes(-1));
             string refresh = account.GetPropertyString("Property_Amazon_RefreshToken", "");
-            ICloudProvider provider = Plugins.CreateProvider("Amazon");
+            ICloudProvider provider = PluginLoader.CreateProvider("Amazon");
             Assert.True(provider.DoLogin(account));
             Assert.NotEqual(refresh, account.GetPropertyString("Property_Amazon_RefreshToken", ""));
             Assert.True((DateTime)account.GetProperty("Property_Amazon_Expiry", DateTime.MinValue) > DateTime.Now);

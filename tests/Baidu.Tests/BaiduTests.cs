@@ -7,6 +7,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
 using Xunit;
+using Tests.Common;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -47,7 +48,7 @@ namespace Baidu.Tests
 
         static ICloudProvider SignedIn(string token = null)
         {
-            ICloudProvider provider = Plugins.CreateProvider("Baidu");
+            ICloudProvider provider = PluginLoader.CreateProvider("Baidu");
             Assert.True(provider.DoLogin(NewAccount(token ?? (string)Server.IssueTokens()["access_token"])));
             Assert.True(provider.Initialize());
             return provider;
@@ -80,7 +81,7 @@ namespace Baidu.Tests
         [Fact]
         public void RejectedToken_IsReportedAsAFailedRequest()
         {
-            ICloudProvider provider = Plugins.CreateProvider("Baidu");
+            ICloudProvider provider = PluginLoader.CreateProvider("Baidu");
             Assert.True(provider.DoLogin(NewAccount("not-issued")));
             Assert.False(provider.RefreshQuota());
             Assert.False(provider.Initialize());

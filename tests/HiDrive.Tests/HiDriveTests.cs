@@ -6,6 +6,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
 using Xunit;
+using Tests.Common;
 
 namespace HiDrive.Tests
 {
@@ -43,7 +44,7 @@ namespace HiDrive.Tests
 
         private ICloudProvider Provider(string token)
         {
-            ICloudProvider provider = Plugins.CreateProvider("HiDrive");
+            ICloudProvider provider = PluginLoader.CreateProvider("HiDrive");
             var account = new Account { Provider = "HiDrive", Name = "user" };
             account.SetProperty("HiDrive_AccessToken", Utils.ProtectString(token));
             Assert.True(provider.DoLogin(account));
@@ -78,7 +79,7 @@ namespace HiDrive.Tests
         [Fact]
         public void SignIn_UsesTheStoredBearerToken_AndFailsWithoutOne()
         {
-            ICloudProvider provider = Plugins.CreateProvider("HiDrive");
+            ICloudProvider provider = PluginLoader.CreateProvider("HiDrive");
             var account = new Account { Provider = "HiDrive", Name = "user" };
             Assert.False(provider.DoLogin(account));
             account.SetProperty("HiDrive_AccessToken", Utils.ProtectString("token-1"));

@@ -5,6 +5,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
 using Xunit;
+using Tests.Common;
 
 namespace MailRu.Tests
 {

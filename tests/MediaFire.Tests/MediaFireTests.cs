@@ -11,6 +11,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
 using Xunit;
+using Tests.Common;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -49,7 +50,7 @@ namespace MediaFire.Tests
 
         static ICloudProvider SignedIn()
         {
-            ICloudProvider provider = Plugins.CreateProvider("MediaFire");
+            ICloudProvider provider = PluginLoader.CreateProvider("MediaFire");
             Assert.True(provider.DoLogin(NewAccount()));
             Assert.True(provider.Initialize());
             return provider;
@@ -122,7 +123,7 @@ namespace MediaFire.Tests
         [Fact]
         public void AddAccount_SignsInThroughTheLoginForm()
         {
-            ICloudProvider provider = Plugins.CreateProvider("MediaFire");
+            ICloudProvider provider = PluginLoader.CreateProvider("MediaFire");
             AnswerLoginForm(MediaFireServer.Password);
             Account account = provider.AddAccount();
             Assert.NotNull(account);
@@ -133,7 +134,7 @@ namespace MediaFire.Tests
         [Fact]
         public void RefusedPassword_FailsTheSignIn()
         {
-            ICloudProvider provider = Plugins.CreateProvider("MediaFire");
+            ICloudProvider provider = PluginLoader.CreateProvider("MediaFire");
             int refused = Server.LoginsRefused;
             AnswerLoginForm("wrong too");
             Assert.False(provider.DoLogin(NewAccount("wrong")));

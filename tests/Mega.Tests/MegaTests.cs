@@ -10,6 +10,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
 using Xunit;
+using Tests.Common;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -51,7 +52,7 @@ namespace Mega.Tests
 
         static ICloudProvider SignedIn(Account account = null)
         {
-            ICloudProvider provider = Plugins.CreateProvider("Mega");
+            ICloudProvider provider = PluginLoader.CreateProvider("Mega");
             Assert.True(provider.DoLogin(account ?? NewAccount()));
             Assert.True(provider.Initialize());
             return provider;
@@ -112,7 +113,7 @@ namespace Mega.Tests
         public void AddAccount_SignsInThroughTheLoginDialog()
         {
             AnswerLoginDialog(MegaServer.Password);
-            Account account = Plugins.CreateProvider("Mega").AddAccount();
+            Account account = PluginLoader.CreateProvider("Mega").AddAccount();
             Assert.NotNull(account);
             Assert.Equal(MegaServer.Email, account.Name);
             Assert.Equal(MegaServer.Password, Utils.UnProtectString(account.GetPropertyString("Mega.Password", "")));
@@ -124,7 +125,7 @@ namespace Mega.Tests
             int accepted = Server.LoginsAccepted, refused = Server.LoginsRefused;
             AnswerLoginDialog("wrong too");
             Account account = NewAccount("wrong");
-            Assert.False(Plugins.CreateProvider("Mega").DoLogin(account));
+            Assert.False(PluginLoader.CreateProvider("Mega").DoLogin(account));
             Assert.Equal(accepted, Server.LoginsAccepted);
             Assert.Equal(refused + 2, Server.LoginsRefused);
             Assert.Equal("", account.GetPropertyString("Mega.Ses", ""));

@@ -6,6 +6,7 @@ using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
 using Xunit;
+using Tests.Common;
 
 namespace PCloud.Tests
 {

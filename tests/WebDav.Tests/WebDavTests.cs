@@ -5,6 +5,7 @@ using System.Threading;
 using CloudClient.Export;
 using CloudClient.Model;
 using Xunit;
+using Tests.Common;
 
 namespace WebDav.Tests
 {

@@ -4,15 +4,19 @@ using System.Reflection;
 using CloudClient.Model;
 using CloudClient.Plugins;
 
-namespace MailRu.Tests
+namespace Tests.Common
 {
-    /// <summary>Creates a provider the way the program's PluginManager does: from the DLLs one folder below Plugins.</summary>
-    static class PluginLoader
+    /// <summary>
+    /// Creates a provider as the program's PluginManager does: the DLLs one folder below Plugins
+    /// (the test run's folder here), the ICloudProvider subclass whose PluginName matches.
+    /// </summary>
+    internal static class PluginLoader
     {
         public static ICloudProvider CreateProvider(string name)
         {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins");
-            foreach (string folder in Directory.GetDirectories(path, "*"))
+            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins");
+            foreach (string folder in Directory.GetDirectories(plugins))
+            {
                 foreach (string file in Directory.GetFiles(folder, "*.dll"))
                 {
                     Type[] types;
@@ -26,6 +30,7 @@ namespace MailRu.Tests
                             return (ICloudProvider)Activator.CreateInstance(type);
                     }
                 }
+            }
             return null;
         }
     }
