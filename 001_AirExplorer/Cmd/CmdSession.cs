@@ -150,13 +150,20 @@ internal static class CommandSession
         Kernel.Instance.Tasks.Add(new MoveItemTask(() => item.Move(folder)));
     }
 
-    /// <summary>Queues the upload of local files and folders into a folder.</summary>
-    public static void InterruptGetter(this AccountManager account, string[] paths, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options)
+    /// <summary>Queues the upload of local files and folders into a folder; with zip options, each one as a zip upload.</summary>
+    public static void InterruptGetter(this AccountManager account, string[] paths, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options, AirExplorer.Classes.PageObject zip = null)
     {
         int queued = Kernel.Instance.Tasks.GetList().Count;
         foreach (string path in paths)
         {
-            QueuedTransfers.Upload(account, folder, path);
+            if (zip != null)
+            {
+                Kernel.Instance.Tasks.Add(new ZipUploadTask(folder, path, zip) { Source = path, Destination = folder.FullPath, Account = account.Account });
+            }
+            else
+            {
+                QueuedTransfers.Upload(account, folder, path);
+            }
         }
         AirExplorer.Expressions.TestsBaseExpression callback = taskCallback;
         if (callback != null)
@@ -231,6 +238,46 @@ internal static class CommandSession
         }
     }
 
+    /// <summary>
+    /// A local file or folder zipped into the temporary zip folder (AirExplorer/Structs/ManagerObject) and uploaded as
+    /// "name.zip" (the renamed copy's zip-upload task, AirExplorer/Structs/ConfigurationInstance); the archive is deleted
+    /// once the upload is done.
+    /// </summary>
+    private class ZipUploadTask : UploadTask
+    {
+        private readonly ICloudFolder folder;
+        private readonly string localPath;
+        private readonly AirExplorer.Classes.PageObject options;
+        private string archive;
+
+        public ZipUploadTask(ICloudFolder folder, string localPath, AirExplorer.Classes.PageObject options)
+        {
+            this.folder = folder;
+            this.localPath = localPath;
+            this.options = options;
+            Operation = TaskOperation.ZipUpload;
+            Completed += task => { if (State == TaskState.Completed) File.Delete(archive); };
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Compressing;
+            try
+            {
+                archive = new AirExplorer.Structs.ManagerObject().RestartExporter(localPath, options);
+            }
+            catch (Exception e)
+            {
+                Fail(e.Message);
+                return;
+            }
+            State = TaskState.Running;
+            FileInfo info = new FileInfo(archive);
+            Size = info.Length;
+            Upload(folder, File.OpenRead(archive), Path.GetFileName(localPath) + ".zip", info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
+        }
+    }
+
     /// <summary>A move of one item (file or folder) as a task of the queue.</summary>
     private class MoveItemTask : MoveTask
     {
@@ -248,6 +295,19 @@ internal static class CommandSession
             Finish(action());
         }
     }
+}
+
+namespace AirExplorer.Items
+{
+    /// <summary>The renamed copy's progress of a zip run (AirExplorer/Structs/ManagerObject): the model's transfer progress.</summary>
+    internal class CustomerSchema : CloudClient.Export.TransferProgressChangedEventArgs
+    {
+        public CustomerSchema(long transferred, long total, long session) : base(transferred, total, session)
+        {
+        }
+    }
+
+    internal delegate void DecoratorObject(object sender, CustomerSchema e);
 }
 
 namespace AirExplorer.Expressions

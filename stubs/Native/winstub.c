@@ -3,10 +3,14 @@
  * (user32, shell32, uxtheme, kernel32). These DLLs don't exist under Mono on Linux; AirExplorer.exe.config
  * maps them to this library with Mono's dllmap. Each function does what lets the program run in
  * one process: window properties are kept in a table, EnumWindows walks the windows that carry
- * one, a message can't reach another process (SendMessage delivers nothing), a special folder's
+ * one, SendMessage hands WM_COPYDATA (the arguments the program forwards to its main window) to the
+ * window through Mono's Windows Forms (XplatUI.SendMessage, which runs the window's WndProc on its
+ * thread) and delivers no other message; it reaches no other process, as Mono's named mutex, which
+ * tells the program whether a copy already runs, doesn't either. A special folder's
  * item id is its CSIDL number and its display name comes from a small table, and there are no
  * visual themes to set, and a file needs no marking as sparse (DeviceIoControl succeeds).
  */
+#include <dlfcn.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -44,7 +48,29 @@ int EnumWindows(enum_proc proc, intptr_t lparam)
     return 1;
 }
 
-intptr_t SendMessage(intptr_t hwnd, int msg, intptr_t wparam, intptr_t lparam) { return 0; }
+#define WM_COPYDATA 0x4A
+
+intptr_t SendMessage(intptr_t hwnd, int msg, intptr_t wparam, intptr_t lparam)
+{
+    void *(*domain)(void) = dlsym(RTLD_DEFAULT, "mono_get_root_domain");
+    void *(*attach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_attach");
+    void *(*name_new)(const char *) = dlsym(RTLD_DEFAULT, "mono_assembly_name_new");
+    void *(*loaded)(void *) = dlsym(RTLD_DEFAULT, "mono_assembly_loaded");
+    void *(*image)(void *) = dlsym(RTLD_DEFAULT, "mono_assembly_get_image");
+    void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
+    void *(*method_from_name)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
+    void *(*invoke)(void *, void *, void **, void **) = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
+    void *(*unbox)(void *) = dlsym(RTLD_DEFAULT, "mono_object_unbox");
+    void *assembly, *result, *args[4] = { &hwnd, &msg, &wparam, &lparam };
+
+    if (msg != WM_COPYDATA || !domain || !domain())
+        return 0;
+    attach(domain());
+    if (!(assembly = loaded(name_new("System.Windows.Forms"))))
+        return 0;
+    result = invoke(method_from_name(class_from_name(image(assembly), "System.Windows.Forms", "XplatUI"), "SendMessage", 4), NULL, args, NULL);
+    return result ? *(intptr_t *)unbox(result) : 0;
+}
 
 /* shell32: the item id of a special folder is its CSIDL number plus one (never 0). */
 int SHGetFolderLocation(intptr_t hwnd, int csidl, intptr_t token, unsigned reserved, intptr_t *pidl)

@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Xml;
 using CloudClient.Export;
 using CloudClient.Model;
@@ -20,6 +23,7 @@ namespace Cli.Tests
         public const string CmdPassword = "cli-pw";
         public readonly FtpServer Ftp = new FtpServer();
         public readonly SftpServer Sftp = new SftpServer();
+        public readonly int SmtpPort;
         public static readonly string Config = Path.Combine(Path.GetTempPath(), "cli-" + Guid.NewGuid().ToString("N"));
 
         static CliFixture()
@@ -34,6 +38,15 @@ namespace Cli.Tests
             var settings = new AirExplorer.XmlSettings(folder, AppInfo.GetProductName().ToLower() + ".xml");
             settings.SetValue("EnableCommandLine", true);
             settings.SetValue("CommandLinePassword", AppInfo.ComputeMd5Hash(CmdPassword));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            SmtpPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            settings.SetValue("email.server", "127.0.0.1");
+            settings.SetValue("email.port", SmtpPort.ToString());
+            settings.SetValue("email.enablessl", false);
+            settings.SetValue("email.from", "cli@mail.example");
+            settings.SetValue("email.destination", "reports@mail.example");
             settings.Save();
             var doc = new XmlDocument();
             doc.LoadXml("<?xml version=\"1.0\"?>\n<CloudAccounts version = \"1.0\" />");
@@ -187,6 +200,48 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void ZipUpload_ZipsAFolderAndAFileWithAPassword()
+        {
+            string file = Local("z.txt");
+            File.WriteAllText(file, "zipped");
+            string tree = Path.Combine(Path.GetDirectoryName(file), "ztree");
+            Directory.CreateDirectory(Path.Combine(tree, "in"));
+            File.WriteAllText(Path.Combine(tree, "in", "t.txt"), "tree");
+            var r = Run("zipupload", tree, "ftp", "ROOT/zipto", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(F.Ftp.Disk("zipto/ztree.zip")))
+                Assert.Equal("tree", new StreamReader(zip.GetInputStream(zip.GetEntry("in/t.txt"))).ReadToEnd());
+            r = Run("zipupload", file, "ftp", "ROOT/zipto", "/zippassword=secret", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(F.Ftp.Disk("zipto/z.txt.zip")) { Password = "secret" })
+            {
+                Assert.True(zip.GetEntry("z.txt").IsCrypted);
+                Assert.Equal("zipped", new StreamReader(zip.GetInputStream(zip.GetEntry("z.txt"))).ReadToEnd());
+            }
+        }
+
+        /// <summary>/speedlimit=: a bandwidth schedule file (25 KB/s every upload hour) applied before the upload, which then takes
+        /// at least the time its limit implies.</summary>
+        [Fact]
+        public void SpeedLimit_AppliesTheScheduleToTheUpload()
+        {
+            string file = Local("limited.bin");
+            File.WriteAllBytes(file, new byte[150 * 1024]);
+            string schedule = Local("limits.xml");
+            var tables = AirExplorer.Properties.RequestCandidateProperty.PrintIssuer(schedule);
+            foreach (var day in tables.UpdateIssuer.Day)
+                foreach (var hour in day.RestartIssuer)
+                    hour.Value = "25";
+            Assert.True(tables.DefineIssuer(schedule));
+            var watch = Stopwatch.StartNew();
+            var r = Run("upload", file, "ftp", "ROOT/limited", "/speedlimit=" + schedule, Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Contains("Changing upload speed limit to", r.Output);
+            Assert.True(watch.Elapsed.TotalSeconds >= 5.5, watch.Elapsed.TotalSeconds + " s");
+            Assert.Equal(150 * 1024, new FileInfo(F.Ftp.Disk("limited/limited.bin")).Length);
+        }
+
+        [Fact]
         public void Download_FetchesAFolder()
         {
             Directory.CreateDirectory(F.Ftp.Disk("down/in"));
@@ -256,7 +311,11 @@ namespace Cli.Tests
             File.WriteAllText(Path.Combine(left, "s.txt"), "synced");
             Directory.CreateDirectory(F.Ftp.Disk("syncto"));
             File.WriteAllText(F.Ftp.Disk("syncto/extra.txt"), "gone");
-            var r = Run("startsync", "Local", left, "ftp", "ROOT/syncto", "Mirror", Pw);
+            var r = Run("startsync", "Local", left, "ftp", "ROOT/syncto", "Mirror", "/compareonly", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Contains("Sync tasks: 2", r.Output);
+            Assert.False(File.Exists(F.Ftp.Disk("syncto/s.txt")));
+            r = Run("startsync", "Local", left, "ftp", "ROOT/syncto", "Mirror", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("synced", File.ReadAllText(F.Ftp.Disk("syncto/s.txt")));
             Assert.False(File.Exists(F.Ftp.Disk("syncto/extra.txt")));
@@ -275,7 +334,9 @@ namespace Cli.Tests
             var r = Run("runsavedsync", "nightly", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("saved sync", File.ReadAllText(F.Ftp.Disk("saved/saved.txt")));
-            Assert.Contains("Saved syncrhonization nosuch not found", Run("runsavedsync", "nosuch", Pw).Output);
+            var unknown = Run("runsavedsync", "nosuch", Pw);
+            Assert.Equal(4, unknown.Code);
+            Assert.Contains("Saved syncrhonization nosuch not found", unknown.Output);
         }
 
         /// <summary>A task line as the scheduler's task editor writes it (ScheduledTask's own arguments and key), run as the task runs it.</summary>
@@ -312,6 +373,33 @@ namespace Cli.Tests
             Assert.Equal(4, refused.Code);
             Assert.Contains("Cloud account not found badftp", refused.Output);
             Assert.False(Directory.Exists(F.Ftp.Disk("x")));
+        }
+
+        /// <summary>/emailresult: the result mails reach Debian's aiosmtpd (its maildir) through the program's mail settings.</summary>
+        [Fact]
+        public void EmailResult_MailsTheResultOfACommandAndOfASync()
+        {
+            string mailbox = Local("maildir");
+            using (Process smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + F.SmtpPort + " -c aiosmtpd.handlers.Mailbox \"" + mailbox + "\"") { UseShellExecute = false }))
+            {
+                try
+                {
+                    Thread.Sleep(1500);
+                    var r = Run("mkdir", "ftp", "ROOT/mailed", "/emailresult", Pw);
+                    Assert.True(r.Code == 0, r.Output);
+                    string left = Path.GetDirectoryName(Local("m.txt"));
+                    File.WriteAllText(Path.Combine(left, "m.txt"), "mailed");
+                    r = Run("startsync", "Local", left, "ftp", "ROOT/mailed", "Mirror", "/emailresult", Pw);
+                    Assert.True(r.Code == 0, r.Output);
+                    string[] mails = Directory.GetFiles(Path.Combine(mailbox, "new")).Select(File.ReadAllText).ToArray();
+                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] mkdir task executed - Success") && mail.Contains("To: reports@mail.example"));
+                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] Synchronization report Local - ftp - Success"));
+                }
+                finally
+                {
+                    smtp.Kill();
+                }
+            }
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace Explorer.Tests
             ZALRIZO.AccountManager.GetInstance().List.Add(account);
             // The window's version check goes to a closed local port instead of the vendor's site.
             ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
-            if (args[0] == "exit")
+            if (args[0] == "exit" || args[0] == "exitcopy")
             {
                 // The program's own start: the context opens the window and starts the kernel.
                 main = ApplicationLauncher.MainApplicationContext.GetInstance().GetFirstWindow();
@@ -71,6 +71,12 @@ namespace Explorer.Tests
                 case "cloudpaste": CloudPaste(); break;
                 case "queueretry": QueueRetry(); break;
                 case "exit": Exit(); return 0;
+                case "exitcopy": ExitCopy(); return 0;
+                case "uploadconflict": UploadConflict(); break;
+                case "open": Open(); break;
+                case "dragdrop": DragDrop(); break;
+                case "simultaneous": Simultaneous(); break;
+                case "copyconflict": CopyConflict(); break;
                 case "restart": Restart(); break;
                 case "retry": Retry(); break;
                 case "limit": Limit(); break;
@@ -209,6 +215,41 @@ namespace Explorer.Tests
             Console.WriteLine("listed " + string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)) + " selected " + list.SelectedItems.Count + " " + list.View);
         }
 
+        /// <summary>
+        /// r.txt opened from the cloud pane's menu: downloaded into the temporary folder the opener names and
+        /// handed, read-only, to the temporary-file manager that starts the system's program for it.
+        /// </summary>
+        static void Open()
+        {
+            Select(Cloud(), "r.txt");
+            Field<ListView>(Cloud(), "listView").ContextMenuStrip.Items[0].PerformClick();
+            string path = Path.Combine(Path.GetTempPath(), AppInfo.GetProductName() + "Temp", "r.txt");
+            WaitFor(() => File.Exists(path) && (File.GetAttributes(path) & FileAttributes.ReadOnly) != 0);
+            Console.WriteLine("opened " + File.ReadAllText(path));
+        }
+
+        /// <summary>Drops data on a pane as its list's DragDrop event hands it (no OLE drag under Mono).</summary>
+        static void Drop(Control pane, IDataObject data)
+        {
+            pane.GetType().GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(object), typeof(DragEventArgs) }, null).Invoke(pane, new object[] { null, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+        }
+
+        /// <summary>
+        /// Drag and drop between the panes, with the data each pane's drag starts: a.txt and dir of the local pane
+        /// dropped on the cloud pane (uploaded), r.txt and rdir of the cloud pane dropped on the local pane (downloaded).
+        /// </summary>
+        static void DragDrop()
+        {
+            Kernel.Instance.Start();
+            Select(Local(), "a.txt", "dir");
+            Drop(Cloud(), new DataObject(DataFormats.FileDrop, Local().GetSelectedPaths()));
+            Select(Cloud(), "r.txt", "rdir");
+            Drop(Local(), new DataObject(Cloud().GetSelectedItems()));
+            WaitQueue();
+            Print(root);
+            Print(local);
+        }
+
         /// <summary>r.txt cut in the cloud pane and pasted into its folder rdir.</summary>
         static void CloudPaste()
         {
@@ -262,6 +303,33 @@ namespace Explorer.Tests
             Print(root);
         }
 
+        /// <summary>
+        /// Three 64 MB uploads (long enough to overlap) with one simultaneous upload allowed: the kernel never runs two at once (prints the
+        /// most seen running together).
+        /// </summary>
+        static void Simultaneous()
+        {
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 1);
+            foreach (string name in new[] { "x.bin", "y.bin", "z.bin" })
+            {
+                File.WriteAllBytes(Path.Combine(local, name), new byte[64 << 20]);
+            }
+            Local().NavigateTo(local);
+            Select(Local(), "x.bin", "y.bin", "z.bin");
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            List<CloudTask> tasks = Kernel.Instance.Tasks.GetList();
+            int most = 0;
+            Kernel.Instance.Start();
+            WaitFor(() => { lock (tasks) { most = Math.Max(most, tasks.Count(t => t.State == TaskState.Running)); return tasks.All(t => t.State == TaskState.Completed); } });
+            Console.WriteLine("most running " + most);
+            foreach (string name in new[] { "x.bin", "y.bin", "z.bin" })
+            {
+                Console.WriteLine("uploaded " + name + " " + new FileInfo(Path.Combine(root, name)).Length);
+                File.Delete(Path.Combine(local, name));
+                File.Delete(Path.Combine(root, name));
+            }
+        }
+
         /// <summary>An upload that failed (its folder gone) is retried from the queue view at once, not 40 s later.</summary>
         static void QueueRetry()
         {
@@ -289,6 +357,36 @@ namespace Explorer.Tests
             AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 0);
             Select(Local(), "a.txt");
             Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            CloseAndSave();
+        }
+
+        /// <summary>
+        /// A copy between two panes of the account (r.txt into rdir) waiting in the queue (no simultaneous
+        /// transfers allowed) when the user closes the window: kept in tasks.xml as the upload is.
+        /// </summary>
+        static void ExitCopy()
+        {
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 0);
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousDownloads", 0);
+            OpenSecondPane();
+            Select(Cloud(), "r.txt");
+            Call("buttonLeftToRight_Click", null, EventArgs.Empty);
+            CloseAndSave();
+        }
+
+        /// <summary>The account opened again in the right pane, showing its folder rdir.</summary>
+        static CloudExplorerControl OpenSecondPane()
+        {
+            Call("OpenTab", Cloud().GetAccount(), false, null);
+            CloudExplorerControl right = (CloudExplorerControl)Field<KRBTabControl.KRBTabControl>(form, "krbTabControlRight").SelectedTab.Tag;
+            WaitFor(() => right.GetSelectedFolder() != null);
+            right.TryNavigateRelative("rdir");
+            return right;
+        }
+
+        /// <summary>Closes the window answering its pending-transfers question "save pending tasks" and yes; prints tasks.xml.</summary>
+        static void CloseAndSave()
+        {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
             timer.Tick += delegate
             {
@@ -311,8 +409,9 @@ namespace Explorer.Tests
         /// <summary>The next start: the kernel loads tasks.xml and runs what it holds.</summary>
         static void Restart()
         {
-            // Uploads allowed again (the exit case closed with none allowed).
+            // Transfers allowed again (the exit cases closed with none allowed).
             AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 2);
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousDownloads", 2);
             Kernel.Instance.Start();
             WaitFor(() => Kernel.Instance.Tasks.GetList().Count > 0);
             WaitQueue();
@@ -361,6 +460,60 @@ namespace Explorer.Tests
             timer.Stop();
             WaitQueue();
             Print(local);
+        }
+
+        /// <summary>
+        /// Answers each file-exists prompt as the file name says: keep both, skip, or replace with "for all"
+        /// checked; prints the file each prompt names.
+        /// </summary>
+        static System.Windows.Forms.Timer AnswerPrompts(string keepBoth, string skip, string replaceForAll)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    Button[] buttons = dialog.Controls[0].Controls.OfType<Button>().ToArray();
+                    string name = Path.GetFileName(buttons[0].Text.Split('\r', '\n')[2]);
+                    Console.WriteLine("prompt " + name);
+                    dialog.Controls[0].Controls.OfType<CheckBox>().First().Checked = name == replaceForAll;
+                    buttons[name == keepBoth ? 2 : name == skip ? 1 : 0].PerformClick();
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>
+        /// Uploads onto files that are there already (the → button from the local pane): dir/b.txt skipped,
+        /// a.txt kept both, c.txt replaced for all, so d.txt is replaced without a prompt.
+        /// </summary>
+        static void UploadConflict()
+        {
+            Local().NavigateTo(local);
+            System.Windows.Forms.Timer timer = AnswerPrompts("a.txt", "b.txt", "c.txt");
+            Select(Local(), "dir", "a.txt", "c.txt", "d.txt");
+            Kernel.Instance.Start();
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            timer.Stop();
+            WaitQueue();
+            Print(root);
+        }
+
+        /// <summary>
+        /// Copies between two panes of the account (r.txt, gone.txt into rdir, which holds both names):
+        /// r.txt kept both, gone.txt replaced.
+        /// </summary>
+        static void CopyConflict()
+        {
+            OpenSecondPane();
+            System.Windows.Forms.Timer timer = AnswerPrompts("r.txt", null, null);
+            Select(Cloud(), "r.txt", "gone.txt");
+            Kernel.Instance.Start();
+            Call("buttonLeftToRight_Click", null, EventArgs.Empty);
+            timer.Stop();
+            WaitQueue();
+            Print(Path.Combine(root, "rdir"));
         }
 
         /// <summary>

@@ -116,6 +116,22 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void CloudPane_OpenDownloadsIntoTemporaryFolderReadOnly()
+        {
+            Assert.Contains("opened remote r", Run("open"));
+        }
+
+        [Fact]
+        public void DragAndDropBetweenPanes_UploadsAndDownloads()
+        {
+            Run("dragdrop");
+            Assert.Equal("local a", File.ReadAllText(server.Disk("a.txt")));
+            Assert.Equal("local b", File.ReadAllText(server.Disk("dir/b.txt")));
+            Assert.Equal("remote r", File.ReadAllText(Path.Combine(local, "r.txt")));
+            Assert.Equal("remote s", File.ReadAllText(Path.Combine(local, "rdir", "s.txt")));
+        }
+
+        [Fact]
         public void CloudPane_CutPasteIntoFolder()
         {
             string output = Run("cloudpaste");
@@ -136,6 +152,14 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void Queue_RunsNoMoreThanTheSimultaneousUploadsSetting()
+        {
+            string output = Run("simultaneous");
+            Assert.Contains("most running 1", output);
+            Assert.Contains("uploaded z.bin " + (64 << 20), output);
+        }
+
+        [Fact]
         public void QueueView_RetryRunsFailedTaskAtOnce()
         {
             string output = Run("queueretry");
@@ -152,6 +176,47 @@ namespace Explorer.Tests
             Assert.False(File.Exists(server.Disk("a.txt")));
             Run("restart");
             Assert.Equal("local a", File.ReadAllText(server.Disk("a.txt")));
+        }
+
+        [Fact]
+        public void ClosingWithPendingCopy_KeepsItForTheNextStart()
+        {
+            string output = Run("exitcopy");
+            Assert.Contains("operation=\"Transfer\"", output);
+            Assert.False(File.Exists(server.Disk("rdir/r.txt")));
+            Run("restart");
+            Assert.Equal("remote r", File.ReadAllText(server.Disk("rdir/r.txt")));
+        }
+
+        [Fact]
+        public void UploadFileExistsPrompt_SkipKeepBothReplaceForAll()
+        {
+            File.WriteAllText(Path.Combine(local, "c.txt"), "local c");
+            File.WriteAllText(Path.Combine(local, "d.txt"), "local d");
+            File.WriteAllText(server.Disk("a.txt"), "remote a");
+            File.WriteAllText(server.Disk("c.txt"), "remote c");
+            File.WriteAllText(server.Disk("d.txt"), "remote d");
+            Directory.CreateDirectory(server.Disk("dir"));
+            File.WriteAllText(server.Disk("dir/b.txt"), "remote b");
+            string output = Run("uploadconflict");
+            Assert.Equal(3, output.Split(new[] { "prompt " }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("entry /dir/b.txt remote b", output);
+            Assert.Contains("entry /a.txt remote a", output);
+            Assert.Contains("entry /a (1).txt local a", output);
+            Assert.Contains("entry /c.txt local c", output);
+            Assert.Contains("entry /d.txt local d", output);
+        }
+
+        [Fact]
+        public void CopyFileExistsPrompt_KeepBothReplace()
+        {
+            File.WriteAllText(server.Disk("rdir/r.txt"), "old r");
+            File.WriteAllText(server.Disk("rdir/gone.txt"), "old gone");
+            string output = Run("copyconflict");
+            Assert.Equal(2, output.Split(new[] { "prompt " }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("entry /r.txt old r", output);
+            Assert.Contains("entry /r (1).txt remote r", output);
+            Assert.Contains("entry /gone.txt remote gone", output);
         }
 
         [Fact]

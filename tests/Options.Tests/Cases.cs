@@ -27,6 +27,9 @@ namespace Options.Tests
                 case "pro": Pro(); break;
                 case "password": Password(args[1]); break;
                 case "clear": Clear(); break;
+                case "mailsave": MailSave(); break;
+                case "mailsend": MailSend(); break;
+                case "bandwidth": Bandwidth(args[1]); break;
             }
             return 0;
         }
@@ -156,6 +159,69 @@ namespace Options.Tests
             Thread.Sleep(4000);
             Console.WriteLine("tasks " + Kernel.Instance.Tasks.GetList().Count);
             Kernel.Instance.Stop(true);
+        }
+
+        /// <summary>The mail settings typed into their dialog and saved with OK, the settings file written as the main window does when it closes.</summary>
+        static void MailSave()
+        {
+            AppSettings.GetInstance().configStore.Load();
+            using (CloudClient.Forms.FormEmailSettings form = new CloudClient.Forms.FormEmailSettings())
+            {
+                form.Shown += delegate
+                {
+                    Field<TextBox>(form, "textBoxServer").Text = "127.0.0.1";
+                    Field<ComboBox>(form, "comboBoxPort").Text = "587";
+                    Field<CheckBox>(form, "checkBoxEnableSSL").Checked = false;
+                    Field<TextBox>(form, "textBoxFrom").Text = "sender@mail.example";
+                    Field<TextBox>(form, "textBoxFromName").Text = "Sender";
+                    Field<TextBox>(form, "textBoxDestination").Text = "reports@mail.example";
+                    Field<Button>(form, "buttonOK").PerformClick();
+                };
+                form.ShowDialog();
+            }
+            AppSettings.GetInstance().configStore.Save();
+        }
+
+        /// <summary>At the next start: the dialog's test mail, then a result mail as /emailresult sends it.</summary>
+        static void MailSend()
+        {
+            AppSettings.GetInstance().configStore.Load();
+            using (Dialogs(form => form is CloudClient.Forms.FormEmailSettings))
+            using (CloudClient.Forms.FormEmailSettings form = new CloudClient.Forms.FormEmailSettings())
+            {
+                form.Shown += delegate
+                {
+                    Console.WriteLine("port " + Field<ComboBox>(form, "comboBoxPort").Text + " ssl " + Field<CheckBox>(form, "checkBoxEnableSSL").Checked);
+                    form.BeginInvoke((Action)(() =>
+                    {
+                        Field<Button>(form, "buttonTest").PerformClick();
+                        form.Close();
+                    }));
+                };
+                form.ShowDialog();
+            }
+            string message;
+            AirExplorer.Listeners.FacadeIdentifier.SendEmail("upload task executed - OK", "Command upload executed", false, out message);
+            Console.WriteLine("result " + message);
+        }
+
+        /// <summary>The task editor's bandwidth scheduler on a new schedule file: 100 KB/s for every upload hour, saved with OK.</summary>
+        static void Bandwidth(string path)
+        {
+            AppSettings.GetInstance().configStore.Load();
+            using (AirExplorer.Listeners.MockClient form = new AirExplorer.Listeners.MockClient(true, path))
+            {
+                form.Shown += delegate
+                {
+                    AirExplorer.Licensing.ParameterTokenLicense grid = Field<AirExplorer.Licensing.ParameterTokenLicense>(form, "specificationClient");
+                    Field<TabControl>(grid, "tabControl1").SelectedTab = Field<TabPage>(grid, "tabPageUpload");
+                    Field<DataGridView>(grid, "dataGridViewUpload").SelectAll();
+                    Field<NumericUpDown>(grid, "numericUpDownLimit").Value = 100;
+                    Field<Button>(grid, "buttonSet").PerformClick();
+                    Field<Button>(form, "m_BroadcasterClient").PerformClick();
+                };
+                Console.WriteLine("result " + form.ShowDialog() + " file " + form.StartIssuer());
+            }
         }
 
         class DoneTask : UploadTask

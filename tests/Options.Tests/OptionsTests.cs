@@ -20,18 +20,15 @@ namespace Options.Tests
     /// Each setting of the options dialog the main window opens: saved, read back at the next start, and
     /// taking effect where the program applies it.
     /// </summary>
-    public class OptionsTests : IClassFixture<FtpServer>, IClassFixture<SftpServer>
+    public class OptionsTests : IClassFixture<FtpServer>
     {
         static readonly string folder = Path.GetDirectoryName(new Uri(typeof(OptionsTests).Assembly.CodeBase).LocalPath);
 
         readonly FtpServer ftp;
 
-        readonly SftpServer sftp;
-
-        public OptionsTests(FtpServer ftp, SftpServer sftp)
+        public OptionsTests(FtpServer ftp)
         {
             this.ftp = ftp;
-            this.sftp = sftp;
         }
 
         /// <summary>Runs Options.Tests.exe CASE from this folder with the given per-user folder; returns its output.</summary>
@@ -112,6 +109,36 @@ namespace Options.Tests
             Assert.Contains("windows 1", output);
         }
 
+        [Fact]
+        public void MailSettingsAreSavedAndTheirMailsReachTheServer()
+        {
+            // Debian's aiosmtpd on 127.0.0.1, storing each mail it receives in a maildir; 587 is one of the
+            // ports the dialog offers.
+            string mailbox = Path.Combine(NewData(), "maildir");
+            ProcessStartInfo info = new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:587 -c aiosmtpd.handlers.Mailbox \"" + mailbox + "\"");
+            info.UseShellExecute = false;
+            using (Process smtp = Process.Start(info))
+            {
+                try
+                {
+                    Thread.Sleep(1500);
+                    string data = NewData();
+                    Run("mailsave", data);
+                    string output = Run("mailsend", data);
+                    Assert.Contains("port 587 ssl False", output);
+                    Assert.Contains("dialog MessageBoxForm", output);
+                    string[] mails = Directory.GetFiles(Path.Combine(mailbox, "new")).Select(File.ReadAllText).ToArray();
+                    Assert.Equal(2, mails.Length);
+                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] Test eMail") && mail.Contains("To: reports@mail.example"));
+                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] upload task executed - OK") && mail.Contains("Command upload executed"));
+                }
+                finally
+                {
+                    smtp.Kill();
+                }
+            }
+        }
+
         ICloudFolder FtpRoot()
         {
             ICloudProvider provider = Plugin.Create("FTP");
@@ -127,29 +154,6 @@ namespace Options.Tests
             return provider.Roots[0];
         }
 
-        /// <summary>The test folder on the SFTP server (the account's root is the server's whole file system).</summary>
-        ICloudFolder SftpHome()
-        {
-            sftp.Own();
-            ICloudProvider provider = Plugin.Create("SFTP");
-            Account account = new Account { Provider = "SFTP", Name = LocalServer.User + "@127.0.0.1" };
-            account.SetProperty("SFTP.Username", Utils.ProtectString(LocalServer.User));
-            account.SetProperty("SFTP.Password", Utils.ProtectString(LocalServer.Password));
-            account.SetProperty("SFTP.Host", Utils.ProtectString("127.0.0.1"));
-            account.SetProperty("SFTP.Port", sftp.Port.ToString());
-            account.SetProperty("SFTP.ssh_key_file", Utils.ProtectString(""));
-            account.SetProperty("SFTP.ssh_pass_file", Utils.ProtectString(""));
-            Assert.True(provider.DoLogin(account));
-            Assert.True(provider.Initialize());
-            ICloudFolder folder = provider.Roots[0];
-            foreach (string part in sftp.Root.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                folder = folder.GetSubfolderByName(part);
-                Assert.True(folder.Refresh());
-            }
-            return folder;
-        }
-
         static double Time(Action action)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -162,7 +166,7 @@ namespace Options.Tests
         {
             AirExplorer.XmlSettings settings = AppSettings.GetInstance().configStore;
             byte[] data = Plugin.Bytes(300 * 1024, 3);
-            ICloudFolder root = SftpHome();
+            ICloudFolder root = FtpRoot();
             double free = Time(() => Plugin.Upload(root, "free.bin", data, DateTime.Now));
             settings.SetValue("UploadSpeedLimit", 100);
             settings.SetValue("EnableUploadSpeedLimit", true);
@@ -175,7 +179,7 @@ namespace Options.Tests
             {
                 settings.SetValue("EnableUploadSpeedLimit", false);
             }
-            Assert.Equal(data, File.ReadAllBytes(sftp.Disk("limited.bin")));
+            Assert.Equal(data, File.ReadAllBytes(ftp.Disk("limited.bin")));
         }
 
         [Fact]
@@ -199,6 +203,28 @@ namespace Options.Tests
             }
         }
     
+        [Fact]
+        public void BandwidthScheduleReachesTheUploadThrottle()
+        {
+            string schedule = Path.Combine(NewData(), "limits.taskbandwidth");
+            Assert.Contains("result OK file " + schedule, Run("bandwidth \"" + schedule + "\"", NewData()));
+            byte[] data = Plugin.Bytes(300 * 1024, 5);
+            ICloudFolder root = FtpRoot();
+            double free = Time(() => Plugin.Upload(root, "free.bin", data, DateTime.Now));
+            // As the command line's /speedlimit= applies a scheduled task's schedule.
+            Renci.Instances.CustomerClient.CheckBroadcaster().ComputeBroadcaster(schedule, true);
+            try
+            {
+                double limited = Time(() => Plugin.Upload(root, "scheduled.bin", data, DateTime.Now));
+                Assert.True(limited >= 2.8 && limited > 3 * free, "limited " + limited + " s, free " + free + " s");
+            }
+            finally
+            {
+                Renci.Instances.CustomerClient.CheckBroadcaster().ComputeBroadcaster("", false);
+            }
+            Assert.Equal(data, File.ReadAllBytes(ftp.Disk("scheduled.bin")));
+        }
+
         /// <summary>
         /// A proxy on 127.0.0.1 that asks for Basic credentials (407) and then answers with the
         /// credentials it was given; returns them, or what it answered without any.

@@ -84,6 +84,23 @@ namespace Search.Tests
             Assert.DoesNotContain("a.txt", output);
         }
 
+        /// <summary>
+        /// The view's filters, one after another: folders only; the size dialog (at least 5 bytes); the type dialog (.txt);
+        /// the date dialog (modified up to yesterday).
+        /// </summary>
+        [Fact]
+        public void SearchFilters_TypeSizeAndDate_LimitTheResults()
+        {
+            string[] output = Run("filters").Split(new[] { "--" }, StringSplitOptions.None);
+            Assert.Contains("result ROOT/docs/reports\n", output[0].Replace("\r", ""));
+            Assert.DoesNotContain("report-top.txt", output[0]);
+            Assert.Contains("result ROOT/report-top.txt", output[1]);
+            Assert.DoesNotContain("report-c.txt", output[1]);
+            Assert.Contains("result ROOT/docs/reports/2020/report-c.txt", output[2]);
+            Assert.DoesNotContain("result ROOT/docs/reports\n", output[2].Replace("\r", ""));
+            Assert.DoesNotContain("result ", output[3]);
+        }
+
         [Fact]
         public void SearchInFolder_FindsOnlyBelowTheFolder()
         {

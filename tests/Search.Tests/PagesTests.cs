@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
-using System.Windows.Forms;
 using CloudClient.Model;
 using OneDriveForBusiness.Tests;
 using Xunit;
@@ -15,8 +13,8 @@ using Xunit;
 namespace Search.Tests
 {
     /// <summary>
-    /// The properties pages a plug-in hands out (versions, collaborators), shown as the properties window shows them,
-    /// against the OneDrive for Business / SharePoint plug-in on its stand-in (stubs/Graph).
+    /// The properties pages a plug-in hands out (versions, collaborators) in the properties windows the main window's
+    /// cloud pane opens, against the SharePoint plug-in on its stand-in (stubs/Graph), which the test sets up and checks.
     /// </summary>
     public class PagesTests
     {
@@ -27,27 +25,6 @@ namespace Search.Tests
         {
             Env.SharePoint(out library);
             disk = Env.Server.DrivePath(library.Name);
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
-
-        /// <summary>Shows the page in a window, as the properties window holds it.</summary>
-        static Form Show(PropertiesPage page)
-        {
-            var form = new Form { Text = page.PageName };
-            page.UserControl.Dock = DockStyle.Fill;
-            form.Controls.Add(page.UserControl);
-            form.Show();
-            Application.DoEvents();
-            return form;
         }
 
         static void Upload(ICloudFolder folder, string name, byte[] data)
@@ -61,29 +38,36 @@ namespace Search.Tests
             Assert.Null(result.Error);
         }
 
+        /// <summary>From the main window: the file's properties window (its Properties entry in the pane) and its versions tab.</summary>
         [Fact]
-        public void VersionsPage_ListsDownloadsAndRestoresAVersion()
+        public void FileProperties_VersionsTab_ListsDownloadsAndRestoresAVersion()
         {
             Upload(library, "v.txt", new byte[] { 1 });
             Upload(library, "v.txt", new byte[] { 2, 2 });
-            ICloudFile file = library.GetFileByName("v.txt");
-            var page = new VersionsPropertiesPage("Versions", file);
-            Assert.Equal(VersionsPropertiesPage.PAGEIDVERSIONS, page.PageId);
-            Show(page);
-            ListView list = Field<ListView>(page.UserControl, "listViewCollaboratos");
-            Assert.Equal(2, list.Items.Count);
-            ListViewItem old = list.Items.Cast<ListViewItem>().Single(i => ((FileVersion)i.Tag).Size == 1);
-            // Download: the form the menu entry opens, with the path the save dialog returns.
-            string target = Path.Combine(Path.GetTempPath(), "version-" + Guid.NewGuid().ToString("N"));
-            var form = new RemoteFileOpener.OpenRemoteForm();
-            form.Show();
-            Assert.True(form.BeginDownload(file.GetVersionDownloader((FileVersion)old.Tag), (FileVersion)old.Tag, target));
-            for (int i = 0; i < 300 && !File.Exists(target); i++) { Application.DoEvents(); Thread.Sleep(50); }
-            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(target));
-
-            old.Selected = true;
-            Field<ToolStripMenuItem>(page.UserControl, "_restoreMenu").PerformClick();
+            string token = CloudClient.Export.Utils.UnProtectString(Env.NewAccount("SharePoint").GetPropertyString("OneDriveForBusiness.AccessToken", ""));
+            string output = FtpTests.Run("versions", "https://graph.microsoft.com/=" + Env.Server.BaseUrl, Path.Combine(Path.GetTempPath(), "search-data-" + Guid.NewGuid().ToString("N")), token + " " + library.FullPath);
+            Assert.Contains("2 B (2 bytes)", output);
+            Assert.Contains("version 1", output);
+            Assert.Contains("version 2", output);
+            Assert.Contains("downloaded 1", output);
+            Assert.Contains("restored", output);
             Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(Path.Combine(disk, "v.txt")));
+        }
+
+        /// <summary>From the main window: the folder's properties window and its collaborators tab (add, change role, remove).</summary>
+        [Fact]
+        public void FolderProperties_CollaboratorsTab_AddsChangesAndRemoves()
+        {
+            Assert.True(library.CreateSubfolder("shared"));
+            string token = CloudClient.Export.Utils.UnProtectString(Env.NewAccount("SharePoint").GetPropertyString("OneDriveForBusiness.AccessToken", ""));
+            string output = FtpTests.Run("collaborators", "https://graph.microsoft.com/=" + Env.Server.BaseUrl, Path.Combine(Path.GetTempPath(), "search-data-" + Guid.NewGuid().ToString("N")), token + " " + library.FullPath);
+            Assert.Contains("collaborator ann@stub.example user", output);
+            Assert.Contains("collaborator bob@stub.example user", output);
+            library.Refresh();
+            ICloudFolder shared = library.GetSubfolderByName("shared");
+            var people = (List<Collaborator>)shared.CloudProvider.GetCollaboratorsFor(shared).ResultObject;
+            Assert.Equal("owner", people.Single(c => c.Email == "ann@stub.example").Role);
+            Assert.DoesNotContain(people, c => c.Email == "bob@stub.example");
         }
     }
 }

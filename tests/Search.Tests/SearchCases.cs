@@ -28,7 +28,7 @@ namespace Search.Tests
         public static int Main(string[] args)
         {
             Localizer.GetInstance().Language = AppSettings.GetInstance().configStore.GetString("Language");
-            if (args[0] == "trash" || args[0] == "quota")
+            if (args[0] == "trash" || args[0] == "quota" || args[0] == "versions" || args[0] == "collaborators")
             {
                 Pane(args);
                 main.Dispose();
@@ -52,6 +52,41 @@ namespace Search.Tests
             {
                 case "all":
                     Field<ToolStripButton>(main, "toolStripButtonSearch").PerformClick();
+                    Search("report");
+                    break;
+                case "filters":
+                    Field<ToolStripButton>(main, "toolStripButtonSearch").PerformClick();
+                    Filter("toolStripDropDownButtonType", "Folder", null);
+                    Search("report");
+                    Console.WriteLine("--");
+                    Filter("toolStripDropDownButtonType", "All", null);
+                    // The size dialog: at least 5 bytes.
+                    Filter("toolStripDropDownButtonSize", "Custom", dialog =>
+                    {
+                        Field<CheckBox>(dialog, "_InitializerStrategy").Checked = true;
+                        Field<TextBox>(dialog, "statusStrategy").Text = "5";
+                        Field<ComboBox>(dialog, "m_AdapterStrategy").SelectedIndex = 0;
+                        Field<Button>(dialog, "_WriterStrategy").PerformClick();
+                    });
+                    Search("report");
+                    Console.WriteLine("--");
+                    Filter("toolStripDropDownButtonSize", "All", null);
+                    // The type dialog: files ending in .txt.
+                    Filter("toolStripDropDownButtonType", "Custom", dialog =>
+                    {
+                        Field<TextBox>(dialog, "valStrategy").Text = "txt";
+                        Field<Button>(dialog, "_CreatorStrategy").PerformClick();
+                    });
+                    Search("report");
+                    Console.WriteLine("--");
+                    Filter("toolStripDropDownButtonType", "All", null);
+                    // The date dialog: modified up to yesterday.
+                    Filter("toolStripDropDownButtonDate", "Custom", dialog =>
+                    {
+                        Field<CheckBox>(dialog, "_RegStrategy").Checked = true;
+                        Field<DateTimePicker>(dialog, "_InvocationStrategy").Value = DateTime.Today.AddDays(-1);
+                        Field<Button>(dialog, "_ConfigStrategy").PerformClick();
+                    });
                     Search("report");
                     break;
                 case "folder":
@@ -92,10 +127,15 @@ namespace Search.Tests
         /// <summary>The account's pane in the explorer: the pCloud account's recycle bin, the MediaFire account's space.</summary>
         static void Pane(string[] args)
         {
-            Account account = new Account { Provider = args[0] == "trash" ? "pCloud" : "MediaFire", Name = "user@example.com" };
+            Account account = new Account { Provider = args[0] == "trash" ? "pCloud" : args[0] == "quota" ? "MediaFire" : "SharePoint", Name = "user@example.com" };
             if (args[0] == "trash")
             {
                 account.SetProperty("auth", Utils.ProtectString(args[2]));
+            }
+            else if (args[0] == "versions" || args[0] == "collaborators")
+            {
+                account.SetProperty("OneDriveForBusiness.AccessToken", Utils.ProtectString(args[2]));
+                account.SetProperty("OneDriveForBusiness.ExpireTime", DateTime.Now.AddHours(1));
             }
             else
             {
@@ -107,11 +147,59 @@ namespace Search.Tests
             main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
             main.Show();
             TransferForm explorer = Field<TransferForm>(main, "explorerPanel");
-            explorer.OpenAccount(account, "");
+            explorer.OpenAccount(account, args.Length > 3 ? args[3] : "");
             WaitFor(() => Cloud(explorer) != null && Cloud(explorer).GetSelectedFolder() != null);
             CloudExplorerControl pane = Cloud(explorer);
             ListView list = Field<ListView>(pane, "listView");
-            if (args[0] == "trash")
+            if (args[0] == "versions")
+            {
+                // The file's properties window, its versions tab as the plug-in hands it out.
+                foreach (ListViewItem item in list.Items) item.Selected = item.Text == "v.txt";
+                Menu(list, "PROPERTIES");
+                CloudClient.Forms.FormFileProperties form = Application.OpenForms.OfType<CloudClient.Forms.FormFileProperties>().Single();
+                TabPage tab = Field<TabControl>(form, "dispatcherTemplate").TabPages.Cast<TabPage>().Single(t => t.Tag is PropertiesPage);
+                Field<TabControl>(form, "dispatcherTemplate").SelectedTab = tab;
+                Application.DoEvents();
+                Console.WriteLine("tab " + tab.Text + " " + Field<TextBox>(form, "m_WatcherTemplate").Text);
+                ListView versions = Field<ListView>(tab.Controls[0], "listViewCollaboratos");
+                foreach (ListViewItem item in versions.Items) Console.WriteLine("version " + ((FileVersion)item.Tag).Size);
+                ListViewItem old = versions.Items.Cast<ListViewItem>().Single(i => ((FileVersion)i.Tag).Size == 1);
+                // Download: the form the menu entry opens, with the path the save dialog returns.
+                string target = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "version-" + Guid.NewGuid().ToString("N"));
+                var download = new RemoteFileOpener.OpenRemoteForm();
+                download.Show();
+                download.BeginDownload(((ICloudFile)list.SelectedItems[0].Tag).GetVersionDownloader((FileVersion)old.Tag), (FileVersion)old.Tag, target);
+                WaitFor(() => System.IO.File.Exists(target) && new System.IO.FileInfo(target).Length == 1);
+                Console.WriteLine("downloaded " + System.IO.File.ReadAllBytes(target)[0]);
+                old.Selected = true;
+                Field<ToolStripMenuItem>(tab.Controls[0], "_restoreMenu").PerformClick();
+                Console.WriteLine("restored");
+            }
+            else if (args[0] == "collaborators")
+            {
+                // The folder's properties window, its collaborators tab as the plug-in hands it out.
+                foreach (ListViewItem item in list.Items) item.Selected = item.Text == "shared";
+                Menu(list, "PROPERTIES");
+                CloudClient.Forms.FormFolderProperties form = Application.OpenForms.OfType<CloudClient.Forms.FormFolderProperties>().Single();
+                TabControl tabs = Field<TabControl>(form, "tabControl1");
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Tag is PropertiesPage);
+                Application.DoEvents();
+                Control page = tabs.SelectedTab.Controls[0];
+                ListView people = Field<ListView>(page, "listViewCollaboratos");
+                foreach (string email in new[] { "ann@stub.example", "bob@stub.example" })
+                {
+                    Field<TextBox>(page, "textBoxEmail").Text = email;
+                    Field<ComboBox>(page, "comboBoxRoles").SelectedValue = "user";
+                    Field<Button>(page, "buttonAdd").PerformClick();
+                }
+                foreach (ListViewItem item in people.Items) Console.WriteLine("collaborator " + item.SubItems[1].Text + " " + ((Collaborator)item.Tag).Role);
+                people.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "ann@stub.example").Selected = true;
+                people.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => "owner".Equals(i.Tag)).PerformClick();
+                people.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "bob@stub.example").Selected = true;
+                Field<Button>(page, "buttonRemove").PerformClick();
+                Console.WriteLine("changed and removed " + people.Items.Count);
+            }
+            else if (args[0] == "trash")
             {
                 Menu(list, "TRASH");
                 WaitFor(() => pane.GetSelectedFolder() is RecycleBin);
@@ -162,6 +250,24 @@ namespace Search.Tests
                 item.PerformClick();
             }
             return item;
+        }
+
+        /// <summary>Clicks the range of one of the view's filter buttons; a dialog it opens is answered by the given action.</summary>
+        static void Filter(string button, string range, Action<Form> answer)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                if (dialog != null)
+                {
+                    timer.Stop();
+                    answer(dialog);
+                }
+            };
+            timer.Start();
+            Field<ToolStripDropDownButton>(panel, button).DropDownItems.Cast<ToolStripItem>().Single(i => i.Tag.ToString() == range).PerformClick();
+            timer.Dispose();
         }
 
         /// <summary>Types the text into the view's box and clicks Search, as the user does; prints each result when it ends.</summary>

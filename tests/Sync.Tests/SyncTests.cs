@@ -218,6 +218,25 @@ namespace Sync.Tests
             Assert.Equal(SyncAction.CopyToRight, Actions(Compare(new LocalFolder(a), new LocalFolder(b), new DefaultSyncOptions()))["/same.txt"]);
         }
 
+        /// <summary>A transfer that fails counts as failed in the totals (the command line's exit code reads them) and is listed in the report.</summary>
+        [Fact]
+        public void Summary_CountsAndListsAFailedTransfer()
+        {
+            var p = Pair();
+            FolderSyncTask task = Compare(p.left, p.right, new UpdateSyncConfig());
+            File.Delete(Path.Combine(p.local, "onlyleft.txt"));
+            var done = new ManualResetEventSlim();
+            task.Finished += t => done.Set();
+            task.Start2();
+            Assert.True(done.Wait(60000));
+            Assert.Null(Read(p.remote, "onlyleft.txt"));
+            Assert.Equal("left new", Read(p.remote, "leftnew.txt"));
+            SyncStatistics stats = task.GetStatistics();
+            Assert.Equal(1, stats.FailedFiles);
+            Assert.Equal(1, stats.UploadedFiles);
+            Assert.Contains("onlyleft.txt", task.CreateReport());
+        }
+
         /// <summary>Saved syncs are behind the licence check in the program (the tests start behind it).</summary>
         [Fact]
         public void SaveAndLoad_ThroughSyncTasksXml_AndUnknownNameIsNotFound()

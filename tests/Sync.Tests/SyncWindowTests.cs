@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using AirExplorer.Core;
 using AppConfiguration;
 using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
@@ -80,6 +82,9 @@ namespace Sync.Tests
             Assert.Equal("left both", Read(p.remote, "both.txt"));
             Assert.Equal("only left", Read(p.remote, "onlyleft.txt"));
             Assert.Null(Read(p.remote, "onlyright.txt"));
+            // The summary: the report window.
+            Field<Button>(form, "buttonViewReport").PerformClick();
+            Assert.Single(Application.OpenForms.OfType<CloudClient.Sync.FormSyncSummary>()).Close();
 
             // Saving the pair needs the licence: without one, the licence dialog opens and nothing is saved.
             Assert.Contains("ServiceRequest", Pump(seen => seen.Count > 0, () => Field<ToolStripButton>(form, "buttonSave").PerformClick()).Single());
@@ -88,29 +93,83 @@ namespace Sync.Tests
         }
 
         [Fact]
-        public void RunSync_OpensTheWindowAndRunsTheSavedSync_AndUnknownNameIsNotFound()
+        public void LoadSavedSync_ListsTheSavedSyncs_AndLoadsTheChosenOneIntoTheWindow()
         {
             AppSettings.GetInstance().configStore.Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            var context = (ApplicationLauncher.MainApplicationContext)FormatterServices.GetUninitializedObject(typeof(ApplicationLauncher.MainApplicationContext));
+            // The menu item is behind the licence check: without a licence it opens the licence dialog.
+            var main = FormatterServices.GetUninitializedObject(typeof(jvTgeOIspFOJ3YdwsGB.MainForm));
+            MethodInfo menu = main.GetType().GetMethod("loadSavedSynchronizationToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Contains("ServiceRequest", Pump(seen => seen.Count > 0, () => menu.Invoke(main, new object[] { null, EventArgs.Empty })).Single());
 
+            var p = Pair();
+            ZALRIZO.AccountManager.GetInstance().List.Add(Kernel.Instance.GetManager(p.right).Account);
+            SyncTaskManager.Instance.Load();
+            var task = new FolderSyncTask(p.left, p.right);
+            task.SetOptions(new AirExplorer.Synchronization.DefaultSyncOptions(), false);
+            SyncTaskManager.Instance.AddOrReplace(task.CreateSyncSummary("Nightly"));
+            SyncTaskManager.Instance.AddOrReplace(task.CreateSyncSummary("Weekly"));
+
+            // Behind the check, as the menu does it: the dialog, then the window compares the chosen pair.
+            var dialog = new jvTgeOIspFOJ3YdwsGB.LoadSyncDialog();
+            ListBox list = Field<ListBox>(dialog, "_IteratorRef");
+            Assert.Equal(new[] { "Weekly", "Nightly" }, list.Items.Cast<string>());
+            list.SelectedItem = "Nightly";
+            Assert.Equal(p.local, Field<Label>(dialog, "m_PropertyRef").Text);
+            dialog.Show();
+            Field<Button>(dialog, "containerRef").PerformClick();
+            Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            var form = new SyncForm();
+            Pump(seen => Field<DataGridView>(form, "dataGridView").DataSource != null, () =>
+            {
+                form.StartCompare(dialog.GetSelectedSync(), false);
+                form.Show();
+            });
+            Assert.Equal(4, Field<FolderSyncTask>(form, "syncTask").GetPendingCount());
+            Assert.Equal("right both", Read(p.remote, "both.txt"));
+            form.Close();
+        }
+
+        [Fact]
+        public void RunSync_PassedToTheProgram_RunsTheSavedSync_AndUnknownNameIsNotFound()
+        {
+            string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), data = Path.Combine(config, "AirExplorer");
+            AppSettings.GetInstance().configStore.Folder = data;
+            SyncTaskManager.Instance.Load();
+            var context = (ApplicationLauncher.MainApplicationContext)FormatterServices.GetUninitializedObject(typeof(ApplicationLauncher.MainApplicationContext));
             Assert.Contains("Synchronization Nightly not found", Pump(seen => seen.Count > 0, () => context.HandleCommandLine(new[] { "-runsync", "\"Nightly\"" })).Single());
             Assert.Empty(Application.OpenForms.OfType<SyncForm>());
 
+            // The program as a user starts it, its accounts and saved syncs in its settings folder: Program.Main
+            // hands its arguments to its main window as WM_COPYDATA, which runs the sync.
             var p = Pair();
-            // The saved pair names its account, which the program finds among the accounts it keeps.
-            ZALRIZO.AccountManager.GetInstance().List.Add(Kernel.Instance.GetManager(p.right).Account);
+            var accounts = new XmlDocument();
+            accounts.LoadXml("<CloudAccounts version=\"1.0\"><accounts /></CloudAccounts>");
+            accounts.DocumentElement["accounts"].AppendChild(Kernel.Instance.GetManager(p.right).Account.ExportToXmlElement(accounts.DocumentElement["accounts"]));
+            accounts.Save(Path.Combine(data, "Accounts.xml"));
             var task = new FolderSyncTask(p.left, p.right);
             task.SetOptions(new AirExplorer.Synchronization.UpdateSyncConfig(), false);
-            SyncTaskManager.Instance.AddOrReplace(task.CreateSyncSummary("Nightly"));
-            context.HandleCommandLine(new[] { "-runsync", "\"Nightly\"" });
-            SyncForm form = Application.OpenForms.OfType<SyncForm>().Single();
-            List<string> shown = Pump(seen => seen.Count > 0);
-            Assert.Single(shown);
+            new SyncTaskManager().AddOrReplace(task.CreateSyncSummary("Nightly"));
+            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(GetType().Assembly.CodeBase).LocalPath), "../../../../../build/app/AirExplorer.exe"));
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\" -runsync Nightly") { UseShellExecute = false };
+            // The same user: Mono keeps the key of the account's protected strings in the user's settings folder.
+            string keys = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "keypairs");
+            Directory.CreateDirectory(Path.Combine(config, ".mono", "keypairs"));
+            foreach (string key in Directory.GetFiles(keys))
+                File.Copy(key, Path.Combine(config, ".mono", "keypairs", Path.GetFileName(key)));
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = config;
+            using (Process program = Process.Start(info))
+            {
+                DateTime end = DateTime.UtcNow.AddMinutes(1);
+                while (Read(p.remote, "onlyleft.txt") == null && DateTime.UtcNow < end && !program.HasExited)
+                    Thread.Sleep(200);
+                Thread.Sleep(1000);
+                if (!program.HasExited)
+                    program.Kill();
+            }
             Assert.Equal("right both", Read(p.remote, "both.txt"));
             Assert.Equal("left new", Read(p.remote, "leftnew.txt"));
             Assert.Equal("only left", Read(p.remote, "onlyleft.txt"));
             Assert.Equal("only right", Read(p.remote, "onlyright.txt"));
-            form.Close();
         }
     }
 }

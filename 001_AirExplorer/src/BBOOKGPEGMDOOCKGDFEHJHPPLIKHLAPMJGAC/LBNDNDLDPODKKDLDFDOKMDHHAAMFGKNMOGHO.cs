@@ -124,6 +124,37 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
             tasks.RemoveAll(saved => (saved.Name == name));
             Save();
         }
+
+        /// <summary>
+        /// Fails when oldName is missing or newName is already taken; renaming to the same name
+        /// therefore returns false.
+        /// </summary>
+        public bool Rename(string oldName, string newName)
+        {
+            SyncEntry item = FindByName(oldName);
+            if (item != null && FindByName(newName) == null)
+            {
+                item.Name = newName;
+                Save();
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// up moves the task one place up, otherwise down one; moves past either end are ignored.
+        /// </summary>
+        public void Move(string name, bool up)
+        {
+            SyncEntry task = FindByName(name);
+            int pos = tasks.IndexOf(task), newPos = up ? pos - 1 : pos + 1;
+            if (task != null && newPos >= 0 && newPos < tasks.Count)
+            {
+                tasks.RemoveAt(pos);
+                tasks.Insert(newPos, task);
+                Save();
+            }
+        }
     }
 
 #if BBOOK_SYNCTASK_COPY

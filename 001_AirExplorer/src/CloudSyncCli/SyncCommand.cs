@@ -6,6 +6,7 @@ using AirExplorer.Resolver;
 using AirExplorer.Synchronization;
 using FolderSync;
 using CloudClient.CmdLine;
+using CloudClient.Sync;
 using Localization2;
 
 namespace CloudSyncCli
@@ -36,7 +37,7 @@ namespace CloudSyncCli
         /// Returns Error on bad arguments, unknown accounts or missing folders; if any of the five
         /// required arguments is null or empty, it prints usage and returns Success.
         /// </summary>
-        public static CmdError StartSync(string sourceAccount, string sourcePath, string targetAccount, string targetPath, string syncType, string hashOption, string filterOption, string reportOption)
+        public static CmdError StartSync(string sourceAccount, string sourcePath, string targetAccount, string targetPath, string syncType, string hashOption, string filterOption, string reportOption, bool emailResult, LogCompareEvents compareOnly)
         {
             CmdError result = CmdError.OK;
             if (!string.IsNullOrEmpty(sourcePath) && !string.IsNullOrEmpty(sourceAccount) && !string.IsNullOrEmpty(targetAccount) && !string.IsNullOrEmpty(targetPath) && !string.IsNullOrEmpty(syncType))
@@ -190,6 +191,12 @@ namespace CloudSyncCli
                 {
                     session.UpdateStatistics(null);
                     WorkerListenerResolver.PrepareItem("Sync tasks: " + session.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetPendingBytes()), false);
+                    // Compare only: the summary is printed and the command returns without synchronizing.
+                    if (compareOnly != LogCompareEvents.No)
+                    {
+                        Kernel.Instance.Stop(false);
+                        return CmdError.OK;
+                    }
                 }
                 // Handlers are attached before Start so an early Finished event still signals the
                 // wait below.
@@ -207,18 +214,26 @@ namespace CloudSyncCli
                     ReportWriter.SaveReport(reportOption, session);
                 }
                 result = ReportWriter.ToExitCode(session.GetStatistics());
+                if (emailResult)
+                {
+                    string message;
+                    AirExplorer.Listeners.FacadeIdentifier.SendEmail("Synchronization report " + sourceAccount + " - " + targetAccount + " - " + WorkerListenerResolver.CancelSpecification(result), session.CreateReport(), true, out message);
+                    WorkerListenerResolver.PrepareItem(message, false);
+                }
                 Kernel.Instance.Stop(false);
             }
             else
             {
                 WorkerListenerResolver.PrepareItem(Description, false);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/reportfile=<ReportFilePath>]", false);
+                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/compareonly|/compareonlydiff] [/reportfile=<ReportFilePath>]", false);
                 WorkerListenerResolver.PrepareItem("\tLocal | sourceCloud\tChoose Local Computer or Source " + WorkerListenerResolver._AuthenticationRequest, false);
                 WorkerListenerResolver.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud", false);
                 WorkerListenerResolver.PrepareItem("\tLocal | destinationCloud\tChoose Local Computer or Destination " + WorkerListenerResolver._AuthenticationRequest, false);
                 WorkerListenerResolver.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud", false);
                 WorkerListenerResolver.PrepareItem("\tsyncType\t Synchronization type, can be: Mirror Bidirectional MirrorUpdate or Update.", false);
                 WorkerListenerResolver.PrepareItem("\t/enablehash\t Enable hash comparison", false);
+                WorkerListenerResolver.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results", false);
+                WorkerListenerResolver.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences", false);
                 WorkerListenerResolver.PrepareItem("\t/filter=\t Do not sync some files, for example /filter=*.tmp;*.jpg will exclued .tmp and .jpg files", false);
                 WorkerListenerResolver.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} to include the current date in the log file name", false);
                 WorkerListenerResolver.PrepareItem("\tEXAMPLE: startsync local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);

@@ -12,7 +12,7 @@ namespace FileTransfer
     /// A cloud account's pane in an explorer tab, written from what the explorer window calls on it
     /// (the fuller pane, CloudClient/PanelExplorer, stands on a list, tree, WPF address bar and
     /// session that no file holds). It logs in through the account's manager, shows the folders and
-    /// files of the folder being shown (".." goes up), makes, renames, deletes, cuts, copies and pastes items, and hands
+    /// files of the folder being shown (".." goes up), opens a file with its local program, makes, renames, deletes, cuts, copies and pastes items, and hands
     /// transfers to the queue.
     /// </summary>
     internal partial class CloudExplorerControl : UserControl
@@ -51,8 +51,15 @@ namespace FileTransfer
             listView.Columns.Add(Localizer.GetInstance().Translate("MODIFIED"), 140);
             listView.ItemActivate += new EventHandler(OnItemActivate);
             listView.AfterLabelEdit += new LabelEditEventHandler(OnAfterLabelEdit);
+            // Drag and drop between the panes: the selected items travel in the program under their
+            // list's type (as the clipboard managers' drag data holds them), local files as a file drop.
+            listView.AllowDrop = true;
+            listView.ItemDrag += delegate { DoDragDrop(new DataObject(GetSelectedItems()), DragDropEffects.Copy | DragDropEffects.Move); };
+            listView.DragEnter += delegate(object sender, DragEventArgs e) { e.Effect = DragDropEffects.Copy; };
+            listView.DragDrop += new DragEventHandler(OnDragDrop);
             listView.SelectedIndexChanged += delegate { CountChanged?.Invoke(listView.SelectedItems.Count); };
             listView.ContextMenuStrip = new ContextMenuStrip();
+            ToolStripItem open = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("OPEN"), null, delegate { OpenFile((ICloudFile)GetSelectedItems()[0]); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("NEWFOLDER"), null, new EventHandler(OnNewFolderClick));
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("RENAME"), null, delegate { if (listView.SelectedItems.Count > 0) listView.SelectedItems[0].BeginEdit(); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("DELETE"), null, new EventHandler(OnDeleteClick));
@@ -65,6 +72,7 @@ namespace FileTransfer
             listView.ContextMenuStrip.Opening += delegate
             {
                 // As the provider offers them, for one selected entry.
+                open.Visible = listView.SelectedItems.Count == 1 && GetSelectedItems()[0] is ICloudFile;
                 openInBrowser.Visible = listView.SelectedItems.Count == 1 && manager.Provider.SupportsFeature(CloudFeatures.OpenFileInBrowser);
                 shareLink.Visible = HasSelectedItems() && manager.Provider.SupportsFeature(CloudFeatures.CreateSharedLink);
             };
@@ -155,9 +163,10 @@ namespace FileTransfer
 
         public void DropLocalFiles(string[] paths)
         {
+            ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = new ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(currentFolder, new List<string>(paths));
             foreach (string path in paths)
             {
-                QueuedTransfers.Upload(manager, currentFolder, path);
+                QueuedTransfers.Upload(manager, currentFolder, path, resolver);
             }
         }
 
@@ -172,9 +181,10 @@ namespace FileTransfer
 
         public void TransferItemsToCurrent(List<ICloudItem> items)
         {
+            FileConflictExport.ConflictResolver resolver = new FileConflictExport.ConflictResolver(currentFolder, items);
             foreach (ICloudItem item in items)
             {
-                QueuedTransfers.Copy(manager, item, currentFolder);
+                QueuedTransfers.Copy(manager, item, currentFolder, resolver);
             }
         }
 
@@ -231,6 +241,17 @@ namespace FileTransfer
         }
 
         /// <summary>
+        /// Opens a file with its local program: the opening window downloads it into the temporary
+        /// folder and hands it to the program the system has for it.
+        /// </summary>
+        public void OpenFile(ICloudFile file)
+        {
+            NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA.FormOpenRemote form = new NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA.FormOpenRemote();
+            form.Show();
+            form.Open(file);
+        }
+
+        /// <summary>
         /// The share-link dialog: it asks the provider for the item's link and shows it to copy or mail.
         /// </summary>
         public void ShowShareLink(ICloudItem item)
@@ -279,6 +300,23 @@ namespace FileTransfer
             }
         }
 
+        /// <summary>
+        /// Items of another cloud pane are copied into the folder being shown, local files and
+        /// folders uploaded there, as the arrow buttons do.
+        /// </summary>
+        private void OnDragDrop(object sender, DragEventArgs e)
+        {
+            List<ICloudItem> items = e.Data.GetData(typeof(List<ICloudItem>)) as List<ICloudItem>;
+            if (items != null)
+            {
+                TransferItemsToCurrent(items);
+            }
+            else if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                DropLocalFiles((string[])e.Data.GetData(DataFormats.FileDrop));
+            }
+        }
+
         private void OnAfterLabelEdit(object sender, LabelEditEventArgs e)
         {
             ICloudItem item = listView.Items[e.Item].Tag as ICloudItem;
@@ -299,6 +337,10 @@ namespace FileTransfer
             if (item.Tag is ICloudFolder)
             {
                 ShowFolder((ICloudFolder)item.Tag);
+            }
+            else if (item.Tag is ICloudFile)
+            {
+                OpenFile((ICloudFile)item.Tag);
             }
             else if (item.Tag == null && currentFolder.Parent != null)
             {

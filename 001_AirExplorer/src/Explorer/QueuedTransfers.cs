@@ -8,7 +8,7 @@ namespace AirExplorer.Core
     /// <summary>
     /// The transfers an explorer pane hands to the queue (src/Start/Engine.cs), with the file tasks of
     /// src/Sync/SyncTransfers.cs: one task per file; a folder is made on the other side first and its
-    /// content follows. tasks.xml brings uploads and downloads back through Restore.
+    /// content follows. tasks.xml brings uploads, downloads and copies back through Restore.
     /// </summary>
     internal static class QueuedTransfers
     {
@@ -22,19 +22,31 @@ namespace AirExplorer.Core
             return new DownloadFileTask(file, folder, new DownloadJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), null, false) { Source = file.FullPath, Destination = folder, Account = manager.Account };
         }
 
-        /// <summary>Local files and folders into a cloud folder.</summary>
-        public static void Upload(AccountManager manager, ICloudFolder folder, string path)
+        /// <summary>
+        /// Local files and folders into a cloud folder; a file whose name is there already goes as the
+        /// user answers the file-exists prompt (replace, skip, keep both under a free name); without a
+        /// resolver (the command line) it is replaced.
+        /// </summary>
+        public static void Upload(AccountManager manager, ICloudFolder folder, string path, ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = null)
         {
             if (Directory.Exists(path))
             {
                 ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, Path.GetFileName(path.TrimEnd(Path.DirectorySeparatorChar)));
                 foreach (string entry in Directory.GetFileSystemEntries(path))
                 {
-                    Upload(manager, subfolder, entry);
+                    Upload(manager, subfolder, entry, resolver);
                 }
                 return;
             }
-            Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path));
+            ConflictOptions action = resolver == null ? ConflictOptions.NoConflict : resolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(path);
+            if (action == ConflictOptions.Overwrite || action == ConflictOptions.NoConflict)
+            {
+                Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path));
+            }
+            else if (action == ConflictOptions.Rename)
+            {
+                Kernel.Instance.Tasks.Add(new RenamedUploadTask(folder, path, GetUniqueName(folder, Path.GetFileName(path)), manager) { Account = manager.Account });
+            }
         }
 
         /// <summary>
@@ -91,8 +103,12 @@ namespace AirExplorer.Core
             return path;
         }
 
-        /// <summary>Cloud files and folders into a folder of another account (read from the one, written to the other).</summary>
-        public static void Copy(AccountManager manager, ICloudItem item, ICloudFolder folder)
+        /// <summary>
+        /// Cloud files and folders into a folder of another account (read from the one, written to the
+        /// other); a file whose name is there already goes as the user answers the file-exists prompt
+        /// (without a resolver, the command line: replaced).
+        /// </summary>
+        public static void Copy(AccountManager manager, ICloudItem item, ICloudFolder folder, FileConflictExport.ConflictResolver resolver = null)
         {
             if (item is ICloudFolder)
             {
@@ -100,18 +116,43 @@ namespace AirExplorer.Core
                 ((ICloudFolder)item).RefreshIfNeeded();
                 foreach (ICloudItem child in Children((ICloudFolder)item))
                 {
-                    Copy(manager, child, subfolder);
+                    Copy(manager, child, subfolder, resolver);
                 }
                 return;
             }
-            Kernel.Instance.Tasks.Add(new FileUploadJob((ICloudFile)item, folder, new TransferJob(folder, new List<ICloudItem> { item }, TransferMode.Normal), manager, null, false, null));
+            ConflictOptions action = resolver == null ? ConflictOptions.NoConflict : resolver.ResolveConflict(item);
+            if (action == ConflictOptions.Overwrite || action == ConflictOptions.NoConflict)
+            {
+                Kernel.Instance.Tasks.Add(CopyFile(manager, (ICloudFile)item, folder));
+            }
+            else if (action == ConflictOptions.Rename)
+            {
+                Kernel.Instance.Tasks.Add(new RenamedCopyTask((ICloudFile)item, folder, GetUniqueName(folder, item.Name), manager) { Account = manager.Account });
+            }
+        }
+
+        /// <summary>A copy kept in tasks.xml: the source account beside the target's.</summary>
+        public static CloudTask CopyFile(AccountManager manager, ICloudFile file, ICloudFolder folder)
+        {
+            return new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null) { Source = file.FullPath, Destination = folder.FullPath, Account = manager.Account, SourceAccount = Kernel.Instance.GetManager(file).Account };
+        }
+
+        /// <summary>The name itself when the cloud folder holds no file of that name, else the first free "name (n).ext".</summary>
+        public static string GetUniqueName(ICloudFolder folder, string fileName)
+        {
+            string name = fileName;
+            for (int count = 1; folder.GetFileByName(name) != null; count++)
+            {
+                name = Path.GetFileNameWithoutExtension(fileName) + " (" + count + ")" + Path.GetExtension(fileName);
+            }
+            return name;
         }
 
         /// <summary>
         /// A transfer of tasks.xml, queued again: the account is logged in and the item looked up;
         /// null when one of them is gone.
         /// </summary>
-        public static CloudTask Restore(TaskOperation operation, string source, string destination, string provider, string accountName)
+        public static CloudTask Restore(TaskOperation operation, string source, string destination, string provider, string accountName, string sourceProvider, string sourceAccount)
         {
             AccountManager manager = Kernel.Instance.GetManager(provider, accountName);
             if (manager == null || !manager.Connect())
@@ -123,10 +164,25 @@ namespace AirExplorer.Core
                 ICloudFolder folder = FindFolder(manager, destination);
                 return folder == null || !File.Exists(source) ? null : UploadFile(manager, folder, source);
             }
+            // A copy reads from its source account.
+            AccountManager reader = operation == TaskOperation.Transfer ? Kernel.Instance.GetManager(sourceProvider, sourceAccount) : manager;
+            if (reader == null || !reader.Connect())
+            {
+                return null;
+            }
             int slash = source.LastIndexOf('/');
-            ICloudFolder parent = FindFolder(manager, source.Substring(0, slash));
+            ICloudFolder parent = FindFolder(reader, source.Substring(0, slash));
             ICloudFile file = parent == null || !parent.RefreshIfNeeded() ? null : parent.GetFileByName(source.Substring(slash + 1));
-            return operation != TaskOperation.Download || file == null ? null : DownloadFile(manager, file, destination);
+            if (file == null)
+            {
+                return null;
+            }
+            if (operation == TaskOperation.Download)
+            {
+                return DownloadFile(manager, file, destination);
+            }
+            ICloudFolder target = operation == TaskOperation.Transfer ? FindFolder(manager, destination) : null;
+            return target == null ? null : CopyFile(manager, file, target);
         }
 
         /// <summary>
@@ -175,6 +231,72 @@ namespace AirExplorer.Core
                 items.AddRange(folder.Files);
             }
             return items;
+        }
+    }
+
+    /// <summary>An upload under another name than the file's (the file-exists prompt's keep both).</summary>
+    internal class RenamedUploadTask : FileUploadTask
+    {
+        private readonly ICloudFolder folder;
+        private readonly string localPath;
+        private readonly string name;
+
+        public RenamedUploadTask(ICloudFolder folder, string localPath, string name, AccountManager manager)
+            : base(folder, localPath, new FolderLocation(folder.FullPath), manager, null, false, false, false, null)
+        {
+            this.folder = folder;
+            this.localPath = localPath;
+            this.name = name;
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            FileInfo info = new FileInfo(localPath);
+            Upload(folder, File.OpenRead(localPath), name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
+        }
+    }
+
+    /// <summary>A copy between accounts under another name than the file's (the file-exists prompt's keep both).</summary>
+    internal class RenamedCopyTask : FileUploadJob
+    {
+        private readonly ICloudFile file;
+        private readonly ICloudFolder folder;
+        private readonly string name;
+
+        public RenamedCopyTask(ICloudFile file, ICloudFolder folder, string name, AccountManager manager)
+            : base(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null)
+        {
+            this.file = file;
+            this.folder = folder;
+            this.name = name;
+        }
+
+        public override void Start()
+        {
+            State = TaskState.Running;
+            string error = null;
+            IDownloader downloader = file.CreateDownloader(ref error);
+            if (downloader == null)
+            {
+                Fail(error);
+                return;
+            }
+            MemoryStream buffer = new MemoryStream();
+            downloader.DownloadFileCompleted += delegate(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
+            {
+                if (e.Error != null || e.Cancelled)
+                {
+                    Finish(e);
+                    return;
+                }
+                buffer.Position = 0;
+                Upload(folder, buffer, name, buffer.Length, file.CreatedTime, file.UpdatedTime);
+            };
+            if (!downloader.StartDownload(buffer, 0))
+            {
+                Fail(null);
+            }
         }
     }
 }

@@ -8,9 +8,9 @@ namespace FileConflictExport
         List<ConflictItem> conflictItems;
         CloudClient.Model.ICloudFolder dest;
         List<CloudClient.Model.ICloudItem> sources;
-        ConflictAction rememberedResult = ConflictAction.Undefined;
+        CloudClient.ConflictOptions rememberedResult = CloudClient.ConflictOptions.NotSelected;
 
-        public ConflictResolver(CloudClient.Model.ICloudFolder dest, List<CloudClient.Model.ICloudItem> sources, ConflictAction rememberedResult = ConflictAction.Undefined)
+        public ConflictResolver(CloudClient.Model.ICloudFolder dest, List<CloudClient.Model.ICloudItem> sources, CloudClient.ConflictOptions rememberedResult = CloudClient.ConflictOptions.NotSelected)
         {
             this.dest = dest;
             this.sources = sources;
@@ -52,6 +52,7 @@ namespace FileConflictExport
                 if (subfolder == null)
                     return;
                 subfolder.RefreshIfNeeded();
+                source.RefreshIfNeeded();
                 //files
                 foreach (CloudClient.Model.ICloudFile file in source.Files)
                 {
@@ -81,13 +82,13 @@ namespace FileConflictExport
             int ndecision = 0;
             foreach (ConflictItem item in conflictItems)
             {
-                if (item.result == ConflictAction.Undefined)
+                if (item.result == CloudClient.ConflictOptions.NotSelected)
                     ndecision++;
             }
             return ndecision;
         }
 
-        public ConflictAction ResolveConflict(CloudClient.Model.ICloudItem item)
+        public CloudClient.ConflictOptions ResolveConflict(CloudClient.Model.ICloudItem item)
         {
             // Locking serialises callers so the conflict list is built once and only one dialog is
             // raised at a time; workers block here until the user answers.
@@ -104,10 +105,10 @@ namespace FileConflictExport
                     {
                         // A remembered answer overrides whatever is stored on the item, including
                         // an earlier decision.
-                        if (rememberedResult != ConflictAction.Undefined)
+                        if (rememberedResult != CloudClient.ConflictOptions.NotSelected)
                             ci.result = rememberedResult;
 
-                        if (ci.result != ConflictAction.Undefined)
+                        if (ci.result != CloudClient.ConflictOptions.NotSelected)
                             return ci.result;
                         else
                         {
@@ -128,7 +129,7 @@ namespace FileConflictExport
                 }
 
                 //default
-                return ConflictAction.Continue;
+                return CloudClient.ConflictOptions.NoConflict;
             }
         }
 
@@ -143,36 +144,36 @@ namespace FileConflictExport
             // The size and date hints mark whichever side is bigger or newer; when they are equal
             // neither side gets a hint.
             if (ip.source.Size > fi.Size)
-                cursize = " (" + Translator.GetLangInstance().GetTranslate("BIGGER") + ")";
+                cursize = " (" + Localization2.Localizer.GetInstance().Translate("BIGGER") + ")";
             else if (ip.source.Size < fi.Size)
-                newsize = " (" + Translator.GetLangInstance().GetTranslate("BIGGER") + ")";
+                newsize = " (" + Localization2.Localizer.GetInstance().Translate("BIGGER") + ")";
 
             if (ip.source.UpdatedTime > fi.UpdatedTime)
-                curdate = " (" + Translator.GetLangInstance().GetTranslate("NEWER") + ")";
+                curdate = " (" + Localization2.Localizer.GetInstance().Translate("NEWER") + ")";
             else if (ip.source.UpdatedTime < fi.UpdatedTime)
-                newdate = " (" + Translator.GetLangInstance().GetTranslate("NEWER") + ")";
+                newdate = " (" + Localization2.Localizer.GetInstance().Translate("NEWER") + ")";
 
-            string cur = ip.source.Name + "\n" + ip.source.FullPath + "\n" + Translator.GetLangInstance().GetTranslate("FILESIZE") + ": " + FileHelper.FormatSize(ip.source.Size) + cursize + "\n" + Translator.GetLangInstance().GetTranslate("FILEDATE") + ": " + ip.source.UpdatedTime.ToString() + curdate;
-            string old = fi.Name + "\n" + fi.FullPath + "\n" + Translator.GetLangInstance().GetTranslate("FILESIZE") + ": " + FileHelper.FormatSize(fi.Size) + newsize + "\n" + Translator.GetLangInstance().GetTranslate("FILEDATE") + ": " + fi.UpdatedTime.ToString() + newdate;
-            string autorename = FileHelper.GetValidAutoRename(ip.dest, ip.source.Name);
+            string cur = ip.source.Name + "\n" + ip.source.FullPath + "\n" + Localization2.Localizer.GetInstance().Translate("FILESIZE") + ": " + AppInfo.FormatSize(ip.source.Size) + cursize + "\n" + Localization2.Localizer.GetInstance().Translate("FILEDATE") + ": " + ip.source.UpdatedTime.ToString() + curdate;
+            string old = fi.Name + "\n" + fi.FullPath + "\n" + Localization2.Localizer.GetInstance().Translate("FILESIZE") + ": " + AppInfo.FormatSize(fi.Size) + newsize + "\n" + Localization2.Localizer.GetInstance().Translate("FILEDATE") + ": " + fi.UpdatedTime.ToString() + newdate;
+            string autorename = AirExplorer.Core.QueuedTransfers.GetUniqueName(ip.dest, ip.source.Name);
 
             PSTaskDialog.cTaskDialog.ForceEmulationMode = simulationmode;
             // The "for all" checkbox is offered only when more than one conflict is still
             // undecided; the three command buttons map to 0, 1 and 2 in the switch below.
-            int conRes = PSTaskDialog.cTaskDialog.ShowCommandBox(Front.GetFrontInstance().GetActiveWindow(), Translator.GetLangInstance().GetTranslate("COPYFILE"), Translator.GetLangInstance().GetTranslate("ALREADYCONTAINS"), Translator.GetLangInstance().GetTranslate("CLICKKEEP"), "", "", (ItemsNeedingDecision() > 1 ? Translator.GetLangInstance().GetFormattedTranslate("DOACTIONFORALL", ItemsNeedingDecision().ToString()) : ""), Translator.GetLangInstance().GetTranslate("COPYANDREPLACE") + "\n" + cur + "|" + Translator.GetLangInstance().GetTranslate("DONTCOPY") + "\n" + old + "|" + Translator.GetLangInstance().GetTranslate("COPYKEEP") + "\n" + Translator.GetLangInstance().GetFormattedTranslate("COPYRENAMETO", autorename), true, PSTaskDialog.eSysIcons.Question, PSTaskDialog.eSysIcons.Warning);
+            int conRes = PSTaskDialog.cTaskDialog.ShowCommandBox(Form.ActiveForm, Localization2.Localizer.GetInstance().Translate("COPYFILE"), Localization2.Localizer.GetInstance().Translate("ALREADYCONTAINS"), Localization2.Localizer.GetInstance().Translate("CLICKKEEP"), "", "", (ItemsNeedingDecision() > 1 ? Localization2.Localizer.GetInstance().TranslateFormat("DOACTIONFORALL", ItemsNeedingDecision().ToString()) : ""), Localization2.Localizer.GetInstance().Translate("COPYANDREPLACE") + "\n" + cur + "|" + Localization2.Localizer.GetInstance().Translate("DONTCOPY") + "\n" + old + "|" + Localization2.Localizer.GetInstance().Translate("COPYKEEP") + "\n" + Localization2.Localizer.GetInstance().TranslateFormat("COPYRENAMETO", autorename), true, PSTaskDialog.eSysIcons.Question, PSTaskDialog.eSysIcons.Warning);
             switch (conRes)
             {
                 case 0:
-                    ip.result = ConflictAction.Replace;
+                    ip.result = CloudClient.ConflictOptions.Overwrite;
                     break;
                 // Closing or cancelling the dialog (-1) is treated the same as choosing not to
                 // copy.
                 case 1:
                 case -1:
-                    ip.result = ConflictAction.Skip;
+                    ip.result = CloudClient.ConflictOptions.Skip;
                     break;
                 case 2:
-                    ip.result = ConflictAction.Rename;
+                    ip.result = CloudClient.ConflictOptions.Rename;
                     break;
             }
             // With "do this for all" checked, every still-undecided conflict takes this answer;
@@ -181,7 +182,7 @@ namespace FileConflictExport
             {
                 foreach (ConflictItem item in conflictItems)
                 {
-                    if (item.result == ConflictAction.Undefined)
+                    if (item.result == CloudClient.ConflictOptions.NotSelected)
                         item.result = ip.result;
                 }
             }

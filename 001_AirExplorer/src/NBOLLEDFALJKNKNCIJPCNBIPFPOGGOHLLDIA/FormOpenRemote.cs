@@ -1,5 +1,6 @@
 using CloudClient.Model;
-using ZALRIZO;
+using AirExplorer.Core;
+using CloudClient;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,7 +12,7 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 {
 	internal class FormOpenRemote : Form
 	{
-		private CILHJBFPGAJPBOOIOGICPGIBODOJEJPDOECA downloadTask;
+		private DownloadFileTask downloadTask;
 		private string tempFolder;
 		private IContainer components;
 		private Label labelOpening;
@@ -21,19 +22,20 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 		public FormOpenRemote()
 		{
 			InitializeComponent();
-			base.Text = EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("OPEN");
-			buttonCancel.Text = EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("CANCEL");
+			base.Text = Localization2.Localizer.GetInstance().Translate("OPEN");
+			buttonCancel.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
 		}
 		public bool Open(ICloudFile file)
 		{
 			labelOpening.Text = file.Name;
 			// Every download goes to the same shared temp folder, so opening a file with the same
 			// name replaces the earlier copy.
-			tempFolder = Path.Combine(Path.GetTempPath(), LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.OPIFOHPIHFMDOPIDPDIMLCLFJNEKIDCEECAF() + "Temp");
-			GIMGONCBNGJBMLMJBHCEBNNPAHBMDKKHNMCC queue = new GIMGONCBNGJBMLMJBHCEBNNPAHBMDKKHNMCC(tempFolder, new List<ICloudItem>());
-			downloadTask = new CILHJBFPGAJPBOOIOGICPGIBODOJEJPDOECA(file, tempFolder, queue, null, false);
-			downloadTask.KBCFKFFOKFHLBPMNFFBJMCPMOGICHGOEOFDN += OnProgress;
-			downloadTask.JPFJMKJHAEBAIMGEHOOCKDFMOLFOCLMCPFEA += OnCompleted;
+			tempFolder = Path.Combine(Path.GetTempPath(), AppInfo.GetProductName() + "Temp");
+			DownloadJob queue = new DownloadJob(tempFolder, new List<ICloudItem>(), TransferMode.Normal);
+			Directory.CreateDirectory(tempFolder);
+			downloadTask = new DownloadFileTask(file, tempFolder, queue, null, false) { Destination = Path.Combine(tempFolder, file.Name) };
+			downloadTask.ProgressChanged += OnProgress;
+			downloadTask.Completed += OnCompleted;
 			try
 			{
 				// A read-only leftover copy would make File.Delete fail, so the flag is cleared
@@ -63,14 +65,14 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 			}
 			// Started only after the stale copy is removed, so the task never writes over an old
 			// file.
-			downloadTask.EKKOHMNKJBKFLBFIDMJLBEAHLJBODNFACDHI();
+			downloadTask.Start();
 			return true;
 		}
-		private void OnCompleted(MPJMKLAPFGHOAHGJOKBDOIPJJGJHLACOPGOB task)
+		private void OnCompleted(CloudTask task)
 		{
-			downloadTask.KBCFKFFOKFHLBPMNFFBJMCPMOGICHGOEOFDN -= OnProgress;
-			downloadTask.JPFJMKJHAEBAIMGEHOOCKDFMOLFOCLMCPFEA -= OnCompleted;
-			if (task.State == HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Completed)
+			downloadTask.ProgressChanged -= OnProgress;
+			downloadTask.Completed -= OnCompleted;
+			if (task.State == TaskState.Completed)
 			{
 				string path = task.Destination;
 				// The opened path drops the ".cloudencoded" marker, so the decoded file is
@@ -79,11 +81,11 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 				{
 					path = task.Destination.Replace(".cloudencoded", "");
 				}
-				NDFPNDLLPFBDGOODIOGJFHJOIDOFFDOJILEL.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().FBKPKGPPHIEHCBPAMLGCDKGKBILFEHFJMDKD(path);
+				AirExplorer.TempOpenFileManager.GetInstance().OpenFile(path);
 			}
 			// A cancelled task is not closed from here, because Cancel and FormClosing already
 			// close the dialog.
-			if (task.State != HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Cancelled)
+			if (task.State != TaskState.Cancelled)
 			{
 				try
 				{
@@ -97,7 +99,7 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 				}
 			}
 		}
-		private void OnProgress(MPJMKLAPFGHOAHGJOKBDOIPJJGJHLACOPGOB task)
+		private void OnProgress(CloudTask task)
 		{
 			try
 			{
@@ -113,7 +115,7 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 				}
 				// Throws if Progress is outside 0 to 100; the catch then skips that update.
 				progressBar.Value = task.Progress;
-				labelProgress.Text = LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.BPJFLCDGPHLEECAAKLCEOJMDALPNCINKDJDK(task.AJOKCBFBIKPJNKKMJMACBBJEOICPHCGDPKIO(), task.Size);
+				labelProgress.Text = AppInfo.FormatProgress(task.Transferred, task.Size);
 			}
 			catch
 			{
@@ -124,8 +126,8 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 			if (downloadTask != null)
 			{
 				downloadTask.Cancel();
-				downloadTask.KBCFKFFOKFHLBPMNFFBJMCPMOGICHGOEOFDN -= OnProgress;
-				downloadTask.JPFJMKJHAEBAIMGEHOOCKDFMOLFOCLMCPFEA -= OnCompleted;
+				downloadTask.ProgressChanged -= OnProgress;
+				downloadTask.Completed -= OnCompleted;
 			}
 			Close();
 		}
@@ -138,8 +140,8 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 			if (downloadTask != null)
 			{
 				downloadTask.Cancel();
-				downloadTask.KBCFKFFOKFHLBPMNFFBJMCPMOGICHGOEOFDN -= OnProgress;
-				downloadTask.JPFJMKJHAEBAIMGEHOOCKDFMOLFOCLMCPFEA -= OnCompleted;
+				downloadTask.ProgressChanged -= OnProgress;
+				downloadTask.Completed -= OnCompleted;
 			}
 		}
 		protected override void Dispose(bool disposing)

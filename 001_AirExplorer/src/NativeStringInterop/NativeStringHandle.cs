@@ -10,6 +10,10 @@ namespace NativeStringInterop
 {
 	internal sealed partial class NativeStringHandle : SafeHandle
 	{
+		private NativeStringHandle() : base(IntPtr.Zero, true)
+		{
+		}
+
 		/// <summary>
 		/// Takes ownership; the pointer must be CoTaskMem memory, because release frees it that
 		/// way.

@@ -178,17 +178,3 @@ namespace Renci.Common
         public new DialogResult ShowDialog() { return DialogResult.Cancel; }
     }
 }
-
-namespace AirExplorer.Listeners
-{
-    /// <summary>The editor's speed-limit dialog (bandwidth issue; candidate AirExplorer/Listeners/MockClient on the
-    /// bandwidth scheduler AirExplorer/Licensing/ParameterTokenLicense): keeps the limit it was given.</summary>
-    internal class MockClient : Form
-    {
-        readonly string limit;
-
-        public MockClient(bool editable, string limit) { this.limit = limit; }
-
-        public string StartIssuer() { return limit; }
-    }
-}

@@ -37,10 +37,15 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// The selected folder's properties, or those of the folder being shown when none is selected.
+        /// The selected file's or folder's properties, or those of the folder being shown when none is selected.
         /// </summary>
         private void OnPropertiesClick(object sender, EventArgs e)
         {
+            if (listView.SelectedItems.Count > 0 && listView.SelectedItems[0].Tag is ICloudFile)
+            {
+                new FormFileProperties((ICloudFile)listView.SelectedItems[0].Tag).Show();
+                return;
+            }
             ICloudFolder folder = listView.SelectedItems.Count > 0 ? listView.SelectedItems[0].Tag as ICloudFolder : currentFolder;
             if (folder != null)
             {

@@ -26,6 +26,9 @@ namespace AirExplorer.Core
 
         public Account Account { get; set; }
 
+        /// <summary>The account a copy between accounts reads from (Account is the one it writes to).</summary>
+        public Account SourceAccount { get; set; }
+
         public int Retries { get; protected set; }
 
         public long Size { get; protected set; }
@@ -208,7 +211,7 @@ namespace AirExplorer.Core
             document.Load(GetFilePath());
             foreach (XmlElement element in document.SelectNodes("tasks/task"))
             {
-                CloudTask task = QueuedTransfers.Restore((TaskOperation)Enum.Parse(typeof(TaskOperation), element.GetAttribute("operation")), element.GetAttribute("source"), element.GetAttribute("destination"), element.GetAttribute("provider"), element.GetAttribute("account"));
+                CloudTask task = QueuedTransfers.Restore((TaskOperation)Enum.Parse(typeof(TaskOperation), element.GetAttribute("operation")), element.GetAttribute("source"), element.GetAttribute("destination"), element.GetAttribute("provider"), element.GetAttribute("account"), element.GetAttribute("sourceprovider"), element.GetAttribute("sourceaccount"));
                 if (task != null)
                 {
                     Add(task);
@@ -236,6 +239,11 @@ namespace AirExplorer.Core
                         element.SetAttribute("destination", task.Destination);
                         element.SetAttribute("provider", task.Account.Provider);
                         element.SetAttribute("account", task.Account.Name);
+                        if (task.SourceAccount != null)
+                        {
+                            element.SetAttribute("sourceprovider", task.SourceAccount.Provider);
+                            element.SetAttribute("sourceaccount", task.SourceAccount.Name);
+                        }
                         root.AppendChild(element);
                     }
                 }

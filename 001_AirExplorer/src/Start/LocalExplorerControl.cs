@@ -88,6 +88,11 @@ namespace FileTransfer
             listView.AfterLabelEdit += new LabelEditEventHandler(OnAfterLabelEdit);
             listView.ColumnClick += delegate(object sender, ColumnClickEventArgs e) { SortBy(e.Column); };
             listView.KeyDown += new KeyEventHandler(OnKeyDown);
+            // Drag and drop between the panes: the selected paths leave as a file drop.
+            listView.AllowDrop = true;
+            listView.ItemDrag += delegate { DoDragDrop(new DataObject(DataFormats.FileDrop, GetSelectedPaths()), DragDropEffects.Copy | DragDropEffects.Move); };
+            listView.DragEnter += delegate(object sender, DragEventArgs e) { e.Effect = DragDropEffects.Copy; };
+            listView.DragDrop += new DragEventHandler(OnDragDrop);
             listView.ContextMenuStrip = new ContextMenuStrip();
             listView.ContextMenuStrip.Items.Add(Localization2.Localizer.GetInstance().Translate("CUT"), null, delegate { CopySelected(true); });
             listView.ContextMenuStrip.Items.Add(Localization2.Localizer.GetInstance().Translate("COPY"), null, delegate { CopySelected(false); });
@@ -289,6 +294,27 @@ namespace FileTransfer
                 }
             }
             ShowFolder(currentPath);
+        }
+
+        /// <summary>
+        /// Items of a cloud pane are downloaded into the folder being shown (through the file-exists
+        /// prompt, as the arrow buttons do); files of another folder are copied here.
+        /// </summary>
+        private void OnDragDrop(object sender, DragEventArgs e)
+        {
+            List<ICloudItem> items = e.Data.GetData(typeof(List<ICloudItem>)) as List<ICloudItem>;
+            if (items != null && currentPath.Length > 0)
+            {
+                FileConflicts.FileConflictResolver resolver = new FileConflicts.FileConflictResolver(currentPath, items);
+                foreach (ICloudItem item in items)
+                {
+                    AirExplorer.Core.QueuedTransfers.Download(AirExplorer.Core.Kernel.Instance.GetManager(item), item, currentPath, resolver);
+                }
+            }
+            else if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                PasteItems((string[])e.Data.GetData(DataFormats.FileDrop), false);
+            }
         }
 
         public void SelectAll()

@@ -10,20 +10,8 @@ using CloudClient.Model;
 
 namespace jvTgeOIspFOJ3YdwsGB
 {
-    /// <summary>Promotion page (licence issue; candidate Renci/Writers/AdvisorInstance).</summary>
-    internal class FormInfo : Form
-    {
-        public FormInfo(Uri uri) { }
-    }
-
     /// <summary>Logs viewer (no candidate in the tree).</summary>
     internal class LogsForm : Form { }
-
-    /// <summary>Saved synchronizations (sync issue; candidate Renci/Schemes/DescriptorRef, which lists another store).</summary>
-    internal class LoadSyncDialog : Form
-    {
-        public SyncModel.SyncEntry GetSelectedSync() { return null; }
-    }
 
 }
 
@@ -34,9 +22,6 @@ namespace FileTransfer
     internal delegate void CountChangedHandler(int count);
 
     internal delegate void FolderRequestedHandler(object sender, Bookmarks.Bookmark bookmark);
-
-    /// <summary>Bookmark editor (bookmarks issue; candidate Renci/Consumers/FormEditBookmark).</summary>
-    internal class FormManageBookmarks : Form { }
 
     /// <summary>Where a cloud pane downloads to (transfer-queue issue).</summary>
     internal class TransferTarget

@@ -201,10 +201,28 @@ namespace FolderSync
             return Enum.GetValues(typeof(SyncAction)).Cast<SyncAction>().FirstOrDefault(action => ActionName(action) == name);
         }
 
-        /// <summary>The report's HTML template is a resource of the program that the tree doesn't hold: blank.</summary>
+        /// <summary>
+        /// The report's HTML template, a resource of the program that the tree doesn't hold: written from the places
+        /// CreateReport fills (the labels are translated keys, the error rows go in ErrorsList).
+        /// </summary>
         public static string ReportTemplate()
         {
-            return "";
+            return "<html><head><meta charset='utf-8'><title><%=Title%></title></head><body style='font-family:sans-serif'>"
+                + "<h2><%=Title%></h2><table>"
+                + "<tr><td><%=LBL_SOURCE%></td><td><%=Source%> <%=SourceAccount%></td><td><%=SourcePath%></td></tr>"
+                + "<tr><td><%=LBL_DESTINATION%></td><td><%=Destination%> <%=DestinationAccount%></td><td><%=DestinationPath%></td></tr>"
+                + "<tr><td><%=LBL_SYNCHRONIZATION%></td><td colspan='2'><%=SyncType%></td></tr>"
+                + "<tr><td><%=LBL_COMPAREHASH%></td><td colspan='2'><%=HashEnabled%></td></tr>"
+                + "<tr><td><%=LBL_FILTER%></td><td colspan='2'><%=Filter%></td></tr>"
+                + "<tr><td><%=LBL_STARTED%></td><td><%=Started%></td><td><%=ComparisonDuration%></td></tr>"
+                + "<tr><td><%=LBL_TRANSFERSTARTED%></td><td><%=TransferStarted%></td><td><%=TransferDuration%></td></tr>"
+                + "<tr><td><%=LBL_FINISHED%></td><td colspan='2'><%=Finished%></td></tr>"
+                + "<tr><td><%=LBL_SYNCTASKS%></td><td><%=TotalTasks%></td><td><%=TotalSize%> (<%=TransferSize%>)</td></tr>"
+                + "<tr><td><%=LBL_FOLDERS%></td><td><%=TotalFolders%></td><td><%=ToRightFolders%> / <%=ToLeftFolders%> / <%=DeletedFolders%> / <%=IgnoredFolders%> / <%=FailedFolders%></td></tr>"
+                + "<tr><td><%=LBL_FILES%></td><td><%=TotalFiles%> (<%=TotalFilesSize%>)</td><td><%=UploadedFiles%> (<%=UploadedFilesSize%>) / <%=DownloadedFiles%> (<%=DownloadedFilesSize%>) / "
+                + "<%=DeletedFiles%> (<%=DeletedFilesSize%>) / <%=IgnoredFiles%> (<%=IgnoredFilesSize%>) / <%=FailedFiles%> (<%=FailedFilesSize%>)</td></tr>"
+                + "</table><div style='display:<%=NOERRORS%>'><%=LBL_SYNCENEDOK%></div>"
+                + "<div style='display:<%=ERRORS%>'><h3><%=LBL_ERRORS%>: <%=TotalErrors%></h3><div style='display:table'><%=ErrorsList%></div></div></body></html>";
         }
 
         /// <summary>A hash kind both sides can give: local files give any, cloud files those of their provider.</summary>

@@ -314,9 +314,13 @@ namespace AirExplorer.Core
             return Walk(account, path, true);
         }
 
-        /// <summary>From the root the path starts with, down the names that follow it.</summary>
+        /// <summary>From the root the path starts with, down the names that follow it, once the account is logged in.</summary>
         private static ICloudFolder Walk(AccountManager account, string path, bool create)
         {
+            if (!account.Connect())
+            {
+                return null;
+            }
             foreach (ICloudFolder root in account.Provider.Roots)
             {
                 string rootPath = root.FullPath.TrimEnd('/');

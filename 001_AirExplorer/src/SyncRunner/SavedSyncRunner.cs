@@ -4,6 +4,8 @@ using System.Threading;
 using AirExplorer.Core;
 using AirExplorer.Resolver;
 using AppConfiguration;
+using CloudClient.Sync;
+using CloudClient.CmdLine;
 using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
 using CloudClient.Model;
 using CloudSync.ViewModels;
@@ -21,24 +23,26 @@ namespace SyncRunner
 			CommandName = "runsavedsync";
 		}
 
-		public static void Run(string syncName)
+		public static CmdError Run(string syncName, bool emailResult, LogCompareEvents compareOnly)
 		{
 			// A null or empty name prints usage instead of running anything.
 			if (string.IsNullOrEmpty(syncName))
 			{
 				WorkerListenerResolver.PrepareItem(Description);
-				WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " runsavedsync syncname");
+				WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " runsavedsync syncname [/compareonly|/compareonlydiff]");
 				WorkerListenerResolver.PrepareItem("\tsyncname\tName of a synchronization task as saved in Air Explorer GUI");
-				return;
+				WorkerListenerResolver.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results");
+				WorkerListenerResolver.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences");
+				return CmdError.OK;
 			}
 			SyncEntry savedSync = SyncTaskManager.Instance.FindByName(syncName);
 			if (savedSync != null)
 			{
 				SavedSyncRunner runner = new SavedSyncRunner(savedSync);
-				runner.Execute();
-				return;
+				return runner.Execute(emailResult, compareOnly);
 			}
 			WorkerListenerResolver.PushItem("Saved syncrhonization {0} not found", new object[]{syncName});
+			return CmdError.ERROR;
 		}
 
 		public SavedSyncRunner(SyncEntry savedSync)
@@ -47,7 +51,7 @@ namespace SyncRunner
 			this.savedSync = savedSync;
 		}
 
-		public void Execute()
+		public CmdError Execute(bool emailResult, LogCompareEvents compareOnly)
 		{
 			// On every early return below, Begin is never matched by End; only a sync that reaches
 			// the wait calls End.
@@ -119,14 +123,14 @@ namespace SyncRunner
 			if (text != null)
 			{
 				WorkerListenerResolver.PrepareItem(text);
-				return;
+				return CmdError.ERROR;
 			}
 			syncJob = new FolderSyncTask(fileSystemItem, fileSystemItem2);
 			syncJob.SetOptions(savedSync.Options, true);
 			// An aborted job returns before Start, so finishedEvent is never awaited.
 			if (syncJob.RunComparison())
 			{
-				return;
+				return CmdError.ERROR;
 			}
 			if (syncJob != null)
 			{
@@ -134,6 +138,11 @@ namespace SyncRunner
 				// output read.
 				syncJob.UpdateStatistics(null);
 				WorkerListenerResolver.PrepareItem("Sync tasks: " + syncJob.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(syncJob.GetPendingBytes()));
+				// Compare only: the summary is printed and the command returns without synchronizing.
+				if (compareOnly != LogCompareEvents.No)
+				{
+					return CmdError.OK;
+				}
 			}
 			// Handlers are attached before Start so no Finished or ProgressChanged raised early is
 			// missed.
@@ -144,6 +153,14 @@ namespace SyncRunner
 			// fires this never returns.
 			finishedEvent.WaitOne();
 			AppSettings.GetInstance().IsBusy = false;
+			CmdError result = CloudSyncCli.ReportWriter.ToExitCode(syncJob.GetStatistics());
+			if (emailResult)
+			{
+				string message;
+				AirExplorer.Listeners.FacadeIdentifier.SendEmail("Synchronization report " + savedSync.Name + " - " + WorkerListenerResolver.CancelSpecification(result), syncJob.CreateReport(), true, out message);
+				WorkerListenerResolver.PrepareItem(message);
+			}
+			return result;
 		}
 
 		private void SyncJob_Finished(FolderSyncTask job)

@@ -19,16 +19,12 @@ namespace ZALRIZO
         public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(CloudClient.Model.ICloudFolder folder, List<string> sources)
         {
             // Unlike the path-based constructor, this one leaves targetPath unset.
-            CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
-
             targetFolder = folder;
             sourcePaths = sources;
         }
 
         public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(string path)
         {
-            CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
-
             targetPath = path;
             sourcePaths = new List<string>();
         }
@@ -59,7 +55,7 @@ namespace ZALRIZO
             conflicts = new List<IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA>();
             foreach (string source in sourcePaths)
             {
-                if (!LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.BFHMPOKFJJKNOPPOGGBJMHIMHDFIFMMMAHKG(source))
+                if (!Directory.Exists(source))
                 {
                     var fileName = System.IO.Path.GetFileName(source);
                     if (targetFolder.GetFileByName(fileName) != null)
@@ -70,7 +66,7 @@ namespace ZALRIZO
                 }
                 else
                 {
-                    if (LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.BFHMPOKFJJKNOPPOGGBJMHIMHDFIFMMMAHKG(source))
+                    if (Directory.Exists(source))
                         AddFolderConflicts(targetFolder, source);
                 }
 
@@ -126,7 +122,7 @@ namespace ZALRIZO
             int count = 0;
             foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict in conflicts)
             {
-                if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.POMFHIKCOELLINOFACGGGDKJHNAPANMPFBOEM)
+                if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected)
                     count++;
             }
             return count;
@@ -138,7 +134,7 @@ namespace ZALRIZO
         /// string form used when the sources were added. A path that is not in the list gets the
         /// fallback state below.
         /// </summary>
-        public HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(string path)
+        public CloudClient.ConflictOptions OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(string path)
         {
             lock (this)
             {
@@ -151,7 +147,7 @@ namespace ZALRIZO
                 {
                     if (conflict.NLJACLLNOOMIJDEJECHIKMFJMKMOGJIOLMKJ == path)
                     {
-                        if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.POMFHIKCOELLINOFACGGGDKJHNAPANMPFBOEM)
+                        if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected)
                         {
                             // Only the first query for a path shows a dialog. Later queries return
                             // the stored answer.
@@ -170,7 +166,7 @@ namespace ZALRIZO
                         return conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF;
                     }
                 }
-                return HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.OOPBKIBNANNNEGONOBICLIDOKMMJOLMPLBGP;
+                return CloudClient.ConflictOptions.NoConflict;
             }
         }
 
@@ -184,28 +180,28 @@ namespace ZALRIZO
             string remoteNewer = "";
             // Equal sizes or equal times mark neither side, so both suffixes stay empty.
             if (localFile.Length > remoteFile.Size)
-                localBigger = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("BIGGER") + ")";
+                localBigger = " (" + Localization2.Localizer.GetInstance().Translate("BIGGER") + ")";
             else if (localFile.Length < remoteFile.Size)
-                remoteBigger = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("BIGGER") + ")";
+                remoteBigger = " (" + Localization2.Localizer.GetInstance().Translate("BIGGER") + ")";
             if (localFile.LastWriteTime > remoteFile.UpdatedTime)
-                localNewer = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("NEWER") + ")";
+                localNewer = " (" + Localization2.Localizer.GetInstance().Translate("NEWER") + ")";
             else if (localFile.LastWriteTime < remoteFile.UpdatedTime)
-                remoteNewer = " (" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("NEWER") + ")";
-            string localDetails = localFile.Name + "\n" + localFile.FullName + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILESIZE") + ": " + LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.AEOCCMAHHPJJPPHOCMHHFOABPJINMKFIBPGN(localFile.Length) + localBigger + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILEDATE") + ": " + localFile.LastWriteTime + localNewer;
-            string remoteDetails = remoteFile.Name + "\n" + remoteFile.FullPath + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILESIZE") + ": " + LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.AEOCCMAHHPJJPPHOCMHHFOABPJINMKFIBPGN(remoteFile.Size) + remoteBigger + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("FILEDATE") + ": " + remoteFile.UpdatedTime + remoteNewer;
+                remoteNewer = " (" + Localization2.Localizer.GetInstance().Translate("NEWER") + ")";
+            string localDetails = localFile.Name + "\n" + localFile.FullName + "\n" + Localization2.Localizer.GetInstance().Translate("FILESIZE") + ": " + AppInfo.FormatSize(localFile.Length) + localBigger + "\n" + Localization2.Localizer.GetInstance().Translate("FILEDATE") + ": " + localFile.LastWriteTime + localNewer;
+            string remoteDetails = remoteFile.Name + "\n" + remoteFile.FullPath + "\n" + Localization2.Localizer.GetInstance().Translate("FILESIZE") + ": " + AppInfo.FormatSize(remoteFile.Size) + remoteBigger + "\n" + Localization2.Localizer.GetInstance().Translate("FILEDATE") + ": " + remoteFile.UpdatedTime + remoteNewer;
             // The file name offered for the keep-both choice is computed against the remote folder
             // holding the clash.
-            string newName = LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.OFCDIBJEIHJJNAEKNJPOCAPIOCHJCJPFNNCA(conflict.JCCIDLBCBADAMHBAPBCLBOAAEPNBEOHGOOFM, localFile.Name);
+            string newName = AirExplorer.Core.QueuedTransfers.GetUniqueName(conflict.JCCIDLBCBADAMHBAPBCLBOAAEPNBEOHGOOFM, localFile.Name);
             // This is a static setting, so it also affects every later dialog in the process.
             PSTaskDialog.cTaskDialog.ForceEmulationMode = forceEmulation;
             int choice = PSTaskDialog.cTaskDialog.ShowCommandBox(
-                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("COPYFILE"),
-                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("ALREADYCONTAINS"),
-                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("CLICKKEEP"),
+                Localization2.Localizer.GetInstance().Translate("COPYFILE"),
+                Localization2.Localizer.GetInstance().Translate("ALREADYCONTAINS"),
+                Localization2.Localizer.GetInstance().Translate("CLICKKEEP"),
                 "",
                 "",
-                CountUnresolved() <= 1 ? "" : EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().DLFIDJIMBIAIHBMBGBCIPCCDBDBPEGBEBNOG("DOACTIONFORALL", new Object[] { CountUnresolved().ToString() }),
-                EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("COPYANDREPLACE") + "\n" + localDetails + "|" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("DONTCOPY") + "\n" + remoteDetails + "|" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().NCDBKLBPMOENHIHOIIEIIOFAPKEBKCOFEBLF("COPYKEEP") + "\n" + EMBCFFDDOBKCNAIHKNPJINOPKLLLOLNACPOO.KBLMMEDIFIHELEJMOIOCLPIHHMOPLBIEMHOD().DLFIDJIMBIAIHBMBGBCIPCCDBDBPEGBEBNOG("COPYRENAMETO", new Object[] { newName }),
+                CountUnresolved() <= 1 ? "" : Localization2.Localizer.GetInstance().TranslateFormat("DOACTIONFORALL", new Object[] { CountUnresolved().ToString() }),
+                Localization2.Localizer.GetInstance().Translate("COPYANDREPLACE") + "\n" + localDetails + "|" + Localization2.Localizer.GetInstance().Translate("DONTCOPY") + "\n" + remoteDetails + "|" + Localization2.Localizer.GetInstance().Translate("COPYKEEP") + "\n" + Localization2.Localizer.GetInstance().TranslateFormat("COPYRENAMETO", new Object[] { newName }),
                 true,
                 (PSTaskDialog.eSysIcons)4,
                 PSTaskDialog.eSysIcons.Warning
@@ -216,14 +212,14 @@ namespace ZALRIZO
             switch (choice)
             {
                 case 0:
-                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.EPNCCLAGHLNAELMOJBGPLMMKFNMBAMPJCIOJ;
+                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = CloudClient.ConflictOptions.Overwrite;
                     break;
                 case -1:
                 case 1:
-                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.EPPOGEIINBAKAOFOAIJGCDBAJDHCPEJOGHME;
+                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = CloudClient.ConflictOptions.Skip;
                     break;
                 case 2:
-                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.NFCJEHDKGLKDOABGNMPOHIDKFGELNEIBHIPN;
+                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = CloudClient.ConflictOptions.Rename;
                     break;
             }
             // Copies this answer to every entry still waiting, so no further dialogs appear for
@@ -232,7 +228,7 @@ namespace ZALRIZO
             {
                 foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA other in conflicts)
                 {
-                    if (other.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.POMFHIKCOELLINOFACGGGDKJHNAPANMPFBOEM)
+                    if (other.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected)
                         other.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF;
                 }
             }

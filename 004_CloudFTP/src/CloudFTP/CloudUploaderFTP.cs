@@ -87,16 +87,12 @@ namespace CloudFTP
                     return;
                 }
 
-                if (this.WaitTime > 0)
-                {
-                    System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(this.WaitTime));
-                }
-
                 m_UploadStream.EndWrite(result);
 
                 // Add processed data to the upload lenght
                 m_TotalWritten += m_WrittePending;
                 m_SessionReceived += m_WrittePending;
+                ThrottleSpeed(m_WrittePending);
                 this.OnUploadProgressChanged(this, new TransferProgressChangedEventArgs(m_TotalWritten, m_Size, m_SessionReceived));
 
                 int i = m_GetMoreData();

@@ -8,7 +8,7 @@ namespace AirExplorer.Containers
 	/// One collaboration entry. Besides the collaborator, it keeps the name and login of the user
 	/// who created the collaboration.
 	/// </summary>
-	class IteratorExpressionContainer : GetterPredicate 
+	class IteratorExpressionContainer : CloudClient.Model.Collaborator
 	{
 
         public string Status {

@@ -125,6 +125,7 @@ namespace AirExplorer.Core
 			ThreadSetup.Initialize();
 			Thread.Sleep(1500);
 			int delay = 333;
+			int countdown = 0;
 			while (!stopRequested)
 			{
 				CloudTask task;
@@ -154,6 +155,12 @@ namespace AirExplorer.Core
 					if (changed > 0)
 					{
 						delay = 15;
+					}
+					// The bandwidth schedule's limits are read for the current hour: about once a minute.
+					if (countdown-- <= 0)
+					{
+						countdown = 180;
+						Renci.Instances.CustomerClient.CheckBroadcaster().ReadBroadcaster();
 					}
 				}
 			}

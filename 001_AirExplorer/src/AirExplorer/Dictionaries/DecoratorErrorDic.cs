@@ -7,7 +7,7 @@ namespace AirExplorer.Dictionaries
     /// <summary>
     /// Builds a collaborator from a shared-folder member entry. The role is access_type[.tag].
     /// </summary>
-    class DecoratorErrorDic : GetterPredicate
+    class DecoratorErrorDic : CloudClient.Model.Collaborator
     {
         public DecoratorErrorDic(Dictionary<string, object> res)
         {

@@ -1,8 +1,8 @@
 using AirExplorer.Containers;
-using AirExplorer.Filter;
 using AirExplorer.Items;
 using AirExplorer.Properties;
 using Renci.Common;
+using Localization2;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -58,7 +58,7 @@ namespace AirExplorer.Licensing
         private void FillGrid(DataGridView grid, SetterClient speeds)
         {
             DataTable table = new DataTable();
-            table.Columns.Add(RuleListenerFilter.MoveTest().InterruptTest("TIME"));
+            table.Columns.Add(Localizer.GetInstance().Translate("TIME"));
             foreach (var day in speeds.Day)
                 table.Columns.Add(day.PrepareIssuer());
 
@@ -89,7 +89,7 @@ namespace AirExplorer.Licensing
                 // Every cell is read-only, including day columns, so typing in the grid cannot
                 // bypass SetSelectedValue.
                 colum.ReadOnly = true;
-                colum.Width = RuleStrategy.SelectStatus(60, this);
+                colum.Width = (int)(60 * AutoScaleFactor.Width);
             }
         }
         #endregion
@@ -110,11 +110,11 @@ namespace AirExplorer.Licensing
             dataGridViewUpload.AllowUserToResizeRows = false;
 
 
-            tabPageDownload.Text = RuleListenerFilter.MoveTest().InterruptTest("DOWNLOAD");
-            tabPageUpload.Text = RuleListenerFilter.MoveTest().InterruptTest("UPLOAD");
-            buttonClear.Text = RuleListenerFilter.MoveTest().InterruptTest("CLEARSELECTED");
-            buttonSet.Text = RuleListenerFilter.MoveTest().InterruptTest("SETSELECTED");
-            buttonCopy.Text = RuleListenerFilter.MoveTest().InterruptTest("COPYFROMUPLOAD");
+            tabPageDownload.Text = Localizer.GetInstance().Translate("DOWNLOAD");
+            tabPageUpload.Text = Localizer.GetInstance().Translate("UPLOAD");
+            buttonClear.Text = Localizer.GetInstance().Translate("CLEARSELECTED");
+            buttonSet.Text = Localizer.GetInstance().Translate("SETSELECTED");
+            buttonCopy.Text = Localizer.GetInstance().Translate("COPYFROMUPLOAD");
         }
 
         /// <summary>
@@ -190,9 +190,9 @@ namespace AirExplorer.Licensing
         private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (tabControl1.SelectedTab == tabPageDownload)
-                buttonCopy.Text = RuleListenerFilter.MoveTest().InterruptTest("COPYFROMUPLOAD");
+                buttonCopy.Text = Localizer.GetInstance().Translate("COPYFROMUPLOAD");
             else
-                buttonCopy.Text = RuleListenerFilter.MoveTest().InterruptTest("COPYFROMDOWNLOAD");
+                buttonCopy.Text = Localizer.GetInstance().Translate("COPYFROMDOWNLOAD");
         }
 
         /// <summary>

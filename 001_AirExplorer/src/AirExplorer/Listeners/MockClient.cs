@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using AirExplorer.Filter;
+using Localization2;
 
 namespace AirExplorer.Listeners
 {
@@ -18,11 +18,11 @@ namespace AirExplorer.Listeners
             // Layout must be built before any control text is set, since the controls are created
             // there.
             VisitIssuer();
-            Text = RuleListenerFilter.MoveTest().InterruptTest("BANDWIDTHSCHEDULER");
-            m_BroadcasterClient.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            _ItemClient.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            poolClient.Text = RuleListenerFilter.MoveTest().InterruptTest("BROWSE") + "...";
-            repositoryClient.Text = RuleListenerFilter.MoveTest().InterruptTest("BANDWIDTHCONFIGFILE") + ":";
+            Text = Localizer.GetInstance().Translate("BANDWIDTHSCHEDULER");
+            m_BroadcasterClient.Text = Localizer.GetInstance().Translate("OK");
+            _ItemClient.Text = Localizer.GetInstance().Translate("CANCEL");
+            poolClient.Text = Localizer.GetInstance().Translate("BROWSE") + "...";
+            repositoryClient.Text = Localizer.GetInstance().Translate("BANDWIDTHCONFIGFILE") + ":";
             taskClient = movesetup;
             m_ReponseClient.Visible = movesetup;
             m_ConnectionClient.Text = result;
@@ -73,7 +73,7 @@ namespace AirExplorer.Listeners
 
                 if (!specificationClient.ForgotBroadcaster().DefineIssuer(m_ConnectionClient.Text))
                 {
-                    MessageBox.Show(RuleListenerFilter.MoveTest().InterruptTest("BANDWIDTHFILEERROR"));
+                    MessageBox.Show(Localizer.GetInstance().Translate("BANDWIDTHFILEERROR"));
                     return;
                 }
             }
@@ -95,7 +95,7 @@ namespace AirExplorer.Listeners
                 dMocker.Filter = "Bandwidth files (*.taskbandwidth)|*.taskbandwidth";
                 dMocker.DefaultExt = ".taskbandwidth";
                 dMocker.InitialDirectory =
-                    Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation();
+                    AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder();
                 dMocker.FileName = m_ConnectionClient.Text;
                 var dresult = dMocker.ShowDialog();
                 if (dresult == DialogResult.OK)
@@ -117,7 +117,7 @@ namespace AirExplorer.Listeners
                 dMocker.Filter = "Bandwidth files (*.taskbandwidth)|*.taskbandwidth";
                 dMocker.DefaultExt = ".taskbandwidth";
                 dMocker.InitialDirectory =
-                    Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation();
+                    AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder();
                 dMocker.FileName = m_ConnectionClient.Text;
                 var dresult = dMocker.ShowDialog();
                 if (dresult == DialogResult.OK)

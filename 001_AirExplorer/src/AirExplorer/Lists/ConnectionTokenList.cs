@@ -49,11 +49,11 @@ namespace AirExplorer.Lists
 
             this.Load += this.CustomizeAdapter;
 
-            this.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("SELECTSIZERANGE");
-            this._WriterStrategy.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("OK");
-            this._MessageStrategy.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            this._InitializerStrategy.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("MINIMUMSIZE") + ":";
-            this.m_TestsStrategy.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("MAXIMUMSIZE") + ":";
+            this.Text = Localization2.Localizer.GetInstance().Translate("SELECTSIZERANGE");
+            this._WriterStrategy.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            this._MessageStrategy.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
+            this._InitializerStrategy.Text = Localization2.Localizer.GetInstance().Translate("MINIMUMSIZE") + ":";
+            this.m_TestsStrategy.Text = Localization2.Localizer.GetInstance().Translate("MAXIMUMSIZE") + ":";
 
             // Index 1 is "KB", so both units default to kilobytes. The index also serves as the
             // power of 1024 in the OK handler.
@@ -63,7 +63,7 @@ namespace AirExplorer.Lists
 
         private void CustomizeAdapter(object init, EventArgs vis)
         {
-            Renci.Instances.DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
+            // The colour theme (Renci.Instances.DicUtilsInstance) is not in the build: nothing to apply.
         }
 
         private void VisitAdapter(object task, KeyPressEventArgs visitor)

@@ -1,9 +1,7 @@
 using System;
-using AirExplorer.Filter;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using static AirExplorer.Expressions.StatusBaseExpression;
 
 namespace AirExplorer.Properties
 {
@@ -31,11 +29,11 @@ namespace AirExplorer.Properties
             // assigned. These texts replace the designer defaults set inside InsertAdapter.
             InsertAdapter();
             Load += new EventHandler(RegisterAdapter);
-            Text = RuleListenerFilter.MoveTest().InterruptTest("SELECTDATERANGE");
-            _ConfigStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            _ReaderStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            m_ComparatorStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("FROM") + ":";
-            _RegStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("TO") + ":";
+            Text = Localization2.Localizer.GetInstance().Translate("SELECTDATERANGE");
+            _ConfigStrategy.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            _ReaderStrategy.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
+            m_ComparatorStrategy.Text = Localization2.Localizer.GetInstance().Translate("FROM") + ":";
+            _RegStrategy.Text = Localization2.Localizer.GetInstance().Translate("TO") + ":";
 
             // A given start date checks the box. The CheckedChanged handler then enables the
             // picker, which starts disabled.
@@ -83,9 +81,9 @@ namespace AirExplorer.Properties
         private void CalcAdapter(DateTime? v) => _MerchantStrategy = v;
 
         private void RegisterAdapter(object instance, EventArgs ivk)
-          =>
-
-        Renci.Instances.DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
+        {
+            // The colour theme (Renci.Instances.DicUtilsInstance) is not in the build: nothing to apply.
+        }
 
         private void SelectAdapter(object task, EventArgs ivk)
 

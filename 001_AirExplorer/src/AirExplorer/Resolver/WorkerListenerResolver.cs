@@ -215,7 +215,7 @@ namespace AirExplorer.Resolver {
 
             bool setupLoggingLevel2 = true;
             if (commandName == "runsavedsync") {
-                SyncRunner.SavedSyncRunner.Run(argument1);
+                res = SyncRunner.SavedSyncRunner.Run(argument1, flag, activationItem);
             } else if (commandName == "upload") {
                 res = MerchantDispatcherSerializer.DefineItem(argument1, argument2, argument3, argument4, conflictOption);
             } else if (commandName == "zipupload") {
@@ -268,7 +268,7 @@ namespace AirExplorer.Resolver {
                     text11 = argument7;
                 }
 
-                res = CloudSyncCli.SyncCommand.StartSync(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11);
+                res = CloudSyncCli.SyncCommand.StartSync(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11, flag, activationItem);
             } else if (commandName == "help") {
                 setupLoggingLevel2 = false;
                 res = MapClassStruct.InstantiateItem();

@@ -33,7 +33,7 @@ namespace AirExplorer.Services
             bool atLeastOk = false;
             if (!string.IsNullOrEmpty(info) && !string.IsNullOrEmpty(pol) && !string.IsNullOrEmpty(proc))
             {
-                DefinitionTokenizer server = WorkerListenerResolver.CountSpecification(pol);
+                AirExplorer.Core.AccountManager server = WorkerListenerResolver.CountSpecification(pol);
                 if (server != null)
                 {
                     // If the level switch came first, swap the two so that the positional handling
@@ -96,7 +96,7 @@ namespace AirExplorer.Services
                     // Use the destination folder if it exists. Otherwise PrintAuthentication is
                     // asked for one, and a null result reports the destination as not found or not
                     // created.
-                    AccountTokenList item = server.LoginAuthentication(proc) as AccountTokenList;
+                    CloudClient.Model.ICloudFolder item = server.LoginAuthentication(proc) as CloudClient.Model.ICloudFolder;
                     if (item == null)
                     {
                         item = server.PrintAuthentication(proc);
@@ -107,7 +107,7 @@ namespace AirExplorer.Services
                         // Callback for each finished upload. A Cancelled state is reported as an
                         // existing file being skipped and does not count as an error. Any other
                         // failure sets ERROR.
-                        server.DisableAuthentication(new TestsBaseExpression(delegate (PrototypeCode uploaded, bool success, object tag) {
+                        server.DisableAuthentication(new TestsBaseExpression(delegate (CloudClient.Model.ICloudFolder uploaded, bool success, object tag) {
                             object[] args = (object[])tag;
                             string local = args[0] as string;
                             TaskState state = (TaskState)args[1];
@@ -116,7 +116,7 @@ namespace AirExplorer.Services
                             {
                                 if (state == TaskState.Cancelled)
                                 {
-                                    WorkerListenerResolver.PushItem("File already exists, ignoring upload {0} to {1}", local, uploaded.OrderBatchCreator());
+                                    WorkerListenerResolver.PushItem("File already exists, ignoring upload {0} to {1}", local, uploaded.FullPath);
                                 }
                                 else
                                 {
@@ -132,13 +132,13 @@ namespace AirExplorer.Services
 
                             // The wait handle is set once every queued task is Completed, Error or
                             // Cancelled. uploadsDone itself is never waited on here.
-                            if (PredicateCandidateProperty.PublishConfig().Tasks.CalculateComparator().All(task => task.State == TaskState.Completed || task.State == TaskState.Error || task.State == TaskState.Cancelled))
+                            if (AirExplorer.Core.Kernel.Instance.Tasks.CalculateComparator().All(task => task.State == TaskState.Completed || task.State == TaskState.Error || task.State == TaskState.Cancelled))
                             {
                                 uploadsDone.Set();
                             }
                         }));
 
-                        PredicateCandidateProperty.PublishConfig().Start();
+                        AirExplorer.Core.Kernel.Instance.Start();
                         try
                         {
                             if (!info.Contains("*") && !info.Contains("?"))
@@ -165,11 +165,11 @@ namespace AirExplorer.Services
                             }
 
                             WorkerListenerResolver.CollectSpecification();
-                            PredicateCandidateProperty.PublishConfig().Stop(false);
+                            AirExplorer.Core.Kernel.Instance.Stop(false);
                         }
                         catch
                         {
-                            PredicateCandidateProperty.PublishConfig().Stop(false);
+                            AirExplorer.Core.Kernel.Instance.Stop(false);
                             return CmdError.ERROR;
                         }
                     }

@@ -55,24 +55,24 @@ namespace CloudClient.Forms
 
         void InitializeText()
         {
-            Text = Localization2.StringResources.GetInstance().GetString("EMAILSETTINGS");
-            labelInfo.Text = Localization2.StringResources.GetInstance().GetString("MAILINFO");
-            groupBoxFrom.Text = Localization2.StringResources.GetInstance().GetString("EMAILADDRESS");
-            labelFromAddress.Text = Localization2.StringResources.GetInstance().GetString("EMAIL");
-            labelFromName.Text = Localization2.StringResources.GetInstance().GetString("NAME");
-            groupBoxServer.Text = Localization2.StringResources.GetInstance().GetString("SMTPSERVER");
-            groupBoxFrom.Text = Localization2.StringResources.GetInstance().GetString("EMAILADDRESS");
-            labelServer.Text = Localization2.StringResources.GetInstance().GetString("SERVER");
-            labelPort.Text = Localization2.StringResources.GetInstance().GetString("PORT");
-            checkBoxEnableSSL.Text = Localization2.StringResources.GetInstance().GetString("ENABLESSL");
-            labelUser.Text = Localization2.StringResources.GetInstance().GetString("USER");
-            labelPassword.Text = Localization2.StringResources.GetInstance().GetString("PASSWORD");
-            groupBoxEmail.Text = Localization2.StringResources.GetInstance().GetString("EMAIL");
-            labelDestinationAddress.Text = Localization2.StringResources.GetInstance().GetString("DESTINATIONADDRESS");
-            checkBoxPrefix.Text = Localization2.StringResources.GetInstance().GetString("ADDPREFIXTOSUBJECT");
-            buttonTest.Text = Localization2.StringResources.GetInstance().GetString("SENDTESTEMAIL");
-            buttonOK.Text = Localization2.StringResources.GetInstance().GetString("OK");
-            buttonCancel.Text = Localization2.StringResources.GetInstance().GetString("CANCEL");
+            Text = Localization2.Localizer.GetInstance().Translate("EMAILSETTINGS");
+            labelInfo.Text = Localization2.Localizer.GetInstance().Translate("MAILINFO");
+            groupBoxFrom.Text = Localization2.Localizer.GetInstance().Translate("EMAILADDRESS");
+            labelFromAddress.Text = Localization2.Localizer.GetInstance().Translate("EMAIL");
+            labelFromName.Text = Localization2.Localizer.GetInstance().Translate("NAME");
+            groupBoxServer.Text = Localization2.Localizer.GetInstance().Translate("SMTPSERVER");
+            groupBoxFrom.Text = Localization2.Localizer.GetInstance().Translate("EMAILADDRESS");
+            labelServer.Text = Localization2.Localizer.GetInstance().Translate("SERVER");
+            labelPort.Text = Localization2.Localizer.GetInstance().Translate("PORT");
+            checkBoxEnableSSL.Text = Localization2.Localizer.GetInstance().Translate("ENABLESSL");
+            labelUser.Text = Localization2.Localizer.GetInstance().Translate("USER");
+            labelPassword.Text = Localization2.Localizer.GetInstance().Translate("PASSWORD");
+            groupBoxEmail.Text = Localization2.Localizer.GetInstance().Translate("EMAIL");
+            labelDestinationAddress.Text = Localization2.Localizer.GetInstance().Translate("DESTINATIONADDRESS");
+            checkBoxPrefix.Text = Localization2.Localizer.GetInstance().Translate("ADDPREFIXTOSUBJECT");
+            buttonTest.Text = Localization2.Localizer.GetInstance().Translate("SENDTESTEMAIL");
+            buttonOK.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            buttonCancel.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
         }
 
         private bool IsValidEmail(string email)
@@ -104,19 +104,19 @@ namespace CloudClient.Forms
                 // sender is reported.
                 if (!IsValidEmail(this.textBoxFrom.Text))
                 {
-                    MessageBox.Show(Localization2.StringResources.GetInstance().GetString("NOTVALIDEMAIL", this.textBoxFrom.Text), StringUtils.SizeFormatter.GetAssemblyTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(Localization2.Localizer.GetInstance().TranslateFormat("NOTVALIDEMAIL", this.textBoxFrom.Text), StringUtils.SizeFormatter.ProgramNameLong, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 if (!IsValidEmail(this.textBoxDestination.Text))
                 {
-                    MessageBox.Show(Localization2.StringResources.GetInstance().GetString("NOTVALIDEMAIL", this.textBoxDestination.Text), StringUtils.SizeFormatter.GetAssemblyTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(Localization2.Localizer.GetInstance().TranslateFormat("NOTVALIDEMAIL", this.textBoxDestination.Text), StringUtils.SizeFormatter.ProgramNameLong, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 return true;
             }
             else
             {
-                MessageBox.Show(Localization2.StringResources.GetInstance().GetString("ENTERREQUIRED"), StringUtils.SizeFormatter.GetAssemblyTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Localization2.Localizer.GetInstance().Translate("ENTERREQUIRED"), StringUtils.SizeFormatter.ProgramNameLong, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
         }
@@ -136,7 +136,7 @@ namespace CloudClient.Forms
                 // With the prefix enabled and the default prefix, the subject reads "[<assembly
                 // title>] Test eMail"; the prefix carries its own trailing space.
                 myMail.Subject = ((this.checkBoxPrefix.Checked) ? textBoxPrefix.Text : "") + "Test eMail";
-                myMail.Body = "This a test email sent from " + StringUtils.SizeFormatter.GetAssemblyTitle();
+                myMail.Body = "This a test email sent from " + StringUtils.SizeFormatter.ProgramNameLong;
                 myMail.IsBodyHtml = false;
                 // The port box is a drop-down list limited to 25, 465 and 587, but Text can be
                 // empty if the stored setting matched none of them. Int32.Parse then throws, and
@@ -150,14 +150,14 @@ namespace CloudClient.Forms
                 // is held until the server answers or times out.
                 this.Cursor = Cursors.WaitCursor;
                 myMailClient.Send(myMail);
-                MessageBox.Show(Localization2.StringResources.GetInstance().GetString("EMAILSENT", this.textBoxDestination.Text), StringUtils.SizeFormatter.GetAssemblyTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(Localization2.Localizer.GetInstance().TranslateFormat("EMAILSENT", this.textBoxDestination.Text), StringUtils.SizeFormatter.ProgramNameLong, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
                 // The cursor is reset here so that it is normal again before the modal error box
                 // appears.
                 this.Cursor = Cursors.Default;
-                MessageBox.Show(Localization2.StringResources.GetInstance().GetString("EMAILNOTSENT") + ": " + ex.Message, StringUtils.SizeFormatter.GetAssemblyTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Localization2.Localizer.GetInstance().Translate("EMAILNOTSENT") + ": " + ex.Message, StringUtils.SizeFormatter.ProgramNameLong, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             this.Cursor = Cursors.Default;
         }
@@ -196,7 +196,7 @@ namespace CloudClient.Forms
             this.textBoxFromName.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.fromname", "");
             this.textBoxDestination.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.destination", "");
             this.checkBoxPrefix.Checked = AppServices.AppContext.GetInstance().Settings.GetBool("email.prefixenable", true);
-            this.textBoxPrefix.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.prefix", "[" + StringUtils.SizeFormatter.GetAssemblyTitle() + "] ");
+            this.textBoxPrefix.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.prefix", "[" + StringUtils.SizeFormatter.ProgramNameLong + "] ");
             // Assigning Text on a DropDownList selects the matching item; a stored value outside
             // 25, 465 and 587 leaves the box empty.
             this.comboBoxPort.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.port", "465");

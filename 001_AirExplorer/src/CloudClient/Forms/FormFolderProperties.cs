@@ -277,6 +277,14 @@ namespace CloudClient.Forms
       {
         this.textBoxAccount.Text = parentFolder.Account.DisplayName;
       }
+      // The pages the plug-in hands out for the folder (collaborators …), a tab each, as the file properties window holds them.
+      foreach (PropertiesPage page in this.cloudFolder.GetPropertiesPages() ?? new List<PropertiesPage>())
+      {
+        TabPage tabPage = new TabPage(page.PageName) { Tag = page, BackColor = Color.Transparent, UseVisualStyleBackColor = true };
+        tabPage.Controls.Add(page.UserControl);
+        page.UserControl.Dock = DockStyle.Fill;
+        this.tabControl1.TabPages.Add(tabPage);
+      }
       // The walk starts last, after every field it reads and every box it updates has been set up.
       this.backgroundWorker1.RunWorkerAsync();
     }

@@ -22,7 +22,7 @@ namespace CloudClient.Forms
             Text = title;
             pictureBox1.Image = (icon!=null)?icon:SystemIcons.Exclamation.ToBitmap();
             linkLabel1.Text = message;
-            button1.Text = Localization2.StringResources.GetInstance().GetString(@"OK");
+            button1.Text = Localization2.Localizer.GetInstance().Translate(@"OK");
 
             // The "&amp;" inside the class only adds the characters a, m, p and ; to the allowed
             // set. The final class leaves out '.' and ',' so punctuation after a URL stays outside

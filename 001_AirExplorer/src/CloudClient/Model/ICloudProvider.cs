@@ -138,11 +138,11 @@ namespace CloudClient.Model
             s.InvokeResultsFound(new List<ICloudItem>(), true);
         }
         /// <summary>
-        /// An item matches when its name holds the search text, whatever the case.
+        /// An item matches when its name holds the search text, whatever the case, and it passes the search's filters.
         /// </summary>
         private static bool Matches(SearchHandler s, ICloudItem item)
         {
-            return item.Name != null && item.Name.ToLower().Contains(s.TextLower);
+            return s.Matches(item);
         }
         /// <summary>
         /// Loads one folder on a pool thread and retries on failure. With the default "Retries"

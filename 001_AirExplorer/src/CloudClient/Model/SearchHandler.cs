@@ -87,6 +87,36 @@ namespace CloudClient.Model
             Cancelled = false;
         }
 
+        /// <summary>The search view's filters: the range chosen (All, a folder type, Custom) or what the Custom dialog gave.</summary>
+        public enum DateRanges { All, Custom }
+        public enum SizeRanges { All, Custom }
+        public enum TypeRanges { All, Folder, Custom }
+
+        private readonly object m_date, m_type, m_size;
+
+        public SearchHandler(string SearchString, object date, object type, object size) : this(SearchString)
+        {
+            m_date = date;
+            m_type = type;
+            m_size = size;
+        }
+
+        /// <summary>
+        /// An item matches when its name holds the search text, whatever the case, and it passes the filters: an
+        /// extension string (".jpg..png") takes files with one of those extensions, Folder takes folders; a size
+        /// {min, max} and a date {from, to} (either end null, the last day included) bound its size and modification date.
+        /// </summary>
+        public bool Matches(ICloudItem item)
+        {
+            if (item.Name == null || !item.Name.ToLower().Contains(m_searchTextLower)) return false;
+            if (m_type is string && (item is ICloudFolder || Array.IndexOf(((string)m_type).ToLower().Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries), System.IO.Path.GetExtension(item.Name).TrimStart('.').ToLower()) < 0)) return false;
+            if (m_type is TypeRanges && (TypeRanges)m_type == TypeRanges.Folder && !(item is ICloudFolder)) return false;
+            long?[] size = m_size as long?[];
+            if (size != null && (item.Size < (size[0] ?? long.MinValue) || item.Size > (size[1] ?? long.MaxValue))) return false;
+            DateTime?[] date = m_date as DateTime?[];
+            return date == null || (item.UpdatedTime >= (date[0] ?? DateTime.MinValue) && (date[1] == null || item.UpdatedTime < date[1].Value.Date.AddDays(1)));
+        }
+
         /// <summary>
         /// Results arrive in batches; each batch is raised as its own event.
         /// </summary>

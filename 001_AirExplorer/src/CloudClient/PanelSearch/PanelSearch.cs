@@ -47,6 +47,7 @@ namespace CloudClient.PanelSearch
             toolStripButtonCancelSearch.Image = IconProvider.GetIconFromName("cancel16x16.png", 16, this, toolStripButtonCancelSearch.Image);
             
             LoadAccounts();
+            AddFilters();
 
             toolStrip1.BackColor = Color.Transparent;
             this.BackColor = Color.White;
@@ -153,7 +154,7 @@ namespace CloudClient.PanelSearch
             toolStripProgressBar1.Visible = true;
             toolStripButtonCancelSearch.Visible = true;
 
-            _searchHandler = new SearchHandler(_textBox.Text);
+            _searchHandler = new SearchHandler(_textBox.Text, toolStripDropDownButtonDate.Tag, toolStripDropDownButtonType.Tag, toolStripDropDownButtonSize.Tag);
 
             // Subscribed before any search starts so that early results are not lost.
             _searchHandler.ResultsFound += new EventHandler<SearchHandler.ItemsListEventArgs>(searchHandler_ResultsFound);

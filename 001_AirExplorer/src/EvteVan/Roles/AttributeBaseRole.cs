@@ -5,27 +5,19 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using EvteVan.Annotations;
-using EvteVan.Filter;
-using EvteVan.Licensing;
-using EvteVan.Listeners;
-using EvteVan.Lists;
-using EvteVan.Properties;
 using CloudClient;
+using CloudClient.Export;
 using CloudClient.Model;
-using Microsoft.WindowsAPICodePack.Shell;
-using Renci.Common;
-using Renci.Consumers;
-using Renci.Instances;
+using Localization2;
 
 
-namespace EvteVan.Roles
+namespace CloudClient.Forms
 {
-    internal class AttributeBaseRole : Form
+    internal class FormFileProperties : Form
     {
         #region Private members
 
-        private MapperCode attributeTemplate;
+        private ICloudFile attributeTemplate;
         private String _ExpressionTemplate;
 
         private System.ComponentModel.IContainer m_ListenerTemplate;
@@ -77,7 +69,7 @@ namespace EvteVan.Roles
         /// The optional second argument names an extra tab to open first; passing null opens the
         /// general tab.
         /// </summary>
-        public AttributeBaseRole(MapperCode instance, String cfg = null)
+        public FormFileProperties(ICloudFile instance, String cfg = null)
         {
             InitializeComponent();
 
@@ -92,27 +84,27 @@ namespace EvteVan.Roles
             // read from it.
             attributeTemplate = instance;
 
-            FacadeIdentifier.IncludeStub(singletonTemplate);
+            Utils.FormatReadOnlyTextBox(singletonTemplate);
 
-            FacadeIdentifier.IncludeStub(_BridgeTemplate);
+            Utils.FormatReadOnlyTextBox(_BridgeTemplate);
 
-            FacadeIdentifier.IncludeStub(parameterTemplate);
+            Utils.FormatReadOnlyTextBox(parameterTemplate);
 
-            FacadeIdentifier.IncludeStub(advisorTemplate);
+            Utils.FormatReadOnlyTextBox(advisorTemplate);
 
-            FacadeIdentifier.IncludeStub(m_WatcherTemplate);
+            Utils.FormatReadOnlyTextBox(m_WatcherTemplate);
 
-            FacadeIdentifier.IncludeStub(m_RoleTemplate);
+            Utils.FormatReadOnlyTextBox(m_RoleTemplate);
 
-            FacadeIdentifier.IncludeStub(_TemplateTemplate);
+            Utils.FormatReadOnlyTextBox(_TemplateTemplate);
 
-            FacadeIdentifier.IncludeStub(m_SystemTemplate);
+            Utils.FormatReadOnlyTextBox(m_SystemTemplate);
 
-            FacadeIdentifier.IncludeStub(_ClientTemplate);
+            Utils.FormatReadOnlyTextBox(_ClientTemplate);
 
             // The icon is cloned so that the form owns its own copy rather than the one returned
             // by the provider.
-            Icon = HelperAdvisor.VisitReader().VerifyReader(attributeTemplate.Name, ThumbSize.Medium).Clone() as Icon;
+            Icon = IconProvider.GetInstance().GetIcon(attributeTemplate.Name, IconSize.Small).Clone() as Icon;
 
             FlushList();
         }
@@ -121,20 +113,20 @@ namespace EvteVan.Roles
         {
             // All captions are looked up through the translation service, overriding the texts set
             // by InitializeComponent.
-            errorTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            m_TokenizerTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("CREATED") + ":";
-            _DefinitionTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("DESCRIPTION") + ":";
-            registryTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("PATH") + ":";
-            _DatabaseTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("MODIFIED") + ":";
-            _InterceptorTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("SIZE") + ":";
-            recordTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("TYPE") + ":";
-            _AnnotationTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("GENERAL");
-            m_BaseTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("DETAILS");
-            _IdentifierTemplate.Columns[0].Text = RuleListenerFilter.MoveTest().InterruptTest("PROPERTY");
-            _IdentifierTemplate.Columns[1].Text = RuleListenerFilter.MoveTest().InterruptTest("VALUE");
-            strategyTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            m_PredicateTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("ACCOUNT");
-            _CodeTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("CLOUD");
+            errorTemplate.Text = Localizer.GetInstance().Translate("OK");
+            m_TokenizerTemplate.Text = Localizer.GetInstance().Translate("CREATED") + ":";
+            _DefinitionTemplate.Text = Localizer.GetInstance().Translate("DESCRIPTION") + ":";
+            registryTemplate.Text = Localizer.GetInstance().Translate("PATH") + ":";
+            _DatabaseTemplate.Text = Localizer.GetInstance().Translate("MODIFIED") + ":";
+            _InterceptorTemplate.Text = Localizer.GetInstance().Translate("SIZE") + ":";
+            recordTemplate.Text = Localizer.GetInstance().Translate("TYPE") + ":";
+            _AnnotationTemplate.Text = Localizer.GetInstance().Translate("GENERAL");
+            m_BaseTemplate.Text = Localizer.GetInstance().Translate("DETAILS");
+            _IdentifierTemplate.Columns[0].Text = Localizer.GetInstance().Translate("PROPERTY");
+            _IdentifierTemplate.Columns[1].Text = Localizer.GetInstance().Translate("VALUE");
+            strategyTemplate.Text = Localizer.GetInstance().Translate("CANCEL");
+            m_PredicateTemplate.Text = Localizer.GetInstance().Translate("ACCOUNT");
+            _CodeTemplate.Text = Localizer.GetInstance().Translate("CLOUD");
         }
 
         private String ChangeList(object first)
@@ -218,32 +210,32 @@ namespace EvteVan.Roles
 
         private void FlushList()
         {
-            Text = RuleListenerFilter.MoveTest().InterruptTest("PROPERTIES") + ": " + attributeTemplate.Name;
+            Text = Localizer.GetInstance().Translate("PROPERTIES") + ": " + attributeTemplate.Name;
 
-            errorTemplate.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
+            errorTemplate.Text = Localizer.GetInstance().Translate("OK");
 
             valueTemplate.Text = attributeTemplate.Name;
 
-            classTemplate.Image = HelperAdvisor.VisitReader().VerifyReader(attributeTemplate.Name, ThumbSize.Large).ToBitmap();
+            classTemplate.Image = IconProvider.GetInstance().GetIcon(attributeTemplate.Name, IconSize.Large).ToBitmap();
 
-            singletonTemplate.Text = attributeTemplate.CollectMock().ToLocalTime().ToString("F");
+            singletonTemplate.Text = attributeTemplate.CreatedTime.ToLocalTime().ToString("F");
 
             _BridgeTemplate.Text = attributeTemplate.Name;
 
-            parameterTemplate.Text = attributeTemplate.OrderBatchCreator();
+            parameterTemplate.Text = attributeTemplate.FullPath;
 
-            advisorTemplate.Text = attributeTemplate.WriteMock().ToLocalTime().ToString("F");
+            advisorTemplate.Text = attributeTemplate.UpdatedTime.ToLocalTime().ToString("F");
 
             // Size is shown in a short readable form followed by the exact byte count with group
             // separators, for example "1.5 MB (1,572,864 bytes)".
-            m_WatcherTemplate.Text = FacadeIdentifier.FillIndexer(attributeTemplate.Size) + " (" + attributeTemplate.Size.ToString("N0") + " bytes)";
+            m_WatcherTemplate.Text = AppInfo.FormatSize(attributeTemplate.Size) + " (" + attributeTemplate.Size.ToString("N0") + " bytes)";
 
-            m_RoleTemplate.Text = HelperAdvisor.VisitReader().DestroyReader(attributeTemplate.Name);
+            m_RoleTemplate.Text = IconProvider.GetInstance().GetAssociatedType(attributeTemplate.Name);
 
-            _TemplateTemplate.Text = attributeTemplate.SetupMap().Name;
+            _TemplateTemplate.Text = attributeTemplate.CloudProvider.Name;
 
-            DefinitionTokenizer info = PredicateCandidateProperty.PublishConfig().ChangeConfig(attributeTemplate);
-            List<HashEnum> hashes = attributeTemplate.SetupMap().NewBatchCreator();
+            AirExplorer.Core.AccountManager info = AirExplorer.Core.Kernel.Instance.GetManager(attributeTemplate);
+            List<HashEnum> hashes = attributeTemplate.CloudProvider.SupportedHashes;
 
             string hash = "";
 
@@ -252,7 +244,7 @@ namespace EvteVan.Roles
                 // The file object is cast to TokenBaseRole to read the hash, and only the first
                 // hash kind the storage service lists is used; if no value comes back for it, the
                 // hash row stays hidden.
-                hash = ((TokenBaseRole)attributeTemplate).LogoutBatchCreator(hashes[0])?.Value;
+                hash = attributeTemplate.GetHash(hashes[0])?.Value;
             }
 
             _ClientTemplate.Text = hash;
@@ -284,7 +276,7 @@ namespace EvteVan.Roles
             {
                 foreach (TabPage item in dispatcherTemplate.TabPages)
                 {
-                    if (item.Tag != null && item.Tag is VisitorUtilsInstance && (item.Tag as VisitorUtilsInstance).FindCallback() == _ExpressionTemplate)
+                    if (item.Tag != null && item.Tag is PropertiesPage && (item.Tag as PropertiesPage).PageId == _ExpressionTemplate)
                     {
                         dispatcherTemplate.SelectedTab = item;
 
@@ -300,14 +292,14 @@ namespace EvteVan.Roles
             {
                 if (tab.Tag != null)
                 {
-                    ServerModelConsumer result = (tab.Tag as VisitorUtilsInstance).CountBatchProxy();
+                    CloudResult result = (tab.Tag as PropertiesPage).SavePage();
 
                     // Each extra tab saves itself before the rename is attempted, and the first
                     // failure stops everything, leaving the dialog open with the new name not yet
                     // applied.
                     if (!(bool)result)
                     {
-                        ContainerStrategy.ShowMessage("Error saving properties: " + result.SetMock(), AuthenticationInterpreterListener.InitProducer(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        MessageBox.Show("Error saving properties: " + result.ResultInfo, AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                         return;
                     }
@@ -318,11 +310,11 @@ namespace EvteVan.Roles
             // current name, so pressing OK without editing sends nothing to the storage service.
             if (valueTemplate.Text.Length > 0 && valueTemplate.Text != attributeTemplate.Name)
             {
-                DefinitionTokenizer info = PredicateCandidateProperty.PublishConfig().ChangeConfig(attributeTemplate);
+                AirExplorer.Core.AccountManager info = AirExplorer.Core.Kernel.Instance.GetManager(attributeTemplate);
 
                 if (info != null)
                 {
-                    info.DeleteGetter(attributeTemplate, valueTemplate.Text);
+                    info.RenameItem(attributeTemplate, valueTemplate.Text);
                 }
             }
 
@@ -338,11 +330,11 @@ namespace EvteVan.Roles
                 // This runs on the background worker thread, so it must not touch any control; a
                 // failure is logged and a null result passed on, which later removes the details
                 // tab.
-                instname = attributeTemplate.InsertBatchDescriptor();
+                instname = attributeTemplate.GetDetails();
             }
             catch (Exception exrol)
             {
-                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Normal, "Can not get file details " + attributeTemplate.Name + ", error: " + exrol.Message);
+                Log.Instance.DoLog(Log.LogImportance.Normal, "Can not get file details " + attributeTemplate.Name + ", error: " + exrol.Message);
             }
 
             vis.Result = instname;
@@ -364,31 +356,31 @@ namespace EvteVan.Roles
             }
         }
 
-        private void TestList(PrototypeCode item)
+        private void TestList(ICloudItem item)
         {
-            List<VisitorUtilsInstance> tabs = item.PopBatchDescriptor();
+            List<PropertiesPage> tabs = item.GetPropertiesPages();
 
             if (tabs == null)
             {
                 return;
             }
 
-            foreach (VisitorUtilsInstance tab in tabs)
+            foreach (PropertiesPage tab in tabs)
             {
                 // Each extra tab keeps its provider object in Tag; the OK handler relies on that
                 // to save the tab, and the starting-tab lookup uses it to match the key.
-                TabPage tabPage = new TabPage(tab.CalcCallback())
+                TabPage tabPage = new TabPage(tab.PageName)
                 {
                     Tag = tab,
                     BackColor = Color.Transparent,
                     UseVisualStyleBackColor = true
                 };
 
-                tabPage.Controls.Add(tab.DisableCallback());
+                tabPage.Controls.Add(tab.UserControl);
 
                 // The control is filled to the tab after being added, so it grows with the tab
                 // page.
-                tab.DisableCallback().Dock = DockStyle.Fill;
+                tab.UserControl.Dock = DockStyle.Fill;
 
                 dispatcherTemplate.TabPages.Add(tabPage);
             }

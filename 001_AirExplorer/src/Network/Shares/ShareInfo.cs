@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using R0xZiZeUnMRMJRkghXe;
+using CloudClient;
 
 namespace Network.Shares
 {
@@ -70,7 +70,7 @@ namespace Network.Shares
 			{
 				result = false;
 			}
-			else if ((this.shareType & ShareType.PrintQueue) != (ShareType)0)
+			else if ((this.shareType & ShareType.Printer) != (ShareType)0)
 			{
 				result = false;
 			}

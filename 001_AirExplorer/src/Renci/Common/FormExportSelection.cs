@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using AirExplorer.Filter;
-using AirExplorer.Items;
-using Renci.Instances;
+using CloudClient.Model;
+using Localization2;
 
 namespace Renci.Common
 {
@@ -42,18 +41,18 @@ namespace Renci.Common
 			_exportAll = value;
 		}
 
-		public FormExportSelection(List<SerializerPredicate> accounts)
+		public FormExportSelection(List<Account> accounts)
 		{
 			InitializeComponent();
-			radioButtonExportAll.Text = RuleListenerFilter.MoveTest().InterruptTest("EXPORTALL");
-			radioButtonExportSelected.Text = RuleListenerFilter.MoveTest().InterruptTest("EXPORTSELECTED");
-			buttonCancel.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-			buttonOK.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-			Text = RuleListenerFilter.MoveTest().InterruptTest("EXPORT");
+			radioButtonExportAll.Text = Localizer.GetInstance().Translate("EXPORTALL");
+			radioButtonExportSelected.Text = Localizer.GetInstance().Translate("EXPORTSELECTED");
+			buttonCancel.Text = Localizer.GetInstance().Translate("CANCEL");
+			buttonOK.Text = Localizer.GetInstance().Translate("OK");
+			Text = Localizer.GetInstance().Translate("EXPORT");
 			// Disabled because "export all" starts checked; the handler below keeps it in step
 			// afterwards.
 			textBoxSelected.Enabled = false;
-			foreach (SerializerPredicate account in accounts)
+			foreach (Account account in accounts)
 			{
 				// Each account becomes one line "name - provider"; an empty list leaves the box
 				// blank.
@@ -69,7 +68,6 @@ namespace Renci.Common
 
 		private void ApplyStyle()
 		{
-			DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
 		}
 
 		private void buttonOK_Click(object sender, EventArgs e)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using AirExplorer.Items;
+using CloudClient.Model;
 
 namespace Renci.Common
 {
@@ -23,7 +23,7 @@ namespace Renci.Common
                 return 0; //Parameters System Node
             }
 
-            if (tnThisx.Parent == null && tnThisx.Level == 0 && tnThisx.Index == 1 && tnThisx.Tag is ParamWrapperItem)
+            if (tnThisx.Parent == null && tnThisx.Level == 0 && tnThisx.Index == 1 && tnThisx.Tag is RecycleBin)
             {
                 return 0; //Parameters Wrapper Node
             }

@@ -1,8 +1,7 @@
 using System;
 using System.Windows.Forms;
-using AirExplorer.Filter;
-using Renci.Common;
-using Renci.Instances;
+using Bookmarks;
+using Localization2;
 
 namespace Renci.Consumers
 {
@@ -12,7 +11,7 @@ namespace Renci.Consumers
 	/// </summary>
 	internal class FormEditBookmark : Form
 	{
-		private ModelInstance _bookmark;
+		private Bookmark _bookmark;
 
 		private System.ComponentModel.IContainer components;
 
@@ -36,7 +35,7 @@ namespace Renci.Consumers
 
 		private Button buttonOK;
 
-		public ModelInstance GetBookmark()
+		public Bookmark GetBookmark()
 		{
 			return _bookmark;
 		}
@@ -44,7 +43,7 @@ namespace Renci.Consumers
 		/// <summary>
 		/// The passed instance is kept, not copied, so OK changes the caller's bookmark in place.
 		/// </summary>
-		public FormEditBookmark(ModelInstance bookmark)
+		public FormEditBookmark(Bookmark bookmark)
 		{
 			InitializeComponent();
 			_bookmark = bookmark;
@@ -54,13 +53,13 @@ namespace Renci.Consumers
 			textBoxCloud.Text = bookmark.Provider;
 			// Labels are replaced with localized text looked up by key, overriding the designer
 			// defaults.
-			Text = RuleListenerFilter.MoveTest().InterruptTest("EDITBOOKMARK");
-			labelAccount.Text = RuleListenerFilter.MoveTest().InterruptTest("ACCOUNT");
-			labelCloud.Text = RuleListenerFilter.MoveTest().InterruptTest("CLOUD");
-			labelDisplayName.Text = RuleListenerFilter.MoveTest().InterruptTest("NAME");
-			labelPath.Text = RuleListenerFilter.MoveTest().InterruptTest("PATH");
-			buttonDelete.Text = RuleListenerFilter.MoveTest().InterruptTest("DELETEBOOKMARK");
-			buttonOK.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
+			Text = Localizer.GetInstance().Translate("EDITBOOKMARK");
+			labelAccount.Text = Localizer.GetInstance().Translate("ACCOUNT");
+			labelCloud.Text = Localizer.GetInstance().Translate("CLOUD");
+			labelDisplayName.Text = Localizer.GetInstance().Translate("NAME");
+			labelPath.Text = Localizer.GetInstance().Translate("PATH");
+			buttonDelete.Text = Localizer.GetInstance().Translate("DELETEBOOKMARK");
+			buttonOK.Text = Localizer.GetInstance().Translate("OK");
 		}
 
 		private void buttonOK_Click(object sender, EventArgs e)
@@ -71,9 +70,11 @@ namespace Renci.Consumers
 			Close();
 		}
 
+		/// <summary>
+		/// The colour theme (Renci.Instances.DicUtilsInstance) is not in the build: nothing to apply.
+		/// </summary>
 		private void ApplyStyle()
 		{
-			DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
 		}
 
 		/// <summary>

@@ -1,11 +1,11 @@
-using AirExplorer.Items;
+using CloudClient.Model;
 
 namespace Renci.Consumers
 {
     /// <summary>
     /// Failure result with the fixed error text "Session expired".
     /// </summary>
-    public class MerchantPredicate : SerializerWrapperItem
+    public class MerchantPredicate : CloudResultError
     {
         public MerchantPredicate() : base("Session expired")
         {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using static AirExplorer.Expressions.StatusBaseExpression;
 
 namespace Renci.Consumers
 {
@@ -23,10 +22,10 @@ namespace Renci.Consumers
         {
             DestroyAdapter();
             Load += new EventHandler(CreateAdapter);
-            Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("SELECTFILEEXTENSIONS");
-            _CreatorStrategy.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("OK");
-            pageStrategy.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            exporterStrategy.Text = AirExplorer.Filter.RuleListenerFilter.MoveTest().InterruptTest("LIMITEXTENSIONS");
+            Text = Localization2.Localizer.GetInstance().Translate("SELECTFILEEXTENSIONS");
+            _CreatorStrategy.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            pageStrategy.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
+            exporterStrategy.Text = Localization2.Localizer.GetInstance().Translate("LIMITEXTENSIONS");
 
             // A null or empty argument leaves the text box at its default empty text.
             if (!string.IsNullOrEmpty(ident))
@@ -48,20 +47,19 @@ namespace Renci.Consumers
         private void SetAdapter(string i) => _IndexerStrategy = i;
 
         private void CreateAdapter(object item, EventArgs cfg)
-
-          =>
-
-        Renci.Instances.DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
+        {
+            // The colour theme (Renci.Instances.DicUtilsInstance) is not in the build: nothing to apply.
+        }
 
         /// <summary>
-        /// Runs on Load, when the text box handle can be passed to RemoveStub with the fixed
+        /// Runs on Load, when the text box handle can be passed to SendMessage (EM_SETCUEBANNER) with the fixed
         /// message arguments.
         /// </summary>
         private void FindAdapter(object reference, EventArgs b)
 
           =>
 
-        RemoveStub(valStrategy.Handle, 5377, (IntPtr)1, "Example: jpg png avi");
+        AirExplorer.NativeMethods.SendMessage(valStrategy.Handle, 5377, (IntPtr)1, System.Runtime.InteropServices.Marshal.StringToHGlobalUni("Example: jpg png avi"));
 
         private void VerifyAdapter(object key, EventArgs connection)
 

@@ -41,7 +41,6 @@ namespace Renci.Instances
 
         private void ReflectState()
         {
-            DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
         }
 
         private void CreateState(object init, System.EventArgs map)

@@ -1,8 +1,7 @@
 using System.IO;
 using AirExplorer.Properties;
-using AirExplorer.Services;
-using AirExplorer.Listeners;
-using AirExplorer.Licensing;
+using AppConfiguration;
+using CloudClient.Export;
 
 namespace Renci.Instances
 {
@@ -50,7 +49,7 @@ namespace Renci.Instances
         public CustomerClient()
         {
             this.m_ForceScheduler = false;
-            var localPath = Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "bandwidth.xml");
+            var localPath = Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "bandwidth.xml");
             this.m_Tables = RequestCandidateProperty.PrintIssuer(localPath);
         }
 
@@ -76,9 +75,9 @@ namespace Renci.Instances
             // Precedence: forced schedule, then fixed upload limit, then the scheduler if enabled,
             // otherwise 0 (unlimited).
             var bandwidthLimit = 0;
-            if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableUploadSpeedLimit"))
-                bandwidthLimit = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CancelAuthentication("UploadSpeedLimit");
-            else if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableBandwidthScheduller"))
+            if (AppSettings.GetInstance().configStore.GetBool("EnableUploadSpeedLimit"))
+                bandwidthLimit = AppSettings.GetInstance().configStore.GetInt("UploadSpeedLimit");
+            else if (AppSettings.GetInstance().configStore.GetBool("EnableBandwidthScheduller", false))
                 bandwidthLimit = this.CancelBroadcaster().RegisterIssuer();
 
             return bandwidthLimit;
@@ -92,9 +91,9 @@ namespace Renci.Instances
 
             // Same precedence as the upload limit, using the download settings.
             int downloadLimit = 0;
-            if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableDownloadSpeedLimit"))
-                downloadLimit = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CancelAuthentication("DownloadSpeedLimit");
-            else if (StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.ExcludeAuthentication("EnableBandwidthScheduller"))
+            if (AppSettings.GetInstance().configStore.GetBool("EnableDownloadSpeedLimit"))
+                downloadLimit = AppSettings.GetInstance().configStore.GetInt("DownloadSpeedLimit");
+            else if (AppSettings.GetInstance().configStore.GetBool("EnableBandwidthScheduller", false))
                 downloadLimit = this.CancelBroadcaster().NewIssuer();
 
             return downloadLimit;
@@ -107,18 +106,18 @@ namespace Renci.Instances
         {
             var bandwidthLimit = this.CollectBroadcaster();
             // Changes and logs the limit only when it differs, so repeated calls stay quiet.
-            if (WriterAttributeService.CompareReader().LogoutReader() != bandwidthLimit)
+            if (UploadThrottle.GetInstance().GetLimit() != bandwidthLimit)
             {
                 // A limit of 0 or less turns the limit off.
-                WriterAttributeService.CompareReader().AssetReader(bandwidthLimit > 0, bandwidthLimit);
-                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Normal, $"Changing upload speed limit to {(bandwidthLimit <= 0 ? "unlimited" : FacadeIdentifier.InterruptIndexer(bandwidthLimit))}");
+                UploadThrottle.GetInstance().Configure(bandwidthLimit > 0, bandwidthLimit);
+                Log.Instance.DoLog(Log.LogImportance.Normal, $"Changing upload speed limit to {(bandwidthLimit <= 0 ? "unlimited" : AppInfo.FormatSpeed(bandwidthLimit * 1024L))}");
             }
 
             var downloadLimit = this.ResolveBroadcaster();
-            if (SchemaAdvisor.RegisterReader().InitReader() != downloadLimit)
+            if (DownloadThrottle.GetInstance().GetLimit() != downloadLimit)
             {
-                SchemaAdvisor.RegisterReader().PrintReader(downloadLimit > 0, downloadLimit);
-                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Normal, $"Changing download speed limit to {(downloadLimit <= 0 ? "Unlimited" : FacadeIdentifier.InterruptIndexer(downloadLimit))}");
+                DownloadThrottle.GetInstance().Configure(downloadLimit > 0, downloadLimit);
+                Log.Instance.DoLog(Log.LogImportance.Normal, $"Changing download speed limit to {(downloadLimit <= 0 ? "Unlimited" : AppInfo.FormatSpeed(downloadLimit * 1024L))}");
             }
         }
     }

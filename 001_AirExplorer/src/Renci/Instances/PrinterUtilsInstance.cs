@@ -67,29 +67,29 @@ m_ItemRequest = item_Position;
             // Must run first, because it creates the controls that the following lines use.
             EnableItem();
 
-            _PoolRequest.Text = AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("LOCKDURATION");
-            m_PublisherRequest.Text = AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("DISABLEDOWNLOAD");
-            Text = AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("LOCK");
-            m_ReponseRequest.Text = AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("OK");
-            m_RepositoryRequest.Text = AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("CANCEL");
+            _PoolRequest.Text = Localization2.Localizer.GetInstance().Translate("LOCKDURATION");
+            m_PublisherRequest.Text = Localization2.Localizer.GetInstance().Translate("DISABLEDOWNLOAD");
+            Text = Localization2.Localizer.GetInstance().Translate("LOCK");
+            m_ReponseRequest.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            m_RepositoryRequest.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
 
             // The order of the list sets the display order, and the first entry is selected when
             // binding happens. Unlimited therefore shows as the default.
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(-1, AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("UNLIMITED")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(5, "5" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("MINUTES")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(15, "15" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("MINUTES")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(30, "30" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("MINUTES")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60, "1" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("HOUR")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 2, "2" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("HOURS")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(-1, Localization2.Localizer.GetInstance().Translate("UNLIMITED")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(5, "5" + " " + Localization2.Localizer.GetInstance().Translate("MINUTES")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(15, "15" + " " + Localization2.Localizer.GetInstance().Translate("MINUTES")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(30, "30" + " " + Localization2.Localizer.GetInstance().Translate("MINUTES")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60, "1" + " " + Localization2.Localizer.GetInstance().Translate("HOUR")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 2, "2" + " " + Localization2.Localizer.GetInstance().Translate("HOURS")));
             // The keys are in minutes: 60 * 24 = 1440 is one day, and 60 * 24 * 7 = 10080 is seven
             // days.
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24, "1" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("DAY")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 2, "2" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("DAYS")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 7, "7" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("DAYS")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 15, "15" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("DAYS")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24, "1" + " " + Localization2.Localizer.GetInstance().Translate("DAY")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 2, "2" + " " + Localization2.Localizer.GetInstance().Translate("DAYS")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 7, "7" + " " + Localization2.Localizer.GetInstance().Translate("DAYS")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 15, "15" + " " + Localization2.Localizer.GetInstance().Translate("DAYS")));
             // A month counts as 30 days: 60 * 24 * 30 = 43200 minutes, and two months is 86400.
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 30, "1" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("MONTHS")));
-            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 60, "2" + " " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("MONTHS")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 30, "1" + " " + Localization2.Localizer.GetInstance().Translate("MONTHS")));
+            m_BroadcasterRequest.Add(new KeyValuePair<int, string>(60 * 24 * 60, "2" + " " + Localization2.Localizer.GetInstance().Translate("MONTHS")));
 
             // DataSource is set before ValueMember and DisplayMember, so binding starts with the
             // list's default display. The members then point the combo box at the Key and Value

@@ -1,25 +1,23 @@
 using System;
-using System.Collections.Generic;
 using System.Windows.Forms;
-using AirExplorer.Filter;
-using AirExplorer.Listeners;
-using AirExplorer.Items;
-using AirExplorer.Services;
+using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using Localization2;
+using SyncModel;
 
-namespace Renci.Schemes
+namespace jvTgeOIspFOJ3YdwsGB
 {
     /// <summary>
     /// Dialog listing saved synchronization setups by name; the caller reads the chosen setup
-    /// through StopCustomer after the dialog returns OK.
+    /// through GetSelectedSync after the dialog returns OK.
     /// </summary>
-    internal class DescriptorRef : Form
+    internal class LoadSyncDialog : Form
     {
         #region variables
-        private RegistryListenerFilter _MapperRef;
+        private SyncEntry _MapperRef;
         #endregion
 
         #region methods
-        [ System.Runtime.CompilerServices.SpecialName ] internal RegistryListenerFilter StopCustomer()
+        [ System.Runtime.CompilerServices.SpecialName ] internal SyncEntry GetSelectedSync()
         {
             return this._MapperRef;
         }
@@ -27,25 +25,25 @@ namespace Renci.Schemes
         #endregion
 
         #region methods
-        [ System.Runtime.CompilerServices.SpecialName ] private void StartCustomer(RegistryListenerFilter info)
+        [ System.Runtime.CompilerServices.SpecialName ] private void StartCustomer(SyncEntry info)
         {
             this._MapperRef = info;
         }
         #endregion
 
-        public DescriptorRef()
+        public LoadSyncDialog()
         {
             this.CalculateCustomer();
             // Designer text is replaced with localized labels, so this must run after
             // CalculateCustomer has created the controls.
-            this.containerRef.Text = RuleListenerFilter.MoveTest().InterruptTest("OK");
-            this.mappingRef.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            this.composerRef.Text = RuleListenerFilter.MoveTest().InterruptTest("REMOVE");
-            this.dicRef.Text = RuleListenerFilter.MoveTest().InterruptTest("SELECTSYNC");
-            this.Text = RuleListenerFilter.MoveTest().InterruptTest("LOADSYNC");
-            this.prototypeRef.Text = RuleListenerFilter.MoveTest().InterruptTest("LEFT");
-            this.m_QueueRef.Text = RuleListenerFilter.MoveTest().InterruptTest("RIGHT");
-            this.m_VisitorRef.Text = RuleListenerFilter.MoveTest().InterruptTest("RENAME");
+            this.containerRef.Text = Localizer.GetInstance().Translate("OK");
+            this.mappingRef.Text = Localizer.GetInstance().Translate("CANCEL");
+            this.composerRef.Text = Localizer.GetInstance().Translate("REMOVE");
+            this.dicRef.Text = Localizer.GetInstance().Translate("SELECTSYNC");
+            this.Text = Localizer.GetInstance().Translate("LOADSYNC");
+            this.prototypeRef.Text = Localizer.GetInstance().Translate("LEFT");
+            this.m_QueueRef.Text = Localizer.GetInstance().Translate("RIGHT");
+            this.m_VisitorRef.Text = Localizer.GetInstance().Translate("RENAME");
             // The list is filled last so the selection handler sees controls that are already
             // labelled.
             this.ReflectCustomer();
@@ -59,7 +57,7 @@ namespace Renci.Schemes
         private void ReflectCustomer()
         {
             this._IteratorRef.Items.Clear();
-            foreach (RegistryListenerFilter i in TestsAttributeService.RestartProcess().List)
+            foreach (SyncEntry i in SyncTaskManager.Instance.List)
             {
                 this._IteratorRef.Items.Add(i.Name);
             }
@@ -99,17 +97,16 @@ namespace Renci.Schemes
             this.m_VisitorRef.Enabled = true;
             this.eventRef.Enabled = true;
             this.m_ConfigurationRef.Enabled = true;
-            // The selected list text is the setup's name, so it is looked up again in the store;
-            // both group boxes show only the first entry returned by InstantiateProcess.
-            RegistryListenerFilter p = TestsAttributeService.RestartProcess().ConcatProcess(this._IteratorRef.SelectedItem as string);
-            this.m_PropertyRef.Text = p.InstantiateProcess()[0].m_DicCollection;
-            // The left server line falls back to m_ServiceCollection when _PropertyCollection is
-            // null or empty, giving "A - B" with B from whichever is set.
-            this.serviceRef.Text = p.InstantiateProcess()[0]._RulesCollection + " - " + (string.IsNullOrEmpty(p.InstantiateProcess()[0]._PropertyCollection) ? p.InstantiateProcess()[0].m_ServiceCollection : p.InstantiateProcess()[0]._PropertyCollection);
-            this.rulesRef.Text = p.InstantiateProcess()[0]._PrototypeCollection;
-            // The right server line prefers contextCollection and uses m_QueueCollection only when
-            // contextCollection is null or empty.
-            this.m_ContextRef.Text = p.InstantiateProcess()[0]._MappingCollection + " - " + (!string.IsNullOrEmpty(p.InstantiateProcess()[0].contextCollection) ? p.InstantiateProcess()[0].contextCollection : p.InstantiateProcess()[0].m_QueueCollection);
+            // The selected list text is the setup's name, so it is looked up again in the store.
+            SyncEntry p = SyncTaskManager.Instance.FindByName(this._IteratorRef.SelectedItem as string);
+            this.m_PropertyRef.Text = p.LeftPath;
+            // The left server line falls back to the account when the alias is null or empty,
+            // giving "A - B" with B from whichever is set.
+            this.serviceRef.Text = p.LeftProvider + " - " + (string.IsNullOrEmpty(p.LeftAlias) ? p.LeftAccount : p.LeftAlias);
+            this.rulesRef.Text = p.RightPath;
+            // The right server line prefers the alias and uses the account only when the alias is
+            // null or empty.
+            this.m_ContextRef.Text = p.RightProvider + " - " + (!string.IsNullOrEmpty(p.RightAlias) ? p.RightAlias : p.RightAccount);
         }
 
         private void VerifyCustomer(object setup, EventArgs counter)
@@ -118,7 +115,7 @@ namespace Renci.Schemes
             {
                 // Removal is by name, then the list is rebuilt from the store rather than edited
                 // in place.
-                TestsAttributeService.RestartProcess().Remove(this._IteratorRef.SelectedItem as string);
+                SyncTaskManager.Instance.Remove(this._IteratorRef.SelectedItem as string);
                 this.ReflectCustomer();
             }
         }
@@ -136,7 +133,7 @@ namespace Renci.Schemes
             }
             // The setup is fetched from the store by name, so the caller gets the store's own
             // entry, not the list text.
-            this.StartCustomer(TestsAttributeService.RestartProcess().ConcatProcess(this._IteratorRef.SelectedItem as string));
+            this.StartCustomer(SyncTaskManager.Instance.FindByName(this._IteratorRef.SelectedItem as string));
             this.DialogResult = DialogResult.OK;
         }
 
@@ -149,7 +146,7 @@ namespace Renci.Schemes
                 // Rename is applied only when the prompt returns OK, the text changed and is not
                 // empty, and the store accepts it; a false return from Rename leaves the list as
                 // it was.
-                if (ProcessorWrapperItem.InterruptSpecification(FacadeIdentifier.CalcStub(), RuleListenerFilter.MoveTest().InterruptTest("RENAME"), ref text) == DialogResult.OK && text != current && text.Length > 0 && TestsAttributeService.RestartProcess().Rename(current, text))
+                if (AirExplorer.Utils.InputBox.Show(AppInfo.GetProductName(), Localizer.GetInstance().Translate("RENAME"), ref text) == DialogResult.OK && text != current && text.Length > 0 && SyncTaskManager.Instance.Rename(current, text))
                 {
                     // Rebuilding the list clears the selection, so OK, Remove and Rename go back
                     // to disabled.
@@ -168,9 +165,9 @@ namespace Renci.Schemes
             // loses the selection.
             int val = this._IteratorRef.SelectedIndices[0];
             string k = (string)this._IteratorRef.SelectedItems[0];
-            // QueryProcess with true moves the setup one place up; the selection then follows it
-            // to index val - 1.
-            TestsAttributeService.RestartProcess().QueryProcess(k, true);
+            // Move with true moves the setup one place up; the selection then follows it to index
+            // val - 1.
+            SyncTaskManager.Instance.Move(k, true);
             this.ReflectCustomer();
             // The first item has no place above it, so after the rebuild nothing is selected.
             if (val > 0)
@@ -187,9 +184,9 @@ namespace Renci.Schemes
             }
             int p = this._IteratorRef.SelectedIndices[0];
             string e = (string)this._IteratorRef.SelectedItems[0];
-            // QueryProcess with false moves the setup one place down, and the selection follows it
-            // to p + 1.
-            TestsAttributeService.RestartProcess().QueryProcess(e, false);
+            // Move with false moves the setup one place down, and the selection follows it to
+            // p + 1.
+            SyncTaskManager.Instance.Move(e, false);
             this.ReflectCustomer();
             // The last item cannot move further down, so no index is selected after the rebuild.
             if (p < this._IteratorRef.Items.Count - 1)
@@ -206,18 +203,6 @@ namespace Renci.Schemes
             }
             // A double-click acts like OK, choosing the selected setup and closing the dialog.
             this.DestroyCustomer(this.containerRef, cust);
-        }
-
-        private void VisitCustomer()
-        {
-            // Runs on Load, once the form exists, passing this form with true to the shared
-            // instance.
-            Instances.DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
-        }
-
-        private void AwakeCustomer(object res, EventArgs token)
-        {
-            this.VisitCustomer();
         }
 
         /// <summary>
@@ -399,7 +384,7 @@ namespace Renci.Schemes
             // 
             this.m_ConfigurationRef.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
             this.m_ConfigurationRef.Enabled = false;
-            this.m_ConfigurationRef.Image = global::CloudClient.Properties.Resources.arrow_down_line;
+            this.m_ConfigurationRef.Image = global::CloudClient.Properties.Resources.GetArrowDown();
             this.m_ConfigurationRef.Location = new System.Drawing.Point(376, 116);
             this.m_ConfigurationRef.Name = "buttonDown";
             this.m_ConfigurationRef.Size = new System.Drawing.Size(27, 28);
@@ -411,7 +396,7 @@ namespace Renci.Schemes
             // 
             this.eventRef.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
             this.eventRef.Enabled = false;
-            this.eventRef.Image = global::CloudClient.Properties.Resources.arrow_up_line;
+            this.eventRef.Image = global::CloudClient.Properties.Resources.GetArrowUp();
             this.eventRef.Location = new System.Drawing.Point(376, 82);
             this.eventRef.Name = "buttonUp";
             this.eventRef.Size = new System.Drawing.Size(27, 28);
@@ -443,7 +428,6 @@ namespace Renci.Schemes
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Load synchronization";
-            this.Load += new System.EventHandler(this.AwakeCustomer);
             this.prototypeRef.ResumeLayout(false);
             this.prototypeRef.PerformLayout();
             this.m_QueueRef.ResumeLayout(false);

@@ -1,21 +1,20 @@
-namespace Renci.Writers
+namespace jvTgeOIspFOJ3YdwsGB
 {
     using System;
     using System.ComponentModel;
     using System.Diagnostics;
     using System.Windows.Forms;
-    using AirExplorer.Listeners;
-    public class AdvisorInstance : Form
+    public class FormInfo : Form
     {
         private Uri _IdentifierInstance;
         private IContainer _ObjectInstance;
         private WebBrowser _ParamsInstance;
 
-        public AdvisorInstance(Uri spec)
+        public FormInfo(Uri spec)
         {
             PrepareException();
             this.ShowInTaskbar = true;
-            this.Text = FacadeIdentifier.CalcStub();
+            this.Text = AppInfo.GetProductName();
             _IdentifierInstance = spec;                   
             _ParamsInstance.Url = _IdentifierInstance;
             _ParamsInstance.Navigating += ConcatException;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using AirExplorer.Properties;
+using AppConfiguration;
 
 namespace Renci.Writers
 {
@@ -29,7 +29,7 @@ namespace Renci.Writers
         {
             // The saved array is copied into a new list, so edits reach the settings only through
             // the explicit save calls.
-            this.m_MockStrategy = new List<string>(AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.IncludeInvocation("CacheSearchs"));
+            this.m_MockStrategy = new List<string>(AppSettings.GetInstance().configStore.GetStrings("CacheSearchs", new string[] {}));
         }
 
         public List<string> Items
@@ -63,16 +63,16 @@ namespace Renci.Writers
             }
 
             //save to settings
-            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("CacheSearchs", this.m_MockStrategy.ToArray());
+            AppSettings.GetInstance().configStore.SetValue("CacheSearchs", this.m_MockStrategy.ToArray());
             // Writes the updated settings so the history survives a restart.
-            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.FillAuthentication();
+            AppSettings.GetInstance().configStore.Save();
         }
 
         public void Clear()
         {
             this.m_MockStrategy.Clear();
-            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("CacheSearchs", this.m_MockStrategy.ToArray());
-            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.FillAuthentication();
+            AppSettings.GetInstance().configStore.SetValue("CacheSearchs", this.m_MockStrategy.ToArray());
+            AppSettings.GetInstance().configStore.Save();
         }
 
         public void ChangeAdapter(int first_length)
@@ -82,8 +82,8 @@ namespace Renci.Writers
             this.m_MockStrategy.RemoveAt(first_length);
 
             //save to settings
-            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("CacheSearchs", this.m_MockStrategy.ToArray());
-            AirExplorer.Properties.StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.FillAuthentication();
+            AppSettings.GetInstance().configStore.SetValue("CacheSearchs", this.m_MockStrategy.ToArray());
+            AppSettings.GetInstance().configStore.Save();
         }
     }
 }
