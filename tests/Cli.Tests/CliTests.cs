@@ -2,9 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Xml;
 using CloudClient.Export;
 using CloudClient.Model;
@@ -23,7 +20,7 @@ namespace Cli.Tests
         public const string CmdPassword = "cli-pw";
         public readonly FtpServer Ftp = new FtpServer();
         public readonly SftpServer Sftp = new SftpServer();
-        public readonly int SmtpPort;
+        public readonly SmtpServer Smtp = new SmtpServer();
         public static readonly string Config = Path.Combine(Path.GetTempPath(), "cli-" + Guid.NewGuid().ToString("N"));
 
         static CliFixture()
@@ -38,12 +35,8 @@ namespace Cli.Tests
             var settings = new AirExplorer.XmlSettings(folder, AppInfo.GetProductName().ToLower() + ".xml");
             settings.SetValue("EnableCommandLine", true);
             settings.SetValue("CommandLinePassword", AppInfo.ComputeMd5Hash(CmdPassword));
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            SmtpPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             settings.SetValue("email.server", "127.0.0.1");
-            settings.SetValue("email.port", SmtpPort.ToString());
+            settings.SetValue("email.port", Smtp.Port.ToString());
             settings.SetValue("email.enablessl", false);
             settings.SetValue("email.from", "cli@mail.example");
             settings.SetValue("email.destination", "reports@mail.example");
@@ -107,6 +100,7 @@ namespace Cli.Tests
         {
             Ftp.Dispose();
             Sftp.Dispose();
+            Smtp.Dispose();
             try { Directory.Delete(Config, true); } catch { }
         }
     }
@@ -379,27 +373,15 @@ namespace Cli.Tests
         [Fact]
         public void EmailResult_MailsTheResultOfACommandAndOfASync()
         {
-            string mailbox = Local("maildir");
-            using (Process smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + F.SmtpPort + " -c aiosmtpd.handlers.Mailbox \"" + mailbox + "\"") { UseShellExecute = false }))
-            {
-                try
-                {
-                    Thread.Sleep(1500);
-                    var r = Run("mkdir", "ftp", "ROOT/mailed", "/emailresult", Pw);
-                    Assert.True(r.Code == 0, r.Output);
-                    string left = Path.GetDirectoryName(Local("m.txt"));
-                    File.WriteAllText(Path.Combine(left, "m.txt"), "mailed");
-                    r = Run("startsync", "Local", left, "ftp", "ROOT/mailed", "Mirror", "/emailresult", Pw);
-                    Assert.True(r.Code == 0, r.Output);
-                    string[] mails = Directory.GetFiles(Path.Combine(mailbox, "new")).Select(File.ReadAllText).ToArray();
-                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] mkdir task executed - Success") && mail.Contains("To: reports@mail.example"));
-                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] Synchronization report Local - ftp - Success"));
-                }
-                finally
-                {
-                    smtp.Kill();
-                }
-            }
+            var r = Run("mkdir", "ftp", "ROOT/mailed", "/emailresult", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            string left = Path.GetDirectoryName(Local("m.txt"));
+            File.WriteAllText(Path.Combine(left, "m.txt"), "mailed");
+            r = Run("startsync", "Local", left, "ftp", "ROOT/mailed", "Mirror", "/emailresult", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            string[] mails = Directory.GetFiles(F.Smtp.Disk("mail/new")).Select(File.ReadAllText).ToArray();
+            Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] mkdir task executed - Success") && mail.Contains("To: reports@mail.example"));
+            Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] Synchronization report Local - ftp - Success"));
         }
 
         [Fact]

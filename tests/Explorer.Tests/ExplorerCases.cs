@@ -83,6 +83,9 @@ namespace Explorer.Tests
                 case "conflict": Conflict(); break;
                 case "between": Between(); break;
                 case "share": Share(); break;
+                case "hidden": Hidden(); break;
+                case "multirename": MultiRename(); break;
+                case "searchpaste": SearchPaste(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -350,13 +353,16 @@ namespace Explorer.Tests
 
         /// <summary>
         /// An upload waiting in the queue (no simultaneous uploads allowed) when the user closes the window: the
-        /// program asks first; answered "save pending tasks" and yes, it keeps them in tasks.xml.
+        /// program asks first; answered "save pending tasks" and yes, it keeps them in tasks.xml. a.txt is on the
+        /// server already: the file-exists prompt is answered keep both.
         /// </summary>
         static void Exit()
         {
             AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 0);
+            System.Windows.Forms.Timer timer = AnswerPrompts("a.txt", null, null);
             Select(Local(), "a.txt");
             Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            timer.Stop();
             CloseAndSave();
         }
 
@@ -570,6 +576,73 @@ namespace Explorer.Tests
             Select(right, "m.txt");
             right.ShowShareLink(right.GetSelectedItems()[0]);
             timer.Stop();
+        }
+
+        /// <summary>
+        /// Hidden entries (dot names, hidden under Mono) with the ShowHiddenFiles setting off, then on: what the local
+        /// pane lists, and what uploading the folder dir (off), then dir2 (on) with the ← button puts on the server.
+        /// </summary>
+        static void Hidden()
+        {
+            Directory.CreateDirectory(Path.Combine(local, "dir2"));
+            File.WriteAllText(Path.Combine(local, ".h.txt"), "local h");
+            File.WriteAllText(Path.Combine(local, "dir", ".g.txt"), "local g");
+            File.WriteAllText(Path.Combine(local, "dir2", ".k.txt"), "local k");
+            Kernel.Instance.Start();
+            foreach (string folder in new[] { "dir", "dir2" })
+            {
+                AppSettings.GetInstance().configStore.SetValue("ShowHiddenFiles", folder == "dir2");
+                Local().NavigateTo(local);
+                Console.WriteLine("listed " + string.Join(",", Field<ListView>(Local(), "listView").Items.Cast<ListViewItem>().Select(i => i.Text)));
+                Select(Local(), folder);
+                Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+                WaitQueue();
+            }
+            Print(root);
+        }
+
+        /// <summary>A search result (rdir/s.txt) copied from the search view's list menu and pasted in the local pane.</summary>
+        static void SearchPaste()
+        {
+            Field<ToolStripButton>(main, "toolStripButtonSearch").PerformClick();
+            CloudClient.PanelSearch.SearchPanel panel = Field<CloudClient.PanelSearch.SearchPanel>(main, "searchPanel");
+            WaitFor(() => panel.Visible);
+            Field<TextBox>(panel, "_textBox").Text = "s.txt";
+            ToolStripButton button = Field<ToolStripButton>(panel, "buttonSearch");
+            button.PerformClick();
+            WaitFor(() => button.Enabled);
+            ListView list = Field<ListView>(panel, "listViewSearch1");
+            list.Items.Cast<ListViewItem>().Single(i => ((ICloudItem)i.Tag).Name == "s.txt").Selected = true;
+            Field<ToolStripMenuItem>(list, "toolStripMenuItemCopy").PerformClick();
+            Kernel.Instance.Start();
+            Local().Paste();
+            WaitQueue();
+            Print(local);
+        }
+
+        /// <summary>
+        /// r.txt and gone.txt selected in the cloud pane and renamed from its menu: the multi-rename dialog opens,
+        /// answered "search for" .txt, "replace with" .md; prints the new names it shows.
+        /// </summary>
+        static void MultiRename()
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    Field<TextBox>(dialog, "m_ProcessorSystem").Text = ".txt";
+                    Field<TextBox>(dialog, "_SerializerSystem").Text = ".md";
+                    Console.WriteLine("shown " + string.Join(",", Field<ListView>(dialog, "descriptorSystem").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).OrderBy(t => t)));
+                    Field<Button>(dialog, "_IteratorSystem").PerformClick();
+                }
+            };
+            timer.Start();
+            Select(Cloud(), "r.txt", "gone.txt");
+            Field<ListView>(Cloud(), "listView").ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == Localizer.GetInstance().Translate("RENAME")).PerformClick();
+            timer.Stop();
+            WaitFor(() => File.Exists(Path.Combine(root, "r.md")) && File.Exists(Path.Combine(root, "gone.md")));
+            Print(root);
         }
 
         /// <summary>The free edition opens one account per provider: a second FTP account is refused (Pro dialog).</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using FtpSftp.Tests;
 using Xunit;
 
@@ -170,12 +171,15 @@ namespace Explorer.Tests
         [Fact]
         public void ClosingWithPendingUpload_AsksAndKeepsItForTheNextStart()
         {
+            File.WriteAllText(server.Disk("a.txt"), "remote a");
             string output = Run("exit");
             Assert.Contains("dialog SingletonRequest", output);
             Assert.Contains("operation=\"Upload\"", output);
-            Assert.False(File.Exists(server.Disk("a.txt")));
+            Assert.Contains("newname=\"a (1).txt\"", output);
+            Assert.False(File.Exists(server.Disk("a (1).txt")));
             Run("restart");
-            Assert.Equal("local a", File.ReadAllText(server.Disk("a.txt")));
+            Assert.Equal("local a", File.ReadAllText(server.Disk("a (1).txt")));
+            Assert.Equal("remote a", File.ReadAllText(server.Disk("a.txt")));
         }
 
         [Fact]
@@ -242,6 +246,35 @@ namespace Explorer.Tests
             Assert.Contains("entry /rdir/s.txt local s", output);
             Assert.Contains("entry /rdir/s (1).txt remote s", output);
             Assert.Contains("entry /rdir/u.txt local u", output);
+        }
+
+        [Fact]
+        public void HiddenFiles_ListedAndUploadedOnlyWithTheSetting()
+        {
+            string[] listed = Run("hidden").Split('\n').Where(line => line.StartsWith("listed ")).ToArray();
+            Assert.DoesNotContain(".h.txt", listed[0]);
+            Assert.Contains(".h.txt", listed[1]);
+            Assert.Equal("local b", File.ReadAllText(server.Disk("dir/b.txt")));
+            Assert.False(File.Exists(server.Disk("dir/.g.txt")));
+            Assert.Equal("local k", File.ReadAllText(server.Disk("dir2/.k.txt")));
+        }
+
+        [Fact]
+        public void CloudPane_RenameSeveralInTheMultiRenameDialog()
+        {
+            string output = Run("multirename");
+            Assert.Contains("shown gone.md,r.md", output);
+            Assert.Contains("entry /r.md remote r", output);
+            Assert.Contains("entry /gone.md remote gone", output);
+            Assert.DoesNotContain("entry /r.txt", output);
+            Assert.DoesNotContain("entry /gone.txt", output);
+        }
+
+        [Fact]
+        public void SearchResultCopied_PastedInLocalPaneDownloads()
+        {
+            Run("searchpaste");
+            Assert.Equal("remote s", File.ReadAllText(Path.Combine(local, "s.txt")));
         }
 
         [Fact]

@@ -16,11 +16,11 @@ namespace FtpSftp.Tests
         public int Port { get; }
         Process m_Process;
 
-        protected LocalServer(string file, Func<int, string, string> args)
+        protected LocalServer(string file, Func<int, string, string> args, int port = 0)
         {
             Root = Path.Combine(Path.GetTempPath(), "ftpsftp-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Root);
-            Port = FreePort();
+            Port = port == 0 ? FreePort() : port;
             m_Process = Process.Start(new ProcessStartInfo(file, args(Port, Root)) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
             m_Process.BeginErrorReadLine();
             m_Process.BeginOutputReadLine();
@@ -55,6 +55,13 @@ namespace FtpSftp.Tests
     {
         public FtpServer() : base("/usr/bin/python3", (port, root) =>
             $"-m pyftpdlib -i 127.0.0.1 -p {port} -d {root} -u {User} -P {Password} -w -r 30000-39999") { }
+    }
+
+    /// <summary>aiosmtpd (python3-aiosmtpd), keeping each mail it receives in the maildir Disk("mail"); on a free port or the one given.</summary>
+    public class SmtpServer : LocalServer
+    {
+        public SmtpServer(int port = 0) : base("/usr/bin/python3", (p, root) =>
+            $"-m aiosmtpd -n -l 127.0.0.1:{p} -c aiosmtpd.handlers.Mailbox {root}/mail", port) { }
     }
 
     /// <summary>OpenSSH's sshd (openssh-server) with sftp and exec, started by sftp-server.sh.</summary>

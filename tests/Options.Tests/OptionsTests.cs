@@ -112,30 +112,18 @@ namespace Options.Tests
         [Fact]
         public void MailSettingsAreSavedAndTheirMailsReachTheServer()
         {
-            // Debian's aiosmtpd on 127.0.0.1, storing each mail it receives in a maildir; 587 is one of the
-            // ports the dialog offers.
-            string mailbox = Path.Combine(NewData(), "maildir");
-            ProcessStartInfo info = new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:587 -c aiosmtpd.handlers.Mailbox \"" + mailbox + "\"");
-            info.UseShellExecute = false;
-            using (Process smtp = Process.Start(info))
+            // Debian's aiosmtpd on 127.0.0.1; 587 is one of the ports the dialog offers.
+            using (SmtpServer smtp = new SmtpServer(587))
             {
-                try
-                {
-                    Thread.Sleep(1500);
-                    string data = NewData();
-                    Run("mailsave", data);
-                    string output = Run("mailsend", data);
-                    Assert.Contains("port 587 ssl False", output);
-                    Assert.Contains("dialog MessageBoxForm", output);
-                    string[] mails = Directory.GetFiles(Path.Combine(mailbox, "new")).Select(File.ReadAllText).ToArray();
-                    Assert.Equal(2, mails.Length);
-                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] Test eMail") && mail.Contains("To: reports@mail.example"));
-                    Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] upload task executed - OK") && mail.Contains("Command upload executed"));
-                }
-                finally
-                {
-                    smtp.Kill();
-                }
+                string data = NewData();
+                Run("mailsave", data);
+                string output = Run("mailsend", data);
+                Assert.Contains("port 587 ssl False", output);
+                Assert.Contains("dialog MessageBoxForm", output);
+                string[] mails = Directory.GetFiles(smtp.Disk("mail/new")).Select(File.ReadAllText).ToArray();
+                Assert.Equal(2, mails.Length);
+                Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] Test eMail") && mail.Contains("To: reports@mail.example"));
+                Assert.Contains(mails, mail => mail.Contains("Subject: [AirExplorer] upload task executed - OK") && mail.Contains("Command upload executed"));
             }
         }
 
@@ -204,27 +192,16 @@ namespace Options.Tests
         }
     
         [Fact]
-        public void BandwidthScheduleReachesTheUploadThrottle()
+        public void BandwidthScheduleIsSavedByItsDialog()
         {
             string schedule = Path.Combine(NewData(), "limits.taskbandwidth");
             Assert.Contains("result OK file " + schedule, Run("bandwidth \"" + schedule + "\"", NewData()));
-            byte[] data = Plugin.Bytes(300 * 1024, 5);
-            ICloudFolder root = FtpRoot();
-            double free = Time(() => Plugin.Upload(root, "free.bin", data, DateTime.Now));
-            // As the command line's /speedlimit= applies a scheduled task's schedule.
-            Renci.Instances.CustomerClient.CheckBroadcaster().ComputeBroadcaster(schedule, true);
-            try
-            {
-                double limited = Time(() => Plugin.Upload(root, "scheduled.bin", data, DateTime.Now));
-                Assert.True(limited >= 2.8 && limited > 3 * free, "limited " + limited + " s, free " + free + " s");
-            }
-            finally
-            {
-                Renci.Instances.CustomerClient.CheckBroadcaster().ComputeBroadcaster("", false);
-            }
-            Assert.Equal(data, File.ReadAllBytes(ftp.Disk("scheduled.bin")));
+            // The hour's limits as the scheduler reads them from the file (Cli.Tests' /speedlimit= applies such a file to an upload).
+            AirExplorer.Properties.RequestCandidateProperty tables = AirExplorer.Properties.RequestCandidateProperty.PrintIssuer(schedule);
+            Assert.Equal(100, tables.RegisterIssuer());
+            Assert.Equal(0, tables.NewIssuer());
         }
-
+    
         /// <summary>
         /// A proxy on 127.0.0.1 that asks for Basic credentials (407) and then answers with the
         /// credentials it was given; returns them, or what it answered without any.

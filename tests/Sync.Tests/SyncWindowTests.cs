@@ -160,9 +160,8 @@ namespace Sync.Tests
             using (Process program = Process.Start(info))
             {
                 DateTime end = DateTime.UtcNow.AddMinutes(1);
-                while (Read(p.remote, "onlyleft.txt") == null && DateTime.UtcNow < end && !program.HasExited)
+                while ((Read(p.remote, "onlyleft.txt") != "only left" || Read(p.remote, "leftnew.txt") != "left new") && DateTime.UtcNow < end && !program.HasExited)
                     Thread.Sleep(200);
-                Thread.Sleep(1000);
                 if (!program.HasExited)
                     program.Kill();
             }

@@ -28,7 +28,6 @@ namespace AirExplorer
 
         public FormGetPassword()
         {
-            AppRuntime.EnsureInitialized();
             InitializeComponent();
             // Replaces the designer's English captions, so it must follow InitializeComponent.
             ApplyLanguage();
@@ -36,10 +35,10 @@ namespace AirExplorer
 
         private void ApplyLanguage()
         {
-            Text = LanguageManager.GetInstance().GetString("ENTERPASSWORD");
-            labelInfo1.Text = LanguageManager.GetInstance().GetString("PLEASEPASSWORD");
-            buttonOK.Text = LanguageManager.GetInstance().GetString("OK");
-            buttonCancel.Text = LanguageManager.GetInstance().GetString("CANCEL");
+            Text = Localization2.Localizer.GetInstance().Translate("ENTERPASSWORD");
+            labelInfo1.Text = Localization2.Localizer.GetInstance().Translate("PLEASEPASSWORD");
+            buttonOK.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            buttonCancel.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
         }
 
         protected override void Dispose(bool disposing)

@@ -27,10 +27,6 @@ namespace FileTransfer
 
         private string startPath;
 
-        private static List<ICloudItem> clipboardItems = new List<ICloudItem>();
-
-        private static bool clipboardMove;
-
         public event PathChangedHandler PathChanged;
 
         public event CountChangedHandler CountChanged;
@@ -61,7 +57,7 @@ namespace FileTransfer
             listView.ContextMenuStrip = new ContextMenuStrip();
             ToolStripItem open = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("OPEN"), null, delegate { OpenFile((ICloudFile)GetSelectedItems()[0]); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("NEWFOLDER"), null, new EventHandler(OnNewFolderClick));
-            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("RENAME"), null, delegate { if (listView.SelectedItems.Count > 0) listView.SelectedItems[0].BeginEdit(); });
+            listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("RENAME"), null, delegate { if (listView.SelectedItems.Count == 1) listView.SelectedItems[0].BeginEdit(); else if (listView.SelectedItems.Count > 1) RenameSeveral(GetSelectedItems()); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("DELETE"), null, new EventHandler(OnDeleteClick));
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("CUT"), null, delegate { CopySelected(true); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("COPY"), null, delegate { CopySelected(false); });
@@ -204,28 +200,41 @@ namespace FileTransfer
             ShowResult(item.Rename(name));
         }
 
+        /// <summary>Several selected items are renamed at once in the multi-rename dialog (search for, replace with).</summary>
+        public void RenameSeveral(List<ICloudItem> items)
+        {
+            using (AirExplorer.Resolver.ProxyListenerResolver dialog = new AirExplorer.Resolver.ProxyListenerResolver())
+            {
+                dialog.InitState(items);
+                dialog.ShowDialog();
+            }
+        }
+
         /// <summary>
-        /// Keeps the selected items for a paste in a cloud folder (of any pane of the window); a cut
-        /// moves them there, a copy copies them.
+        /// Puts the selected items on the program's clipboard of cloud items (the search results' too) for a
+        /// paste in a cloud folder of any pane, where a cut moves them and a copy copies them, or in a local one.
         /// </summary>
         public void CopySelected(bool cut)
         {
-            clipboardItems = GetSelectedItems();
-            clipboardMove = cut;
+            if (cut)
+                CloudClient.Controls.ClipboardManager.GetInstance().Cut(GetSelectedItems());
+            else
+                CloudClient.Controls.ClipboardManager.GetInstance().Copy(GetSelectedItems());
         }
 
         public void Paste()
         {
-            foreach (ICloudItem item in clipboardItems)
+            CloudClient.Controls.ClipboardManager clipboard = CloudClient.Controls.ClipboardManager.GetInstance();
+            foreach (ICloudItem item in clipboard.Items ?? new List<ICloudItem>())
             {
-                if (!ShowResult(clipboardMove ? item.Move(currentFolder) : item.Copy(currentFolder)))
+                if (!ShowResult(clipboard.IsCut ? item.Move(currentFolder) : item.Copy(currentFolder)))
                 {
                     return;
                 }
             }
-            if (clipboardMove)
+            if (clipboard.IsCut)
             {
-                clipboardItems = new List<ICloudItem>();
+                clipboard.Items.Clear();
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using CloudClient;
 using CloudClient.Model;
 
@@ -12,14 +13,20 @@ namespace AirExplorer.Core
     /// </summary>
     internal static class QueuedTransfers
     {
-        public static CloudTask UploadFile(AccountManager manager, ICloudFolder folder, string path)
+        /// <summary>An upload kept in tasks.xml; with a name, under that name (the file-exists prompt's keep both).</summary>
+        public static CloudTask UploadFile(AccountManager manager, ICloudFolder folder, string path, string name = null)
         {
-            return new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null) { Source = path, Destination = folder.FullPath, Account = manager.Account };
+            CloudTask task = name == null ? new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null) : new RenamedUploadTask(folder, path, name, manager);
+            task.Source = path;
+            task.Destination = folder.FullPath;
+            task.Account = manager.Account;
+            task.NewName = name;
+            return task;
         }
 
-        public static CloudTask DownloadFile(AccountManager manager, ICloudFile file, string folder)
+        public static CloudTask DownloadFile(AccountManager manager, ICloudFile file, string folder, string name = null)
         {
-            return new DownloadFileTask(file, folder, new DownloadJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), null, false) { Source = file.FullPath, Destination = folder, Account = manager.Account };
+            return new DownloadFileTask(file, folder, new DownloadJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), null, false, name) { Source = file.FullPath, Destination = folder, Account = manager.Account, NewName = name };
         }
 
         /// <summary>
@@ -32,7 +39,9 @@ namespace AirExplorer.Core
             if (Directory.Exists(path))
             {
                 ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, Path.GetFileName(path.TrimEnd(Path.DirectorySeparatorChar)));
-                foreach (string entry in Directory.GetFileSystemEntries(path))
+                // Hidden entries go only when the ShowHiddenFiles setting is on (off by default), as the local pane lists them.
+                bool showHidden = AppConfiguration.AppSettings.GetInstance().configStore.GetBool("ShowHiddenFiles", false);
+                foreach (string entry in Directory.GetFileSystemEntries(path).Where(entry => showHidden || (File.GetAttributes(entry) & FileAttributes.Hidden) == 0))
                 {
                     Upload(manager, subfolder, entry, resolver);
                 }
@@ -45,7 +54,7 @@ namespace AirExplorer.Core
             }
             else if (action == ConflictOptions.Rename)
             {
-                Kernel.Instance.Tasks.Add(new RenamedUploadTask(folder, path, GetUniqueName(folder, Path.GetFileName(path)), manager) { Account = manager.Account });
+                Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path, GetUniqueName(folder, Path.GetFileName(path))));
             }
         }
 
@@ -73,7 +82,7 @@ namespace AirExplorer.Core
             }
             else if (action == ConflictOptions.Rename)
             {
-                Kernel.Instance.Tasks.Add(new DownloadFileTask((ICloudFile)item, folder, new DownloadJob(folder, new List<ICloudItem> { item }, TransferMode.Normal), null, false, Path.GetFileName(GetUniqueFileName(Path.Combine(folder, item.Name)))) { Account = manager.Account });
+                Kernel.Instance.Tasks.Add(DownloadFile(manager, (ICloudFile)item, folder, Path.GetFileName(GetUniqueFileName(Path.Combine(folder, item.Name)))));
             }
         }
 
@@ -127,14 +136,20 @@ namespace AirExplorer.Core
             }
             else if (action == ConflictOptions.Rename)
             {
-                Kernel.Instance.Tasks.Add(new RenamedCopyTask((ICloudFile)item, folder, GetUniqueName(folder, item.Name), manager) { Account = manager.Account });
+                Kernel.Instance.Tasks.Add(CopyFile(manager, (ICloudFile)item, folder, GetUniqueName(folder, item.Name)));
             }
         }
 
-        /// <summary>A copy kept in tasks.xml: the source account beside the target's.</summary>
-        public static CloudTask CopyFile(AccountManager manager, ICloudFile file, ICloudFolder folder)
+        /// <summary>A copy kept in tasks.xml: the source account beside the target's; with a name, under that name (keep both).</summary>
+        public static CloudTask CopyFile(AccountManager manager, ICloudFile file, ICloudFolder folder, string name = null)
         {
-            return new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null) { Source = file.FullPath, Destination = folder.FullPath, Account = manager.Account, SourceAccount = Kernel.Instance.GetManager(file).Account };
+            CloudTask task = name == null ? new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null) : new RenamedCopyTask(file, folder, name, manager);
+            task.Source = file.FullPath;
+            task.Destination = folder.FullPath;
+            task.Account = manager.Account;
+            task.SourceAccount = Kernel.Instance.GetManager(file).Account;
+            task.NewName = name;
+            return task;
         }
 
         /// <summary>The name itself when the cloud folder holds no file of that name, else the first free "name (n).ext".</summary>
@@ -149,10 +164,10 @@ namespace AirExplorer.Core
         }
 
         /// <summary>
-        /// A transfer of tasks.xml, queued again: the account is logged in and the item looked up;
-        /// null when one of them is gone.
+        /// A transfer of tasks.xml, queued again (under its new name when it has one): the account is logged in
+        /// and the item looked up; null when one of them is gone.
         /// </summary>
-        public static CloudTask Restore(TaskOperation operation, string source, string destination, string provider, string accountName, string sourceProvider, string sourceAccount)
+        public static CloudTask Restore(TaskOperation operation, string source, string destination, string provider, string accountName, string sourceProvider, string sourceAccount, string newName)
         {
             AccountManager manager = Kernel.Instance.GetManager(provider, accountName);
             if (manager == null || !manager.Connect())
@@ -162,7 +177,7 @@ namespace AirExplorer.Core
             if (operation == TaskOperation.Upload)
             {
                 ICloudFolder folder = FindFolder(manager, destination);
-                return folder == null || !File.Exists(source) ? null : UploadFile(manager, folder, source);
+                return folder == null || !File.Exists(source) ? null : UploadFile(manager, folder, source, newName);
             }
             // A copy reads from its source account.
             AccountManager reader = operation == TaskOperation.Transfer ? Kernel.Instance.GetManager(sourceProvider, sourceAccount) : manager;
@@ -179,10 +194,10 @@ namespace AirExplorer.Core
             }
             if (operation == TaskOperation.Download)
             {
-                return DownloadFile(manager, file, destination);
+                return DownloadFile(manager, file, destination, newName);
             }
             ICloudFolder target = operation == TaskOperation.Transfer ? FindFolder(manager, destination) : null;
-            return target == null ? null : CopyFile(manager, file, target);
+            return target == null ? null : CopyFile(manager, file, target, newName);
         }
 
         /// <summary>

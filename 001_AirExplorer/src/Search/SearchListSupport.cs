@@ -131,7 +131,10 @@ namespace CloudClient.Controls
         }
     }
 
-    /// <summary>The cloud items cut or copied from a list, and the drag data that carries them.</summary>
+    /// <summary>
+    /// The cloud items cut or copied from a list (the search results, a cloud pane), and the drag data that
+    /// carries them; they take the system clipboard's place, so a local pane's paste downloads them.
+    /// </summary>
     internal class ClipboardManager
     {
         static readonly ClipboardManager instance = new ClipboardManager();
@@ -146,12 +149,14 @@ namespace CloudClient.Controls
         {
             Items = items;
             IsCut = true;
+            Clipboard.Clear();
         }
 
         public void Copy(List<ICloudItem> items)
         {
             Items = items;
             IsCut = false;
+            Clipboard.Clear();
         }
 
         public object CreateDataObject(List<ICloudItem> items)

@@ -29,6 +29,9 @@ namespace AirExplorer.Core
         /// <summary>The account a copy between accounts reads from (Account is the one it writes to).</summary>
         public Account SourceAccount { get; set; }
 
+        /// <summary>The name a transfer gives its copy instead of the file's (the file-exists prompt's keep both), or null.</summary>
+        public string NewName { get; set; }
+
         public int Retries { get; protected set; }
 
         public long Size { get; protected set; }
@@ -211,7 +214,7 @@ namespace AirExplorer.Core
             document.Load(GetFilePath());
             foreach (XmlElement element in document.SelectNodes("tasks/task"))
             {
-                CloudTask task = QueuedTransfers.Restore((TaskOperation)Enum.Parse(typeof(TaskOperation), element.GetAttribute("operation")), element.GetAttribute("source"), element.GetAttribute("destination"), element.GetAttribute("provider"), element.GetAttribute("account"), element.GetAttribute("sourceprovider"), element.GetAttribute("sourceaccount"));
+                CloudTask task = QueuedTransfers.Restore((TaskOperation)Enum.Parse(typeof(TaskOperation), element.GetAttribute("operation")), element.GetAttribute("source"), element.GetAttribute("destination"), element.GetAttribute("provider"), element.GetAttribute("account"), element.GetAttribute("sourceprovider"), element.GetAttribute("sourceaccount"), element.HasAttribute("newname") ? element.GetAttribute("newname") : null);
                 if (task != null)
                 {
                     Add(task);
@@ -243,6 +246,10 @@ namespace AirExplorer.Core
                         {
                             element.SetAttribute("sourceprovider", task.SourceAccount.Provider);
                             element.SetAttribute("sourceaccount", task.SourceAccount.Name);
+                        }
+                        if (task.NewName != null)
+                        {
+                            element.SetAttribute("newname", task.NewName);
                         }
                         root.AppendChild(element);
                     }
@@ -358,11 +365,19 @@ namespace AirExplorer.Core
             });
         }
 
+        /// <summary>
+        /// Renames the item on a worker; the renames of several items (the multi-rename dialog) go one at a
+        /// time on the account's connection, as its deletes do.
+        /// </summary>
         public void RenameItem(ICloudItem item, string name)
         {
             System.Threading.ThreadPool.QueueUserWorkItem(delegate
             {
-                bool renamed = item.Rename(name);
+                bool renamed;
+                lock (this)
+                {
+                    renamed = item.Rename(name);
+                }
                 RenameCompleted?.Invoke(item, renamed, null);
             });
         }

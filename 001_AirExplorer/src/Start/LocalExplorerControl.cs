@@ -244,6 +244,12 @@ namespace FileTransfer
         public void Paste()
         {
             DataObject dataObject = Clipboard.GetDataObject() as DataObject;
+            // Cloud items cut or copied (in a cloud pane or the search results) are downloaded here.
+            if ((dataObject == null || !dataObject.ContainsFileDropList()) && CloudClient.Controls.ClipboardManager.GetInstance().Items != null)
+            {
+                DownloadItems(CloudClient.Controls.ClipboardManager.GetInstance().Items);
+                return;
+            }
             if (dataObject == null || !dataObject.ContainsFileDropList() || currentPath.Length == 0)
             {
                 return;
@@ -297,23 +303,34 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Items of a cloud pane are downloaded into the folder being shown (through the file-exists
-        /// prompt, as the arrow buttons do); files of another folder are copied here.
+        /// Items of a cloud pane are downloaded into the folder being shown; files of another folder are copied here.
         /// </summary>
         private void OnDragDrop(object sender, DragEventArgs e)
         {
             List<ICloudItem> items = e.Data.GetData(typeof(List<ICloudItem>)) as List<ICloudItem>;
-            if (items != null && currentPath.Length > 0)
+            if (items != null)
+            {
+                DownloadItems(items);
+            }
+            else if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                PasteItems((string[])e.Data.GetData(DataFormats.FileDrop), false);
+            }
+        }
+
+        /// <summary>
+        /// Cloud items are downloaded into the folder being shown (through the file-exists prompt, as
+        /// the arrow buttons do).
+        /// </summary>
+        public void DownloadItems(List<ICloudItem> items)
+        {
+            if (currentPath.Length > 0)
             {
                 FileConflicts.FileConflictResolver resolver = new FileConflicts.FileConflictResolver(currentPath, items);
                 foreach (ICloudItem item in items)
                 {
                     AirExplorer.Core.QueuedTransfers.Download(AirExplorer.Core.Kernel.Instance.GetManager(item), item, currentPath, resolver);
                 }
-            }
-            else if (e.Data.GetDataPresent(DataFormats.FileDrop))
-            {
-                PasteItems((string[])e.Data.GetData(DataFormats.FileDrop), false);
             }
         }
 
@@ -476,13 +493,15 @@ namespace FileTransfer
             else
             {
                 listView.Items.Add(new ListViewItem(new string[] { "..", "", "" }));
+                // Hidden entries are listed only when the ShowHiddenFiles setting is on (off by default).
+                bool showHidden = AppConfiguration.AppSettings.GetInstance().configStore.GetBool("ShowHiddenFiles", false);
                 try
                 {
-                    foreach (DirectoryInfo folder in new DirectoryInfo(path).GetDirectories().OrderBy(entry => entry.Name))
+                    foreach (DirectoryInfo folder in new DirectoryInfo(path).GetDirectories().Where(entry => showHidden || (entry.Attributes & FileAttributes.Hidden) == 0).OrderBy(entry => entry.Name))
                     {
                         listView.Items.Add(new ListViewItem(new string[] { folder.Name, "", folder.LastWriteTime.ToString() }) { Tag = folder.FullName });
                     }
-                    foreach (FileInfo file in new DirectoryInfo(path).GetFiles().OrderBy(entry => entry.Name))
+                    foreach (FileInfo file in new DirectoryInfo(path).GetFiles().Where(entry => showHidden || (entry.Attributes & FileAttributes.Hidden) == 0).OrderBy(entry => entry.Name))
                     {
                         listView.Items.Add(new ListViewItem(new string[] { file.Name, AppInfo.FormatSize(file.Length), file.LastWriteTime.ToString() }) { Tag = file.FullName });
                     }

@@ -207,21 +207,21 @@ namespace FolderSync
         /// </summary>
         public static string ReportTemplate()
         {
-            return "<html><head><meta charset='utf-8'><title><%=Title%></title></head><body style='font-family:sans-serif'>"
-                + "<h2><%=Title%></h2><table>"
-                + "<tr><td><%=LBL_SOURCE%></td><td><%=Source%> <%=SourceAccount%></td><td><%=SourcePath%></td></tr>"
-                + "<tr><td><%=LBL_DESTINATION%></td><td><%=Destination%> <%=DestinationAccount%></td><td><%=DestinationPath%></td></tr>"
-                + "<tr><td><%=LBL_SYNCHRONIZATION%></td><td colspan='2'><%=SyncType%></td></tr>"
-                + "<tr><td><%=LBL_COMPAREHASH%></td><td colspan='2'><%=HashEnabled%></td></tr>"
-                + "<tr><td><%=LBL_FILTER%></td><td colspan='2'><%=Filter%></td></tr>"
-                + "<tr><td><%=LBL_STARTED%></td><td><%=Started%></td><td><%=ComparisonDuration%></td></tr>"
-                + "<tr><td><%=LBL_TRANSFERSTARTED%></td><td><%=TransferStarted%></td><td><%=TransferDuration%></td></tr>"
-                + "<tr><td><%=LBL_FINISHED%></td><td colspan='2'><%=Finished%></td></tr>"
-                + "<tr><td><%=LBL_SYNCTASKS%></td><td><%=TotalTasks%></td><td><%=TotalSize%> (<%=TransferSize%>)</td></tr>"
-                + "<tr><td><%=LBL_FOLDERS%></td><td><%=TotalFolders%></td><td><%=ToRightFolders%> / <%=ToLeftFolders%> / <%=DeletedFolders%> / <%=IgnoredFolders%> / <%=FailedFolders%></td></tr>"
-                + "<tr><td><%=LBL_FILES%></td><td><%=TotalFiles%> (<%=TotalFilesSize%>)</td><td><%=UploadedFiles%> (<%=UploadedFilesSize%>) / <%=DownloadedFiles%> (<%=DownloadedFilesSize%>) / "
-                + "<%=DeletedFiles%> (<%=DeletedFilesSize%>) / <%=IgnoredFiles%> (<%=IgnoredFilesSize%>) / <%=FailedFiles%> (<%=FailedFilesSize%>)</td></tr>"
-                + "</table><div style='display:<%=NOERRORS%>'><%=LBL_SYNCENEDOK%></div>"
+            return "<html><head><meta charset='utf-8'><title><%=Title%></title></head><body style='font-family:sans-serif'>\r\n"
+                + "<h2><%=Title%></h2><table>\r\n"
+                + "<tr><td><%=LBL_SOURCE%></td><td><%=Source%> <%=SourceAccount%></td><td><%=SourcePath%></td></tr>\r\n"
+                + "<tr><td><%=LBL_DESTINATION%></td><td><%=Destination%> <%=DestinationAccount%></td><td><%=DestinationPath%></td></tr>\r\n"
+                + "<tr><td><%=LBL_SYNCHRONIZATION%></td><td colspan='2'><%=SyncType%></td></tr>\r\n"
+                + "<tr><td><%=LBL_COMPAREHASH%></td><td colspan='2'><%=HashEnabled%></td></tr>\r\n"
+                + "<tr><td><%=LBL_FILTER%></td><td colspan='2'><%=Filter%></td></tr>\r\n"
+                + "<tr><td><%=LBL_STARTED%></td><td><%=Started%></td><td><%=ComparisonDuration%></td></tr>\r\n"
+                + "<tr><td><%=LBL_TRANSFERSTARTED%></td><td><%=TransferStarted%></td><td><%=TransferDuration%></td></tr>\r\n"
+                + "<tr><td><%=LBL_FINISHED%></td><td colspan='2'><%=Finished%></td></tr>\r\n"
+                + "<tr><td><%=LBL_SYNCTASKS%></td><td><%=TotalTasks%></td><td><%=TotalSize%> (<%=TransferSize%>)</td></tr>\r\n"
+                + "<tr><td><%=LBL_FOLDERS%></td><td><%=TotalFolders%></td><td><%=ToRightFolders%> / <%=ToLeftFolders%> / <%=DeletedFolders%> / <%=IgnoredFolders%> / <%=FailedFolders%></td></tr>\r\n"
+                + "<tr><td><%=LBL_FILES%></td><td><%=TotalFiles%> (<%=TotalFilesSize%>)</td><td><%=UploadedFiles%> (<%=UploadedFilesSize%>) / <%=DownloadedFiles%> (<%=DownloadedFilesSize%>) / \r\n"
+                + "<%=DeletedFiles%> (<%=DeletedFilesSize%>) / <%=IgnoredFiles%> (<%=IgnoredFilesSize%>) / <%=FailedFiles%> (<%=FailedFilesSize%>)</td></tr>\r\n"
+                + "</table><div style='display:<%=NOERRORS%>'><%=LBL_SYNCENEDOK%></div>\r\n"
                 + "<div style='display:<%=ERRORS%>'><h3><%=LBL_ERRORS%>: <%=TotalErrors%></h3><div style='display:table'><%=ErrorsList%></div></div></body></html>";
         }
 

@@ -19,12 +19,16 @@ namespace ZALRIZO
         public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(CloudClient.Model.ICloudFolder folder, List<string> sources)
         {
             // Unlike the path-based constructor, this one leaves targetPath unset.
+            CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
+
             targetFolder = folder;
             sourcePaths = sources;
         }
 
         public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(string path)
         {
+            CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
+
             targetPath = path;
             sourcePaths = new List<string>();
         }

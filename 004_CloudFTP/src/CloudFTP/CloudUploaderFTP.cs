@@ -87,6 +87,11 @@ namespace CloudFTP
                     return;
                 }
 
+                if (this.WaitTime > 0)
+                {
+                    System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(this.WaitTime));
+                }
+
                 m_UploadStream.EndWrite(result);
 
                 // Add processed data to the upload lenght

@@ -167,7 +167,7 @@ namespace AirExplorer.Properties
                 if (int.TryParse(getSpeed, out result))
                     return result;
 
-                BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Normal, $"Invalid value in the bandwidth scheduler, it must be an integer: {getSpeed}");
+                CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Normal, $"Invalid value in the bandwidth scheduler, it must be an integer: {getSpeed}");
                 return 0;
             }
 

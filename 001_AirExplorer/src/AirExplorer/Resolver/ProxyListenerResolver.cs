@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using AirExplorer.Properties;
-using Renci.Writers;
 
 namespace AirExplorer.Resolver
 {
@@ -15,7 +13,7 @@ namespace AirExplorer.Resolver
         private System.Windows.Forms.Label _ParamSystem;
         private System.Windows.Forms.Label m_HelperSystem;
         private System.Windows.Forms.TextBox m_ProcessorSystem;
-        private Renci.Writers.CollectionDatabase descriptorSystem;
+        private ListView descriptorSystem;
         private System.Windows.Forms.ColumnHeader m_MapperSystem;
         private System.Windows.Forms.ColumnHeader m_GlobalSystem;
         private System.Windows.Forms.Button _IteratorSystem;
@@ -29,9 +27,9 @@ namespace AirExplorer.Resolver
             this.PopState();
             this.PrintState();
 
-            prototypeSystem.Checked = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CheckAuthentication("RenameAllOccurences", false);
-            _PropertySystem.Checked = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CheckAuthentication("RenameRegularExpressions", false);
-            _ServiceSystem.Checked = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.CheckAuthentication("RenameCaseInsensitive", false);
+            prototypeSystem.Checked = AppConfiguration.AppSettings.GetInstance().configStore.GetBool("RenameAllOccurences", false);
+            _PropertySystem.Checked = AppConfiguration.AppSettings.GetInstance().configStore.GetBool("RenameRegularExpressions", false);
+            _ServiceSystem.Checked = AppConfiguration.AppSettings.GetInstance().configStore.GetBool("RenameCaseInsensitive", false);
             prototypeSystem.CheckedChanged += new System.EventHandler(this.InsertState);
             _PropertySystem.CheckedChanged += new System.EventHandler(this.InsertState);
                         _ServiceSystem.CheckedChanged += new System.EventHandler(this.InsertState);
@@ -39,24 +37,24 @@ namespace AirExplorer.Resolver
 
         private void PrintState()
         {
-            Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("RENAME");
-            _AlgoSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("RENAMECRITERIA");
-            _ParamSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("SEARCHFOR");
-            m_HelperSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("REPLACEWITH");
-            _IteratorSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("OK");
-            m_MapperSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("NAME");
-            m_GlobalSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("NEWNAME");
-            m_DicSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-            prototypeSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("REPLACEALL");
-            _ServiceSystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("CASEINSENSITIVE");
-            _PropertySystem.Text = Filter.RuleListenerFilter.MoveTest().InterruptTest("USEREGULAREXPRESSIONS");
+            Text = Localization2.Localizer.GetInstance().Translate("RENAME");
+            _AlgoSystem.Text = Localization2.Localizer.GetInstance().Translate("RENAMECRITERIA");
+            _ParamSystem.Text = Localization2.Localizer.GetInstance().Translate("SEARCHFOR");
+            m_HelperSystem.Text = Localization2.Localizer.GetInstance().Translate("REPLACEWITH");
+            _IteratorSystem.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            m_MapperSystem.Text = Localization2.Localizer.GetInstance().Translate("NAME");
+            m_GlobalSystem.Text = Localization2.Localizer.GetInstance().Translate("NEWNAME");
+            m_DicSystem.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
+            prototypeSystem.Text = Localization2.Localizer.GetInstance().Translate("REPLACEALL");
+            _ServiceSystem.Text = Localization2.Localizer.GetInstance().Translate("CASEINSENSITIVE");
+            _PropertySystem.Text = Localization2.Localizer.GetInstance().Translate("USEREGULAREXPRESSIONS");
         }
 
-        public void InitState(List<Annotations.PrototypeCode> config)
+        public void InitState(List<CloudClient.Model.ICloudItem> config)
         {
-            foreach (Annotations.PrototypeCode  res in config)
+            foreach (CloudClient.Model.ICloudItem  res in config)
             {
-                System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(!string.IsNullOrEmpty(res.ConnectMap()) ? res.ConnectMap() : res.Name);
+                System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(res.Name);
                 item.SubItems.Add("");
                 item.Tag = res;
                 item.Checked = true;
@@ -153,23 +151,23 @@ namespace AirExplorer.Resolver
 
         private void SearchState(object reference, System.EventArgs vis)
         {
-            StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("RenameAllOccurences", prototypeSystem.Checked);
-            StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("RenameRegularExpressions", _PropertySystem.Checked);
-            StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.InitInvocation("RenameCaseInsensitive", _ServiceSystem.Checked);
+            AppConfiguration.AppSettings.GetInstance().configStore.SetValue("RenameAllOccurences", prototypeSystem.Checked);
+            AppConfiguration.AppSettings.GetInstance().configStore.SetValue("RenameRegularExpressions", _PropertySystem.Checked);
+            AppConfiguration.AppSettings.GetInstance().configStore.SetValue("RenameCaseInsensitive", _ServiceSystem.Checked);
             foreach (System.Windows.Forms.ListViewItem item in descriptorSystem.Items)
             {
                 if (item.Checked && item.SubItems[1].Text.Length > 0)
                 {
-                    Annotations.PrototypeCode m_MessageMapper = (Annotations.PrototypeCode)item.Tag;
+                    CloudClient.Model.ICloudItem m_MessageMapper = (CloudClient.Model.ICloudItem)item.Tag;
                     string m_WriterMapper = item.SubItems[1].Text;
-                    var managerMapper = PredicateCandidateProperty.PublishConfig().ChangeConfig(m_MessageMapper);
+                    var managerMapper = AirExplorer.Core.Kernel.Instance.GetManager(m_MessageMapper);
                     if (managerMapper != null)
                     {
-                        m_WriterMapper = Roles.ReaderParams.SetupPage(m_MessageMapper, m_WriterMapper, managerMapper.Account.Password);
+                        // The encoded names of the encrypted listing (Roles.ReaderParams.SetupPage) are not in the build: the name goes as shown.
                         //Rename
                         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback((obj) =>
                         {
-                            managerMapper.DeleteGetter(m_MessageMapper, m_WriterMapper);
+                            managerMapper.RenameItem(m_MessageMapper, m_WriterMapper);
                         }));
                     }
                 }
@@ -180,7 +178,7 @@ namespace AirExplorer.Resolver
 
         private void UpdateState()
         {
-            Renci.Instances.DicUtilsInstance.SearchIndexer().CalcIndexer().OrderException(this, true);
+            // The colour theme (Renci.Instances.DicUtilsInstance) is not in the build: nothing to apply.
         }
 
         private void PatchState(object sender, System.EventArgs second)
@@ -209,7 +207,7 @@ namespace AirExplorer.Resolver
             m_ProcessorSystem = new System.Windows.Forms.TextBox();
             _IteratorSystem = new System.Windows.Forms.Button();
             m_DicSystem = new System.Windows.Forms.Button();
-            descriptorSystem = new CollectionDatabase(components);
+            descriptorSystem = new ListView();
             m_MapperSystem = new System.Windows.Forms.ColumnHeader();
             m_GlobalSystem = new System.Windows.Forms.ColumnHeader();
             _PropertySystem = new CheckBox();

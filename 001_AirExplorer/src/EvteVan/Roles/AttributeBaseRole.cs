@@ -241,9 +241,8 @@ namespace CloudClient.Forms
 
             if (hashes.Count > 0)
             {
-                // The file object is cast to TokenBaseRole to read the hash, and only the first
-                // hash kind the storage service lists is used; if no value comes back for it, the
-                // hash row stays hidden.
+                // Only the first hash kind the storage service lists is used; if no value comes
+                // back for it, the hash row stays hidden.
                 hash = attributeTemplate.GetHash(hashes[0])?.Value;
             }
 
