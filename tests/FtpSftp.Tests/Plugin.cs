@@ -14,24 +14,10 @@ namespace FtpSftp.Tests
     /// <summary>The plug-in as the program joins it, and the transfers and dialogs the jobs go through.</summary>
     static class Plugin
     {
-        /// <summary>
-        /// Creates the provider the way the program's PluginManager does: every DLL one folder below
-        /// Plugins (beside the test assembly here, as the test host's start folder is not ours), the
-        /// ICloudProvider subclass whose PluginName matches, made with Activator.
-        /// </summary>
+        /// <summary>Creates the provider as the program's PluginManager does (tests/Common/PluginLoader.cs).</summary>
         public static ICloudProvider Create(string name)
         {
-            foreach (string dir in Directory.GetDirectories(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins")))
-                foreach (string dll in Directory.GetFiles(dir, "*.dll"))
-                {
-                    Type[] types;
-                    try { types = Assembly.LoadFile(dll).GetTypes(); }
-                    catch { continue; }
-                    foreach (Type type in types)
-                        if (type.IsSubclassOf(typeof(ICloudProvider)) && type.GetCustomAttributes(typeof(CloudClient.Plugins.PluginNameAttribute), false).FirstOrDefault()?.ToString() == name)
-                            return (ICloudProvider)Activator.CreateInstance(type);
-                }
-            throw new InvalidOperationException("no plug-in " + name);
+            return global::Tests.Common.PluginLoader.CreateProvider(name) ?? throw new InvalidOperationException("no plug-in " + name);
         }
 
         public static void Upload(ICloudFolder folder, string name, byte[] data, DateTime modified)

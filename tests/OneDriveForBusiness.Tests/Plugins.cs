@@ -30,22 +30,7 @@ namespace OneDriveForBusiness.Tests
 
         public static ICloudProvider CreateProvider(string name)
         {
-            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins");
-            foreach (string dir in Directory.GetDirectories(plugins))
-                foreach (string dll in Directory.GetFiles(dir, "*.dll"))
-                {
-                    Type[] types;
-                    try { types = Assembly.LoadFile(dll).GetTypes(); }
-                    catch { continue; } // as PluginManager: a DLL that does not load is skipped
-                    foreach (Type type in types)
-                        if (type.IsSubclassOf(typeof(ICloudProvider)))
-                        {
-                            object[] a = type.GetCustomAttributes(typeof(PluginNameAttribute), false);
-                            if (a.Length > 0 && a[0].ToString() == name)
-                                return (ICloudProvider)Activator.CreateInstance(type);
-                        }
-                }
-            return null;
+            return global::Tests.Common.PluginLoader.CreateProvider(name);
         }
 
         /// <summary>An account as the program keeps it, holding tokens the stand-in issued through its sign-in flow.</summary>
