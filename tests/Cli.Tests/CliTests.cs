@@ -317,6 +317,25 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void StartSync_SyncRootOnlyAndDoNotReadFilteredLeaveSubfoldersOut()
+        {
+            string left = Path.GetDirectoryName(Local("top.txt"));
+            File.WriteAllText(Path.Combine(left, "top.txt"), "top");
+            Directory.CreateDirectory(Path.Combine(left, "sub"));
+            File.WriteAllText(Path.Combine(left, "sub", "deep.txt"), "deep");
+            Directory.CreateDirectory(F.Ftp.Disk("rootonly"));
+            var r = Run("startsync", "Local", left, "ftp", "ROOT/rootonly", "Mirror", "/syncrootonly", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Equal("top", File.ReadAllText(F.Ftp.Disk("rootonly/top.txt")));
+            Assert.False(Directory.Exists(F.Ftp.Disk("rootonly/sub")));
+            Directory.CreateDirectory(F.Ftp.Disk("unread"));
+            r = Run("startsync", "Local", left, "ftp", "ROOT/unread", "Mirror", "/filter=sub", "/donotreadfiltered", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Equal("top", File.ReadAllText(F.Ftp.Disk("unread/top.txt")));
+            Assert.False(File.Exists(F.Ftp.Disk("unread/sub/deep.txt")));
+        }
+
+        [Fact]
         public void RunSavedSync_RunsTheSyncSavedInSynctasks()
         {
             string left = Path.GetDirectoryName(Local("saved.txt"));

@@ -37,7 +37,7 @@ namespace CloudSyncCli
         /// Returns Error on bad arguments, unknown accounts or missing folders; if any of the five
         /// required arguments is null or empty, it prints usage and returns Success.
         /// </summary>
-        public static CmdError StartSync(string sourceAccount, string sourcePath, string targetAccount, string targetPath, string syncType, string hashOption, string filterOption, string reportOption, bool emailResult, LogCompareEvents compareOnly)
+        public static CmdError StartSync(string sourceAccount, string sourcePath, string targetAccount, string targetPath, string syncType, string hashOption, string filterOption, string reportOption, bool emailResult, LogCompareEvents compareOnly, bool doNotReadFiltered, bool syncRootOnly)
         {
             CmdError result = CmdError.OK;
             if (!string.IsNullOrEmpty(sourcePath) && !string.IsNullOrEmpty(sourceAccount) && !string.IsNullOrEmpty(targetAccount) && !string.IsNullOrEmpty(targetPath) && !string.IsNullOrEmpty(syncType))
@@ -178,7 +178,10 @@ namespace CloudSyncCli
                         filterOption = filterOption.Substring(0, filterOption.Length - 1);
                     }
                     synchronizationMethod.Filter = filterOption;
+                    // /donotreadfiltered only takes effect together with a /filter argument.
+                    synchronizationMethod.FilterWhileComparing = doNotReadFiltered;
                 }
+                synchronizationMethod.SyncOnlyRoot = syncRootOnly;
                 session.SetOptions(synchronizationMethod, true);
                 if (session.RunComparison())
                 {
@@ -225,7 +228,7 @@ namespace CloudSyncCli
             else
             {
                 WorkerListenerResolver.PrepareItem(Description, false);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/compareonly|/compareonlydiff] [/reportfile=<ReportFilePath>]", false);
+                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/compareonly|/compareonlydiff] [/syncrootonly] [/reportfile=<ReportFilePath>]", false);
                 WorkerListenerResolver.PrepareItem("\tLocal | sourceCloud\tChoose Local Computer or Source " + WorkerListenerResolver._AuthenticationRequest, false);
                 WorkerListenerResolver.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud", false);
                 WorkerListenerResolver.PrepareItem("\tLocal | destinationCloud\tChoose Local Computer or Destination " + WorkerListenerResolver._AuthenticationRequest, false);
@@ -235,6 +238,8 @@ namespace CloudSyncCli
                 WorkerListenerResolver.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results", false);
                 WorkerListenerResolver.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences", false);
                 WorkerListenerResolver.PrepareItem("\t/filter=\t Do not sync some files, for example /filter=*.tmp;*.jpg will exclued .tmp and .jpg files", false);
+                WorkerListenerResolver.PrepareItem("\t/donotreadfiltered\t Do not read and compare folders that are filtered", false);
+                WorkerListenerResolver.PrepareItem("\t/syncrootonly\t Synchronize only the root folder, do not synchronize the subfolders", false);
                 WorkerListenerResolver.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} to include the current date in the log file name", false);
                 WorkerListenerResolver.PrepareItem("\tEXAMPLE: startsync local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);
             }

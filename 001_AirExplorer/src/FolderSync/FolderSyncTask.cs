@@ -304,6 +304,9 @@ namespace FolderSync {
                     }
 
                     foreach (ICloudFolder cloudFolder2 in folder.SubDirectories) {
+                        if (SkipFolder(cloudFolder2, root)) {
+                            continue;
+                        }
                         lock (pending) {
                             pending.Push(cloudFolder2);
                         }
@@ -348,6 +351,9 @@ namespace FolderSync {
                         }
 
                         foreach (ICloudFolder cloudFolder2 in cloudFolder.SubDirectories) {
+                            if (SkipFolder(cloudFolder2, root)) {
+                                continue;
+                            }
                             // The nested lock on the same stack is re-entrant for the thread that
                             // already holds it.
                             lock (pending) {
@@ -359,6 +365,13 @@ namespace FolderSync {
                     }
                 }
             }
+        }
+        /// <summary>
+        /// A subfolder left unread and out of the index: every one with SyncOnlyRoot, and with
+        /// FilterWhileComparing one whose path relative to the root the filter matches.
+        /// </summary>
+        private bool SkipFolder(IFileSystemItem folder, IFileSystemItem root) {
+            return options.SyncOnlyRoot || (options.FilterWhileComparing && new PathFilter(options.Filter).Matches(SyncItemViewModel.NormalizePath(folder).Substring(SyncItemViewModel.NormalizePath(root).TrimEnd('/').Length)));
         }
         /// <summary>
         /// Indexes one side of the comparison. Returns true only when a cancel was seen, and false
@@ -416,7 +429,9 @@ namespace FolderSync {
                         }
                     }
                     foreach (LocalFolder dedest_folder in cloudloc.GetFolders()) {
-                        pending.Push(dedest_folder);
+                        if (!SkipFolder(dedest_folder, itembase)) {
+                            pending.Push(dedest_folder);
+                        }
                     }
                 }
                 return false;

@@ -15,6 +15,8 @@ abstract internal partial class SyncConfig {
   public SyncAction RightIsNewer = SyncAction.NoAction;
   public bool CompareHash;
   public string Filter = "";
+  public bool FilterWhileComparing;
+  public bool SyncOnlyRoot;
   public bool DontSyncOldFiles;
   public int OldFilesValue = 7;
   public TimeUnits OldFilesUnit = TimeUnits.Days;

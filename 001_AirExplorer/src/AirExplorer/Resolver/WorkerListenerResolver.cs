@@ -268,7 +268,7 @@ namespace AirExplorer.Resolver {
                     text11 = argument7;
                 }
 
-                res = CloudSyncCli.SyncCommand.StartSync(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11, flag, activationItem);
+                res = CloudSyncCli.SyncCommand.StartSync(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11, flag, activationItem, donotreadfiltered, syncRootOnly);
             } else if (commandName == "help") {
                 setupLoggingLevel2 = false;
                 res = MapClassStruct.InstantiateItem();
