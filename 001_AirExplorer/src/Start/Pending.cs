@@ -3,10 +3,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using CloudClient.Model;
 
-// Places on the start chain whose job belongs to a later issue: the main window, the context and
-// the explorer window name them, and no file holds a class under that name that fits. Each holds
-// only the members its callers use and does no more than the comment says; the issue of its job
-// joins the candidate named there (by renaming) and drops the entry here.
+// Places on the start chain that no file of the tree fills: the main window, the context and the
+// explorer window name them, and no file holds a class under that name that fits. Each holds only
+// the members its callers use and does no more than its comment says.
 
 namespace jvTgeOIspFOJ3YdwsGB
 {
