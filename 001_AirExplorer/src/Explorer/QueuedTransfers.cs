@@ -16,7 +16,7 @@ namespace AirExplorer.Core
         /// <summary>An upload kept in tasks.xml; with a name, under that name (the file-exists prompt's keep both).</summary>
         public static CloudTask UploadFile(AccountManager manager, ICloudFolder folder, string path, string name = null)
         {
-            CloudTask task = name == null ? new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null) : new RenamedUploadTask(folder, path, name, manager);
+            CloudTask task = new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null, name);
             task.Source = path;
             task.Destination = folder.FullPath;
             task.Account = manager.Account;
@@ -143,7 +143,7 @@ namespace AirExplorer.Core
         /// <summary>A copy kept in tasks.xml: the source account beside the target's; with a name, under that name (keep both).</summary>
         public static CloudTask CopyFile(AccountManager manager, ICloudFile file, ICloudFolder folder, string name = null)
         {
-            CloudTask task = name == null ? new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null) : new RenamedCopyTask(file, folder, name, manager);
+            CloudTask task = new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null, name);
             task.Source = file.FullPath;
             task.Destination = folder.FullPath;
             task.Account = manager.Account;
@@ -246,72 +246,6 @@ namespace AirExplorer.Core
                 items.AddRange(folder.Files);
             }
             return items;
-        }
-    }
-
-    /// <summary>An upload under another name than the file's (the file-exists prompt's keep both).</summary>
-    internal class RenamedUploadTask : FileUploadTask
-    {
-        private readonly ICloudFolder folder;
-        private readonly string localPath;
-        private readonly string name;
-
-        public RenamedUploadTask(ICloudFolder folder, string localPath, string name, AccountManager manager)
-            : base(folder, localPath, new FolderLocation(folder.FullPath), manager, null, false, false, false, null)
-        {
-            this.folder = folder;
-            this.localPath = localPath;
-            this.name = name;
-        }
-
-        public override void Start()
-        {
-            State = TaskState.Running;
-            FileInfo info = new FileInfo(localPath);
-            Upload(folder, File.OpenRead(localPath), name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
-        }
-    }
-
-    /// <summary>A copy between accounts under another name than the file's (the file-exists prompt's keep both).</summary>
-    internal class RenamedCopyTask : FileUploadJob
-    {
-        private readonly ICloudFile file;
-        private readonly ICloudFolder folder;
-        private readonly string name;
-
-        public RenamedCopyTask(ICloudFile file, ICloudFolder folder, string name, AccountManager manager)
-            : base(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null)
-        {
-            this.file = file;
-            this.folder = folder;
-            this.name = name;
-        }
-
-        public override void Start()
-        {
-            State = TaskState.Running;
-            string error = null;
-            IDownloader downloader = file.CreateDownloader(ref error);
-            if (downloader == null)
-            {
-                Fail(error);
-                return;
-            }
-            MemoryStream buffer = new MemoryStream();
-            downloader.DownloadFileCompleted += delegate(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
-            {
-                if (e.Error != null || e.Cancelled)
-                {
-                    Finish(e);
-                    return;
-                }
-                buffer.Position = 0;
-                Upload(folder, buffer, name, buffer.Length, file.CreatedTime, file.UpdatedTime);
-            };
-            if (!downloader.StartDownload(buffer, 0))
-            {
-                Fail(null);
-            }
         }
     }
 }

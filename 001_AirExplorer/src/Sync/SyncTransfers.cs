@@ -192,11 +192,14 @@ namespace AirExplorer.Core
     {
         private readonly ICloudFolder folder;
         private readonly string localPath;
+        private readonly string name;
 
-        public FileUploadTask(ICloudFolder folder, string localPath, FolderLocation group, AccountManager account, object parent, bool a, bool b, bool c, object d)
+        /// <summary>The file goes into the folder under its own name, or under the name given (the file-exists prompt's keep both).</summary>
+        public FileUploadTask(ICloudFolder folder, string localPath, FolderLocation group, AccountManager account, object parent, bool a, bool b, bool c, object d, string name = null)
         {
             this.folder = folder;
             this.localPath = localPath;
+            this.name = name ?? Path.GetFileName(localPath);
             Size = new FileInfo(localPath).Length;
             Operation = TaskOperation.Upload;
             SetGroup(group);
@@ -206,7 +209,7 @@ namespace AirExplorer.Core
         {
             State = TaskState.Running;
             FileInfo info = new FileInfo(localPath);
-            Upload(folder, File.OpenRead(localPath), info.Name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
+            Upload(folder, File.OpenRead(localPath), name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
         }
     }
 
@@ -215,11 +218,14 @@ namespace AirExplorer.Core
     {
         private readonly ICloudFile file;
         private readonly ICloudFolder folder;
+        private readonly string name;
 
-        public FileUploadJob(ICloudFile file, ICloudFolder folder, TransferJob group, AccountManager account, object parent, bool resume, object state)
+        /// <summary>The copy goes into the folder under the file's name, or under the name given (keep both).</summary>
+        public FileUploadJob(ICloudFile file, ICloudFolder folder, TransferJob group, AccountManager account, object parent, bool resume, object state, string name = null)
         {
             this.file = file;
             this.folder = folder;
+            this.name = name ?? file.Name;
             Size = file.Size;
             Operation = TaskOperation.Transfer;
             SetGroup(group);
@@ -244,7 +250,7 @@ namespace AirExplorer.Core
                     return;
                 }
                 buffer.Position = 0;
-                Upload(folder, buffer, file.Name, buffer.Length, file.CreatedTime, file.UpdatedTime);
+                Upload(folder, buffer, name, buffer.Length, file.CreatedTime, file.UpdatedTime);
             };
             if (!downloader.StartDownload(buffer, 0))
             {
