@@ -102,14 +102,8 @@ namespace AirExplorer.Core
         /// </summary>
         public static string GetUniqueFileName(string filePath)
         {
-            string name = Path.GetFileNameWithoutExtension(filePath);
-            string extension = Path.GetExtension(filePath);
-            string path = filePath;
-            for (int count = 1; File.Exists(path); count++)
-            {
-                path = Path.Combine(Path.GetDirectoryName(filePath), name + " (" + count + ")" + extension);
-            }
-            return path;
+            string folder = Path.GetDirectoryName(filePath);
+            return Path.Combine(folder, FreeName(Path.GetFileName(filePath), name => File.Exists(Path.Combine(folder, name))));
         }
 
         /// <summary>
@@ -155,8 +149,13 @@ namespace AirExplorer.Core
         /// <summary>The name itself when the cloud folder holds no file of that name, else the first free "name (n).ext".</summary>
         public static string GetUniqueName(ICloudFolder folder, string fileName)
         {
+            return FreeName(fileName, name => folder.GetFileByName(name) != null);
+        }
+
+        private static string FreeName(string fileName, System.Func<string, bool> exists)
+        {
             string name = fileName;
-            for (int count = 1; folder.GetFileByName(name) != null; count++)
+            for (int count = 1; exists(name); count++)
             {
                 name = Path.GetFileNameWithoutExtension(fileName) + " (" + count + ")" + Path.GetExtension(fileName);
             }
