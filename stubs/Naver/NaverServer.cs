@@ -4,7 +4,8 @@
 //                                             session cookies NID_AUT and NID_SES (issued here).
 //   https://mybox.naver.com/     -> /mybox/   the web API: APItemInfo/APFileList/APCreateFolder/
 //                                             APMoveFolder (PUT moves, POST copies)/APDeleteFolder/
-//                                             APDefaultShareLink .nhn (resultcode "sucess"), and
+//                                             APDefaultShareLink/APGetDiskSpace .nhn (resultcode "sucess"; the
+//                                             space: QuotaBytes in total, used = the bytes of Root's files), and
 //                                             api/v1/storage/node/rename|copy|delete|properties|share/open
 //                                             and api/v1/storage/thumbnail (status "success").
 //   https://apis.naver.com/      -> /apis/    mybox/mybox/uploadToPath_1_0x: registers an upload.
@@ -26,6 +27,7 @@ namespace Stubs
     {
         public const string User = "naver-user";
         public const string Password = "naver-pass";
+        public const long QuotaBytes = 30L * 1024 * 1024 * 1024;
 
         private readonly object sync = new object();
         private readonly HashSet<string> sessions = new HashSet<string>();
@@ -142,6 +144,12 @@ namespace Stubs
             var query = context.Request.QueryString;
             string folder = query["folderPath"];
             string method = context.Request.HttpMethod;
+            if (route == "APGetDiskSpace.nhn" && method == "GET")
+            {
+                long used = Directory.GetFiles(Root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+                Json(context, new Dictionary<string, object> { { "resultcode", "sucess" }, { "fileList", new Dictionary<string, object> { { "totalSpace", QuotaBytes }, { "usedSpace", used } } } });
+                return;
+            }
             if (folder == null || !folder.EndsWith("/") && route != "APCreateFolder.nhn") { Result(context, "INVALID_PATH"); return; }
             if (route == "APCreateFolder.nhn" && method == "POST")
             {

@@ -73,6 +73,19 @@ namespace Naver.Tests
         }
 
         [Fact]
+        public void StartReadsTheSpace()
+        {
+            File.WriteAllBytes(Disk("quota.bin"), new byte[777]);
+            long used = Directory.GetFiles(server.Root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+            ICloudProvider provider = PluginLoader.CreateProvider("Naver");
+            Assert.True(provider.DoLogin(NaverAccount(NaverServer.Password)));
+            Assert.True(provider.Initialize());
+
+            Assert.Equal(NaverServer.QuotaBytes, provider.Quota);
+            Assert.Equal(NaverServer.QuotaBytes - used, provider.Available);
+        }
+
+        [Fact]
         public void BrowseListsTheRootAndAFolder()
         {
             Directory.CreateDirectory(Disk("browse/sub"));

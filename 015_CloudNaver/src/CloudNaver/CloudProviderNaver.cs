@@ -1,8 +1,10 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Web;
+using System.Web.Script.Serialization;
 using CloudClient.Export;
 using CloudClient.Model;
 using CloudClient.Platform;
@@ -12,8 +14,8 @@ using WebCookies;
 
 // Missing in the part; written from what its files call on it: the request helper with its two
 // argument orders (method + path, or path + form data), the delete (E7), the top folders (OP),
-// thumbnails (qq), the list conversion of the listings (qj), the cookie session (tl, Jy) and the
-// user id of the download links (V1). The sign-in takes the user name and password and keeps the
+// thumbnails (qq), the list conversion of the listings (qj), the cookie session (tl, Jy), the
+// user id of the download links (V1) and the space (RefreshQuota, a .nhn route like the others). The sign-in takes the user name and password and keeps the
 // session cookies the service sets. The name is the one the program's registry uses for Naver.
 namespace CloudNaver
 {
@@ -90,12 +92,29 @@ namespace CloudNaver
         {
             NaverFolder root = new NaverFolder("/", this);
             _Roots = new List<ICloudFolder> { root };
+            RefreshQuota();
             return root.Refresh();
         }
 
+        /// <summary>
+        /// Reads the account's space: {"resultcode":"sucess","fileList":{"totalSpace":..,"usedSpace":..}}.
+        /// </summary>
         public override bool RefreshQuota()
         {
-            return false;
+            try
+            {
+                Dictionary<string, object> json = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(xX("GET", "APGetDiskSpace.nhn", true, true, false));
+                if (json["resultcode"] as string != "sucess")
+                    return false;
+                Dictionary<string, object> space = (Dictionary<string, object>)json["fileList"];
+                Quota = Convert.ToInt64(space["totalSpace"]);
+                Available = Quota - Convert.ToInt64(space["usedSpace"]);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public override bool SupportsFeature(CloudFeatures feature)
