@@ -5,7 +5,9 @@
 //   https://cloud.mail.ru/ -> /cloud/  api/m1/tokens (POST with the session cookie): an access token;
 //                                      api/m1/folder?access_token=&home= (GET): the folder and its list;
 //                                      api/m1/file/rename|copy|move|remove|publish and
-//                                      api/m1/folder/add (POST): the operations on Root.
+//                                      api/m1/folder/add (POST): the operations on Root;
+//                                      api/m1/user/space?access_token= (GET): QuotaBytes in total, used =
+//                                      the bytes of Root's files.
 // Answers are {"status": code, "body": ...}; the part counts an answer holding 200 as success. The
 // token travels as access_token, except in folder/add, whose body is a JSON fragment that carries it
 // as "folder". Paths are "/a/b"; the root is "/".
@@ -23,6 +25,7 @@ namespace Stubs
     {
         public const string User = "tester@mail.ru";
         public const string Password = "mailru-pass";
+        public const long QuotaBytes = 8L * 1024 * 1024 * 1024;
 
         private readonly object sync = new object();
         private readonly HashSet<string> sessions = new HashSet<string>();
@@ -83,6 +86,13 @@ namespace Stubs
                 folder["list"] = new DirectoryInfo(Disk(home)).GetFileSystemInfos().OrderBy(i => i.Name, StringComparer.Ordinal)
                     .Select(i => Item(Combine(home, i.Name))).ToList();
                 Answer(context, 200, folder);
+                return;
+            }
+            if (route == "/cloud/api/m1/user/space" && context.Request.HttpMethod == "GET")
+            {
+                if (!Issued(context.Request.QueryString["access_token"])) { Answer(context, 403, "token"); return; }
+                long used = Directory.GetFiles(Root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+                Answer(context, 200, new Dictionary<string, object> { { "overquota", used > QuotaBytes }, { "bytes_total", QuotaBytes }, { "bytes_used", used } });
                 return;
             }
             if (route == "/cloud/api/m1/folder/add" && context.Request.HttpMethod == "POST")

@@ -79,6 +79,18 @@ namespace MailRu.Tests
         }
 
         [Fact]
+        public void StartReadsTheSpace()
+        {
+            Directory.CreateDirectory(Disk("quota"));
+            File.WriteAllBytes(Disk("quota/q.bin"), new byte[777]);
+            long used = Directory.GetFiles(server.Root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+
+            ICloudProvider provider = SignedIn();
+            Assert.Equal(MailRuServer.QuotaBytes, provider.Quota);
+            Assert.Equal(MailRuServer.QuotaBytes - used, provider.Available);
+        }
+
+        [Fact]
         public void BrowseListsTheRootAndAFolder()
         {
             Directory.CreateDirectory(Disk("browse/a"));

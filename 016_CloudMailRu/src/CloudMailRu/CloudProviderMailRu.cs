@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +15,7 @@ using CloudMailRu.Items;
 // Missing in the part; written from what its files call on it: the API address (ApiUrl), the
 // access token and the mail domain sent with every request (AccessToken, GetDomain), the cookie
 // session (Cookies) with its GET and POST (HttpGet, HttpPost), the upload/download hosts
-// (GetDispatcher) and the loaded top folders (FindFolder). The sign-in takes the mail address and
+// (GetDispatcher), the loaded top folders (FindFolder) and the space (RefreshQuota). The sign-in takes the mail address and
 // password, keeps the session cookies and asks the API for the access token. The name is the one
 // the program's registry uses for Mail.ru.
 namespace CloudMailRu
@@ -87,12 +88,27 @@ namespace CloudMailRu
         {
             MailRuFolder root = new MailRuFolder("", LoggedAccount.Name, this);
             _Roots = new List<ICloudFolder> { root };
+            RefreshQuota();
             return root.Refresh();
         }
 
+        /// <summary>
+        /// Reads the account's space: {"status":200,"body":{"bytes_total":..,"bytes_used":..}}.
+        /// </summary>
         public override bool RefreshQuota()
         {
-            return false;
+            try
+            {
+                Dictionary<string, object> answer = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(HttpGet(ApiUrl + "/api/m1/user/space?access_token=" + AccessToken));
+                Dictionary<string, object> body = (Dictionary<string, object>)answer["body"];
+                Quota = Convert.ToInt64(body["bytes_total"]);
+                Available = Quota - Convert.ToInt64(body["bytes_used"]);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public override bool SupportsFeature(CloudFeatures feature)
