@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Xml;
 using CloudClient.Export;
 using CloudClient.Model;
 using CloudClient.Platform;
@@ -12,7 +13,8 @@ using CloudWebDavItems;
 // from the hrefs of the server's answers (GetIdFromHref, UseIdForName), the two forms of the
 // Destination header (GetDestinationBase, FullDestination), the top folders (FindRootFolder), the
 // listing filter (IsHidden), the web client of the requests (CreateWebClient), and the share link
-// and thumbnail hooks that a service's variant overrides (GetSharedLink, GetThumbnail). The sign-in
+// and thumbnail hooks that a service's variant overrides (GetSharedLink, GetThumbnail), and the space
+// (RefreshQuota, the RFC 4331 properties of the top folder). The sign-in
 // takes the server, user name and password and checks them on the server. The name is the one the
 // program's registry uses for WebDAV.
 namespace CloudWebDav
@@ -96,12 +98,42 @@ namespace CloudWebDav
         {
             WebDavFolder root = new WebDavFolder("/", null, this);
             _Roots = new List<ICloudFolder> { root };
+            RefreshQuota();
             return root.Refresh();
         }
 
+        /// <summary>
+        /// Reads quota-available-bytes and quota-used-bytes of the top folder; false when the
+        /// server gives none (total = used + available).
+        /// </summary>
         public override bool RefreshQuota()
         {
-            return false;
+            try
+            {
+                using (WebClient client = CreateWebClient())
+                {
+                    client.Credentials = GetCredentials();
+                    client.Headers.Add("Depth", "0");
+                    string response = client.UploadString(Server + "/", "PROPFIND", "<?xml version=\"1.0\"?><d:propfind xmlns:d=\"DAV:\"><d:prop><d:quota-available-bytes/><d:quota-used-bytes/></d:prop></d:propfind>");
+                    XmlDocument xmlDocument = new XmlDocument();
+                    xmlDocument.XmlResolver = null;
+                    XmlNamespaceManager manager = new XmlNamespaceManager(xmlDocument.NameTable);
+                    manager.AddNamespace("d", "DAV:");
+                    xmlDocument.LoadXml(response);
+                    XmlNode prop = xmlDocument.SelectSingleNode("//d:propstat[contains(d:status, ' 200 ')]/d:prop", manager);
+                    XmlNode available = prop == null ? null : prop.SelectSingleNode("d:quota-available-bytes", manager);
+                    XmlNode used = prop == null ? null : prop.SelectSingleNode("d:quota-used-bytes", manager);
+                    if (available == null || used == null)
+                        return false;
+                    Available = long.Parse(available.InnerText);
+                    Quota = Available + long.Parse(used.InnerText);
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public override bool SupportsFeature(CloudFeatures feature)
