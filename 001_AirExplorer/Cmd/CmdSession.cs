@@ -49,22 +49,35 @@ internal static class CommandSession
     }
 
     /// <summary>
-    /// The file or folder at a path of the account, or null: the first segment names one of the provider's roots, the
-    /// others its folders; the last one is looked up among the files first. Names compare in form C, ignoring case
-    /// where the provider is case-insensitive.
+    /// The file or folder at a path of the account, or null: the path starts with the name of one of the provider's
+    /// roots, the segments after it name its folders; the last one is looked up among the files first. Names compare
+    /// in form C, ignoring case where the provider is case-insensitive.
     /// </summary>
     public static ICloudItem LoginAuthentication(this AccountManager account, string path)
     {
-        string segment = path.Contains('/') ? path.Substring(0, path.IndexOf('/')) : path;
-        string remaining = path.Contains('/') ? path.Substring(path.IndexOf('/') + 1) : "";
+        string remaining;
+        ICloudFolder root = FindRoot(account, path, out remaining);
+        return root == null ? null : remaining.Length > 0 ? Find(account, root, remaining) : root;
+    }
+
+    /// <summary>
+    /// The root whose name the path starts with, followed by "/" or the end (the longest such name: a root's name may
+    /// hold "/", as Dropbox's and Mail.ru's do), and the rest of the path after it; null when none.
+    /// </summary>
+    private static ICloudFolder FindRoot(AccountManager account, string path, out string remaining)
+    {
+        ICloudFolder found = null;
+        remaining = "";
         foreach (ICloudFolder root in account.Provider.Roots)
         {
-            if (SameName(account, root.Name, segment))
+            int length = root.Name.Length;
+            if (path.Length >= length && (path.Length == length || path[length] == '/') && SameName(account, root.Name, path.Substring(0, length)) && (found == null || length > found.Name.Length))
             {
-                return remaining.Length > 0 ? Find(account, root, remaining) : root;
+                found = root;
+                remaining = path.Substring(Math.Min(path.Length, length + 1));
             }
         }
-        return null;
+        return found;
     }
 
     private static ICloudItem Find(AccountManager account, ICloudFolder folder, string path)
@@ -94,34 +107,31 @@ internal static class CommandSession
         return account.LoginAuthentication(path) as ICloudFolder;
     }
 
-    /// <summary>The folder at a path (first segment: a root's name), creating the missing folders below the root.</summary>
+    /// <summary>The folder at a path (starting with a root's name), creating the missing folders below the root.</summary>
     public static ICloudFolder PrintAuthentication(this AccountManager account, string path)
     {
-        string segment = path.Contains('/') ? path.Substring(0, path.IndexOf('/')) : path;
-        string remaining = path.Contains('/') ? path.Substring(path.IndexOf('/') + 1) : "";
-        foreach (ICloudFolder root in account.Provider.Roots)
+        string remaining;
+        ICloudFolder root = FindRoot(account, path, out remaining);
+        if (root != null)
         {
-            if (root.Name == segment)
+            ICloudFolder folder = root;
+            foreach (string name in remaining.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                ICloudFolder folder = root;
-                foreach (string name in remaining.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                if (folder.Files == null && !folder.Refresh())
                 {
-                    if (folder.Files == null && !folder.Refresh())
-                    {
-                        return null;
-                    }
-                    if (folder.GetSubfolderByName(name) == null)
-                    {
-                        account.CreateSubfolder(folder, name);
-                    }
-                    folder = folder.GetSubfolderByName(name);
-                    if (folder == null)
-                    {
-                        return null;
-                    }
+                    return null;
                 }
-                return folder;
+                if (folder.GetSubfolderByName(name) == null)
+                {
+                    account.CreateSubfolder(folder, name);
+                }
+                folder = folder.GetSubfolderByName(name);
+                if (folder == null)
+                {
+                    return null;
+                }
             }
+            return folder;
         }
         return null;
     }

@@ -13,7 +13,8 @@ namespace Cli.Tests
     /// <summary>
     /// The real servers and a settings folder of the program's own (XDG_CONFIG_HOME, shared with the program's runs so
     /// that the accounts' protected passwords open there): command line enabled with a password, and the accounts
-    /// "ftp", "sftp" and "badftp" (a wrong password) as the program keeps them in Accounts.xml.
+    /// "ftp", "sftp", "badftp" (a wrong password) and "mailru" (Mail.ru's stand-in, through the ServiceRedirects
+    /// setting) as the program keeps them in Accounts.xml.
     /// </summary>
     public class CliFixture : IDisposable
     {
@@ -21,6 +22,7 @@ namespace Cli.Tests
         public readonly FtpServer Ftp = new FtpServer();
         public readonly SftpServer Sftp = new SftpServer();
         public readonly SmtpServer Smtp = new SmtpServer();
+        public readonly Stubs.MailRuServer MailRu = new Stubs.MailRuServer(Path.Combine(Config, "mailru"));
         public static readonly string Config = Path.Combine(Path.GetTempPath(), "cli-" + Guid.NewGuid().ToString("N"));
 
         static CliFixture()
@@ -32,6 +34,7 @@ namespace Cli.Tests
         {
             string folder = Path.Combine(Config, AppInfo.GetProductName());
             Directory.CreateDirectory(folder);
+            MailRu.Start();
             var settings = new AirExplorer.XmlSettings(folder, AppInfo.GetProductName().ToLower() + ".xml");
             settings.SetValue("EnableCommandLine", true);
             settings.SetValue("CommandLinePassword", AppInfo.ComputeMd5Hash(CmdPassword));
@@ -40,11 +43,15 @@ namespace Cli.Tests
             settings.SetValue("email.enablessl", false);
             settings.SetValue("email.from", "cli@mail.example");
             settings.SetValue("email.destination", "reports@mail.example");
+            settings.SetValue("ServiceRedirects", MailRu.Redirects);
             settings.Save();
             var doc = new XmlDocument();
             doc.LoadXml("<?xml version=\"1.0\"?>\n<CloudAccounts version = \"1.0\" />");
             XmlElement accounts = doc.CreateElement("accounts");
-            foreach (Account a in new[] { FtpAccount("ftp", LocalServer.Password), FtpAccount("badftp", "wrong"), SftpAccount("sftp") })
+            var mailRu = new Account { Provider = "Mail.ru", Name = Stubs.MailRuServer.User, DisplayName = "mailru", Description = "" };
+            mailRu.SetProperty("Username", Utils.ProtectString(Stubs.MailRuServer.User));
+            mailRu.SetProperty("Password", Utils.ProtectString(Stubs.MailRuServer.Password));
+            foreach (Account a in new[] { FtpAccount("ftp", LocalServer.Password), FtpAccount("badftp", "wrong"), SftpAccount("sftp"), mailRu })
                 accounts.AppendChild(a.ExportToXmlElement(accounts));
             doc.DocumentElement.AppendChild(accounts);
             doc.Save(Path.Combine(folder, "Accounts.xml"));
@@ -101,6 +108,7 @@ namespace Cli.Tests
             Ftp.Dispose();
             Sftp.Dispose();
             Smtp.Dispose();
+            MailRu.Dispose();
             try { Directory.Delete(Config, true); } catch { }
         }
     }
@@ -157,6 +165,15 @@ namespace Cli.Tests
             Assert.Contains("a.txt", r.Output);
             Assert.DoesNotContain("b.txt", r.Output);
             Assert.Contains("b.txt", Run("dir", "ftp", "ROOT/dir", "/s", Pw).Output);
+        }
+
+        /// <summary>Mail.ru's root is named "WebDAV - user - https://cloud.mail.ru": a path starts with the whole name.</summary>
+        [Fact]
+        public void Mkdir_ReachesARootWhoseNameHoldsSlashes()
+        {
+            var r = Run("mkdir", "mailru", "WebDAV - " + Stubs.MailRuServer.User + " - https://cloud.mail.ru/rooted/deep", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.True(Directory.Exists(Path.Combine(F.MailRu.Root, "rooted", "deep")));
         }
 
         [Fact]
