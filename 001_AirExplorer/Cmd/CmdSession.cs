@@ -11,8 +11,8 @@ using CloudClient.CmdLine;
 // task engine, which stay out of the build (they rest on the renamed copy's missing hubs): written from those calls
 // on the program's own per-account manager (src/Start/Engine.cs AccountManager), its folder look-ups
 // (src/Sync/SyncTransfers.cs AccountFolders.CreateSubfolder), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
-// The handlers' encryption switches, and the conflict switches of all but download, are handed on and not used: the
-// queue's tasks take none of them.
+// The handlers' encryption switches, and the conflict switches of all but download and upload, are handed on and not
+// used: the queue's tasks take none of them.
 // In the global namespace, so that the handlers of every namespace reach these calls.
 internal static class CommandSession
 {
@@ -160,22 +160,40 @@ internal static class CommandSession
         Kernel.Instance.Tasks.Add(new MoveItemTask(() => item.Move(folder)));
     }
 
-    /// <summary>Queues the upload of local files and folders into a folder; with zip options, each one as a zip upload.</summary>
+    /// <summary>
+    /// Queues the upload of local files and folders into a folder; with zip options, each one as a zip upload. A file
+    /// that is there already goes as the conflict switch says: skipped (reported as the callback's cancelled upload),
+    /// uploaded under a free name "name (n).ext", or replaced.
+    /// </summary>
     public static void InterruptGetter(this AccountManager account, string[] paths, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options, AirExplorer.Classes.PageObject zip = null)
     {
         int queued = Kernel.Instance.Tasks.GetList().Count;
+        AirExplorer.Expressions.TestsBaseExpression callback = taskCallback;
         foreach (string path in paths)
         {
             if (zip != null)
             {
                 Kernel.Instance.Tasks.Add(new ZipUploadTask(folder, path, zip) { Source = path, Destination = folder.FullPath, Account = account.Account });
             }
+            else if (options == ConflictOptions.Skip || options == ConflictOptions.Rename)
+            {
+                // The resolver knows the files of a folder by their full paths.
+                string full = Path.GetFullPath(path);
+                ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = new ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(folder, new List<string> { full }, options);
+                QueuedTransfers.Upload(account, folder, full, resolver);
+                foreach (string file in Directory.Exists(full) ? Directory.GetFiles(full, "*", SearchOption.AllDirectories) : new[] { full })
+                {
+                    if (callback != null && resolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(file) == ConflictOptions.Skip)
+                    {
+                        callback(folder, false, new object[] { file, TaskState.Cancelled });
+                    }
+                }
+            }
             else
             {
                 QueuedTransfers.Upload(account, folder, path);
             }
         }
-        AirExplorer.Expressions.TestsBaseExpression callback = taskCallback;
         if (callback != null)
         {
             foreach (CloudTask task in Kernel.Instance.Tasks.GetList().Skip(queued).ToList())

@@ -211,6 +211,22 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void Upload_SkipsOrRenamesAnExistingFile()
+        {
+            string file = Local("same.txt");
+            File.WriteAllText(file, "new");
+            Directory.CreateDirectory(F.Ftp.Disk("clash"));
+            File.WriteAllText(F.Ftp.Disk("clash/same.txt"), "old");
+            var r = Run("upload", file, "ftp", "ROOT/clash", "/S", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Contains("File already exists, ignoring upload", r.Output);
+            Assert.Equal("old", File.ReadAllText(F.Ftp.Disk("clash/same.txt")));
+            Assert.Equal(0, Run("upload", file, "ftp", "ROOT/clash", "/R", Pw).Code);
+            Assert.Equal("old", File.ReadAllText(F.Ftp.Disk("clash/same.txt")));
+            Assert.Equal("new", File.ReadAllText(F.Ftp.Disk("clash/same (1).txt")));
+        }
+
+        [Fact]
         public void ZipUpload_ZipsAFolderAndAFileWithAPassword()
         {
             string file = Local("z.txt");

@@ -15,14 +15,17 @@ namespace ZALRIZO
         private CloudClient.Model.ICloudFolder targetFolder;
         private List<string> sourcePaths;
         private string targetPath;
+        private CloudClient.ConflictOptions defaultAction;
 
-        public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(CloudClient.Model.ICloudFolder folder, List<string> sources)
+        /// <summary>A default action other than NotSelected is applied to every conflict without asking (the command line's switch).</summary>
+        public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(CloudClient.Model.ICloudFolder folder, List<string> sources, CloudClient.ConflictOptions action = CloudClient.ConflictOptions.NotSelected)
         {
             // Unlike the path-based constructor, this one leaves targetPath unset.
             CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
 
             targetFolder = folder;
             sourcePaths = sources;
+            defaultAction = action;
         }
 
         public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(string path)
@@ -151,6 +154,10 @@ namespace ZALRIZO
                 {
                     if (conflict.NLJACLLNOOMIJDEJECHIKMFJMKMOGJIOLMKJ == path)
                     {
+                        if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected && defaultAction != CloudClient.ConflictOptions.NotSelected)
+                        {
+                            conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = defaultAction;
+                        }
                         if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected)
                         {
                             // Only the first query for a path shows a dialog. Later queries return
