@@ -211,9 +211,8 @@ namespace CloudSyncCli
                 finishedEvent.WaitOne();
                 if (!string.IsNullOrEmpty(reportOption) && reportOption.StartsWith("/reportfile="))
                 {
-                    // Drops the 12-character "/reportfile=" prefix; any surrounding quotes are
-                    // left in the path.
-                    reportOption = reportOption.Substring(12);
+                    // Drops the 12-character "/reportfile=" prefix and any surrounding quotes.
+                    reportOption = reportOption.Substring(12).Trim('"');
                     ReportWriter.SaveReport(reportOption, session);
                 }
                 result = ReportWriter.ToExitCode(session.GetStatistics());
