@@ -390,6 +390,21 @@ namespace CloudSyncCli
             File.WriteAllText(path, session.CreateReport());
         }
 
+        /// <summary>
+        /// What /compareonly and /compareonlydiff print from the comparison: one line per compared item (for
+        /// /compareonlydiff only those that differ), its path and the action the comparison chose.
+        /// </summary>
+        public static void PrintComparison(FolderSync.FolderSyncTask session, CloudClient.Sync.LogCompareEvents compare)
+        {
+            foreach (CloudSync.ViewModels.SyncItemViewModel item in session.Items.Values)
+            {
+                if (compare == CloudClient.Sync.LogCompareEvents.ShowAll || !item.Equal)
+                {
+                    AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(item.GetRelativePath() + "\t" + item.GetSyncActionName(), false);
+                }
+            }
+        }
+
         public static CmdError ToExitCode(FolderSync.SyncStatistics statistics)
         {
             return statistics.FailedFiles + statistics.FailedFolders > 0 ? CmdError.ERROR : CmdError.OK;

@@ -194,9 +194,10 @@ namespace CloudSyncCli
                 {
                     session.UpdateStatistics(null);
                     WorkerListenerResolver.PrepareItem("Sync tasks: " + session.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetPendingBytes()), false);
-                    // Compare only: the summary is printed and the command returns without synchronizing.
+                    // Compare only: the compared items and the summary are printed and the command returns without synchronizing.
                     if (compareOnly != LogCompareEvents.No)
                     {
+                        ReportWriter.PrintComparison(session, compareOnly);
                         Kernel.Instance.Stop(false);
                         return CmdError.OK;
                     }

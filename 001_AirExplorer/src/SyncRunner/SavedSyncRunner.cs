@@ -138,9 +138,10 @@ namespace SyncRunner
 				// output read.
 				syncJob.UpdateStatistics(null);
 				WorkerListenerResolver.PrepareItem("Sync tasks: " + syncJob.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(syncJob.GetPendingBytes()));
-				// Compare only: the summary is printed and the command returns without synchronizing.
+				// Compare only: the compared items and the summary are printed and the command returns without synchronizing.
 				if (compareOnly != LogCompareEvents.No)
 				{
+					CloudSyncCli.ReportWriter.PrintComparison(syncJob, compareOnly);
 					return CmdError.OK;
 				}
 			}
