@@ -59,9 +59,7 @@ namespace CloudSyncCli
                 string error = null;
                 CloudClient.Model.IFileSystemItem ftSource = null;
                 CloudClient.Model.IFileSystemItem fsTarget = null;
-                // "Local" is matched case-sensitively, so "local" (as in the usage example) is
-                // looked up as a saved account name instead.
-                if (sourceAccount == "Local")
+                if (string.Equals(sourceAccount, "Local", StringComparison.OrdinalIgnoreCase))
                 {
                     if (Directory.Exists(sourcePath))
                     {
@@ -92,7 +90,7 @@ namespace CloudSyncCli
                 // reported.
                 if (error == null)
                 {
-                    if (targetAccount == "Local")
+                    if (string.Equals(targetAccount, "Local", StringComparison.OrdinalIgnoreCase))
                     {
                         if (Directory.Exists(targetPath))
                         {

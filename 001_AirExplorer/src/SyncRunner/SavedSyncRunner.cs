@@ -61,7 +61,7 @@ namespace SyncRunner
 			IFileSystemItem fileSystemItem2 = null;
 			// Provider "Local" means a plain directory path; any other value is looked up as a
 			// cloud account by provider, account and key.
-			if (savedSync.LeftProvider == "Local")
+			if (string.Equals(savedSync.LeftProvider, "Local", StringComparison.OrdinalIgnoreCase))
 			{
 				if (Directory.Exists(savedSync.LeftPath))
 				{
@@ -92,7 +92,7 @@ namespace SyncRunner
 			// reported.
 			if (text == null)
 			{
-				if (savedSync.RightProvider == "Local")
+				if (string.Equals(savedSync.RightProvider, "Local", StringComparison.OrdinalIgnoreCase))
 				{
 					if (Directory.Exists(savedSync.RightPath))
 					{
