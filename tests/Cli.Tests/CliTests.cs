@@ -480,6 +480,14 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void OnlySwitches_AnswerAsWithNoArguments()
+        {
+            var r = Run(Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Contains("startsync ", r.Output);
+        }
+
+        [Fact]
         public void MissingArguments_PrintUsage()
         {
             var r = Run("upload", Pw);

@@ -114,9 +114,8 @@ namespace AirExplorer.Resolver {
             }
 
             setup = filteredArguments.ToArray();
-            // An argument list made only of switches leaves this list empty, and indexing it
-            // throws.
-            string commandName = setup[0];
+            // Only switches, no command: answered as with no arguments (the help).
+            string commandName = setup.Length > 0 ? setup[0] : "help";
             string argument1 = setup.Length > 1 ? setup[1] : "";
             string argument2 = setup.Length > 2 ? setup[2] : "";
             string argument3 = setup.Length > 3 ? setup[3] : "";
