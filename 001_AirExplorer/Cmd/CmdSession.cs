@@ -11,8 +11,8 @@ using CloudClient.CmdLine;
 // task engine, which stay out of the build (they rest on the renamed copy's missing hubs): written from those calls
 // on the program's own per-account manager (src/Start/Engine.cs AccountManager), its folder look-ups
 // (src/Sync/SyncTransfers.cs AccountFolders.CreateSubfolder), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
-// The handlers' encryption switches, and the conflict switches of all but download, are handed on and not used: the
-// queue's tasks take none of them.
+// The handlers' encryption switches, and the conflict switches of all but download and upload, are handed on and not
+// used: the queue's tasks take none of them.
 // In the global namespace, so that the handlers of every namespace reach these calls.
 internal static class CommandSession
 {
@@ -49,22 +49,35 @@ internal static class CommandSession
     }
 
     /// <summary>
-    /// The file or folder at a path of the account, or null: the first segment names one of the provider's roots, the
-    /// others its folders; the last one is looked up among the files first. Names compare in form C, ignoring case
-    /// where the provider is case-insensitive.
+    /// The file or folder at a path of the account, or null: the path starts with the name of one of the provider's
+    /// roots, the segments after it name its folders; the last one is looked up among the files first. Names compare
+    /// in form C, ignoring case where the provider is case-insensitive.
     /// </summary>
     public static ICloudItem LoginAuthentication(this AccountManager account, string path)
     {
-        string segment = path.Contains('/') ? path.Substring(0, path.IndexOf('/')) : path;
-        string remaining = path.Contains('/') ? path.Substring(path.IndexOf('/') + 1) : "";
+        string remaining;
+        ICloudFolder root = FindRoot(account, path, out remaining);
+        return root == null ? null : remaining.Length > 0 ? Find(account, root, remaining) : root;
+    }
+
+    /// <summary>
+    /// The root whose name the path starts with, followed by "/" or the end (the longest such name: a root's name may
+    /// hold "/", as Dropbox's and Mail.ru's do), and the rest of the path after it; null when none.
+    /// </summary>
+    private static ICloudFolder FindRoot(AccountManager account, string path, out string remaining)
+    {
+        ICloudFolder found = null;
+        remaining = "";
         foreach (ICloudFolder root in account.Provider.Roots)
         {
-            if (SameName(account, root.Name, segment))
+            int length = root.Name.Length;
+            if (path.Length >= length && (path.Length == length || path[length] == '/') && SameName(account, root.Name, path.Substring(0, length)) && (found == null || length > found.Name.Length))
             {
-                return remaining.Length > 0 ? Find(account, root, remaining) : root;
+                found = root;
+                remaining = path.Substring(Math.Min(path.Length, length + 1));
             }
         }
-        return null;
+        return found;
     }
 
     private static ICloudItem Find(AccountManager account, ICloudFolder folder, string path)
@@ -94,34 +107,31 @@ internal static class CommandSession
         return account.LoginAuthentication(path) as ICloudFolder;
     }
 
-    /// <summary>The folder at a path (first segment: a root's name), creating the missing folders below the root.</summary>
+    /// <summary>The folder at a path (starting with a root's name), creating the missing folders below the root.</summary>
     public static ICloudFolder PrintAuthentication(this AccountManager account, string path)
     {
-        string segment = path.Contains('/') ? path.Substring(0, path.IndexOf('/')) : path;
-        string remaining = path.Contains('/') ? path.Substring(path.IndexOf('/') + 1) : "";
-        foreach (ICloudFolder root in account.Provider.Roots)
+        string remaining;
+        ICloudFolder root = FindRoot(account, path, out remaining);
+        if (root != null)
         {
-            if (root.Name == segment)
+            ICloudFolder folder = root;
+            foreach (string name in remaining.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                ICloudFolder folder = root;
-                foreach (string name in remaining.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                if (folder.Files == null && !folder.Refresh())
                 {
-                    if (folder.Files == null && !folder.Refresh())
-                    {
-                        return null;
-                    }
-                    if (folder.GetSubfolderByName(name) == null)
-                    {
-                        account.CreateSubfolder(folder, name);
-                    }
-                    folder = folder.GetSubfolderByName(name);
-                    if (folder == null)
-                    {
-                        return null;
-                    }
+                    return null;
                 }
-                return folder;
+                if (folder.GetSubfolderByName(name) == null)
+                {
+                    account.CreateSubfolder(folder, name);
+                }
+                folder = folder.GetSubfolderByName(name);
+                if (folder == null)
+                {
+                    return null;
+                }
             }
+            return folder;
         }
         return null;
     }
@@ -150,22 +160,40 @@ internal static class CommandSession
         Kernel.Instance.Tasks.Add(new MoveItemTask(() => item.Move(folder)));
     }
 
-    /// <summary>Queues the upload of local files and folders into a folder; with zip options, each one as a zip upload.</summary>
+    /// <summary>
+    /// Queues the upload of local files and folders into a folder; with zip options, each one as a zip upload. A file
+    /// that is there already goes as the conflict switch says: skipped (reported as the callback's cancelled upload),
+    /// uploaded under a free name "name (n).ext", or replaced.
+    /// </summary>
     public static void InterruptGetter(this AccountManager account, string[] paths, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options, AirExplorer.Classes.PageObject zip = null)
     {
         int queued = Kernel.Instance.Tasks.GetList().Count;
+        AirExplorer.Expressions.TestsBaseExpression callback = taskCallback;
         foreach (string path in paths)
         {
             if (zip != null)
             {
                 Kernel.Instance.Tasks.Add(new ZipUploadTask(folder, path, zip) { Source = path, Destination = folder.FullPath, Account = account.Account });
             }
+            else if (options == ConflictOptions.Skip || options == ConflictOptions.Rename)
+            {
+                // The resolver knows the files of a folder by their full paths.
+                string full = Path.GetFullPath(path);
+                ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = new ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(folder, new List<string> { full }, options);
+                QueuedTransfers.Upload(account, folder, full, resolver);
+                foreach (string file in Directory.Exists(full) ? Directory.GetFiles(full, "*", SearchOption.AllDirectories) : new[] { full })
+                {
+                    if (callback != null && resolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(file) == ConflictOptions.Skip)
+                    {
+                        callback(folder, false, new object[] { file, TaskState.Cancelled });
+                    }
+                }
+            }
             else
             {
                 QueuedTransfers.Upload(account, folder, path);
             }
         }
-        AirExplorer.Expressions.TestsBaseExpression callback = taskCallback;
         if (callback != null)
         {
             foreach (CloudTask task in Kernel.Instance.Tasks.GetList().Skip(queued).ToList())
@@ -353,9 +381,28 @@ namespace CloudSyncCli
     /// </summary>
     internal static class ReportWriter
     {
+        /// <summary>Writes the report; the path's macros {DATE}, {DATETIME} and {DATETIMESECONDS} expand as /logfile's do.</summary>
         public static void SaveReport(string path, FolderSync.FolderSyncTask session)
         {
+            path = path.Replace("{DATE}", DateTime.Now.ToString("yyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
+            path = path.Replace("{DATETIME}", DateTime.Now.ToString("yyyMMdd-HHmm", System.Globalization.CultureInfo.InvariantCulture));
+            path = path.Replace("{DATETIMESECONDS}", DateTime.Now.ToString("yyyMMdd-HHmmss", System.Globalization.CultureInfo.InvariantCulture));
             File.WriteAllText(path, session.CreateReport());
+        }
+
+        /// <summary>
+        /// What /compareonly and /compareonlydiff print from the comparison: one line per compared item (for
+        /// /compareonlydiff only those that differ), its path and the action the comparison chose.
+        /// </summary>
+        public static void PrintComparison(FolderSync.FolderSyncTask session, CloudClient.Sync.LogCompareEvents compare)
+        {
+            foreach (CloudSync.ViewModels.SyncItemViewModel item in session.Items.Values)
+            {
+                if (compare == CloudClient.Sync.LogCompareEvents.ShowAll || !item.Equal)
+                {
+                    AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(item.GetRelativePath() + "\t" + item.GetSyncActionName(), false);
+                }
+            }
         }
 
         public static CmdError ToExitCode(FolderSync.SyncStatistics statistics)

@@ -13,7 +13,8 @@ namespace Cli.Tests
     /// <summary>
     /// The real servers and a settings folder of the program's own (XDG_CONFIG_HOME, shared with the program's runs so
     /// that the accounts' protected passwords open there): command line enabled with a password, and the accounts
-    /// "ftp", "sftp" and "badftp" (a wrong password) as the program keeps them in Accounts.xml.
+    /// "ftp", "sftp", "badftp" (a wrong password) and "mailru" (Mail.ru's stand-in, through the ServiceRedirects
+    /// setting) as the program keeps them in Accounts.xml.
     /// </summary>
     public class CliFixture : IDisposable
     {
@@ -21,6 +22,7 @@ namespace Cli.Tests
         public readonly FtpServer Ftp = new FtpServer();
         public readonly SftpServer Sftp = new SftpServer();
         public readonly SmtpServer Smtp = new SmtpServer();
+        public readonly Stubs.MailRuServer MailRu = new Stubs.MailRuServer(Path.Combine(Config, "mailru"));
         public static readonly string Config = Path.Combine(Path.GetTempPath(), "cli-" + Guid.NewGuid().ToString("N"));
 
         static CliFixture()
@@ -32,6 +34,7 @@ namespace Cli.Tests
         {
             string folder = Path.Combine(Config, AppInfo.GetProductName());
             Directory.CreateDirectory(folder);
+            MailRu.Start();
             var settings = new AirExplorer.XmlSettings(folder, AppInfo.GetProductName().ToLower() + ".xml");
             settings.SetValue("EnableCommandLine", true);
             settings.SetValue("CommandLinePassword", AppInfo.ComputeMd5Hash(CmdPassword));
@@ -40,11 +43,15 @@ namespace Cli.Tests
             settings.SetValue("email.enablessl", false);
             settings.SetValue("email.from", "cli@mail.example");
             settings.SetValue("email.destination", "reports@mail.example");
+            settings.SetValue("ServiceRedirects", MailRu.Redirects);
             settings.Save();
             var doc = new XmlDocument();
             doc.LoadXml("<?xml version=\"1.0\"?>\n<CloudAccounts version = \"1.0\" />");
             XmlElement accounts = doc.CreateElement("accounts");
-            foreach (Account a in new[] { FtpAccount("ftp", LocalServer.Password), FtpAccount("badftp", "wrong"), SftpAccount("sftp") })
+            var mailRu = new Account { Provider = "Mail.ru", Name = Stubs.MailRuServer.User, DisplayName = "mailru", Description = "" };
+            mailRu.SetProperty("Username", Utils.ProtectString(Stubs.MailRuServer.User));
+            mailRu.SetProperty("Password", Utils.ProtectString(Stubs.MailRuServer.Password));
+            foreach (Account a in new[] { FtpAccount("ftp", LocalServer.Password), FtpAccount("badftp", "wrong"), SftpAccount("sftp"), mailRu })
                 accounts.AppendChild(a.ExportToXmlElement(accounts));
             doc.DocumentElement.AppendChild(accounts);
             doc.Save(Path.Combine(folder, "Accounts.xml"));
@@ -101,6 +108,7 @@ namespace Cli.Tests
             Ftp.Dispose();
             Sftp.Dispose();
             Smtp.Dispose();
+            MailRu.Dispose();
             try { Directory.Delete(Config, true); } catch { }
         }
     }
@@ -159,6 +167,15 @@ namespace Cli.Tests
             Assert.Contains("b.txt", Run("dir", "ftp", "ROOT/dir", "/s", Pw).Output);
         }
 
+        /// <summary>Mail.ru's root is named "WebDAV - user - https://cloud.mail.ru": a path starts with the whole name.</summary>
+        [Fact]
+        public void Mkdir_ReachesARootWhoseNameHoldsSlashes()
+        {
+            var r = Run("mkdir", "mailru", "WebDAV - " + Stubs.MailRuServer.User + " - https://cloud.mail.ru/rooted/deep", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.True(Directory.Exists(Path.Combine(F.MailRu.Root, "rooted", "deep")));
+        }
+
         [Fact]
         public void Quota_Shows()
         {
@@ -191,6 +208,22 @@ namespace Cli.Tests
             Assert.Equal("uploaded", File.ReadAllText(F.Sftp.Disk("upl/up.txt")));
             Assert.Equal(0, Run("upload", Path.Combine(Path.GetDirectoryName(file), "tree"), "sftp", "[root]" + F.Sftp.Root + "/upl", Pw).Code);
             Assert.Equal("tree", File.ReadAllText(F.Sftp.Disk("upl/tree/t.txt")));
+        }
+
+        [Fact]
+        public void Upload_SkipsOrRenamesAnExistingFile()
+        {
+            string file = Local("same.txt");
+            File.WriteAllText(file, "new");
+            Directory.CreateDirectory(F.Ftp.Disk("clash"));
+            File.WriteAllText(F.Ftp.Disk("clash/same.txt"), "old");
+            var r = Run("upload", file, "ftp", "ROOT/clash", "/S", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Contains("File already exists, ignoring upload", r.Output);
+            Assert.Equal("old", File.ReadAllText(F.Ftp.Disk("clash/same.txt")));
+            Assert.Equal(0, Run("upload", file, "ftp", "ROOT/clash", "/R", Pw).Code);
+            Assert.Equal("old", File.ReadAllText(F.Ftp.Disk("clash/same.txt")));
+            Assert.Equal("new", File.ReadAllText(F.Ftp.Disk("clash/same (1).txt")));
         }
 
         [Fact]
@@ -444,6 +477,14 @@ namespace Cli.Tests
             var r = Run("frobnicate", Pw);
             Assert.Equal(4, r.Code);
             Assert.Contains("Unknown command frobnicate", r.Output);
+        }
+
+        [Fact]
+        public void OnlySwitches_AnswerAsWithNoArguments()
+        {
+            var r = Run(Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Contains("startsync ", r.Output);
         }
 
         [Fact]

@@ -59,9 +59,7 @@ namespace CloudSyncCli
                 string error = null;
                 CloudClient.Model.IFileSystemItem ftSource = null;
                 CloudClient.Model.IFileSystemItem fsTarget = null;
-                // "Local" is matched case-sensitively, so "local" (as in the usage example) is
-                // looked up as a saved account name instead.
-                if (sourceAccount == "Local")
+                if (string.Equals(sourceAccount, "Local", StringComparison.OrdinalIgnoreCase))
                 {
                     if (Directory.Exists(sourcePath))
                     {
@@ -92,7 +90,7 @@ namespace CloudSyncCli
                 // reported.
                 if (error == null)
                 {
-                    if (targetAccount == "Local")
+                    if (string.Equals(targetAccount, "Local", StringComparison.OrdinalIgnoreCase))
                     {
                         if (Directory.Exists(targetPath))
                         {
@@ -194,9 +192,10 @@ namespace CloudSyncCli
                 {
                     session.UpdateStatistics(null);
                     WorkerListenerResolver.PrepareItem("Sync tasks: " + session.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetPendingBytes()), false);
-                    // Compare only: the summary is printed and the command returns without synchronizing.
+                    // Compare only: the compared items and the summary are printed and the command returns without synchronizing.
                     if (compareOnly != LogCompareEvents.No)
                     {
+                        ReportWriter.PrintComparison(session, compareOnly);
                         Kernel.Instance.Stop(false);
                         return CmdError.OK;
                     }
@@ -211,9 +210,8 @@ namespace CloudSyncCli
                 finishedEvent.WaitOne();
                 if (!string.IsNullOrEmpty(reportOption) && reportOption.StartsWith("/reportfile="))
                 {
-                    // Drops the 12-character "/reportfile=" prefix; any surrounding quotes are
-                    // left in the path.
-                    reportOption = reportOption.Substring(12);
+                    // Drops the 12-character "/reportfile=" prefix and any surrounding quotes.
+                    reportOption = reportOption.Substring(12).Trim('"');
                     ReportWriter.SaveReport(reportOption, session);
                 }
                 result = ReportWriter.ToExitCode(session.GetStatistics());

@@ -61,7 +61,7 @@ namespace SyncRunner
 			IFileSystemItem fileSystemItem2 = null;
 			// Provider "Local" means a plain directory path; any other value is looked up as a
 			// cloud account by provider, account and key.
-			if (savedSync.LeftProvider == "Local")
+			if (string.Equals(savedSync.LeftProvider, "Local", StringComparison.OrdinalIgnoreCase))
 			{
 				if (Directory.Exists(savedSync.LeftPath))
 				{
@@ -92,7 +92,7 @@ namespace SyncRunner
 			// reported.
 			if (text == null)
 			{
-				if (savedSync.RightProvider == "Local")
+				if (string.Equals(savedSync.RightProvider, "Local", StringComparison.OrdinalIgnoreCase))
 				{
 					if (Directory.Exists(savedSync.RightPath))
 					{
@@ -138,9 +138,10 @@ namespace SyncRunner
 				// output read.
 				syncJob.UpdateStatistics(null);
 				WorkerListenerResolver.PrepareItem("Sync tasks: " + syncJob.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(syncJob.GetPendingBytes()));
-				// Compare only: the summary is printed and the command returns without synchronizing.
+				// Compare only: the compared items and the summary are printed and the command returns without synchronizing.
 				if (compareOnly != LogCompareEvents.No)
 				{
+					CloudSyncCli.ReportWriter.PrintComparison(syncJob, compareOnly);
 					return CmdError.OK;
 				}
 			}
