@@ -12,8 +12,8 @@
 // undeletefile (fileid or folderid: back to where it was), deletefilepermanently (fileid or
 // folderid; fileid=0 empties the trash). Every API call wants an auth token issued here, by
 // IssueToken or by the sign-in userinfo?getauth=1&username=U&password=P of the one account
-// (Email, Password), which the part itself doesn't call (it signs in with a kept token) but a
-// start script can.
+// (Email, Password), which the part's add-account calls. userinfo with a token gives the account's
+// quota (QuotaBytes) and usedquota (the size of the files in the folder, the trash's too).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +28,7 @@ namespace Stubs
     {
         public const string Email = "user@example.com";
         public const string Password = "secret";
+        public const long QuotaBytes = 10L * 1024 * 1024 * 1024;
 
         private readonly object sync = new object();
         private readonly HashSet<string> tokens = new HashSet<string>();
@@ -103,6 +104,11 @@ namespace Stubs
                 }
                 else if (ItemCall(context, method, query))
                 {
+                }
+                else if (method == "userinfo")
+                {
+                    long used = new DirectoryInfo(Root).EnumerateFiles("*", SearchOption.AllDirectories).Sum(f => f.Length);
+                    Reply(context, 0, null, new Dictionary<string, object> { { "email", Email }, { "quota", QuotaBytes }, { "usedquota", used } });
                 }
                 else if (method == "listdeleted")
                 {

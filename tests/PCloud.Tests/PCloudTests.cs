@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
@@ -77,6 +79,46 @@ namespace PCloud.Tests
             var data = new byte[size];
             new Random(size).NextBytes(data);
             return data;
+        }
+
+        /// <summary>Fills the e-mail/password prompt the add-account opens, and accepts it.</summary>
+        private static void AnswerLoginDialog(string password)
+        {
+            new Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FormSimpleLogin" && f.Visible);
+                    if (form != null)
+                    {
+                        form.Invoke(new Action(() =>
+                        {
+                            foreach (var field in new[] { "textBoxUser", "textBoxPassword" })
+                                ((TextBox)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text = field == "textBoxUser" ? PCloudServer.Email : password;
+                            ((Button)form.AcceptButton).PerformClick();
+                        }));
+                        return;
+                    }
+                    Thread.Sleep(100);
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        [Fact]
+        public void AddAccount_RefusesAWrongPassword_SignsInWithTheRightOne_AndReadsTheQuota()
+        {
+            ICloudProvider provider = PluginLoader.CreateProvider("pCloud");
+            AnswerLoginDialog("wrong");
+            Assert.Null(provider.AddAccount());
+            AnswerLoginDialog(PCloudServer.Password);
+            Account account = provider.AddAccount();
+
+            Assert.NotNull(account);
+            Assert.True(provider.Initialize());
+            Assert.Equal("", provider.Roots[0].Name);
+            long used = new DirectoryInfo(server.Root).EnumerateFiles("*", SearchOption.AllDirectories).Sum(f => f.Length);
+            Assert.Equal(PCloudServer.QuotaBytes, provider.Quota);
+            Assert.Equal(PCloudServer.QuotaBytes - used, provider.Available);
         }
 
         [Fact]
@@ -334,7 +376,10 @@ namespace PCloud.Tests
         public void ATokenTheServiceRefusesIsReported()
         {
             string id = Deleted("kept.txt", new byte[5]);
-            RecycleBin trash = Trash("not-issued");
+            RecycleBin trash = Trash(server.IssueToken());
+            Account stale = new Account { Provider = "pCloud", Name = "user@example.com" };
+            stale.SetProperty("auth", Utils.ProtectString("not-issued"));
+            Assert.True(trash.CloudProvider.DoLogin(stale));
 
             Assert.False(trash.Refresh());
             CloudResult result = trash.Empty();

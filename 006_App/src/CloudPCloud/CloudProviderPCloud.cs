@@ -7,15 +7,16 @@ using System.Web.Script.Serialization;
 using App.Folders;
 using CloudClient.Export;
 using CloudClient.Model;
+using CloudClient.Platform;
 using CloudClient.Plugins;
 using RecycleBinRoots;
 
 // Missing in the part; written from what its files call on it: the method calls of the service's
 // API (GetMethodResult, pD) with the account's auth token (GetAuthString, GetAuthQuery), the
 // thumbnail host (Host), the list conversion of
-// the replies (ConvertList, L2) and the trash reset after a delete (wQ). The part holds no sign-in
-// form: an account signs in with the auth token it keeps. The name is the one the program's
-// accounts use for this service.
+// the replies (ConvertList, L2) and the trash reset after a delete (wQ). The sign-in takes the
+// e-mail and password, and the account keeps the auth token the service gives for them. The name
+// is the one the program's accounts use for this service.
 namespace CloudPCloud
 {
     [PluginName("pCloud")]
@@ -57,7 +58,7 @@ namespace CloudPCloud
             using (WebClient client = new WebClient())
             {
                 client.Encoding = Encoding.UTF8;
-                string reply = client.DownloadString(ApiBase + method + "?auth=" + Uri.EscapeDataString(auth) + (parameters.Length > 0 ? "&" + parameters : ""));
+                string reply = client.DownloadString(ApiBase + method + "?" + (auth.Length > 0 ? GetAuthQuery() + (parameters.Length > 0 ? "&" : "") : "") + parameters);
                 Dictionary<string, object> json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(reply);
                 if (Convert.ToInt32(json["result"]) != 0)
                 {
@@ -80,7 +81,22 @@ namespace CloudPCloud
 
         public override Account AddAccount()
         {
-            return null;
+            string u, p;
+            if (!PlatformUtils.GetUserAndPassword(out u, out p, null, Name + ": Login..."))
+                return null;
+            Account account = new Account { Provider = "pCloud", Name = u };
+            try
+            {
+                auth = "";
+                Dictionary<string, object> json = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(GetMethodResult("userinfo", "getauth=1&username=" + Uri.EscapeDataString(u) + "&password=" + Uri.EscapeDataString(p)));
+                account.SetProperty("auth", Utils.ProtectString((string)json["auth"]));
+            }
+            catch (Exception ex)
+            {
+                LastError = ex.Message;
+                return null;
+            }
+            return DoLogin(account) ? account : null;
         }
 
         public override bool DoLogin(Account account)
@@ -93,14 +109,29 @@ namespace CloudPCloud
         public override bool Initialize()
         {
             recycleBin = new RootRecycleBin(this);
-            // The account's top folder has the id 0 and no parent.
-            _Roots = new List<ICloudFolder> { new CloudFolder("0", null, this), recycleBin };
-            return true;
+            // The account's top folder has the id 0 and no parent; its listing gives its name.
+            CloudFolder root = new CloudFolder("0", null, this);
+            _Roots = new List<ICloudFolder> { root, recycleBin };
+            // The space is read at sign-in too: the command line's quota reads it after connecting.
+            RefreshQuota();
+            return root.Refresh();
         }
 
+        /// <summary>The account's space and what its files take, from userinfo.</summary>
         public override bool RefreshQuota()
         {
-            return false;
+            try
+            {
+                Dictionary<string, object> json = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(GetMethodResult("userinfo", ""));
+                Quota = Convert.ToInt64(json["quota"]);
+                Available = Quota - Convert.ToInt64(json["usedquota"]);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LastError = ex.Message;
+                return false;
+            }
         }
 
         public override bool SupportsFeature(CloudFeatures feature)
