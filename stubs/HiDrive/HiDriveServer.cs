@@ -1,8 +1,10 @@
 // Stand-in for the HiDrive REST API 2.1 (https://api.hidrive.strato.com/2.1/...), for part 008, as
 // the part's folder, file, uploader and downloader call it. The account's files are the Root
 // folder; every folder and file gets an id ("b" + number) that follows it through renames and
-// moves. Every request wants "Authorization: Bearer TOKEN" with a token issued here (IssueToken);
-// errors answer with an HTTP status and {"code": "N", "msg": "..."}. Routes: GET dir (pid or
+// moves. Every request wants "Authorization: Bearer TOKEN" with a token issued here (IssueToken, or
+// the sign-in of the part's window on www.hidrive.strato.com: GET oauth2/authorize sends the browser
+// back to redirect_uri#code/CODE, POST oauth2/token trades the code, with the client id and secret
+// the part holds, for an access token); errors answer with an HTTP status and {"code": "N", "msg": "..."}. Routes: GET dir (pid or
 // path=/, members=dir,file, limit=offset,count, fields=rshare for the folder's shares), POST dir
 // (pid, path: create), DELETE dir (pid, recursive), POST dir/rename (pid, name), dir/move and
 // dir/copy (src_id, dst = the new name, dst_id, on_exist=autoname); PUT file?dir_id=&name= (the
@@ -11,7 +13,8 @@
 // the target folder's id), file/touch/ (pid, mtime), file/url?pid= (a direct link), and
 // file/thumbnail/?pid= (an image file's own bytes); share: POST share (pid) makes a link for a folder
 // or file, GET share?id= gives its uri, GET share?pid= lists an item's links, POST share/link?id=
-// gives a link's url; a link serves the file here, or a plain listing of the folder.
+// gives a link's url; a link serves the file here, or a plain listing of the folder. GET user/me
+// gives the user's alias (Alias), GET zone the space: quota (QuotaBytes) and what the folder leaves free.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +27,11 @@ namespace Stubs
 {
     public class HiDriveServer : StubServer
     {
+        public const string ClientId = "YOUR_CLIENT_ID", ClientSecret = "YOUR_CLIENT_SECRET", Alias = "user";
+        public const long QuotaBytes = 5L * 1024 * 1024 * 1024;
+
         private readonly object sync = new object();
+        private readonly HashSet<string> codes = new HashSet<string>();
         private readonly HashSet<string> tokens = new HashSet<string>();
         private readonly List<string> ids = new List<string> { "" };   // index = id number, value = path under Root
         private readonly Dictionary<string, string> shares = new Dictionary<string, string>();   // share id -> folder path
@@ -35,7 +42,7 @@ namespace Stubs
         }
 
         /// <summary>The ServiceRedirects value that sends the part's host here.</summary>
-        public string Redirects { get { return "https://api.hidrive.strato.com/=" + BaseUrl; } }
+        public string Redirects { get { return "https://api.hidrive.strato.com/=" + BaseUrl + ";https://www.hidrive.strato.com/=" + BaseUrl; } }
 
         /// <summary>Issues a bearer token, as the service's OAuth2 sign-in does.</summary>
         public string IssueToken()
@@ -61,6 +68,21 @@ namespace Stubs
                     string shared = Full(shares[route.Substring(7)]);
                     if (File.Exists(shared)) WriteFile(context, shared);
                     else WriteText(context, 200, string.Join("\n", Directory.GetFileSystemEntries(shared).Select(Path.GetFileName)));
+                    return;
+                }
+                if (route == "oauth2/authorize" && query["client_id"] == ClientId && query["redirect_uri"] != null)
+                {
+                    string code = Guid.NewGuid().ToString("N");
+                    codes.Add(code);
+                    context.Response.Redirect(query["redirect_uri"] + "#code/" + code);
+                    return;
+                }
+                if (route == "oauth2/token")
+                {
+                    if (form["client_id"] != ClientId || form["client_secret"] != ClientSecret || form["grant_type"] != "authorization_code" || !codes.Remove(form["code"] ?? ""))
+                        WriteJson(context, 400, "{\"error\": \"invalid_grant\"}");
+                    else
+                        Reply(context, new Dictionary<string, object> { { "access_token", IssueToken() }, { "token_type", "Bearer" }, { "expires_in", 3600 }, { "refresh_token", Guid.NewGuid().ToString("N") } });
                     return;
                 }
                 string auth = request.Headers["Authorization"] ?? "";
@@ -161,6 +183,13 @@ namespace Stubs
                     case "POST share/link":
                         if (!shares.ContainsKey(query["id"] ?? "")) { Error(context, 404, "Not Found"); break; }
                         Reply(context, new Dictionary<string, object> { { "id", query["id"] }, { "url", BaseUrl + "shared/" + query["id"] } });
+                        break;
+                    case "GET user/me":
+                        Reply(context, new Dictionary<string, object> { { "alias", Alias } });
+                        break;
+                    case "GET zone":
+                        long used = Directory.GetFiles(Root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+                        WriteJson(context, 200, json.Serialize(new List<object> { new Dictionary<string, object> { { "quota", QuotaBytes }, { "used", used }, { "available", QuotaBytes - used } } }));
                         break;
                     case "GET file/thumbnail":
                         if (file == null) { Error(context, 404, "Not Found"); break; }

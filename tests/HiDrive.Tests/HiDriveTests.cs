@@ -31,7 +31,7 @@ namespace HiDrive.Tests
 
     /// <summary>
     /// Part 008 (HiDrive) as the program loads it, from an account that holds the bearer token the
-    /// stand-in issued (the part has no sign-in of its own).
+    /// stand-in issued (the sign-in window's embedded browser shows nothing under Mono).
     /// </summary>
     public class HiDriveTests : IClassFixture<HiDriveFixture>
     {
@@ -85,6 +85,18 @@ namespace HiDrive.Tests
             account.SetProperty("HiDrive_AccessToken", Utils.ProtectString("token-1"));
             Assert.True(provider.DoLogin(account));
             Assert.Equal("HiDrive", provider.Name);
+        }
+
+        [Fact]
+        public void TheStartReadsTheSpaceOfTheUsersZone()
+        {
+            ICloudProvider provider = Provider(server.IssueToken());
+
+            Assert.True(provider.Initialize());
+
+            long used = Directory.GetFiles(server.Root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+            Assert.Equal(HiDriveServer.QuotaBytes, provider.Quota);
+            Assert.Equal(HiDriveServer.QuotaBytes - used, provider.Available);
         }
 
         [Fact]

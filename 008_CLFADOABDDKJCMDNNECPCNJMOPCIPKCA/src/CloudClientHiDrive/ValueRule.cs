@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
+using CloudClientHiDrive;
 
 namespace Renci.Consumers
 {
@@ -42,7 +43,7 @@ namespace Renci.Consumers
             // non-negative number.
             definitionRule = (BitConverter.ToUInt32(stateBytes, 0) & int.MaxValue).ToString();
 
-            _RecordRule.Navigate(new Uri("https://www.hidrive.strato.com/oauth2/authorize?scope=admin,rw&client_id=" + ConfigModelConsumer._AnnotationRule + "&state=" + definitionRule + "&response_type=code&redirect_uri=" + HttpUtility.UrlEncode(ConfigModelConsumer.m_InterpreterRule)));
+            _RecordRule.Navigate(new Uri("https://www.hidrive.strato.com/oauth2/authorize?scope=admin,rw&client_id=" + CloudProviderHiDrive.ClientId + "&state=" + definitionRule + "&response_type=code&redirect_uri=" + HttpUtility.UrlEncode(CloudProviderHiDrive.RedirectUri)));
         }
 
         private void RunService(object v, WebBrowserDocumentCompletedEventArgs caller)
@@ -67,7 +68,7 @@ namespace Renci.Consumers
                 {
                     wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                     wc.Encoding = System.Text.Encoding.UTF8;
-                    string result = wc.UploadString("https://www.hidrive.strato.com/oauth2/token", "client_id=" + ConfigModelConsumer._AnnotationRule + "&client_secret=" + ConfigModelConsumer._BaseRule + "&code=" + code + "&grant_type=authorization_code");
+                    string result = wc.UploadString("https://www.hidrive.strato.com/oauth2/token", "client_id=" + CloudProviderHiDrive.ClientId + "&client_secret=" + CloudProviderHiDrive.ClientSecret + "&code=" + code + "&grant_type=authorization_code");
                     var dic = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
 
                     m_WrapperRule = new Dictionary<string, string>();
