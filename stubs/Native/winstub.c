@@ -1,14 +1,16 @@
 /*
  * Stand-in for the Windows system DLL functions that AirExplorer.exe calls through P/Invoke
- * (user32, shell32, uxtheme, kernel32). These DLLs don't exist under Mono on Linux; AirExplorer.exe.config
- * maps them to this library with Mono's dllmap. Each function does what lets the program run in
+ * (user32, shell32, uxtheme, kernel32) and its plug-ins' sign-in windows call (wininet). These DLLs don't
+ * exist under Mono on Linux; AirExplorer.exe.config and, beside each plug-in, Plugin.dll.config map them to
+ * this library with Mono's dllmap. Each function does what lets the program run in
  * one process: window properties are kept in a table, EnumWindows walks the windows that carry
  * one, SendMessage hands WM_COPYDATA (the arguments the program forwards to its main window) to the
  * window through Mono's Windows Forms (XplatUI.SendMessage, which runs the window's WndProc on its
  * thread) and delivers no other message; it reaches no other process, as Mono's named mutex, which
  * tells the program whether a copy already runs, doesn't either. A special folder's
  * item id is its CSIDL number and its display name comes from a small table, and there are no
- * visual themes to set, and a file needs no marking as sparse (DeviceIoControl succeeds).
+ * visual themes to set, and a file needs no marking as sparse (DeviceIoControl succeeds), and Mono's
+ * WebBrowser keeps no browser session or cookies to end or suppress (InternetSetOption succeeds).
  */
 #include <dlfcn.h>
 #include <stdint.h>
@@ -115,3 +117,6 @@ int DeviceIoControl(intptr_t device, unsigned code, void *in, unsigned in_size, 
         *returned = 0;
     return 1;
 }
+
+/* wininet: the sign-in windows end the browser session and stop its cookies being kept; Mono's WebBrowser keeps none. */
+int InternetSetOption(intptr_t internet, unsigned option, void *buffer, unsigned length) { return 1; }

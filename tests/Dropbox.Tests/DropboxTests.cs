@@ -215,6 +215,16 @@ namespace Dropbox.Tests
             Assert.Equal(data, File.ReadAllBytes(OnServer("ChunkedUp/large.bin")));
         }
 
+        // The sign-in window ends the browser session through wininet (the plug-in's dllmap to the stand-in)
+        // and starts its browser when created, as the provider creates it on adding an account.
+        [Fact]
+        public void LoginFormIsCreated()
+        {
+            var type = fixture.CreateProvider().GetType().Assembly.GetType("CloudClientCloudDropBox.FormLoginDropBox");
+            using (var form = (System.Windows.Forms.Form)Activator.CreateInstance(type))
+                Assert.False(form.IsDisposed);
+        }
+
         // A token the service no longer accepts: the home folder can't be read, so opening the
         // account fails instead of showing an empty drive.
         [Fact]

@@ -19,6 +19,7 @@ namespace CloudClientCloudCopy
         public FormLoginCopy()
         {
             InitializeComponent();
+            StartLogin();
         }
 
         /// <summary>
