@@ -95,6 +95,22 @@ namespace FtpSftp.Tests
         }
 
         [Fact]
+        public void Search_FindsTheFilesOfEverySubfolder()
+        {
+            for (int i = 0; i < 8; i++)
+            {
+                Directory.CreateDirectory(S.Disk("find/d" + i + "/e"));
+                File.WriteAllText(S.Disk("find/d" + i + "/e/hit" + i + ".txt"), "x");
+            }
+            ICloudFolder find = Root().GetSubfolderByName("find");
+            var found = new System.Collections.Concurrent.ConcurrentBag<string>();
+            var search = new SearchHandler("hit");
+            search.ResultsFound += (s, e) => e.CloudItems.ForEach(item => found.Add(item.Name));
+            find.Search(search);
+            Assert.Equal(8, found.Count);
+        }
+
+        [Fact]
         public void ListingAFolderGoneFromTheServer_Fails()
         {
             Directory.CreateDirectory(S.Disk("gone"));

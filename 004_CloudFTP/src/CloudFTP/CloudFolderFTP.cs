@@ -104,7 +104,9 @@ namespace CloudFTP
         {
             try
             {
-                lock (this)
+                // The provider's one FtpClient is shared by all its folders: the change of folder and
+                // the listing must not interleave with another folder's (the search lists several at once).
+                lock (((CloudProviderFTP)CloudProvider).GetFtpClient())
                 {
                     var result = new List<ICloudFile>();
                     var resultDir = new List<ICloudFolder>();
