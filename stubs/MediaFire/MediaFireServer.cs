@@ -8,7 +8,8 @@
 // other call checks it. Uploads: upload.php (multipart, stored at once), solo_file_upload.php
 // (empty file), upload_check.php (hash and size -> units and the bitmap of units received),
 // upload/resumable (one unit, checked against its SHA-256), poll_upload.php (the resumable file is
-// put together and checked against its hash when every unit is in). Quota from the folder's size.
+// put together and checked against its hash when every unit is in). Quota from the folder's size. A file's
+// "created" is in Pacific time, the service's zone.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -358,6 +359,9 @@ namespace Stubs
             return d;
         }
 
+        /// <summary>The service's zone: a file's "created" is given in Pacific time.</summary>
+        private static readonly TimeZoneInfo Pacific = TimeZoneInfo.FindSystemTimeZoneById("Pacific Standard Time");
+
         private Dictionary<string, object> FileInfo(string rel)
         {
             string full = Full(rel);
@@ -368,7 +372,7 @@ namespace Stubs
                 { "quickkey", KeyOf(rel) },
                 { "filename", Path.GetFileName(rel) },
                 { "size", new System.IO.FileInfo(full).Length.ToString() },
-                { "created", File.GetLastWriteTimeUtc(full).ToString("yyyy-MM-dd HH:mm:ss") },
+                { "created", TimeZoneInfo.ConvertTimeFromUtc(File.GetLastWriteTimeUtc(full), Pacific).ToString("yyyy-MM-dd HH:mm:ss") },
                 { "hash", hash },
                 { "parent_folder_key", KeyOf(Parent(rel)) },
                 { "file_extension", Path.GetExtension(rel).TrimStart('.') },
