@@ -148,10 +148,14 @@ internal static class CommandSession
         Kernel.Instance.Tasks.Add(new RenameItemTask(() => item.Rename(newName)));
     }
 
-    /// <summary>Queues the copy of an item into a folder of the same account.</summary>
+    /// <summary>
+    /// Copies an item into a folder of the same account: the service copies it where it can (as the explorer's paste
+    /// does); else (FTP has no copy on the server) the copy is queued as a download and upload.
+    /// </summary>
     public static void MoveGetter(this AccountManager account, ICloudItem item, ICloudFolder folder)
     {
-        QueuedTransfers.Copy(account, item, folder);
+        if (!item.Copy(folder))
+            QueuedTransfers.Copy(account, item, folder);
     }
 
     /// <summary>Queues the move of an item into a folder of the same account.</summary>
