@@ -22,6 +22,11 @@ namespace AirExplorer.Core
 
         protected string errorMessage;
 
+        /// <summary>The transfer the task runs, which Cancel stops.</summary>
+        private IUploader uploader;
+
+        protected IDownloader downloader;
+
         public int Progress { get; protected set; }
 
         public TaskOperation Operation { get; protected set; }
@@ -40,8 +45,12 @@ namespace AirExplorer.Core
             return State == TaskState.Running;
         }
 
+        /// <summary>A cancelled task stops its transfer and stays cancelled: its end neither fails nor completes it.</summary>
         public virtual void Cancel()
         {
+            State = TaskState.Cancelled;
+            uploader?.Cancel();
+            downloader?.Cancel();
         }
 
         public TaskGroup GetGroup()
@@ -55,18 +64,21 @@ namespace AirExplorer.Core
             group.Add(this);
         }
 
-        protected void Fail(string message)
+        protected internal void Fail(string message)
         {
-            errorMessage = message;
-            errorTime = DateTime.UtcNow;
-            Retries++;
-            State = TaskState.Error;
+            if (State != TaskState.Cancelled)
+            {
+                errorMessage = message;
+                errorTime = DateTime.UtcNow;
+                Retries++;
+                State = TaskState.Error;
+            }
             Completed?.Invoke(this);
         }
 
         protected void Finish(AsyncCompletedEventArgs e)
         {
-            if (e.Error != null || e.Cancelled)
+            if (e.Error != null || e.Cancelled || State == TaskState.Cancelled)
             {
                 Fail(e.Error != null ? e.Error.Message : null);
                 return;
@@ -84,7 +96,7 @@ namespace AirExplorer.Core
 
         protected void Upload(ICloudFolder folder, Stream stream, string name, long size, DateTime created, DateTime modified)
         {
-            IUploader uploader = folder.CreateUploader(stream, name, size, created, modified, "");
+            uploader = folder.CreateUploader(stream, name, size, created, modified, "");
             if (uploader == null)
             {
                 // The plug-in gives no uploader when it can't list the folder (gone, refused).
@@ -103,7 +115,19 @@ namespace AirExplorer.Core
                 folder.ResetContent();
                 Finish(e);
             };
-            if (!uploader.StartUpload())
+            bool started;
+            try
+            {
+                started = uploader.StartUpload();
+            }
+            catch (Exception e)
+            {
+                // A plug-in's refusal (e.g. MediaFire: the content is in the account already) fails this transfer only.
+                stream.Close();
+                Fail(e.Message);
+                return;
+            }
+            if (!started)
             {
                 stream.Close();
                 Fail(uploader.State);
@@ -168,7 +192,7 @@ namespace AirExplorer.Core
         {
             State = TaskState.Running;
             string error = null;
-            IDownloader downloader = file.CreateDownloader(ref error);
+            downloader = file.CreateDownloader(ref error);
             if (downloader == null)
             {
                 Fail(error);
@@ -235,7 +259,7 @@ namespace AirExplorer.Core
         {
             State = TaskState.Running;
             string error = null;
-            IDownloader downloader = file.CreateDownloader(ref error);
+            downloader = file.CreateDownloader(ref error);
             if (downloader == null)
             {
                 Fail(error);
@@ -244,7 +268,7 @@ namespace AirExplorer.Core
             MemoryStream buffer = new MemoryStream();
             downloader.DownloadFileCompleted += delegate(object sender, AsyncCompletedEventArgs e)
             {
-                if (e.Error != null || e.Cancelled)
+                if (e.Error != null || e.Cancelled || State == TaskState.Cancelled)
                 {
                     Finish(e);
                     return;

@@ -149,7 +149,15 @@ namespace AirExplorer.Core
 					}
 					if (task != null)
 					{
-						task.Start();
+						// A transfer's exception fails that transfer, not the kernel's thread.
+						try
+						{
+							task.Start();
+						}
+						catch (Exception e)
+						{
+							task.Fail(e.Message);
+						}
 					}
 					int changed = Tasks.Update(AppSettings.GetInstance().configStore.GetInt("ClearCompleted") == 1);
 					if (changed > 0)
