@@ -143,13 +143,13 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Follows the other pane: the relative path is taken below the folder being shown.
+        /// Follows the other pane: the relative path is taken below the folder being shown, ".." goes up.
         /// </summary>
         public void TryNavigateRelative(string path)
         {
             if (currentFolder != null && !string.IsNullOrEmpty(path))
             {
-                ICloudFolder folder = QueuedTransfers.FindFolder(manager, currentFolder.FullPath.TrimEnd('/') + "/" + path.Replace('\\', '/').TrimStart('/'));
+                ICloudFolder folder = path == ".." ? currentFolder.Parent : QueuedTransfers.FindFolder(manager, currentFolder.FullPath.TrimEnd('/') + "/" + path.Replace('\\', '/').TrimStart('/'));
                 if (folder != null)
                 {
                     ShowFolder(folder);
@@ -357,8 +357,13 @@ namespace FileTransfer
             }
         }
 
+        /// <summary>
+        /// Shows the folder; PathChanged tells the step taken (the folder entered, or ".." going up), which a
+        /// linked pane follows, and null for any other change.
+        /// </summary>
         private void ShowFolder(ICloudFolder folder)
         {
+            string step = currentFolder == null ? null : folder.Parent != null && folder.Parent.FullPath == currentFolder.FullPath ? folder.Name : currentFolder.Parent != null && currentFolder.Parent.FullPath == folder.FullPath ? ".." : null;
             folder.RefreshIfNeeded();
             listView.BeginUpdate();
             listView.Items.Clear();
@@ -372,7 +377,7 @@ namespace FileTransfer
             }
             listView.EndUpdate();
             currentFolder = folder;
-            PathChanged?.Invoke(this, folder.FullPath);
+            PathChanged?.Invoke(this, step);
         }
     }
 }

@@ -157,13 +157,13 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Follows the other pane: the relative path is taken below the folder being shown.
+        /// Follows the other pane: the relative path is taken below the folder being shown, ".." goes up.
         /// </summary>
         public void TryNavigateRelative(string path)
         {
             if (currentPath.Length > 0 && !string.IsNullOrEmpty(path))
             {
-                NavigateTo(Path.Combine(currentPath, path.TrimStart('/', '\\')));
+                NavigateTo(path == ".." ? Path.GetDirectoryName(currentPath) ?? "" : Path.Combine(currentPath, path.TrimStart('/', '\\')));
             }
         }
 
@@ -476,8 +476,13 @@ namespace FileTransfer
             }
         }
 
+        /// <summary>
+        /// Shows the folder; PathChanged tells the step taken (the folder entered, or ".." going up), which a
+        /// linked pane follows, and null for any other change.
+        /// </summary>
         private void ShowFolder(string path)
         {
+            string step = currentPath == null || currentPath.Length == 0 || path.Length == 0 ? null : Path.GetDirectoryName(path) == currentPath ? Path.GetFileName(path) : Path.GetDirectoryName(currentPath) == path ? ".." : null;
             listView.BeginUpdate();
             listView.Items.Clear();
             if (path.Length == 0)
@@ -512,7 +517,7 @@ namespace FileTransfer
             }
             listView.EndUpdate();
             currentPath = path;
-            PathChanged?.Invoke(this, path);
+            PathChanged?.Invoke(this, step);
         }
     }
 }
