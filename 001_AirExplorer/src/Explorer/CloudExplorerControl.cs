@@ -286,7 +286,7 @@ namespace FileTransfer
             RefreshFolder();
             if (!result)
             {
-                MessageBox.Show(result.ToString(), account.Name, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(result.ResultInfo ?? Localizer.GetInstance().Translate("ERRDETECTED"), account.Name, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             return result;
         }
