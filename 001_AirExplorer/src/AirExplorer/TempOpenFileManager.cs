@@ -14,16 +14,23 @@ namespace AirExplorer
 
 		/// <summary>
 		/// Marks the file read-only before opening, so the program that opens it cannot save
-		/// changes back to this copy.
+		/// changes back to this copy. On Unix the desktop's program opens it through xdg-open (Mono's
+		/// shell execute refuses documents).
 		/// </summary>
 		public void OpenFile(string destination)
 		{
 			global::System.IO.File.SetAttributes(destination, global::System.IO.FileAttributes.ReadOnly);
-			global::System.Diagnostics.ProcessStartInfo processStartInfo = new global::System.Diagnostics.ProcessStartInfo(destination);
-			processStartInfo.UseShellExecute = true;
+			bool unix = global::System.Environment.OSVersion.Platform == global::System.PlatformID.Unix;
+			global::System.Diagnostics.ProcessStartInfo processStartInfo = unix ? new global::System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + destination.Replace("\"", "\\\"") + "\"") : new global::System.Diagnostics.ProcessStartInfo(destination);
+			processStartInfo.UseShellExecute = !unix;
 			// Process.Start can return null when the shell hands the file to an already running
-			// process. Such a file is then only removed by DeleteAll.
+			// process; xdg-open ends once it has handed the file on. Such a file is then only
+			// removed by DeleteAll.
 			global::System.Diagnostics.Process process = global::System.Diagnostics.Process.Start(processStartInfo);
+			if (unix)
+			{
+				process = null;
+			}
 			TempOpenFileManager.OpenedFile openedFile = default(TempOpenFileManager.OpenedFile);
 			openedFile.FilePath = destination;
 			openedFile.Process = process;

@@ -72,6 +72,7 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 		{
 			downloadTask.ProgressChanged -= OnProgress;
 			downloadTask.Completed -= OnCompleted;
+			string error = null;
 			if (task.State == TaskState.Completed)
 			{
 				string path = task.Destination;
@@ -81,7 +82,15 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 				{
 					path = task.Destination.Replace(".cloudencoded", "");
 				}
-				AirExplorer.TempOpenFileManager.GetInstance().OpenFile(path);
+				// A program that can't be started is told to the user as the window closes (this runs on the download's thread).
+				try
+				{
+					AirExplorer.TempOpenFileManager.GetInstance().OpenFile(path);
+				}
+				catch (Exception ex)
+				{
+					error = ex.Message;
+				}
 			}
 			// A cancelled task is not closed from here, because Cancel and FormClosing already
 			// close the dialog.
@@ -92,6 +101,10 @@ namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
 					BeginInvoke(new MethodInvoker(delegate
 					{
 						Close();
+						if (error != null)
+						{
+							MessageBox.Show("Error opening file: " + error);
+						}
 					}));
 				}
 				catch
