@@ -152,7 +152,8 @@ namespace AirExplorer.Core
             return FreeName(fileName, name => folder.GetFileByName(name) != null);
         }
 
-        private static string FreeName(string fileName, System.Func<string, bool> exists)
+        /// <summary>The name itself when it is free, else the first free "name (n).ext" (the cloud and the local pane's rule).</summary>
+        public static string FreeName(string fileName, System.Func<string, bool> exists)
         {
             string name = fileName;
             for (int count = 1; exists(name); count++)

@@ -268,7 +268,7 @@ namespace FileTransfer
 
         /// <summary>
         /// A pasted item whose name is taken in the folder (as a copy onto its own folder) gets
-        /// "Copy of " before its name.
+        /// "Copy of " before its name, and a number when that is taken too (QueuedTransfers.FreeName).
         /// </summary>
         public void PasteItems(string[] paths, bool move)
         {
@@ -277,7 +277,7 @@ namespace FileTransfer
                 string target = Path.Combine(currentPath, Path.GetFileName(path));
                 if (File.Exists(target) || Directory.Exists(target))
                 {
-                    target = Path.Combine(currentPath, "Copy of " + Path.GetFileName(path));
+                    target = Path.Combine(currentPath, AirExplorer.Core.QueuedTransfers.FreeName("Copy of " + Path.GetFileName(path), name => File.Exists(Path.Combine(currentPath, name)) || Directory.Exists(Path.Combine(currentPath, name))));
                 }
                 if (Directory.Exists(path))
                 {
