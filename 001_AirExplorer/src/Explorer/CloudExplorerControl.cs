@@ -208,6 +208,20 @@ namespace FileTransfer
                 dialog.InitState(items);
                 dialog.ShowDialog();
             }
+            // The dialog renames on workers through the account's manager: the folder is shown again after each.
+            manager.RenameCompleted -= OnRenameCompleted;
+            manager.RenameCompleted += OnRenameCompleted;
+        }
+
+        private void OnRenameCompleted(ICloudItem item, bool success, object tag)
+        {
+            try
+            {
+                BeginInvoke(new MethodInvoker(delegate { if (currentFolder != null) RefreshFolder(); }));
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         /// <summary>

@@ -33,6 +33,51 @@ namespace FileTransfer
 			tabPageExAddLeft.ImageIndex = ProviderImageList.GetInstance().IndexOf("+");
 			ApplyTranslations();
 			RefreshServicePanels();
+			AirExplorer.Core.Kernel.Instance.Tasks.TaskEnded += OnTaskEnded;
+		}
+
+
+		/// <summary>
+		/// A transfer completed into the folder a pane shows, or a folder below it (a folder's content):
+		/// the pane shows its folder again.
+		/// </summary>
+		private void OnTaskEnded(AirExplorer.Core.CloudTask task)
+		{
+			if (task.State != CloudClient.TaskState.Completed || task.Destination == null)
+			{
+				return;
+			}
+			try
+			{
+				BeginInvoke(new MethodInvoker(delegate
+				{
+					foreach (KRBTabControl.KRBTabControl tabControl in new[] { krbTabControlLeft, krbTabControlRight })
+					{
+						foreach (TabPage page in tabControl.TabPages)
+						{
+							CloudExplorerControl cloudExplorer = page.Tag as CloudExplorerControl;
+							LocalExplorerControl localExplorer = page.Tag as LocalExplorerControl;
+							if (cloudExplorer != null && cloudExplorer.GetSelectedFolder() != null && cloudExplorer.GetAccount() == task.Account && IsInFolder(task.Destination, cloudExplorer.GetCurrentPath(), '/'))
+							{
+								cloudExplorer.RefreshFolder();
+							}
+							else if (localExplorer != null && task.Operation == CloudClient.TaskOperation.Download && IsInFolder(task.Destination, localExplorer.GetCurrentPath(), System.IO.Path.DirectorySeparatorChar))
+							{
+								localExplorer.NavigateTo(localExplorer.GetCurrentPath());
+							}
+						}
+					}
+				}));
+			}
+			catch (InvalidOperationException)
+			{
+			}
+		}
+
+
+		private static bool IsInFolder(string path, string folder, char separator)
+		{
+			return folder.Length > 0 && (path == folder || path.StartsWith(folder.TrimEnd(separator) + separator));
 		}
 
 

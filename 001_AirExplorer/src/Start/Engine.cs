@@ -98,6 +98,9 @@ namespace AirExplorer.Core
 
         public event QueueSizeChangedHandler QueueSizeChanged;
 
+        /// <summary>A task of the queue ended (on its transfer's thread); the explorer shows its target folder again.</summary>
+        public event FileTaskEventHandler TaskEnded;
+
         public List<CloudTask> GetList()
         {
             return tasks;
@@ -109,6 +112,7 @@ namespace AirExplorer.Core
         public void Add(CloudTask task)
         {
             task.State = TaskState.Queued;
+            task.Completed += delegate { TaskEnded?.Invoke(task); };
             lock (tasks)
             {
                 tasks.Add(task);
