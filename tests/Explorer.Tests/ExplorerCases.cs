@@ -86,6 +86,10 @@ namespace Explorer.Tests
                 case "hidden": Hidden(); break;
                 case "multirename": MultiRename(); break;
                 case "searchpaste": SearchPaste(); break;
+                case "cancel": Cancel(); break;
+                case "link": Link(); break;
+                case "pastetwice": PasteTwice(); break;
+                case "samecontent": SameContent(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -643,6 +647,62 @@ namespace Explorer.Tests
             timer.Stop();
             WaitFor(() => File.Exists(Path.Combine(root, "r.md")) && File.Exists(Path.Combine(root, "gone.md")));
             Print(root);
+        }
+
+        /// <summary>A 4 MB upload at 1 MB/s cancelled from the queue view while it runs: it stops and stays cancelled.</summary>
+        static void Cancel()
+        {
+            AppConfiguration.UploadThrottle.GetInstance().Configure(true, 1024);
+            File.WriteAllBytes(Path.Combine(local, "big.bin"), new byte[4 << 20]);
+            Local().NavigateTo(local);
+            Select(Local(), "big.bin");
+            Kernel.Instance.Start();
+            Call("buttonRightToLeft_Click", null, EventArgs.Empty);
+            CloudTask task = Task("big.bin");
+            WaitFor(() => task.Progress > 0);
+            QueueMenu(2, "big.bin");
+            Thread.Sleep(6000);
+            Console.WriteLine("state " + task.State + " " + File.Exists(Path.Combine(root, "big.bin")));
+        }
+
+        /// <summary>Linked browsing: rdir entered in the cloud pane is entered in the local one; ".." there goes up in the cloud one.</summary>
+        static void Link()
+        {
+            Directory.CreateDirectory(Path.Combine(local, "rdir"));
+            Local().NavigateTo(local);
+            Field<CheckBox>(form, "checkBoxLink").Checked = true;
+            Activate(Cloud(), "rdir");
+            Console.WriteLine("followed " + Local().GetCurrentPath().Substring(local.Length));
+            Activate(Local(), "..");
+            Console.WriteLine("up " + Cloud().GetCurrentPath().Contains("rdir"));
+        }
+
+        /// <summary>Opens the named entry of a pane's list as a double click does.</summary>
+        static void Activate(Control pane, string name)
+        {
+            Select(pane, name);
+            pane.GetType().GetMethod("OnItemActivate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pane, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>a.txt copied and pasted twice into its own folder in the local pane.</summary>
+        static void PasteTwice()
+        {
+            Select(Local(), "a.txt");
+            Local().CopySelected(false);
+            Local().Paste();
+            Local().Paste();
+            Print(local);
+        }
+
+        /// <summary>a.txt dropped on a MediaFire account that holds its content already (m.txt): the plug-in's uploader throws.</summary>
+        static void SameContent()
+        {
+            Stubs.MediaFireServer server;
+            CloudExplorerControl right = OpenMediaFire(out server);
+            File.WriteAllText(Path.Combine(server.Root, "m.txt"), "local a");
+            Kernel.Instance.Start();
+            Drop(right, new DataObject(DataFormats.FileDrop, new[] { Path.Combine(local, "a.txt") }));
+            WaitQueue();
         }
 
         /// <summary>The free edition opens one account per provider: a second FTP account is refused (Pro dialog).</summary>

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using FtpSftp.Tests;
 using Xunit;
 
@@ -50,11 +52,19 @@ namespace Explorer.Tests
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = data;
             using (Process process = Process.Start(info))
             {
-                var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
+                // Read as it comes: a program the case opens (through xdg-open) holds the pipes after the case ends.
+                StringBuilder output = new StringBuilder(), error = new StringBuilder();
+                process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (sender, e) => { lock (output) error.AppendLine(e.Data); };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 Assert.True(process.WaitForExit(180000), name + " did not end");
-                Assert.True(process.ExitCode == 0, output + error.Result);
-                return output;
+                Thread.Sleep(500);
+                lock (output)
+                {
+                    Assert.True(process.ExitCode == 0, output.ToString() + error);
+                    return output.ToString();
+                }
             }
         }
 
@@ -275,6 +285,32 @@ namespace Explorer.Tests
         {
             Run("searchpaste");
             Assert.Equal("remote s", File.ReadAllText(Path.Combine(local, "s.txt")));
+        }
+
+        [Fact]
+        public void QueueView_CancelStopsARunningUpload()
+        {
+            Assert.Contains("state Cancelled False", Run("cancel"));
+        }
+
+        [Fact]
+        public void LinkedBrowsing_FollowsTheFolderEnteredAndGoingUp()
+        {
+            string output = Run("link");
+            Assert.Contains("followed /rdir", output);
+            Assert.Contains("up False", output);
+        }
+
+        [Fact]
+        public void LocalPane_PastingTwiceNumbersTheSecondCopy()
+        {
+            Assert.Contains("entry /Copy of a (1).txt local a", Run("pastetwice"));
+        }
+
+        [Fact]
+        public void UploadTheServiceRefuses_FailsThatTransferOnly()
+        {
+            Assert.Contains("task Upload Error File with same name exists", Run("samecontent"));
         }
 
         [Fact]
