@@ -143,13 +143,13 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Follows the other pane: the relative path is taken below the folder being shown.
+        /// Follows the other pane: the relative path is taken below the folder being shown, ".." goes up.
         /// </summary>
         public void TryNavigateRelative(string path)
         {
             if (currentFolder != null && !string.IsNullOrEmpty(path))
             {
-                ICloudFolder folder = QueuedTransfers.FindFolder(manager, currentFolder.FullPath.TrimEnd('/') + "/" + path.Replace('\\', '/').TrimStart('/'));
+                ICloudFolder folder = path == ".." ? currentFolder.Parent : QueuedTransfers.FindFolder(manager, currentFolder.FullPath.TrimEnd('/') + "/" + path.Replace('\\', '/').TrimStart('/'));
                 if (folder != null)
                 {
                     ShowFolder(folder);
@@ -207,6 +207,20 @@ namespace FileTransfer
             {
                 dialog.InitState(items);
                 dialog.ShowDialog();
+            }
+            // The dialog renames on workers through the account's manager: the folder is shown again after each.
+            manager.RenameCompleted -= OnRenameCompleted;
+            manager.RenameCompleted += OnRenameCompleted;
+        }
+
+        private void OnRenameCompleted(ICloudItem item, bool success, object tag)
+        {
+            try
+            {
+                BeginInvoke(new MethodInvoker(delegate { if (currentFolder != null) RefreshFolder(); }));
+            }
+            catch (InvalidOperationException)
+            {
             }
         }
 
@@ -286,7 +300,7 @@ namespace FileTransfer
             RefreshFolder();
             if (!result)
             {
-                MessageBox.Show(result.ToString(), account.Name, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(result.ResultInfo ?? Localizer.GetInstance().Translate("ERRDETECTED"), account.Name, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             return result;
         }
@@ -357,8 +371,13 @@ namespace FileTransfer
             }
         }
 
+        /// <summary>
+        /// Shows the folder; PathChanged tells the step taken (the folder entered, or ".." going up), which a
+        /// linked pane follows, and null for any other change.
+        /// </summary>
         private void ShowFolder(ICloudFolder folder)
         {
+            string step = currentFolder == null ? null : folder.Parent != null && folder.Parent.FullPath == currentFolder.FullPath ? folder.Name : currentFolder.Parent != null && currentFolder.Parent.FullPath == folder.FullPath ? ".." : null;
             folder.RefreshIfNeeded();
             listView.BeginUpdate();
             listView.Items.Clear();
@@ -372,7 +391,7 @@ namespace FileTransfer
             }
             listView.EndUpdate();
             currentFolder = folder;
-            PathChanged?.Invoke(this, folder.FullPath);
+            PathChanged?.Invoke(this, step);
         }
     }
 }

@@ -157,13 +157,13 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Follows the other pane: the relative path is taken below the folder being shown.
+        /// Follows the other pane: the relative path is taken below the folder being shown, ".." goes up.
         /// </summary>
         public void TryNavigateRelative(string path)
         {
             if (currentPath.Length > 0 && !string.IsNullOrEmpty(path))
             {
-                NavigateTo(Path.Combine(currentPath, path.TrimStart('/', '\\')));
+                NavigateTo(path == ".." ? Path.GetDirectoryName(currentPath) ?? "" : Path.Combine(currentPath, path.TrimStart('/', '\\')));
             }
         }
 
@@ -268,7 +268,7 @@ namespace FileTransfer
 
         /// <summary>
         /// A pasted item whose name is taken in the folder (as a copy onto its own folder) gets
-        /// "Copy of " before its name.
+        /// "Copy of " before its name, and a number when that is taken too (QueuedTransfers.FreeName).
         /// </summary>
         public void PasteItems(string[] paths, bool move)
         {
@@ -277,7 +277,7 @@ namespace FileTransfer
                 string target = Path.Combine(currentPath, Path.GetFileName(path));
                 if (File.Exists(target) || Directory.Exists(target))
                 {
-                    target = Path.Combine(currentPath, "Copy of " + Path.GetFileName(path));
+                    target = Path.Combine(currentPath, AirExplorer.Core.QueuedTransfers.FreeName("Copy of " + Path.GetFileName(path), name => File.Exists(Path.Combine(currentPath, name)) || Directory.Exists(Path.Combine(currentPath, name))));
                 }
                 if (Directory.Exists(path))
                 {
@@ -476,8 +476,13 @@ namespace FileTransfer
             }
         }
 
+        /// <summary>
+        /// Shows the folder; PathChanged tells the step taken (the folder entered, or ".." going up), which a
+        /// linked pane follows, and null for any other change.
+        /// </summary>
         private void ShowFolder(string path)
         {
+            string step = currentPath == null || currentPath.Length == 0 || path.Length == 0 ? null : Path.GetDirectoryName(path) == currentPath ? Path.GetFileName(path) : Path.GetDirectoryName(currentPath) == path ? ".." : null;
             listView.BeginUpdate();
             listView.Items.Clear();
             if (path.Length == 0)
@@ -512,7 +517,7 @@ namespace FileTransfer
             }
             listView.EndUpdate();
             currentPath = path;
-            PathChanged?.Invoke(this, path);
+            PathChanged?.Invoke(this, step);
         }
     }
 }
