@@ -140,7 +140,8 @@ namespace Search.Tests
             {
                 form.Show();
                 TextBox contains = (TextBox)Plugin.Field(form, "textBoxContains");
-                Pump(() => contains.Text.Length > 0);
+                // The counts grow with each folder listed; the walk has ended when the loading image is hidden.
+                Pump(() => contains.Text.Length > 0 && !Plugin.Field(form, "pictureBox1").Visible);
                 Assert.Equal("3 FILES, 2 FOLDERS", contains.Text);
                 Assert.EndsWith("(123 bytes)", Plugin.Field(form, "textBoxSize").Text);
             }
