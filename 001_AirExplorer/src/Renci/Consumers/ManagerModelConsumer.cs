@@ -66,6 +66,9 @@ namespace Renci.Consumers
             BackColor = Color.White;
             listViewTasks.RestoreColumnOrder("ScheduledTasksList");
             ApplyTranslations();
+            // The images above created the handle as a top-level window, which Mono keeps shown
+            // once the main window embeds this view; it is made again when the view is placed.
+            DestroyHandle();
         }
 
         public void Disconnect()
