@@ -26,6 +26,7 @@ namespace Start.Tests
                 case "nolanguage": NoLanguage(); break;
                 case "loader": Loader(); break;
                 case "password": Password(); break;
+                case "passwordretry": PasswordRetry(); break;
             }
             return 0;
         }
@@ -103,6 +104,47 @@ namespace Start.Tests
             {
                 MainApplicationContext context = new MainApplicationContext();
                 Console.WriteLine("windows " + context.GetWindowCount());
+            }
+        }
+
+        /// <summary>
+        /// Types a wrong password, then (once the warning is closed) the right one, in the prompt.
+        /// </summary>
+        static void PasswordRetry()
+        {
+            XmlSettings settings = AppSettings.GetInstance().configStore;
+            settings.SetValue("EnablePassword", true);
+            settings.SetValue("StartupPassword", AppInfo.ComputeMd5Hash("secret"));
+            CloudClient.Export.ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
+            string[] entries = { "wrong", "secret" };
+            int entry = 0;
+            // Mono fires no tick of a timer whose tick is running: one timer types, the other closes the warning.
+            Timer timer = new Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                Form prompt = Application.OpenForms.OfType<Renci.Schemes.InitializerSingleton>().SingleOrDefault();
+                if (prompt != null && prompt.Modal && entry < entries.Length)
+                {
+                    prompt.Controls.OfType<TextBox>().Single().Text = entries[entry++];
+                    ((Button)prompt.AcceptButton).PerformClick();
+                }
+            };
+            timer.Start();
+            using (Timer closer = new Timer { Interval = 300 })
+            {
+                closer.Tick += delegate
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.DialogResult == DialogResult.None && !(f is Renci.Schemes.InitializerSingleton)).ToArray())
+                    {
+                        Console.WriteLine("dialog " + form.GetType().Name);
+                        form.DialogResult = DialogResult.Cancel;
+                    }
+                };
+                closer.Start();
+                MainApplicationContext context = new MainApplicationContext();
+                timer.Stop();
+                Console.WriteLine("entries " + entry + " windows " + context.GetWindowCount());
+                context.GetFirstWindow()?.Close();
             }
         }
     }

@@ -101,5 +101,15 @@ namespace Start.Tests
             Assert.Contains("windows 0", output);
             Assert.DoesNotContain("MainForm", output);
         }
+
+        [Fact]
+        public void StartupPasswordStaysOpenAfterAWrongEntry()
+        {
+            string data;
+            string output = Run("passwordretry", out data);
+            // The wrong entry is warned of; the prompt stays and takes the right one, which opens the window.
+            Assert.Contains("dialog MessageBoxForm", output);
+            Assert.Contains("entries 2 windows 1", output);
+        }
     }
 }

@@ -57,9 +57,6 @@ namespace Renci.Schemes
                 // Clearing the box makes the user type the whole password again after a wrong
                 // attempt.
                 passwordTextBox.Text = "";
-                // The OK button's designer DialogResult would otherwise close the dialog even
-                // though the password was wrong; None keeps it open.
-                DialogResult = DialogResult.None;
             }
         }
 
@@ -114,7 +111,6 @@ namespace Renci.Schemes
             passwordTextBox.TabIndex = 1;
             // okBtn
             okBtn.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            okBtn.DialogResult = DialogResult.OK;
             okBtn.Location = new Point(131, 72);
             okBtn.Name = "buttonOK";
             okBtn.Size = new Size(75, 23);
