@@ -141,10 +141,6 @@ namespace jvTgeOIspFOJ3YdwsGB
 
             toolStrip1.AutoSize = true;
 
-            // status strip icons
-            ImageLoader.PrepareToolStrip(statusStrip1);
-            toolStripStatusSpeedDown.Image = ImageLoader.LoadIcon("arrow_down16x16.png", 16, this, toolStripStatusSpeedDown.Image);
-            toolStripStatusLabelSpeedUp.Image = ImageLoader.LoadIcon("arrow_up16x16.png", 16, this, toolStripStatusLabelSpeedUp.Image);
         }
 
         /// <summary>
@@ -220,6 +216,12 @@ namespace jvTgeOIspFOJ3YdwsGB
             // Al cargar esta ventana nos aseguramos que solo existe una instancia en ejecucion
 
             SingleInstance.Register(this.Handle, "airexplorer-BCB6EDAA-1696-4801-80A1-67E0A04A69C5", 1);
+
+            // status strip icons: set up once the window has its handle, so that Mono makes the
+            // (hidden) strip's own handle inside the bottom panel rather than outside the window
+            ImageLoader.PrepareToolStrip(statusStrip1);
+            toolStripStatusSpeedDown.Image = ImageLoader.LoadIcon("arrow_down16x16.png", 16, this, toolStripStatusSpeedDown.Image);
+            toolStripStatusLabelSpeedUp.Image = ImageLoader.LoadIcon("arrow_up16x16.png", 16, this, toolStripStatusLabelSpeedUp.Image);
 
             explorerPanel = new TransferForm();
             explorerPanel.TopLevel = false;
