@@ -645,7 +645,7 @@ namespace CloudClient.Forms
       this.tableLayoutPanel1.Location = new Point(3, 3);
       this.tableLayoutPanel1.Name = "tableLayoutPanel1";
       this.tableLayoutPanel1.RowCount = 1;
-      this.tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+      this.tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.AutoSize));
       this.tableLayoutPanel1.Size = new Size(348, 54);
       this.tableLayoutPanel1.TabIndex = 0;
 
@@ -697,7 +697,7 @@ namespace CloudClient.Forms
       this.tableLayoutPanel3.Name = "tableLayoutPanel3";
       this.tableLayoutPanel3.RowCount = 6;
       this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Absolute, 20F));
-      this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+      this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.AutoSize));
       this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Absolute, 20F));
       this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Absolute, 20F));
       this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Absolute, 20F));
@@ -818,7 +818,7 @@ namespace CloudClient.Forms
       this.tableLayoutPanel4.Location = new Point(3, 230);
       this.tableLayoutPanel4.Name = "tableLayoutPanel4";
       this.tableLayoutPanel4.RowCount = 1;
-      this.tableLayoutPanel4.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+      this.tableLayoutPanel4.RowStyles.Add(new RowStyle(SizeType.AutoSize));
       this.tableLayoutPanel4.Size = new Size(332, 19);
       this.tableLayoutPanel4.TabIndex = 3;
 

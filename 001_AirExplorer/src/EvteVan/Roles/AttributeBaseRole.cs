@@ -556,7 +556,7 @@ namespace CloudClient.Forms
             this.m_CandidateTemplate.Location = new System.Drawing.Point(3, 3);
             this.m_CandidateTemplate.Name = "tableLayoutPanel1";
             this.m_CandidateTemplate.RowCount = 1;
-            this.m_CandidateTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.m_CandidateTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
             this.m_CandidateTemplate.Size = new System.Drawing.Size(348, 54);
             this.m_CandidateTemplate.TabIndex = 0;
             // 
@@ -605,7 +605,7 @@ namespace CloudClient.Forms
             this.wrapperTemplate.Location = new System.Drawing.Point(3, 84);
             this.wrapperTemplate.Name = "tableLayoutPanel2";
             this.wrapperTemplate.RowCount = 4;
-            this.wrapperTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.wrapperTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
             this.wrapperTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
             this.wrapperTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
             this.wrapperTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
@@ -720,7 +720,7 @@ namespace CloudClient.Forms
             this.ruleTemplate.Location = new System.Drawing.Point(3, 190);
             this.ruleTemplate.Name = "tableLayoutPanel3";
             this.ruleTemplate.RowCount = 2;
-            this.ruleTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.ruleTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
             this.ruleTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
             this.ruleTemplate.Size = new System.Drawing.Size(336, 39);
             this.ruleTemplate.TabIndex = 4;
@@ -791,7 +791,7 @@ namespace CloudClient.Forms
             this._InstanceTemplate.Location = new System.Drawing.Point(3, 256);
             this._InstanceTemplate.Name = "tableLayoutPanel4";
             this._InstanceTemplate.RowCount = 3;
-            this._InstanceTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this._InstanceTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
             this._InstanceTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
             this._InstanceTemplate.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
             this._InstanceTemplate.Size = new System.Drawing.Size(335, 59);
