@@ -121,8 +121,9 @@ internal class LicenseChecker
         string serviceUrl = "http://licensing.example/store/checklic.php?hd=";
         lock (syncRoot)
         {
+            // No licence file: nothing to check with the server, so not licensed.
             if (!System.IO.File.Exists(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml")))
-                return true;
+                return false;
 
             string fileLicense = System.IO.File.ReadAllText(Path.Combine(AppConfiguration.AppSettings.GetInstance().configStore.GetDataFolder(), "license.xml"));
             License license = License.Load(fileLicense);

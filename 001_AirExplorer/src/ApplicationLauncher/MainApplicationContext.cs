@@ -104,6 +104,10 @@ namespace ApplicationLauncher
 			f.FormClosed += new FormClosedEventHandler(OnFormClosed);
 			f.Show();
 
+			// The licence state comes from the licence server's check, in the background; the
+			// window listens to LicenseActivated from its Load on.
+			System.Threading.ThreadPool.QueueUserWorkItem(delegate { LicenseChecker.CheckLicenseState(); });
+
 			Kernel.Instance.Start();
 		}
 		
