@@ -332,6 +332,8 @@ namespace jvTgeOIspFOJ3YdwsGB
             else
             {
                 this.statusStrip1.Visible = newSize > 0;
+                // Mono does not lay the container out again when its bottom panel grows or shrinks.
+                this.toolStripContainer1.PerformLayout();
             }
         }
         /// <summary>
