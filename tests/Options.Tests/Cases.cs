@@ -23,6 +23,7 @@ namespace Options.Tests
             switch (args[0])
             {
                 case "save": Save(); break;
+                case "logs": Logs(); break;
                 case "read": Read(); break;
                 case "pro": Pro(); break;
                 case "password": Password(args[1]); break;
@@ -81,6 +82,40 @@ namespace Options.Tests
             }
         }
 
+        /// <summary>
+        /// Saves the log options in the dialog (no detailed log, saved to a folder of the per-user one), logs a
+        /// normal and a detailed entry, and prints the logs window's rows and the log file.
+        /// </summary>
+        static void Logs()
+        {
+            string folder = System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "logs");
+            System.IO.Directory.CreateDirectory(folder);
+            using (OptionsForm form = new OptionsForm())
+            {
+                form.Shown += delegate
+                {
+                    Field<CheckBox>(form, "checkBoxLogLevel").Checked = false;
+                    Field<CheckBox>(form, "checkBoxLogToFile").Checked = true;
+                    Field<TextBox>(form, "textBoxLogPath").Text = folder;
+                    Field<Button>(form, "buttonOK").PerformClick();
+                };
+                form.ShowDialog();
+            }
+            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Normal, "normal entry");
+            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "detailed entry");
+            using (Form logs = new jvTgeOIspFOJ3YdwsGB.LogsForm())
+            {
+                foreach (ListViewItem row in logs.Controls.OfType<ListView>().Single().Items)
+                {
+                    Console.WriteLine("row " + row.SubItems[1].Text + " " + row.SubItems[2].Text);
+                }
+            }
+            foreach (string file in System.IO.Directory.GetFiles(folder))
+            {
+                Console.WriteLine("file " + System.IO.File.ReadAllText(file).Replace("\t", " "));
+            }
+        }
+
         /// <summary>The dialog at the next start, and the values the program reads.</summary>
         static void Read()
         {
@@ -126,10 +161,17 @@ namespace Options.Tests
         {
             string[] typed = { typedPassword };
             int tries = 0;
+            bool warned = false;
             using (Dialogs(form =>
             {
+                // A refused password leaves the prompt open behind its warning; it is cancelled once the warning is closed.
+                if (form is Renci.Schemes.InitializerSingleton && tries == typed.Length && !warned)
+                {
+                    return true;
+                }
                 if (!(form is Renci.Schemes.InitializerSingleton) || tries == typed.Length)
                 {
+                    warned = true;
                     return false;
                 }
                 string password = typed[tries++];

@@ -69,6 +69,16 @@ namespace Options.Tests
         }
 
         [Fact]
+        public void LogOptionsChooseTheKeptEntriesAndTheirFile()
+        {
+            string output = Run("logs", NewData());
+            // The logs window shows the normal entry; the detailed one is kept only with "detailed log" on.
+            Assert.Contains("row Normal normal entry", output);
+            Assert.Contains(" Normal normal entry", output.Substring(output.IndexOf("file ")));
+            Assert.DoesNotContain("detailed entry", output);
+        }
+
+        [Fact]
         public void ClearCompletedRemovesFinishedTransfersOnlyWhenChecked()
         {
             string data = NewData();
@@ -99,7 +109,7 @@ namespace Options.Tests
             saved.SetValue("EnablePassword", true);
             saved.SetValue("StartupPassword", AppInfo.ComputeMd5Hash("secret"));
             saved.Save();
-            // A wrong password is refused: the program does not start.
+            // A wrong password is refused: the prompt stays after the warning, and cancelled it starts no window.
             string output = Run("password wrong", data);
             Assert.Contains("dialog InitializerSingleton", output);
             Assert.Contains("dialog MessageBoxForm", output);

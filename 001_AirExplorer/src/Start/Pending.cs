@@ -9,8 +9,25 @@ using CloudClient.Model;
 
 namespace jvTgeOIspFOJ3YdwsGB
 {
-    /// <summary>Logs viewer (no candidate in the tree).</summary>
-    internal class LogsForm : Form { }
+    /// <summary>Logs viewer (no candidate in the tree): this run's log entries, oldest first.</summary>
+    internal class LogsForm : Form
+    {
+        public LogsForm()
+        {
+            ListView list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true };
+            list.Columns.Add("Time", 130);
+            list.Columns.Add("Importance", 80);
+            list.Columns.Add("Message", 560);
+            foreach (CloudClient.Export.LogItem item in CloudClient.Export.Log.Instance.GetItems())
+            {
+                list.Items.Add(new ListViewItem(new[] { item.Time.ToString(), item.Importance.ToString(), item.Message }));
+            }
+            Controls.Add(list);
+            ClientSize = new Size(800, 400);
+            StartPosition = FormStartPosition.CenterParent;
+            Text = Localization2.Localizer.GetInstance().Translate("LOGS");
+        }
+    }
 
 }
 

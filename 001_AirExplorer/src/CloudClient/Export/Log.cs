@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using AppConfiguration;
+
 namespace CloudClient.Export
 {
     public delegate void LogDelegate(Log.LogImportance importance, string message);
@@ -6,11 +11,15 @@ namespace CloudClient.Export
 
     /// <summary>
     /// The program's log: every message goes to the listeners of OnLog (the main window's status
-    /// line and log view), except those marked NotLog.
+    /// line and log view), except those marked NotLog. This run's entries are kept as LogItems for
+    /// the logs window (Detailed ones only with the "DetailedLog" option on) and, with "SaveLogs"
+    /// on, appended to a file in "LogFolder".
     /// </summary>
     public class Log
     {
         private static readonly Log instance = new Log();
+
+        private readonly List<LogItem> items = new List<LogItem>();
 
         public static Log Instance
         {
@@ -25,6 +34,39 @@ namespace CloudClient.Export
             if (importance != LogImportance.NotLog && handler != null)
             {
                 handler(importance, message);
+            }
+            var settings = AppSettings.GetInstance().configStore;
+            if (importance == LogImportance.NotLog || importance == LogImportance.Detailed && !settings.GetBool("DetailedLog"))
+            {
+                return;
+            }
+            LogItem item = new LogItem(importance, message);
+            lock (items)
+            {
+                if (importance != LogImportance.OnlyToFile)
+                {
+                    items.Add(item);
+                }
+                if (settings.GetBool("SaveLogs"))
+                {
+                    try
+                    {
+                        File.AppendAllText(Path.Combine(settings.GetString("LogFolder"), AppInfo.GetProductName() + ".log"), item.Time.ToString("yyyy-MM-dd HH:mm:ss") + "\t" + importance + "\t" + message + Environment.NewLine);
+                    }
+                    catch (Exception)
+                    {
+                        // A log folder that cannot be written leaves the entry in this run's list only.
+                    }
+                }
+            }
+        }
+
+        /// <summary>This run's entries, oldest first.</summary>
+        public LogItem[] GetItems()
+        {
+            lock (items)
+            {
+                return items.ToArray();
             }
         }
 
