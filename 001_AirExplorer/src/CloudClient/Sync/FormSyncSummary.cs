@@ -8,6 +8,7 @@ namespace CloudClient.Sync
     public class FormSyncSummary : Form
     {
         private string m_Title;
+        private string m_Report;
         private System.ComponentModel.IContainer components = null;
         private WebBrowser webBrowser1;
         private Button buttonSave;
@@ -21,6 +22,7 @@ namespace CloudClient.Sync
         {
             InitializeComponent();
             m_Title = title;
+            m_Report = report;
             webBrowser1.DocumentText = report;
             buttonSave.Text = Localizer.GetInstance().Translate("SAVE") + "...";
             buttonCancel.Text = Localizer.GetInstance().Translate("CLOSE");
@@ -55,9 +57,9 @@ namespace CloudClient.Sync
                 {
                     try
                     {
-                        // Saves the browser's current document text rather than the original
-                        // report string.
-                        File.WriteAllText(dialog.FileName, webBrowser1.DocumentText);
+                        // Saves the report the window was given (Mono's browser leaves its
+                        // DocumentText empty).
+                        File.WriteAllText(dialog.FileName, m_Report);
                     }
                     catch (Exception ex)
                     {
