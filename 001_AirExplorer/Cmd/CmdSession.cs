@@ -388,10 +388,7 @@ namespace CloudSyncCli
         /// <summary>Writes the report; the path's macros {DATE}, {DATETIME} and {DATETIMESECONDS} expand as /logfile's do.</summary>
         public static void SaveReport(string path, FolderSync.FolderSyncTask session)
         {
-            path = path.Replace("{DATE}", DateTime.Now.ToString("yyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
-            path = path.Replace("{DATETIME}", DateTime.Now.ToString("yyyMMdd-HHmm", System.Globalization.CultureInfo.InvariantCulture));
-            path = path.Replace("{DATETIMESECONDS}", DateTime.Now.ToString("yyyMMdd-HHmmss", System.Globalization.CultureInfo.InvariantCulture));
-            File.WriteAllText(path, session.CreateReport());
+            File.WriteAllText(AirExplorer.Resolver.WorkerListenerResolver.ExpandDateMacros(path), session.CreateReport());
         }
 
         /// <summary>

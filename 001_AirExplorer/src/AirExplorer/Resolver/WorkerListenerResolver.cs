@@ -477,6 +477,13 @@ namespace AirExplorer.Resolver {
             return sb.ToString();
         }
 
+        /// <summary>The macros {DATE}, {DATETIME} and {DATETIMESECONDS} of a /logfile or /reportfile path, expanded.</summary>
+        internal static string ExpandDateMacros(string instance) {
+            instance = instance.Replace("{DATE}", DateTime.Now.ToString("yyyMMdd", CultureInfo.InvariantCulture));
+            instance = instance.Replace("{DATETIME}", DateTime.Now.ToString("yyyMMdd-HHmm", CultureInfo.InvariantCulture));
+            return instance.Replace("{DATETIMESECONDS}", DateTime.Now.ToString("yyyMMdd-HHmmss", CultureInfo.InvariantCulture));
+        }
+
         /// <summary>
         /// Opens, or reopens on rotation, the log file. Placeholders are expanded on every call, so
         /// a rotated file can get a newer date than the first one.
@@ -492,9 +499,7 @@ namespace AirExplorer.Resolver {
                 } catch {
                 }
 
-                instance = instance.Replace("{DATE}", DateTime.Now.ToString("yyyMMdd", CultureInfo.InvariantCulture));
-                instance = instance.Replace("{DATETIME}", DateTime.Now.ToString("yyyMMdd-HHmm", CultureInfo.InvariantCulture));
-                instance = instance.Replace("{DATETIMESECONDS}", DateTime.Now.ToString("yyyMMdd-HHmmss", CultureInfo.InvariantCulture));
+                instance = ExpandDateMacros(instance);
                 // The counter goes before the last dot: "log.txt" with 2 becomes "log-2.txt". A
                 // dot at index 0 or 1 leaves the name unchanged.
                 if (counter_start != 0) {
