@@ -150,12 +150,14 @@ internal static class CommandSession
 
     /// <summary>
     /// Copies an item into a folder of the same account: the service copies it where it can (as the explorer's paste
-    /// does); else (FTP has no copy on the server) the copy is queued as a download and upload.
+    /// does); else (FTP has no copy on the server) the copy is queued as a download and upload. With /S or /R, a name
+    /// the folder holds already goes the queued way, whose resolver skips it or copies it under a free name.
     /// </summary>
-    public static void MoveGetter(this AccountManager account, ICloudItem item, ICloudFolder folder)
+    public static void MoveGetter(this AccountManager account, ICloudItem item, ICloudFolder folder, ConflictOptions options = ConflictOptions.Overwrite)
     {
-        if (!item.Copy(folder))
-            QueuedTransfers.Copy(account, item, folder);
+        bool clash = options != ConflictOptions.Overwrite && (item is ICloudFolder ? folder.GetSubfolderByName(item.Name) != null : folder.GetFileByName(item.Name) != null);
+        if (clash || !item.Copy(folder))
+            QueuedTransfers.Copy(account, item, folder, new FileConflictExport.ConflictResolver(folder, new List<ICloudItem> { item }, options));
     }
 
     /// <summary>Queues the move of an item into a folder of the same account.</summary>
@@ -219,12 +221,14 @@ internal static class CommandSession
         }
     }
 
-    /// <summary>Queues the copy of cloud items of another account into a folder of this one.</summary>
+    /// <summary>Queues the copy of cloud items of another account into a folder of this one; a file that is there already
+    /// goes as the conflict switch says (the resolver of the explorer's transfers).</summary>
     public static void CancelGetter(this AccountManager account, List<ICloudItem> items, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options)
     {
+        FileConflictExport.ConflictResolver resolver = new FileConflictExport.ConflictResolver(folder, items, options);
         foreach (ICloudItem item in items)
         {
-            QueuedTransfers.Copy(account, item, folder);
+            QueuedTransfers.Copy(account, item, folder, resolver);
         }
     }
 

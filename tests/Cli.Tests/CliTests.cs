@@ -332,6 +332,22 @@ namespace Cli.Tests
         }
 
         [Fact]
+        public void Transfer_SkipsOrRenamesAnExistingFile()
+        {
+            File.WriteAllText(F.Sftp.Disk("keep.txt"), "new");
+            F.Sftp.Own();
+            Directory.CreateDirectory(F.Ftp.Disk("kept"));
+            File.WriteAllText(F.Ftp.Disk("kept/keep.txt"), "old");
+            string source = "[root]" + F.Sftp.Root + "/keep.txt";
+            var r = Run("transfer", "sftp", source, "ftp", "ROOT/kept", "/S", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Equal("old", File.ReadAllText(F.Ftp.Disk("kept/keep.txt")));
+            Assert.Equal(0, Run("transfer", "sftp", source, "ftp", "ROOT/kept", "/R", Pw).Code);
+            Assert.Equal("old", File.ReadAllText(F.Ftp.Disk("kept/keep.txt")));
+            Assert.Equal("new", File.ReadAllText(F.Ftp.Disk("kept/keep (1).txt")));
+        }
+
+        [Fact]
         public void StartSync_MirrorsALocalFolderToFtp()
         {
             string left = Path.GetDirectoryName(Local("s.txt"));

@@ -109,7 +109,7 @@ namespace AirExplorer.Core
         /// <summary>
         /// Cloud files and folders into a folder of another account (read from the one, written to the
         /// other); a file whose name is there already goes as the user answers the file-exists prompt
-        /// (without a resolver, the command line: replaced).
+        /// (the command line: as its switch says).
         /// </summary>
         public static void Copy(AccountManager manager, ICloudItem item, ICloudFolder folder, FileConflictExport.ConflictResolver resolver = null)
         {

@@ -70,7 +70,7 @@ namespace AirExplorer.Listeners {
 						// stopped only after every task has finished.
 						AirExplorer.Core.Kernel.Instance.Start();
 
-						ti.MoveGetter(pi, li);
+						ti.MoveGetter(pi, li, WorkerListenerResolver.ResolveSpecification(connection2));
 						WorkerListenerResolver.CollectSpecification();
 						res = WorkerListenerResolver.RemoveSpecification();
 						AirExplorer.Core.Kernel.Instance.Stop(false);
