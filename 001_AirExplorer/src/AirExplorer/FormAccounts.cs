@@ -171,7 +171,11 @@ namespace AirExplorer
 			// With no accounts yet, the add flow starts as soon as the dialog appears.
 			if (listViewAccounts.Items.Count == 0)
 			{
-				buttonAdd_Click(sender, e);
+				// Shown is raised outside the message loop (under Mono at first start even before
+				// Application.Run), so the add flow's exceptions are handed to the program's handler
+				// of UI exceptions here, as a click's are, and this dialog stays open.
+				try { buttonAdd_Click(sender, e); }
+				catch (Exception ex) { Application.OnThreadException(ex); }
 				// Resets the cursor after the add flow, which may have left it changed.
 				Cursor.Current = Cursors.Default;
 			}

@@ -63,7 +63,8 @@ namespace CloudClientCloud4Shared
             Utils.RunOnUIThread(new MethodInvoker(delegate
             {
                 FormLogin4Shared form = new FormLogin4Shared(true);
-                form.ShowDialog();
+                // A first request that fails closes (disposes) the form in its constructor.
+                if (!form.IsDisposed) form.ShowDialog();
                 tokens = form.Tokens;
             }));
             if (tokens == null || !tokens.ContainsKey("t")) return false;
