@@ -90,6 +90,7 @@ namespace Explorer.Tests
                 case "link": Link(); break;
                 case "pastetwice": PasteTwice(); break;
                 case "samecontent": SameContent(); break;
+                case "sftppaste": SftpPaste(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -703,6 +704,40 @@ namespace Explorer.Tests
             Kernel.Instance.Start();
             Drop(right, new DataObject(DataFormats.FileDrop, new[] { Path.Combine(local, "a.txt") }));
             WaitQueue();
+        }
+
+        /// <summary>
+        /// A file of an SFTP account (sshd started here, its pane on the right) copied and pasted into the FTP pane's
+        /// folder tmp, a path the SFTP host has too: prints whether it arrived whole on the FTP server, whether the
+        /// host's /tmp got it, and how many entries the SFTP folder holds.
+        /// </summary>
+        static void SftpPaste()
+        {
+            using (SftpServer sftp = new SftpServer())
+            {
+                string name = "paste-" + Guid.NewGuid().ToString("N") + ".bin";
+                byte[] data = new byte[100000];
+                new Random(5).NextBytes(data);
+                File.WriteAllBytes(sftp.Disk(name), data);
+                sftp.Own();
+                Account second = new Account { Provider = "SFTP", Name = LocalServer.User + "@127.0.0.1" };
+                second.SetProperty("SFTP.Username", Utils.ProtectString(LocalServer.User));
+                second.SetProperty("SFTP.Password", Utils.ProtectString(LocalServer.Password));
+                second.SetProperty("SFTP.Host", Utils.ProtectString("127.0.0.1"));
+                second.SetProperty("SFTP.Port", sftp.Port.ToString());
+                ZALRIZO.AccountManager.GetInstance().List.Add(second);
+                Call("OpenTab", second, false, "[root]" + sftp.Root);
+                CloudExplorerControl right = (CloudExplorerControl)Field<KRBTabControl.KRBTabControl>(form, "krbTabControlRight").SelectedTab.Tag;
+                WaitFor(() => right.GetSelectedFolder() != null);
+                Select(right, name);
+                right.CopySelected(false);
+                Cloud().TryNavigateRelative("tmp");
+                Kernel.Instance.Start();
+                Cloud().Paste();
+                WaitQueue();
+                string pasted = Path.Combine(root, "tmp", name);
+                Console.WriteLine("ftp " + (File.Exists(pasted) && File.ReadAllBytes(pasted).SequenceEqual(data)) + " host " + File.Exists("/tmp/" + name) + " sftp " + Directory.GetFileSystemEntries(sftp.Root).Length);
+            }
         }
 
         /// <summary>The free edition opens one account per provider: a second FTP account is refused (Pro dialog).</summary>

@@ -314,6 +314,13 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void SftpFilePastedInFtpPane_ArrivesOnTheFtpServerOnly()
+        {
+            Directory.CreateDirectory(server.Disk("tmp"));
+            Assert.Contains("ftp True host False sftp 1", Run("sftppaste"));
+        }
+
+        [Fact]
         public void FreeEdition_RefusesSecondAccountOfProvider()
         {
             string output = Run("limit");

@@ -92,6 +92,8 @@ namespace FtpSftp.Tests
             ICloudFolder inner = browse.GetSubfolderByName("inner");
             Assert.True(inner.Refresh());
             Assert.Equal(1234, inner.GetFileByName("b.bin").Size);
+            // The listing gives no creation time: the folder's properties show the modified one.
+            Assert.Equal(inner.UpdatedTime, inner.CreatedTime);
         }
 
         [Fact]

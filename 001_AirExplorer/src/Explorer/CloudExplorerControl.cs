@@ -226,7 +226,7 @@ namespace FileTransfer
 
         /// <summary>
         /// Puts the selected items on the program's clipboard of cloud items (the search results' too) for a
-        /// paste in a cloud folder of any pane, where a cut moves them and a copy copies them, or in a local one.
+        /// paste in a cloud folder of any pane, where a cut moves them and a copy copies them (another account's go through the transfer queue), or in a local one.
         /// </summary>
         public void CopySelected(bool cut)
         {
@@ -239,7 +239,9 @@ namespace FileTransfer
         public void Paste()
         {
             CloudClient.Controls.ClipboardManager clipboard = CloudClient.Controls.ClipboardManager.GetInstance();
-            foreach (ICloudItem item in clipboard.Items ?? new List<ICloudItem>())
+            List<ICloudItem> items = clipboard.Items ?? new List<ICloudItem>();
+            TransferItemsToCurrent(items.FindAll(item => item.CloudProvider != manager.Provider));
+            foreach (ICloudItem item in items.FindAll(item => item.CloudProvider == manager.Provider))
             {
                 if (!ShowResult(clipboard.IsCut ? item.Move(currentFolder) : item.Copy(currentFolder)))
                 {

@@ -94,6 +94,10 @@ namespace CloudFTP
             {
                 UpdatedTime = item.Modified;
             }
+            if (CreatedTime == DateTime.MinValue)
+            {
+                CreatedTime = UpdatedTime;
+            }
 
             Size = item.Size;
 
