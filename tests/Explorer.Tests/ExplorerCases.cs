@@ -90,6 +90,9 @@ namespace Explorer.Tests
                 case "link": Link(); break;
                 case "pastetwice": PasteTwice(); break;
                 case "samecontent": SameContent(); break;
+                case "status": Status(); break;
+                case "stop": Stop(); break;
+                case "opengone": OpenGone(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -649,20 +652,68 @@ namespace Explorer.Tests
             Print(root);
         }
 
-        /// <summary>A 4 MB upload at 1 MB/s cancelled from the queue view while it runs: it stops and stays cancelled.</summary>
-        static void Cancel()
+        /// <summary>Starts a 4 MB upload at 1 MB/s (the limit set in the options the given time before) and gives its task.</summary>
+        static CloudTask UploadBig(int idle = 0)
         {
-            AppConfiguration.UploadThrottle.GetInstance().Configure(true, 1024);
+            AppSettings.GetInstance().configStore.SetValue("UploadSpeedLimit", 1024);
+            AppSettings.GetInstance().configStore.SetValue("EnableUploadSpeedLimit", true);
             File.WriteAllBytes(Path.Combine(local, "big.bin"), new byte[4 << 20]);
             Local().NavigateTo(local);
             Select(Local(), "big.bin");
+            Thread.Sleep(idle);
             Kernel.Instance.Start();
             Call("buttonRightToLeft_Click", null, EventArgs.Empty);
-            CloudTask task = Task("big.bin");
+            return Task("big.bin");
+        }
+
+        /// <summary>The upload cancelled from the queue view while it runs: it stops and stays cancelled.</summary>
+        static void Cancel()
+        {
+            CloudTask task = UploadBig();
             WaitFor(() => task.Progress > 0);
             QueueMenu(2, "big.bin");
             Thread.Sleep(6000);
             Console.WriteLine("state " + task.State + " " + File.Exists(Path.Combine(root, "big.bin")));
+        }
+
+        /// <summary>
+        /// The upload started 3 s after the limit was set: the status bar's speed and total while it runs, and
+        /// whether it took the time the limit asks (4 MB, 1 s ahead at most: 3 s) though the program was idle.
+        /// </summary>
+        static void Status()
+        {
+            CloudTask task = UploadBig(3000);
+            WaitFor(() => task.State != TaskState.Queued);
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            ToolStripStatusLabel speed = Field<ToolStripStatusLabel>(main, "toolStripStatusLabelSpeedUp"), total = Field<ToolStripStatusLabel>(main, "toolStripStatusLabelTotal");
+            WaitFor(() => task.State == TaskState.Completed || speed.Text != "0 B/s" && total.Text.Contains(" / ") && !total.Text.Contains(": 0 B"));
+            Console.WriteLine("moving " + task.State + " " + speed.Text + " | " + total.Text);
+            WaitFor(() => task.State == TaskState.Completed);
+            Console.WriteLine("took 2 s " + (clock.ElapsedMilliseconds > 2000));
+        }
+
+        /// <summary>The upload stopped from the queue view while it runs: it stops and stays paused; resumed, it runs to the end.</summary>
+        static void Stop()
+        {
+            CloudTask task = UploadBig();
+            WaitFor(() => task.Progress > 0);
+            QueueMenu(0, "big.bin");
+            Thread.Sleep(6000);
+            Console.WriteLine("stopped " + task.State + " " + File.Exists(Path.Combine(root, "big.bin")));
+            AppSettings.GetInstance().configStore.SetValue("EnableUploadSpeedLimit", false);
+            QueueMenu(1, "big.bin");
+            WaitFor(() => task.State == TaskState.Completed);
+            Console.WriteLine("resumed " + new FileInfo(Path.Combine(root, "big.bin")).Length);
+        }
+
+        /// <summary>gone.txt removed on the server after it was listed, then opened from the cloud pane's menu: its window closes, the log tells why.</summary>
+        static void OpenGone()
+        {
+            Select(Cloud(), "gone.txt");
+            File.Delete(Path.Combine(root, "gone.txt"));
+            Field<ListView>(Cloud(), "listView").ContextMenuStrip.Items[0].PerformClick();
+            WaitFor(() => !Application.OpenForms.OfType<NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA.FormOpenRemote>().Any());
+            Console.WriteLine("log " + Log.Instance.GetItems().Last().Message);
         }
 
         /// <summary>Linked browsing: rdir entered in the cloud pane is entered in the local one; ".." there goes up in the cloud one.</summary>

@@ -294,6 +294,31 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void ThrottledUploadAfterIdle_HoldsTheLimitAndTheStatusBarMoves()
+        {
+            string output = Run("status");
+            Assert.Contains("moving Running", output);
+            Assert.DoesNotContain(" 0 B", output);
+            Assert.Contains("took 2 s True", output);
+        }
+
+        [Fact]
+        public void QueueView_StopPausesARunningUploadAndResumeRunsIt()
+        {
+            string output = Run("stop");
+            Assert.Contains("stopped Paused False", output);
+            Assert.Contains("resumed " + (4 << 20), output);
+        }
+
+        [Fact]
+        public void CloudPane_OpenFileGoneFromTheServer_FailsItsDownload()
+        {
+            string output = Run("opengone");
+            Assert.Contains("log Download Error ", output);
+            Assert.Contains("550", output);
+        }
+
+        [Fact]
         public void LinkedBrowsing_FollowsTheFolderEnteredAndGoingUp()
         {
             string output = Run("link");

@@ -49,12 +49,14 @@ namespace AirExplorer.Core
 
         public abstract void Start();
 
-        /// <summary>A task waiting its turn is held; the kernel starts only queued ones.</summary>
+        /// <summary>A task waiting its turn is held, a running one stops its transfer and is held; the kernel starts only queued ones.</summary>
         public void Stop()
         {
-            if (State == TaskState.Queued)
+            if (State == TaskState.Queued || State == TaskState.Running)
             {
                 State = TaskState.Paused;
+                uploader?.Cancel();
+                downloader?.Cancel();
             }
         }
 

@@ -27,6 +27,9 @@ namespace AirExplorer.Core
 
         protected IDownloader downloader;
 
+        /// <summary>Runs from the transfer's start, for its speed.</summary>
+        protected readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
+
         public int Progress { get; protected set; }
 
         public TaskOperation Operation { get; protected set; }
@@ -66,12 +69,13 @@ namespace AirExplorer.Core
 
         protected internal void Fail(string message)
         {
-            if (State != TaskState.Cancelled)
+            if (State != TaskState.Cancelled && State != TaskState.Paused)
             {
                 errorMessage = message;
                 errorTime = DateTime.UtcNow;
                 Retries++;
                 State = TaskState.Error;
+                CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Normal, Operation.ToString(), FolderSync.SyncText.StateName(State), message, Source, Destination);
             }
             Completed?.Invoke(this);
         }
@@ -86,12 +90,22 @@ namespace AirExplorer.Core
             Transferred = Size;
             Progress = 100;
             State = TaskState.Completed;
+            CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, Operation.ToString(), FolderSync.SyncText.StateName(State), "", Source, Destination);
             Completed?.Invoke(this);
         }
 
         protected void Finish(CloudResult result)
         {
             Finish(new AsyncCompletedEventArgs(result ? null : new Exception(result.ToString()), false, null));
+        }
+
+        /// <summary>The transfer's progress, bytes so far and speed since it started, for the queue and the status bar.</summary>
+        protected void OnTransferProgress(object sender, CloudClient.Export.TransferProgressChangedEventArgs e)
+        {
+            Progress = e.ProgressPercentage;
+            Transferred = e.BytesTransferred;
+            Speed = e.SessionTransferred * 1000 / Math.Max(1, clock.ElapsedMilliseconds);
+            ProgressChanged?.Invoke(this);
         }
 
         protected void Upload(ICloudFolder folder, Stream stream, string name, long size, DateTime created, DateTime modified)
@@ -104,11 +118,8 @@ namespace AirExplorer.Core
                 Fail(null);
                 return;
             }
-            uploader.UploadProgressChanged += delegate(object sender, CloudClient.Export.TransferProgressChangedEventArgs e)
-            {
-                Progress = e.ProgressPercentage;
-                ProgressChanged?.Invoke(this);
-            };
+            clock.Restart();
+            uploader.UploadProgressChanged += OnTransferProgress;
             uploader.UploadFileCompleted += delegate(object sender, AsyncCompletedEventArgs e)
             {
                 stream.Close();
@@ -204,7 +215,21 @@ namespace AirExplorer.Core
                 stream.Close();
                 Finish(e);
             };
-            if (!downloader.StartDownload(stream, 0))
+            clock.Restart();
+            downloader.DownloadProgressChanged += OnTransferProgress;
+            bool started;
+            try
+            {
+                started = downloader.StartDownload(stream, 0);
+            }
+            catch (Exception e)
+            {
+                // A file gone from the server since it was listed (FTP: 550) fails this transfer only.
+                stream.Close();
+                Fail(e.Message);
+                return;
+            }
+            if (!started)
             {
                 stream.Close();
                 Fail(null);

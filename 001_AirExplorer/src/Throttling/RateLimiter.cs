@@ -46,6 +46,8 @@ namespace Throttling
                 {
                     return;
                 }
+                // Time idle gives at most one second's worth of bytes ahead.
+                _consumed = Math.Max(_consumed, _clock.ElapsedMilliseconds * _limit / 1000 - _limit);
                 _consumed += (bytes + _unit - 1) / _unit * _unit;
                 wait = (int)(_consumed * 1000 / _limit - _clock.ElapsedMilliseconds);
             }
