@@ -2,7 +2,8 @@
 // only the types and members that part 004 (CloudFTP) calls, each handing on to the served
 // package FluentFTP for the real FTP work. As in that library, a file opened for reading or
 // writing gets a connection of its own, so the client stays free while a transfer runs, and
-// closing the stream waits for the server's reply to the transfer.
+// closing a stream opened for writing waits for the server's reply to the transfer and fails
+// on an error reply or none.
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -110,7 +111,7 @@ namespace System.Net.FtpClient
         public Stream OpenWrite(string path, FtpDataType type)
         {
             var c = NewConnection();
-            return new TransferStream(c, c.OpenWrite(path, (FluentFTP.FtpDataType)type, false));
+            return new TransferStream(c, c.OpenWrite(path, (FluentFTP.FtpDataType)type, false), true);
         }
 
         public IAsyncResult BeginOpenRead(string path, long restart, AsyncCallback callback, object state)
@@ -144,11 +145,13 @@ namespace System.Net.FtpClient
         {
             FluentFTP.FtpClient m_Connection;
             readonly Stream m_Stream;
+            readonly bool m_Write;
 
-            public TransferStream(FluentFTP.FtpClient connection, Stream stream)
+            public TransferStream(FluentFTP.FtpClient connection, Stream stream, bool write = false)
             {
                 m_Connection = connection;
                 m_Stream = stream;
+                m_Write = write;
             }
 
             public override bool CanRead => m_Stream.CanRead;
@@ -166,9 +169,18 @@ namespace System.Net.FtpClient
             {
                 if (disposing && m_Connection != null)
                 {
-                    m_Stream.Dispose();
-                    m_Connection.Dispose();
+                    var c = m_Connection;
                     m_Connection = null;
+                    try
+                    {
+                        m_Stream.Dispose();
+                        if (m_Write)
+                            Check(c.GetReply());
+                    }
+                    finally
+                    {
+                        c.Dispose();
+                    }
                 }
                 base.Dispose(disposing);
             }

@@ -7,12 +7,12 @@ using Xunit;
 
 namespace FtpSftp.Tests
 {
-    /// <summary>Part 004 (FTP) against pyftpdlib on 127.0.0.1, one test per job.</summary>
-    public class FtpTests : IClassFixture<FtpServer>
+    /// <summary>Part 004 (FTP) against pyftpdlib on 127.0.0.1 (a file past 1 MiB fails there), one test per job.</summary>
+    public class FtpTests : IClassFixture<FullFtpServer>
     {
         readonly FtpServer S;
 
-        public FtpTests(FtpServer server)
+        public FtpTests(FullFtpServer server)
         {
             S = server;
         }
@@ -187,6 +187,15 @@ namespace FtpSftp.Tests
             Plugin.Upload(Root(), "up.bin", data, modified);
             Assert.Equal(data, File.ReadAllBytes(S.Disk("up.bin")));
             Assert.Equal(modified, File.GetLastWriteTimeUtc(S.Disk("up.bin")));
+        }
+
+        /// <summary>The server takes the data but fails the transfer (the file passes its size limit): the upload fails.</summary>
+        [Fact]
+        public void Upload_TheServerFails_EndsInError()
+        {
+            byte[] data = new byte[1024 * 1024 + 10000];
+            Assert.NotNull(Plugin.TryUpload(Root(), "cut.bin", data, DateTime.UtcNow).Error);
+            Assert.True(new FileInfo(S.Disk("cut.bin")).Length < data.Length);
         }
 
         [Fact]

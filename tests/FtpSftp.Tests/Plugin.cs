@@ -22,14 +22,21 @@ namespace FtpSftp.Tests
 
         public static void Upload(ICloudFolder folder, string name, byte[] data, DateTime modified)
         {
+            AsyncCompletedEventArgs result = TryUpload(folder, name, data, modified);
+            Assert.Null(result.Error);
+            Assert.False(result.Cancelled);
+        }
+
+        /// <summary>Uploads as the program's upload task does, and gives how it ended.</summary>
+        public static AsyncCompletedEventArgs TryUpload(ICloudFolder folder, string name, byte[] data, DateTime modified)
+        {
             IUploader up = folder.CreateUploader(new MemoryStream(data), name, data.Length, modified, modified, "");
             AsyncCompletedEventArgs result = null;
             var done = new ManualResetEventSlim();
             up.UploadFileCompleted += (s, e) => { result = e; done.Set(); };
             Assert.True(up.StartUpload());
             Assert.True(done.Wait(60000));
-            Assert.Null(result.Error);
-            Assert.False(result.Cancelled);
+            return result;
         }
 
         /// <summary>Downloads into a stream that already holds <paramref name="present"/>, from its end on.</summary>

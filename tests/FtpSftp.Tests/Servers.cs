@@ -53,8 +53,16 @@ namespace FtpSftp.Tests
     /// <summary>pyftpdlib (python3-pyftpdlib) with one user, write access and passive mode.</summary>
     public class FtpServer : LocalServer
     {
-        public FtpServer() : base("/usr/bin/python3", (port, root) =>
-            $"-m pyftpdlib -i 127.0.0.1 -p {port} -d {root} -u {User} -P {Password} -w -r 30000-39999") { }
+        public FtpServer() : this("") { }
+
+        protected FtpServer(string limit) : base("/bin/sh", (port, root) =>
+            $"-c \"{limit}exec /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p {port} -d {root} -u {User} -P {Password} -w -r 30000-39999\"") { }
+    }
+
+    /// <summary>The FTP server failing to write a file past 1 MiB (ulimit -f), as on a full disk.</summary>
+    public class FullFtpServer : FtpServer
+    {
+        public FullFtpServer() : base("ulimit -f 2048; ") { }
     }
 
     /// <summary>aiosmtpd (python3-aiosmtpd), keeping each mail it receives in the maildir Disk("mail"); on a free port or the one given.</summary>

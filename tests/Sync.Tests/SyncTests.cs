@@ -133,6 +133,19 @@ namespace Sync.Tests
             Assert.Equal(0, stats.FailedFiles);
         }
 
+        /// <summary>Cloud to local: a folder only on the cloud side is made in the local folder, with its files.</summary>
+        [Fact]
+        public void Mirror_FromTheCloud_MakesACloudOnlySubfolderLocally()
+        {
+            var p = Pair();
+            Directory.CreateDirectory(Path.Combine(p.remote, "sub"));
+            Write(Path.Combine(p.remote, "sub"), "in.txt", "in sub", DateTime.UtcNow);
+            FolderSyncTask task = Sync(p.right, p.left, new DefaultSyncOptions());
+            Assert.Equal("in sub", Read(Path.Combine(p.local, "sub"), "in.txt"));
+            Assert.Equal("only right", Read(p.local, "onlyright.txt"));
+            Assert.Equal(0, task.GetStatistics().FailedFiles);
+        }
+
         [Fact]
         public void MirrorUpdate_KeepsANewerRightFile()
         {

@@ -654,13 +654,12 @@ namespace CloudSync.ViewModels
                             if (item is ICloudItem) 
                             {
                                 // Both cloud and local paths here end in the forward-slash
-                                // relative path. Local targets get back-slashes only in the
-                                // cloud-folder case.
+                                // relative path.
                                 string text = targetRoot.FullPath + GetRelativePath();
                                 if (targetRoot is FileSystemItem) {
                                     if (item is ICloudFolder) {
                                         try {
-                                            text = text.Replace('/', '\\');
+                                            text = text.Replace('/', Path.DirectorySeparatorChar);
                                             Directory.CreateDirectory(text);
                                             CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "CreateFolderLocalItem", SyncText.StateName(TaskState.Completed), "", text, "");
                                             State = TaskState.Completed;
