@@ -220,6 +220,9 @@ namespace jvTgeOIspFOJ3YdwsGB
             // status strip icons: set up once the window has its handle, so that Mono makes the
             // (hidden) strip's own handle inside the bottom panel rather than outside the window
             ImageLoader.PrepareToolStrip(statusStrip1);
+            // In its tool strip panel Mono lays the strip out as a stack, where the log label keeps its designer
+            // width and pushes the speed labels out of the window; the table layout gives it (Spring) the room left.
+            statusStrip1.LayoutStyle = ToolStripLayoutStyle.Table;
             toolStripStatusSpeedDown.Image = ImageLoader.LoadIcon("arrow_down16x16.png", 16, this, toolStripStatusSpeedDown.Image);
             toolStripStatusLabelSpeedUp.Image = ImageLoader.LoadIcon("arrow_up16x16.png", 16, this, toolStripStatusLabelSpeedUp.Image);
 
