@@ -54,12 +54,14 @@ namespace Explorer.Tests
             {
                 // Read as it comes: a program the case opens (through xdg-open) holds the pipes after the case ends.
                 StringBuilder output = new StringBuilder(), error = new StringBuilder();
-                process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+                ManualResetEvent ended = new ManualResetEvent(false);
+                process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); if (e.Data == null) ended.Set(); };
                 process.ErrorDataReceived += (sender, e) => { lock (output) error.AppendLine(e.Data); };
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
                 Assert.True(process.WaitForExit(180000), name + " did not end");
-                Thread.Sleep(500);
+                // Mono's timed wait doesn't wait for the output's end; a case's own child may hold it open, so the wait is bounded.
+                ended.WaitOne(10000);
                 lock (output)
                 {
                     Assert.True(process.ExitCode == 0, output.ToString() + error);
