@@ -59,13 +59,9 @@ namespace Cli.Tests
 
         Account FtpAccount(string alias, string password)
         {
-            var a = new Account { Provider = "FTP", Name = alias + "@127.0.0.1", DisplayName = alias, Description = "" };
-            a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
-            a.SetProperty("FTP.Password", Utils.ProtectString(password));
-            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
-            a.SetProperty("FTP.Port", Ftp.Port.ToString());
-            a.SetProperty("FTP.SSL", "False");
-            a.SetProperty("FTP.Passive", "True");
+            var a = FtpServer.AccountFor(Ftp.Port, password, alias);
+            a.DisplayName = alias;
+            a.Description = "";
             return a;
         }
 

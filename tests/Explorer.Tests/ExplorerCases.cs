@@ -34,13 +34,7 @@ namespace Explorer.Tests
             root = args[2];
             local = args[3];
             Localizer.GetInstance().Language = AppSettings.GetInstance().configStore.GetString("Language");
-            Account account = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
-            account.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
-            account.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
-            account.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
-            account.SetProperty("FTP.Port", args[1]);
-            account.SetProperty("FTP.SSL", "False");
-            account.SetProperty("FTP.Passive", "True");
+            Account account = FtpServer.AccountFor(int.Parse(args[1]));
             ZALRIZO.AccountManager.GetInstance().List.Add(account);
             // The window's version check goes to a closed local port instead of the vendor's site.
             ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");

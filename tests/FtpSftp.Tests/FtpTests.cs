@@ -17,24 +17,11 @@ namespace FtpSftp.Tests
             S = server;
         }
 
-        /// <summary>An account as the login form stores it.</summary>
-        Account Account(string password)
-        {
-            var a = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
-            a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
-            a.SetProperty("FTP.Password", Utils.ProtectString(password));
-            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
-            a.SetProperty("FTP.Port", S.Port.ToString());
-            a.SetProperty("FTP.SSL", "False");
-            a.SetProperty("FTP.Passive", "True");
-            return a;
-        }
-
         /// <summary>Logs in as the program does at start, and opens the account's root folder.</summary>
         ICloudFolder Root()
         {
             ICloudProvider p = Plugin.Create("FTP");
-            Assert.True(p.DoLogin(Account(LocalServer.Password)));
+            Assert.True(p.DoLogin(FtpServer.AccountFor(S.Port)));
             Assert.True(p.Initialize());
             return p.Roots[0];
         }
@@ -66,7 +53,7 @@ namespace FtpSftp.Tests
             ICloudProvider p = Plugin.Create("FTP");
             // The stored password fails, so the dialog opens; a wrong one typed there fails too.
             var dialog = Plugin.Answer("FormLoginFTP", f => FillLogin(f, "wrong"), "btnOk");
-            Assert.False(p.DoLogin(Account("also-wrong")));
+            Assert.False(p.DoLogin(FtpServer.AccountFor(S.Port, "also-wrong")));
             Assert.True(dialog.Result);
         }
 
@@ -74,7 +61,7 @@ namespace FtpSftp.Tests
         public void EditParameters_StoresWhatTheDialogHolds()
         {
             ICloudProvider p = Plugin.Create("FTP");
-            Account a = Account("old");
+            Account a = FtpServer.AccountFor(S.Port, "old");
             var dialog = Plugin.Answer("FormLoginFTP", f => FillLogin(f, LocalServer.Password), "btnOk");
             p.EditParameters(a);
             Assert.True(dialog.Result);

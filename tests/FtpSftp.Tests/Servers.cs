@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using CloudClient.Export;
+using CloudClient.Model;
 
 namespace FtpSftp.Tests
 {
@@ -57,6 +59,19 @@ namespace FtpSftp.Tests
 
         protected FtpServer(string limit) : base("/bin/sh", (port, root) =>
             $"-c \"{limit}exec /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p {port} -d {root} -u {User} -P {Password} -w -r 30000-39999\"") { }
+
+        /// <summary>An account of the server at the port as the login form stores it (name: the user's part of its name).</summary>
+        public static Account AccountFor(int port, string password = Password, string name = User)
+        {
+            var a = new Account { Provider = "FTP", Name = name + "@127.0.0.1" };
+            a.SetProperty("FTP.UserName", Utils.ProtectString(User));
+            a.SetProperty("FTP.Password", Utils.ProtectString(password));
+            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
+            a.SetProperty("FTP.Port", port.ToString());
+            a.SetProperty("FTP.SSL", "False");
+            a.SetProperty("FTP.Passive", "True");
+            return a;
+        }
     }
 
     /// <summary>The FTP server failing to write a file past 1 MiB (ulimit -f), as on a full disk.</summary>

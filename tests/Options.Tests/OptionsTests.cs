@@ -140,13 +140,7 @@ namespace Options.Tests
         ICloudFolder FtpRoot()
         {
             ICloudProvider provider = Plugin.Create("FTP");
-            Account account = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
-            account.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
-            account.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
-            account.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
-            account.SetProperty("FTP.Port", ftp.Port.ToString());
-            account.SetProperty("FTP.SSL", "False");
-            account.SetProperty("FTP.Passive", "True");
+            Account account = FtpServer.AccountFor(ftp.Port);
             Assert.True(provider.DoLogin(account));
             Assert.True(provider.Initialize());
             return provider.Roots[0];

@@ -37,13 +37,7 @@ namespace Search.Tests
         /// <summary>An account as the login form stores it, logged in as the program does at start.</summary>
         ICloudProvider Login()
         {
-            var a = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
-            a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
-            a.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
-            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
-            a.SetProperty("FTP.Port", server.Port.ToString());
-            a.SetProperty("FTP.SSL", "False");
-            a.SetProperty("FTP.Passive", "True");
+            var a = FtpServer.AccountFor(server.Port);
             ICloudProvider p = Plugin.Create("FTP");
             Assert.True(p.DoLogin(a));
             Assert.True(p.Initialize());

@@ -34,13 +34,7 @@ namespace Sync.Tests
             S = server;
             // The settings the program loads at start (the sync reads its retry counts from them).
             AppSettings.GetInstance();
-            var a = new Account { Provider = "FTP", Name = LocalServer.User + "@127.0.0.1" };
-            a.SetProperty("FTP.UserName", Utils.ProtectString(LocalServer.User));
-            a.SetProperty("FTP.Password", Utils.ProtectString(LocalServer.Password));
-            a.SetProperty("FTP.Server", Utils.ProtectString("127.0.0.1"));
-            a.SetProperty("FTP.Port", S.Port.ToString());
-            a.SetProperty("FTP.SSL", "False");
-            a.SetProperty("FTP.Passive", "True");
+            var a = FtpServer.AccountFor(S.Port);
             // The kernel's loader looks for Plugins/ beside the start file, which in the test host is the SDK's
             // folder: the plug-in is loaded here as that loader does, and the kernel gets it as it keeps its own.
             var m = new AccountManager(Plugin.Create("FTP"), a);
