@@ -31,6 +31,7 @@ namespace Explorer.Tests
         [STAThread]
         public static int Main(string[] args)
         {
+            Console.SetOut(TextWriter.Synchronized(new StreamWriter(Environment.GetEnvironmentVariable("EXPLORER_CASE_OUTPUT")) { AutoFlush = true }));
             root = args[2];
             local = args[3];
             Localizer.GetInstance().Language = AppSettings.GetInstance().configStore.GetString("Language");

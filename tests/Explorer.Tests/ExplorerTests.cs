@@ -47,25 +47,24 @@ namespace Explorer.Tests
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Explorer.Tests.exe") + "\" " + name + " " + server.Port + " \"" + server.Root + "\" \"" + local + "\"");
             info.WorkingDirectory = folder;
             info.UseShellExecute = false;
-            info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = data;
+            // The case writes its output to this file: under Mono a pipe's last lines may come after the wait for the process.
+            string file = Path.GetTempFileName();
+            info.EnvironmentVariables["EXPLORER_CASE_OUTPUT"] = file;
             using (Process process = Process.Start(info))
             {
-                // Read as it comes: a program the case opens (through xdg-open) holds the pipes after the case ends.
-                StringBuilder output = new StringBuilder(), error = new StringBuilder();
-                ManualResetEvent ended = new ManualResetEvent(false);
-                process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); if (e.Data == null) ended.Set(); };
-                process.ErrorDataReceived += (sender, e) => { lock (output) error.AppendLine(e.Data); };
-                process.BeginOutputReadLine();
+                // Read as it comes: a program the case opens (through xdg-open) holds the pipe after the case ends.
+                StringBuilder error = new StringBuilder();
+                process.ErrorDataReceived += (sender, e) => { lock (error) error.AppendLine(e.Data); };
                 process.BeginErrorReadLine();
                 Assert.True(process.WaitForExit(180000), name + " did not end");
-                // Mono's timed wait doesn't wait for the output's end; a case's own child may hold it open, so the wait is bounded.
-                ended.WaitOne(10000);
-                lock (output)
+                string output = File.ReadAllText(file);
+                File.Delete(file);
+                lock (error)
                 {
-                    Assert.True(process.ExitCode == 0, output.ToString() + error);
-                    return output.ToString();
+                    Assert.True(process.ExitCode == 0, output + error);
+                    return output;
                 }
             }
         }
