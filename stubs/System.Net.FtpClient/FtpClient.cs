@@ -163,6 +163,8 @@ namespace System.Net.FtpClient
             public override int Read(byte[] buffer, int offset, int count) => m_Stream.Read(buffer, offset, count);
             public override void Write(byte[] buffer, int offset, int count) => m_Stream.Write(buffer, offset, count);
             public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+            /// <summary>How long the connection waits for a reply, the one to the transfer when the stream closes too.</summary>
+            public override int ReadTimeout { get => m_Connection.Config.ReadTimeout; set => m_Connection.Config.ReadTimeout = value; }
             public override void SetLength(long value) => throw new NotSupportedException();
 
             protected override void Dispose(bool disposing)

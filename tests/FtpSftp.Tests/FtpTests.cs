@@ -187,6 +187,21 @@ namespace FtpSftp.Tests
             Assert.True(new FileInfo(S.Disk("cut.bin")).Length < data.Length);
         }
 
+        /// <summary>1.5 MB to a server reading 50 KB/s: its reply comes some 20 s after the last write, and the upload completes.</summary>
+        [Fact]
+        public void Upload_ToAServerThatReadsSlowly_Completes()
+        {
+            using (var slow = new SlowFtpServer())
+            {
+                ICloudProvider p = Plugin.Create("FTP");
+                Assert.True(p.DoLogin(FtpServer.AccountFor(slow.Port)));
+                Assert.True(p.Initialize());
+                byte[] data = Plugin.Bytes(1500000, 3);
+                Plugin.Upload(p.Roots[0], "slow.bin", data, DateTime.UtcNow);
+                Assert.Equal(data, File.ReadAllBytes(slow.Disk("slow.bin")));
+            }
+        }
+
         [Fact]
         public void Download_AndResume()
         {

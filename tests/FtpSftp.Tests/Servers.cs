@@ -80,6 +80,13 @@ namespace FtpSftp.Tests
         public FullFtpServer() : base("ulimit -f 2048; ") { }
     }
 
+    /// <summary>The FTP server reading uploads at 50 KB/s, so its reply to one comes long after the client has sent it all.</summary>
+    public class SlowFtpServer : LocalServer
+    {
+        public SlowFtpServer() : base("/usr/bin/python3", (port, root) =>
+            $"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "slow-ftp-server.py")} {port} {root} {User} {Password}") { }
+    }
+
     /// <summary>aiosmtpd (python3-aiosmtpd), keeping each mail it receives in the maildir Disk("mail"); on a free port or the one given.</summary>
     public class SmtpServer : LocalServer
     {

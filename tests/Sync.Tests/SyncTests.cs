@@ -83,7 +83,12 @@ namespace Sync.Tests
 
         static FolderSyncTask Sync(IFileSystemItem left, IFileSystemItem right, SyncConfig options)
         {
-            FolderSyncTask task = Compare(left, right, options);
+            return Run(Compare(left, right, options));
+        }
+
+        /// <summary>Runs the compared task to its end.</summary>
+        static FolderSyncTask Run(FolderSyncTask task)
+        {
             var done = new ManualResetEventSlim();
             task.Finished += t => done.Set();
             task.Start2();
@@ -232,16 +237,55 @@ namespace Sync.Tests
             var p = Pair();
             FolderSyncTask task = Compare(p.left, p.right, new UpdateSyncConfig());
             File.Delete(Path.Combine(p.local, "onlyleft.txt"));
-            var done = new ManualResetEventSlim();
-            task.Finished += t => done.Set();
-            task.Start2();
-            Assert.True(done.Wait(60000));
+            Run(task);
             Assert.Null(Read(p.remote, "onlyleft.txt"));
             Assert.Equal("left new", Read(p.remote, "leftnew.txt"));
             SyncStatistics stats = task.GetStatistics();
             Assert.Equal(1, stats.FailedFiles);
             Assert.Equal(1, stats.UploadedFiles);
             Assert.Contains("onlyleft.txt", task.CreateReport());
+        }
+
+        /// <summary>Cloud to local twice: the downloaded files keep the cloud's dates, so the second run has nothing to do.</summary>
+        [Fact]
+        public void Mirror_FromTheCloudAgain_TransfersNothing()
+        {
+            var p = Pair();
+            Sync(p.right, p.left, new DefaultSyncOptions());
+            Assert.All(Actions(Compare(p.right, new LocalFolder(p.local), new DefaultSyncOptions())).Values, a => Assert.Equal(SyncAction.NoAction, a));
+        }
+
+        /// <summary>
+        /// Files that can't be transferred fail alone and the sync goes on: a local dangling link (can't be read), a
+        /// cloud file whose local folder is a file (can't be written) and one gone from the server since the
+        /// comparison, which leaves no empty file; a refused upload's log line tells the server's reason and the file.
+        /// </summary>
+        [Fact]
+        public void FilesThatCantBeTransferred_FailAlone()
+        {
+            var p = Pair();
+            System.Diagnostics.Process.Start("ln", "-s /nonexistent " + Path.Combine(p.local, "dangling.txt")).WaitForExit();
+            SyncStatistics stats = Sync(p.left, p.right, new UpdateSyncConfig()).GetStatistics();
+            Assert.Equal(1, stats.FailedFiles);
+            Assert.Equal("only left", Read(p.remote, "onlyleft.txt"));
+
+            Directory.CreateDirectory(Path.Combine(p.remote, "sub"));
+            Write(Path.Combine(p.remote, "sub"), "in.txt", "in sub", DateTime.UtcNow);
+            File.WriteAllText(Path.Combine(p.local, "sub"), "a file");
+            Write(p.remote, "gone.txt", "gone", DateTime.UtcNow);
+            Write(p.remote, "new.txt", "new", DateTime.UtcNow);
+            FolderSyncTask task = Compare(p.right, new LocalFolder(p.local), new UpdateSyncConfig());
+            File.Delete(Path.Combine(p.remote, "gone.txt"));
+            stats = Run(task).GetStatistics();
+            Assert.Equal(2, stats.FailedFiles);
+            Assert.False(File.Exists(Path.Combine(p.local, "gone.txt")));
+            Assert.Equal("new", Read(p.local, "new.txt"));
+
+            File.WriteAllText(Path.Combine(p.local, "refused.txt"), "refused");
+            task = Compare(new LocalFolder(p.local), p.right, new UpdateSyncConfig());
+            Directory.Delete(p.remote, true);
+            Run(task);
+            Assert.Contains(Log.Instance.GetItems(), i => i.Message.Contains("No such file or directory") && i.Message.Contains(Path.Combine(p.local, "refused.txt")));
         }
 
         /// <summary>Saved syncs are behind the licence check in the program (the tests start behind it).</summary>

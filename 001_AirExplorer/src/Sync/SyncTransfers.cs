@@ -195,6 +195,8 @@ namespace AirExplorer.Core
             this.folder = folder;
             this.name = name ?? file.Name;
             Size = file.Size;
+            Source = file.FullPath;
+            Destination = Path.Combine(folder, this.name);
             Operation = TaskOperation.Download;
             SetGroup(group);
         }
@@ -209,10 +211,36 @@ namespace AirExplorer.Core
                 Fail(error);
                 return;
             }
-            FileStream stream = new FileStream(Path.Combine(folder, name), FileMode.Create);
+            string path = Path.Combine(folder, name);
+            FileStream stream;
+            try
+            {
+                stream = new FileStream(path, FileMode.Create);
+            }
+            catch (Exception e)
+            {
+                // A local file that can't be written (a file where the folder should be, no right) fails this transfer only.
+                Fail(e.Message);
+                return;
+            }
+            // A download that doesn't complete leaves no file; one that does gets the cloud file's time, as a sync compares them.
+            Action<string> abort = message => { stream.Close(); File.Delete(path); Fail(message); };
             downloader.DownloadFileCompleted += delegate(object sender, AsyncCompletedEventArgs e)
             {
+                if (e.Error != null || e.Cancelled || State == TaskState.Cancelled)
+                {
+                    abort(e.Error != null ? e.Error.Message : null);
+                    return;
+                }
                 stream.Close();
+                try
+                {
+                    File.SetLastWriteTime(path, file.UpdatedTime.ToLocalTime());
+                }
+                catch (ArgumentException)
+                {
+                    // A time the disk can't hold (a plug-in's unknown date) leaves the file's own.
+                }
                 Finish(e);
             };
             clock.Restart();
@@ -225,14 +253,12 @@ namespace AirExplorer.Core
             catch (Exception e)
             {
                 // A file gone from the server since it was listed (FTP: 550) fails this transfer only.
-                stream.Close();
-                Fail(e.Message);
+                abort(e.Message);
                 return;
             }
             if (!started)
             {
-                stream.Close();
-                Fail(null);
+                abort(null);
             }
         }
     }
@@ -250,6 +276,8 @@ namespace AirExplorer.Core
             this.localPath = localPath;
             this.name = name ?? Path.GetFileName(localPath);
             Size = new FileInfo(localPath).Length;
+            Source = localPath;
+            Destination = folder?.FullPath;
             Operation = TaskOperation.Upload;
             SetGroup(group);
         }
@@ -257,8 +285,19 @@ namespace AirExplorer.Core
         public override void Start()
         {
             State = TaskState.Running;
+            Stream stream;
+            try
+            {
+                stream = File.OpenRead(localPath);
+            }
+            catch (Exception e)
+            {
+                // A local file that can't be read (a dangling link, no right) fails this transfer only.
+                Fail(e.Message);
+                return;
+            }
             FileInfo info = new FileInfo(localPath);
-            Upload(folder, File.OpenRead(localPath), name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
+            Upload(folder, stream, name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
         }
     }
 
@@ -276,6 +315,8 @@ namespace AirExplorer.Core
             this.folder = folder;
             this.name = name ?? file.Name;
             Size = file.Size;
+            Source = file.FullPath;
+            Destination = folder?.FullPath;
             Operation = TaskOperation.Transfer;
             SetGroup(group);
         }

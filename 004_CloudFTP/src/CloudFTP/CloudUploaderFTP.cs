@@ -36,12 +36,16 @@ namespace CloudFTP
             {
                 // Open write
                 m_UploadStream = (this.m_Parent.CloudProvider as CloudProviderFTP).GetFtpClient().OpenWrite(m_Parent.Id + "/" + m_Filename, FtpDataType.Binary);
+                // The server answers the upload once it has read all that was sent: wait for it as long as for a write.
+                m_UploadStream.ReadTimeout = TIMEOUT;
 
                 m_ContinueUpload();
                 return true;
             }
-            catch
+            catch (Exception e)
             {
+                // The server's refusal or the failed connection, for the task's log line.
+                State = e.Message;
                 return false;
             }
         }
