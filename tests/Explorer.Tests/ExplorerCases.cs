@@ -63,7 +63,8 @@ namespace Explorer.Tests
                 case "fileops": FileOps(); break;
                 case "localops": LocalOps(); break;
                 case "queue": Queue(); break;
-                case "cloudpaste": CloudPaste(); break;
+                case "cloudpaste": CloudPaste(true); break;
+                case "cloudcopy": CloudPaste(false); break;
                 case "queueretry": QueueRetry(); break;
                 case "exit": Exit(); return 0;
                 case "exitcopy": ExitCopy(); return 0;
@@ -85,7 +86,8 @@ namespace Explorer.Tests
                 case "link": Link(); break;
                 case "pastetwice": PasteTwice(); break;
                 case "samecontent": SameContent(); break;
-                case "sftppaste": SftpPaste(); break;
+                case "sftppaste": SftpPaste(false); break;
+                case "sftpcut": SftpPaste(true); break;
                 case "status": Status(); break;
                 case "stop": Stop(); break;
                 case "opengone": OpenGone(); break;
@@ -256,13 +258,15 @@ namespace Explorer.Tests
             Print(local);
         }
 
-        /// <summary>r.txt cut in the cloud pane and pasted into its folder rdir.</summary>
-        static void CloudPaste()
+        /// <summary>r.txt cut (or copied) in the cloud pane and pasted into its folder rdir.</summary>
+        static void CloudPaste(bool cut)
         {
             Select(Cloud(), "r.txt");
-            Cloud().CopySelected(true);
+            Cloud().CopySelected(cut);
             Cloud().TryNavigateRelative("rdir");
+            Kernel.Instance.Start();
             Cloud().Paste();
+            WaitQueue();
             Print(root);
         }
 
@@ -753,11 +757,11 @@ namespace Explorer.Tests
         }
 
         /// <summary>
-        /// A file of an SFTP account (sshd started here, its pane on the right) copied and pasted into the FTP pane's
-        /// folder tmp, a path the SFTP host has too: prints whether it arrived whole on the FTP server, whether the
-        /// host's /tmp got it, and how many entries the SFTP folder holds.
+        /// A file of an SFTP account (sshd started here, its pane on the right) copied (or cut) and pasted into the FTP
+        /// pane's folder tmp, a path the SFTP host has too: prints whether it arrived whole on the FTP server, whether the
+        /// host's /tmp got it, and how many entries the SFTP folder holds (once a cut file has left it).
         /// </summary>
-        static void SftpPaste()
+        static void SftpPaste(bool cut)
         {
             using (SftpServer sftp = new SftpServer())
             {
@@ -776,11 +780,12 @@ namespace Explorer.Tests
                 CloudExplorerControl right = (CloudExplorerControl)Field<KRBTabControl.KRBTabControl>(form, "krbTabControlRight").SelectedTab.Tag;
                 WaitFor(() => right.GetSelectedFolder() != null);
                 Select(right, name);
-                right.CopySelected(false);
+                right.CopySelected(cut);
                 Cloud().TryNavigateRelative("tmp");
                 Kernel.Instance.Start();
                 Cloud().Paste();
                 WaitQueue();
+                WaitFor(() => !cut || !File.Exists(sftp.Disk(name)));
                 string pasted = Path.Combine(root, "tmp", name);
                 Console.WriteLine("ftp " + (File.Exists(pasted) && File.ReadAllBytes(pasted).SequenceEqual(data)) + " host " + File.Exists("/tmp/" + name) + " sftp " + Directory.GetFileSystemEntries(sftp.Root).Length);
             }

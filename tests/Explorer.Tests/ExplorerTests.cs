@@ -150,6 +150,15 @@ namespace Explorer.Tests
             Assert.DoesNotContain("entry /r.txt", output);
         }
 
+        /// <summary>FTP makes no copy on its server: the paste goes through the queue, and the copy stands beside the original.</summary>
+        [Fact]
+        public void CloudPane_CopyPasteIntoFolder()
+        {
+            string output = Run("cloudcopy");
+            Assert.Contains("entry /rdir/r.txt remote r", output);
+            Assert.Contains("entry /r.txt remote r", output);
+        }
+
         [Fact]
         public void QueueView_MoveStopCancelResumeClear()
         {
@@ -343,6 +352,13 @@ namespace Explorer.Tests
         {
             Directory.CreateDirectory(server.Disk("tmp"));
             Assert.Contains("ftp True host False sftp 1", Run("sftppaste"));
+        }
+
+        [Fact]
+        public void SftpFileCutAndPastedInFtpPane_MovesToTheFtpServer()
+        {
+            Directory.CreateDirectory(server.Disk("tmp"));
+            Assert.Contains("ftp True host False sftp 0", Run("sftpcut"));
         }
 
         [Fact]

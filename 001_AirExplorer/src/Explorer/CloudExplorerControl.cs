@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 using AirExplorer.Core;
 using CloudClient.Model;
@@ -175,13 +176,45 @@ namespace FileTransfer
             }
         }
 
-        public void TransferItemsToCurrent(List<ICloudItem> items)
+        public void TransferItemsToCurrent(List<ICloudItem> items, bool move = false)
         {
             FileConflictExport.ConflictResolver resolver = new FileConflictExport.ConflictResolver(currentFolder, items);
             foreach (ICloudItem item in items)
             {
+                List<CloudTask> queued = Kernel.Instance.Tasks.GetList().ToList();
                 QueuedTransfers.Copy(manager, item, currentFolder, resolver);
+                if (move)
+                {
+                    DeleteWhenCopied(item, Kernel.Instance.Tasks.GetList().ToList().Except(queued).ToList());
+                }
             }
+        }
+
+        /// <summary>
+        /// A cut from another account leaves its account once the copy of each file it holds has completed; a file
+        /// the file-exists prompt skipped, or a copy that fails or is cancelled, keeps it there.
+        /// </summary>
+        private static void DeleteWhenCopied(ICloudItem item, List<CloudTask> tasks)
+        {
+            if (tasks.Count != CountFiles(item))
+            {
+                return;
+            }
+            int deleted = 0;
+            Action check = delegate
+            {
+                if (tasks.All(task => task.State == CloudClient.TaskState.Completed) && System.Threading.Interlocked.Exchange(ref deleted, 1) == 0)
+                {
+                    Kernel.Instance.GetManager(item).DeleteItems(new[] { item });
+                }
+            };
+            tasks.ForEach(task => task.Completed += delegate { check(); });
+            check();
+        }
+
+        private static int CountFiles(ICloudItem item)
+        {
+            return item is ICloudFolder ? QueuedTransfers.Children((ICloudFolder)item).Sum(CountFiles) : 1;
         }
 
         public void DisconnectSession()
@@ -226,7 +259,7 @@ namespace FileTransfer
 
         /// <summary>
         /// Puts the selected items on the program's clipboard of cloud items (the search results' too) for a
-        /// paste in a cloud folder of any pane, where a cut moves them and a copy copies them (another account's go through the transfer queue), or in a local one.
+        /// paste in a cloud folder of any pane, where a cut moves them and a copy copies them (another account's, and copies a service can't make on its server, go through the transfer queue), or in a local one.
         /// </summary>
         public void CopySelected(bool cut)
         {
@@ -240,14 +273,21 @@ namespace FileTransfer
         {
             CloudClient.Controls.ClipboardManager clipboard = CloudClient.Controls.ClipboardManager.GetInstance();
             List<ICloudItem> items = clipboard.Items ?? new List<ICloudItem>();
-            TransferItemsToCurrent(items.FindAll(item => item.CloudProvider != manager.Provider));
+            TransferItemsToCurrent(items.FindAll(item => item.CloudProvider != manager.Provider), clipboard.IsCut);
+            List<ICloudItem> uncopied = new List<ICloudItem>();
             foreach (ICloudItem item in items.FindAll(item => item.CloudProvider == manager.Provider))
             {
-                if (!ShowResult(clipboard.IsCut ? item.Move(currentFolder) : item.Copy(currentFolder)))
+                if (!clipboard.IsCut && !item.Copy(currentFolder))
+                {
+                    // A service without copies on the server (FTP): the queue downloads and uploads it, as the command line's copy does.
+                    uncopied.Add(item);
+                }
+                else if (clipboard.IsCut && !ShowResult(item.Move(currentFolder)))
                 {
                     return;
                 }
             }
+            TransferItemsToCurrent(uncopied);
             if (clipboard.IsCut)
             {
                 clipboard.Items.Clear();

@@ -436,8 +436,8 @@ namespace CloudClient.Forms
 
           //Get how many folders we found just for the show
           ++directoryCount;
-          //Count the files in the folder and add up their sizes
-          if (currentFolder.Files != null)
+          //Count the files in the folder and add up their sizes (a folder a transfer has marked stale is read again)
+          if (!currentFolder.RefreshNeeded())
           {
             foreach (ICloudFile file in currentFolder.Files)
             {
