@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using AirExplorer.Annotations;
 using ApplicationLauncher;
 using CloudClient;
@@ -35,6 +36,7 @@ namespace Scheduler.Tests
                 case "runnow": RunNow(); break;
                 case "rules": Rules(); break;
                 case "licence": Licence(); break;
+                case "upload": Upload(args[1], int.Parse(args[2])); break;
             }
             return 0;
         }
@@ -175,6 +177,32 @@ namespace Scheduler.Tests
             }
             Console.WriteLine("decoded " + Decoded(Stored("Upload report")).Replace(local, "LOCAL"));
             window.Close();
+        }
+
+        /// <summary>Behind the licence check: the FTP server's account as the accounts dialog saved it before accounts had Ids;
+        /// an upload of a local file to it built in the editor (the account picked from the Destination menu) and saved,
+        /// the accounts saved as the program saves them when it ends; then the task run.</summary>
+        static void Upload(string local, int port)
+        {
+            XmlDocument accounts = new XmlDocument();
+            accounts.LoadXml("<?xml version=\"1.0\"?>\n<CloudAccounts version=\"1.0\"><accounts/></CloudAccounts>");
+            accounts.DocumentElement["accounts"].AppendChild(FtpSftp.Tests.FtpServer.AccountFor(port).ExportToXmlElement(accounts.DocumentElement["accounts"]));
+            accounts.Save(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AirExplorer", "Accounts.xml"));
+            ContainerValueAnnotation editor = Editor(new ScheduledTask());
+            Renci.Common.ContextStrategy destination = Field<Renci.Common.ContextStrategy>(editor, "menuButtonDestination");
+            editor.GetType().GetMethod("AccountMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { destination.OrderStatus.Items[1], null });
+            Field<TextBox>(editor, "textBoxSourcePath").Text = local;
+            Field<TextBox>(editor, "textBoxDestinationPath").Text = "ROOT";
+            Field<TextBox>(editor, "textBoxName").Text = "Upload";
+            Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
+            Console.WriteLine("saved " + editor.Save() + " " + destination.Text);
+            ZALRIZO.AccountManager.GetInstance().Save();
+            Stored("Upload").Run();
+            for (int i = 0; i < 600 && Stored("Upload").LastTaskResult == 0x41301; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Console.WriteLine("ended " + Stored("Upload").LastTaskResult);
         }
 
         /// <summary>The schedule button: a weekly trigger on Monday and Wednesday every second week at 07:30.</summary>

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using FtpSftp.Tests;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -92,6 +93,21 @@ namespace Scheduler.Tests
             Assert.Contains("scheduler shown True", output);
             Assert.Contains("decoded upload|LOCAL|5|/Backups|", output);
             Assert.NotNull(Task(store, "Upload report"));
+        }
+
+        /// <summary>The task names the account by the Id it gets in the store, which the command-line program reads again.</summary>
+        [Fact]
+        public void Upload_ToAnFtpAccount_RunsThroughTheCommandLineProgram()
+        {
+            using (FtpServer ftp = new FtpServer())
+            {
+                string local = Path.Combine(Path.GetTempPath(), "scheduler-" + Guid.NewGuid().ToString("N") + ".txt");
+                File.WriteAllText(local, "report");
+                string output = Run("upload " + local + " " + ftp.Port, out XElement store);
+                Assert.Contains("saved True airtest@127.0.0.1 - FTP", output);
+                Assert.Contains("ended 0", output);
+                Assert.Equal("report", File.ReadAllText(ftp.Disk(Path.GetFileName(local))));
+            }
         }
 
         [Fact]

@@ -137,7 +137,7 @@ namespace AirExplorer
 				}
 				// A new account starts with its display name equal to its account name.
 				account.DisplayName = account.Name;
-				ZALRIZO.AccountManager.GetInstance().List.Add(account);
+				ZALRIZO.AccountManager.GetInstance().Add(account);
 				ZALRIZO.AccountManager.GetInstance().Save();
 				LoadAccounts();
 				return;

@@ -78,7 +78,7 @@ namespace ZALRIZO
 					    var account = new CloudClient.Model.Account();
 					    if (account.InitFromXmlNode(accountNode))
 					    {
-					        List.Add(account);
+					        Add(account);
 					    }
 					}
 				}
@@ -87,6 +87,28 @@ namespace ZALRIZO
 			    return false;
 			}
 			return true;
+		}
+
+		public void Add(CloudClient.Model.Account account)
+		{
+			// A missing Id is filled in before the account joins the list, so every stored account has one.
+			if (!account.Id.HasValue) {
+				account.Id = NewId();
+			}
+			List.Add(account);
+		}
+
+		// An Id from 100 to int.MaxValue - 1 that no account of the list has.
+		private uint NewId()
+		{
+			var random = new Random();
+			lock (this) {
+				uint id;
+				do {
+					id = (uint)random.Next(100, int.MaxValue);
+				} while (List.Any(account => account.Id == id));
+				return id;
+			}
 		}
 
 		public void Save()
@@ -156,7 +178,7 @@ namespace ZALRIZO
 						if (account.InitFromXmlNode(accountNode)) {
 							var accountDuplicate = GetAccount(account.Provider,account.Name);
 							if (accountDuplicate == null) {
-								List.Add(account);
+								Add(account);
 							}
 						}
 					}

@@ -235,7 +235,7 @@ namespace CloudClient.Model
 
         /// <summary>
         /// Writes the account with the stored password, when SavePassword is set, and with string
-        /// properties in plain text. Compare ExportToXmlElement, which never writes Id or Password and
+        /// properties in plain text. Compare ExportToXmlElement, which never writes Password and
         /// encodes strings.
         /// </summary>
         public XmlElement ExportToXmlElementRaw(XmlElement param)
@@ -407,7 +407,7 @@ namespace CloudClient.Model
         }
 
         /// <summary>
-        /// Same output as ExportToXmlElementRaw except for two things. Id and Password are never written, and
+        /// Same output as ExportToXmlElementRaw except for two things. Password is never written, and
         /// a string whose ProtectString result is non-empty is stored as stringdec.
         /// </summary>
         public XmlElement ExportToXmlElement(XmlElement instance)
@@ -426,6 +426,12 @@ namespace CloudClient.Model
             XmlAttribute description = instance.OwnerDocument.CreateAttribute("Description");
             description.Value = Description;
             account.Attributes.Append(description);
+            if (Id != null)
+            {
+                XmlAttribute id = instance.OwnerDocument.CreateAttribute("Id");
+                id.Value = Id.ToString();
+                account.Attributes.Append(id);
+            }
             XmlDocument xcontainer = instance.OwnerDocument;
             foreach (KeyValuePair<string, Object> kvp in Properties)
             {
