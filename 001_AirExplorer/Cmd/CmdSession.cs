@@ -11,8 +11,7 @@ using CloudClient.CmdLine;
 // task engine, which stay out of the build (they rest on the renamed copy's missing hubs): written from those calls
 // on the program's own per-account manager (src/Start/Engine.cs AccountManager), its folder look-ups
 // (src/Sync/SyncTransfers.cs AccountFolders.CreateSubfolder), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
-// The handlers' encryption switches, and the conflict switches of all but download and upload, are handed on and not
-// used: the queue's tasks take none of them.
+// The handlers' encryption switches are handed on and not used: the queue's tasks take none of them.
 // In the global namespace, so that the handlers of every namespace reach these calls.
 internal static class CommandSession
 {
