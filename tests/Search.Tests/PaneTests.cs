@@ -35,6 +35,20 @@ namespace Search.Tests
         }
 
         [Fact]
+        public void ShareLink_OfAFolder_IsOfferedAndShown()
+        {
+            using (var server = new PCloudServer(Path.Combine(Path.GetTempPath(), "search-pcloud-" + Guid.NewGuid().ToString("N"))))
+            {
+                server.Start();
+                Directory.CreateDirectory(Path.Combine(server.Root, "Docs"));
+
+                string output = FtpTests.Run("share", server.Redirects, Data(), server.IssueToken());
+
+                Assert.Contains("link http", output);
+            }
+        }
+
+        [Fact]
         public void Space_ShowsTheAccountsQuota()
         {
             using (var server = new MediaFireServer(Path.Combine(Path.GetTempPath(), "search-mediafire-" + Guid.NewGuid().ToString("N"))))
@@ -46,6 +60,22 @@ namespace Search.Tests
 
                 Assert.Contains("10.00 GB|", output);
                 Assert.Contains("|99", output);
+            }
+        }
+
+        [Fact]
+        public void SearchInAMediaFirePane_FindsTheFile()
+        {
+            using (var server = new MediaFireServer(Path.Combine(Path.GetTempPath(), "search-mediafire-" + Guid.NewGuid().ToString("N"))))
+            {
+                server.Start();
+                Directory.CreateDirectory(Path.Combine(server.Root, "sub"));
+                File.WriteAllText(Path.Combine(server.Root, "sub", "a-needle.txt"), "n");
+
+                string output = FtpTests.Run("search", "https://api.mediafire.com/=" + server.BaseUrl + ";https://www.mediafire.com/=" + server.BaseUrl, Data(), MediaFireServer.Password);
+
+                Assert.Contains("result ", output);
+                Assert.Contains("a-needle.txt", output);
             }
         }
     }

@@ -28,7 +28,7 @@ namespace Search.Tests
         public static int Main(string[] args)
         {
             Localizer.GetInstance().Language = AppSettings.GetInstance().configStore.GetString("Language");
-            if (args[0] == "trash" || args[0] == "quota" || args[0] == "versions" || args[0] == "collaborators")
+            if (args[0] == "trash" || args[0] == "share" || args[0] == "quota" || args[0] == "search" || args[0] == "versions" || args[0] == "collaborators")
             {
                 Pane(args);
                 main.Dispose();
@@ -119,11 +119,11 @@ namespace Search.Tests
             return 0;
         }
 
-        /// <summary>The account's pane in the explorer: the pCloud account's recycle bin, the MediaFire account's space.</summary>
+        /// <summary>The account's pane in the explorer: the pCloud account's recycle bin and share link, the MediaFire account's space and search.</summary>
         static void Pane(string[] args)
         {
-            Account account = new Account { Provider = args[0] == "trash" ? "pCloud" : args[0] == "quota" ? "MediaFire" : "SharePoint", Name = "user@example.com" };
-            if (args[0] == "trash")
+            Account account = new Account { Provider = args[0] == "trash" || args[0] == "share" ? "pCloud" : args[0] == "quota" || args[0] == "search" ? "MediaFire" : "SharePoint", Name = "user@example.com" };
+            if (args[0] == "trash" || args[0] == "share")
             {
                 account.SetProperty("auth", Utils.ProtectString(args[2]));
             }
@@ -204,6 +204,32 @@ namespace Search.Tests
                 Console.WriteLine("restored");
                 Menu(list, "EMPTYTRASH");
                 Console.WriteLine("emptied " + list.Items.Count);
+            }
+            else if (args[0] == "share")
+            {
+                // The folder's share link, from the pane's menu, in the window it opens.
+                foreach (ListViewItem item in list.Items) item.Selected = item.Text == "Docs";
+                list.ContextMenuStrip.Show(list, new System.Drawing.Point(5, 5));
+                ToolStripItem share = list.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == Localizer.GetInstance().Translate("SHARELINK") + "...");
+                if (!share.Available) throw new InvalidOperationException("SHARELINK is not offered");
+                list.ContextMenuStrip.Close();
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += delegate
+                {
+                    Form form = Application.OpenForms.OfType<CloudShareDialogs.ShareLinkForm>().FirstOrDefault(f => f.Visible && Field<TextBox>(f, "textBoxLink").Text.Length > 0);
+                    if (form == null) return;
+                    timer.Stop();
+                    Console.WriteLine("link " + Field<TextBox>(form, "textBoxLink").Text);
+                    form.Close();
+                };
+                timer.Start();
+                share.PerformClick();
+            }
+            else if (args[0] == "search")
+            {
+                panel = Field<SearchPanel>(main, "searchPanel");
+                Menu(list, "SEARCH");
+                Search("needle");
             }
             else
             {

@@ -136,7 +136,8 @@ namespace CloudPCloud
 
         public override bool SupportsFeature(CloudFeatures feature)
         {
-            return false;
+            // The share links that the files and folders make (getfilepublink, getfolderpublink).
+            return feature == CloudFeatures.CreateSharedLink;
         }
     }
 }

@@ -101,6 +101,7 @@ namespace CloudClientHiDrive
 
         public override bool DoLogin(Account account)
         {
+            LoggedAccount = account;
             _accessToken = Utils.UnProtectString(account.GetPropertyString("HiDrive_AccessToken", ""));
             return _accessToken.Length > 0;
         }

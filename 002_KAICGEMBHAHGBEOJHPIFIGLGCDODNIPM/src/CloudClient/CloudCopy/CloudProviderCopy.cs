@@ -62,6 +62,7 @@ namespace CloudClientCloudCopy
         public override bool DoLogin(Account d)
         {
             newAccount = d;
+            LoggedAccount = d;
             // Tokens are stored protected in the account properties. A non-empty stored web token
             // counts as signed in and skips the dialog.
             tokenWeb = Utils.UnProtectString(d.GetPropertyString("web", ""));

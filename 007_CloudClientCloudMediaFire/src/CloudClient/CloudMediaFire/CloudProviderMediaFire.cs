@@ -142,6 +142,7 @@ namespace CloudClientCloudMediaFire
 		public override bool DoLogin(Account account)
 		{
 			this.account = account;
+			this.LoggedAccount = account;
 			string login = Utils.UnProtectString(account.GetPropertyString("AccountType", ""));
 			string password = Utils.UnProtectString(account.GetPropertyString("OauthToken", ""));
 			bool flag = false;

@@ -90,6 +90,7 @@ namespace CloudClient.CloudDropBox
         {
 
             _account = account;
+            LoggedAccount = account;
 
             _token = Utils.UnProtectString(account.GetPropertyString("Token",""));
             // A stored token gets no expiry, so any non-empty saved token is accepted without

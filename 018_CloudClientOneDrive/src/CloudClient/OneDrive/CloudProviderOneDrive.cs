@@ -145,6 +145,7 @@ namespace CloudClientOneDrive
             // Login order: a stored unexpired token, then the refresh token, then the login
             // window. Each later step runs only if the earlier one did not succeed.
             _account = accountInfo;
+            LoggedAccount = accountInfo;
 
             _accessToken = Utils.UnProtectString(accountInfo.GetPropertyString(StringTable.Get(1398), "")); ;
             // DateTime.MinValue stands for no stored expiry, so the check below fails.

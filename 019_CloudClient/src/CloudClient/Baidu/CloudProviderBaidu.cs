@@ -121,6 +121,7 @@ namespace CloudClient.Baidu
         public override bool DoLogin(Account acc)
         {
             _Account = acc;
+            LoggedAccount = acc;
 
             _AccessToken = Utils.UnProtectString(
                 acc.GetPropertyString("access_token", ""));
