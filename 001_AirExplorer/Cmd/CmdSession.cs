@@ -11,7 +11,7 @@ using CloudClient.CmdLine;
 // task engine, which stay out of the build (they rest on the renamed copy's missing hubs): written from those calls
 // on the program's own per-account manager (src/Start/Engine.cs AccountManager), its folder look-ups
 // (src/Sync/SyncTransfers.cs AccountFolders.CreateSubfolder), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
-// The handlers' encryption switches are handed on and not used: the queue's tasks take none of them.
+// The handlers' encryption switches go to the uploads as their UploadEncryption (src/Sync/SyncTransfers.cs).
 // In the global namespace, so that the handlers of every namespace reach these calls.
 internal static class CommandSession
 {
@@ -185,7 +185,7 @@ internal static class CommandSession
                 // The resolver knows the files of a folder by their full paths.
                 string full = Path.GetFullPath(path);
                 ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = new ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(folder, new List<string> { full }, options);
-                QueuedTransfers.Upload(account, folder, full, resolver);
+                QueuedTransfers.Upload(account, folder, full, resolver, Encryption(account, encryptContent, encryptName, encryptFileName, password));
                 foreach (string file in Directory.Exists(full) ? Directory.GetFiles(full, "*", SearchOption.AllDirectories) : new[] { full })
                 {
                     if (callback != null && resolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(file) == ConflictOptions.Skip)
@@ -196,7 +196,7 @@ internal static class CommandSession
             }
             else
             {
-                QueuedTransfers.Upload(account, folder, path);
+                QueuedTransfers.Upload(account, folder, path, null, Encryption(account, encryptContent, encryptName, encryptFileName, password));
             }
         }
         if (callback != null)
@@ -227,8 +227,17 @@ internal static class CommandSession
         FileConflictExport.ConflictResolver resolver = new FileConflictExport.ConflictResolver(folder, items, options);
         foreach (ICloudItem item in items)
         {
-            QueuedTransfers.Copy(account, item, folder, resolver);
+            QueuedTransfers.Copy(account, item, folder, resolver, Encryption(account, encryptContent, encryptName, encryptFileName, password));
         }
+    }
+
+    /// <summary>
+    /// The encryption of /encryptContent (the content), /encryptName (and the file's name), /encrypt (and the names of the
+    /// folders made), with the switch's password or else the account's; none without a switch.
+    /// </summary>
+    private static UploadEncryption Encryption(AccountManager account, bool encryptContent, bool encryptName, bool encryptFileName, string password)
+    {
+        return encryptContent ? new UploadEncryption { Password = string.IsNullOrEmpty(password) ? account.Account.Password : password, Names = encryptName, Folders = encryptFileName } : null;
     }
 
     /// <summary>The callback each upload queued afterwards reports to when it ends.</summary>

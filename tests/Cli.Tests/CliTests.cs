@@ -264,6 +264,44 @@ namespace Cli.Tests
             Assert.Equal(150 * 1024, new FileInfo(F.Ftp.Disk("limited/limited.bin")).Length);
         }
 
+        /// <summary>/encryptName=: the files of a folder go up encrypted under encrypted names; the download decrypts them with the
+        /// account's encryption password (Accounts.xml's Password), and with a wrong one leaves the file as it came and says why.</summary>
+        [Fact]
+        public void Upload_EncryptNameAndDownloadDecrypts()
+        {
+            string tree = Path.GetDirectoryName(Local("e.txt"));
+            File.WriteAllText(Path.Combine(tree, "e.txt"), "secret one");
+            Directory.CreateDirectory(Path.Combine(tree, "in"));
+            File.WriteAllText(Path.Combine(tree, "in", "f.txt"), "secret two");
+            var r = Run("upload", tree, "ftp", "ROOT/enc", "/encryptName=pw", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            string[] up = Directory.GetFiles(F.Ftp.Disk("enc"), "*", SearchOption.AllDirectories);
+            Assert.Equal(2, up.Length);
+            Assert.All(up, f => Assert.DoesNotContain("secret", File.ReadAllText(f)));
+            Assert.All(up, f => Assert.Matches(@"^[^.]+\.cloudencoded2$", Path.GetFileName(f)));
+            Action<string> accountPassword = password =>
+            {
+                string accounts = Path.Combine(CliFixture.Config, AppInfo.GetProductName(), "Accounts.xml");
+                var doc = new XmlDocument();
+                doc.Load(accounts);
+                ((XmlElement)doc.SelectSingleNode("//account[@DisplayName='ftp']")).SetAttribute("Password", password);
+                doc.Save(accounts);
+            };
+            accountPassword("pw");
+            string target = Path.GetDirectoryName(Local("x"));
+            r = Run("download", "ftp", "ROOT/enc", target, Pw);
+            Assert.True(r.Code == 0, r.Output);
+            string down = Path.Combine(target, "enc", Path.GetFileName(tree));
+            Assert.Equal("secret one", File.ReadAllText(Path.Combine(down, "e.txt")));
+            Assert.Equal("secret two", File.ReadAllText(Path.Combine(down, "in", "f.txt")));
+            accountPassword("wrong");
+            string encrypted = up.Single(f => Path.GetDirectoryName(f).EndsWith("in"));
+            r = Run("download", "ftp", "ROOT/enc/" + Path.GetFileName(tree) + "/in", target, Pw);
+            Assert.Equal(4, r.Code);
+            Assert.Contains("Encryption password not specified, the file can not be decrypted", r.Output);
+            Assert.Equal(File.ReadAllBytes(encrypted), File.ReadAllBytes(Path.Combine(target, "in", Path.GetFileName(encrypted))));
+        }
+
         [Fact]
         public void Download_FetchesAFolder()
         {

@@ -13,10 +13,10 @@ namespace AirExplorer.Core
     /// </summary>
     internal static class QueuedTransfers
     {
-        /// <summary>An upload kept in tasks.xml; with a name, under that name (the file-exists prompt's keep both).</summary>
-        public static CloudTask UploadFile(AccountManager manager, ICloudFolder folder, string path, string name = null)
+        /// <summary>An upload kept in tasks.xml; with a name, under that name (the file-exists prompt's keep both); encrypted with the encryption given.</summary>
+        public static CloudTask UploadFile(AccountManager manager, ICloudFolder folder, string path, string name = null, UploadEncryption encryption = null)
         {
-            CloudTask task = new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null, name);
+            CloudTask task = new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null, name, encryption);
             task.Source = path;
             task.Destination = folder.FullPath;
             task.Account = manager.Account;
@@ -32,29 +32,29 @@ namespace AirExplorer.Core
         /// <summary>
         /// Local files and folders into a cloud folder; a file whose name is there already goes as the
         /// user answers the file-exists prompt (replace, skip, keep both under a free name); without a
-        /// resolver (the command line) it is replaced.
+        /// resolver (the command line) it is replaced. The command line's encryption switches encrypt each file.
         /// </summary>
-        public static void Upload(AccountManager manager, ICloudFolder folder, string path, ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = null)
+        public static void Upload(AccountManager manager, ICloudFolder folder, string path, ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = null, UploadEncryption encryption = null)
         {
             if (Directory.Exists(path))
             {
-                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, Path.GetFileName(path.TrimEnd(Path.DirectorySeparatorChar)));
+                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, Path.GetFileName(path.TrimEnd(Path.DirectorySeparatorChar)), encryption);
                 // Hidden entries go only when the ShowHiddenFiles setting is on (off by default), as the local pane lists them.
                 bool showHidden = AppConfiguration.AppSettings.GetInstance().configStore.GetBool("ShowHiddenFiles", false);
                 foreach (string entry in Directory.GetFileSystemEntries(path).Where(entry => showHidden || (File.GetAttributes(entry) & FileAttributes.Hidden) == 0))
                 {
-                    Upload(manager, subfolder, entry, resolver);
+                    Upload(manager, subfolder, entry, resolver, encryption);
                 }
                 return;
             }
             ConflictOptions action = resolver == null ? ConflictOptions.NoConflict : resolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(path);
             if (action == ConflictOptions.Overwrite || action == ConflictOptions.NoConflict)
             {
-                Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path));
+                Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path, null, encryption));
             }
             else if (action == ConflictOptions.Rename)
             {
-                Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path, GetUniqueName(folder, Path.GetFileName(path))));
+                Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path, GetUniqueName(folder, Path.GetFileName(path)), encryption));
             }
         }
 
@@ -111,33 +111,33 @@ namespace AirExplorer.Core
         /// other); a file whose name is there already goes as the user answers the file-exists prompt
         /// (the command line: as its switch says).
         /// </summary>
-        public static void Copy(AccountManager manager, ICloudItem item, ICloudFolder folder, FileConflictExport.ConflictResolver resolver = null)
+        public static void Copy(AccountManager manager, ICloudItem item, ICloudFolder folder, FileConflictExport.ConflictResolver resolver = null, UploadEncryption encryption = null)
         {
             if (item is ICloudFolder)
             {
-                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, item.Name);
+                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, item.Name, encryption);
                 ((ICloudFolder)item).RefreshIfNeeded();
                 foreach (ICloudItem child in Children((ICloudFolder)item))
                 {
-                    Copy(manager, child, subfolder, resolver);
+                    Copy(manager, child, subfolder, resolver, encryption);
                 }
                 return;
             }
             ConflictOptions action = resolver == null ? ConflictOptions.NoConflict : resolver.ResolveConflict(item);
             if (action == ConflictOptions.Overwrite || action == ConflictOptions.NoConflict)
             {
-                Kernel.Instance.Tasks.Add(CopyFile(manager, (ICloudFile)item, folder));
+                Kernel.Instance.Tasks.Add(CopyFile(manager, (ICloudFile)item, folder, null, encryption));
             }
             else if (action == ConflictOptions.Rename)
             {
-                Kernel.Instance.Tasks.Add(CopyFile(manager, (ICloudFile)item, folder, GetUniqueName(folder, item.Name)));
+                Kernel.Instance.Tasks.Add(CopyFile(manager, (ICloudFile)item, folder, GetUniqueName(folder, item.Name), encryption));
             }
         }
 
         /// <summary>A copy kept in tasks.xml: the source account beside the target's; with a name, under that name (keep both).</summary>
-        public static CloudTask CopyFile(AccountManager manager, ICloudFile file, ICloudFolder folder, string name = null)
+        public static CloudTask CopyFile(AccountManager manager, ICloudFile file, ICloudFolder folder, string name = null, UploadEncryption encryption = null)
         {
-            CloudTask task = new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null, name);
+            CloudTask task = new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null, name, encryption);
             task.Source = file.FullPath;
             task.Destination = folder.FullPath;
             task.Account = manager.Account;
@@ -224,9 +224,14 @@ namespace AirExplorer.Core
             return null;
         }
 
-        private static ICloudFolder GetOrCreateSubfolder(AccountManager manager, ICloudFolder folder, string name)
+        private static ICloudFolder GetOrCreateSubfolder(AccountManager manager, ICloudFolder folder, string name, UploadEncryption encryption = null)
         {
             folder.RefreshIfNeeded();
+            // With /encrypt a folder not there under its own name is made under its encrypted name (".cl2").
+            if (encryption != null && encryption.Folders && folder.GetSubfolderByName(name) == null)
+            {
+                name = encryption.Encode(name) + ".cl2";
+            }
             if (folder.GetSubfolderByName(name) == null)
             {
                 manager.CreateSubfolder(folder, name);

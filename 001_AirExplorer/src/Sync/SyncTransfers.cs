@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 using CloudClient;
 using CloudClient.Model;
 
@@ -233,6 +235,12 @@ namespace AirExplorer.Core
                     return;
                 }
                 stream.Close();
+                // A file of an encrypted upload is decrypted under its own name; one that no password opens stays as it came.
+                if ((path.EndsWith(".cloudencoded") || path.EndsWith(".cloudencoded2")) && !Decrypt(ref path))
+                {
+                    Fail(Localization2.Localizer.GetInstance().TranslateFormat("UNECRYPTERROR", file.Name));
+                    return;
+                }
                 try
                 {
                     File.SetLastWriteTime(path, file.UpdatedTime.ToLocalTime());
@@ -261,6 +269,125 @@ namespace AirExplorer.Core
                 abort(null);
             }
         }
+
+        /// <summary>
+        /// Decrypts the file in place as the first commit's download task does: the header's check against the account's
+        /// password, else the password prompt's (kept in the account; a wrong one is told and asked again), then the name
+        /// without ".cloudencoded", or ".cloudencoded2"'s name decrypted when its "-vrfy-" check holds. A file without the
+        /// header stays as it is; false when no password is given.
+        /// </summary>
+        private bool Decrypt(ref string path)
+        {
+            string password;
+            try
+            {
+                using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite))
+                {
+                    BinaryReader reader = new BinaryReader(stream);
+                    if (reader.ReadInt64() != 0xCEFCEF00000000)
+                    {
+                        return true;
+                    }
+                    if (reader.ReadInt64() != 1)
+                    {
+                        return false;
+                    }
+                    byte[] header = reader.ReadBytes(64);
+                    byte[] check = reader.ReadBytes(16);
+                    Account account = Kernel.Instance.GetManager(file).Account;
+                    Renci.Common.AdapterInstance cipher;
+                    lock (passwordLock)
+                    {
+                        for (password = account.Password; ; password = account.Password = null)
+                        {
+                            if (string.IsNullOrEmpty(password))
+                            {
+                                password = AskPassword();
+                                if (string.IsNullOrEmpty(password))
+                                {
+                                    return false;
+                                }
+                                account.Password = password;
+                            }
+                            byte[] key = new PasswordDeriveBytes(password, new byte[13]).GetBytes(32);
+                            cipher = new Renci.Common.AdapterInstance(key, new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 });
+                            if (new MD5CryptoServiceProvider().ComputeHash(cipher.RegisterParser(header)).SequenceEqual(check))
+                            {
+                                break;
+                            }
+                            Tell(Localization2.Localizer.GetInstance().TranslateFormat("INVALIDPASSWORD", file.Name));
+                        }
+                    }
+                    // The content, in the cipher's 8 KB blocks, written back 96 bytes before where it was read.
+                    byte[] buffer = new byte[8192];
+                    long written = 0;
+                    for (int count; (count = stream.Read(buffer, 0, buffer.Length)) > 0; written += count)
+                    {
+                        long read = stream.Position;
+                        byte[] data = cipher.RegisterParser(count < buffer.Length ? buffer.Take(count).ToArray() : buffer);
+                        stream.Position = written;
+                        stream.Write(data, 0, count);
+                        stream.Position = read;
+                    }
+                    stream.SetLength(written);
+                }
+            }
+            catch
+            {
+                return false;
+            }
+            string name = Path.GetFileName(path);
+            if (name.EndsWith(".cloudencoded2"))
+            {
+                string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", ""), password, false);
+                name = decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : name.Replace(".cloudencoded2", "");
+            }
+            else
+            {
+                name = name.Replace(".cloudencoded", "");
+            }
+            string target = Path.Combine(Path.GetDirectoryName(path), name);
+            File.Delete(target);
+            File.Move(path, target);
+            Destination = path = target;
+            return true;
+        }
+
+        /// <summary>One password prompt at a time, so that the files of one download ask once.</summary>
+        private static readonly object passwordLock = new object();
+
+        /// <summary>The password given in the password prompt; on the command line, which has no window, none.</summary>
+        private static string AskPassword()
+        {
+            if (AppServices.AppContext.Instance.AuthenticationRequired)
+            {
+                Tell("Encryption password not specified, the file can not be decrypted. Please save the encryption password in the account with the user interface");
+                return null;
+            }
+            string password = null;
+            CloudClient.Export.Utils.RunOnUIThread(new System.Windows.Forms.MethodInvoker(() =>
+            {
+                using (FormGetPassword form = new FormGetPassword())
+                {
+                    if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        password = form.Password;
+                    }
+                }
+            }));
+            return password;
+        }
+
+        /// <summary>A message box; on the command line, a line of its output.</summary>
+        private static void Tell(string message)
+        {
+            if (AppServices.AppContext.Instance.AuthenticationRequired)
+            {
+                CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Normal, message);
+                return;
+            }
+            CloudClient.Export.Utils.RunOnUIThread(new System.Windows.Forms.MethodInvoker(() => CloudClient.Platform.PlatformUtils.ShowMessage(message, CloudClient.Export.Utils.ProgramNameShort, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning)));
+        }
     }
 
     internal class FileUploadTask : UploadTask
@@ -268,14 +395,16 @@ namespace AirExplorer.Core
         private readonly ICloudFolder folder;
         private readonly string localPath;
         private readonly string name;
+        private readonly UploadEncryption encryption;
 
-        /// <summary>The file goes into the folder under its own name, or under the name given (the file-exists prompt's keep both).</summary>
-        public FileUploadTask(ICloudFolder folder, string localPath, FolderLocation group, AccountManager account, object parent, bool a, bool b, bool c, object d, string name = null)
+        /// <summary>The file goes into the folder under its own name, or under the name given (the file-exists prompt's keep both); encrypted with the encryption given.</summary>
+        public FileUploadTask(ICloudFolder folder, string localPath, FolderLocation group, AccountManager account, object parent, bool a, bool b, bool c, object d, string name = null, UploadEncryption encryption = null)
         {
             this.folder = folder;
             this.localPath = localPath;
             this.name = name ?? Path.GetFileName(localPath);
-            Size = new FileInfo(localPath).Length;
+            this.encryption = encryption;
+            Size = new FileInfo(localPath).Length + (encryption != null ? 96 : 0);
             Source = localPath;
             Destination = folder?.FullPath;
             Operation = TaskOperation.Upload;
@@ -297,7 +426,36 @@ namespace AirExplorer.Core
                 return;
             }
             FileInfo info = new FileInfo(localPath);
-            Upload(folder, stream, name, info.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
+            string target = name;
+            if (encryption != null)
+            {
+                stream = encryption.Encrypt(stream, ref target);
+            }
+            Upload(folder, stream, target, stream.Length, info.CreationTimeUtc, info.LastWriteTimeUtc);
+        }
+    }
+
+    /// <summary>
+    /// An upload's encryption (the command line's /encryptContent, /encryptName and /encrypt, as the first commit's upload
+    /// task does it): the content behind the 96-byte header of Renci.Writers.CallbackInstance under "name.cloudencoded",
+    /// with Names under its encrypted name ".cloudencoded2"; with Folders the folders the upload makes get encrypted names.
+    /// </summary>
+    internal class UploadEncryption
+    {
+        public string Password;
+        public bool Names;
+        public bool Folders;
+
+        public Stream Encrypt(Stream stream, ref string name)
+        {
+            name = Names ? Encode(name) + ".cloudencoded2" : name + ".cloudencoded";
+            return new Renci.Writers.CallbackInstance(stream, true, Password);
+        }
+
+        /// <summary>The name encrypted with its "-vrfy-" check, in the characters a path takes.</summary>
+        public string Encode(string name)
+        {
+            return Renci.Common.FieldAdvisor.PatchReader(name + "-vrfy-", Password).Replace("+", "_").Replace("/", "-");
         }
     }
 
@@ -307,14 +465,16 @@ namespace AirExplorer.Core
         private readonly ICloudFile file;
         private readonly ICloudFolder folder;
         private readonly string name;
+        private readonly UploadEncryption encryption;
 
-        /// <summary>The copy goes into the folder under the file's name, or under the name given (keep both).</summary>
-        public FileUploadJob(ICloudFile file, ICloudFolder folder, TransferJob group, AccountManager account, object parent, bool resume, object state, string name = null)
+        /// <summary>The copy goes into the folder under the file's name, or under the name given (keep both); encrypted with the encryption given.</summary>
+        public FileUploadJob(ICloudFile file, ICloudFolder folder, TransferJob group, AccountManager account, object parent, bool resume, object state, string name = null, UploadEncryption encryption = null)
         {
             this.file = file;
             this.folder = folder;
             this.name = name ?? file.Name;
-            Size = file.Size;
+            this.encryption = encryption;
+            Size = file.Size + (encryption != null ? 96 : 0);
             Source = file.FullPath;
             Destination = folder?.FullPath;
             Operation = TaskOperation.Transfer;
@@ -340,7 +500,13 @@ namespace AirExplorer.Core
                     return;
                 }
                 buffer.Position = 0;
-                Upload(folder, buffer, name, buffer.Length, file.CreatedTime, file.UpdatedTime);
+                Stream content = buffer;
+                string target = name;
+                if (encryption != null)
+                {
+                    content = encryption.Encrypt(buffer, ref target);
+                }
+                Upload(folder, content, target, content.Length, file.CreatedTime, file.UpdatedTime);
             };
             if (!downloader.StartDownload(buffer, 0))
             {
