@@ -65,6 +65,9 @@ namespace Explorer.Tests
                 case "queue": Queue(); break;
                 case "cloudpaste": CloudPaste(true); break;
                 case "cloudcopy": CloudPaste(false); break;
+                case "localpaste": LocalPaste(); break;
+                case "cloudcut": CloudCut(); break;
+                case "pasteinto": PasteInto(); break;
                 case "queueretry": QueueRetry(); break;
                 case "exit": Exit(); return 0;
                 case "exitcopy": ExitCopy(); return 0;
@@ -263,6 +266,53 @@ namespace Explorer.Tests
         {
             Select(Cloud(), "r.txt");
             Cloud().CopySelected(cut);
+            Cloud().TryNavigateRelative("rdir");
+            Kernel.Instance.Start();
+            Cloud().Paste();
+            WaitQueue();
+            Print(root);
+        }
+
+        /// <summary>
+        /// r.txt copied in the cloud pane, then a.txt copied and dir cut in the local pane, each pasted into the cloud pane's
+        /// folder rdir; the cut dir leaves the disk once its upload has completed.
+        /// </summary>
+        static void LocalPaste()
+        {
+            Select(Cloud(), "r.txt");
+            Cloud().CopySelected(false);
+            Cloud().TryNavigateRelative("rdir");
+            Kernel.Instance.Start();
+            Select(Local(), "a.txt");
+            Local().CopySelected(false);
+            Cloud().Paste();
+            Select(Local(), "dir");
+            Local().CopySelected(true);
+            Cloud().Paste();
+            WaitQueue();
+            WaitFor(() => !Directory.Exists(Path.Combine(local, "dir")));
+            Print(root);
+            Print(local);
+        }
+
+        /// <summary>r.txt and rdir cut in the cloud pane and pasted into the local pane: they leave the server once downloaded; prints what the clipboard keeps.</summary>
+        static void CloudCut()
+        {
+            Select(Cloud(), "r.txt", "rdir");
+            Cloud().CopySelected(true);
+            Kernel.Instance.Start();
+            Local().Paste();
+            WaitQueue();
+            WaitFor(() => !File.Exists(Path.Combine(root, "r.txt")) && !Directory.Exists(Path.Combine(root, "rdir")));
+            Print(local);
+            Console.WriteLine("clipboard " + CloudClient.Controls.ClipboardManager.GetInstance().Items.Count);
+        }
+
+        /// <summary>rdir copied in the cloud pane and pasted into itself (FTP: through the queue).</summary>
+        static void PasteInto()
+        {
+            Select(Cloud(), "rdir");
+            Cloud().CopySelected(false);
             Cloud().TryNavigateRelative("rdir");
             Kernel.Instance.Start();
             Cloud().Paste();

@@ -159,6 +159,34 @@ namespace Explorer.Tests
             Assert.Contains("entry /r.txt remote r", output);
         }
 
+        /// <summary>Local files on the clipboard take the place of an older cloud copy; a local cut leaves the disk once uploaded.</summary>
+        [Fact]
+        public void LocalCopyAndCut_PastedInCloudPaneUpload()
+        {
+            string output = Run("localpaste");
+            Assert.Contains("entry /rdir/a.txt local a", output);
+            Assert.Contains("entry /rdir/dir/b.txt local b", output);
+            Assert.DoesNotContain("entry /rdir/r.txt", output);
+            Assert.Contains("entry /a.txt local a", output);
+        }
+
+        [Fact]
+        public void CloudCut_PastedInLocalPaneLeavesTheServer()
+        {
+            string output = Run("cloudcut");
+            Assert.Contains("entry /r.txt remote r", output);
+            Assert.Contains("entry /rdir/s.txt remote s", output);
+            Assert.Contains("clipboard 0", output);
+        }
+
+        [Fact]
+        public void CloudPane_FolderPastedIntoItselfEnds()
+        {
+            string output = Run("pasteinto");
+            Assert.Contains("entry /rdir/rdir/s.txt remote s", output);
+            Assert.DoesNotContain("/rdir/rdir/rdir", output);
+        }
+
         [Fact]
         public void QueueView_MoveStopCancelResumeClear()
         {

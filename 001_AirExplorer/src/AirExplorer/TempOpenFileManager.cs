@@ -14,19 +14,16 @@ namespace AirExplorer
 
 		/// <summary>
 		/// Marks the file read-only before opening, so the program that opens it cannot save
-		/// changes back to this copy. On Unix the desktop's program opens it through xdg-open (Mono's
-		/// shell execute refuses documents).
+		/// changes back to this copy.
 		/// </summary>
 		public void OpenFile(string destination)
 		{
 			global::System.IO.File.SetAttributes(destination, global::System.IO.FileAttributes.ReadOnly);
 			bool unix = global::System.Environment.OSVersion.Platform == global::System.PlatformID.Unix;
-			global::System.Diagnostics.ProcessStartInfo processStartInfo = unix ? new global::System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + destination.Replace("\"", "\\\"") + "\"") : new global::System.Diagnostics.ProcessStartInfo(destination);
-			processStartInfo.UseShellExecute = !unix;
 			// Process.Start can return null when the shell hands the file to an already running
 			// process; xdg-open ends once it has handed the file on. Such a file is then only
 			// removed by DeleteAll.
-			global::System.Diagnostics.Process process = global::System.Diagnostics.Process.Start(processStartInfo);
+			global::System.Diagnostics.Process process = TempOpenFileManager.Start(destination);
 			if (unix)
 			{
 				process = null;
@@ -55,6 +52,18 @@ namespace AirExplorer
 					}
 				};
 			}
+		}
+
+		/// <summary>
+		/// Hands the file to the program the system has for it. On Unix the desktop's program opens it through xdg-open (Mono's
+		/// shell execute refuses documents).
+		/// </summary>
+		public static global::System.Diagnostics.Process Start(string path)
+		{
+			bool unix = global::System.Environment.OSVersion.Platform == global::System.PlatformID.Unix;
+			global::System.Diagnostics.ProcessStartInfo processStartInfo = unix ? new global::System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + path.Replace("\"", "\\\"") + "\"") : new global::System.Diagnostics.ProcessStartInfo(path);
+			processStartInfo.UseShellExecute = !unix;
+			return global::System.Diagnostics.Process.Start(processStartInfo);
 		}
 
 		/// <summary>

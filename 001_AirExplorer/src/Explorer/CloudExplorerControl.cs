@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using AirExplorer.Core;
@@ -48,6 +49,7 @@ namespace FileTransfer
             listView.Columns.Add(Localizer.GetInstance().Translate("MODIFIED"), 140);
             listView.ItemActivate += new EventHandler(OnItemActivate);
             listView.AfterLabelEdit += new LabelEditEventHandler(OnAfterLabelEdit);
+            listView.KeyDown += new KeyEventHandler(OnKeyDown);
             // Drag and drop between the panes: the selected items travel in the program under their
             // list's type (as the clipboard managers' drag data holds them), local files as a file drop.
             listView.AllowDrop = true;
@@ -158,12 +160,20 @@ namespace FileTransfer
             }
         }
 
-        public void DropLocalFiles(string[] paths)
+        /// <summary>
+        /// Local files and folders are uploaded here; after a cut (move) each leaves the disk once the upload of each file it holds has completed.
+        /// </summary>
+        public void DropLocalFiles(string[] paths, bool move = false)
         {
             ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = new ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(currentFolder, new List<string>(paths));
             foreach (string path in paths)
             {
+                List<CloudTask> queued = Kernel.Instance.Tasks.GetList().ToList();
                 QueuedTransfers.Upload(manager, currentFolder, path, resolver);
+                if (move)
+                {
+                    DeleteWhenCopied(queued, Directory.Exists(path) ? Directory.GetFiles(path, "*", SearchOption.AllDirectories).Length : 1, delegate { (Directory.Exists(path) ? new FolderSync.LocalFolder(path) : (FolderSync.FileSystemItem)new FolderSync.LocalFile(path)).Delete(); });
+                }
             }
         }
 
@@ -185,18 +195,28 @@ namespace FileTransfer
                 QueuedTransfers.Copy(manager, item, currentFolder, resolver);
                 if (move)
                 {
-                    DeleteWhenCopied(item, Kernel.Instance.Tasks.GetList().ToList().Except(queued).ToList());
+                    DeleteWhenCopied(item, queued);
                 }
             }
         }
 
         /// <summary>
-        /// A cut from another account leaves its account once the copy of each file it holds has completed; a file
-        /// the file-exists prompt skipped, or a copy that fails or is cancelled, keeps it there.
+        /// A cut into another account (or the local pane) leaves its account once the transfer of each file it holds, queued since the
+        /// queue held the tasks noted, has completed.
         /// </summary>
-        private static void DeleteWhenCopied(ICloudItem item, List<CloudTask> tasks)
+        internal static void DeleteWhenCopied(ICloudItem item, List<CloudTask> queued)
         {
-            if (tasks.Count != CountFiles(item))
+            DeleteWhenCopied(queued, CountFiles(item), delegate { Kernel.Instance.GetManager(item).DeleteItems(new[] { item }); });
+        }
+
+        /// <summary>
+        /// A cut item is deleted once the transfer of each of its files, queued since the queue held the tasks noted, has completed; a file
+        /// the file-exists prompt skipped, or a transfer that fails or is cancelled, keeps it there.
+        /// </summary>
+        private static void DeleteWhenCopied(List<CloudTask> queued, int files, Action delete)
+        {
+            List<CloudTask> tasks = Kernel.Instance.Tasks.GetList().ToList().Except(queued).ToList();
+            if (tasks.Count != files)
             {
                 return;
             }
@@ -205,7 +225,7 @@ namespace FileTransfer
             {
                 if (tasks.All(task => task.State == CloudClient.TaskState.Completed) && System.Threading.Interlocked.Exchange(ref deleted, 1) == 0)
                 {
-                    Kernel.Instance.GetManager(item).DeleteItems(new[] { item });
+                    delete();
                 }
             };
             tasks.ForEach(task => task.Completed += delegate { check(); });
@@ -260,6 +280,7 @@ namespace FileTransfer
         /// <summary>
         /// Puts the selected items on the program's clipboard of cloud items (the search results' too) for a
         /// paste in a cloud folder of any pane, where a cut moves them and a copy copies them (another account's, and copies a service can't make on its server, go through the transfer queue), or in a local one.
+        /// Local files copied or cut in the local pane are uploaded instead (the one or the other was put on the clipboard last).
         /// </summary>
         public void CopySelected(bool cut)
         {
@@ -271,6 +292,12 @@ namespace FileTransfer
 
         public void Paste()
         {
+            DataObject dataObject = Clipboard.GetDataObject() as DataObject;
+            if (dataObject != null && dataObject.ContainsFileDropList())
+            {
+                DropLocalFiles(dataObject.GetFileDropList().Cast<string>().ToArray(), LocalExplorerControl.IsCut(dataObject));
+                return;
+            }
             CloudClient.Controls.ClipboardManager clipboard = CloudClient.Controls.ClipboardManager.GetInstance();
             List<ICloudItem> items = clipboard.Items ?? new List<ICloudItem>();
             TransferItemsToCurrent(items.FindAll(item => item.CloudProvider != manager.Provider), clipboard.IsCut);
@@ -380,6 +407,19 @@ namespace FileTransfer
             {
                 DropLocalFiles((string[])e.Data.GetData(DataFormats.FileDrop));
             }
+        }
+
+        /// <summary>
+        /// The shortcuts of the menu entries.
+        /// </summary>
+        private void OnKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyData == (Keys.Control | Keys.C))
+                CopySelected(false);
+            if (e.KeyData == (Keys.Control | Keys.X))
+                CopySelected(true);
+            if (e.KeyData == (Keys.Control | Keys.V))
+                Paste();
         }
 
         private void OnAfterLabelEdit(object sender, LabelEditEventArgs e)

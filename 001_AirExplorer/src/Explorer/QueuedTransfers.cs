@@ -115,9 +115,11 @@ namespace AirExplorer.Core
         {
             if (item is ICloudFolder)
             {
-                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, item.Name);
+                // The children are read before the target folder is made: a folder pasted into itself holds it then.
                 ((ICloudFolder)item).RefreshIfNeeded();
-                foreach (ICloudItem child in Children((ICloudFolder)item))
+                List<ICloudItem> children = Children((ICloudFolder)item);
+                ICloudFolder subfolder = GetOrCreateSubfolder(manager, folder, item.Name);
+                foreach (ICloudItem child in children)
                 {
                     Copy(manager, child, subfolder, resolver);
                 }

@@ -50,7 +50,7 @@ namespace FileTransfer
 {
     /// <summary>
     /// The local disk in an explorer tab: the drives, then the folders and files of the folder
-    /// being shown. Opening a folder (double click or Enter) goes into it, ".." goes up. Its menu
+    /// being shown. Opening a folder (double click or Enter) goes into it, ".." goes up, a file opens with its program. Its menu
     /// and keys make, rename, delete, cut, copy and paste items, select all, and set the view mode;
     /// a column header sorts by that column (as CloudFileBrowser/FileListView, whose virtual list
     /// and shell calls stand on classes no file holds).
@@ -218,7 +218,7 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Puts the selected paths on the clipboard; a cut marks them with the drop effect 2 (move)
+        /// Puts the selected paths on the clipboard, in place of the cloud items cut or copied before; a cut marks them with the drop effect 2 (move)
         /// that Paste reads back.
         /// </summary>
         public void CopySelected(bool cut)
@@ -233,7 +233,7 @@ namespace FileTransfer
                 {
                     dataObject.SetData("Preferred DropEffect", new MemoryStream(new byte[] { 2, 0, 0, 0 }));
                 }
-                Clipboard.Clear();
+                CloudClient.Controls.ClipboardManager.GetInstance().Copy(new List<ICloudItem>());
                 Clipboard.SetDataObject(dataObject, true);
             }
         }
@@ -244,26 +244,37 @@ namespace FileTransfer
         public void Paste()
         {
             DataObject dataObject = Clipboard.GetDataObject() as DataObject;
-            // Cloud items cut or copied (in a cloud pane or the search results) are downloaded here.
-            if ((dataObject == null || !dataObject.ContainsFileDropList()) && CloudClient.Controls.ClipboardManager.GetInstance().Items != null)
+            // Cloud items cut or copied (in a cloud pane or the search results) are downloaded here; a cut is pasted once.
+            CloudClient.Controls.ClipboardManager clipboard = CloudClient.Controls.ClipboardManager.GetInstance();
+            if ((dataObject == null || !dataObject.ContainsFileDropList()) && clipboard.Items != null)
             {
-                DownloadItems(CloudClient.Controls.ClipboardManager.GetInstance().Items);
+                DownloadItems(clipboard.Items, clipboard.IsCut);
+                if (clipboard.IsCut)
+                {
+                    clipboard.Items.Clear();
+                }
                 return;
             }
             if (dataObject == null || !dataObject.ContainsFileDropList() || currentPath.Length == 0)
             {
                 return;
             }
+            StringCollection items = dataObject.GetFileDropList();
+            string[] paths = new string[items.Count];
+            items.CopyTo(paths, 0);
+            PasteItems(paths, IsCut(dataObject));
+        }
+
+        /// <summary>True when the clipboard's files were cut (the drop effect 2, move).</summary>
+        internal static bool IsCut(DataObject dataObject)
+        {
             MemoryStream dropEffect = dataObject.GetData("Preferred DropEffect") as MemoryStream;
             byte[] dropEffectBytes = new byte[4];
             if (dropEffect != null)
             {
                 dropEffect.Read(dropEffectBytes, 0, 4);
             }
-            StringCollection items = dataObject.GetFileDropList();
-            string[] paths = new string[items.Count];
-            items.CopyTo(paths, 0);
-            PasteItems(paths, dropEffectBytes[0] == 2 && dropEffectBytes[1] == 0 && dropEffectBytes[2] == 0 && dropEffectBytes[3] == 0);
+            return dropEffectBytes[0] == 2 && dropEffectBytes[1] == 0 && dropEffectBytes[2] == 0 && dropEffectBytes[3] == 0;
         }
 
         /// <summary>
@@ -320,16 +331,21 @@ namespace FileTransfer
 
         /// <summary>
         /// Cloud items are downloaded into the folder being shown (through the file-exists prompt, as
-        /// the arrow buttons do).
+        /// the arrow buttons do); after a cut (move) each leaves its account once its downloads have completed.
         /// </summary>
-        public void DownloadItems(List<ICloudItem> items)
+        public void DownloadItems(List<ICloudItem> items, bool move = false)
         {
             if (currentPath.Length > 0)
             {
                 FileConflicts.FileConflictResolver resolver = new FileConflicts.FileConflictResolver(currentPath, items);
                 foreach (ICloudItem item in items)
                 {
+                    List<AirExplorer.Core.CloudTask> queued = AirExplorer.Core.Kernel.Instance.Tasks.GetList().ToList();
                     AirExplorer.Core.QueuedTransfers.Download(AirExplorer.Core.Kernel.Instance.GetManager(item), item, currentPath, resolver);
+                    if (move)
+                    {
+                        CloudExplorerControl.DeleteWhenCopied(item, queued);
+                    }
                 }
             }
         }
@@ -473,6 +489,11 @@ namespace FileTransfer
             else if (Directory.Exists((string)item.Tag))
             {
                 ShowFolder((string)item.Tag);
+            }
+            else
+            {
+                // A file opens with the program the system has for it, as a cloud file does.
+                AirExplorer.TempOpenFileManager.Start((string)item.Tag);
             }
         }
 
