@@ -161,7 +161,8 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Local files and folders are uploaded here; after a cut (move) each leaves the disk once the upload of each file it holds has completed.
+        /// Local files and folders are uploaded here; after a cut (move) each leaves the disk once the upload of each file it holds has completed
+        /// (a hidden file the upload leaves out keeps its folder).
         /// </summary>
         public void DropLocalFiles(string[] paths, bool move = false)
         {
@@ -280,7 +281,6 @@ namespace FileTransfer
         /// <summary>
         /// Puts the selected items on the program's clipboard of cloud items (the search results' too) for a
         /// paste in a cloud folder of any pane, where a cut moves them and a copy copies them (another account's, and copies a service can't make on its server, go through the transfer queue), or in a local one.
-        /// Local files copied or cut in the local pane are uploaded instead (the one or the other was put on the clipboard last).
         /// </summary>
         public void CopySelected(bool cut)
         {
@@ -292,6 +292,7 @@ namespace FileTransfer
 
         public void Paste()
         {
+            // Local files copied or cut in the local pane are uploaded here (a cloud Copy or Cut takes them off the clipboard, a local one the cloud items).
             DataObject dataObject = Clipboard.GetDataObject() as DataObject;
             if (dataObject != null && dataObject.ContainsFileDropList())
             {
