@@ -290,6 +290,7 @@ internal static class CommandSession
             this.folder = folder;
             this.localPath = localPath;
             this.options = options;
+            ZipOptions = options;
             Operation = TaskOperation.ZipUpload;
             Completed += task => { if (State == TaskState.Completed) File.Delete(archive); };
         }

@@ -35,6 +35,7 @@ namespace Accounts.Tests
                 case "move": Move(); break;
                 case "exportbuttons": ExportButtons(); break;
                 case "exportimport": ExportImport(args[1]); break;
+                case "importid": ImportId(args[1]); break;
                 case "open": Open(); break;
             }
             PrintStore();
@@ -320,6 +321,20 @@ namespace Accounts.Tests
             Console.WriteLine("import again");
             store.ImportAccounts(file, "export secret");
             Console.WriteLine("accounts " + store.List.Count);
+            timer.Dispose();
+        }
+
+        /// <summary>Behind the licence check: the store's account exported and removed, another added with its Id, then the export imported.</summary>
+        static void ImportId(string file)
+        {
+            Timer timer = AnswerDialogs(DialogResult.OK);
+            AccountManager store = AccountManager.GetInstance();
+            store.ExportAccounts(file, "export secret");
+            Account exported = store.List.Single();
+            store.RemoveAccount(exported.Name, exported.Provider);
+            store.Add(new Account { Provider = "FTP", Name = "b.example.org", Id = exported.Id });
+            store.ImportAccounts(file, "export secret");
+            Console.WriteLine("ids " + store.List.Select(account => account.Id).Distinct().Count() + " of " + store.List.Count);
             timer.Dispose();
         }
     }

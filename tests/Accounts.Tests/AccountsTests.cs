@@ -140,5 +140,12 @@ namespace Accounts.Tests
             Assert.Contains("import again\naccounts 2\n", output);
             Assert.Equal(new[] { "MediaFire|user@example.com|user@example.com||", "FTP|a.example.org|a.example.org||FTP.Port=21,FTP.Server=a.example.org" }, Stored(output));
         }
+
+        [Fact]
+        public void Import_AnAccountWhoseIdAnotherHas_GetsANewId()
+        {
+            string output = Run("importid \"" + Path.Combine(Path.GetTempPath(), "accounts-" + Guid.NewGuid().ToString("N") + ".airexp") + "\"", Ftp("a.example.org"));
+            Assert.Contains("ids 2 of 2", output);
+        }
     }
 }

@@ -8,6 +8,7 @@ using System.Xml;
 using AirExplorer.Annotations;
 using ApplicationLauncher;
 using CloudClient;
+using CloudClient.Model;
 using Microsoft.Win32.TaskScheduler;
 using Renci.Consumers;
 using Renci.Schemes;
@@ -29,7 +30,7 @@ namespace Scheduler.Tests
             {
                 case "view": View(); break;
                 case "savedsync": SavedSync(); break;
-                case "transfer": Transfer(); break;
+                case "transfer": Transfer(int.Parse(args[1])); break;
                 case "triggers": Triggers(); break;
                 case "enable": Enable(); break;
                 case "delete": Delete(); break;
@@ -149,15 +150,29 @@ namespace Scheduler.Tests
             Console.WriteLine("loaded " + loaded.Operation + " " + loaded.StopCreator() + " " + loaded.Enabled);
         }
 
-        static void Transfer()
+        /// <summary>Behind the licence check: an upload to the FTP server's Backups folder run by the window's queue; "Schedule this
+        /// task" on it there opens the editor filled from it, which is saved, then the scheduler view. A copy into it from a second
+        /// account of the server names that account as its source.</summary>
+        static void Transfer(int port)
         {
             string local = Path.Combine(Path.GetTempPath(), "scheduler-" + Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllText(local, "report");
-            CloudClient.Model.Account account = ZALRIZO.AccountManager.GetInstance().List.Single();
-            FileUploadTask upload = new FileUploadTask(null, local, new FolderLocation("/Backups"), null, null, false, false, false, null) { Source = local, Destination = "/Backups", Account = account };
-            ScheduledTask task = ScheduledTask.From(upload);
+            CloudClient.Model.Account account = FtpSftp.Tests.FtpServer.AccountFor(port), other = FtpSftp.Tests.FtpServer.AccountFor(port, name: "other");
+            account.DisplayName = "backup";
+            ZALRIZO.AccountManager.GetInstance().Add(account);
+            ZALRIZO.AccountManager.GetInstance().Add(other);
             CloudClient.Export.ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
             MainForm window = MainApplicationContext.GetInstance().GetFirstWindow();
+            AccountManager manager = Kernel.Instance.GetOrCreateManager(account);
+            QueuedTransfers.Upload(manager, manager.GetFolder("ROOT/Backups"), local);
+            for (int i = 0; i < 600 && Kernel.Instance.Tasks.GetList().Single().State != CloudClient.TaskState.Completed; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(100);
+            }
+            FileTransfer.TasksPanel queue = Field<FileTransfer.TasksPanel>(Field<FileTransfer.TransferForm>(window, "explorerPanel"), "panelTasks1");
+            queue.RefreshTasks(true);
+            Field<ListView>(queue, "listView").Items[0].Selected = true;
             using (OnDialogs(form =>
             {
                 if (!(form is ProcessModelConsumer))
@@ -165,6 +180,7 @@ namespace Scheduler.Tests
                     return false;
                 }
                 ContainerValueAnnotation editor = Field<ContainerValueAnnotation>(form, "schedulledTaskControl1");
+                Console.WriteLine("editor " + Field<TextBox>(editor, "textBoxSourcePath").Text.Replace(local, "LOCAL") + " " + Field<Renci.Common.ContextStrategy>(editor, "menuButtonDestination").Text + " " + Field<TextBox>(editor, "textBoxDestinationPath").Text);
                 Field<TextBox>(editor, "textBoxName").Text = "Upload report";
                 Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
                 Console.WriteLine("saved " + editor.Save());
@@ -172,15 +188,18 @@ namespace Scheduler.Tests
                 return true;
             }))
             {
-                window.OnTaskScheduleChanged(task);
+                Field<ListView>(queue, "listView").ContextMenuStrip.Items.Cast<ToolStripItem>().Single(item => item.Text == "Schedule this task").PerformClick();
                 Console.WriteLine("scheduler shown " + Field<ToolStripButton>(window, "toolStripButtonScheduler").Checked);
             }
-            Console.WriteLine("decoded " + Decoded(Stored("Upload report")).Replace(local, "LOCAL"));
+            ICloudFile file = Kernel.Instance.GetOrCreateManager(other).GetFolder("ROOT/Backups").GetFileByName(Path.GetFileName(local));
+            ScheduledTask copy = ScheduledTask.From(QueuedTransfers.CopyFile(manager, file, manager.GetFolder("ROOT/Backups")));
+            Console.WriteLine("copy from other " + (copy.FlushCreator() == other.Id) + " to " + (copy.PublishCreator() == account.Id));
             window.Close();
         }
 
         /// <summary>Behind the licence check: the FTP server's account as the accounts dialog saved it before accounts had Ids;
-        /// an upload of a local file to it built in the editor (the account picked from the Destination menu) and saved,
+        /// an upload of a local file to it built in the editor (the account picked from the Destination menu, its folder
+        /// "reports" opened and picked in the folder picker) and saved,
         /// the accounts saved as the program saves them when it ends; then the task run.</summary>
         static void Upload(string local, int port)
         {
@@ -192,10 +211,20 @@ namespace Scheduler.Tests
             Renci.Common.ContextStrategy destination = Field<Renci.Common.ContextStrategy>(editor, "menuButtonDestination");
             editor.GetType().GetMethod("AccountMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { destination.OrderStatus.Items[1], null });
             Field<TextBox>(editor, "textBoxSourcePath").Text = local;
-            Field<TextBox>(editor, "textBoxDestinationPath").Text = "ROOT";
+            using (OnDialogs(form =>
+            {
+                TreeView tree = form.Controls.OfType<TreeView>().Single();
+                tree.Nodes[0].Expand();
+                tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(node => node.Text == "reports");
+                ((Button)form.AcceptButton).PerformClick();
+                return true;
+            }))
+            {
+                Call(editor, "buttonBrowseDestination_Click");
+            }
             Field<TextBox>(editor, "textBoxName").Text = "Upload";
             Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
-            Console.WriteLine("saved " + editor.Save() + " " + destination.Text);
+            Console.WriteLine("saved " + editor.Save() + " " + destination.Text + " " + Field<TextBox>(editor, "textBoxDestinationPath").Text);
             ZALRIZO.AccountManager.GetInstance().Save();
             Stored("Upload").Run();
             for (int i = 0; i < 600 && Stored("Upload").LastTaskResult == 0x41301; i++)

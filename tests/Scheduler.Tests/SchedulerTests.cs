@@ -18,9 +18,6 @@ namespace Scheduler.Tests
     {
         static readonly string folder = Path.GetDirectoryName(new Uri(typeof(SchedulerTests).Assembly.CodeBase).LocalPath);
 
-        const string FtpAccount = "<account Id=\"5\" Name=\"backup\" Provider=\"FTP\" DisplayName=\"backup\" Description=\"\">"
-            + "<property key=\"FTP.Server\" value=\"127.0.0.1\" type=\"string\" /><property key=\"FTP.Port\" value=\"21\" type=\"string\" /></account>";
-
         /// <summary>Runs Scheduler.Tests.exe CASE with a new per-user folder (holding these accounts) and task store; returns its output and the store.</summary>
         static string Run(string name, out XElement store, params string[] accounts)
         {
@@ -85,17 +82,23 @@ namespace Scheduler.Tests
         }
 
         [Fact]
-        public void Create_FromTransfer_EditorSavesTheUploadAndTheViewIsShown()
+        public void ScheduleThisTask_OnAFinishedUpload_OpensTheEditorOnItThenTheView()
         {
-            string output = Run("transfer", out XElement store, FtpAccount);
-            Assert.Contains("dialog ProcessModelConsumer", output);
-            Assert.Contains("saved True", output);
-            Assert.Contains("scheduler shown True", output);
-            Assert.Contains("decoded upload|LOCAL|5|/Backups|", output);
-            Assert.NotNull(Task(store, "Upload report"));
+            using (FtpServer ftp = new FtpServer())
+            {
+                Directory.CreateDirectory(ftp.Disk("Backups"));
+                string output = Run("transfer " + ftp.Port, out XElement store);
+                Assert.Contains("dialog ProcessModelConsumer", output);
+                Assert.Contains("editor LOCAL backup - FTP ROOT/Backups", output);
+                Assert.Contains("saved True", output);
+                Assert.Contains("scheduler shown True", output);
+                Assert.Contains("copy from other True to True", output);
+                Assert.NotNull(Task(store, "Upload report"));
+            }
         }
 
-        /// <summary>The task names the account by the Id it gets in the store, which the command-line program reads again.</summary>
+        /// <summary>The task names the account by the Id it gets in the store, which the command-line program reads again; its
+        /// folder is picked in the editor's cloud picker.</summary>
         [Fact]
         public void Upload_ToAnFtpAccount_RunsThroughTheCommandLineProgram()
         {
@@ -103,10 +106,11 @@ namespace Scheduler.Tests
             {
                 string local = Path.Combine(Path.GetTempPath(), "scheduler-" + Guid.NewGuid().ToString("N") + ".txt");
                 File.WriteAllText(local, "report");
+                Directory.CreateDirectory(ftp.Disk("reports"));
                 string output = Run("upload " + local + " " + ftp.Port, out XElement store);
-                Assert.Contains("saved True airtest@127.0.0.1 - FTP", output);
+                Assert.Contains("saved True airtest@127.0.0.1 - FTP ROOT/reports", output);
                 Assert.Contains("ended 0", output);
-                Assert.Equal("report", File.ReadAllText(ftp.Disk(Path.GetFileName(local))));
+                Assert.Equal("report", File.ReadAllText(ftp.Disk("reports/" + Path.GetFileName(local))));
             }
         }
 

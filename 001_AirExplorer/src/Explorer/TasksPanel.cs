@@ -12,7 +12,7 @@ namespace FileTransfer
     /// The transfer queue under the panes, written from what the explorer window calls on it and
     /// the menu of the fuller queue view (Renci/Common/SetterObject, which stands on hubs no file
     /// holds): one row a task, in the queue's order; stop, resume, cancel (Delete), retry, clear
-    /// completed or failed, move up (Ctrl +) and down (Ctrl -). (The other queue view,
+    /// completed or failed, move up (Ctrl +) and down (Ctrl -), schedule this task. (The other queue view,
     /// JMNPFMDJMBBKDNADFNMEAEAJDBDKDNKGFOMI, is a virtual list on obfuscated hubs no file holds.)
     /// </summary>
     internal class TasksPanel : UserControl
@@ -42,6 +42,9 @@ namespace FileTransfer
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("CLEARFAILED"), null, delegate { Kernel.Instance.Tasks.ClearFailed(); RefreshTasks(true); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("MOVEUP"), null, delegate { MoveSelected(MoveDirection.Up); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("MOVEDOWN"), null, delegate { MoveSelected(MoveDirection.Down); });
+            // The window this queue is in opens the task editor on the one selected transfer.
+            ToolStripItem schedule = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("SCHEDULETHISTASK"), null, delegate { ((jvTgeOIspFOJ3YdwsGB.MainForm)TopLevelControl).OnTaskScheduleChanged(Renci.Consumers.ScheduledTask.From(GetSelectedTasks()[0])); });
+            listView.ContextMenuStrip.Opening += delegate { schedule.Enabled = listView.SelectedItems.Count == 1; };
             Controls.Add(listView);
         }
 

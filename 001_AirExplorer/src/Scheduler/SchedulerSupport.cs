@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Localization2;
 using Microsoft.Win32.TaskScheduler;
@@ -139,16 +142,17 @@ namespace CloudClient.Properties
 
 namespace Renci.Common
 {
-    /// <summary>The editor's local file-or-folder picker (the folder dialog; a file is typed in the path box).</summary>
+    /// <summary>The editor's local file-or-folder picker: the folder dialog, or the tree of folders and files when files are asked for.</summary>
     internal class EventToken : IDisposable
     {
         readonly FolderBrowserDialog dialog = new FolderBrowserDialog();
+        bool showFiles;
 
         public string Description { get { return dialog.Description; } set { dialog.Description = value; } }
 
         public void ReflectClass(bool newStyle) { }
 
-        public void PostClass(bool showFiles) { }
+        public void PostClass(bool showFiles) { this.showFiles = showFiles; }
 
         public void VerifyClass(bool showEditBox) { }
 
@@ -158,7 +162,25 @@ namespace Renci.Common
 
         public void StopClass(bool showNewFolderButton) { dialog.ShowNewFolderButton = showNewFolderButton; }
 
-        public DialogResult ShowDialog() { return dialog.ShowDialog(); }
+        public DialogResult ShowDialog()
+        {
+            if (!showFiles)
+            {
+                return dialog.ShowDialog();
+            }
+            using (TreePicker picker = new TreePicker(Description, dialog.SelectedPath, item => item == null
+                ? Directory.GetLogicalDrives().Select(drive => TreePicker.Node(new DirectoryInfo(drive), drive, drive, true))
+                : ((DirectoryInfo)item).GetDirectories().OrderBy(folder => folder.Name).Select(folder => TreePicker.Node(folder, folder.Name, folder.FullName, true))
+                    .Concat(((DirectoryInfo)item).GetFiles().OrderBy(file => file.Name).Select(file => TreePicker.Node(file, file.Name, file.FullName, false)))))
+            {
+                DialogResult result = picker.ShowDialog();
+                if (result == DialogResult.OK)
+                {
+                    dialog.SelectedPath = ((FileSystemInfo)picker.Selected).FullName;
+                }
+                return result;
+            }
+        }
 
         public string UpdateClass() { return dialog.SelectedPath; }
 
@@ -166,15 +188,88 @@ namespace Renci.Common
     }
 
     /// <summary>
-    /// The editor's cloud folder picker (explorer issue: no file of the tree holds it). It offers nothing to pick,
-    /// so it closes with Cancel and the cloud path is typed in the path box.
+    /// The editor's pickers' tree and OK/Cancel: the items below a folder are read when it is opened (its node holds an
+    /// empty one until then), the tree opens down to the path given; OK closes with the selected item, Cancel with none.
     /// </summary>
-    internal class ParserDispatcherSerializer : Form
+    internal class TreePicker : Form
     {
-        public ParserDispatcherSerializer(CloudClient.Model.Account account, string path, bool allowFiles, bool allowFolders) { }
+        readonly TreeView tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        readonly Func<object, IEnumerable<TreeNode>> children;
 
-        public CloudClient.Model.IFileSystemItem SelectedItem { get; private set; }
+        /// <param name="children">The nodes below a folder's item (below null: the top ones), made by Node.</param>
+        public TreePicker(string title, string path, Func<object, IEnumerable<TreeNode>> children)
+        {
+            this.children = children;
+            Text = title;
+            ClientSize = new Size(400, 440);
+            Button buttonOK = new Button { Text = Localizer.GetInstance().Translate("OK"), DialogResult = DialogResult.OK };
+            Button buttonCancel = new Button { Text = Localizer.GetInstance().Translate("CANCEL"), DialogResult = DialogResult.Cancel };
+            buttonOK.Click += delegate { Selected = tree.SelectedNode?.Tag; if (Selected == null) DialogResult = DialogResult.None; };
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34, FlowDirection = FlowDirection.RightToLeft };
+            buttons.Controls.AddRange(new Control[] { buttonCancel, buttonOK });
+            Controls.Add(tree);
+            Controls.Add(buttons);
+            AcceptButton = buttonOK;
+            CancelButton = buttonCancel;
+            tree.BeforeExpand += (sender, e) => Open(e.Node.Nodes, e.Node.Tag);
+            TreeNodeCollection nodes = tree.Nodes;
+            Open(nodes, null);
+            path = path ?? "";
+            for (TreeNode node; (node = nodes.Cast<TreeNode>().FirstOrDefault(n => path == n.Name || path.StartsWith(n.Name.TrimEnd('/') + "/"))) != null; nodes = node.Nodes)
+            {
+                tree.SelectedNode = node;
+                Open(node.Nodes, node.Tag);
+                node.Expand();
+            }
+        }
 
-        public new DialogResult ShowDialog() { return DialogResult.Cancel; }
+        /// <summary>The item selected when OK was pressed.</summary>
+        public object Selected { get; private set; }
+
+        /// <summary>An item's node, named by its full path; a folder's holds an empty node until it is opened.</summary>
+        public static TreeNode Node(object item, string name, string path, bool folder)
+        {
+            TreeNode node = new TreeNode(name) { Tag = item, Name = path };
+            if (folder)
+            {
+                node.Nodes.Add(new TreeNode());
+            }
+            return node;
+        }
+
+        /// <summary>Reads the items below a folder the first time it is opened (the top ones at once).</summary>
+        void Open(TreeNodeCollection nodes, object item)
+        {
+            if (item == null || (nodes.Count == 1 && nodes[0].Tag == null))
+            {
+                nodes.Clear();
+                nodes.AddRange(children(item).ToArray());
+            }
+        }
+    }
+
+    /// <summary>
+    /// The editor's cloud picker: the account's folders (and files, when allowed) read from the service once it is
+    /// logged in; SelectedItem is the item chosen.
+    /// </summary>
+    internal class ParserDispatcherSerializer : TreePicker
+    {
+        public ParserDispatcherSerializer(CloudClient.Model.Account account, string path, bool allowFiles, bool allowFolders)
+            : base(Localizer.GetInstance().Translate(allowFiles ? "SELECTFILEORFOLDER" : "SELECTFOLDER"), path, item => Children(account, item, allowFiles)) { }
+
+        public CloudClient.Model.IFileSystemItem SelectedItem { get { return (CloudClient.Model.IFileSystemItem)Selected; } }
+
+        static IEnumerable<TreeNode> Children(CloudClient.Model.Account account, object item, bool allowFiles)
+        {
+            if (item == null)
+            {
+                AirExplorer.Core.AccountManager manager = AirExplorer.Core.Kernel.Instance.GetOrCreateManager(account);
+                return manager != null && manager.Connect() ? manager.Provider.Roots.Select(root => Node(root, root.Name, root.FullPath, true)) : new TreeNode[0];
+            }
+            CloudClient.Model.ICloudFolder folder = (CloudClient.Model.ICloudFolder)item;
+            folder.RefreshIfNeeded();
+            return folder.SubDirectories.Select(sub => Node(sub, sub.Name, sub.FullPath, true))
+                .Concat(allowFiles ? folder.Files.Select(file => Node(file, file.Name, file.FullPath, false)) : new TreeNode[0]);
+        }
     }
 }

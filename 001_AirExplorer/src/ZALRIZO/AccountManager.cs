@@ -91,8 +91,9 @@ namespace ZALRIZO
 
 		public void Add(CloudClient.Model.Account account)
 		{
-			// A missing Id is filled in before the account joins the list, so every stored account has one.
-			if (!account.Id.HasValue) {
+			// A missing Id, or one another account has (an import, a hand-edited file), is filled in anew before the
+			// account joins the list, so every stored account has one of its own.
+			if (!account.Id.HasValue || List.Any(other => other.Id == account.Id)) {
 				account.Id = NewId();
 			}
 			List.Add(account);

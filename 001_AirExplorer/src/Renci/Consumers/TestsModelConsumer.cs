@@ -430,6 +430,29 @@ namespace Renci.Consumers
                     testsModelConsumer.ValidateCreator(task.Source);
                     testsModelConsumer.Overwrite = true;
                 }
+                else if (task.Operation == CloudClient.TaskOperation.ZipUpload)
+                {
+                    testsModelConsumer = new ScheduledTask();
+                    testsModelConsumer.Operation = ScheduledTask.OperationTypes.ZipUpload;
+                    testsModelConsumer.AddCreator(0U);
+                    testsModelConsumer.TestCreator(task.Account.Id.Value);
+                    testsModelConsumer.AwakeCreator(task.Destination);
+                    testsModelConsumer.ValidateCreator(task.Source);
+                    testsModelConsumer.Overwrite = true;
+                    testsModelConsumer.RegisterCustomer(task.ZipOptions.RateExporter());
+                    testsModelConsumer.PrintCustomer(task.ZipOptions.Password);
+                }
+                else if (task.Operation == CloudClient.TaskOperation.Transfer)
+                {
+                    testsModelConsumer = new ScheduledTask();
+                    testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
+                    // A transfer reads from the other account it names.
+                    testsModelConsumer.AddCreator(task.SourceAccount.Id.Value);
+                    testsModelConsumer.TestCreator(task.Account.Id.Value);
+                    testsModelConsumer.AwakeCreator(task.Destination);
+                    testsModelConsumer.ValidateCreator(task.Source);
+                    testsModelConsumer.Overwrite = true;
+                }
             }
             else
             {
