@@ -85,6 +85,20 @@ namespace Scheduler.Tests
             return editor;
         }
 
+        /// <summary>In the editor's picker, as the user picks an item: opens each folder on its way, selects it, OK.</summary>
+        static bool Pick(Form picker, params string[] names)
+        {
+            TreeNode node = null;
+            foreach (string name in names)
+            {
+                node?.Expand();
+                node = (node?.Nodes ?? picker.Controls.OfType<TreeView>().Single().Nodes).Cast<TreeNode>().Single(child => child.Text == name);
+            }
+            node.TreeView.SelectedNode = node;
+            ((Button)picker.AcceptButton).PerformClick();
+            return true;
+        }
+
         /// <summary>Fills the editor as the user does for a saved sync run only while logged on, and saves.</summary>
         static bool SaveSync(ContainerValueAnnotation editor, string name, string sync)
         {
@@ -198,8 +212,8 @@ namespace Scheduler.Tests
         }
 
         /// <summary>Behind the licence check: the FTP server's account as the accounts dialog saved it before accounts had Ids;
-        /// an upload of a local file to it built in the editor (the account picked from the Destination menu, its folder
-        /// "reports" opened and picked in the folder picker) and saved,
+        /// an upload of a local file to it built in the editor (the file picked in the Source picker, the account from the
+        /// Destination menu and its folder "reports" in the Destination picker) and saved,
         /// the accounts saved as the program saves them when it ends; then the task run.</summary>
         static void Upload(string local, int port)
         {
@@ -210,21 +224,17 @@ namespace Scheduler.Tests
             ContainerValueAnnotation editor = Editor(new ScheduledTask());
             Renci.Common.ContextStrategy destination = Field<Renci.Common.ContextStrategy>(editor, "menuButtonDestination");
             editor.GetType().GetMethod("AccountMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { destination.OrderStatus.Items[1], null });
-            Field<TextBox>(editor, "textBoxSourcePath").Text = local;
-            using (OnDialogs(form =>
+            using (OnDialogs(form => Pick(form, new[] { "/" }.Concat(local.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)).ToArray())))
             {
-                TreeView tree = form.Controls.OfType<TreeView>().Single();
-                tree.Nodes[0].Expand();
-                tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(node => node.Text == "reports");
-                ((Button)form.AcceptButton).PerformClick();
-                return true;
-            }))
+                Call(editor, "buttonBrowseSource_Click");
+            }
+            using (OnDialogs(form => Pick(form, "ROOT", "reports")))
             {
                 Call(editor, "buttonBrowseDestination_Click");
             }
             Field<TextBox>(editor, "textBoxName").Text = "Upload";
             Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
-            Console.WriteLine("saved " + editor.Save() + " " + destination.Text + " " + Field<TextBox>(editor, "textBoxDestinationPath").Text);
+            Console.WriteLine("saved " + editor.Save() + " " + Field<TextBox>(editor, "textBoxSourcePath").Text.Replace(local, "LOCAL") + " " + destination.Text + " " + Field<TextBox>(editor, "textBoxDestinationPath").Text);
             ZALRIZO.AccountManager.GetInstance().Save();
             Stored("Upload").Run();
             for (int i = 0; i < 600 && Stored("Upload").LastTaskResult == 0x41301; i++)

@@ -97,8 +97,8 @@ namespace Scheduler.Tests
             }
         }
 
-        /// <summary>The task names the account by the Id it gets in the store, which the command-line program reads again; its
-        /// folder is picked in the editor's cloud picker.</summary>
+        /// <summary>The task names the account by the Id it gets in the store, which the command-line program reads again; the
+        /// local file and the account's folder are picked in the editor's pickers.</summary>
         [Fact]
         public void Upload_ToAnFtpAccount_RunsThroughTheCommandLineProgram()
         {
@@ -108,7 +108,7 @@ namespace Scheduler.Tests
                 File.WriteAllText(local, "report");
                 Directory.CreateDirectory(ftp.Disk("reports"));
                 string output = Run("upload " + local + " " + ftp.Port, out XElement store);
-                Assert.Contains("saved True airtest@127.0.0.1 - FTP ROOT/reports", output);
+                Assert.Contains("saved True LOCAL airtest@127.0.0.1 - FTP ROOT/reports", output);
                 Assert.Contains("ended 0", output);
                 Assert.Equal("report", File.ReadAllText(ftp.Disk("reports/" + Path.GetFileName(local))));
             }
