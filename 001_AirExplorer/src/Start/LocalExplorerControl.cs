@@ -378,12 +378,14 @@ namespace FileTransfer
 
         private static void CopyFolder(string source, string target)
         {
+            // The entries are read before the target is made: a folder pasted into itself holds it then.
+            string[] files = Directory.GetFiles(source), folders = Directory.GetDirectories(source);
             Directory.CreateDirectory(target);
-            foreach (string file in Directory.GetFiles(source))
+            foreach (string file in files)
             {
                 File.Copy(file, Path.Combine(target, Path.GetFileName(file)));
             }
-            foreach (string folder in Directory.GetDirectories(source))
+            foreach (string folder in folders)
             {
                 CopyFolder(folder, Path.Combine(target, Path.GetFileName(folder)));
             }
