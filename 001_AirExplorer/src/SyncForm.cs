@@ -308,10 +308,10 @@ internal class SyncForm : Form
             this.buttonCompare.Image = ImageLoader.LoadIcon("continuar16x16.png", 0x10, this, null);
             return;
         }
-        this.syncTask.Start2();
-        // Handlers are attached on each start. FormClosing detaches them before cancelling.
+        // Handlers are attached on each start, before it, as a short run can end at once. FormClosing detaches them before cancelling.
         this.syncTask.Finished += new FinishedHandler(this.OnTaskCompleted);
         this.syncTask.ItemCompleted += new ItemCompletedHandler(this.OnTaskProgress);
+        this.syncTask.Start2();
         this.buttonCompare.Text = Localizer.GetInstance().Translate("PAUSE");
         this.buttonCompare.Image = ImageLoader.LoadIcon("pause16x16.png", 0x10, this, null);
         this.buttonConfig.Enabled = false;

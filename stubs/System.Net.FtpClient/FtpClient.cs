@@ -2,8 +2,8 @@
 // only the types and members that part 004 (CloudFTP) calls, each handing on to the served
 // package FluentFTP for the real FTP work. As in that library, a file opened for reading or
 // writing gets a connection of its own, so the client stays free while a transfer runs, and
-// closing a stream opened for writing waits for the server's reply to the transfer and fails
-// on an error reply or none.
+// closing a transfer's stream waits for the server's reply to the transfer and fails on an
+// error reply or none (a download the server cut off, too).
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -58,9 +58,12 @@ namespace System.Net.FtpClient
         {
             get
             {
-                if (m_Client == null || !m_Client.IsConnected)
-                    Connect();
-                return m_Client;
+                lock (this)
+                {
+                    if (m_Client == null || !m_Client.IsConnected)
+                        Connect();
+                    return m_Client;
+                }
             }
         }
 
@@ -111,7 +114,7 @@ namespace System.Net.FtpClient
         public Stream OpenWrite(string path, FtpDataType type)
         {
             var c = NewConnection();
-            return new TransferStream(c, c.OpenWrite(path, (FluentFTP.FtpDataType)type, false), true);
+            return new TransferStream(c, c.OpenWrite(path, (FluentFTP.FtpDataType)type, false));
         }
 
         public IAsyncResult BeginOpenRead(string path, long restart, AsyncCallback callback, object state)
@@ -145,13 +148,11 @@ namespace System.Net.FtpClient
         {
             FluentFTP.FtpClient m_Connection;
             readonly Stream m_Stream;
-            readonly bool m_Write;
 
-            public TransferStream(FluentFTP.FtpClient connection, Stream stream, bool write = false)
+            public TransferStream(FluentFTP.FtpClient connection, Stream stream)
             {
                 m_Connection = connection;
                 m_Stream = stream;
-                m_Write = write;
             }
 
             public override bool CanRead => m_Stream.CanRead;
@@ -176,8 +177,7 @@ namespace System.Net.FtpClient
                     try
                     {
                         m_Stream.Dispose();
-                        if (m_Write)
-                            Check(c.GetReply());
+                        Check(c.GetReply());
                     }
                     finally
                     {

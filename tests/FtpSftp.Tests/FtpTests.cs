@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
+using AirExplorer.Core;
+using CloudClient;
 using CloudClient.Export;
 using CloudClient.Model;
 using Xunit;
@@ -17,11 +20,11 @@ namespace FtpSftp.Tests
             S = server;
         }
 
-        /// <summary>Logs in as the program does at start, and opens the account's root folder.</summary>
-        ICloudFolder Root()
+        /// <summary>Logs in as the program does at start, and opens the account's root folder (of this class's server or the one given).</summary>
+        ICloudFolder Root(LocalServer server = null)
         {
             ICloudProvider p = Plugin.Create("FTP");
-            Assert.True(p.DoLogin(FtpServer.AccountFor(S.Port)));
+            Assert.True(p.DoLogin(FtpServer.AccountFor((server ?? S).Port)));
             Assert.True(p.Initialize());
             return p.Roots[0];
         }
@@ -187,19 +190,40 @@ namespace FtpSftp.Tests
             Assert.True(new FileInfo(S.Disk("cut.bin")).Length < data.Length);
         }
 
-        /// <summary>1.5 MB to a server reading 50 KB/s: its reply comes some 20 s after the last write, and the upload completes.</summary>
+        /// <summary>
+        /// 1.5 MB to a server reading 50 KB/s: its reply comes some 20 s after the last write, and the upload completes;
+        /// one cancelled while it waits for that reply ends cancelled and leaves no file on the server.
+        /// </summary>
         [Fact]
-        public void Upload_ToAServerThatReadsSlowly_Completes()
+        public void Upload_ToAServerThatReadsSlowly_CompletesOrIsCancelled()
         {
             using (var slow = new SlowFtpServer())
             {
-                ICloudProvider p = Plugin.Create("FTP");
-                Assert.True(p.DoLogin(FtpServer.AccountFor(slow.Port)));
-                Assert.True(p.Initialize());
                 byte[] data = Plugin.Bytes(1500000, 3);
-                Plugin.Upload(p.Roots[0], "slow.bin", data, DateTime.UtcNow);
+                Plugin.Upload(Root(slow), "slow.bin", data, DateTime.UtcNow);
                 Assert.Equal(data, File.ReadAllBytes(slow.Disk("slow.bin")));
+                Assert.True(Plugin.TryUpload(Root(slow), "cancel.bin", Plugin.Bytes(300000, 4), DateTime.UtcNow, up => up.Cancel()).Cancelled);
+                Assert.False(File.Exists(slow.Disk("cancel.bin")));
             }
+        }
+
+        /// <summary>The server stops 1 s into a download it sends at 50 KB/s: the program's download task ends in Error and leaves no file.</summary>
+        [Fact]
+        public void Download_CutOffByTheServer_EndsInErrorWithNoFile()
+        {
+            string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(local);
+            var slow = new SlowFtpServer();
+            File.WriteAllBytes(slow.Disk("cut.bin"), new byte[200000]);
+            var task = new DownloadFileTask(Root(slow).GetFileByName("cut.bin"), local, new DownloadJob(local, null, TransferMode.Normal), null, false);
+            var done = new ManualResetEventSlim();
+            task.Completed += t => done.Set();
+            task.Start();
+            Thread.Sleep(1000);
+            slow.Dispose();
+            Assert.True(done.Wait(60000));
+            Assert.Equal(TaskState.Error, task.State);
+            Assert.False(File.Exists(Path.Combine(local, "cut.bin")));
         }
 
         [Fact]

@@ -27,12 +27,13 @@ namespace FtpSftp.Tests
             Assert.False(result.Cancelled);
         }
 
-        /// <summary>Uploads as the program's upload task does, and gives how it ended.</summary>
-        public static AsyncCompletedEventArgs TryUpload(ICloudFolder folder, string name, byte[] data, DateTime modified)
+        /// <summary>Uploads as the program's upload task does (<paramref name="sent"/> runs once all is sent), and gives how it ended.</summary>
+        public static AsyncCompletedEventArgs TryUpload(ICloudFolder folder, string name, byte[] data, DateTime modified, Action<IUploader> sent = null)
         {
             IUploader up = folder.CreateUploader(new MemoryStream(data), name, data.Length, modified, modified, "");
             AsyncCompletedEventArgs result = null;
             var done = new ManualResetEventSlim();
+            up.UploadProgressChanged += (s, e) => { if (e.BytesTransferred == data.Length) sent?.Invoke(up); };
             up.UploadFileCompleted += (s, e) => { result = e; done.Set(); };
             Assert.True(up.StartUpload());
             Assert.True(done.Wait(60000));

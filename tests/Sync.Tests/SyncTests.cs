@@ -257,6 +257,7 @@ namespace Sync.Tests
 
         /// <summary>
         /// Files that can't be transferred fail alone and the sync goes on: a local dangling link (can't be read), a
+        /// local file in a folder where the cloud has a file of that name (no folder to upload to), a
         /// cloud file whose local folder is a file (can't be written) and one gone from the server since the
         /// comparison, which leaves no empty file; a refused upload's log line tells the server's reason and the file.
         /// </summary>
@@ -265,8 +266,11 @@ namespace Sync.Tests
         {
             var p = Pair();
             System.Diagnostics.Process.Start("ln", "-s /nonexistent " + Path.Combine(p.local, "dangling.txt")).WaitForExit();
+            Directory.CreateDirectory(Path.Combine(p.local, "top.txt"));
+            Write(Path.Combine(p.local, "top.txt"), "inner.txt", "inner", DateTime.UtcNow);
+            Write(p.remote, "top.txt", "a file", DateTime.UtcNow);
             SyncStatistics stats = Sync(p.left, p.right, new UpdateSyncConfig()).GetStatistics();
-            Assert.Equal(1, stats.FailedFiles);
+            Assert.Equal(2, stats.FailedFiles);
             Assert.Equal("only left", Read(p.remote, "onlyleft.txt"));
 
             Directory.CreateDirectory(Path.Combine(p.remote, "sub"));
@@ -274,6 +278,8 @@ namespace Sync.Tests
             File.WriteAllText(Path.Combine(p.local, "sub"), "a file");
             Write(p.remote, "gone.txt", "gone", DateTime.UtcNow);
             Write(p.remote, "new.txt", "new", DateTime.UtcNow);
+            // Written beside the program, as in Pair(), after the sync above listed the folder again (looking for top.txt).
+            p.right.Refresh();
             FolderSyncTask task = Compare(p.right, new LocalFolder(p.local), new UpdateSyncConfig());
             File.Delete(Path.Combine(p.remote, "gone.txt"));
             stats = Run(task).GetStatistics();

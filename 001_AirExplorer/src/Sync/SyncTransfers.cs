@@ -110,12 +110,13 @@ namespace AirExplorer.Core
 
         protected void Upload(ICloudFolder folder, Stream stream, string name, long size, DateTime created, DateTime modified)
         {
-            uploader = folder.CreateUploader(stream, name, size, created, modified, "");
+            uploader = folder?.CreateUploader(stream, name, size, created, modified, "");
             if (uploader == null)
             {
-                // The plug-in gives no uploader when it can't list the folder (gone, refused).
+                // No folder (a sync's local folder where the cloud has a file of its name), or the plug-in gives no
+                // uploader when it can't list the folder (gone, refused).
                 stream.Close();
-                Fail(null);
+                Fail(folder == null ? "Destination folder not found" : null);
                 return;
             }
             clock.Restart();
@@ -376,6 +377,7 @@ namespace AirExplorer.Core
         public ItemTransferJob(ICloudItem[] items, AccountManager account)
         {
             this.items = items;
+            Source = items[0].FullPath;
             Operation = TaskOperation.Delete;
         }
 

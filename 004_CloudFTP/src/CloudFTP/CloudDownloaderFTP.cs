@@ -123,9 +123,11 @@ namespace CloudFTP
                     ThrottleSpeed(transferred);
 
                     // A read of zero bytes marks the end of the stream and the only normal
-                    // completion.
+                    // completion, once the whole file has arrived (else the server cut it off).
                     if (transferred <= 0)
                     {
+                        if (m_TotalReceived < m_TotalSize)
+                            throw new EndOfStreamException();
                         m_DownloadStream.Close();
                         m_DownloadStream = null;
                         FinishDownload();

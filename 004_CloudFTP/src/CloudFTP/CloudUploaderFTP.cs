@@ -128,6 +128,12 @@ namespace CloudFTP
             {
                 m_UploadStream.Close();
                 m_InputStream.Close();
+                // A Cancel while the server's reply was awaited: the file it took goes.
+                if (m_Cancelled)
+                {
+                    Cancel_Upload();
+                    return;
+                }
                 m_UploadStream = null;
 
                 // Try to set update time
