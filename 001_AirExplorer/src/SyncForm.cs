@@ -308,7 +308,8 @@ internal class SyncForm : Form
             this.buttonCompare.Image = ImageLoader.LoadIcon("continuar16x16.png", 0x10, this, null);
             return;
         }
-        // Handlers are attached on each start, before it, as a short run can end at once. FormClosing detaches them before cancelling.
+        // Handlers are attached on each start, before Start so that a short run's Finished is not missed. FormClosing
+        // detaches them before cancelling.
         this.syncTask.Finished += new FinishedHandler(this.OnTaskCompleted);
         this.syncTask.ItemCompleted += new ItemCompletedHandler(this.OnTaskProgress);
         this.syncTask.Start2();
