@@ -94,6 +94,7 @@ namespace Explorer.Tests
                 case "status": Status(); break;
                 case "stop": Stop(); break;
                 case "opengone": OpenGone(); break;
+                case "localopen": LocalOpen(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -274,18 +275,18 @@ namespace Explorer.Tests
         }
 
         /// <summary>
-        /// r.txt copied in the cloud pane, then a.txt copied and dir cut in the local pane, each pasted into the cloud pane's
-        /// folder rdir; the cut dir leaves the disk once its upload has completed.
+        /// r.txt copied in the cloud pane (Ctrl+C), then a.txt copied and dir cut in the local pane, each pasted into the cloud pane's
+        /// folder rdir (the first with Ctrl+V); the cut dir leaves the disk once its upload has completed.
         /// </summary>
         static void LocalPaste()
         {
             Select(Cloud(), "r.txt");
-            Cloud().CopySelected(false);
+            Key(Cloud(), Keys.Control | Keys.C);
             Cloud().TryNavigateRelative("rdir");
             Kernel.Instance.Start();
             Select(Local(), "a.txt");
             Local().CopySelected(false);
-            Cloud().Paste();
+            Key(Cloud(), Keys.Control | Keys.V);
             Select(Local(), "dir");
             Local().CopySelected(true);
             Cloud().Paste();
@@ -776,6 +777,26 @@ namespace Explorer.Tests
             Console.WriteLine("followed " + Local().GetCurrentPath().Substring(local.Length));
             Activate(Local(), "..");
             Console.WriteLine("up " + Cloud().GetCurrentPath().Contains("rdir"));
+        }
+
+        /// <summary>a.txt opened in the local pane as a double click does, by an xdg-open of this case's that notes the file it is given.</summary>
+        static void LocalOpen()
+        {
+            string bin = Path.Combine(Path.GetTempPath(), "explorer-bin-" + Guid.NewGuid().ToString("N")), opened = Path.Combine(bin, "opened");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Local().NavigateTo(local);
+            Activate(Local(), "a.txt");
+            WaitFor(() => File.Exists(opened) && File.ReadAllText(opened).Length > 0);
+            Console.WriteLine("opened " + File.ReadAllText(opened).Trim());
+        }
+
+        /// <summary>The keys pressed in a pane's list.</summary>
+        static void Key(Control pane, Keys keys)
+        {
+            pane.GetType().GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(object), typeof(KeyEventArgs) }, null).Invoke(pane, new object[] { null, new KeyEventArgs(keys) });
         }
 
         /// <summary>Opens the named entry of a pane's list as a double click does.</summary>

@@ -114,6 +114,12 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void LocalPane_OpensAFileWithItsProgram()
+        {
+            Assert.Contains("opened " + Path.Combine(local, "a.txt"), Run("localopen"));
+        }
+
+        [Fact]
         public void LocalPane_NewFolderRenameCopyCutPasteDeleteSortView()
         {
             string output = Run("localops");
