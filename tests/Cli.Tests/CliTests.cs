@@ -264,8 +264,9 @@ namespace Cli.Tests
             Assert.Equal(150 * 1024, new FileInfo(F.Ftp.Disk("limited/limited.bin")).Length);
         }
 
-        /// <summary>/encryptName=: the files of a folder go up encrypted under encrypted names; the download decrypts them with the
-        /// account's encryption password (Accounts.xml's Password), and with a wrong one leaves the file as it came and says why.</summary>
+        /// <summary>/encrypt=: the files and folders of a folder go up encrypted under encrypted names; the download decrypts them
+        /// with the account's encryption password (Accounts.xml's Password), and with a wrong one leaves the file and its folder
+        /// as they came and says why.</summary>
         [Fact]
         public void Upload_EncryptNameAndDownloadDecrypts()
         {
@@ -273,12 +274,13 @@ namespace Cli.Tests
             File.WriteAllText(Path.Combine(tree, "e.txt"), "secret one");
             Directory.CreateDirectory(Path.Combine(tree, "in"));
             File.WriteAllText(Path.Combine(tree, "in", "f.txt"), "secret two");
-            var r = Run("upload", tree, "ftp", "ROOT/enc", "/encryptName=pw", Pw);
+            var r = Run("upload", tree, "ftp", "ROOT/enc", "/encrypt=pw", Pw);
             Assert.True(r.Code == 0, r.Output);
             string[] up = Directory.GetFiles(F.Ftp.Disk("enc"), "*", SearchOption.AllDirectories);
             Assert.Equal(2, up.Length);
             Assert.All(up, f => Assert.DoesNotContain("secret", File.ReadAllText(f)));
             Assert.All(up, f => Assert.Matches(@"^[^.]+\.cloudencoded2$", Path.GetFileName(f)));
+            Assert.All(up, f => Assert.EndsWith(".cl2", Path.GetDirectoryName(f)));
             Action<string> accountPassword = password =>
             {
                 string accounts = Path.Combine(CliFixture.Config, AppInfo.GetProductName(), "Accounts.xml");
@@ -295,11 +297,12 @@ namespace Cli.Tests
             Assert.Equal("secret one", File.ReadAllText(Path.Combine(down, "e.txt")));
             Assert.Equal("secret two", File.ReadAllText(Path.Combine(down, "in", "f.txt")));
             accountPassword("wrong");
-            string encrypted = up.Single(f => Path.GetDirectoryName(f).EndsWith("in"));
-            r = Run("download", "ftp", "ROOT/enc/" + Path.GetFileName(tree) + "/in", target, Pw);
+            string encrypted = up.OrderBy(f => f.Length).Last();
+            string folder = Path.GetDirectoryName(encrypted);
+            r = Run("download", "ftp", "ROOT/enc" + folder.Substring(F.Ftp.Disk("enc").Length), target, Pw);
             Assert.Equal(4, r.Code);
             Assert.Contains("Encryption password not specified, the file can not be decrypted", r.Output);
-            Assert.Equal(File.ReadAllBytes(encrypted), File.ReadAllBytes(Path.Combine(target, "in", Path.GetFileName(encrypted))));
+            Assert.Equal(File.ReadAllBytes(encrypted), File.ReadAllBytes(Path.Combine(target, Path.GetFileName(folder), Path.GetFileName(encrypted))));
         }
 
         [Fact]

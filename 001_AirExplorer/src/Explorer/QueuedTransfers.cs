@@ -60,13 +60,14 @@ namespace AirExplorer.Core
 
         /// <summary>
         /// Cloud files and folders into a local folder; a file that is there already goes as the
-        /// user answers the file-exists prompt (replace, skip, keep both under a free name).
+        /// user answers the file-exists prompt (replace, skip, keep both under a free name). A folder of an encrypted
+        /// upload (".cl2") gets its own name back.
         /// </summary>
         public static void Download(AccountManager manager, ICloudItem item, string folder, FileConflicts.FileConflictResolver resolver)
         {
             if (item is ICloudFolder)
             {
-                string path = Path.Combine(folder, item.Name);
+                string path = Path.Combine(folder, DownloadFileTask.FolderName(manager.Account, item.Name));
                 Directory.CreateDirectory(path);
                 ((ICloudFolder)item).RefreshIfNeeded();
                 foreach (ICloudItem child in Children((ICloudFolder)item))

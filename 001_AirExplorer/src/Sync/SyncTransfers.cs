@@ -299,16 +299,12 @@ namespace AirExplorer.Core
                     Renci.Common.AdapterInstance cipher;
                     lock (passwordLock)
                     {
-                        for (password = account.Password; ; password = account.Password = null)
+                        for (; ; account.Password = null)
                         {
+                            password = Password(account);
                             if (string.IsNullOrEmpty(password))
                             {
-                                password = AskPassword();
-                                if (string.IsNullOrEmpty(password))
-                                {
-                                    return false;
-                                }
-                                account.Password = password;
+                                return false;
                             }
                             byte[] key = new PasswordDeriveBytes(password, new byte[13]).GetBytes(32);
                             cipher = new Renci.Common.AdapterInstance(key, new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 });
@@ -340,8 +336,7 @@ namespace AirExplorer.Core
             string name = Path.GetFileName(path);
             if (name.EndsWith(".cloudencoded2"))
             {
-                string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", ""), password, false);
-                name = decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : name.Replace(".cloudencoded2", "");
+                name = DecryptName(name, ".cloudencoded2", password) ?? name.Replace(".cloudencoded2", "");
             }
             else
             {
@@ -356,6 +351,35 @@ namespace AirExplorer.Core
 
         /// <summary>One password prompt at a time, so that the files of one download ask once.</summary>
         private static readonly object passwordLock = new object();
+
+        /// <summary>
+        /// The account's password, else the password prompt's (kept in the account); empty when none is given. No lock: the
+        /// explorer's download asks on the UI thread, where a file's Decrypt may wait with passwordLock held.
+        /// </summary>
+        private static string Password(Account account)
+        {
+            if (string.IsNullOrEmpty(account.Password))
+            {
+                account.Password = AskPassword();
+            }
+            return account.Password;
+        }
+
+        /// <summary>The name without its suffix decrypted, when its "-vrfy-" check holds; else null.</summary>
+        private static string DecryptName(string name, string suffix, string password)
+        {
+            string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(suffix, ""), password, false);
+            return decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : null;
+        }
+
+        /// <summary>
+        /// The local name of a downloaded folder, as the first commit's folder download makes it: a ".cl2" name decrypted
+        /// with the password of the files' decryption, kept as it is when it does not decrypt.
+        /// </summary>
+        public static string FolderName(Account account, string name)
+        {
+            return name.EndsWith(".cl2") ? DecryptName(name, ".cl2", Password(account)) ?? name : name;
+        }
 
         /// <summary>The password given in the password prompt; on the command line, which has no window, none.</summary>
         private static string AskPassword()
