@@ -213,8 +213,8 @@ namespace Scheduler.Tests
 
         /// <summary>Behind the licence check: the FTP server's account as the accounts dialog saved it before accounts had Ids;
         /// an upload of a local file to it built in the editor (the file picked in the Source picker, the account from the
-        /// Destination menu and its folder "reports" in the Destination picker) and saved,
-        /// the accounts saved as the program saves them when it ends; then the task run.</summary>
+        /// Destination menu and its folder "reports" in the Destination picker), "Encrypt uploads" ticked with a password, and saved,
+        /// the accounts saved as the program saves them when it ends; then the task edited and saved with no change, and run.</summary>
         static void Upload(string local, int port)
         {
             XmlDocument accounts = new XmlDocument();
@@ -232,10 +232,20 @@ namespace Scheduler.Tests
             {
                 Call(editor, "buttonBrowseDestination_Click");
             }
+            using (OnDialogs(form =>
+            {
+                Field<TextBox>(form, "serializerDatabase").Text = Field<TextBox>(form, "m_GlobalDatabase").Text = "pw";
+                Field<Button>(form, "_ProcessorDatabase").PerformClick();
+                return true;
+            }))
+            {
+                Field<CheckBox>(editor, "checkBoxEncrypt").Checked = true;
+            }
             Field<TextBox>(editor, "textBoxName").Text = "Upload";
             Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
             Console.WriteLine("saved " + editor.Save() + " " + Field<TextBox>(editor, "textBoxSourcePath").Text.Replace(local, "LOCAL") + " " + destination.Text + " " + Field<TextBox>(editor, "textBoxDestinationPath").Text);
             ZALRIZO.AccountManager.GetInstance().Save();
+            Editor(new ScheduledTask(Stored("Upload"))).Save();
             Stored("Upload").Run();
             for (int i = 0; i < 600 && Stored("Upload").LastTaskResult == 0x41301; i++)
             {

@@ -98,7 +98,7 @@ namespace Scheduler.Tests
         }
 
         /// <summary>The task names the account by the Id it gets in the store, which the command-line program reads again; the
-        /// local file and the account's folder are picked in the editor's pickers.</summary>
+        /// local file and the account's folder are picked in the editor's pickers; encrypted, it stays so when edited again.</summary>
         [Fact]
         public void Upload_ToAnFtpAccount_RunsThroughTheCommandLineProgram()
         {
@@ -110,7 +110,7 @@ namespace Scheduler.Tests
                 string output = Run("upload " + local + " " + ftp.Port, out XElement store);
                 Assert.Contains("saved True LOCAL airtest@127.0.0.1 - FTP ROOT/reports", output);
                 Assert.Contains("ended 0", output);
-                Assert.Equal("report", File.ReadAllText(ftp.Disk("reports/" + Path.GetFileName(local))));
+                Assert.NotEqual("report", File.ReadAllText(ftp.Disk("reports/" + Path.GetFileName(local) + ".cloudencoded")));
             }
         }
 

@@ -321,6 +321,7 @@ namespace AirExplorer.Annotations
             checkBoxEmail.Checked = def.SendEmail;
             checkBoxEncrypt.Checked = def.AssetCustomer() > 0;
             encryptionMode = def.AssetCustomer();
+            encryptionPassword = def.EncryptionPassword;
             // The handler is attached only after Checked has been set from the task. Attaching it
             // earlier would open the password dialog while a task is just being loaded.
             checkBoxEncrypt.CheckedChanged += checkBoxEncrypt_CheckedChanged;
