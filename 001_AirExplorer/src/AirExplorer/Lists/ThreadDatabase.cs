@@ -77,20 +77,20 @@ namespace AirExplorer.Lists
         }
 
         /// <summary>
-        /// Runs on OK and on Enter. The button has already set DialogResult.OK; resetting it to
-        /// None keeps the dialog open. An empty password is refused silently, except in setting
-        /// mode, where two empty boxes match and close the dialog.
+        /// Runs on OK and on Enter, and closes the dialog with DialogResult.OK only when the
+        /// check passes. An empty password is refused silently, except in setting mode, where two
+        /// empty boxes match and close the dialog.
         /// </summary>
         private void CompareMerchant(object last, System.EventArgs b) {
             if (serializerDatabase.Text.Length == 0 && !m_AlgoDatabase) {
-                DialogResult = DialogResult.None;
                 return;
             }
 
             if (serializerDatabase.Text != m_GlobalDatabase.Text) {
                 MessageBox.Show(Localizer.GetInstance().Translate("PASSVERIFICATIONFAIL"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                DialogResult = DialogResult.None;
+                return;
             }
+            DialogResult = DialogResult.OK;
         }
 
         private void CallMerchant() {
@@ -201,9 +201,8 @@ namespace AirExplorer.Lists
             // buttonOK
             // 
             this._ProcessorDatabase.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            // DialogResult.OK is set before the Click handler runs, so CompareMerchant can still
-            // reset it.
-            this._ProcessorDatabase.DialogResult = System.Windows.Forms.DialogResult.OK;
+            // No DialogResult: CompareMerchant sets OK when the check passes (under Mono an OK set
+            // back to None after the warning still closed the dialog).
             this._ProcessorDatabase.Location = new System.Drawing.Point(190, 269);
             this._ProcessorDatabase.Name = "buttonOK";
             this._ProcessorDatabase.Size = new System.Drawing.Size(75, 23);

@@ -100,9 +100,7 @@ namespace AirExplorer.Services
             if (m_StubSystem.Text != m_RegSystem.Text)
             {
                 MessageBox.Show(Localizer.GetInstance().Translate("PASSVERIFICATIONFAIL"), AppInfo.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                // Setting DialogResult back to None cancels the OK that the button would otherwise
-                // return, so the dialog stays open after the warning.
-                DialogResult = DialogResult.None;
+                // The dialog stays open after the warning: OK is set only below, once the boxes match.
                 return;
             }
             // Turning encryption off stores an empty string, not null. This is the same empty
@@ -118,6 +116,7 @@ namespace AirExplorer.Services
                 case 1:    ChangeState().ConcatExporter(PageObject.CompressionLevels.Normal);              break;
                 case 2:    ChangeState().ConcatExporter(PageObject.CompressionLevels.BestSpeed);           break;
             }
+            DialogResult = DialogResult.OK;
         }
 
         private void ConnectState(object value, EventArgs counter)
@@ -197,9 +196,8 @@ namespace AirExplorer.Services
             // buttonOK
             // 
             exporterSystem.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
-            // The button returns OK by itself. OrderState has to clear this to keep the dialog
-            // open.
-            exporterSystem.DialogResult = System.Windows.Forms.DialogResult.OK;
+            // The button returns no result by itself: OrderState sets OK when the passwords match
+            // (Mono closes the dialog on an OK set back to None after the warning).
             exporterSystem.Location = new System.Drawing.Point(146, 208);
             exporterSystem.Name = "buttonOK";
             exporterSystem.Size = new System.Drawing.Size(75, 23);
