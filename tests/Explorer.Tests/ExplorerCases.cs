@@ -296,9 +296,14 @@ namespace Explorer.Tests
             Print(local);
         }
 
-        /// <summary>r.txt and rdir cut in the cloud pane and pasted into the local pane: they leave the server once downloaded; prints what the clipboard keeps.</summary>
+        /// <summary>
+        /// r.txt and rdir cut in the cloud pane and pasted into the local pane: they leave the server once downloaded; prints what the
+        /// clipboard keeps. Then the local dir is pasted into the server's folder keep, listed before the cut.
+        /// </summary>
         static void CloudCut()
         {
+            Cloud().TryNavigateRelative("keep");
+            Cloud().TryNavigateRelative("..");
             Select(Cloud(), "r.txt", "rdir");
             Cloud().CopySelected(true);
             Kernel.Instance.Start();
@@ -307,6 +312,12 @@ namespace Explorer.Tests
             WaitFor(() => !File.Exists(Path.Combine(root, "r.txt")) && !Directory.Exists(Path.Combine(root, "rdir")));
             Print(local);
             Console.WriteLine("clipboard " + CloudClient.Controls.ClipboardManager.GetInstance().Items.Count);
+            Cloud().TryNavigateRelative("keep");
+            Select(Local(), "dir");
+            Local().CopySelected(false);
+            Cloud().Paste();
+            WaitQueue();
+            Print(root);
         }
 
         /// <summary>rdir copied in the cloud pane and pasted into itself (FTP: through the queue).</summary>

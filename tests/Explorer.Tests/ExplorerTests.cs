@@ -176,13 +176,16 @@ namespace Explorer.Tests
             Assert.Contains("entry /a.txt local a", output);
         }
 
+        /// <summary>A folder pasted in the FTP pane afterwards is made though the cut one, where the connection last listed, is gone.</summary>
         [Fact]
         public void CloudCut_PastedInLocalPaneLeavesTheServer()
         {
+            Directory.CreateDirectory(server.Disk("keep"));
             string output = Run("cloudcut");
             Assert.Contains("entry /r.txt remote r", output);
             Assert.Contains("entry /rdir/s.txt remote s", output);
             Assert.Contains("clipboard 0", output);
+            Assert.Contains("entry /keep/dir/b.txt local b", output);
         }
 
         [Fact]

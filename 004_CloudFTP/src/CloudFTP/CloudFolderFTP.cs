@@ -275,6 +275,9 @@ namespace CloudFTP
 
             try
             {
+                // A listing leaves the connection in the folder listed: the folder (or one below it) must not stay its working folder
+                // once gone, as the check of a new folder's parent returns there.
+                ((CloudProviderFTP)CloudProvider).GetFtpClient().SetWorkingDirectory(_Parent.Id);
                 ((CloudProviderFTP)CloudProvider).GetFtpClient().DeleteDirectory(Id, true);
 
                 if (_Parent != null && _Parent.SubDirectories != null)
