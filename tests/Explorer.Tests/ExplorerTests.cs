@@ -196,6 +196,14 @@ namespace Explorer.Tests
             Assert.DoesNotContain("/rdir/rdir/rdir", output);
         }
 
+        /// <summary>A folder copy whose folder can't be made (a file has its name there) fails its files' copies in the queue.</summary>
+        [Fact]
+        public void CloudPane_FolderThatCannotBeMadeFailsItsCopies()
+        {
+            File.WriteAllText(server.Disk("rdir/rdir"), "remote file");
+            Assert.Contains("task Transfer Error Destination folder not found", Run("pasteinto"));
+        }
+
         [Fact]
         public void QueueView_MoveStopCancelResumeClear()
         {

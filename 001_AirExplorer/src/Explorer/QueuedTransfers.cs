@@ -141,7 +141,7 @@ namespace AirExplorer.Core
         {
             CloudTask task = new FileUploadJob(file, folder, new TransferJob(folder, new List<ICloudItem> { file }, TransferMode.Normal), manager, null, false, null, name, encryption);
             task.Source = file.FullPath;
-            task.Destination = folder.FullPath;
+            task.Destination = folder?.FullPath;
             task.Account = manager.Account;
             task.SourceAccount = Kernel.Instance.GetManager(file).Account;
             task.NewName = name;
@@ -228,6 +228,11 @@ namespace AirExplorer.Core
 
         private static ICloudFolder GetOrCreateSubfolder(AccountManager manager, ICloudFolder folder, string name, UploadEncryption encryption = null)
         {
+            // Null when the folder can't be made, nor below one not made: the copies of the files in it fail in the queue (no folder).
+            if (folder == null)
+            {
+                return null;
+            }
             folder.RefreshIfNeeded();
             // With /encrypt a folder not there under its own name is made under its encrypted name (".cl2").
             if (encryption != null && encryption.Folders && folder.GetSubfolderByName(name) == null)
