@@ -16,9 +16,9 @@ namespace AirExplorer.Core
         /// <summary>An upload kept in tasks.xml; with a name, under that name (the file-exists prompt's keep both); encrypted with the encryption given.</summary>
         public static CloudTask UploadFile(AccountManager manager, ICloudFolder folder, string path, string name = null, UploadEncryption encryption = null)
         {
-            CloudTask task = new FileUploadTask(folder, path, new FolderLocation(folder.FullPath), manager, null, false, false, false, null, name, encryption);
+            CloudTask task = new FileUploadTask(folder, path, new FolderLocation(folder?.FullPath), manager, null, false, false, false, null, name, encryption);
             task.Source = path;
-            task.Destination = folder.FullPath;
+            task.Destination = folder?.FullPath;
             task.Account = manager.Account;
             task.NewName = name;
             return task;
