@@ -12,7 +12,8 @@ using CloudClient.CmdLine;
 // on the program's own per-account manager (src/Start/Engine.cs AccountManager), its folder look-ups
 // (src/Sync/SyncTransfers.cs AccountFolders.CreateSubfolder), its queue (Kernel.Tasks) and its transfers (src/Explorer/QueuedTransfers.cs).
 // The handlers' encryption switches go to the uploads as their UploadEncryption (src/Sync/SyncTransfers.cs).
-// In the global namespace, so that the handlers of every namespace reach these calls.
+// In the global namespace, so that the handlers of every namespace reach these calls; built into the program, whose
+// cloud pane uploads through them too (Sources.Explorer.props).
 internal static class CommandSession
 {
     private static AirExplorer.Expressions.TestsBaseExpression taskCallback;
@@ -30,21 +31,6 @@ internal static class CommandSession
             accounts = store.List.FindAll(account => account.Id == id).Take(1).ToList();
         }
         return accounts;
-    }
-
-    /// <summary>The account's manager, logged in; null when no plug-in holds its provider or the login fails.</summary>
-    public static AccountManager ConnectConfig(this Kernel kernel, string provider, string name, string displayName)
-    {
-        AccountManager manager = kernel.GetManager(provider, name);
-        try
-        {
-            return manager != null && manager.Connect() ? manager : null;
-        }
-        catch (Exception e)
-        {
-            AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(e.Message);
-            return null;
-        }
     }
 
     /// <summary>
@@ -388,40 +374,4 @@ namespace CloudClient.Sync
         ShowAll,
         ShowDifferences
 }
-}
-
-namespace CloudSyncCli
-{
-    /// <summary>
-    /// What "startsync" (CloudSyncCli/SyncCommand) calls to write its report and its result, on the sync task's own
-    /// report (FolderSyncTask.CreateReport) and statistics: an error when an item failed.
-    /// </summary>
-    internal static class ReportWriter
-    {
-        /// <summary>Writes the report; the path's macros {DATE}, {DATETIME} and {DATETIMESECONDS} expand as /logfile's do.</summary>
-        public static void SaveReport(string path, FolderSync.FolderSyncTask session)
-        {
-            File.WriteAllText(AirExplorer.Resolver.WorkerListenerResolver.ExpandDateMacros(path), session.CreateReport());
-        }
-
-        /// <summary>
-        /// What /compareonly and /compareonlydiff print from the comparison: one line per compared item (for
-        /// /compareonlydiff only those that differ), its path and the action the comparison chose.
-        /// </summary>
-        public static void PrintComparison(FolderSync.FolderSyncTask session, CloudClient.Sync.LogCompareEvents compare)
-        {
-            foreach (CloudSync.ViewModels.SyncItemViewModel item in session.Items.Values)
-            {
-                if (compare == CloudClient.Sync.LogCompareEvents.ShowAll || !item.Equal)
-                {
-                    AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(item.GetRelativePath() + "\t" + item.GetSyncActionName(), false);
-                }
-            }
-        }
-
-        public static CmdError ToExitCode(FolderSync.SyncStatistics statistics)
-        {
-            return statistics.FailedFiles + statistics.FailedFolders > 0 ? CmdError.ERROR : CmdError.OK;
-        }
-    }
 }
