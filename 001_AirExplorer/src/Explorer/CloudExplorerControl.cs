@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using AirExplorer.Core;
+using CloudClient;
 using CloudClient.Model;
 using Localization2;
 
@@ -28,6 +29,14 @@ namespace FileTransfer
         private ICloudFolder currentFolder;
 
         private string startPath;
+
+        // The toolbar's Pro switches (the first commit's pane, AirExplorer/Roles/UtilsBaseRole): uploads encrypted with the
+        // encryption dialog's name options, encrypted names shown decrypted, uploads zipped with the zip options.
+        private readonly ToolStripButton encryptButton, namesButton, zipButton;
+
+        private bool encryptFileNames, encryptFolderNames;
+
+        private AirExplorer.Classes.PageObject zipOptions;
 
         public event PathChangedHandler PathChanged;
 
@@ -76,6 +85,12 @@ namespace FileTransfer
                 shareLink.Visible = HasSelectedItems() && manager.Provider.SupportsFeature(CloudFeatures.CreateSharedLink);
             };
             Controls.Add(listView);
+            ToolStrip toolStrip = new ToolStrip();
+            encryptButton = new ToolStripButton(Localizer.GetInstance().Translate("ENCRYPTUPLOADS"), null, delegate { if (Licensed()) EncryptUploads(); });
+            namesButton = new ToolStripButton(Localizer.GetInstance().Translate("VIEWORIGINALNAMES"), null, delegate { if (Licensed()) ViewOriginalNames(); });
+            zipButton = new ToolStripButton(Localizer.GetInstance().Translate("ZIPUPLOADS"), null, delegate { if (Licensed()) ZipUploads(); });
+            toolStrip.Items.AddRange(new ToolStripItem[] { encryptButton, namesButton, zipButton });
+            Controls.Add(toolStrip);
             AddSearchMenus();
         }
 
@@ -170,10 +185,13 @@ namespace FileTransfer
             foreach (string path in paths)
             {
                 List<CloudTask> queued = Kernel.Instance.Tasks.GetList().ToList();
-                QueuedTransfers.Upload(manager, currentFolder, path, resolver);
+                if (encryptButton.Checked || zipOptions != null)
+                    manager.InterruptGetter(new[] { path }, currentFolder, false, encryptButton.Checked, encryptFileNames, encryptFolderNames, null, ConflictOptions.NotSelected, zipOptions);
+                else
+                    QueuedTransfers.Upload(manager, currentFolder, path, resolver);
                 if (move)
                 {
-                    DeleteWhenCopied(queued, Directory.Exists(path) ? Directory.GetFiles(path, "*", SearchOption.AllDirectories).Length : 1, delegate { (Directory.Exists(path) ? new FolderSync.LocalFolder(path) : (FolderSync.FileSystemItem)new FolderSync.LocalFile(path)).Delete(); });
+                    DeleteWhenCopied(queued, Directory.Exists(path) && zipOptions == null ? Directory.GetFiles(path, "*", SearchOption.AllDirectories).Length : 1, delegate { (Directory.Exists(path) ? new FolderSync.LocalFolder(path) : (FolderSync.FileSystemItem)new FolderSync.LocalFile(path)).Delete(); });
                 }
             }
         }
@@ -193,7 +211,10 @@ namespace FileTransfer
             foreach (ICloudItem item in items)
             {
                 List<CloudTask> queued = Kernel.Instance.Tasks.GetList().ToList();
-                QueuedTransfers.Copy(manager, item, currentFolder, resolver);
+                if (encryptButton.Checked && item.CloudProvider != manager.Provider)
+                    manager.CancelGetter(new List<ICloudItem> { item }, currentFolder, false, true, encryptFileNames, encryptFolderNames, null, ConflictOptions.NotSelected);
+                else
+                    QueuedTransfers.Copy(manager, item, currentFolder, resolver);
                 if (move)
                 {
                     DeleteWhenCopied(item, queued);
@@ -470,11 +491,96 @@ namespace FileTransfer
             }
             foreach (ICloudItem item in QueuedTransfers.Children(folder))
             {
-                listView.Items.Add(new ListViewItem(new string[] { item.Name, item is ICloudFile ? AppInfo.FormatSize(item.Size) : "", item.UpdatedTime.ToString() }) { Tag = item });
+                listView.Items.Add(new ListViewItem(new string[] { ShownName(item), item is ICloudFile ? AppInfo.FormatSize(item.Size) : "", item.UpdatedTime.ToString() }) { Tag = item });
             }
             listView.EndUpdate();
             currentFolder = folder;
             PathChanged?.Invoke(this, step);
+        }
+
+        /// <summary>The stored name; with View original names on, a ".cloudencoded2" or ".cl2" name decrypted with the account's password where its "-vrfy-" check holds.</summary>
+        private string ShownName(ICloudItem item)
+        {
+            string name = item.Name;
+            if (namesButton.Checked && !string.IsNullOrEmpty(account.Password) && (name.EndsWith(".cloudencoded2") || name.EndsWith(".cl2")))
+            {
+                string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "").Replace(".cl2", ""), account.Password, false);
+                name = decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : name;
+            }
+            return name;
+        }
+
+        /// <summary>The toolbar's switches are Pro features: without a licence the Pro dialog opens instead.</summary>
+        private static bool Licensed()
+        {
+            if (LicenseChecker.IsLicensed())
+            {
+                return true;
+            }
+            using (Renci.Schemes.ServiceRequest request = new Renci.Schemes.ServiceRequest())
+            {
+                request.ShowDialog();
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Encrypt uploads: turned on in the encryption dialog, whose password the account keeps (downloads decrypt with it) with
+        /// its name options; Cancel leaves it off. Turned off, the name options are cleared.
+        /// </summary>
+        private void EncryptUploads()
+        {
+            if (!encryptButton.Checked)
+            {
+                using (AirExplorer.Lists.ThreadDatabase dialog = new AirExplorer.Lists.ThreadDatabase(account.Password, encryptFileNames, encryptFolderNames, account.SavePassword))
+                {
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                    {
+                        encryptButton.Checked = true;
+                        account.Password = dialog.Password;
+                        account.SavePassword = dialog.UpdateMerchant();
+                        encryptFileNames = dialog.EncryptFileNames;
+                        encryptFolderNames = dialog.EncryptFolderNames;
+                    }
+                }
+                return;
+            }
+            encryptButton.Checked = encryptFileNames = encryptFolderNames = false;
+        }
+
+        /// <summary>View original names: turned on, it asks for the password where the account has none (Cancel leaves it off); the folder is shown again.</summary>
+        private void ViewOriginalNames()
+        {
+            if (!namesButton.Checked && string.IsNullOrEmpty(account.Password))
+            {
+                using (AirExplorer.FormGetPassword form = new AirExplorer.FormGetPassword())
+                {
+                    if (form.ShowDialog() != DialogResult.OK)
+                    {
+                        return;
+                    }
+                    account.Password = form.Password;
+                }
+            }
+            namesButton.Checked = !namesButton.Checked;
+            if (currentFolder != null)
+            {
+                ShowFolder(currentFolder);
+            }
+        }
+
+        /// <summary>Zip uploads: turned on with the zip options dialog's options (Cancel leaves it off and clears them), off clears them.</summary>
+        private void ZipUploads()
+        {
+            zipOptions = null;
+            if (!zipButton.Checked)
+            {
+                using (AirExplorer.Services.StructSystem dialog = new AirExplorer.Services.StructSystem(null))
+                {
+                    zipOptions = dialog.ShowDialog() == DialogResult.OK ? dialog.ChangeState() : null;
+                }
+            }
+            zipButton.Checked = zipOptions != null;
         }
     }
 }
