@@ -95,6 +95,9 @@ namespace Explorer.Tests
                 case "stop": Stop(); break;
                 case "opengone": OpenGone(); break;
                 case "localopen": LocalOpen(); break;
+                case "encrypt": Encrypt(); break;
+                case "zipupload": ZipUpload(); break;
+                case "pro": Pro(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
             main.SaveAndDisconnect();
@@ -879,6 +882,101 @@ namespace Explorer.Tests
             form.OpenAccount(second, "");
             timer.Stop();
             Console.WriteLine("tabs " + Field<KRBTabControl.KRBTabControl>(form, "krbTabControlLeft").TabPages.Count);
+        }
+    
+        /// <summary>Answers each modal dialog as it opens: prints its class, then acts on it (the action closes it).</summary>
+        static System.Windows.Forms.Timer OnDialogs(Action<Form> act)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    Console.WriteLine("dialog " + dialog.GetType().Name);
+                    act(dialog);
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>A switch of the cloud pane's toolbar, behind its licence check.</summary>
+        static void Switch(string name)
+        {
+            typeof(CloudExplorerControl).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Cloud(), null);
+        }
+
+        static string Listed()
+        {
+            return string.Join(",", Field<ListView>(Cloud(), "listView").Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n, StringComparer.Ordinal));
+        }
+
+        /// <summary>
+        /// Encrypt uploads on with file and folder names in the encryption dialog, a.txt and dir dropped on the cloud pane; then, the
+        /// account without its password (as in a later run), View original names on (the password prompt) and off again.
+        /// </summary>
+        static void Encrypt()
+        {
+            Kernel.Instance.Start();
+            using (OnDialogs(dialog =>
+            {
+                ((AirExplorer.Lists.ThreadDatabase)dialog).Password = "pw";
+                ((AirExplorer.Lists.ThreadDatabase)dialog).EncryptFileNames = ((AirExplorer.Lists.ThreadDatabase)dialog).EncryptFolderNames = true;
+                ((Button)dialog.AcceptButton).PerformClick();
+            }))
+            {
+                Switch("EncryptUploads");
+            }
+            Drop(Cloud(), new DataObject(DataFormats.FileDrop, new[] { Path.Combine(local, "a.txt"), Path.Combine(local, "dir") }));
+            WaitQueue();
+            Print(root);
+            Cloud().RefreshFolder();
+            Cloud().GetAccount().Password = null;
+            using (OnDialogs(dialog =>
+            {
+                Field<TextBox>(dialog, "textBoxPass").Text = "pw";
+                Field<Button>(dialog, "buttonOK").PerformClick();
+            }))
+            {
+                Switch("ViewOriginalNames");
+            }
+            Console.WriteLine("listed " + Listed());
+            Switch("ViewOriginalNames");
+            Console.WriteLine("stored " + Listed());
+        }
+
+        /// <summary>Zip uploads on (OK in the zip options dialog), dir dropped on the cloud pane; prints the server's entries and the zip's.</summary>
+        static void ZipUpload()
+        {
+            Kernel.Instance.Start();
+            using (OnDialogs(dialog => Field<Button>(dialog, "exporterSystem").PerformClick()))
+            {
+                Switch("ZipUploads");
+            }
+            Drop(Cloud(), new DataObject(DataFormats.FileDrop, new[] { Path.Combine(local, "dir") }));
+            WaitQueue();
+            Print(root);
+            using (ICSharpCode.SharpZipLib.Zip.ZipFile zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(root, "dir.zip")))
+            {
+                foreach (ICSharpCode.SharpZipLib.Zip.ZipEntry entry in zip)
+                {
+                    Console.WriteLine("zipped " + entry.Name + " " + new StreamReader(zip.GetInputStream(entry)).ReadToEnd());
+                }
+            }
+        }
+
+        /// <summary>Without a licence, each of the cloud pane's toolbar buttons clicked (the Pro dialog closed); then the buttons' state.</summary>
+        static void Pro()
+        {
+            ToolStripItemCollection buttons = Cloud().Controls.OfType<ToolStrip>().Single().Items;
+            using (OnDialogs(dialog => dialog.Close()))
+            {
+                foreach (ToolStripItem button in buttons)
+                {
+                    button.PerformClick();
+                }
+            }
+            Console.WriteLine("checked " + string.Join(",", buttons.Cast<ToolStripButton>().Select(b => b.Checked)) + " zip " + (Field<object>(Cloud(), "zipOptions") != null));
         }
     }
 }

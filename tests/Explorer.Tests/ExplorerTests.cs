@@ -402,5 +402,39 @@ namespace Explorer.Tests
             Assert.Contains("dialog ServiceRequest", output);
             Assert.Contains("tabs 2", output);
         }
+    
+        [Fact]
+        public void EncryptUploads_DroppedFilesArriveEncrypted_ViewOriginalNamesListsThemPlain()
+        {
+            string output = Run("encrypt");
+            Assert.Contains("dialog ThreadDatabase", output);
+            Assert.DoesNotContain(" Error", output);
+            Assert.DoesNotContain("entry /a.txt", output);
+            Assert.DoesNotContain("local", output);
+            Assert.Matches("entry /[^/]+\\.cl2/[^/]+\\.cloudencoded2 ", output);
+            Assert.Contains("dialog FormGetPassword", output);
+            Assert.Contains("listed a.txt,dir,gone.txt,r.txt,rdir", output);
+            string stored = output.Split('\n').Single(line => line.StartsWith("stored "));
+            Assert.Contains(".cloudencoded2", stored);
+            Assert.DoesNotContain("a.txt", stored);
+        }
+
+        [Fact]
+        public void ZipUploads_DroppedFolderArrivesAsOneZip()
+        {
+            string output = Run("zipupload");
+            Assert.Contains("dialog StructSystem", output);
+            Assert.Contains("entry /dir.zip", output);
+            Assert.DoesNotContain("entry /dir/", output);
+            Assert.Contains("zipped b.txt local b", output);
+        }
+
+        [Fact]
+        public void FreeEdition_ToolbarSwitchesShowTheProDialogAndStayOff()
+        {
+            string output = Run("pro");
+            Assert.Equal(3, output.Split('\n').Count(line => line == "dialog ServiceRequest"));
+            Assert.Contains("checked False,False,False zip False", output);
+        }
     }
 }
