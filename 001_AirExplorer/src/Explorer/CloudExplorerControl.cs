@@ -16,7 +16,7 @@ namespace FileTransfer
     /// (the fuller pane, CloudClient/PanelExplorer, stands on a list, tree, WPF address bar and
     /// session that no file holds). It logs in through the account's manager, shows the folders and
     /// files of the folder being shown (".." goes up), opens a file with its local program, makes, renames, deletes, cuts, copies and pastes items, and hands
-    /// transfers to the queue.
+    /// transfers to the queue; its toolbar's Pro switches encrypt or zip the uploads and show encrypted names decrypted.
     /// </summary>
     internal partial class CloudExplorerControl : UserControl
     {
@@ -176,8 +176,8 @@ namespace FileTransfer
         }
 
         /// <summary>
-        /// Local files and folders are uploaded here; after a cut (move) each leaves the disk once the upload of each file it holds has completed
-        /// (a hidden file the upload leaves out keeps its folder).
+        /// Local files and folders are uploaded here (with Encrypt uploads or Zip uploads on, as the command line's uploads); after a cut (move)
+        /// each leaves the disk once the upload of each file it holds (its zip) has completed (a hidden file the upload leaves out keeps its folder).
         /// </summary>
         public void DropLocalFiles(string[] paths, bool move = false)
         {
