@@ -501,13 +501,8 @@ namespace FileTransfer
         /// <summary>The stored name; with View original names on, a ".cloudencoded2" or ".cl2" name decrypted with the account's password where its "-vrfy-" check holds.</summary>
         private string ShownName(ICloudItem item)
         {
-            string name = item.Name;
-            if (namesButton.Checked && !string.IsNullOrEmpty(account.Password) && (name.EndsWith(".cloudencoded2") || name.EndsWith(".cl2")))
-            {
-                string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "").Replace(".cl2", ""), account.Password, false);
-                name = decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : name;
-            }
-            return name;
+            string name = item.Name, suffix = name.EndsWith(".cl2") ? ".cl2" : ".cloudencoded2";
+            return namesButton.Checked && !string.IsNullOrEmpty(account.Password) && name.EndsWith(suffix) ? DownloadFileTask.DecryptName(name, suffix, account.Password) ?? name : name;
         }
 
         /// <summary>The toolbar's switches are Pro features: without a licence the Pro dialog opens instead.</summary>

@@ -366,7 +366,7 @@ namespace AirExplorer.Core
         }
 
         /// <summary>The name without its suffix decrypted, when its "-vrfy-" check holds; else null.</summary>
-        private static string DecryptName(string name, string suffix, string password)
+        internal static string DecryptName(string name, string suffix, string password)
         {
             string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(suffix, ""), password, false);
             return decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : null;
