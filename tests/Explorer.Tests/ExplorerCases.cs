@@ -63,11 +63,11 @@ namespace Explorer.Tests
                 case "fileops": FileOps(); break;
                 case "localops": LocalOps(); break;
                 case "queue": Queue(); break;
-                case "cloudpaste": CloudPaste(true); break;
-                case "cloudcopy": CloudPaste(false); break;
+                case "cloudpaste": CloudPaste("r.txt", true); break;
+                case "cloudcopy": CloudPaste("r.txt", false); break;
                 case "localpaste": LocalPaste(); break;
                 case "cloudcut": CloudCut(); break;
-                case "pasteinto": PasteInto(); break;
+                case "pasteinto": CloudPaste("rdir", false); break;
                 case "queueretry": QueueRetry(); break;
                 case "exit": Exit(); return 0;
                 case "exitcopy": ExitCopy(); return 0;
@@ -265,10 +265,10 @@ namespace Explorer.Tests
             Print(local);
         }
 
-        /// <summary>r.txt cut (or copied) in the cloud pane and pasted into its folder rdir.</summary>
-        static void CloudPaste(bool cut)
+        /// <summary>An item (r.txt, or rdir itself) cut or copied in the cloud pane and pasted into the folder rdir (FTP: through the queue).</summary>
+        static void CloudPaste(string name, bool cut)
         {
-            Select(Cloud(), "r.txt");
+            Select(Cloud(), name);
             Cloud().CopySelected(cut);
             Cloud().TryNavigateRelative("rdir");
             Kernel.Instance.Start();
@@ -318,18 +318,6 @@ namespace Explorer.Tests
             Cloud().TryNavigateRelative("keep");
             Select(Local(), "dir");
             Local().CopySelected(false);
-            Cloud().Paste();
-            WaitQueue();
-            Print(root);
-        }
-
-        /// <summary>rdir copied in the cloud pane and pasted into itself (FTP: through the queue).</summary>
-        static void PasteInto()
-        {
-            Select(Cloud(), "rdir");
-            Cloud().CopySelected(false);
-            Cloud().TryNavigateRelative("rdir");
-            Kernel.Instance.Start();
             Cloud().Paste();
             WaitQueue();
             Print(root);

@@ -546,16 +546,9 @@ namespace FileTransfer
         /// <summary>View original names: turned on, it asks for the password where the account has none (Cancel leaves it off); the folder is shown again.</summary>
         private void ViewOriginalNames()
         {
-            if (!namesButton.Checked && string.IsNullOrEmpty(account.Password))
+            if (!namesButton.Checked && string.IsNullOrEmpty(DownloadFileTask.Password(account)))
             {
-                using (AirExplorer.FormGetPassword form = new AirExplorer.FormGetPassword())
-                {
-                    if (form.ShowDialog() != DialogResult.OK)
-                    {
-                        return;
-                    }
-                    account.Password = form.Password;
-                }
+                return;
             }
             namesButton.Checked = !namesButton.Checked;
             if (currentFolder != null)

@@ -356,7 +356,7 @@ namespace AirExplorer.Core
         /// The account's password, else the password prompt's (kept in the account); empty when none is given. No lock: the
         /// explorer's download asks on the UI thread, where a file's Decrypt may wait with passwordLock held.
         /// </summary>
-        private static string Password(Account account)
+        internal static string Password(Account account)
         {
             if (string.IsNullOrEmpty(account.Password))
             {
