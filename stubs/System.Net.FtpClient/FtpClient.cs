@@ -91,7 +91,16 @@ namespace System.Net.FtpClient
 
         public void Rename(string path, string dest) => Client.Rename(path, dest);
 
-        public void CreateDirectory(string path) => Client.CreateDirectory(path);
+        /// <summary>Fails with the server's reply when the folder was not made, unless it is there already.</summary>
+        public void CreateDirectory(string path)
+        {
+            if (!Client.CreateDirectory(path))
+            {
+                var reply = Client.LastReply;
+                if (!Client.DirectoryExists(path))
+                    throw new FluentFTP.Exceptions.FtpCommandException(reply);
+            }
+        }
 
         public void DeleteDirectory(string path, bool force)
         {

@@ -37,6 +37,7 @@ namespace Accounts.Tests
                 case "exportimport": ExportImport(args[1]); break;
                 case "importid": ImportId(args[1]); break;
                 case "open": Open(); break;
+                case "savepassword": SavePassword(); break;
             }
             PrintStore();
             return 0;
@@ -322,6 +323,20 @@ namespace Accounts.Tests
             store.ImportAccounts(file, "export secret");
             Console.WriteLine("accounts " + store.List.Count);
             timer.Dispose();
+        }
+
+        /// <summary>The store saved with the first account's password kept ("Save password") and the second's not, then read back.</summary>
+        static void SavePassword()
+        {
+            AccountManager store = AccountManager.GetInstance();
+            store.List[0].Password = "kept";
+            store.List[0].SavePassword = true;
+            store.List[1].Password = "not kept";
+            store.Save();
+            foreach (Account account in new AccountManager().List)
+            {
+                Console.WriteLine("password " + account.Name + "=" + account.Password);
+            }
         }
 
         /// <summary>Behind the licence check: the store's account exported and removed, another added with its Id, then the export imported.</summary>

@@ -142,6 +142,14 @@ namespace Accounts.Tests
         }
 
         [Fact]
+        public void Save_KeepsThePasswordOnlyOfAnAccountThatSavesIt()
+        {
+            string output = Run("savepassword", MediaFire, Ftp("a.example.org"));
+            Assert.Contains("password user@example.com=kept\n", output);
+            Assert.Contains("password a.example.org=\n", output);
+        }
+
+        [Fact]
         public void Import_AnAccountWhoseIdAnotherHas_GetsANewId()
         {
             string output = Run("importid \"" + Path.Combine(Path.GetTempPath(), "accounts-" + Guid.NewGuid().ToString("N") + ".airexp") + "\"", Ftp("a.example.org"));

@@ -190,16 +190,20 @@ namespace Explorer.Tests
             Print(local);
         }
 
-        /// <summary>New folder, rename and delete in the cloud pane, then what the pane lists.</summary>
+        /// <summary>New folder, rename and delete (the Delete key, its question answered Yes) in the cloud pane, then select all (Ctrl+E) and what the pane lists.</summary>
         static void FileOps()
         {
             Cloud().CreateFolder("made");
             Select(Cloud(), "r.txt");
             Cloud().RenameItem(Cloud().GetSelectedItems()[0], "renamed.txt");
             Select(Cloud(), "gone.txt", "rdir");
-            Cloud().DeleteItems(Cloud().GetSelectedItems());
+            System.Windows.Forms.Timer timer = OnDialogs(dialog => dialog.DialogResult = DialogResult.Yes);
+            Key(Cloud(), Keys.Delete);
+            timer.Stop();
+            Key(Cloud(), Keys.Control | Keys.E);
             Print(root);
-            Console.WriteLine("listed " + string.Join(",", Field<ListView>(Cloud(), "listView").Items.Cast<ListViewItem>().Select(i => i.Text)));
+            ListView list = Field<ListView>(Cloud(), "listView");
+            Console.WriteLine("listed " + string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)) + " selected " + list.SelectedItems.Count);
         }
 
         /// <summary>

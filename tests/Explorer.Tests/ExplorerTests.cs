@@ -110,7 +110,8 @@ namespace Explorer.Tests
             Assert.DoesNotContain("entry /r.txt", output);
             Assert.DoesNotContain("gone.txt", output);
             Assert.DoesNotContain("entry /rdir", output);
-            Assert.Contains("listed made,renamed.txt", output);
+            Assert.Contains("dialog MessageBoxForm", output);
+            Assert.Contains("listed made,renamed.txt selected 2", output);
         }
 
         [Fact]

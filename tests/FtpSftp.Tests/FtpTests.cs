@@ -112,12 +112,18 @@ namespace FtpSftp.Tests
         }
 
         [Fact]
-        public void CreateFolder()
+        public void CreateFolder_AndOneWhoseNameAFileHas()
         {
             ICloudFolder root = Root();
             Assert.True(root.CreateSubfolder("made"));
             Assert.True(Directory.Exists(S.Disk("made")));
             Assert.NotNull(root.GetSubfolderByName("made"));
+            // A file of that name: the server refuses, nothing is made; a folder made since the listing is no failure.
+            File.WriteAllText(S.Disk("taken"), "x");
+            Directory.CreateDirectory(S.Disk("late"));
+            Assert.False(root.CreateSubfolder("taken"));
+            Assert.True(File.Exists(S.Disk("taken")));
+            Assert.True(root.CreateSubfolder("late"));
         }
 
         [Fact]

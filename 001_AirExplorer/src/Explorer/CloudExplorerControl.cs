@@ -442,6 +442,10 @@ namespace FileTransfer
                 CopySelected(true);
             if (e.KeyData == (Keys.Control | Keys.V))
                 Paste();
+            if (e.KeyData == (Keys.Control | Keys.E))
+                CloudClient.Controls.ListViewHelper.SelectAll(listView);
+            if (e.KeyData == Keys.Delete)
+                OnDeleteClick(this, e);
         }
 
         private void OnAfterLabelEdit(object sender, LabelEditEventArgs e)

@@ -235,8 +235,7 @@ namespace CloudClient.Model
 
         /// <summary>
         /// Writes the account with the stored password, when SavePassword is set, and with string
-        /// properties in plain text. Compare ExportToXmlElement, which never writes Password and
-        /// encodes strings.
+        /// properties in plain text. Compare ExportToXmlElement, which encodes strings.
         /// </summary>
         public XmlElement ExportToXmlElementRaw(XmlElement param)
         {
@@ -407,8 +406,8 @@ namespace CloudClient.Model
         }
 
         /// <summary>
-        /// Same output as ExportToXmlElementRaw except for two things. Password is never written, and
-        /// a string whose ProtectString result is non-empty is stored as stringdec.
+        /// Same output as ExportToXmlElementRaw except that a string whose ProtectString result is
+        /// non-empty is stored as stringdec.
         /// </summary>
         public XmlElement ExportToXmlElement(XmlElement instance)
         {
@@ -432,6 +431,9 @@ namespace CloudClient.Model
                 id.Value = Id.ToString();
                 account.Attributes.Append(id);
             }
+            XmlAttribute pass = instance.OwnerDocument.CreateAttribute("Password");
+            pass.Value = SavePassword ? Password : "";
+            account.Attributes.Append(pass);
             XmlDocument xcontainer = instance.OwnerDocument;
             foreach (KeyValuePair<string, Object> kvp in Properties)
             {
