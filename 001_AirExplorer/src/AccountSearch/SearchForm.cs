@@ -95,7 +95,7 @@ namespace AccountSearch
             listViewSearch1.Items.Clear();
 
             // The count of outstanding searches is reset for each run. If no account qualifies, it
-            // stays at zero and the toolbar stays disabled.
+            // stays at zero and the toolbar is re-enabled after the loop.
             ops_in_progress = 0;
 
             buttonSearch.Enabled = false;
@@ -123,6 +123,14 @@ namespace AccountSearch
                         m.SearchAsync(textBoxFilename.Text);
                     }
                 }
+            }
+
+            if (ops_in_progress <= 0) {
+                toolStripButtonCancelSearch.Visible = false;
+                buttonSearch.Enabled = true;
+                textBoxFilename.Enabled = true;
+                toolStripDropDownButtonSearch.Enabled = true;
+                toolStripProgressBarSearch.Visible = false;
             }
         }
 
