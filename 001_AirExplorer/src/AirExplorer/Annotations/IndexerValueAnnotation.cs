@@ -102,10 +102,20 @@ namespace AirExplorer.Annotations
             {
                 // Replace semantics: any file already at the final path is removed first, because
                 // File.Move throws if the destination exists.
-                if (File.Exists(_SchemaSystem)) File.Delete(_SchemaSystem);
-                File.Move(_SchemaSystem + ".part", _SchemaSystem);
-                // The file is opened only for temp downloads, where no target path was given.
-                if (m_PredicateSystem) BaseClassComp.ResolveParser().CheckParser(_SchemaSystem);
+                try
+                {
+                    if (File.Exists(_SchemaSystem)) File.Delete(_SchemaSystem);
+                    File.Move(_SchemaSystem + ".part", _SchemaSystem);
+                    // The file is opened only for temp downloads, where no target path was given.
+                    if (m_PredicateSystem) BaseClassComp.ResolveParser().CheckParser(_SchemaSystem);
+                }
+                catch (Exception ffs)
+                {
+                    try { this.BeginInvoke((MethodInvoker) delegate { MessageBox.Show("Error saving file: " + ffs.Message); }); }
+                    catch
+                    {
+                    }
+                }
             }
             else
             {
