@@ -48,8 +48,7 @@ namespace AirExplorer.Annotations
 
 		/// <summary>
 		/// Resolves a BaseCode on a pool thread and reopens the result on the UI thread. Exceptions
-		/// thrown during resolution are swallowed, so the dialog stays open with the marquee
-		/// running.
+		/// thrown during resolution, or an empty result, are reported and the dialog is closed.
 		/// </summary>
 		private void VisitSpecification(BaseCode param, bool stripsecond)
 		{
@@ -79,12 +78,33 @@ namespace AirExplorer.Annotations
 							BeginInvoke(new System.Action(delegate
 							{
 								MessageBox.Show("Error opening file");
+								Close();
 							}));
 						}
 					}
+					else
+					{
+						BeginInvoke(new System.Action(delegate
+						{
+							MessageBox.Show("Error opening file");
+							Close();
+						}));
+					}
 				}
-				catch
+				catch (System.Exception ex)
 				{
+					try
+					{
+						System.Exception err = ex;
+						BeginInvoke(new MethodInvoker(delegate
+						{
+							MessageBox.Show("Error opening file: " + err.Message);
+							Close();
+						}));
+					}
+					catch
+					{
+					}
 				}
 			});
 		}
