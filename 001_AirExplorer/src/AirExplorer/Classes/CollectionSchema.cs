@@ -200,6 +200,16 @@ namespace AirExplorer.Classes
                 if (operation.LoginReader())
                 {
                     ((InitializerAttributeService)pce).Refresh(false);
+                    ForgotInitializer(node);
+                    if (isCut)
+                    {
+                        TreeNode prevNode = CancelInitializer(Path.GetDirectoryName(fileOps[0]));
+                        if (prevNode != null)
+                        {
+                            ((InitializerAttributeService)prevNode.Tag).Refresh(false);
+                            ForgotInitializer(prevNode);
+                        }
+                    }
                 }
             }
         }
