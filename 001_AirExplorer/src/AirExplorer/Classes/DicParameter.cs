@@ -38,7 +38,7 @@ namespace AirExplorer.Classes
             DateTime time;
             // A missing or unparseable client_modified leaves Date at DateTime.MinValue. The UTC
             // "Z" kind is preserved.
-            DateTime.TryParse((string)info["client_modified"], null, DateTimeStyles.RoundtripKind , out time);
+            DateTime.TryParse(info.ContainsKey("client_modified") ? (string)info["client_modified"] : null, null, DateTimeStyles.RoundtripKind , out time);
             Date = time;
             User = "";
         }
