@@ -145,9 +145,8 @@ namespace AirExplorer.Classes
 			if (folders.Count == 0) 
 			{
 				// When only files are selected, there is no walk, so the totals are pushed
-				// straight to the labels. This call comes from the worker thread, not through
-				// ProgressChanged.
-				RunList(null, null);
+				// straight to the labels through ProgressChanged.
+				ReadList();
 				return;
 			}
 
@@ -183,7 +182,7 @@ namespace AirExplorer.Classes
 		void ComputeList(Lists.AccountTokenList first, Stack<Lists.AccountTokenList> result)
 		{
 			// асинхронно контент каждой папки
-			helperTemplate++;
+			Interlocked.Increment(ref helperTemplate);
 			ThreadPool.QueueUserWorkItem(x => 
 			                             	{
 			                             		bool b = false;
@@ -235,12 +234,12 @@ namespace AirExplorer.Classes
 			                             				// The closing path returns without calling
 			                             				// CancelList, so no new listings are started after
 			                             				// the dialog is closing.
-			                             				helperTemplate--;
+			                             				Interlocked.Decrement(ref helperTemplate);
 			                             				return;
 			                             			}
 			                             		}
 			                             		
-			                             		helperTemplate--;
+			                             		Interlocked.Decrement(ref helperTemplate);
 			                             		// Each finished listing refills the freed
 			                             		// concurrency slot from the stack. Without this
 			                             		// call, folders beyond the first 8 would never be
