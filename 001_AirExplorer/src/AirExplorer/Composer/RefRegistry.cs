@@ -457,8 +457,13 @@ namespace AirExplorer.Composer
 					if (m_SystemRegistry)
 						return true;
 
-					if (init_count < m_ClassCode)
-						NewConfiguration(init_count);
+					if (init_count < m_ClassCode && !NewConfiguration(init_count))
+					{
+						// With no part running, no completion would try the part again: the upload fails.
+						if (_CodeRegistry.Count == 0)
+							UpdateBatchCreator(new AsyncCompletedEventArgs(new Exception("Upload part could not be started"), false, this));
+						break;
+					}
 				}
 			}
 			return true;
