@@ -137,6 +137,16 @@ namespace AirExplorer.Containers {
 			// saved here, although CloneMapper does save it.
 			if (ContainerStrategy.ListStatus(ref _ExceptionDefinition, ref _PrinterDefinition, ref m_AttrDefinition, ref parserDefinition, ref _MerchantDefinition, ref m_GetterDefinition, ref m_StructDefinition))
 			{
+				if (m_AuthenticationDefinition != null)
+				{
+					m_AuthenticationDefinition.Dispose();
+					m_AuthenticationDefinition = null;
+				}
+				if (m_InvocationDefinition != null)
+				{
+					m_InvocationDefinition.Dispose();
+					m_InvocationDefinition = null;
+				}
 				RevertMap().PublishServer(this.Name + ".Login", AuthenticationInterpreterListener.ResolveSetter(_PrinterDefinition), false);
 				RevertMap().PublishServer(this.Name + ".Password", AuthenticationInterpreterListener.ResolveSetter(m_AttrDefinition), false);
 				RevertMap().PublishServer(this.Name + ".Server", AuthenticationInterpreterListener.ResolveSetter(_ExceptionDefinition), false);
