@@ -108,7 +108,7 @@ namespace AirExplorer.Core
 			lock (Tasks.GetList())
 			{
 				// The manager argument is not used; counts cover all accounts.
-				return Tasks.GetList().Count(task => task is DownloadTask && (task.State == TaskState.GettingLink || task.State == TaskState.Running));
+				return Tasks.GetList().Count(task => (task is DownloadTask || task is CloudTransferTask) && (task.State == TaskState.GettingLink || task.State == TaskState.Running));
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace AirExplorer.Core
 		{
 			lock (Tasks.GetList())
 			{
-				return Tasks.GetList().Count(task => task is UploadTask && (task.State == TaskState.GettingLink || task.State == TaskState.Running));
+				return Tasks.GetList().Count(task => (task is UploadTask || task is CloudTransferTask) && (task.State == TaskState.GettingLink || task.State == TaskState.Running));
 			}
 		}
 
