@@ -174,6 +174,11 @@ namespace AirExplorer
 
             List<DownloadFileTask> tasks = new List<DownloadFileTask>();
             CollectFileTasks(Destination, folder, tasks);
+            if (State == TaskState.Error || State == TaskState.Cancelled)
+            {
+                NotifyChanged();
+                return;
+            }
 
             if (GetSubtasks() == null)
                 SetSubtasks(new List<TransferTask>());
@@ -199,6 +204,8 @@ namespace AirExplorer
 
             foreach (DownloadFileTask fileTask in tasks)
             {
+                if (State == TaskState.Cancelled)
+                    return;
                 bool exists = false;
                 lock (GetSubtasks())
                 {
@@ -217,6 +224,8 @@ namespace AirExplorer
                     Core.GetInstance().Tasks.Add(fileTask, this);
             }
 
+            if (State == TaskState.Cancelled)
+                return;
             State = TaskState.Running;
             NotifyChanged();
         }
