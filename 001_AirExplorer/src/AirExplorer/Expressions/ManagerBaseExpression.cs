@@ -235,6 +235,6 @@ namespace AirExplorer.Expressions
 
         bool InvokeService(AirExplorer.Lists.MapperCode task)
         {
-            return task.Name == facadeBridge.Name;
+            return task.Name == _CandidateCode;
         }    }
 }
