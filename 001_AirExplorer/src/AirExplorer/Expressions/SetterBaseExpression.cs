@@ -151,9 +151,9 @@ namespace AirExplorer.Expressions
             destination1 = FacadeIdentifier.CompareStub(provider, destination1);
             this.ReflectReg(PredicateCandidateProperty.PublishConfig().OrderConfig(provider, name));
             this.State = (TaskState)Enum.Parse(typeof(TaskState), stateText, true);
-            // A task caught mid-link or with no state at save time cannot continue that step, so
-            // it goes back to the queue.
-            if ((this.State == TaskState.GettingLink) || (this.State == TaskState.None))
+            // A task caught mid-link, mid-transfer or with no state at save time cannot continue
+            // that step, so it goes back to the queue.
+            if ((this.State == TaskState.GettingLink) || (this.State == TaskState.None) || (this.State == TaskState.Running) || (this.State == TaskState.Completing))
             {
                 this.State = TaskState.Queued;
             }
@@ -535,7 +535,7 @@ namespace AirExplorer.Expressions
             }
             // A cancel requested while starting arrives here as an error; it is shown as cancelled
             // instead.
-            if ((this.State == TaskState.Queued) && this.m_GetterIdentifier)
+            if (((this.State == TaskState.Queued) || (this.State == TaskState.GettingLink)) && this.m_GetterIdentifier)
             {
                 this.State = TaskState.Cancelled;
                 this.RateReg();
@@ -581,6 +581,10 @@ namespace AirExplorer.Expressions
                 else if (this.State == TaskState.Error)
                 {
                     this.State = TaskState.Paused;
+                }
+                else if (((this.State == TaskState.Running) || (this.State == TaskState.Completing)) && (this._ParserIdentifier != null))
+                {
+                    this._ParserIdentifier.Cancel();
                 }
                 this.RateReg();
             }
