@@ -297,7 +297,7 @@ namespace AirExplorer.Filter
               // the start is clamped to 0.
               if ((num = keyValuePair.Value.Index - 1) < 0)
                 num = 0;
-              int initindex = num;
+              int initindex = keyValuePair.Value.Index;
               this.RedrawItems(num, initindex, true);
             }
             break;
@@ -555,6 +555,8 @@ namespace AirExplorer.Filter
       foreach (int selectedIndex in this.SelectedIndices)
       {
         InfoObserverSchema tag = this.Items[selectedIndex].Tag as InfoObserverSchema;
+        if (tag == null)
+          continue;
         string str = RuleListenerFilter.MoveTest().InterruptTest("DECRYPT") + " - " + tag.Name;
         using (ConfigurationUtilsInstance progressForm = new ConfigurationUtilsInstance(str))
         {
