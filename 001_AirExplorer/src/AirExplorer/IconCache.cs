@@ -279,7 +279,7 @@ namespace AirExplorer {
         if ((size!=IconSize.Small)&&(size!=IconSize.Large)) {
             int found = NativeMethods.SHGetFileInfo(pidl, FILE_ATTRIBUTE_NORMAL, out info, (uint)Marshal.SizeOf(typeof(NativeMethods.SHFILEINFO)), SHGFI_SYSICONINDEX | SHGFI_TYPENAME | SHGFI_PIDL);
             if (found == 0) {
-                cache.Add(key, null);
+                return null;
             }
             int iconIndex = info.iIcon;
             Guid iidImageList = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
