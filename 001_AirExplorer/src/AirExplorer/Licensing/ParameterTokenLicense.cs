@@ -177,7 +177,7 @@ namespace AirExplorer.Licensing
         private void buttonSet_Click(object sender, EventArgs e)
         {
             // Rounds the decimal to a whole number because the value is later read back with
-            // int.Parse; 123.6 becomes "124".
+            // long.Parse; 123.6 becomes "124".
             SetSelectedValue(Math.Round(numericUpDownLimit.Value).ToString());
         }
 
@@ -260,12 +260,13 @@ namespace AirExplorer.Licensing
 
             string getSpeed = current.Day[day].RestartIssuer[hour].Value;
 
-            // An empty cell means unlimited and returns 0; a non-numeric value makes int.Parse
+            // An empty cell means unlimited and returns 0; a non-numeric value makes long.Parse
             // throw.
             if (String.IsNullOrEmpty(getSpeed))
                 return 0;
 
-            return int.Parse(getSpeed);
+            long speed = long.Parse(getSpeed);
+            return speed > int.MaxValue ? int.MaxValue : (int)speed;
         }
 
         #endregion
