@@ -215,7 +215,10 @@ namespace AirExplorer.Listeners
 
                 // Each finished worker refills its free slot from the queue. After the first call,
                 // this is what keeps the walk going.
-                this.FlushServer();
+                if (this.requestPredicate == false)
+                {
+                    this.FlushServer();
+                }
             });
         }
 
