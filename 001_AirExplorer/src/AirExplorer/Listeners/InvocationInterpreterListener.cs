@@ -129,7 +129,7 @@ namespace AirExplorer.Listeners
 		/// </summary>
 		private void ViewSpecification(object task, RunWorkerCompletedEventArgs pred)
 		{
-			if (pred.Result != null && (pred.Result as List<KeyValuePair<string, string>>).Count > 0)
+			if (pred.Error == null && pred.Result != null && (pred.Result as List<KeyValuePair<string, string>>).Count > 0)
 			{
 				printerRequest.Visible = false;
 				foreach (KeyValuePair<string, string> item in pred.Result as List<KeyValuePair<string, string>>)
