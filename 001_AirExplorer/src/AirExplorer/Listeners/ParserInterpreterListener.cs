@@ -369,9 +369,10 @@ namespace AirExplorer.Listeners
             AwakeGetter(false);
 
             _UtilsTokenizer.Buttons.Add(tokenTokenizer);
-            _UtilsTokenizer.Buttons.Add(m_AttributeTokenizer);
             _UtilsTokenizer.ButtonsBefore.Add(_ModelTokenizer);
             _UtilsTokenizer.ButtonsBefore.Add(_ObserverTokenizer);
+
+            PopGetter();
 
 
 
@@ -551,6 +552,11 @@ namespace AirExplorer.Listeners
         /// </summary>
         private void PopGetter()
         {
+            if (tokenTokenizer == null)
+            {
+                return;
+            }
+
             bool flag;
             if ((flag = ErrorInstance.ViewAttr().MapAttr(baseTokenizer.Provider.Name, baseTokenizer.Account.Name, _UtilsTokenizer.Path)) && tokenTokenizer.Content != _ListenerTokenizer)
             {
