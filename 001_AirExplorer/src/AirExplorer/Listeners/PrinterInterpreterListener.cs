@@ -280,7 +280,8 @@ namespace AirExplorer.Listeners
                         response.Close();
                         responseReader.Close();
                         responseStream.Close();
-                        ViewProperty();
+                        if (!ViewProperty())
+                            throw new Exception("The upload could not be continued.");
                     }
                     catch (WebException ex)
                     {
