@@ -327,8 +327,18 @@ namespace AirExplorer.Lists
             else if (attr.Error == null)
             {
 
-                if (File.Exists(Destination)) File.Delete(Destination);
-                File.Move(Destination + ".part", Destination);
+                try
+                {
+                    if (File.Exists(Destination)) File.Delete(Destination);
+                    File.Move(Destination + ".part", Destination);
+                }
+                catch (Exception ex)
+                {
+                    SortReader(ex.Message);
+                    RemoveConfig();
+                    _ContainerAdvisor = null;
+                    return;
+                }
 
                 Progress = 100;
                 RateReg();
@@ -585,7 +595,7 @@ namespace AirExplorer.Lists
             {
                 return;
             }
-            else if (State == TaskState.NotStarted || State == TaskState.GettingLink)
+            else if (State == TaskState.NotStarted || State == TaskState.GettingLink || State == TaskState.Running)
             {
                 if (_ContainerAdvisor != null)
                 {
