@@ -172,7 +172,7 @@ namespace CloudClient.Model
                 bool result = true;
                 foreach (ICloudFolder queueMapper in this.SubDirectories)
                 {
-                    result = result && (bool)queueMapper.Copy(tDes);
+                    result = (bool)queueMapper.Copy(tDes) && result;
                 }
                 return result;
             }
