@@ -84,6 +84,8 @@ internal class CopyDirContext {
                 CollectFolderConflicts(destinationParent.GetSubfolderByName(sourceFolder.Name), subFolder);
 
         } catch {
+            _conflicts = null;
+            throw;
         }
     }
 
