@@ -89,7 +89,7 @@ namespace AirExplorer.Operations
             //Add parsed tasks to the lst of AirExplorerTaskManager
             AirExplorerTaskManager.GetInstance().Tasks.AppendTasks(subTasks);
             // A started task without subtasks goes back to the queue.
-            if (State == AirExplorerTaskStates.GettingLink || State == AirExplorerTaskStates.Downloading)
+            if (State == AirExplorerTaskStates.GettingLink || State == AirExplorerTaskStates.Downloading || State == AirExplorerTaskStates.Running)
             {
                 if (this.GetInnerTaskList().Count == 0)
                 {
@@ -190,6 +190,12 @@ namespace AirExplorer.Operations
 
                 // 没有失败， 依次对每一个子目录创建UploadTask, 把这些UploadTask挂在当前任务下 
                 ICloudFolder curFolder = destination.GetSubfolderByName(currentFolderName);
+                if (curFolder == null)
+                {
+                    this.State = AirExplorerTaskStates.Error;
+                    OnTaskChange();
+                    return;
+                }
                 // 获取sourcePath 目录下面的所有子目录
                 string[] directories = Directory.GetDirectories(sourcePath);
                 // 获取sourcePath目录下面的所有的文件列表
@@ -296,6 +302,10 @@ namespace AirExplorer.Operations
 
 
             //开始 FileTask
+            if (this.State == AirExplorerTaskStates.Error || this.State == AirExplorerTaskStates.Cancelled)
+            {
+                return;
+            }
             this.State = AirExplorerTaskStates.Running;
             OnTaskChange();
             AirExplorerTask fileTransferTask;
