@@ -72,6 +72,11 @@ namespace AirExplorer.Properties
 			// Parts are sent in order from index 0, matched to the URLs in the order they were
 			// returned.
 			_ConsumerWatcher = 0;
+			if (m_EventWatcher.Count == 0)
+			{
+				ConnectPrinter();
+				return true;
+			}
 			OrderPrinter(_ConsumerWatcher);
 			return true;
 		}
