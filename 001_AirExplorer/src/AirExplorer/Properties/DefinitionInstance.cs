@@ -130,7 +130,7 @@ namespace AirExplorer.Properties
             }
             catch
             {
-                return false;
+                return true;
             }
         }
 
