@@ -277,6 +277,7 @@ namespace AirExplorer.Resolver
 					catch
 					{
 						this.Fail(ex);
+						return;
 					}
 				}
 				this.Fail(ex);
