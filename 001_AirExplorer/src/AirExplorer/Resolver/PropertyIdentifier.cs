@@ -250,7 +250,7 @@ namespace AirExplorer.Resolver
         {
             // Incremented before the work item is queued, so ComputeComparator never sees zero
             // scans in flight while a scan is waiting to start.
-            _PrinterIdentifier++;
+            Interlocked.Increment(ref _PrinterIdentifier);
             ThreadPool.QueueUserWorkItem(
                 delegate
                 {
@@ -282,18 +282,21 @@ namespace AirExplorer.Resolver
                         {
                             // The counter has to drop on every way out of the delegate. Otherwise
                             // ComputeComparator would wait on it forever.
-                            _PrinterIdentifier--;
+                            Interlocked.Decrement(ref _PrinterIdentifier);
                             return;
                         }
                         else
                         {
-                            foreach (AccountTokenList cr in task.DestroyMap())
+                            lock (cont)
                             {
-                                cont.Push(cr);
+                                foreach (AccountTokenList cr in task.DestroyMap())
+                                {
+                                    cont.Push(cr);
+                                }
                             }
                         }
                     }
-                    _PrinterIdentifier--;
+                    Interlocked.Decrement(ref _PrinterIdentifier);
                     // Refills the scan slots that this finished scan freed. It pops from the
                     // shared stack under that stack's own lock.
                     CancelComparator(cont);
