@@ -345,7 +345,7 @@ DerInteger.GetInstance(asn1[1]).PositiveValue };
 
             string refresh_token;
 
-            var flag = true;
+            var flag = false;
 
             if (_DescriptorWatcher.Length > 0) { BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Detailed, "Aliyundrive access token expired on " + _MapperWatcher.ToString()); }
 
