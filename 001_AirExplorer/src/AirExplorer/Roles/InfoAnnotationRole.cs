@@ -21,7 +21,11 @@ namespace AirExplorer.Roles
             ArrayList arrayList = PublisherAnnotationRole.PrintOrder((ArrayList)instance["roles"]);
             Role = (arrayList[0] as string);
             Dictionary<string, object> dictionary = instance["grantedTo"] as Dictionary<string, object>;
-            dictionary = (dictionary["user"] as Dictionary<string, object>);
+            dictionary = (dictionary != null && dictionary.ContainsKey("user")) ? (dictionary["user"] as Dictionary<string, object>) : null;
+            if (dictionary == null)
+            {
+                return;
+            }
             if (dictionary.ContainsKey("displayName"))
             {
                 Name = dictionary["displayName"].ToString();
