@@ -131,7 +131,7 @@ namespace CloudClient.Model
             {
                 lock (stack)
                 {
-                    count = stack.Count;
+                    count = stack.Count + m_GetterCode;
                 }
                 System.Threading.Thread.Sleep(300);
             }
@@ -153,7 +153,7 @@ namespace CloudClient.Model
         private void MapMap(ICloudFolder last, Stack<ICloudFolder> cont,
             SearchHandler state)
         {
-            m_GetterCode++;
+            System.Threading.Interlocked.Increment(ref m_GetterCode);
             System.Threading.ThreadPool.QueueUserWorkItem(delegate (object x)
             {
                 bool result = false;
@@ -166,7 +166,7 @@ namespace CloudClient.Model
                     // Search can finish.
                     if (state.Cancelled)
                     {
-                        this.m_GetterCode--;
+                        System.Threading.Interlocked.Decrement(ref m_GetterCode);
                         lock (cont) cont.Clear();
                         return;
                     }
@@ -176,9 +176,9 @@ namespace CloudClient.Model
                         System.Threading.Thread.Sleep((int)Math.Pow(3d, i) * 300);
                     }
                 }
-                m_GetterCode--;
                 if (state.Cancelled)
                 {
+                    System.Threading.Interlocked.Decrement(ref m_GetterCode);
                     return;
                 }
                 if (result)
@@ -203,6 +203,9 @@ namespace CloudClient.Model
                             lock (cont) cont.Push(item);
                     }
                 }
+                // The worker counts as running until its subfolders are queued, so Search never
+                // sees an empty stack and no worker while folders are still to come.
+                System.Threading.Interlocked.Decrement(ref m_GetterCode);
                 // Each finished worker drains the stack again, which keeps the tree walk going
                 // without a central scheduler.
                 FlushMap(cont, state);
@@ -234,7 +237,7 @@ namespace CloudClient.Model
                         if (li.Count > 0) result.InvokeResultsFound(li, false);
                         foreach (ICloudFolder child in tFolder.SubDirectories) lock (first) if (!result.Cancelled) first.Push(child);
                     }
-                    if (result.Cancelled) return;
+                    if (result.Cancelled) { first.Clear(); return; }
                 }
             }
         }
