@@ -350,12 +350,12 @@ namespace AirExplorer.Roles
                 ln = (SetupMap() as FieldRule).ConnectProperty(@"files?q='" + Id + @"'+in+parents+and+trashed=false" + fields + @"&maxResults=1000&supportsAllDrives=true&includeItemsFromAllDrives=true", false, "2");
                 JavaScriptSerializer serializer = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue };
                 var folder = serializer.Deserialize<Dictionary<string, Object>>(ln);
-                // A reply without "items" first resets the folder to empty, yet the lookup that
-                // follows still reads "items", which throws and ends in the error path below.
+                // A reply without "items" resets the folder to empty and ends the refresh there.
                 if (!folder.ContainsKey("items"))
                 {
                     DisableMap(new List<AccountTokenList>());
                     Files = new List<MapperCode>();
+                    return true;
                 }
                 var items = FieldRule.StartProperty((ArrayList)folder["items"]);
 
