@@ -848,6 +848,7 @@ namespace AirExplorer.Roles
                             // The discovery token cannot call the files endpoint, so a second
                             // token is requested for the discovered resource id. Both the access
                             // token and the refresh token are replaced by that response.
+                            webClient2.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                             text = webClient2.UploadString(mockRole + "/common/oauth2/token", string.Concat(new string[]
                             {
                                 "client_id=",
