@@ -477,10 +477,11 @@ namespace AirExplorer.Roles
 				{
 					throw ex;
 				}
-				// This path assumes m_Cloud is set, so the failure comes from the setup after the
-				// connect and not from the lookup.
-				MessageBox.Show(RuleListenerFilter.MoveTest().ViewTest("COULDNOTLOGIN", new object[] { m_Cloud.Account.Provider }), "Login", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-				labelConnecting.Text = RuleListenerFilter.MoveTest().ViewTest("COULDNOTLOGIN", new object[] { m_Cloud.Account.Provider });
+				// m_Cloud can still be null here when creating the connection failed, so the
+				// stored account's provider is named then.
+				string failedProvider = m_Cloud != null ? m_Cloud.Account.Provider : m_Account.Provider;
+				MessageBox.Show(RuleListenerFilter.MoveTest().ViewTest("COULDNOTLOGIN", new object[] { failedProvider }), "Login", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				labelConnecting.Text = RuleListenerFilter.MoveTest().ViewTest("COULDNOTLOGIN", new object[] { failedProvider });
 				progressBarConnecting.Visible = false;
 				buttonConnect.Visible = true;
 			}
@@ -658,7 +659,7 @@ namespace AirExplorer.Roles
 					Invoke(new MethodInvoker(() => Cloud_ItemDeleted(item, success, state)));
 					return;
 				}
-				if (item == filesListView1.ComputePage())
+				if (item.PostMap() == filesListView1.ComputePage())
 				{
 					filesListView1.ManagePage();
 				}
