@@ -161,6 +161,14 @@ namespace AirExplorer.Serialization
                     var url = resultStr.Substring(requestType.Length + 1, httpFirstTextIndex - requestType.Length - 1 - 1);
                     var httpVersion = resultStr.Substring(httpFirstTextIndex, 8); // "HTTP/1.1"
 
+                    // For a POST the handler receives the path with the form body and the
+                    // request-line query as its query string.
+                    if (requestType == "POST")
+                    {
+                        int queryStart = url.IndexOf('?');
+                        url = (queryStart >= 0 ? url.Substring(0, queryStart) : url) + "?" + requestQuery;
+                    }
+
                     // Notify the handler, the url that we need to use
                     var redirectUri = new Uri("http://127.0.0.1:" + port + url);
 
