@@ -566,7 +566,9 @@ namespace AirExplorer.Serialization
         {
 
             // Reads url from the stored record. A folder built without a record has a null
-            // roleBridge, and this line then throws outside the try.
+            // roleBridge, and then has no link to open.
+            if (roleBridge == null)
+                return;
             string link = roleBridge["url"] as string;
             try
             {
