@@ -62,12 +62,14 @@ namespace AirExplorer.Serialization
                     }
 
                     // A wildcard is allowed only in the last path segment. The folder before the
-                    // last backslash must exist. A pattern with no backslash makes LastIndexOf
-                    // return -1, and Substring then throws.
+                    // last backslash (or "/") must exist. A pattern with neither is matched in the
+                    // current folder.
                     if (reference.Contains("*") || reference.Contains("?"))
                     {
-                        string sPath = reference.Substring(0, reference.LastIndexOf("\\"));
-                        string searchPattern = reference.Substring(reference.LastIndexOf("\\") + 1);
+                        if (reference.LastIndexOfAny(new[] { '\\', '/' }) < 0)
+                            reference = "." + Path.DirectorySeparatorChar + reference;
+                        string sPath = reference.Substring(0, reference.LastIndexOfAny(new[] { '\\', '/' }));
+                        string searchPattern = reference.Substring(reference.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                         if (!Directory.Exists(sPath))
                         {
                             WorkerListenerResolver.PushItem("Source path not found {0}", reference);
@@ -151,8 +153,8 @@ namespace AirExplorer.Serialization
                         }
                         else
                         {
-                            string sPath = reference.Substring(0, reference.LastIndexOf("\\"));
-                            string searchPattern = reference.Substring(reference.LastIndexOf("\\") + 1);
+                            string sPath = reference.Substring(0, reference.LastIndexOfAny(new[] { '\\', '/' }));
+                            string searchPattern = reference.Substring(reference.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                             // Only the top level of the folder is matched. Matching files are
                             // queued first, then matching subfolders, each as its own upload.
                             string[] files = Directory.GetFiles(sPath, searchPattern, SearchOption.TopDirectoryOnly);
