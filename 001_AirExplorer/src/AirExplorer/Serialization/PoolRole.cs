@@ -106,7 +106,7 @@ namespace AirExplorer.Serialization
         internal void EnableOrder()
         {
             CalculateMap(PostMap().Id);
-            Id = PostMap().Id + "/" + Name;
+            Id = PostMap().Id + Name;
         }
 
         /// <summary>
