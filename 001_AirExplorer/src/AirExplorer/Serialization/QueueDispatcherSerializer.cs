@@ -57,9 +57,9 @@ namespace AirExplorer.Serialization
             try
             {
                 string folderId = _SpecificationRole.ExcludeGlobal();
-                // In the OData key a single quote is doubled ("a'b" becomes "a''b") and # is
-                // encoded as %23, because # would otherwise end the URL at the fragment.
-                string url = ((AirExplorer.Roles.PublisherAnnotationRole)_SpecificationRole.SetupMap())._WriterRole + folderId + "/children('" + _CandidateCode.Replace("'", "''").Replace("#", "%23") + "')/content?@name.conflictBehavior=replace";
+                // In the OData key a single quote is doubled ("a'b" becomes "a''b") and the name is
+                // then percent-encoded, so # does not end the URL at the fragment and % survives.
+                string url = ((AirExplorer.Roles.PublisherAnnotationRole)_SpecificationRole.SetupMap())._WriterRole + folderId + "/children('" + Uri.EscapeDataString(_CandidateCode.Replace("'", "''")) + "')/content?@name.conflictBehavior=replace";
                 m_FactoryCode = (HttpWebRequest)WebRequest.Create(url);
                 // Only RulesRole accounts get the custom user agent.
                 if (_SpecificationRole.SetupMap() is RulesRole)
