@@ -4,8 +4,8 @@ using System.Security.Cryptography;
 namespace AirExplorer.Services
 {
     /// <summary>
-    /// Wraps an ICryptoTransform made on demand by the factory, keeping one instance only while it
-    /// reports CanReuseTransform.
+    /// Wraps an ICryptoTransform made on demand by the factory, keeping one instance until its final
+    /// block, and beyond that only while it reports CanReuseTransform.
     /// </summary>
     internal class CreatorAttributeService : ICryptoTransform
     {
@@ -29,7 +29,13 @@ namespace AirExplorer.Services
 
         public byte[] TransformFinalBlock(byte[] init, int idx_visitor, int previous_proc)
         {
-            return VisitIterator(x => x.TransformFinalBlock(init, idx_visitor, previous_proc));
+            byte[] result = VisitIterator(x => x.TransformFinalBlock(init, idx_visitor, previous_proc));
+            if (tokenizerRecord != null && !tokenizerRecord.CanReuseTransform)
+            {
+                tokenizerRecord.Dispose();
+                tokenizerRecord = null;
+            }
+            return result;
         }
 
         public int InputBlockSize => VisitIterator(x => x.InputBlockSize);
@@ -42,8 +48,8 @@ namespace AirExplorer.Services
 
         private T VisitIterator<T>(Func<ICryptoTransform, T> init)
         {
-            // A kept transform is used again; otherwise the factory makes a fresh one for this
-            // single call.
+            // A kept transform is used again; otherwise the factory makes a fresh one, which is
+            // kept for the following calls.
             ICryptoTransform transform = tokenizerRecord ?? singletonRecord();
             try
             {
@@ -51,16 +57,9 @@ namespace AirExplorer.Services
             }
             finally
             {
-                // A transform that cannot be reused is disposed after each call, so every call
-                // builds a new one; a reusable one is kept for the next call and for Dispose.
-                if (!transform.CanReuseTransform)
-                {
-                    transform.Dispose();
-                }
-                else
-                {
-                    tokenizerRecord = transform;
-                }
+                // The transform is kept for the next call and for Dispose; one that cannot be
+                // reused is released after its final block.
+                tokenizerRecord = transform;
             }
         }
     }
