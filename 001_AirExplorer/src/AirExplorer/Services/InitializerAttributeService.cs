@@ -460,7 +460,7 @@ namespace AirExplorer.Services
                 param = directory.OrderBatchCreator();
                 if (!visitor)
                 {
-                    Refresh();
+                    directory.Refresh();
                     foreach (var directory1 in directory.ResetTests())
                         queue.Enqueue(directory1);
                     continue;
