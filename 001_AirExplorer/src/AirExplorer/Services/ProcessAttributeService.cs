@@ -327,10 +327,11 @@ namespace AirExplorer.Services
         }
 
         /// <summary>
-        /// Expands every group. Unlike RestartComparator it does not take the list lock.
+        /// Expands every group. Like RestartComparator it takes the list lock.
         /// </summary>
         public void InstantiateComparator()
         {
+            lock (_RefIdentifier)
             foreach (InitializerBaseExpression task in _RefIdentifier)
                 if (task.CloneReg() != null)
                     task.PatchReg(true);
@@ -366,6 +367,7 @@ namespace AirExplorer.Services
         /// </summary>
         internal void IncludeComparator(InitializerBaseExpression asset)
         {
+            lock (_RefIdentifier)
             foreach (InitializerBaseExpression task in _RefIdentifier)
             {
                 if (task.CloneReg() != null)
