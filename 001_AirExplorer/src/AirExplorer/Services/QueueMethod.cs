@@ -1001,9 +1001,8 @@ namespace AirExplorer.Services
 		{
 			string instanceParent = ident.UpdateWriter();
 
-			// No "/" is appended here, so the prefix match covers the task itself and any path
-			// that merely starts with the same characters, not only its descendants.
-			foreach (QueueUtilsInstance d in this.eventMethod.Where(keyval => ident.CallWriter(keyval) && keyval.UpdateWriter().StartsWith(instanceParent)))
+			// The match covers the task itself and its descendants only.
+			foreach (QueueUtilsInstance d in this.eventMethod.Where(keyval => ident.CallWriter(keyval) && (keyval.UpdateWriter() == instanceParent || keyval.UpdateWriter().StartsWith(instanceParent + "/"))))
 				d.SyncActionValue = ident.SyncActionValue;
 		}
 
