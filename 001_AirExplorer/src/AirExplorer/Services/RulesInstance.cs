@@ -45,6 +45,7 @@ namespace AirExplorer.Services
             if (task == null)
             {
                 Source = x2;
+                _ComposerInstance = x2;
             }
             else {
                 // Joins the parent's OrderBatchCreator value and the folder name with '/'. For
