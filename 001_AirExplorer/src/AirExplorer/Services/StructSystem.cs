@@ -253,7 +253,7 @@ namespace AirExplorer.Services
             // 
             // FormZipConfiguration
             // 
-            AcceptButton = m_ValSystem;
+            AcceptButton = exporterSystem;
             AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
             CancelButton = m_ValSystem;
