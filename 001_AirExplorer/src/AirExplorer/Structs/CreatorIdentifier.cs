@@ -163,7 +163,7 @@ namespace AirExplorer.Structs
 			this.m_SetterIdentifier = false;
 			// When name encryption is wanted but no password was given, the user is asked;
 			// cancelling or leaving the password empty turns encryption off for this run.
-			bool flag = this._MessageIdentifier && this.processIdentifier && string.IsNullOrEmpty(this._InitializerIdentifier);
+			bool flag = this._MessageIdentifier && (this.writerIdentifier || this.processIdentifier) && string.IsNullOrEmpty(this._InitializerIdentifier);
 			if (flag)
 			{
 				ThreadDatabase dialog = new ThreadDatabase(this.CalcReg().Account.Password, this.writerIdentifier, this.processIdentifier, this.CalcReg().Account.PushMock(), false);
