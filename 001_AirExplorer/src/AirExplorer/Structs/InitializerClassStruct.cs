@@ -37,9 +37,13 @@ namespace AirExplorer.Structs
             // keeps the UTC kind of an ISO string.
             DateTime.TryParse((string)config["lastModifiedDateTime"], null, DateTimeStyles.RoundtripKind, out dateTime);
             Date = dateTime;
-            Dictionary<string, object> dictionary = config["lastModifiedBy"] as Dictionary<string, object>;
-            dictionary = (dictionary["user"] as Dictionary<string, object>);
-            User = (dictionary["displayName"] as string);
+            object value;
+            Dictionary<string, object> dictionary = config.TryGetValue("lastModifiedBy", out value) ? value as Dictionary<string, object> : null;
+            dictionary = (dictionary != null && dictionary.TryGetValue("user", out value)) ? value as Dictionary<string, object> : null;
+            if (dictionary != null && dictionary.TryGetValue("displayName", out value))
+            {
+                User = (value as string);
+            }
         }
     }
 }
