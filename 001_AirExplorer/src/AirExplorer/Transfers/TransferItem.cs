@@ -209,8 +209,8 @@ namespace AirExplorer.Transfers
         public TransferState State
         {
             get { return state; }
-            // Setting Error also stamps the failure time in UTC. When the parent's overwrite flag
-            // is set, the parent's state is not re-derived here. Because the parent's own setter
+            // Setting Error also stamps the failure time in UTC. When a parent exists, the
+            // parent's state is re-derived here. Because the parent's own setter
             // runs the same check, a change can travel up through each ancestor in turn.
             protected set
             {
@@ -223,7 +223,7 @@ namespace AirExplorer.Transfers
                     SetFailureTime(DateTime.UtcNow);
 
                 // Check the states of this items parent
-                if (GetParent() != null && !GetParent().GetOverwrite())
+                if (GetParent() != null)
                     UpdateParentState(GetParent());
             }
         }
