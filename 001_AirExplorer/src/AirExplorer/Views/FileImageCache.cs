@@ -64,9 +64,12 @@ namespace AirExplorer.Views
 		}
 		public void SetFolder(ICloudFolder folder)
 		{
-			// Clearing the list leaves every stored index pointing at images that are gone; both
-			// index maps keep their entries.
+			// Clearing the list also clears both index maps, then reloads the folder icon at
+			// index 0.
 			this.Images.Images.Clear();
+			this.thumbnailIndexes.Clear();
+			this.iconIndexes.Clear();
+			this.GetIconIndex(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + ".FOLDER");
 			this.currentFolder = folder;
 		}
 		private uint GetShellImageListSize()
