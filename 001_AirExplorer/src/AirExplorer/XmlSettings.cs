@@ -381,13 +381,10 @@ namespace AirExplorer
 							{
 								if (!(currentVersion == "0.01"))
 								{
-									if (currentVersion == "0.02")
+									if (currentVersion != "0.01")
 									{
-										// Only version "0.02" writes base64, which is the only
-										// form ReadProperties can parse back for "byte[]". With
-										// the constructor's "0.1" default, neither branch runs, so
-										// the value attribute stays empty and the bytes do not
-										// survive a save and load.
+										// Every version other than "0.01" writes base64, which is
+										// the only form ReadProperties can parse back for "byte[]".
 										xmlAttribute13.InnerText = Convert.ToBase64String((byte[])dictionaryEntry.Value);
 									}
 								}
