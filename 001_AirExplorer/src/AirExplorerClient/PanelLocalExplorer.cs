@@ -105,6 +105,8 @@ namespace AirExplorerClient
             // The watcher sees only direct children of the shown folder. Changes deeper down do
             // not refresh the view.
             watcher.IncludeSubdirectories = false;
+            // Events are raised on the panel's UI thread so the handlers may touch the controls.
+            watcher.SynchronizingObject = this;
             watcher.Created += watcher_Created;
             watcher.Deleted += watcher_Deleted;
             watcher.Changed += watcher_Changed;
