@@ -465,8 +465,8 @@ namespace Microsoft.Win32.TaskScheduler
         Default,
     }
     /// <summary>
-    /// The composite members are ORs of the single rights below. Read and Execute are built from
-    /// the same bits, so both equal 0x120089 and cannot be told apart. Write is 0x120116.
+    /// The composite members are ORs of the single rights below. Read is 0x120089 and Execute is
+    /// 0x1200A0 (FILE_GENERIC_EXECUTE). Write is 0x120116.
     /// </summary>
     [Flags]
     public enum TaskRights
@@ -478,7 +478,7 @@ namespace Microsoft.Win32.TaskScheduler
         FullControl = 0x1F01FF,
         Write = Synchronize | WriteExtendedAttributes | WriteAttributes | AppendData | WriteData | ReadPermissions,
         Read = Synchronize | ReadExtendedAttributes | ReadAttributes | ReadData | ReadPermissions,
-        Execute = Synchronize | ReadExtendedAttributes | ReadAttributes | ReadData | ReadPermissions,
+        Execute = Synchronize | ReadAttributes | ExecuteFile | ReadPermissions,
         Synchronize = 0x100000,
         TakeOwnership = 0x80000,
         ChangePermissions = 0x40000,
