@@ -151,7 +151,12 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
             this._cancelled = true;
             if (this.OAIIJJJLKNPNJCCGGKIKEFHHBAINNGPHPJEP())
             {
-                foreach (PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA item in this._activeItems)
+                PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA[] items;
+                lock (this._activeItems)
+                {
+                    items = this._activeItems.ToArray();
+                }
+                foreach (PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA item in items)
                 {
                     if ((item.PKMPLIFAICPPEKNBJPPEOMGPLMNMPMPHADMK() != null) && item.PKMPLIFAICPPEKNBJPPEOMGPLMNMPMPHADMK().LIDHKEJHBAIEFLKLLDCGJAFIOMGNIDAACOFP())
                     {
@@ -283,7 +288,10 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
                     if (cloudFolder.Files != null)
                     {
                         //This file system item never needed refreshing
-                        this.MDGFNHCNBIMLFLEANHDKEHECMNGCKIHOLOEM.ABEEBPOBDKKJBHBHPMENCFAHEIEEGCANKHNF(cloudFolder, itembase, isLeft);
+                        lock (this.MDGFNHCNBIMLFLEANHDKEHECMNGCKIHOLOEM)
+                        {
+                            this.MDGFNHCNBIMLFLEANHDKEHECMNGCKIHOLOEM.ABEEBPOBDKKJBHBHPMENCFAHEIEEGCANKHNF(cloudFolder, itembase, isLeft);
+                        }
                         foreach (ICloudFile cloudFile in cloudFolder.Files)
                         {
                             lock (this.MDGFNHCNBIMLFLEANHDKEHECMNGCKIHOLOEM)
@@ -438,7 +446,10 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
                             {
                                 // An item that has used up its retries is dropped from the active
                                 // list. It is not counted as completed.
-                                this._activeItems.Remove(syncItem);
+                                lock (this._activeItems)
+                                {
+                                    this._activeItems.Remove(syncItem);
+                                }
                                 syncItem = null;
                             }
                         }
@@ -460,8 +471,12 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
                         // sleep so the next item is picked up at once.
                         if (operation != null)
                         {
-                            _activeItems.Add(syncItem);
+                            lock (_activeItems)
+                            {
+                                _activeItems.Add(syncItem);
+                            }
                             syncItem.State = HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Running;
+                            syncItem.JPFJMKJHAEBAIMGEHOOCKDFMOLFOCLMCPFEA += new APLJCIPBMMKCLGHNCLDCJLBDDJIBDJOLBPHO(this.OnSyncItemStateChanged);
                             operation.EKKOHMNKJBKFLBFIDMJLBEAHLJBODNFACDHI();
                         }
                         else
@@ -540,13 +555,12 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
         }
 
         /// <summary>
-        /// Copies the item's action to every key that begins with its path, including the item
-        /// itself.
+        /// Copies the item's action to the item itself and to every key under its path.
         /// </summary>
         internal void PCOPDNJCIBJNCNILENJPJGBGFOCELNBBHDHI(PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA syncItem)
         {
             var relativePath = syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL();
-            foreach (var keyval in this.MDGFNHCNBIMLFLEANHDKEHECMNGCKIHOLOEM.Where(pair => pair.Key.StartsWith(relativePath)))
+            foreach (var keyval in this.MDGFNHCNBIMLFLEANHDKEHECMNGCKIHOLOEM.Where(pair => pair.Key == relativePath || pair.Key.StartsWith(relativePath + "/")))
             {
                 keyval.Value.SyncActionValue = syncItem.SyncActionValue;
             }
@@ -561,7 +575,7 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
         {
             if (syncItem.SyncActionValue == ABCGFEKDNDJKDDLAIBBEBCBHECOMFEDAAMIK.UploadLeft || syncItem.SyncActionValue == ABCGFEKDNDJKDDLAIBBEBCBHECOMFEDAAMIK.UploadRight)
             {
-                string key = syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL().Substring(0, syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL().LastIndexOf('/'));
+                string key = syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL().Substring(0, Math.Max(0, syncItem.GNBDKOEMMEJNNLGHBCHJGHIEGNGJPAPCPDLL().LastIndexOf('/')));
                 if (key.Length > 0)
                 {
                     PBLGAIGAGKIOICBAAMCKNBIAFCOLDFJGEDOA parentItem = this.MDGFNHCNBIMLFLEANHDKEHECMNGCKIHOLOEM[key];
