@@ -74,6 +74,10 @@ namespace CircularBuffer
                 System.Threading.Monitor.Enter(syncObject = this.syncRoot);
                 try
                 {
+                    if (IsDisposed)
+                    {
+                        throw new System.ObjectDisposedException("CircularBufferStream");
+                    }
                     // Example: capacity 8, readPosition 6, bytesAvailable 4 gives writePosition 2,
                     // so this pass copies 2 bytes from 6 to 8 and the next pass reads the wrapped
                     // part.
@@ -140,6 +144,10 @@ namespace CircularBuffer
                 System.Threading.Monitor.Enter(syncObject = this.syncRoot);
                 try
                 {
+                    if (IsDisposed)
+                    {
+                        throw new System.ObjectDisposedException("CircularBufferStream");
+                    }
                     int writePosition = (this.readPosition + this.bytesAvailable) % byteBuffer.Length;
                     int chunk;
                     if (this.bytesAvailable == byteBuffer.Length)
@@ -207,13 +215,21 @@ namespace CircularBuffer
 
         protected override void Dispose(bool disposing)
         {
-            // Later reads or writes hit the disposed check or a null buffer; a thread blocked in
-            // WaitOne on a closed handle may throw.
-            byteBuffer = null;
+            // Blocked readers and writers are woken and then hit the disposed check; a thread
+            // reaching WaitOne after the handles close may throw.
+            bool wasDisposed;
+            lock (this.syncRoot)
+            {
+                wasDisposed = IsDisposed;
+                IsDisposed = true;
+                byteBuffer = null;
+            }
             try
             {
-                if (!IsDisposed)
+                if (!wasDisposed)
                 {
+                    this.dataAvailableEvent.Set();
+                    this.spaceAvailableEvent.Set();
                     this.dataAvailableEvent.Close();
                     this.spaceAvailableEvent.Close();
                 }
