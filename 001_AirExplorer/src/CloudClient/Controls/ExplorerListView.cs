@@ -46,6 +46,7 @@ namespace CloudClient.Controls
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemProperties;
         private CloudAccount account;
         private FolderLoader folderLoader;
+        private bool loadingColumnWidths;
         #region Properties
 
         internal CloudAccount GetAccount()
@@ -1138,7 +1139,8 @@ namespace CloudClient.Controls
         protected override void OnColumnWidthChanged(System.Windows.Forms.ColumnWidthChangedEventArgs e)
         {
             base.OnColumnWidthChanged(e);
-            SaveColumnLayout("FilesList");
+            if (!loadingColumnWidths)
+                SaveColumnLayout("FilesList");
         }
 
         /// <summary>
@@ -1158,15 +1160,23 @@ namespace CloudClient.Controls
 
         protected void LoadColumnWidths(string prefix)
         {
-            for (int i = 0; i < Columns.Count; i++)
+            loadingColumnWidths = true;
+            try
             {
-                int newWidth = AppSettings.GetInstance().Values.GetInt(prefix + "ColumnWidth-" + i.ToString(), -1);
-                // Only widths from 1 to 1999 are applied. The -1 default means nothing was saved,
-                // and any other value outside that range is ignored.
-                if (newWidth != -1 && newWidth < 2000 && newWidth > 0)
+                for (int i = 0; i < Columns.Count; i++)
                 {
-                    Columns[i].Width = newWidth;
+                    int newWidth = AppSettings.GetInstance().Values.GetInt(prefix + "ColumnWidth-" + i.ToString(), -1);
+                    // Only widths from 1 to 1999 are applied. The -1 default means nothing was saved,
+                    // and any other value outside that range is ignored.
+                    if (newWidth != -1 && newWidth < 2000 && newWidth > 0)
+                    {
+                        Columns[i].Width = newWidth;
+                    }
                 }
+            }
+            finally
+            {
+                loadingColumnWidths = false;
             }
         }
 
