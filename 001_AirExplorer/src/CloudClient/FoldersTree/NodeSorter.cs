@@ -22,8 +22,10 @@ namespace CloudClient.FoldersTree
             // The second root node gets the same treatment when its tag is a RecycleBin.
             if (a_TreeNode.Parent == null && a_TreeNode.Level == 0 && a_TreeNode.Index == 1 && a_TreeNode.Tag is RecycleBin)
                 return 0; // recycle bin node
+            if (c_TreeNode.Parent == null && c_TreeNode.Level == 0 && (c_TreeNode.Index == 0 || (c_TreeNode.Index == 1 && c_TreeNode.Tag is RecycleBin)))
+                return 0; // account or recycle bin node as second argument
          
-            // Culture-sensitive compare of the node text; only the first argument is checked for
+            // Culture-sensitive compare of the node text; both arguments are checked for
             // the pinned cases.
             return String.Compare(a_TreeNode.Text, c_TreeNode.Text);
         }
