@@ -78,6 +78,12 @@ namespace CloudClient {
 					manager.Search(this.textBoxSearch.Text);
 				}
 			}
+			if (this.pendingSearches <= 0) {
+				this.buttonSearch.Enabled = true;
+				this.textBoxSearch.Enabled = true;
+				this.toolStripDropDownButtonSearch.Enabled = true;
+				this.toolStripProgressBar.Visible = false;
+			}
 		}
 		private void Manager_SearchCompleted(CloudManager manager, System.Collections.Generic.List<ICloudItem> searchResults) {
 			try {
