@@ -186,7 +186,7 @@ namespace CloudClient.Forms
         }
 
         /// <summary>
-        /// The defaults apply only when a key is absent: prefix and SSL on, port 465, and a prefix
+        /// The defaults apply only when a key is absent: prefix and SSL on, port 587, and a prefix
         /// of the assembly title in brackets followed by a space.
         /// </summary>
         void InitializeValues()
@@ -199,7 +199,7 @@ namespace CloudClient.Forms
             this.textBoxPrefix.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.prefix", "[" + StringUtils.SizeFormatter.ProgramNameLong + "] ");
             // Assigning Text on a DropDownList selects the matching item; a stored value outside
             // 25, 465 and 587 leaves the box empty.
-            this.comboBoxPort.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.port", "465");
+            this.comboBoxPort.Text = AppServices.AppContext.GetInstance().Settings.GetString("email.port", "587");
             this.textBoxUser.Text = Utils.UnProtectString(AppServices.AppContext.GetInstance().Settings.GetString("email.user", ""));
             this.textBoxPassword.Text = Utils.UnProtectString(AppServices.AppContext.GetInstance().Settings.GetString("email.password", ""));
             this.checkBoxEnableSSL.Checked = AppServices.AppContext.GetInstance().Settings.GetBool("email.enablessl", true);
