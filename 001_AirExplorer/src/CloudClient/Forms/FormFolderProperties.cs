@@ -315,7 +315,11 @@ namespace CloudClient.Forms
       // starts workers for the rest.
       this.ProcessQueue(pending);
 
-      int queueCount = pending.Count;
+      int queueCount;
+      lock (pending)
+      {
+        queueCount = pending.Count + this.workerCount;
+      }
 
       // The walk is finished only when the stack is empty and no worker is still running. A worker
       // may push new subfolders after the stack was seen empty. The state is polled every 300 ms.
@@ -323,15 +327,15 @@ namespace CloudClient.Forms
       {
         lock (pending)
         {
-          queueCount = pending.Count;
-        }
+          queueCount = pending.Count + this.workerCount;
 
-        // Cancellation leaves the result null. Running workers are not stopped; they check the
-        // flag themselves.
-        if (this.canceled)
-        {
-          e.Result = null;
-          return;
+          // Cancellation leaves the result null. Running workers are not stopped; they check the
+          // flag themselves.
+          if (this.canceled)
+          {
+            e.Result = null;
+            return;
+          }
         }
 
         Thread.Sleep(300);
@@ -376,39 +380,43 @@ namespace CloudClient.Forms
 
         // A folder that still fails after all retries is dropped. Its files and subfolders are
         // left out of the totals.
-        if (success)
+        lock (pending)
         {
-          // After cancellation the refreshed contents are not counted, and no progress is reported
-          // to a form that is closing.
-          if (this.canceled)
+          if (success)
           {
-            --this.workerCount;
-            return;
-          }
+            // After cancellation the refreshed contents are not counted, and no progress is reported
+            // to a form that is closing.
+            if (this.canceled)
+            {
+              --this.workerCount;
+              return;
+            }
 
-          foreach (ICloudFile file in cloudFolder.Files)
-          {
-            fileCount++;
-            size += file.Size;
-          }
+            foreach (ICloudFile file in cloudFolder.Files)
+            {
+              fileCount++;
+              size += file.Size;
+            }
 
-          foreach (var directory in cloudFolder.SubDirectories)
-          {
-            pending.Push(directory);
-          }
+            foreach (var directory in cloudFolder.SubDirectories)
+            {
+              pending.Push(directory);
+            }
 
-          if (!canceled)
-          {
-            // The value -1 carries no meaning. The handler only reads the shared counters and
-            // refreshes the text boxes.
-            this.backgroundWorker1.ReportProgress(-1);
+            if (!canceled)
+            {
+              // The value -1 carries no meaning. The handler only reads the shared counters and
+              // refreshes the text boxes.
+              this.backgroundWorker1.ReportProgress(-1);
+            }
           }
+          --this.workerCount;
+          // A finishing worker pulls more folders itself, because ProcessQueue stops once it reaches
+          // 8 workers or the stack is empty. This keeps the walk going without help from the DoWork
+          // thread. After cancellation no more workers are started.
+          if (!this.canceled)
+            this.ProcessQueue(pending);
         }
-        --this.workerCount;
-        // A finishing worker pulls more folders itself, because ProcessQueue stops once it reaches
-        // 8 workers or the stack is empty. This keeps the walk going without help from the DoWork
-        // thread.
-        this.ProcessQueue(pending);
       });
     }
 
