@@ -37,7 +37,14 @@ namespace CloudClient.Forms
 					return;
 				_externalClosed = true;
 			}
-			Invoke(new MethodInvoker(() => Close()));
+			try
+			{
+				Invoke(new MethodInvoker(() => Close()));
+			}
+			catch (InvalidOperationException)
+			{
+				// The form was already closed by another path and its handle is gone.
+			}
 		}
 
 		private void timerTick_Tick(object sender, EventArgs e)
