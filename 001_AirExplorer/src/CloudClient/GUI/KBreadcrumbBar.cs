@@ -167,7 +167,6 @@ namespace CloudClient.GUI
             ForwardEnabled = false;
             BackEnabled = false;
 
-            _breadcrumbBar.Buttons.Add(refreshButton);
             _breadcrumbBar.ButtonsBefore.Add(_backButton);
             _breadcrumbBar.ButtonsBefore.Add(_forwardButton);
         }
@@ -221,8 +220,11 @@ namespace CloudClient.GUI
             // added items keep it in Data.
             ICloudFolder folder = item.Tag != null ? (ICloudFolder)item.Tag : (ICloudFolder)item.Data;
             // Clearing first makes each opening reload the current subfolders instead of keeping a
-            // stale list.
-            item.Items.Clear();
+            // stale list; the root keeps its fixed list of roots.
+            if (!item.IsRoot)
+            {
+                item.Items.Clear();
+            }
             BreadcrumbBar_PopulateItems(sender, e);
         }
 
