@@ -593,6 +593,7 @@ namespace CloudClient {
                 }
 
                 TreeNode parent = FindNodeForPath (files[0]);
+                parent = parent != null ? parent.Parent : null;
                 if (parent != null) {
                     (parent.Tag as LocalFolderItem).RefreshChildFolders ();
                     RefreshForItem (parent.Tag as LocalFolderItem);
