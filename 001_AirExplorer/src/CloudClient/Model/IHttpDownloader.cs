@@ -88,12 +88,12 @@ namespace CloudClient.Model
 			try
 			{
 				int num = m_ResponseStream.EndRead(a);
+				m_OutputStream.Write(m_ReceiveBuffer, 0, num);
 				m_TotalReaded += num;
 				m_SessionReceived += num;
 				OnDownloadProgressChanged(this, new TransferProgressChangedEventArgs(m_TotalReaded, m_Filesize, m_SessionReceived));
-				// Progress is reported before the write. A read of zero bytes marks end of stream
+				// Progress is reported after the write. A read of zero bytes marks end of stream
 				// and falls through to completion.
-				m_OutputStream.Write(m_ReceiveBuffer, 0, num);
 				ThrottleSpeed(num);
 				if (num > 0)
 				{
@@ -646,10 +646,10 @@ namespace CloudClient.Model
 							int num2 = 0;
 							foreach (SegmentDownloader segment in m_Segments)
 							{
-								// Only unfinished segments (current position before end) are
-								// written, so the first line holds the count of ranges still to
-								// fetch. A count of "0" means nothing remains.
-								if (segment.Position < segment.EndPosition)
+								// Only unfinished segments (current position at or before the
+								// inclusive end) are written, so the first line holds the count of
+								// ranges still to fetch. A count of "0" means nothing remains.
+								if (segment.Position <= segment.EndPosition)
 								{
 									stringBuilder.AppendLine(segment.StartPosition.ToString());
 									stringBuilder.AppendLine(segment.EndPosition.ToString());
