@@ -189,6 +189,10 @@ namespace CloudClient.Odyssey.Tasks
             // walked.
             List<TransferFileTask> fileTasks = new List<TransferFileTask>();
             CreateFolderStructure(destinationFolder, sourceFolder, fileTasks);
+            if (State == TaskState.Error)
+            {
+                return;
+            }
             // The internal list is replaced, so running the task again does not keep file tasks
             // from an earlier run.
             SetInternalTasks(new List<CloudTask>());
