@@ -160,6 +160,7 @@ namespace CloudClient.PanelSearch
             _searchHandler.ResultsFound += new EventHandler<SearchHandler.ItemsListEventArgs>(searchHandler_ResultsFound);
 
             string providerName = "ALL";
+            bool started = false;
 
             if (_cloudFolder == null)
             {
@@ -178,6 +179,7 @@ namespace CloudClient.PanelSearch
                             // once cannot bring the count to zero while other accounts are still
                             // being started.
                             Interlocked.Increment(ref _activeSearches);
+                            started = true;
                             provider.Search(_searchHandler);
 
                             if (toolStripDropDownButtonSearch.Tag != null)
@@ -201,7 +203,19 @@ namespace CloudClient.PanelSearch
                         _cloudFolder.Search(_searchHandler);
                     }
                 ));
+                started = true;
 
+            }
+            if (!started)
+            {
+                toolStripButtonCancelSearch.Visible = false;
+                buttonSearch.Enabled = true;
+                _textBox.Enabled = true;
+                toolStripDropDownButtonSearch.Enabled = _cloudFolder == null;
+                toolStripProgressBar1.Visible = false;
+                _searchHandler.ResultsFound -= new EventHandler<SearchHandler.ItemsListEventArgs>(searchHandler_ResultsFound);
+                _searchHandler = null;
+                return;
             }
             OnSearchStarted?.Invoke(this, new SearchStartedEventArgs(_searchHandler.Text, providerName));
         }
