@@ -588,7 +588,7 @@ namespace CloudClient.TaskScheduler.Editor
 					{
 						// Doubled quotes are collapsed for display only. The stored command keeps
 						// them.
-						this.textBoxRunSysCommand.Text = this.SchedulledTaskBackup.GetPreCommand().Replace("\"\"", "\"");
+						this.textBoxRunSysCommand.Text = this.SchedulledTaskBackup.GetPreCommand()?.Replace("\"\"", "\"");
 					}
 				}
 			}
