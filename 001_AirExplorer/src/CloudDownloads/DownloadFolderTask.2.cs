@@ -337,7 +337,16 @@ namespace CloudDownloads
             {
                 return;
             }
-            CreateEmptyFolders();
+            try
+            {
+                CreateEmptyFolders();
+            }
+            catch (Exception ex)
+            {
+                SetErrorMessage(ex.ToString());
+                base.State = TaskState.Error;
+                return;
+            }
             SetErrorMessage("");
             Pause();
             if (GetChildren() == null)
