@@ -112,7 +112,7 @@ namespace CloudDownloads
                 Monitor.Enter(obj);
                 try
                 {
-                    count = stack.Count;
+                    count = stack.Count + this.activeScans;
                 }
                 finally
                 {
