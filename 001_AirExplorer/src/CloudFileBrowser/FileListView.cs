@@ -235,13 +235,13 @@ namespace CloudFileBrowser
                         item2.Value.ImageIndex = tag;
 
                         // Redraws starting at the row before the item, clamped to 0 for the first
-                        // row. For example, index 5 redraws row 4 and index 0 redraws row 0.
+                        // row. For example, index 5 redraws rows 4 to 5 and index 0 redraws row 0.
                         int oldIndex = item2.Value.Index - 1; //To avoid flickering
 
                         if (oldIndex < 0)
                             oldIndex = 0;
 
-                        RedrawItems(oldIndex, oldIndex, true);
+                        RedrawItems(oldIndex, item2.Value.Index, true);
                     }
                     break;
                 }
@@ -695,14 +695,14 @@ namespace CloudFileBrowser
             if (e.KeyData == (Keys.Control | Keys.E))
                 ExplorerHelper.AutoResizeColumns(this);
 
-            if (e.KeyData == (Keys.Control | Keys.C) || e.KeyData == (Keys.Insert | Keys.Shift))
+            if (e.KeyData == (Keys.Control | Keys.C) || e.KeyData == (Keys.Insert | Keys.Control))
                 CopiarToolStripMenuItem1_Click(this, null);
 
             if (e.KeyData == (Keys.Control | Keys.X))
                 CortarToolStripMenuItem1_Click(this, null);
 
-            // Ctrl+Insert, used here alongside Ctrl+V, is also handled as paste.
-            if (e.KeyData == (Keys.Control | Keys.V) || e.KeyData == (Keys.Insert | Keys.Control))
+            // Shift+Insert, used here alongside Ctrl+V, is also handled as paste.
+            if (e.KeyData == (Keys.Control | Keys.V) || e.KeyData == (Keys.Insert | Keys.Shift))
                 pegarToolStripMenuItem_Click(this, null);
 
             if (e.KeyData == Keys.Delete)
