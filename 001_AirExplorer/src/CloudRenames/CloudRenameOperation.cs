@@ -96,7 +96,7 @@ namespace CloudRenames
 
 		public override	bool HasStarted()
 		{
-			return State != OperationState.Running && State != OperationState.Copying;
+			return State != OperationState.Waiting;
 		}
 
 		public override	void Resume()
