@@ -94,9 +94,9 @@ namespace CloudShareDialogs
 
 		void backgroundWorker1_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 		{			
-			// A null or empty link counts as failure. An exception in DoWork also lands here, and
-			// reading e.Result then rethrows it.
-			if (e.Result != null && (e.Result as string).Length > 0)
+			// A null or empty link counts as failure. An exception in DoWork also lands here and
+			// counts as failure; e.Result is only read when there is no error.
+			if (e.Error == null && e.Result != null && (e.Result as string).Length > 0)
 			{
                 // Hiding the docked wait panel uncovers the link controls beneath it.
                 this.panelWait.Visible = false;
