@@ -702,7 +702,6 @@ namespace CloudSync.ViewModels
                                         result = null;
                                     }
                                     else {
-                                        AccountManager sourceAccount = Kernel.Instance.GetManager(sourceRoot as ICloudItem);
                                         text = text.Substring(0, text.LastIndexOf('/'));
                                         ICloudFolder cloudFolder = targetAccount.GetFolder(text);
                                         // A missing target parent folder is created before the
@@ -710,24 +709,14 @@ namespace CloudSync.ViewModels
                                         if (cloudFolder == null) {
                                             cloudFolder = targetAccount.CreateFolderPath(text);
                                         }
-                                        // Within one account the file is moved rather than
-                                        // uploaded, so the copy on the source side does not stay
-                                        // at its old place.
-                                        if (sourceAccount == targetAccount) {
-                                            FileMoveJob transfer = new FileMoveJob(item as ICloudFile, cloudFolder, sourceAccount);
-                                            SetCurrentJob(transfer);
-                                            GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
-                                            GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
-                                            result = transfer;
-                                        }
-                                        else {
-                                            TransferJob folder = new TransferJob(cloudFolder, new List<ICloudItem>(), default(TransferMode));
-                                            FileUploadJob value2 = new FileUploadJob(item as ICloudFile, cloudFolder, folder, targetAccount, null, false, null);
-                                            SetCurrentJob(value2);
-                                            GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
-                                            GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
-                                            result = value2;
-                                        }
+                                        // Within one account too the file is copied, so the source
+                                        // side keeps its file.
+                                        TransferJob folder = new TransferJob(cloudFolder, new List<ICloudItem>(), default(TransferMode));
+                                        FileUploadJob value2 = new FileUploadJob(item as ICloudFile, cloudFolder, folder, targetAccount, null, false, null);
+                                        SetCurrentJob(value2);
+                                        GetCurrentJob().ProgressChanged += new FileTaskEventHandler(OnJobProgress);
+                                        GetCurrentJob().Completed += new FileTaskEventHandler(OnJobCompleted);
+                                        result = value2;
                                     }
                                 }
                             }
