@@ -64,12 +64,36 @@ namespace CloudThumbnails
 		}
 
 		/// <summary>
-		/// Clearing the images leaves every stored index pointing at nothing until new images are
-		/// added.
+		/// Clearing the images also clears every stored index, then the folder and built-in icons
+		/// are loaded again.
 		/// </summary>
 		public void SetFolder(ICloudFolder cloudFolder)
 		{
-			Icons.Images.Clear();
+			lock (this)
+			{
+				Icons.Images.Clear();
+				thumbnailIndexes.Clear();
+				iconIndexes.Clear();
+
+				int iconSize = Icons.ImageSize.Width;
+
+				GetIconIndex(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + ".FOLDER");
+
+				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.oSfR95E4Y8(), iconSize));
+				iconIndexes.Add("specialcustomiconlocked", Icons.Images.Count - 1);
+
+				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.hOilPXXW4Y(), iconSize));
+				iconIndexes.Add("sharefolderyellow", Icons.Images.Count - 1);
+
+				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.iRWlBMLoO6(), iconSize));
+				iconIndexes.Add("sharefoldergrey", Icons.Images.Count - 1);
+
+				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.Ot8lxTP4TD(), iconSize));
+				iconIndexes.Add("sharefolderblue", Icons.Images.Count - 1);
+
+				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.fsKRudxH48(), iconSize));
+				iconIndexes.Add(".cloudencoded", Icons.Images.Count - 1);
+			}
 			folder = cloudFolder;
 		}
 
