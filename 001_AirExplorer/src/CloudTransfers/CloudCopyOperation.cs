@@ -126,7 +126,7 @@ namespace CloudTransfers
 
 		public override	bool HasStarted()
 		{
-			return State != OperationState.Running && State != OperationState.Copying;
+			return State != OperationState.Waiting;
 		}
 
 		public override	void Resume()
