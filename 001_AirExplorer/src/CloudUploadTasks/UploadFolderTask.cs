@@ -64,6 +64,8 @@ namespace CloudUploadTasks
 			{
 				this.encryptFileNames = false;
 			}
+			XmlNode otfNode = e.SelectSingleNode("property/@Ciphered");
+			this.onTheFlyEncryption = otfNode != null && bool.Parse(otfNode.Value);
 			this.emptyFolders = new List<string>();
 			destination = PathHelper.NormalizePath(provider, destination);
 			this.SetAccount(AppHost.GetInstance().FindAccount(provider, accountName));
@@ -616,6 +618,16 @@ namespace CloudUploadTasks
 			xmlElement2 = ownerDocument.CreateElement("property");
 			xmlAttribute = ownerDocument.CreateAttribute("Size");
 			xmlAttribute.Value = base.Size.ToString();
+			xmlElement2.Attributes.Append(xmlAttribute);
+			xmlElement.AppendChild(xmlElement2);
+			xmlElement2 = ownerDocument.CreateElement("property");
+			xmlAttribute = ownerDocument.CreateAttribute("EncryptFileNames");
+			xmlAttribute.Value = this.encryptFileNames.ToString();
+			xmlElement2.Attributes.Append(xmlAttribute);
+			xmlElement.AppendChild(xmlElement2);
+			xmlElement2 = ownerDocument.CreateElement("property");
+			xmlAttribute = ownerDocument.CreateAttribute("Ciphered");
+			xmlAttribute.Value = this.onTheFlyEncryption.ToString();
 			xmlElement2.Attributes.Append(xmlAttribute);
 			xmlElement.AppendChild(xmlElement2);
 			xmlElement2 = ownerDocument.CreateElement("property");
