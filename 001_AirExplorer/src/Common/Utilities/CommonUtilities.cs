@@ -6,6 +6,7 @@ using System.Drawing.Text;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -375,7 +376,7 @@ namespace Common.Utilities
 		}
 
 		/// <summary>
-		/// Both paths are escaped whole and wrapped under a dummy host with a trailing slash, so
+		/// Both paths are escaped with separators kept as "/" and wrapped under a dummy host with a trailing slash, so
 		/// Uri treats each as a directory. MakeRelativeUri then gives "../" style segments.
 		/// Unescaping restores characters such as spaces.
 		/// </summary>
@@ -392,8 +393,8 @@ namespace Common.Utilities
 			}
 			else
 			{
-				Uri uri = new Uri("file://HOST/" + Uri.EscapeDataString(fromPath) + "/");
-				Uri uri2 = new Uri("file://HOST/" + Uri.EscapeDataString(toPath) + "/");
+				Uri uri = new Uri("file://HOST/" + Uri.EscapeDataString(fromPath).Replace("%5C", "/").Replace("%2F", "/") + "/");
+				Uri uri2 = new Uri("file://HOST/" + Uri.EscapeDataString(toPath).Replace("%5C", "/").Replace("%2F", "/") + "/");
 				Uri relativeUri = uri.MakeRelativeUri(uri2);
 				string text = Uri.UnescapeDataString(relativeUri.ToString());
 				if (useDirectorySeparator)
@@ -405,12 +406,21 @@ namespace Common.Utilities
 			return result;
 		}
 
+		[DllImport("gdi32.dll")]
+		private static extern bool DeleteObject(IntPtr hObject);
+
 		internal static System.Windows.Media.Imaging.BitmapSource ConvertToBitmapSource(Bitmap bitmap)
 		{
-			// GetHbitmap creates a GDI handle that is never released here, so each call leaves one
-			// behind.
+			// GetHbitmap creates a GDI handle, which is released once the source is created.
 			IntPtr hbitmap = bitmap.GetHbitmap();
-			return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+			try
+			{
+				return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+			}
+			finally
+			{
+				DeleteObject(hbitmap);
+			}
 		}
 
 		/// <summary>
