@@ -317,10 +317,14 @@ namespace DADDEJBACPGHPLMFLELMBNMLEHJFFPLGIINA
         private void OnDropDownOpened(object sender, BreadcrumbItemEventArgs args)
         {
             BreadcrumbItem breadcrumbItem = args.Item;
-            // The node is read here but not used; the drop-down is rebuilt by clearing the items
-            // and populating them again, so subfolders added since the last opening appear.
+            // The node is read here but not used; the drop-down of any segment but the root is
+            // rebuilt by clearing the items and populating them again, so subfolders added since
+            // the last opening appear.
             FMGLDALDNDFHNDEBNBFNGFKNJDPBAAIJDBKE node = breadcrumbItem.Tag == null ? (FMGLDALDNDFHNDEBNBFNGFKNJDPBAAIJDBKE)breadcrumbItem.Data : (FMGLDALDNDFHNDEBNBFNGFKNJDPBAAIJDBKE)breadcrumbItem.Tag;
-            breadcrumbItem.Items.Clear();
+            if (!breadcrumbItem.IsRoot)
+            {
+                breadcrumbItem.Items.Clear();
+            }
             OnPopulateItems(sender, args);
         }
 
