@@ -119,7 +119,15 @@ namespace DORRANEX
 		{
 			object[] array = e.Argument as object[];
 			ICloudFolder cloudFolder = (ICloudFolder)array[0];
-			bool refreshed = cloudFolder.Refresh();
+			bool refreshed;
+			try
+			{
+				refreshed = cloudFolder.Refresh();
+			}
+			catch
+			{
+				refreshed = false;
+			}
 			e.Result = new object[3] { cloudFolder, array[1], refreshed };
 		}
 
@@ -279,15 +287,22 @@ namespace DORRANEX
 		/// </summary>
 		private void SearchCallback(object state)
 		{
-			if (!IsConnected())
-			{
-				Connect();
-			}
 			List<ICloudItem> list = null;
-			if (IsConnected())
+			try
 			{
-				string query = (string)state;
-				list = Provider.Search(query);
+				if (!IsConnected())
+				{
+					Connect();
+				}
+				if (IsConnected())
+				{
+					string query = (string)state;
+					list = Provider.Search(query);
+				}
+			}
+			catch
+			{
+				list = null;
 			}
 			if (SearchCompleted != null)
 			{
