@@ -189,7 +189,7 @@ namespace Downloads
 				return;
 			}
 			// A segment already written up to its end completes at once without any request.
-			if (_position >= _rangeEnd)
+			if (_position > _rangeEnd)
 			{
 				State = TransferState.Completed;
 				if (_completed != null)
@@ -247,6 +247,21 @@ namespace Downloads
 
 		private void Fail(Exception a)
 		{
+			try
+			{
+				if (_responseStream != null)
+				{
+					_responseStream.Close();
+					_responseStream = null;
+				}
+				if (_response != null)
+				{
+					_response.Close();
+				}
+			}
+			catch
+			{
+			}
 			Error = a;
 			// An abort caused by Cancel is reported as cancellation, not as failure.
 			if (_cancelled)
@@ -334,7 +349,7 @@ namespace Downloads
 					_response.Close();
 					_responseStream.Close();
 					_responseStream = null;
-					if (num + _position < _rangeEnd)
+					if (num + _position < _rangeEnd + 1)
 					{
 						// When fewer than 50000 bytes past the range start were received, the
 						// position is reset so a retry starts the segment over.
@@ -361,7 +376,7 @@ namespace Downloads
 			{
 				// An error after all bytes up to the range end were written still counts as
 				// completion.
-				if (_position >= _rangeEnd)
+				if (_position > _rangeEnd)
 				{
 					State = TransferState.Completed;
 					if (_completed != null)
