@@ -144,6 +144,12 @@ namespace FileDownload.Resumable
                 {
                 }
             }
+            if (partial && this.resumeOffset > 0 && !File.Exists (this.partFilePath))
+            {
+                // A ranged body cannot be written without the bytes before the offset.
+                this.OnFailed (new IOException ("The part file to resume from does not exist."));
+                return;
+            }
             if (partial && File.Exists (this.partFilePath))
             {
                 this.outputStream = new FileStream (this.partFilePath, FileMode.Open, FileAccess.Write, FileShare.Read);
@@ -227,6 +233,7 @@ namespace FileDownload.Resumable
                     catch
                     {
                         this.OnFailed (ex);
+                        return;
                     }
                 }
                 this.OnFailed (ex);
@@ -291,7 +298,7 @@ namespace FileDownload.Resumable
             catch
             {
             }
-            if (this.outputStream != null)
+            if (this.outputStream != null && this.writesToFile)
             {
                 try
                 {
