@@ -126,7 +126,7 @@ namespace FileDownload.Segments
                 return;
             }
             // Nothing is left to fetch, so success is reported without touching the network.
-            if (this.position >= this.endPosition)
+            if (this.position > this.endPosition)
             {
                 this.State = SegmentState.Success;
                 if (this.completed != null)
@@ -182,6 +182,21 @@ namespace FileDownload.Segments
         }
         private void OnFailed (Exception error)
         {
+            try
+            {
+                if (this.responseStream != null)
+                {
+                    this.responseStream.Close();
+                    this.responseStream = null;
+                }
+                if (this.response != null)
+                {
+                    this.response.Close();
+                }
+            }
+            catch
+            {
+            }
             this.Error = error;
             if (this.cancelled)
             {
@@ -207,6 +222,9 @@ namespace FileDownload.Segments
                 if (response.Headers[HttpResponseHeader.ContentType] != null && response.Headers[HttpResponseHeader.ContentType].Contains("html"))
                 {
                     Exception ex = new Exception("Segment content type error");
+                    this.response.Close();
+                    this.responseStream.Close();
+                    this.responseStream = null;
                     this.OnFailed(ex);
                 }
                 else
@@ -275,7 +293,7 @@ namespace FileDownload.Segments
                     this.responseStream.Close();
                     this.responseStream = null;
                     // The body ended before the range was covered; this counts as failure.
-                    if (num + this.position < this.endPosition)
+                    if (num + this.position <= this.endPosition)
                     {
                         // If less than 50000 bytes of the segment arrived, position goes back to
                         // the start so a retry rewrites the whole segment.
@@ -302,7 +320,7 @@ namespace FileDownload.Segments
             {
                 // An error after the last byte was written, such as during closing, still counts
                 // as success.
-                if (this.position >= this.endPosition)
+                if (this.position > this.endPosition)
                 {
                     this.State = SegmentState.Success;
                     if (this.completed != null)
