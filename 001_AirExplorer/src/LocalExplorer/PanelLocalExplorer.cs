@@ -129,6 +129,8 @@ namespace LocalExplorer
             // Only direct children of the shown folder raise events. Changes deeper down do not
             // refresh the view.
             fileSystemWatcher1.IncludeSubdirectories = false;
+            // Events are raised on the thread that owns this control.
+            fileSystemWatcher1.SynchronizingObject = this;
             fileSystemWatcher1.Created += new FileSystemEventHandler(fileSystemWatcher1_Created);
             fileSystemWatcher1.Deleted += new FileSystemEventHandler(fileSystemWatcher1_Deleted);
             fileSystemWatcher1.Changed += new FileSystemEventHandler(fileSystemWatcher1_Changed);
