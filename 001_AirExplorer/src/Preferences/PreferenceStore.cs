@@ -398,13 +398,14 @@ namespace Preferences
                         {
                             XmlAttribute attrValue = xmlDoc.CreateAttribute("value");
                             // The encoding of byte arrays depends on FormatVersion. A version
-                            // matching neither case leaves the value attribute empty.
+                            // matching neither case is written as Base64.
                             switch (this.FormatVersion)
                             {
                             case "0.01":
                                 attrValue.InnerText = Encoding.Default.GetString((byte[])entry.Value);
                                 break;
                             case "0.02":
+                            default:
                                 attrValue.InnerText = Convert.ToBase64String((byte[])entry.Value);
                                 break;
                             }
