@@ -136,8 +136,9 @@ namespace CloudUpload
 				}
 				else
 				{
-					// A wildcard source must contain a backslash before the pattern, because
-					// LastIndexOf returning -1 makes Substring throw.
+					// A wildcard source with no backslash is matched in the current folder.
+					if (source.LastIndexOf("\\") < 0)
+						source = ".\\" + source;
 					string sourceFolder = source.Substring(0, source.LastIndexOf("\\"));
 					if (!System.IO.Directory.Exists(sourceFolder))
 					{
