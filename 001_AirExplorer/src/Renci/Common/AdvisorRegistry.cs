@@ -74,7 +74,7 @@ namespace Renci.Common
                         DateTime kvpDT = (DateTime)kvp.Value;
                         // Dates are sent as local time with their offset, e.g.
                         // 2024-03-05T14:30:00+01:00.
-                        kvpDT = kvpDT.ToLocalTime();
+                        if (kvpDT.Kind == DateTimeKind.Utc) kvpDT = kvpDT.ToLocalTime();
                         kvpValue = AuthenticationInterpreterListener.CollectSetter(kvpDT.ToString("yyyy-MM-ddTHH:mm:sszzz"));
                     }
                     else if (kvp.Value is System.Decimal)
