@@ -189,7 +189,7 @@ namespace Renci.Common
             {
                 repositoryStrategy.Enabled = false;
             }
-            else
+            else if (textBoxSearch.Enabled)
             {
                 repositoryStrategy.Enabled = true;
             }
@@ -664,6 +664,13 @@ namespace Renci.Common
                 stateStrategy.Cancelled = true;
                 stateStrategy.QueryMap(ComputeAdapter);
                 stateStrategy = null;
+
+                m_PoolStrategy.Visible = false;
+                m_PoolStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
+                repositoryStrategy.Enabled = true;
+                textBoxSearch.Enabled = true;
+                reponseStrategy.Enabled = (specificationStrategy == null) ? true : false;
+                connectionStrategy.Visible = false;
             }
 
             _AccountStrategy.ViewParser("SearchList");
