@@ -381,6 +381,10 @@ namespace Renci.Common
 					if (m_AlgoIdentifier == null)
 					{
 						PublishComparator("Destination folder not found");
+						if (m_FieldIdentifier != null)
+						{
+							m_FieldIdentifier.Cancel();
+						}
 						return;
 					}
 					m_AlgoIdentifier.RegisterCallback(TestComparator);
