@@ -499,14 +499,12 @@ namespace Renci.Common
 					return;
 				}
 
-				AdvisorDatabase batchReceiver = new AdvisorDatabase(vis, new List<string>(setup), key6);
+				AdvisorDatabase batchReceiver = selection7 != null ? new AdvisorDatabase(vis, setup.Select(r => r + ".zip").ToList(), key6) : new AdvisorDatabase(vis, new List<string>(setup), key6);
 
 				foreach (string singleFile in setup)
 				{
 					if (selection7 != null)
 					{
-						batchReceiver = new AdvisorDatabase(vis, setup.Select(r => r + ".zip").ToList(), key6);
-
 						ConfigurationInstance zip = new ConfigurationInstance(vis, singleFile, batchReceiver, this, null, usecontrol, comparex2, isvar13, useselection4, null, result5, selection7);
 						zip.MapReg(RemoveGetter);
 						AirExplorer.Properties.PredicateCandidateProperty.PublishConfig().Tasks.LoginComparator(zip);
