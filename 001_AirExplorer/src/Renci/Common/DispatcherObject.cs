@@ -35,12 +35,13 @@ namespace Renci.Common
             // The parameter name in the exception is "icon", not the argument's own name.
             if (v == null) throw new ArgumentNullException("icon");
 
-            // The stream is disposed when the method returns, although the image still reads from
-            // it.
+            // The image read from the stream is copied, so the stream can be disposed when the
+            // method returns.
             using (MemoryStream stream = new MemoryStream())
             {
                 v.Save(stream);
-                return (Bitmap)Image.FromStream(stream);
+                using (Image image = Image.FromStream(stream))
+                    return new Bitmap(image);
             }
         }
 
