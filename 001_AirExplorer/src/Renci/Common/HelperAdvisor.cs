@@ -188,6 +188,7 @@ namespace Renci.Common
             try
             {
                 bool flag = false;
+                string name = i;
                 string text = FacadeIdentifier.RestartStub(i);
                 // The link marker is tested on the key but removed only from the name sent to the
                 // shell, so links keep their own cache entry while the overlay flag asks for the
@@ -238,9 +239,8 @@ namespace Renci.Common
                             int globalHelper = descriptorHelper.m_GlobalHelper;
                             Guid zero = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
                             StatusBaseExpression.FactoryProcessor injectFilter;
-                            // Inside this branch b is never Small, so the list selector is always
-                            // 2 here.
-                            StatusBaseExpression.InsertFilter((b == CloudClient.ThumbSize.Small) ? 4 : 2, ref zero, out injectFilter);
+                            // Inside this branch VeryLarge uses list selector 4 and Large uses 2.
+                            StatusBaseExpression.InsertFilter((b == CloudClient.ThumbSize.VeryLarge) ? 4 : 2, ref zero, out injectFilter);
                             IntPtr implementationHelper = IntPtr.Zero;
                             injectFilter.CheckBatchProxy(globalHelper, 1, ref implementationHelper);
                             int num2 = 0;
@@ -256,7 +256,7 @@ namespace Renci.Common
                             {
                                 // Recursion goes down one size at a time and ends at Medium or
                                 // Small, which do not recurse.
-                                System.Drawing.Bitmap bitmap = this.VerifyReader(i, this.FindReader(b)).ToBitmap();
+                                System.Drawing.Bitmap bitmap = this.VerifyReader(name, this.FindReader(b)).ToBitmap();
                                 System.Drawing.Bitmap bitmap2 = new System.Drawing.Bitmap(Renci.Common.HelperAdvisor.CreateReader(b), Renci.Common.HelperAdvisor.CreateReader(b));
                                 using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap2))
                                 {
@@ -456,16 +456,15 @@ namespace Renci.Common
                         bool flag5 = StatusBaseExpression.WriteStub(intPtr, 128u, out descriptorHelper, (uint)global::System.Runtime.InteropServices.Marshal.SizeOf(typeof(StatusBaseExpression.DescriptorHelper)), 17416u) == 0;
                         if (flag5)
                         {
-                            // Adds null when the lookup fails but keeps going, so SetReader's
-                            // later Add for the same key throws, CustomizeReader's catch is not
-                            // involved, and the constructor fails.
-                            dictionary.Add(pol, null);
+                            // A failed lookup goes to the catch below and yields a null icon
+                            // for this size.
+                            throw new Exception("Special folder not found");
                         }
                     }
                     int globalHelper = descriptorHelper.m_GlobalHelper;
                     Guid zero = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
                     StatusBaseExpression.FactoryProcessor injectFilter;
-                    StatusBaseExpression.InsertFilter((int)((pool == CloudClient.ThumbSize.Small) ? 4 : 2), ref zero, out injectFilter);
+                    StatusBaseExpression.InsertFilter((int)((pool == CloudClient.ThumbSize.VeryLarge) ? 4 : 2), ref zero, out injectFilter);
                     IntPtr implementationHelper = IntPtr.Zero;
                     injectFilter.CheckBatchProxy(globalHelper, 1, ref implementationHelper);
                     int num = 0;
