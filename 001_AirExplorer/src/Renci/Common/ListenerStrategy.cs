@@ -20,6 +20,7 @@ namespace Renci.Common
 		private const int WM_PAINT = 0x000F;
 		private const int WM_CTLCOLORLISTBOX = 0x0134;
 		private const int WM_LBUTTONUP = 0x0202;
+		private const int LB_GETITEMRECT = 0x0198;
 
 		public enum ComboBoxButtonState : int
 		{
@@ -126,6 +127,16 @@ namespace Renci.Common
 
 		[DllImport("user32.dll", EntryPoint = "GetComboBoxInfo", CharSet = CharSet.Auto)]
 		internal static extern bool RateStatus(IntPtr config, ref ConfigUtilsInstance vis);
+
+		[DllImport("user32.dll", EntryPoint = "SendMessage")]
+		private static extern IntPtr SendItemRect(IntPtr hWnd, int msg, IntPtr wParam, ref ExceptionDescriptor lParam);
+
+		private static Rectangle CurrentRegion(IntPtr list, int index, Rectangle recorded)
+		{
+			ExceptionDescriptor rc = new ExceptionDescriptor();
+			if (SendItemRect(list, LB_GETITEMRECT, (IntPtr)index, ref rc) == (IntPtr)(-1)) { return Rectangle.Empty; }
+			return new Rectangle(recorded.X, rc.Top, recorded.Width, rc.Bottom - rc.Top);
+		}
 
 		private AirExplorer.Listeners.TestInterpreterListener _ClassStrategy;
 		private readonly System.Collections.Generic.Dictionary<int, Rectangle> errorStrategy = new System.Collections.Generic.Dictionary<int, Rectangle>();
@@ -281,7 +292,8 @@ namespace Renci.Common
 		private void SortProducer(object asset, System.Windows.Forms.MouseEventArgs token)
 		{
 			// Hit-tests the click against the cross squares recorded while drawing.
-			var cnt = errorStrategy.Where(kv => kv.Value.Contains(token.Location)).Select(kv => kv.Key).ToList();
+			IntPtr listHandle = (asset as ConsumerDescriptor).Handle;
+			var cnt = errorStrategy.Where(kv => kv.Key < Items.Count && CurrentRegion(listHandle, kv.Key, kv.Value).Contains(token.Location)).Select(kv => kv.Key).ToList();
 
 			// Indices are removed highest first, so removing one never shifts the index of another
 			// still to be removed.
@@ -312,6 +324,8 @@ namespace Renci.Common
 		private void ForgotProducer(object i, System.Windows.Forms.DrawItemEventArgs token)
 		{
 			token.DrawBackground();
+
+			if (token.Index < 0) { return; }
 
 			// Every entry must be a string; any other item type makes this cast throw.
 			string str = (string)this.Items[token.Index];
