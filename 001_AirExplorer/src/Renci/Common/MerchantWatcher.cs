@@ -148,6 +148,7 @@ namespace Renci.Common
 				}
 				catch (WebException ex)
 				{
+					ex.Response?.Close();
 					// A response whose message contains 308 is taken to mean the range was
 					// accepted and more is expected, so the next range is sent; any other error
 					// fails the upload.
