@@ -274,6 +274,7 @@ namespace Renci.Common
                 }
 
                 _ServiceCode = def;
+                CalculateMap(def.Id);
                 if (def.Files != null)
                 {
                     def.Files.Add(this);
