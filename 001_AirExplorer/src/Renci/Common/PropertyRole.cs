@@ -44,10 +44,13 @@ namespace Renci.Common
 
 			//The account that made the last modification
 			Dictionary<String, Object> u = last["lastModifiedBy"] as Dictionary<String, Object>;
-			// Throws if the modifier has no user entry, for example when the change was made by an
+			// The modifier may have no user entry, for example when the change was made by an
 			// application.
-			u = u["user"] as Dictionary<String, Object>;
-			User = u["displayName"] as String;
+			if (u.ContainsKey("user"))
+			{
+				u = u["user"] as Dictionary<String, Object>;
+				User = u["displayName"] as String;
+			}
 		}
 	}
 }
