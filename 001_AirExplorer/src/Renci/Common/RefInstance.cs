@@ -88,7 +88,7 @@ namespace Renci.Common
         {
             // This compares the whole URI string, so any difference from startUri, even in the
             // query or fragment, counts as an outside link.
-            if (e.Uri.ToString() != startUri.ToString())
+            if (e.Uri.ToString() != startUri.AbsoluteUri)
             {
                 e.Cancel = true;
                 Uri target;
