@@ -969,9 +969,13 @@ namespace Renci.Common
 		{
 			try
 			{
+				List<InitializerBaseExpression> selected = new List<InitializerBaseExpression>();
 				foreach (int var in this.m_ServerObject.SelectedIndices)
 				{
-					InitializerBaseExpression res1 = (InitializerBaseExpression)this.m_ServerObject.Items[var].Tag;
+					selected.Add((InitializerBaseExpression)this.m_ServerObject.Items[var].Tag);
+				}
+				foreach (InitializerBaseExpression res1 in selected)
+				{
 					if (res1.ManageBatchProxy())
 					{
 						res1.Cancel();
