@@ -361,7 +361,7 @@ namespace Renci.Common
             {
                 string jsonPostData = "[{\"a\":\"m\",\"n\":\"" + Id + "\",\"t\":\"" + item.Id + "\"}]";
                 string result = ((QueueRecord)SetupMap()).CancelIterator(jsonPostData, 30);
-                if (!result.StartsWith("-"))
+                if (!result.StartsWith("-") && !result.StartsWith("[-"))
                 {
                     // Local bookkeeping happens only after the server reports success: the folder
                     // is removed from the old parent's list and added to the new one.
@@ -458,7 +458,7 @@ namespace Renci.Common
             {
                 string jsonPostData = "[{\"a\":\"d\",\"n\":\"" + Id + "\"}]";
                 string result = ((QueueRecord)SetupMap()).CancelIterator(jsonPostData, 30);
-                if (result.StartsWith("-"))
+                if (result.StartsWith("-") || result.StartsWith("[-"))
                 {
                     return false;
                 }
