@@ -166,8 +166,8 @@ namespace Renci.Common
                 if (spec.Contains(".cl2"))
                 {
                     string dest = "";
-                    // Empty segments are dropped by the split, so repeated separators collapse and
-                    // a leading separator is lost.
+                    // Empty segments are dropped by the split, so repeated separators collapse;
+                    // leading separators are restored afterwards.
                     foreach (string part in spec.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         if (dest.Length > 0)
@@ -189,6 +189,8 @@ namespace Renci.Common
                     {
                         dest += Path.DirectorySeparatorChar + "";
                     }
+
+                    dest = spec.Substring(0, spec.Length - spec.TrimStart(Path.DirectorySeparatorChar).Length) + dest;
 
                     return dest;
                 }
