@@ -37,6 +37,10 @@ namespace Renci.Consumers
 
         private void AwakeState(object item, EventArgs connection)
         {
+            lock (this)
+            {
+                exceptionSystem = true;
+            }
             Close();
         }
 
