@@ -78,8 +78,8 @@ namespace Renci.Consumers
             databaseRule.Checked = CountService();
             PushProperty(isreg);
             m_SingletonRule.Checked = isreg;
-            // The abuse box is set, but _ParameterRule is not. LoginProperty stays false until OK
-            // is clicked.
+            // The abuse box and _ParameterRule both start from the constructor argument.
+            QueryProperty(accepttemplate);
             m_TokenizerRule.Checked = accepttemplate;
 
             this.Text = "Google Drive - " + AirExplorer.Listeners.AuthenticationInterpreterListener.CheckSetter("PARAMETERS");
