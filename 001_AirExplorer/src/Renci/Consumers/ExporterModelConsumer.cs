@@ -283,6 +283,7 @@ namespace Renci.Consumers
                 }
                 catch
                 {
+                    return false;
                 }
 
                 return true;
