@@ -435,6 +435,7 @@ namespace Renci.Consumers
             try
             {
                 _ConsumerCode = new List<AccountTokenList>();
+                methodParameter.Clear();
                 this.PopBatchCreator();
 
                 var asNS = this.ConcatComposer();
