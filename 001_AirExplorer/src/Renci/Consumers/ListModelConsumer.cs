@@ -187,7 +187,7 @@ namespace Renci.Consumers
                         decimal value = tochange.VerifyMock().ContainsKey(a.Key)
                             ? decimal.Parse(tochange.VerifyMock()[a.Key].ToString())
                             : decimal.Zero;
-                        tableLayoutPanel1.Controls.Add(new NumericUpDown {DecimalPlaces = 3, Value = value, Tag = a.Key},
+                        tableLayoutPanel1.Controls.Add(new NumericUpDown {DecimalPlaces = 3, Minimum = decimal.MinValue, Maximum = decimal.MaxValue, Value = value, Tag = a.Key},
                             1,
                             row);
                         ++row;
@@ -202,12 +202,15 @@ namespace Renci.Consumers
                         },
                             0, row);
                         // Dates default to now when the key is missing or the text does not parse;
-                        // TryParse leaves date at default on failure.
+                        // a failed TryParse resets date to now.
                         DateTime date = DateTime.Now;
                         if (tochange.VerifyMock().ContainsKey(a.Key))
                         {
-                            DateTime.TryParse((string) tochange.VerifyMock()[a.Key], null,
-                                System.Globalization.DateTimeStyles.RoundtripKind, out date);
+                            if (!DateTime.TryParse((string) tochange.VerifyMock()[a.Key], null,
+                                System.Globalization.DateTimeStyles.RoundtripKind, out date))
+                            {
+                                date = DateTime.Now;
+                            }
                         }
 
                         tableLayoutPanel1.Controls.Add(
