@@ -157,7 +157,7 @@ namespace Renci.Consumers
         internal void SetContainer()
         {
             CalculateMap(PostMap().Id);
-            Id = PostMap().Id + Name + "/";
+            Id = PostMap().Id + (PostMap().Id.EndsWith("/") ? "" : "/") + Name + "/";
             if (Files != null)
                 foreach (MapperCode item in Files)
                 {
@@ -176,7 +176,7 @@ namespace Renci.Consumers
             {
                 if (_ServiceCode != null)
                 {
-                    var newID = Id;
+                    var newID = Id.TrimEnd('/');
                     newID = newID.Substring(0, newID.LastIndexOf("/")) + "/" + newName;
 
                     ((Renci.Writers.WriterInterceptor)SetupMap()).CustomizeContainer().Rename(Id, newID);
