@@ -17,8 +17,7 @@ namespace Renci.Consumers
             buttonCancel.Text = Localizer.GetInstance().Translate("CANCEL");
             this.Text = Localizer.GetInstance().Translate("SCHEDULEDTASK");
 
-            // A null item is replaced by a new task, but the control below still receives the
-            // original item.
+            // A null item is replaced by a new task, and the control below receives that task.
             if (item == null)
             {
                 task = new ScheduledTask();
@@ -28,7 +27,7 @@ namespace Renci.Consumers
                 task = item;
             }
 
-            schedulledTaskControl1.GetCandidate(item);
+            schedulledTaskControl1.GetCandidate(task);
         }
         private void ButtonOK_Click(object sender, EventArgs e)
         {
