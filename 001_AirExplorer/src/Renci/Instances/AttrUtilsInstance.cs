@@ -175,7 +175,7 @@ namespace Renci.Instances
             comboBoxTemplates.DisplayMember = "Name";
             comboBoxTemplates.ValueMember = "Key";
 
-            var result = e.Result as List<AdvisorRegistry>;
+            var result = e.Error == null ? e.Result as List<AdvisorRegistry> : null;
             // A null result adds no tabs but still hides the loading panel.
             if (result != null)
             {
