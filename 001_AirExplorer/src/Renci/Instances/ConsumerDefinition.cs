@@ -146,7 +146,8 @@ namespace Renci.Instances
 		internal void PrintMapper() 
 		{
 			this.CalculateMap(this.PostMap().Id);
-			this.Id = this.PostMap().Id + this.Name + "/";
+			string parentId = this.PostMap().Id;
+			this.Id = parentId + (parentId.EndsWith("/") ? "" : "/") + this.Name + "/";
 			if (this.Files != null)
 				foreach (MapperCode child in Files)
 					(child as EventDefinition).CallMapper();
