@@ -934,6 +934,11 @@ namespace Renci.Instances {
 
 
         private void InterruptCustomer(object reference, RunWorkerCompletedEventArgs counter) {
+            if (counter.Error != null) {
+                MessageBox.Show(counter.Error.Message, "Error loading synchronization configuration", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                this.RegisterDecorator(ConcatDecorator() ? CfgSyncState.Configured : CfgSyncState.NotConfigured);
+                return;
+            }
             object[] result = (object[])counter.Result;
             foreach (KeyValuePair<ExceptionDispatcherSerializer, ExceptionDispatcherSerializer> profileServer in (List<KeyValuePair<ExceptionDispatcherSerializer, ExceptionDispatcherSerializer>>)result[0]) {
                 this.InvokeCustomer(profileServer.Key, profileServer.Value);
