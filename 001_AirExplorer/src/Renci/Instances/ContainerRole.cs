@@ -29,6 +29,7 @@ namespace Renci.Instances
         private long printerRole;
         private readonly long _AttrRole;
         private bool m_ParserRole = false;
+        private long _ReadRole;
 
         public ContainerRole(AccountTokenList v, Stream pred, string control, long row_connection2, System.DateTime setup3, System.DateTime pred4, string v5)
             : base(pred, control, row_connection2, setup3, pred4, v5)
@@ -173,7 +174,7 @@ namespace Renci.Instances
                 if (path.StartsWith("/")) path = path.Substring(1);
                 if (path.Length > 0) path += "/";
 
-                uri = (this.composerRole as AirExplorer.Lists.ComparatorRole).ExcludeGlobal() + ":/" + this._CandidateCode  + ":/createUploadSession";
+                uri = (this.composerRole as AirExplorer.Lists.ComparatorRole).ExcludeGlobal() + ":/" + Uri.EscapeDataString(this._CandidateCode)  + ":/createUploadSession";
                 if ((this.composerRole.SetupMap() as PublisherAnnotationRole).CallBatchDescriptor())
                 {
                     // The alternate addressing form puts the name inside a quoted literal, so
@@ -266,6 +267,7 @@ namespace Renci.Instances
 
                 this.expressionCode = eventRole;
                 this.listenerCode = eventRole;
+                this._ReadRole = eventRole;
 
                 Uri u = new Uri(m_ConsumerRole);
                 // Expect: 100-continue is disabled so the chunk body is sent right away, without
@@ -317,10 +319,12 @@ namespace Renci.Instances
         {
             // Bytes left in the current chunk. Reads are capped at 40 KiB so a read never crosses
             // the chunk end.
-            long value = printerRole - this.valueCode.Position + 1;
+            long value = printerRole - this._ReadRole + 1;
             if (value > 0)
             {
-                return this.valueCode.Read(_TokenCode, 0, value > 40 * 1024 ? 40 * 1024 : (int)value);
+                int read = this.valueCode.Read(_TokenCode, 0, value > 40 * 1024 ? 40 * 1024 : (int)value);
+                this._ReadRole += read;
+                return read;
             }
 
             return 0;
@@ -442,13 +446,13 @@ namespace Renci.Instances
                             using (StreamReader r = new StreamReader(s))
                             {
                                 var t = r.ReadToEnd();
-                                this.InitBatchDescriptor(t, webException.Response);
-                                Console.WriteLine(t);
                                 // After a chunk fails, the session state is cleared so the next
                                 // attempt creates a new session instead of resuming.
                                 this.m_ConsumerRole = "";
                                 this.eventRole = 0;
                                 this.State = "";
+                                this.InitBatchDescriptor(t, webException.Response);
+                                Console.WriteLine(t);
                             }
                         }
                         throw;
