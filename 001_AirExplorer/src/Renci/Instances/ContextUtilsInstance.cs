@@ -204,7 +204,7 @@ namespace Renci.Instances
                 else
                 {
                     DefinitionTokenizer explorer = PredicateCandidateProperty.PublishConfig().ChangeConfig(config as PrototypeCode);
-                    t.Image = explorer.Provider.PublishMap();
+                    t.Image = (explorer != null) ? explorer.Provider.PublishMap() : RuleStrategy.InsertStatus("all16x16.png", 16, this);
                 }
             }
             else
