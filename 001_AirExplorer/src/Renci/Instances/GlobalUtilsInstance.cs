@@ -450,9 +450,7 @@ namespace Renci.Instances
 						if (fmt.Value is byte[])
 						{
 							XmlAttribute param = ident.CreateAttribute("value");
-							// Only the version strings "0.01" and "0.02" produce byte text. Any
-							// other version, including the default "0.1", appends the attribute
-							// with no text.
+							// Every version but "0.01" writes Base64, the encoding the loader expects.
 							switch(this.m_StrategyTokenizer)
 							{
 								case "0.01":
@@ -461,6 +459,7 @@ namespace Renci.Instances
 									param.InnerText = Encoding.Default.GetString((byte[])fmt.Value);
 									break;
 								case "0.02":
+								default:
 									param.InnerText = Convert.ToBase64String((byte[])fmt.Value);
 									break;
 							}
