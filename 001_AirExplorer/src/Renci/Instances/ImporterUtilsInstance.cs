@@ -445,7 +445,7 @@ namespace Renci.Instances
                     responseObject[".tag"] = "folder";
                 }
 
-                ImporterUtilsInstance inserted = AddItem(responseObject, null, null) as ImporterUtilsInstance;
+                ImporterUtilsInstance inserted = DestroyMap() != null ? AddItem(responseObject, null, null) as ImporterUtilsInstance : null;
                 if (inserted != null)
                 {
                     // The new folder is given empty lists, so it counts as already listed and is
