@@ -83,8 +83,6 @@ namespace Renci.Instances
                 }
                 Name = HttpUtility.UrlDecode(Name);
             }
-            // On the href path this decodes a second time, so "%2520" ends up as a plain space.
-            Name = HttpUtility.UrlDecode(Name);
 
             node = task.SelectSingleNode(".//d:getcontentlength", xmlnsManager);
 
