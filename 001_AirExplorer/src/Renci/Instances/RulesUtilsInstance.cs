@@ -402,7 +402,21 @@ namespace Renci.Instances
 			if (treeInfo.ResetTests() != null && treeInfo.ResetTests().Count != item.Items.Count)
 			{
 				item.Items.Clear();
-				SortTests(i,caller);
+				if (item.IsRoot)
+				{
+					foreach (InitializerAttributeService child in treeInfo.ResetTests())
+					{
+						BreadcrumbItem childItem = new BreadcrumbItem();
+						childItem.Header = child.Name;
+						childItem.Tag = child;
+						childItem.Image = child.ImageSrc;
+						item.Items.Add(childItem);
+					}
+				}
+				else
+				{
+					SortTests(i,caller);
+				}
 			}
 		}
 		
