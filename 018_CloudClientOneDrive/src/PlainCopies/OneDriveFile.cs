@@ -344,6 +344,7 @@ namespace OneDriveItems
 					// Copying is asynchronous. The Location header is a monitor URL that is polled
 					// without the bearer token.
 					string text2 = webClient.ResponseHeaders["Location"];
+					string copyError = null;
 					try
 					{
 						// The monitor is polled every 2 seconds, up to 1200 times, which is about
@@ -359,7 +360,11 @@ namespace OneDriveItems
 								text3 = webClient2.DownloadString(text2);
 								num--;
 							}
-							while (!text3.Contains("status\":\"completed") && num > 0);
+							while (!text3.Contains("status\":\"completed") && !text3.Contains("status\":\"failed") && num > 0);
+							if (!text3.Contains("status\":\"completed"))
+							{
+								copyError = "The copy operation did not complete.";
+							}
 							// There is an extra pause after completion before the destination
 							// listing is refreshed.
 							Thread.Sleep(1500);
@@ -367,6 +372,10 @@ namespace OneDriveItems
 					}
 					catch
 					{
+					}
+					if (copyError != null)
+					{
+						throw new Exception(copyError);
 					}
 				}
 				destination.Refresh();
