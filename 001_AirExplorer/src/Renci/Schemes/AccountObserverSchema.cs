@@ -163,7 +163,7 @@ namespace Renci.Schemes
 			this.roleMethod = this.m_WrapperMethod.EncryptionLevel;
 			this.m_DefinitionMethod = extractcust;
 			// SetDecorator must run before PatchDecorator, because PatchDecorator copies the hash
-			// flag only into an enabled check box.
+			// flag only into a check box whose option is available.
 			this.SetDecorator(extractcust);
 			this.PatchDecorator();
 			if (!extractcust)
@@ -261,7 +261,7 @@ namespace Renci.Schemes
 			this.templateMethod.Text = this.m_WrapperMethod.Filter.ReflectMessage().Replace(Environment.NewLine, "; ");
 			// When the hash option is unavailable its check box keeps the forced unchecked state
 			// and does not show the setup's flag.
-			if (this.schemaMethod.Enabled)
+			if (this.schemaMethod.AutoCheck)
 			{
 				this.schemaMethod.Checked = this.m_WrapperMethod.m_WriterMethod;
 			}
@@ -444,10 +444,14 @@ namespace Renci.Schemes
 			if (this.m_SystemMethod.Checked)
 			{
 				// Turning encryption on with no level set opens the settings dialog at once. If
-				// that dialog is cancelled, the box stays checked while roleMethod remains 0.
+				// that dialog is cancelled, the box is unchecked again to match roleMethod of 0.
 				if (this.roleMethod == 0)
 				{
 					this.CustomizeDecorator(sender, reg);
+					if (this.roleMethod == 0)
+					{
+						this.m_SystemMethod.Checked = false;
+					}
 					return;
 				}
 			}
