@@ -113,6 +113,8 @@ namespace Renci.Schemes
             }
             catch
             {
+                this._InterceptorDatabase = null;
+                throw;
             }
         }
 
