@@ -63,7 +63,7 @@ namespace Renci.Schemes
             string str = "{\"parts\": [";
             // The timestamp is written in local time with its UTC offset, for example
             // 2024-03-05T14:07:09+01:00.
-            string str2 = "], \"attributes\": {\"content_modified_at\":\"" + config.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz") + "\"} }";
+            string str2 = "], \"attributes\": {\"content_modified_at\":\"" + config.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture) + "\"} }";
             // Sorting by offset puts the parts in file order, whatever order they finished in.
             this.List.Sort();
             bool flag = true;
