@@ -138,11 +138,11 @@ namespace Renci.Writers
 
             int read_m;
 
-            if (_IssuerInstance != null && (_IssuerInstance.Position < (_IssuerInstance.Length - 1L)))
+            if (_IssuerInstance != null && (_IssuerInstance.Position < _IssuerInstance.Length))
             {
                 read_m = _IssuerInstance.Read(info, indexOf_b, consumersize);
 
-                if ((_IssuerInstance.Position >= (_IssuerInstance.Length - 1L)) && (read_m < consumersize))
+                if ((_IssuerInstance.Position >= _IssuerInstance.Length) && (read_m < consumersize))
                     return read_m + Read(info, indexOf_b + read_m, (consumersize - read_m));
 
                 return read_m;
