@@ -125,7 +125,7 @@ namespace Renci.Writers
                         // always runs to the end of the file. For example, with "bytes=100-" on a
                         // 1000-byte file the reply is 206 with "bytes 100-999/1000" and a length
                         // of 900.
-                        if (!string.IsNullOrEmpty(range) && Int64.TryParse(Regex.Match(range, @"bytes=(\d+)").Result("${1}"), out partialLength))
+                        if (!string.IsNullOrEmpty(range) && Int64.TryParse(Regex.Match(range, @"bytes=(\d+)").Groups[1].Value, out partialLength))
                         {
                             key.Response.Headers.Add(HttpResponseHeader.ContentRange, string.Format("bytes {0}-{1}/{2}", partialLength, local_meta.Size - 1, local_meta.Size));
                             key.Response.StatusCode = (int)HttpStatusCode.PartialContent;
