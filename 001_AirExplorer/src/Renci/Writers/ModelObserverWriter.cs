@@ -217,6 +217,7 @@ namespace Renci.Writers
                     b.Add(foldernode);
                     return;
                 }
+                field.Add(new StrategyUtilsInstance(task, this));
             }
             else
             {
@@ -376,7 +377,7 @@ namespace Renci.Writers
             try
             {
                 var context = "{\"parentReference\" : {\"id\": \"" + task.Id + "\"}}";
-                var response = ((CreatorErrorDic)SetupMap()).ValidateGlobal("/drive/items/" + Id, context, "PATCH");
+                var response = ((CreatorErrorDic)SetupMap()).ValidateGlobal(SelectGlobal(), context, "PATCH");
                 CloneGlobal(response);
                 // The local parent and child lists are changed only after the server has accepted
                 // the move.
@@ -486,6 +487,8 @@ namespace Renci.Writers
                             {
                                 Thread.Sleep(2000);
                                 string x = statusClient.DownloadString(iResponse);
+                                if (x.Contains("status\":\"failed"))
+                                    return new SerializerWrapperItem("Copy failed");
                                 success = x.Contains("status\":\"completed");
                                 iterations--;
                             } while (!success && iterations > 0);
