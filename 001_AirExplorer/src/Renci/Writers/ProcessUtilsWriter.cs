@@ -19,9 +19,9 @@ namespace Renci.Writers
         WatcherCandidateProperty ReadProc(object v);
 
         /// <summary>
-        /// The enumerator is returned as a COM interface pointer.
+        /// The enumerator is returned as an IEnumVARIANT pointer and wrapped by the marshaler.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.Interface)]
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler))]
         System.Collections.IEnumerator GetEnumerator();
     }
 }
