@@ -5,7 +5,7 @@ using System.Security;
 
 namespace Renci.Writers
 {
-    [SuppressUnmanagedCodeSecurity, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("148BD528-A2AB-11CE-B11F-00AA00530503")]
+    [ComImport, SuppressUnmanagedCodeSecurity, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("148BD528-A2AB-11CE-B11F-00AA00530503")]
     interface SetterUtilsWriter
     {
         /// <summary>
