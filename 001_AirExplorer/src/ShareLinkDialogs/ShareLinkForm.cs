@@ -102,8 +102,8 @@ namespace ShareLinkDialogs
         {
 
             // A null or empty link counts as failure; an exception in GetShareLink also lands
-            // here, but reading e.Result then rethrows it.
-            if (e.Result != null && (e.Result as string).Length > 0)
+            // here and is checked first, since reading e.Result would rethrow it.
+            if (e.Error == null && e.Result != null && (e.Result as string).Length > 0)
             {
                 // Hiding the wait panel reveals the link box and buttons placed underneath it.
                 this.panelWait.Visible = false;
