@@ -350,7 +350,7 @@ namespace ShellIcons
 					if (ShellNative.SHGetFileInfo(pidl,
 						0x000000080, out shellFileInfo, (uint)Marshal.SizeOf(shellFileInfo), 
 						SHGFI_SYSICONINDEX | SHGFI_TYPENAME | SHGFI_PIDL) == 0) {
-						dic.Add(key, null);
+						return null;
 					}
 
 					int iicon = shellFileInfo.iIcon;
