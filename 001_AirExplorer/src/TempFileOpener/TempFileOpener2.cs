@@ -28,7 +28,7 @@ namespace TempFileOpener
                 FilePath = destination,
                 ProcessHandle = process
             };
-            openedFiles.Add(op);
+            lock (openedFiles) openedFiles.Add(op);
             // Process.Start returns null when the shell hands the file to an already running
             // instance; then no exit event fires and only CleanUp deletes the file.
             if (process != null)
@@ -38,7 +38,7 @@ namespace TempFileOpener
                 {
                     // Runs on a thread-pool thread, while Add and CleanUp touch the same list from
                     // the caller's thread.
-                    openedFiles.Remove(op);
+                    lock (openedFiles) openedFiles.Remove(op);
                     try
                     {
                         FileInfo f = new FileInfo(destination);
@@ -56,6 +56,7 @@ namespace TempFileOpener
         {
             // The list is not emptied; files already gone just raise exceptions that are
             // swallowed.
+            lock (openedFiles)
             foreach (OpenedFile openedFile in openedFiles)
             {
                 try
