@@ -43,8 +43,8 @@ namespace UploadCommands
 				else
 				{
 					// A wildcard source must contain a backslash before the pattern. Without one,
-					// LastIndexOf gives -1 and Substring throws.
-					string folderPath = source.Substring(0, source.LastIndexOf("\\"));
+					// the source is reported as not found.
+					string folderPath = source.LastIndexOf("\\") < 0 ? null : source.Substring(0, source.LastIndexOf("\\"));
 					if (!Directory.Exists(folderPath))
 					{
 						Shell.ConsoleOutput.SoawAaajpdh("Source path not found {0}", new object[]
