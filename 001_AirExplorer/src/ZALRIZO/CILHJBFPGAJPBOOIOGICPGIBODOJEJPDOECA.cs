@@ -323,7 +323,7 @@ namespace ZALRIZO {
 			if(this.State == HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Completed) {
 				return;
 			}
-			if(this.State == HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.GettingLink || this.State == HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.None) {
+			if(this.State == HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.GettingLink || this.State == HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.None || this.State == HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Running) {
 				if(downloader != null) {
 					cancelRequested = true;
 					downloader.Cancel();
