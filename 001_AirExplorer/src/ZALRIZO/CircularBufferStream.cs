@@ -100,6 +100,9 @@ namespace ZALRIZO
 				}
 				this.dataAvailable.WaitOne();
 				lock (this.syncRoot) {
+					if (this.IsDisposed) {
+						throw new ObjectDisposedException("CircularBufferStream");
+					}
 					// Free slot follows the unread bytes; with capacity 8, readIndex 6 and 3
 					// buffered, writeIndex is (6+3)%8 = 1.
 					Int32 writeIndex = (this.readIndex + this.bufferedCount) % this.data.Length;
@@ -152,6 +155,9 @@ namespace ZALRIZO
 				}
 				this.spaceAvailable.WaitOne();
 				lock (this.syncRoot) {
+					if (this.IsDisposed) {
+						throw new ObjectDisposedException("CircularBufferStream");
+					}
 					Int32 writeIndex = (this.readIndex + this.bufferedCount) % this.data.Length;
 					Int32 available;
 					if (this.bufferedCount == this.data.Length) {
@@ -210,14 +216,22 @@ namespace ZALRIZO
 		}
 		protected override void Dispose(Boolean disposing)
 		{
-			// Handles are closed before IsDisposed is set, so a thread waiting on them gets an
-			// exception rather than blocking forever.
-			this.data = null;
+			// IsDisposed is set and both handles are signalled before they are closed, so a thread
+			// waiting on them wakes and gets an exception rather than blocking forever.
+			Boolean wasDisposed;
+			lock (this.syncRoot) {
+				wasDisposed = this.IsDisposed;
+				this.IsDisposed = true;
+				this.data = null;
+			}
 			try {
+				if (!wasDisposed) {
+					this.dataAvailable.Set();
+					this.spaceAvailable.Set();
+				}
 				this.dataAvailable.Close();
 				this.spaceAvailable.Close();
 			} finally {
-				this.IsDisposed = true;
 				base.Dispose(disposing);
 			}
 		}
