@@ -32,11 +32,13 @@ namespace ZALRIZO
             this.GetIconIndex(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + ".FOLDER");
         }
         /// <summary>
-        /// Only the images are cleared; the index dictionaries are kept.
+        /// The images and the index dictionaries are cleared together.
         /// </summary>
         public void Reset(string folder)
         {
             this.IconList.Images.Clear();
+            this.extensionIconIndexes.Clear();
+            this.itemIconIndexes.Clear();
             this.currentFolder = folder;
         }
         /// <summary>
@@ -219,8 +221,10 @@ namespace ZALRIZO
                         break;
                     }
                 }
-                ShellFile shellFile = ShellFile.FromFilePath(item.FullPath);
                 Icon thumbnail = null;
+                try
+                {
+                ShellFile shellFile = ShellFile.FromFilePath(item.FullPath);
                 switch (this.iconSize)
                 {
                     case MENJBEGOOOHACAPBJCNFBFGICKAKHCNPAIGI.EFJBPCGCHIBBGCEKJHIEKLLPFFHILIODODIC:
@@ -235,6 +239,11 @@ namespace ZALRIZO
                     case MENJBEGOOOHACAPBJCNFBFGICKAKHCNPAIGI.HELLHJOLFGHLLOBPJBMGCEDCBMCBBLIDIOKL:
                         thumbnail = shellFile.Thumbnail.SmallIcon;
                         break;
+                }
+                }
+                catch
+                {
+                    thumbnail = null;
                 }
                 // A missing thumbnail is recorded as -1 so later lookups go straight to the
                 // extension icon.
