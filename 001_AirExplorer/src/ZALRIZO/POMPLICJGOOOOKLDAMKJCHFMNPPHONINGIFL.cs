@@ -173,9 +173,9 @@ namespace ZALRIZO
 					name = LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.OFCDIBJEIHJJNAEKNJPOCAPIOCHJCJPFNNCA(destinationFolder, name);
 				}
 				State = HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Running;
-                // The start time is set here in local time, but the upload progress handler checks
+                // The start time is set here in UTC, as the upload progress handler checks
                 // it against DateTime.MinValue and otherwise uses UTC.
-                HPLPLEKIEDJFJDBOLBPEGIOFGMFMDPBEJGEN = DateTime.Now;
+                HPLPLEKIEDJFJDBOLBPEGIOFGMFMDPBEJGEN = DateTime.UtcNow;
                 cancelRequested = false;
                 lastProgressUpdate = DateTime.MinValue;
 				if (!downloader.StartDownload(transferBuffer, offset))
