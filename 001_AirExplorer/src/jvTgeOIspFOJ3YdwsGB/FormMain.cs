@@ -562,7 +562,8 @@ namespace jvTgeOIspFOJ3YdwsGB
                         {
                             string url = version;
 
-                            if (url.StartsWith("http://www.filesapp.example") || url.StartsWith("http://download.filesapp.example") || url.StartsWith("http://www.vendorsite.example"))
+                            Uri updateUri;
+                            if (Uri.TryCreate(url, UriKind.Absolute, out updateUri) && updateUri.Scheme == Uri.UriSchemeHttp && (updateUri.Host == "www.filesapp.example" || updateUri.Host == "download.filesapp.example" || updateUri.Host == "www.vendorsite.example"))
                             {
                                 AppSettings.GetInstance().configStore.SetValue("LastVersioncheck", DateTime.Now.ToString());
                                 AppSettings.GetInstance().configStore.Save();
