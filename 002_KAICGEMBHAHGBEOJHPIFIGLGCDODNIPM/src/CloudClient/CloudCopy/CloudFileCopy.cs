@@ -96,8 +96,8 @@ namespace CloudClient.CloudCopy
                 {
                     // Here the value must be a boxed int, or the cast throws. It holds seconds, so
                     // 1500 becomes 1,500,000 ms. Both times come from the same key.
-                    this.CreatedTime = CloudProviderCopy.FromUnixMilliseconds((int)o[StringTable.Get(208)] * 1000f);
-                    this.UpdatedTime = CloudProviderCopy.FromUnixMilliseconds((int)o[StringTable.Get(208)] * 1000f);
+                    this.CreatedTime = CloudProviderCopy.FromUnixMilliseconds((int)o[StringTable.Get(208)] * 1000L);
+                    this.UpdatedTime = CloudProviderCopy.FromUnixMilliseconds((int)o[StringTable.Get(208)] * 1000L);
                 }
                 if (o.ContainsKey(StringTable.Get(238)) && o[StringTable.Get(238)] != null)
                 {
@@ -151,8 +151,8 @@ namespace CloudClient.CloudCopy
                     {
                         // Unlike ReadProperties, this reply carries the time as a string, so it is
                         // parsed rather than cast.
-                        this.CreatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000f);
-                        this.UpdatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000f);
+                        this.CreatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000L);
+                        this.UpdatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000L);
                     }
                 }
                 catch (WebException ex)
@@ -234,7 +234,7 @@ namespace CloudClient.CloudCopy
 
             try
             {
-                string url = StringTable.Get(0) + this.Id + StringTable.Get(358) + CopyApi.EncodePath(dest.Id + StringTable.Get(178) + this.Name);
+                string url = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(358) + CopyApi.EncodePath(dest.Id + StringTable.Get(178) + this.Name);
                 string signature = CopyApi.Sign(((CloudProviderCopy)this.CloudProvider).GetAccessToken(), ((CloudProviderCopy)this.CloudProvider).GetAccessSecret(), url, StringTable.Get(300));
 
                 wc.Encoding = Encoding.UTF8;
@@ -253,8 +253,8 @@ namespace CloudClient.CloudCopy
 
                     if (file.ContainsKey(StringTable.Get(208)) && file[StringTable.Get(208)] != null)
                     {
-                        this.CreatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000f);
-                        this.UpdatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000f);
+                        this.CreatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000L);
+                        this.UpdatedTime = CloudProviderCopy.FromUnixMilliseconds(int.Parse((string)file[StringTable.Get(208)]) * 1000L);
                     }
                 }
                 catch (WebException ex)
