@@ -58,20 +58,32 @@ namespace CloudClientCloudCopy
 
         private void WebOAuth_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
-            // Runs for every completed document whose URL contains login.html. Each run sends a
-            // new exchange and replaces Tokens.
+            // Runs for every completed document whose URL contains login.html and carries a code.
+            // Each such run sends a new exchange and replaces Tokens.
             if (e.Url.ToString().Contains("login.html"))
             {
                 var queryString = HttpUtility.ParseQueryString(e.Url.Query);
                 // Absent query parameters come back as null.
                 string code = queryString["code"];
+                if (string.IsNullOrEmpty(code))
+                {
+                    return;
+                }
                 string appId = queryString["appId"];
 
                 WebClient webClient = new WebClient();
                 string agent = UserAgent.GetUserAgent(code, clientToken, appId);
                 string url = "https://auth.example/apps-download/APP_KEY_PLACEHOLDER/air1_index_secret.php";
                 webClient.Headers.Add("User-Agent", agent);
-                string response = webClient.DownloadString(url);
+                string response;
+                try
+                {
+                    response = webClient.DownloadString(url);
+                }
+                catch (WebException)
+                {
+                    return;
+                }
                 string newAppId = System.Text.RegularExpressions.Regex.Match(response, "\"appId\": \"(.*?)\"").Groups[1].Value;
                 string newClientToken = System.Text.RegularExpressions.Regex.Match(response, "\"clientToken\": \"(.*?)\"").Groups[1].Value;
                 
