@@ -92,9 +92,9 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			{
 				// The info response is expected to hold create_time as a number, so it is cast
 				// straight to int. It is multiplied by 1000 before conversion, so 1000 becomes
-				// 1000000f. Both times use the same value.
-				base.CreatedTime = CloudProviderCopy.DecodeDate((int)properties["create_time"] * 1000f);
-				base.UpdatedTime = CloudProviderCopy.DecodeDate((int)properties["create_time"] * 1000f);
+				// 1000000. Both times use the same value.
+				base.CreatedTime = CloudProviderCopy.DecodeDate((int)properties["create_time"] * 1000L);
+				base.UpdatedTime = CloudProviderCopy.DecodeDate((int)properties["create_time"] * 1000L);
 			}
 			if (properties.ContainsKey("size") && properties["size"] != null)
 			{
@@ -182,7 +182,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			string result = "";
 			try
 			{
-				string uri = "https://api.cloudme.com/v1/files/info?path=" + base.Id;
+				string uri = "https://api.cloudme.com/v1/files/info?path=" + Uri.EscapeDataString(base.Id);
 				// The authorization value is built from the exact URL and method sent below. Any
 				// change to the URL must be made before this call.
 				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), uri, "GET");
@@ -257,7 +257,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			WebClient webClient = new WebClient();
 			try
 			{
-				string text = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id) + "?target=" + newName + "&operation=RENAME&force=true&recursive=true&newer=false&older=false";
+				string text = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id) + "?target=" + Uri.EscapeDataString(newName) + "&operation=RENAME&force=true&recursive=true&newer=false&older=false";
 				// The signature covers the full query string, including newName, so it must be
 				// computed after the URL is complete.
 				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), text, "POST");
@@ -279,8 +279,8 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 					{
 						// This response is expected to give create_time as a string, unlike the
 						// info response, so it is parsed.
-						base.CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
-						base.UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
+						base.CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000L);
+						base.UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000L);
 					}
 					this.UpdatePath();
 				}
@@ -332,8 +332,8 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 					base.Id = (string)dictionary["id"];
 					if (dictionary.ContainsKey("create_time") && dictionary["create_time"] != null)
 					{
-						base.CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
-						base.UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000f);
+						base.CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000L);
+						base.UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)dictionary["create_time"]) * 1000L);
 					}
 				}
 				catch (WebException ex)
@@ -376,7 +376,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 			WebClient webClient = new WebClient();
 			try
 			{
-				string text = "https://api.cloudme.com/v1/files/move/" + base.Id + "/" + Uri.EscapeUriString(name) + "&type=folder&create=true";
+				string text = "https://api.cloudme.com/v1/files/move/" + base.Id + "/" + Uri.EscapeUriString(name) + "?type=folder&create=true";
 				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), text, "POST");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");
@@ -386,6 +386,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 				JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
 				javaScriptSerializer.MaxJsonLength = int.MaxValue;
 				Dictionary<string, object> response = javaScriptSerializer.Deserialize<Dictionary<string, object>>(result);
+				response = (Dictionary<string, object>)response["result"];
 				// The response describes the new folder and is added to this folder's own lists.
 				this.AddItem(response, null, null);
 				return true;
