@@ -34,6 +34,7 @@ Dictionary<string, string> parameters = null;
 if (!PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.GNLKGAFNEGNEKMEOPNEFCFOIJPOIKNDDEBOC(24))
 { parameters = new Dictionary<string, string>(){{PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2030), ""}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2062), ""}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2102), ""}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2128), ""}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2162), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2210)}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2232), ""}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1068), ""}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2266), ""}, {PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2298), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(2328)}}; }
 OAuthParameters = parameters;
+SetTokenSecret(null);
 // These entries are dropped so the request-token step neither sends nor signs the token and
 // verifier.
 OAuthParameters.Remove(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1068));
@@ -134,9 +135,9 @@ var signatureBase = new StringBuilder();
 // string, joined by '&'.
 signatureBase.Append(method).Append('&').Append(UrlEncode(normalizedUrl)).Append('&');
 var queryParameters = ParseQuery(uri.Query);
-// Sorting by key with the default string comparer fixes the parameter order in the signature base.
+// Sorting by key with the ordinal string comparer fixes the parameter order in the signature base.
 // Add throws if a query parameter has the same name as a parameter already present.
-var sortedParameters = new SortedDictionary<string, string>(OAuthParameters);
+var sortedParameters = new SortedDictionary<string, string>(OAuthParameters, StringComparer.Ordinal);
 foreach (var queryParameter in queryParameters)
 {
 sortedParameters.Add(queryParameter.Key, queryParameter.Value);
@@ -173,11 +174,11 @@ public static string UrlEncode(string value)
 {
 var builder = new StringBuilder();
 char symbol;
-// Each UTF-16 char is checked on its own. A char outside the allowed set becomes '%' followed by
-// its formatted numeric code, one escape per char. A null value throws here.
-foreach (char character in value)
+// Each UTF-8 byte is checked on its own. A byte outside the allowed set becomes '%' followed by
+// its formatted numeric code, one escape per byte. A null value throws here.
+foreach (byte character in Encoding.UTF8.GetBytes(value))
 {
-symbol = character;
+symbol = (char)character;
 if (PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(3566).IndexOf(symbol) != -1)
 {
 builder.Append(symbol);
