@@ -25,7 +25,7 @@ namespace Cloud4Shared.Folders {
                 // The parent is built from Parent_Id on first use through the constructor that
                 // calls LoadInfo, so each missing ancestor costs one web request, and its FullPath
                 // recurses upward in turn.
-                if (_Parent == null && Parent_Id != null) {
+                if (_Parent == null && !string.IsNullOrEmpty(Parent_Id)) {
                     _Parent = new Cloud4SharedFolder(Parent_Id, (CloudProvider4Shared)CloudProvider);
                 }
                 if (_Parent != null) {
