@@ -247,7 +247,7 @@ namespace Cloud4SharedModel
             {
                 try
                 {
-                    string empty = this._properties["thumb"] as string;
+                    string empty = this._details["thumb"] as string;
                     WebClient webClient = new WebClient();
                     string authorization = OAuthHelper.GetAuthorizationHeader(
                         ((CloudProvider4Shared) base.CloudProvider).GetAccessToken(), ((CloudProvider4Shared) base.CloudProvider).GetAccessTokenSecret(), empty, "GET");
