@@ -86,7 +86,16 @@ namespace CloudClientCloud4Shared
                 WebClient wc = new WebClient();
                 string ua  = WebHelper.GetLoginUserAgent(t, m_chal, "");
                 wc.Headers.Add("User-Agent", ua);
-                string sPage2 = wc.UploadString("https://www.4shared.com/web/login", "");
+                string sPage2;
+                try
+                {
+                    sPage2 = wc.UploadString("https://www.4shared.com/web/login", "");
+                }
+                catch (System.Net.WebException)
+                {
+                    this.Close();
+                    return;
+                }
                 string secureKey = Regex.Match(sPage2, "Document\\.location\\.replace\\(\"(.*)\"\\)").Groups[1].Value;
                 string phpSessId = Regex.Match(sPage2, "var challenge = '(.*)';").Groups[1].Value;
                 Tokens = new Dictionary<string, string>();
