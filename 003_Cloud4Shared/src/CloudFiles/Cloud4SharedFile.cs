@@ -242,7 +242,7 @@ namespace  CloudFiles
                 {
                     string escapedFolder = "To=https%3A%2F%2Fwebdav.4shared.com%2F" + folderDest.Id;
                     string url = "https://webdav.4shared.com/" + Id + "?method=MOVE";
-                    string method = url + "?" + escapedFolder;
+                    string method = url + "&" + escapedFolder;
                     string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
                          ((CloudProvider4Shared)CloudProvider).Password, method, "MOVE");
 
@@ -287,7 +287,7 @@ namespace  CloudFiles
                 {
                     string escapedFolder = "To=https%3A%2F%2Fwebdav.4shared.com%2F" + folderDest.Id;
                     string url = "https://webdav.4shared.com/" + Id + "?method=COPY";
-                    string method = url + "?" + escapedFolder;
+                    string method = url + "&" + escapedFolder;
                     string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
                          ((CloudProvider4Shared)CloudProvider).Password, method, "MOVE");
 
