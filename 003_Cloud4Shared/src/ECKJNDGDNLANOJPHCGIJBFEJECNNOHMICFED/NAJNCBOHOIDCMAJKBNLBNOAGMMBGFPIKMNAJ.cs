@@ -100,11 +100,10 @@ namespace ECKJNDGDNLANOJPHCGIJBFEJECNNOHMICFED
                 {
                     Parent_Id = null;
                 }
-                else
+                else if (_Parent != null)
                 {
-                    // Any other value takes the id from _Parent, so _Parent must already be set
-                    // before this runs. The value read from the dictionary is only compared and
-                    // never stored.
+                    // Any other value takes the id from _Parent when it is set. Without a parent,
+                    // Parent_Id is left as it is: the value read is no folder id.
                     Parent_Id = _Parent.Id;
                 }
                 if (d.ContainsKey(Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(114)) && d[Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(114)] != null)
@@ -247,8 +246,8 @@ namespace ECKJNDGDNLANOJPHCGIJBFEJECNNOHMICFED
                 url = Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(608) + Id + Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(770) + CloudProvider4Shared.EKABJDONPPCJKECCMCMJCIIBJPENHDAPJHJO + Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(744);
                 mo = FFGJFPLIAGFFECLOEPAOPKILAHDELDNOGJCF.JKJFNCOCCNCFIKLOKCAKHGGMPOIDFLNBEAOD(((CloudProvider4Shared)this.CloudProvider).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL(), ((CloudProvider4Shared)this.CloudProvider).EMDAADNPMHPMHCJANPGGLEKDKEOAIAIGJBBD(), url, Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(0));
                 o.Encoding = Encoding.UTF8;
-                o.Headers.Add(Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(330), Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(10));
-                o.Headers.Add(Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(46), mo);
+                o.Headers.Set(Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(330), Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(10));
+                o.Headers.Set(Texts.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(46), mo);
                 var sfolderlist = o.DownloadString(url);
                 ParseListing(sfolderlist, r);
             }
