@@ -314,9 +314,9 @@ namespace OAuthSigning
             stringBuilder.Append(method).Append('&').Append(PercentEncode(text))
                          .Append('&');
             Dictionary<string, string> dictionary = ParseQuery(uri.Query);
-            // Keys are ordered by the default string comparer. The signature base depends on this
+            // Keys are ordered by the ordinal string comparer. The signature base depends on this
             // order, so the server must order them the same way.
-            SortedDictionary<string, string> sortedDictionary = new SortedDictionary<string, string>((IDictionary<string, string>)Parameters);
+            SortedDictionary<string, string> sortedDictionary = new SortedDictionary<string, string>((IDictionary<string, string>)Parameters, StringComparer.Ordinal);
             foreach (KeyValuePair<string, string> item in dictionary)
             {
                 // Add throws ArgumentException if a query key already exists among the current
