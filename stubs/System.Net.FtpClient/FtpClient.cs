@@ -14,6 +14,8 @@ namespace System.Net.FtpClient
 
     public enum FtpDataType { ASCII = 0, Binary = 1 }
 
+    public enum FtpEncryptionMode { None = 0, Implicit = 1, Explicit = 2 }
+
     public enum FtpFileSystemObjectType { File = 0, Directory = 1, Link = 2 }
 
     public enum FtpListOption { SizeModify }
@@ -45,11 +47,13 @@ namespace System.Net.FtpClient
         public int Port { get; set; }
         public NetworkCredential Credentials { get; set; }
         public FtpDataConnectionType DataConnectionType { get; set; }
+        public FtpEncryptionMode EncryptionMode { get; set; }
 
         FluentFTP.FtpClient NewConnection()
         {
             var c = new FluentFTP.FtpClient(Host, Credentials, Port);
             c.Config.DataConnectionType = DataConnectionType == FtpDataConnectionType.AutoActive ? FluentFTP.FtpDataConnectionType.AutoActive : FluentFTP.FtpDataConnectionType.AutoPassive;
+            c.Config.EncryptionMode = (FluentFTP.FtpEncryptionMode)EncryptionMode;
             c.Connect();
             return c;
         }

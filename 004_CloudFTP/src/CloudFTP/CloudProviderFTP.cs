@@ -33,7 +33,8 @@ namespace CloudFTP
         public FtpClient GetFtpClient()
         {
             if (_Client != null && _Client.Port == _Port && _Client.Host == _Server && _Client.Credentials.UserName == _UserName
-                && _Client.Credentials.Password == _Password && _Client.DataConnectionType == (_Passive ? FtpDataConnectionType.AutoPassive : FtpDataConnectionType.AutoActive))
+                && _Client.Credentials.Password == _Password && _Client.DataConnectionType == (_Passive ? FtpDataConnectionType.AutoPassive : FtpDataConnectionType.AutoActive)
+                && _Client.EncryptionMode == (_SSL ? FtpEncryptionMode.Explicit : FtpEncryptionMode.None))
             {
                 return _Client;
             }
@@ -43,6 +44,7 @@ namespace CloudFTP
             _Client.Host = _Server;
             _Client.Credentials = new System.Net.NetworkCredential(_UserName, _Password);
             _Client.DataConnectionType = _Passive ? FtpDataConnectionType.AutoPassive : FtpDataConnectionType.AutoActive;
+            _Client.EncryptionMode = _SSL ? FtpEncryptionMode.Explicit : FtpEncryptionMode.None;
             return _Client;
         }
 
