@@ -135,6 +135,7 @@ namespace CloudSFTP
         _Account.SetProperty(Name + "_Password", Utils.ProtectString(_Password));        
         _Account.SetProperty(Name + "_ServerName", Utils.ProtectString(_Host)); 
         _Account.SetProperty(Name + "_PrivateKeyFile", Utils.ProtectString(_PrivateKeyFile));        
+        _Account.SetProperty(Name + "_Passphrase", Utils.ProtectString(_Passphrase));
         _Account.SetProperty(Name + "_PortNumber", _Port.ToString());
 
       }
