@@ -139,9 +139,21 @@ namespace CloudSFTP
                 LoggedAccount.SetProperty(Name + ".Password", Utils.ProtectString(password));
                 LoggedAccount.SetProperty(Name + ".Host", Utils.ProtectString(host));
                 LoggedAccount.SetProperty(Name + ".ssh_key_file", Utils.ProtectString(ssh_key_file));
+                LoggedAccount.SetProperty(Name + ".ssh_pass_file", Utils.ProtectString(ssh_pass_file));
                 // The port is stored as plain text, while the other values go through
                 // ProtectString.
                 LoggedAccount.SetProperty(Name + ".Port", port.ToString());
+                // The connections were made with the old values.
+                if (cliente != null)
+                {
+                    cliente.Dispose();
+                    cliente = null;
+                }
+                if (sshclient != null)
+                {
+                    sshclient.Dispose();
+                    sshclient = null;
+                }
             }
         }
 
