@@ -151,7 +151,7 @@ namespace CloudSFTP
         internal void SetFullPath()
         {
             Parent_Id = Parent.Id;
-            Id = Parent.Id + Name + StringTable.Get(0);
+            Id = Parent.Id.TrimEnd(StringTable.Get(0).ToCharArray()) + StringTable.Get(0) + Name + StringTable.Get(0);
 
             if (Files != null)
             {
@@ -178,7 +178,7 @@ namespace CloudSFTP
                 if (_Parent == null)
                     return false;
 
-                string newFileName = Id;
+                string newFileName = Id.TrimEnd(StringTable.Get(0).ToCharArray());
                 newFileName = newFileName.Substring(0, newFileName.LastIndexOf(StringTable.Get(0)))+StringTable.Get(0) + newName;
                 ((CloudSFTP.CloudProviderSFTP)CloudProvider).GetFtpClient().RenameFile(Id, newFileName);
                 Name = newName;
