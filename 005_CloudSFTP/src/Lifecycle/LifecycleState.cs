@@ -72,9 +72,9 @@ namespace Lifecycle
 			{
 				return false;
 			}
-			// Reads the field again after the exchange. Running here means this call moved it out
+			// The exchange returns the prior value. Paused here means this call moved it out
 			// of Paused.
-			if (state == Running)
+			if (previous == Paused)
 			{
 				return true;
 			}
@@ -83,7 +83,7 @@ namespace Lifecycle
 			{
 				return false;
 			}
-			if (state == Running)
+			if (previous == Stopped)
 			{
 				return true;
 			}
