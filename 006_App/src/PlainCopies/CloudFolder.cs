@@ -371,9 +371,9 @@ namespace App.Folders
 
                 foreach (CloudFolder node in SubDirectories) //recursive copy folders
                 {
-                    // Short-circuits, so after one failing subfolder the rest are skipped; a
-                    // non-bool result throws and becomes an error.
-                    success = success && (bool)node.Copy(nextSucc);
+                    // Every subfolder is copied, also after a failing one; a non-bool result
+                    // throws and becomes an error.
+                    success = (bool)node.Copy(nextSucc) && success;
                 }
 
                 return success;
