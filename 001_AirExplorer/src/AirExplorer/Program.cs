@@ -57,7 +57,11 @@ namespace AirExplorer
                 {
                     NotifyRunningInstance();
                 }
-                Application.Run(context);
+                // A cancelled startup password leaves the context with no window: no loop then.
+                if (context.GetWindowCount() > 0)
+                {
+                    Application.Run(context);
+                }
             }
             else
             {
