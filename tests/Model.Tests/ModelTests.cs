@@ -108,6 +108,21 @@ namespace Model.Tests
             Assert.Null(root.GetFileByName("gone"));
             Assert.Equal(2, root.Files.Count);
         }
+
+        [Fact]
+        public void FolderCopyGoesOnAfterAFailedSubfolder()
+        {
+            var provider = new MemoryProvider();
+            var source = new MemoryFolder("src", provider);
+            source.Folders.Add(new MemoryFolder("a", provider) { Fails = true });
+            source.Folders.Add(new MemoryFolder("b", provider));
+            var destination = new MemoryFolder("dest", provider);
+            var copy = new MemoryFolder("src", provider);
+            destination.Folders.Add(copy);
+
+            Assert.False((bool)source.Copy(destination));
+            Assert.Contains(copy.Folders, folder => folder.Name == "b");
+        }
     }
 
     public class ResultTests
