@@ -75,6 +75,7 @@ namespace Explorer.Tests
                 case "open": Open(); break;
                 case "dragdrop": DragDrop(); break;
                 case "simultaneous": Simultaneous(); break;
+                case "simultaneouscopy": SimultaneousCopy(); break;
                 case "copyconflict": CopyConflict(); break;
                 case "restart": Restart(); break;
                 case "retry": Retry(); break;
@@ -394,6 +395,28 @@ namespace Explorer.Tests
                 Console.WriteLine("uploaded " + name + " " + new FileInfo(Path.Combine(root, name)).Length);
                 File.Delete(Path.Combine(local, name));
                 File.Delete(Path.Combine(root, name));
+            }
+        }
+
+        /// <summary>
+        /// Three 64 MB copies between the account's panes (into rdir) with one simultaneous download and upload allowed:
+        /// the kernel never runs two at once (prints the most seen running together).
+        /// </summary>
+        static void SimultaneousCopy()
+        {
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousUploads", 1);
+            AppSettings.GetInstance().configStore.SetValue("SimultaneousDownloads", 1);
+            OpenSecondPane();
+            Select(Cloud(), "x.bin", "y.bin", "z.bin");
+            Call("buttonLeftToRight_Click", null, EventArgs.Empty);
+            List<CloudTask> tasks = Kernel.Instance.Tasks.GetList();
+            int most = 0;
+            Kernel.Instance.Start();
+            WaitFor(() => { lock (tasks) { most = Math.Max(most, tasks.Count(t => t.State == TaskState.Running)); return tasks.All(t => t.State == TaskState.Completed); } });
+            Console.WriteLine("most running " + most);
+            foreach (string name in new[] { "x.bin", "y.bin", "z.bin" })
+            {
+                Console.WriteLine("copied " + name + " " + new FileInfo(Path.Combine(root, "rdir", name)).Length);
             }
         }
 

@@ -226,6 +226,18 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void Queue_RunsNoMoreCopiesThanTheSimultaneousSettings()
+        {
+            foreach (string name in new[] { "x.bin", "y.bin", "z.bin" })
+            {
+                File.WriteAllBytes(server.Disk(name), new byte[64 << 20]);
+            }
+            string output = Run("simultaneouscopy");
+            Assert.Contains("most running 1", output);
+            Assert.Contains("copied z.bin " + (64 << 20), output);
+        }
+
+        [Fact]
         public void QueueView_RetryRunsFailedTaskAtOnce()
         {
             string output = Run("queueretry");
