@@ -98,6 +98,7 @@ namespace Explorer.Tests
                 case "localopen": LocalOpen(); break;
                 case "encrypt": Encrypt(); break;
                 case "zipupload": ZipUpload(); break;
+                case "zipenter": ZipEnter(); break;
                 case "pro": Pro(); break;
             }
             // Closed as the program's context closes its last window: state saved, the kernel's thread ends.
@@ -989,6 +990,22 @@ namespace Explorer.Tests
                     Console.WriteLine("zipped " + entry.Name + " " + new StreamReader(zip.GetInputStream(entry)).ReadToEnd());
                 }
             }
+        }
+
+        /// <summary>Zip uploads switched on with Enter in the zip options dialog, a password typed in both boxes.</summary>
+        static void ZipEnter()
+        {
+            using (OnDialogs(dialog =>
+            {
+                Field<CheckBox>(dialog, "_FilterSystem").Checked = true;
+                Field<TextBox>(dialog, "m_StubSystem").Text = Field<TextBox>(dialog, "m_RegSystem").Text = "pw";
+                typeof(Form).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { Keys.Enter });
+            }))
+            {
+                Switch("ZipUploads");
+            }
+            AirExplorer.Classes.PageObject zip = Field<AirExplorer.Classes.PageObject>(Cloud(), "zipOptions");
+            Console.WriteLine("zip " + (zip != null) + " password " + zip?.Password);
         }
 
         /// <summary>Without a licence, each of the cloud pane's toolbar buttons clicked (the Pro dialog closed); then the buttons' state.</summary>

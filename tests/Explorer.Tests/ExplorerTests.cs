@@ -454,6 +454,14 @@ namespace Explorer.Tests
         }
 
         [Fact]
+        public void ZipUploads_EnterInTheDialogKeepsItsSettings()
+        {
+            string output = Run("zipenter");
+            Assert.Contains("dialog StructSystem", output);
+            Assert.Contains("zip True password pw", output);
+        }
+
+        [Fact]
         public void FreeEdition_ToolbarSwitchesShowTheProDialogAndStayOff()
         {
             string output = Run("pro");
