@@ -35,7 +35,7 @@ namespace AirExplorer.Listeners
                 mail.Subject = (settings.GetBool("email.prefixenable", true) ? settings.GetString("email.prefix", "[" + StringUtils.SizeFormatter.ProgramNameLong + "] ") : "") + subject;
                 mail.Body = body;
                 mail.IsBodyHtml = isHtml;
-                client.Port = Int32.Parse(settings.GetString("email.port", "465"));
+                client.Port = Int32.Parse(settings.GetString("email.port", "587"));
                 client.UseDefaultCredentials = false;
                 client.EnableSsl = settings.GetBool("email.enablessl", true);
                 client.Credentials = new NetworkCredential(CloudClient.Export.Utils.UnProtectString(settings.GetString("email.user", "")), CloudClient.Export.Utils.UnProtectString(settings.GetString("email.password", "")));
