@@ -406,10 +406,10 @@ namespace Renci.Writers
 			// The default subject prefix is the CalcStub() text in square brackets followed by a
 			// space, so the prefix and "Test eMail" stay separated.
 			_ConfigurationSingleton.Text = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.AssetInvocation("email.prefix", "[" + CalcStub() + "] ");
-			// The port is stored as text. Port 465 is the default and matches one of the three
+			// The port is stored as text. Port 587 is the default and matches one of the three
 			// combo entries, 25, 465 and 587. The list is DropDownList, so text not in it is not
 			// shown.
-			_StructSingleton.Text = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.AssetInvocation("email.port", "465");
+			_StructSingleton.Text = StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.AssetInvocation("email.port", "587");
 			// The mail user is stored through the same CountSetter/ResolveSetter pair as the
 			// passwords.
 			authenticationSingleton.Text = CountSetter(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.AssetInvocation("email.user", ""));
