@@ -126,11 +126,11 @@ namespace AirExplorer.Items
                                 // Creation time is sent only for a new file; a new version of an
                                 // existing file sends only the modified time.
                                 if (_WrapperCode != DateTime.MinValue) {
-                                    text3 = text3 + ", \"content_created_at\": \"" + _WrapperCode.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz") + "\"";
+                                    text3 = text3 + ", \"content_created_at\": \"" + _WrapperCode.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture) + "\"";
                                 }
                             }
                             if (m_DefinitionCode != DateTime.MinValue) {
-                                text3 = text3 + ", \"content_modified_at\": \"" + m_DefinitionCode.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz") + "\"";
+                                text3 = text3 + ", \"content_modified_at\": \"" + m_DefinitionCode.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture) + "\"";
                             }
                             text3 += "}";
                             nameValueCollection.Add("attributes", text3);
