@@ -620,7 +620,7 @@ namespace AirExplorer.Resolver
 
                 if (form.ResolveConfiguration())
                 {
-                    data += ", \"unshared_at\": \"" + form.RateEvent().ToString("yyyy-MM-ddTHH:mm:sszzz") + "\"";
+                    data += ", \"unshared_at\": \"" + form.RateEvent().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture) + "\"";
                 }
                 else
                 {
@@ -743,7 +743,7 @@ namespace AirExplorer.Resolver
                     if (durationMinutes > 0)
                     {
                         DateTime date = DateTime.Now + new TimeSpan(0, durationMinutes, 0);
-                        expireat = ",\"expires_at\": \"" + date.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz") + "\"";
+                        expireat = ",\"expires_at\": \"" + date.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture) + "\"";
                     }
                     String data = "{\"lock\":{\"type\":\"lock\"" + expireat + ",\"is_download_prevented\":" + lockDownload.ToString().ToLower() + "}}";
                     client.Headers.Add("Authorization", "Bearer " + (SetupMap() as CustomerModelConsumer).AccessToken);
