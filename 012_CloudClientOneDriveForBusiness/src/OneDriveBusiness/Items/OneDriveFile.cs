@@ -163,7 +163,7 @@ namespace OneDriveBusiness.Items {
             try {
                 // The format has no fraction or zone marker, so sub-second precision and
                 // DateTime.Kind are not sent.
-                string s = "{\"fileSystemInfo\" : {\"CreatedDateTime\": \"" + d.ToString("yyyy-MM-ddTHH:mm:ss") + "\", \"LastModifiedDateTime\": \"" + d1.ToString("yyyy-MM-ddTHH:mm:ss") + "\"}}";
+                string s = "{\"fileSystemInfo\" : {\"CreatedDateTime\": \"" + d.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "\", \"LastModifiedDateTime\": \"" + d1.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "\"}}";
                 var d3 =  (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), s, "PATCH");
                 LoadProperties(d3);
             }
