@@ -294,6 +294,19 @@ namespace Sync.Tests
             Assert.Contains(Log.Instance.GetItems(), i => i.Message.Contains("No such file or directory") && i.Message.Contains(Path.Combine(p.local, "refused.txt")));
         }
 
+        /// <summary>Two folders of the one FTP account: the file copied to the right stays on the left.</summary>
+        [Fact]
+        public void Mirror_WithinOneAccount_KeepsTheSourceFile()
+        {
+            var p = Pair();
+            string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory(S.Disk(name));
+            Root.Refresh();
+            Sync(p.right, Root.GetSubfolderByName(name), new DefaultSyncOptions());
+            Assert.Equal("only right", Read(S.Disk(name), "onlyright.txt"));
+            Assert.Equal("only right", Read(p.remote, "onlyright.txt"));
+        }
+
         /// <summary>Saved syncs are behind the licence check in the program (the tests start behind it).</summary>
         [Fact]
         public void SaveAndLoad_ThroughSyncTasksXml_AndUnknownNameIsNotFound()
