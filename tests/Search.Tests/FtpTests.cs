@@ -96,6 +96,14 @@ namespace Search.Tests
         }
 
         [Fact]
+        public void SearchWithNoAccount_LeavesTheViewUsable()
+        {
+            string[] output = Run("noaccount").Split(new[] { "--" }, StringSplitOptions.None);
+            Assert.DoesNotContain("result ", output[0]);
+            Assert.Contains("result ROOT/report-top.txt", output[1]);
+        }
+
+        [Fact]
         public void SearchInFolder_FindsOnlyBelowTheFolder()
         {
             string output = Run("folder");

@@ -84,6 +84,15 @@ namespace Search.Tests
                     });
                     Search("report");
                     break;
+                case "noaccount":
+                    // No account to search: the view is usable again at once, and searches once the account is back.
+                    Field<ToolStripButton>(main, "toolStripButtonSearch").PerformClick();
+                    ZALRIZO.AccountManager.GetInstance().List.Clear();
+                    Search("report");
+                    Console.WriteLine("--");
+                    ZALRIZO.AccountManager.GetInstance().List.Add(account);
+                    Search("report");
+                    break;
                 case "folder":
                     CloudExplorerControl pane = OpenPane(account, "ROOT/docs");
                     Menu(Field<ListView>(pane, "listView"), "SEARCH");
