@@ -192,4 +192,61 @@ namespace Model.Tests
             Assert.True(loaded.SavePassword);
         }
     }
+
+    /// <summary>A segment of a parallel download (bytes 0-9, the end included) from a local server that serves the range asked.</summary>
+    public class SegmentTests
+    {
+        static readonly byte[] Data = System.Text.Encoding.ASCII.GetBytes("0123456789");
+        bool shortBody;
+
+        [Fact]
+        public void ASegmentSucceedsOnlyWithItsLastByteWritten()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new System.Threading.Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var c = listener.GetContext();
+                    string[] range = c.Request.Headers["Range"].Substring(6).Split('-');
+                    // With shortBody the body ends one byte before the end asked.
+                    int from = int.Parse(range[0]), to = int.Parse(range[1]) + (shortBody ? 0 : 1);
+                    c.Response.StatusCode = 206;
+                    c.Response.ContentLength64 = to - from;
+                    c.Response.OutputStream.Write(Data, from, to - from);
+                    c.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            using (var file = new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite))
+            {
+                // Resumed with all but the last byte written.
+                file.Write(Data, 0, 9);
+                file.WriteByte(0);
+                Assert.Equal(CloudClient.SegmentState.Success, Run(9, port, file));
+                byte[] written = new byte[10];
+                file.Position = 0;
+                file.Read(written, 0, 10);
+                Assert.Equal(Data, written);
+                shortBody = true;
+                Assert.Equal(CloudClient.SegmentState.Failed, Run(0, port, file));
+            }
+            listener.Close();
+        }
+
+        static CloudClient.SegmentState Run(long position, int port, FileStream file)
+        {
+            var segment = new FileDownload.Segments.SegmentDownloader(0, 9, position, (System.Net.HttpWebRequest)System.Net.WebRequest.Create("http://127.0.0.1:" + port + "/f"), null, file, null);
+            var done = new System.Threading.ManualResetEventSlim();
+            segment.Completed += delegate { done.Set(); };
+            segment.Start();
+            Assert.True(done.Wait(30000));
+            return segment.State;
+        }
+    }
 }
