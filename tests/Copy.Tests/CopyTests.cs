@@ -67,6 +67,20 @@ namespace Copy.Tests
         }
 
         [Fact]
+        public void RootsKeepTheirCreationTimeToTheSecond()
+        {
+            Directory.CreateDirectory(Path.Combine(server.Root, "Dated"));
+            DateTime created = Directory.GetCreationTimeUtc(Path.Combine(server.Root, "Dated"));
+            string[] tokens = server.IssueTokens();
+            ICloudProvider provider = SignedIn(tokens[0], tokens[1]);
+
+            Assert.True(provider.Initialize());
+
+            DateTime expected = new DateTime(created.Year, created.Month, created.Day, created.Hour, created.Minute, created.Second, DateTimeKind.Utc);
+            Assert.Equal(expected, provider.Roots.Single(r => r.Name == "Dated").CreatedTime.ToUniversalTime());
+        }
+
+        [Fact]
         public void TokensTheServiceRefusesFailTheStart()
         {
             ICloudProvider provider = SignedIn("not-issued", "not-issued");
