@@ -76,8 +76,8 @@ namespace CloudClientCloudCopy
                 // The listing value is unboxed directly as an int, so it must arrive as a JSON
                 // number. It is read as seconds and scaled to milliseconds, so 60 becomes 60000.
                 // Created and updated times both come from this one field.
-                CreatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000.0f);
-                UpdatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000.0f);
+                CreatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000L);
+                UpdatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000L);
             }
 
             if (d.ContainsKey(StringTable.Get(238)) && d[StringTable.Get(238)] !=null)
@@ -132,8 +132,8 @@ namespace CloudClientCloudCopy
                         // Unlike Load, here the timestamp is expected as a string and parsed. A
                         // non-string value makes the cast throw, and the outer catch then returns
                         // false.
-                        CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
-                        UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
+                        CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000L);
+                        UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000L);
                     }
                 }
                 catch (WebException w2)
@@ -227,8 +227,8 @@ namespace CloudClientCloudCopy
                     Id = (string)parsedjson[StringTable.Get(196)];
                     if (parsedjson.ContainsKey(StringTable.Get(208)) && parsedjson[StringTable.Get(208)] != null)
                     {
-                        CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
-                        UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000.0f);
+                        CreatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000L);
+                        UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000L);
                     }
                 }
                 catch (WebException w2)
