@@ -103,8 +103,8 @@ namespace CloudClientCloudCopy
             WebClient w = new WebClient();
             try
             {
-                // Only the id is URI-escaped. The new name is appended as given.
-                string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(250) + new_name + StringTable.Get(266);
+                // The id is URI-escaped and the new name encoded.
+                string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(250) + OAuthSigner.UrlEncode(new_name) + StringTable.Get(266);
 
                 var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)this.CloudProvider).GetAccessToken(), ((CloudProviderCopy)this.CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
 
