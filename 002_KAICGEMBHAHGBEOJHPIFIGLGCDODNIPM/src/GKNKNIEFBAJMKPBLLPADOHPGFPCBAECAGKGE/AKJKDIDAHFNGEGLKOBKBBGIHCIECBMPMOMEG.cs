@@ -104,9 +104,9 @@ namespace GKNKNIEFBAJMKPBLLPADOHPGFPCBAECAGKGE
                 if (properties.ContainsKey("created") && properties["created"] != null)
                 {
                     // The unboxing cast requires the deserialized value to be a boxed int. It is
-                    // scaled by 1000 as a float, so 1500 becomes 1500000f.
-                    CreatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH((int)(properties["created"]) * 1000f);
-                    UpdatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH((int)(properties["created"]) * 1000f);
+                    // scaled by 1000, so 1500 becomes 1500000.
+                    CreatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH((int)(properties["created"]) * 1000L);
+                    UpdatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH((int)(properties["created"]) * 1000L);
                 }
                 if (properties.ContainsKey("size") && properties["size"] != null)
                 {
@@ -305,8 +305,8 @@ namespace GKNKNIEFBAJMKPBLLPADOHPGFPCBAECAGKGE
                     {
                         // Unlike InitProperties, this response must carry "created" as a string of
                         // digits.
-                        CreatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000f);
-                        UpdatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000f);
+                        CreatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000L);
+                        UpdatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000L);
                     }
                     FixupTree();
                 }
@@ -358,8 +358,8 @@ namespace GKNKNIEFBAJMKPBLLPADOHPGFPCBAECAGKGE
                     Id = (string)src["path"];
                     if (src.ContainsKey("created") && src["created"] != null)
                     {
-                        CreatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000f);
-                        UpdatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000f);
+                        CreatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000L);
+                        UpdatedTime = CloudClient.CloudCopy.CloudProviderCopy.MBGNFADBODKNIOHGHOEJGDNODGNHFKLLCJGH(int.Parse((string)(src["created"])) * 1000L);
                     }
                 }
                 catch (System.Net.WebException exc)
