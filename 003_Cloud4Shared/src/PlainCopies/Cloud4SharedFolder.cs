@@ -77,7 +77,7 @@ namespace Cloud4Shared.Folders
 		{
 			get
 			{
-				if (_Parent == null && this.Parent_Id != null)
+				if (_Parent == null && !string.IsNullOrEmpty(this.Parent_Id))
 				{
 					_Parent = new Cloud4SharedFolder(this.Parent_Id, (CloudProvider4Shared)this.CloudProvider);
 				}
