@@ -176,7 +176,7 @@ namespace SftpFolders
             {
                 // The root has no parent and cannot be renamed. false converts to a CloudResult.
                 if (_Parent == null) return false;
-                string newpath = Id;
+                string newpath = Id.TrimEnd('/');
                 // Keeps the directory part and swaps the last segment, e.g. "/data/old" with name
                 // "new" gives "/data/new".
                 newpath = newpath.Substring(0, newpath.LastIndexOf("/")) + "/" + name;
