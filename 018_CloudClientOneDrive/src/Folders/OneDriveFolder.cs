@@ -456,6 +456,7 @@ namespace Folders
 
 					wc.UploadString(((CloudProviderOneDrive) CloudProvider).RootUri+GetItemPath() + "/" + ((CloudProviderOneDrive)CloudProvider).GetPrefix() + "copy?@microsoft.graph.conflictBehavior=rename", "POST", jsonReqString);
 					string location = wc.ResponseHeaders["Location"];
+					string copyError = null;
 					try
 					{
 						// Polls every 2 s for up to 1200 tries, so about 40 minutes at most before
@@ -470,7 +471,9 @@ namespace Folders
 								System.Threading.Thread.Sleep(2000);
 								locationJson = downWc.DownloadString(location);
 								attemptsLeft--;
-							} while (!locationJson.Contains("completed") && attemptsLeft > 0);
+							} while (!locationJson.Contains("completed") && !locationJson.Contains("status\":\"failed") && attemptsLeft > 0);
+							if (!locationJson.Contains("completed"))
+								copyError = "The copy operation did not complete.";
 							// Any polling failure is swallowed; the target is refreshed either
 							// way.
 							System.Threading.Thread.Sleep(1500);
@@ -480,6 +483,8 @@ namespace Folders
 					{
 						
 					}
+					if (copyError != null)
+						throw new Exception(copyError);
 				}
 				target.Refresh();
 				return true;
