@@ -545,6 +545,7 @@ namespace OneDriveBusiness
 					// in the Location header, which is polled below.
 					webClient.UploadString(((CloudProviderOneDriveForBusiness)base.CloudProvider).RouteBase + this.GetResourcePath() + "/copy", "POST", content);
 					string location = webClient.ResponseHeaders["Location"];
+					string copyError = null;
 					try
 					{
 						// Polls every 2 s, up to 1200 times, so the wait is capped at about 2400 s
@@ -560,16 +561,19 @@ namespace OneDriveBusiness
 								responsejson = checker.DownloadString(location);
 								timeout--;
 							}
-							while (!responsejson.Contains("\"percentageComplete\":100") && timeout > 0);
+							while (!responsejson.Contains("\"percentageComplete\":100") && !responsejson.Contains("status\":\"failed") && timeout > 0);
+							if (!responsejson.Contains("\"percentageComplete\":100"))
+								copyError = "The copy operation did not complete.";
 							Thread.Sleep(1500);
 						}
 					}
 					catch
 					{
 					}
+					if (copyError != null)
+						throw new Exception(copyError);
 				}
-				// The destination is re-listed whether or not the monitor ever reported 100
-				// percent.
+				// The destination is re-listed once the monitor reports 100 percent or polling fails.
 				destination.Refresh();
 				result = true;
 			}

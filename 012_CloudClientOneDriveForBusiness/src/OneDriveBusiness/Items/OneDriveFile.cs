@@ -262,6 +262,7 @@ namespace OneDriveBusiness.Items {
                     w.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                     w.UploadString((CloudProvider as CloudProviderOneDriveForBusiness).RouteBase + GetResourcePath() + "/copy", "POST", s);
                     string s3 = w.ResponseHeaders["Location"];
+                    string copyError = null;
                     try {
                         // The Location response header is polled every 2 seconds, at most 1200
                         // times, so the wait is capped at about 40 minutes. Errors while polling
@@ -273,13 +274,17 @@ namespace OneDriveBusiness.Items {
                                 System.Threading.Thread.Sleep(2000);
                                 res = w2.DownloadString(s3);
                                 timeout--;
-                            } while (!res.Contains("\"percentageComplete\":100") && timeout > 0);
+                            } while (!res.Contains("\"percentageComplete\":100") && !res.Contains("status\":\"failed") && timeout > 0);
+                            if (!res.Contains("\"percentageComplete\":100"))
+                                copyError = "The copy operation did not complete.";
                             // Pause after completion before refreshing the target folder.
                             System.Threading.Thread.Sleep(1500);
                         }
                     }
                     catch {
                     }
+                    if (copyError != null)
+                        throw new Exception(copyError);
                 }
 
                 d.Refresh();
