@@ -96,6 +96,21 @@ namespace FtpSftp.Tests
             Assert.True(Plugin.Create("SFTP").DoLogin(a));
         }
 
+        /// <summary>A passphrase typed in the dialog is kept for the next login with that key.</summary>
+        [Fact]
+        public void EditParameters_StoresTheKeyPassphrase()
+        {
+            string key = S.Root + ".sshd/key-pp";
+            File.Copy(S.KeyFile, key, true);
+            System.Diagnostics.Process.Start("ssh-keygen", "-q -p -P \"\" -N pp -f " + key).WaitForExit();
+            Account a = Account("", key);
+            var dialog = Plugin.Answer("FormSFTPLogin", f => Plugin.Field(f, "textBoxPrivateKeyPassword").Text = "pp", "btnOk");
+            Plugin.Create("SFTP").EditParameters(a);
+            Assert.True(dialog.Result);
+            Assert.Equal("pp", Utils.UnProtectString(a.GetPropertyString("SFTP.ssh_pass_file", "")));
+            Assert.NotNull(Home(Provider(a)));
+        }
+
         [Fact]
         public void Browse_ListsFoldersAndFiles()
         {
@@ -143,6 +158,18 @@ namespace FtpSftp.Tests
             // The renamed folder is listed again under its new path.
             Assert.True(dir.Refresh());
             Assert.NotNull(dir.GetFileByName("in.txt"));
+        }
+
+        [Fact]
+        public void Rename_AFolderTwice()
+        {
+            Directory.CreateDirectory(S.Disk("ren2/dir"));
+            ICloudFolder ren = Home().GetSubfolderByName("ren2");
+            Assert.True(ren.Refresh());
+            ICloudFolder dir = ren.GetSubfolderByName("dir");
+            Assert.True(dir.Rename("dir2"));
+            Assert.True(dir.Rename("dir3"));
+            Assert.True(Directory.Exists(S.Disk("ren2/dir3")));
         }
 
         [Fact]
