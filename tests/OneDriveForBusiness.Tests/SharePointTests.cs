@@ -119,6 +119,19 @@ namespace OneDriveForBusiness.Tests
             Assert.True(System.IO.File.Exists(Path.Combine(disk, "a.txt")));
         }
 
+        /// <summary>The copy job fails on the service (the target holds a file of that name): the copy fails.</summary>
+        [Fact]
+        public void CopyOntoAFileOfTheSameNameFails()
+        {
+            ICloudFolder target = Folder("Target");
+            File("a.txt", new byte[] { 9 }, target);
+            ICloudFile file = File("a.txt", new byte[] { 1 });
+            var copy = System.Threading.Tasks.Task.Run(() => (bool)file.Copy(target));
+            Assert.True(copy.Wait(60000));
+            Assert.False(copy.Result);
+            Assert.Equal(new byte[] { 9 }, System.IO.File.ReadAllBytes(Path.Combine(disk, "Target", "a.txt")));
+        }
+
         [Fact]
         public void DeleteRemovesFileAndFolder()
         {
