@@ -72,6 +72,28 @@ namespace FtpSftp.Tests
             Assert.True(Plugin.Create("FTP").DoLogin(a));
         }
 
+        /// <summary>An account with SSL on: the client asks the server for TLS before it sends the user name.</summary>
+        [Fact]
+        public void Ssl_AsksForTlsBeforeTheUserName()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var first = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var c = listener.AcceptTcpClient())
+                {
+                    c.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("220 ready\r\n"), 0, 11);
+                    return new StreamReader(c.GetStream()).ReadLine();
+                }
+            });
+            Account a = FtpServer.AccountFor(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+            a.SetProperty("FTP.SSL", "True");
+            var dialog = Plugin.Answer("FormLoginFTP", f => { }, "btnCancel");
+            Assert.False(Plugin.Create("FTP").DoLogin(a));
+            listener.Stop();
+            Assert.Equal("AUTH TLS", first.Result);
+        }
+
         [Fact]
         public void Browse_ListsFoldersAndFiles()
         {
