@@ -377,11 +377,11 @@ namespace AirExplorer.Lists
                             }
 
                             // The loop ends on "completed" or after 1200 polls of 2 seconds each
-                            // (about 40 minutes). When the budget runs out, it falls through to a
-                            // refresh and reports success even though the copy may still be
-                            // running.
-                            if (statusResponseString.Contains("status\":\"completed") || (lCopyStatusCheckCounter <= 0))
+                            // (about 40 minutes). When the budget runs out, the copy fails.
+                            if (statusResponseString.Contains("status\":\"completed"))
                                 break;
+                            if (lCopyStatusCheckCounter <= 0)
+                                throw new Exception("The copy operation did not complete.");
                         }
 
                         // This pause gives the server time before the destination listing is

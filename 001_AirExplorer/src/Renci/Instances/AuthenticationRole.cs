@@ -297,6 +297,8 @@ namespace Renci.Instances
                                 }
                                 else if (check.Contains("status\":\"completed"))
                                     break;
+                                else if (limit <= 0)
+                                    throw new System.Exception("The copy operation did not complete.");
                             }
                             while (limit > 0);
 
