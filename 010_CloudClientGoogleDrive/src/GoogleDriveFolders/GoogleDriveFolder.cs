@@ -357,6 +357,7 @@ namespace GoogleDriveFolders
                 {
                     this.SubDirectories = new List<ICloudFolder>();
                     this.Files = new List<ICloudFile>();
+                    return true;
                 }
                     
                 ArrayList itemsList = CloudProviderGoogleDrive.ToArrayList(resultDes["files"]);
