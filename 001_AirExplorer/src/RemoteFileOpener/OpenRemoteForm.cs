@@ -136,14 +136,31 @@ namespace RemoteFileOpener
 			if (e.Error == null && !e.Cancelled)
 			{
 				// File.Move fails when the destination exists, so an older copy is deleted first.
-				if (File.Exists(this.targetPath))
+				// A target that can't be replaced (locked, no right) is told; the window still closes.
+				try
 				{
-					File.Delete(this.targetPath);
+					if (File.Exists(this.targetPath))
+					{
+						File.Delete(this.targetPath);
+					}
+					File.Move(this.targetPath + ".part", this.targetPath);
+					if (this.openWhenDone)
+					{
+						FileShell.ShellIntegration.GetInstance().OpenFile(this.targetPath);
+					}
 				}
-				File.Move(this.targetPath + ".part", this.targetPath);
-				if (this.openWhenDone)
+				catch (Exception ex)
 				{
-					FileShell.ShellIntegration.GetInstance().OpenFile(this.targetPath);
+					try
+					{
+						this.BeginInvoke(new MethodInvoker(delegate()
+						{
+							MessageBox.Show("Error opening file: " + ex.Message);
+						}));
+					}
+					catch
+					{
+					}
 				}
 			}
 			else
