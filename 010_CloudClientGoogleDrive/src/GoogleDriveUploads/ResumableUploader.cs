@@ -327,7 +327,8 @@ namespace GoogleDriveUploads
                                 responseStream.Close();
                                 // After a chunk is accepted, the server is asked for the session
                                 // state, which either raises completion or sends the next chunk.
-                                this.TryResumeUpload();
+                                if (!this.TryResumeUpload())
+                                    throw new Exception("The upload could not be continued.");
                             }
                         }
                     }
