@@ -320,7 +320,9 @@ namespace FolderSync {
                 // The slot is released before draining the stack again, so this thread can start
                 // the next refresh within the limit of 8.
                 Interlocked.Decrement(ref this.runningRefreshes);
-                ProcessPendingFolders(root, isLeft, pending);
+                if (!cancelRequested) {
+                    ProcessPendingFolders(root, isLeft, pending);
+                }
             });
         }
         /// <summary>
