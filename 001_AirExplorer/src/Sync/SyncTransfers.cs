@@ -237,9 +237,18 @@ namespace AirExplorer.Core
                 }
                 stream.Close();
                 // A file of an encrypted upload is decrypted under its own name; one that no password opens stays as it came.
-                if ((path.EndsWith(".cloudencoded") || path.EndsWith(".cloudencoded2")) && !Decrypt(ref path))
+                try
                 {
-                    Fail(Localization2.Localizer.GetInstance().TranslateFormat("UNECRYPTERROR", file.Name));
+                    if ((path.EndsWith(".cloudencoded") || path.EndsWith(".cloudencoded2")) && !Decrypt(ref path))
+                    {
+                        Fail(Localization2.Localizer.GetInstance().TranslateFormat("UNECRYPTERROR", file.Name));
+                        return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Its own name can't be written (a locked or read-only file there): this transfer fails.
+                    Fail(ex.Message);
                     return;
                 }
                 try
