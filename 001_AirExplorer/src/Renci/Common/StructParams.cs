@@ -17,7 +17,7 @@ namespace Renci.Common
             var tnThisx = x as TreeNode;
             var tnThisy = y as TreeNode;
 
-            // Only x is checked, so a special node compares equal when first but not when second.
+            // A special node compares equal whether it comes first or second.
             if (tnThisx.Parent == null && tnThisx.Level == 0 && tnThisx.Index == 0)
             {
                 return 0; //Parameters System Node
@@ -26,6 +26,11 @@ namespace Renci.Common
             if (tnThisx.Parent == null && tnThisx.Level == 0 && tnThisx.Index == 1 && tnThisx.Tag is RecycleBin)
             {
                 return 0; //Parameters Wrapper Node
+            }
+
+            if (tnThisy.Parent == null && tnThisy.Level == 0 && (tnThisy.Index == 0 || (tnThisy.Index == 1 && tnThisy.Tag is RecycleBin)))
+            {
+                return 0; //Parameters System or Wrapper Node as y
             }
 
             // string.Compare uses the current culture.
