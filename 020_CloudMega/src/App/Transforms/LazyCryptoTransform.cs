@@ -5,7 +5,7 @@ namespace App.Transforms
 {
   /// <summary>
   /// Creates the wrapped transform on first use; transforms that cannot be reused are disposed
-  /// after each call and made again next time.
+  /// after their final block and made again next time.
   /// </summary>
   internal class LazyCryptoTransform : ICryptoTransform, IDisposable
   {
@@ -29,7 +29,13 @@ namespace App.Transforms
 
     public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount)
     {
-      return this.Execute(transform => transform.TransformFinalBlock(inputBuffer, inputOffset, inputCount));
+      byte[] result = this.Execute(transform => transform.TransformFinalBlock(inputBuffer, inputOffset, inputCount));
+      if (cachedTransform != null && !cachedTransform.CanReuseTransform)
+      {
+        cachedTransform.Dispose();
+        cachedTransform = null;
+      }
+      return result;
     }
 
     public int InputBlockSize => this.Execute(transform => transform.InputBlockSize);
@@ -42,7 +48,8 @@ namespace App.Transforms
 
     private T Execute<T>(Func<ICryptoTransform, T> action)
     {
-      // Only reusable transforms are cached; a cached one stays until Dispose.
+      // The transform is cached until Dispose; one that cannot be reused is released after its
+      // final block, so its chaining state lasts through the blocks before it.
       ICryptoTransform transform = cachedTransform ?? factory();
       try
       {
@@ -50,10 +57,7 @@ namespace App.Transforms
       }
       finally
       {
-        if (!transform.CanReuseTransform)
-          transform.Dispose();
-        else
-          cachedTransform = transform;
+        cachedTransform = transform;
       }
     }
   }
