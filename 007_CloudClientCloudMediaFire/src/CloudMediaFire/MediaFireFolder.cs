@@ -555,7 +555,9 @@ namespace CloudMediaFire
         public override void OpenInWebBrowser()
         {
             // folderData is set only by UpdateFolder, so a folder made with the id-and-label
-            // constructor and never loaded has none and fails here.
+            // constructor and never loaded has none, and no link to open.
+            if (folderData == null)
+                return;
             string url = folderData["share_url"] as string;
             try
             {
