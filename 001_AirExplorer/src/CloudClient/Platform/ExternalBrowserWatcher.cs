@@ -47,7 +47,12 @@ namespace CloudClient.Platform
 			{
 				return;
 			}
-			OnUrlRequest?.Invoke(this, context.Request.Url.ToString());
+			string url = context.Request.Url.ToString();
+			// A result posted as a form (POST body) reaches the callback as the query, with the request line's own query after it.
+			if (context.Request.HttpMethod == "POST" && context.Request.HasEntityBody)
+				using (System.IO.StreamReader reader = new System.IO.StreamReader(context.Request.InputStream, context.Request.ContentEncoding))
+					url = url.Split('?')[0] + "?" + reader.ReadToEnd() + (context.Request.Url.Query.Length > 1 ? "&" + context.Request.Url.Query.Substring(1) : "");
+			OnUrlRequest?.Invoke(this, url);
 			byte[] page = Encoding.UTF8.GetBytes("<html><body>You can close this window now.</body></html>");
 			context.Response.ContentType = "text/html; charset=utf-8";
 			context.Response.OutputStream.Write(page, 0, page.Length);
