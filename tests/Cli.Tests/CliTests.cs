@@ -222,6 +222,19 @@ namespace Cli.Tests
             Assert.Equal("new", File.ReadAllText(F.Ftp.Disk("clash/same (1).txt")));
         }
 
+        /// <summary>A wildcard source (a path with "/" and no backslash) uploads the files of its folder that match.</summary>
+        [Fact]
+        public void Upload_PutsTheFilesAWildcardMatches()
+        {
+            string file = Local("w.txt");
+            File.WriteAllText(file, "matched");
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "w.log"), "other");
+            var r = Run("upload", Path.Combine(Path.GetDirectoryName(file), "*.txt"), "ftp", "ROOT/wild", Pw);
+            Assert.True(r.Code == 0, r.Output);
+            Assert.Equal("matched", File.ReadAllText(F.Ftp.Disk("wild/w.txt")));
+            Assert.False(File.Exists(F.Ftp.Disk("wild/w.log")));
+        }
+
         [Fact]
         public void ZipUpload_ZipsAFolderAndAFileWithAPassword()
         {
