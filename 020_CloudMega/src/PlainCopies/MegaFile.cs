@@ -221,8 +221,9 @@ namespace App.Mega.Files
 
             try
             {
-                // Only a reply starting with "-" is taken as failure here.
-                if (Provider.DoMegaRequest(@"[{""a"":""d"",""n"":""" + Id + @"""}]").StartsWith("-"))
+                // A reply starting with "-" or "[-" is taken as failure here.
+                string response = Provider.DoMegaRequest(@"[{""a"":""d"",""n"":""" + Id + @"""}]");
+                if (response.StartsWith("-") || response.StartsWith("[-"))
                 {
                     return false;
                 }
@@ -251,7 +252,8 @@ namespace App.Mega.Files
             }
             try
             {
-                if (Provider.DoMegaRequest(@"[{""a"":""m"",""n"":""" + Id + @""",""t"":""" + destination.Id + @"""}]").StartsWith("-"))
+                string response = Provider.DoMegaRequest(@"[{""a"":""m"",""n"":""" + Id + @""",""t"":""" + destination.Id + @"""}]");
+                if (response.StartsWith("-") || response.StartsWith("[-"))
                 {
                     return false;
                 }

@@ -299,7 +299,8 @@ namespace QA {
 			}
 			try {
 				var request = "[{\"a\":\"m\",\"n\":\"" + Id + "\",\"t\":\"" + destinationFolder.Id + "\",\"i\":\"0\"}]";
-                if (((CloudProviderMega)base.CloudProvider).DoMegaRequest(request).StartsWith("-")) {
+                var response = ((CloudProviderMega)base.CloudProvider).DoMegaRequest(request);
+                if (response.StartsWith("-") || response.StartsWith("[-")) {
                     return false;
                 }
                 // The local tree is updated only after the server accepts the move.
@@ -378,7 +379,8 @@ namespace QA {
 			} else {
 				try {
 					var request = "[{\"a\":\"d\",\"n\":\"" + Id + "\",\"i\":\"0\"}]";
-					if (((CloudProviderMega)base.CloudProvider).DoMegaRequest(request).StartsWith("-")) {
+					var response = ((CloudProviderMega)base.CloudProvider).DoMegaRequest(request);
+					if (response.StartsWith("-") || response.StartsWith("[-")) {
 						return false;
 					} else {
 						if (_Parent != null && _Parent.SubDirectories != null) {
