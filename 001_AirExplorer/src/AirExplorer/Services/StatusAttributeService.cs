@@ -82,9 +82,10 @@ namespace AirExplorer.Services
                     }
                     else
                     {
-                        // If a wildcard path has no backslash, LastIndexOf returns -1 and
-                        // Substring throws, outside the try block.
-                        string folderPath = info.Substring(0, info.LastIndexOf("\\"));
+                        // A wildcard path with no backslash (or "/") is matched in the current folder.
+                        if (info.LastIndexOfAny(new[] { '\\', '/' }) < 0)
+                            info = "." + Path.DirectorySeparatorChar + info;
+                        string folderPath = info.Substring(0, info.LastIndexOfAny(new[] { '\\', '/' }));
                         if (!Directory.Exists(folderPath))
                         {
                             WorkerListenerResolver.PushItem("Source path not found {0}", info);
@@ -149,8 +150,8 @@ namespace AirExplorer.Services
                             {
                                 // Matches only the top level of the folder. Files are queued
                                 // first, then subfolders, each as its own upload.
-                                string folderPath = info.Substring(0, info.LastIndexOf("\\"));
-                                string searchPattern = info.Substring(info.LastIndexOf("\\") + 1);
+                                string folderPath = info.Substring(0, info.LastIndexOfAny(new[] { '\\', '/' }));
+                                string searchPattern = info.Substring(info.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                                 string[] files = Directory.GetFiles(folderPath, searchPattern, SearchOption.TopDirectoryOnly);
                                 string[] folders = Directory.GetDirectories(folderPath, searchPattern, SearchOption.TopDirectoryOnly);
                                 foreach (string file in files)
