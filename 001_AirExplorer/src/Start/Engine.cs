@@ -333,9 +333,15 @@ namespace AirExplorer.Core
         {
             System.Threading.ThreadPool.QueueUserWorkItem(delegate
             {
-                if (Connect())
+                try
                 {
-                    Provider.RefreshQuota();
+                    if (Connect())
+                    {
+                        Provider.RefreshQuota();
+                    }
+                }
+                catch
+                {
                 }
                 QuotaChanged?.Invoke();
             });
@@ -348,14 +354,19 @@ namespace AirExplorer.Core
         {
             System.Threading.ThreadPool.QueueUserWorkItem(delegate
             {
-                if (Connect())
+                try
                 {
-                    Provider.Search(handler);
+                    if (Connect())
+                    {
+                        Provider.Search(handler);
+                        return;
+                    }
                 }
-                else
+                catch
                 {
-                    handler.InvokeResultsFound(new List<ICloudItem>(), true);
+                    // A login or search that throws ends the search as a failed login does.
                 }
+                handler.InvokeResultsFound(new List<ICloudItem>(), true);
             });
         }
 
