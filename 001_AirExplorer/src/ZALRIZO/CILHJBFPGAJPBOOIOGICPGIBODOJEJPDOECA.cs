@@ -113,7 +113,7 @@ namespace ZALRIZO {
 				this.State = HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Running;
 				if(downloader.StartDownload(partStream, resumeOffset)) {
 					Source = sourceFile.Name;
-					HPLPLEKIEDJFJDBOLBPEGIOFGMFMDPBEJGEN = DateTime.Now;
+					HPLPLEKIEDJFJDBOLBPEGIOFGMFMDPBEJGEN = DateTime.UtcNow;
 					cancelRequested = false;
 					lastProgressUpdate = DateTime.MinValue;
 				}
