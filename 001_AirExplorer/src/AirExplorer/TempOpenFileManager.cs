@@ -31,14 +31,14 @@ namespace AirExplorer
 			TempOpenFileManager.OpenedFile openedFile = default(TempOpenFileManager.OpenedFile);
 			openedFile.FilePath = destination;
 			openedFile.Process = process;
-			this.openedFiles.Add(openedFile);
+			lock (this.openedFiles) this.openedFiles.Add(openedFile);
 			if (process != null)
 			{
 				process.EnableRaisingEvents = true;
 				process.Exited += delegate(object sender, global::System.EventArgs e)
 				{
 					// Remove matches the struct by value, that is, by the same path and process.
-					this.openedFiles.Remove(openedFile);
+					lock (this.openedFiles) this.openedFiles.Remove(openedFile);
 					try
 					{
 						global::System.IO.FileInfo fileInfo = new global::System.IO.FileInfo(destination);
@@ -72,6 +72,7 @@ namespace AirExplorer
 		/// </summary>
 		public void DeleteAll()
 		{
+			lock (this.openedFiles)
 			using (global::System.Collections.Generic.List<TempOpenFileManager.OpenedFile>.Enumerator enumerator = this.openedFiles.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
