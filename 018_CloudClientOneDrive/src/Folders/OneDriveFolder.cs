@@ -223,6 +223,7 @@ namespace Folders
 					folders.Add(folder);
 					return;
 				}
+				files.Add(new OneDriveFile(folderOrFile, this));
 			}
 			else
 			{
@@ -375,7 +376,7 @@ namespace Folders
 			try
 			{
 				string builtMove = "{\"parentReference\":{\"id\":\""+target.Id+"\"}}";
-				var properties = ((CloudProviderOneDrive) CloudProvider).GetPropertiesStringApiQuery("items/" + Id, builtMove, "PATCH");
+				var properties = ((CloudProviderOneDrive) CloudProvider).GetPropertiesStringApiQuery(GetItemPath(), builtMove, "PATCH");
 				ProcessProperties(properties);
 				// Local lists are changed only after the server accepted the move.
 				if (_Parent != null && _Parent.SubDirectories != null)
