@@ -253,8 +253,7 @@ namespace OneDriveBusiness
 				folders.Add(newItem);
 				return;
 			}
-			// A remote item is added only when it is a folder. Shared files never reach the file
-			// list through this method.
+			// A remote item is added as a folder when it is one, else as a file.
 			if (folderOrFile.ContainsKey("remoteItem"))
 			{
 				if ((folderOrFile["remoteItem"] as Dictionary<string, object>).ContainsKey("folder"))
@@ -263,6 +262,7 @@ namespace OneDriveBusiness
 					folders.Add(newItem2);
 					return;
 				}
+				files.Add(new OneDriveFile(folderOrFile, this));
 			}
 			else
 			{
