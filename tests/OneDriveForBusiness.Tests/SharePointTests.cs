@@ -133,6 +133,17 @@ namespace OneDriveForBusiness.Tests
         }
 
         [Fact]
+        public void CopyOfAFolderThatTheServiceFailsIsReportedAsFailed()
+        {
+            ICloudFolder target = Folder("Target");
+            Directory.CreateDirectory(Path.Combine(disk, "Target", "Sub"));
+            ICloudFolder sub = Folder("Sub");
+            var copy = System.Threading.Tasks.Task.Run(() => (bool)sub.Copy(target));
+            Assert.True(copy.Wait(30000));
+            Assert.False(copy.Result);
+        }
+
+        [Fact]
         public void DeleteRemovesFileAndFolder()
         {
             ICloudFolder sub = Folder("Sub");
