@@ -106,10 +106,9 @@ namespace CloudWebDav
                 {
                     Name = temp;
                 }
+                // The href is URL-encoded, so a name taken from it is decoded; the display name is plain text.
+                Name = System.Web.HttpUtility.UrlDecode(Name);
             }
-
-            // The href is URL-encoded, so the name is decoded after it is chosen.
-            Name = System.Web.HttpUtility.UrlDecode(Name);
 
             var size = node.SelectSingleNode(".//d:getcontentlength", nsmgr);
             if (size != null)
