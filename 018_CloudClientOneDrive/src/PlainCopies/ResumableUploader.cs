@@ -151,7 +151,7 @@ namespace OneDriveUploads
                 if (rpath.Length > 0) rpath += "/";
 
                 Dictionary<string, object> d = (m_RegistryRole.CloudProvider as CloudProviderOneDrive)
-                    .GetPropertiesStringApiQuery((m_RegistryRole as Folders.OneDriveFolder).GetItemPath() + ":/" + m_Filename + ":/" +
+                    .GetPropertiesStringApiQuery((m_RegistryRole as Folders.OneDriveFolder).GetItemPath() + ":/" + Uri.EscapeDataString(m_Filename) + ":/" +
                                  (m_RegistryRole.CloudProvider as CloudProviderOneDrive).GetPrefix() + "createUploadSession",
                        body, "POST");
 
@@ -294,7 +294,7 @@ namespace OneDriveUploads
         /// </summary>
         override protected int m_GetMoreData()
         {
-            long available = m_TokenizerRole - m_InputStream.Position + 1;
+            long available = m_TokenizerRole - m_TotalWritten + 1;
 
             if (available > 0)
             {
@@ -415,14 +415,14 @@ namespace OneDriveUploads
                             using (StreamReader errreader = new StreamReader(errstream))
                             {
                                 string m = errreader.ReadToEnd();
-                                m_ProcessErrorResponse(m, ep.Response);
-                                Console.WriteLine(m);
 
                                 // The session is cleared after a failed chunk so that a later
                                 // attempt does not resume from it.
                                 m_UrlRole = "";
                                 _DatabaseRole = 0;
                                 State = "";
+                                m_ProcessErrorResponse(m, ep.Response);
+                                Console.WriteLine(m);
                             }
                         }
 
