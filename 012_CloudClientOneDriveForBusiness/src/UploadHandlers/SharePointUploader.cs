@@ -113,7 +113,7 @@ namespace UploadHandlers
                 if (relativePath.Length > 0)
                     relativePath += "/";
 
-                var resource = (((parent as OneDriveFolder).GetResourcePath()) + ":/" + m_Filename + ":/createUploadSession");
+                var resource = (((parent as OneDriveFolder).GetResourcePath()) + ":/" + Uri.EscapeDataString(m_Filename) + ":/createUploadSession");
 
                 Dictionary<string, object> sesionResult = (parent.CloudProvider as CloudClientOneDriveForBusiness.CloudProviderOneDriveForBusiness).RequestJson(resource, createdTimeParam, "POST");
 
@@ -237,7 +237,7 @@ namespace UploadHandlers
         /// </summary>
         protected override int m_GetMoreData()
         {
-            long bytesLeft = lastSuccessRange - m_InputStream.Position + 1;
+            long bytesLeft = lastSuccessRange - m_TotalWritten + 1;
 
             if (bytesLeft > 0)
                 return m_InputStream.Read(m_SendBuffer, 0, (bytesLeft > 40 * 1024 ? 40 * 1024 : (int)bytesLeft));
@@ -339,13 +339,13 @@ namespace UploadHandlers
                     using (StreamReader sr = new StreamReader(stream))
                     {
                         var resp = sr.ReadToEnd();
-                        m_ProcessErrorResponse(resp, ex.Response);
-                        Console.WriteLine(resp);
                         // Clears the session so the next StartUpload creates a new one from byte
                         // 0.
                         fileData = "";
                         nextExpectedRanges = 0;
                         State = "";
+                        m_ProcessErrorResponse(resp, ex.Response);
+                        Console.WriteLine(resp);
                     }
                     throw;
                 }
