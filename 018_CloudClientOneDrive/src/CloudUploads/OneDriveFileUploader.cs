@@ -40,7 +40,7 @@ namespace CloudUploads
                 string currentPath = (m_ParentFolder as OneDriveFolder).GetItemPath();
                 string pathIdentifier = ((m_ParentFolder.CloudProvider as CloudProviderOneDrive).RootUri);
               
-                string url = pathIdentifier + currentPath + ":/" + m_Filename.Replace(" ", "%20") + ":/content";
+                string url = pathIdentifier + currentPath + ":/" + Uri.EscapeDataString(m_Filename) + ":/content";
 
                 m_HTTPRequest = (HttpWebRequest)WebRequest.Create(url);
                 m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (m_ParentFolder.CloudProvider as CloudProviderOneDrive).GetToken());
