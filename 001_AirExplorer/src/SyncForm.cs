@@ -688,11 +688,11 @@ internal class SyncForm : Form
 
     private void LoadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-        // A string result is the error from LoadWorker_DoWork, and the form closes without
-        // comparing.
-        if (e.Result is string)
+        // A string result is the error from LoadWorker_DoWork, as is an exception it threw (read
+        // first: Result rethrows it), and the form closes without comparing.
+        if (e.Error != null || e.Result is string)
         {
-            MessageBox.Show(e.Result as string, "Error loading synchronization configuration", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show(e.Error != null ? e.Error.Message : e.Result as string, "Error loading synchronization configuration", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             this.Close();
             return;
         }
