@@ -186,7 +186,7 @@ namespace CloudFTP
             {
                 if (_Parent != null)
                 {
-                    var newID = Id;
+                    var newID = Id.TrimEnd('/');
                     newID = newID.Substring(0, newID.LastIndexOf("/")) + "/" + newName;
 
                     ((CloudProviderFTP)CloudProvider).GetFtpClient().Rename(Id, newID);
