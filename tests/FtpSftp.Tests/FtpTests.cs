@@ -168,6 +168,16 @@ namespace FtpSftp.Tests
         }
 
         [Fact]
+        public void Rename_FolderTwice()
+        {
+            Directory.CreateDirectory(S.Disk("ren2/dir"));
+            ICloudFolder dir = Root().GetSubfolderByName("ren2").GetSubfolderByName("dir");
+            Assert.True(dir.Rename("dir2"));
+            Assert.True(dir.Rename("dir3"));
+            Assert.True(Directory.Exists(S.Disk("ren2/dir3")));
+        }
+
+        [Fact]
         public void Move_FileAndFolder()
         {
             Directory.CreateDirectory(S.Disk("mv-target"));
