@@ -826,6 +826,11 @@ namespace AirExplorer.Annotations
                         encryptionMode++;
                     }
                 }
+                else if (encryptionMode == 0)
+                {
+                    // A cancelled dialog sets no mode, so the box is unticked to match.
+                    checkBoxEncrypt.Checked = false;
+                }
             }
         }
 
