@@ -254,9 +254,15 @@ namespace FileTransfer
             check();
         }
 
+        /// <summary>-1 when a folder in the tree could not be listed: its files were not all queued, so no count matches and the cut keeps it.</summary>
         private static int CountFiles(ICloudItem item)
         {
-            return item is ICloudFolder ? QueuedTransfers.Children((ICloudFolder)item).Sum(CountFiles) : 1;
+            if (!(item is ICloudFolder))
+            {
+                return 1;
+            }
+            List<int> counts = ((ICloudFolder)item).RefreshNeeded() ? new List<int> { -1 } : QueuedTransfers.Children((ICloudFolder)item).Select(CountFiles).ToList();
+            return counts.Contains(-1) ? -1 : counts.Sum();
         }
 
         public void DisconnectSession()
