@@ -42,6 +42,12 @@ namespace CloudThumbnails
 			iconIndexes = new Dictionary<string, int>();
 			pendingFiles = new List<ICloudFile>();
 
+			LoadBuiltInIcons(iconSize);
+		}
+
+		/// <summary>The folder icon and the built-in icons, at the list's icon size.</summary>
+		private void LoadBuiltInIcons(int iconSize)
+		{
 			// Preloads the folder icon by resolving a path ending in ".FOLDER".
 			GetIconIndex(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + ".FOLDER");
 
@@ -75,24 +81,7 @@ namespace CloudThumbnails
 				thumbnailIndexes.Clear();
 				iconIndexes.Clear();
 
-				int iconSize = Icons.ImageSize.Width;
-
-				GetIconIndex(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + ".FOLDER");
-
-				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.oSfR95E4Y8(), iconSize));
-				iconIndexes.Add("specialcustomiconlocked", Icons.Images.Count - 1);
-
-				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.hOilPXXW4Y(), iconSize));
-				iconIndexes.Add("sharefolderyellow", Icons.Images.Count - 1);
-
-				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.iRWlBMLoO6(), iconSize));
-				iconIndexes.Add("sharefoldergrey", Icons.Images.Count - 1);
-
-				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.Ot8lxTP4TD(), iconSize));
-				iconIndexes.Add("sharefolderblue", Icons.Images.Count - 1);
-
-				Icons.Images.Add(ImageResizer.MKsOumN2EF(CloudClient.Properties.Resources.fsKRudxH48(), iconSize));
-				iconIndexes.Add(".cloudencoded", Icons.Images.Count - 1);
+				LoadBuiltInIcons(Icons.ImageSize.Width);
 			}
 			folder = cloudFolder;
 		}

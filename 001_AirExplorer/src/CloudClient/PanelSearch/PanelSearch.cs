@@ -208,16 +208,25 @@ namespace CloudClient.PanelSearch
             }
             if (!started)
             {
-                toolStripButtonCancelSearch.Visible = false;
-                buttonSearch.Enabled = true;
-                _textBox.Enabled = true;
-                toolStripDropDownButtonSearch.Enabled = _cloudFolder == null;
-                toolStripProgressBar1.Visible = false;
-                _searchHandler.ResultsFound -= new EventHandler<SearchHandler.ItemsListEventArgs>(searchHandler_ResultsFound);
-                _searchHandler = null;
+                EndSearch();
                 return;
             }
             OnSearchStarted?.Invoke(this, new SearchStartedEventArgs(_searchHandler.Text, providerName));
+        }
+
+        /// <summary>The toolbar is usable again and the handler is released.</summary>
+        private void EndSearch()
+        {
+            toolStripButtonCancelSearch.Visible = false;
+            toolStripButtonCancelSearch.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
+            buttonSearch.Enabled = true;
+            _textBox.Enabled = true;
+            // Stays disabled in folder mode so the scope cannot be changed away
+            // from the folder.
+            toolStripDropDownButtonSearch.Enabled = _cloudFolder == null;
+            toolStripProgressBar1.Visible = false;
+            _searchHandler.ResultsFound -= new EventHandler<SearchHandler.ItemsListEventArgs>(searchHandler_ResultsFound);
+            _searchHandler = null;
         }
 
         void searchHandler_ResultsFound(object sender, SearchHandler.ItemsListEventArgs e)
@@ -242,16 +251,7 @@ namespace CloudClient.PanelSearch
                         // are enabled again and the handler is released.
                         if (_activeSearches <= 0)
                         {
-                            toolStripButtonCancelSearch.Visible = false;
-                            toolStripButtonCancelSearch.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
-                            buttonSearch.Enabled = true;
-                            _textBox.Enabled = true;
-                            // Stays disabled in folder mode so the scope cannot be changed away
-                            // from the folder.
-                            toolStripDropDownButtonSearch.Enabled = _cloudFolder == null;
-                            toolStripProgressBar1.Visible = false;
-                            _searchHandler.ResultsFound -= new EventHandler<SearchHandler.ItemsListEventArgs>(searchHandler_ResultsFound);
-                            _searchHandler = null;
+                            EndSearch();
                         }
                     }
                 }

@@ -568,6 +568,20 @@ namespace Renci.Common
 
         }
 
+        /// <summary>The search toolbar is usable again.</summary>
+        private void RestoreToolbar()
+        {
+            m_PoolStrategy.Visible = false;
+            m_PoolStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
+
+            repositoryStrategy.Enabled = true;
+
+            textBoxSearch.Enabled = true;
+            // in folder view the scope button is never enabled
+            reponseStrategy.Enabled = (specificationStrategy == null) ? true : false;
+            connectionStrategy.Visible = false;
+        }
+
         /// <summary>
         /// Progress and completion handler for providers. It can be called on worker threads, so it
         /// re-enters itself on the UI thread. Exceptions are swallowed, so a report that arrives
@@ -596,15 +610,7 @@ namespace Renci.Common
                     // does not leave it stuck busy.
                     if (m_TaskStrategy <= 0)
                     {
-                        m_PoolStrategy.Visible = false;
-                        m_PoolStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-
-                        repositoryStrategy.Enabled = true;
-
-                        textBoxSearch.Enabled = true;
-                        // in folder view the scope button is never enabled
-                        reponseStrategy.Enabled = (specificationStrategy == null) ? true : false;
-                        connectionStrategy.Visible = false;
+                        RestoreToolbar();
 
 
                         // Detach before clearing the field, so late reports from this query no
@@ -665,12 +671,7 @@ namespace Renci.Common
                 stateStrategy.QueryMap(ComputeAdapter);
                 stateStrategy = null;
 
-                m_PoolStrategy.Visible = false;
-                m_PoolStrategy.Text = RuleListenerFilter.MoveTest().InterruptTest("CANCEL");
-                repositoryStrategy.Enabled = true;
-                textBoxSearch.Enabled = true;
-                reponseStrategy.Enabled = (specificationStrategy == null) ? true : false;
-                connectionStrategy.Visible = false;
+                RestoreToolbar();
             }
 
             _AccountStrategy.ViewParser("SearchList");
