@@ -222,9 +222,6 @@ namespace FileDownload.Segments
                 if (response.Headers[HttpResponseHeader.ContentType] != null && response.Headers[HttpResponseHeader.ContentType].Contains("html"))
                 {
                     Exception ex = new Exception("Segment content type error");
-                    this.response.Close();
-                    this.responseStream.Close();
-                    this.responseStream = null;
                     this.OnFailed(ex);
                 }
                 else
