@@ -144,9 +144,16 @@ namespace PCloudItems
                 string b = "fileid=" + Id;
                 string _WebResponse = ((CloudProviderPCloud)CloudProvider).CallApi("deletefile", b);
 
-                // Only a response containing "result=0" counts as success. Otherwise the parent's
+                // Only a response whose "result" value is 0 counts as success. Otherwise the parent's
                 // Files list is left untouched.
-                if (_WebResponse.Contains("result=0") == false)
+                JavaScriptSerializer serializer = new JavaScriptSerializer
+                {
+                    MaxJsonLength = Int32.MaxValue
+                };
+
+                Dictionary<string, object> result = serializer.Deserialize<Dictionary<string, object>>(_WebResponse);
+
+                if (Convert.ToInt32(result["result"]) != 0)
                 {
                     return false;
                 }
@@ -304,7 +311,7 @@ namespace PCloudItems
 
                 string host = result["host"] as string;
                 ArrayList path = result["path"] as ArrayList;
-                return ((string)"https://" + path[0] + host);
+                return ((string)"https://" + host + path[0]);
             }
             catch
             {
