@@ -59,7 +59,7 @@ namespace CloudClientCloudMediaFire
 			{
 				// A cached token is reused only while it is non-empty and its local expiry lies
 				// ahead; otherwise this signs in again, which can open the login form.
-				if (this._sessionID.Length > 0 && this._sessionExpiration > DateTime.Now)
+				if (!string.IsNullOrEmpty(this._sessionID) && this._sessionExpiration > DateTime.Now)
 				{
 					return this._sessionID;
 				}
