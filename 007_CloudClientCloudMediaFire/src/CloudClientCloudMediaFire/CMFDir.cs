@@ -200,7 +200,7 @@ namespace CloudClientCloudMediaFire
 
                         ++chunk;
                     }
-                    while (content.Count >= count);
+                    while (content.Count > 0 && content.Count >= count);
 
                     // The stored list is replaced only after every page has been read, so a
                     // failure partway keeps the previous list and returns false.
