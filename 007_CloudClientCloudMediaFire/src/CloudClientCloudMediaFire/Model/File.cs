@@ -83,7 +83,7 @@ namespace CloudClientCloudMediaFire.Model
                     string uploadstring = "https://www.mediafire.com/api/file/update.php?filename=" + HttpUtility.UrlEncode(d)
                         + "&session_token=" + (CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken();
                     uploadstring = uploadstring + "&quick_key=" + Id;
-                    string result = (wc.UploadString("api/updateitem/", uploadstring));
+                    string result = (wc.UploadString(uploadstring, "api/updateitem/"));
 
                     if (result.Contains("<result>Success</result>") == false)
                         return false;
@@ -115,7 +115,7 @@ namespace CloudClientCloudMediaFire.Model
                     string deleteString = "https://www.mediafire.com/api/file/delete.php?session_token=" + (CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken();
                     deleteString = deleteString + "&quick_key=" + this.Id;
 
-                    string result = (wc.UploadString("api/deleteitem/", deleteString));
+                    string result = (wc.UploadString(deleteString, "api/deleteitem/"));
 
                     if (result.Contains("<result>Success</result>") == false)
                         return false;
@@ -153,7 +153,7 @@ namespace CloudClientCloudMediaFire.Model
                 string uploadstring = "https://www.mediafire.com/api/file/move.php?quick_key="
                     + this.Id + "&folder_key=" + f.Id + "&session_token=" + (CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken();
 
-                string result = (wc.UploadString("api/moveitem/", uploadstring));
+                string result = (wc.UploadString(uploadstring, "api/moveitem/"));
 
                 if (result.Contains("<result>Success</result>") == false)
                     return false;
@@ -195,7 +195,7 @@ namespace CloudClientCloudMediaFire.Model
                 string uploadstring = "https://www.mediafire.com/api/file/copy.php?quick_key="
                     + this.Id + "&folder_key=" + f.Id + "&session_token=" + (CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken();
 
-                string result = (wc.UploadString("api/copyitem/", uploadstring));
+                string result = (wc.UploadString(uploadstring, "api/copyitem/"));
 
                 if (result.Contains("<result>Success</result>") == false)
                     return false;
@@ -208,7 +208,7 @@ namespace CloudClientCloudMediaFire.Model
                 // The copy response carries only the new key, so the full properties are fetched
                 // with get_info to build a complete file object.
                 uploadstring = "session_token=" + (CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken();
-                uploadstring = uploadstring + "&quick_key=" + newId;
+                uploadstring = uploadstring + "&quick_key=" + newId + "&response_format=json";
                 string response = (wc.DownloadString("https://www.mediafire.com/api/1.1/file/get_info.php?" + uploadstring));
 
                 System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
