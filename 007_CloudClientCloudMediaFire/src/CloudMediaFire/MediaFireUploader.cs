@@ -74,7 +74,7 @@ namespace CloudMediaFire
 			{
 				DateTime updated = m_UpdatedTime;
 				updated = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updated, "UTC");
-				var mtime = updated.ToString("yyyy-MM-dd%20HH:mm:ss");
+				var mtime = updated.ToString("yyyy-MM-dd HH:mm:ss");
 				var url = ("https://www.mediafire.com/api/upload/instant.php");
 				var postData = "response_format=json"
 					+ "&size=" + m_Size
@@ -82,10 +82,13 @@ namespace CloudMediaFire
 					+ "&mtime=" + HttpUtility.UrlEncode(mtime)
 					+ "&hash=" + hash
 					+ "&path=" + "%5C" + m_Folder.Id
-					+ "&filedrop_key=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB() + "</filedrop_key>";
+					+ "&filedrop_key=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB();
 				var client = new WebClient();
 				var reply = client.UploadString(url, postData);
-				if (!reply.Contains("<result>Success</result>"))
+				var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
+				var result = serializer.Deserialize<Dictionary<string, object>>(reply);
+				var response = (Dictionary<string, object>)result["response"];
+				if (response["result"] as string != "Success")
 				{
 					return false;
 				}
@@ -106,7 +109,7 @@ namespace CloudMediaFire
 		{
 			var client = new WebClient();
 			var url = "https://www.mediafire.com/api/upload/poll_upload.php?";
-			var query = "key=" + m_UploadKey + "&session_token=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB() + "</filedrop_key>";
+			var query = "key=" + m_UploadKey + "&session_token=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB();
 			var finished = false;
 			var attempt = 1;
 			while (!finished)
@@ -189,7 +192,7 @@ namespace CloudMediaFire
 				+ "&size=" + m_Size
 				+ "&hash=" + m_FileHash
 				+ "&folder_key=" + ((CloudClient.Model.ICloudItem)m_Folder).Id
-				+ "&filedrop_key=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB() + "</filedrop_key>";
+				+ "&filedrop_key=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB();
 
 			var client = new WebClient();
 			var json = client.UploadString(url, postData);
@@ -206,7 +209,7 @@ namespace CloudMediaFire
 			{
 				throw new Exception("File already uploaded");
 			}
-			if (m_IsDuplicate && response["in_folder"] as string == "yes" && response["different_hash"] as string == "yes" && response["ip_in_use"] as string == "yes" && response["available_space"] as string == "ok")
+			if (m_IsDuplicate && response["in_folder"] as string == "yes" && response["different_hash"] as string == "no" && response["ip_in_use"] as string == "yes" && response["available_space"] as string == "ok")
 			{
 				m_InputStream.Close();
 				m_TotalWritten = m_Size;
@@ -244,7 +247,10 @@ namespace CloudMediaFire
 				}
 				if (m_CurrentUnit == -1)
 				{
-					PollUpload();
+					if (!PollUpload())
+					{
+						return false;
+					}
 					this.OnUploadFileCompleted(new AsyncCompletedEventArgs(null, false, this));
 					return true;
 				}
@@ -270,8 +276,8 @@ namespace CloudMediaFire
 				string url = "https://be-1.mediafire.com/api/upload/resumable.php?";
 				DateTime updated = m_UpdatedTime;
 				updated = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updated, "UTC");
-				var mtime = updated.ToString("yyyy-MM-dd%20HH:mm:ss");
-				var query = "folder_key=" + m_Folder.Id + "&mtime=" + HttpUtility.UrlEncode(mtime) + "&session_token=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB() + "</filedrop_key>";
+				var mtime = updated.ToString("yyyy-MM-dd HH:mm:ss");
+				var query = "folder_key=" + m_Folder.Id + "&mtime=" + HttpUtility.UrlEncode(mtime) + "&session_token=" + ((CloudClientCloudMediaFire.CloudProviderMediaFire)m_Folder.CloudProvider).LBJFNPEHGGLDHILODCBOBOELDDEJHIFACOPB();
 				url += query;
 
 				// The boundary is kept in a field because m_FinishUpload must close the body with
