@@ -171,13 +171,13 @@ namespace MediaFire
                     List<ICloudFile> lsf = new List<ICloudFile>();
                     do
                     {
-                        String q1 = @"https://www.mediafire.com/api/1.5/folder/get_content.php?r=" + workOn + "&chunk=" + chunk.ToString() + @"&content_type=folders&response_format=json&version=2&r=" + (CloudProvider as CloudProviderMediaFire).GetSessionToken() + @"";
+                        String q1 = @"https://www.mediafire.com/api/1.5/folder/get_content.php?r=" + workOn + "&chunk=" + chunk.ToString() + @"&content_type=" + workOn + @"&response_format=json&version=2&r=" + (CloudProvider as CloudProviderMediaFire).GetSessionToken() + @"";
                         q1 += Id.Length > 0 ? @"&folder_key=" + Id : "";
                         String res = wc.DownloadString(@"https://www.mediafire.com/api/folder/get_content.php?" + q1);
                         var response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(res)["response"] as Dictionary<string, object>;
                         var response1 = response["folder_content"] as Dictionary<string, object>;
                         total = Int32.Parse(response1["content_total"].ToString());
-                        returns = CloudProviderMediaFire.ToArrayList(response1[workOn + "_total"]);
+                        returns = CloudProviderMediaFire.ToArrayList(response1[workOn]);
                         foreach (Dictionary<string, object> item1 in returns)
                         {
                             if (f)
@@ -193,7 +193,7 @@ namespace MediaFire
                         }
                         chunk++;
                     }
-                    while (returns.Count >= total);
+                    while (returns.Count > 0 && returns.Count >= total);
                     // The stored list is replaced only after every page loads, so a failure leaves
                     // the previous list in place.
                     if (f)
@@ -311,7 +311,7 @@ namespace MediaFire
                     // The response itself is used as the new folder's properties.
                     MediaFireFolder fo = new MediaFireFolder(rj,this);
                     // Checked again so a folder added in the meantime is not listed twice.
-                    if (GetSubfolderByName(f) == null)
+                    if (SubDirectories != null && GetSubfolderByName(f) == null)
                         SubDirectories.Add(fo);
                     return true;
                 }
