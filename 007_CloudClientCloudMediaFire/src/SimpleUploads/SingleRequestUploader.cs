@@ -112,8 +112,15 @@ namespace SimpleUploads
                 return false;
             }
             DateTime updatedTime = base.m_UpdatedTime;
-            updatedTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updatedTime, "Europe/Madrid");
-            string text = updatedTime.ToString("yyyy-MM-dd%20HH:mm:ss");
+            try
+            {
+                updatedTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updatedTime, "Europe/Madrid");
+            }
+            catch (TimeZoneNotFoundException)
+            {
+                updatedTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updatedTime, "Romance Standard Time");
+            }
+            string text = updatedTime.ToString("yyyy-MM-dd'%20'HH:mm:ss");
             string currentHash = GetUploadUrl();
             string postData = "folder_key=" + m_parentFolder.Id + "&mtime=" + text + "&token=" + ((CloudProviderMediaFire)m_parentFolder.CloudProvider).GetSessionToken() + "&response_format=json";
             // The upload parameters are appended to the URL returned by GetUploadUrl.
