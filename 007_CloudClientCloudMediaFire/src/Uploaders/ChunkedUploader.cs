@@ -98,7 +98,7 @@ namespace Uploaders
                 DateTime updated = m_UpdatedTime;
                 // The mtime is sent in Madrid local time, not in the machine's time zone.
                 updated = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updated, "Europe/Madrid");
-                String uploadedTime = updated.ToString("yyyy-MM-dd%20HH:mm:ss");
+                String uploadedTime = updated.ToString("yyyy-MM-dd HH:mm:ss");
 
                 String remoteUri = "https://www.mediafire.com/api/upload/add_web_upload.php";
                 String postData = "file_size=" + m_Size + "&filename=" + HttpUtility.UrlEncode(m_Filename) + "&mtime=" + HttpUtility.UrlEncode(uploadedTime) + "&quickkey=" + p_quickKey + "&folder_key=" + m_parentFolder.Id + "&session_token=" + ((CloudProviderMediaFire)m_parentFolder.CloudProvider).GetSessionToken() + "&response_format=json";
@@ -236,7 +236,7 @@ namespace Uploaders
             String postData;
             // The quickkey is sent only when a whole-file hash is known. A non-seekable stream
             // with no supplied hash gets none.
-            if (m_fileHash.Length > 0)
+            if (!String.IsNullOrEmpty(m_fileHash))
             {
                 postData = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&quickkey=" + m_fileHash + "&folder_key=" + m_parentFolder.Id + "&session_token=" + ((CloudProviderMediaFire)m_parentFolder.CloudProvider).GetSessionToken() + "&response_format=json";
             }
@@ -305,7 +305,10 @@ namespace Uploaders
             if (m_currentHashNumber == -1)
             {
                 // All chunks are present, so the server only has to assemble the file.
-                m_PollUpload();
+                if (!m_PollUpload())
+                {
+                    return false;
+                }
                 OnUploadFileCompleted(new System.ComponentModel.AsyncCompletedEventArgs(null, false, this));
                 return true;
             }
@@ -335,8 +338,15 @@ namespace Uploaders
             String remoteUri = m_uploadUrl;
 
             DateTime updated = m_UpdatedTime;
-            updated = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updated, "Europe/Madrid");
-            String uploadedTime = updated.ToString("yyyy-MM-dd%20HH:mm:ss");
+            try
+            {
+                updated = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updated, "Europe/Madrid");
+            }
+            catch (TimeZoneNotFoundException)
+            {
+                updated = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(updated, "Romance Standard Time");
+            }
+            String uploadedTime = updated.ToString("yyyy-MM-dd HH:mm:ss");
 
             String postData = "folder_key=" + m_parentFolder.Id + "&mtime=" + HttpUtility.UrlEncode(uploadedTime) + "&session_token=" + ((CloudProviderMediaFire)m_parentFolder.CloudProvider).GetSessionToken() + "&response_format=json";
             remoteUri += postData;
