@@ -364,7 +364,9 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA {
                 // The copy becomes a new object under the destination, built from the server's
                 // answer; this folder is left unchanged.
                 var item = new HiDriveFolder(results, destinationFolder);
-                destinationFolder.SubDirectories.Add(item);
+                if (destinationFolder.SubDirectories != null) {
+                    destinationFolder.SubDirectories.Add(item);
+                }
                 return true;
             } catch {
                 return false;
