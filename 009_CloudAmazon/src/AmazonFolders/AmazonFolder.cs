@@ -34,6 +34,7 @@ namespace AmazonFolders
             CloudProvider = amz;
             Id = id;
             Name_Folder = name;
+            Name = name;
         }
 
         /// <summary>
