@@ -111,7 +111,8 @@ namespace CloudAmazon {
         {
             // This passes the browser's current Url rather than the navigation target, so a
             // redirect is seen on a later event.
-            SomethingNavigated(webBrowserLogin.Url);
+            if (webBrowserLogin.Url != null)
+                SomethingNavigated(webBrowserLogin.Url);
         }
 
         private void closeTimer_Tick(object sender, EventArgs e)
