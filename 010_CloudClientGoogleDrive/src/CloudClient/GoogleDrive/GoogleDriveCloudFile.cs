@@ -189,7 +189,7 @@ namespace CloudClient.GoogleDrive
             WebClient wc = new WebClient();
             try
             {
-                string request_body = "{'title': '" + t + "'}";
+                string request_body = "{'title': " + new JavaScriptSerializer().Serialize(t) + "}";
                 wc.Encoding = System.Text.Encoding.UTF8;
                 wc.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=UTF-8");
                 string s = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + this.Id + "?access_token=" + (((GoogleDriveCloudFolder)_Parent).CloudProvider as CloudProviderGoogleDrive).GetAccessToken(), "PUT", request_body);
@@ -219,7 +219,7 @@ namespace CloudClient.GoogleDrive
                 // as midnight.
                 string request_body = "{ modifiedDate:'" + modifyTime.ToString("yyyy-MM-ddT00:00:00.Z") + "', createdDate: '" + createTime.ToString("yyyy-MM-ddT00:00:00.Z") + "'}";
                 wc.Headers.Add(HttpRequestHeader.ContentType, "application/json");
-                string s = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + this.Id + "?fields=id%2CcreatedDate%2CmodifiedDate&setModifiedDate=true&updateViewedDate=false&access_token=" + (((GoogleDriveCloudFolder)_Parent).CloudProvider as CloudProviderGoogleDrive).GetAccessToken(), "PUT", request_body);
+                string s = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + this.Id + "?setModifiedDate=true&updateViewedDate=false&access_token=" + (((GoogleDriveCloudFolder)_Parent).CloudProvider as CloudProviderGoogleDrive).GetAccessToken(), "PUT", request_body);
                 JavaScriptSerializer js = new JavaScriptSerializer();
                 Dictionary<string, object> d = js.Deserialize<Dictionary<string, object>>(s);
                 Init(d);
@@ -270,7 +270,7 @@ namespace CloudClient.GoogleDrive
             WebClient wc = new WebClient();
             try
             {
-                string request_body = "{'parents': [{'id': " + f.Id + "}]}";
+                string request_body = "{'parents': [{'id': '" + f.Id + "'}]}";
                 wc.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                 string s = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + this.Id + "?access_token=" + (((GoogleDriveCloudFolder)_Parent).CloudProvider as CloudProviderGoogleDrive).GetAccessToken(), "PUT", request_body);
 
@@ -313,7 +313,7 @@ namespace CloudClient.GoogleDrive
             WebClient wc = new WebClient();
             try
             {
-                string request_body = "{'parents': [{'id': " + f.Id + "}]}";
+                string request_body = "{'parents': [{'id': '" + f.Id + "'}]}";
                 wc.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                 string s = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + this.Id + "/copy?access_token=" + (((GoogleDriveCloudFolder)_Parent).CloudProvider as CloudProviderGoogleDrive).GetAccessToken(), "POST", request_body);
 
