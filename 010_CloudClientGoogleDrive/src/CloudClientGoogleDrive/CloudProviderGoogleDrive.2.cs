@@ -202,6 +202,9 @@ namespace CloudClientGoogleDrive
 
 				foreach (Dictionary<string, object> item in d[LookupHelper.MMJ(1906)] as System.Collections.ArrayList)
 				{
+					object parentList;
+					if (!item.TryGetValue(LookupHelper.MMJ(216), out parentList) || !(parentList is System.Collections.ArrayList) || ((System.Collections.ArrayList)parentList).Count == 0)
+						continue;
 					string id = GetFirstParentId(item);
 					if (!ids.Contains(id))
 						ids.Add(id);
