@@ -159,7 +159,7 @@ namespace CloudClientGoogleDrive
                 w.Headers.Add("X-Upload-Content-Type", ContentType);
                 w.Headers.Add("Authorization", "Bearer " + (((ICloudItem)m_DestinationFolder).CloudProvider as CloudProviderGoogleDrive).GetAccessToken());
                 w.Headers.Add("Content-Type", "application/json; charset=UTF-8");
-                string Content = "{ 'name':'" + this.m_Filename + "','parents':[{'id':'" + m_DestinationFolder.Id + "' }],'mimeType':'" + ContentType + "','modifiedDate':'" + m_UpdatedTime.ToString("yyyy-MM-ddTHH:mm:ss") + "','createdDate':'" + m_CreatedTime.ToString("yyyy-MM-ddTHH:mm:ss") + "'}";
+                string Content = "{ 'name':" + new JavaScriptSerializer().Serialize(this.m_Filename) + ",'parents':[{'id':'" + m_DestinationFolder.Id + "' }],'mimeType':'" + ContentType + "','modifiedDate':'" + m_UpdatedTime.ToString("yyyy-MM-ddTHH:mm:ss") + "','createdDate':'" + m_CreatedTime.ToString("yyyy-MM-ddTHH:mm:ss") + "'}";
 
                 string Uri;
                 string method;
