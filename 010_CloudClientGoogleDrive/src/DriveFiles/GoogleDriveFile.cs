@@ -105,9 +105,9 @@ namespace DriveFiles
                 string s = "";
                 // Each parent is appended with a trailing ", ", so two parents "a" and "b" yield
                 // "a, b, ".
-                foreach (String a in m_properties["parentsCollection"] as ArrayList)
+                foreach (Dictionary<string, object> a in m_properties["parentsCollection"] as ArrayList)
                 {
-                    s += a + ", ";
+                    s += a["id"] + ", ";
                 }
                 details.Add("Parents", s);
             }
@@ -181,7 +181,7 @@ namespace DriveFiles
                 else if (link.ContainsKey("application/vnd.oasis.opendocument.spreadsheet"))
                 {
                     this.downloadUrl = link["application/vnd.oasis.opendocument.spreadsheet"] as string;
-                    real_extension = ".xlsx";
+                    real_extension = ".ods";
                 }
                 else if (link.ContainsKey("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet"))
                 {
@@ -201,7 +201,7 @@ namespace DriveFiles
                 else if (link.ContainsKey("application/x-vnd.oasis.opendocument.spreadsheet"))
                 {
                     this.downloadUrl = link["application/x-vnd.oasis.opendocument.spreadsheet"] as string;
-                    real_extension = ".xlsx";
+                    real_extension = ".ods";
                 }
                 else if (link.ContainsKey("application/msword"))
                 {
@@ -313,7 +313,7 @@ namespace DriveFiles
             try
             {
                 // Only the modified date is sent to the server.
-                string body = "{\"modifiedDate\":\"" + modifiedTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\"}";
+                string body = "{\"modifiedDate\":\"" + modifiedTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\"}";
 
                 client.Encoding = UTF8Encoding.UTF8;
                 client.Headers.Add(HttpRequestHeader.ContentType, "application/json");
