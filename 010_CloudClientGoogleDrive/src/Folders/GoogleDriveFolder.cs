@@ -272,14 +272,19 @@ namespace Folders
                 Dictionary<string, object> result = serializer.Deserialize<Dictionary<string, object>>(response);
                 // Only items whose label from gW matches this folder's label are added. AddItem
                 // with no lists adds them straight into SubDirectories and Files, which were reset
-                // above.
-                foreach (Dictionary<string, object> item in result[LookupHelper.MMJ(1906)] as ArrayList)
+                // above. The next-page link is followed for as long as a response carries one.
+                while (result != null)
                 {
-                    string itemLabel = CloudClientGoogleDrive.CloudProviderGoogleDrive.gW(item);
-                    if (itemLabel == _label)
+                    foreach (Dictionary<string, object> item in result[LookupHelper.MMJ(1906)] as ArrayList)
                     {
-                        AddItem(item);
+                        string itemLabel = CloudClientGoogleDrive.CloudProviderGoogleDrive.gW(item);
+                        if (itemLabel == _label)
+                        {
+                            AddItem(item);
+                        }
                     }
+
+                    result = result.ContainsKey(LookupHelper.MMJ(2688)) ? serializer.Deserialize<Dictionary<string, object>>(client.DownloadString((result[LookupHelper.MMJ(2688)] as string) + LookupHelper.MMJ(1818) + (base.CloudProvider as CloudClientGoogleDrive.CloudProviderGoogleDrive).c9())) : null;
                 }
             }
             catch (Exception)
@@ -638,7 +643,7 @@ namespace Folders
                 client.Encoding = Encoding.UTF8;
                 client.Headers.Add(HttpRequestHeader.ContentType, LookupHelper.MMJ(2084));
 
-                response = client.DownloadString(LookupHelper.MMJ(1380) + base.Id + LookupHelper.MMJ(1850) + (((GoogleDriveFolder)_Parent).CloudProvider as CloudClientGoogleDrive.CloudProviderGoogleDrive).c9());
+                response = client.DownloadString(LookupHelper.MMJ(1380) + base.Id + LookupHelper.MMJ(1850) + (base.CloudProvider as CloudClientGoogleDrive.CloudProviderGoogleDrive).c9());
 
                 serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 result = serializer.Deserialize<Dictionary<string, object>>(response);
@@ -671,7 +676,7 @@ namespace Folders
                 body = LookupHelper.MMJ(2008);
                 client.Headers.Add(HttpRequestHeader.ContentType, LookupHelper.MMJ(2084));
 
-                response = client.UploadString(LookupHelper.MMJ(1380) + base.Id + LookupHelper.MMJ(1850) + (((GoogleDriveFolder)_Parent).CloudProvider as CloudClientGoogleDrive.CloudProviderGoogleDrive).c9(), LookupHelper.MMJ(1746), body);
+                response = client.UploadString(LookupHelper.MMJ(1380) + base.Id + LookupHelper.MMJ(1850) + (base.CloudProvider as CloudClientGoogleDrive.CloudProviderGoogleDrive).c9(), LookupHelper.MMJ(1746), body);
                 permission = serializer.Deserialize<Dictionary<string, object>>(response);
 
                 if (permission.ContainsKey(LookupHelper.MMJ(1920)) && (string)permission[LookupHelper.MMJ(1920)] == LookupHelper.MMJ(1932) && permission.ContainsKey(LookupHelper.MMJ(1948)) && (string)permission[LookupHelper.MMJ(1948)] == LookupHelper.MMJ(1960))
@@ -689,8 +694,7 @@ namespace Folders
             }
             catch
             {
-                // Any failure, including a missing parent object, gives an empty string rather
-                // than an exception.
+                // Any failure gives an empty string rather than an exception.
                 return "";
             }
 
