@@ -309,7 +309,8 @@ namespace GoogleDriveFiles
                 return (CloudResult)false;
             try
             {
-                string json = KS.AppStrings.oCQ(2460) + value +KS.AppStrings.oCQ(2486);
+                string escaped = new JavaScriptSerializer().Serialize(value ?? "");
+                string json = KS.AppStrings.oCQ(2460) + escaped.Substring(1, escaped.Length - 2) +KS.AppStrings.oCQ(2486);
                 string r = ((CloudClientGoogleDrive.CloudProviderGoogleDrive)base.CloudProvider).SendRequestWithRetry(KS.AppStrings.oCQ(806) +base.Id + KS.AppStrings.oCQ(822), KS.AppStrings.oCQ(2494), json, false, KS.AppStrings.oCQ(872));
                 JavaScriptSerializer jSS = new JavaScriptSerializer();
                 jSS.MaxJsonLength=Int32.MaxValue;
