@@ -117,6 +117,7 @@ namespace ResumableUpload
                 string fId = "";
                 // The cached listing is shared with other code, so it is searched under its own
                 // lock.
+                if (destinationFolder.Files != null)
                 lock (destinationFolder.Files)
                 {
                     List<ICloudFile> files = destinationFolder.Files;
@@ -212,7 +213,8 @@ namespace ResumableUpload
                         response.Close();
                         sr.Close();
                         responseStream.Close();
-                        ReUploadAfterError();
+                        if (!ReUploadAfterError())
+                            throw new Exception("The upload could not be continued.");
                     }
                     catch (WebException webe)
                     {
