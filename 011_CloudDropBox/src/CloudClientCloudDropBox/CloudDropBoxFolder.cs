@@ -183,7 +183,7 @@ namespace CloudClientCloudDropBox
             {
                 string path = Id;
                 client.Headers.Add("X-Dropbox-Authorization", "UIDT " + ((CloudClientCloudDropBox.CloudProviderDropBox)CloudProvider).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
-                response = client.DownloadString("https://rapi.cloudservice.example/v1/dropbox/file_property/" + path + "{format}");
+                response = client.DownloadString("https://rapi.cloudservice.example/v1/dropbox/file_property/" + CloudClientCloudDropBox.CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(path));
                 var serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
                 var properties = serializer.Deserialize<Dictionary<string, object>>(response);
                 LoadProperties(properties);
@@ -208,7 +208,7 @@ namespace CloudClientCloudDropBox
                 // Properties are re-read first so that Id is current before the listing request
                 // uses it.
                 ReadProperties();
-                response = new WebClient { Headers = { { "X-Dropbox-Authorization", "UIDT " + ((CloudClientCloudDropBox.CloudProviderDropBox)CloudProvider).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL() } } }.DownloadString("https://rapi.cloudservice.example/v1/dropbox/file_list/" + Id + "{format}");
+                response = new WebClient { Headers = { { "X-Dropbox-Authorization", "UIDT " + ((CloudClientCloudDropBox.CloudProviderDropBox)CloudProvider).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL() } } }.DownloadString("https://rapi.cloudservice.example/v1/dropbox/file_list/" + CloudClientCloudDropBox.CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(Id));
                 ParseFileList(response);
             }
             catch
@@ -228,7 +228,7 @@ namespace CloudClientCloudDropBox
         internal void UpdatePaths()
         {
             Parent_Id = Parent.Id;
-            Id = Parent.Id + "/" + Name;
+            Id = Parent.Id.TrimEnd('/') + "/" + Name;
             if (Files != null)
             {
                 for (int j = 0; j < Files.Count; j++)
@@ -327,7 +327,7 @@ namespace CloudClientCloudDropBox
             var client = new WebClient();
             try
             {
-                string query = "?path=" + CloudClientCloudDropBox.CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(Id + "/" + name);
+                string query = "?path=" + CloudClientCloudDropBox.CloudProviderDropBox.PMKAGFKCCONCMINGFDKLDJIHCBJPFHIHAJEL(Id.TrimEnd('/') + "/" + name);
                 client.Headers.Add("X-Dropbox-Authorization", "UIDT " + ((CloudClientCloudDropBox.CloudProviderDropBox)CloudProvider).MCJIEAPEKBMCLIMKKIODKNCLNHDJFIOEHJAL());
                 string response = client.DownloadString("https://rapi.cloudservice.example/v1/dropbox/create_folder/" + query);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
@@ -423,9 +423,9 @@ namespace CloudClientCloudDropBox
 
         public override void OpenInWebBrowser()
         {
-            string url = itemProperties["Url"] as string;
             try
             {
+               string url = itemProperties["Url"] as string;
                // Failures to launch the browser are ignored.
                Process.Start(url);
             }
