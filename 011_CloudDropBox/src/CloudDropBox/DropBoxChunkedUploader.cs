@@ -191,7 +191,14 @@ namespace CloudDropBox
 							{
 								base.State = text;
 								this.ParseSessionState();
-								this.SendNextChunk();
+								if (m_InputStream.CanSeek)
+								{
+									m_InputStream.Seek(this.uploadOffset, SeekOrigin.Begin);
+								}
+								if (this.SendNextChunk())
+								{
+									return;
+								}
 							}
 							else
 							{
