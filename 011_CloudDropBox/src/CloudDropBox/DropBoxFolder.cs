@@ -248,8 +248,8 @@ namespace CloudDropBox
             // Rebuilds this id from the parent's id, for example parent "/A" and Name "B" give
             // "/A/B", then repeats this for every cached descendant. The order matters because
             // each child reads its parent's new Id.
-            base.Parent_Id = base.Parent.Id;
-            base.Id = base.Parent.Id + "/" + base.Name;
+            base.Parent_Id = base.Parent.Id == "/" ? "" : base.Parent.Id;
+            base.Id = base.Parent_Id + "/" + base.Name;
             if (base.Files != null)
             {
                 foreach (DropBoxFile f in base.Files)
@@ -489,9 +489,9 @@ namespace CloudDropBox
         {
             // Uses the "url" field kept from the last parsed metadata, and any failure to launch
             // it is ignored.
-            string url = _properties["url"] as string;
             try
             {
+                string url = _properties["url"] as string;
                 System.Diagnostics.Process.Start(url);
             }catch
             {
