@@ -188,7 +188,15 @@ namespace DropBoxProvider
 									{
 										base.State = text;
 										this.ParseSessionState();
-										this.SendNextChunk();
+										if (this.m_InputStream.CanSeek)
+										{
+											this.m_InputStream.Seek(this.m_Offset, SeekOrigin.Begin);
+										}
+										if (!this.SendNextChunk())
+										{
+											this.m_AsyncError(new Exception(ResourceStrings.Current.Get(2360)));
+										}
+										return;
 									}
 									else
 									{
