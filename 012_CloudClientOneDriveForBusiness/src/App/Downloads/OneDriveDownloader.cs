@@ -29,11 +29,11 @@ namespace App.Downloads
                 
                 
                 string res = (m_File as OneDriveFile).GetApiPath();
-                // The extra query is appended with "&" as given.
-                if (!string.IsNullOrEmpty(m_ExtraQuery)) { res += "&" + m_ExtraQuery; }
+                // The extra query is a version id (GetVersionDownloader), which addresses that version.
+                if (!string.IsNullOrEmpty(m_ExtraQuery)) { res += "/versions/" + m_ExtraQuery; }
                 
 
-                m_HTTPRequest = (HttpWebRequest)WebRequest.Create((m_File.CloudProvider as CloudProviderOneDriveForBusiness).mr + res + ":/content");
+                m_HTTPRequest = (HttpWebRequest)WebRequest.Create((m_File.CloudProvider as CloudProviderOneDriveForBusiness).mr + res + "/content");
 
 
 
