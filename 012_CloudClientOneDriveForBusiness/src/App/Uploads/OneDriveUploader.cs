@@ -69,6 +69,7 @@ namespace App.Uploads
             }
             catch(WebException e)
             {
+                if (e.Response != null)
                 using (var responseStream = e.Response.GetResponseStream())
                 using (var reader = new StreamReader(responseStream))
                 {
@@ -327,17 +328,18 @@ namespace App.Uploads
                     }
                     catch (WebException e)
                     {
+                        // The session is dropped, so the next StartUpload opens a new one from
+                        // byte 0.
+                        m_SessionUrl = "";
+                        m_RangeStart = 0;
+                        State = "";
+                        if (e.Response != null)
                         using (var responseStream = e.Response.GetResponseStream())
                         using (var reader = new StreamReader(responseStream))
                         {
                             string body = reader.ReadToEnd();
                             m_ProcessErrorResponse(body, e.Response);
                             Console.WriteLine(body);
-                            // The session is dropped, so the next StartUpload opens a new one from
-                            // byte 0.
-                            m_SessionUrl = "";
-                            m_RangeStart = 0;
-                            State = "";
                         }
 
                         throw;
