@@ -44,6 +44,11 @@ namespace CloudClientOneDriveForBusiness
 			{
 				// Everything after "?code=" is taken as the code, so the redirect query must carry
 				// that parameter alone.
+				if ( !e.Url.Query.StartsWith("?code=") )
+				{
+					closeTimer.Enabled = true;
+					return;
+				}
 				string code = e.Url.Query.ToString().Replace("?code=","");
 				WebClient client = new WebClient();
 				
