@@ -223,7 +223,7 @@ namespace CloudSharePoint
                 {
                     // Quotes are doubled for the quoted query literal before URL encoding, e.g.
                     // O'Brien -> O''Brien.
-                    ArrayList alCurrentObjects = JsonList(GetJson("drives/" + (folder as OneDriveFolder).GetDriveId() + "/root/search(q='" + HttpUtility.UrlEncode((_handler.Text ?? "").Replace("'", "''")) + "')", "")["value"]);
+                    ArrayList alCurrentObjects = JsonList(GetJson("drives/" + (folder as OneDriveFolder).GetDriveId() + "/root/search(q='" + HttpUtility.UrlEncode((_handler.Text ?? "").Replace("'", "''")).Replace("+", "%20") + "')", "")["value"]);
                     alObjects.AddRange(alCurrentObjects);
                 }
 
