@@ -123,7 +123,7 @@ namespace JEGNBMOFKCKLMKGCABFLICCGFJBIIHFIOMPC
 			// With no lists passed, new items go straight into this folder's cached lists.
 			if (folders == null)
 			{
-				folders = base.SubDirectories;
+				folders = base.SubDirectories ?? new List<CloudClient.Model.ICloudFolder>();
 			}
 			if (files == null)
 			{
@@ -404,7 +404,7 @@ namespace JEGNBMOFKCKLMKGCABFLICCGFJBIIHFIOMPC
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override void OpenInWebBrowser()
 		{
-			string fileName = _properties[PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1248)] as string;
+			string fileName = (_properties != null) ? (_properties[PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1248)] as string) : _link;
 			try
 			{
 				// Starting a URL opens it with the system's default handler; any failure is
