@@ -227,8 +227,8 @@ namespace OneDriveBusiness
 			{
 				base.Size = long.Parse(d["size"].ToString());
 			}
-			// Any item carrying parentReference counts as shared, not only remote items.
-			this.isShared = (d.ContainsKey("remoteItem") || d.ContainsKey("parentReference"));
+			// Remote items and items with the "shared" facet count as shared.
+			this.isShared = (d.ContainsKey("remoteItem") || d.ContainsKey("shared"));
 			if (d.ContainsKey("webUrl"))
 			{
 				this.SetWebUrl(d["webUrl"] as string);
