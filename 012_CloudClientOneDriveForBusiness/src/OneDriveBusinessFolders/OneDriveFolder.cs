@@ -243,6 +243,8 @@ namespace OneDriveBusinessFolders
                     folders.Add(solo);
                     return;
                 }
+                OneDriveFile remoteFile = new OneDriveFile(folderOrFile, this);
+                files.Add(remoteFile);
             }
             else
             {
