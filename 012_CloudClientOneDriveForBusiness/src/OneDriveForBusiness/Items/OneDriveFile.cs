@@ -100,17 +100,12 @@ namespace OneDriveForBusiness.Items
                 Parent_Id = parentReference["id"] as string;
             }
 
-            Dictionary<string, object> file = a;
-            if (a.ContainsKey("file"))
-                file = (Dictionary<string, object>)a["file"];
-
             DateTime value;
             // RoundtripKind keeps a trailing Z as UTC. When parsing fails, value is left as
-            // DateTime.MinValue. Dates come from the "file" entry when one exists and from the top
-            // level otherwise.
-            DateTime.TryParse((string)file["createdDateTime"], null, DateTimeStyles.RoundtripKind, out value);
+            // DateTime.MinValue. Dates come from the top level of the properties.
+            DateTime.TryParse((string)a["createdDateTime"], null, DateTimeStyles.RoundtripKind, out value);
             CreatedTime = value;
-            DateTime.TryParse((string)file["lastModifiedDateTime"], null, DateTimeStyles.RoundtripKind, out value);
+            DateTime.TryParse((string)a["lastModifiedDateTime"], null, DateTimeStyles.RoundtripKind, out value);
             UpdatedTime = value;
 
             // Going through ToString accepts the size whatever integer type it was boxed as. Text
@@ -148,7 +143,7 @@ namespace OneDriveForBusiness.Items
                 // The Z is literal text and the times are not converted, so callers must pass UTC
                 // values. Milliseconds are always written as three digits, so 9.5 seconds becomes
                 // "09.500Z".
-                string data = "{\"createdDateTime\" : \"" + create.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\", \"lastModifiedDateTime\": \"" + modified.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\"}";
+                string data = "{\"createdDateTime\" : \"" + create.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) + "\", \"lastModifiedDateTime\": \"" + modified.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) + "\"}";
                 Dictionary<string, object> parsedData = (CloudProvider as CloudProviderOneDriveForBusiness).Gk(GetApiPath(), data, "PATCH");
                 ProcessProperties(parsedData);
             }
