@@ -49,7 +49,7 @@ namespace OneDriveUploads
                     parentPath +
                     "/files/add(overwrite=true," +
                     "url='" +
-                    (this.m_Filename.Replace(@"\", "/")) +
+                    Uri.EscapeDataString(this.m_Filename.Replace(@"\", "/").Replace("'", "''")).Replace("%2F", "/") +
                     "')";
 
                 this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create(url);
