@@ -207,6 +207,8 @@ namespace CloudYandex
 						var code = queryParams["code"];
 
 						var returnedState = queryParams["state"];
+						if (!string.Equals(returnedState, state, StringComparison.Ordinal))
+							return false;
 
 						using (WebClient client = new WebClient())
 						{
