@@ -116,7 +116,7 @@ namespace CloudWebDav
 					this.Size = size;
 				}
 				XmlNode dateNode = node.SelectSingleNode(StringTable.Get(132), namespaceManager);
-				string dateText = dateNode.InnerText;
+				string dateText = dateNode != null ? dateNode.InnerText : null;
 				DateTime date;
 				// RoundtripKind keeps the UTC or local kind found in the text. A failed parse
 				// gives DateTime.MinValue, and both times take this one value.
