@@ -313,7 +313,7 @@ namespace CloudWebDavItems
                 // descendants follow a rename or move. Lists that are still null are skipped.
                 // Parent must be non-null.
                 Parent_Id = Parent.Id;
-                Id = Parent.Id + Name + StringTable.Reader.Get(10);
+                Id = Parent.Id + Uri.EscapeUriString(Name) + StringTable.Reader.Get(10);
                 if (Files != null)
                     foreach (WebDavFile file in Files)
                     {
@@ -556,9 +556,9 @@ namespace CloudWebDavItems
         {
             // Any failure to open the URL, including a null value, is swallowed by the catch
             // below.
-            string url = _properties[StringTable.Reader.Get(554)] as string;
             try
             {
+                string url = _properties[StringTable.Reader.Get(554)] as string;
                 Process.Start(url);
             }
             catch
