@@ -312,8 +312,8 @@ namespace CloudClientOneDrive
                 loginPost = client.DownloadString(StringTable.Get(1830) + AccessToken);
                 JavaScriptSerializer deserializer = new JavaScriptSerializer();
                 Dictionary<string, object> info = deserializer.Deserialize<Dictionary<string, object>>(loginPost);
-                Quota = (long)info[StringTable.Get(1950)];
-                Available = (long)info[StringTable.Get(1964)];
+                Quota = Convert.ToInt64(info[StringTable.Get(1950)]);
+                Available = Convert.ToInt64(info[StringTable.Get(1964)]);
             }
             catch (Exception) { return false; }
 
