@@ -61,12 +61,14 @@ namespace CloudClientOneDrive
                 // Replace strips every occurrence of the fixed text, so any other query parameters
                 // stay in code.
                 string code = e.Url.Query.ToString().Replace(nH.U4.qWy(5120), "");
+                try
+                {
                 using (var wb = new WebClient())
                 {
                     wb.Headers[HttpRequestHeader.ContentType] = nH.U4.qWy(3294);
                     wb.Encoding = Encoding.UTF8;
                     // UploadString blocks the UI thread and throws WebException on a failed
-                    // response, which escapes this handler.
+                    // response, which is caught below.
                     var data = wb.UploadString(nH.U4.qWy(3364), nH.U4.qWy(3448) + CloudProviderOneDrive.ClientId + nH.U4.qWy(3472) + CloudProviderOneDrive.ClientSecret + nH.U4.qWy(3506) + HttpUtility.UrlEncode(CloudProviderOneDrive.RedirectUri) + nH.U4.qWy(5136) + code + nH.U4.qWy(5152));
 
                     // Raising MaxJsonLength avoids the serializer's default length limit on large
@@ -75,8 +77,8 @@ namespace CloudClientOneDrive
                     var dict = serializer.Deserialize<Dictionary<string, object>>(data);
 
                     Tokens = new Dictionary<string, string>();
-                    // The indexer throws KeyNotFoundException if a field is missing, leaving
-                    // Tokens partly filled.
+                    // The indexer throws KeyNotFoundException if a field is missing, and
+                    // Tokens is then reset to null below.
                     Tokens.Add(nH.U4.qWy(3622), dict[nH.U4.qWy(3622)].ToString());
                     Tokens.Add(nH.U4.qWy(3680), dict[nH.U4.qWy(3680)].ToString());
                     Tokens.Add(nH.U4.qWy(3650), dict[nH.U4.qWy(3650)].ToString());
@@ -84,6 +86,15 @@ namespace CloudClientOneDrive
                     // The interval is 2000 ms, so the form closes about two seconds after the
                     // tokens are stored.
                     timer.Enabled = true;
+                }
+                }
+                catch (WebException)
+                {
+                    Tokens = null;
+                }
+                catch (KeyNotFoundException)
+                {
+                    Tokens = null;
                 }
             }
         }
