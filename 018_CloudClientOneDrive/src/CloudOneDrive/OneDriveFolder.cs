@@ -63,7 +63,7 @@ namespace CloudOneDrive
             // three levels below the root costs up to three requests on first use.
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get
             {
-                if (_Parent == null && Parent_Id != null)
+                if (_Parent == null && !String.IsNullOrEmpty(Parent_Id))
                 {
                     _Parent = new OneDriveFolder(Parent_Id, (CloudProviderOneDrive)CloudProvider);
                 }
