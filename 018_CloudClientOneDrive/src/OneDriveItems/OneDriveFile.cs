@@ -311,11 +311,16 @@ namespace OneDriveItems
                                 num--;
                             }
                             while (!text3.Contains(zl.StringTable.J8m(1732)) && num > 0);
+                            if (!text3.Contains(zl.StringTable.J8m(1732)))
+                            {
+                                throw new TimeoutException();
+                            }
                             Thread.Sleep(1500);
                         }
                     }
                     catch
                     {
+                        throw;
                     }
                 }
                 folder.Refresh();
