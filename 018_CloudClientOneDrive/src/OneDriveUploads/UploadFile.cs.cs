@@ -23,6 +23,7 @@ namespace OneDriveUploads
     private long uploadOffset;
     private string uploadUrl;
     private long chunkEnd;
+    private long readPosition;
     /// <summary>
     /// This is static, so it is shared by every uploader and keyed by folder id, separator and file
     /// name. No lock guards it.
@@ -194,6 +195,7 @@ namespace OneDriveUploads
           chunkEnd = m_Size - 1;
         m_TotalWritten = uploadOffset;
         m_SessionReceived = uploadOffset;
+        readPosition = uploadOffset;
 
         Uri uri = new Uri(uploadUrl);
         ServicePointManager.FindServicePoint(uri).Expect100Continue = false;
@@ -244,11 +246,13 @@ namespace OneDriveUploads
     protected override int m_GetMoreData()
     {
       // Reads stop at chunkEnd, at most 40960 bytes per call. Returning 0 ends the chunk.
-      long num = chunkEnd - m_InputStream.Position + 1;
+      long num = chunkEnd - readPosition + 1;
       if (num <= 0)
         return 0;
 
-      return m_InputStream.Read(m_SendBuffer, 0, (num > 40960 ? 40960 : (int)num));
+      int read = m_InputStream.Read(m_SendBuffer, 0, (num > 40960 ? 40960 : (int)num));
+      readPosition += read;
+      return read;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -339,13 +343,13 @@ namespace OneDriveUploads
               using (StreamReader sr1 = new StreamReader(str))
               {
                 var responseString = sr1.ReadToEnd();
-                m_ProcessErrorResponse(responseString, e.Response);
-                Console.WriteLine(responseString);
-
                 // The session is cleared so the next StartUpload creates a new one from offset 0.
                 uploadUrl = "";
                 uploadOffset = 0;
                 State = "";
+
+                m_ProcessErrorResponse(responseString, e.Response);
+                Console.WriteLine(responseString);
               }
             }
             throw;
