@@ -11,7 +11,7 @@ namespace CloudClient.Baidu
 {
     /// <summary>
     /// Sign-in window. Tokens stays null until a page whose URL fragment carries the token has been
-    /// read.
+    /// read, and is null again when that page returns a state other than the one sent.
     /// </summary>
     public class FormLoginBaidu : Form
     {
@@ -61,6 +61,11 @@ namespace CloudClient.Baidu
                         // Each pair must contain the separator, or indexing [1] throws. A repeated
                         // key makes Add throw.
                         this.Tokens.Add(array2[0], array2[1]);
+                    }
+                    string returnedState;
+                    if (!this.Tokens.TryGetValue("state", out returnedState) || returnedState != this.state)
+                    {
+                        this.Tokens = null;
                     }
                     // Closing is deferred to the 2000 ms timer instead of happening inside the
                     // browser event.
