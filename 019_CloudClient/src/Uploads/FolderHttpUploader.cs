@@ -36,9 +36,8 @@ namespace Uploads
            
             try
             {
-                // Unlike StartUpload, the file name is not URL-encoded here, either in the query
-                // or in the form field below.
-                string query = StringDecryptor.Cz(2964) + HttpUtility.UrlEncode(m_Folder.Id) + StringDecryptor.Cz(3038) + m_Filename + StringDecryptor.Cz(256) + (m_Folder.CloudProvider as BaiduProvider).GetAccessToken();
+                // The file name is URL-encoded in the query, but not in the form field below.
+                string query = StringDecryptor.Cz(2964) + HttpUtility.UrlEncode(m_Folder.Id) + StringDecryptor.Cz(3038) + HttpUtility.UrlEncode(m_Filename) + StringDecryptor.Cz(256) + (m_Folder.CloudProvider as BaiduProvider).GetAccessToken();
               
 
                 string url = StringDecryptor.Cz(3048) + query;
