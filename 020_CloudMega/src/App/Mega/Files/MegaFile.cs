@@ -172,9 +172,9 @@ namespace App.Mega.Files
       try
       {
         string attributesText = StringLookup.DJC(2608) + sNewName + StringLookup.DJC(2634);
-        // Attributes are encrypted again with the node key decrypted by the account key only, even
-        // for files that needed the shared key.
-        byte[] key = CryptoHelper.AaE(this.nodeKey, (this.CloudProvider as CloudMega.CloudProviderMega).HuC());
+        // Attributes are encrypted again with the node key that decrypted the name, from the
+        // account key or the shared key.
+        byte[] key = Convert.FromBase64String(this.base64Key);
         byte[] attributes = CryptoHelper.naY(attributesText, key);
         string request = StringLookup.DJC(2642) + this.Id + StringLookup.DJC(2676) + EncodingHelper.eaD(attributes) + StringLookup.DJC(2702) + this.nodeKey + StringLookup.DJC(2726);
         string response = (this.CloudProvider as CloudMega.CloudProviderMega).DoMegaRequest(request);
