@@ -79,6 +79,9 @@ namespace CloudMega
                 this.m_UploadStream = this.m_HTTPRequest.GetRequestStream();
                 base.m_ContinueUpload();
             } catch {
+                if (this.m_EncryptStream != null && (object)this.m_InputStream == this.m_EncryptStream) {
+                    this.m_InputStream = this.m_OriginalInputStream;
+                }
                 return false;
             }
             return true;
