@@ -263,7 +263,8 @@ namespace Uploads
                 // When all bits are set, it polls for the final file and reports completion.
                 if (next_chunk == -1)
                 {
-                    ProcessResumableUploadLastresponse();
+                    if (!ProcessResumableUploadLastresponse())
+                        return false;
                     OnUploadFileCompleted(new AsyncCompletedEventArgs(null, false, this));
                     return true;
                 }
