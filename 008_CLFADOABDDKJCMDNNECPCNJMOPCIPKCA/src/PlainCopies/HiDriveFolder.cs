@@ -495,10 +495,11 @@ namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
                     System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
                     jss.MaxJsonLength = Int32.MaxValue;
                     Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
-                    // The server's reply describes the new copy, which is added under destination.
-                    // This needs destination's child list to be non-null.
+                    // The server's reply describes the new copy, which is added under destination
+                    // when destination's child list is loaded.
                     HiDriveFolder Temp2 = new HiDriveFolder(jsonResult, destination);
-                    destination.SubDirectories.Add(Temp2);
+                    if (destination.SubDirectories != null)
+                        destination.SubDirectories.Add(Temp2);
                     return true;
 
                 }
