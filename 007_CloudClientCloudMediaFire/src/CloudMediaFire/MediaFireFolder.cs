@@ -398,7 +398,7 @@ namespace CloudMediaFire
                     MediaFireFolder folder = new MediaFireFolder(jsonFirstLayer, this);
 
                     // The name is checked again to keep the same name from being listed twice.
-                    if (GetSubfolderByName(name) == null)
+                    if (SubDirectories != null && GetSubfolderByName(name) == null)
                     {
                         //Add the Folder to current Tree
                         SubDirectories.Add(folder);
