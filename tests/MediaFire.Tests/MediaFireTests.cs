@@ -74,9 +74,9 @@ namespace MediaFire.Tests
             return data;
         }
 
-        static Exception Upload(ICloudFolder folder, Stream stream, string fileName, long size)
+        static Exception Upload(ICloudFolder folder, Stream stream, string fileName, long size, string hash = "")
         {
-            IUploader uploader = folder.CreateUploader(stream, fileName, size, DateTime.Now, DateTime.Now, "");
+            IUploader uploader = folder.CreateUploader(stream, fileName, size, DateTime.Now, DateTime.Now, hash);
             var done = new ManualResetEvent(false);
             Exception error = null;
             uploader.UploadFileCompleted += (s, e) => { error = e.Error; done.Set(); };
@@ -244,6 +244,17 @@ namespace MediaFire.Tests
             byte[] data = Bytes(MediaFireServer.UnitSize * 2 - 1);
             Assert.Null(Upload(folder, new MemoryStream(data), "edge.bin", data.Length));
             Assert.Equal(data, File.ReadAllBytes(Disk("edge.bin")));
+        }
+
+        [Fact]
+        public void ResumableUpload_OfAFileChangedSinceItsHash_FailsWhenThePollRefusesIt()
+        {
+            ICloudFolder folder = Folder(SignedIn());
+            byte[] data = Bytes(5000);
+            string hashBefore = BitConverter.ToString(SHA256.Create().ComputeHash(data)).Replace("-", "").ToLower();
+            data[0] ^= 1;
+            Assert.NotNull(Upload(folder, new MemoryStream(data), "changed.bin", data.Length, hashBefore));
+            Assert.False(File.Exists(Disk("changed.bin")));
         }
 
         class OneWayStream : MemoryStream
