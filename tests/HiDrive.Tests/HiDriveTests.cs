@@ -154,6 +154,18 @@ namespace HiDrive.Tests
         }
 
         [Fact]
+        public void CopyingAFolderIntoOneNotYetListed()
+        {
+            ICloudFolder folder = Folder();
+            Directory.CreateDirectory(Disk(folder, "Src"));
+            Directory.CreateDirectory(Disk(folder, "Dest"));
+            Assert.True(folder.Refresh());
+
+            Assert.True(folder.GetSubfolderByName("Src").Copy(folder.GetSubfolderByName("Dest")));
+            Assert.True(Directory.Exists(Disk(folder, "Dest", "Src")));
+        }
+
+        [Fact]
         public void RenamingMovingCopyingAndDeletingFiles()
         {
             ICloudFolder folder = Folder("one.txt", 11, "two.txt", 22);
