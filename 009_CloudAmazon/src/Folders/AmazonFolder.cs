@@ -25,7 +25,7 @@ namespace Folders
 
         /// <summary>
         /// This constructor only stores the id and name hint and does not contact the server, so
-        /// Name and the dates stay unset.
+        /// the dates stay unset.
         /// </summary>
         public AmazonFolder(String id, String nameHint, CloudProviderAmazon provider)
         {
@@ -33,6 +33,7 @@ namespace Folders
             this.CloudProvider = provider;
             Id = id;
             this.nameHint = nameHint;
+            Name = nameHint;
         }
         public AmazonFolder(String id, CloudProviderAmazon provider)
         {
