@@ -225,7 +225,7 @@ namespace GoogleDriveFiles
 					m_RefRule = ".xlsx";
 				} else if (luq.ContainsKey("application/x-vnd.oasis.opendocument.spreadsheet")) {
 					paramsRule = (string) luq["application/x-vnd.oasis.opendocument.spreadsheet"];
-					m_RefRule = ".odt";
+					m_RefRule = ".ods";
 				} else if (luq.ContainsKey("application/vnd.oasis.opendocument.text")) {
 					paramsRule = (string) luq["application/vnd.oasis.opendocument.text"];
 					m_RefRule = ".odt";
