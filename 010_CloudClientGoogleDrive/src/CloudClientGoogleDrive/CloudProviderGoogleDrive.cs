@@ -237,9 +237,10 @@ namespace CloudClientGoogleDrive
         }
 
         /// <summary>
-        /// This requires a non-empty "parents" array. Otherwise the cast or the index throws.
+        /// Null when the "parents" array is missing or empty, as for an item shared with the user
+        /// that has no parent in view.
         /// </summary>
-        internal static string GetFirstParentId(Dictionary<string, object> item) { return ToArrayList(item["parents"])[0] as string; }
+        internal static string GetFirstParentId(Dictionary<string, object> item) { object parents; return item.TryGetValue("parents", out parents) && parents is ArrayList && ((ArrayList)parents).Count > 0 ? ((ArrayList)parents)[0] as string : null; }
 
         private void AddSharedDrives()
         {
@@ -254,7 +255,7 @@ namespace CloudClientGoogleDrive
                     var parent = GetFirstParentId(item);
                     // Each distinct first parent becomes one root, so several listed items under
                     // the same drive yield a single entry.
-                    if (!sharedDriveIds.Contains(parent))
+                    if (parent != null && !sharedDriveIds.Contains(parent))
                     {
                         sharedDriveIds.Add(parent);
                     }
