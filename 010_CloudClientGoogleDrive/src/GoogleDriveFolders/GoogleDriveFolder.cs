@@ -309,6 +309,13 @@ namespace GoogleDriveFolders
                 JavaScriptSerializer serializer = new JavaScriptSerializer{ MaxJsonLength = Int32.MaxValue };
                 Dictionary<String, Object> resultDes = serializer.Deserialize<Dictionary<String, Object>>(resultQuery);
                 var sharedItems = CloudProviderGoogleDrive.ToArrayList(resultDes["files"]);
+                // next page iteration
+                while (resultDes.ContainsKey("nextPageToken"))
+                {
+                    resultQuery = ((CloudProviderGoogleDrive)(this.CloudProvider)).SendGet(CloudProviderGoogleDrive.BASE_URI + @"files/?q=" + selectSharedFolders + "&pageToken=" + Uri.EscapeDataString(resultDes["nextPageToken"] as String), false);
+                    resultDes = serializer.Deserialize<Dictionary<String, Object>>(resultQuery);
+                    sharedItems.AddRange(CloudProviderGoogleDrive.ToArrayList(resultDes["files"]));
+                }
                 foreach (Dictionary<String, Object> sharedRoot in sharedItems)
                 {
                     // On a shared node, fullpath holds the parent id to match, so only shared
