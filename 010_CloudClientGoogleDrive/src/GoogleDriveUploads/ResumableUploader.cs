@@ -231,13 +231,13 @@ namespace GoogleDriveUploads
                         string text2 = AppStrings.GetString(2954);
                         if (parentID.Length > 0)
                         {
-                            parametersJson = AppStrings.GetString(2460) + base.m_Filename + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + text + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(3074);
+                            parametersJson = AppStrings.GetString(2460) + System.Web.HttpUtility.JavaScriptStringEncode(base.m_Filename) + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + text + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(3074);
                             address = AppStrings.GetString(8856) + parentID + AppStrings.GetString(8958) + parentID;
                             text2 = AppStrings.GetString(2494);
                         }
                         else
                         {
-                            parametersJson = AppStrings.GetString(2460) + base.m_Filename + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + text + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(9108);
+                            parametersJson = AppStrings.GetString(2460) + System.Web.HttpUtility.JavaScriptStringEncode(base.m_Filename) + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + text + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(9108);
                             // The created time is sent only when it is set. DateTime.MinValue
                             // means it is absent, and the JSON is closed with other text instead.
                             if (base.m_CreatedTime != DateTime.MinValue)
