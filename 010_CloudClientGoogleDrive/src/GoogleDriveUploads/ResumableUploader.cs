@@ -210,6 +210,7 @@ namespace GoogleDriveUploads
                     List<CloudClient.Model.ICloudFile> files = this.folder.Files;
                     // Files is locked because m_ProcessResponse changes the same list under the
                     // same lock.
+                    if (files != null)
                     lock (files)
                     {
                         CloudClient.Model.ICloudFile existingFile = this.folder.Files.Find((CloudClient.Model.ICloudFile file) => file.Name == base.m_Filename);
