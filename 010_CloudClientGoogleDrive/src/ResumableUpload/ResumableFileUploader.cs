@@ -141,13 +141,13 @@ namespace ResumableUpload
                 // becomes a PUT, so the content is replaced instead of creating a duplicate.
                 if (fId.Length > 0)
                 {
-                    json = "{ \"title\": \"" + m_Filename + "\", \"parents\": [{\"kind\":\"drive#parentReference\", \"id\":\"" + destinationFolder.Id + "\"}], \"mimeType\":\"" + mimetype + "\", \"modifiedDate\":\"" + m_UpdatedTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\"}";
+                    json = "{ \"title\": \"" + System.Web.HttpUtility.JavaScriptStringEncode(m_Filename) + "\", \"parents\": [{\"kind\":\"drive#parentReference\", \"id\":\"" + destinationFolder.Id + "\"}], \"mimeType\":\"" + mimetype + "\", \"modifiedDate\":\"" + m_UpdatedTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\"}";
                     mth = "PUT";
                     sessionUrl = "https://www.googleapis.com/upload/drive/v2/files/" + fId + "?uploadType=resumable&fileId=" + fId;
                 }
                 else
                 {
-                    json = "{ \"title\": \"" + m_Filename + "\", \"parents\": [{\"kind\":\"drive#parentReference\", \"id\":\"" + destinationFolder.Id + "\"}], \"mimeType\":\"" + mimetype + "\", \"modifiedDate\":\"" + m_UpdatedTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\"";
+                    json = "{ \"title\": \"" + System.Web.HttpUtility.JavaScriptStringEncode(m_Filename) + "\", \"parents\": [{\"kind\":\"drive#parentReference\", \"id\":\"" + destinationFolder.Id + "\"}], \"mimeType\":\"" + mimetype + "\", \"modifiedDate\":\"" + m_UpdatedTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\"";
                     // createdDate is only sent when a creation time was supplied.
                     // DateTime.MinValue means there is none.
                     if (m_CreatedTime != DateTime.MinValue)
