@@ -144,6 +144,7 @@ namespace CloudClientGoogleDrive
               
                 string id = "";
                 // The list is locked because m_ProcessResponse replaces entries in it.
+                if (m_DestinationFolder.Files != null)
                 lock (m_DestinationFolder.Files)
                 {
                     var f = m_DestinationFolder.Files.Find(delegate(ICloudFile file) { return file.Name == m_Filename; });
@@ -295,6 +296,7 @@ namespace CloudClientGoogleDrive
             var newFile = new GoogleDriveFile(resp, this.m_DestinationFolder); // returned JSON
 
             // -> replace IChild
+            if (m_DestinationFolder.Files != null)
             lock (m_DestinationFolder.Files)
             {
                 // The same-name entry is replaced so the list reflects the upload without
