@@ -151,7 +151,7 @@ namespace CloudGoogleDrive
 				client.Headers.Add(StringDecoder.Table.Get(4434), mimeType);
 				client.Headers.Add(StringDecoder.Table.Get(10), StringDecoder.Table.Get(40) + ((this.m_Folder.CloudProvider as CloudProviderGoogleDrive).GetAccessToken()));
 				client.Headers.Add(StringDecoder.Table.Get(4480), StringDecoder.Table.Get(4508));
-				string metadata = StringDecoder.Table.Get(894) + this.m_Filename + StringDecoder.Table.Get(2402) + this.m_Folder.Id + StringDecoder.Table.Get(4574) + mimeType + StringDecoder.Table.Get(4614) + this.m_UpdatedTime.ToString(StringDecoder.Table.Get(1164)) + StringDecoder.Table.Get(1170) + this.m_CreatedTime.ToString(StringDecoder.Table.Get(1164)) + StringDecoder.Table.Get(4658);
+				string metadata = StringDecoder.Table.Get(894) + System.Web.HttpUtility.JavaScriptStringEncode(this.m_Filename) + StringDecoder.Table.Get(2402) + this.m_Folder.Id + StringDecoder.Table.Get(4574) + mimeType + StringDecoder.Table.Get(4614) + this.m_UpdatedTime.ToString(StringDecoder.Table.Get(1164)) + StringDecoder.Table.Get(1170) + this.m_CreatedTime.ToString(StringDecoder.Table.Get(1164)) + StringDecoder.Table.Get(4658);
 				string method = StringDecoder.Table.Get(1438);
 				string url;
 				// A file with the same name in the folder is replaced under its id, using the
