@@ -136,6 +136,7 @@ namespace CloudGoogleDrive
 			{
 				string existingId = "";
 				// Only the first file with a matching name is used.
+				if (this.m_Folder.Files != null)
 				foreach (ICloudFile file in this.m_Folder.Files)
 				{
 					if (file.Name == this.m_Filename)
@@ -279,7 +280,8 @@ namespace CloudGoogleDrive
 			GoogleDriveFile file = new GoogleDriveFile(values, this.m_Folder);
 			// The folder listing already gets the new file here, so no refresh is needed when the
 			// upload finishes.
-			this.m_Folder.Files.Add(file);
+			if (this.m_Folder.Files != null)
+				this.m_Folder.Files.Add(file);
 			base.RefreshFolderOnFinish = false;
 			return true;
 		}
