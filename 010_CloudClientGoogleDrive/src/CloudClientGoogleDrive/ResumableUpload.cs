@@ -241,7 +241,8 @@ namespace CloudClientGoogleDrive
 
                     // If we start reading output here (not Content-Range error), it means the transfer was successful
 
-                    TryResumeUpload();
+                    if (!TryResumeUpload())
+                        throw new Exception("The upload could not be continued.");
 
 
                 }
