@@ -228,7 +228,8 @@ namespace CloudGoogleDrive
 						response.Close();
 						reader.Close();
 						responseStream.Close();
-						this.ResumeUpload();
+						if (!this.ResumeUpload())
+							throw new Exception("The upload could not be continued.");
 					}
 					catch (WebException ex)
 					{
