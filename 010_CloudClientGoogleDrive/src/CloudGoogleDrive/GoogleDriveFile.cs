@@ -134,7 +134,7 @@ namespace CloudGoogleDrive
 			try
 			{
 
-				string body =StringProtection.Strings.Get(894)+newName +StringProtection.Strings.Get(920);
+				string body =StringProtection.Strings.Get(894)+System.Web.HttpUtility.JavaScriptStringEncode(newName) +StringProtection.Strings.Get(920);
 				client .Encoding =Encoding .UTF8 ;
 				client .Headers .Add (HttpRequestHeader .ContentType ,StringProtection.Strings.Get(928));
 				string response =client .UploadString (StringProtection.Strings.Get(994)+base.Id +StringProtection.Strings.Get(1082)+((((CloudClient.Model.ICloudItem )_Parent ).CloudProvider ) as CloudClientGoogleDrive.CloudProviderGoogleDrive ).GetAccessToken()+StringProtection.Strings.Get(1114),body );
