@@ -564,9 +564,7 @@ namespace CloudGoogleDrive
             try
             {
                 webClient.Headers.Add(HttpRequestHeader.ContentType, StringTable.Instance.Get(1212));
-                // Uses the parent's provider, so a null _Parent ends in the catch and yields an
-                // empty string.
-                string text = webClient.DownloadString(StringTable.Instance.Get(994) + base.Id + StringTable.Instance.Get(1542) + ((CloudProviderGoogleDrive)((GoogleDriveFolder)this._Parent).CloudProvider).GetAccessToken());
+                string text = webClient.DownloadString(StringTable.Instance.Get(994) + base.Id + StringTable.Instance.Get(1542) + ((CloudProviderGoogleDrive)base.CloudProvider).GetAccessToken());
                 JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
                 dictionary3 = javaScriptSerializer.Deserialize<Dictionary<string, object>>(text);
                 arrayList = (ArrayList)dictionary3[StringTable.Instance.Get(1598)];
@@ -598,7 +596,7 @@ namespace CloudGoogleDrive
                 // values before a cached link is returned.
                 string requestBody = StringTable.Instance.Get(1700);
                 webClient.Headers.Add(HttpRequestHeader.ContentType, StringTable.Instance.Get(1212));
-                text = webClient.UploadString(StringTable.Instance.Get(994) + base.Id + StringTable.Instance.Get(1542) + ((CloudProviderGoogleDrive)((GoogleDriveFolder)this._Parent).CloudProvider).GetAccessToken(), StringTable.Instance.Get(1438), requestBody);
+                text = webClient.UploadString(StringTable.Instance.Get(994) + base.Id + StringTable.Instance.Get(1542) + ((CloudProviderGoogleDrive)base.CloudProvider).GetAccessToken(), StringTable.Instance.Get(1438), requestBody);
                 dictionary2 = javaScriptSerializer.Deserialize<Dictionary<string, object>>(text);
                 bool flag5 = dictionary2.ContainsKey(StringTable.Instance.Get(1612)) && (string)dictionary2[StringTable.Instance.Get(1612)] == StringTable.Instance.Get(1624);
                 if (flag5)
