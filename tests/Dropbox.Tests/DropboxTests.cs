@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
+using System.Web.Script.Serialization;
 using CloudClient.Export;
 using CloudClient.Model;
 using Stubs;
@@ -95,11 +98,11 @@ namespace Dropbox.Tests
             return home.GetSubfolderByName(name);
         }
 
-        private static void Upload(ICloudFolder folder, string name, byte[] data)
+        private static void Upload(ICloudFolder folder, string name, byte[] data, string state = "")
         {
             var done = new ManualResetEvent(false);
             AsyncCompletedEventArgs result = null;
-            var uploader = folder.CreateUploader(new MemoryStream(data), name, data.Length, DateTime.Now, DateTime.Now);
+            var uploader = folder.CreateUploader(new MemoryStream(data), name, data.Length, DateTime.Now, DateTime.Now, state);
             uploader.UploadFileCompleted += (s, e) => { result = e; done.Set(); };
             Assert.True(uploader.StartUpload());
             Assert.True(done.WaitOne(60000));
@@ -213,6 +216,23 @@ namespace Dropbox.Tests
             var data = Enumerable.Range(0, 5 * 1024 * 1024 + 123).Select(i => (byte)(i * 7)).ToArray();
             Upload(folder, "large.bin", data);
             Assert.Equal(data, File.ReadAllBytes(OnServer("ChunkedUp/large.bin")));
+        }
+
+        // Resuming with the state an earlier attempt kept, after the service took part of the next
+        // chunk before the connection dropped: it answers 400 with its own offset, and the upload
+        // goes on from there.
+        [Fact]
+        public void ChunkedUploadResumesAtTheServiceOffset()
+        {
+            var folder = NewFolderOnServer(Open(), "ResumedUp");
+            var data = Enumerable.Range(0, 9 * 1024 * 1024 + 123).Select(i => (byte)(i * 7)).ToArray();
+            var wc = new WebClient();
+            wc.Headers.Add("Authorization", "Bearer " + fixture.Server.IssueToken());
+            string state = Encoding.UTF8.GetString(wc.UploadData(fixture.Server.BaseUrl + "1/chunked_upload", "PUT", data.Take(4194304).ToArray()));
+            string id = (string)new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(state)["upload_id"];
+            wc.UploadData(fixture.Server.BaseUrl + "1/chunked_upload?upload_id=" + id + "&offset=4194304", "PUT", data.Skip(4194304).Take(1000000).ToArray());
+            Upload(folder, "resumed.bin", data, state);
+            Assert.Equal(data, File.ReadAllBytes(OnServer("ResumedUp/resumed.bin")));
         }
 
         // The sign-in window ends the browser session through wininet (the plug-in's dllmap to the stand-in)
