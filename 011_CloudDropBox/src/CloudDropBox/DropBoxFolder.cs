@@ -199,7 +199,7 @@ namespace CloudDropBox
                 wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 // The request path is the id appended after "auto/"; list=true asks for the folder
                 // contents along with its metadata.
-                response_str = wc.DownloadString("https://api.dropbox.com/1/metadata/auto" + "/" + id + "?list=true");
+                response_str = wc.DownloadString("https://api.dropbox.com/1/metadata/auto" + "/" + Uri.EscapeDataString(id) + "?list=true");
 
 
                 JavaScriptSerializer js = new JavaScriptSerializer();
@@ -229,7 +229,7 @@ namespace CloudDropBox
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
                 wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 response_str = wc.DownloadString( "https://api.dropbox.com/1/metadata/auto" +                
-                "/" + Id + "?list=true");
+                "/" + Uri.EscapeDataString(Id) + "?list=true");
 
                 ParseListing(response_str);
 
@@ -369,7 +369,7 @@ namespace CloudDropBox
             WebClient wc = new WebClient();
             try
             {
-                string URL = "https://api.dropbox.com/1/fileops/create_folder?root=auto&path=" + CloudProviderDropBox.UrlEncode(Id + "/" + folder_name);
+                string URL = "https://api.dropbox.com/1/fileops/create_folder?root=auto&path=" + CloudProviderDropBox.UrlEncode(Id.TrimEnd('/') + "/" + folder_name);
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
                 wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 string response_str = wc.DownloadString(URL);
