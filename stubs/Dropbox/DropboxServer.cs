@@ -51,8 +51,10 @@ namespace Stubs
 
         protected override void Handle(HttpListenerContext context)
         {
-            string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
-            var q = context.Request.QueryString;
+            // Read from the request line as sent: Mono's Request.Url unescapes first, so a '#' or '?' in a name cut it.
+            string[] raw = context.Request.RawUrl.Split(new[] { '?' }, 2);
+            string path = Uri.UnescapeDataString(raw[0]);
+            var q = HttpUtility.ParseQueryString(raw.Length > 1 ? raw[1] : "");
             if (path == "/1/oauth2/authorize") { Authorize(context); return; }
             if (path.StartsWith("/s/")) { SharedFile(context, path.Substring(3)); return; }
 

@@ -140,6 +140,16 @@ namespace Dropbox.Tests
             Assert.False(home.CreateSubfolder("Taken").IsOk());
         }
 
+        // A folder whose name holds a character that ends a URL's path ('#') opens like any other.
+        [Fact]
+        public void RefreshFolderWithHashInName()
+        {
+            var folder = NewFolderOnServer(Open(), "C# Projects");
+            Directory.CreateDirectory(OnServer("C# Projects/Inner"));
+            Assert.True(folder.Refresh());
+            Assert.NotNull(folder.GetSubfolderByName("Inner"));
+        }
+
         [Fact]
         public void RenameFolder()
         {
