@@ -81,6 +81,7 @@ namespace UploadHandlers
             }
             catch (WebException ex)
             {
+                if (ex.Response != null)
                 using (Stream stream = ex.Response.GetResponseStream())
                 using (StreamReader sr = new StreamReader(stream))
                 {
@@ -136,6 +137,7 @@ namespace UploadHandlers
                 {
                     return StartInitialSession();
                 }
+                if (ex.Response != null)
                 using (Stream stream = ex.Response.GetResponseStream())
                 using (StreamReader sr = new StreamReader(stream))
                 {
@@ -292,8 +294,8 @@ namespace UploadHandlers
         protected override void m_ProcessErrorResponse(string response, WebResponse wrsp)
         {
             base.m_ProcessErrorResponse(response, wrsp);
-            string message = ExtractMatch(response, "\"message\":", "$0");
-            string code = ExtractMatch(response, "\"code\":", "$0");
+            string message = ExtractMatch(response, "\"message\":\\s*\"(.*?)\"", "$1");
+            string code = ExtractMatch(response, "\"code\":\\s*\"(.*?)\"", "$1");
 
             if (message.Length > 0)
                 throw new Exception(message + "(" + code);
@@ -335,15 +337,16 @@ namespace UploadHandlers
                 }
                 catch (WebException ex)
                 {
+                    // Clears the session so the next StartUpload creates a new one from byte
+                    // 0.
+                    fileData = "";
+                    nextExpectedRanges = 0;
+                    State = "";
+                    if (ex.Response != null)
                     using (Stream stream = ex.Response.GetResponseStream())
                     using (StreamReader sr = new StreamReader(stream))
                     {
                         var resp = sr.ReadToEnd();
-                        // Clears the session so the next StartUpload creates a new one from byte
-                        // 0.
-                        fileData = "";
-                        nextExpectedRanges = 0;
-                        State = "";
                         m_ProcessErrorResponse(resp, ex.Response);
                         Console.WriteLine(resp);
                     }
