@@ -120,6 +120,7 @@ namespace App.Uploads
                     }
                 }
 
+                if (e.Response != null)
                 using (var responseStream = e.Response.GetResponseStream())
                 using (var reader = new StreamReader(responseStream))
                 {
