@@ -93,7 +93,7 @@ namespace App.Uploads
 
 
                 
-                Dictionary<String, Object> dejson = (m_Folder.CloudProvider as CloudProviderOneDriveForBusiness).Gk((m_Folder as OneDriveFolder).BuildItemPath() + "/" + m_Filename + ":/createUploadSession", "", "application/json");
+                Dictionary<String, Object> dejson = (m_Folder.CloudProvider as CloudProviderOneDriveForBusiness).Gk((m_Folder as OneDriveFolder).BuildItemPath() + "/" + Uri.EscapeDataString(m_Filename) + ":/createUploadSession", "", "application/json");
 
                 
                 m_SessionUrl = (string)dejson["uploadUrl"];
