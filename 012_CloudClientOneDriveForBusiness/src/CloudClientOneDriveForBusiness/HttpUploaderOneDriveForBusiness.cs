@@ -86,7 +86,7 @@ namespace CloudClientOneDriveForBusiness
 
                 // "rename" lets the server pick a new name instead of failing when the file
                 // exists.
-                var dicdata = (m_folder.CloudProvider as CloudProviderOneDriveForBusiness).CreateFolder2(CloudProviderOneDriveForBusiness.Graph_path_children + m_folder.Id + "/" + this.m_Filename + ":/createUploadSession", method, "{\"@microsoft.graph.conflictBehavior\": \"rename\"}");
+                var dicdata = (m_folder.CloudProvider as CloudProviderOneDriveForBusiness).CreateFolder2(CloudProviderOneDriveForBusiness.Graph_path_children + m_folder.Id + "/" + Uri.EscapeDataString(this.m_Filename) + ":/createUploadSession", method, "{\"@microsoft.graph.conflictBehavior\": \"rename\"}");
 
                 Posturl = (string)dicdata["uploadUrl"];
                 DateTime dt;
