@@ -108,6 +108,7 @@ namespace CloudClientOneDriveForBusiness
                     return StartPost();
                 }
 
+                if (e.Response != null)
                 using (Stream responseStream = e.Response.GetResponseStream())
                 using (StreamReader reader = new StreamReader(responseStream))
                 {
@@ -294,19 +295,19 @@ namespace CloudClientOneDriveForBusiness
                     }
                     catch (WebException e)
                     {
+                        // Reset continue works flags
+
+                        Posturl = "";
+                        RecourFrom = 0;
+                        State = "";
                         // Read response
+                        if (e.Response != null)
                         using (Stream responseStream = e.Response.GetResponseStream())
                         using (StreamReader reader = new StreamReader(responseStream))
                         {
                             string response = reader.ReadToEnd();
                             m_ProcessErrorResponse(response);
                             Console.WriteLine(response);
-
-                            // Reset continue works flags
-
-                            Posturl = "";
-                            RecourFrom = 0;
-                            State = "";
                         }
 
                         throw;
