@@ -215,6 +215,19 @@ namespace OneDriveForBusiness.Tests
         }
 
         [Fact]
+        public void SearchFindsATextWithASpace()
+        {
+            System.IO.File.WriteAllText(Path.Combine(disk, "annual report " + library.Name + ".txt"), "x");
+            var found = new List<ICloudItem>();
+            var done = new ManualResetEvent(false);
+            var handler = new SearchHandler("report " + library.Name);
+            handler.ResultsFound += (s, e) => { found.AddRange(e.CloudItems); if (e.SearchEnded) done.Set(); };
+            provider.Search(handler);
+            Assert.True(done.WaitOne(30000));
+            Assert.Equal(new[] { "annual report " + library.Name + ".txt" }, found.Select(i => i.Name));
+        }
+
+        [Fact]
         public void VersionsAreListedDownloadedAndRestored()
         {
             Assert.True(Upload(library, "v.txt", new byte[] { 1 }));
