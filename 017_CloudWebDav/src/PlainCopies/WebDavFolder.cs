@@ -303,7 +303,7 @@ namespace CloudWebDavItems
         internal void UpdatePaths()
         {
             Parent_Id = Parent.Id;
-            Id = Parent.Id + Name + "/";
+            Id = Parent.Id + Uri.EscapeUriString(Name) + "/";
 
             if (Files != null)
             {
