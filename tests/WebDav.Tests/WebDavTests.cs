@@ -105,6 +105,20 @@ namespace WebDav.Tests
         }
 
         [Fact]
+        public void AFolderRenamedToANameWithASpaceListsItsOwnContents()
+        {
+            Directory.CreateDirectory(server.Disk("renamespace/old"));
+            File.WriteAllText(server.Disk("renamespace/old/f.txt"), "x");
+            ICloudFolder old = Folder("renamespace").GetSubfolderByName("old");
+
+            Assert.True(old.Rename("new name"));
+
+            Assert.True(old.Refresh());
+            Assert.Empty(old.SubDirectories);
+            Assert.Equal("f.txt", old.Files.Single().Name);
+        }
+
+        [Fact]
         public void MoveFolder()
         {
             Directory.CreateDirectory(server.Disk("movefolder/a"));
