@@ -348,8 +348,7 @@ namespace OneDriveItems
 					try
 					{
 						// The monitor is polled every 2 seconds, up to 1200 times, which is about
-						// 40 minutes. Polling errors are swallowed, and the copy is then assumed
-						// to have finished.
+						// 40 minutes. A polling error fails the copy.
 						int num = 1200;
 						using (WebClient webClient2 = new WebClient())
 						{
@@ -370,8 +369,9 @@ namespace OneDriveItems
 							Thread.Sleep(1500);
 						}
 					}
-					catch
+					catch (Exception pollError)
 					{
+						copyError = pollError.Message;
 					}
 					if (copyError != null)
 					{
