@@ -461,8 +461,8 @@ namespace Folders
 					try
 					{
 						// Polls every 2 s for up to 1200 tries, so about 40 minutes at most before
-						// giving up. Completion is seen only as the text "completed" in the status
-						// body.
+						// giving up. Completion is seen as the text "completed" in the status
+						// body, failure as "failed"; a polling error fails the copy.
 						int attemptsLeft = 1200;
 						using (WebClient downWc = new WebClient())
 						{
@@ -475,14 +475,12 @@ namespace Folders
 							} while (!locationJson.Contains("completed") && !locationJson.Contains("status\":\"failed") && attemptsLeft > 0);
 							if (!locationJson.Contains("completed"))
 								copyError = "The copy operation did not complete.";
-							// Any polling failure is swallowed; the target is refreshed either
-							// way.
 							System.Threading.Thread.Sleep(1500);
 						}
 					}
-					catch
+					catch (Exception pollError)
 					{
-						
+						copyError = pollError.Message;
 					}
 					if (copyError != null)
 						throw new Exception(copyError);
@@ -530,7 +528,7 @@ namespace Folders
 
 		public override string GetShareLink()
 		{
-			string args = "";
+			string args = "{\"type\": \"view\"}";
 			try
 			{
 				var result =
