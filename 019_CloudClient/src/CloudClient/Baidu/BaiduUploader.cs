@@ -42,7 +42,7 @@ namespace CloudClient.Baidu
             m_UploadStream = null;
             try
             {
-                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + m_Filename + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).AccessToken;
+                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + HttpUtility.UrlEncode(m_Filename) + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).AccessToken;
                 string url = StringTable.Default.Get(2628) + path;
                 NameValueCollection fields = new NameValueCollection();
                 fields.Add(StringTable.Default.Get(2716), StringTable.Default.Get(2732));
@@ -114,7 +114,7 @@ namespace CloudClient.Baidu
             m_UploadStream = null;
             try
             {
-                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + m_Filename + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).AccessToken;
+                string path = StringTable.Default.Get(2544) + HttpUtility.UrlEncode(m_Folder.Id) + StringTable.Default.Get(2618) + HttpUtility.UrlEncode(m_Filename) + StringTable.Default.Get(126) + ((CloudProviderBaidu)m_Folder.CloudProvider).AccessToken;
                 string url = StringTable.Default.Get(2628) + path;
                 m_Boundary = StringTable.Default.Get(2886) + DateTime.Now.Ticks.ToString(StringTable.Default.Get(2944));
 
