@@ -177,7 +177,7 @@ namespace App.Mega.Files
             }
             try
             {
-                byte[] key = CryptoHelper.decrypt_key_new(encryptedKey, Provider.GetMasterKey());
+                byte[] key = Convert.FromBase64String(base64Key);
                 byte[] attributes = CryptoHelper.encrypt_attr(@"{""n"": """ + newName + @"""}", key);
 
                 string request = @"[{""a"":""a"",""n"":""" + Id + @""", ""attr"":""" + EncodingHelper.ToUrlSafeBase64(attributes) + @""", ""key"":""" + encryptedKey + @""" }]";
