@@ -11,7 +11,8 @@
 // upload handle); p with that handle decrypts the upload with the node key it is given, checks
 // the meta-MAC and stores the file (a file node that a new one of the same name joins is kept
 // on disk as NAME~HANDLE). Commands: us0 (salt), us (login), uq (quota from the
-// folder's size), f (all nodes), p (new folder, a finished upload, or a copy of a file node), a
+// folder's size), f (all nodes; "ok" holds the keys of the folders Share made
+// incoming shares), p (new folder, a finished upload, or a copy of a file node), a
 // (new attributes = rename), m (move), d (delete), g (download link: GET /dl/HANDLE, with
 // ranges), u (upload link), l (public link handle). Errors come back as a bare "-N" as the client reads them (-9 not found / refused
 // login, -15 bad session, -2 bad arguments).
@@ -44,6 +45,7 @@ namespace Stubs
         private readonly Dictionary<string, Node> nodes = new Dictionary<string, Node>();
         private readonly HashSet<string> sessions = new HashSet<string>();
         private readonly Dictionary<string, Upload> uploads = new Dictionary<string, Upload>();
+        private readonly Dictionary<string, byte[]> shareKeys = new Dictionary<string, byte[]>();
 
         private class Upload
         {
@@ -84,6 +86,19 @@ namespace Stubs
         public void ExpireSessions()
         {
             lock (sync) sessions.Clear();
+        }
+
+        /// <summary>
+        /// Makes the folder at this path an incoming share: the keys of the nodes right in it go out
+        /// as "FOLDER:key" under the share's own key, which "f" lists in "ok" under the master key.
+        /// </summary>
+        public void Share(string path)
+        {
+            lock (sync)
+            {
+                Sync(Root, rootHandle);
+                shareKeys[nodes.Values.First(n => n.Type == 1 && PathOf(n) == path).Handle] = Random(16);
+            }
         }
 
         protected override void Handle(HttpListenerContext context)
@@ -176,7 +191,7 @@ namespace Stubs
                 case "f":
                     Sync(Root, rootHandle);
                     Sync(TrashPath, trashHandle);
-                    return new Dictionary<string, object> { { "f", nodes.Values.Select(Describe).ToArray() }, { "ok", new object[0] } };
+                    return new Dictionary<string, object> { { "f", nodes.Values.Select(Describe).ToArray() }, { "ok", shareKeys.Select(s => new Dictionary<string, object> { { "h", s.Key }, { "k", UrlBase64(Aes(s.Value, masterKey, true)) } }).ToArray() } };
                 case "p":
                     Node parent;
                     if (!nodes.TryGetValue((string)command["t"], out parent)) return -9;
@@ -373,7 +388,8 @@ namespace Stubs
         private Dictionary<string, object> Describe(Node node)
         {
             var d = new Dictionary<string, object> { { "h", node.Handle }, { "p", node.Parent }, { "u", userHandle }, { "t", node.Type }, { "a", node.Attributes }, { "ts", node.Time } };
-            if (node.Key != null) d["k"] = node.Key;
+            byte[] shareKey;
+            if (node.Key != null) d["k"] = shareKeys.TryGetValue(node.Parent, out shareKey) ? node.Parent + ":" + UrlBase64(Aes(node.NodeKey, shareKey, true)) : node.Key;
             if (node.Type == 0) d["s"] = new FileInfo(PathOf(node)).Length;
             return d;
         }

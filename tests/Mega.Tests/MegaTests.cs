@@ -179,6 +179,17 @@ namespace Mega.Tests
             Assert.False(File.Exists(Disk("two.txt")));
         }
 
+        [Fact]
+        public void RenameFileInASharedFolder_UsesTheSharedKey()
+        {
+            Directory.CreateDirectory(Disk("shared"));
+            File.WriteAllText(Disk("shared", "one.txt"), "one");
+            Server.Share(Disk("shared"));
+            ICloudFile file = Folder(SignedIn()).GetSubfolderByName("shared").GetFileByName("one.txt");
+            Assert.True(file.Rename("two.txt"));
+            Assert.Equal("one", File.ReadAllText(Disk("shared", "two.txt")));
+        }
+
         static byte[] Download(ICloudFile file, byte[] already)
         {
             string error = "";
