@@ -265,8 +265,8 @@ namespace OneDriveBusiness.Items {
                     string copyError = null;
                     try {
                         // The Location response header is polled every 2 seconds, at most 1200
-                        // times, so the wait is capped at about 40 minutes. Errors while polling
-                        // are swallowed, and the target folder is refreshed either way.
+                        // times, so the wait is capped at about 40 minutes. An error while polling
+                        // fails the copy.
                         int timeout = 1200;
                         using (WebClient w2 = new WebClient()) {
                             string res;
@@ -281,7 +281,8 @@ namespace OneDriveBusiness.Items {
                             System.Threading.Thread.Sleep(1500);
                         }
                     }
-                    catch {
+                    catch (Exception pollError) {
+                        copyError = pollError.Message;
                     }
                     if (copyError != null)
                         throw new Exception(copyError);
