@@ -549,8 +549,7 @@ namespace OneDriveBusiness
 					try
 					{
 						// Polls every 2 s, up to 1200 times, so the wait is capped at about 2400 s
-						// (40 minutes). Any polling error ends the wait quietly and the copy is
-						// still reported as successful.
+						// (40 minutes). A polling error fails the copy.
 						int timeout = 1200;
 						using (WebClient checker = new WebClient())
 						{
@@ -567,13 +566,14 @@ namespace OneDriveBusiness
 							Thread.Sleep(1500);
 						}
 					}
-					catch
+					catch (Exception pollError)
 					{
+						copyError = pollError.Message;
 					}
 					if (copyError != null)
 						throw new Exception(copyError);
 				}
-				// The destination is re-listed once the monitor reports 100 percent or polling fails.
+				// The destination is re-listed once the monitor reports 100 percent.
 				destination.Refresh();
 				result = true;
 			}
