@@ -386,17 +386,23 @@ namespace Explorer.Tests
             Local().NavigateTo(local);
             Select(Local(), "x.bin", "y.bin", "z.bin");
             Call("buttonRightToLeft_Click", null, EventArgs.Empty);
-            List<CloudTask> tasks = Kernel.Instance.Tasks.GetList();
-            int most = 0;
-            Kernel.Instance.Start();
-            WaitFor(() => { lock (tasks) { most = Math.Max(most, tasks.Count(t => t.State == TaskState.Running)); return tasks.All(t => t.State == TaskState.Completed); } });
-            Console.WriteLine("most running " + most);
+            RunPrintingMostRunning();
             foreach (string name in new[] { "x.bin", "y.bin", "z.bin" })
             {
                 Console.WriteLine("uploaded " + name + " " + new FileInfo(Path.Combine(root, name)).Length);
                 File.Delete(Path.Combine(local, name));
                 File.Delete(Path.Combine(root, name));
             }
+        }
+
+        /// <summary>Starts the kernel and waits until every task has completed; prints the most seen running together.</summary>
+        static void RunPrintingMostRunning()
+        {
+            List<CloudTask> tasks = Kernel.Instance.Tasks.GetList();
+            int most = 0;
+            Kernel.Instance.Start();
+            WaitFor(() => { lock (tasks) { most = Math.Max(most, tasks.Count(t => t.State == TaskState.Running)); return tasks.All(t => t.State == TaskState.Completed); } });
+            Console.WriteLine("most running " + most);
         }
 
         /// <summary>
@@ -410,11 +416,7 @@ namespace Explorer.Tests
             OpenSecondPane();
             Select(Cloud(), "x.bin", "y.bin", "z.bin");
             Call("buttonLeftToRight_Click", null, EventArgs.Empty);
-            List<CloudTask> tasks = Kernel.Instance.Tasks.GetList();
-            int most = 0;
-            Kernel.Instance.Start();
-            WaitFor(() => { lock (tasks) { most = Math.Max(most, tasks.Count(t => t.State == TaskState.Running)); return tasks.All(t => t.State == TaskState.Completed); } });
-            Console.WriteLine("most running " + most);
+            RunPrintingMostRunning();
             foreach (string name in new[] { "x.bin", "y.bin", "z.bin" })
             {
                 Console.WriteLine("copied " + name + " " + new FileInfo(Path.Combine(root, "rdir", name)).Length);

@@ -205,26 +205,26 @@ namespace OneDriveForBusiness.Tests
         {
             Folder("Sub");
             System.IO.File.WriteAllText(Path.Combine(disk, "Sub", "needle-" + library.Name + ".txt"), "x");
-            var found = new List<ICloudItem>();
-            var done = new ManualResetEvent(false);
-            var handler = new SearchHandler("needle-" + library.Name);
-            handler.ResultsFound += (s, e) => { found.AddRange(e.CloudItems); if (e.SearchEnded) done.Set(); };
-            provider.Search(handler);
-            Assert.True(done.WaitOne(30000));
-            Assert.Equal(new[] { "needle-" + library.Name + ".txt" }, found.Select(i => i.Name));
+            Assert.Equal(new[] { "needle-" + library.Name + ".txt" }, Search("needle-" + library.Name).Select(i => i.Name));
         }
 
         [Fact]
         public void SearchFindsATextWithASpace()
         {
             System.IO.File.WriteAllText(Path.Combine(disk, "annual report " + library.Name + ".txt"), "x");
+            Assert.Equal(new[] { "annual report " + library.Name + ".txt" }, Search("report " + library.Name).Select(i => i.Name));
+        }
+
+        /// <summary>The provider's search for this text, once it has ended.</summary>
+        private List<ICloudItem> Search(string text)
+        {
             var found = new List<ICloudItem>();
             var done = new ManualResetEvent(false);
-            var handler = new SearchHandler("report " + library.Name);
+            var handler = new SearchHandler(text);
             handler.ResultsFound += (s, e) => { found.AddRange(e.CloudItems); if (e.SearchEnded) done.Set(); };
             provider.Search(handler);
             Assert.True(done.WaitOne(30000));
-            Assert.Equal(new[] { "annual report " + library.Name + ".txt" }, found.Select(i => i.Name));
+            return found;
         }
 
         [Fact]

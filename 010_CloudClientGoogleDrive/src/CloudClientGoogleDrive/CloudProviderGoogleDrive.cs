@@ -240,7 +240,7 @@ namespace CloudClientGoogleDrive
         /// Null when the "parents" array is missing or empty, as for an item shared with the user
         /// that has no parent in view.
         /// </summary>
-        internal static string GetFirstParentId(Dictionary<string, object> item) { object parents; return item.TryGetValue("parents", out parents) && parents is ArrayList && ((ArrayList)parents).Count > 0 ? ((ArrayList)parents)[0] as string : null; }
+        internal static string GetFirstParentId(Dictionary<string, object> item) { return item.TryGetValue("parents", out object parents) && parents is ArrayList list && list.Count > 0 ? list[0] as string : null; }
 
         private void AddSharedDrives()
         {

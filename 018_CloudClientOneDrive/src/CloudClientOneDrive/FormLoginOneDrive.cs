@@ -88,11 +88,7 @@ namespace CloudClientOneDrive
                     timer.Enabled = true;
                 }
                 }
-                catch (WebException)
-                {
-                    Tokens = null;
-                }
-                catch (KeyNotFoundException)
+                catch (Exception ex) when (ex is WebException || ex is KeyNotFoundException)
                 {
                     Tokens = null;
                 }
