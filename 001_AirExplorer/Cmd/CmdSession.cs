@@ -170,11 +170,11 @@ internal static class CommandSession
             {
                 // The resolver knows the files of a folder by their full paths.
                 string full = Path.GetFullPath(path);
-                ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = new ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(folder, new List<string> { full }, options);
+                ZALRIZO.UploadConflictResolver resolver = new ZALRIZO.UploadConflictResolver(folder, new List<string> { full }, options);
                 QueuedTransfers.Upload(account, folder, full, resolver, Encryption(account, encryptContent, encryptName, encryptFileName, password));
                 foreach (string file in Directory.Exists(full) ? Directory.GetFiles(full, "*", SearchOption.AllDirectories) : new[] { full })
                 {
-                    if (callback != null && resolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(file) == ConflictOptions.Skip)
+                    if (callback != null && resolver.GetAction(file) == ConflictOptions.Skip)
                     {
                         callback(folder, false, new object[] { file, TaskState.Cancelled });
                     }

@@ -181,7 +181,7 @@ namespace FileTransfer
         /// </summary>
         public void DropLocalFiles(string[] paths, bool move = false)
         {
-            ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = new ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(currentFolder, new List<string>(paths));
+            ZALRIZO.UploadConflictResolver resolver = new ZALRIZO.UploadConflictResolver(currentFolder, new List<string>(paths));
             foreach (string path in paths)
             {
                 List<CloudTask> queued = Kernel.Instance.Tasks.GetList().ToList();

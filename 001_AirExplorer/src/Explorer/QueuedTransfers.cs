@@ -34,7 +34,7 @@ namespace AirExplorer.Core
         /// user answers the file-exists prompt (replace, skip, keep both under a free name); without a
         /// resolver (the command line) it is replaced. The command line's encryption switches encrypt each file.
         /// </summary>
-        public static void Upload(AccountManager manager, ICloudFolder folder, string path, ZALRIZO.PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver = null, UploadEncryption encryption = null)
+        public static void Upload(AccountManager manager, ICloudFolder folder, string path, ZALRIZO.UploadConflictResolver resolver = null, UploadEncryption encryption = null)
         {
             if (Directory.Exists(path))
             {
@@ -47,7 +47,7 @@ namespace AirExplorer.Core
                 }
                 return;
             }
-            ConflictOptions action = resolver == null ? ConflictOptions.NoConflict : resolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(path);
+            ConflictOptions action = resolver == null ? ConflictOptions.NoConflict : resolver.GetAction(path);
             if (action == ConflictOptions.Overwrite || action == ConflictOptions.NoConflict)
             {
                 Kernel.Instance.Tasks.Add(UploadFile(manager, folder, path, null, encryption));

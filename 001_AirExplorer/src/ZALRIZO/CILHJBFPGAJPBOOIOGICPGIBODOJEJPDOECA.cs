@@ -86,7 +86,7 @@ namespace ZALRIZO {
 					Directory.CreateDirectory(directory);
 				}
 				if(File.Exists(Destination)) {
-					var conflictAction = conflictResolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(sourceFile);
+					var conflictAction = conflictResolver.GetAction(sourceFile);
 					switch(conflictAction) {
 						case HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.SkipAll:
 						case HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.Skip:

@@ -18,7 +18,7 @@ namespace ZALRIZO
         private DateTime lastProgressUpdate;
         private bool cancelRequested = false;
         private ICloudFolder destinationFolder = null;
-        private PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO conflictResolver = null;
+        private UploadConflictResolver conflictResolver = null;
         private bool deleteSourceOnComplete = false;
         private bool ciphered = false;
         private string password = null;
@@ -38,7 +38,7 @@ namespace ZALRIZO
             return destinationFolder;
         }
 
-        public CMNKACFAAIFNGBCAHPINNFKJBABONOCGFEAM(ICloudFolder folder, string sourcePath, PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver, LCCGNLPGHGNCIKDCEOJJBEOMKJAILKBIKDFL device, MPJMKLAPFGHOAHGJOKBDOIPJJGJHLACOPGOB parentTask, bool deleteSource, bool cipher) : base(device, parentTask)
+        public CMNKACFAAIFNGBCAHPINNFKJBABONOCGFEAM(ICloudFolder folder, string sourcePath, UploadConflictResolver resolver, LCCGNLPGHGNCIKDCEOJJBEOMKJAILKBIKDFL device, MPJMKLAPFGHOAHGJOKBDOIPJJGJHLACOPGOB parentTask, bool deleteSource, bool cipher) : base(device, parentTask)
         {
             CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
 
@@ -77,7 +77,7 @@ namespace ZALRIZO
             BBMPKAMMKFHAMPCGOJAOEJMENPHIFMGLCGBI();
         }
 
-        public CMNKACFAAIFNGBCAHPINNFKJBABONOCGFEAM(XmlNode node, MPJMKLAPFGHOAHGJOKBDOIPJJGJHLACOPGOB parentTask, PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO resolver) : base(null, parentTask)
+        public CMNKACFAAIFNGBCAHPINNFKJBABONOCGFEAM(XmlNode node, MPJMKLAPFGHOAHGJOKBDOIPJJGJHLACOPGOB parentTask, UploadConflictResolver resolver) : base(null, parentTask)
         {
             CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
             // Each value sits on its own "property" element, and the XPath takes the first one
@@ -110,11 +110,11 @@ namespace ZALRIZO
             conflictResolver = resolver;
             if (resolver == null)
             {
-                conflictResolver = new PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(Destination);
+                conflictResolver = new UploadConflictResolver(Destination);
             }
             // A resolver passed in is reused for several tasks. This registers this task's source
             // with it.
-            conflictResolver.GDMFHLNNEEAEEJKJBBIHGKMOAOCGJLHNKILN(Source);
+            conflictResolver.AddSource(Source);
 
             if (File.Exists(Source))
             {
@@ -193,11 +193,11 @@ namespace ZALRIZO
 
                     if (conflictResolver == null)
                     {
-                        conflictResolver = new PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(destinationFolder, new List<string>() {Source});
+                        conflictResolver = new UploadConflictResolver(destinationFolder, new List<string>() {Source});
                     }
                     else
                     {
-                        conflictResolver.EIONLGDBPAACNHICDENBJMMPCIJJGPBLJKCL(destinationFolder);
+                        conflictResolver.SetTargetFolder(destinationFolder);
                     }
                 }
 
@@ -209,7 +209,7 @@ namespace ZALRIZO
 
                 // Skip and Delete both end the task as Cancelled without uploading anything. Any
                 // other answer uploads under the current name.
-                switch (conflictResolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(Source))
+                switch (conflictResolver.GetAction(Source))
                 {
                     case HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.Rename:
                         uploadFileName = LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.OFCDIBJEIHJJNAEKNJPOCAPIOCHJCJPFNNCA(destinationFolder, uploadFileName);

@@ -158,7 +158,7 @@ namespace ZALRIZO
                 downloader = sourceFile.CreateDownloader(ref name);
 				downloader.DownloadFileCompleted += OnDownloadCompleted;
 				downloader.DownloadProgressChanged += OnDownloadProgressChanged;
-                HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN action = conflictResolver.OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(sourceFile);
+                HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN action = conflictResolver.GetAction(sourceFile);
 				// Skip and Same both end the task as Cancelled without downloading, so a file that
 				// is already at the destination is never copied again.
 				if (action == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.Skip || action == HLAHFPLNOPHLMLHDELJPIBNPIDFPHMIFOOBN.Same)

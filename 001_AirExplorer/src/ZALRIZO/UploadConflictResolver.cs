@@ -8,17 +8,17 @@ namespace ZALRIZO
     /// Decides, per copied source path, what to do with a name clash in the target cloud folder.
     /// The clash list is built on first query and each entry is asked about at most once.
     /// </summary>
-    class PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO
+    class UploadConflictResolver
     {
 
-        private List<IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA> conflicts;
+        private List<UploadConflict> conflicts;
         private CloudClient.Model.ICloudFolder targetFolder;
         private List<string> sourcePaths;
         private string targetPath;
         private CloudClient.ConflictOptions defaultAction;
 
         /// <summary>A default action other than NotSelected is applied to every conflict without asking (the command line's switch).</summary>
-        public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(CloudClient.Model.ICloudFolder folder, List<string> sources, CloudClient.ConflictOptions action = CloudClient.ConflictOptions.NotSelected)
+        public UploadConflictResolver(CloudClient.Model.ICloudFolder folder, List<string> sources, CloudClient.ConflictOptions action = CloudClient.ConflictOptions.NotSelected)
         {
             // Unlike the path-based constructor, this one leaves targetPath unset.
             CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
@@ -28,7 +28,7 @@ namespace ZALRIZO
             defaultAction = action;
         }
 
-        public PDJACLCCFCLPFOENCDJGIPCLMLFNGBKFHIAO(string path)
+        public UploadConflictResolver(string path)
         {
             CIKHJOLDBCODKICGBGKNIHMABJDLMNHFAKKI.FAIKHEOGDDINKEFFNIHMNECOFEHAKFHCENIP.FHDHCNPBDGBIPPDPBNLGPPFHAEJOALEEIOCK();
 
@@ -36,7 +36,7 @@ namespace ZALRIZO
             sourcePaths = new List<string>();
         }
 
-        public void GDMFHLNNEEAEEJKJBBIHGKMOAOCGJLHNKILN(string source)
+        public void AddSource(string source)
         {
             sourcePaths.Add(source);
         }
@@ -44,7 +44,7 @@ namespace ZALRIZO
         /// <summary>
         /// The first folder given wins. Later calls never replace a folder that is already set.
         /// </summary>
-        public void EIONLGDBPAACNHICDENBJMMPCIJJGPBLJKCL(CloudClient.Model.ICloudFolder folder)
+        public void SetTargetFolder(CloudClient.Model.ICloudFolder folder)
         {
             if (targetFolder == null)
             {
@@ -59,7 +59,7 @@ namespace ZALRIZO
         /// </summary>
         private void BuildConflicts()
         {
-            conflicts = new List<IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA>();
+            conflicts = new List<UploadConflict>();
             foreach (string source in sourcePaths)
             {
                 if (!Directory.Exists(source))
@@ -67,7 +67,7 @@ namespace ZALRIZO
                     var fileName = System.IO.Path.GetFileName(source);
                     if (targetFolder.GetFileByName(fileName) != null)
                     {
-                        IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict = new IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA(targetFolder, source);
+                        UploadConflict conflict = new UploadConflict(targetFolder, source);
                         conflicts.Add(conflict);
                     }
                 }
@@ -99,12 +99,12 @@ namespace ZALRIZO
                     return;
                 if (remoteDir.SubDirectories == null)
                     remoteDir.Refresh();
-                IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict;
+                UploadConflict conflict;
                 foreach (FileInfo file in localDir.GetFiles())
                 {
                     if (remoteDir.GetFileByName(file.Name) != null)
                     {
-                        conflict = new IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA(remoteDir, file.FullName);
+                        conflict = new UploadConflict(remoteDir, file.FullName);
                         conflicts.Add(conflict);
                     }
                 }
@@ -127,9 +127,9 @@ namespace ZALRIZO
         private int CountUnresolved()
         {
             int count = 0;
-            foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict in conflicts)
+            foreach (UploadConflict conflict in conflicts)
             {
-                if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected)
+                if (conflict.Action == CloudClient.ConflictOptions.NotSelected)
                     count++;
             }
             return count;
@@ -141,7 +141,7 @@ namespace ZALRIZO
         /// string form used when the sources were added. A path that is not in the list gets the
         /// fallback state below.
         /// </summary>
-        public CloudClient.ConflictOptions OLPBJAOMJLPEOOMPPMECKOLPEIGFJILLDIOJ(string path)
+        public CloudClient.ConflictOptions GetAction(string path)
         {
             lock (this)
             {
@@ -150,15 +150,15 @@ namespace ZALRIZO
                     BuildConflicts();
                 }
 
-                foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict in conflicts)
+                foreach (UploadConflict conflict in conflicts)
                 {
-                    if (conflict.NLJACLLNOOMIJDEJECHIKMFJMKMOGJIOLMKJ == path)
+                    if (conflict.LocalPath == path)
                     {
-                        if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected && defaultAction != CloudClient.ConflictOptions.NotSelected)
+                        if (conflict.Action == CloudClient.ConflictOptions.NotSelected && defaultAction != CloudClient.ConflictOptions.NotSelected)
                         {
-                            conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = defaultAction;
+                            conflict.Action = defaultAction;
                         }
-                        if (conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected)
+                        if (conflict.Action == CloudClient.ConflictOptions.NotSelected)
                         {
                             // Only the first query for a path shows a dialog. Later queries return
                             // the stored answer.
@@ -174,17 +174,17 @@ namespace ZALRIZO
                                 AskUser(conflict, true);
                             }
                         }
-                        return conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF;
+                        return conflict.Action;
                     }
                 }
                 return CloudClient.ConflictOptions.NoConflict;
             }
         }
 
-        private void AskUser(IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA conflict, bool forceEmulation)
+        private void AskUser(UploadConflict conflict, bool forceEmulation)
         {
-            FileInfo localFile = new FileInfo(conflict.NLJACLLNOOMIJDEJECHIKMFJMKMOGJIOLMKJ);
-            CloudClient.Model.ICloudFile remoteFile = conflict.JCCIDLBCBADAMHBAPBCLBOAAEPNBEOHGOOFM.GetFileByName(localFile.Name);
+            FileInfo localFile = new FileInfo(conflict.LocalPath);
+            CloudClient.Model.ICloudFile remoteFile = conflict.Folder.GetFileByName(localFile.Name);
             string localBigger = "";
             string remoteBigger = "";
             string localNewer = "";
@@ -202,7 +202,7 @@ namespace ZALRIZO
             string remoteDetails = remoteFile.Name + "\n" + remoteFile.FullPath + "\n" + Localization2.Localizer.GetInstance().Translate("FILESIZE") + ": " + AppInfo.FormatSize(remoteFile.Size) + remoteBigger + "\n" + Localization2.Localizer.GetInstance().Translate("FILEDATE") + ": " + remoteFile.UpdatedTime + remoteNewer;
             // The file name offered for the keep-both choice is computed against the remote folder
             // holding the clash.
-            string newName = AirExplorer.Core.QueuedTransfers.GetUniqueName(conflict.JCCIDLBCBADAMHBAPBCLBOAAEPNBEOHGOOFM, localFile.Name);
+            string newName = AirExplorer.Core.QueuedTransfers.GetUniqueName(conflict.Folder, localFile.Name);
             // This is a static setting, so it also affects every later dialog in the process.
             PSTaskDialog.cTaskDialog.ForceEmulationMode = forceEmulation;
             int choice = PSTaskDialog.cTaskDialog.ShowCommandBox(
@@ -223,24 +223,24 @@ namespace ZALRIZO
             switch (choice)
             {
                 case 0:
-                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = CloudClient.ConflictOptions.Overwrite;
+                    conflict.Action = CloudClient.ConflictOptions.Overwrite;
                     break;
                 case -1:
                 case 1:
-                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = CloudClient.ConflictOptions.Skip;
+                    conflict.Action = CloudClient.ConflictOptions.Skip;
                     break;
                 case 2:
-                    conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = CloudClient.ConflictOptions.Rename;
+                    conflict.Action = CloudClient.ConflictOptions.Rename;
                     break;
             }
             // Copies this answer to every entry still waiting, so no further dialogs appear for
             // this batch.
             if (PSTaskDialog.cTaskDialog.VerificationChecked)
             {
-                foreach (IAOMLMIFPECJMOMJAIFFJELHFEIODJKFCDKA other in conflicts)
+                foreach (UploadConflict other in conflicts)
                 {
-                    if (other.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF == CloudClient.ConflictOptions.NotSelected)
-                        other.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF = conflict.AILJGFGMOPHOCBNBONJPKKMGOEAPFFANJHLF;
+                    if (other.Action == CloudClient.ConflictOptions.NotSelected)
+                        other.Action = conflict.Action;
                 }
             }
         }
