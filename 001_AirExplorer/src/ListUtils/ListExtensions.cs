@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace QcE6vLNqVirNkIgspoT
+namespace ListUtils
 {
 	internal static class ListExtensions
 	{
