@@ -25,7 +25,7 @@ namespace Explorer.Tests
     {
         static string root;
         static string local;
-        static jvTgeOIspFOJ3YdwsGB.MainForm main;
+        static AppForms.MainForm main;
         static TransferForm form;
 
         [STAThread]
@@ -46,7 +46,7 @@ namespace Explorer.Tests
             }
             else
             {
-                main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
+                main = new AppForms.MainForm(false);
                 main.Show();
             }
             form = Field<TransferForm>(main, "explorerPanel");

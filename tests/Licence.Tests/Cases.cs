@@ -83,7 +83,7 @@ namespace Licence.Tests
             using (CloseDialogs())
             {
                 MainApplicationContext context = MainApplicationContext.GetInstance();
-                jvTgeOIspFOJ3YdwsGB.MainForm window = (jvTgeOIspFOJ3YdwsGB.MainForm)context.GetFirstWindow();
+                AppForms.MainForm window = (AppForms.MainForm)context.GetFirstWindow();
                 for (int i = 0; i < 50 && window.NewVersionUrl == null; i++)
                 {
                     Application.DoEvents();

@@ -103,7 +103,7 @@ namespace Options.Tests
             }
             CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Normal, "normal entry");
             CloudClient.Export.Log.Instance.DoLog(CloudClient.Export.Log.LogImportance.Detailed, "detailed entry");
-            using (Form logs = new jvTgeOIspFOJ3YdwsGB.LogsForm())
+            using (Form logs = new AppForms.LogsForm())
             {
                 foreach (ListViewItem row in logs.Controls.OfType<ListView>().Single().Items)
                 {

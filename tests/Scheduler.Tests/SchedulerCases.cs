@@ -13,7 +13,7 @@ using Microsoft.Win32.TaskScheduler;
 using Renci.Consumers;
 using Renci.Schemes;
 using AirExplorer.Core;
-using jvTgeOIspFOJ3YdwsGB;
+using AppForms;
 
 namespace Scheduler.Tests
 {

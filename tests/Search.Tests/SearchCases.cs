@@ -21,7 +21,7 @@ namespace Search.Tests
     /// </summary>
     public static class SearchCases
     {
-        static jvTgeOIspFOJ3YdwsGB.MainForm main;
+        static AppForms.MainForm main;
         static SearchPanel panel;
 
         [STAThread]
@@ -39,7 +39,7 @@ namespace Search.Tests
             ZALRIZO.AccountManager.GetInstance().List.Add(account);
             // The window's version check goes to a closed local port instead of the vendor's site.
             ServiceRedirect.Apply("http://www.filesapp.example/=http://127.0.0.1:9/");
-            main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
+            main = new AppForms.MainForm(false);
             main.Show();
             panel = Field<SearchPanel>(main, "searchPanel");
             TransferForm explorer;
@@ -148,7 +148,7 @@ namespace Search.Tests
             }
             ZALRIZO.AccountManager.GetInstance().List.Add(account);
             ServiceRedirect.Apply(args[1] + ";http://www.filesapp.example/=http://127.0.0.1:9/");
-            main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
+            main = new AppForms.MainForm(false);
             main.Show();
             TransferForm explorer = Field<TransferForm>(main, "explorerPanel");
             explorer.OpenAccount(account, args.Length > 3 ? args[3] : "");

@@ -97,7 +97,7 @@ namespace Sync.Tests
         {
             AppSettings.GetInstance().configStore.Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             // The menu item is behind the licence check: without a licence it opens the licence dialog.
-            var main = FormatterServices.GetUninitializedObject(typeof(jvTgeOIspFOJ3YdwsGB.MainForm));
+            var main = FormatterServices.GetUninitializedObject(typeof(AppForms.MainForm));
             MethodInfo menu = main.GetType().GetMethod("loadSavedSynchronizationToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.Contains("ServiceRequest", Pump(seen => seen.Count > 0, () => menu.Invoke(main, new object[] { null, EventArgs.Empty })).Single());
 
@@ -110,7 +110,7 @@ namespace Sync.Tests
             SyncTaskManager.Instance.AddOrReplace(task.CreateSyncSummary("Weekly"));
 
             // Behind the check, as the menu does it: the dialog, then the window compares the chosen pair.
-            var dialog = new jvTgeOIspFOJ3YdwsGB.LoadSyncDialog();
+            var dialog = new AppForms.LoadSyncDialog();
             ListBox list = Field<ListBox>(dialog, "_IteratorRef");
             Assert.Equal(new[] { "Weekly", "Nightly" }, list.Items.Cast<string>());
             list.SelectedItem = "Nightly";

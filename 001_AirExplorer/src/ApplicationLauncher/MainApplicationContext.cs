@@ -8,7 +8,7 @@ using System.IO;
 using AppConfiguration;
 using AirExplorer.Core;
 using CloudClient;
-using jvTgeOIspFOJ3YdwsGB;
+using AppForms;
 using Localization2;
 
 namespace ApplicationLauncher

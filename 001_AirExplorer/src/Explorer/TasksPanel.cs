@@ -43,7 +43,7 @@ namespace FileTransfer
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("MOVEUP"), null, delegate { MoveSelected(MoveDirection.Up); });
             listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("MOVEDOWN"), null, delegate { MoveSelected(MoveDirection.Down); });
             // The window this queue is in opens the task editor on the one selected transfer.
-            ToolStripItem schedule = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("SCHEDULETHISTASK"), null, delegate { ((jvTgeOIspFOJ3YdwsGB.MainForm)TopLevelControl).OnTaskScheduleChanged(Renci.Consumers.ScheduledTask.From(GetSelectedTasks()[0])); });
+            ToolStripItem schedule = listView.ContextMenuStrip.Items.Add(Localizer.GetInstance().Translate("SCHEDULETHISTASK"), null, delegate { ((AppForms.MainForm)TopLevelControl).OnTaskScheduleChanged(Renci.Consumers.ScheduledTask.From(GetSelectedTasks()[0])); });
             listView.ContextMenuStrip.Opening += delegate { schedule.Enabled = listView.SelectedItems.Count == 1; };
             Controls.Add(listView);
         }

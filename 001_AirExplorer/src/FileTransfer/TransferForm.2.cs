@@ -187,7 +187,7 @@ namespace FileTransfer
 				panelTasks1.RefreshTasks(tickCounter == 15);
 				// This assumes the form sits exactly three parents below the MainWindow. Other
 				// nesting makes the cast throw.
-				jvTgeOIspFOJ3YdwsGB.MainForm mainWindow = (jvTgeOIspFOJ3YdwsGB.MainForm) Parent.Parent.Parent;
+				AppForms.MainForm mainWindow = (AppForms.MainForm) Parent.Parent.Parent;
 				mainWindow.UpdateTransferStatus();
 			}
 			tickCounter++;

@@ -18,7 +18,7 @@ namespace FileTransfer
         {
             ContextMenuStrip menu = listView.ContextMenuStrip;
             menu.Items.Add(new ToolStripSeparator());
-            menu.Items.Add(Localizer.GetInstance().Translate("SEARCH"), null, delegate { ((jvTgeOIspFOJ3YdwsGB.MainForm)TopLevelControl).SearchInFolder(currentFolder); });
+            menu.Items.Add(Localizer.GetInstance().Translate("SEARCH"), null, delegate { ((AppForms.MainForm)TopLevelControl).SearchInFolder(currentFolder); });
             menu.Items.Add(Localizer.GetInstance().Translate("ADDTOBOOKMARKS"), null, delegate { BookmarkStore.GetInstance().ChangeAttr(new Bookmark(account.Provider, account.Name, GetCurrentPath(), null)); });
             menu.Items.Add(Localizer.GetInstance().Translate("PROPERTIES"), null, new EventHandler(OnPropertiesClick));
             ToolStripItem trash = menu.Items.Add(Localizer.GetInstance().Translate("TRASH"), null, new EventHandler(OnTrashClick));

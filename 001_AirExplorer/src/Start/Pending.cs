@@ -7,7 +7,7 @@ using CloudClient.Model;
 // explorer window name them, and no file holds a class under that name that fits. Each holds only
 // the members its callers use and does no more than its comment says.
 
-namespace jvTgeOIspFOJ3YdwsGB
+namespace AppForms
 {
     /// <summary>Logs viewer (no candidate in the tree): this run's log entries, oldest first.</summary>
     internal class LogsForm : Form

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace jvTgeOIspFOJ3YdwsGB
+namespace AppForms
 {
     /// <summary>
     /// Marks the main window with the single-instance property that Program looks for, and the

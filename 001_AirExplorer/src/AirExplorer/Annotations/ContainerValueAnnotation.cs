@@ -676,7 +676,7 @@ namespace AirExplorer.Annotations
 
         private void buttonBrowseSync_Click(object sender, EventArgs e)
         {
-            using (jvTgeOIspFOJ3YdwsGB.LoadSyncDialog descriptorRef = new jvTgeOIspFOJ3YdwsGB.LoadSyncDialog())
+            using (AppForms.LoadSyncDialog descriptorRef = new AppForms.LoadSyncDialog())
             {
                 if (descriptorRef.ShowDialog() == DialogResult.OK)
                 {

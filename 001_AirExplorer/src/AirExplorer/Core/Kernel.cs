@@ -233,7 +233,7 @@ namespace AirExplorer.Core
 
 		public object Invoke(Delegate method)
 		{
-			jvTgeOIspFOJ3YdwsGB.MainForm form = ApplicationLauncher.MainApplicationContext.GetInstance().GetFirstWindow();
+			AppForms.MainForm form = ApplicationLauncher.MainApplicationContext.GetInstance().GetFirstWindow();
 			if (form.InvokeRequired)
 			{
 				return form.Invoke(method);

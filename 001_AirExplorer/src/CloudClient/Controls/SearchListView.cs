@@ -146,7 +146,7 @@ namespace CloudClient.Controls
 
             AirExplorer.Core.AccountManager iface = AirExplorer.Core.Kernel.Instance.GetManager(info);
 
-            jvTgeOIspFOJ3YdwsGB.MainForm app = (jvTgeOIspFOJ3YdwsGB.MainForm)this.TopLevelControl;
+            AppForms.MainForm app = (AppForms.MainForm)this.TopLevelControl;
             app.OpenAccountFolder(iface.Account, fullPath);
             app.ShowExplorer();
         }

@@ -188,9 +188,9 @@ namespace CloudClient.Platform
 		/// </summary>
 		public static object GetFormMainParent(Control control)
 		{
-			if (control.Parent is jvTgeOIspFOJ3YdwsGB.MainForm)
+			if (control.Parent is AppForms.MainForm)
 			{
-				return control.Parent as jvTgeOIspFOJ3YdwsGB.MainForm;
+				return control.Parent as AppForms.MainForm;
 			}
 			if (control.Parent == null)
 			{

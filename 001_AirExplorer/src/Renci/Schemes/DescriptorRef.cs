@@ -4,7 +4,7 @@ using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
 using Localization2;
 using SyncModel;
 
-namespace jvTgeOIspFOJ3YdwsGB
+namespace AppForms
 {
     /// <summary>
     /// Dialog listing saved synchronization setups by name; the caller reads the chosen setup

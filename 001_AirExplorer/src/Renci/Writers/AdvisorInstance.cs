@@ -1,4 +1,4 @@
-namespace jvTgeOIspFOJ3YdwsGB
+namespace AppForms
 {
     using System;
     using System.ComponentModel;

@@ -22,7 +22,7 @@ using OptionsDialog;
 using AirExplorer.Properties;
 using Renci.Consumers;
 
-namespace jvTgeOIspFOJ3YdwsGB
+namespace AppForms
 {
 	internal class MainForm : Form
 	{
