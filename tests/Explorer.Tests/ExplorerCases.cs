@@ -795,7 +795,7 @@ namespace Explorer.Tests
             Select(Cloud(), "gone.txt");
             File.Delete(Path.Combine(root, "gone.txt"));
             Field<ListView>(Cloud(), "listView").ContextMenuStrip.Items[0].PerformClick();
-            WaitFor(() => !Application.OpenForms.OfType<NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA.FormOpenRemote>().Any());
+            WaitFor(() => !Application.OpenForms.OfType<RemoteFileOpener.FormOpenRemote>().Any());
             Console.WriteLine("log " + Log.Instance.GetItems().Last().Message);
         }
 

@@ -366,7 +366,7 @@ namespace FileTransfer
         /// </summary>
         public void OpenFile(ICloudFile file)
         {
-            NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA.FormOpenRemote form = new NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA.FormOpenRemote();
+            RemoteFileOpener.FormOpenRemote form = new RemoteFileOpener.FormOpenRemote();
             form.Show();
             form.Open(file);
         }

@@ -8,7 +8,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 
-namespace NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA
+namespace RemoteFileOpener
 {
 	internal class FormOpenRemote : Form
 	{
