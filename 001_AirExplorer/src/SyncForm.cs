@@ -14,7 +14,7 @@ using CloudSync.ViewModels;
 using SyncModel;
 using AirExplorer.Core;
 using AirExplorer.Synchronization;
-using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using SyncTasks;
 using Microsoft.WindowsAPICodePack.Taskbar;
 using TaskState = CloudClient.TaskState;
 using Localization2;
@@ -599,7 +599,7 @@ internal class SyncForm : Form
         if (AirExplorer.Utils.InputBox.Show(Localizer.GetInstance().Translate("SAVESYNC"), Localizer.GetInstance().Translate("NAME") + ":", ref text) == DialogResult.OK)
         {
             SyncEntry pair = this.syncTask.CreateSyncSummary(text);
-            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(pair);
+            SyncTasks.SyncTaskManager.Instance.AddOrReplace(pair);
         }
     }
 

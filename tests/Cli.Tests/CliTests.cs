@@ -441,8 +441,8 @@ namespace Cli.Tests
             File.WriteAllText(Path.Combine(left, "saved.txt"), "saved sync");
             Directory.CreateDirectory(F.Ftp.Disk("saved"));
             var entry = new SyncModel.SyncEntry("nightly") { LeftProvider = "Local", LeftAccount = "Local", LeftPath = left, RightProvider = "FTP", RightAccount = "ftp@127.0.0.1", RightAlias = "ftp", RightPath = "ROOT/saved", Options = new AirExplorer.Synchronization.DefaultSyncOptions() };
-            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(entry);
-            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.Save();
+            SyncTasks.SyncTaskManager.Instance.AddOrReplace(entry);
+            SyncTasks.SyncTaskManager.Instance.Save();
             var r = Run("runsavedsync", "nightly", Pw);
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("saved sync", File.ReadAllText(F.Ftp.Disk("saved/saved.txt")));
@@ -459,8 +459,8 @@ namespace Cli.Tests
             File.WriteAllText(Path.Combine(left, "planned.txt"), "scheduled");
             Directory.CreateDirectory(F.Ftp.Disk("planned"));
             var entry = new SyncModel.SyncEntry("planned") { LeftProvider = "Local", LeftAccount = "Local", LeftPath = left, RightProvider = "FTP", RightAccount = "ftp@127.0.0.1", RightAlias = "ftp", RightPath = "ROOT/planned", Options = new AirExplorer.Synchronization.DefaultSyncOptions() };
-            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(entry);
-            BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.Save();
+            SyncTasks.SyncTaskManager.Instance.AddOrReplace(entry);
+            SyncTasks.SyncTaskManager.Instance.Save();
             var task = new Renci.Consumers.ScheduledTask { Operation = Renci.Consumers.ScheduledTask.OperationTypes.Sync };
             task.StartCreator("planned");
             string line = (string)typeof(Renci.Consumers.ScheduledTask).GetMethod("BuildArguments", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(task, null);

@@ -6,7 +6,7 @@ using System.Threading;
 using AirExplorer.Core;
 using AirExplorer.Synchronization;
 using AppConfiguration;
-using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using SyncTasks;
 using CloudClient.Export;
 using CloudClient.Model;
 using CloudClient.Sync;

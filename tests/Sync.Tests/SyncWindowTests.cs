@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using System.Xml;
 using AirExplorer.Core;
 using AppConfiguration;
-using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using SyncTasks;
 using CloudClient.Model;
 using FolderSync;
 using Xunit;

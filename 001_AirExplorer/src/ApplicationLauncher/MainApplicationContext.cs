@@ -225,7 +225,7 @@ namespace ApplicationLauncher
 					s = s.Substring(1, s.Length - 2);
 				}
 
-				SyncModel.SyncEntry si = BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.FindByName(s);
+				SyncModel.SyncEntry si = SyncTasks.SyncTaskManager.Instance.FindByName(s);
 
 				if (si == null)
 				{

@@ -18,7 +18,7 @@ using AirExplorer.Synchronization;
 using CloudClient;
 using CloudClient.Sync;
 using CloudSync.ViewModels;
-using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using SyncTasks;
 using AirExplorer.Core;
 
 using LogImportance = CloudClient.Export.Log.LogImportance;

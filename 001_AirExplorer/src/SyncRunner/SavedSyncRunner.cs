@@ -6,7 +6,7 @@ using AirExplorer.Resolver;
 using AppConfiguration;
 using CloudClient.Sync;
 using CloudClient.CmdLine;
-using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using SyncTasks;
 using CloudClient.Model;
 using CloudSync.ViewModels;
 using FolderSync;

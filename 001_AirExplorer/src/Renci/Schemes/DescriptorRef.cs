@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using SyncTasks;
 using Localization2;
 using SyncModel;
 

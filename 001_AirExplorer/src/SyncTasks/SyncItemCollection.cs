@@ -2,7 +2,7 @@ using CloudClient.Model;
 using System.Collections.Generic;
 using CloudSync.ViewModels;
 
-namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
+namespace SyncTasks
 {
     /// <summary>
     /// Keyed by the string from GetRelativePath, so entries stay sorted by

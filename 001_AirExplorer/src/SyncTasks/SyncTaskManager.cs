@@ -5,7 +5,7 @@ using System.IO;
 using System.Xml;
 using SyncModel;
 
-namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
+namespace SyncTasks
 {
     class SyncTaskManager
     {
@@ -157,7 +157,7 @@ namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
         }
     }
 
-#if BBOOK_SYNCTASK_COPY
+#if SYNCTASK_COPY
     class SyncTask
     {
         public string Name, LeftPath, RightPath,

@@ -1,4 +1,4 @@
-namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
+namespace SyncTasks
 {
     using System;
     using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
+namespace SyncTasks
 {
 	internal partial class APLJNLEJNMPNDJGEAJHFEDHNCLIAIDMBGDDL : Form
 	{

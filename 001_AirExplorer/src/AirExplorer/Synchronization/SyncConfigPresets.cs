@@ -4,7 +4,7 @@ namespace AirExplorer.Synchronization
     using System.Xml;
     using CloudClient.Sync;
 
-#if GBANL_BASE_COPY
+#if SYNC_CONFIGURATION_BASE_COPY
     internal abstract class SyncConfiguration
     {
         public SyncAction OnlyExistsOnLeft;

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC
+namespace SyncTasks
 {
 	/// <summary>
 	/// Define a dialog form for configurating the comparing and updating.
