@@ -37,9 +37,9 @@ namespace CloudSync.ViewModels
 		    return relativePath;
 	    }
 
-        private void SetRelativePath(string a)
+        private void SetRelativePath(string path)
 	    {
-		    relativePath = a;
+		    relativePath = path;
 	    }
 
         public CloudTask GetCurrentJob()
@@ -47,9 +47,9 @@ namespace CloudSync.ViewModels
 		    return currentJob;
 	    }
 
-        public void SetCurrentJob(CloudTask a)
+        public void SetCurrentJob(CloudTask job)
 	    {
-		    currentJob = a;
+		    currentJob = job;
 	    }
 
         /// <summary>
@@ -301,25 +301,25 @@ namespace CloudSync.ViewModels
         /// Local items are switched to forward slashes so that local and cloud paths can be
         /// compared and cut with the same separator.
         /// </summary>
-        public static string NormalizePath(IFileSystemItem a)
+        public static string NormalizePath(IFileSystemItem item)
 		{
-			if (a is FileSystemItem)
+			if (item is FileSystemItem)
 			{
-				return a.FullPath.Replace('\\', '/');
+				return item.FullPath.Replace('\\', '/');
 			}
-			return a.FullPath;
+			return item.FullPath;
 		}
 
-        public SyncItemViewModel(IFileSystemItem a, bool c, IFileSystemItem d)
+        public SyncItemViewModel(IFileSystemItem item, bool isLeft, IFileSystemItem root)
 		{
 			State = TaskState.Queued;
 			isEqual = false;
 			filesAreSame = false;
-            if (c) 
+            if (isLeft) 
             {
-				leftItem = a;
-				leftRoot = d;
-				leftRootPath = NormalizePath(d);
+				leftItem = item;
+				leftRoot = root;
+				leftRootPath = NormalizePath(root);
 				// The trailing slash is removed from the root first, so the relative path above
 				// keeps its leading '/' whether or not the root ended with one.
 				if (leftRootPath.EndsWith("/")) {
@@ -328,7 +328,7 @@ namespace CloudSync.ViewModels
 				// The relative path keeps its leading slash, for example root "C:/Data/" and item
 				// "C:/Data/a/b.txt" give "/a/b.txt". The root itself gives "/", which is cleared
 				// to "" so that joining it to another root adds nothing.
-				SetRelativePath(NormalizePath(a).Remove(0, leftRootPath.Length));
+				SetRelativePath(NormalizePath(item).Remove(0, leftRootPath.Length));
 				if (GetRelativePath() == "/")
 				{
 				    SetRelativePath("");
@@ -337,13 +337,13 @@ namespace CloudSync.ViewModels
 			}
             else 
             {
-				rightItem = a;
-				rightRoot = d;
-				rightRootPath = NormalizePath(d);
+				rightItem = item;
+				rightRoot = root;
+				rightRootPath = NormalizePath(root);
 				if (rightRootPath.EndsWith("/")) {
 					rightRootPath = rightRootPath.Remove(rightRootPath.Length - 1);
 				}
-				SetRelativePath(NormalizePath(a).Remove(0, rightRootPath.Length));
+				SetRelativePath(NormalizePath(item).Remove(0, rightRootPath.Length));
 				if (GetRelativePath() == "/")
 				{
 				    SetRelativePath("");
@@ -356,10 +356,10 @@ namespace CloudSync.ViewModels
         /// Only the right item and its root are replaced. The relative path stays as computed from
         /// the side given to the constructor, so both sides must share the same relative path.
         /// </summary>
-        internal void UpdateRight(IFileSystemItem a, IFileSystemItem c)
+        internal void UpdateRight(IFileSystemItem item, IFileSystemItem root)
 		{
-			rightItem = a;
-			rightRoot = c;
+			rightItem = item;
+			rightRoot = root;
 			rightRootPath = NormalizePath(rightRoot);
 			if (rightRootPath.EndsWith("/")) {
 				rightRootPath = rightRootPath.Remove(rightRootPath.Length - 1);
@@ -371,26 +371,26 @@ namespace CloudSync.ViewModels
 			return leftItem is LocalFolder || rightItem is LocalFolder || leftItem is ICloudFolder || rightItem is ICloudFolder;
 		}
 
-        private bool HashesMatch(HashEnum a)
+        private bool HashesMatch(HashEnum hashType)
 		{
-			Hash d = SyncText.GetHash(leftItem, a);
-			Hash c = SyncText.GetHash(rightItem, a);
-			return d == c;
+			Hash leftHash = SyncText.GetHash(leftItem, hashType);
+			Hash rightHash = SyncText.GetHash(rightItem, hashType);
+			return leftHash == rightHash;
 		}
 
-        public void Compare(SyncConfig a) 
+        public void Compare(SyncConfig config) 
 		{
-			PathFilter c = new PathFilter(a.Filter);
+			PathFilter filter = new PathFilter(config.Filter);
 			// A path matched by the filter ends the comparison immediately as equal. The left side
 			// is tested first, then the right.
-			if (leftItem != null && c.Matches(RelativePathLeft)) 
+			if (leftItem != null && filter.Matches(RelativePathLeft)) 
 			{
 				isEqual = true;
 				syncAction = SyncAction.NoAction;
 				state = TaskState.Completed;
 				return;
 			}
-            if (rightItem != null && c.Matches(RelativePathRight)) 
+            if (rightItem != null && filter.Matches(RelativePathRight)) 
             {
 				isEqual = true;
 				syncAction = SyncAction.NoAction;
@@ -400,14 +400,14 @@ namespace CloudSync.ViewModels
             // Items older than the configured age are treated as equal and skipped. This check
             // runs before the one-sided checks, so an old item present on only one side is never
             // created or deleted.
-            if (leftItem != null && a.DontSyncOldFiles && (DateTime.Now - leftItem.UpdatedTime) > a.OldFilesSpan()) 
+            if (leftItem != null && config.DontSyncOldFiles && (DateTime.Now - leftItem.UpdatedTime) > config.OldFilesSpan()) 
             {
 				isEqual = true;
 				syncAction = SyncAction.NoAction;
 				state = TaskState.Completed;
 				return;
 			}
-            if (rightItem != null && a.DontSyncOldFiles && (DateTime.Now - rightItem.UpdatedTime) > a.OldFilesSpan()) 
+            if (rightItem != null && config.DontSyncOldFiles && (DateTime.Now - rightItem.UpdatedTime) > config.OldFilesSpan()) 
             {
 				isEqual = true;
 				syncAction = SyncAction.NoAction;
@@ -418,21 +418,21 @@ namespace CloudSync.ViewModels
             // with no size or time check.
             if (leftItem != null && rightItem == null) 
             {
-				syncAction = a.OnlyExistsOnLeft;
+				syncAction = config.OnlyExistsOnLeft;
 			}
             else if (leftItem == null && rightItem != null) 
             {
-				syncAction = a.OnlyExistsOnRight;
+				syncAction = config.OnlyExistsOnRight;
 			}
             else if (!IsFolderInvolved()) 
             {
-				if (a.CompareHash && leftItem.Size == rightItem.Size)
+				if (config.CompareHash && leftItem.Size == rightItem.Size)
 				{
 					// Hashes are compared only when sizes match and a common hash kind exists. A
 					// null kind skips straight to the timestamp comparison, so two identical files
 					// with different times can still be marked for sync.
-					HashEnum? d = SyncText.CommonHash(leftItem, rightItem);
-                    if (d != null && HashesMatch(d.Value))
+					HashEnum? commonHash = SyncText.CommonHash(leftItem, rightItem);
+                    if (commonHash != null && HashesMatch(commonHash.Value))
                     {
 						isEqual = true;
 						syncAction = SyncAction.NoAction;
@@ -446,11 +446,11 @@ namespace CloudSync.ViewModels
                 // two sides both become 12:00:00, and no sync direction is picked.
                 if (leftItem.UpdatedTime.AddTicks(-leftItem.UpdatedTime.Ticks % 10000000).ToLocalTime() > rightItem.UpdatedTime.AddTicks(-rightItem.UpdatedTime.Ticks % 10000000).ToLocalTime()) 
                 {
-					syncAction = a.LeftIsNewer;
+					syncAction = config.LeftIsNewer;
                 }
                 else if (rightItem.UpdatedTime.AddTicks(-rightItem.UpdatedTime.Ticks % 10000000).ToLocalTime() > leftItem.UpdatedTime.AddTicks(-leftItem.UpdatedTime.Ticks % 10000000).ToLocalTime()) 
                 {
-					syncAction = a.RightIsNewer;
+					syncAction = config.RightIsNewer;
                 }
                 else {
 					isEqual = true;
@@ -505,13 +505,13 @@ namespace CloudSync.ViewModels
 			// If the current action is not in the list, IndexOf returns -1, and the increment
 			// makes that 0, so cycling starts at the first entry. Each branch lists three choices
 			// that wrap around.
-			int num = list.IndexOf(syncAction);
-			num++;
-			if (num >= list.Count)
+			int index = list.IndexOf(syncAction);
+			index++;
+			if (index >= list.Count)
 			{
-			    num = 0;
+			    index = 0;
 			}
-			syncAction = list[num];
+			syncAction = list[index];
 		    State = TaskState.Queued;
 		}
 
@@ -539,16 +539,16 @@ namespace CloudSync.ViewModels
         /// one second per failed attempt: 2 s, 3 s, 4 s and so on. The job is polled every 500 ms
         /// and blocks the calling thread throughout.
         /// </summary>
-        private void RunItemJobWithRetries(ICloudFolder a, AccountManager c)
+        private void RunItemJobWithRetries(ICloudFolder folder, AccountManager manager)
 		{
-			int num = AppServices.AppContext.Instance.Settings.GetInt("Retries", 6);
-			int num2 = 1;
-			bool flag = false;
-			while (num > 0) {
+			int retriesLeft = AppServices.AppContext.Instance.Settings.GetInt("Retries", 6);
+			int attempt = 1;
+			bool succeeded = false;
+			while (retriesLeft > 0) {
 				ItemTransferJob transfer = new ItemTransferJob(new ICloudItem[]
 				{
-					a
-				}, c);
+					folder
+				}, manager);
 				transfer.Start();
 				while (transfer.State != TaskState.Completed) {
 					if (transfer.State == TaskState.Error) {
@@ -560,14 +560,14 @@ namespace CloudSync.ViewModels
 					Thread.Sleep(500);
 				}
 				if (transfer.State == TaskState.Completed) {
-					flag = true;
+					succeeded = true;
 					break;
 				}
-				num2++;
-				num--;
-				Thread.Sleep(num2 * 1000);
+				attempt++;
+				retriesLeft--;
+				Thread.Sleep(attempt * 1000);
 			}
-			if (flag) 
+			if (succeeded) 
 			{
 				State = TaskState.Completed;
 				OnJobCompleted(null);
@@ -582,20 +582,20 @@ namespace CloudSync.ViewModels
         /// An existing subfolder with that name counts as success without any call. Failures keep
         /// the last ResultInfo in errorMessage so that StateStr can show it.
         /// </summary>
-        private void CreateCloudFolder(AccountManager a, ICloudFolder c, string d)
+        private void CreateCloudFolder(AccountManager manager, ICloudFolder parent, string name)
 		{
 			State = TaskState.Running;
-			if (c.GetSubfolderByName(d) != null) {
+			if (parent.GetSubfolderByName(name) != null) {
 				State = TaskState.Completed;
 				OnJobCompleted(null);
 				return;
 			}
 			
-			int num = AppServices.AppContext.Instance.Settings.GetInt("Retries", 6);
-			int num2 = 1;
-			while (num > 0) 
+			int retriesLeft = AppServices.AppContext.Instance.Settings.GetInt("Retries", 6);
+			int attempt = 1;
+			while (retriesLeft > 0) 
             {
-                CloudResult item = a.CreateSubfolder(c, d);
+                CloudResult item = manager.CreateSubfolder(parent, name);
 				if ((bool)item)
 				{
 					errorMessage = null;
@@ -604,11 +604,11 @@ namespace CloudSync.ViewModels
 					return;
 				}
 				errorMessage = item.ResultInfo;
-				num2++;
-				num--;
+				attempt++;
+				retriesLeft--;
 				// The backoff is the same as in RunItemJobWithRetries: 2 s after the first
 				// failure, rising by one second each time.
-				Thread.Sleep(num2*1000);
+				Thread.Sleep(attempt*1000);
 			}
 			State = TaskState.Error;
 		}
@@ -619,7 +619,7 @@ namespace CloudSync.ViewModels
         /// null result means the work, if any, was already done synchronously and State is already
         /// set.
         /// </summary>
-        public CloudTask Execute(IFileSystemItem a, IFileSystemItem c)
+        public CloudTask Execute(IFileSystemItem leftRootFolder, IFileSystemItem rightRootFolder)
 		{
 		    CloudTask result;
             try 
@@ -643,13 +643,13 @@ namespace CloudSync.ViewModels
 					        IFileSystemItem targetRoot;
     						if (syncAction == SyncAction.CopyToRight) {
 						        item = leftItem;
-						        sourceRoot = a;
-						        targetRoot = c;
+						        sourceRoot = leftRootFolder;
+						        targetRoot = rightRootFolder;
 						    }
 						    else {
     						    item = rightItem;
-						        sourceRoot = c;
-						        targetRoot = a;
+						        sourceRoot = rightRootFolder;
+						        targetRoot = leftRootFolder;
 						    }
                             if (item is ICloudItem) 
                             {
