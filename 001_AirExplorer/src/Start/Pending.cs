@@ -39,7 +39,7 @@ namespace FileTransfer
 
     internal delegate void FolderRequestedHandler(object sender, Bookmarks.Bookmark bookmark);
 
-    /// <summary>Where a cloud pane downloads to (transfer-queue issue).</summary>
+    /// <summary>Where a cloud pane downloads to.</summary>
     internal class TransferTarget
     {
         public string Path { get; set; }
@@ -62,7 +62,7 @@ internal enum IconSize
 }
 
 /// <summary>
-/// Shell icons by extension or special name (explorer issue; candidate AirExplorer/IconCache,
+/// Shell icons by extension or special name (candidate AirExplorer/IconCache,
 /// whose shell calls give no icons here). Blank icons of the asked size.
 /// </summary>
 internal class IconProvider

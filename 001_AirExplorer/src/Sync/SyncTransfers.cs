@@ -10,8 +10,7 @@ using CloudClient.Model;
 // The transfers a sync row starts (CloudSync/ViewModels/SyncItemViewModel.Execute), written from those calls on
 // the task base of the transfer queue (src/Start/Engine.cs): download a cloud file into a local folder, upload a
 // local file or copy a cloud file into a cloud folder, move a file within one account, delete cloud items. The
-// arguments the row passes as null or false (the queue's options) are taken and not used. The transfer-queue issue
-// may join them with its own task classes.
+// arguments the row passes as null or false (the queue's options) are taken and not used.
 
 namespace AirExplorer.Core
 {
