@@ -32,10 +32,10 @@ namespace CloudClient.Model
 			m_SessionReceived = 0L;
 			m_Cancelled = false;
 			m_Filesize = m_HTTPResponse.ContentLength;
-			bool flag = false;
+			bool isPartialContent = false;
 			if (m_HTTPResponse.StatusCode == HttpStatusCode.PartialContent)
 			{
-				flag = true;
+				isPartialContent = true;
 				m_TotalReaded += m_StartPoint;
 			}
 			// When Content-Length is missing, the total comes from the Content-Range header. When
@@ -43,13 +43,13 @@ namespace CloudClient.Model
 			// offset is added back.
 			if (m_Filesize <= 0)
 			{
-				string text = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
-				if (text != null && text.Length > 0)
+				string contentRange = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
+				if (contentRange != null && contentRange.Length > 0)
 				{
-					m_Filesize = ParseContentRangeLength(text);
+					m_Filesize = ParseContentRangeLength(contentRange);
 				}
 			}
-			else if (m_StartPoint > 0 && flag)
+			else if (m_StartPoint > 0 && isPartialContent)
 			{
 				m_Filesize += m_StartPoint;
 			}
@@ -57,7 +57,7 @@ namespace CloudClient.Model
 			{
 				m_Filesize = 0L;
 			}
-			if (flag)
+			if (isPartialContent)
 			{
 				m_OutputStream.Seek(m_StartPoint, SeekOrigin.Begin);
 				// Drop any bytes past the resume point so that stale data beyond it cannot survive
@@ -83,19 +83,19 @@ namespace CloudClient.Model
 			);
 		}
 
-		private void m_ReadCallback(IAsyncResult a)
+		private void m_ReadCallback(IAsyncResult result)
 		{
 			try
 			{
-				int num = m_ResponseStream.EndRead(a);
-				m_OutputStream.Write(m_ReceiveBuffer, 0, num);
-				m_TotalReaded += num;
-				m_SessionReceived += num;
+				int bytesRead = m_ResponseStream.EndRead(result);
+				m_OutputStream.Write(m_ReceiveBuffer, 0, bytesRead);
+				m_TotalReaded += bytesRead;
+				m_SessionReceived += bytesRead;
 				OnDownloadProgressChanged(this, new TransferProgressChangedEventArgs(m_TotalReaded, m_Filesize, m_SessionReceived));
 				// Progress is reported after the write. A read of zero bytes marks end of stream
 				// and falls through to completion.
-				ThrottleSpeed(num);
-				if (num > 0)
+				ThrottleSpeed(bytesRead);
+				if (bytesRead > 0)
 				{
 					ThreadPool.RegisterWaitForSingleObject(
 						m_ResponseStream.BeginRead(
@@ -125,19 +125,19 @@ namespace CloudClient.Model
 				{
 					try
 					{
-						string text = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
-						long num = -1L;
-						if (text != null && text.Length > 0)
+						string contentRange = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
+						long totalLength = -1L;
+						if (contentRange != null && contentRange.Length > 0)
 						{
-							text = System.Text.RegularExpressions.Regex.Replace(text, "bytes .*/(\\d+)", "${1}");
-							if (text.Length > 0)
+							contentRange = System.Text.RegularExpressions.Regex.Replace(contentRange, "bytes .*/(\\d+)", "${1}");
+							if (contentRange.Length > 0)
 							{
-								num = long.Parse(text);
+								totalLength = long.Parse(contentRange);
 							}
 						}
 						// After a read error, the transfer still counts as complete when the bytes
 						// received match the Content-Range total or this session's Content-Length.
-						if (num == m_TotalReaded || m_SessionReceived == m_HTTPResponse.ContentLength)
+						if (totalLength == m_TotalReaded || m_SessionReceived == m_HTTPResponse.ContentLength)
 						{
 							m_Completefile();
 							return;
@@ -158,15 +158,15 @@ namespace CloudClient.Model
 			OnDownloadFileCompleted(new AsyncCompletedEventArgs(null, false, this));
 		}
 
-		private static void TimeoutCallback(object a, bool c)
+		private static void TimeoutCallback(object state, bool timedOut)
 		{
 			// The flag is true only when the wait timed out. Aborting the request then makes the
 			// pending EndRead throw, which routes to m_AsyncError.
-			if (!c)
+			if (!timedOut)
 			{
 				return;
 			}
-			HttpWebRequest httpWebRequest = a as HttpWebRequest;
+			HttpWebRequest httpWebRequest = state as HttpWebRequest;
 			if (httpWebRequest != null)
 			{
 				try
@@ -230,10 +230,10 @@ namespace CloudClient.Model
 			}
 		}
 
-		private long ParseContentRangeLength(string a)
+		private long ParseContentRangeLength(string contentRange)
 		{
 			System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("bytes (?<start>\\d+)-(?<end>\\d+)/(?<length>\\d+)");
-			System.Text.RegularExpressions.Match match = regex.Match(a);
+			System.Text.RegularExpressions.Match match = regex.Match(contentRange);
 			if (match.Success)
 			{
 				return long.Parse(match.Result("${length}"));
@@ -241,28 +241,28 @@ namespace CloudClient.Model
 			return 0L;
 		}
 
-		private void m_ContinueSegmentDownloadered(int a)
+		private void m_ContinueSegmentDownloadered(int segmentCount)
 		{
 			try
 			{
-				bool flag = false;
+				bool isPartialContent = false;
 				if (m_HTTPResponse.StatusCode == HttpStatusCode.PartialContent)
 				{
-					flag = true;
+					isPartialContent = true;
 				}
 				// Resuming needs a 206 reply. If the server ignored the Range header, no parallel
 				// ranges are attempted.
-				if (!flag && m_StartPoint > 0L)
+				if (!isPartialContent && m_StartPoint > 0L)
 				{
 					m_ContinueDownloadSingleChunk();
 					return;
 				}
-				bool flag2 = false;
+				bool isRangeHost = false;
 				try
 				{
 					if (m_HTTPResponse.ResponseUri.Host.Contains("userstorage.mega.co.nz") || m_HTTPResponse.ResponseUri.Host.Contains("filenium.com"))
 					{
-						flag2 = true;
+						isRangeHost = true;
 					}
 				}
 				catch
@@ -270,29 +270,27 @@ namespace CloudClient.Model
 				}
 				// Split only when the server advertises byte ranges, already answered with 206, or
 				// is one of the listed hosts.
-				if (!flag && string.Compare(m_HTTPResponse.Headers["Accept-Ranges"], "bytes", true) != 0 && !flag2)
+				if (!isPartialContent && string.Compare(m_HTTPResponse.Headers["Accept-Ranges"], "bytes", true) != 0 && !isRangeHost)
 				{
 					m_ContinueDownloadSingleChunk();
 					return;
 				}
-				long num = 10485760L;
-				long num2 = m_HTTPResponse.ContentLength;
-				if (num2 <= 0L)
+				long minSegmentSize = 10485760L;
+				long remainingLength = m_HTTPResponse.ContentLength;
+				if (remainingLength <= 0L)
 				{
-					string text = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
-					if (text != null && text.Length > 0)
+					string contentRange = m_HTTPResponse.Headers[HttpResponseHeader.ContentRange];
+					if (contentRange != null && contentRange.Length > 0)
 					{
-						num2 = ParseContentRangeLength(text);
+						remainingLength = ParseContentRangeLength(contentRange);
 					}
 				}
-				int value;
 				// Reduce the segment count until each part is at least 10 MiB. At 25 MiB with 3
 				// segments this gives 2 parts of 12.5 MiB. The count never drops below 1.
-				while (num2 / a < num)
+				while (remainingLength / segmentCount < minSegmentSize)
 				{
-					value = a - 1;
-					a = value;
-					if (value == 1)
+					segmentCount--;
+					if (segmentCount == 1)
 					{
 						break;
 					}
@@ -304,8 +302,8 @@ namespace CloudClient.Model
 					m_HTTPRequest, 
 					m_HTTPResponse, 
 					m_OutputStream as FileStream, 
-					a, 
-					num2 + m_StartPoint, 
+					segmentCount, 
+					remainingLength + m_StartPoint, 
 					m_StartPoint, 
 					m_Headers
 				);
@@ -397,43 +395,43 @@ namespace CloudClient.Model
 
 		private class SegmentedDownload
 		{
-			internal SegmentedDownload(IHttpDownloader a, HttpWebRequest c, HttpWebResponse d, FileStream e, int f, long h, long i, Dictionary<string,string> headers)
+			internal SegmentedDownload(IHttpDownloader owner, HttpWebRequest request, HttpWebResponse response, FileStream file, int segmentCount, long totalSize, long startPoint, Dictionary<string,string> headers)
 			{
 				IsFinished = false;
 				m_SessionReceived = 0L;
 				m_LastSave = DateTime.MinValue;
 				m_Segments = new List<SegmentDownloader>();
 				m_Headers = headers;
-				m_TotalSize = h;
-				m_Owner = a;
-				m_StatePath = e.Name + ".segments";
+				m_TotalSize = totalSize;
+				m_Owner = owner;
+				m_StatePath = file.Name + ".segments";
 				if (File.Exists(m_StatePath))
 				{
-					ResumeSegments(c, d, e, f, i);
+					ResumeSegments(request, response, file, segmentCount, startPoint);
 				}
 				else
 				{
-					CreateSegments(c, d, e, f, i);
+					CreateSegments(request, response, file, segmentCount, startPoint);
 				}
 				m_PendingCount = m_Segments.Count;
 			}
 
-			private void ResumeSegments(HttpWebRequest a, HttpWebResponse c, FileStream d, int e, long f)
+			private void ResumeSegments(HttpWebRequest request, HttpWebResponse response, FileStream file, int segmentCount, long startPoint)
 			{
 				StreamReader streamReader;
 				try
 				{
 					m_StateFile = new FileStream(m_StatePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read);
 					streamReader = new StreamReader(m_StateFile);
-					int num = int.Parse(streamReader.ReadLine());
-					for (int i = 0; i < num; i++)
+					int count = int.Parse(streamReader.ReadLine());
+					for (int i = 0; i < count; i++)
 					{
-						long num2 = long.Parse(streamReader.ReadLine());
-						long num3 = long.Parse(streamReader.ReadLine());
-						long num4 = long.Parse(streamReader.ReadLine());
+						long start = long.Parse(streamReader.ReadLine());
+						long end = long.Parse(streamReader.ReadLine());
+						long position = long.Parse(streamReader.ReadLine());
 						// Only the first segment reuses the response that is already open. The
 						// other segments get null.
-						SegmentDownloader segment = new SegmentDownloader(num2, num3, num4, a, i == 0 ? c : null, d, m_Headers);
+						SegmentDownloader segment = new SegmentDownloader(start, end, position, request, i == 0 ? response : null, file, m_Headers);
 						m_Segments.Add(segment);
 						segment.ProgressChanged += OnSegmentProgress;
 						segment.Completed += OnSegmentCompleted;
@@ -460,7 +458,7 @@ namespace CloudClient.Model
 					{
 					}
 					m_Segments.Clear();
-					CreateSegments(a, c, d, e, f);
+					CreateSegments(request, response, file, segmentCount, startPoint);
 					return;
 				}
 				if (m_Segments.Count == 0)
@@ -470,7 +468,7 @@ namespace CloudClient.Model
 						m_StateFile.Close();
 					}
 					m_StateFile = null;
-					CreateSegments(a, c, d, e, f);
+					CreateSegments(request, response, file, segmentCount, startPoint);
 					return;
 				}
 				lock (this)
@@ -482,32 +480,31 @@ namespace CloudClient.Model
 				}
 			}
 
-			private void CreateSegments(HttpWebRequest a, HttpWebResponse c, FileStream d, int e, long f)
+			private void CreateSegments(HttpWebRequest request, HttpWebResponse response, FileStream file, int segmentCount, long startPoint)
 			{
 				m_StateFile = new FileStream(m_StatePath, FileMode.Create, FileAccess.Write, FileShare.Read);
-				m_TotalReceived = f;
+				m_TotalReceived = startPoint;
 				// Segment length is the remaining span divided by the count plus one, so the last
 				// segment is clamped to the final byte. Example: size 30, start 0, 3 segments
 				// gives length 11: ranges 0-10, 11-21, 22-29.
-				long num = (m_TotalSize - f) / e + 1L;
-				long num2 = f;
-				long num5 = f;
-				int num6 = 0;
-				while (num6 < e)
+				long segmentLength = (m_TotalSize - startPoint) / segmentCount + 1L;
+				long start = startPoint;
+				long position = startPoint;
+				int index = 0;
+				while (index < segmentCount)
 				{
-					long num3 = num2 + num - 1L;
-					long num7 = num2;
-					if (num3 >= m_TotalSize)
+					long end = start + segmentLength - 1L;
+					if (end >= m_TotalSize)
 					{
-						num3 = m_TotalSize - 1L;
+						end = m_TotalSize - 1L;
 					}
-					SegmentDownloader segment = new SegmentDownloader(num7, num3, num5, a, (num6 == 0) ? c : null, d, m_Headers);
-					num2 = num3 + 1L;
-					num5 = num2;
+					SegmentDownloader segment = new SegmentDownloader(start, end, position, request, (index == 0) ? response : null, file, m_Headers);
+					start = end + 1L;
+					position = start;
 					segment.ProgressChanged += OnSegmentProgress;
 					segment.Completed += OnSegmentCompleted;
 					m_Segments.Add(segment);
-					num6++;
+					index++;
 				}
 				lock (this)
 				{
@@ -518,7 +515,7 @@ namespace CloudClient.Model
 				}
 			}
 
-			private void OnSegmentCompleted(object a, AsyncCompletedEventArgs c)
+			private void OnSegmentCompleted(object sender, AsyncCompletedEventArgs e)
 			{
 				lock (this)
 				{
@@ -526,8 +523,8 @@ namespace CloudClient.Model
 					if (!IsFinished)
 					{
 						Exception exception = null;
-						bool flag = false;
-						bool flag2 = false;
+						bool cancelled = false;
+						bool failed = false;
 						using (List<SegmentDownloader>.Enumerator enumerator = m_Segments.GetEnumerator())
 						{
 							while (enumerator.MoveNext())
@@ -543,11 +540,11 @@ namespace CloudClient.Model
 								if (current.State == SegmentState.Failed)
 								{
 									exception = current.Error;
-									flag2 = true;
+									failed = true;
 								}
 								else if (current.State == SegmentState.Cancelled)
 								{
-									flag = true;
+									cancelled = true;
 								}
 							}
 						}
@@ -562,9 +559,9 @@ namespace CloudClient.Model
 						m_StateFile = null;
 						// On failure or cancellation the state file is kept so the download can
 						// resume later. It is deleted only after success.
-						if (flag || flag2)
+						if (cancelled || failed)
 						{
-							m_Owner.OnDownloadFileCompleted(new AsyncCompletedEventArgs(exception, flag, m_Owner));
+							m_Owner.OnDownloadFileCompleted(new AsyncCompletedEventArgs(exception, cancelled, m_Owner));
 							m_Owner.m_SegmentedDownload = null;
 						}
 						else
@@ -582,29 +579,29 @@ namespace CloudClient.Model
 				}
 			}
 
-			private void OnSegmentProgress(object a, TransferProgressChangedEventArgs c)
+			private void OnSegmentProgress(object sender, TransferProgressChangedEventArgs e)
 			{
 				lock (this)
 				{
-					long b = 0L;
-					long num = 0L;
-					long num2 = 0L;
+					long received = 0L;
+					long sessionReceived = 0L;
+					long previousEnd = 0L;
 					foreach (SegmentDownloader segment in m_Segments)
 					{
-						num += segment.BytesWritten;
+						sessionReceived += segment.BytesWritten;
 						// Bytes between the previous segment's end and this segment's start are
 						// counted as already received, because they are not covered by any pending
 						// range.
-						long num3 = segment.StartPosition - num2;
-						b += segment.Downloaded + num3;
-						num2 = segment.EndPosition;
+						long gap = segment.StartPosition - previousEnd;
+						received += segment.Downloaded + gap;
+						previousEnd = segment.EndPosition;
 					}
 					// Everything after the last listed segment's end counts as received too. The
 					// result can only be right if segments are kept in ascending order without
 					// overlap.
-					b += m_TotalSize - num2;
-					m_TotalReceived = b;
-					m_SessionReceived = num;
+					received += m_TotalSize - previousEnd;
+					m_TotalReceived = received;
+					m_SessionReceived = sessionReceived;
 					if (DateTime.UtcNow - m_LastSave > new TimeSpan(0, 0, 0, 1))
 					{
 						m_LastSave = DateTime.UtcNow;
@@ -642,8 +639,8 @@ namespace CloudClient.Model
 						lock (this)
 						{
 							StringBuilder stringBuilder = new StringBuilder();
-							int num = 0;
-							int num2 = 0;
+							int count = 0;
+							int downloading = 0;
 							foreach (SegmentDownloader segment in m_Segments)
 							{
 								// Only unfinished segments (current position at or before the
@@ -654,20 +651,20 @@ namespace CloudClient.Model
 									stringBuilder.AppendLine(segment.StartPosition.ToString());
 									stringBuilder.AppendLine(segment.EndPosition.ToString());
 									stringBuilder.AppendLine(segment.Position.ToString());
-									num++;
+									count++;
 									if (segment.State == SegmentState.Downloading)
 									{
-										num2++;
+										downloading++;
 									}
 								}
 							}
-							m_PendingCount = num2;
+							m_PendingCount = downloading;
 							m_StateFile.Seek(0L, SeekOrigin.Begin);
 							StreamWriter streamWriter = new StreamWriter(m_StateFile);
 							// File layout: a count line, then three lines per segment: start, end,
 							// current position. ResumeSegments, ReadSegmentStart and
 							// CountRemainingBytes all read this order.
-							streamWriter.Write(num.ToString() + Environment.NewLine + stringBuilder.ToString());
+							streamWriter.Write(count.ToString() + Environment.NewLine + stringBuilder.ToString());
 							// Truncate after writing so that a shorter state does not leave stale
 							// lines from an earlier, longer write at the tail of the file.
 							m_StateFile.SetLength(m_StateFile.Position);
@@ -680,12 +677,12 @@ namespace CloudClient.Model
 				}
 			}
 
-			public static long ReadSegmentStart(string a)
+			public static long ReadSegmentStart(string path)
 			{
 				StreamReader streamReader = null;
 				try
 				{
-					streamReader = new StreamReader(a);
+					streamReader = new StreamReader(path);
 					if (streamReader.ReadLine() == "0")
 					{
 						streamReader.Close();
@@ -695,9 +692,9 @@ namespace CloudClient.Model
 					streamReader.ReadLine();
 					// The fourth line is the first segment's current position. It becomes the
 					// resume offset for the initial ranged request.
-					string text = streamReader.ReadLine();
+					string position = streamReader.ReadLine();
 					streamReader.Close();
-					return long.Parse(text);
+					return long.Parse(position);
 				}
 				catch
 				{
@@ -709,35 +706,35 @@ namespace CloudClient.Model
 				}
 			}
 
-			public static long CountRemainingBytes(string a, long c)
+			public static long CountRemainingBytes(string path, long totalSize)
 			{
 				StreamReader streamReader = null;
 				try
 				{
-					long num = 0L;
-					streamReader = new StreamReader(a);
-					int num2 = int.Parse(streamReader.ReadLine());
-					if (num2 == 0)
+					long total = 0L;
+					streamReader = new StreamReader(path);
+					int count = int.Parse(streamReader.ReadLine());
+					if (count == 0)
 					{
 						streamReader.Close();
 						return 0L;
 					}
-					long num3 = 0L;
-					for (int i = 0; i < num2; i++)
+					long previousEnd = 0L;
+					for (int i = 0; i < count; i++)
 					{
-						long num4 = long.Parse(streamReader.ReadLine());
-						long num5 = long.Parse(streamReader.ReadLine());
-						long num6 = long.Parse(streamReader.ReadLine());
-						long num7 = num4 - num3;
+						long start = long.Parse(streamReader.ReadLine());
+						long end = long.Parse(streamReader.ReadLine());
+						long position = long.Parse(streamReader.ReadLine());
+						long gap = start - previousEnd;
 						// Remaining bytes per segment are its end minus its position, plus any gap
 						// since the previous segment's end. Example: segments (0,9,4) and
 						// (10,19,15) with total 20 give 5+0 + 4+0 + 0 = 9.
-						num += num6 - num4 + num7;
-						num3 = num5;
+						total += position - start + gap;
+						previousEnd = end;
 					}
-					num += c - num3;
+					total += totalSize - previousEnd;
 					streamReader.Close();
-					return num;
+					return total;
 				}
 				catch
 				{

@@ -238,31 +238,31 @@ namespace FileDownload.Segments
         {
             try
             {
-                bool busy = false;
-                int num = this.responseStream.EndRead (result);
-                if (num > 0)
+                bool finished = false;
+                int bytesRead = this.responseStream.EndRead (result);
+                if (bytesRead > 0)
                 {
-                    Throttling.BandwidthLimiter.GetInstance().Consume(num);
+                    Throttling.BandwidthLimiter.GetInstance().Consume(bytesRead);
                     // Seek and write must stay under one lock, or another segment could move the
                     // shared stream's position between them.
                     Monitor.Enter (this.fileStream);
                     try
                     {
-                        int num2 = num;
+                        int bytesToWrite = bytesRead;
                         // The range end is inclusive, so the write is clipped at endPosition + 1.
                         // With position 90, end 99 and 20 bytes read, only 10 are written and the
                         // segment ends.
-                        if (num + this.position > this.endPosition + 1L)
+                        if (bytesRead + this.position > this.endPosition + 1L)
                         {
-                            num2 = (int)(this.endPosition - this.position) + 1;
-                            busy = true;
+                            bytesToWrite = (int)(this.endPosition - this.position) + 1;
+                            finished = true;
                         }
-                        if (num2 > 0)
+                        if (bytesToWrite > 0)
                         {
                             this.fileStream.Seek (this.position, SeekOrigin.Begin);
-                            this.fileStream.Write (this.buffer, 0, num2);
-                            this.position += (long)num2;
-                            this.bytesWritten += (long)num2;
+                            this.fileStream.Write (this.buffer, 0, bytesToWrite);
+                            this.position += bytesToWrite;
+                            this.bytesWritten += bytesToWrite;
                         }
                     }
                     finally
@@ -273,7 +273,7 @@ namespace FileDownload.Segments
                     {
                         this.progressChanged (this, new CloudClient.Export.TransferProgressChangedEventArgs (this.position - this.startPosition, this.endPosition - this.startPosition, this.bytesWritten));
                     }
-                    if (!busy)
+                    if (!finished)
                     {
                         System.Threading.ThreadPool.RegisterWaitForSingleObject(this.responseStream.BeginRead (this.buffer, 0, this.buffer.Length, new System.AsyncCallback (this.OnRead), null).AsyncWaitHandle, new System.Threading.WaitOrTimerCallback(OnTimeout), this.request, 160000, true);
                     }
@@ -290,11 +290,11 @@ namespace FileDownload.Segments
                     this.responseStream.Close();
                     this.responseStream = null;
                     // The body ended before the range was covered; this counts as failure.
-                    if (num + this.position <= this.endPosition)
+                    if (bytesRead + this.position <= this.endPosition)
                     {
                         // If less than 50000 bytes of the segment arrived, position goes back to
                         // the start so a retry rewrites the whole segment.
-                        if (num + this.position < this.startPosition + 50000L)
+                        if (bytesRead + this.position < this.startPosition + 50000L)
                         {
                             this.position = this.startPosition;
                         }
@@ -302,9 +302,9 @@ namespace FileDownload.Segments
                         this.OnFailed (incomplete);
                         return;
                     }
-                    busy = true;
+                    finished = true;
                 }
-                if (busy)
+                if (finished)
                 {
                     this.State = SegmentState.Success;
                     if (this.completed != null)
