@@ -43,76 +43,70 @@ abstract internal partial class SyncConfig {
     }
   }
 
-  public void SaveToXml(XmlElement a) {
-    XmlDocument i = a.OwnerDocument;
-    XmlAttribute c;
-    XmlElement d;
+  public void SaveToXml(XmlElement parent) {
+    XmlDocument doc = parent.OwnerDocument;
+    XmlAttribute attr;
+    XmlElement prop;
     // Each setting goes in its own property element. The loader finds it by attribute name, so the
     // order of elements does not matter.
-    XmlElement e = i.CreateElement("SyncConf");
-    c = i.CreateAttribute("Type");
-    c.Value = ConfigType;
-    e.Attributes.Append(c);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("OnlyExistsOnLeft");
+    XmlElement conf = doc.CreateElement("SyncConf");
+    attr = doc.CreateAttribute("Type");
+    attr.Value = ConfigType;
+    conf.Attributes.Append(attr);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("OnlyExistsOnLeft");
     // Enums are saved as integers, so reordering SyncAction changes what saved files mean.
-    c.Value = ((int)OnlyExistsOnLeft).ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("OnlyExistsOnRight");
-    c.Value = ((int)OnlyExistsOnRight).ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("LeftIsNewer");
-    c.Value = ((int)LeftIsNewer).ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("RightIsNewer");
-    c.Value = ((int)RightIsNewer).ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("CompareHash");
-    var x = c;
-    var h = CompareHash;
+    attr.Value = ((int)OnlyExistsOnLeft).ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("OnlyExistsOnRight");
+    attr.Value = ((int)OnlyExistsOnRight).ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("LeftIsNewer");
+    attr.Value = ((int)LeftIsNewer).ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("RightIsNewer");
+    attr.Value = ((int)RightIsNewer).ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("CompareHash");
     // bool.ToString gives "True" or "False", which Boolean.Parse reads back on load.
-    x.Value = h.ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("Filter");
-    c.Value = Filter;
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("DontSyncOldFiles");
-    var @as = c;
-    h = DontSyncOldFiles;
-    @as.Value = h.ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("OldFilesValue");
-    var bk = c;
-    var f = OldFilesValue;
-    bk.Value = f.ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    d = i.CreateElement("property");
-    c = i.CreateAttribute("OldFilesUnit");
-    c.Value = ((int)OldFilesUnit).ToString();
-    d.Attributes.Append(c);
-    e.AppendChild(d);
-    a.AppendChild(e);
+    attr.Value = CompareHash.ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("Filter");
+    attr.Value = Filter;
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("DontSyncOldFiles");
+    attr.Value = DontSyncOldFiles.ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("OldFilesValue");
+    attr.Value = OldFilesValue.ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    prop = doc.CreateElement("property");
+    attr = doc.CreateAttribute("OldFilesUnit");
+    attr.Value = ((int)OldFilesUnit).ToString();
+    prop.Attributes.Append(attr);
+    conf.AppendChild(prop);
+    parent.AppendChild(conf);
   }
 
-  public static SyncConfig LoadFromXml(XmlNode a) {
-    XmlNode c = a.SelectSingleNode("SyncConf");
-    string d = c.Attributes["Type"].Value;
-    var e = d switch {
+  public static SyncConfig LoadFromXml(XmlNode node) {
+    XmlNode conf = node.SelectSingleNode("SyncConf");
+    string type = conf.Attributes["Type"].Value;
+    var config = type switch {
       "Mirror" => new DefaultSyncOptions(),
       "MirrorUpdate" => (SyncConfig)new MirrorUpdateSyncConfig(),
       "Update" => (SyncConfig)new UpdateSyncConfig(),
@@ -121,42 +115,42 @@ abstract internal partial class SyncConfig {
         // Only an unrecognised Type reads the four compare results from the file. The named types
         // keep their own class defaults and ignore any saved values. For this branch all four
         // attributes must be present and numeric, or loading throws.
-        OnlyExistsOnLeft = (SyncAction)int.Parse(c.SelectSingleNode("property/@OnlyExistsOnLeft").Value),
-        OnlyExistsOnRight = (SyncAction)int.Parse(c.SelectSingleNode("property/@OnlyExistsOnRight").Value),
-        LeftIsNewer = (SyncAction)int.Parse(c.SelectSingleNode("property/@LeftIsNewer").Value),
-        RightIsNewer = (SyncAction)int.Parse(c.SelectSingleNode("property/@RightIsNewer").Value),
+        OnlyExistsOnLeft = (SyncAction)int.Parse(conf.SelectSingleNode("property/@OnlyExistsOnLeft").Value),
+        OnlyExistsOnRight = (SyncAction)int.Parse(conf.SelectSingleNode("property/@OnlyExistsOnRight").Value),
+        LeftIsNewer = (SyncAction)int.Parse(conf.SelectSingleNode("property/@LeftIsNewer").Value),
+        RightIsNewer = (SyncAction)int.Parse(conf.SelectSingleNode("property/@RightIsNewer").Value),
       },
     };
     // Optional attributes fall back to the same values as the field initialisers, so files saved
     // before a setting existed still load.
-    if (c.SelectSingleNode("property/@CompareHash") != null) {
-      e.CompareHash = Boolean.Parse(c.SelectSingleNode("property/@CompareHash").Value);
+    if (conf.SelectSingleNode("property/@CompareHash") != null) {
+      config.CompareHash = Boolean.Parse(conf.SelectSingleNode("property/@CompareHash").Value);
     } else {
-      e.CompareHash = false;
+      config.CompareHash = false;
     }
-    if (c.SelectSingleNode("property/@Filter") != null) {
-      e.Filter = c.SelectSingleNode("property/@Filter").Value;
+    if (conf.SelectSingleNode("property/@Filter") != null) {
+      config.Filter = conf.SelectSingleNode("property/@Filter").Value;
     } else {
-      e.Filter = "";
+      config.Filter = "";
     }
-    if (c.SelectSingleNode("property/@DontSyncOldFiles") != null) {
-      e.DontSyncOldFiles = Boolean.Parse(c.SelectSingleNode("property/@DontSyncOldFiles").Value);
+    if (conf.SelectSingleNode("property/@DontSyncOldFiles") != null) {
+      config.DontSyncOldFiles = Boolean.Parse(conf.SelectSingleNode("property/@DontSyncOldFiles").Value);
     } else {
-      e.DontSyncOldFiles = false;
+      config.DontSyncOldFiles = false;
     }
-    if (c.SelectSingleNode("property/@OldFilesValue") != null) {
-      e.OldFilesValue = int.Parse(c.SelectSingleNode("property/@OldFilesValue").Value);
+    if (conf.SelectSingleNode("property/@OldFilesValue") != null) {
+      config.OldFilesValue = int.Parse(conf.SelectSingleNode("property/@OldFilesValue").Value);
     } else {
       // Keep this in step with the initialiser of OldFilesValue.
-      e.OldFilesValue = 7;
+      config.OldFilesValue = 7;
     }
-    if (c.SelectSingleNode("property/@OldFilesUnit") != null) {
+    if (conf.SelectSingleNode("property/@OldFilesUnit") != null) {
       // Units are stored as their integer value, so renumbering TimeUnits changes the meaning of
       // files already saved.
-      e.OldFilesUnit = (TimeUnits)int.Parse(c.SelectSingleNode("property/@OldFilesUnit").Value);
+      config.OldFilesUnit = (TimeUnits)int.Parse(conf.SelectSingleNode("property/@OldFilesUnit").Value);
     } else {
-      e.OldFilesUnit = TimeUnits.Days;
+      config.OldFilesUnit = TimeUnits.Days;
     }
-    return e;
+    return config;
   }
 }
