@@ -122,10 +122,10 @@ internal class SyncForm : Form
         {
             // Columns are resized only when DPI scaling changes their width, and then the result
             // is trimmed by 10%. For example, 250 at 150% gives 375, which becomes 375 - 37 = 338.
-            int num = ImageLoader.ScaleWidth(column.Width, this);
-            if (column.Width != num)
+            int scaledWidth = ImageLoader.ScaleWidth(column.Width, this);
+            if (column.Width != scaledWidth)
             {
-                column.Width = num - ((int)(num * 0.1f));
+                column.Width = scaledWidth - ((int)(scaledWidth * 0.1f));
             }
         }
     }
@@ -567,8 +567,7 @@ internal class SyncForm : Form
 
     private void CompareWorker_DoWork(object sender, DoWorkEventArgs e)
     {
-        bool flag = this.syncTask.RunComparison();
-        e.Cancel = flag;
+        e.Cancel = this.syncTask.RunComparison();
     }
 
     private void ButtonCancelCompare_Click(object sender, EventArgs e)
@@ -779,11 +778,11 @@ internal class SyncForm : Form
         }
         // Each flag is true when at least one item in its menu is unchecked. When both are false,
         // all rows are listed without calling MatchesFilter.
-        bool flag = !this.copyToLeftFilter.Checked || !this.noActionFilter.Checked || !this.copyToRightFilter.Checked || !this.deleteRightFilter.Checked || !this.deleteLeftFilter.Checked;
-        bool flag2 = !this.completedFilter.Checked || !this.errorFilter.Checked || !this.queuedFilter.Checked;
-        BindingList<SyncItemViewModel> list = !(flag || flag2) ? new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.ToList<SyncItemViewModel>()) : new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.Where<SyncItemViewModel>(new Func<SyncItemViewModel, bool>(this.MatchesFilter)).ToList<SyncItemViewModel>());
+        bool actionFilterActive = !this.copyToLeftFilter.Checked || !this.noActionFilter.Checked || !this.copyToRightFilter.Checked || !this.deleteRightFilter.Checked || !this.deleteLeftFilter.Checked;
+        bool stateFilterActive = !this.completedFilter.Checked || !this.errorFilter.Checked || !this.queuedFilter.Checked;
+        BindingList<SyncItemViewModel> list = !(actionFilterActive || stateFilterActive) ? new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.ToList<SyncItemViewModel>()) : new BindingList<SyncItemViewModel>(this.syncTask.Items.Values.Where<SyncItemViewModel>(new Func<SyncItemViewModel, bool>(this.MatchesFilter)).ToList<SyncItemViewModel>());
         this.dataGridView.DataSource = list;
-        if (flag)
+        if (actionFilterActive)
         {
             // A light blue background on the menu button shows that its filter is active.
             this.actionFilterButton.BackColor = Color.FromArgb(0xe5, 0xf3, 0xff);
@@ -792,7 +791,7 @@ internal class SyncForm : Form
         {
             this.actionFilterButton.BackColor = Color.Transparent;
         }
-        if (flag2)
+        if (stateFilterActive)
         {
             this.stateFilterButton.BackColor = Color.FromArgb(0xe5, 0xf3, 0xff);
         }
@@ -894,17 +893,17 @@ internal class SyncForm : Form
         // Out-of-range indexes are ignored rather than clamped.
         if ((index >= 0) && (index < grid.RowCount))
         {
-            int num = grid.DisplayedRowCount(false);
+            int displayedRows = grid.DisplayedRowCount(false);
             int firstDisplayedScrollingRowIndex = grid.FirstDisplayedScrollingRowIndex;
             if (index < firstDisplayedScrollingRowIndex)
             {
                 grid.FirstDisplayedScrollingRowIndex = index;
             }
-            else if (index >= (firstDisplayedScrollingRowIndex + num))
+            else if (index >= (firstDisplayedScrollingRowIndex + displayedRows))
             {
                 // Make the target the last visible row. With 20 rows displayed and index 50, the
                 // first displayed row becomes 31.
-                grid.FirstDisplayedScrollingRowIndex = (index - num) + 1;
+                grid.FirstDisplayedScrollingRowIndex = (index - displayedRows) + 1;
             }
             grid.Update();
         }

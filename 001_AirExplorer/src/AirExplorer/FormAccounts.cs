@@ -207,15 +207,15 @@ namespace AirExplorer
 			{
 				return;
 			}
-			int num = listViewAccounts.SelectedIndices[0];
+			int index = listViewAccounts.SelectedIndices[0];
 			CloudClient.Model.Account account = listViewAccounts.SelectedItems[0].Tag as CloudClient.Model.Account;
 			// LoadAccounts rebuilds the list and drops the selection, so it is restored at the new
 			// index. At index 0 nothing is reselected.
 			ZALRIZO.AccountManager.GetInstance().MoveAccount(account.Name, account.Provider, true);
 			LoadAccounts();
-			if (num > 0)
+			if (index > 0)
 			{
-				listViewAccounts.SelectedIndices.Add(num - 1);
+				listViewAccounts.SelectedIndices.Add(index - 1);
 			}
 		}
 
@@ -225,14 +225,14 @@ namespace AirExplorer
 			{
 				return;
 			}
-			int num = listViewAccounts.SelectedIndices[0];
+			int index = listViewAccounts.SelectedIndices[0];
 			CloudClient.Model.Account account = listViewAccounts.SelectedItems[0].Tag as CloudClient.Model.Account;
 			ZALRIZO.AccountManager.GetInstance().MoveAccount(account.Name, account.Provider, false);
 			LoadAccounts();
 			// On the last row nothing is reselected after moving down.
-			if (num < listViewAccounts.Items.Count - 1)
+			if (index < listViewAccounts.Items.Count - 1)
 			{
-				listViewAccounts.SelectedIndices.Add(num + 1);
+				listViewAccounts.SelectedIndices.Add(index + 1);
 			}
 		}
 

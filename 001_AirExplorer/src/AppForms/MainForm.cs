@@ -771,15 +771,15 @@ namespace AppForms
             {
                 this.toolStripStatusLabelSpeedUp.Text = AppInfo.FormatSpeed(Kernel.Instance.Tasks.GetUploadSpeed());
                 this.toolStripStatusSpeedDown.Text = AppInfo.FormatSpeed(Kernel.Instance.Tasks.GetDownloadSpeed());
-                double d = ((double)Kernel.Instance.Tasks.GetTransferredBytes() / (double)Kernel.Instance.Tasks.GetTotalBytes()) * 100d;
-                if (!double.IsNaN(d) && !double.IsInfinity(d))
+                double percent = ((double)Kernel.Instance.Tasks.GetTransferredBytes() / (double)Kernel.Instance.Tasks.GetTotalBytes()) * 100d;
+                if (!double.IsNaN(percent) && !double.IsInfinity(percent))
                 {   // When no tasks, we receive NaN and produce OverflowException for some sizes
-                    int num = 0;
+                    int percentValue = 0;
                     try
                     {
-                        num = Convert.ToInt32(d);
-                        if(num <= this.toolStripProgressBar1.Maximum && num >= this.toolStripProgressBar1.Minimum)
-                            this.toolStripProgressBar1.Value = num;
+                        percentValue = Convert.ToInt32(percent);
+                        if(percentValue <= this.toolStripProgressBar1.Maximum && percentValue >= this.toolStripProgressBar1.Minimum)
+                            this.toolStripProgressBar1.Value = percentValue;
                         toolStripStatusLabelTotal.Text = Localizer.GetInstance().Translate("TOTAL") + ": " + AppInfo.FormatProgress(Kernel.Instance.Tasks.GetTransferredBytes(), Kernel.Instance.Tasks.GetTotalBytes());
                     }
                     catch { }

@@ -477,14 +477,14 @@ namespace FolderSync {
 
                 Boolean idle = true;
 
-                int num;
+                int runningCount;
                 lock (activeItems) {
-                    num = activeItems.Count(delegate(SyncItemViewModel taskitem) {
+                    runningCount = activeItems.Count(delegate(SyncItemViewModel taskitem) {
                         return taskitem.State == TaskState.Running || taskitem.State == TaskState.Running;
                     });
                 }
 
-                if (num < AppServices.AppContext.Instance.Settings.GetInt("SimultaneousUploads", 5)) {
+                if (runningCount < AppServices.AppContext.Instance.Settings.GetInt("SimultaneousUploads", 5)) {
                     SyncItemViewModel taskitem = Items.Values.FirstOrDefault(item => item.State == TaskState.Queued);
                     if (taskitem == null) {
                         lock (activeItems) {

@@ -205,18 +205,18 @@ namespace RemoteFileOpener
 				}
 				else
 				{
-					int num = 0;
+					int percent = 0;
 					if (e.TotalBytesToTransfer > 0L)
 					{
-						num = e.ProgressPercentage;
+						percent = e.ProgressPercentage;
 					}
 					else if (this.fileVersion.Size > 0L)
 					{
 						// Used when the server gives no total. Example: 512 of 2048 bytes gives
 						// 512*100/2048 = 25.
-						num = (int)(e.BytesTransferred * 100L / this.fileVersion.Size);
+						percent = (int)(e.BytesTransferred * 100L / this.fileVersion.Size);
 					}
-					this.progressBar1.Value = num;
+					this.progressBar1.Value = percent;
 					this.labelProgress.Text = AppInfo.FormatProgress(e.BytesTransferred, (e.TotalBytesToTransfer > 0L) ? e.TotalBytesToTransfer : this.fileVersion.Size);
 				}
 			}

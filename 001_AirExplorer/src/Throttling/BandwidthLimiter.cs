@@ -36,18 +36,18 @@ namespace Throttling
 			_rateLimiter = new RateLimiter(limit, 4096);
 		}
 
-		public void Consume(int a)
+		public void Consume(int bytes)
 		{
-			_rateLimiter.Consume(a);
+			_rateLimiter.Consume(bytes);
 		}
 
 		/// <summary>
 		/// Passing false turns throttling off by setting the limit to 0, whatever the given value.
 		/// </summary>
-		public void SetLimit(bool a, int c)
+		public void SetLimit(bool enabled, int limit)
 		{
-			_limit = c;
-			if (!a)
+			_limit = limit;
+			if (!enabled)
 			{
 				_limit = 0L;
 			}

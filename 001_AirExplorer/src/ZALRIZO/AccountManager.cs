@@ -59,10 +59,10 @@ namespace ZALRIZO
 			LoadAccounts(Path.Combine(dataFolder, fileName));
 		}
 
-		public int GetCountByCloudName(string e)
+		public int GetCountByCloudName(string cloudName)
 		{
 			lock (this) {
-				return List.Count(account => account.Provider == e);
+				return List.Count(account => account.Provider == cloudName);
 			}
 		}
 

@@ -14,9 +14,9 @@ namespace AirExplorer.ImageConversion
         [DllImport("gdi32.dll", EntryPoint = "DeleteObject", SetLastError = true)]
         private static extern Boolean DeleteObject(IntPtr hObject);
 
-        public static ImageSource ToImageSource(this Bitmap e)
+        public static ImageSource ToImageSource(this Bitmap bitmap)
         {
-            IntPtr intPtr = e.GetHbitmap();
+            IntPtr intPtr = bitmap.GetHbitmap();
             ImageSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(intPtr, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             // GetHbitmap hands back a GDI handle the caller owns, so it is deleted only after the
             // image source has been built from it. If deletion fails, the returned image is

@@ -13,10 +13,10 @@ namespace AirExplorer.ImageConversion
         [DllImport("gdi32.dll", EntryPoint = "DeleteObject", SetLastError = true)]
         private static extern bool DeleteObject(System.IntPtr hObject);
 
-        public static ImageSource ToImageSource(this Icon e)
+        public static ImageSource ToImageSource(this Icon icon)
         {
             // The icon is turned into a bitmap first because GetHbitmap is on Bitmap, not Icon.
-            Bitmap bitmap = e.ToBitmap();
+            Bitmap bitmap = icon.ToBitmap();
             System.IntPtr intPtr = bitmap.GetHbitmap();
             ImageSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(intPtr, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             // The handle must be freed only after CreateBitmapSourceFromHBitmap returns, since it

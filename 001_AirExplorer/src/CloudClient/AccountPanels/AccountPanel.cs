@@ -44,12 +44,12 @@ namespace CloudClient.AccountPanels
         /// Returns false only when an account is given but no plugin is registered under its
         /// provider name; the icon is then left unchanged.
         /// </summary>
-        public bool SetAccount(Account a)
+        public bool SetAccount(Account newAccount)
         {
             bool result = true;
             // A null account turns the panel into a "register account" prompt and leaves the
             // stored account as it was, so a later link click still reports the previous one.
-            if (a == null)
+            if (newAccount == null)
             {
                 linkLabelHost.Text = Localizer.GetInstance().Translate("REGISTERACCOUNT");
                 labelAccountName.Text = "";
@@ -57,10 +57,10 @@ namespace CloudClient.AccountPanels
             }
             else
             {
-                account = a;
-                linkLabelHost.Text = a.Provider;
-                labelAccountName.Text = a.DisplayName;
-                ICloudProvider cloudProvider = Kernel.Instance.Plugins.CreateProvider(a.Provider);
+                account = newAccount;
+                linkLabelHost.Text = newAccount.Provider;
+                labelAccountName.Text = newAccount.DisplayName;
+                ICloudProvider cloudProvider = Kernel.Instance.Plugins.CreateProvider(newAccount.Provider);
                 if (cloudProvider != null)
                 {
                     pictureBoxHost.Image = cloudProvider.Icon32x32;

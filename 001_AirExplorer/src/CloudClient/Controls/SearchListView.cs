@@ -35,9 +35,9 @@ namespace CloudClient.Controls
         private ToolStripMenuItem toolStripMenuItemOpenLocation;
         private ToolStripSeparator toolStripSeparator3;
 
-        public SearchListView(System.ComponentModel.IContainer e)
+        public SearchListView(System.ComponentModel.IContainer container)
         {
-            e.Add(this);
+            container.Add(this);
             this.InitializeComponent();
 
             this.DoubleBuffered = true;                   
@@ -661,14 +661,14 @@ namespace CloudClient.Controls
 
      
 
-        protected override void Dispose(bool e)
+        protected override void Dispose(bool disposing)
         {
                 
-            if (e && this.components != null)
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }
-            base.Dispose(e);
+            base.Dispose(disposing);
             
         }        
 

@@ -26,9 +26,9 @@ namespace CloudClient.Forms
 			this.panelFree.BackColor = this.circularProgressBar1.ProgressColor;
 			this.linkLabelMoreSpace.Text = Localizer.GetInstance().Translate("GETMORESPACE");
 		}
-		internal void SetAccount(AirExplorer.Core.AccountManager a)
+		internal void SetAccount(AirExplorer.Core.AccountManager manager)
 		{
-			this.account = a;
+			this.account = manager;
 			this.UpdateDisplay();
 			// Refreshes at most once per 15 seconds; the display is still redrawn from cached
 			// figures on every call.
@@ -39,8 +39,8 @@ namespace CloudClient.Forms
 				this.circularProgressBar1.Style = ProgressBarStyle.Marquee;
 				// The handler removes itself on the first QuotaChanged, so each refresh subscribes
 				// exactly once.
-				a.QuotaChanged += new QuotaChangedHandler(this.OnQuotaChanged);
-				a.RefreshQuota();
+				manager.QuotaChanged += new QuotaChangedHandler(this.OnQuotaChanged);
+				manager.RefreshQuota();
 			}
 		}
 		private void OnQuotaChanged()
@@ -76,7 +76,7 @@ namespace CloudClient.Forms
 			{
 			}
 		}
-		private void linkLabelMoreSpace_LinkClicked(object a, LinkLabelLinkClickedEventArgs c)
+		private void linkLabelMoreSpace_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			try
 			{
@@ -86,13 +86,13 @@ namespace CloudClient.Forms
 			{
 			}
 		}
-		protected override void Dispose(bool a)
+		protected override void Dispose(bool disposing)
 		{
-			if (a && this.components != null)
+			if (disposing && this.components != null)
 			{
 				this.components.Dispose();
 			}
-			base.Dispose(a);
+			base.Dispose(disposing);
 		}
 		private void InitializeComponent()
 		{
