@@ -25,7 +25,7 @@ namespace Explorer.Tests
     {
         static string root;
         static string local;
-        static jvTgeOIspFOJ3YdwsGB.MainForm main;
+        static AppForms.MainForm main;
         static TransferForm form;
 
         [STAThread]
@@ -46,7 +46,7 @@ namespace Explorer.Tests
             }
             else
             {
-                main = new jvTgeOIspFOJ3YdwsGB.MainForm(false);
+                main = new AppForms.MainForm(false);
                 main.Show();
             }
             form = Field<TransferForm>(main, "explorerPanel");
@@ -795,7 +795,7 @@ namespace Explorer.Tests
             Select(Cloud(), "gone.txt");
             File.Delete(Path.Combine(root, "gone.txt"));
             Field<ListView>(Cloud(), "listView").ContextMenuStrip.Items[0].PerformClick();
-            WaitFor(() => !Application.OpenForms.OfType<NBOLLEDFALJKNKNCIJPCNBIPFPOGGOHLLDIA.FormOpenRemote>().Any());
+            WaitFor(() => !Application.OpenForms.OfType<RemoteFileOpener.FormOpenRemote>().Any());
             Console.WriteLine("log " + Log.Instance.GetItems().Last().Message);
         }
 

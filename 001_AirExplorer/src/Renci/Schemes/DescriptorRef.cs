@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
-using BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC;
+using SyncTasks;
 using Localization2;
 using SyncModel;
 
-namespace jvTgeOIspFOJ3YdwsGB
+namespace AppForms
 {
     /// <summary>
     /// Dialog listing saved synchronization setups by name; the caller reads the chosen setup
