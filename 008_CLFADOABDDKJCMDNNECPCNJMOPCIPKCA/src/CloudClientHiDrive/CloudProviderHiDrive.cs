@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using CloudClient.Export;
 using CloudClient.Model;
 using CloudClient.Plugins;
-using CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA;
 using Renci.Consumers;
 
 namespace CloudClientHiDrive

@@ -7,8 +7,6 @@ using CloudClient;
 using CloudClient.Model;
 using System.Web;
 using System.Web.Script.Serialization;
-using CloudClientHiDrive;
-using CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA;
 using System.IO;
 
 namespace CloudClientHiDrive

@@ -6,9 +6,8 @@ using System.Collections.Generic;
 using System.Web;
 using System.Text.RegularExpressions;
 using CloudClient.Model;
-using CloudClientHiDrive;
 
-namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
+namespace CloudClientHiDrive
 {
     /// <summary>
     /// Uploads one file into the folder held by folder and, once the server replies, puts the

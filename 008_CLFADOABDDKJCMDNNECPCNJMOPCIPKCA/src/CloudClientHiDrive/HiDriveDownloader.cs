@@ -3,9 +3,8 @@ using System.Net;
 using System.Web.Script.Serialization;
 using CloudClient.Export;
 using CloudClient.Model;
-using CloudClientHiDrive;
 
-namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
+namespace CloudClientHiDrive
 {
 	/// <summary>
 	/// Opens a GET download of one remote file by id.

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using CloudClient.Export;
 using CloudClient.Model;
-using CloudClientHiDrive;
 
 
-namespace CLFADOABDDKJCMDNNECPCNJMOPCIPKCAMGMA
+namespace CloudClientHiDrive
 {
 
     /// <summary>
