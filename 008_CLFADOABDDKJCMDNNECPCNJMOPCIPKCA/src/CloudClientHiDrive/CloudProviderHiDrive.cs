@@ -2,7 +2,7 @@
 // downloader call GetAccessToken (the OAuth2 bearer token sent with every request), FromUnixTime,
 // ToUnixTime and GetRootFolder on it. An account is used with the bearer token it holds (account
 // property "HiDrive_AccessToken", protected like the other parts' tokens); an account without one
-// is not signed in. A new account gets its token from the sign-in window (ValueRule) and its name
+// is not signed in. A new account gets its token from the sign-in window (FormLoginHiDrive) and its name
 // from the user's alias. The icons are blank placeholders.
 using System;
 using System.Collections;
@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using CloudClient.Export;
 using CloudClient.Model;
 using CloudClient.Plugins;
-using Renci.Consumers;
 
 namespace CloudClientHiDrive
 {
@@ -65,10 +64,10 @@ namespace CloudClientHiDrive
             Dictionary<string, string> tokens = null;
             Utils.RunOnUIThread(new MethodInvoker(delegate
             {
-                using (ValueRule form = new ValueRule())
+                using (FormLoginHiDrive form = new FormLoginHiDrive())
                 {
                     form.ShowDialog();
-                    tokens = form.m_WrapperRule;
+                    tokens = form.Tokens;
                 }
             }));
             if (tokens == null)
