@@ -13,26 +13,26 @@ namespace CloudClientHiDrive
     {
 		ICloudFile m_File;
 
-		public HiDriveDownloader(ICloudFile config)
+		public HiDriveDownloader(ICloudFile file)
         {
-			m_File = config;
+			m_File = file;
 		}
 
 		/// <summary>
 		/// A positive value applies a start offset to the request through AddRangeToHttpRequest, so a
 		/// download can resume or read a range. Zero or less downloads the file from its beginning.
 		/// </summary>
-		public override bool StartDownload(Stream first, long max_ord)
+		public override bool StartDownload(Stream stream, long startPoint)
         {
-			m_StartPoint = max_ord;
-			m_OutputStream = first;
+			m_StartPoint = startPoint;
+			m_OutputStream = stream;
 			m_HTTPRequest = null;
 			m_HTTPResponse = null;
 			m_HTTPRequest = (HttpWebRequest)HttpWebRequest.Create("https://api.hidrive.strato.com/2.1/file/?pid=" + m_File.Id);
 			m_HTTPRequest.Headers.Add("Authorization", "Bearer " + ((m_File.CloudProvider as CloudProviderHiDrive).GetAccessToken()));
-            if (max_ord > 0)
+            if (startPoint > 0)
             {
-				Utils.AddRangeToHttpRequest(max_ord, m_HTTPRequest);
+				Utils.AddRangeToHttpRequest(startPoint, m_HTTPRequest);
 			}
 
 			m_HTTPRequest.Method = "GET";

@@ -18,28 +18,28 @@ namespace CloudClientHiDrive
         private Dictionary<string, object> properties;
 
         /// <summary>
-        /// Root constructor: col is kept in rootSuffix and appended in brackets to the display name
+        /// Root constructor: rootSuffix is kept and appended in brackets to the display name
         /// once LoadProperties sees no parent id.
         /// </summary>
-        public HiDriveFolder(string reference, string col, CloudProviderHiDrive util)
+        public HiDriveFolder(string id, string rootSuffix, CloudProviderHiDrive provider)
         {
             this._Parent = null;
-            CloudProvider = util;
+            CloudProvider = provider;
 
-            base.Id = reference;
-            rootSuffix = col;
+            base.Id = id;
+            this.rootSuffix = rootSuffix;
         }
 
         /// <summary>
         /// Builds a node from an id and fetches it at once, so the constructor makes network calls
         /// and fills Name and the children before it returns.
         /// </summary>
-        public HiDriveFolder(string i, CloudProviderHiDrive counter)
+        public HiDriveFolder(string id, CloudProviderHiDrive provider)
         {
             this._Parent = null;
-            CloudProvider = counter;
+            CloudProvider = provider;
 
-            base.Id = i;
+            base.Id = id;
             Refresh();
         }
 
@@ -47,20 +47,20 @@ namespace CloudClientHiDrive
         /// Child constructor: the second argument must be a HiDriveFolder, because the cast here throws
         /// for any other ICloudFolder.
         /// </summary>
-        public HiDriveFolder(Dictionary<string, object> def, ICloudFolder counter)
+        public HiDriveFolder(Dictionary<string, object> properties, ICloudFolder parent)
         {
-            this._Parent = counter;
-            CloudProvider = ((HiDriveFolder)counter).CloudProvider;
+            this._Parent = parent;
+            CloudProvider = ((HiDriveFolder)parent).CloudProvider;
 
-            LoadProperties(def);
+            LoadProperties(properties);
         }
 
-        public HiDriveFolder(Dictionary<string, object> spec, CloudProviderHiDrive token)
+        public HiDriveFolder(Dictionary<string, object> properties, CloudProviderHiDrive provider)
         {
             this._Parent = null;
-            CloudProvider = token;
+            CloudProvider = provider;
 
-            LoadProperties(spec);
+            LoadProperties(properties);
         }
 
         /// <summary>
@@ -119,9 +119,9 @@ namespace CloudClientHiDrive
                     this.Name = this.Name + "[" + rootSuffix + "]";
                 else
                 {
-                    ICloudFolder a = ((CloudProviderHiDrive)CloudProvider).GetRootFolder(base.Id);
-                    if (a != null)
-                        this.Name = a.Name;
+                    ICloudFolder root = ((CloudProviderHiDrive)CloudProvider).GetRootFolder(base.Id);
+                    if (root != null)
+                        this.Name = root.Name;
 
                 }
 
@@ -132,25 +132,25 @@ namespace CloudClientHiDrive
         /// Turns one listing entry into a child folder or a file, based on "type". Any other type
         /// is dropped silently. Null lists fall back to this node's own collections.
         /// </summary>
-        void AddItem(Dictionary<string, object> value, List<ICloudFolder> cont = null, List<ICloudFile> proc = null)
+        void AddItem(Dictionary<string, object> entry, List<ICloudFolder> folders = null, List<ICloudFile> files = null)
         {
-            if (cont == null)
-                cont = base.SubDirectories;
+            if (folders == null)
+                folders = base.SubDirectories;
 
-            if (proc == null)
-                proc = base.Files;
+            if (files == null)
+                files = base.Files;
 
-            if (((string)value["type"]) == "dir")
+            if (((string)entry["type"]) == "dir")
             {
-                HiDriveFolder d = new HiDriveFolder(value, this);
+                HiDriveFolder d = new HiDriveFolder(entry, this);
                 // Only the folder list is locked; the file list is appended to without a lock.
-                lock (cont)
-                    cont.Add(d);
+                lock (folders)
+                    folders.Add(d);
             }
-            else if (((string)value["type"]) == "file")
+            else if (((string)entry["type"]) == "file")
             {
-                HiDriveFile d = new HiDriveFile(value, this);
-                proc.Add(d);
+                HiDriveFile d = new HiDriveFile(entry, this);
+                files.Add(d);
             }
         }
 
@@ -158,11 +158,11 @@ namespace CloudClientHiDrive
         /// Parses a listing whose children sit under "entries", unlike Refresh, which reads
         /// "members".
         /// </summary>
-        void ParseListing(string v)
+        void ParseListing(string response)
         {
             System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
             jss.MaxJsonLength = Int32.MaxValue;
-            Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>((v));
+            Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(response);
 
             List<ICloudFolder> listDirs = new List<ICloudFolder>();
             List<ICloudFile> listFiles = new List<ICloudFile>();
@@ -191,7 +191,7 @@ namespace CloudClientHiDrive
         /// </summary>
         public override bool Refresh()
         {
-            bool contParent = true;
+            bool firstPage = true;
             int limit_offset = 0;
             int limit_step = 4000;
             string responseFromServer = "";
@@ -210,8 +210,8 @@ namespace CloudClientHiDrive
                     query = "?path=/" + queryProp1;
 
 
-                List<ICloudFolder> contNewFolders = new List<ICloudFolder>();
-                List<ICloudFile> processNewFiles = new List<ICloudFile>();
+                List<ICloudFolder> newFolders = new List<ICloudFolder>();
+                List<ICloudFile> newFiles = new List<ICloudFile>();
 
 
                 System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
@@ -224,7 +224,7 @@ namespace CloudClientHiDrive
                     {
                         string limitQuery = query + "&limit=" + limit_offset + "," + limit_step;
 
-                        wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                        wc.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
                         wc.Encoding = System.Text.Encoding.UTF8;
 
                         responseFromServer = wc.DownloadString("https://api.hidrive.strato.com/2.1/dir" + limitQuery);
@@ -234,9 +234,9 @@ namespace CloudClientHiDrive
 
                         // Only the first page updates this node's own attributes; later pages only
                         // add children.
-                        if (contParent)
+                        if (firstPage)
                         {
-                            contParent = false;
+                            firstPage = false;
                             LoadProperties(jsonResult);
 
 
@@ -246,8 +246,8 @@ namespace CloudClientHiDrive
                         // replacing the child lists with empty ones.
                         if (!(jsonResult.ContainsKey("members")))
                         {
-                            SubDirectories = contNewFolders;
-                            Files = processNewFiles;
+                            SubDirectories = newFolders;
+                            Files = newFiles;
                             return true;
                         }
 
@@ -256,7 +256,7 @@ namespace CloudClientHiDrive
                         itemNo = 0;
                         foreach (Dictionary<string, object> dirEntryObject in dirEntryObjects)
                         {
-                            AddItem(dirEntryObject, contNewFolders, processNewFiles);
+                            AddItem(dirEntryObject, newFolders, newFiles);
                             itemNo++;
                         }
                         // The offset moves by the number actually returned, not by limit_step, so
@@ -269,8 +269,8 @@ namespace CloudClientHiDrive
 
                 // Children are published only after every page has loaded, so a failure partway
                 // through leaves the previous listing in place.
-                base.SetSubDirectories(contNewFolders);
-                base.SetFiles(processNewFiles);
+                base.SetSubDirectories(newFolders);
+                base.SetFiles(newFiles);
 
             }
             catch (Exception e)
@@ -319,7 +319,7 @@ namespace CloudClientHiDrive
                     newName = System.Web.HttpUtility.UrlEncode(newName);
                     string url = "pid=" + Id + "&name=" + newName;
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                    wc.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
 
                     String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/rename", "POST", url);
 
@@ -344,14 +344,14 @@ namespace CloudClientHiDrive
         }
 
         /// <summary>
-        /// Moves this folder under ident. Refused for the root, and when ident is already the
+        /// Moves this folder under destination. Refused for the root, and when destination is already the
         /// parent. on_exist=autoname lets the server pick a new name on a clash instead of failing.
         /// </summary>
-        public override CloudResult Move(ICloudFolder ident)
+        public override CloudResult Move(ICloudFolder destination)
         {
             if (_Parent != null)
             {
-                if (ident == Parent)
+                if (destination == Parent)
                     return false;
 
                 using (System.Net.WebClient wc = new System.Net.WebClient())
@@ -361,9 +361,9 @@ namespace CloudClientHiDrive
 
                     try
                     {
-                        string url = "on_exist=autoname&src_id=" + Id + "&dst=" + System.Web.HttpUtility.UrlEncode(Name) + "&dst_id=" + ident.Id;
+                        string url = "on_exist=autoname&src_id=" + Id + "&dst=" + System.Web.HttpUtility.UrlEncode(Name) + "&dst_id=" + destination.Id;
 
-                        wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                        wc.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
 
                         String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/move", "POST", url);
 
@@ -379,9 +379,9 @@ namespace CloudClientHiDrive
                         if (_Parent != null && _Parent.SubDirectories != null)
                             _Parent.SubDirectories.Remove(this);
 
-                        _Parent = ident;
-                        if (ident.SubDirectories != null)
-                            ident.SubDirectories.Add(this);
+                        _Parent = destination;
+                        if (destination.SubDirectories != null)
+                            destination.SubDirectories.Add(this);
 
                         UpdateParentId();
                         return true;
@@ -397,13 +397,13 @@ namespace CloudClientHiDrive
         }
 
         /// <summary>
-        /// Creates the subfolder asset under this folder. If a child with that name already exists,
+        /// Creates the subfolder name under this folder. If a child with that name already exists,
         /// success is reported with no request.
         /// </summary>
-        public override CloudResult CreateSubfolder(string asset)
+        public override CloudResult CreateSubfolder(string name)
         {
 
-            if (GetSubfolderByName(asset) != null)
+            if (GetSubfolderByName(name) != null)
                 return true;
             using (System.Net.WebClient wc = new System.Net.WebClient())
             {
@@ -412,10 +412,10 @@ namespace CloudClientHiDrive
 
                 try
                 {
-                    asset = System.Web.HttpUtility.UrlEncode(asset);
-                    string url = "pid=" + Id + "&path=" + asset;
+                    name = System.Web.HttpUtility.UrlEncode(name);
+                    string url = "pid=" + Id + "&path=" + name;
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                    wc.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
 
                     String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir", "POST", url);
 
@@ -449,7 +449,7 @@ namespace CloudClientHiDrive
                 {
                     string url = "pid=" + Id + "&recursive=true";
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                    wc.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
                     wc.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                     wc.Encoding = System.Text.Encoding.UTF8;
 
@@ -485,7 +485,7 @@ namespace CloudClientHiDrive
 
                     string url = "on_exist=autoname&src_id=" + Id + "&dst=" + System.Web.HttpUtility.UrlEncode(Name) + "&dst_id=" + destination.Id;
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                    wc.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
 
                     String jsonString = wc.UploadString("https://api.hidrive.strato.com/2.1/dir/copy", "POST", url);
 
@@ -496,9 +496,9 @@ namespace CloudClientHiDrive
                     Dictionary<string, object> jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
                     // The server's reply describes the new copy, which is added under destination
                     // when destination's child list is loaded.
-                    HiDriveFolder Temp2 = new HiDriveFolder(jsonResult, destination);
+                    HiDriveFolder copy = new HiDriveFolder(jsonResult, destination);
                     if (destination.SubDirectories != null)
-                        destination.SubDirectories.Add(Temp2);
+                        destination.SubDirectories.Add(copy);
                     return true;
 
                 }
@@ -515,12 +515,12 @@ namespace CloudClientHiDrive
         /// one uploader the part holds (the copy's chunked uploader for 1572864000 bytes and more
         /// is not in the part).
         /// </summary>
-        public override IUploader CreateUploader(System.IO.Stream task, string ivk, long flags_field, DateTime asset2, DateTime v3, string reg4 = "")
+        public override IUploader CreateUploader(System.IO.Stream stream, string name, long size, DateTime created, DateTime modified, string extra = "")
         {
             if (Files == null && Refresh() == false)
                 return null;
 
-            return new HiDriveUploader(this, task, ivk, flags_field, asset2, v3);
+            return new HiDriveUploader(this, stream, name, size, created, modified);
         }
 
         public override void OpenInWebBrowser()
@@ -545,7 +545,7 @@ namespace CloudClientHiDrive
                 {
                     string query = "?pid=" + Id + "&fields=rshare";
 
-                    wc.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                    wc.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
 
                     wc.Encoding = System.Text.Encoding.UTF8;
 
@@ -563,7 +563,7 @@ namespace CloudClientHiDrive
                                 using (System.Net.WebClient webclient = new System.Net.WebClient())
                                 {
                                     string shareId = (string)dirEntryObject["id"];
-                                    webclient.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                                    webclient.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
                                     jsonString = webclient.DownloadString("https://api.hidrive.strato.com/2.1/share?id=" + shareId);
                                     jsonResult = jss.Deserialize<Dictionary<string, object>>(jsonString);
 
@@ -574,7 +574,7 @@ namespace CloudClientHiDrive
 
                     using (System.Net.WebClient webclient = new System.Net.WebClient())
                     {
-                        webclient.Headers.Add("Authorization", "Bearer " + (((CloudProviderHiDrive)CloudProvider) as CloudProviderHiDrive).GetAccessToken());
+                        webclient.Headers.Add("Authorization", "Bearer " + ((CloudProviderHiDrive)CloudProvider).GetAccessToken());
                         webclient.Encoding = System.Text.Encoding.UTF8;
                         webclient.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 

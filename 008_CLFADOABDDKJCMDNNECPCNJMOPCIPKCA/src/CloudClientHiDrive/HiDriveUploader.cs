@@ -17,10 +17,10 @@ namespace CloudClientHiDrive
     {
         private ICloudFolder folder;
 
-        public HiDriveUploader(ICloudFolder item, Stream pol, string field, long task2, DateTime param3, DateTime visitor4)
-            : base(pol, field, task2, param3, visitor4, "")
+        public HiDriveUploader(ICloudFolder folder, Stream stream, string name, long size, DateTime created, DateTime modified)
+            : base(stream, name, size, created, modified, "")
         {
-            folder = item;
+            this.folder = folder;
         }
 
         public override bool StartUpload()
@@ -60,10 +60,10 @@ namespace CloudClientHiDrive
 
         protected override bool m_ProcessResponse(string value)
         {
-            HiDriveFile dispatcherSerializer;
+            HiDriveFile uploadedFile;
             // MaxJsonLength is raised because the default limit would reject a long server reply.
             var dic = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(value);
-            dispatcherSerializer = new HiDriveFile(dic, folder);
+            uploadedFile = new HiDriveFile(dic, folder);
 
             if (folder.Files != null)
             {
@@ -73,18 +73,18 @@ namespace CloudClientHiDrive
                 {
                     // Names are unique in the list: an entry with the same name is replaced, not
                     // duplicated.
-                    var existingitem = folder.Files.Find(file => file.Name == dispatcherSerializer.Name);
+                    var existingitem = folder.Files.Find(file => file.Name == uploadedFile.Name);
                     if (existingitem != null)
                     {
                         folder.Files.Remove(existingitem);
                     }
 
-                    folder.Files.Add(dispatcherSerializer);
+                    folder.Files.Add(uploadedFile);
                 }
             }
 
             // This runs even when the folder has no file list loaded.
-            dispatcherSerializer.Touch(m_CreatedTime, m_UpdatedTime);
+            uploadedFile.Touch(m_CreatedTime, m_UpdatedTime);
 
             RefreshFolderOnFinish = false;
 
@@ -95,25 +95,25 @@ namespace CloudClientHiDrive
         /// Returns the first match rewritten by the replacement pattern, or an empty string when
         /// nothing matches.
         /// </summary>
-        internal static string GetRegexResult(string reference, string cfg, string rule)
+        internal static string GetRegexResult(string input, string pattern, string replacement)
         {
-            Regex regexObj = new Regex(cfg, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            Match matchResult = regexObj.Match(reference);
+            Regex regexObj = new Regex(pattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            Match matchResult = regexObj.Match(input);
             if (matchResult.Success)
             {
-                return matchResult.Result(rule);
+                return matchResult.Result(replacement);
             }
             return "";
         }
 
-        protected override void m_ProcessErrorResponse(string param, WebResponse counter)
+        protected override void m_ProcessErrorResponse(string responseText, WebResponse response)
         {
-            base.m_ProcessErrorResponse(param, counter);
+            base.m_ProcessErrorResponse(responseText, response);
 
             // An error body holds a "code" field, and any non-empty code becomes an exception
             // carrying the code and message.
-            string code = GetRegexResult(param, "\"code\": \"([^\"]+)", "${1}");
-            string msg = GetRegexResult(param, "\"msg\": \"([^\"]+)", "${1}");
+            string code = GetRegexResult(responseText, "\"code\": \"([^\"]+)", "${1}");
+            string msg = GetRegexResult(responseText, "\"msg\": \"([^\"]+)", "${1}");
             if (code.Length > 0)
             {
                 throw new Exception(code + ": " + msg);
