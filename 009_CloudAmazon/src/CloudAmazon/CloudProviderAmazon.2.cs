@@ -9,7 +9,6 @@ using System.Net;
 using System.Windows.Forms;
 using System.Web;
 using System.Web.Script.Serialization;
-using qo;
 using Folders;
 
 namespace CloudAmazon

@@ -102,7 +102,7 @@ namespace CloudAmazon
 
             if (DoLogin(LoggedAccount))
             {
-                if (qo.InputDialog.PromptTextWithMask(Globalization.GetString(1248), CloudClient.Export.Utils.GetGlobalizationString(Globalization.GetString(1276)), ref accountName, false) == DialogResult.Cancel)
+                if (InputDialog.PromptTextWithMask(Globalization.GetString(1248), CloudClient.Export.Utils.GetGlobalizationString(Globalization.GetString(1276)), ref accountName, false) == DialogResult.Cancel)
                 {
                     return null;
                 }

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using CloudClient.Export;
 
-namespace qo
+namespace CloudAmazon
 {
 	internal class InputDialog
 	{
