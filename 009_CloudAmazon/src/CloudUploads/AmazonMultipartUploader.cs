@@ -35,19 +35,19 @@ namespace CloudUploads
             try
             {
                 ICloudFile file = this.parentFolder.GetFileByName(this.m_Filename);
-                string item;
-                string item2;
+                string url;
+                string method;
                 // An existing file with the same name is overwritten through its own content URL;
                 // otherwise a new file is created under the folder.
                 if (file != null)
                 {
-                    item = (this.parentFolder.CloudProvider as CloudProviderAmazon).ContentUrl + eN.EncodedStrings.qZH(0) + file.Id + eN.EncodedStrings.qZH(16);
-                    item2 = eN.EncodedStrings.qZH(388);
+                    url = (this.parentFolder.CloudProvider as CloudProviderAmazon).ContentUrl + eN.EncodedStrings.qZH(0) + file.Id + eN.EncodedStrings.qZH(16);
+                    method = eN.EncodedStrings.qZH(388);
                 }
                 else
                 {
-                    item = (this.parentFolder.CloudProvider as CloudProviderAmazon).ContentUrl + eN.EncodedStrings.qZH(2438);
-                    item2 = eN.EncodedStrings.qZH(498);
+                    url = (this.parentFolder.CloudProvider as CloudProviderAmazon).ContentUrl + eN.EncodedStrings.qZH(2438);
+                    method = eN.EncodedStrings.qZH(498);
                 }
                 string text = eN.EncodedStrings.qZH(2498) + this.m_Filename + eN.EncodedStrings.qZH(2520) + this.parentFolder.Id + eN.EncodedStrings.qZH(1062);
                 // The boundary is built from the current tick count, so each upload gets its own
@@ -60,14 +60,14 @@ namespace CloudUploads
                 string format2 = eN.EncodedStrings.qZH(2786);
                 string s2 = string.Format(format2, eN.EncodedStrings.qZH(2952), this.m_Filename, eN.EncodedStrings.qZH(2970));
                 byte[] bytes3 = Encoding.UTF8.GetBytes(s2);
-                this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create(item);
+                this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create(url);
                 // Chunked sending with no write buffering lets a large file go out without knowing
                 // its length up front or holding it in memory.
                 this.m_HTTPRequest.SendChunked = true;
                 this.m_HTTPRequest.AllowWriteStreamBuffering = false;
                 this.m_HTTPRequest.ContentType = eN.EncodedStrings.qZH(3022) + this.boundary;
                 this.m_HTTPRequest.Headers.Add(eN.EncodedStrings.qZH(36), eN.EncodedStrings.qZH(66) + (this.parentFolder.CloudProvider as CloudProviderAmazon).GetAccessToken());
-                this.m_HTTPRequest.Method = item2;
+                this.m_HTTPRequest.Method = method;
                 this.m_HTTPRequest.KeepAlive = false;
                 this.m_HTTPRequest.ReadWriteTimeout = 260000;
                 // The overall timeout is one day (86,400,000 ms), and each read or write may stall
