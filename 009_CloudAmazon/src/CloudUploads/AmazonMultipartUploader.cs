@@ -107,7 +107,7 @@ namespace CloudUploads
         {
             JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer
             {
-                MaxJsonLength = 2147483647
+                MaxJsonLength = int.MaxValue
             };
             Dictionary<string, object> dictionary = javaScriptSerializer.Deserialize<Dictionary<string, object>>(response);
             if (this.parentFolder.Files != null)
