@@ -13,7 +13,7 @@ namespace CollaboratorsUi
     /// </summary>
     class CollaboratorsPageView : CollaboratorsPage
     {
-        public CollaboratorsPageView(ICloudItem first)
+        public CollaboratorsPageView(ICloudItem item)
         {
             // Maps API role keys to their display text.
             _roles.Add(new KeyValuePair<string, string>("organizer", Utils.GetGlobalizationString("ORGANIZER")));
@@ -22,15 +22,15 @@ namespace CollaboratorsUi
             _roles.Add(new KeyValuePair<string, string>("commenter", Utils.GetGlobalizationString("COMMENTER")));
             _roles.Add(new KeyValuePair<string, string>("reader", Utils.GetGlobalizationString("READER")));
 
-            this._initialize(first);
+            this._initialize(item);
         }
 
-        protected override void _addCollaboratorsToList(List<Collaborator> task)
+        protected override void _addCollaboratorsToList(List<Collaborator> collaboratorList)
         {
-            foreach (Collaborator actor in task)
+            foreach (Collaborator collaborator in collaboratorList)
             {
-                ListViewItem lvi = new ListViewItem(new string[] { actor.Name, actor.Email, ForgotProperty(actor.Role), "" });
-                lvi.Tag = actor;
+                ListViewItem lvi = new ListViewItem(new string[] { collaborator.Name, collaborator.Email, GetRoleText(collaborator.Role), "" });
+                lvi.Tag = collaborator;
                 this.listViewCollaboratos.Items.Add(lvi);
             }
         }
@@ -38,9 +38,9 @@ namespace CollaboratorsUi
         /// <summary>
         /// Gives the display text for a known role; an unknown role is shown as given.
         /// </summary>
-        private string ForgotProperty(string last)
+        private string GetRoleText(string role)
         {
-            switch (last)
+            switch (role)
             {
                 case "owner":
                     return Utils.GetGlobalizationString("OWNER");
@@ -53,7 +53,7 @@ namespace CollaboratorsUi
                 case "reader":
                     return Utils.GetGlobalizationString("READER");
                 default:
-                    return last;
+                    return role;
             }
         }
     }

@@ -12,24 +12,24 @@ namespace Downloads
     /// </summary>
     class FileDownloader : IHttpDownloader
     {
-        private ICloudFile _EventRule;
-        private FileVersion consumerRule;
+        private ICloudFile file;
+        private FileVersion version;
 
-        public FileDownloader(ICloudFile def, FileVersion attr)
+        public FileDownloader(ICloudFile file, FileVersion version)
         {
-            this._EventRule = def;
-            this.consumerRule = attr;
+            this.file = file;
+            this.version = version;
         }
 
-        public override bool StartDownload(Stream key, long remove_CONTAt)
+        public override bool StartDownload(Stream stream, long startPoint)
         {
-            this.m_OutputStream = key;
-            this.m_StartPoint = remove_CONTAt;
+            this.m_OutputStream = stream;
+            this.m_StartPoint = startPoint;
             this.m_HTTPRequest = null;
             this.m_HTTPResponse = null;
             try
             {
-                this.m_HTTPRequest = (HttpWebRequest)HttpWebRequest.Create(((FileVersions.FileVersionWithUrl)this.consumerRule).GetDownloadUrl());
+                this.m_HTTPRequest = (HttpWebRequest)HttpWebRequest.Create(((FileVersions.FileVersionWithUrl)this.version).GetDownloadUrl());
                 // A positive offset resumes the download partway through instead of starting at
                 // byte 0.
                 if (this.m_StartPoint > 0)
@@ -40,7 +40,7 @@ namespace Downloads
                 this.m_HTTPRequest.KeepAlive = true;
                 this.m_HTTPRequest.ReadWriteTimeout = 160000;
                 this.m_HTTPRequest.Timeout = 160000;
-                this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (_EventRule.CloudProvider as CloudClientGoogleDrive.CloudProviderGoogleDrive).GetAccessToken());
+                this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (file.CloudProvider as CloudClientGoogleDrive.CloudProviderGoogleDrive).GetAccessToken());
                 this.m_HTTPResponse = (HttpWebResponse)this.m_HTTPRequest.GetResponse();
                 this.m_ContinueDownload();
             }

@@ -13,43 +13,43 @@ namespace FileVersions
     /// </summary>
     class FileVersionWithUrl : FileVersion
     {
-        private string printerRule;
+        private string downloadUrl;
         
         public string GetDownloadUrl()
         {
-            return this.printerRule;
+            return this.downloadUrl;
         }
 
-        private void ComputeProperty(string value)
+        private void SetDownloadUrl(string value)
         {
-            this.printerRule = value;
+            this.downloadUrl = value;
         }
 
-        public FileVersionWithUrl(Dictionary<string, object> spec, ICloudFile pred) : base()
+        public FileVersionWithUrl(Dictionary<string, object> item, ICloudFile file) : base()
         {
             RestoreSupported = false;
 
-            if (spec.ContainsKey("originalFilename"))
-                Name = spec["originalFilename"] as string;
+            if (item.ContainsKey("originalFilename"))
+                Name = item["originalFilename"] as string;
             else
-                Name = pred.Name;
+                Name = file.Name;
 
-            Id = spec["id"] as string;
+            Id = item["id"] as string;
 
-            if (spec.ContainsKey("fileSize"))
-                Size = long.Parse(spec["fileSize"].ToString());
-            else Size = pred.Size;
+            if (item.ContainsKey("fileSize"))
+                Size = long.Parse(item["fileSize"].ToString());
+            else Size = file.Size;
 
             DateTime d;
             // An unparseable date leaves the default DateTime value.
-            DateTime.TryParse((string)spec["modifiedDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out d);
+            DateTime.TryParse((string)item["modifiedDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out d);
             Date = d;
 
-            User = spec["lastModifyingUserName"] as string;
+            User = item["lastModifyingUserName"] as string;
 
             // The download URL stays null when the entry has no downloadUrl.
-            if (spec.ContainsKey("downloadUrl"))
-                this.ComputeProperty(spec["downloadUrl"] as string);
+            if (item.ContainsKey("downloadUrl"))
+                this.SetDownloadUrl(item["downloadUrl"] as string);
         }
     }
 }

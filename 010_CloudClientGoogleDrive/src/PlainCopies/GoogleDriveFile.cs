@@ -21,50 +21,50 @@ namespace GoogleDriveFiles
 	/// </summary>
 	internal class GoogleDriveFile: ICloudFile
 	{
-		private string paramsRule;
-		private string m_RefRule;
-		private string methodRule;
-		private string m_CollectionRule;
-		private string m_SchemaRule;
-		private string _StrategyRule;
-		private string predicateRule;
+		private string downloadUrl;
+		private string fileExtension;
+		private string md5Checksum;
+		private string thumbnailLink;
+		private string webViewLink;
+		private string webContentLink;
+		private string toolTip;
 		
-		private byte[] m_CodeRule;
-		internal string GetDownloadBaseUrl(){ return paramsRule;} internal string GetThumbnailLink(){ return m_CollectionRule;} internal string GetWebViewLink(){ return m_SchemaRule;} internal string GetStoredShareLink(){ return _StrategyRule;} internal string GetMd5Checksum(){ return methodRule;} internal string GetFileExtension(){ return m_RefRule;}  internal string GetToolTip(){ return predicateRule;}
+		private byte[] thumbnail;
+		internal string GetDownloadBaseUrl(){ return downloadUrl;} internal string GetThumbnailLink(){ return thumbnailLink;} internal string GetWebViewLink(){ return webViewLink;} internal string GetStoredShareLink(){ return webContentLink;} internal string GetMd5Checksum(){ return md5Checksum;} internal string GetFileExtension(){ return fileExtension;}  internal string GetToolTip(){ return toolTip;}
 		
-		public GoogleDriveFile(Dictionary<string, object> item, ICloudFolder visitor)
+		public GoogleDriveFile(Dictionary<string, object> item, ICloudFolder parent)
 		{
-			_Parent = visitor;
-			CloudProvider = visitor.CloudProvider;
+			_Parent = parent;
+			CloudProvider = parent.CloudProvider;
 			
 			_LoadFromDictionary(item);
 		}
 		
-		public GoogleDriveFile (Dictionary<string, object> info, CloudProviderGoogleDrive result)
+		public GoogleDriveFile (Dictionary<string, object> item, CloudProviderGoogleDrive provider)
 		{
 			_Parent = null;
-			CloudProvider = result;
+			CloudProvider = provider;
 			
-			_LoadFromDictionary(info);
+			_LoadFromDictionary(item);
 		}
 		
-		public override void CopyFrom(ICloudItem setup)
+		public override void CopyFrom(ICloudItem item)
 		{
-			base.CopyFrom(setup);
+			base.CopyFrom(item);
 			
 			// The source must be a GoogleDriveFile; any other type makes the "as" cast
 			// null and throws on the first access.
-			paramsRule = (setup as GoogleDriveFile).GetDownloadBaseUrl();
-			methodRule = (setup as GoogleDriveFile).GetMd5Checksum();
+			downloadUrl = (item as GoogleDriveFile).GetDownloadBaseUrl();
+			md5Checksum = (item as GoogleDriveFile).GetMd5Checksum();
 			
-			m_CollectionRule = (setup as GoogleDriveFile).GetThumbnailLink();
-			m_SchemaRule = (setup as GoogleDriveFile).GetWebViewLink();
+			thumbnailLink = (item as GoogleDriveFile).GetThumbnailLink();
+			webViewLink = (item as GoogleDriveFile).GetWebViewLink();
 			
-			_StrategyRule = (setup as GoogleDriveFile).GetStoredShareLink();
+			webContentLink = (item as GoogleDriveFile).GetStoredShareLink();
 			
-			m_RefRule = (setup as GoogleDriveFile).GetFileExtension();
+			fileExtension = (item as GoogleDriveFile).GetFileExtension();
 			
-			predicateRule = (setup as GoogleDriveFile).GetToolTip();
+			toolTip = (item as GoogleDriveFile).GetToolTip();
 		}
 		
 		public override string FullPath
@@ -83,15 +83,15 @@ namespace GoogleDriveFiles
 			// name is its path. Otherwise a parent is searched for, and when one is found it is
 			// cached together with its id so later calls take the fast branch above.
 			if (Parent_Id == null || Parent_Id.Length == 0) {
-				ICloudFolder visitor = ((CloudProviderGoogleDrive)CloudProvider).FindRoot(Id);
-				if (visitor != null)
+				ICloudFolder root = ((CloudProviderGoogleDrive)CloudProvider).FindRoot(Id);
+				if (root != null)
 					return Name;
 				
-				visitor = ((CloudProviderGoogleDrive)CloudProvider).FindRootContaining(Id);
-				if (visitor != null) {
-					Parent_Id = visitor.Id;
-					_Parent = visitor;
-					return visitor.Name + "/" + Name;
+				root = ((CloudProviderGoogleDrive)CloudProvider).FindRootContaining(Id);
+				if (root != null) {
+					Parent_Id = root.Id;
+					_Parent = root;
+					return root.Name + "/" + Name;
 				}
 			}
 			
@@ -100,9 +100,9 @@ namespace GoogleDriveFiles
 		
 		public override Dictionary<string, object> GetDetails()
 		{
-			string apip = ((this.CloudProvider as CloudProviderGoogleDrive) ).SendGet("files/" + Id + "?supportsAllDrives=true", false, "2");
+			string response = ((this.CloudProvider as CloudProviderGoogleDrive) ).SendGet("files/" + Id + "?supportsAllDrives=true", false, "2");
 			
-			Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (apip );
+			Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (response );
 			
 			Dictionary<string, object> info = new Dictionary<string, object>();
 
@@ -173,101 +173,101 @@ namespace GoogleDriveFiles
 			return info;
 		}
 
-		internal static string ReadStringValue(string reference, Dictionary<string, object> caller)
+		internal static string ReadStringValue(string key, Dictionary<string, object> item)
 		{
-			if (caller.ContainsKey(reference)) {
-				return caller[reference] as string;
+			if (item.ContainsKey(key)) {
+				return item[key] as string;
 			}
 			
 			return null;
 		}
 
-		protected virtual void _LoadFromDictionary(Dictionary<string, object> reference)
+		protected virtual void _LoadFromDictionary(Dictionary<string, object> json)
 		{
-			m_SchemaRule = ReadStringValue("alternateLink", reference);
-			m_CollectionRule = ReadStringValue("thumbnailLink", reference);
-			_StrategyRule = ReadStringValue( "webContentLink", reference);
-			methodRule = ReadStringValue( "md5Checksum", reference);
+			webViewLink = ReadStringValue("alternateLink", json);
+			thumbnailLink = ReadStringValue("thumbnailLink", json);
+			webContentLink = ReadStringValue( "webContentLink", json);
+			md5Checksum = ReadStringValue( "md5Checksum", json);
 			
 			// This is reset on every parse so a file that switches from exported to direct
 			// download after a rename or move does not keep a stale extension.
-			m_RefRule = "";
+			fileExtension = "";
 			
-			this.Name = (string) reference["title"];
+			this.Name = (string) json["title"];
 			// A "/" in a title would split the path built by OrderBatchCreator, so it is swapped
 			// for the full-width slash, which looks the same but is not a separator.
 			Name = Name.Replace("/", "／");
 			
-			this.Id = (string) reference["id"];
+			this.Id = (string) json["id"];
 
-			if (reference.ContainsKey("fileSize")) {
-				Size = long.Parse(reference["fileSize"].ToString());
+			if (json.ContainsKey("fileSize")) {
+				Size = long.Parse(json["fileSize"].ToString());
 			}
 			
-			if (reference.ContainsKey("downloadUrl"))
+			if (json.ContainsKey("downloadUrl"))
 			{
-				paramsRule = (string) reference["downloadUrl"];
-				if (paramsRule.StartsWith("https://www.googleapis.comhttps:")) {
-					paramsRule = paramsRule.Replace("https://www.googleapis.comhttps:", "https://www.googleapis.com");
+				downloadUrl = (string) json["downloadUrl"];
+				if (downloadUrl.StartsWith("https://www.googleapis.comhttps:")) {
+					downloadUrl = downloadUrl.Replace("https://www.googleapis.comhttps:", "https://www.googleapis.com");
 				}
 			}
-			else if (reference.ContainsKey("exportLinks"))
+			else if (json.ContainsKey("exportLinks"))
 			{
-				Dictionary<string, object> luq = (Dictionary<string, object>) reference["exportLinks"];
+				Dictionary<string, object> exportLinks = (Dictionary<string, object>) json["exportLinks"];
 				// Export formats are tried in a fixed preference order and the first match wins,
 				// so reordering these branches changes which format and extension a native
 				// document downloads as.
-				if (luq.ContainsKey("application/vnd.openxmlformats-officedocument.wordprocessingml.document")) {
-					paramsRule = (string) luq["application/vnd.openxmlformats-officedocument.wordprocessingml.document"];
-					m_RefRule = ".docx";
-				} else if (luq.ContainsKey("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")) {
-					paramsRule = (string) luq["application/vnd.openxmlformats-officedocument.spreadsheetml.sheet"];
-					m_RefRule = ".xlsx";
-				} else if (luq.ContainsKey("application/x-vnd.oasis.opendocument.spreadsheet")) {
-					paramsRule = (string) luq["application/x-vnd.oasis.opendocument.spreadsheet"];
-					m_RefRule = ".ods";
-				} else if (luq.ContainsKey("application/vnd.oasis.opendocument.text")) {
-					paramsRule = (string) luq["application/vnd.oasis.opendocument.text"];
-					m_RefRule = ".odt";
-				} else if (luq.ContainsKey("application/vnd.openxmlformats-officedocument.presentationml.presentation")) {
-					paramsRule = (string) luq["application/vnd.openxmlformats-officedocument.presentationml.presentation"];
-					m_RefRule = ".pptx";
-				} else if (luq.ContainsKey("application/vnd.oasis.opendocument.presentation")) {
-					paramsRule = (string) luq["application/vnd.oasis.opendocument.presentation"];
-					m_RefRule = ".odp";
-				} else if (luq.ContainsKey("application/rtf")) {
-					paramsRule = (string) luq["application/rtf"];
-					m_RefRule = ".rtf";
-				} else if (luq.ContainsKey("application/pdf")) {
-					paramsRule = (string) luq["application/pdf"];
-					m_RefRule = ".pdf";
-				} else if (luq.ContainsKey("text/html")) {
-					paramsRule = (string) luq["text/html"];
-					m_RefRule = "html";
-				} else if (luq.ContainsKey("text/plain")) {
-					paramsRule = (string) luq["text/plain"];
-					m_RefRule = ".txt";
+				if (exportLinks.ContainsKey("application/vnd.openxmlformats-officedocument.wordprocessingml.document")) {
+					downloadUrl = (string) exportLinks["application/vnd.openxmlformats-officedocument.wordprocessingml.document"];
+					fileExtension = ".docx";
+				} else if (exportLinks.ContainsKey("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")) {
+					downloadUrl = (string) exportLinks["application/vnd.openxmlformats-officedocument.spreadsheetml.sheet"];
+					fileExtension = ".xlsx";
+				} else if (exportLinks.ContainsKey("application/x-vnd.oasis.opendocument.spreadsheet")) {
+					downloadUrl = (string) exportLinks["application/x-vnd.oasis.opendocument.spreadsheet"];
+					fileExtension = ".ods";
+				} else if (exportLinks.ContainsKey("application/vnd.oasis.opendocument.text")) {
+					downloadUrl = (string) exportLinks["application/vnd.oasis.opendocument.text"];
+					fileExtension = ".odt";
+				} else if (exportLinks.ContainsKey("application/vnd.openxmlformats-officedocument.presentationml.presentation")) {
+					downloadUrl = (string) exportLinks["application/vnd.openxmlformats-officedocument.presentationml.presentation"];
+					fileExtension = ".pptx";
+				} else if (exportLinks.ContainsKey("application/vnd.oasis.opendocument.presentation")) {
+					downloadUrl = (string) exportLinks["application/vnd.oasis.opendocument.presentation"];
+					fileExtension = ".odp";
+				} else if (exportLinks.ContainsKey("application/rtf")) {
+					downloadUrl = (string) exportLinks["application/rtf"];
+					fileExtension = ".rtf";
+				} else if (exportLinks.ContainsKey("application/pdf")) {
+					downloadUrl = (string) exportLinks["application/pdf"];
+					fileExtension = ".pdf";
+				} else if (exportLinks.ContainsKey("text/html")) {
+					downloadUrl = (string) exportLinks["text/html"];
+					fileExtension = "html";
+				} else if (exportLinks.ContainsKey("text/plain")) {
+					downloadUrl = (string) exportLinks["text/plain"];
+					fileExtension = ".txt";
 				} 
 				
 				// When no preferred format is present, the first export link in dictionary order
-				// is taken; m_RefRule then stays "", so no extension is appended and
-				// LogoutProperty returns Size without a HEAD request.
-				if (paramsRule == null || paramsRule.Length == 0) {
-					foreach (KeyValuePair<string, object> kep in luq)
+				// is taken; fileExtension then stays "", so no extension is appended and
+				// GetDownloadSize returns Size without a HEAD request.
+				if (downloadUrl == null || downloadUrl.Length == 0) {
+					foreach (KeyValuePair<string, object> exportLink in exportLinks)
 					{
-						paramsRule = (string) kep.Value;
+						downloadUrl = (string) exportLink.Value;
 						break;
 					}
 				}
 				
 			}
 			
-			if (reference.ContainsKey("parents"))
+			if (json.ContainsKey("parents"))
 			{
-				ArrayList sa = CloudProviderGoogleDrive.ToArrayList( (ArrayList) reference["parents"]);
-				if (sa.Count > 0) {
-					Dictionary<string, object> dsf = (Dictionary<string, object>) sa[0];
-					Parent_Id = (string) dsf["id"];
+				ArrayList parents = CloudProviderGoogleDrive.ToArrayList( (ArrayList) json["parents"]);
+				if (parents.Count > 0) {
+					Dictionary<string, object> firstParent = (Dictionary<string, object>) parents[0];
+					Parent_Id = (string) firstParent["id"];
 				}
 			}
 			
@@ -277,30 +277,30 @@ namespace GoogleDriveFiles
 			// that value is stored, so callers can see MinValue rather than an exception. A
 			// missing "createdDate" or "modifiedDate" key still throws, because the indexer is
 			// used directly.
-			DateTime.TryParse((string) reference["createdDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
+			DateTime.TryParse((string) json["createdDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
 			CreatedTime = parsed;
 			
-			DateTime.TryParse((string) reference["modifiedDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
+			DateTime.TryParse((string) json["modifiedDate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
 			UpdatedTime = parsed;
 			
 			
-			predicateRule = "";
+			toolTip = "";
 			// The owner and modifier tooltip is optional, so any cast or parse failure here leaves
 			// whatever text was built so far and never blocks loading the file.
 			try {
-				if (reference.ContainsKey("lastModifyingUserName")) {
-					predicateRule = "Modified by: " + reference["lastModifyingUserName"]?.ToString();
+				if (json.ContainsKey("lastModifyingUserName")) {
+					toolTip = "Modified by: " + json["lastModifyingUserName"]?.ToString();
 				}
-				if (reference.ContainsKey("ownerNames")) {
+				if (json.ContainsKey("ownerNames")) {
 					string co = "";
-					foreach (object ov in CloudProviderGoogleDrive.ToArrayList( (ArrayList) reference["ownerNames"]) )
+					foreach (object ov in CloudProviderGoogleDrive.ToArrayList( (ArrayList) json["ownerNames"]) )
 					{
 						co += (string)ov + " ";
 					}
-					if (!string.IsNullOrEmpty(predicateRule)) {
-						predicateRule += Environment.NewLine;
+					if (!string.IsNullOrEmpty(toolTip)) {
+						toolTip += Environment.NewLine;
 					}
-					predicateRule += "Owner: " + co;
+					toolTip += "Owner: " + co;
 				}
 			} catch {}
 			
@@ -333,7 +333,7 @@ namespace GoogleDriveFiles
 			return (CloudResult)false;
 		}
 		
-		public override bool Touch (DateTime instance, DateTime attr)
+		public override bool Touch (DateTime created, DateTime modified)
 		{
 			if (_Parent != null)
 			{
@@ -343,13 +343,13 @@ namespace GoogleDriveFiles
 					{
 						// The round-trip "o" format keeps the offset and fractional seconds;
 						// setModifiedDate=true is needed or the server replaces the date with the
-						// current time. Only attr is sent; instance is not used.
-						string req = "{\"modifiedDate\": \"" + attr.ToString("o") + "\"}";
+						// current time. Only modified is sent; created is not used.
+						string req = "{\"modifiedDate\": \"" + modified.ToString("o") + "\"}";
 						wc.Encoding = System.Text.Encoding.UTF8;
 						wc.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
 						
 						// This request goes through WebClient with the token in the query string
-						// rather than through InvokeProperty, and any failure is reported only as
+						// rather than through SendRequestWithRetry, and any failure is reported only as
 						// false.
 						string resp = wc.UploadString("https://www.googleapis.com/drive/v2/files/" + Id + "?setModifiedDate=true&supportsAllDrives=true&access_token=" + (((GoogleDriveFolders.GoogleDriveFolder)_Parent).CloudProvider as CloudProviderGoogleDrive).GetAccessToken(), "PUT", req);
 						
@@ -401,9 +401,9 @@ namespace GoogleDriveFiles
 		/// <summary>
 		/// Move to another folder. This instance won't be a descendent of the current directory
 		/// </summary>
-		/// <param name="value">The file should descend from this directory</param>
+		/// <param name="destination">The file should descend from this directory</param>
 		/// <returns>The statement associated with the move operation</returns>
-		public override CloudResult Move (ICloudFolder value)
+		public override CloudResult Move (ICloudFolder destination)
 		{
 			if (_Parent == null)
 			{
@@ -412,7 +412,7 @@ namespace GoogleDriveFiles
 			
 			// Moving into the current parent is treated as a no-op failure so that no redundant
 			// request is sent.
-			if (value == Parent)
+			if (destination == Parent)
 			{
 				return (CloudResult) false;
 			}
@@ -422,7 +422,7 @@ namespace GoogleDriveFiles
 				// The modified date is sent with setModifiedDate=true so that moving does not
 				// change the file's timestamp. Setting "parents" replaces every existing parent
 				// with the single destination.
-				string req = "{\"parents\": [{\"id\":\"" + value.Id + "\"}], \"modifiedDate\": \"" + UpdatedTime.ToString("o") + "\" }";
+				string req = "{\"parents\": [{\"id\":\"" + destination.Id + "\"}], \"modifiedDate\": \"" + UpdatedTime.ToString("o") + "\" }";
 				string resp = ( this.CloudProvider as CloudProviderGoogleDrive ).SendRequestWithRetry("files/" + Id + "?supportsAllDrives=true&setModifiedDate=true", "PUT", req, false, "2");
 
 				Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > ( resp );
@@ -435,10 +435,10 @@ namespace GoogleDriveFiles
 				
 				// The parent link is changed only after the server accepts the move, which keeps
 				// the in-memory tree in step with the server.
-				_Parent = value;
-				if (value.Files != null)
+				_Parent = destination;
+				if (destination.Files != null)
 				{
-					value.Files.Add( this);
+					destination.Files.Add( this);
 				}
 				
 				return (CloudResult) true;
@@ -476,11 +476,11 @@ namespace GoogleDriveFiles
 					string resp = (this.CloudProvider as CloudProviderGoogleDrive).SendRequestWithRetry("files/" + Id + "/copy?supportsAllDrives=true", "POST", req, false, "2");
 					
 					Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> >( resp);
-					GoogleDriveFile dsGCC = new GoogleDriveFile(objs, destination);
+					GoogleDriveFile copy = new GoogleDriveFile(objs, destination);
 					
 					if (destination.Files != null)
 					{
-						destination.Files.Add( dsGCC);
+						destination.Files.Add( copy);
 					}
 				}
 				
@@ -499,13 +499,13 @@ namespace GoogleDriveFiles
 		}
 
 
-		public override IDownloader CreateDownloader (ref string value)
+		public override IDownloader CreateDownloader (ref string fileName)
 		{
-			if (m_RefRule != null && m_RefRule.Length > 0)
+			if (fileExtension != null && fileExtension.Length > 0)
 			{
 				// Exported documents need their format extension appended to the local file name,
 				// for example "Report" becomes "Report.docx".
-				value += m_RefRule;
+				fileName += fileExtension;
 			}
 			
 			return new Downloads.HttpFileDownloader(this);
@@ -515,17 +515,17 @@ namespace GoogleDriveFiles
 		{
 			// The thumbnail is cached after the first successful download; a failed download is
 			// not cached, so it is retried on every call.
-			if (m_CodeRule != null)
-				return m_CodeRule;
+			if (thumbnail != null)
+				return thumbnail;
 			
-			if ( !string.IsNullOrEmpty(m_CollectionRule) ) {
+			if ( !string.IsNullOrEmpty(thumbnailLink) ) {
 				try
 				{
-					string uri = m_CollectionRule;
+					string uri = thumbnailLink;
 					using (WebClient wc = new WebClient()) {
-						m_CodeRule = wc.DownloadData(uri);
+						thumbnail = wc.DownloadData(uri);
 						
-						return m_CodeRule;
+						return thumbnail;
 					}
 				} catch {
 				}
@@ -536,13 +536,13 @@ namespace GoogleDriveFiles
 		
 		public override void OpenInWebBrowser()
 		{
-			if ( string.IsNullOrEmpty(m_SchemaRule) ) {
+			if ( string.IsNullOrEmpty(webViewLink) ) {
 				return;
 			}
 			
 			try
 			{
-				Process.Start( m_SchemaRule);
+				Process.Start( webViewLink);
 			}
 			catch {
 			}
@@ -578,7 +578,7 @@ namespace GoogleDriveFiles
 						continue;
 					}
 					
-					return _StrategyRule;
+					return webContentLink;
 				}
 				
 				// create file url public
@@ -597,29 +597,29 @@ namespace GoogleDriveFiles
 					return "";
 				}
 				
-				return _StrategyRule;
+				return webContentLink;
 			}
 			catch {
 				return "";
 			}
 		}
 		
-		public override Hash GetHash (HashEnum spec)
+		public override Hash GetHash (HashEnum type)
 		{
-			if (spec == HashEnum.MD5)
+			if (type == HashEnum.MD5)
 			{
-				if (!String.IsNullOrEmpty(methodRule)) {
-					return new Hash (HashEnum.MD5, methodRule);
+				if (!String.IsNullOrEmpty(md5Checksum)) {
+					return new Hash (HashEnum.MD5, md5Checksum);
 				}
 			}
 			
 			return null;
 		}
 		
-		public long LogoutProperty ()
+		public long GetDownloadSize ()
 		{
 			try {
-				if (string.IsNullOrEmpty(m_RefRule)) {
+				if (string.IsNullOrEmpty(fileExtension)) {
 					return Size;
 				} else {
 					// Exported files have no stored size, so a HEAD request on the export link is
@@ -668,8 +668,8 @@ namespace GoogleDriveFiles
 					{
 						try
 						{
-							FileVersions.FileVersionWithUrl gri = new FileVersions.FileVersionWithUrl( objv, this);
-							sl.Add(gri);
+							FileVersions.FileVersionWithUrl version = new FileVersions.FileVersionWithUrl( objv, this);
+							sl.Add(version);
 						}
 						catch{}
 					}
@@ -685,19 +685,19 @@ namespace GoogleDriveFiles
 			}
 		}
 		
-		public override IDownloader GetVersionDownloader (FileVersion info)
+		public override IDownloader GetVersionDownloader (FileVersion version)
 		{
-			return new Downloads.FileDownloader( this, info);
+			return new Downloads.FileDownloader( this, version);
 		}
 		
 		public override List<PropertiesPage> GetPropertiesPages()
 		{
-			List<PropertiesPage> reset = new List<PropertiesPage>();
+			List<PropertiesPage> pages = new List<PropertiesPage>();
 			
-			VersionsPropertiesPage ia = new VersionsPropertiesPage(Utils.GetGlobalizationString("VERSIONSHISTORY"), this, false);
-			reset.Add(ia);
+			VersionsPropertiesPage versionsPage = new VersionsPropertiesPage(Utils.GetGlobalizationString("VERSIONSHISTORY"), this, false);
+			pages.Add(versionsPage);
 			
-			return reset;
+			return pages;
 		}
 	}
 }

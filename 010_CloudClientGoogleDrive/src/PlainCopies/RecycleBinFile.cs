@@ -18,19 +18,19 @@ namespace RecycleBinItems
     /// </summary>
     class RecycleBinFile : GoogleDriveFile, RecycleBinItem
     {
-        bool attrRule;
+        bool isFolder;
 
         public bool IsFolder
         {
-            get { return this.attrRule; }
+            get { return this.isFolder; }
         }
 
-        protected void RunProperty(bool injectreference)
+        protected void SetIsFolder(bool isFolder)
         {
-            this.attrRule = injectreference;
+            this.isFolder = isFolder;
         }
 
-        public RecycleBinFile(Dictionary<string, object> json, ICloudProvider cfg, RecycleBin template) : base(json, template)
+        public RecycleBinFile(Dictionary<string, object> json, ICloudProvider provider, RecycleBin template) : base(json, template)
         {
         }
 
@@ -38,7 +38,7 @@ namespace RecycleBinItems
         {
             base._LoadFromDictionary(json);
             // The folder flag comes from the item's mime type.
-            RunProperty((string)json["mimeType"] == "application/vnd.google-apps.folder");
+            SetIsFolder((string)json["mimeType"] == "application/vnd.google-apps.folder");
         }
 
         public override string FullPath

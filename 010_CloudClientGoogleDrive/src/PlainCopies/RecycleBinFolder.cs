@@ -18,22 +18,22 @@ namespace RecycleBins
     /// </summary>
     class RecycleBinFolder : RecycleBin
     {
-        public RecycleBinFolder(CloudProviderGoogleDrive last)
+        public RecycleBinFolder(CloudProviderGoogleDrive provider)
         {
             Name = Utils.GetGlobalizationString("TRASH");
             SubDirectories = new List<ICloudFolder>();
-            CloudProvider = last;
+            CloudProvider = provider;
         }
 
         /// <summary>
         /// Returns the first parent's id, or null when the item has no parents.
         /// </summary>
-        private string CancelProperty(Dictionary<string, object> def)
+        private string GetParentId(Dictionary<string, object> item)
         {
             string pId = null;
-            if (def.ContainsKey("parents"))
+            if (item.ContainsKey("parents"))
             {
-                ArrayList parents = ((ArrayList)def["parents"]);
+                ArrayList parents = ((ArrayList)item["parents"]);
                 parents = CloudProviderGoogleDrive.ToArrayList(parents);
                 if (parents.Count > 0)
                 {
@@ -74,7 +74,7 @@ namespace RecycleBins
                     {
                         Dictionary<string, object> item = (Dictionary<string, object>)item1;
 
-                        string parentId = CancelProperty(item);
+                        string parentId = GetParentId(item);
                         bool exists = false;
 
                         // Items whose parent is also trashed are hidden, so only the top trashed
