@@ -679,7 +679,7 @@ namespace CloudClientGoogleDrive
                 var collaborators = new List<Collaborator>();
                 foreach (Dictionary<string, object> permission in permissions)
                 {
-                    var col = new dx.Vg(permission);
+                    var col = new GoogleDriveCollaborator(permission);
                     collaborators.Add(col);
                 }
                 return new CloudResultOk() { ResultObject = collaborators };

@@ -3,11 +3,11 @@
 using System.Collections.Generic;
 using GoogleDriveFiles;
 
-namespace dx
+namespace CloudClientGoogleDrive
 {
-    internal class Vg : CloudClient.Model.Collaborator
+    internal class GoogleDriveCollaborator : CloudClient.Model.Collaborator
     {
-        public Vg(Dictionary<string, object> permission)
+        public GoogleDriveCollaborator(Dictionary<string, object> permission)
         {
             Id = GoogleDriveFile.ReadStringValue("id", permission);
             Name = GoogleDriveFile.ReadStringValue("name", permission);
