@@ -59,7 +59,7 @@ namespace GoogleDriveUploads
             {
                 // Any failure in this block, including a WebException that has no response, ends
                 // in the outer catch and returns false.
-                long num = 0L;
+                long nextByte = 0L;
                 using (WebClient webClient = new WebClient())
                 {
                     webClient.Headers.Add(AppStrings.GetString(8452), AppStrings.GetString(8482) + m_Size.ToString());
@@ -89,12 +89,12 @@ namespace GoogleDriveUploads
                         // the outer catch, so this method returns false.
                         if (httpWebResponse.StatusCode == (HttpStatusCode)308)
                         {
-                            string text = httpWebResponse.Headers[AppStrings.GetString(8546)];
+                            string range = httpWebResponse.Headers[AppStrings.GetString(8546)];
                             // The number after the first '-' is the last byte index, so sending
                             // resumes one past it. For example, a value ending in "-10485759"
                             // resumes at 10485760.
-                            num = long.Parse(text.Substring(text.IndexOf('-') + 1)) + 1L;
-                            this.ResumeUploadFrom(num);
+                            nextByte = long.Parse(range.Substring(range.IndexOf('-') + 1)) + 1L;
+                            this.ResumeUploadFrom(nextByte);
                         }
                         else
                         {
@@ -111,36 +111,36 @@ namespace GoogleDriveUploads
         }
 
         /// <summary>
-        /// Sends the chunk that starts at byte offset d. After 6 failed attempts the WebException
+        /// Sends the chunk that starts at offset. After 6 failed attempts the WebException
         /// propagates.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ResumeUploadFrom(long d)
+        private void ResumeUploadFrom(long offset)
         {
             if (AppStrings.CheckFlag(40))
             {
                 return;
             }
-            bool flag = false;
-            int num = 1;
-            while (!flag)
+            bool sent = false;
+            int attempt = 1;
+            while (!sent)
             {
                 try
                 {
                     // The counters and the stream position are reset on every attempt. A retry
-                    // after a partly sent chunk therefore starts again at d.
-                    base.m_TotalWritten = d;
-                    base.m_SessionReceived = d;
-                    if (m_InputStream.Position != d)
+                    // after a partly sent chunk therefore starts again at offset.
+                    base.m_TotalWritten = offset;
+                    base.m_SessionReceived = offset;
+                    if (m_InputStream.Position != offset)
                     {
-                        m_InputStream.Seek(d, SeekOrigin.Begin);
+                        m_InputStream.Seek(offset, SeekOrigin.Begin);
                     }
                     m_HTTPRequest = (HttpWebRequest)WebRequest.Create(this.uploadUrl);
                     m_HTTPRequest.Headers.Add(AppStrings.GetString(752), AppStrings.GetString(782) + ((CloudClientGoogleDrive.CloudProviderGoogleDrive)this.folder.CloudProvider).GetAccessToken());
                     // chunkEnd is inclusive and is clamped to the last byte. For example, with a
-                    // 25 MiB file (26214400), 10 MiB chunks and d = 20971520, the sum 31457279 is
+                    // 25 MiB file (26214400), 10 MiB chunks and offset = 20971520, the sum 31457279 is
                     // clamped to 26214399.
-                    this.chunkEnd = d + this.chunkSize - 1L;
+                    this.chunkEnd = offset + this.chunkSize - 1L;
                     if (this.chunkEnd > m_Size - 1L)
                     {
                         this.chunkEnd = m_Size - 1L;
@@ -150,7 +150,7 @@ namespace GoogleDriveUploads
                     m_HTTPRequest.Headers.Add(AppStrings.GetString(8452), string.Concat(new object[]
                     {
                         AppStrings.GetString(8560),
-                        d,
+                        offset,
                         AppStrings.GetString(8576),
                         this.chunkEnd.ToString(),
                         AppStrings.GetString(800),
@@ -167,15 +167,15 @@ namespace GoogleDriveUploads
                     m_HTTPRequest.AllowWriteStreamBuffering = false;
                     m_UploadStream = m_HTTPRequest.GetRequestStream();
                     base.m_ContinueUpload();
-                    flag = true;
+                    sent = true;
                 }
                 catch (WebException e)
                 {
-                    if (num > 6)
+                    if (attempt > 6)
                     {
                         throw;
                     }
-                    StorageHelper.RetryOnWebException(e, ref num);
+                    StorageHelper.RetryOnWebException(e, ref attempt);
                 }
             }
         }
@@ -191,9 +191,9 @@ namespace GoogleDriveUploads
             {
                 return true;
             }
-            bool flag = false;
-            int num = 1;
-            while (!flag)
+            bool sent = false;
+            int attempt = 1;
+            while (!sent)
             {
                 // Each attempt starts from clean state, so nothing from a failed attempt is
                 // reused.
@@ -203,10 +203,10 @@ namespace GoogleDriveUploads
                 m_UploadStream = null;
                 try
                 {
-                    // parentID ends up holding the Id of a same-named file already in the folder,
-                    // not a folder Id. When it is set, the session is opened against that file
+                    // existingFileId holds the Id of a same-named file already in the folder. When it
+                    // is set, the session is opened against that file
                     // with a different method and address.
-                    string parentID = "";
+                    string existingFileId = "";
                     List<CloudClient.Model.ICloudFile> files = this.folder.Files;
                     // Files is locked because m_ProcessResponse changes the same list under the
                     // same lock.
@@ -216,29 +216,29 @@ namespace GoogleDriveUploads
                         CloudClient.Model.ICloudFile existingFile = this.folder.Files.Find((CloudClient.Model.ICloudFile file) => file.Name == base.m_Filename);
                         if (existingFile != null)
                         {
-                            parentID = existingFile.Id;
+                            existingFileId = existingFile.Id;
                         }
                     }
-                    string text = StorageHelper.GetMimeType(m_Filename);
+                    string mimeType = StorageHelper.GetMimeType(m_Filename);
                     using (WebClient webClient = new WebClient())
                     {
                         webClient.Encoding = System.Text.Encoding.UTF8;
                         webClient.Headers.Add(AppStrings.GetString(8582), m_Size.ToString());
-                        webClient.Headers.Add(AppStrings.GetString(8632), text);
+                        webClient.Headers.Add(AppStrings.GetString(8632), mimeType);
                         webClient.Headers.Add(AppStrings.GetString(752), AppStrings.GetString(782) + ((CloudClientGoogleDrive.CloudProviderGoogleDrive)this.folder.CloudProvider).GetAccessToken());
                         webClient.Headers.Add(AppStrings.GetString(8678), AppStrings.GetString(8706));
                         string parametersJson;
                         string address;
-                        string text2 = AppStrings.GetString(2954);
-                        if (parentID.Length > 0)
+                        string method = AppStrings.GetString(2954);
+                        if (existingFileId.Length > 0)
                         {
-                            parametersJson = AppStrings.GetString(2460) + System.Web.HttpUtility.JavaScriptStringEncode(base.m_Filename) + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + text + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(3074);
-                            address = AppStrings.GetString(8856) + parentID + AppStrings.GetString(8958) + parentID;
-                            text2 = AppStrings.GetString(2494);
+                            parametersJson = AppStrings.GetString(2460) + System.Web.HttpUtility.JavaScriptStringEncode(base.m_Filename) + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + mimeType + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(3074);
+                            address = AppStrings.GetString(8856) + existingFileId + AppStrings.GetString(8958) + existingFileId;
+                            method = AppStrings.GetString(2494);
                         }
                         else
                         {
-                            parametersJson = AppStrings.GetString(2460) + System.Web.HttpUtility.JavaScriptStringEncode(base.m_Filename) + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + text + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(9108);
+                            parametersJson = AppStrings.GetString(2460) + System.Web.HttpUtility.JavaScriptStringEncode(base.m_Filename) + AppStrings.GetString(5140) + this.folder.Id + AppStrings.GetString(8772) + mimeType + AppStrings.GetString(8812) + base.m_UpdatedTime.ToString(AppStrings.GetString(2544)) + AppStrings.GetString(9108);
                             // The created time is sent only when it is set. DateTime.MinValue
                             // means it is absent, and the JSON is closed with other text instead.
                             if (base.m_CreatedTime != DateTime.MinValue)
@@ -251,7 +251,7 @@ namespace GoogleDriveUploads
                             }
                             address = AppStrings.GetString(9160);
                         }
-                        webClient.UploadString(address, text2, parametersJson);
+                        webClient.UploadString(address, method, parametersJson);
                         // The session URL comes from the Location header. It is kept for later
                         // resume attempts and exposed through State.
                         this.uploadUrl = webClient.ResponseHeaders[HttpResponseHeader.Location];
@@ -263,7 +263,7 @@ namespace GoogleDriveUploads
                     m_HTTPRequest.KeepAlive = true;
                     m_HTTPRequest.ReadWriteTimeout = 160000;
                     m_HTTPRequest.Timeout = 160000;
-                    m_HTTPRequest.ContentType = text;
+                    m_HTTPRequest.ContentType = mimeType;
                     m_HTTPRequest.SendChunked = true;
                     m_HTTPRequest.AllowWriteStreamBuffering = false;
                     // A file larger than one chunk declares bytes 0 to chunkSize-1 first; for
@@ -282,15 +282,15 @@ namespace GoogleDriveUploads
                     }
                     m_UploadStream = m_HTTPRequest.GetRequestStream();
                     base.m_ContinueUpload();
-                    flag = true;
+                    sent = true;
                 }
                 catch (WebException e)
                 {
-                    if (num > 8)
+                    if (attempt > 8)
                     {
                         throw;
                     }
-                    StorageHelper.RetryOnWebException(e, ref num);
+                    StorageHelper.RetryOnWebException(e, ref attempt);
                 }
             }
             return true;
@@ -347,9 +347,9 @@ namespace GoogleDriveUploads
                         // every failure here reaches m_AsyncError.
                         if (e.Response.Headers[AppStrings.GetString(8546)] != null)
                         {
-                            string text = e.Response.Headers[AppStrings.GetString(8546)];
-                            long num = long.Parse(text.Substring(text.IndexOf('-') + 1)) + 1L;
-                            this.ResumeUploadFrom(num);
+                            string range = e.Response.Headers[AppStrings.GetString(8546)];
+                            long nextByte = long.Parse(range.Substring(range.IndexOf('-') + 1)) + 1L;
+                            this.ResumeUploadFrom(nextByte);
                         }
                         else
                         {
@@ -357,9 +357,9 @@ namespace GoogleDriveUploads
                         }
                     }
                 }
-                catch (Exception new_val)
+                catch (Exception ex)
                 {
-                    base.m_AsyncError(new_val);
+                    base.m_AsyncError(ex);
                 }
             }
         }
@@ -372,10 +372,10 @@ namespace GoogleDriveUploads
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override int m_GetMoreData()
         {
-            long num = this.chunkEnd - m_InputStream.Position + 1L;
-            if (num > 0L)
+            long remaining = this.chunkEnd - m_InputStream.Position + 1L;
+            if (remaining > 0L)
             {
-                return m_InputStream.Read(m_SendBuffer, 0, (num > 40960L) ? 40960 : ((int)num));
+                return m_InputStream.Read(m_SendBuffer, 0, (remaining > 40960L) ? 40960 : ((int)remaining));
             }
             return 0;
         }
@@ -388,8 +388,8 @@ namespace GoogleDriveUploads
         protected override bool m_ProcessResponse(string output)
         {
             var js = new System.Web.Script.Serialization.JavaScriptSerializer(){ MaxJsonLength = int.MaxValue };
-            var d = js.Deserialize<Dictionary<string, object>>(output);
-            GoogleDriveFile newFile = new GoogleDriveFile(d, this.folder);
+            var item = js.Deserialize<Dictionary<string, object>>(output);
+            GoogleDriveFile newFile = new GoogleDriveFile(item, this.folder);
             if (this.folder.Files != null)
             {
                 List<CloudClient.Model.ICloudFile> files = this.folder.Files;
