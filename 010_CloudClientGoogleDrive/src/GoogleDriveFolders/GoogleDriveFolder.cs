@@ -77,12 +77,12 @@ namespace GoogleDriveFolders
         /// </summary>
         /// <param name="id"></param>
         /// <param name="fullpath"></param>
-        /// <param name="client"></param>
-        public GoogleDriveFolder(String id, String fullpath, CloudProviderGoogleDrive client, String Name = null)
+        /// <param name="provider"></param>
+        public GoogleDriveFolder(String id, String fullpath, CloudProviderGoogleDrive provider, String Name = null)
         {
             lastUpdatetime = DateTime.MinValue;
             this._Parent = null;
-            CloudProvider = client;
+            CloudProvider = provider;
             Id = id;
             this.fullpath = fullpath;
             if (Name != null) this.Name = Name;
@@ -92,12 +92,12 @@ namespace GoogleDriveFolders
         /// Constructor from Id and CloudProvider, fills fields through a network query
         /// </summary>
         /// <param name="id"></param>
-        /// <param name="client"></param>
-        public GoogleDriveFolder(String id, CloudProviderGoogleDrive client)
+        /// <param name="provider"></param>
+        public GoogleDriveFolder(String id, CloudProviderGoogleDrive provider)
         {
             lastUpdatetime = DateTime.MinValue;
             this._Parent = null;
-            CloudProvider = client;
+            CloudProvider = provider;
             Id = id;
 
             // Lookup errors are dropped; the folder then holds only its Id, and the next Refresh
@@ -113,13 +113,13 @@ namespace GoogleDriveFolders
         /// Constructor from a json parsed item and its parent folder, the CloudProvider is taken from the parent.
         /// </summary>
         /// <param name="properties"></param>
-        /// <param name="client"></param>
-        public GoogleDriveFolder(Dictionary<string, object> properties, ICloudFolder client)
+        /// <param name="parent"></param>
+        public GoogleDriveFolder(Dictionary<string, object> properties, ICloudFolder parent)
         {
             lastUpdatetime = DateTime.MinValue;
-            this._Parent = client;
+            this._Parent = parent;
             // The parent must be a GoogleDriveFolder, since the provider is taken from it.
-            this.CloudProvider = ((GoogleDriveFolder)client).CloudProvider;
+            this.CloudProvider = ((GoogleDriveFolder)parent).CloudProvider;
 
             Parse(properties);
         }
@@ -128,12 +128,12 @@ namespace GoogleDriveFolders
         /// constructor from a json parted item and the ICloudProvider interface
         /// </summary>
         /// <param name="properties"></param>
-        /// <param name="client"></param>
-        public GoogleDriveFolder(Dictionary<string, object> properties, CloudProviderGoogleDrive client)
+        /// <param name="provider"></param>
+        public GoogleDriveFolder(Dictionary<string, object> properties, CloudProviderGoogleDrive provider)
         {
             lastUpdatetime = DateTime.MinValue;
             this._Parent = null;
-            CloudProvider = client;
+            CloudProvider = provider;
             Parse(properties);
         }
         #endregion
