@@ -34,7 +34,7 @@ namespace Downloads
                 // byte 0.
                 if (this.m_StartPoint > 0)
                 {
-                    CloudClient.Export.Utils.AddRangeToHttpRequest((long)this.m_StartPoint, (HttpWebRequest)this.m_HTTPRequest);
+                    CloudClient.Export.Utils.AddRangeToHttpRequest(this.m_StartPoint, this.m_HTTPRequest);
                 }
                 this.m_HTTPRequest.Method = "GET";
                 this.m_HTTPRequest.KeepAlive = true;

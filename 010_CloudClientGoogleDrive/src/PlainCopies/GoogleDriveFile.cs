@@ -100,7 +100,7 @@ namespace GoogleDriveFiles
 		
 		public override Dictionary<string, object> GetDetails()
 		{
-			string response = ((this.CloudProvider as CloudProviderGoogleDrive) ).SendGet("files/" + Id + "?supportsAllDrives=true", false, "2");
+			string response = (this.CloudProvider as CloudProviderGoogleDrive).SendGet("files/" + Id + "?supportsAllDrives=true", false, "2");
 			
 			Dictionary<string, object> objs = new JavaScriptSerializer(){MaxJsonLength = int.MaxValue}.Deserialize< Dictionary<string, object> > (response );
 			
@@ -322,7 +322,7 @@ namespace GoogleDriveFiles
 					// what the server actually stored.
 					this._LoadFromDictionary(objs);
 					
-					return (CloudResult)true;
+					return true;
 				}
 				catch (Exception ex)
 				{
@@ -330,7 +330,7 @@ namespace GoogleDriveFiles
 				}
 			}
 			
-			return (CloudResult)false;
+			return false;
 		}
 		
 		public override bool Touch (DateTime created, DateTime modified)
@@ -368,7 +368,7 @@ namespace GoogleDriveFiles
 		{
 			if (_Parent == null)
 			{
-				return (CloudResult) false;
+				return false;
 			}
 			
 			try {
@@ -392,7 +392,7 @@ namespace GoogleDriveFiles
 
 				((CloudProviderGoogleDrive)CloudProvider).ResetRecycleBinContent();
 				
-				return (CloudResult) true;
+				return true;
 			} catch (Exception ex) {
 				return new CloudResultError( ex.Message);
 			}
@@ -407,14 +407,14 @@ namespace GoogleDriveFiles
 		{
 			if (_Parent == null)
 			{
-				return (CloudResult) false;
+				return false;
 			}
 			
 			// Moving into the current parent is treated as a no-op failure so that no redundant
 			// request is sent.
 			if (destination == Parent)
 			{
-				return (CloudResult) false;
+				return false;
 			}
 			
 			try
@@ -441,7 +441,7 @@ namespace GoogleDriveFiles
 					destination.Files.Add( this);
 				}
 				
-				return (CloudResult) true;
+				return true;
 			}
 			catch (Exception ex)
 			{
@@ -458,12 +458,12 @@ namespace GoogleDriveFiles
 		{
 			if (_Parent == null)
 			{
-				return (CloudResult) false;
+				return false;
 			}
 			
 			if (destination == Parent)
 			{
-				return (CloudResult) false;
+				return false;
 			}
 			
 			try
@@ -490,7 +490,7 @@ namespace GoogleDriveFiles
 					cc.Delete();
 				}
 				
-				return (CloudResult) true;
+				return true;
 			}
 			catch (Exception ex)
 			{
