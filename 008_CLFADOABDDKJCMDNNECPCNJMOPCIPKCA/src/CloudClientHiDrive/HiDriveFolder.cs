@@ -87,29 +87,29 @@ namespace CloudClientHiDrive
         /// Copies one JSON folder object into this node. "name" and "id" are required and throw if
         /// absent; the other keys are optional.
         /// </summary>
-        void LoadProperties(Dictionary<string, object> instance)
+        void LoadProperties(Dictionary<string, object> json)
         {
-            properties = instance;
+            properties = json;
 
             // The API returns names URL-encoded, so they are decoded before display.
-            base.Name = System.Web.HttpUtility.UrlDecode((string)instance["name"]);
+            base.Name = System.Web.HttpUtility.UrlDecode((string)json["name"]);
 
 
-			base.Id = (string)instance["id"];
-            if (instance.ContainsKey("parent_id") && instance["parent_id"] != null)
-                Parent_Id = (string)instance["parent_id"];
+			base.Id = (string)json["id"];
+            if (json.ContainsKey("parent_id") && json["parent_id"] != null)
+                Parent_Id = (string)json["parent_id"];
             else
                 Parent_Id = null;
 
             // ctime and mtime are Unix seconds, converted to local time by FromUnixTime.
-            if (instance.ContainsKey("ctime"))
-                CreatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(instance["ctime"].ToString()));
+            if (json.ContainsKey("ctime"))
+                CreatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(json["ctime"].ToString()));
 
-            if (instance.ContainsKey("mtime"))
-                UpdatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(instance["mtime"].ToString()));
+            if (json.ContainsKey("mtime"))
+                UpdatedTime = CloudProviderHiDrive.FromUnixTime(long.Parse(json["mtime"].ToString()));
 
-            if (instance.ContainsKey("size"))
-                base.Size = long.Parse(instance["size"].ToString());
+            if (json.ContainsKey("size"))
+                base.Size = long.Parse(json["size"].ToString());
 
             // A node with no parent id is the account root. It shows the account alias (for
             // example "name[alias]") or else the name of the matching top-level entry.
