@@ -470,7 +470,7 @@ namespace GoogleDriveFiles
 			{	
 				// Any existing item of the same name is looked up before the copy and deleted only
 				// after the copy succeeds, so a failed copy never loses the old item.
-				ICloudFile cc = destination.GetFileByName( Name);
+				ICloudFile existing = destination.GetFileByName( Name);
 				{
 					string req = "{\"parents\": [{\"id\":\"" + destination.Id + "\"}], \"modifiedDate\": \"" + UpdatedTime.ToString("o") + "\" }";
 					string resp = (this.CloudProvider as CloudProviderGoogleDrive).SendRequestWithRetry("files/" + Id + "/copy?supportsAllDrives=true", "POST", req, false, "2");
@@ -484,10 +484,10 @@ namespace GoogleDriveFiles
 					}
 				}
 				
-				if (cc != null) {
+				if (existing != null) {
 					// The return value of Delete is ignored, so if removing the replaced item
 					// fails, the copy is still reported as successful.
-					cc.Delete();
+					existing.Delete();
 				}
 				
 				return true;
@@ -625,14 +625,14 @@ namespace GoogleDriveFiles
 					// Exported files have no stored size, so a HEAD request on the export link is
 					// used to get it; when the server gives no length (-1 or 0) the stored Size is
 					// used instead.
-					HttpWebRequest hr = (HttpWebRequest) WebRequest.Create(this.GetDownloadBaseUrl());
-					hr.Method = "HEAD";
-					hr.KeepAlive = true;
-					hr.ReadWriteTimeout = 160000;
-					hr.Timeout = 160000;
-					hr.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderGoogleDrive).GetAccessToken());
+					HttpWebRequest request = (HttpWebRequest) WebRequest.Create(this.GetDownloadBaseUrl());
+					request.Method = "HEAD";
+					request.KeepAlive = true;
+					request.ReadWriteTimeout = 160000;
+					request.Timeout = 160000;
+					request.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudProviderGoogleDrive).GetAccessToken());
 					
-					HttpWebResponse webResponse = (HttpWebResponse) hr.GetResponse();
+					HttpWebResponse webResponse = (HttpWebResponse) request.GetResponse();
 					long length = webResponse.ContentLength;
 					webResponse.Close();
 
@@ -655,7 +655,7 @@ namespace GoogleDriveFiles
 		/// <returns></returns>
 		public override CloudResult GetVersions()
 		{
-			List<FileVersion> sl = new List<FileVersion>();
+			List<FileVersion> versions = new List<FileVersion>();
 			try {
 				// Only one page of up to 1000 revisions is read; any revision that fails to parse
 				// is skipped rather than aborting the whole list.
@@ -669,16 +669,16 @@ namespace GoogleDriveFiles
 						try
 						{
 							FileVersions.FileVersionWithUrl version = new FileVersions.FileVersionWithUrl( objv, this);
-							sl.Add(version);
+							versions.Add(version);
 						}
 						catch{}
 					}
 				}
 				
-				CloudResultOk re = new CloudResultOk();
-				re.ResultObject = sl;
+				CloudResultOk result = new CloudResultOk();
+				result.ResultObject = versions;
 				
-				return re;
+				return result;
 			}
 			catch (Exception ex) {
 				return new CloudResultError( ex.Message);
