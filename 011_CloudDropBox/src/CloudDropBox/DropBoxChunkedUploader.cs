@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Web.Script.Serialization;
 using CloudClient.Model;
 using CloudClient.CloudDropBox;
-using HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC;
 
 namespace CloudDropBox
 {

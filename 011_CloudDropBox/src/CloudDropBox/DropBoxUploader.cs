@@ -4,7 +4,6 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Web.Script.Serialization;
 using CloudClient.CloudDropBox;
-using HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC;
 
 namespace CloudDropBox
 {

@@ -228,7 +228,7 @@ namespace CloudClient.CloudDropBox
                     }
                     else
                     {
-                        HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC.DropBoxFile item = new HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC.DropBoxFile(itemData, this);
+                        global::CloudDropBox.DropBoxFile item = new global::CloudDropBox.DropBoxFile(itemData, this);
                         items.Add(item);
                     }
                 }

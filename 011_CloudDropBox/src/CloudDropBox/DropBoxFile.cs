@@ -1,4 +1,4 @@
-namespace HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC;
+namespace CloudDropBox;
 
 using System;
 using CloudClient;
