@@ -48,13 +48,13 @@ namespace CloudDropBox
 			{
 				return base.m_GetMoreData();
 			}
-			long num = this.chunkEnd - m_InputStream.Position;
+			long remaining = this.chunkEnd - m_InputStream.Position;
 			// Stopping at chunkEnd ends this request's body at the chunk boundary. Returning 0
 			// tells the base class the chunk is done.
-			if (num > 0L)
+			if (remaining > 0L)
 			{
 				// Reads at most 4096 bytes per call, and never past chunkEnd.
-				return m_InputStream.Read(m_SendBuffer, 0, (num > 4096L) ? 4096 : ((int)num));
+				return m_InputStream.Read(m_SendBuffer, 0, (remaining > 4096L) ? 4096 : ((int)remaining));
 			}
 			return 0;
 		}
@@ -67,16 +67,16 @@ namespace CloudDropBox
 			bool result;
 			try
 			{
-				string text;
+				string url;
 				// With no session id the request opens a new session. Otherwise it resumes at the
 				// offset the server last confirmed.
 				if (this.uploadId.Length > 0)
 				{
-					text = "https://api-content.dropbox.com/1/chunked_upload?upload_id=" + CloudProviderDropBox.UrlEncode(this.uploadId) + "&offset=" + this.uploadOffset;
+					url = "https://api-content.dropbox.com/1/chunked_upload?upload_id=" + CloudProviderDropBox.UrlEncode(this.uploadId) + "&offset=" + this.uploadOffset;
 				}
 				else
 				{
-					text = "https://api-content.dropbox.com/1/chunked_upload?";
+					url = "https://api-content.dropbox.com/1/chunked_upload?";
 				}
 				if (!m_InputStream.CanSeek)
 				{
@@ -96,8 +96,8 @@ namespace CloudDropBox
 				// not counted twice.
 				this.m_TotalWritten = this.uploadOffset;
 				this.m_SessionReceived = this.uploadOffset;
-				this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create(text);
-				this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (((ICloudItem)this.targetFolder).CloudProvider as CloudProviderDropBox).GetAccessToken());
+				this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create(url);
+				this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (this.targetFolder.CloudProvider as CloudProviderDropBox).GetAccessToken());
 				this.m_HTTPRequest.Method = "PUT";
 				this.m_HTTPRequest.KeepAlive = false;
 				this.m_HTTPRequest.ReadWriteTimeout = 260000;
@@ -136,8 +136,7 @@ namespace CloudDropBox
 			if (this.sessionExpires > DateTime.Now)
 			{
 				this.uploadId = (dictionary["upload_id"] as string);
-				long num = long.Parse(dictionary["offset"].ToString());
-				this.uploadOffset = num;
+				this.uploadOffset = long.Parse(dictionary["offset"].ToString());
 			}
 		}
 
@@ -147,7 +146,7 @@ namespace CloudDropBox
 			try
 			{
 				System.Net.WebResponse webResponse = null;
-				string text = "";
+				string response = "";
 				try
 				{
 					// Closing the stream ends the chunked body so the response can be read.
@@ -155,11 +154,11 @@ namespace CloudDropBox
 					webResponse = this.m_HTTPRequest.GetResponse();
 					Stream responseStream = webResponse.GetResponseStream();
 					StreamReader streamReader = new StreamReader(responseStream);
-					text = streamReader.ReadToEnd();
+					response = streamReader.ReadToEnd();
 					webResponse.Close();
 					streamReader.Close();
 					responseStream.Close();
-					base.State = text;
+					base.State = response;
 					this.ParseSessionState();
 					// The server's offset is authoritative. The input is moved to it so the next
 					// chunk starts exactly where the server stopped.
@@ -183,12 +182,12 @@ namespace CloudDropBox
 					{
 						using (StreamReader streamReader = new StreamReader(responseStream))
 						{
-							text = streamReader.ReadToEnd();
+							response = streamReader.ReadToEnd();
 							// A 400 response carries the session state, including the offset the
 							// server expects, so the chunk is resent from there.
 							if (((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.BadRequest)
 							{
-								base.State = text;
+								base.State = response;
 								this.ParseSessionState();
 								if (m_InputStream.CanSeek)
 								{
@@ -225,15 +224,15 @@ namespace CloudDropBox
 			try
 			{
 				WebClient webClient = new WebClient();
-				webClient.Headers.Add("Authorization", "Bearer " + (((ICloudItem)this.targetFolder).CloudProvider as CloudProviderDropBox).GetAccessToken());
+				webClient.Headers.Add("Authorization", "Bearer " + (this.targetFolder.CloudProvider as CloudProviderDropBox).GetAccessToken());
 				webClient.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
-				string input = webClient.UploadString("https://api-content.dropbox.com/1/commit_chunked_upload/auto" + Uri.EscapeDataString(this.targetFolder.Id) + "/" + Uri.EscapeDataString(m_Filename), "upload_id=" + this.uploadId);
+				string response = webClient.UploadString("https://api-content.dropbox.com/1/commit_chunked_upload/auto" + Uri.EscapeDataString(this.targetFolder.Id) + "/" + Uri.EscapeDataString(m_Filename), "upload_id=" + this.uploadId);
 				JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
 				};
-				System.Collections.Generic.Dictionary<string, object> input2 = javaScriptSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(input);
-				DropBoxFile newFile = new DropBoxFile(input2, this.targetFolder);
+				System.Collections.Generic.Dictionary<string, object> properties = javaScriptSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(response);
+				DropBoxFile newFile = new DropBoxFile(properties, this.targetFolder);
 				// Replaces any entry with the same name, so the list is current without refreshing
 				// the folder.
 				lock (this.targetFolder.Files)

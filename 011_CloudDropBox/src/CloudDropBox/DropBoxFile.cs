@@ -285,9 +285,7 @@ internal class DropBoxFile : ICloudFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override IDownloader CreateDownloader(ref string message)
     {
-        DropBoxFileDownloader downloader
-            = new DropBoxFileDownloader(this);
-        return downloader;
+        return new DropBoxFileDownloader(this);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

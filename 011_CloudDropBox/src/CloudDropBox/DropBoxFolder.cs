@@ -208,8 +208,7 @@ namespace CloudDropBox
             }
             catch (Exception ee)
             {
-                Exception e = new Exception("DropBoxFolder_Init", ee);
-                throw e;
+                throw new Exception("DropBoxFolder_Init", ee);
             }
 
         }
@@ -323,7 +322,7 @@ namespace CloudDropBox
             {
                 string URL = "https://api.dropbox.com/1/fileops/move?root=auto" +
                 "&from_path=" + CloudProviderDropBox.UrlEncode(Id) +
-                            "&to_path=" + CloudProviderDropBox.UrlEncode(((ICloudFolder)folder).Id + "/" + Name);
+                            "&to_path=" + CloudProviderDropBox.UrlEncode(folder.Id + "/" + Name);
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
                 wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 string response_str = wc.DownloadString(URL);
@@ -443,7 +442,7 @@ namespace CloudDropBox
                 WebClient wc = new WebClient();
                 string URL = "https://api.dropbox.com/1/fileops/copy?root=auto" +
                 "&from_path=" + CloudProviderDropBox.UrlEncode(Id) +
-                            "&to_path=" + CloudProviderDropBox.UrlEncode(((ICloudFolder)folder).Id + "/" + Name);
+                            "&to_path=" + CloudProviderDropBox.UrlEncode(folder.Id + "/" + Name);
                 wc.Headers.Add("user-agent", "AirExplorer v" + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetVersion());
                 wc.Headers.Add("Authorization", "Bearer " + (this.CloudProvider as CloudClient.CloudDropBox.CloudProviderDropBox).GetAccessToken());
                 string response_str = wc.DownloadString(URL);
@@ -472,13 +471,11 @@ namespace CloudDropBox
             // larger go through the chunked uploader, which also receives the session value.
             if (length < 1048576L)
             {
-                DropBoxUploader ru = new DropBoxUploader(this, stream, name, length, createTime, updateTime);
-                return ru;
+                return new DropBoxUploader(this, stream, name, length, createTime, updateTime);
             }
             else
             {
-                DropBoxChunkedUploader fu = new DropBoxChunkedUploader(this, stream, name, length, createTime, updateTime, session);
-                return fu;
+                return new DropBoxChunkedUploader(this, stream, name, length, createTime, updateTime, session);
             }
             
         }

@@ -31,8 +31,8 @@ namespace CloudDropBox
 			{
 				// overwrite=false and autorename=false leave any existing file with this name
 				// untouched.
-				this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create("https://api-content.dropbox.com/1/files_put/auto/" + Uri.EscapeDataString(((CloudClient.Model.ICloudItem)this.targetFolder).Id) + "/" + Uri.EscapeDataString(m_Filename) + "?overwrite=false&autorename=false&rev=" + CloudProviderDropBox.UrlEncode(""));
-				this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (((CloudClient.Model.ICloudItem)this.targetFolder).CloudProvider as CloudProviderDropBox).GetAccessToken());
+				this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create("https://api-content.dropbox.com/1/files_put/auto/" + Uri.EscapeDataString(this.targetFolder.Id) + "/" + Uri.EscapeDataString(m_Filename) + "?overwrite=false&autorename=false&rev=" + CloudProviderDropBox.UrlEncode(""));
+				this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (this.targetFolder.CloudProvider as CloudProviderDropBox).GetAccessToken());
 				this.m_HTTPRequest.Method = "PUT";
 				this.m_HTTPRequest.KeepAlive = false;
 				this.m_HTTPRequest.ReadWriteTimeout = 260000;
