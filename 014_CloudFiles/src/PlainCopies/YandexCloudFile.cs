@@ -195,7 +195,7 @@ namespace CloudFiles
                 // Errors come back as a failure result and are not thrown to the caller.
                 return new CloudResultError(ex.Message);
             }
-            return (CloudResult)b;
+            return b;
         }
         public override CloudResult Delete()
         {
@@ -224,7 +224,7 @@ namespace CloudFiles
             // list is loaded.
             if (b && _Parent != null && _Parent.Files != null)
                 _Parent.Files.Remove(this);
-            return (CloudResult)b;
+            return b;
         }
         public override CloudResult Move(ICloudFolder destination)
         {
@@ -269,7 +269,7 @@ namespace CloudFiles
             {
                 return new CloudResultError(ex.Message);
             }
-            return (CloudResult)b;
+            return b;
         }
         public override CloudResult Copy(ICloudFolder destination)
         {
@@ -307,7 +307,7 @@ namespace CloudFiles
             {
                 return new CloudResultError(ex.Message);
             }
-            return (CloudResult)b;
+            return b;
         }
 
 

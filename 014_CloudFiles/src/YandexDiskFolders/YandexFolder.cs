@@ -234,7 +234,7 @@ namespace YandexDiskFolders
             {
                 // Name can still be null here when the first request fails before properties were
                 // applied.
-                Log.Instance.DoLog(Log.LogImportance.FAULT, @"Refreshing folder " + ((Name != null) ? Name : "") + @" - Error: " + ex.Message.ToString());
+                Log.Instance.DoLog(Log.LogImportance.FAULT, @"Refreshing folder " + ((Name != null) ? Name : "") + @" - Error: " + ex.Message);
                 return false;
             }
         }
@@ -421,8 +421,8 @@ namespace YandexDiskFolders
         /// </summary>
         internal void RebuildPaths()
         {
-            Parent_Id = (Parent as ICloudFolder).Id;
-            Id = CloudProviderYandex.CombineUrl((Parent as ICloudFolder).Id, Name);
+            Parent_Id = Parent.Id;
+            Id = CloudProviderYandex.CombineUrl(Parent.Id, Name);
 
             if (Files != null)
             {
