@@ -103,11 +103,11 @@ namespace RecycleFolders
 					}
 
 					{
-						int num = (int)data["total"];
+						int total = (int)data["total"];
 
 						offset += limit;
 
-						if (num <= offset)
+						if (total <= offset)
 							break;
 					}
 				}

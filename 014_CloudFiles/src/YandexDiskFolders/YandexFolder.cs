@@ -272,7 +272,7 @@ namespace YandexDiskFolders
             }
         }
 
-        public override IUploader CreateUploader(Stream stream, string fileName, long size, DateTime createdTime, DateTime updatedTime, string z = "")
+        public override IUploader CreateUploader(Stream stream, string fileName, long size, DateTime createdTime, DateTime updatedTime, string extra = "")
         {
             // This makes sure the file list is loaded before the upload begins.
             if (Files == null) Refresh();
@@ -282,26 +282,26 @@ namespace YandexDiskFolders
 
         public override CloudResult Delete()
         {
-            bool flag = false;
+            bool succeeded = false;
             try
             {
-                string url = (CloudProvider as CloudProviderYandex).SendRequest("resources", "?path=" + HttpUtility.UrlEncode(Id), "DELETE");
+                string response = (CloudProvider as CloudProviderYandex).SendRequest("resources", "?path=" + HttpUtility.UrlEncode(Id), "DELETE");
                 // An empty response means the deletion completed at once. Otherwise "href" names
                 // an operation that is polled until it finishes.
-                if (url.Length == 0)
+                if (response.Length == 0)
                 {
-                    flag = true;
+                    succeeded = true;
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary2 = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(url);
-                    if (dictionary2.ContainsKey(@"href"))
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
+                    if (dictionary.ContainsKey(@"href"))
                     {
-                        flag = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary2[@"href"]);
+                        succeeded = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
                     }
                     else
                     {
-                        flag = false;
+                        succeeded = false;
                     }
                     (CloudProvider as CloudProviderYandex).ResetRecycleBins();
                 }
@@ -312,12 +312,12 @@ namespace YandexDiskFolders
             }
 
             // The cached parent list changes only when the deletion succeeded.
-            if (flag && _Parent != null && _Parent.SubDirectories != null)
+            if (succeeded && _Parent != null && _Parent.SubDirectories != null)
             {
                 _Parent.SubDirectories.Remove(this);
             }
 
-            return flag;
+            return succeeded;
         }
 
         public override string GetShareLink()
@@ -330,16 +330,16 @@ namespace YandexDiskFolders
 
             try
             {
-                string url = (CloudProvider as CloudProviderYandex).SendRequest("resources/publish", "?path=" + HttpUtility.UrlEncode(Id), "PUT");
+                string response = (CloudProvider as CloudProviderYandex).SendRequest("resources/publish", "?path=" + HttpUtility.UrlEncode(Id), "PUT");
                 var jss = new JavaScriptSerializer() { MaxJsonLength = 2147483647 };
-                Dictionary<string, object> dictionary2 = jss.Deserialize<Dictionary<string, object>>(url);
-                if (dictionary2.ContainsKey(@"href"))
+                Dictionary<string, object> dictionary = jss.Deserialize<Dictionary<string, object>>(response);
+                if (dictionary.ContainsKey(@"href"))
                 {
                     // The publish response holds only an operation link, so the resource is read
                     // again to get "public_url". This also overwrites Name, Id and the timestamps.
-                    url = (CloudProvider as CloudProviderYandex).SendRequest("resources", "?path=" + HttpUtility.UrlEncode(Id), "GET");
-                    dictionary2 = jss.Deserialize<Dictionary<string, object>>(url);
-                    ApplyProperties(dictionary2);
+                    response = (CloudProvider as CloudProviderYandex).SendRequest("resources", "?path=" + HttpUtility.UrlEncode(Id), "GET");
+                    dictionary = jss.Deserialize<Dictionary<string, object>>(response);
+                    ApplyProperties(dictionary);
                     if (!string.IsNullOrEmpty(ReadShareLink())) return ReadShareLink();
                 }
             }
@@ -353,19 +353,19 @@ namespace YandexDiskFolders
 
         public override CloudResult Move(ICloudFolder destination)
         {
-            bool flag = false;
+            bool succeeded = false;
             try
             {
                 string path = CloudProviderYandex.CombineUrl(destination.Id, Name);
-                string url = (CloudProvider as CloudProviderYandex).SendRequest("resources/move", "?path=" + HttpUtility.UrlEncode(path) + "&from=" + HttpUtility.UrlEncode(Id), "POST");
+                string response = (CloudProvider as CloudProviderYandex).SendRequest("resources/move", "?path=" + HttpUtility.UrlEncode(path) + "&from=" + HttpUtility.UrlEncode(Id), "POST");
 
-                if (url.Length == 0)
+                if (response.Length == 0)
                 {
-                    flag = true;
+                    succeeded = true;
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(url);
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
                     // 201 - File was succesfully moved
                     // 202 - Accepted
                     if (dictionary.ContainsKey(@"href"))
@@ -374,20 +374,20 @@ namespace YandexDiskFolders
                         // "href" is polled.
                         if (((string)dictionary[@"href"]).Contains(@"202") == true)
                         {
-                            flag = true;
+                            succeeded = true;
                         }
                         else
                         {
-                            flag = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
+                            succeeded = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
                         }
                     }
                     else
                     {
-                        flag = false;
+                        succeeded = false;
                     }
                 }
 
-                if (flag == true)
+                if (succeeded == true)
                 {
                     if (_Parent != null && _Parent.SubDirectories != null)
                     {
@@ -407,7 +407,7 @@ namespace YandexDiskFolders
             {
                 return new CloudResultError(ex.Message);
             }
-            return flag;
+            return succeeded;
         }
 
         public override void OpenInWebBrowser()
@@ -443,43 +443,43 @@ namespace YandexDiskFolders
 
         public override CloudResult Rename(string newName)
         {
-            bool flag = false;
+            bool succeeded = false;
             try
             {
                 // The new path keeps the parent path. "/A/old" renamed to "new" gives "/A/new".
-                string text = Id.Substring(0, Id.LastIndexOf(@"/")) + @"/" + newName;
-                string url = (CloudProvider as CloudProviderYandex).SendRequest("resources/move", "?path=" + HttpUtility.UrlEncode(text) + "&from=" + HttpUtility.UrlEncode(Id), "POST");
-                if (url.Length == 0)
+                string newPath = Id.Substring(0, Id.LastIndexOf(@"/")) + @"/" + newName;
+                string response = (CloudProvider as CloudProviderYandex).SendRequest("resources/move", "?path=" + HttpUtility.UrlEncode(newPath) + "&from=" + HttpUtility.UrlEncode(Id), "POST");
+                if (response.Length == 0)
                 {
-                    flag = true;
+                    succeeded = true;
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(url);
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
                     // 201 - File was succesfully moved
                     // 202 - Accepted
                     if (dictionary.ContainsKey(@"href"))
                     {
                         if (((string)dictionary[@"href"]).Contains(@"202") == true)
                         {
-                            flag = true;
+                            succeeded = true;
                         }
                         else
                         {
-                            flag = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
+                            succeeded = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
                         }
                     }
                     else
                     {
-                        flag = false;
+                        succeeded = false;
                     }
                 }
 
-                if (flag == true)
+                if (succeeded == true)
                 {
                     // Name must be set before RebuildPaths, which rebuilds Id from the parent Id
                     // and Name.
-                    Id = text;
+                    Id = newPath;
                     Name = newName;
                     RebuildPaths();
                 }
@@ -489,50 +489,50 @@ namespace YandexDiskFolders
                 return new CloudResultError(ex.Message);
             }
 
-            return flag;
+            return succeeded;
         }
 
         public override CloudResult Copy(ICloudFolder destination)
         {
-            bool flag = false;
+            bool succeeded = false;
             try
             {
                 string path = CloudProviderYandex.CombineUrl(destination.Id, Name);
-                string url = (CloudProvider as CloudProviderYandex).SendRequest(@"resources/copy", "?path=" + HttpUtility.UrlEncode(path) + "&from=" + HttpUtility.UrlEncode(Id), "POST");
-                if (url.Length == 0)
+                string response = (CloudProvider as CloudProviderYandex).SendRequest(@"resources/copy", "?path=" + HttpUtility.UrlEncode(path) + "&from=" + HttpUtility.UrlEncode(Id), "POST");
+                if (response.Length == 0)
                 {
-                    flag = true;
+                    succeeded = true;
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(url);
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
                     // 202 - Accepted
                     if (dictionary.ContainsKey(@"href"))
                     {
                         if (((string)dictionary[@"href"]).Contains(@"202") == true)
                         {
-                            flag = true;
+                            succeeded = true;
                         }
                         else
                         {
-                            flag = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
+                            succeeded = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
                         }
                     }
                     else
                     {
-                        flag = false;
+                        succeeded = false;
                     }
                 }
 
                 // The source stays as it is. Only the destination is reloaded so it shows the
                 // copy.
-                if (flag == true) destination.Refresh();
+                if (succeeded == true) destination.Refresh();
             }
             catch (Exception ex)
             {
                 return new CloudResultError(ex.Message);
             }
-            return flag;
+            return succeeded;
         }
     }
 }
