@@ -38,7 +38,7 @@ namespace CloudClientOneDriveForBusiness
 			webBrowser.Navigate(new Uri("https://login.microsoftonline.com/common/oauth2/authorize?response_type=code&client_id=" + CloudProviderOneDriveForBusiness.E4 + "&redirect_uri=" + CloudProviderOneDriveForBusiness.cL));
 		}
 		
-		private void WebBrowser_DocumentCompleted(object d, WebBrowserDocumentCompletedEventArgs e)
+		private void WebBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
 		{
 			if ( e.Url.ToString().Contains("localhost/CloudDrives/Auth/OneDriveForBusiness") )
 			{
@@ -109,11 +109,11 @@ namespace CloudClientOneDriveForBusiness
 			}
 		}
 		
-		private void WebBrowser_Navigating(object d, WebBrowserNavigatingEventArgs e)
+		private void WebBrowser_Navigating(object sender, WebBrowserNavigatingEventArgs e)
 		{			
 		}
 		
-		private void CloseTimer_Tick(object d, EventArgs e)
+		private void CloseTimer_Tick(object sender, EventArgs e)
 		{			
 			// Disabled first so the tick closes the form only once.
 			closeTimer.Enabled = false;

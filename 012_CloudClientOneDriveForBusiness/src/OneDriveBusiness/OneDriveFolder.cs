@@ -173,24 +173,24 @@ namespace OneDriveBusiness
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void ParseProperties(Dictionary<string, object> d)
+		private void ParseProperties(Dictionary<string, object> properties)
 		{
-			base.Name = (string)d["name"];
-			base.Id = (string)d["id"];
-			if (d.ContainsKey("parentReference"))
+			base.Name = (string)properties["name"];
+			base.Id = (string)properties["id"];
+			if (properties.ContainsKey("parentReference"))
 			{
-				Dictionary<string, object> hold = (Dictionary<string, object>)d["parentReference"];
-				if (hold.ContainsKey("id"))
+				Dictionary<string, object> parentReference = (Dictionary<string, object>)properties["parentReference"];
+				if (parentReference.ContainsKey("id"))
 				{
-					base.Parent_Id = (hold["id"] as string);
+					base.Parent_Id = (parentReference["id"] as string);
 				}
 				else
 				{
 					base.Parent_Id = null;
 				}
-				if (hold.ContainsKey("driveId"))
+				if (parentReference.ContainsKey("driveId"))
 				{
-					this.SetDriveId(hold["driveId"] as string);
+					this.SetDriveId(parentReference["driveId"] as string);
 				}
 			}
 			// A drive root named "root" without a parent is shown under the display name if one is
@@ -203,37 +203,37 @@ namespace OneDriveBusiness
 				}
 				else
 				{
-					ICloudFolder sub = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetRootWithID(this.GetDriveId());
-					if (sub != null)
+					ICloudFolder root = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetRootWithID(this.GetDriveId());
+					if (root != null)
 					{
-						base.Name = sub.Name;
+						base.Name = root.Name;
 					}
 				}
 			}
-			Dictionary<string, object> files = d;
+			Dictionary<string, object> fileSystemInfo = properties;
 			// Timestamps come from fileSystemInfo when present, otherwise from the item itself. A
 			// value that fails to parse becomes DateTime.MinValue, and RoundtripKind keeps a
 			// trailing "Z" as UTC.
-			if (d.ContainsKey("fileSystemInfo"))
+			if (properties.ContainsKey("fileSystemInfo"))
 			{
-				files = (Dictionary<string, object>)d["fileSystemInfo"];
+				fileSystemInfo = (Dictionary<string, object>)properties["fileSystemInfo"];
 			}
 			DateTime dateTime;
-			DateTime.TryParse((string)files["createdDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
+			DateTime.TryParse((string)fileSystemInfo["createdDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
 			base.CreatedTime = dateTime;
-			DateTime.TryParse((string)files["lastModifiedDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
+			DateTime.TryParse((string)fileSystemInfo["lastModifiedDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
 			base.UpdatedTime = dateTime;
-			if (d.ContainsKey("size"))
+			if (properties.ContainsKey("size"))
 			{
-				base.Size = long.Parse(d["size"].ToString());
+				base.Size = long.Parse(properties["size"].ToString());
 			}
 			// Remote items and items with the "shared" facet count as shared.
-			this.isShared = (d.ContainsKey("remoteItem") || d.ContainsKey("shared"));
-			if (d.ContainsKey("webUrl"))
+			this.isShared = (properties.ContainsKey("remoteItem") || properties.ContainsKey("shared"));
+			if (properties.ContainsKey("webUrl"))
 			{
-				this.SetWebUrl(d["webUrl"] as string);
+				this.SetWebUrl(properties["webUrl"] as string);
 			}
-			this.resourcePath = this.BuildResourcePath(d);
+			this.resourcePath = this.BuildResourcePath(properties);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -585,7 +585,7 @@ namespace OneDriveBusiness
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override IUploader CreateUploader(Stream s, string fileName, long size, DateTime createDate, DateTime lastWriteDate, string md5)
+		public override IUploader CreateUploader(Stream stream, string fileName, long size, DateTime createDate, DateTime lastWriteDate, string md5)
 		{
 			// Locking this folder means that concurrent uploads into an unloaded folder run
 			// Refresh one at a time.
@@ -600,9 +600,9 @@ namespace OneDriveBusiness
 			// session-based SharePoint uploader.
 			if (size <= 0L)
 			{
-				return new SimpleUploader(this, s, fileName, size, createDate, lastWriteDate);
+				return new SimpleUploader(this, stream, fileName, size, createDate, lastWriteDate);
 			}
-			return new SharePointUploader(this, s, fileName, size, createDate, lastWriteDate, md5);
+			return new SharePointUploader(this, stream, fileName, size, createDate, lastWriteDate, md5);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -22,47 +22,47 @@ namespace OneDriveBusiness.Items {
             return webUrl;
         }
 
-        private void SetWebUrl(string d) {
-            webUrl = d;
+        private void SetWebUrl(string value) {
+            webUrl = value;
         }
 
         public string GetThumbnailUrl() {
             return thumbnailUrl;
         }
 
-        private void SetThumbnailUrl(string d) {
-            thumbnailUrl = d;
+        private void SetThumbnailUrl(string value) {
+            thumbnailUrl = value;
         }
 
         public string GetDriveId() {
             return driveId;
         }
 
-        private void SetDriveId(string d) {
-            driveId = d;
+        private void SetDriveId(string value) {
+            driveId = value;
         }
 
 
-        public OneDriveFile(Dictionary<string, object> properties, ICloudFolder d) {
+        public OneDriveFile(Dictionary<string, object> properties, ICloudFolder parent) {
             // The provider is taken from the parent folder.
-            _Parent = d;
-            CloudProvider = d.CloudProvider;
+            _Parent = parent;
+            CloudProvider = parent.CloudProvider;
             LoadProperties(properties);
         }
 
-        public OneDriveFile(Dictionary<string, object> properties, CloudProviderOneDriveForBusiness d) {
+        public OneDriveFile(Dictionary<string, object> properties, CloudProviderOneDriveForBusiness provider) {
             _Parent = null;
-            CloudProvider = d;
+            CloudProvider = provider;
             LoadProperties(properties);
         }
 
-        public override void CopyFrom(ICloudItem d) {
-            base.CopyFrom(d);
-            // Assumes d is a OneDriveFile; any other item causes a NullReferenceException.
-            resourcePath = (d as OneDriveFile).GetResourcePath();
-            SetWebUrl((d as OneDriveFile).GetWebUrl());
-            SetThumbnailUrl((d as OneDriveFile).GetThumbnailUrl());
-            SetDriveId((d as OneDriveFile).GetDriveId());
+        public override void CopyFrom(ICloudItem item) {
+            base.CopyFrom(item);
+            // Assumes item is a OneDriveFile; any other item causes a NullReferenceException.
+            resourcePath = (item as OneDriveFile).GetResourcePath();
+            SetWebUrl((item as OneDriveFile).GetWebUrl());
+            SetThumbnailUrl((item as OneDriveFile).GetThumbnailUrl());
+            SetDriveId((item as OneDriveFile).GetDriveId());
         }
 
         internal string GetResourcePath() {
@@ -98,11 +98,11 @@ namespace OneDriveBusiness.Items {
             return (CloudProvider as CloudProviderOneDriveForBusiness).GetJson(GetResourcePath() + @"/", "");
         }
 
-        private void LoadProperties(Dictionary<string, object> d) {
-            Name = (string)d["name"];
-            Id = (string)d["id"];
-            if (d.ContainsKey("parentReference")) {
-                var props = (Dictionary<string, object>)d["parentReference"];
+        private void LoadProperties(Dictionary<string, object> properties) {
+            Name = (string)properties["name"];
+            Id = (string)properties["id"];
+            if (properties.ContainsKey("parentReference")) {
+                var props = (Dictionary<string, object>)properties["parentReference"];
                 Parent_Id = props["id"] as string;
                 if (props.ContainsKey("driveId")) {
                     SetDriveId(props["driveId"] as string);
@@ -110,9 +110,9 @@ namespace OneDriveBusiness.Items {
             }
 
             // Without a fileSystemInfo object, the dates are read from the top-level properties.
-            Dictionary<string, object> fileSystemInfo = d;
-            if (d.ContainsKey("fileSystemInfo")) {
-                fileSystemInfo = (Dictionary<string, object>)d["fileSystemInfo"];
+            Dictionary<string, object> fileSystemInfo = properties;
+            if (properties.ContainsKey("fileSystemInfo")) {
+                fileSystemInfo = (Dictionary<string, object>)properties["fileSystemInfo"];
             }
             DateTime dt;
             // RoundtripKind keeps the kind given by the string's zone marker. If parsing fails, dt
@@ -122,15 +122,15 @@ namespace OneDriveBusiness.Items {
             DateTime.TryParse((string)fileSystemInfo["lastModifiedDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dt);
             UpdatedTime = dt;
             // "name", "id" and "size" are required; a missing key throws KeyNotFoundException.
-            Size = long.Parse(d["size"].ToString());
+            Size = long.Parse(properties["size"].ToString());
 
 
-            if (d.ContainsKey("webUrl")) {
-                SetWebUrl(d["webUrl"] as string);
+            if (properties.ContainsKey("webUrl")) {
+                SetWebUrl(properties["webUrl"] as string);
             }
-            SetThumbnailUrl(ExtractThumbnailUrl(d));
+            SetThumbnailUrl(ExtractThumbnailUrl(properties));
             // Runs last, after the drive id has been taken from ParentReference.
-            resourcePath = BuildResourcePath(d);
+            resourcePath = BuildResourcePath(properties);
         }
 
         /// <summary>
@@ -138,20 +138,20 @@ namespace OneDriveBusiness.Items {
         /// one from Parent_Id. Until then, this method, Delete, Move and Copy return false without
         /// calling the service.
         /// </summary>
-        public override CloudResult Rename(string d) {
+        public override CloudResult Rename(string newName) {
             if (_Parent == null)
                 return false;
 
             try {
                 // The new name is wrapped in quotes to form a JSON string value.
-                d = @"""" + d + @"""";
+                newName = @"""" + newName + @"""";
 
-                string j = "{\"name\": " + d + @"}";
-                string k = GetResourcePath();
-                var r = (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(k, j, "PATCH");
+                string body = "{\"name\": " + newName + @"}";
+                string path = GetResourcePath();
+                var response = (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(path, body, "PATCH");
                 // Reloading from the response keeps Name and resourcePath in step with the
                 // service.
-                LoadProperties(r);
+                LoadProperties(response);
                 return true;
             }
             catch (Exception ex) {
@@ -159,13 +159,13 @@ namespace OneDriveBusiness.Items {
             }
         }
 
-        public override bool Touch(DateTime d, DateTime d1) {
+        public override bool Touch(DateTime createdTime, DateTime updatedTime) {
             try {
                 // The format has no fraction or zone marker, so sub-second precision and
                 // DateTime.Kind are not sent.
-                string s = "{\"fileSystemInfo\" : {\"CreatedDateTime\": \"" + d.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "\", \"LastModifiedDateTime\": \"" + d1.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "\"}}";
-                var d3 =  (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), s, "PATCH");
-                LoadProperties(d3);
+                string body = "{\"fileSystemInfo\" : {\"CreatedDateTime\": \"" + createdTime.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "\", \"LastModifiedDateTime\": \"" + updatedTime.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "\"}}";
+                var properties =  (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), body, "PATCH");
+                LoadProperties(properties);
             }
             catch (WebException e) {
                 if (e.Response == null)
@@ -173,7 +173,7 @@ namespace OneDriveBusiness.Items {
 
                 using (Stream stream = e.Response.GetResponseStream())
                 using (StreamReader sr = new StreamReader(stream)) {
-                    string r = sr.ReadToEnd();
+                    string errorBody = sr.ReadToEnd();
                     return false;
                 }
             }
@@ -202,26 +202,26 @@ namespace OneDriveBusiness.Items {
             }
         }
 
-        public override CloudResult Move(ICloudFolder d) {
+        public override CloudResult Move(ICloudFolder destination) {
             if (_Parent == null)
                 return false;
 
-            if (d == Parent)
+            if (destination == Parent)
                 return false;
 
             try {
-                string s;
+                string body;
 
                 // A target folder with no drive id is addressed by id; otherwise by its drive id
                 // and id. A target that is not a OneDriveFolder ends in the catch
                 // and gives an error result.
-                if (string.IsNullOrEmpty((d as OneDriveFolder).GetDriveId()))
-                    s = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)d).Id + "\"}}";
+                if (string.IsNullOrEmpty((destination as OneDriveFolder).GetDriveId()))
+                    body = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)destination).Id + "\"}}";
                 else
-                    s = "{\"parentReference\":{\"driveId\":\"" + (d as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)d).Id + "\"}}";
+                    body = "{\"parentReference\":{\"driveId\":\"" + (destination as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)destination).Id + "\"}}";
 
-                var r = (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), s, "PATCH");
-                LoadProperties(r);
+                var response = (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), body, "PATCH");
+                LoadProperties(response);
                 // Local lists are moved only after the PATCH succeeds, so a failed move leaves
                 // them as they were.
                 if (_Parent != null)
@@ -229,9 +229,9 @@ namespace OneDriveBusiness.Items {
                         _Parent.Files.Remove(this);
 
 
-                _Parent = d;
-                if (d.Files != null)
-                    d.Files.Add(this);
+                _Parent = destination;
+                if (destination.Files != null)
+                    destination.Files.Add(this);
 
                 return true;
             }
@@ -240,39 +240,39 @@ namespace OneDriveBusiness.Items {
             }
         }
 
-        public override CloudResult Copy(ICloudFolder d) {
+        public override CloudResult Copy(ICloudFolder destination) {
             if (_Parent == null)
                 return false;
 
-            if (d == Parent)
+            if (destination == Parent)
                 return false;
 
             try {
-                string s;
+                string body;
 
-                if (string.IsNullOrEmpty((d as OneDriveFolder).GetDriveId()))
-                    s = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)d).Id + "\"}}";
+                if (string.IsNullOrEmpty((destination as OneDriveFolder).GetDriveId()))
+                    body = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)destination).Id + "\"}}";
                 else
-                    s = "{\"parentReference\":{\"driveId\":\"" + (d as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)d).Id + "\"}}";
+                    body = "{\"parentReference\":{\"driveId\":\"" + (destination as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)destination).Id + "\"}}";
 
                 using (WebClient w = new WebClient()) {
                     w.Encoding = Encoding.UTF8;
 
                     w.Headers.Add("Authorization", "Bearer " + (CloudProvider as CloudProviderOneDriveForBusiness).GetAccessToken());
                     w.Headers.Add(HttpRequestHeader.ContentType, "application/json");
-                    w.UploadString((CloudProvider as CloudProviderOneDriveForBusiness).RouteBase + GetResourcePath() + "/copy", "POST", s);
-                    string s3 = w.ResponseHeaders["Location"];
+                    w.UploadString((CloudProvider as CloudProviderOneDriveForBusiness).RouteBase + GetResourcePath() + "/copy", "POST", body);
+                    string monitorUrl = w.ResponseHeaders["Location"];
                     string copyError = null;
                     try {
                         // The Location response header is polled every 2 seconds, at most 1200
                         // times, so the wait is capped at about 40 minutes. An error while polling
                         // fails the copy.
                         int timeout = 1200;
-                        using (WebClient w2 = new WebClient()) {
+                        using (WebClient monitorClient = new WebClient()) {
                             string res;
                             do {
                                 System.Threading.Thread.Sleep(2000);
-                                res = w2.DownloadString(s3);
+                                res = monitorClient.DownloadString(monitorUrl);
                                 timeout--;
                             } while (!res.Contains("\"percentageComplete\":100") && !res.Contains("status\":\"failed") && timeout > 0);
                             if (!res.Contains("\"percentageComplete\":100"))
@@ -288,7 +288,7 @@ namespace OneDriveBusiness.Items {
                         throw new Exception(copyError);
                 }
 
-                d.Refresh();
+                destination.Refresh();
                 return true;
             }
             catch (WebException ex) {
@@ -299,7 +299,7 @@ namespace OneDriveBusiness.Items {
             }
         }
 
-        public override IDownloader CreateDownloader(ref string d) {
+        public override IDownloader CreateDownloader(ref string error) {
             return new SharePointDownloader(this, null);
         }
 
@@ -315,13 +315,13 @@ namespace OneDriveBusiness.Items {
                     var thumbnails = CloudProviderOneDriveForBusiness.JsonList(properties["thumbnails"]);
                     string url = "";
                     if (thumbnails.Count > 0) {
-                        var s3 = (Dictionary<string, object>)thumbnails[0];
-                        if (s3.ContainsKey("large"))
-                            url = (string)(s3["large"] as Dictionary<string, object>)["url"];
-                        else if (s3.ContainsKey("small"))
-                            url = (string)(s3["small"] as Dictionary<string, object>)["url"];
-                        else if (s3.ContainsKey("medium"))
-                            url = (string)(s3["medium"] as Dictionary<string, object>)["url"];
+                        var thumbnailSet = (Dictionary<string, object>)thumbnails[0];
+                        if (thumbnailSet.ContainsKey("large"))
+                            url = (string)(thumbnailSet["large"] as Dictionary<string, object>)["url"];
+                        else if (thumbnailSet.ContainsKey("small"))
+                            url = (string)(thumbnailSet["small"] as Dictionary<string, object>)["url"];
+                        else if (thumbnailSet.ContainsKey("medium"))
+                            url = (string)(thumbnailSet["medium"] as Dictionary<string, object>)["url"];
                         else
                             return null;
                     }
@@ -345,12 +345,12 @@ namespace OneDriveBusiness.Items {
 
             try {
                 if (string.IsNullOrEmpty(GetThumbnailUrl())) {
-                    Dictionary<string, object> r1 = FetchThumbnails();
+                    Dictionary<string, object> response = FetchThumbnails();
                     // The fetched "value" array is wrapped under a "thumbnails" key so
                     // ExtractThumbnailUrl can read it the same way as item properties.
-                    Dictionary<string, object> d3 = new Dictionary<string, object>();
-                    d3.Add("thumbnails", r1["value"]);
-                    SetThumbnailUrl( ExtractThumbnailUrl(d3));
+                    Dictionary<string, object> wrapped = new Dictionary<string, object>();
+                    wrapped.Add("thumbnails", response["value"]);
+                    SetThumbnailUrl( ExtractThumbnailUrl(wrapped));
                 }
 
                 if (!string.IsNullOrEmpty(GetThumbnailUrl())) {
@@ -383,16 +383,16 @@ namespace OneDriveBusiness.Items {
             // the download URL. Failures here are not caught and reach the caller.
             httpWebRequest.AllowAutoRedirect = false;
             HttpWebResponse webResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-            string s3 = webResponse.Headers["Location"];
+            string location = webResponse.Headers["Location"];
             webResponse.Close();
-            return s3;
+            return location;
         }
 
         public override string GetShareLink() {
             try {
                 // Asks for an anonymous view link. Any failure returns an empty string, not null.
-                string s = "{\"type\":\"view\",\"scope\":\"anonymous\"}";
-                return ((CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath() + "/createLink", s, "POST")["link"] as Dictionary<string, object>)["webUrl"] as string;
+                string body = "{\"type\":\"view\",\"scope\":\"anonymous\"}";
+                return ((CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath() + "/createLink", body, "POST")["link"] as Dictionary<string, object>)["webUrl"] as string;
             }
             catch {
                 return "";
@@ -402,10 +402,10 @@ namespace OneDriveBusiness.Items {
         public override CloudResult GetVersions() {
             List<FileVersion> list = new List<FileVersion>();
             try {
-                var r = (CloudProvider as CloudProviderOneDriveForBusiness).GetJson(GetResourcePath() + "/versions", "");
+                var response = (CloudProvider as CloudProviderOneDriveForBusiness).GetJson(GetResourcePath() + "/versions", "");
                 // A response without "value" gives an OK result with an empty list.
-                if (r.ContainsKey("value")) {
-                    var versions = CloudProviderOneDriveForBusiness.JsonList(r["value"]);
+                if (response.ContainsKey("value")) {
+                    var versions = CloudProviderOneDriveForBusiness.JsonList(response["value"]);
                     foreach (Dictionary<string, object> item in versions) {
                         // Each version is built on its own, so one bad entry is skipped without
                         // dropping the rest.
@@ -424,20 +424,20 @@ namespace OneDriveBusiness.Items {
             }
         }
 
-        public override IDownloader GetVersionDownloader(FileVersion d) {
-            return new SharePointDownloader(this, "versions/" + d.Id);
+        public override IDownloader GetVersionDownloader(FileVersion version) {
+            return new SharePointDownloader(this, "versions/" + version.Id);
         }
 
         public override List<PropertiesPage> GetPropertiesPages() {
-            var r = new List<PropertiesPage>();
-            var r1 = new VersionsPropertiesPage(Utils.GetGlobalizationString("Versions"), this, false);
-            r.Add(r1);
-            return r;
+            var pages = new List<PropertiesPage>();
+            var versionsPage = new VersionsPropertiesPage(Utils.GetGlobalizationString("Versions"), this, false);
+            pages.Add(versionsPage);
+            return pages;
         }
 
-        public override CloudResult RestoreVersion(FileVersion d) {
+        public override CloudResult RestoreVersion(FileVersion version) {
             try {
-                (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath() + "/versions/" + d.Id + "/restoreVersion", "", "POST");
+                (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath() + "/versions/" + version.Id + "/restoreVersion", "", "POST");
                 return new CloudResultOk();
             }
             catch (Exception ex) {
