@@ -49,7 +49,7 @@ namespace CloudClientOneDriveForBusiness
 					closeTimer.Enabled = true;
 					return;
 				}
-				string code = e.Url.Query.ToString().Replace("?code=","");
+				string code = e.Url.Query.Replace("?code=","");
 				WebClient client = new WebClient();
 				
 				client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";

@@ -232,7 +232,7 @@ namespace CloudSharePoint
                     if (obj.ContainsKey("folder")) //folder
                     {
                         OneDriveFolder folder = new OneDriveFolder(obj, this);
-                        if ((folder as IFileSystemItem).Name.ToLower().Contains(_handler.TextLower))
+                        if (folder.Name.ToLower().Contains(_handler.TextLower))
                         {
                             objects.Add(folder);
                         }
@@ -240,7 +240,7 @@ namespace CloudSharePoint
                     else
                     {
                         OneDriveFile file = new OneDriveFile(obj, this);
-                        if ((file as IFileSystemItem).Name.ToLower().Contains(_handler.TextLower))
+                        if (file.Name.ToLower().Contains(_handler.TextLower))
                         {
                             objects.Add(file);
                         }

@@ -249,8 +249,7 @@ namespace OneDriveBusiness
 			}
 			if (folderOrFile.ContainsKey("folder"))
 			{
-				OneDriveFolder newItem = new OneDriveFolder(folderOrFile, this);
-				folders.Add(newItem);
+				folders.Add(new OneDriveFolder(folderOrFile, this));
 				return;
 			}
 			// A remote item is added as a folder when it is one, else as a file.
@@ -258,16 +257,14 @@ namespace OneDriveBusiness
 			{
 				if ((folderOrFile["remoteItem"] as Dictionary<string, object>).ContainsKey("folder"))
 				{
-					OneDriveFolder newItem2 = new OneDriveFolder(folderOrFile, this);
-					folders.Add(newItem2);
+					folders.Add(new OneDriveFolder(folderOrFile, this));
 					return;
 				}
 				files.Add(new OneDriveFile(folderOrFile, this));
 			}
 			else
 			{
-				OneDriveFile newItem4 = new OneDriveFile(folderOrFile, this);
-				files.Add(newItem4);
+				files.Add(new OneDriveFile(folderOrFile, this));
 			}
 		}
 

@@ -106,7 +106,7 @@ namespace UploadHandlers
                     "\"LastModifiedDateTime\": \"" + m_UpdatedTime.ToString("s") + "\"" +
                     "}}";
 
-                string relativePath = ((parent as IFileSystemItem).FullPath);
+                string relativePath = parent.FullPath;
                 if (relativePath.StartsWith("root"))
                     relativePath = relativePath.Substring(4);
                 if (relativePath.StartsWith("/"))
@@ -261,7 +261,7 @@ namespace UploadHandlers
             {
                 lock (parent.Files)
                 {
-                    ICloudFile toRemove = parent.Files.Find((@file) => @file.Name == (newFile as IFileSystemItem).Name);
+                    ICloudFile toRemove = parent.Files.Find((@file) => @file.Name == newFile.Name);
                     if (toRemove != null)
                         parent.Files.Remove(toRemove);
                     parent.Files.Add(newFile);

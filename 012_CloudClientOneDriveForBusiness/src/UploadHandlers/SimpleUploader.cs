@@ -51,7 +51,7 @@ namespace UploadHandlers
             {
                 lock (parent.Files)
                 {
-                    parent.Files.RemoveAll(f => f.Name == (newFile as IFileSystemItem).Name);
+                    parent.Files.RemoveAll(f => f.Name == newFile.Name);
                     parent.Files.Add(newFile);
                 }
             }

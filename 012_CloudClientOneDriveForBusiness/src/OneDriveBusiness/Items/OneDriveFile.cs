@@ -216,9 +216,9 @@ namespace OneDriveBusiness.Items {
                 // and id. A target that is not a OneDriveFolder ends in the catch
                 // and gives an error result.
                 if (string.IsNullOrEmpty((destination as OneDriveFolder).GetDriveId()))
-                    body = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)destination).Id + "\"}}";
+                    body = "{\"parentReference\":{\"id\": \"" + destination.Id + "\"}}";
                 else
-                    body = "{\"parentReference\":{\"driveId\":\"" + (destination as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)destination).Id + "\"}}";
+                    body = "{\"parentReference\":{\"driveId\":\"" + (destination as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + destination.Id + "\"}}";
 
                 var response = (CloudProvider as CloudProviderOneDriveForBusiness).RequestJson(GetResourcePath(), body, "PATCH");
                 LoadProperties(response);
@@ -251,9 +251,9 @@ namespace OneDriveBusiness.Items {
                 string body;
 
                 if (string.IsNullOrEmpty((destination as OneDriveFolder).GetDriveId()))
-                    body = "{\"parentReference\":{\"id\": \"" + ((ICloudItem)destination).Id + "\"}}";
+                    body = "{\"parentReference\":{\"id\": \"" + destination.Id + "\"}}";
                 else
-                    body = "{\"parentReference\":{\"driveId\":\"" + (destination as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + ((ICloudItem)destination).Id + "\"}}";
+                    body = "{\"parentReference\":{\"driveId\":\"" + (destination as OneDriveFolder).GetDriveId() + "\",\"id\":\"" + destination.Id + "\"}}";
 
                 using (WebClient w = new WebClient()) {
                     w.Encoding = Encoding.UTF8;
