@@ -276,33 +276,33 @@ namespace OneDriveBusiness
 				// The name is rebuilt from displayName each time, so repeated refreshes do not
 				// stack the suffix.
 				base.Name = this.displayName + " (Shared with me)";
-				List<ICloudFolder> newSub = new List<ICloudFolder>();
-				List<ICloudFile> newF = new List<ICloudFile>();
+				List<ICloudFolder> newFolders = new List<ICloudFolder>();
+				List<ICloudFile> newFiles = new List<ICloudFile>();
 				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetJson("/me/drive/sharedWithMe", string.Empty);
 				if (dictionary.Count == 0 || !dictionary.ContainsKey("value"))
 				{
 					return false;
 				}
-				foreach (Dictionary<string, object> dictionary2 in CloudProviderOneDriveForBusiness.JsonList(dictionary["value"]))
+				foreach (Dictionary<string, object> sharedItem in CloudProviderOneDriveForBusiness.JsonList(dictionary["value"]))
 				{
 					try
 					{
-						Dictionary<string, object> oth = (Dictionary<string, object>)dictionary2["remoteItem"];
-						string parentDrId = (string)((Dictionary<string, object>)oth["parentReference"])["driveId"];
+						Dictionary<string, object> remoteItem = (Dictionary<string, object>)sharedItem["remoteItem"];
+						string parentDrId = (string)((Dictionary<string, object>)remoteItem["parentReference"])["driveId"];
 						// Keeps only shared items whose owning drive id appears inside this
 						// folder's Id. Any entry that lacks remoteItem, parentReference or driveId
 						// is skipped without failing the whole listing.
 						if (base.Id.Contains(parentDrId))
 						{
-							this.AddItem(oth, newSub, newF);
+							this.AddItem(remoteItem, newFolders, newFiles);
 						}
 					}
 					catch
 					{
 					}
 				}
-				base.SetSubDirectories(newSub);
-				base.SetFiles(newF);
+				base.SetSubDirectories(newFolders);
+				base.SetFiles(newFiles);
 			}
 			catch
 			{
@@ -622,8 +622,8 @@ namespace OneDriveBusiness
 			{
 				string content = "{\"type\":\"view\", \"scope\":\"anonymous\"}";
 				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).RequestJson(this.GetResourcePath() + "/permissions", content, "POST");
-				Dictionary<string, object> dictionary2 = dictionary["link"] as Dictionary<string, object>;
-				result = (dictionary2["webUrl"] as string);
+				Dictionary<string, object> link = dictionary["link"] as Dictionary<string, object>;
+				result = (link["webUrl"] as string);
 			}
 			catch
 			{
