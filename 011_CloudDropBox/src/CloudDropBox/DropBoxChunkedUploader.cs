@@ -127,7 +127,7 @@ namespace CloudDropBox
 		{
 			JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer
 			{
-				MaxJsonLength = 2147483647
+				MaxJsonLength = int.MaxValue
 			};
 			var dictionary = javaScriptSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(base.State);
 			DateTime.TryParse((string)dictionary["expires"], null, DateTimeStyles.RoundtripKind, out this.sessionExpires);
@@ -229,7 +229,7 @@ namespace CloudDropBox
 				string response = webClient.UploadString("https://api-content.dropbox.com/1/commit_chunked_upload/auto" + Uri.EscapeDataString(this.targetFolder.Id) + "/" + Uri.EscapeDataString(m_Filename), "upload_id=" + this.uploadId);
 				JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				System.Collections.Generic.Dictionary<string, object> properties = javaScriptSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(response);
 				DropBoxFile newFile = new DropBoxFile(properties, this.targetFolder);

@@ -59,7 +59,7 @@ namespace CloudDropBox
 		{
 			JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer
 			{
-				MaxJsonLength = 2147483647
+				MaxJsonLength = int.MaxValue
 			};
 			var dictionary = javaScriptSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(response);
 			DropBoxFile newFile = new DropBoxFile(dictionary, this.targetFolder);
