@@ -181,7 +181,7 @@ namespace YandexDiskFolders
             var serializer = new JavaScriptSerializer();
             // This raises the serializer's default length limit so large listing pages are not
             // rejected.
-            serializer.MaxJsonLength = 2147483647;
+            serializer.MaxJsonLength = int.MaxValue;
 
             List<ICloudFolder> folders = new List<ICloudFolder>();
             List<ICloudFile> files = new List<ICloudFile>();
@@ -253,7 +253,7 @@ namespace YandexDiskFolders
                 string response = (CloudProvider as CloudProviderYandex).SendRequest(@"resources", @"?path=" + HttpUtility.UrlEncode(CloudProviderYandex.CombineUrl(Id, name)), @"PUT");
 
                 var serializer = new JavaScriptSerializer();
-                serializer.MaxJsonLength = 2147483647;
+                serializer.MaxJsonLength = int.MaxValue;
 
                 // A response containing "href" is taken as success. The folder is then reloaded so
                 // the new subfolder appears in SubDirectories.
@@ -294,7 +294,7 @@ namespace YandexDiskFolders
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(response);
                     if (dictionary.ContainsKey(@"href"))
                     {
                         succeeded = (CloudProvider as CloudProviderYandex).WaitForConfirmation((string)dictionary[@"href"]);
@@ -331,7 +331,7 @@ namespace YandexDiskFolders
             try
             {
                 string response = (CloudProvider as CloudProviderYandex).SendRequest("resources/publish", "?path=" + HttpUtility.UrlEncode(Id), "PUT");
-                var jss = new JavaScriptSerializer() { MaxJsonLength = 2147483647 };
+                var jss = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue };
                 Dictionary<string, object> dictionary = jss.Deserialize<Dictionary<string, object>>(response);
                 if (dictionary.ContainsKey(@"href"))
                 {
@@ -365,7 +365,7 @@ namespace YandexDiskFolders
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(response);
                     // 201 - File was succesfully moved
                     // 202 - Accepted
                     if (dictionary.ContainsKey(@"href"))
@@ -455,7 +455,7 @@ namespace YandexDiskFolders
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(response);
                     // 201 - File was succesfully moved
                     // 202 - Accepted
                     if (dictionary.ContainsKey(@"href"))
@@ -505,7 +505,7 @@ namespace YandexDiskFolders
                 }
                 else
                 {
-                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = 2147483647 }.Deserialize<Dictionary<string, object>>(response);
+                    Dictionary<string, object> dictionary = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(response);
                     // 202 - Accepted
                     if (dictionary.ContainsKey(@"href"))
                     {
