@@ -4,7 +4,6 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Web.Script.Serialization;
 using CloudClient.CloudDropBox;
-using HDOFLAHDBFOGAAKEOPKBEBNLPIHBCIINCGCC;
 
 namespace CloudDropBox
 {
@@ -32,8 +31,8 @@ namespace CloudDropBox
 			{
 				// overwrite=false and autorename=false leave any existing file with this name
 				// untouched.
-				this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create("https://api-content.dropbox.com/1/files_put/auto/" + Uri.EscapeDataString(((CloudClient.Model.ICloudItem)this.targetFolder).Id) + "/" + Uri.EscapeDataString(m_Filename) + "?overwrite=false&autorename=false&rev=" + CloudProviderDropBox.UrlEncode(""));
-				this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (((CloudClient.Model.ICloudItem)this.targetFolder).CloudProvider as CloudProviderDropBox).GetAccessToken());
+				this.m_HTTPRequest = (HttpWebRequest)WebRequest.Create("https://api-content.dropbox.com/1/files_put/auto/" + Uri.EscapeDataString(this.targetFolder.Id) + "/" + Uri.EscapeDataString(m_Filename) + "?overwrite=false&autorename=false&rev=" + CloudProviderDropBox.UrlEncode(""));
+				this.m_HTTPRequest.Headers.Add("Authorization", "Bearer " + (this.targetFolder.CloudProvider as CloudProviderDropBox).GetAccessToken());
 				this.m_HTTPRequest.Method = "PUT";
 				this.m_HTTPRequest.KeepAlive = false;
 				this.m_HTTPRequest.ReadWriteTimeout = 260000;
@@ -60,7 +59,7 @@ namespace CloudDropBox
 		{
 			JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer
 			{
-				MaxJsonLength = 2147483647
+				MaxJsonLength = int.MaxValue
 			};
 			var dictionary = javaScriptSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(response);
 			DropBoxFile newFile = new DropBoxFile(dictionary, this.targetFolder);

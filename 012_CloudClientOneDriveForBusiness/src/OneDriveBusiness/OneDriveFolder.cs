@@ -173,24 +173,24 @@ namespace OneDriveBusiness
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void ParseProperties(Dictionary<string, object> d)
+		private void ParseProperties(Dictionary<string, object> properties)
 		{
-			base.Name = (string)d["name"];
-			base.Id = (string)d["id"];
-			if (d.ContainsKey("parentReference"))
+			base.Name = (string)properties["name"];
+			base.Id = (string)properties["id"];
+			if (properties.ContainsKey("parentReference"))
 			{
-				Dictionary<string, object> hold = (Dictionary<string, object>)d["parentReference"];
-				if (hold.ContainsKey("id"))
+				Dictionary<string, object> parentReference = (Dictionary<string, object>)properties["parentReference"];
+				if (parentReference.ContainsKey("id"))
 				{
-					base.Parent_Id = (hold["id"] as string);
+					base.Parent_Id = (parentReference["id"] as string);
 				}
 				else
 				{
 					base.Parent_Id = null;
 				}
-				if (hold.ContainsKey("driveId"))
+				if (parentReference.ContainsKey("driveId"))
 				{
-					this.SetDriveId(hold["driveId"] as string);
+					this.SetDriveId(parentReference["driveId"] as string);
 				}
 			}
 			// A drive root named "root" without a parent is shown under the display name if one is
@@ -203,37 +203,37 @@ namespace OneDriveBusiness
 				}
 				else
 				{
-					ICloudFolder sub = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetRootWithID(this.GetDriveId());
-					if (sub != null)
+					ICloudFolder root = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetRootWithID(this.GetDriveId());
+					if (root != null)
 					{
-						base.Name = sub.Name;
+						base.Name = root.Name;
 					}
 				}
 			}
-			Dictionary<string, object> files = d;
+			Dictionary<string, object> fileSystemInfo = properties;
 			// Timestamps come from fileSystemInfo when present, otherwise from the item itself. A
 			// value that fails to parse becomes DateTime.MinValue, and RoundtripKind keeps a
 			// trailing "Z" as UTC.
-			if (d.ContainsKey("fileSystemInfo"))
+			if (properties.ContainsKey("fileSystemInfo"))
 			{
-				files = (Dictionary<string, object>)d["fileSystemInfo"];
+				fileSystemInfo = (Dictionary<string, object>)properties["fileSystemInfo"];
 			}
 			DateTime dateTime;
-			DateTime.TryParse((string)files["createdDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
+			DateTime.TryParse((string)fileSystemInfo["createdDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
 			base.CreatedTime = dateTime;
-			DateTime.TryParse((string)files["lastModifiedDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
+			DateTime.TryParse((string)fileSystemInfo["lastModifiedDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dateTime);
 			base.UpdatedTime = dateTime;
-			if (d.ContainsKey("size"))
+			if (properties.ContainsKey("size"))
 			{
-				base.Size = long.Parse(d["size"].ToString());
+				base.Size = long.Parse(properties["size"].ToString());
 			}
 			// Remote items and items with the "shared" facet count as shared.
-			this.isShared = (d.ContainsKey("remoteItem") || d.ContainsKey("shared"));
-			if (d.ContainsKey("webUrl"))
+			this.isShared = (properties.ContainsKey("remoteItem") || properties.ContainsKey("shared"));
+			if (properties.ContainsKey("webUrl"))
 			{
-				this.SetWebUrl(d["webUrl"] as string);
+				this.SetWebUrl(properties["webUrl"] as string);
 			}
-			this.resourcePath = this.BuildResourcePath(d);
+			this.resourcePath = this.BuildResourcePath(properties);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -249,8 +249,7 @@ namespace OneDriveBusiness
 			}
 			if (folderOrFile.ContainsKey("folder"))
 			{
-				OneDriveFolder newItem = new OneDriveFolder(folderOrFile, this);
-				folders.Add(newItem);
+				folders.Add(new OneDriveFolder(folderOrFile, this));
 				return;
 			}
 			// A remote item is added as a folder when it is one, else as a file.
@@ -258,16 +257,14 @@ namespace OneDriveBusiness
 			{
 				if ((folderOrFile["remoteItem"] as Dictionary<string, object>).ContainsKey("folder"))
 				{
-					OneDriveFolder newItem2 = new OneDriveFolder(folderOrFile, this);
-					folders.Add(newItem2);
+					folders.Add(new OneDriveFolder(folderOrFile, this));
 					return;
 				}
 				files.Add(new OneDriveFile(folderOrFile, this));
 			}
 			else
 			{
-				OneDriveFile newItem4 = new OneDriveFile(folderOrFile, this);
-				files.Add(newItem4);
+				files.Add(new OneDriveFile(folderOrFile, this));
 			}
 		}
 
@@ -279,33 +276,33 @@ namespace OneDriveBusiness
 				// The name is rebuilt from displayName each time, so repeated refreshes do not
 				// stack the suffix.
 				base.Name = this.displayName + " (Shared with me)";
-				List<ICloudFolder> newSub = new List<ICloudFolder>();
-				List<ICloudFile> newF = new List<ICloudFile>();
+				List<ICloudFolder> newFolders = new List<ICloudFolder>();
+				List<ICloudFile> newFiles = new List<ICloudFile>();
 				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).GetJson("/me/drive/sharedWithMe", string.Empty);
 				if (dictionary.Count == 0 || !dictionary.ContainsKey("value"))
 				{
 					return false;
 				}
-				foreach (Dictionary<string, object> dictionary2 in CloudProviderOneDriveForBusiness.JsonList(dictionary["value"]))
+				foreach (Dictionary<string, object> sharedItem in CloudProviderOneDriveForBusiness.JsonList(dictionary["value"]))
 				{
 					try
 					{
-						Dictionary<string, object> oth = (Dictionary<string, object>)dictionary2["remoteItem"];
-						string parentDrId = (string)((Dictionary<string, object>)oth["parentReference"])["driveId"];
+						Dictionary<string, object> remoteItem = (Dictionary<string, object>)sharedItem["remoteItem"];
+						string parentDrId = (string)((Dictionary<string, object>)remoteItem["parentReference"])["driveId"];
 						// Keeps only shared items whose owning drive id appears inside this
 						// folder's Id. Any entry that lacks remoteItem, parentReference or driveId
 						// is skipped without failing the whole listing.
 						if (base.Id.Contains(parentDrId))
 						{
-							this.AddItem(oth, newSub, newF);
+							this.AddItem(remoteItem, newFolders, newFiles);
 						}
 					}
 					catch
 					{
 					}
 				}
-				base.SetSubDirectories(newSub);
-				base.SetFiles(newF);
+				base.SetSubDirectories(newFolders);
+				base.SetFiles(newFiles);
 			}
 			catch
 			{
@@ -585,7 +582,7 @@ namespace OneDriveBusiness
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override IUploader CreateUploader(Stream s, string fileName, long size, DateTime createDate, DateTime lastWriteDate, string md5)
+		public override IUploader CreateUploader(Stream stream, string fileName, long size, DateTime createDate, DateTime lastWriteDate, string md5)
 		{
 			// Locking this folder means that concurrent uploads into an unloaded folder run
 			// Refresh one at a time.
@@ -600,9 +597,9 @@ namespace OneDriveBusiness
 			// session-based SharePoint uploader.
 			if (size <= 0L)
 			{
-				return new SimpleUploader(this, s, fileName, size, createDate, lastWriteDate);
+				return new SimpleUploader(this, stream, fileName, size, createDate, lastWriteDate);
 			}
-			return new SharePointUploader(this, s, fileName, size, createDate, lastWriteDate, md5);
+			return new SharePointUploader(this, stream, fileName, size, createDate, lastWriteDate, md5);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -625,8 +622,8 @@ namespace OneDriveBusiness
 			{
 				string content = "{\"type\":\"view\", \"scope\":\"anonymous\"}";
 				Dictionary<string, object> dictionary = ((CloudProviderOneDriveForBusiness)base.CloudProvider).RequestJson(this.GetResourcePath() + "/permissions", content, "POST");
-				Dictionary<string, object> dictionary2 = dictionary["link"] as Dictionary<string, object>;
-				result = (dictionary2["webUrl"] as string);
+				Dictionary<string, object> link = dictionary["link"] as Dictionary<string, object>;
+				result = (link["webUrl"] as string);
 			}
 			catch
 			{
