@@ -13,9 +13,9 @@ using CloudNaver.Folders;
 using WebCookies;
 
 // Missing in the part; written from what its files call on it: the request helper with its two
-// argument orders (method + path, or path + form data), the delete (E7), the top folders (OP),
-// thumbnails (qq), the list conversion of the listings (qj), the cookie session (tl, Jy), the
-// user id of the download links (V1) and the space (RefreshQuota, a .nhn route like the others). The sign-in takes the user name and password and keeps the
+// argument orders (method + path, or path + form data), the delete, the top folders, the
+// thumbnails, the list conversion of the listings, the cookie session, the user id of the
+// download links and the space (RefreshQuota, a .nhn route like the others). The sign-in takes the user name and password and keeps the
 // session cookies the service sets. The name is the one the program's registry uses for Naver.
 namespace CloudNaver
 {
@@ -103,7 +103,7 @@ namespace CloudNaver
         {
             try
             {
-                Dictionary<string, object> json = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(xX("GET", "APGetDiskSpace.nhn", true, true, false));
+                Dictionary<string, object> json = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(SendRequest("GET", "APGetDiskSpace.nhn", true, true, false));
                 if (json["resultcode"] as string != "sucess")
                     return false;
                 Dictionary<string, object> space = (Dictionary<string, object>)json["fileList"];
@@ -128,7 +128,7 @@ namespace CloudNaver
         /// the session cookies; relogin signs in again once when the answer is 401; errorBody
         /// returns the text of an error answer instead of throwing.
         /// </summary>
-        internal string xX(string first, string second, bool session, bool relogin, bool errorBody)
+        internal string SendRequest(string first, string second, bool session, bool relogin, bool errorBody)
         {
             bool isMethod = first == "GET" || first == "POST" || first == "PUT";
             string url = isMethod ? second : first.TrimStart('/');
@@ -150,7 +150,7 @@ namespace CloudNaver
             }
             catch (WebException ex) when (relogin && ex.Response is HttpWebResponse && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Unauthorized && Login())
             {
-                return xX(first, second, session, false, errorBody);
+                return SendRequest(first, second, session, false, errorBody);
             }
             catch (WebException ex) when (errorBody && ex.Response != null)
             {
@@ -161,17 +161,17 @@ namespace CloudNaver
         /// <summary>
         /// Deletes a folder ("a/b/") or a file ("a/b.txt"), given without its leading "/".
         /// </summary>
-        internal string E7(string path)
+        internal string DeleteItem(string path)
         {
             if (path.EndsWith("/"))
-                return xX("POST", "APDeleteFolder.nhn?folderPath=" + HttpUtility.UrlEncode("/" + path), true, true, false);
-            return xX("api/v1/storage/node/delete", "path=" + HttpUtility.UrlEncode("/" + path), true, true, false);
+                return SendRequest("POST", "APDeleteFolder.nhn?folderPath=" + HttpUtility.UrlEncode("/" + path), true, true, false);
+            return SendRequest("api/v1/storage/node/delete", "path=" + HttpUtility.UrlEncode("/" + path), true, true, false);
         }
 
         /// <summary>
         /// The loaded top folder with this id, or null.
         /// </summary>
-        internal ICloudFolder OP(string id)
+        internal ICloudFolder FindRoot(string id)
         {
             return _Roots == null ? null : _Roots.Find(f => f.Id == id);
         }
@@ -179,7 +179,7 @@ namespace CloudNaver
         /// <summary>
         /// A file's thumbnail, by its id path or by a stored preview path; null when there is none.
         /// </summary>
-        internal byte[] qq(bool byIdPath, string path, string type = "T1")
+        internal byte[] GetThumbnail(bool byIdPath, string path, string type = "T1")
         {
             try
             {
@@ -196,7 +196,7 @@ namespace CloudNaver
             }
         }
 
-        internal static ArrayList qj(object list)
+        internal static ArrayList AsArrayList(object list)
         {
             return (ArrayList)list;
         }
@@ -204,7 +204,7 @@ namespace CloudNaver
         /// <summary>
         /// Sends the session cookies with a request of the uploader or the downloader.
         /// </summary>
-        internal void tl(HttpWebRequest request)
+        internal void AddSessionCookies(HttpWebRequest request)
         {
             request.CookieContainer = client.Cookies();
         }
@@ -212,7 +212,7 @@ namespace CloudNaver
         /// <summary>
         /// Renews the session (the download answers 404 once it has lapsed).
         /// </summary>
-        internal void Jy()
+        internal void RenewSession()
         {
             Login();
         }
@@ -220,7 +220,7 @@ namespace CloudNaver
         /// <summary>
         /// The signed-in user's id.
         /// </summary>
-        internal string V1()
+        internal string GetUserId()
         {
             return user;
         }

@@ -27,7 +27,7 @@ namespace CloudUpload
         {
             
             string url = "https://apis.naver.com/mybox/mybox/uploadToPath_1_0x?c=mybox&dstPath=/" + this.m_Size + "/" + path;
-            string response = (folder.CloudProvider as CloudNaver.CloudProviderNaver).xX("POST", url, true, true, false);
+            string response = (folder.CloudProvider as CloudNaver.CloudProviderNaver).SendRequest("POST", url, true, true, false);
 
             Dictionary<string, object> d = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(response);
             // Registering the path succeeds only on state "success" or "overwritten". Any other
@@ -53,7 +53,7 @@ namespace CloudUpload
             
             m_HTTPRequest = (System.Net.HttpWebRequest)WebRequest.Create("https://u8001.naver.com/" + u);
 
-            (folder.CloudProvider as CloudNaver.CloudProviderNaver).tl(m_HTTPRequest);
+            (folder.CloudProvider as CloudNaver.CloudProviderNaver).AddSessionCookies(m_HTTPRequest);
 
             m_HTTPRequest.Method = "POST";
             m_HTTPRequest.KeepAlive = true;

@@ -122,11 +122,11 @@ namespace NaverCloudItems
             {
                 if (m_IsAvailableForThumb)
                 {
-                    bThumb = ((CloudProviderNaver)this.CloudProvider).qq(true, sIDPath);
+                    bThumb = ((CloudProviderNaver)this.CloudProvider).GetThumbnail(true, sIDPath);
                 }
                 else
                 {
-                    bThumb = ((CloudProviderNaver)this.CloudProvider).qq(false, "previews/" + sIDPath + ".ps", "T4");
+                    bThumb = ((CloudProviderNaver)this.CloudProvider).GetThumbnail(false, "previews/" + sIDPath + ".ps", "T4");
                 }
 
                 return bThumb;
@@ -154,7 +154,7 @@ namespace NaverCloudItems
                 string dstFullPath = Parent_Id + newName;
 
                 string requestData = "path=" + HttpUtility.UrlEncode(Id) + "&destpath=" + HttpUtility.UrlEncode(dstFullPath);
-                string output = ((CloudProviderNaver)this.CloudProvider).xX("api/v1/storage/node/rename", requestData, true, true, false);
+                string output = ((CloudProviderNaver)this.CloudProvider).SendRequest("api/v1/storage/node/rename", requestData, true, true, false);
 
                 var data = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(output);
 
@@ -184,7 +184,7 @@ namespace NaverCloudItems
             try
             {
                 // The first character of Id is dropped, as in the download request.
-                string output = ((CloudProviderNaver)this.CloudProvider).E7(Id.Substring(1));
+                string output = ((CloudProviderNaver)this.CloudProvider).DeleteItem(Id.Substring(1));
 
                 var data = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(output);
 
@@ -223,7 +223,7 @@ namespace NaverCloudItems
                 // A move uses the rename endpoint with a path in the target folder.
                 string dstFullPath = dst.Id + Name; // target folder + file name
                 string requestData = "path=" + HttpUtility.UrlEncode(Id) + "&destpath=" + HttpUtility.UrlEncode(dstFullPath);
-                string output = ((CloudProviderNaver)this.CloudProvider).xX("api/v1/storage/node/rename", requestData, true, true, false);
+                string output = ((CloudProviderNaver)this.CloudProvider).SendRequest("api/v1/storage/node/rename", requestData, true, true, false);
                 var data = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(output);
 
                 bool ret = (data["status"] as string == "success");
@@ -266,7 +266,7 @@ namespace NaverCloudItems
                 // list is already loaded, so the new copy appears there.
                 string dstFullPath = dst.Id + Name;
                 string requestData = "path=" + HttpUtility.UrlEncode(Id) + "&destpath=" + HttpUtility.UrlEncode(dstFullPath);
-                string output = ((CloudProviderNaver)this.CloudProvider).xX("api/v1/storage/node/copy", requestData, true, true, false);
+                string output = ((CloudProviderNaver)this.CloudProvider).SendRequest("api/v1/storage/node/copy", requestData, true, true, false);
                 var data = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(output);
 
                 bool ret = (data["status"] as string == "success");
@@ -298,7 +298,7 @@ namespace NaverCloudItems
             try
             {
                 string requestData = "path=/storage/SHARE_STORAGE_ID_PLACEHOLDER" + sIDPath;
-                string output = ((CloudProviderNaver)this.CloudProvider).xX("/api/v1/storage/node/share/open", requestData, true, true, true);
+                string output = ((CloudProviderNaver)this.CloudProvider).SendRequest("/api/v1/storage/node/share/open", requestData, true, true, true);
 
                 var data = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(output);
 
@@ -331,7 +331,7 @@ namespace NaverCloudItems
             try
             {
                 string requestData = "path=" + HttpUtility.UrlEncode(Id);
-                string output = ((CloudProviderNaver)this.CloudProvider).xX("api/v1/storage/node/properties", requestData, true, true, false);
+                string output = ((CloudProviderNaver)this.CloudProvider).SendRequest("api/v1/storage/node/properties", requestData, true, true, false);
                 var data = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(output);
 
                 return data["query"] as Dictionary<string, object>;

@@ -39,8 +39,8 @@ namespace NaverDownloads
                 {
                     // The first character of Id is dropped before it is appended to the storage
                     // path.
-                    m_HTTPRequest = (HttpWebRequest)WebRequest.Create("https://api.cloud.naver.com/v1/storages/STORAGE_ID_PLACEHOLDER/" + mOwnerFile.Id.Substring(1) + "?userid=" + ((CloudProviderNaver)mOwnerFile.CloudProvider).V1() + "&signature=" + HttpUtility.UrlEncode("SIGNATURE_PLACEHOLDER"));
-                    ((CloudProviderNaver)mOwnerFile.CloudProvider).tl(m_HTTPRequest);
+                    m_HTTPRequest = (HttpWebRequest)WebRequest.Create("https://api.cloud.naver.com/v1/storages/STORAGE_ID_PLACEHOLDER/" + mOwnerFile.Id.Substring(1) + "?userid=" + ((CloudProviderNaver)mOwnerFile.CloudProvider).GetUserId() + "&signature=" + HttpUtility.UrlEncode("SIGNATURE_PLACEHOLDER"));
+                    ((CloudProviderNaver)mOwnerFile.CloudProvider).AddSessionCookies(m_HTTPRequest);
 
                     // A Range header is sent only when resuming, so a start point of 0 fetches the
                     // whole file.
@@ -64,7 +64,7 @@ namespace NaverDownloads
                     {
                         tryTime += 1;
                         bRetDownload = false;
-                        ((CloudProviderNaver)mOwnerFile.CloudProvider).Jy();
+                        ((CloudProviderNaver)mOwnerFile.CloudProvider).RenewSession();
                     }
                     else
                     {

@@ -80,7 +80,7 @@ namespace CloudNaver.Folders
 			try
 			{
 				string pathInfo_contr = "APItemInfo.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).xX("GET", pathInfo_contr, true, true, false);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("GET", pathInfo_contr, true, true, false);
 				// The serializer's default length limit is raised to int.MaxValue so that large
 				// responses can be parsed.
 				JavaScriptSerializer serializer = new JavaScriptSerializer
@@ -160,7 +160,7 @@ namespace CloudNaver.Folders
 					return;
 				}
 				// A top-level folder takes the name of the provider's cached item when one exists.
-				global::CloudClient.Model.ICloudFolder cachedItem_contr = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).OP(base.Id);
+				global::CloudClient.Model.ICloudFolder cachedItem_contr = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).FindRoot(base.Id);
 				if (cachedItem_contr != null)
 				{
 					base.Name = ((global::CloudClient.Model.ICloudFolder)cachedItem_contr).Name;
@@ -216,14 +216,14 @@ namespace CloudNaver.Folders
 				do
 				{
 					string pathInfo_contr = "APFileList.nhn?_sort_order=name.asc&_offset=" + offset + "&_count=" + 500 + "&folderPath=" + HttpUtility.UrlEncode(base.Id);
-					response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).xX("GET", pathInfo_contr, true, true, false);
+					response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("GET", pathInfo_contr, true, true, false);
 					Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 					if (!json.ContainsKey("fileList") || json["fileList"] == null)
 					{
 						break;
 					}
 					count = 0;
-					foreach (Dictionary<string, object> properties in global::CloudNaver.CloudProviderNaver.qj(json["fileList"]))
+					foreach (Dictionary<string, object> properties in global::CloudNaver.CloudProviderNaver.AsArrayList(json["fileList"]))
 					{
 						this.AddItem(properties, folders, files);
 						count++;
@@ -280,7 +280,7 @@ namespace CloudNaver.Folders
 				// Id already ends with "/", so the name is appended directly. The Refresh result
 				// is ignored.
 				string pathInfo_contr = "APCreateFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id + name_contr);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).xX("POST", pathInfo_contr, true, true, false);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo_contr, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -315,7 +315,7 @@ namespace CloudNaver.Folders
 				// A rename is a move to a new path within the same parent.
 				string newPath = base.Parent_Id + name_contr + "/";
 				string pathInfo_contr = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).xX("PUT", pathInfo_contr, true, true, false);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo_contr, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -348,7 +348,7 @@ namespace CloudNaver.Folders
 			try
 			{
 				// Substring(1) drops the leading "/" of the folder path.
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).E7(base.Id.Substring(1));
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).DeleteItem(base.Id.Substring(1));
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -395,7 +395,7 @@ namespace CloudNaver.Folders
 			{
 				string newPath = destination_contr.Id + base.Name + "/";
 				string pathInfo_contr = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).xX("PUT", pathInfo_contr, true, true, false);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo_contr, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -455,7 +455,7 @@ namespace CloudNaver.Folders
 				else
 				{
 					string pathInfo_contr = "APDefaultShareLink.nhn?datePeriod=UNLIMITED&password=" + HttpUtility.UrlEncode(password) + "&viewerType=1&folderPath=" + HttpUtility.UrlEncode(base.Id);
-					string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).xX("POST", pathInfo_contr, true, true, true);
+					string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo_contr, true, true, true);
 					JavaScriptSerializer serializer = new JavaScriptSerializer
 					{
 						MaxJsonLength = 2147483647
@@ -507,7 +507,7 @@ namespace CloudNaver.Folders
 			{
 				string newPath = destination_contr.Id + base.Name + "/";
 				string pathInfo_contr = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).xX("POST", pathInfo_contr, true, true, false);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo_contr, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
