@@ -13,41 +13,41 @@ namespace CloudNaver.Folders
 	{
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public NaverFolder(string id_contr, string name_contr, global::CloudNaver.CloudProviderNaver cloudprovider_contr)
+		public NaverFolder(string id, string name, global::CloudNaver.CloudProviderNaver cloudProvider)
 		{
 			global::Probes.Probe.Ping();
 			this._Parent = null;
-			base.CloudProvider = cloudprovider_contr;
-			base.Id = id_contr;
-			this.rootLabel = name_contr;
+			base.CloudProvider = cloudProvider;
+			base.Id = id;
+			this.rootLabel = name;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public NaverFolder(string id_contr, global::CloudNaver.CloudProviderNaver cloudprovider_contr)
+		public NaverFolder(string id, global::CloudNaver.CloudProviderNaver cloudProvider)
 		{
 			global::Probes.Probe.Ping();
 			this._Parent = null;
-			base.CloudProvider = cloudprovider_contr;
-			base.Id = id_contr;
+			base.CloudProvider = cloudProvider;
+			base.Id = id;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public NaverFolder(Dictionary<string, object> properties, global::CloudClient.Model.ICloudFolder parent_contr)
+		public NaverFolder(Dictionary<string, object> properties, global::CloudClient.Model.ICloudFolder parent)
 		{
 			global::Probes.Probe.Ping();
-			this._Parent = parent_contr;
+			this._Parent = parent;
 			// The parent must be a NaverFolder; any other ICloudFolder throws InvalidCastException
 			// here.
-			base.CloudProvider = ((NaverFolder)parent_contr).CloudProvider;
+			base.CloudProvider = ((NaverFolder)parent).CloudProvider;
 			this.ParseProperties(properties);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public NaverFolder(Dictionary<string, object> properties, global::CloudNaver.CloudProviderNaver cloudprovider_contr)
+		public NaverFolder(Dictionary<string, object> properties, global::CloudNaver.CloudProviderNaver cloudProvider)
 		{
 			global::Probes.Probe.Ping();
 			this._Parent = null;
-			base.CloudProvider = cloudprovider_contr;
+			base.CloudProvider = cloudProvider;
 			this.ParseProperties(properties);
 		}
 
@@ -79,8 +79,8 @@ namespace CloudNaver.Folders
 			}
 			try
 			{
-				string pathInfo_contr = "APItemInfo.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("GET", pathInfo_contr, true, true, false);
+				string pathInfo = "APItemInfo.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("GET", pathInfo, true, true, false);
 				// The serializer's default length limit is raised to int.MaxValue so that large
 				// responses can be parsed.
 				JavaScriptSerializer serializer = new JavaScriptSerializer
@@ -94,9 +94,9 @@ namespace CloudNaver.Folders
 			}
 			catch
 			{
-				string id_contr = base.Id;
-				id_contr = id_contr.Remove(id_contr.Length - 1);
-				base.Name = id_contr.Substring(id_contr.LastIndexOf('/') + 1);
+				string id = base.Id;
+				id = id.Remove(id.Length - 1);
+				base.Name = id.Substring(id.LastIndexOf('/') + 1);
 			}
 		}
 
@@ -128,9 +128,9 @@ namespace CloudNaver.Folders
 			}
 			if (properties.ContainsKey("createDate"))
 			{
-				DateTime updatedTime_contr;
-				DateTime.TryParse((string)properties["createDate"], null, global::System.Globalization.DateTimeStyles.RoundtripKind, out updatedTime_contr);
-				base.UpdatedTime = updatedTime_contr;
+				DateTime updatedTime;
+				DateTime.TryParse((string)properties["createDate"], null, global::System.Globalization.DateTimeStyles.RoundtripKind, out updatedTime);
+				base.UpdatedTime = updatedTime;
 			}
 			// When both dates are present, updateDate overwrites createDate. A date that fails to
 			// parse is stored as DateTime.MinValue.
@@ -160,10 +160,10 @@ namespace CloudNaver.Folders
 					return;
 				}
 				// A top-level folder takes the name of the provider's cached item when one exists.
-				global::CloudClient.Model.ICloudFolder cachedItem_contr = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).FindRoot(base.Id);
-				if (cachedItem_contr != null)
+				global::CloudClient.Model.ICloudFolder cachedItem = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).FindRoot(base.Id);
+				if (cachedItem != null)
 				{
-					base.Name = ((global::CloudClient.Model.ICloudFolder)cachedItem_contr).Name;
+					base.Name = ((global::CloudClient.Model.ICloudFolder)cachedItem).Name;
 				}
 			}
 		}
@@ -215,8 +215,8 @@ namespace CloudNaver.Folders
 				int count;
 				do
 				{
-					string pathInfo_contr = "APFileList.nhn?_sort_order=name.asc&_offset=" + offset + "&_count=" + 500 + "&folderPath=" + HttpUtility.UrlEncode(base.Id);
-					response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("GET", pathInfo_contr, true, true, false);
+					string pathInfo = "APFileList.nhn?_sort_order=name.asc&_offset=" + offset + "&_count=" + 500 + "&folderPath=" + HttpUtility.UrlEncode(base.Id);
+					response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("GET", pathInfo, true, true, false);
 					Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 					if (!json.ContainsKey("fileList") || json["fileList"] == null)
 					{
@@ -272,15 +272,15 @@ namespace CloudNaver.Folders
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override CloudResult CreateSubfolder(string name_contr)
+		public override CloudResult CreateSubfolder(string name)
 		{
 			CloudResult result;
 			try
 			{
 				// Id already ends with "/", so the name is appended directly. The Refresh result
 				// is ignored.
-				string pathInfo_contr = "APCreateFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id + name_contr);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo_contr, true, true, false);
+				string pathInfo = "APCreateFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id + name);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -301,21 +301,21 @@ namespace CloudNaver.Folders
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override IUploader CreateUploader(global::System.IO.Stream stream_contr, string name_contr, long size_contr, DateTime creationTime_contr, DateTime updatedDate_contr, string shareLink_contr = "")
+		public override IUploader CreateUploader(global::System.IO.Stream stream, string name, long size, DateTime creationTime, DateTime updatedDate, string shareLink = "")
 		{
-			return new global::CloudUpload.NaverUploader(this, stream_contr, name_contr, size_contr, creationTime_contr, updatedDate_contr);
+			return new global::CloudUpload.NaverUploader(this, stream, name, size, creationTime, updatedDate);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override CloudResult Rename(string name_contr)
+		public override CloudResult Rename(string name)
 		{
 			CloudResult result;
 			try
 			{
 				// A rename is a move to a new path within the same parent.
-				string newPath = base.Parent_Id + name_contr + "/";
-				string pathInfo_contr = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo_contr, true, true, false);
+				string newPath = base.Parent_Id + name + "/";
+				string pathInfo = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -325,7 +325,7 @@ namespace CloudNaver.Folders
 				if (success)
 				{
 					// Name must be set before RebuildPaths, because the new Id is derived from it.
-					base.Name = name_contr;
+					base.Name = name;
 					this.RebuildPaths();
 				}
 				else
@@ -378,7 +378,7 @@ namespace CloudNaver.Folders
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override CloudResult Move(CloudClient.Model.ICloudFolder destination_contr)
+		public override CloudResult Move(CloudClient.Model.ICloudFolder destination)
 		{
 			if (this._Parent == null)
 			{
@@ -386,16 +386,16 @@ namespace CloudNaver.Folders
 			}
 			// Reference comparison: a move into the current parent object is refused without a
 			// request. A folder without a parent (the root) cannot be moved either.
-			if (destination_contr == base.Parent)
+			if (destination == base.Parent)
 			{
 				return false;
 			}
 			CloudResult result;
 			try
 			{
-				string newPath = destination_contr.Id + base.Name + "/";
-				string pathInfo_contr = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo_contr, true, true, false);
+				string newPath = destination.Id + base.Name + "/";
+				string pathInfo = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -411,11 +411,11 @@ namespace CloudNaver.Folders
 					{
 						this._Parent.SubDirectories.Remove(this);
 					}
-					this._Parent = destination_contr;
-					base.Parent_Id = destination_contr.Id;
-					if (destination_contr.SubDirectories != null)
+					this._Parent = destination;
+					base.Parent_Id = destination.Id;
+					if (destination.SubDirectories != null)
 					{
-						destination_contr.SubDirectories.Add(this);
+						destination.SubDirectories.Add(this);
 					}
 					this.RebuildPaths();
 				}
@@ -454,8 +454,8 @@ namespace CloudNaver.Folders
 				}
 				else
 				{
-					string pathInfo_contr = "APDefaultShareLink.nhn?datePeriod=UNLIMITED&password=" + HttpUtility.UrlEncode(password) + "&viewerType=1&folderPath=" + HttpUtility.UrlEncode(base.Id);
-					string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo_contr, true, true, true);
+					string pathInfo = "APDefaultShareLink.nhn?datePeriod=UNLIMITED&password=" + HttpUtility.UrlEncode(password) + "&viewerType=1&folderPath=" + HttpUtility.UrlEncode(base.Id);
+					string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo, true, true, true);
 					JavaScriptSerializer serializer = new JavaScriptSerializer
 					{
 						MaxJsonLength = 2147483647
@@ -492,22 +492,22 @@ namespace CloudNaver.Folders
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override CloudResult Copy(CloudClient.Model.ICloudFolder destination_contr)
+		public override CloudResult Copy(CloudClient.Model.ICloudFolder destination)
 		{
 			if (this._Parent == null)
 			{
 				return false;
 			}
-			if (destination_contr == base.Parent)
+			if (destination == base.Parent)
 			{
 				return false;
 			}
 			CloudResult result;
 			try
 			{
-				string newPath = destination_contr.Id + base.Name + "/";
-				string pathInfo_contr = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
-				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo_contr, true, true, false);
+				string newPath = destination.Id + base.Name + "/";
+				string pathInfo = "APMoveFolder.nhn?folderPath=" + HttpUtility.UrlEncode(base.Id) + "&" + "newFolderPath=" + HttpUtility.UrlEncode(newPath);
+				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
 					MaxJsonLength = 2147483647
@@ -517,9 +517,9 @@ namespace CloudNaver.Folders
 				if (success)
 				{
 					// The destination is refreshed only when its contents were already loaded.
-					if (destination_contr.SubDirectories != null)
+					if (destination.SubDirectories != null)
 					{
-						destination_contr.Refresh();
+						destination.Refresh();
 					}
 				}
 				else
