@@ -85,7 +85,7 @@ namespace CloudNaver.Folders
 				// responses can be parsed.
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				Dictionary<string, object> properties = serializer.Deserialize<Dictionary<string, object>>(response);
 				// The folder info call returns its properties nested under "fileList".
@@ -206,7 +206,7 @@ namespace CloudNaver.Folders
 				List<global::CloudClient.Model.ICloudFile> files = new List<global::CloudClient.Model.ICloudFile>();
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				// Pages of 500 are requested until one returns fewer than 500 items. An exact
 				// multiple of 500 costs one extra request. A missing or null fileList ends the
@@ -283,7 +283,7 @@ namespace CloudNaver.Folders
 				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 				bool success = json["resultcode"] as string == "sucess";
@@ -318,7 +318,7 @@ namespace CloudNaver.Folders
 				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 				bool success = json["resultcode"] as string == "sucess";
@@ -351,7 +351,7 @@ namespace CloudNaver.Folders
 				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).DeleteItem(base.Id.Substring(1));
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 				bool success = json["resultcode"] as string == "sucess";
@@ -398,7 +398,7 @@ namespace CloudNaver.Folders
 				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("PUT", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 				bool success = json["resultcode"] as string == "sucess";
@@ -458,7 +458,7 @@ namespace CloudNaver.Folders
 					string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo, true, true, true);
 					JavaScriptSerializer serializer = new JavaScriptSerializer
 					{
-						MaxJsonLength = 2147483647
+						MaxJsonLength = int.MaxValue
 					};
 					Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 					if ((json["resultcode"] as string) != "sucess")
@@ -510,7 +510,7 @@ namespace CloudNaver.Folders
 				string response = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).SendRequest("POST", pathInfo, true, true, false);
 				JavaScriptSerializer serializer = new JavaScriptSerializer
 				{
-					MaxJsonLength = 2147483647
+					MaxJsonLength = int.MaxValue
 				};
 				Dictionary<string, object> json = serializer.Deserialize<Dictionary<string, object>>(response);
 				bool success = json["resultcode"] as string == "sucess";
