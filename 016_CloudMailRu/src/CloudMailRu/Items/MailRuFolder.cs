@@ -6,7 +6,6 @@ using System.IO;
 using System.Web;
 using System.Web.Script.Serialization;
 using CloudMailRu.Model;
-using LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK;
 
 namespace CloudMailRu.Items
 {

@@ -1,6 +1,5 @@
 using AirExplorer;
 using CloudClient.Model;
-using LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -5,10 +5,9 @@ using System.Text;
 using System.Runtime.CompilerServices;
 using CloudClient.Model;
 using System.Web;
-using CloudMailRu;
 
 
-namespace LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK
+namespace CloudMailRu
 {
     internal class MailRuUploader : IHttpUploader
     {
