@@ -136,22 +136,22 @@ namespace CloudMailRu.Items
 
 		private void LoadItems(Dictionary<string, object> body)
 		{
-			List<CloudClient.Model.ICloudFolder> list = new List<CloudClient.Model.ICloudFolder>();
-			List<CloudClient.Model.ICloudFile> list2 = new List<CloudClient.Model.ICloudFile>();
+			List<CloudClient.Model.ICloudFolder> folders = new List<CloudClient.Model.ICloudFolder>();
+			List<CloudClient.Model.ICloudFile> files = new List<CloudClient.Model.ICloudFile>();
 			// A reply without "list" clears the cached contents instead of keeping them.
 			if (!body.ContainsKey("list"))
 			{
-				SubDirectories = list;
-				Files = list2;
+				SubDirectories = folders;
+				Files = files;
 				return;
 			}
 			foreach (object item in (ArrayList)body["list"])
 			{
 				Dictionary<string, object> folderOrFile = (Dictionary<string, object>)item;
-				AddItem(folderOrFile, list, list2);
+				AddItem(folderOrFile, folders, files);
 			}
-			SetSubDirectories(list);
-			SetFiles(list2);
+			SetSubDirectories(folders);
+			SetFiles(files);
 		}
 
 		public override bool Refresh()
@@ -259,9 +259,9 @@ namespace CloudMailRu.Items
 			try
 			{
 				string s = HttpUtility.UrlEncode(Id + "/" + name);
-				string arg = string.Format("\"home\": \"/{0}\",\"conflict\": \"{1}\",\"folder\": \"{2}\"", s, 2, ((CloudProviderMailRu)CloudProvider).AccessToken);
+				string postData = string.Format("\"home\": \"/{0}\",\"conflict\": \"{1}\",\"folder\": \"{2}\"", s, 2, ((CloudProviderMailRu)CloudProvider).AccessToken);
 				string url = string.Format("{0}/api/m1/{1}/add", CloudProviderMailRu.ApiUrl, "folder");
-				string text = ((CloudProviderMailRu)CloudProvider).HttpPost(url, arg, "");
+				string text = ((CloudProviderMailRu)CloudProvider).HttpPost(url, postData, "");
 				if (text.Contains("200"))
 				{
 					// The whole folder reloads so the new subfolder appears with server data.
