@@ -313,7 +313,7 @@ namespace CloudMailRu.Model
                 JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
                 // This raises the serializer's default length cap to int.MaxValue, so large
                 // responses deserialize.
-                javaScriptSerializer.MaxJsonLength = 2147483647;
+                javaScriptSerializer.MaxJsonLength = int.MaxValue;
                 Dictionary<string, object> dictionary = (Dictionary<string, object>)javaScriptSerializer.Deserialize(answer, typeof(Dictionary<string, object>));
                 // A missing key throws, and the catch returns an empty string. Callers should
                 // treat "" as failure.
