@@ -22,7 +22,7 @@ namespace CloudMailRu.Items
 		public MailRuFolder(string id, string accountName, CloudProviderMailRu provider)
 		{
 			_Parent = null;
-			CloudProvider = (CloudClient.Model.ICloudProvider)provider;
+			CloudProvider = provider;
 			Id = id;
 			_accountName = accountName;
 		}
@@ -30,7 +30,7 @@ namespace CloudMailRu.Items
 		public MailRuFolder(string id, CloudProviderMailRu provider)
 		{
 			_Parent = null;
-			CloudProvider = (CloudClient.Model.ICloudProvider)provider;
+			CloudProvider = provider;
 			Id = id;
 			Refresh();
 		}
@@ -46,7 +46,7 @@ namespace CloudMailRu.Items
 		public MailRuFolder(Dictionary<string, object> properties, CloudProviderMailRu provider)
 		{
 			_Parent = null;
-			CloudProvider = (CloudClient.Model.ICloudProvider)provider;
+			CloudProvider = provider;
 			LoadProperties(properties);
 		}
 
@@ -126,12 +126,12 @@ namespace CloudMailRu.Items
 			// Any kind other than "folder" becomes a file.
 			if ((string)folderOrFile["kind"] == "folder")
 			{
-				MailRuFolder folder = new MailRuFolder(folderOrFile, (CloudClient.Model.ICloudFolder)this);
-				folders.Add((CloudClient.Model.ICloudFolder)folder);
+				MailRuFolder folder = new MailRuFolder(folderOrFile, this);
+				folders.Add(folder);
 				return;
 			}
-			MailRuFile file = new MailRuFile(folderOrFile, (CloudClient.Model.ICloudFolder)this);
-			files.Add((CloudClient.Model.ICloudFile)file);
+			MailRuFile file = new MailRuFile(folderOrFile, this);
+			files.Add(file);
 		}
 
 		private void LoadItems(Dictionary<string, object> body)
@@ -337,14 +337,14 @@ namespace CloudMailRu.Items
 				{
 					if (_Parent != null && _Parent.SubDirectories != null)
 					{
-						_Parent.SubDirectories.Remove((CloudClient.Model.ICloudFolder)this);
+						_Parent.SubDirectories.Remove(this);
 					}
 					// UpdatePath reads the parent's Id, so the parent is reassigned before it
 					// runs.
 					_Parent = destination;
 					if (destination.SubDirectories != null)
 					{
-						destination.SubDirectories.Add((CloudClient.Model.ICloudFolder)this);
+						destination.SubDirectories.Add(this);
 					}
 					UpdatePath();
 					return true;

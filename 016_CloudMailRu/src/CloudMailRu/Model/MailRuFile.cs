@@ -373,7 +373,7 @@ namespace CloudMailRu.Model
                 string dispatcher = ((CloudProviderMailRu)this.file.CloudProvider).GetDispatcher(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(0));
 
                 downloadURL = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(10),
-                    dispatcher, ((CloudClient.Model.ICloudItem)this.file).Id.TrimStart('/'));
+                    dispatcher, this.file.Id.TrimStart('/'));
                 if (downloadURL.Length == 0) { return false; }
                 m_StartPoint = startPoint; // Start point = 0 for first try
                 m_OutputStream = outputStream;
