@@ -25,9 +25,9 @@ namespace CloudYandex
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override bool SupportsFeature(CloudClient.Model.CloudFeatures o)
+        public override bool SupportsFeature(CloudClient.Model.CloudFeatures feature)
         {
-            switch (o)
+            switch (feature)
             {
                 case CloudFeatures.CreateSharedLink:
                     return true;
@@ -37,9 +37,9 @@ namespace CloudYandex
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal override string GetSharedLink(CloudClient.Model.ICloudItem o)
+        internal override string GetSharedLink(CloudClient.Model.ICloudItem item)
         {
-            using (WebClient w = new System.Net.WebClient())
+            using (WebClient client = new System.Net.WebClient())
             {
                 try
                 {
@@ -48,20 +48,20 @@ namespace CloudYandex
                     System.Net.ServicePointManager.Expect100Continue = false;
                     // Any failure, including a provider that is not CloudProviderWebDav, ends in
                     // an empty string.
-                    w.Credentials = ((CloudProviderWebDav)o.CloudProvider).GetCredentials();
-                    w.Headers.Add("User-Agent", "UserAgent");
+                    client.Credentials = ((CloudProviderWebDav)item.CloudProvider).GetCredentials();
+                    client.Headers.Add("User-Agent", "UserAgent");
                     // Depth 0 asks only for the item's own properties, not its children's.
-                    w.Headers.Add("Depth", "0");
-                    string s = "<propfind xmlns=\"DAV:\">" +
+                    client.Headers.Add("Depth", "0");
+                    string request = "<propfind xmlns=\"DAV:\">" +
                     "<prop><public_url xmlns=\"urn:yandex:disk:meta\"/></prop></propfind>";
-                    string b = w.UploadString(((CloudProviderWebDav)o.CloudProvider).Server + o.Id, "PROPFIND", s);
+                    string response = client.UploadString(((CloudProviderWebDav)item.CloudProvider).Server + item.Id, "PROPFIND", request);
                     XmlDocument xmlDoc = new XmlDocument();
                     // With a null resolver, no external DTDs or entities are fetched while
                     // parsing.
                     xmlDoc.XmlResolver = null;
                     XmlNamespaceManager xmlNsMng = new XmlNamespaceManager(xmlDoc.NameTable);
                     xmlNsMng.AddNamespace("n", "urn:yandex:disk:meta");
-                    xmlDoc.LoadXml(b);
+                    xmlDoc.LoadXml(response);
                     // SelectSingleNode returns null when the response has no public_url element.
                     // InnerText then throws, and the catch turns that into an empty string.
                     return xmlDoc.SelectSingleNode("//n:public_url", xmlNsMng).InnerText;
@@ -74,16 +74,16 @@ namespace CloudYandex
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal override byte[] GetThumbnail(CloudClient.Model.ICloudItem o)
+        internal override byte[] GetThumbnail(CloudClient.Model.ICloudItem item)
         {
             try
             {
-                using (WebClient w = new System.Net.WebClient())
+                using (WebClient client = new System.Net.WebClient())
                 {
-                    w.Credentials = this.GetCredentials();
+                    client.Credentials = this.GetCredentials();
                     // Id is appended to Server exactly as it is.
-                    string s = this.Server + o.Id + "?preview&size=48x48";
-                    Byte[] imageData = w.DownloadData(s);
+                    string url = this.Server + item.Id + "?preview&size=48x48";
+                    Byte[] imageData = client.DownloadData(url);
                     return imageData;
                 }
             }

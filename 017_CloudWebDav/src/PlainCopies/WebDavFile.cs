@@ -95,16 +95,16 @@ namespace CloudWebDav
             }
             else
             {
-                var temp = Id;
-                if (temp.EndsWith("/")) temp = temp.Substring(0, temp.Length - 1);
+                var path = Id;
+                if (path.EndsWith("/")) path = path.Substring(0, path.Length - 1);
 
-                if (temp.Contains("/"))
+                if (path.Contains("/"))
                 {
-                    Name = temp.Substring(temp.LastIndexOf('/') + 1);
+                    Name = path.Substring(path.LastIndexOf('/') + 1);
                 }
                 else
                 {
-                    Name = temp;
+                    Name = path;
                 }
                 // The href is URL-encoded, so a name taken from it is decoded; the display name is plain text.
                 Name = System.Web.HttpUtility.UrlDecode(Name);
@@ -128,11 +128,11 @@ namespace CloudWebDav
                 date = node.SelectSingleNode(".//d:creationdate", nsmgr);
             }
 
-            DateTime w;
-            DateTime.TryParse(date != null ? date.InnerText : null, null, System.Globalization.DateTimeStyles.RoundtripKind, out w);
+            DateTime time;
+            DateTime.TryParse(date != null ? date.InnerText : null, null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
 
-            CreatedTime = w;
-            UpdatedTime = w;
+            CreatedTime = time;
+            UpdatedTime = time;
         }
 
         /// <summary>
@@ -156,9 +156,9 @@ namespace CloudWebDav
                     // the base path from GetDestinationBase.
                     if (((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
-                        var z = ((CloudProviderWebDav)CloudProvider).Server;
-                        if (z.EndsWith("/")) z = z.Substring(0, z.Length - 1);
-                        destinationServer = z + target;
+                        var server = ((CloudProviderWebDav)CloudProvider).Server;
+                        if (server.EndsWith("/")) server = server.Substring(0, server.Length - 1);
+                        destinationServer = server + target;
                     }
                     else
                     {
@@ -205,7 +205,7 @@ namespace CloudWebDav
         /// Sends the stored modified time as Unix seconds through PROPPATCH; the arguments are not
         /// used, and any error gives false.
         /// </summary>
-        public override bool Touch(DateTime spec, DateTime selection)
+        public override bool Touch(DateTime created, DateTime modified)
         {
 
             using (var http = ((CloudProviderWebDav)CloudProvider).CreateWebClient())
@@ -427,7 +427,7 @@ namespace CloudWebDav
             }
         }
 
-        public override IDownloader CreateDownloader(ref string ident)
+        public override IDownloader CreateDownloader(ref string error)
         {
             return new WebDavDownloader(this);
         }

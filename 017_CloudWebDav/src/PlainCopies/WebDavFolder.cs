@@ -23,15 +23,15 @@ namespace CloudWebDavItems
         string _rootLabel;
        
         /// <summary>
-        /// Builds a root entry for a fixed path without contacting the server; cust is appended to
+        /// Builds a root entry for a fixed path without contacting the server; rootLabel is appended to
         /// the display name in brackets when the node is parsed later.
         /// </summary>
-        public WebDavFolder(string def, string cust, CloudProviderWebDav tag)
+        public WebDavFolder(string id, string rootLabel, CloudProviderWebDav provider)
         {
             _Parent = null;
-            CloudProvider = tag;
-            Id = def;
-            _rootLabel = cust;
+            CloudProvider = provider;
+            Id = id;
+            _rootLabel = rootLabel;
             Name = "";
         }
 
@@ -39,11 +39,11 @@ namespace CloudWebDavItems
         /// Builds a folder from a path and lists it right away with a PROPFIND, so the constructor
         /// blocks on the network.
         /// </summary>
-        public WebDavFolder(string last, CloudProviderWebDav map)
+        public WebDavFolder(string id, CloudProviderWebDav provider)
         {
             _Parent = null;
-            CloudProvider = map;
-            Id = last;
+            CloudProvider = provider;
+            Id = id;
             Refresh();
         }
 
@@ -51,19 +51,19 @@ namespace CloudWebDavItems
         /// Builds a child folder from one d:response element; the parent must be a
         /// WebDavFolder because its account object is reused.
         /// </summary>
-        public WebDavFolder(XmlNode res, ICloudFolder connection)
+        public WebDavFolder(XmlNode node, ICloudFolder parent)
         {
-            _Parent = connection;
-            Parent_Id = connection.Id;
-            CloudProvider = connection.CloudProvider;
-            LoadFromXml(res);
+            _Parent = parent;
+            Parent_Id = parent.Id;
+            CloudProvider = parent.CloudProvider;
+            LoadFromXml(node);
         }
 
-        public WebDavFolder(XmlNode init, CloudProviderWebDav token)
+        public WebDavFolder(XmlNode node, CloudProviderWebDav provider)
         {
             _Parent = null;
-            CloudProvider = token;
-            LoadFromXml(init);
+            CloudProvider = provider;
+            LoadFromXml(node);
         }
 
         /// <summary>
@@ -102,12 +102,12 @@ namespace CloudWebDavItems
         /// Fills Id, parent path, name, size and date from one PROPFIND d:response element. The
         /// element must contain d:href.
         /// </summary>
-        private void LoadFromXml(XmlNode key)
+        private void LoadFromXml(XmlNode node)
         {
-            XmlNamespaceManager manager = new XmlNamespaceManager(key.OwnerDocument.NameTable);
+            XmlNamespaceManager manager = new XmlNamespaceManager(node.OwnerDocument.NameTable);
             manager.AddNamespace("d", "DAV:");
 
-            XmlNode href = key.SelectSingleNode("d:href", manager);
+            XmlNode href = node.SelectSingleNode("d:href", manager);
             string href_text = ((CloudProviderWebDav)CloudProvider).GetIdFromHref(href.InnerText); 
             Id = href_text;
 
@@ -135,7 +135,7 @@ namespace CloudWebDavItems
                 Parent_Id = asName.Substring(0, asName.LastIndexOf("/") + 1);
             }
 
-            XmlNode name = key.SelectSingleNode(".//d:displayname", manager);
+            XmlNode name = node.SelectSingleNode(".//d:displayname", manager);
             // Uses displayname only when the account allows it; otherwise the name is the last
             // path segment, URL-decoded, e.g. "/dav/My%20Docs/" gives "My Docs".
             if (!((CloudProviderWebDav)CloudProvider).UseIdForName && name != null && !String.IsNullOrEmpty(name.InnerText))
@@ -166,7 +166,7 @@ namespace CloudWebDavItems
                 Name = HttpUtility.UrlDecode(Name);
             }
 
-            XmlNode length = key.SelectSingleNode(".//d:getcontentlength", manager);
+            XmlNode length = node.SelectSingleNode(".//d:getcontentlength", manager);
             if (length != null)
             {
                 long lengthLong;
@@ -175,11 +175,11 @@ namespace CloudWebDavItems
                 Size = lengthLong;
             }
 
-            XmlNode lastModified = key.SelectSingleNode(".//d:getlastmodified", manager);
+            XmlNode lastModified = node.SelectSingleNode(".//d:getlastmodified", manager);
             // Some servers leave out getlastmodified; creationdate is used instead.
             if (lastModified == null)
             {
-                lastModified = key.SelectSingleNode(".//d:creationdate", manager);
+                lastModified = node.SelectSingleNode(".//d:creationdate", manager);
             }
 
             if (lastModified != null)
@@ -396,14 +396,14 @@ namespace CloudWebDavItems
         /// Moves this folder under setup via MOVE. The root cannot be moved, and moving into the
         /// current parent is a no-op that returns false.
         /// </summary>
-        public override CloudResult Move(ICloudFolder setup)
+        public override CloudResult Move(ICloudFolder target)
         {
             if (_Parent == null)
             {
                 return false;
             }
 
-            if (setup == Parent)
+            if (target == Parent)
             {
                 return false;
             }
@@ -412,7 +412,7 @@ namespace CloudWebDavItems
             {
                 try
                 {
-                    string destination = setup.Id + Uri.EscapeUriString(Name);
+                    string destination = target.Id + Uri.EscapeUriString(Name);
 
                     string dest;
 
@@ -448,13 +448,13 @@ namespace CloudWebDavItems
                         _Parent.SubDirectories.Remove(this);
                     }
 
-                    _Parent = setup;
+                    _Parent = target;
 
-                    Parent_Id = setup.Id;
+                    Parent_Id = target.Id;
 
-                    if (setup.SubDirectories != null)
+                    if (target.SubDirectories != null)
                     {
-                        setup.SubDirectories.Add(this);
+                        target.SubDirectories.Add(this);
                     }
 
                     UpdatePaths();
@@ -466,7 +466,7 @@ namespace CloudWebDavItems
                     if (e.Message.Contains("400") && !((CloudProviderWebDav)CloudProvider).FullDestination)
                     {
                         ((CloudProviderWebDav)CloudProvider).FullDestination = true;
-                        return Move(setup);
+                        return Move(target);
                     }
 
                     return new CloudResultError(e.Message);
@@ -482,9 +482,9 @@ namespace CloudWebDavItems
         /// Creates a subfolder with MKCOL. An existing child with that name counts as success, and
         /// any failure returns false without detail.
         /// </summary>
-        public override CloudResult CreateSubfolder(string last)
+        public override CloudResult CreateSubfolder(string name)
         {
-            if (GetSubfolderByName(last) != null)
+            if (GetSubfolderByName(name) != null)
             {
                 return true;
             }
@@ -493,7 +493,7 @@ namespace CloudWebDavItems
             {
                 try
                 {
-                    string destination = Id + Uri.EscapeUriString(last);
+                    string destination = Id + Uri.EscapeUriString(name);
 
                     ServicePointManager.Expect100Continue = false;
                     client.Credentials = ((CloudProviderWebDav)CloudProvider).GetCredentials();
@@ -620,7 +620,7 @@ namespace CloudWebDavItems
         /// Makes sure the folder is listed before an upload processor is created. Returns null when
         /// the listing fails.
         /// </summary>
-        public override IUploader CreateUploader(Stream key, string ord, long previous_template, DateTime create, DateTime modified, string config = "")
+        public override IUploader CreateUploader(Stream stream, string name, long size, DateTime created, DateTime modified, string extra = "")
         {
             lock (this)
             {
@@ -630,7 +630,7 @@ namespace CloudWebDavItems
 	            }
             }
 
-            return new WebDavUploader(this, key, ord, previous_template, create, modified);
+            return new WebDavUploader(this, stream, name, size, created, modified);
         }
         public override void OpenInWebBrowser()
         {
