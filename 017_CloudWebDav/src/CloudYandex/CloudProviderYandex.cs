@@ -83,8 +83,7 @@ namespace CloudYandex
                     client.Credentials = this.GetCredentials();
                     // Id is appended to Server exactly as it is.
                     string url = this.Server + item.Id + "?preview&size=48x48";
-                    Byte[] imageData = client.DownloadData(url);
-                    return imageData;
+                    return client.DownloadData(url);
                 }
             }
             catch
