@@ -478,7 +478,7 @@ namespace OneDriveItems
                     {
                         try
                         {
-                            FileVersion item = new @is.OneDriveFileVersion(versionProperties, this);
+                            FileVersion item = new OneDriveFileVersion(versionProperties, this);
                             list.Add(item);
                         }
                         catch

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using CloudClient.Model;
 
-namespace @is
+namespace OneDriveItems
 {
     /// <summary>
     /// One entry of a file's version list (id, lastModifiedDateTime, size, lastModifiedBy).
     /// </summary>
     internal class OneDriveFileVersion : FileVersion
     {
-        public OneDriveFileVersion(Dictionary<string, object> version, OneDriveItems.OneDriveFile file)
+        public OneDriveFileVersion(Dictionary<string, object> version, OneDriveFile file)
         {
             Id = version["id"] as string;
             Name = (file as IFileSystemItem).Name;

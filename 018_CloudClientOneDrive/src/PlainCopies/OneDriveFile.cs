@@ -549,7 +549,7 @@ namespace OneDriveItems
 						try
 						{
 							Dictionary<string, object> input = (Dictionary<string, object>)obj;
-							FileVersion value = new @is.OneDriveFileVersion(input, this);
+							FileVersion value = new OneDriveFileVersion(input, this);
 							beanCommand.Add(value);
 						}
 						catch
