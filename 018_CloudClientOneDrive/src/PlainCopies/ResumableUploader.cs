@@ -23,35 +23,35 @@ namespace OneDriveUploads
     /// </summary>
     class ResumableUploader : IHttpUploader
     {    
-        private ICloudFolder m_RegistryRole;
-        private DateTime _InstanceRole;
-        private long _DatabaseRole;
-        private string m_UrlRole;
-        private long m_TokenizerRole;
-        private readonly long _IdentifierRole;
+        private ICloudFolder parentFolder;
+        private DateTime sessionExpires;
+        private long uploadOffset;
+        private string uploadUrl;
+        private long chunkEnd;
+        private readonly long chunkSize;
 
-        public ResumableUploader(ICloudFolder item, Stream ord, string res, long key2start,
-            DateTime x3, DateTime vis4, string config5) : base(ord, res, key2start, x3, vis4, config5)
+        public ResumableUploader(ICloudFolder folder, Stream stream, string name, long size,
+            DateTime created, DateTime modified, string extraState) : base(stream, name, size, created, modified, extraState)
         {
             // Chunk size depends on the total length: over 1 GiB sends 50 MiB per request, over
             // 512 MiB sends 20 MiB, anything smaller sends 10 MiB.
             if (m_Size > 1024L * 1024L * 1024L)
             {
-                _IdentifierRole = 50L * 1024L * 1024L;
+                chunkSize = 50L * 1024L * 1024L;
             }
             else if (m_Size > 1024L * 1024L * 512L)
             {
-                _IdentifierRole = 20L * 1024L * 1024L;
+                chunkSize = 20L * 1024L * 1024L;
             }
             else
             {
-                _IdentifierRole = 10L * 1024L * 1024L;
+                chunkSize = 10L * 1024L * 1024L;
             }
 
-            m_RegistryRole = item;
+            parentFolder = folder;
             // MaxValue until a new session is created and its expiration time is parsed.
-            _InstanceRole = DateTime.MaxValue;
-            State = config5;
+            sessionExpires = DateTime.MaxValue;
+            State = extraState;
 
             // A non-empty state is a session URL kept from an earlier attempt, so the upload tries
             // to resume from it.
@@ -63,16 +63,16 @@ namespace OneDriveUploads
                     // the server expects next. Without one the upload starts over from byte 0.
                     if (m_InputStream.CanSeek)
                     {
-                        if (!CountMapper())
+                        if (!ResumeUploadSession())
                         {
                             State = "";
-                            _DatabaseRole = 0;
+                            uploadOffset = 0;
                         }
                     }
                     else
                     {
                         State = "";
-                        _DatabaseRole = 0;
+                        uploadOffset = 0;
                     }                    
                 }
                 catch
@@ -82,7 +82,7 @@ namespace OneDriveUploads
             else
             {                                
 
-                _DatabaseRole = 0;                
+                uploadOffset = 0;                
             }
         }
 
@@ -91,7 +91,7 @@ namespace OneDriveUploads
         /// "nextExpectedRanges" entry is used, so "5242880-" resumes at byte 5242880. Any failure
         /// returns false, which makes the constructor start a fresh session.
         /// </summary>
-        private bool CountMapper()
+        private bool ResumeUploadSession()
         {
             try
             {
@@ -106,11 +106,11 @@ namespace OneDriveUploads
 
                     string range = new Regex("(^\\d+)").Match(((System.Collections.ArrayList)d["nextExpectedRanges"])[0] as string).Result("${1}");
 
-                    _DatabaseRole = Int64.Parse(range);
+                    uploadOffset = Int64.Parse(range);
                     // The stream is moved to the resume offset so that the bytes read match the
                     // Content-Range header sent.
-                    m_InputStream.Seek(_DatabaseRole, SeekOrigin.Begin);
-                    m_UrlRole = State;
+                    m_InputStream.Seek(uploadOffset, SeekOrigin.Begin);
+                    uploadUrl = State;
 
                     return true;
                 }
@@ -136,13 +136,13 @@ namespace OneDriveUploads
         /// Creates a new upload session that replaces any file already at the target path and
         /// carries the creation and modification times in round-trip format.
         /// </summary>
-        private bool RevertMapper()
+        private bool CreateUploadSession()
         {
             try
             {
                 string body = "{\"item\": {\"@name.conflictBehavior\": \"replace\" , \"fileSystemInfo\": {\"createdDateTime\" : \"" + m_CreatedTime.ToString("o") + "\", \"lastModifiedDateTime\" : \"" + m_UpdatedTime.ToString("o") + "\"}}}";
 
-                string rpath = m_RegistryRole.FullPath;
+                string rpath = parentFolder.FullPath;
 
                 // Removes a leading "root" and "/" and adds a trailing slash to any path that is
                 // left. The value is not used after this.
@@ -150,32 +150,32 @@ namespace OneDriveUploads
                 if (rpath.StartsWith("/")) rpath = rpath.Substring(1);
                 if (rpath.Length > 0) rpath += "/";
 
-                Dictionary<string, object> d = (m_RegistryRole.CloudProvider as CloudProviderOneDrive)
-                    .GetPropertiesStringApiQuery((m_RegistryRole as Folders.OneDriveFolder).GetItemPath() + ":/" + Uri.EscapeDataString(m_Filename) + ":/" +
-                                 (m_RegistryRole.CloudProvider as CloudProviderOneDrive).GetPrefix() + "createUploadSession",
+                Dictionary<string, object> d = (parentFolder.CloudProvider as CloudProviderOneDrive)
+                    .GetPropertiesStringApiQuery((parentFolder as Folders.OneDriveFolder).GetItemPath() + ":/" + Uri.EscapeDataString(m_Filename) + ":/" +
+                                 (parentFolder.CloudProvider as CloudProviderOneDrive).GetPrefix() + "createUploadSession",
                        body, "POST");
 
-                m_UrlRole = (string)d["uploadUrl"];
+                uploadUrl = (string)d["uploadUrl"];
                 DateTime dt;
                 DateTime.TryParse((string)d["expirationDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out dt);
-                _InstanceRole = dt;
-                State = m_UrlRole;
+                sessionExpires = dt;
+                State = uploadUrl;
                 // Stores the session URL in a static map shared by all instances, keyed by account
                 // id and target name, so the session can be found again later.
-                m_AdvisorRole[m_RegistryRole.Id + ":/" + m_Filename] = m_UrlRole;
+                pendingSessions[parentFolder.Id + ":/" + m_Filename] = uploadUrl;
 
                 return true;
             }            
             catch (WebException ep)
             {
-                string id = m_RegistryRole.Id + ":/" + m_Filename;
+                string id = parentFolder.Id + ":/" + m_Filename;
 
                 // On a 409 response, deletes the stale session recorded for the same target and
                 // tries again. The retry depends on the delete having succeeded and having removed
                 // the entry from the map, which keeps it from looping on one key.
-                if (ep.Message.Contains("409") && m_AdvisorRole.ContainsKey(id) && PushGlobal(m_AdvisorRole[id]))
+                if (ep.Message.Contains("409") && pendingSessions.ContainsKey(id) && DeleteUploadSession(pendingSessions[id]))
                 {
-                    return RevertMapper();
+                    return CreateUploadSession();
                 }
 
                 using (Stream errstream = ep.Response.GetResponseStream())
@@ -201,12 +201,12 @@ namespace OneDriveUploads
         /// </summary>
         public override bool StartUpload()
         {
-            if (string.IsNullOrEmpty(m_UrlRole ))
+            if (string.IsNullOrEmpty(uploadUrl ))
             {
-                if (!RevertMapper()) return false;
+                if (!CreateUploadSession()) return false;
             }
 
-            return RateGlobal();
+            return SendNextChunk();
         }
 
         /// <summary>
@@ -214,20 +214,20 @@ namespace OneDriveUploads
         /// last byte. For example, with 25 MiB total and 10 MiB chunks, the last chunk is bytes
         /// 20971520-26214399/26214400.
         /// </summary>
-        private bool RateGlobal()
+        private bool SendNextChunk()
         {            
             m_HTTPRequest = null;
             m_UploadStream = null;
 
             try
             {
-                m_TokenizerRole = _DatabaseRole + _IdentifierRole - 1;
-                if (m_TokenizerRole > m_Size - 1) m_TokenizerRole = m_Size - 1;
+                chunkEnd = uploadOffset + chunkSize - 1;
+                if (chunkEnd > m_Size - 1) chunkEnd = m_Size - 1;
 
-                m_TotalWritten = _DatabaseRole;
-                m_SessionReceived = _DatabaseRole;
+                m_TotalWritten = uploadOffset;
+                m_SessionReceived = uploadOffset;
 
-                Uri uri = new Uri(m_UrlRole);
+                Uri uri = new Uri(uploadUrl);
 
                 ServicePoint sp = ServicePointManager.FindServicePoint(uri);
                 // Turns off Expect: 100-continue so the chunk body is sent straight away without
@@ -239,7 +239,7 @@ namespace OneDriveUploads
                 string prooftoken = nvc["prooftoken"];
                 string access_token = nvc["access_token"];
 
-                string clearurl = m_UrlRole;
+                string clearurl = uploadUrl;
 
                 // The tokens are removed from the URL only when they appear as "&name=value", and
                 // are sent again as headers below.
@@ -263,10 +263,10 @@ namespace OneDriveUploads
                     m_HTTPRequest.Headers.Add("X-PROOF_TOKEN", prooftoken);
                 }
                                 
-                m_HTTPRequest.ContentLength = m_TokenizerRole - _DatabaseRole + 1;
+                m_HTTPRequest.ContentLength = chunkEnd - uploadOffset + 1;
                 
-                m_HTTPRequest.Headers.Add("Content-Range", "bytes " + _DatabaseRole.ToString() + "-" + 
-                    m_TokenizerRole.ToString() + "/" + m_Size.ToString());
+                m_HTTPRequest.Headers.Add("Content-Range", "bytes " + uploadOffset.ToString() + "-" + 
+                    chunkEnd.ToString() + "/" + m_Size.ToString());
                 m_HTTPRequest.Method = "PUT";
                 m_HTTPRequest.KeepAlive = true;                
                 m_HTTPRequest.ReadWriteTimeout = 260000;
@@ -294,7 +294,7 @@ namespace OneDriveUploads
         /// </summary>
         override protected int m_GetMoreData()
         {
-            long available = m_TokenizerRole - m_TotalWritten + 1;
+            long available = chunkEnd - m_TotalWritten + 1;
 
             if (available > 0)
             {
@@ -310,23 +310,23 @@ namespace OneDriveUploads
         /// The final response describes the uploaded item. Any listing entry with the same name is
         /// replaced by it while the file list is locked.
         /// </summary>
-        override protected bool m_ProcessResponse(string first)
+        override protected bool m_ProcessResponse(string response)
         {
-            OneDriveItems.OneDriveFile listModel = new OneDriveItems.OneDriveFile(new System.Web.Script.Serialization.JavaScriptSerializer() { 
-               MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(first), m_RegistryRole);
+            OneDriveItems.OneDriveFile uploadedFile = new OneDriveItems.OneDriveFile(new System.Web.Script.Serialization.JavaScriptSerializer() { 
+               MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(response), parentFolder);
 
-            if (m_RegistryRole.Files != null)
+            if (parentFolder.Files != null)
             {
-                lock (m_RegistryRole.Files)
+                lock (parentFolder.Files)
                 {
-                    ICloudFile target = m_RegistryRole.GetFileByName(listModel.Name);
+                    ICloudFile target = parentFolder.GetFileByName(uploadedFile.Name);
 
                     if (target != null)
                     {
-                        m_RegistryRole.Files.Remove(target);
+                        parentFolder.Files.Remove(target);
                     }
 
-                    m_RegistryRole.Files.Add(listModel);
+                    parentFolder.Files.Add(uploadedFile);
                 }
             }
 
@@ -335,14 +335,14 @@ namespace OneDriveUploads
             return true;
         }
 
-        internal static string ConcatGlobal(string ident, string attr, string template)
+        internal static string ExtractRegexMatch(string text, string pattern, string result)
         {
-            Regex patternRole = new Regex(attr, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            var match = patternRole.Match(ident);
+            Regex regex = new Regex(pattern, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            var match = regex.Match(text);
 
             if (match.Success)
             {
-                return match.Result(template);
+                return match.Result(result);
             }
             return "";
         }
@@ -351,16 +351,16 @@ namespace OneDriveUploads
         /// A JSON error body that holds a "code" value is turned into an exception of the form
         /// "code: message".
         /// </summary>
-        override protected void m_ProcessErrorResponse(string init, WebResponse cust)
+        override protected void m_ProcessErrorResponse(string content, WebResponse response)
         {
-            base.m_ProcessErrorResponse(init, cust);
+            base.m_ProcessErrorResponse(content, response);
 
-            string n = ConcatGlobal(init, "\"code\":\\s*\"([^\"]+)", "${1}");
-            string m = ConcatGlobal(init, "\"message\":\\s*\"([^\"]+)", "${1}");
+            string code = ExtractRegexMatch(content, "\"code\":\\s*\"([^\"]+)", "${1}");
+            string message = ExtractRegexMatch(content, "\"message\":\\s*\"([^\"]+)", "${1}");
 
-            if (n.Length > 0)
+            if (code.Length > 0)
             {
-                throw new Exception(n + ": " + m);
+                throw new Exception(code + ": " + message);
             }
         }
 
@@ -373,15 +373,15 @@ namespace OneDriveUploads
             try
             {
                 // The next chunk starts on the byte after the end of the one just sent.
-                _DatabaseRole = m_TokenizerRole + 1;
+                uploadOffset = chunkEnd + 1;
 
-                if (_DatabaseRole >= m_Size) //finished
+                if (uploadOffset >= m_Size) //finished
                 {                    
                     // Once the upload is complete the stored session is no longer needed, so it is
                     // removed from the shared map.
-                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + m_Filename))
+                    if (pendingSessions.ContainsKey(parentFolder.Id + ":/" + m_Filename))
                     {
-                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + m_Filename);
+                        pendingSessions.Remove(parentFolder.Id + ":/" + m_Filename);
                     }
 
                     base.m_FinishUpload();
@@ -403,7 +403,7 @@ namespace OneDriveUploads
                         readerGet.Close();
                         respGet.Close();
 
-                        if (!RateGlobal())
+                        if (!SendNextChunk())
                         {
                             m_AsyncError(new Exception("chunk error"));                            
                         }
@@ -418,8 +418,8 @@ namespace OneDriveUploads
 
                                 // The session is cleared after a failed chunk so that a later
                                 // attempt does not resume from it.
-                                m_UrlRole = "";
-                                _DatabaseRole = 0;
+                                uploadUrl = "";
+                                uploadOffset = 0;
                                 State = "";
                                 m_ProcessErrorResponse(m, ep.Response);
                                 Console.WriteLine(m);
@@ -440,19 +440,19 @@ namespace OneDriveUploads
         /// Deletes an upload session on the server and removes its entry from the shared map. Any
         /// failure returns false.
         /// </summary>
-        private bool PushGlobal(string res)
+        private bool DeleteUploadSession(string url)
         {            
             try
             {
                 using (WebClient c = new WebClient())
                 {                    
                     c.Encoding = System.Text.Encoding.UTF8;
-                    c.Headers.Add("Authorization", "Bearer " + (m_RegistryRole.CloudProvider as CloudProviderOneDrive).GetToken());
-                    c.UploadString(res, "DELETE", "");
+                    c.Headers.Add("Authorization", "Bearer " + (parentFolder.CloudProvider as CloudProviderOneDrive).GetToken());
+                    c.UploadString(url, "DELETE", "");
 
-                    if (m_AdvisorRole.ContainsKey(m_RegistryRole.Id + ":/" + m_Filename))
+                    if (pendingSessions.ContainsKey(parentFolder.Id + ":/" + m_Filename))
                     {
-                        m_AdvisorRole.Remove(m_RegistryRole.Id + ":/" + m_Filename);
+                        pendingSessions.Remove(parentFolder.Id + ":/" + m_Filename);
                     }
 
                     return true;
@@ -470,12 +470,12 @@ namespace OneDriveUploads
             // resumed. For seekable streams the session is kept so it can be resumed.
             if (!m_InputStream.CanSeek)
             {
-                PushGlobal(m_UrlRole);
+                DeleteUploadSession(uploadUrl);
             }
 
             base.Cancel();
         }
 
-        static private Dictionary<string, string> m_AdvisorRole = new Dictionary<string, string>();
+        static private Dictionary<string, string> pendingSessions = new Dictionary<string, string>();
     }
 }
