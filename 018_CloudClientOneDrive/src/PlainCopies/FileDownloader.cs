@@ -14,45 +14,45 @@ namespace Downloads
     /// </summary>
     class FileDownloader : IHttpDownloader
     {
-        private ICloudFile m_ObjectRole;
-        private string m_ParamsRole;
+        private ICloudFile ownerFile;
+        private string versionId;
 
-        public FileDownloader(ICloudFile ident, string caller = null) : base()
+        public FileDownloader(ICloudFile file, string version = null) : base()
         {
-            m_ObjectRole = ident;
-            m_ParamsRole = caller;
+            ownerFile = file;
+            versionId = version;
         }
 
         /// <summary>
         /// Downloads the item's content from the given offset. When a version id was supplied, it
         /// downloads that earlier version instead.
         /// </summary>
-        public override bool StartDownload(Stream last, long removeTOKENAt)
+        public override bool StartDownload(Stream stream, long startPoint)
         {
             try
             {                
-                string body = (m_ObjectRole as OneDriveItems.OneDriveFile).GetResourcePath();
+                string resourcePath = (ownerFile as OneDriveItems.OneDriveFile).GetResourcePath();
 
-                if (!string.IsNullOrEmpty(m_ParamsRole))
+                if (!string.IsNullOrEmpty(versionId))
                 {                                
-                    body = body + "/versions/" + m_ParamsRole;
+                    resourcePath = resourcePath + "/versions/" + versionId;
                 }
 
-                string attr = (m_ObjectRole.CloudProvider as CloudProviderOneDrive).RootUri + body + "/content";
+                string url = (ownerFile.CloudProvider as CloudProviderOneDrive).RootUri + resourcePath + "/content";
 
-                Dictionary<string, string> d = new Dictionary<string, string>();
-                d.Add("Authorization", "Bearer " + (m_ObjectRole.CloudProvider as CloudProviderOneDrive).GetToken());
+                Dictionary<string, string> headers = new Dictionary<string, string>();
+                headers.Add("Authorization", "Bearer " + (ownerFile.CloudProvider as CloudProviderOneDrive).GetToken());
 
-                _startDownload(last, removeTOKENAt, attr, d, m_ObjectRole.Size);
+                _startDownload(stream, startPoint, url, headers, ownerFile.Size);
             }
             catch (System.Net.WebException ep)
             {
                 // A 416 means the offset is past the end of the content, so the download starts
                 // again from byte 0. Because the retry is made with an offset of 0, it cannot
                 // happen twice.
-                if (ep.Message.Contains("416") && removeTOKENAt > 0)
+                if (ep.Message.Contains("416") && startPoint > 0)
                 {
-                    return StartDownload(last, 0);
+                    return StartDownload(stream, 0);
                 }
 
                 throw;
