@@ -26,79 +26,79 @@ namespace OneDriveItems
 		[SpecialName]
 		public string WebUrl()
 		{
-			return this.methodRole;
+			return this.webUrl;
 		}
 
 		[SpecialName]
 		private void SetWebUrl(string webUrl)
 		{
-			this.methodRole = webUrl;
+			this.webUrl = webUrl;
 		}
 
 		[SpecialName]
 		public string ThumbnailUrl()
 		{
-			return this._CollectionRole;
+			return this.thumbnailUrl;
 		}
 
 		[SpecialName]
-		private void SetThumbnailUrl(string v)
+		private void SetThumbnailUrl(string value)
 		{
-			this._CollectionRole = v;
+			this.thumbnailUrl = value;
 		}
 
 		[SpecialName]
 		public string HashValue()
 		{
-			return this.strategyRole;
+			return this.hashValue;
 		}
 
 		[SpecialName]
-		private void SetHashValue(string spec)
+		private void SetHashValue(string value)
 		{
-			this.strategyRole = spec;
+			this.hashValue = value;
 		}
 
-		public OneDriveFile(Dictionary<string, object> instance, ICloudFolder reg)
+		public OneDriveFile(Dictionary<string, object> properties, ICloudFolder parent)
 		{
-			this._Parent = reg;
-			this.CloudProvider = reg.CloudProvider;
-			this.ApplyProperties(instance);
+			this._Parent = parent;
+			this.CloudProvider = parent.CloudProvider;
+			this.ApplyProperties(properties);
 		}
 
-		public OneDriveFile(Dictionary<string, object> key, CloudProviderOneDrive visitor)
+		public OneDriveFile(Dictionary<string, object> properties, CloudProviderOneDrive provider)
 		{
 			this._Parent = null;
-			this.CloudProvider = visitor;
-			this.ApplyProperties(key);
+			this.CloudProvider = provider;
+			this.ApplyProperties(properties);
 		}
 
-		public override void CopyFrom(ICloudItem key)
+		public override void CopyFrom(ICloudItem item)
 		{
-			base.CopyFrom(key);
-			this._SchemaRole = (key as OneDriveFile).GetResourcePath();
-			this.SetWebUrl((key as OneDriveFile).WebUrl());
-			this.SetThumbnailUrl((key as OneDriveFile).ThumbnailUrl());
-			this.SetHashValue((key as OneDriveFile).HashValue());
+			base.CopyFrom(item);
+			this.resourcePath = (item as OneDriveFile).GetResourcePath();
+			this.SetWebUrl((item as OneDriveFile).WebUrl());
+			this.SetThumbnailUrl((item as OneDriveFile).ThumbnailUrl());
+			this.SetHashValue((item as OneDriveFile).HashValue());
 		}
 
 		internal string GetResourcePath()
 		{
 			// If no path was recorded, this falls back to the own-drive form, for example
 			// "/drive/items/ABC".
-			return this._SchemaRole ?? ("items/" + this.Id);
+			return this.resourcePath ?? ("items/" + this.Id);
 		}
 
-		private string BuildResourcePath(Dictionary<string, object> reference)
+		private string BuildResourcePath(Dictionary<string, object> properties)
 		{
 			// A shared item can live in another user's drive. It must then be addressed through
 			// that drive's id, because "/drive/items/{id}" only resolves items in the signed-in
 			// drive.
-			if (reference.ContainsKey("shared"))
+			if (properties.ContainsKey("shared"))
 			{
-				if (reference.ContainsKey("parentReference"))
+				if (properties.ContainsKey("parentReference"))
 				{
-					string text = (reference["parentReference"] as Dictionary<string, object>)["driveId"] as string;
+					string text = (properties["parentReference"] as Dictionary<string, object>)["driveId"] as string;
 					return "items/" + text + "!" + this.Id;
 				}
 				return "items/" + this.Id;
@@ -132,51 +132,51 @@ namespace OneDriveItems
 			return ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + "/", "");
 		}
 
-		private void ApplyProperties(Dictionary<string, object> init)
+		private void ApplyProperties(Dictionary<string, object> properties)
 		{
 			// The keys "name", "id", "size", "createdDateTime" and "lastModifiedDateTime" must be
 			// present, or an exception is thrown. "size" is parsed with long.Parse and throws if
 			// it is not numeric.
-			this.Name = (string)init["name"];
-			this.Id = (string)init["id"];
-			if (init.ContainsKey("parentReference"))
+			this.Name = (string)properties["name"];
+			this.Id = (string)properties["id"];
+			if (properties.ContainsKey("parentReference"))
 			{
-				Dictionary<string, object> dictionary = (Dictionary<string, object>)init["parentReference"];
+				Dictionary<string, object> dictionary = (Dictionary<string, object>)properties["parentReference"];
 				this.Parent_Id = dictionary["id"] as string;
 			}
-			Dictionary<string, object> dictionary2 = init;
+			Dictionary<string, object> fileSystemInfo = properties;
 			// Dates come from "fileSystemInfo" when it is present, and otherwise from the
 			// top-level keys.
-			if (init.ContainsKey("fileSystemInfo"))
+			if (properties.ContainsKey("fileSystemInfo"))
 			{
-				dictionary2 = (Dictionary<string, object>)init["fileSystemInfo"];
+				fileSystemInfo = (Dictionary<string, object>)properties["fileSystemInfo"];
 			}
-			DateTime dateModifiedGlobal;
+			DateTime date;
 			// The TryParse results are ignored, so an unparsable date becomes DateTime.MinValue.
 			// RoundtripKind keeps the offset or the UTC kind that the JSON carries.
-			DateTime.TryParse((string)dictionary2["createdDateTime"], null, DateTimeStyles.RoundtripKind, out dateModifiedGlobal);
-			this.CreatedTime = dateModifiedGlobal;
-			DateTime.TryParse((string)dictionary2["lastModifiedDateTime"], null, DateTimeStyles.RoundtripKind, out dateModifiedGlobal);
-			this.UpdatedTime = dateModifiedGlobal;
-			this.Size = long.Parse(init["size"].ToString());
-			if (init.ContainsKey("webUrl"))
+			DateTime.TryParse((string)fileSystemInfo["createdDateTime"], null, DateTimeStyles.RoundtripKind, out date);
+			this.CreatedTime = date;
+			DateTime.TryParse((string)fileSystemInfo["lastModifiedDateTime"], null, DateTimeStyles.RoundtripKind, out date);
+			this.UpdatedTime = date;
+			this.Size = long.Parse(properties["size"].ToString());
+			if (properties.ContainsKey("webUrl"))
 			{
-				this.SetWebUrl(init["webUrl"] as string);
+				this.SetWebUrl(properties["webUrl"] as string);
 			}
-			this.SetThumbnailUrl(this.ExtractThumbnailUrl(init));
+			this.SetThumbnailUrl(this.ExtractThumbnailUrl(properties));
 			// This must run after Id is set, because the item path is built from it.
-			this._SchemaRole = this.BuildResourcePath(init);
-			if (init.ContainsKey("file"))
+			this.resourcePath = this.BuildResourcePath(properties);
+			if (properties.ContainsKey("file"))
 			{
-				Dictionary<string, object> dictionary3 = init["file"] as Dictionary<string, object>;
-				if (dictionary3.ContainsKey("hashes"))
+				Dictionary<string, object> fileFacet = properties["file"] as Dictionary<string, object>;
+				if (fileFacet.ContainsKey("hashes"))
 				{
-					dictionary3 = (dictionary3["hashes"] as Dictionary<string, object>);
-					if (dictionary3.ContainsKey("sha1Hash"))
+					fileFacet = (fileFacet["hashes"] as Dictionary<string, object>);
+					if (fileFacet.ContainsKey("sha1Hash"))
 					{
 						// The SHA-1 hash is stored in lower case. A missing hash leaves the
 						// previous value unchanged.
-						this.SetHashValue((dictionary3["sha1Hash"] as string)?.ToLower());
+						this.SetHashValue((fileFacet["sha1Hash"] as string)?.ToLower());
 					}
 				}
 			}
@@ -198,9 +198,9 @@ namespace OneDriveItems
 				// The name is wrapped in quotes but not JSON-escaped, so a name that contains a
 				// quote or a backslash yields an invalid body.
 				newName = "\"" + newName + "\"";
-				string item = "{\"name\": " + newName + "}";
-				string sigGlobal = this.GetResourcePath();
-				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(sigGlobal, item, "PATCH");
+				string body = "{\"name\": " + newName + "}";
+				string path = this.GetResourcePath();
+				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(path, body, "PATCH");
 				// The server's reply reloads all fields, so Name, dates and path reflect what the
 				// server actually stored.
 				this.ApplyProperties(dictionary);
@@ -213,22 +213,22 @@ namespace OneDriveItems
 			return result;
 		}
 
-		public override bool Touch(DateTime def, DateTime token)
+		public override bool Touch(DateTime createdDateTime, DateTime modDateTime)
 		{
 			try
 			{
 				// Both timestamps are sent in ISO 8601 round-trip format ("o"), for example
 				// 2020-01-02T03:04:05.0000000Z for a UTC value.
-				string item = string.Concat(new string[]
+				string body = string.Concat(new string[]
 				{
 					"{\"fileSystemInfo\": {\"createdDateTime\" : \"",
-					def.ToString("o"),
+					createdDateTime.ToString("o"),
 					"\", \"lastModifiedDateTime\" : \"",
-					token.ToString("o"),
+					modDateTime.ToString("o"),
 					"\"}}"
 				});
-				Dictionary<string, object> viewGlobal = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), item, "PATCH");
-				this.ApplyProperties(viewGlobal);
+				Dictionary<string, object> properties = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), body, "PATCH");
+				this.ApplyProperties(properties);
 				return true;
 			}
 			catch (WebException ex)
@@ -279,22 +279,22 @@ namespace OneDriveItems
 			return result;
 		}
 
-		public override CloudResult Move(ICloudFolder item)
+		public override CloudResult Move(ICloudFolder folder)
 		{
 			if (this._Parent == null)
 			{
 				return false;
 			}
 			// Moving into the current parent is rejected as a failure.
-			if (ReferenceEquals(item, this.Parent))
+			if (ReferenceEquals(folder, this.Parent))
 			{
 				return false;
 			}
 			CloudResult result;
 			try
 			{
-				string item2 = "{\"parentReference\" : {\"id\": \"" + item.Id + "\"}}";
-				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), item2, "PATCH");
+				string body = "{\"parentReference\" : {\"id\": \"" + folder.Id + "\"}}";
+				Dictionary<string, object> dictionary = ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesStringApiQuery(this.GetResourcePath(), body, "PATCH");
 				this.ApplyProperties(dictionary);
 				bool flag = this._Parent != null && this._Parent.Files != null;
 				if (flag)
@@ -303,11 +303,11 @@ namespace OneDriveItems
 				}
 				// The parent is switched only after the server accepts the move. The item then
 				// leaves the old cached list and joins the new one if it is loaded.
-				this._Parent = item;
-				bool flag2 = item.Files != null;
+				this._Parent = folder;
+				bool flag2 = folder.Files != null;
 				if (flag2)
 				{
-					item.Files.Add(this);
+					folder.Files.Add(this);
 				}
 				result = true;
 			}
@@ -334,13 +334,13 @@ namespace OneDriveItems
 				{
 					return false;
 				}
-				string item = "{\"parentReference\" : {\"id\": \"" + destination.Id + "\"}}";
+				string body = "{\"parentReference\" : {\"id\": \"" + destination.Id + "\"}}";
 				using (WebClient webClient = new WebClient())
 				{
 					webClient.Encoding = Encoding.UTF8;
 					webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDrive)this.CloudProvider).GetToken());
 					webClient.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
-					webClient.UploadString(((CloudProviderOneDrive)this.CloudProvider).RootUri + this.GetResourcePath() + "/" + ((CloudProviderOneDrive)this.CloudProvider).GetPrefix() + "copy", "POST", item);
+					webClient.UploadString(((CloudProviderOneDrive)this.CloudProvider).RootUri + this.GetResourcePath() + "/" + ((CloudProviderOneDrive)this.CloudProvider).GetPrefix() + "copy", "POST", body);
 					// Copying is asynchronous. The Location header is a monitor URL that is polled
 					// without the bearer token.
 					string text2 = webClient.ResponseHeaders["Location"];
@@ -388,7 +388,7 @@ namespace OneDriveItems
 			return result;
 		}
 
-		public override IDownloader CreateDownloader(ref string def)
+		public override IDownloader CreateDownloader(ref string localPath)
 		{
 			return new Downloads.FileDownloader(this, null);
 		}
@@ -398,15 +398,15 @@ namespace OneDriveItems
 			return ((CloudProviderOneDrive)this.CloudProvider).GetPropertiesApiQuery(this.GetResourcePath() + "/thumbnails", "");
 		}
 
-		private string ExtractThumbnailUrl(Dictionary<string, object> i)
+		private string ExtractThumbnailUrl(Dictionary<string, object> properties)
 		{
-			if (i.ContainsKey("thumbnails"))
+			if (properties.ContainsKey("thumbnails"))
 			{
 				try
 				{
 					// The thumbnail URL prefers medium, then large, then small, taken from the
 					// first thumbnail set. It is null if none is present or the data is malformed.
-					ArrayList list = CloudProviderOneDrive.SudoOneDriveArrayListCast((ArrayList)i["thumbnails"]);
+					ArrayList list = CloudProviderOneDrive.SudoOneDriveArrayListCast((ArrayList)properties["thumbnails"]);
 					string result = "";
 					if (list.Count > 0)
 					{
@@ -443,9 +443,9 @@ namespace OneDriveItems
 		{
 			// Thumbnail bytes are cached after the first successful download. Failures are not
 			// cached and return null.
-			if (this._RefRole != null)
+			if (this.thumbnail != null)
 			{
-				return this._RefRole;
+				return this.thumbnail;
 			}
 			try
 			{
@@ -462,8 +462,8 @@ namespace OneDriveItems
 					using (WebClient webClient = new WebClient())
 					{
 						webClient.Headers.Add("Authorization", "Bearer " + ((CloudProviderOneDrive)this.CloudProvider).GetToken());
-						this._RefRole = webClient.DownloadData(this.ThumbnailUrl());
-						return this._RefRole;
+						this.thumbnail = webClient.DownloadData(this.ThumbnailUrl());
+						return this.thumbnail;
 					}
 				}
 			}
@@ -566,9 +566,9 @@ namespace OneDriveItems
 			return result;
 		}
 
-		public override IDownloader GetVersionDownloader(FileVersion key)
+		public override IDownloader GetVersionDownloader(FileVersion version)
 		{
-			return new Downloads.FileDownloader(this, key.Id);
+			return new Downloads.FileDownloader(this, version.Id);
 		}
 
 		public override List<PropertiesPage> GetPropertiesPages()
@@ -594,14 +594,14 @@ namespace OneDriveItems
 			return result;
 		}
 
-		private byte[] _RefRole = null;
+		private byte[] thumbnail = null;
 
-		private string methodRole = null;
+		private string webUrl = null;
 
-		private string _CollectionRole = null;
+		private string thumbnailUrl = null;
 
-		private string _SchemaRole = null;
+		private string resourcePath = null;
 
-		private string strategyRole = null;
+		private string hashValue = null;
 	}
 }
