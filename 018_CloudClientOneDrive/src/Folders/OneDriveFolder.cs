@@ -46,9 +46,9 @@ namespace Folders
 		{
 			return webPath;
 		}
-		private void SetWebUrl(string p)
+		private void SetWebUrl(string value)
 		{
-			webPath = p;
+			webPath = value;
 		}
 
 		public override void CopyFrom(CloudClient.Model.ICloudItem copyFrom)
@@ -62,29 +62,29 @@ namespace Folders
 			SetWebUrl((copyFrom as OneDriveFolder).GetWebUrl());
 		}
 
-		public OneDriveFolder(string name,string r,  CloudProviderOneDrive provider)
+		public OneDriveFolder(string id,string rootLabel,  CloudProviderOneDrive provider)
 		{
 			this._Parent = null;
 			this.CloudProvider = provider;
-			this.Id =  name;
-			this._OverridenName = r;
+			this.Id =  id;
+			this._OverridenName = rootLabel;
 		}
 		/// <summary>
 		/// Unlike the name-and-label constructor, this one fetches the item and its children
 		/// immediately.
 		/// </summary>
-		public OneDriveFolder(string a,CloudProviderOneDrive provider)
+		public OneDriveFolder(string id,CloudProviderOneDrive provider)
 		{
 			this._Parent = null;
 			this.CloudProvider = provider;
-			this.Id = a;
+			this.Id = id;
 			this.Refresh();
 		}
-		public OneDriveFolder(Dictionary<string, object> properties,ICloudFolder par)
+		public OneDriveFolder(Dictionary<string, object> properties,ICloudFolder parent)
 		{
-			_Parent = par;
-			// par must be a OneDriveFolder, since the provider is taken from it.
-			CloudProvider = ((OneDriveFolder)par).CloudProvider;
+			_Parent = parent;
+			// parent must be a OneDriveFolder, since the provider is taken from it.
+			CloudProvider = ((OneDriveFolder)parent).CloudProvider;
 			ProcessProperties(properties);
 		}
 		public OneDriveFolder(Dictionary<string, object> properties,CloudProviderOneDrive provider)
@@ -141,14 +141,14 @@ namespace Folders
 			}
 		}
 
-		private void ProcessProperties(Dictionary<string, object> d)
+		private void ProcessProperties(Dictionary<string, object> properties)
 		{
-			Name = (string)d["name"];
-			Id = (string)d["id"];
+			Name = (string)properties["name"];
+			Id = (string)properties["id"];
 		
-			if (d.ContainsKey("parentReference"))
+			if (properties.ContainsKey("parentReference"))
 			{
-				var parentReference = (Dictionary<string, object>) d["parentReference"];
+				var parentReference = (Dictionary<string, object>) properties["parentReference"];
 				if (parentReference.ContainsKey("id"))
 				{
 					Parent_Id = parentReference["id"] as string;
@@ -162,10 +162,10 @@ namespace Folders
 			{
 				Name = OneDriveResources.GetString("StrAllFiles");
 			}
-			var timeInfo = d;
-			if (d.ContainsKey("fileSystemInfo"))
+			var timeInfo = properties;
+			if (properties.ContainsKey("fileSystemInfo"))
 			{
-				timeInfo = (Dictionary<string, object>) d["fileSystemInfo"];
+				timeInfo = (Dictionary<string, object>) properties["fileSystemInfo"];
 			}
 			DateTime t;
 			// A failed parse leaves t as default(DateTime), which is then stored. fileSystemInfo
@@ -174,18 +174,18 @@ namespace Folders
 			CreatedTime = (t);
 			DateTime.TryParse((string)timeInfo["lastModifiedDateTime"], null, System.Globalization.DateTimeStyles.RoundtripKind, out t);
 			UpdatedTime = (t);
-			if (d.ContainsKey("size"))
+			if (properties.ContainsKey("size"))
 			{
-				Size = long.Parse(d["size"].ToString());
+				Size = long.Parse(properties["size"].ToString());
 			}
 
-			_IsShared = d.ContainsKey("remoteItem") || d.ContainsKey("shared");
-			if (d.ContainsKey("webUrl"))
+			_IsShared = properties.ContainsKey("remoteItem") || properties.ContainsKey("shared");
+			if (properties.ContainsKey("webUrl"))
 			{
-				SetWebUrl(d["webUrl"] as string);
+				SetWebUrl(properties["webUrl"] as string);
 			}
 
-			_itemPath = GetPathFromProperties(d);
+			_itemPath = GetPathFromProperties(properties);
 			
 			// A folder with no parent is a root. With an override label it gets " [From label]"
 			// appended and returns early, after _itemPath is already set.
