@@ -427,7 +427,7 @@ namespace CloudClientOneDrive
             return "";
         }
 
-        internal static ArrayList SudoOneDriveArrayListCast(object value)
+        internal static ArrayList AsArrayList(object value)
         {
             return (ArrayList)value;
         }
@@ -437,7 +437,7 @@ namespace CloudClientOneDrive
         /// ("me/...") are relative to the Graph root, item paths to RootUri; for GET, args is the
         /// query, for other verbs the JSON body.
         /// </summary>
-        internal string PerformDelete(string path, string args, string method)
+        internal string SendRequest(string path, string args, string method)
         {
             using (WebClient client = new WebClient())
             {
@@ -465,7 +465,7 @@ namespace CloudClientOneDrive
 
         internal Dictionary<string, object> GetPropertiesStringApiQuery(string path, string args, string method)
         {
-            return new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(PerformDelete(path, args, method));
+            return new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(SendRequest(path, args, method));
         }
 
         /// <summary>

@@ -244,7 +244,7 @@ namespace Folders
 				// untouched.
 				if (result.Count == 0 || !result.ContainsKey("value"))
 					return false;
-				foreach (Dictionary<string, object> folderOrFileDict in CloudProviderOneDrive.SudoOneDriveArrayListCast(result["value"]))
+				foreach (Dictionary<string, object> folderOrFileDict in CloudProviderOneDrive.AsArrayList(result["value"]))
 				{
 					try
 					{
@@ -294,7 +294,7 @@ namespace Folders
 					Files = returnedFiles;
 					return true;
 				}
-				ArrayList list1 = CloudProviderOneDrive.SudoOneDriveArrayListCast(properties["value"]);
+				ArrayList list1 = CloudProviderOneDrive.AsArrayList(properties["value"]);
 				bool hasMore = false;
 
 				do
@@ -327,7 +327,7 @@ namespace Folders
 							// MaxJsonLength, so a large page would throw without this.
 							jss.MaxJsonLength = Int32.MaxValue;
 							properties = jss.Deserialize<Dictionary<string, object>>(res);
-							list1 = CloudProviderOneDrive.SudoOneDriveArrayListCast(properties["value"]);
+							list1 = CloudProviderOneDrive.AsArrayList(properties["value"]);
 						}
 					}
 					
@@ -424,7 +424,7 @@ namespace Folders
 				return false;
 			try
 			{
-				((CloudProviderOneDrive) CloudProvider).PerformDelete(GetItemPath(), "", "DELETE");
+				((CloudProviderOneDrive) CloudProvider).SendRequest(GetItemPath(), "", "DELETE");
 				if (_Parent != null && _Parent.SubDirectories != null)
 				{
 					_Parent.SubDirectories.Remove(this);

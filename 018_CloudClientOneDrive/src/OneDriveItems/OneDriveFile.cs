@@ -346,7 +346,7 @@ namespace OneDriveItems
             {
                 try
                 {
-                    ArrayList arrayList = CloudProviderOneDrive.SudoOneDriveArrayListCast(properties[zl.StringTable.J8m(1798)]);
+                    ArrayList arrayList = CloudProviderOneDrive.AsArrayList(properties[zl.StringTable.J8m(1798)]);
                     string result = "";
                     // Only the first thumbnail set is used; the three size keys are tried in this
                     // order and the first match wins.
@@ -474,7 +474,7 @@ namespace OneDriveItems
                 {
                     // Version entries that fail to parse are skipped; a missing list still gives
                     // an empty successful result.
-                    foreach (Dictionary<string, object> versionProperties in CloudProviderOneDrive.SudoOneDriveArrayListCast(dictionary[zl.StringTable.J8m(1876)]))
+                    foreach (Dictionary<string, object> versionProperties in CloudProviderOneDrive.AsArrayList(dictionary[zl.StringTable.J8m(1876)]))
                     {
                         try
                         {

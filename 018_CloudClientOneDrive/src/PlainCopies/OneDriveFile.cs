@@ -406,7 +406,7 @@ namespace OneDriveItems
 				{
 					// The thumbnail URL prefers medium, then large, then small, taken from the
 					// first thumbnail set. It is null if none is present or the data is malformed.
-					ArrayList list = CloudProviderOneDrive.SudoOneDriveArrayListCast((ArrayList)properties["thumbnails"]);
+					ArrayList list = CloudProviderOneDrive.AsArrayList((ArrayList)properties["thumbnails"]);
 					string result = "";
 					if (list.Count > 0)
 					{
@@ -541,7 +541,7 @@ namespace OneDriveItems
 				bool flag = dictionary.ContainsKey("value");
 				if (flag)
 				{
-					ArrayList list = CloudProviderOneDrive.SudoOneDriveArrayListCast((ArrayList)dictionary["value"]);
+					ArrayList list = CloudProviderOneDrive.AsArrayList((ArrayList)dictionary["value"]);
 					foreach (object obj in list)
 					{
 						// A version entry that fails to parse is skipped, so the rest of the list
