@@ -310,7 +310,7 @@ namespace NaverCloudItems
                 }
                 else if (data["status"] as string == "duplicated")
                 {
-                    Dictionary<string, object> detail = ((ICloudItem)this).GetDetails();
+                    Dictionary<string, object> detail = this.GetDetails();
                     if (detail.ContainsKey("link"))
                         url = detail["link"] as string;
                     return url;

@@ -135,7 +135,7 @@ namespace Folders
 				}
 				if (_Parent != null)
 				{
-					return ((IFileSystemItem)_Parent).FullPath + "/" + Name;
+					return _Parent.FullPath + "/" + Name;
 				}
 				return Name;
 			}
@@ -199,7 +199,7 @@ namespace Folders
 				var details = ((CloudProviderOneDrive) CloudProvider).GetOtherDetails(Id);
 				if (details != null)
 				{
-					Name = ((IFileSystemItem) details).Name;
+					Name = details.Name;
 				}
 			}
 		}

@@ -163,7 +163,7 @@ namespace CloudNaver.Folders
 				global::CloudClient.Model.ICloudFolder cachedItem = ((global::CloudNaver.CloudProviderNaver)base.CloudProvider).FindRoot(base.Id);
 				if (cachedItem != null)
 				{
-					base.Name = ((global::CloudClient.Model.ICloudFolder)cachedItem).Name;
+					base.Name = cachedItem.Name;
 				}
 			}
 		}
