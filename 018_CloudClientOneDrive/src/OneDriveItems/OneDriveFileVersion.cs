@@ -13,7 +13,7 @@ namespace OneDriveItems
         public OneDriveFileVersion(Dictionary<string, object> version, OneDriveFile file)
         {
             Id = version["id"] as string;
-            Name = (file as IFileSystemItem).Name;
+            Name = file.Name;
             DateTime date;
             DateTime.TryParse(version["lastModifiedDateTime"] as string, null, DateTimeStyles.RoundtripKind, out date);
             Date = date;
