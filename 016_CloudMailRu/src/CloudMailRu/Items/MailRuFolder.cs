@@ -6,7 +6,6 @@ using System.IO;
 using System.Web;
 using System.Web.Script.Serialization;
 using CloudMailRu.Model;
-using LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK;
 
 namespace CloudMailRu.Items
 {
@@ -23,7 +22,7 @@ namespace CloudMailRu.Items
 		public MailRuFolder(string id, string accountName, CloudProviderMailRu provider)
 		{
 			_Parent = null;
-			CloudProvider = (CloudClient.Model.ICloudProvider)provider;
+			CloudProvider = provider;
 			Id = id;
 			_accountName = accountName;
 		}
@@ -31,7 +30,7 @@ namespace CloudMailRu.Items
 		public MailRuFolder(string id, CloudProviderMailRu provider)
 		{
 			_Parent = null;
-			CloudProvider = (CloudClient.Model.ICloudProvider)provider;
+			CloudProvider = provider;
 			Id = id;
 			Refresh();
 		}
@@ -47,7 +46,7 @@ namespace CloudMailRu.Items
 		public MailRuFolder(Dictionary<string, object> properties, CloudProviderMailRu provider)
 		{
 			_Parent = null;
-			CloudProvider = (CloudClient.Model.ICloudProvider)provider;
+			CloudProvider = provider;
 			LoadProperties(properties);
 		}
 
@@ -127,32 +126,32 @@ namespace CloudMailRu.Items
 			// Any kind other than "folder" becomes a file.
 			if ((string)folderOrFile["kind"] == "folder")
 			{
-				MailRuFolder folder = new MailRuFolder(folderOrFile, (CloudClient.Model.ICloudFolder)this);
-				folders.Add((CloudClient.Model.ICloudFolder)folder);
+				MailRuFolder folder = new MailRuFolder(folderOrFile, this);
+				folders.Add(folder);
 				return;
 			}
-			MailRuFile file = new MailRuFile(folderOrFile, (CloudClient.Model.ICloudFolder)this);
-			files.Add((CloudClient.Model.ICloudFile)file);
+			MailRuFile file = new MailRuFile(folderOrFile, this);
+			files.Add(file);
 		}
 
 		private void LoadItems(Dictionary<string, object> body)
 		{
-			List<CloudClient.Model.ICloudFolder> list = new List<CloudClient.Model.ICloudFolder>();
-			List<CloudClient.Model.ICloudFile> list2 = new List<CloudClient.Model.ICloudFile>();
+			List<CloudClient.Model.ICloudFolder> folders = new List<CloudClient.Model.ICloudFolder>();
+			List<CloudClient.Model.ICloudFile> files = new List<CloudClient.Model.ICloudFile>();
 			// A reply without "list" clears the cached contents instead of keeping them.
 			if (!body.ContainsKey("list"))
 			{
-				SubDirectories = list;
-				Files = list2;
+				SubDirectories = folders;
+				Files = files;
 				return;
 			}
 			foreach (object item in (ArrayList)body["list"])
 			{
 				Dictionary<string, object> folderOrFile = (Dictionary<string, object>)item;
-				AddItem(folderOrFile, list, list2);
+				AddItem(folderOrFile, folders, files);
 			}
-			SetSubDirectories(list);
-			SetFiles(list2);
+			SetSubDirectories(folders);
+			SetFiles(files);
 		}
 
 		public override bool Refresh()
@@ -260,9 +259,9 @@ namespace CloudMailRu.Items
 			try
 			{
 				string s = HttpUtility.UrlEncode(Id + "/" + name);
-				string arg = string.Format("\"home\": \"/{0}\",\"conflict\": \"{1}\",\"folder\": \"{2}\"", s, 2, ((CloudProviderMailRu)CloudProvider).AccessToken);
+				string postData = string.Format("\"home\": \"/{0}\",\"conflict\": \"{1}\",\"folder\": \"{2}\"", s, 2, ((CloudProviderMailRu)CloudProvider).AccessToken);
 				string url = string.Format("{0}/api/m1/{1}/add", CloudProviderMailRu.ApiUrl, "folder");
-				string text = ((CloudProviderMailRu)CloudProvider).HttpPost(url, arg, "");
+				string text = ((CloudProviderMailRu)CloudProvider).HttpPost(url, postData, "");
 				if (text.Contains("200"))
 				{
 					// The whole folder reloads so the new subfolder appears with server data.
@@ -338,14 +337,14 @@ namespace CloudMailRu.Items
 				{
 					if (_Parent != null && _Parent.SubDirectories != null)
 					{
-						_Parent.SubDirectories.Remove((CloudClient.Model.ICloudFolder)this);
+						_Parent.SubDirectories.Remove(this);
 					}
 					// UpdatePath reads the parent's Id, so the parent is reassigned before it
 					// runs.
 					_Parent = destination;
 					if (destination.SubDirectories != null)
 					{
-						destination.SubDirectories.Add((CloudClient.Model.ICloudFolder)this);
+						destination.SubDirectories.Add(this);
 					}
 					UpdatePath();
 					return true;

@@ -1,6 +1,5 @@
 using AirExplorer;
 using CloudClient.Model;
-using LEOIIIOEGPAEBCHPGKENPGCAHDKMNFODHJHK;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -116,9 +115,9 @@ namespace CloudMailRu.Model
                     HttpUtility.UrlEncode(newName)
                 };
                 string postData = string.Format(dataFormat, args);
-                string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(242), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290));
+                string url = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(242), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290));
                 string extra = "";
-                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, extra);
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(url, postData, extra);
                 // Success is judged by the response containing a marker substring, not by parsing
                 // it.
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
@@ -144,8 +143,8 @@ namespace CloudMailRu.Model
                     ((CloudProviderMailRu)this.CloudProvider).GetDomain()
                 };
                 string postData = string.Format(dataFormat, args);
-                string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(464), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
+                string url = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(464), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290));
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(url, postData, "");
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
                 {
                     // The file is dropped from the parent's cached list only after the server
@@ -179,8 +178,8 @@ namespace CloudMailRu.Model
                 };
                 string postData = string.Format(dataFormat, args);
                 // Copy and Move use the same body format and differ only in this last URL part.
-                string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(708));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
+                string url = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(708));
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(url, postData, "");
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
                 {
                     // Only the target is refreshed. The source listing does not change on a copy.
@@ -208,8 +207,8 @@ namespace CloudMailRu.Model
                     HttpUtility.UrlEncode(target.Id.Length == 0 ? PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(36) : target.Id)
                 };
                 string postData = string.Format(dataFormat, args);
-                string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(720));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
+                string url = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(720));
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(url, postData, "");
                 if (answer.Contains(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(336)))
                 {
                     // The file is taken out of the old folder's cached list and put into the new
@@ -309,12 +308,12 @@ namespace CloudMailRu.Model
                     ((CloudProviderMailRu)this.CloudProvider).GetDomain(),
                     PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(42)
                 });
-                string str = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1250));
-                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(str, postData, "");
+                string url = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(666), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(290), PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(1250));
+                string answer = ((CloudProviderMailRu)this.CloudProvider).HttpPost(url, postData, "");
                 JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
                 // This raises the serializer's default length cap to int.MaxValue, so large
                 // responses deserialize.
-                javaScriptSerializer.MaxJsonLength = 2147483647;
+                javaScriptSerializer.MaxJsonLength = int.MaxValue;
                 Dictionary<string, object> dictionary = (Dictionary<string, object>)javaScriptSerializer.Deserialize(answer, typeof(Dictionary<string, object>));
                 // A missing key throws, and the catch returns an empty string. Callers should
                 // treat "" as failure.
@@ -374,7 +373,7 @@ namespace CloudMailRu.Model
                 string dispatcher = ((CloudProviderMailRu)this.file.CloudProvider).GetDispatcher(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(0));
 
                 downloadURL = string.Format(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(10),
-                    dispatcher, ((CloudClient.Model.ICloudItem)this.file).Id.TrimStart('/'));
+                    dispatcher, this.file.Id.TrimStart('/'));
                 if (downloadURL.Length == 0) { return false; }
                 m_StartPoint = startPoint; // Start point = 0 for first try
                 m_OutputStream = outputStream;
