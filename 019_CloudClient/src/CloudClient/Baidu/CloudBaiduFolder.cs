@@ -78,7 +78,7 @@ namespace CloudClient.Baidu
             {
                 if (_Parent == null && !string.IsNullOrEmpty(Parent_Id))
                 {
-                    _Parent = (ICloudFolder)Provider.FindRoot(Parent_Id) ?? new CloudBaiduFolder(Parent_Id, Provider);
+                    _Parent = Provider.FindRoot(Parent_Id) ?? new CloudBaiduFolder(Parent_Id, Provider);
                 }
                 return _Parent != null ? _Parent.FullPath + "/" + Name : Name;
             }
