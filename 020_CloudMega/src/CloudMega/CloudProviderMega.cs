@@ -12,10 +12,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using CloudMega.Properties;
 using MegaWeb;
-using I7;
-using QA;
 using Extensions;
-using GQ;
 using MegaCrypto;
 using System.Threading;
 namespace CloudMega
@@ -256,7 +253,7 @@ namespace CloudMega
         {
             // The salt arrives as URL-safe base64.
             var dsalt = EncodingHelper.FromUrlSafeBase64(salt);
-            var tmp = GQ.gp.su(32, PrepareKey(password), dsalt, 100000);
+            var tmp = gp.su(32, PrepareKey(password), dsalt, 100000);
             var tmp2 = new byte[tmp.Length / 2];
             
             //second half of the generated derived key is for the client lookup

@@ -1,5 +1,5 @@
 using System;
-using I7;
+using MegaCrypto;
 
 namespace Extensions
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Extensions;
-using I7;
 
 namespace MegaCrypto
 {

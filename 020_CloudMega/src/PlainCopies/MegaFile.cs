@@ -7,7 +7,6 @@ using CloudClient.Model;
 using CloudMega;
 using Extensions;
 using MegaCrypto;
-using QA;
 
 namespace App.Mega.Files
 {

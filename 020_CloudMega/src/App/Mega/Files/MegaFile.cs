@@ -1,6 +1,6 @@
 using App.Mega.Download;
 using CloudClient.Model;
-using QA;
+using CloudMega;
 using qx;
 using System;
 using System.Collections.Generic;

@@ -17,7 +17,7 @@ using WV;
 using MegaCrypto;
 using Extensions;
 
-namespace QA {
+namespace CloudMega {
 	
 	/// <summary>
 	/// A folder node whose children are built eagerly from indexed node lists; each child folder

@@ -1,6 +1,6 @@
 using System.Security.Cryptography;
 
-namespace GQ
+namespace MegaCrypto
 {
     /// <summary>Key derivation of accounts with salt (written from the provider's call): PBKDF2 with HMAC-SHA512.</summary>
     internal static class gp

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Numerics;
 
-namespace I7
+namespace MegaCrypto
 {
     /// <summary>A non-negative big integer read from big-endian bytes (written from the provider's RSA calls).</summary>
     internal class BigNumber
