@@ -3,7 +3,7 @@ using System.IO;
 namespace CloudCrypto
 {
     /// <summary>Whether the stream's checksum is taken over its input (encrypting) or its output (decrypting).</summary>
-    internal enum PFPNLMKBPDPNHLGPLGPCEAMEFEMCAPIPGNGM
+    internal enum AesCtrMode
     {
         Encrypt,
         Decrypt
@@ -11,7 +11,7 @@ namespace CloudCrypto
 
     internal partial class AesCtrStream
     {
-        protected AesCtrStream(Stream innerStream, long streamLength, PFPNLMKBPDPNHLGPLGPCEAMEFEMCAPIPGNGM mode, byte[] key, byte[] nonce)
+        protected AesCtrStream(Stream innerStream, long streamLength, AesCtrMode mode, byte[] key, byte[] nonce)
         {
             this.innerStream = innerStream;
             this.streamLength = streamLength;
@@ -35,7 +35,7 @@ namespace CloudCrypto
     internal partial class AesCtrCryptoStream
     {
         protected AesCtrCryptoStream(Stream innerStream, long streamLength, byte[] key, byte[] nonce)
-            : base(innerStream, streamLength, PFPNLMKBPDPNHLGPLGPCEAMEFEMCAPIPGNGM.Encrypt, key, nonce)
+            : base(innerStream, streamLength, AesCtrMode.Encrypt, key, nonce)
         {
         }
     }

@@ -14,7 +14,7 @@ namespace CloudCrypto
         protected long position;
         protected byte[] metaMac;
         private readonly Stream innerStream;
-        private readonly PFPNLMKBPDPNHLGPLGPCEAMEFEMCAPIPGNGM mode;
+        private readonly AesCtrMode mode;
         private readonly long[] chunkBoundaries;
         private readonly byte[] counterBytes;
         private long counter;
@@ -27,12 +27,12 @@ namespace CloudCrypto
         /// streamLength.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override int Read(byte[] d, int k, int o)
+        public override int Read(byte[] buffer, int offset, int requested)
         {
             if (this.position == this.streamLength)
                 return 0;
 
-            for (long pos = this.position; pos < Math.Min(this.position + o, this.streamLength); pos += 16)
+            for (long pos = this.position; pos < Math.Min(this.position + requested, this.streamLength); pos += 16)
             {
                 // At offset 0 and at each chunk boundary the previous chunk's checksum is folded
                 // into the file checksum, except at 0, where there is none yet. The chunk checksum
@@ -68,13 +68,13 @@ namespace CloudCrypto
                     output[i] = (byte)(keystream[i] ^ input[i]);
                     // The default mode folds the input bytes into the checksum; any other mode
                     // folds the output bytes.
-                    this.chunkMac[i] ^= this.mode == default(PFPNLMKBPDPNHLGPLGPCEAMEFEMCAPIPGNGM) ? input[i] : output[i];
+                    this.chunkMac[i] ^= this.mode == default(AesCtrMode) ? input[i] : output[i];
                 }
-                Array.Copy(output, 0, d, k + pos - this.position, Math.Min(output.Length, this.streamLength - pos));
+                Array.Copy(output, 0, buffer, offset + pos - this.position, Math.Min(output.Length, this.streamLength - pos));
                 this.chunkMac = MegaCrypto.CryptoHelper.encrypt_key(this.chunkMac, this.key);
             }
 
-            long count = Math.Min(o, this.streamLength - this.position);
+            long count = Math.Min(requested, this.streamLength - this.position);
             this.position += count;
             if (this.position == this.streamLength)
             {
@@ -99,19 +99,19 @@ namespace CloudCrypto
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override long Seek(long d, SeekOrigin k)
+        public override long Seek(long offset, SeekOrigin origin)
         {
             throw new NotSupportedException();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void SetLength(long d)
+        public override void SetLength(long value)
         {
             throw new NotSupportedException();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Write(byte[] d, int k, int o)
+        public override void Write(byte[] buffer, int offset, int count)
         {
             throw new NotSupportedException();
         }
@@ -141,16 +141,16 @@ namespace CloudCrypto
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void IncrementCounter()
         {
-            byte[] inc;
-            long incc;
+            byte[] bigEndian;
+            long current;
             // The value before the increment is the one written, so the first block uses the
             // starting counter.
-            this.counter = (incc = this.counter) + 1L;
-            inc = BitConverter.GetBytes(incc);
+            this.counter = (current = this.counter) + 1L;
+            bigEndian = BitConverter.GetBytes(current);
             // Big-endian, so a counter of 1 becomes 00 00 00 00 00 00 00 01.
             if (BitConverter.IsLittleEndian)
-                Array.Reverse(inc);
-            Array.Copy(inc, this.counterBytes, 8);
+                Array.Reverse(bigEndian);
+            Array.Copy(bigEndian, this.counterBytes, 8);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -164,18 +164,18 @@ namespace CloudCrypto
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private long[] GetChunkBoundaries(long d)
+        private long[] GetChunkBoundaries(long length)
         {
             List<long> boundaries = new List<long>();
             long pos = 0;
 
-            for (int i = 1; i <= 8 && pos < d - i * 131072; i++)
+            for (int i = 1; i <= 8 && pos < length - i * 131072; i++)
             {
                 pos += i * 131072;
                 boundaries.Add(pos);
             }
 
-            while (pos + 1048576 < d)
+            while (pos + 1048576 < length)
             {
                 pos += 1048576;
                 boundaries.Add(pos);

@@ -253,16 +253,16 @@ namespace CloudMega
         {
             // The salt arrives as URL-safe base64.
             var dsalt = EncodingHelper.FromUrlSafeBase64(salt);
-            var tmp = gp.su(32, PrepareKey(password), dsalt, 100000);
-            var tmp2 = new byte[tmp.Length / 2];
+            var derived = Pbkdf2.DeriveBytes(32, PrepareKey(password), dsalt, 100000);
+            var userHash = new byte[derived.Length / 2];
             
             //second half of the generated derived key is for the client lookup
-            Buffer.BlockCopy(tmp, tmp.Length/2, tmp2, 0, tmp2.Length);
+            Buffer.BlockCopy(derived, derived.Length/2, userHash, 0, userHash.Length);
             //first half of the generated derived key is used for decryption
-            var tmp3 = new byte[tmp.Length / 2];
-            Buffer.BlockCopy(tmp, 0, tmp3, 0, tmp3.Length);
-            key = tmp3;
-            return EncodingHelper.ToUrlSafeBase64(tmp2);
+            var passwordKey = new byte[derived.Length / 2];
+            Buffer.BlockCopy(derived, 0, passwordKey, 0, passwordKey.Length);
+            key = passwordKey;
+            return EncodingHelper.ToUrlSafeBase64(userHash);
         }
 
         /// <summary>
@@ -347,14 +347,14 @@ namespace CloudMega
                      new System.Web.Script.Serialization.JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.DeserializeObject(response))[0] as
                  Dictionary<string, object>);
 
-                var t1 = EncodingHelper.FromUrlSafeBase64(res["k"] as string);
+                var encryptedMasterKey = EncodingHelper.FromUrlSafeBase64(res["k"] as string);
                 // The master key must be set before the next step, because the private key is
                 // decrypted with it.
-                SetMasterKey(CryptoHelper.DecryptBlocks(t1, pkey));
+                SetMasterKey(CryptoHelper.DecryptBlocks(encryptedMasterKey, pkey));
 
                 BigNumber[] privatekey = CryptoHelper.ParseMpis(EncodingHelper.FromUrlSafeBase64(res["privk"] as string), GetMasterKey());
-                var btmp1 = CryptoHelper.ModularExponentiate(EncodingHelper.ToMpi(EncodingHelper.FromUrlSafeBase64(res["csid"] as string)), privatekey[0], privatekey[1], privatekey[2]);
-                this.sid = EncodingHelper.ToUrlSafeBase64(EncodingHelper.SubArray<byte>(btmp1, 43, 0));
+                var sessionBytes = CryptoHelper.ModularExponentiate(EncodingHelper.ToMpi(EncodingHelper.FromUrlSafeBase64(res["csid"] as string)), privatekey[0], privatekey[1], privatekey[2]);
+                this.sid = EncodingHelper.ToUrlSafeBase64(EncodingHelper.SubArray<byte>(sessionBytes, 43, 0));
                 
                 // Credentials, session and master key are stored in protected form so DoLogin can
                 // reuse them on the next start.

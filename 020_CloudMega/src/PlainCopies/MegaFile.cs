@@ -35,7 +35,7 @@ namespace App.Mega.Files
             return base64Key;
         }
 
-        internal string NodeHandle
+        internal string EncryptedAttributes
         {
             get { return encryptedAttributes; }
         }
@@ -62,7 +62,7 @@ namespace App.Mega.Files
         public override void CopyFrom(ICloudItem item)
         {
             base.CopyFrom(item);
-            encryptedAttributes = (item as MegaFile).NodeHandle;
+            encryptedAttributes = (item as MegaFile).EncryptedAttributes;
             base64Key = (item as MegaFile).GetBase64Key();
             encryptedKey = (item as MegaFile).NodeKey;
         }

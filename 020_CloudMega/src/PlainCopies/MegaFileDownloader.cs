@@ -97,9 +97,9 @@ namespace App.Mega.Download
             byte[] iv;
             byte[] mac;
             CryptoHelper.split_file_key(nodeKey, out key, out iv, out mac);
-            var decrypting = new InfoRecord(stream, file.Size, iv, key, mac);
+            var decrypting = new MegaDecryptStream(stream, file.Size, iv, key, mac);
             // Tells the stream the requested offset so it can skip to it inside the first block.
-            decrypting.CheckDic(m_StartPoint);
+            decrypting.SetStartOffset(m_StartPoint);
             return decrypting;
         }
     }

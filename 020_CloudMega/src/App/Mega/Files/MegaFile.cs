@@ -37,7 +37,7 @@ namespace App.Mega.Files
         /// <summary>
         /// Returns the encrypted attribute string, not a handle; Copy sends it back unchanged.
         /// </summary>
-        internal string NodeHandle { [MethodImpl(MethodImplOptions.NoInlining)] get => encryptedAttributes; }
+        internal string EncryptedAttributes { [MethodImpl(MethodImplOptions.NoInlining)] get => encryptedAttributes; }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public MegaFile(Dictionary<string, object> properties, ICloudFolder parent)
@@ -61,7 +61,7 @@ namespace App.Mega.Files
       base.CopyFrom(obj);
       // The casts assume obj is a MegaFile; any other item gives a null and a
       // NullReferenceException.
-      this.encryptedAttributes = (obj as MegaFile).NodeHandle;
+      this.encryptedAttributes = (obj as MegaFile).EncryptedAttributes;
       this.base64Key = (obj as MegaFile).GetBase64Key();
       this.nodeKey = (obj as MegaFile).NodeKey;
     }

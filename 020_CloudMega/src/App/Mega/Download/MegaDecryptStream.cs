@@ -7,10 +7,10 @@ namespace App.Mega.Download
     /// <summary>
     /// Decrypts a download (AES-CTR: the 8-byte nonce, then the 8-byte big-endian block number) as
     /// it is read. Written from the downloader's calls: the response starts at the block edge at or
-    /// before the requested offset (CheckDic), and the bytes before the offset are skipped. The
+    /// before the requested offset (SetStartOffset), and the bytes before the offset are skipped. The
     /// meta-MAC is taken but not checked: the downloader asks for no check.
     /// </summary>
-    internal class InfoRecord : Stream
+    internal class MegaDecryptStream : Stream
     {
         private readonly Stream input;
         private readonly long size;
@@ -20,7 +20,7 @@ namespace App.Mega.Download
         private long position;
         private int skip;
 
-        public InfoRecord(Stream input, long size, byte[] nonce, byte[] key, byte[] mac)
+        public MegaDecryptStream(Stream input, long size, byte[] nonce, byte[] key, byte[] mac)
         {
             this.input = input;
             this.size = size;
@@ -29,7 +29,7 @@ namespace App.Mega.Download
         }
 
         /// <summary>The response begins at offset rounded down to 16; the rest of that block is skipped.</summary>
-        public void CheckDic(long offset)
+        public void SetStartOffset(long offset)
         {
             position = offset / 16 * 16;
             skip = (int)(offset - position);
