@@ -17,27 +17,27 @@ namespace SftpCloud {
         /// <summary>
         /// Initializes a new instance of the <see cref="SftpCloudFile" /> class.
         /// </summary>
-        /// <param name="first">The item.</param>
-        /// <param name="token">The parent.</param>
-        public SftpCloudFile( SftpFile first, ICloudFolder token ) {
-            _Parent = token;
-            Parent_Id = token.Id;
+        /// <param name="file">The item.</param>
+        /// <param name="parent">The parent.</param>
+        public SftpCloudFile( SftpFile file, ICloudFolder parent ) {
+            _Parent = parent;
+            Parent_Id = parent.Id;
 
-            CloudProvider = token.CloudProvider;
+            CloudProvider = parent.CloudProvider;
 
-            this.LoadFrom( first );
+            this.LoadFrom( file );
         }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SftpCloudFile"/> class.
         /// </summary>
-        /// <param name="spec">The registered source.</param>
-        /// <param name="cont">The cont.</param>
-        public SftpCloudFile( SftpFile spec, CloudProviderSFTP cont ) {
+        /// <param name="file">The item.</param>
+        /// <param name="provider">The provider.</param>
+        public SftpCloudFile( SftpFile file, CloudProviderSFTP provider ) {
             _Parent = null;
-            this.CloudProvider = cont;
+            this.CloudProvider = provider;
 
-            this.LoadFrom( spec );
+            this.LoadFrom( file );
         }
 
         /// <summary>
@@ -64,13 +64,13 @@ namespace SftpCloud {
             }
         } }
 
-        private void LoadFrom( SftpFile res ) {
-            this.Name = res.Name;
+        private void LoadFrom( SftpFile file ) {
+            this.Name = file.Name;
 
-            CreatedTime = res.LastWriteTimeUtc;
-            UpdatedTime = res.LastWriteTimeUtc;
-            this.Size = res.Length;
-            this.Id = res.FullName;
+            CreatedTime = file.LastWriteTimeUtc;
+            UpdatedTime = file.LastWriteTimeUtc;
+            this.Size = file.Length;
+            this.Id = file.FullName;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace SftpCloud {
             }
         }
 
-        public override bool Touch( DateTime info, DateTime token ) {
+        public override bool Touch( DateTime created, DateTime modified ) {
             try {
                 return false;
             } catch {
@@ -134,17 +134,17 @@ namespace SftpCloud {
             }
         }
 
-        public override CloudResult Move( ICloudFolder v ) {
+        public override CloudResult Move( ICloudFolder destination ) {
             if( _Parent != null ) {
 
                 // Does nothing in case of same value.
-                if( v == Parent ) {
+                if( destination == Parent ) {
                     return false;
                 }
 
                 try {
                     // The moved path is the destination Id plus "/" plus the name.
-                    string newPath = v.Id + "/" + Name;
+                    string newPath = destination.Id + "/" + Name;
                     ( ( CloudProviderSFTP )this.CloudProvider ).GetFtpClient().RenameFile( Id, newPath );
                     this.Id = newPath;
 
@@ -154,11 +154,11 @@ namespace SftpCloud {
                     }
 
                     // The parent links change only after the server move has succeeded.
-                    _Parent = v;
-                    this.Parent_Id = v.Id;
+                    _Parent = destination;
+                    this.Parent_Id = destination.Id;
 
-                    if( v.Files != null ) {
-                        v.Files.Add( this );
+                    if( destination.Files != null ) {
+                        destination.Files.Add( this );
                     }
 
                     return true;
@@ -180,8 +180,8 @@ namespace SftpCloud {
             // Runs "cp" with both paths quoted as single shell arguments. Unlike Rename and
             // Delete, a failure here throws instead of returning an error item.
             SshCommand process = ( ( CloudProviderSFTP )this.CloudProvider ).GetSshClient().RunCommand( "cp " + QuoteShellArgument( this.Id ) + " " + QuoteShellArgument( destination.Id ) );
-            bool f = process.ExitStatus == 0;
-            if( !f ) {
+            bool copied = process.ExitStatus == 0;
+            if( !copied ) {
                 // A non-zero exit code is treated as failure, and the message comes from the
                 // process error output.
                 throw new Exception( process.Error );
@@ -189,7 +189,7 @@ namespace SftpCloud {
             // The destination is refreshed so its listing includes the copy.
             destination.Refresh();
 
-            return f;
+            return copied;
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace SftpCloud {
         /// Creates a stream object reader
         /// </summary>
         /// <returns></returns>
-        public override IDownloader CreateDownloader( ref string value ) {
+        public override IDownloader CreateDownloader( ref string error ) {
             // The part's own form: the chunked reader with its own time-out. The program's copy takes
             // it only under a download limit, else an asynchronous transfer resumed at an offset,
             // which the SSH.NET package's BeginDownloadFile does not take.
