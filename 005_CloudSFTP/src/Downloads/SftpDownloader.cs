@@ -40,8 +40,8 @@ namespace Downloads
 			{
 				base.m_StartPoint = startPoint;
 				base.m_OutputStream = outputStream;
-				SftpClient sftpClient = (((ICloudItem)file).CloudProvider as CloudSFTP.CloudProviderSFTP).GetFtpClient();
-				stream = sftpClient.OpenRead(((ICloudItem)file).Id);
+				SftpClient sftpClient = (file.CloudProvider as CloudSFTP.CloudProviderSFTP).GetFtpClient();
+				stream = sftpClient.OpenRead(file.Id);
 				if (startPoint > 0)
 				{
 					stream.Position = startPoint;
