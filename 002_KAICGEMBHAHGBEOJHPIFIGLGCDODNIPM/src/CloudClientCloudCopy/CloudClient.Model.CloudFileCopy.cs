@@ -6,7 +6,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using CloudClient.Model;
 using StringProtection;
-using KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN;
 
 namespace CloudClientCloudCopy
 {

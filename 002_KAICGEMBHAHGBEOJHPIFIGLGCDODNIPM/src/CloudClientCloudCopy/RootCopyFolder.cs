@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN;
 
 // Missing in the part; written from the provider's call: a root of the account, a folder built from
 // one entry of the roots list.

@@ -1,7 +1,6 @@
 using CloudClient.Error;
 using CloudClient.Export;
 using CloudClient.Model;
-using CloudClientCloudCopy;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web.Script.Serialization;
 
-namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
+namespace CloudClientCloudCopy
 {
 	internal class CloudCopyFolder : ICloudFolder
 	{

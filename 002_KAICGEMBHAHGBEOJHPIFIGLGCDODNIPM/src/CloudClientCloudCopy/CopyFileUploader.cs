@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web.Script.Serialization;
 
-namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN {
+namespace CloudClientCloudCopy {
     
 internal class CopyFileUploader : CloudClient.Model.IHttpUploader {
     private CloudClient.Model.ICloudFolder m_Folder;

@@ -1,11 +1,10 @@
-namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
+namespace CloudClientCloudCopy
 {
     using System;
     using System.IO;
     using System.Net;
     using CloudClient.Export;
     using CloudClient.Model;
-    using CloudClientCloudCopy;
 
     /// <summary>
     /// Downloads one cloud file; its provider must be a CloudProviderCopy, or the credential

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Security.Cryptography;
  using System.Linq;
-namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
+namespace CloudClientCloudCopy
 {
 /// <summary>
 /// Builds the parameter set, signature and header text for the request-token, access-token and
