@@ -174,11 +174,11 @@ namespace CloudClientCloudCopy
             return true;
         }
 
-        // The OAuth consumer key, its second form and the consumer secret that the signer sends;
-        // the files hold no value for them.
-        internal static string CGOLOAJOPEGGNLKNJNBMPEDKLOCEGBMICCDP;
-        internal static string EKABJDONPPCJKECCMCMJCIIBJPENHDAPJHJO;
-        internal static string CNPFKHJMIPPJPDFLCDBLHOAAIADLILEEOPMM;
+        // The key that only the request-token step sends, the consumer key that every signed step
+        // sends and the consumer secret that signs them; the files hold no value for them.
+        internal static string RequestTokenConsumerKey;
+        internal static string ConsumerKey;
+        internal static string ConsumerSecret;
 
         internal string GetAccessToken() { return _AToken; }
 
