@@ -18,7 +18,7 @@ namespace CloudClientCloudCopy
 		public CloudCopyFolder(string id, string rootLabel, CloudProviderCopy provider)
 		{
 			
-			this._Parent = (null as CloudCopyFolder);
+			this._Parent = null;
 			base.CloudProvider = provider;
 			base.Id = id;
 			this._rootLabel = rootLabel;
@@ -28,7 +28,7 @@ namespace CloudClientCloudCopy
 		public CloudCopyFolder(string id, CloudProviderCopy provider)
 		{
 			
-			this._Parent = (null as CloudCopyFolder);
+			this._Parent = null;
 			base.CloudProvider = provider;
 			base.Id = id;
 			this.LoadInfo();
@@ -47,7 +47,7 @@ namespace CloudClientCloudCopy
 		public CloudCopyFolder(Dictionary<string, object> properties, CloudProviderCopy provider)
 		{
 			
-			this._Parent = (null as CloudCopyFolder);
+			this._Parent = null;
 			base.CloudProvider = provider;
 			this.ParseProperties(properties);
 		}
