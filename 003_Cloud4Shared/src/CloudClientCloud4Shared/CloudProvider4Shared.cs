@@ -7,20 +7,20 @@ using CloudClient.Model;
 using CloudClient.Plugins;
 
 // Missing in the part; written from what its files call on it: the tokens of the login form, which
-// sign the folder and upload requests (sf, P8); the user name and password that sign the file
-// requests; the OAuth consumer values of the signer (l3, Qq, Ov); the list conversion of the
-// listings (Lu). The name is the one the program's accounts use for this service.
+// sign the folder and upload requests (GetToken, GetTokenSecret); the user name and password that
+// sign the file requests; the OAuth consumer values of the signer; the list conversion of the
+// listings (ToArrayList). The name is the one the program's accounts use for this service.
 namespace CloudClientCloud4Shared
 {
     [PluginName("4Shared")]
     [PluginDescription("4Shared plugin")]
     public class CloudProvider4Shared : ICloudProvider
     {
-        // The OAuth consumer key, its second form and the consumer secret; the files hold no value
-        // for them.
-        internal static string Qq;
-        internal static string l3;
-        internal static string Ov;
+        // The key that only the request-token step sends, the consumer key that every signed step
+        // sends and the consumer secret that signs them; the files hold no value for them.
+        internal static string RequestTokenConsumerKey;
+        internal static string ConsumerKey;
+        internal static string ConsumerSecret;
 
         private string token = "";
         private string tokenSecret = "";
@@ -37,11 +37,11 @@ namespace CloudClientCloud4Shared
             Icon48x48 = new System.Drawing.Bitmap(48, 48);
         }
 
-        internal string sf() { return token; }
+        internal string GetToken() { return token; }
 
-        internal string P8() { return tokenSecret; }
+        internal string GetTokenSecret() { return tokenSecret; }
 
-        internal static ArrayList Lu(object list) { return (ArrayList)list; }
+        internal static ArrayList ToArrayList(object list) { return (ArrayList)list; }
 
         public override Account AddAccount()
         {

@@ -44,7 +44,7 @@ namespace CloudUploads
 			CloudProvider4Shared provider = this.DestinationFolder.CloudProvider as CloudProvider4Shared;
 			// The signature covers both the url and the method, so it must be built after the PUT
 			// switch above.
-			string cloud4sharedAuthorization = OAuthSigner.BuildSignedQueryLocked(provider.sf(), provider.P8(), url, mhdReq);
+			string cloud4sharedAuthorization = OAuthSigner.BuildSignedQueryLocked(provider.GetToken(), provider.GetTokenSecret(), url, mhdReq);
 
 			try
 			{

@@ -105,8 +105,8 @@ namespace OAuthSigning
                 // These two keys are removed, so they are neither signed nor sent.
                 Parameters.Remove(yb.StringResolver.M50(1658));
                 Parameters.Remove(yb.StringResolver.M50(2808));
-                Parameters[yb.StringResolver.M50(2572)] = CloudClientCloud4Shared.CloudProvider4Shared.Qq;
-                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.l3;
+                Parameters[yb.StringResolver.M50(2572)] = CloudClientCloud4Shared.CloudProvider4Shared.RequestTokenConsumerKey;
+                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.ConsumerKey;
             }
 
             // The nonce and timestamp must be set before the signature, because ComputeSignature
@@ -174,7 +174,7 @@ namespace OAuthSigning
                 // from an earlier call keeps signing.
                 SetTokenSecret(tokenSecret);
                 Parameters.Remove(yb.StringResolver.M50(2572));
-                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.l3;
+                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.ConsumerKey;
                 // The nonce is refreshed only on rebuild. The timestamp, token and signature below
                 // change on every call.
                 Parameters[yb.StringResolver.M50(2644)] = CreateNonce();
@@ -244,7 +244,7 @@ namespace OAuthSigning
                 SetTokenSecret(tokenSecret);
                 Parameters.Remove(yb.StringResolver.M50(2572));
                 Parameters.Remove(yb.StringResolver.M50(2808));
-                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.l3;
+                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.ConsumerKey;
                 Parameters[yb.StringResolver.M50(2644)] = CreateNonce();
                 Parameters[yb.StringResolver.M50(2774)] = GetTimestamp();
                 Parameters[yb.StringResolver.M50(1658)] = token;
@@ -351,7 +351,7 @@ namespace OAuthSigning
         {
             // A null token secret is replaced by an empty string. After ClearTokenSecret, the key
             // holds only the encoded consumer part and the format's own text.
-            string s = string.Format(yb.StringResolver.M50(3094), PercentEncode(CloudClientCloud4Shared.CloudProvider4Shared.Ov), PercentEncode(GetTokenSecret() ?? string.Empty));
+            string s = string.Format(yb.StringResolver.M50(3094), PercentEncode(CloudClientCloud4Shared.CloudProvider4Shared.ConsumerSecret), PercentEncode(GetTokenSecret() ?? string.Empty));
             return new HMACSHA1(Encoding.UTF8.GetBytes(s));
         }
 

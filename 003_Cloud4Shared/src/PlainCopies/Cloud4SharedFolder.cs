@@ -185,7 +185,7 @@ namespace Cloud4Shared.Folders
 
 			if (v1.ContainsKey("files"))
 			{
-				foreach (Dictionary<string, object> emp in CloudProvider4Shared.Lu((System.Collections.ArrayList)v1["files"]))
+				foreach (Dictionary<string, object> emp in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)v1["files"]))
 				{
 					AddFile(emp, files);
 				}
@@ -203,7 +203,7 @@ namespace Cloud4Shared.Folders
 
 			if (v1.ContainsKey("folders"))
 			{
-				foreach (Dictionary<string, object> emp in CloudProvider4Shared.Lu((System.Collections.ArrayList)v1["folders"]))
+				foreach (Dictionary<string, object> emp in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)v1["folders"]))
 				{
 					AddSubfolder(emp, bloks);
 				}
@@ -227,7 +227,7 @@ namespace Cloud4Shared.Folders
 					string Id2 = Id;
 
 					string url = "https://api.4shared.com/v1_2/folders/" + Id2;
-					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "GET");
+					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), url, "GET");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -270,7 +270,7 @@ namespace Cloud4Shared.Folders
 				{
 					//directories
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/children";
-					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "GET");
+					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), url, "GET");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -284,7 +284,7 @@ namespace Cloud4Shared.Folders
 					//files
 
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/files";
-					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "GET");
+					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), url, "GET");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -341,7 +341,7 @@ namespace Cloud4Shared.Folders
 					string url = "https://api.4shared.com/v1_2/folders/" + Id;
 					string urlTemp = url + "?" + body;
 
-					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "PUT");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), urlTemp, "PUT");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -376,7 +376,7 @@ namespace Cloud4Shared.Folders
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/move";
 					string urlTemp = url + "?" + body;
 
-					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "POST");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), urlTemp, "POST");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -421,7 +421,7 @@ namespace Cloud4Shared.Folders
 				string url = "https://api.4shared.com/v1_2/folders";
 				string urlTemp = url + "?" + body;
 
-				String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "POST");
+				String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), urlTemp, "POST");
 
 				wc.Encoding = System.Text.Encoding.UTF8;
 				wc.Headers.Add("Accept", "application/json");
@@ -457,7 +457,7 @@ namespace Cloud4Shared.Folders
 				{
 					string url = "https://api.4shared.com/v1_2/folders/" + Id;
 
-					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), url, "DELETE");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), url, "DELETE");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
@@ -502,7 +502,7 @@ namespace Cloud4Shared.Folders
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/copy";
 					string urlTemp = url + "?" + body;
 
-					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).sf(), ((CloudProvider4Shared)this.CloudProvider).P8(), urlTemp, "POST");
+					String creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), urlTemp, "POST");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
 					wc.Headers.Add("Accept", "application/json");
