@@ -12,9 +12,9 @@ using CloudClient.Plugins;
 using RecycleBinRoots;
 
 // Missing in the part; written from what its files call on it: the method calls of the service's
-// API (GetMethodResult, pD) with the account's auth token (GetAuthString, GetAuthQuery), the
+// API (GetMethodResult) with the account's auth token (GetAuthString, GetAuthQuery), the
 // thumbnail host (Host), the list conversion of
-// the replies (ConvertList, L2) and the trash reset after a delete (wQ). The sign-in takes the
+// the replies (ConvertList) and the trash reset after a delete (ResetRecycleBin). The sign-in takes the
 // e-mail and password, and the account keeps the auth token the service gives for them. The name
 // is the one the program's accounts use for this service.
 namespace CloudPCloud
@@ -47,8 +47,6 @@ namespace CloudPCloud
 
         internal static ArrayList ConvertList(object list) { return (ArrayList)list; }
 
-        internal static ArrayList L2(object list) { return ConvertList(list); }
-
         /// <summary>
         /// Calls one method of the API with the account's token and returns the JSON reply; a reply
         /// whose result is not 0 throws with the service's error text.
@@ -68,13 +66,8 @@ namespace CloudPCloud
             }
         }
 
-        internal string pD(string method, string parameters)
-        {
-            return GetMethodResult(method, parameters);
-        }
-
         /// <summary>A deleted item lands in the trash, so its listing is loaded again when next shown.</summary>
-        internal void wQ()
+        internal void ResetRecycleBin()
         {
             if (recycleBin != null) recycleBin.ResetContent();
         }

@@ -133,7 +133,7 @@ namespace App.Files
                 // The new name is URL-encoded so characters such as '&' or '=' cannot break the
                 // query string.
                 String value = String.Format("fileid={0}&toname={1}", Id, HttpUtility.UrlEncode(newName));
-                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefile", value);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("renamefile", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
@@ -166,7 +166,7 @@ namespace App.Files
                     String value = String.Format("fileid={0}", Id);
                     // Success is detected by a text match on the raw JSON, so it depends on the
                     // exact spacing "result": 0 in the response.
-                    if (!((CloudProviderPCloud)CloudProvider).pD("deletefile", value).Contains("result\": 0"))
+                    if (!((CloudProviderPCloud)CloudProvider).GetMethodResult("deletefile", value).Contains("result\": 0"))
                     {
                         return false;
                     }
@@ -177,7 +177,7 @@ namespace App.Files
                         _Parent.Files.Remove(this);
                     }
 
-                    ((CloudProviderPCloud)CloudProvider).wQ();
+                    ((CloudProviderPCloud)CloudProvider).ResetRecycleBin();
 
                     return true;
                 }
@@ -198,7 +198,7 @@ namespace App.Files
             {
                 String value = String.Format("fileid={0}&tofolderid={1}", Id, reference.Id);
                 // A move uses the rename call with a target folder id instead of a new name.
-                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefile", value);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("renamefile", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
@@ -229,7 +229,7 @@ namespace App.Files
             try
             {
                 String value = String.Format("fileid={0}&tofolderid={1}", Id, destination.Id);
-                string result = ((CloudProviderPCloud)CloudProvider).pD("copyfile", value);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("copyfile", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
@@ -313,10 +313,10 @@ namespace App.Files
                 // Any failure, including an empty host list, yields an empty string instead of an
                 // exception.
                 string param = $"fileid={Id}";
-                string result = ((CloudProviderPCloud)CloudProvider).pD("getfilelink", param);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("getfilelink", param);
                 Dictionary<string, object> response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string,object>>(result);
                 string path = response["path"] as string;
-                ArrayList hosts = CloudProviderPCloud.L2((ArrayList)response["hosts"]);
+                ArrayList hosts = CloudProviderPCloud.ConvertList((ArrayList)response["hosts"]);
                 // Only the first returned host is used.
                 string download = "https://" + hosts[0].ToString() + path;
 
@@ -335,7 +335,7 @@ namespace App.Files
             try
             {
                 string param = $"fileid={Id}";
-                string result = ((CloudProviderPCloud)CloudProvider).pD("getfilepublink", param);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("getfilepublink", param);
                 Dictionary<string, object> response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(result);
                 string link = response["link"] as string;
                 return link;
@@ -354,7 +354,7 @@ namespace App.Files
             try
             {
                 string param = $"fileid={Id}";
-                string result = ((CloudProviderPCloud)CloudProvider).pD("checksumfile", param);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("checksumfile", param);
                 Dictionary<string, object> response = new JavaScriptSerializer{ MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(result);
                 string sha1 = response["sha1"] as string;
                 string md5 = response["md5"] as string;

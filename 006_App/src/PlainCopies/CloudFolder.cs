@@ -132,14 +132,14 @@ namespace App.Folders
             try
             {
                 //No need for recursive, it would download all tree
-                result = ((CloudProviderPCloud)CloudProvider).pD("listfolder", $"folderid={Id}");
+                result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("listfolder", $"folderid={Id}");
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
                 LoadFromDictionary(metadata);
 
                 // Only one level is listed; children get their own listing when refreshed.
-                var contents = CloudProviderPCloud.L2((ArrayList)metadata["contents"]);
+                var contents = CloudProviderPCloud.ConvertList((ArrayList)metadata["contents"]);
                 SetContents(contents);
             }
             catch (Exception)
@@ -213,7 +213,7 @@ namespace App.Folders
             try
             {
                 String value = $"folderid={Id}&toname={HttpUtility.UrlEncode(newName)}";
-                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefolder", value);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("renamefolder", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
 
@@ -242,7 +242,7 @@ namespace App.Folders
             {
                 String value = $"folderid={Id}&tofolderid={instance.Id}";
                 // A move uses the rename call with a target folder id.
-                string result = ((CloudProviderPCloud)CloudProvider).pD("renamefolder", value);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("renamefolder", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 var response = serializer.Deserialize<Dictionary<string, object>>(result);
                 var metadata = (Dictionary<string, object>)response["metadata"];
@@ -273,7 +273,7 @@ namespace App.Folders
             try
             {
                 String value = $"folderid={Id}&name={HttpUtility.UrlEncode(instance)}";
-                string result = ((CloudProviderPCloud)CloudProvider).pD("createfolder", value);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("createfolder", value);
                 Dictionary<string, object> response = new JavaScriptSerializer{MaxJsonLength = Int32.MaxValue}.Deserialize<Dictionary<string,object>>(result);
                 // The result field is compared as text, so both numeric and string zero match.
                 if (Convert.ToString(response["result"]) == "0")
@@ -310,7 +310,7 @@ namespace App.Folders
                 String value = $"folderid={Id}";
                 // Deletes the whole subtree on the server; success is detected by a text match on
                 // the raw JSON spacing.
-                if (!((CloudProviderPCloud)CloudProvider).pD("deletefolderrecursive", value).Contains("result\": 0"))
+                if (!((CloudProviderPCloud)CloudProvider).GetMethodResult("deletefolderrecursive", value).Contains("result\": 0"))
                 {
                     return false;
                 }
@@ -320,7 +320,7 @@ namespace App.Folders
                     _Parent.SubDirectories.Remove(this);
                 }
 
-                ((CloudProviderPCloud)CloudProvider).wQ();
+                ((CloudProviderPCloud)CloudProvider).ResetRecycleBin();
 
                 return true;
             }
@@ -420,7 +420,7 @@ namespace App.Folders
             try
             {
                 string param = $"folderid={Id}";
-                string result = ((CloudProviderPCloud)CloudProvider).pD("getfolderpublink", param);
+                string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("getfolderpublink", param);
                 Dictionary<string, object> response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(result);
                 string link = response["link"] as string;
                 return link;

@@ -100,9 +100,9 @@ namespace App.Uploads
         protected override bool m_ProcessResponse(string result)
         {
             object obj =   new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
-            Dictionary<string, object> xml = (Dictionary<string, object>)obj;
+            Dictionary<string, object> json = (Dictionary<string, object>)obj;
             // The response carries metadata as a list, and only its first element is used.
-            Dictionary<string, object> metadata = ((ArrayList)CloudPCloud.CloudProviderPCloud.ConvertList(xml["metadata"]))[0] as Dictionary<string, object>;
+            Dictionary<string, object> metadata = ((ArrayList)CloudPCloud.CloudProviderPCloud.ConvertList(json["metadata"]))[0] as Dictionary<string, object>;
 
             if (targetFolder.Files != null)
             {
