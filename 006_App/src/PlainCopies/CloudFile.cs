@@ -316,7 +316,7 @@ namespace App.Files
                 string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("getfilelink", param);
                 Dictionary<string, object> response = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string,object>>(result);
                 string path = response["path"] as string;
-                ArrayList hosts = CloudProviderPCloud.ConvertList((ArrayList)response["hosts"]);
+                ArrayList hosts = CloudProviderPCloud.ConvertList(response["hosts"]);
                 // Only the first returned host is used.
                 string download = "https://" + hosts[0].ToString() + path;
 

@@ -139,7 +139,7 @@ namespace App.Folders
                 LoadFromDictionary(metadata);
 
                 // Only one level is listed; children get their own listing when refreshed.
-                var contents = CloudProviderPCloud.ConvertList((ArrayList)metadata["contents"]);
+                var contents = CloudProviderPCloud.ConvertList(metadata["contents"]);
                 SetContents(contents);
             }
             catch (Exception)

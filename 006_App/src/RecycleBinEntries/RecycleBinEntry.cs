@@ -74,7 +74,7 @@ namespace RecycleBinEntries
             {
                 string parameters = (IsFolder ? "folderid=" : "fileid=") + this.Id;
                 string result = (CloudProvider as CloudProviderPCloud).GetMethodResult("undeletefile", parameters);
-                Dictionary<string, object> json = (Dictionary<string, object>)new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
+                Dictionary<string, object> json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
 
                 // This edits the entry's own Properties, which makes the restored item's FullPath
                 // resolve under the folder it was deleted from.

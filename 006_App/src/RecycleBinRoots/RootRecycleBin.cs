@@ -44,7 +44,7 @@ namespace RecycleBinRoots
             try
             {
                 Result = (CloudProvider as CloudProviderPCloud).GetMethodResult("listdeleted", "");
-                Dictionary<string, object> json = (Dictionary<string, object>)new JavaScriptSerializer { MaxJsonLength = int.MaxValue}.Deserialize<Dictionary<string, object>>(Result);
+                Dictionary<string, object> json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue}.Deserialize<Dictionary<string, object>>(Result);
                 ArrayList results = CloudPCloud.CloudProviderPCloud.ConvertList(((Dictionary<string, object>)json["metadata"])["contents"]);
 
                 // This stays empty on purpose, since deleted folders are listed as RecycleBinEntry

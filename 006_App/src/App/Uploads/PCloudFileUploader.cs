@@ -99,10 +99,9 @@ namespace App.Uploads
 
         protected override bool m_ProcessResponse(string result)
         {
-            object obj =   new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
-            Dictionary<string, object> json = (Dictionary<string, object>)obj;
+            Dictionary<string, object> json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
             // The response carries metadata as a list, and only its first element is used.
-            Dictionary<string, object> metadata = ((ArrayList)CloudPCloud.CloudProviderPCloud.ConvertList(json["metadata"]))[0] as Dictionary<string, object>;
+            Dictionary<string, object> metadata = CloudPCloud.CloudProviderPCloud.ConvertList(json["metadata"])[0] as Dictionary<string, object>;
 
             if (targetFolder.Files != null)
             {
