@@ -28,13 +28,13 @@ namespace CloudMediaFire
         /// This constructor only records the id and label and makes no request; Name stays unset
         /// until UpdateFolder runs.
         /// </summary>
-        public MediaFireFolder(string id, string name2, CloudProviderMediaFire d)
+        public MediaFireFolder(string id, string label, CloudProviderMediaFire d)
         {
             _Parent = null;
             CloudProvider = d;
             Id = id;
 
-            accountLabel = name2;
+            accountLabel = label;
         }
 
         /// <summary>
@@ -155,14 +155,14 @@ namespace CloudMediaFire
                     // The whole query string, address included, is sent as the POST body.
                     res = wc.UploadString("https://www.mediafire.com/api/1.5/folder/get_info.php", URL);
 
-                    JavaScriptSerializer jss1 = new JavaScriptSerializer();
-                    jss1.MaxJsonLength = int.MaxValue;
+                    JavaScriptSerializer jss = new JavaScriptSerializer();
+                    jss.MaxJsonLength = int.MaxValue;
 
-                    Dictionary<string, object> jsonUser = jss1.Deserialize<Dictionary<string, object>>(res);
-                    Dictionary<string, object> locus1 = (Dictionary<string, object>)jsonUser["response"];
+                    Dictionary<string, object> jsonUser = jss.Deserialize<Dictionary<string, object>>(res);
+                    Dictionary<string, object> folderInfo = (Dictionary<string, object>)jsonUser["response"];
 
-                    locus1 = (Dictionary<string, object>)locus1["folder_info"];
-                    UpdateFolder(locus1);
+                    folderInfo = (Dictionary<string, object>)folderInfo["folder_info"];
+                    UpdateFolder(folderInfo);
 
                     // A folder with no parent that is not the folder with Id "0" gets "0" as its
                     // parent, so FullPath keeps climbing until it reaches that folder.
@@ -179,7 +179,7 @@ namespace CloudMediaFire
             }
         }
 
-        internal bool LoadChildren(bool d)
+        internal bool LoadChildren(bool loadFolders)
         {
             using (WebClient wc = new WebClient())
             {
@@ -187,20 +187,20 @@ namespace CloudMediaFire
                 try
                 {
 
-                    int locus1 = 1;
-                    int founder_akey1 = 0;
+                    int chunk = 1;
+                    int chunkSize = 0;
                     ArrayList totalItems;
 
                     // The flag picks both the content_type sent to the service and the JSON array
                     // read back, so "folders" or "files" must match on both sides.
-                    string fragmentFilename1 = d ? "folders" : "files";
+                    string contentType = loadFolders ? "folders" : "files";
                     List<ICloudFolder> SubDirectories = new List<ICloudFolder>();
                     List<ICloudFile> files = new List<ICloudFile>();
 
                     do
                     {
 
-                        string ucontent = "?content_type=" + fragmentFilename1 + "&chunk=" + locus1.ToString() + "&session_token=" + ((CloudProviderMediaFire)CloudProvider).GetSessionToken() + "&response_format=json";
+                        string ucontent = "?content_type=" + contentType + "&chunk=" + chunk.ToString() + "&session_token=" + ((CloudProviderMediaFire)CloudProvider).GetSessionToken() + "&response_format=json";
                         ucontent += Id.Length > 0 ? "&folder_key=" + Id : "";
 
                         string json = wc.DownloadString("https://www.mediafire.com/api/1.5/folder/get_content.php" + ucontent);
@@ -209,35 +209,35 @@ namespace CloudMediaFire
                         jss.MaxJsonLength = int.MaxValue;
 
                         Dictionary<string, object> jsonUser = jss.Deserialize<Dictionary<string, object>>(json);
-                        Dictionary<string, object> founder8 = (Dictionary<string, object>)jsonUser["response"];
-                        founder8 = (Dictionary<string, object>)founder8["folder_content"];
+                        Dictionary<string, object> folderContent = (Dictionary<string, object>)jsonUser["response"];
+                        folderContent = (Dictionary<string, object>)folderContent["folder_content"];
                         // chunk_size is the page size; the loop ends once a chunk holds fewer
                         // items than a full page.
-                        founder_akey1 = int.Parse(founder8["chunk_size"].ToString());
+                        chunkSize = int.Parse(folderContent["chunk_size"].ToString());
 
-                        totalItems = (ArrayList)founder8[fragmentFilename1];
+                        totalItems = (ArrayList)folderContent[contentType];
 
                         foreach (var item in totalItems)
                         {
                             var itemCtx = item as Dictionary<string, object>;
 
-                            if (d)
+                            if (loadFolders)
                             {
-                                MediaFireFolder rootFolder = new MediaFireFolder(itemCtx, this);
-                                SubDirectories.Add(rootFolder);
+                                MediaFireFolder subfolder = new MediaFireFolder(itemCtx, this);
+                                SubDirectories.Add(subfolder);
                             }
                             else
                             {
-                                MediaFireFile rootFolderFile = new MediaFireFile(itemCtx, this);
-                                files.Add(rootFolderFile);
+                                MediaFireFile childFile = new MediaFireFile(itemCtx, this);
+                                files.Add(childFile);
                             }
                         }
-                        locus1++;
-                    } while (totalItems.Count >= founder_akey1);
+                        chunk++;
+                    } while (totalItems.Count >= chunkSize);
 
                     // Children are collected into local lists and assigned only after every chunk
                     // has loaded, so a failure part way leaves the previous children in place.
-                    if (d)
+                    if (loadFolders)
                     {
                         SetSubDirectories(SubDirectories);
                     }
@@ -384,9 +384,9 @@ namespace CloudMediaFire
                     string res = wc.UploadString("https://www.mediafire.com/api/1.5/folder/create.php", URL);
 
                     //Deserialize
-                    JavaScriptSerializer jss1 = new JavaScriptSerializer();
-                    jss1.MaxJsonLength = int.MaxValue;
-                    Dictionary<string, object> jsonResponse = jss1.Deserialize<Dictionary<string, object>>(res);
+                    JavaScriptSerializer jss = new JavaScriptSerializer();
+                    jss.MaxJsonLength = int.MaxValue;
+                    Dictionary<string, object> jsonResponse = jss.Deserialize<Dictionary<string, object>>(res);
                     Dictionary<string, object> jsonFirstLayer = (Dictionary<string, object>)jsonResponse["response"];
 
                     //Check if Request was successfull

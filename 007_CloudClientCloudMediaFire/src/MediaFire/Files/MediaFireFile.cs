@@ -278,15 +278,15 @@ namespace MediaFire.Files
                     fileByName.Delete();
                 }
                 string text = "https://www.mediafire.com/api/file/move.php?quick_key=" + base.Id + "&folder_key=" + folder.Id + "&session_token=" + (base.CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken() + "&curl=&content=";
-                string xML = webClient.UploadString("https://www.mediafire.com/api/1.0/file/copy.php", text);
-                if (!xML.Contains("\"result\":\"Success\""))
+                string reply = webClient.UploadString("https://www.mediafire.com/api/1.0/file/copy.php", text);
+                if (!reply.Contains("\"result\":\"Success\""))
                 {
                     return false;
                 }
                 Regex regex = new Regex("(?<=\"new_quickkey\":\").*?(?=\")");
                 // Match.Result throws on a failed match. The catch then turns that into a false
                 // return.
-                string text2 = regex.Match(xML).Result("$0");
+                string text2 = regex.Match(reply).Result("$0");
                 text = "https://www.mediafire.com/api/1.1/file/delete.php?response_format=json&session_token=" + (base.CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken() + "&response_format=json";
                 text = text + "&quick_key=" + text2;
                 string text3 = "https://www.mediafire.com/api/get_info.php?url=" + text;
