@@ -44,8 +44,8 @@ namespace Transfers
                 string st = c.UploadString(r, querystring2);
                 JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                 json_serializer.MaxJsonLength = Int32.MaxValue;
-                Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(st);
-                Dictionary<string, object> upload = (Dictionary<string, object>)messages_list1["response"];
+                Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(st);
+                Dictionary<string, object> upload = (Dictionary<string, object>)reply["response"];
                 bool needFiledCheck = (upload["hash_exists"] as string) == "yes";
                 bool fieldsContainHash = (upload["in_account"] as string) == "yes";
                 upload = upload["doupload"] as Dictionary<string, object>;
@@ -73,7 +73,7 @@ namespace Transfers
                 string st = c.UploadString(r, querystring2);
                 JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                 json_serializer.MaxJsonLength = Int32.MaxValue;
-                Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(st);
+                Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(st);
                 this.OnUploadFileCompleted(new AsyncCompletedEventArgs(null, false, this)); 
                 
             }
@@ -193,8 +193,8 @@ namespace Transfers
         {
             JavaScriptSerializer json_serializer = new JavaScriptSerializer();
             json_serializer.MaxJsonLength = Int32.MaxValue;
-            Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(r);
-            Dictionary<string, object> upload = (Dictionary<string, object>)messages_list1["response"];
+            Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(r);
+            Dictionary<string, object> upload = (Dictionary<string, object>)reply["response"];
             Dictionary<string, object> doUpload = (Dictionary<string, object>)upload["doupload"];
             string uploadKey = doUpload["key"] as string;
             if ((upload["result"] as string) == "Error")
@@ -224,8 +224,8 @@ namespace Transfers
                 string st = wc.DownloadString(instantUploadURL + instantParams);
                 JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                 json_serializer.MaxJsonLength = Int32.MaxValue;
-                Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(st);
-                Dictionary<string, object> doupload = (Dictionary<string, object>)messages_list1["response"];
+                Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(st);
+                Dictionary<string, object> doupload = (Dictionary<string, object>)reply["response"];
                 doupload = (Dictionary<string, object>)doupload["doupload"];
                 if (doupload.ContainsKey("error") || (doupload["result"] as string).StartsWith("-"))
                 {

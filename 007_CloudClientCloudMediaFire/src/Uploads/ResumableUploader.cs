@@ -122,18 +122,18 @@ namespace Uploads
                 string st = wc.DownloadString(instantUploadURL + resumableParams);
                 JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                 json_serializer.MaxJsonLength = Int32.MaxValue;
-                Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(st);
-                Dictionary<string, object> resumable_upload = (Dictionary<string, object>)messages_list1["response"];
-                Dictionary<string, object> resumable_upload1 = (Dictionary<string, object>)resumable_upload["doupload"];
+                Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(st);
+                Dictionary<string, object> resumable_upload = (Dictionary<string, object>)reply["response"];
+                Dictionary<string, object> doupload = (Dictionary<string, object>)resumable_upload["doupload"];
                 // An error text or a result starting with "-" ends polling at once with failure.
-                if (!string.IsNullOrEmpty(resumable_upload1["error"] as string) || (resumable_upload1["result"] as string).StartsWith("-"))
+                if (!string.IsNullOrEmpty(doupload["error"] as string) || (doupload["result"] as string).StartsWith("-"))
                 {
 
                     return false;
                 }
-                if (resumable_upload1["status"] as string == "200")
+                if (doupload["status"] as string == "200")
                 {
-                    var ifile = new MediaFireFile(resumable_upload1, m_ParentFolder);
+                    var ifile = new MediaFireFile(doupload, m_ParentFolder);
                     if (m_ParentFolder.Files != null)
                     {
                         // Replaces any entry with the same name so the cached folder list never
@@ -210,17 +210,17 @@ namespace Uploads
             string st = c.UploadString(url, postfields);
             JavaScriptSerializer json_serializer = new JavaScriptSerializer();
             json_serializer.MaxJsonLength = Int32.MaxValue;
-            Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(st);
-            Dictionary<string, object> mmm = (Dictionary<string, object>)messages_list1["response"];
+            Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(st);
+            Dictionary<string, object> uploadCheck = (Dictionary<string, object>)reply["response"];
 
             // Sets fieldsContainHash as a side effect, and StartUpload reads it to decide whether
             // to try a resumable call first.
-            bool needFiledCheck = (mmm["hash_exists"] as string) == "yes";
-            fieldsContainHash = (mmm["in_account"] as string) == "yes";
+            bool needFiledCheck = (uploadCheck["hash_exists"] as string) == "yes";
+            fieldsContainHash = (uploadCheck["in_account"] as string) == "yes";
             if ( needFiledCheck) {
                 throw new Exception("File with same name exists");
             }
-            if (fieldsContainHash && (mmm["resumable_upload_possible"] as string) == "yes" && (mmm["storage_limit_exceeded"] as string) == "yes" && (mmm["storage_limit"] as string) == "yes" && (mmm["storage_available_space"] as string) == "no")
+            if (fieldsContainHash && (uploadCheck["resumable_upload_possible"] as string) == "yes" && (uploadCheck["storage_limit_exceeded"] as string) == "yes" && (uploadCheck["storage_limit"] as string) == "yes" && (uploadCheck["storage_available_space"] as string) == "no")
             {
                 
                 m_InputStream.Close();
@@ -233,11 +233,11 @@ namespace Uploads
 
             // From here the response must contain resumable_upload; if it does not, the cast
             // throws to the caller.
-            mmm = (Dictionary<string, object>)mmm["resumable_upload"];
+            uploadCheck = (Dictionary<string, object>)uploadCheck["resumable_upload"];
             {
-                chunk_number = int.Parse(mmm["number_of_units"] as string);
-                chunk_size = int.Parse(mmm["unit_size"] as string);
-                ParseBitmap((Dictionary<string, object>)mmm["bitmap"]);
+                chunk_number = int.Parse(uploadCheck["number_of_units"] as string);
+                chunk_size = int.Parse(uploadCheck["unit_size"] as string);
+                ParseBitmap((Dictionary<string, object>)uploadCheck["bitmap"]);
             }
             return false;
 
@@ -413,8 +413,8 @@ namespace Uploads
                    
                     JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                     json_serializer.MaxJsonLength = Int32.MaxValue;
-                    Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(result);
-                    Dictionary<string, object> upload = (Dictionary<string, object>)messages_list1["response"];
+                    Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(result);
+                    Dictionary<string, object> upload = (Dictionary<string, object>)reply["response"];
                     Dictionary<string, object> doUpload = (Dictionary<string, object>)upload["doupload"];
                     // Keeps the key for the final poll_upload request.
                     paramsQuickKey = doUpload["key"] as string;

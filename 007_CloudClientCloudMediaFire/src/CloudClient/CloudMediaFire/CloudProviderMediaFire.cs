@@ -116,9 +116,9 @@ namespace CloudClientCloudMediaFire
 				}
 				string text = "https://api.mediafire.com/api/user/get_session_token.php?email=" + HttpUtility.UrlEncode(login) + "&password=" + HttpUtility.UrlEncode(password) + "&application_id=" + _appID + "&signature=" + s + "&response_format=json";
 				WebClient webClient = new WebClient();
-				string s2 = webClient.DownloadString(text);
+				string reply = webClient.DownloadString(text);
 				JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
-				Dictionary<string, object> dictionary = javaScriptSerializer.Deserialize<Dictionary<string, object>>(s2);
+				Dictionary<string, object> dictionary = javaScriptSerializer.Deserialize<Dictionary<string, object>>(reply);
 				Dictionary<string, object> dictionary2 = (Dictionary<string, object>)dictionary["response"];
 				this._sessionID = (dictionary2["session_token"] as string);
 				// The expiry is tracked locally as nine minutes from now; any token use after that
@@ -266,16 +266,16 @@ namespace CloudClientCloudMediaFire
 						ArrayList arrayList = (ArrayList)dictionary2["results"];
 						foreach (object item in arrayList)
 						{
-							Dictionary<string, object> dictionary3 = (Dictionary<string, object>)item;
-							if ((string)dictionary3["type"] == "folder")
+							Dictionary<string, object> result = (Dictionary<string, object>)item;
+							if ((string)result["type"] == "folder")
 							{
-								MediaFireFolder item2 = new MediaFireFolder(dictionary3, this);
-								list.Add(item2);
+								MediaFireFolder folder = new MediaFireFolder(result, this);
+								list.Add(folder);
 							}
-							else if ((string)dictionary3["type"] == "file")
+							else if ((string)result["type"] == "file")
 							{
-								MediaFireFile item3 = new MediaFireFile(dictionary3, this);
-								list.Add(item3);
+								MediaFireFile file = new MediaFireFile(result, this);
+								list.Add(file);
 							}
 						}
 					}
