@@ -199,12 +199,12 @@ namespace Uploads
             if (m_HashString.Length > 0)
             {
                 url = "https://www.mediafire.com/api/upload/upload_check.php";
-                postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&key=" + m_HashString + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
+                postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&key=" + m_HashString + "&folder_key=" + m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             }
             else
             {
                  url = "https://www.mediafire.com/api/upload/upload_check.php";
-                 postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
+                 postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             }
             WebClient c = new WebClient();
             string st = c.UploadString(url, postfields);
@@ -289,7 +289,7 @@ namespace Uploads
                 DateTime UTCtime = m_UpdatedTime;
                 UTCtime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(UTCtime, "UTC");
                 string UTCTime = UTCtime.ToString("dd/MM/yyyy HH:mm:ss");
-                string querystring2 = "?folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id+ "&created=" + HttpUtility.UrlEncode(UTCTime)  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
+                string querystring2 = "?folder_key=" + m_ParentFolder.Id+ "&created=" + HttpUtility.UrlEncode(UTCTime)  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 r = r + querystring2;
                 // The boundary is based on the clock tick count, so it changes on every request.
                 m_Boundary = "----------" + DateTime.Now.Ticks.ToString("x");

@@ -106,8 +106,7 @@ namespace CloudClientCloudMediaFire
 					byte[] bytes = Encoding.UTF8.GetBytes(s);
 					byte[] array = sHA1Managed.ComputeHash(bytes);
 					StringBuilder stringBuilder = new StringBuilder();
-					byte[] array2 = array;
-					foreach (byte b in array2)
+					foreach (byte b in array)
 					{
 						// Two lowercase digits per byte, so byte 10 becomes "0a".
 						stringBuilder.Append(b.ToString("x2"));

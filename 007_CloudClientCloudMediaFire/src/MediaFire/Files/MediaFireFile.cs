@@ -358,8 +358,7 @@ namespace MediaFire.Files
                     // The link is taken as the text between the first <direct_download> tags. The
                     // lazy quantifier stops at the first closing tag.
                     Regex regex = new Regex("(?<=<direct_download>).*?(?=</direct_download>)");
-                    string text3 = regex.Match(text2).Result("$0");
-                    return text3;
+                    return regex.Match(text2).Result("$0");
                 }
                 catch
                 {
@@ -383,8 +382,7 @@ namespace MediaFire.Files
                     // The share link is the first <normal_download> value. As in GetDownloadUrl,
                     // failure yields "".
                     Regex regex = new Regex("(?<=<normal_download>).*?(?=</normal_download>)");
-                    string text3 = regex.Match(text2).Result("$0");
-                    return text3;
+                    return regex.Match(text2).Result("$0");
                 }
                 catch
                 {
