@@ -32,7 +32,7 @@ namespace  CloudFiles
         /// Holds the thumbnail after the first successful fetch. Null means not fetched yet or the
         /// fetch failed, so a failed fetch is retried on the next call.
         /// </summary>
-        byte[] ThrumbnailData = null;
+        byte[] ThumbnailData = null;
 
         public Cloud4SharedFile(Dictionary<string, object> properties, ICloudFolder parent)
         {
@@ -79,12 +79,12 @@ namespace  CloudFiles
                 try
                 {
                     string url = "https://webdav.4shared.com/" + Id + "?name=true";
-                    string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
+                    string webApiToken = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
                         ((CloudProvider4Shared)CloudProvider).Password, url, "GET");
 
                     client.Encoding = Encoding.UTF8;
                     client.Headers.Add("User-Agent", "WebDAVFS/2.0.1 (1.9, Build 9871, Windows)");
-                    client.Headers.Add("WebApi-Token", fileUri);
+                    client.Headers.Add("WebApi-Token", webApiToken);
 
                     string meta = client.DownloadString(url);
                     // Raises the serializer's default length limit so that large replies still
@@ -167,13 +167,13 @@ namespace  CloudFiles
                 {
                     string escapedName = "name=" + OAuthSigner.PercentEncode(name);
                     string url = "https://webdav.4shared.com/" + Id;
-                    string method = url + "?" + escapedName;
-                    string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
-                        ((CloudProvider4Shared)CloudProvider).Password, method, "PROPPATCH");
+                    string signedUrl = url + "?" + escapedName;
+                    string webApiToken = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
+                        ((CloudProvider4Shared)CloudProvider).Password, signedUrl, "PROPPATCH");
 
                     client.Encoding = Encoding.UTF8;
                     client.Headers.Add("User-Agent", "WebDAVFS/2.0.1 (1.9, Build 9871, Windows)");
-                    client.Headers.Add("WebApi-Token", fileUri);
+                    client.Headers.Add("WebApi-Token", webApiToken);
 
                     client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                     string meta = client.UploadString(url, "PROPPATCH", escapedName);
@@ -205,12 +205,12 @@ namespace  CloudFiles
                 try
                 {
                     string url = "https://webdav.4shared.com/" + Id;
-                    string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
+                    string webApiToken = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
                          ((CloudProvider4Shared)CloudProvider).Password, url, "DELETE");
 
                     client.Encoding = Encoding.UTF8;
                     client.Headers.Add("User-Agent", "WebDAVFS/2.0.1 (1.9, Build 9871, Windows)");
-                    client.Headers.Add("WebApi-Token", fileUri);
+                    client.Headers.Add("WebApi-Token", webApiToken);
 
                     string meta = client.UploadString(url, "DELETE", "");
                     // Only an empty reply counts as success. Any body returns false and leaves the
@@ -242,13 +242,13 @@ namespace  CloudFiles
                 {
                     string escapedFolder = "To=https%3A%2F%2Fwebdav.4shared.com%2F" + folderDest.Id;
                     string url = "https://webdav.4shared.com/" + Id + "?method=MOVE";
-                    string method = url + "&" + escapedFolder;
-                    string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
-                         ((CloudProvider4Shared)CloudProvider).Password, method, "MOVE");
+                    string signedUrl = url + "&" + escapedFolder;
+                    string webApiToken = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
+                         ((CloudProvider4Shared)CloudProvider).Password, signedUrl, "MOVE");
 
                     client.Encoding = Encoding.UTF8;
                     client.Headers.Add("User-Agent", "WebDAVFS/2.0.1 (1.9, Build 9871, Windows)");
-                    client.Headers.Add("WebApi-Token", fileUri);
+                    client.Headers.Add("WebApi-Token", webApiToken);
 
                     client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                     string meta = client.UploadString(url, "MOVE", escapedFolder);
@@ -287,13 +287,13 @@ namespace  CloudFiles
                 {
                     string escapedFolder = "To=https%3A%2F%2Fwebdav.4shared.com%2F" + folderDest.Id;
                     string url = "https://webdav.4shared.com/" + Id + "?method=COPY";
-                    string method = url + "&" + escapedFolder;
-                    string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
-                         ((CloudProvider4Shared)CloudProvider).Password, method, "MOVE");
+                    string signedUrl = url + "&" + escapedFolder;
+                    string webApiToken = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
+                         ((CloudProvider4Shared)CloudProvider).Password, signedUrl, "MOVE");
 
                     client.Encoding = Encoding.UTF8;
                     client.Headers.Add("User-Agent", "WebDAVFS/2.0.1 (1.9, Build 9871, Windows)");
-                    client.Headers.Add("WebApi-Token", fileUri);
+                    client.Headers.Add("WebApi-Token", webApiToken);
 
                     client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                     string meta = client.UploadString(url, "MOVE", escapedFolder);
@@ -322,23 +322,23 @@ namespace  CloudFiles
         public override byte[] GetThumbnail()
         {
             // Returns the cached bytes without a request.
-            if (ThrumbnailData!=null)
+            if (ThumbnailData!=null)
             {
-                return ThrumbnailData;
+                return ThumbnailData;
             }
             try
             {
                 string url = "https://webdav.4shared.com/" + Id;
-                string fileUri = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
+                string webApiToken = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)CloudProvider).Username,
                     ((CloudProvider4Shared)CloudProvider).Password, url, "GET");
 
                 using (WebClient client = new WebClient())
                 {
                     client.Headers.Add("User-Agent", "CloudMan (gzip)");
-                    client.Headers.Add("WebApi-Token", fileUri);
+                    client.Headers.Add("WebApi-Token", webApiToken);
 
-                    ThrumbnailData = client.DownloadData(url);
-                    return ThrumbnailData;
+                    ThumbnailData = client.DownloadData(url);
+                    return ThumbnailData;
                 }
             }
             catch (WebException ex)

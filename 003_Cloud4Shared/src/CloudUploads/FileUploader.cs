@@ -19,8 +19,8 @@ namespace CloudUploads
 
 		private ICloudFile existingFile;
 
-		public FileUploader(ICloudFolder destinationFolder, Stream stream, string fName, long size, DateTime creationTime, DateTime updateTime)
-			: base(stream, fName, size, creationTime, updateTime, "")
+		public FileUploader(ICloudFolder destinationFolder, Stream stream, string filename, long size, DateTime creationTime, DateTime updateTime)
+			: base(stream, filename, size, creationTime, updateTime, "")
 		{
 			this.DestinationFolder = destinationFolder;
 		}
@@ -30,7 +30,7 @@ namespace CloudUploads
 			this.m_HTTPRequest = null;
 			this.m_UploadStream = null;
 
-            string mhdReq = "POST";
+            string method = "POST";
 			string url = "https://api.cloud4shared.com/v1/files/upload/commit?folderId=" + this.DestinationFolder.Id + "&name=" + OAuthSigner.PercentEncode(this.m_Filename);
 			// Kept for m_ProcessResponse, which uses it to choose between updating the listing and
 			// refreshing it.
@@ -38,13 +38,13 @@ namespace CloudUploads
 			if (this.existingFile != null)
 			{
 				url = StringResolver.M50(2416) + this.existingFile.Id + StringResolver.M50(2496) + this.DestinationFolder.Id + "&name=" + OAuthSigner.PercentEncode(this.m_Filename);
-				mhdReq = "PUT";
+				method = "PUT";
 			}
 
 			CloudProvider4Shared provider = this.DestinationFolder.CloudProvider as CloudProvider4Shared;
 			// The signature covers both the url and the method, so it must be built after the PUT
 			// switch above.
-			string cloud4sharedAuthorization = OAuthSigner.BuildSignedQueryLocked(provider.GetToken(), provider.GetTokenSecret(), url, mhdReq);
+			string cloud4sharedAuthorization = OAuthSigner.BuildSignedQueryLocked(provider.GetToken(), provider.GetTokenSecret(), url, method);
 
 			try
 			{
@@ -52,7 +52,7 @@ namespace CloudUploads
 				m_HTTPRequest.Headers.Add(StringResolver.M50(254), cloud4sharedAuthorization);
 				m_HTTPRequest.ContentType = "application/octet-stream";
 
-				m_HTTPRequest.Method = mhdReq;
+				m_HTTPRequest.Method = method;
 				m_HTTPRequest.KeepAlive = true;
 				m_HTTPRequest.ReadWriteTimeout = 260000;
 				// 1000*60*60*24 = 86,400,000 ms, one day, so long uploads are not cut off.
@@ -75,11 +75,11 @@ namespace CloudUploads
 			return true;
 		}
 
-		protected override bool m_ProcessResponse(string r)
+		protected override bool m_ProcessResponse(string response)
 		{
-			JavaScriptSerializer json = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue };
+			JavaScriptSerializer serializer = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue };
 
-			Dictionary<string, object> fileByteData = json.Deserialize<Dictionary<string, object>>(r);
+			Dictionary<string, object> reply = serializer.Deserialize<Dictionary<string, object>>(response);
 
 			if (this.existingFile != null)
 			{
@@ -92,7 +92,7 @@ namespace CloudUploads
 				{
 					lock (this.DestinationFolder.Files)
 					{
-						ICloudFile newFile = new Cloud4SharedFile(fileByteData, this.DestinationFolder);
+						ICloudFile newFile = new Cloud4SharedFile(reply, this.DestinationFolder);
 
 						// Replacing by name keeps one entry per name in the listing.
 						var entryToRemove = this.DestinationFolder.Files.Find(file => file.Name == newFile.Name);

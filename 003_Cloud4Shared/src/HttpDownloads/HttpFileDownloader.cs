@@ -40,7 +40,7 @@ namespace HttpDownloads
                 string requestUri = "https://webdav.4shared.com/" + file.Id + "?dl=true";
                 // The signature goes in the WebApi-Token header; the request itself uses the plain
                 // URL.
-                string fileUri = OAuthSigner.BuildSignedQueryLocked(((file.CloudProvider as CloudProvider4Shared)).Username,
+                string webApiToken = OAuthSigner.BuildSignedQueryLocked(((file.CloudProvider as CloudProvider4Shared)).Username,
                     ((file.CloudProvider as CloudProvider4Shared)).Password, requestUri, "GET");
 
                 m_HTTPRequest = (HttpWebRequest)WebRequest.Create(requestUri);
@@ -57,7 +57,7 @@ namespace HttpDownloads
                 m_HTTPRequest.ReadWriteTimeout = 160000;
                 m_HTTPRequest.Timeout = 160000;
 
-                m_HTTPRequest.Headers.Add("WebApi-Token", fileUri);
+                m_HTTPRequest.Headers.Add("WebApi-Token", webApiToken);
 
                 m_HTTPResponse = (HttpWebResponse)m_HTTPRequest.GetResponse();
 

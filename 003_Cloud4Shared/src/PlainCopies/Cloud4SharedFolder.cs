@@ -23,48 +23,48 @@ namespace Cloud4Shared.Folders
 
 		Dictionary<string, object> itemProperties;
 
-		public Cloud4SharedFolder(string id, string cust, CloudProvider4Shared state)
+		public Cloud4SharedFolder(string id, string folderPath, CloudProvider4Shared provider)
 		{
 			_Parent = null;
 
-			CloudProvider = state;
+			CloudProvider = provider;
 
 			Id = id;
 
-			path = cust;
+			path = folderPath;
 		}
 
-		public Cloud4SharedFolder(string id2, CloudProvider4Shared prod)
+		public Cloud4SharedFolder(string id, CloudProvider4Shared provider)
 		{
 			_Parent = null;
-			CloudProvider = prod;
-			Id = id2;
+			CloudProvider = provider;
+			Id = id;
 
 			// This constructor loads its fields right away with a blocking GET, and any
 			// WebException is rethrown to the caller.
 			this.LoadInfo();
 		}
 
-		public Cloud4SharedFolder(Dictionary<string, object> values, ICloudFolder cont)
+		public Cloud4SharedFolder(Dictionary<string, object> values, ICloudFolder parent)
 		{
-			_Parent = cont;
+			_Parent = parent;
 
-			Parent_Id = cont.Id;
+			Parent_Id = parent.Id;
 
 			// The cast assumes the parent is also a Cloud4SharedFolder; any other ICloudFolder
 			// type throws InvalidCastException.
-			CloudProvider = ((Cloud4SharedFolder)cont).CloudProvider;
+			CloudProvider = ((Cloud4SharedFolder)parent).CloudProvider;
 
 			this.LoadProperties(values);
 		}
 
-		public Cloud4SharedFolder(Dictionary<string, object> param, CloudProvider4Shared col)
+		public Cloud4SharedFolder(Dictionary<string, object> properties, CloudProvider4Shared provider)
 		{
 			_Parent = null;
 
-			CloudProvider = col;
+			CloudProvider = provider;
 
-			LoadProperties(param);
+			LoadProperties(properties);
 		}
 
 		/// <summary>
@@ -139,55 +139,55 @@ namespace Cloud4Shared.Folders
 			}
 		}
 
-		void AddSubfolder(Dictionary<string, object> reference, List<ICloudFolder> b = null)
+		void AddSubfolder(Dictionary<string, object> reference, List<ICloudFolder> folders = null)
 		{
-			if (b == null)
+			if (folders == null)
 			{
-				b = SubDirectories;
+				folders = SubDirectories;
 			}
 
-			Cloud4SharedFolder tmpNode = new Cloud4SharedFolder(reference, this);
+			Cloud4SharedFolder folder = new Cloud4SharedFolder(reference, this);
 
 			// The lock uses the list itself, so every other writer to this list must lock on the
 			// same object.
-			lock (b)
+			lock (folders)
 			{
-				b.Add(tmpNode);
+				folders.Add(folder);
 			}
 		}
 
-		void AddFile(Dictionary<string, object> item, List<ICloudFile> reg = null)
+		void AddFile(Dictionary<string, object> item, List<ICloudFile> files = null)
 		{
-			if (reg == null)
+			if (files == null)
 			{
-				reg = Files;
+				files = Files;
 			}
 
-			Cloud4SharedFile _node = new Cloud4SharedFile(item, this);
-			reg.Add(_node);
+			Cloud4SharedFile file = new Cloud4SharedFile(item, this);
+			files.Add(file);
 		}
 
 		/// <summary>
-		/// info is the JSON from /files and vis is the JSON from /children. The lists are built
-		/// locally and only assigned at the end, so a parse error partway through leaves the old
-		/// lists in place.
+		/// filesJson is the JSON from /files and childrenJson is the JSON from /children. The lists
+		/// are built locally and only assigned at the end, so a parse error partway through leaves
+		/// the old lists in place.
 		/// </summary>
-		void ParseListing(string info, string vis)
+		void ParseListing(string filesJson, string childrenJson)
 		{
-			List<ICloudFolder> bloks = new List<ICloudFolder>();
+			List<ICloudFolder> folders = new List<ICloudFolder>();
 			List<ICloudFile> files = new List<ICloudFile>();
 
-			JavaScriptSerializer _js = new JavaScriptSerializer();
+			JavaScriptSerializer serializer = new JavaScriptSerializer();
 			// The default JavaScriptSerializer limit is too small for large folder listings, so
 			// the limit is raised to the maximum.
-			_js.MaxJsonLength = Int32.MaxValue;
-			Dictionary<string, object> v1 = _js.Deserialize<Dictionary<string, object>>(info);
+			serializer.MaxJsonLength = Int32.MaxValue;
+			Dictionary<string, object> listing = serializer.Deserialize<Dictionary<string, object>>(filesJson);
 
-			if (v1.ContainsKey("files"))
+			if (listing.ContainsKey("files"))
 			{
-				foreach (Dictionary<string, object> emp in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)v1["files"]))
+				foreach (Dictionary<string, object> entry in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)listing["files"]))
 				{
-					AddFile(emp, files);
+					AddFile(entry, files);
 				}
 			}
 			else
@@ -197,15 +197,15 @@ namespace Cloud4Shared.Folders
 				Files = files;
 			}
 
-			_js = new JavaScriptSerializer();
-			_js.MaxJsonLength = Int32.MaxValue;
-			v1 = _js.Deserialize<Dictionary<string, object>>(vis);
+			serializer = new JavaScriptSerializer();
+			serializer.MaxJsonLength = Int32.MaxValue;
+			listing = serializer.Deserialize<Dictionary<string, object>>(childrenJson);
 
-			if (v1.ContainsKey("folders"))
+			if (listing.ContainsKey("folders"))
 			{
-				foreach (Dictionary<string, object> emp in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)v1["folders"]))
+				foreach (Dictionary<string, object> entry in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)listing["folders"]))
 				{
-					AddSubfolder(emp, bloks);
+					AddSubfolder(entry, folders);
 				}
 			}
 			else
@@ -213,7 +213,7 @@ namespace Cloud4Shared.Folders
 				Files = files;
 			}
 
-			SetSubDirectories(bloks);
+			SetSubDirectories(folders);
 			SetFiles(files);
 		}
 
@@ -221,7 +221,7 @@ namespace Cloud4Shared.Folders
 		{
 			using (WebClient wc = new WebClient())
 			{
-				string respo = ""; 
+				string response = ""; 
 				try
 				{
 					string Id2 = Id;
@@ -233,12 +233,12 @@ namespace Cloud4Shared.Folders
 					wc.Headers.Add("Accept", "application/json");
 					wc.Headers.Add("Authorization", creds);
 
-					respo = wc.DownloadString(url);
+					response = wc.DownloadString(url);
 
-					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					LoadProperties(_main);
+					Dictionary<string, object> properties = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(response);
+					LoadProperties(properties);
 
-					return respo;
+					return response;
 				}
 				catch (WebException ex)
 				{
@@ -348,10 +348,10 @@ namespace Cloud4Shared.Folders
 					wc.Headers.Add("Authorization", creds);
 					wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 
-					string respo = wc.UploadString(url, "PUT", body);
+					string response = wc.UploadString(url, "PUT", body);
 
-					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					this.LoadProperties(_main);
+					Dictionary<string, object> properties = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(response);
+					this.LoadProperties(properties);
 
 					return true;
 				}
@@ -362,7 +362,7 @@ namespace Cloud4Shared.Folders
 			}
 		}
 
-		public override CloudResult Move(ICloudFolder config)
+		public override CloudResult Move(ICloudFolder target)
 		{
 			if (_Parent == null)
 				return false;
@@ -371,7 +371,7 @@ namespace Cloud4Shared.Folders
 			{
 				try
 				{
-					string body = "folderId=" + config.Id;
+					string body = "folderId=" + target.Id;
 
 					string url = "https://api.4shared.com/v1_2/folders/" + Id + "/move";
 					string urlTemp = url + "?" + body;
@@ -383,10 +383,10 @@ namespace Cloud4Shared.Folders
 					wc.Headers.Add("Authorization", creds);
 					wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 
-					string respo = wc.UploadString(url, "POST", body);
+					string response = wc.UploadString(url, "POST", body);
 
-					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					LoadProperties(_main);
+					Dictionary<string, object> properties = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(response);
+					LoadProperties(properties);
 
 					// The service has already moved the folder at this point, so the local tree is
 					// updated to match: the node is removed from the old parent's children and
@@ -394,9 +394,9 @@ namespace Cloud4Shared.Folders
 					if (_Parent != null && _Parent.SubDirectories != null)
 						_Parent.SubDirectories.Remove(this);
 
-					_Parent = config;
-					if (config.SubDirectories != null)
-						config.SubDirectories.Add(this);
+					_Parent = target;
+					if (target.SubDirectories != null)
+						target.SubDirectories.Add(this);
 
 					return true;
 				}
@@ -407,16 +407,16 @@ namespace Cloud4Shared.Folders
 			}
 		}
 
-		public override CloudResult CreateSubfolder(string i)
+		public override CloudResult CreateSubfolder(string name)
 		{
 			// If a subfolder with this name already exists locally, the call succeeds without
 			// sending a request.
-			if (GetSubfolderByName(i) != null)
+			if (GetSubfolderByName(name) != null)
 				return true;
 
 			using (WebClient wc = new WebClient())
 			{
-				string body = "parentId=" + Id + "&name=" + OAuthSigner.PercentEncode(i);
+				string body = "parentId=" + Id + "&name=" + OAuthSigner.PercentEncode(name);
 
 				string url = "https://api.4shared.com/v1_2/folders";
 				string urlTemp = url + "?" + body;
@@ -430,10 +430,10 @@ namespace Cloud4Shared.Folders
 
 				try
 				{
-					string respo = wc.UploadString(url, "POST", body);
+					string response = wc.UploadString(url, "POST", body);
 
-					Dictionary<string, object> _main = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(respo);
-					AddSubfolder(_main);
+					Dictionary<string, object> properties = new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<Dictionary<string, object>>(response);
+					AddSubfolder(properties);
 
 					return true;
 				}
@@ -521,14 +521,14 @@ namespace Cloud4Shared.Folders
 			}
 		}
 
-		public override IUploader CreateUploader(Stream asset, string cfg, long length, DateTime firstTime, DateTime secondTime, string extra = "")
+		public override IUploader CreateUploader(Stream stream, string fileName, long length, DateTime created, DateTime modified, string lastHash = "")
 		{
 			if (Files == null)
 				this.Refresh();
 
 			// Files of any size take the part's uploader (the copy's ranged uploader for files over
 			// 150 MB and its small-file uploader are not in the part).
-			return new FileUploader(this, asset, cfg, length, firstTime, secondTime);
+			return new FileUploader(this, stream, fileName, length, created, modified);
 		}
 
 		/// <summary>
