@@ -185,7 +185,7 @@ namespace Cloud4Shared.Folders
 
 			if (listing.ContainsKey("files"))
 			{
-				foreach (Dictionary<string, object> entry in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)listing["files"]))
+				foreach (Dictionary<string, object> entry in CloudProvider4Shared.ToArrayList(listing["files"]))
 				{
 					AddFile(entry, files);
 				}
@@ -203,7 +203,7 @@ namespace Cloud4Shared.Folders
 
 			if (listing.ContainsKey("folders"))
 			{
-				foreach (Dictionary<string, object> entry in CloudProvider4Shared.ToArrayList((System.Collections.ArrayList)listing["folders"]))
+				foreach (Dictionary<string, object> entry in CloudProvider4Shared.ToArrayList(listing["folders"]))
 				{
 					AddSubfolder(entry, folders);
 				}
@@ -224,9 +224,7 @@ namespace Cloud4Shared.Folders
 				string response = ""; 
 				try
 				{
-					string Id2 = Id;
-
-					string url = "https://api.4shared.com/v1_2/folders/" + Id2;
+					string url = "https://api.4shared.com/v1_2/folders/" + Id;
 					string creds = OAuthSigner.BuildSignedQueryLocked(((CloudProvider4Shared)this.CloudProvider).GetToken(), ((CloudProvider4Shared)this.CloudProvider).GetTokenSecret(), url, "GET");
 
 					wc.Encoding = System.Text.Encoding.UTF8;
