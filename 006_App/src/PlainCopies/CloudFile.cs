@@ -28,33 +28,33 @@ namespace App.Files
         /// <summary>
         /// Parent folder is known here, so the path can be built without a lookup.
         /// </summary>
-        public CloudFile(Dictionary<string, object> def, ICloudFolder selection): base()
+        public CloudFile(Dictionary<string, object> properties, ICloudFolder parent): base()
         {
-            _Parent = selection;
-            CloudProvider = selection.CloudProvider;
-            _LoadFromDictionary(def);
+            _Parent = parent;
+            CloudProvider = parent.CloudProvider;
+            _LoadFromDictionary(properties);
         }
 
         /// <summary>
         /// No parent object yet; FullPath builds one lazily from the parent id when the
         /// path is first needed.
         /// </summary>
-        public CloudFile(Dictionary<string, object> def, CloudProviderPCloud cust) : base()
+        public CloudFile(Dictionary<string, object> properties, CloudProviderPCloud provider) : base()
         {
             _Parent = null;
-            CloudProvider = cust;
-            _LoadFromDictionary(def);
+            CloudProvider = provider;
+            _LoadFromDictionary(properties);
         }
 
         /// <summary>
         /// The metadata dictionary is shared with the source entry, not copied, so later hash
         /// caching affects both.
         /// </summary>
-        public override void CopyFrom(ICloudItem def)
+        public override void CopyFrom(ICloudItem source)
         {
-            base.CopyFrom(def);
+            base.CopyFrom(source);
 
-            Properties = ((CloudFile)def).GetProperties();
+            Properties = ((CloudFile)source).GetProperties();
         }
 
         public override string FullPath
@@ -88,17 +88,17 @@ namespace App.Files
         /// Requires "name" and "fileid"; a missing key throws KeyNotFoundException, which callers
         /// turn into an error result.
         /// </summary>
-        protected virtual void _LoadFromDictionary(Dictionary<string, object> asset)
+        protected virtual void _LoadFromDictionary(Dictionary<string, object> properties)
         {
-            Properties = asset;
+            Properties = properties;
 
-            Name = (string)asset["name"];
-            Id = Convert.ToString(asset["fileid"]);
+            Name = (string)properties["name"];
+            Id = Convert.ToString(properties["fileid"]);
 
             // A null or absent parent id marks an entry with no parent.
-            if (asset.ContainsKey("parentfolderid") && asset["parentfolderid"] != null)
+            if (properties.ContainsKey("parentfolderid") && properties["parentfolderid"] != null)
             {
-                Parent_Id = Convert.ToString(asset["parentfolderid"]);
+                Parent_Id = Convert.ToString(properties["parentfolderid"]);
             }
             else
             {
@@ -106,19 +106,19 @@ namespace App.Files
             }
 
             // Dates are set only when both are present; a failed parse leaves DateTime.MinValue.
-            if (asset.ContainsKey("created") && asset.ContainsKey("modified"))
+            if (properties.ContainsKey("created") && properties.ContainsKey("modified"))
             {
                 DateTime time;
-                DateTime.TryParse((string)asset["created"], null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
+                DateTime.TryParse((string)properties["created"], null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
                 CreatedTime = time;
 
-                DateTime.TryParse((string)asset["modified"], null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
+                DateTime.TryParse((string)properties["modified"], null, System.Globalization.DateTimeStyles.RoundtripKind, out time);
                 UpdatedTime = time;
             }
 
-            if (asset.ContainsKey("size"))
+            if (properties.ContainsKey("size"))
             {
-                Size = long.Parse(asset["size"].ToString());
+                Size = long.Parse(properties["size"].ToString());
             }
         }
 
@@ -148,7 +148,7 @@ namespace App.Files
             }
         }
 
-        public override bool Touch(DateTime item, DateTime cfg)
+        public override bool Touch(DateTime created, DateTime modified)
         {
             return false;
         }
@@ -188,15 +188,15 @@ namespace App.Files
             }
         }
 
-        public override CloudResult Move(ICloudFolder reference)
+        public override CloudResult Move(ICloudFolder destination)
         {
             // Moving into the current parent is a no-op and reports false.
-            if (reference == Parent)
+            if (destination == Parent)
                 return false;
 
             try
             {
-                String value = String.Format("fileid={0}&tofolderid={1}", Id, reference.Id);
+                String value = String.Format("fileid={0}&tofolderid={1}", Id, destination.Id);
                 // A move uses the rename call with a target folder id instead of a new name.
                 string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("renamefile", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
@@ -209,10 +209,10 @@ namespace App.Files
                 {
                     _Parent.Files.Remove(this);
                 }
-                _Parent = reference;
-                if (reference.Files != null)
+                _Parent = destination;
+                if (destination.Files != null)
                 {
-                    reference.Files.Add(this);
+                    destination.Files.Add(this);
                 }
                 return true;
             }
@@ -248,7 +248,7 @@ namespace App.Files
             }
         }
 
-        public override IDownloader CreateDownloader(ref string i)
+        public override IDownloader CreateDownloader(ref string error)
         {
             return new App.Downloading.HttpFileDownloader(this);
         }
@@ -367,17 +367,17 @@ namespace App.Files
             { }
         }
 
-        public override Hash GetHash(HashEnum instance)
+        public override Hash GetHash(HashEnum hashType)
         {
             // Both hashes come from one request, so the presence of "sha1" stands for both being
             // cached.
             if (!Properties.ContainsKey("sha1"))
                 LoadChecksums();
 
-            if (instance == HashEnum.SHA1 && Properties.ContainsKey("sha1"))
+            if (hashType == HashEnum.SHA1 && Properties.ContainsKey("sha1"))
                 return new Hash(HashEnum.SHA1, Properties["sha1"] as string);
 
-            if (instance == HashEnum.MD5 && Properties.ContainsKey("md5"))
+            if (hashType == HashEnum.MD5 && Properties.ContainsKey("md5"))
                 return new Hash(HashEnum.MD5, Properties["md5"] as string);
 
             return null;

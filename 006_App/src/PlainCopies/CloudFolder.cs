@@ -24,42 +24,42 @@ namespace App.Folders
         /// Creates a folder from its id without contacting the server; name and children stay
         /// unset.
         /// </summary>
-        public CloudFolder(string setup, string attr, CloudProviderPCloud temp) : base()
+        public CloudFolder(string id, string parentId, CloudProviderPCloud provider) : base()
         {
             _Parent = null;
-            CloudProvider = temp;
+            CloudProvider = provider;
 
-            Id = setup;
-            parentFolderId = attr;
+            Id = id;
+            parentFolderId = parentId;
         }
 
         /// <summary>
         /// Loads the folder immediately; network or parse errors propagate from the constructor.
         /// </summary>
-        public CloudFolder(string task, CloudProviderPCloud ivk) : base()
+        public CloudFolder(string id, CloudProviderPCloud provider) : base()
         {
             _Parent = null;
-            CloudProvider = ivk;
+            CloudProvider = provider;
 
-            Id = task;
+            Id = id;
             LoadContents();
         }
 
-        public CloudFolder(Dictionary<string, object> info, ICloudFolder result) : base()
+        public CloudFolder(Dictionary<string, object> metadata, ICloudFolder parent) : base()
         {
-            _Parent = result;
-            Parent_Id = result.Id;
+            _Parent = parent;
+            Parent_Id = parent.Id;
             // The parent is assumed to be this same type, so a different subtype throws
             // InvalidCastException.
-            CloudProvider = ((CloudFolder)result).CloudProvider;
-            LoadFromDictionary(info);
+            CloudProvider = ((CloudFolder)parent).CloudProvider;
+            LoadFromDictionary(metadata);
         }
 
-        public CloudFolder(Dictionary<string, object> setup, CloudProviderPCloud map) : base()
+        public CloudFolder(Dictionary<string, object> metadata, CloudProviderPCloud provider) : base()
         {
             _Parent = null;
-            CloudProvider = map;           
-            LoadFromDictionary(setup);         
+            CloudProvider = provider;           
+            LoadFromDictionary(metadata);         
         }   
 
         public override string FullPath
@@ -148,25 +148,25 @@ namespace App.Folders
             }
         }
 
-        private bool SetContents(ArrayList item)
+        private bool SetContents(ArrayList contents)
         {
             try
             {
                 var folders = new List<ICloudFolder>();
                 var files = new List<ICloudFile>();
 
-                foreach (Dictionary<string, object> obj in item)
+                foreach (Dictionary<string, object> obj in contents)
                 {
                     // The serializer yields a bool, whose string form is "True".
                     if (Convert.ToString(obj["isfolder"]) == "True")
                     {
-                        var memoFolder = new CloudFolder(obj, this);
-                        folders.Add(memoFolder);
+                        var folder = new CloudFolder(obj, this);
+                        folders.Add(folder);
                     }
                     else
                     {
-                        var memoFile = new App.Files.CloudFile(obj, this);
-                        files.Add(memoFile);
+                        var file = new App.Files.CloudFile(obj, this);
+                        files.Add(file);
                     }
                 }
 
@@ -229,18 +229,18 @@ namespace App.Folders
             }
         }
 
-        public override CloudResult Move(ICloudFolder instance)
+        public override CloudResult Move(ICloudFolder destination)
         {
             // The root cannot be moved.
             if (_Parent == null)
                 return false;
 
-            if(instance == Parent)
+            if(destination == Parent)
                 return false;
 
             try
             {
-                String value = $"folderid={Id}&tofolderid={instance.Id}";
+                String value = $"folderid={Id}&tofolderid={destination.Id}";
                 // A move uses the rename call with a target folder id.
                 string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("renamefolder", value);
                 var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
@@ -251,10 +251,10 @@ namespace App.Folders
                 {
                     _Parent.SubDirectories.Remove(this);
                 }
-                _Parent = instance;
-                if (instance.SubDirectories != null)
+                _Parent = destination;
+                if (destination.SubDirectories != null)
                 {
-                    instance.SubDirectories.Add(this);
+                    destination.SubDirectories.Add(this);
                 }
                 return true;
             }
@@ -264,15 +264,15 @@ namespace App.Folders
             }
         }
 
-        public override CloudResult CreateSubfolder(string instance)
+        public override CloudResult CreateSubfolder(string name)
         {
             // An existing child with that name counts as success, without a request.
-            var pCloudFolder = GetSubfolderByName(instance);
+            var pCloudFolder = GetSubfolderByName(name);
             if (pCloudFolder != null)
                 return true;
             try
             {
-                String value = $"folderid={Id}&name={HttpUtility.UrlEncode(instance)}";
+                String value = $"folderid={Id}&name={HttpUtility.UrlEncode(name)}";
                 string result = ((CloudProviderPCloud)CloudProvider).GetMethodResult("createfolder", value);
                 Dictionary<string, object> response = new JavaScriptSerializer{MaxJsonLength = Int32.MaxValue}.Deserialize<Dictionary<string,object>>(result);
                 // The result field is compared as text, so both numeric and string zero match.
@@ -359,12 +359,12 @@ namespace App.Folders
                     destination.CreateSubfolder(Name);
                 }
 
-                ICloudFolder nextSucc = ((CloudFolder)destination).GetSubfolderByName(Name);
+                ICloudFolder targetFolder = ((CloudFolder)destination).GetSubfolderByName(Name);
 
                 // File copy results are ignored; only subfolder results affect the return value.
-                foreach (ICloudFile mapperCode in Files)    //copy files that are not folders
+                foreach (ICloudFile file in Files)    //copy files that are not folders
                 {
-                    mapperCode.Copy(nextSucc);
+                    file.Copy(targetFolder);
                 }
 
                 bool success = true;
@@ -373,7 +373,7 @@ namespace App.Folders
                 {
                     // Every subfolder is copied, also after a failing one; a non-bool result
                     // throws and becomes an error.
-                    success = (bool)node.Copy(nextSucc) && success;
+                    success = (bool)node.Copy(targetFolder) && success;
                 }
 
                 return success;
@@ -385,7 +385,7 @@ namespace App.Folders
             }
         }
 
-        public override IUploader CreateUploader(Stream task, string token, long size_rule, DateTime v2, DateTime spec3, string col4 = "")
+        public override IUploader CreateUploader(Stream stream, string name, long size, DateTime created, DateTime modified, string extra = "")
         {
             lock (this)
             {
@@ -399,16 +399,16 @@ namespace App.Folders
                     }
                 }
             }
-            return new App.Uploads.PCloudFileUploader(this, task, token, size_rule, v2, spec3);
+            return new App.Uploads.PCloudFileUploader(this, stream, name, size, created, modified);
         }
 
         public override void OpenInWebBrowser()
         {
             // A missing "url" key throws before the try and reaches the caller.
-            string cust = properties["url"] as string;
+            string url = properties["url"] as string;
             try
             {
-                System.Diagnostics.Process.Start(cust);
+                System.Diagnostics.Process.Start(url);
             }
             catch
             { }
