@@ -19,22 +19,22 @@ namespace CloudClientCloudCopy
         byte[] thumbdata;
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public CloudFileCopy(Dictionary<string, object> properties, ICloudFolder d)
+        public CloudFileCopy(Dictionary<string, object> properties, ICloudFolder parent)
         {
             // The parent folder and its provider are kept. Without a parent, Rename, Delete and
             // Move return false until FullPath fills the parent in.
-            _Parent = d;
-            CloudProvider = d.CloudProvider;
+            _Parent = parent;
+            CloudProvider = parent.CloudProvider;
 
             Load(properties);
         }
         
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public CloudFileCopy(Dictionary<string, object> properties, CloudProviderCopy d)
+        public CloudFileCopy(Dictionary<string, object> properties, CloudProviderCopy provider)
         {
             // No parent folder object is passed in. FullPath creates one on demand from Parent_Id.
             _Parent = null;
-            CloudProvider = d;
+            CloudProvider = provider;
 
             Load(properties);
         }
@@ -58,32 +58,32 @@ namespace CloudClientCloudCopy
             }
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        private void Load(Dictionary<string, object> d)
+        private void Load(Dictionary<string, object> properties)
         {
-            this.JSON = d;
+            this.JSON = properties;
             
-            Name = (string)d[StringTable.Get(184)];
+            Name = (string)properties[StringTable.Get(184)];
 
-            Id = (string)d[StringTable.Get(196)];
+            Id = (string)properties[StringTable.Get(196)];
             // The parent id is the id cut at the last '/'. For example, "a/b/c.txt" gives "a/b".
             // An id with no '/' makes LastIndexOf return -1, so Substring throws and the
             // constructor fails.
             Parent_Id = Id.Substring(0, Id.LastIndexOf('/'));
 
-            if (d.ContainsKey(StringTable.Get(208)) && d[StringTable.Get(208)] != null)
+            if (properties.ContainsKey(StringTable.Get(208)) && properties[StringTable.Get(208)] != null)
             {
                 // The listing value is unboxed directly as an int, so it must arrive as a JSON
                 // number. It is read as seconds and scaled to milliseconds, so 60 becomes 60000.
                 // Created and updated times both come from this one field.
-                CreatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000L);
-                UpdatedTime = CloudProviderCopy.DecodeDate((int)d[StringTable.Get(208)]*1000L);
+                CreatedTime = CloudProviderCopy.DecodeDate((int)properties[StringTable.Get(208)]*1000L);
+                UpdatedTime = CloudProviderCopy.DecodeDate((int)properties[StringTable.Get(208)]*1000L);
             }
 
-            if (d.ContainsKey(StringTable.Get(238)) && d[StringTable.Get(238)] !=null)
+            if (properties.ContainsKey(StringTable.Get(238)) && properties[StringTable.Get(238)] !=null)
             {
                 // ToString then Parse accepts the size whether the serializer produced an int, a
                 // long or a string. A missing or null size counts as 0.
-                Size = long.Parse((d[StringTable.Get(238)].ToString()));
+                Size = long.Parse((properties[StringTable.Get(238)].ToString()));
             }
             else
             {
@@ -105,16 +105,16 @@ namespace CloudClientCloudCopy
                 // The id is URI-escaped and the new name encoded.
                 string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(250) + OAuthSigner.UrlEncode(new_name) + StringTable.Get(266);
 
-                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)this.CloudProvider).GetAccessToken(), ((CloudProviderCopy)this.CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
+                var authorization = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)this.CloudProvider).GetAccessToken(), ((CloudProviderCopy)this.CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
 
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                 w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
-                w.Headers.Add(StringTable.Get(148), a);
+                w.Headers.Add(StringTable.Get(148), authorization);
                 
                 try
                 {
-                    // A body of "{}" is sent because UploadString needs a body, even though the
+                    // A body of "{}" is sent because UploadString needs authorization body, even though the
                     // new name travels in the URL.
                     string json = w.UploadString(URL, StringTable.Get(300), "{}");
 
@@ -135,11 +135,11 @@ namespace CloudClientCloudCopy
                         UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000L);
                     }
                 }
-                catch (WebException w2)
+                catch (WebException ex)
                 {
                     // The error body is read and then discarded. If the exception carries no
                     // response, the cast fails and the outer catch still returns false.
-                    var stream = new StreamReader(((HttpWebResponse)(w2.Response)).GetResponseStream());
+                    var stream = new StreamReader(((HttpWebResponse)(ex.Response)).GetResponseStream());
                     var responsetext = stream.ReadToEnd();
                     return false;
                 }
@@ -153,7 +153,7 @@ namespace CloudClientCloudCopy
             }
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public override bool Touch(DateTime t, DateTime a)
+        public override bool Touch(DateTime created, DateTime modified)
         {
             return false;
         }
@@ -169,14 +169,14 @@ namespace CloudClientCloudCopy
             {
                 string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id);
 
-                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(342));
+                var authorization = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(342));
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                 w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
-                w.Headers.Add(StringTable.Get(148), a);
+                w.Headers.Add(StringTable.Get(148), authorization);
                 w.UploadString(URL, StringTable.Get(342), "{}");
                 // The cached listing of the parent is changed only after the server call succeeds,
-                // so a failed delete leaves the local view untouched.
+                // so authorization failed delete leaves the local view untouched.
                 if (_Parent != null && (_Parent).Files !=null)
                 {
                     _Parent.Files.Remove(this);
@@ -209,11 +209,11 @@ namespace CloudClientCloudCopy
                 // URL-encoded, while the name is appended after it unencoded.
                 string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(358) + OAuthSigner.UrlEncode(new_parent.Id + StringTable.Get(178)) + this.Name;
 
-                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
+                var authorization = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                 w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
-                w.Headers.Add(StringTable.Get(148), a);
+                w.Headers.Add(StringTable.Get(148), authorization);
                 try
                 {
                     string json = w.UploadString(URL, StringTable.Get(300), "{}");
@@ -230,9 +230,9 @@ namespace CloudClientCloudCopy
                         UpdatedTime = CloudProviderCopy.DecodeDate(int.Parse((string)parsedjson[StringTable.Get(208)]) * 1000L);
                     }
                 }
-                catch (WebException w2)
+                catch (WebException ex)
                 {
-                    var stream = new StreamReader(((HttpWebResponse)(w2.Response)).GetResponseStream());
+                    var stream = new StreamReader(((HttpWebResponse)(ex.Response)).GetResponseStream());
                     var responsetext = stream.ReadToEnd();
                     return false;
                 }
@@ -263,10 +263,10 @@ namespace CloudClientCloudCopy
             return false;
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public override IDownloader CreateDownloader(ref string p)
+        public override IDownloader CreateDownloader(ref string error)
         {
-            CopyHttpDownloader d = new CopyHttpDownloader(this);
-            return d;
+            CopyHttpDownloader downloader = new CopyHttpDownloader(this);
+            return downloader;
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public override byte[] GetThumbnail()
@@ -289,11 +289,11 @@ namespace CloudClientCloudCopy
                     base.Id.Replace(StringTable.Get(472), StringTable.Get(486));
                     WebClient w = new WebClient();
 
-                    var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), path, StringTable.Get(66));
+                    var authorization = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), path, StringTable.Get(66));
                     w.Encoding = Encoding.UTF8;
                     w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                     w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
-                    w.Headers.Add(StringTable.Get(148), a);
+                    w.Headers.Add(StringTable.Get(148), authorization);
 
                     thumbdata = w.DownloadData(path);
                     return thumbdata;
@@ -355,11 +355,11 @@ namespace CloudClientCloudCopy
                 WebClient w = new WebClient();
                 string URL = StringTable.Get(524);
 
-                var a = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(590));
+                var authorization = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(590));
                 w.Encoding = Encoding.UTF8;
                 w.Headers.Add(StringTable.Get(76), StringTable.Get(106));
                 w.Headers.Add(StringTable.Get(310), StringTable.Get(112));
-                w.Headers.Add(StringTable.Get(148), a);
+                w.Headers.Add(StringTable.Get(148), authorization);
 
                 string jsonstring = StringTable.Get(602) + Name + StringTable.Get(660) + Id + StringTable.Get(694);
 
