@@ -28,10 +28,10 @@ namespace CloudMediaFire
         /// This constructor only records the id and label and makes no request; Name stays unset
         /// until UpdateFolder runs.
         /// </summary>
-        public MediaFireFolder(string id, string label, CloudProviderMediaFire d)
+        public MediaFireFolder(string id, string label, CloudProviderMediaFire provider)
         {
             _Parent = null;
-            CloudProvider = d;
+            CloudProvider = provider;
             Id = id;
 
             accountLabel = label;
@@ -41,10 +41,10 @@ namespace CloudMediaFire
         /// This constructor loads the folder's details over the network right away, and LoadFolder
         /// rethrows any failure to the caller.
         /// </summary>
-        public MediaFireFolder(string id, CloudProviderMediaFire d)
+        public MediaFireFolder(string id, CloudProviderMediaFire provider)
         {
             _Parent = null;
-            CloudProvider = d;
+            CloudProvider = provider;
             Id = id;
             LoadFolder();
         }
@@ -59,10 +59,10 @@ namespace CloudMediaFire
             UpdateFolder(properties);
         }
 
-        public MediaFireFolder(Dictionary<string, object> properties, CloudProviderMediaFire parent)
+        public MediaFireFolder(Dictionary<string, object> properties, CloudProviderMediaFire provider)
         {
             _Parent = null;
-            CloudProvider = parent;
+            CloudProvider = provider;
             UpdateFolder(properties);
         }
         #endregion
@@ -319,7 +319,7 @@ namespace CloudMediaFire
 
         }
 
-        public override CloudResult Move(ICloudFolder p)
+        public override CloudResult Move(ICloudFolder destination)
         {
             if (_Parent == null)
             {
@@ -327,7 +327,7 @@ namespace CloudMediaFire
             }
 
             // Moving to the current parent is refused before any request is made.
-            if (p == Parent)
+            if (destination == Parent)
             {
                 return false;
             }
@@ -337,7 +337,7 @@ namespace CloudMediaFire
 
                 try
                 {
-                    string URL = "https://www.mediafire.com/api/folder/move.php?folder_key_src=" + this.Id + "&folder_key_dst=" + p.Id + "&session_token=" + ((CloudProviderMediaFire)CloudProvider).GetSessionToken() + "&response_format=json";
+                    string URL = "https://www.mediafire.com/api/folder/move.php?folder_key_src=" + this.Id + "&folder_key_dst=" + destination.Id + "&session_token=" + ((CloudProviderMediaFire)CloudProvider).GetSessionToken() + "&response_format=json";
 
                     string res = wc.UploadString("https://www.mediafire.com/api/folder/move.php", URL);
 
@@ -349,10 +349,10 @@ namespace CloudMediaFire
                     if (_Parent != null && _Parent.SubDirectories != null)
                         _Parent.SubDirectories.Remove(this);
 
-                    _Parent = p;
-                    Parent_Id = p.Id;
-                    if (p.SubDirectories != null)
-                        p.SubDirectories.Add(this);
+                    _Parent = destination;
+                    Parent_Id = destination.Id;
+                    if (destination.SubDirectories != null)
+                        destination.SubDirectories.Add(this);
 
                     return true;
                 }

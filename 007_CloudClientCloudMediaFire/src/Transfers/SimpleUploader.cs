@@ -21,10 +21,10 @@ namespace Transfers
     {
         ICloudFolder m_ParentFolder;
 
-        public SimpleUploader(ICloudFolder c, Stream st, string fName, long fSize, DateTime creatdTime, DateTime updatedTme)
-            : base(st, fName, fSize, creatdTime, updatedTme, "")
+        public SimpleUploader(ICloudFolder folder, Stream stream, string filename, long size, DateTime createdTime, DateTime updatedTime)
+            : base(stream, filename, size, createdTime, updatedTime, "")
         {
-            m_ParentFolder = c;
+            m_ParentFolder = folder;
 
         }
 

@@ -36,10 +36,10 @@ namespace Uploads
         string paramsQuickKey;
         bool fieldsContainHash;
 
-        public ResumableUploader(ICloudFolder c, Stream st, string fName, long fSize, DateTime creatdTime, DateTime updatedTme, string calculateHash)
-            : base (st, fName, fSize, creatdTime, updatedTme, calculateHash)
+        public ResumableUploader(ICloudFolder folder, Stream stream, string filename, long size, DateTime createdTime, DateTime updatedTime, string calculateHash)
+            : base (stream, filename, size, createdTime, updatedTime, calculateHash)
         {
-            m_ParentFolder = c;
+            m_ParentFolder = folder;
             m_HashString = calculateHash;
         }
         /// <summary>

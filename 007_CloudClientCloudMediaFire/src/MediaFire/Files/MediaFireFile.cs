@@ -314,7 +314,7 @@ namespace MediaFire.Files
             return false;
         }
 
-        public override IDownloader CreateDownloader(ref string Hashvalue)
+        public override IDownloader CreateDownloader(ref string error)
         {
             var httpDownload = new Downloads.HttpFileDownloader(this);
 
