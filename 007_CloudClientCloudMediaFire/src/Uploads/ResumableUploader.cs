@@ -36,10 +36,10 @@ namespace Uploads
         string paramsQuickKey;
         bool fieldsContainHash;
 
-        public ResumableUploader(ICloudFolder c, Stream st, string fName, long fSize, DateTime creatdTime, DateTime updatedTme, string calculateHash)
-            : base (st, fName, fSize, creatdTime, updatedTme, calculateHash)
+        public ResumableUploader(ICloudFolder folder, Stream stream, string filename, long size, DateTime createdTime, DateTime updatedTime, string calculateHash)
+            : base (stream, filename, size, createdTime, updatedTime, calculateHash)
         {
-            m_ParentFolder = c;
+            m_ParentFolder = folder;
             m_HashString = calculateHash;
         }
         /// <summary>
@@ -122,18 +122,18 @@ namespace Uploads
                 string st = wc.DownloadString(instantUploadURL + resumableParams);
                 JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                 json_serializer.MaxJsonLength = Int32.MaxValue;
-                Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(st);
-                Dictionary<string, object> resumable_upload = (Dictionary<string, object>)messages_list1["response"];
-                Dictionary<string, object> resumable_upload1 = (Dictionary<string, object>)resumable_upload["doupload"];
+                Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(st);
+                Dictionary<string, object> resumable_upload = (Dictionary<string, object>)reply["response"];
+                Dictionary<string, object> doupload = (Dictionary<string, object>)resumable_upload["doupload"];
                 // An error text or a result starting with "-" ends polling at once with failure.
-                if (!string.IsNullOrEmpty(resumable_upload1["error"] as string) || (resumable_upload1["result"] as string).StartsWith("-"))
+                if (!string.IsNullOrEmpty(doupload["error"] as string) || (doupload["result"] as string).StartsWith("-"))
                 {
 
                     return false;
                 }
-                if (resumable_upload1["status"] as string == "200")
+                if (doupload["status"] as string == "200")
                 {
-                    var ifile = new MediaFireFile(resumable_upload1, m_ParentFolder);
+                    var ifile = new MediaFireFile(doupload, m_ParentFolder);
                     if (m_ParentFolder.Files != null)
                     {
                         // Replaces any entry with the same name so the cached folder list never
@@ -199,28 +199,28 @@ namespace Uploads
             if (m_HashString.Length > 0)
             {
                 url = "https://www.mediafire.com/api/upload/upload_check.php";
-                postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&key=" + m_HashString + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
+                postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&key=" + m_HashString + "&folder_key=" + m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             }
             else
             {
                  url = "https://www.mediafire.com/api/upload/upload_check.php";
-                 postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
+                 postfields = "filename=" + HttpUtility.UrlEncode(m_Filename) + "&size=" + m_Size + "&folder_key=" + m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
             }
             WebClient c = new WebClient();
             string st = c.UploadString(url, postfields);
             JavaScriptSerializer json_serializer = new JavaScriptSerializer();
             json_serializer.MaxJsonLength = Int32.MaxValue;
-            Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(st);
-            Dictionary<string, object> mmm = (Dictionary<string, object>)messages_list1["response"];
+            Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(st);
+            Dictionary<string, object> uploadCheck = (Dictionary<string, object>)reply["response"];
 
             // Sets fieldsContainHash as a side effect, and StartUpload reads it to decide whether
             // to try a resumable call first.
-            bool needFiledCheck = (mmm["hash_exists"] as string) == "yes";
-            fieldsContainHash = (mmm["in_account"] as string) == "yes";
+            bool needFiledCheck = (uploadCheck["hash_exists"] as string) == "yes";
+            fieldsContainHash = (uploadCheck["in_account"] as string) == "yes";
             if ( needFiledCheck) {
                 throw new Exception("File with same name exists");
             }
-            if (fieldsContainHash && (mmm["resumable_upload_possible"] as string) == "yes" && (mmm["storage_limit_exceeded"] as string) == "yes" && (mmm["storage_limit"] as string) == "yes" && (mmm["storage_available_space"] as string) == "no")
+            if (fieldsContainHash && (uploadCheck["resumable_upload_possible"] as string) == "yes" && (uploadCheck["storage_limit_exceeded"] as string) == "yes" && (uploadCheck["storage_limit"] as string) == "yes" && (uploadCheck["storage_available_space"] as string) == "no")
             {
                 
                 m_InputStream.Close();
@@ -233,11 +233,11 @@ namespace Uploads
 
             // From here the response must contain resumable_upload; if it does not, the cast
             // throws to the caller.
-            mmm = (Dictionary<string, object>)mmm["resumable_upload"];
+            uploadCheck = (Dictionary<string, object>)uploadCheck["resumable_upload"];
             {
-                chunk_number = int.Parse(mmm["number_of_units"] as string);
-                chunk_size = int.Parse(mmm["unit_size"] as string);
-                ParseBitmap((Dictionary<string, object>)mmm["bitmap"]);
+                chunk_number = int.Parse(uploadCheck["number_of_units"] as string);
+                chunk_size = int.Parse(uploadCheck["unit_size"] as string);
+                ParseBitmap((Dictionary<string, object>)uploadCheck["bitmap"]);
             }
             return false;
 
@@ -289,7 +289,7 @@ namespace Uploads
                 DateTime UTCtime = m_UpdatedTime;
                 UTCtime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(UTCtime, "UTC");
                 string UTCTime = UTCtime.ToString("dd/MM/yyyy HH:mm:ss");
-                string querystring2 = "?folder_key=" + ((CloudClient.Model.ICloudFolder)m_ParentFolder).Id+ "&created=" + HttpUtility.UrlEncode(UTCTime)  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
+                string querystring2 = "?folder_key=" + m_ParentFolder.Id+ "&created=" + HttpUtility.UrlEncode(UTCTime)  + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 r = r + querystring2;
                 // The boundary is based on the clock tick count, so it changes on every request.
                 m_Boundary = "----------" + DateTime.Now.Ticks.ToString("x");
@@ -413,8 +413,8 @@ namespace Uploads
                    
                     JavaScriptSerializer json_serializer = new JavaScriptSerializer();
                     json_serializer.MaxJsonLength = Int32.MaxValue;
-                    Dictionary<string, object> messages_list1 = json_serializer.Deserialize<Dictionary<string, object>>(result);
-                    Dictionary<string, object> upload = (Dictionary<string, object>)messages_list1["response"];
+                    Dictionary<string, object> reply = json_serializer.Deserialize<Dictionary<string, object>>(result);
+                    Dictionary<string, object> upload = (Dictionary<string, object>)reply["response"];
                     Dictionary<string, object> doUpload = (Dictionary<string, object>)upload["doupload"];
                     // Keeps the key for the final poll_upload request.
                     paramsQuickKey = doUpload["key"] as string;

@@ -278,15 +278,15 @@ namespace MediaFire.Files
                     fileByName.Delete();
                 }
                 string text = "https://www.mediafire.com/api/file/move.php?quick_key=" + base.Id + "&folder_key=" + folder.Id + "&session_token=" + (base.CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken() + "&curl=&content=";
-                string xML = webClient.UploadString("https://www.mediafire.com/api/1.0/file/copy.php", text);
-                if (!xML.Contains("\"result\":\"Success\""))
+                string reply = webClient.UploadString("https://www.mediafire.com/api/1.0/file/copy.php", text);
+                if (!reply.Contains("\"result\":\"Success\""))
                 {
                     return false;
                 }
                 Regex regex = new Regex("(?<=\"new_quickkey\":\").*?(?=\")");
                 // Match.Result throws on a failed match. The catch then turns that into a false
                 // return.
-                string text2 = regex.Match(xML).Result("$0");
+                string text2 = regex.Match(reply).Result("$0");
                 text = "https://www.mediafire.com/api/1.1/file/delete.php?response_format=json&session_token=" + (base.CloudProvider as CloudClientCloudMediaFire.CloudProviderMediaFire).GetSessionToken() + "&response_format=json";
                 text = text + "&quick_key=" + text2;
                 string text3 = "https://www.mediafire.com/api/get_info.php?url=" + text;
@@ -314,7 +314,7 @@ namespace MediaFire.Files
             return false;
         }
 
-        public override IDownloader CreateDownloader(ref string Hashvalue)
+        public override IDownloader CreateDownloader(ref string error)
         {
             var httpDownload = new Downloads.HttpFileDownloader(this);
 
@@ -358,8 +358,7 @@ namespace MediaFire.Files
                     // The link is taken as the text between the first <direct_download> tags. The
                     // lazy quantifier stops at the first closing tag.
                     Regex regex = new Regex("(?<=<direct_download>).*?(?=</direct_download>)");
-                    string text3 = regex.Match(text2).Result("$0");
-                    return text3;
+                    return regex.Match(text2).Result("$0");
                 }
                 catch
                 {
@@ -383,8 +382,7 @@ namespace MediaFire.Files
                     // The share link is the first <normal_download> value. As in GetDownloadUrl,
                     // failure yields "".
                     Regex regex = new Regex("(?<=<normal_download>).*?(?=</normal_download>)");
-                    string text3 = regex.Match(text2).Result("$0");
-                    return text3;
+                    return regex.Match(text2).Result("$0");
                 }
                 catch
                 {

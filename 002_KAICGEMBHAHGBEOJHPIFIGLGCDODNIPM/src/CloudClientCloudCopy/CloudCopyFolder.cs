@@ -1,7 +1,6 @@
 using CloudClient.Error;
 using CloudClient.Export;
 using CloudClient.Model;
-using CloudClientCloudCopy;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web.Script.Serialization;
 
-namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
+namespace CloudClientCloudCopy
 {
 	internal class CloudCopyFolder : ICloudFolder
 	{
@@ -19,7 +18,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		public CloudCopyFolder(string id, string rootLabel, CloudProviderCopy provider)
 		{
 			
-			this._Parent = (null as CloudCopyFolder);
+			this._Parent = null;
 			base.CloudProvider = provider;
 			base.Id = id;
 			this._rootLabel = rootLabel;
@@ -29,7 +28,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		public CloudCopyFolder(string id, CloudProviderCopy provider)
 		{
 			
-			this._Parent = (null as CloudCopyFolder);
+			this._Parent = null;
 			base.CloudProvider = provider;
 			base.Id = id;
 			this.LoadInfo();
@@ -48,7 +47,7 @@ namespace KAICGEMBHAHGBEOJHPIFIGLGCDODNIPMLLPN
 		public CloudCopyFolder(Dictionary<string, object> properties, CloudProviderCopy provider)
 		{
 			
-			this._Parent = (null as CloudCopyFolder);
+			this._Parent = null;
 			base.CloudProvider = provider;
 			this.ParseProperties(properties);
 		}
