@@ -7,9 +7,9 @@ using System.Windows.Forms;
 using Localization2;
 using Microsoft.Win32.TaskScheduler;
 
-// What the scheduled-task classes (Renci/Consumers/ManagerModelConsumer = the scheduler view FormSchedule,
+// What the scheduled-task classes (Renci/Consumers/FormSchedule = the scheduler view,
 // ProcessModelConsumer and AirExplorer/Annotations/ContainerValueAnnotation = the task editor,
-// TestsModelConsumer = ScheduledTask) call and no file of the tree holds, written from those calls.
+// Renci/Consumers/ScheduledTask = the task model) call and no file of the tree holds, written from those calls.
 
 namespace Renci.Common
 {
