@@ -305,7 +305,7 @@ namespace AirExplorer.Core
                     byte[] header = reader.ReadBytes(64);
                     byte[] check = reader.ReadBytes(16);
                     Account account = Kernel.Instance.GetManager(file).Account;
-                    Renci.Common.AdapterInstance cipher;
+                    Renci.Common.AesCtrTransform cipher;
                     lock (passwordLock)
                     {
                         for (; ; account.Password = null)
@@ -316,7 +316,7 @@ namespace AirExplorer.Core
                                 return false;
                             }
                             byte[] key = new PasswordDeriveBytes(password, new byte[13]).GetBytes(32);
-                            cipher = new Renci.Common.AdapterInstance(key, new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 });
+                            cipher = new Renci.Common.AesCtrTransform(key, new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 });
                             if (new MD5CryptoServiceProvider().ComputeHash(cipher.RegisterParser(header)).SequenceEqual(check))
                             {
                                 break;
@@ -471,7 +471,7 @@ namespace AirExplorer.Core
 
     /// <summary>
     /// An upload's encryption (the command line's /encryptContent, /encryptName and /encrypt, as the first commit's upload
-    /// task does it): the content behind the 96-byte header of Renci.Writers.CallbackInstance under "name.cloudencoded",
+    /// task does it): the content behind the 96-byte header of Renci.Writers.EncryptingStream under "name.cloudencoded",
     /// with Names under its encrypted name ".cloudencoded2"; with Folders the folders the upload makes get encrypted names.
     /// </summary>
     internal class UploadEncryption
@@ -483,7 +483,7 @@ namespace AirExplorer.Core
         public Stream Encrypt(Stream stream, ref string name)
         {
             name = Names ? Encode(name) + ".cloudencoded2" : name + ".cloudencoded";
-            return new Renci.Writers.CallbackInstance(stream, true, Password);
+            return new Renci.Writers.EncryptingStream(stream, true, Password);
         }
 
         /// <summary>The name encrypted with its "-vrfy-" check, in the characters a path takes.</summary>

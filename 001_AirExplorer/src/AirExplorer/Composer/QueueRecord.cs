@@ -274,7 +274,7 @@ namespace AirExplorer.Composer {
 
             // Derives 32 bytes from the password with the salt over 100000 iterations; the first
             // half becomes the password key, the second half the user hash.
-            var derived = StubModelConsumer.DefineRules(32, passwordBytes, saltBytes, 100000);
+            var derived = Pbkdf2Sha512.DefineRules(32, passwordBytes, saltBytes, 100000);
 
             var authKey = new byte[derived.Length / 2];
             Buffer.BlockCopy(derived, derived.Length / 2, authKey, 0, authKey.Length);
@@ -410,9 +410,9 @@ namespace AirExplorer.Composer {
                 result = CollectIterator(login, password, null);
             }
 
-            // On failure shows the login dialog when allowed; without a dialog a MerchantPredicate
+            // On failure shows the login dialog when allowed; without a dialog a SessionExpiredError
             // is returned instead of plain false.
-            return !(bool) result ? showLogin ? RemoveIterator(login, password) : new MerchantPredicate() : (ServerModelConsumer) true;
+            return !(bool) result ? showLogin ? RemoveIterator(login, password) : new SessionExpiredError() : (ServerModelConsumer) true;
         }
 
         private ServerModelConsumer RemoveIterator(string email, string password) {

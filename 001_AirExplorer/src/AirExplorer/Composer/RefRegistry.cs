@@ -28,7 +28,7 @@ namespace AirExplorer.Composer
 	{
 		private AccountTokenList _MethodRegistry;
 		private string _StrategyRegistry = "";
-		MapObserverSchema collectionRegistry;
+		UploadPartList collectionRegistry;
 		long schemaRegistry;
 
 		List<ImporterWrapperItem> _CodeRegistry = null;
@@ -45,7 +45,7 @@ namespace AirExplorer.Composer
 			this._TemplateRegistry = m_SystemRegistry = false;
 			_MethodRegistry = setup;
 			this.State = result5;
-			collectionRegistry = new MapObserverSchema();
+			collectionRegistry = new UploadPartList();
 			_CodeRegistry = new List<ImporterWrapperItem>();
 		}
 
@@ -187,7 +187,7 @@ namespace AirExplorer.Composer
 					string method = _MethodRegistry.SetupMap().ReflectConfiguration(line, receiver);
 					CompareConfiguration(method);
 
-					List<SerializerUtilsInstance> _ServiceUtil = new List<SerializerUtilsInstance>();
+					List<UploadPart> _ServiceUtil = new List<UploadPart>();
 					int helper2Util = 0;
 					int partCount;
 					do
@@ -201,7 +201,7 @@ namespace AirExplorer.Composer
 						partCount = 0;
 						foreach (Dictionary<string, object> entry in entries)
 						{
-							_ServiceUtil.Add(new SerializerUtilsInstance(entry));
+							_ServiceUtil.Add(new UploadPart(entry));
 							partCount++;
 						}
 
@@ -212,7 +212,7 @@ namespace AirExplorer.Composer
 					collectionRegistry.SelectEvent(_ServiceUtil);
 				}
 
-				foreach (SerializerUtilsInstance desUtil in collectionRegistry.List)
+				foreach (UploadPart desUtil in collectionRegistry.List)
 				{
 					if (desUtil.sha1 == null)
 					{

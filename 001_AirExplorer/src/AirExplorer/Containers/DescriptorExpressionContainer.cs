@@ -235,9 +235,9 @@ namespace AirExplorer.Containers {
 					return keyResult ? (ServerModelConsumer)CloneMapper() : keyResult;
 				}
 
-				// When prompting is turned off, an invalid login returns a MerchantPredicate
+				// When prompting is turned off, an invalid login returns a SessionExpiredError
 				// result instead of showing the dialog.
-				return new MerchantPredicate();
+				return new SessionExpiredError();
 			}
 
 			return true;

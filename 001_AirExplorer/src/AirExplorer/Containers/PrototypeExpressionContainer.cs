@@ -43,7 +43,7 @@ namespace AirExplorer.Containers
                 byte[] hash = binaryReader.ReadBytes(16);
                 byte[] saltValue = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
                 string PassWord = cont;
-                AdapterInstance transform = null;
+                AesCtrTransform transform = null;
                 byte[] plainTextBlob = null;
                 byte[] hashBytes = null;
                 lock (_WrapperInstance)
@@ -65,7 +65,7 @@ namespace AirExplorer.Containers
                         byte[] key = derivedPassword.GetBytes(32);
                         byte[] ivKey = new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 };
 
-                        transform = new AdapterInstance(key, ivKey);
+                        transform = new AesCtrTransform(key, ivKey);
                         plainTextBlob = transform.RegisterParser(encryFileLength);
                         var md5Hash = new MD5CryptoServiceProvider();
 

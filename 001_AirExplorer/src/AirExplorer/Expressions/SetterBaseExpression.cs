@@ -371,7 +371,7 @@ namespace AirExplorer.Expressions
                         // ReadWrite sharing lets the upload read a file another program still has
                         // open.
                         FileStream source = new FileStream(this.Source, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                        this.m_StubIdentifier = this.readerIdentifier && !string.IsNullOrEmpty(this.comparatorIdentifier) ? new CallbackInstance(source, this.readerIdentifier, this.comparatorIdentifier) : (Stream)source;
+                        this.m_StubIdentifier = this.readerIdentifier && !string.IsNullOrEmpty(this.comparatorIdentifier) ? new EncryptingStream(source, this.readerIdentifier, this.comparatorIdentifier) : (Stream)source;
                         // Size is taken from the stream so it includes encryption overhead.
                         this.Size = this.m_StubIdentifier.Length;
                         this._ParserIdentifier = this._AuthenticationIdentifier.CompareBatchCreator(this.m_StubIdentifier, this.m_IndexerIdentifier, this.Size, this.m_FilterIdentifier, this.exporterIdentifier, this._ValIdentifier);

@@ -402,7 +402,7 @@ namespace AirExplorer.Lists
 
                 string password;
                 byte[] salt, key, iv;
-                AdapterInstance rijndael;
+                AesCtrTransform rijndael;
 
                 byte[] header = writeBinaryReader.ReadBytes(64);
                 byte[] data, pass;
@@ -437,7 +437,7 @@ namespace AirExplorer.Lists
                         key = new PasswordDeriveBytes(password, salt).GetBytes(32);
                         iv = new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 };
 
-                        rijndael = new AdapterInstance(key, iv);
+                        rijndael = new AesCtrTransform(key, iv);
 
                         pass = rijndael.RegisterParser(header);
 

@@ -10,7 +10,7 @@ namespace AirExplorer.Properties
     internal class AboutForm : Form
     {
         private System.ComponentModel.IContainer components;
-        private VisitorStrategy translucentPanel1;
+        private TranslucentPanel translucentPanel1;
         private CandidateClassComp richTextBoxTransparent1;
         private LinkLabel linkLabel1;
         private Label labelValidUntil;
@@ -82,7 +82,7 @@ namespace AirExplorer.Properties
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AboutForm));
-            this.translucentPanel1 = new VisitorStrategy();
+            this.translucentPanel1 = new TranslucentPanel();
             this.linkLabel1 = new LinkLabel();
             this.labelValidUntil = new Label();
             this.labelLicense = new Label();

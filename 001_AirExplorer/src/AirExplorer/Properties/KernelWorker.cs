@@ -40,7 +40,7 @@ namespace AirExplorer.Properties
     RecordTokenLicense m_Licensor = new RecordTokenLicense();
 
     ClassObserverWriter m_BroadcasterWorker;
-    FacadeObserverSchema m_Observer;
+    KeepAwakeWorker m_Observer;
 
     public static KernelWorker GetInstance()
     {
@@ -64,7 +64,7 @@ namespace AirExplorer.Properties
       }
     }
 
-    public FacadeObserverSchema Observer
+    public KeepAwakeWorker Observer
     {
       get
       {
@@ -93,7 +93,7 @@ namespace AirExplorer.Properties
 
       }
 
-      m_Observer = new FacadeObserverSchema();
+      m_Observer = new KeepAwakeWorker();
     }
 
     public void Start()

@@ -360,7 +360,7 @@ DerInteger.GetInstance(asn1[1]).PositiveValue };
             }
             else { BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Detailed, "Aliyundrive Refresh Token is not defined, requesting user and password"); }
 
-            if (!isord) { return new MerchantPredicate(); }
+            if (!isord) { return new SessionExpiredError(); }
             try { flag = DestroyPrinter(); }
             catch (Exception e) { BridgeTokenLicense.CalcProducer().SearchProducer(BridgeTokenLicense.LogImportance.Normal, "Aliyundrive error with login form: " + e.ToString()); }
             return flag;

@@ -644,7 +644,7 @@ namespace AirExplorer.Roles
         /// <summary>
         /// Loads tokens from settings, preferring the older-flow keys, and returns at once if the
         /// token is still valid. Otherwise it tries the refresh token, and then, only when iscfg is
-        /// true, the interactive login. When iscfg is false and nothing works, a MerchantPredicate
+        /// true, the interactive login. When iscfg is false and nothing works, a SessionExpiredError
         /// is returned instead of opening a window.
         /// </summary>
         public override ServerModelConsumer CustomizeBatchCreator(SerializerPredicate last, bool iscfg = true)
@@ -684,7 +684,7 @@ namespace AirExplorer.Roles
             }
             if (!iscfg)
             {
-                return new MerchantPredicate();
+                return new SessionExpiredError();
             }
             return CalcOrder();
         }

@@ -214,7 +214,7 @@ namespace AirExplorer.Structs
                                 {
 
 
-                                    m_StubIdentifier = new CallbackInstance(fs, readerIdentifier, comparatorIdentifier);
+                                    m_StubIdentifier = new EncryptingStream(fs, readerIdentifier, comparatorIdentifier);
                                 }
                                 else
                                     m_StubIdentifier = fs;

@@ -368,7 +368,7 @@ namespace Renci.Common
 					m_DataIdentifier = 0;
 					if (globalIdentifier && !string.IsNullOrEmpty(prototypeIdentifier))
 					{
-						serializationStream = new CallbackInstance(helperIdentifier, globalIdentifier, prototypeIdentifier);
+						serializationStream = new EncryptingStream(helperIdentifier, globalIdentifier, prototypeIdentifier);
 						// Matches the 96 bytes added to Size, so the upload length is plain size
 						// plus the encryption overhead.
 						m_DataIdentifier = 96;

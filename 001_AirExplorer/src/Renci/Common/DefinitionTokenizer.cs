@@ -959,7 +959,7 @@ namespace Renci.Common
 		{
 			// Names are compared after normalising both sides with ChangeStub. Case is ignored
 			// only when the provider reports CaseInsensitive.
-			return String.Equals(AnnotationObject.ChangeStub(info), AnnotationObject.ChangeStub(caller), Provider.TestBatchCreator(CloudFeatures.CaseInsensitive) ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture);
+			return String.Equals(StringExtensions.ChangeStub(info), StringExtensions.ChangeStub(caller), Provider.TestBatchCreator(CloudFeatures.CaseInsensitive) ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture);
 		}
 
 		/// <summary>

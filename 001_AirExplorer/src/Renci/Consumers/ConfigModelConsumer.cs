@@ -150,7 +150,7 @@ namespace Renci.Consumers
 
         /// <summary>
         /// Login chain: use the stored token if it is unexpired, else the refresh token. When
-        /// deletereg is false it stops there with a MerchantPredicate result instead of opening the
+        /// deletereg is false it stops there with a SessionExpiredError result instead of opening the
         /// browser.
         /// </summary>
         override public ServerModelConsumer CustomizeBatchCreator(SerializerPredicate spec, bool deletereg = true)
@@ -168,7 +168,7 @@ namespace Renci.Consumers
                 return true;
 
             if (!deletereg)
-                return new MerchantPredicate();
+                return new SessionExpiredError();
 
             return SortService();
         }

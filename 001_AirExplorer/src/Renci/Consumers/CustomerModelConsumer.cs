@@ -443,7 +443,7 @@ namespace Renci.Consumers
 
             // With setcaller false no browser sign-in is shown and a failure result is returned.
             if(!setcaller)
-                return new MerchantPredicate();
+                return new SessionExpiredError();
 
             return DisableConfiguration();
         }

@@ -231,7 +231,7 @@ namespace Renci.Consumers
         /// <summary>
         /// Tokens are tried in order: the stored access token, then the refresh token, then an
         /// interactive browser sign-in. The browser step runs only when iscust is true. Otherwise a
-        /// MerchantPredicate is returned without prompting.
+        /// SessionExpiredError is returned without prompting.
         /// </summary>
         public override ServerModelConsumer CustomizeBatchCreator(SerializerPredicate first, bool iscust = true)
         {
@@ -276,7 +276,7 @@ namespace Renci.Consumers
             }
             else
             {
-                return new MerchantPredicate();
+                return new SessionExpiredError();
             }
         }
 

@@ -30,9 +30,9 @@ namespace Renci.Consumers
 		{	
 			MapUtilsWriter codectx = ((m_ReaderDefinition.SetupMap() as DescriptorExpressionContainer).SelectMapper());
 
-			// A CallbackInstance source gets a slightly smaller buffer than the 32768 bytes used
+			// A EncryptingStream source gets a slightly smaller buffer than the 32768 bytes used
 			// for other streams.
-			if (valueCode is CallbackInstance)
+			if (valueCode is EncryptingStream)
 				codectx.NewBatchParameter(32669);
 			else
 				codectx.NewBatchParameter(32768);

@@ -101,7 +101,7 @@ namespace Renci.Instances
             ImageList = m_ComposerParams;
 
             _PrototypeParams = null;
-            TreeViewNodeSorter = new StructParams();
+            TreeViewNodeSorter = new TreeNodeSorter();
             Sorted = true;
             RuleStrategy.InitStatus(m_ComposerParams, this);
             // Workaround for .ico image not scaling...

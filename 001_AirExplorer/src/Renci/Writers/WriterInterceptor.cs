@@ -231,7 +231,7 @@ namespace Renci.Writers
                 // With addcol false, a failed silent login returns without showing any dialog.
                 if (!addcol)
                 {
-                    return new MerchantPredicate();
+                    return new SessionExpiredError();
                 }
                 // Starts true, then DefinePublisher overwrites it with the dialog result. The read
                 // below assumes RemoveSetter runs the delegate before returning.

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Renci.Instances
 {
-    public static class AnnotationCode
+    public static class TaskTimeoutExtensions
     {
 
         /// <summary>

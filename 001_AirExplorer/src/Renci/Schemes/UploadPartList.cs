@@ -8,20 +8,20 @@ namespace Renci.Schemes
     /// Collects the uploaded parts of one chunked upload, keeping at most one part per offset, and
     /// renders them as the commit request body.
     /// </summary>
-    internal class MapObserverSchema
+    internal class UploadPartList
     {
         // Fields
-        private List<Renci.Instances.SerializerUtilsInstance> valRegistry;
+        private List<Renci.Instances.UploadPart> valRegistry;
 
         // Methods
-        public MapObserverSchema()
+        public UploadPartList()
         {
-            this.List = new List<Renci.Instances.SerializerUtilsInstance>();
+            this.List = new List<Renci.Instances.UploadPart>();
         }
 
-        public void SelectEvent(List<Renci.Instances.SerializerUtilsInstance> res)
+        public void SelectEvent(List<Renci.Instances.UploadPart> res)
         {
-            foreach (Renci.Instances.SerializerUtilsInstance instance in res)
+            foreach (Renci.Instances.UploadPart instance in res)
             {
                 this.CloneEvent(instance);
             }
@@ -29,11 +29,11 @@ namespace Renci.Schemes
 
         public void DefineEvent(string spec)
         {
-            Renci.Instances.SerializerUtilsInstance info = Renci.Instances.SerializerUtilsInstance.AssetEvent(spec);
+            Renci.Instances.UploadPart info = Renci.Instances.UploadPart.AssetEvent(spec);
             this.CloneEvent(info);
         }
 
-        private void CloneEvent(Renci.Instances.SerializerUtilsInstance value)
+        private void CloneEvent(Renci.Instances.UploadPart value)
         {
             // Replacing any part at the same offset keeps a retried chunk from being listed twice.
             this.List.RemoveAll(d => d.offset == value.offset);
@@ -47,7 +47,7 @@ namespace Renci.Schemes
         /// </summary>
         public bool InsertEvent(long version_i)
         {
-            return this.List.Any(delegate(Renci.Instances.SerializerUtilsInstance c) {
+            return this.List.Any(delegate(Renci.Instances.UploadPart c) {
                 return c.offset == version_i;
             });
         }
@@ -67,7 +67,7 @@ namespace Renci.Schemes
             // Sorting by offset puts the parts in file order, whatever order they finished in.
             this.List.Sort();
             bool flag = true;
-            foreach (Renci.Instances.SerializerUtilsInstance instance in this.List)
+            foreach (Renci.Instances.UploadPart instance in this.List)
             {
                 // A separator goes before every part except the first, so an empty list gives
                 // "parts": [].
@@ -82,7 +82,7 @@ namespace Renci.Schemes
         }
 
         // Properties
-        public List<Renci.Instances.SerializerUtilsInstance> List { get { return this.valRegistry; } private set { this.valRegistry = value; } }
+        public List<Renci.Instances.UploadPart> List { get { return this.valRegistry; } private set { this.valRegistry = value; } }
 
     }
 }

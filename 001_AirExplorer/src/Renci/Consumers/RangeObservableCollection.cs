@@ -9,13 +9,13 @@ namespace Renci.Consumers
     /// <summary>
     /// Observable collection that can add many items while raising one reset notification.
     /// </summary>
-    public class InstancePredicate<T> : ObservableCollection<T>
+    public class RangeObservableCollection<T> : ObservableCollection<T>
     {
         internal static object ComputeAdvisableSpecification;
 
-        public InstancePredicate() : base() { }
-        public InstancePredicate(IEnumerable<T> init) : base(init) { }
-        public InstancePredicate(List<T> list) : base(list) { }
+        public RangeObservableCollection() : base() { }
+        public RangeObservableCollection(IEnumerable<T> init) : base(init) { }
+        public RangeObservableCollection(List<T> list) : base(list) { }
 
         /// <summary>
         /// Items are added to the inner list so no per-item events fire; Count, the indexer and one

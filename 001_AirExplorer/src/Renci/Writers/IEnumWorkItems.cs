@@ -6,7 +6,7 @@ using System.Security;
 namespace Renci.Writers
 {
     [ComImport, SuppressUnmanagedCodeSecurity, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("148BD528-A2AB-11CE-B11F-00AA00530503")]
-    interface SetterUtilsWriter
+    interface IEnumWorkItems
     {
         /// <summary>
         /// PreserveSig returns the raw HRESULT instead of throwing. Check it before reading cust
@@ -20,6 +20,6 @@ namespace Renci.Writers
         void LoginBatchCollection();
 
         [return: MarshalAs(UnmanagedType.Interface)]
-        SetterUtilsWriter RegisterBatchCollection();
+        IEnumWorkItems RegisterBatchCollection();
     }
 }

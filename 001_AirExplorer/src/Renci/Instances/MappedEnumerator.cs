@@ -4,9 +4,9 @@ namespace Renci.Instances
     using System.Collections;
     using System.Collections.Generic;
 
-    internal class ParamUtilsInstance<T, TT> : IEnumerator<TT>
+    internal class MappedEnumerator<T, TT> : IEnumerator<TT>
     {
-        internal ParamUtilsInstance(ReponseRegistry<T, TT> init)
+        internal MappedEnumerator(MappedEnumerable<T, TT> init)
         {
             this._AccountRegistry = init._RepositoryRegistry.GetEnumerator();
             this._PoolRegistry = init.connectionRegistry;

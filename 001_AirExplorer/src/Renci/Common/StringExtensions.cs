@@ -2,7 +2,7 @@ using System.Text;
 
 namespace Renci.Common
 {
-    internal static class AnnotationObject
+    internal static class StringExtensions
     {
         internal static string InvokeStub(this string value)
         {

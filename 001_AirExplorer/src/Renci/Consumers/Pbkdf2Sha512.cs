@@ -3,7 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 
 namespace Renci.Consumers {
-	class StubModelConsumer {
+	class Pbkdf2Sha512 {
 		/// <summary>
 		/// This is PBKDF2 with HMAC-SHA512. cust keys the HMAC, comp is the salt, start_selection2
 		/// the iteration count and nextlast the key length in bytes.

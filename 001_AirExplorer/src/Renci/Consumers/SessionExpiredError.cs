@@ -5,9 +5,9 @@ namespace Renci.Consumers
     /// <summary>
     /// Failure result with the fixed error text "Session expired".
     /// </summary>
-    public class MerchantPredicate : CloudResultError
+    public class SessionExpiredError : CloudResultError
     {
-        public MerchantPredicate() : base("Session expired")
+        public SessionExpiredError() : base("Session expired")
         {
         }
     }

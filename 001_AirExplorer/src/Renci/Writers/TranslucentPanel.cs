@@ -4,9 +4,9 @@ using System.Drawing.Drawing2D;
 
 namespace Renci.Writers
 {
-    class VisitorStrategy : Panel
+    class TranslucentPanel : Panel
     {
-        public VisitorStrategy()
+        public TranslucentPanel()
         {
 
             // Transparent BackColor is only accepted with SupportsTransparentBackColor. UserPaint

@@ -6,26 +6,26 @@ namespace Renci.Writers
     /// <summary>
     /// Search history
     /// </summary>
-    internal class InterceptorObserverWriter
+    internal class SearchHistory
     {
         private List<string> m_MockStrategy;
-        internal static InterceptorObserverWriter TestAdvisableParameter;
+        internal static SearchHistory TestAdvisableParameter;
         /// <summary>
         /// This is a single shared instance, loaded from the "CacheSearchs" setting when the type
         /// is first used.
         /// </summary>
-        private static InterceptorObserverWriter m_ResolverStrategy = new InterceptorObserverWriter();
+        private static SearchHistory m_ResolverStrategy = new SearchHistory();
         internal static bool RemoveAdvisableParameter()
         {
             return TestAdvisableParameter == null;
         }
 
-        public static InterceptorObserverWriter MapAdapter()
+        public static SearchHistory MapAdapter()
         {
             return m_ResolverStrategy;
         }
 
-        public InterceptorObserverWriter()
+        public SearchHistory()
         {
             // The saved array is copied into a new list, so edits reach the settings only through
             // the explicit save calls.

@@ -9,7 +9,7 @@ namespace Renci.Common
     /// Comparer for TreeView.TreeViewNodeSorter, which hands it TreeNode objects; nodes order by
     /// label text except the two special top-level nodes.
     /// </summary>
-    public class StructParams : IComparer
+    public class TreeNodeSorter : IComparer
     {
 
         public int Compare(object x, object y)

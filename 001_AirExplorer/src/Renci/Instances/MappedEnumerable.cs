@@ -7,9 +7,9 @@ namespace Renci.Instances
     /// Lazily mapped sequence: each enumeration starts a fresh pass over init, and token runs only
     /// when an item's Current is read.
     /// </summary>
-    internal class ReponseRegistry<T, TT> : IEnumerable<TT>
+    internal class MappedEnumerable<T, TT> : IEnumerable<TT>
     {
-        internal ReponseRegistry(IEnumerable<T> init, Func<T, TT> token)
+        internal MappedEnumerable(IEnumerable<T> init, Func<T, TT> token)
         {
             this._RepositoryRegistry = init;
             this.connectionRegistry = token;
@@ -22,7 +22,7 @@ namespace Renci.Instances
 
         public IEnumerator<TT> GetEnumerator()
         {
-            return new ParamUtilsInstance<T, TT>(this);
+            return new MappedEnumerator<T, TT>(this);
         }
 
         internal IEnumerable<T> _RepositoryRegistry;

@@ -8,7 +8,7 @@ namespace Renci.Instances
     /// One uploaded chunk of a file, identified by part_id and sha1; instances order by byte offset
     /// so a list of parts can be sorted before the commit request.
     /// </summary>
-    class SerializerUtilsInstance : IComparable<SerializerUtilsInstance>
+    class UploadPart : IComparable<UploadPart>
     {
         // Fields
         private string m_IndexerRegistry;
@@ -17,7 +17,7 @@ namespace Renci.Instances
         private long _ExporterRegistry;
 
         // Methods
-        public SerializerUtilsInstance(Dictionary<string, object> param)
+        public UploadPart(Dictionary<string, object> param)
         {
             this.sha1 = (string)param["sha1"];
             this.part_id = (string)param["part_id"];
@@ -31,7 +31,7 @@ namespace Renci.Instances
         /// Only offset is compared, so two parts at the same offset rank as equal whatever their
         /// size or hash.
         /// </summary>
-        public int CompareTo(SerializerUtilsInstance item)
+        public int CompareTo(UploadPart item)
         {
             if (this.offset == item.offset)
             {
@@ -48,7 +48,7 @@ namespace Renci.Instances
         /// Accepts either a bare part object or one wrapped in a "part" member; a missing key or a
         /// non-string sha1 or part_id throws.
         /// </summary>
-        public static SerializerUtilsInstance AssetEvent(string task)
+        public static UploadPart AssetEvent(string task)
         {
             var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
 
@@ -63,7 +63,7 @@ namespace Renci.Instances
                 param = obj;
             }
 
-            return new SerializerUtilsInstance(param);
+            return new UploadPart(param);
         }
         public string LogoutEvent()
         {

@@ -6,7 +6,7 @@ namespace Renci.Consumers {
     /// <summary>
     /// Some linqish-helpers.
     /// </summary>
-    internal static class CollectionModelConsumer
+    internal static class EnumerableExtensions
     {
 		#region Metodos
 

@@ -5,14 +5,14 @@ using System.Text;
 
 namespace Renci.Writers
 {
-    class CallbackInstance : Stream
+    class EncryptingStream : Stream
     {
         private Stream _StateInstance;
         private bool m_SpecificationInstance;
         private string _ItemInstance;
         private byte[] m_BroadcasterInstance;
         private MemoryStream _IssuerInstance;
-        private Common.AdapterInstance connectionInstance;
+        private Common.AesCtrTransform connectionInstance;
 
         public override bool CanRead => true;
 
@@ -80,7 +80,7 @@ namespace Renci.Writers
             return _StateInstance?.CanSeek ?? false;
         }
 
-        public CallbackInstance(Stream setup, bool isvisitor, string role)
+        public EncryptingStream(Stream setup, bool isvisitor, string role)
         {
             _StateInstance = setup;
             m_SpecificationInstance = isvisitor;
@@ -100,7 +100,7 @@ namespace Renci.Writers
 
                 var invoker = new byte[] { m_BroadcasterInstance[2], m_BroadcasterInstance[1], m_BroadcasterInstance[4], m_BroadcasterInstance[3], m_BroadcasterInstance[5], m_BroadcasterInstance[6], m_BroadcasterInstance[7], m_BroadcasterInstance[8], 0, 0, 0, 0, 0, 0, 0, 0 };
 
-                connectionInstance = new Common.AdapterInstance(m_BroadcasterInstance, invoker);
+                connectionInstance = new Common.AesCtrTransform(m_BroadcasterInstance, invoker);
 
                 InsertParser();
             }

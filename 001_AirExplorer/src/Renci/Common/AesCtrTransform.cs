@@ -3,12 +3,12 @@ using System.Security.Cryptography;
 
 namespace Renci.Common
 {
-    class AdapterInstance
+    class AesCtrTransform
     {
         private long _ResolverInstance;
         byte[] serverInstance, mockInstance;
 
-        public AdapterInstance(byte[] reference, byte[] caller)
+        public AesCtrTransform(byte[] reference, byte[] caller)
         {
             serverInstance = reference;
             mockInstance = caller;

@@ -4,13 +4,13 @@ using System.Threading;
 
 namespace Renci.Schemes
 {
-    #region class FacadeObserverSchema
+    #region class KeepAwakeWorker
 
     /// <summary>
     /// Background thread that holds the system awake while activity was reported within the last
     /// five seconds, and releases the hold once reports stop.
     /// </summary>
-    internal class FacadeObserverSchema
+    internal class KeepAwakeWorker
     {
         #region private
 
@@ -26,7 +26,7 @@ namespace Renci.Schemes
 
         // Constructor
 
-        public FacadeObserverSchema()
+        public KeepAwakeWorker()
         {
             _lastActivity = DateTime.MinValue;
             _stopRequested = false;
@@ -109,5 +109,5 @@ namespace Renci.Schemes
         private static extern EXECUTION_STATE SetThreadExecutionState(EXECUTION_STATE spec);
     }
 
-    #endregion class FacadeObserverSchema
+    #endregion class KeepAwakeWorker
 }
