@@ -250,7 +250,7 @@ namespace Explorer.Tests
         {
             File.WriteAllText(server.Disk("a.txt"), "remote a");
             string output = Run("exit");
-            Assert.Contains("dialog SingletonRequest", output);
+            Assert.Contains("dialog FormClosingApp", output);
             Assert.Contains("operation=\"Upload\"", output);
             Assert.Contains("newname=\"a (1).txt\"", output);
             Assert.False(File.Exists(server.Disk("a (1).txt")));

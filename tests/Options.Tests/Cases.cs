@@ -165,11 +165,11 @@ namespace Options.Tests
             using (Dialogs(form =>
             {
                 // A refused password leaves the prompt open behind its warning; it is cancelled once the warning is closed.
-                if (form is Renci.Schemes.InitializerSingleton && tries == typed.Length && !warned)
+                if (form is Renci.Schemes.FormPasswordInitial && tries == typed.Length && !warned)
                 {
                     return true;
                 }
-                if (!(form is Renci.Schemes.InitializerSingleton) || tries == typed.Length)
+                if (!(form is Renci.Schemes.FormPasswordInitial) || tries == typed.Length)
                 {
                     warned = true;
                     return false;

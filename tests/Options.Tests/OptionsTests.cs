@@ -111,7 +111,7 @@ namespace Options.Tests
             saved.Save();
             // A wrong password is refused: the prompt stays after the warning, and cancelled it starts no window.
             string output = Run("password wrong", data);
-            Assert.Contains("dialog InitializerSingleton", output);
+            Assert.Contains("dialog FormPasswordInitial", output);
             Assert.Contains("dialog MessageBoxForm", output);
             Assert.Contains("windows 0", output);
             output = Run("password secret", data);

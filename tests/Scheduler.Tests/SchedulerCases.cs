@@ -189,7 +189,7 @@ namespace Scheduler.Tests
             Field<ListView>(queue, "listView").Items[0].Selected = true;
             using (OnDialogs(form =>
             {
-                if (!(form is ProcessModelConsumer))
+                if (!(form is FormTaskEditor))
                 {
                     return false;
                 }
@@ -370,7 +370,7 @@ namespace Scheduler.Tests
         {
             using (OnDialogs(form => false))
             {
-                ProcessModelConsumer dialog = new ProcessModelConsumer(new ScheduledTask());
+                FormTaskEditor dialog = new FormTaskEditor(new ScheduledTask());
                 dialog.Show();
                 ContainerValueAnnotation editor = Field<ContainerValueAnnotation>(dialog, "schedulledTaskControl1");
                 Field<TextBox>(editor, "textBoxName").Text = "Nightly";

@@ -88,7 +88,7 @@ namespace Scheduler.Tests
             {
                 Directory.CreateDirectory(ftp.Disk("Backups"));
                 string output = Run("transfer " + ftp.Port, out XElement store);
-                Assert.Contains("dialog ProcessModelConsumer", output);
+                Assert.Contains("dialog FormTaskEditor", output);
                 Assert.Contains("editor LOCAL backup - FTP ROOT/Backups", output);
                 Assert.Contains("saved True", output);
                 Assert.Contains("scheduler shown True", output);

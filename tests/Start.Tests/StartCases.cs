@@ -122,7 +122,7 @@ namespace Start.Tests
             Timer timer = new Timer { Interval = 300 };
             timer.Tick += delegate
             {
-                Form prompt = Application.OpenForms.OfType<Renci.Schemes.InitializerSingleton>().SingleOrDefault();
+                Form prompt = Application.OpenForms.OfType<Renci.Schemes.FormPasswordInitial>().SingleOrDefault();
                 if (prompt != null && prompt.Modal && entry < entries.Length)
                 {
                     prompt.Controls.OfType<TextBox>().Single().Text = entries[entry++];
@@ -134,7 +134,7 @@ namespace Start.Tests
             {
                 closer.Tick += delegate
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.DialogResult == DialogResult.None && !(f is Renci.Schemes.InitializerSingleton)).ToArray())
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.DialogResult == DialogResult.None && !(f is Renci.Schemes.FormPasswordInitial)).ToArray())
                     {
                         Console.WriteLine("dialog " + form.GetType().Name);
                         form.DialogResult = DialogResult.Cancel;

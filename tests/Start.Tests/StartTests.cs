@@ -97,7 +97,7 @@ namespace Start.Tests
         {
             string data;
             string output = Run("password", out data);
-            Assert.Contains("dialog InitializerSingleton", output);
+            Assert.Contains("dialog FormPasswordInitial", output);
             Assert.Contains("windows 0", output);
             Assert.DoesNotContain("MainForm", output);
         }

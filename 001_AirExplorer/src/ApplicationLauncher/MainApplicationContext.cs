@@ -89,7 +89,7 @@ namespace ApplicationLauncher
 			// Check passowrd
 			if (AppSettings.GetInstance().configStore.GetBool("EnablePassword", false) && AppSettings.GetInstance().configStore.GetString("StartupPassword", "").Length > 0)
 			{
-				if (new Renci.Schemes.InitializerSingleton().ShowDialog() == DialogResult.Cancel)
+				if (new Renci.Schemes.FormPasswordInitial().ShowDialog() == DialogResult.Cancel)
 				{
 					// Leaves before any form exists or transfers start.
 					Application.ExitThread();
@@ -125,7 +125,7 @@ namespace ApplicationLauncher
 				// If there are pending transfers, show prompt!
 				if (Kernel.Instance.Tasks.GetList().Any(t => (t.State != TaskState.Completed && t.State != TaskState.Error)))
 				{
-					using (Renci.Common.SingletonRequest w = new Renci.Common.SingletonRequest())
+					using (Renci.Common.FormClosingApp w = new Renci.Common.FormClosingApp())
 					{
 						if (w.ShowDialog() == DialogResult.No)
 						{
@@ -162,7 +162,7 @@ namespace ApplicationLauncher
 
 					if (upgrade == true)
 					{
-						Renci.Consumers.MappingSystem updateForm = new Renci.Consumers.MappingSystem(newVersion, "");
+						Renci.Consumers.FormUpdate updateForm = new Renci.Consumers.FormUpdate(newVersion, "");
 						updateForm.ShowDialog();
 					}
 				}

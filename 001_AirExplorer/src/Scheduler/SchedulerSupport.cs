@@ -8,7 +8,7 @@ using Localization2;
 using Microsoft.Win32.TaskScheduler;
 
 // What the scheduled-task classes (Renci/Consumers/FormSchedule = the scheduler view,
-// ProcessModelConsumer and AirExplorer/Annotations/ContainerValueAnnotation = the task editor,
+// FormTaskEditor and AirExplorer/Annotations/ContainerValueAnnotation = the task editor,
 // Renci/Consumers/ScheduledTask = the task model) call and no file of the tree holds, written from those calls.
 
 namespace Renci.Common

@@ -54,7 +54,7 @@ namespace CloudClient.PanelSearch
             }
             else if (type == SearchHandler.TypeRanges.Custom)
             {
-                using (StatusModelConsumer typeDialog = new StatusModelConsumer(toolStripDropDownButtonType.Tag as string))
+                using (FormExtensionsRangeSelect typeDialog = new FormExtensionsRangeSelect(toolStripDropDownButtonType.Tag as string))
                 {
                     if (typeDialog.ShowDialog() == DialogResult.OK)
                     {

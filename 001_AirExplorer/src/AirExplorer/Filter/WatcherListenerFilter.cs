@@ -558,7 +558,7 @@ namespace AirExplorer.Filter
         if (tag == null)
           continue;
         string str = RuleListenerFilter.MoveTest().InterruptTest("DECRYPT") + " - " + tag.Name;
-        using (ConfigurationUtilsInstance progressForm = new ConfigurationUtilsInstance(str))
+        using (FormProgress progressForm = new FormProgress(str))
         {
           progressForm.Text = str;
           progressForm.Show();

@@ -274,7 +274,7 @@ namespace Renci.Common
                     tag = _PolicyStrategy.Tag as string;
                 }
 
-                using (StatusModelConsumer typeDialog = new StatusModelConsumer(tag))
+                using (FormExtensionsRangeSelect typeDialog = new FormExtensionsRangeSelect(tag))
                 {
 
                     if (typeDialog.ShowDialog() == DialogResult.OK)

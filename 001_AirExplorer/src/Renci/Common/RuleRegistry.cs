@@ -44,7 +44,7 @@ namespace Renci.Common
             else
             {
                 // Cancelling the dialog changes nothing and still returns a plain result.
-                using (PrinterUtilsInstance frmLocker = new PrinterUtilsInstance())
+                using (FormLock frmLocker = new FormLock())
                 {
                     if (frmLocker.ShowDialog() == DialogResult.OK)
                     {

@@ -77,7 +77,7 @@ namespace Renci.Consumers
        
         public override void InitBatchCreator(SerializerPredicate init)
         {
-            using (ConsumerUtilsInstance fConfig = new ConsumerUtilsInstance(bool.Parse(init.FillServer("Box.EnableChunkedUploads", "True")), (int)init.TestServer("Box.ParallelChunks", 5), (int)init.TestServer("Box.ChunkRetries", 2), PostConfiguration(init)))
+            using (FormConfigBox fConfig = new FormConfigBox(bool.Parse(init.FillServer("Box.EnableChunkedUploads", "True")), (int)init.TestServer("Box.ParallelChunks", 5), (int)init.TestServer("Box.ChunkRetries", 2), PostConfiguration(init)))
             {
                 if (fConfig.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {

@@ -164,7 +164,7 @@ namespace Renci.Consumers
 
         private void OnAddClick(object sender, EventArgs e)
         {
-            using (var form = new ProcessModelConsumer(new ScheduledTask()))
+            using (var form = new FormTaskEditor(new ScheduledTask()))
             {
                 form.ShowDialog();
             }
@@ -186,7 +186,7 @@ namespace Renci.Consumers
         {
             try
             {
-                using (var form = new ProcessModelConsumer(new ScheduledTask(task)))
+                using (var form = new FormTaskEditor(new ScheduledTask(task)))
                 {
                     form.ShowDialog();
                 }
@@ -264,7 +264,7 @@ namespace Renci.Consumers
             {
                 if (taskDialog != null)
                 {
-                    using (var form = new ProcessModelConsumer(taskDialog))
+                    using (var form = new FormTaskEditor(taskDialog))
                     {
                         if (form.ShowDialog() == DialogResult.OK)
                         {

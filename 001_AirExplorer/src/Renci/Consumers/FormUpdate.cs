@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace Renci.Consumers
 {
-    class MappingSystem : Form
+    class FormUpdate : Form
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Button _ConsumerSystem;
@@ -20,7 +20,7 @@ namespace Renci.Consumers
         private string _VisitorSystem;
         private string m_ConfigurationSystem;
 
-        public MappingSystem(string value, string second)
+        public FormUpdate(string value, string second)
         {
             _ContainerSystem = value;
             m_ConfigurationSystem = second;

@@ -9,7 +9,7 @@ namespace Renci.Schemes
 {
     // Password dialog shown at startup when the application is locked with a password.
     // Cancelling the dialog ends the application's main loop.
-    internal class InitializerSingleton : Form
+    internal class FormPasswordInitial : Form
     {
         private IContainer components = null;
         private Label label;
@@ -18,7 +18,7 @@ namespace Renci.Schemes
         private Button cancelBtn;
 
         // Initialize the dialog and set localized strings for UI controls
-        public InitializerSingleton()
+        public FormPasswordInitial()
         {
             // Apply language strings
             InitializeComponent();
@@ -91,7 +91,7 @@ namespace Renci.Schemes
 
         private void InitializeComponent()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(InitializerSingleton));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(FormPasswordInitial));
             label = new Label();
             passwordTextBox = new TextBox();
             okBtn = new Button();
@@ -128,7 +128,7 @@ namespace Renci.Schemes
             cancelBtn.Text = "Cancel";
             cancelBtn.UseVisualStyleBackColor = true;
             cancelBtn.Click += new EventHandler(cancelBtn_Click);
-            // InitializerSingleton
+            // FormPasswordInitial
             AcceptButton = okBtn;
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;

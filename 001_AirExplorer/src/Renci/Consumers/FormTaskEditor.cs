@@ -5,11 +5,11 @@ using Localization2;
 
 namespace Renci.Consumers
 {
-    partial class ProcessModelConsumer : Form
+    partial class FormTaskEditor : Form
     {
         ScheduledTask task;
 
-        public ProcessModelConsumer(ScheduledTask item)
+        public FormTaskEditor(ScheduledTask item)
         {
             InitializeComponent();
 

@@ -7,7 +7,7 @@ using System.Resources;
 
 namespace Renci.Consumers
 {
-    partial class ProcessModelConsumer
+    partial class FormTaskEditor
     {
         private IContainer components;
         private ContainerValueAnnotation schedulledTaskControl1;
@@ -26,7 +26,7 @@ namespace Renci.Consumers
 
         private void InitializeComponent()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(ProcessModelConsumer));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(FormTaskEditor));
             this.buttonCancel = new Button();
             this.buttonOK = new Button();
             this.schedulledTaskControl1 = new ContainerValueAnnotation();

@@ -8,7 +8,7 @@ namespace Renci.Common
 	/// <summary>
 	///   Summary description for FormClosingApp.
 	/// </summary>
-	internal class SingletonRequest : Form
+	internal class FormClosingApp : Form
 	{
 		private bool tokenizerRequest;
 
@@ -41,7 +41,7 @@ namespace Renci.Common
 		/// <summary>
 		/// Controls must be created first, because the lines below set their icon and texts.
 		/// </summary>
-		public SingletonRequest()
+		public FormClosingApp()
 		{
 			SearchSpecification();
 			refRequest.Image = System.Drawing.SystemIcons.Question.ToBitmap();
@@ -82,7 +82,7 @@ namespace Renci.Common
 
 		private void SearchSpecification()
 		{
-			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(SingletonRequest));
+			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(FormClosingApp));
 			identifierRequest = new Button();
 			objectRequest = new Button();
 			_ParamsRequest = new Label();

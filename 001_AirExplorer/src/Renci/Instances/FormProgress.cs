@@ -3,13 +3,13 @@ using System.Windows.Forms;
 namespace Renci.Instances
 {
 
-    public class ConfigurationUtilsInstance : Form
+    public class FormProgress : Form
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ProgressBar m_ContextSystem;
         private System.Windows.Forms.Label rulesSystem;
 
-        public ConfigurationUtilsInstance(string first)
+        public FormProgress(string first)
         {
             this.FindState();
             this.rulesSystem.Text = first;

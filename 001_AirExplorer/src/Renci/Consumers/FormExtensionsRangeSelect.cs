@@ -8,7 +8,7 @@ namespace Renci.Consumers
     /// <summary>
     /// Dialog for entering a space-separated list of file extensions used to limit a search.
     /// </summary>
-    public class StatusModelConsumer : Form
+    public class FormExtensionsRangeSelect : Form
     {
         private IContainer stubStrategy;
         private TableLayoutPanel filterStrategy;
@@ -17,7 +17,7 @@ namespace Renci.Consumers
         private Button pageStrategy;
         private Button _CreatorStrategy;
 
-        public StatusModelConsumer(string ident)
+        public FormExtensionsRangeSelect(string ident)
 
         {
             DestroyAdapter();

@@ -8,7 +8,7 @@ namespace Renci.Instances
     /// Dialog for choosing a lock duration and whether downloads are blocked. The caller reads the
     /// two getters after OK.
     /// </summary>
-    public class PrinterUtilsInstance : Form
+    public class FormLock : Form
     {
         /// <summary>
         /// Duration choices as pairs of minutes and label, bound to the combo box. The key -1 means
@@ -62,7 +62,7 @@ m_ItemRequest = item_Position;
 
 
 
-        public PrinterUtilsInstance()
+        public FormLock()
         {
             // Must run first, because it creates the controls that the following lines use.
             EnableItem();
