@@ -317,7 +317,7 @@ namespace AirExplorer.Core
                             }
                             byte[] key = new PasswordDeriveBytes(password, new byte[13]).GetBytes(32);
                             cipher = new Renci.Common.AesCtrTransform(key, new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 });
-                            if (new MD5CryptoServiceProvider().ComputeHash(cipher.RegisterParser(header)).SequenceEqual(check))
+                            if (new MD5CryptoServiceProvider().ComputeHash(cipher.Transform(header)).SequenceEqual(check))
                             {
                                 break;
                             }
@@ -330,7 +330,7 @@ namespace AirExplorer.Core
                     for (int count; (count = stream.Read(buffer, 0, buffer.Length)) > 0; written += count)
                     {
                         long read = stream.Position;
-                        byte[] data = cipher.RegisterParser(count < buffer.Length ? buffer.Take(count).ToArray() : buffer);
+                        byte[] data = cipher.Transform(count < buffer.Length ? buffer.Take(count).ToArray() : buffer);
                         stream.Position = written;
                         stream.Write(data, 0, count);
                         stream.Position = read;

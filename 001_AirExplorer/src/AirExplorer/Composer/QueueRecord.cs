@@ -274,7 +274,7 @@ namespace AirExplorer.Composer {
 
             // Derives 32 bytes from the password with the salt over 100000 iterations; the first
             // half becomes the password key, the second half the user hash.
-            var derived = Pbkdf2Sha512.DefineRules(32, passwordBytes, saltBytes, 100000);
+            var derived = Pbkdf2Sha512.DeriveKey(32, passwordBytes, saltBytes, 100000);
 
             var authKey = new byte[derived.Length / 2];
             Buffer.BlockCopy(derived, derived.Length / 2, authKey, 0, authKey.Length);

@@ -209,7 +209,7 @@ namespace AirExplorer.Composer
 					}
 					while (partCount >= 1000);
 
-					collectionRegistry.SelectEvent(_ServiceUtil);
+					collectionRegistry.AddRange(_ServiceUtil);
 				}
 
 				foreach (UploadPart desUtil in collectionRegistry.List)
@@ -374,7 +374,7 @@ namespace AirExplorer.Composer
 		{
 			lock (this)
 			{
-				long index = collectionRegistry.PopEvent();
+				long index = collectionRegistry.TotalSize();
 				long processedsize = _CodeRegistry.Sum(c => c.Progress);
 				OrderBatchDescriptor(this, new CustomerSchema(index + processedsize, m_ClassCode, index + processedsize));
 			}
@@ -423,7 +423,7 @@ namespace AirExplorer.Composer
 
 				if (!b.Cancelled && b.Error == null)
 				{
-					collectionRegistry.DefineEvent((asset as ImporterWrapperItem).CloneVisitor());
+					collectionRegistry.AddFromJson((asset as ImporterWrapperItem).CloneVisitor());
 					if (!DefineConfiguration())
 						PrintConfiguration();
 				}
@@ -442,7 +442,7 @@ namespace AirExplorer.Composer
 				while (_CodeRegistry.Count <= m_PredicateRegistry)
 				{
 					long init_count = 0;
-					while (collectionRegistry.InsertEvent(init_count) || InitConfiguration(init_count))
+					while (collectionRegistry.ContainsOffset(init_count) || InitConfiguration(init_count))
 					{
 						// Walk the file in steps of one part size and skip offsets that are
 						// already recorded or still being uploaded by a worker. With 8 MB parts
@@ -476,7 +476,7 @@ namespace AirExplorer.Composer
 				line.Headers.Add(HttpRequestHeader.ContentType, "application/json");
 				line.Headers.Add("Authorization", "Bearer " + _MethodRegistry.SetupMap().AccessToken);
 
-				string collection = collectionRegistry.SearchEvent(m_DefinitionCode);
+				string collection = collectionRegistry.ToCommitJson(m_DefinitionCode);
 				using (SHA1Managed VarCommUtil = new SHA1Managed())
 				{
 					// The commit needs a digest of the whole file, so the stream is rewound first.

@@ -66,7 +66,7 @@ namespace AirExplorer.Containers
                         byte[] ivKey = new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 };
 
                         transform = new AesCtrTransform(key, ivKey);
-                        plainTextBlob = transform.RegisterParser(encryFileLength);
+                        plainTextBlob = transform.Transform(encryFileLength);
                         var md5Hash = new MD5CryptoServiceProvider();
 
                         hashBytes = md5Hash.ComputeHash(plainTextBlob, 0, encryFileLength.Length);
@@ -111,7 +111,7 @@ namespace AirExplorer.Containers
                         plainBytes = temp;
                     }
 
-                    plainTextBlob = transform.RegisterParser(plainBytes);
+                    plainTextBlob = transform.Transform(plainBytes);
 
                     encrypFileStream.Seek(sourcepos, SeekOrigin.Begin);
                     encrypFileStream.Write(plainTextBlob, 0, plainTextBlob.Length);

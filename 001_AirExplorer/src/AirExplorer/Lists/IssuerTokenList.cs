@@ -439,7 +439,7 @@ namespace AirExplorer.Lists
 
                         rijndael = new AesCtrTransform(key, iv);
 
-                        pass = rijndael.RegisterParser(header);
+                        pass = rijndael.Transform(header);
 
                         MD5CryptoServiceProvider md5Csp = new MD5CryptoServiceProvider();
 
@@ -480,7 +480,7 @@ namespace AirExplorer.Lists
                         buffer = chunk;
                     }
 
-                    data = rijndael.RegisterParser(buffer);
+                    data = rijndael.Transform(buffer);
 
                     writeStream.Seek(writeStreamPos, SeekOrigin.Begin);
                     writeStream.Write(data, 0, data.Length);

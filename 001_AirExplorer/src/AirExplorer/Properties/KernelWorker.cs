@@ -289,7 +289,7 @@ namespace AirExplorer.Properties
 
         if (queuedDownloadsCount > 0 || queuedUploadsCount > 0)
         {
-          m_Observer.PublishProducer();
+          m_Observer.ReportActivity();
         }
 
         InitializerBaseExpression taskToRun;
@@ -338,7 +338,7 @@ namespace AirExplorer.Properties
       // Shutdown runs only after the loop exits on m_Abort, so no task is started while state is
       // saved. Tasks.CloneComparator receives !m_SaveTasks, the inverse of the flag passed to
       // Stop.
-      m_Observer.TestProducer();
+      m_Observer.Stop();
 
       BridgeTokenLicense.CalcProducer().DefineProducer();
 

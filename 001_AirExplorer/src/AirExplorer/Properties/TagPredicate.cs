@@ -118,7 +118,7 @@ namespace AirExplorer.Properties
 
                 try
                 {
-                    docResponse = m_FactoryCode.GetResponseAsync().CompareCallback(TimeSpan.FromMilliseconds(m_ProcPredicate)).Result;
+                    docResponse = m_FactoryCode.GetResponseAsync().WithTimeout(TimeSpan.FromMilliseconds(m_ProcPredicate)).Result;
                 }
                 catch (Exception error)
                 {

@@ -14,7 +14,7 @@ namespace Renci.Common
             mockInstance = caller;
         }
 
-        public byte[] RegisterParser(byte[] spec)
+        public byte[] Transform(byte[] spec)
         {
             var parser = new byte[spec.Length];
 
@@ -42,7 +42,7 @@ namespace Renci.Common
                         encrypt_provider.TransformBlock(providerKey, 0, buildid, typeReg, 0);
 
                         var of_result = (int)j * buildid;
-                        SelectParser(spec, of_result, typeReg).CopyTo(parser, of_result);
+                        Xor(spec, of_result, typeReg).CopyTo(parser, of_result);
                         _ResolverInstance++;
                     }
 
@@ -52,7 +52,7 @@ namespace Renci.Common
             return parser;
         }
 
-        private static byte[] SelectParser(byte[] ident, int ID_ivk, byte[] filter)
+        private static byte[] Xor(byte[] ident, int ID_ivk, byte[] filter)
         {
             var _value = new byte[Math.Min(ident.Length - ID_ivk, filter.Length)];
 

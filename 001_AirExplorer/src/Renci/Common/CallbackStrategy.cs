@@ -136,11 +136,11 @@ namespace Renci.Common
             textBoxSearch.TextChanged += PublishAdapter;
             // History suggestions are copied once here. The dropdown list is refreshed on each
             // open in ExcludeAdapter, but the autocomplete source is not.
-            textBoxSearch.Items.AddRange(SearchHistory.MapAdapter().Items.ToArray());
+            textBoxSearch.Items.AddRange(SearchHistory.GetInstance().Items.ToArray());
             textBoxSearch.AutoCompleteMode = AutoCompleteMode.Suggest;
             textBoxSearch.AutoCompleteSource = AutoCompleteSource.CustomSource;
             AutoCompleteStringCollection coll = new AutoCompleteStringCollection();
-            coll.AddRange(SearchHistory.MapAdapter().Items.ToArray());
+            coll.AddRange(SearchHistory.GetInstance().Items.ToArray());
             textBoxSearch.AutoCompleteCustomSource = coll;
             textBoxSearch.LoginStatus(ListAdapter);
             textBoxSearch.KeyDown += ReadAdapter;
@@ -176,7 +176,7 @@ namespace Renci.Common
 
         private void ListAdapter(int min_param)
         {
-            SearchHistory.MapAdapter().ChangeAdapter(min_param);
+            SearchHistory.GetInstance().RemoveAt(min_param);
         }
 
         /// <summary>
@@ -497,7 +497,7 @@ namespace Renci.Common
 
             String category = "ALL";
             // The query text is recorded in the search history before providers run.
-            SearchHistory.MapAdapter().InvokeAdapter(stateStrategy.Text);
+            SearchHistory.GetInstance().Add(stateStrategy.Text);
             Boolean repositoryText = false;
             if (this.specificationStrategy != null)
             {
@@ -865,7 +865,7 @@ namespace Renci.Common
         private void ExcludeAdapter(object param, EventArgs map)
         {
             textBoxSearch.Items.Clear();
-            textBoxSearch.Items.AddRange(SearchHistory.MapAdapter().Items.ToArray());
+            textBoxSearch.Items.AddRange(SearchHistory.GetInstance().Items.ToArray());
         }
 
         private void CollectAdapter(object i)

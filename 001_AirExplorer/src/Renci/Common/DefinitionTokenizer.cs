@@ -957,9 +957,9 @@ namespace Renci.Common
 
 		private bool PrepareAuthentication(string info, string caller)
 		{
-			// Names are compared after normalising both sides with ChangeStub. Case is ignored
+			// Names are compared after normalising both sides with NormalizeFormC. Case is ignored
 			// only when the provider reports CaseInsensitive.
-			return String.Equals(StringExtensions.ChangeStub(info), StringExtensions.ChangeStub(caller), Provider.TestBatchCreator(CloudFeatures.CaseInsensitive) ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture);
+			return String.Equals(StringExtensions.NormalizeFormC(info), StringExtensions.NormalizeFormC(caller), Provider.TestBatchCreator(CloudFeatures.CaseInsensitive) ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture);
 		}
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace Renci.Consumers {
 		/// This is PBKDF2 with HMAC-SHA512. cust keys the HMAC, comp is the salt, start_selection2
 		/// the iteration count and nextlast the key length in bytes.
 		/// </summary>
-		public static byte[] DefineRules(int nextlast, byte[] cust, byte[] comp, int start_selection2) {
+		public static byte[] DeriveKey(int nextlast, byte[] cust, byte[] comp, int start_selection2) {
 			using (HMACSHA512 hmac = new HMACSHA512(cust)) {
 				int blockSize = hmac.HashSize / 8;
 				if ((hmac.HashSize & 7) != 0)

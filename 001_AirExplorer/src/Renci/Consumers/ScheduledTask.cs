@@ -690,9 +690,9 @@ namespace Renci.Consumers
             string str = "";
             if (this.Operation == ScheduledTask.OperationTypes.Sync)
             {
-                str = str + "runsavedsync " + StringExtensions.InvokeStub(this.StopCreator());
+                str = str + "runsavedsync " + StringExtensions.Quote(this.StopCreator());
                 if (this.CancelCreator())
-                    str = str + " " + StringExtensions.InvokeStub("/reportfile=" + this.CheckCreator());
+                    str = str + " " + StringExtensions.Quote("/reportfile=" + this.CheckCreator());
             }
             else if (this.Operation == ScheduledTask.OperationTypes.Copy)
             {
@@ -702,18 +702,18 @@ namespace Renci.Consumers
                     // upload, 5 and 0 gives download, 5 and 7 gives transfer, 5 and 5 gives copy.
                     // 0 and 0 also falls to "copy 0 …".
                     if (this.FlushCreator() == 0U && this.PublishCreator() > 0U)
-                        str = str + "upload " + StringExtensions.InvokeStub(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.InvokeStub(this.VisitCreator());
+                        str = str + "upload " + StringExtensions.Quote(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.Quote(this.VisitCreator());
                     else if (this.FlushCreator() > 0U && this.PublishCreator() == 0U)
-                        str = str + "download " + this.FlushCreator().ToString() + " " + StringExtensions.InvokeStub(this.DisableCreator()) + " " + StringExtensions.InvokeStub(this.VisitCreator());
+                        str = str + "download " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + StringExtensions.Quote(this.VisitCreator());
                     else if (this.FlushCreator() > 0U && this.PublishCreator() > 0U)
                     {
                         if (this.FlushCreator() != this.PublishCreator())
-                            str = str + "transfer " + this.FlushCreator().ToString() + " " + StringExtensions.InvokeStub(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.InvokeStub(this.VisitCreator());
+                            str = str + "transfer " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.Quote(this.VisitCreator());
                         else
-                            str = str + "copy " + this.FlushCreator().ToString() + " " + StringExtensions.InvokeStub(this.DisableCreator()) + " " + StringExtensions.InvokeStub(this.VisitCreator());
+                            str = str + "copy " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + StringExtensions.Quote(this.VisitCreator());
                     }
                     else if (this.FlushCreator() == 0U && this.PublishCreator() == 0U)
-                        str = str + "copy " + this.FlushCreator().ToString() + " " + StringExtensions.InvokeStub(this.DisableCreator()) + " " + StringExtensions.InvokeStub(this.VisitCreator());
+                        str = str + "copy " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + StringExtensions.Quote(this.VisitCreator());
                 }
                 else
                     throw new System.Exception("Invalid task");
@@ -722,13 +722,13 @@ namespace Renci.Consumers
             {
                 if (!string.IsNullOrEmpty(this.DisableCreator()) && !string.IsNullOrEmpty(this.VisitCreator()))
                 {
-                    str = str + "zipupload " + StringExtensions.InvokeStub(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.InvokeStub(this.VisitCreator());
+                    str = str + "zipupload " + StringExtensions.Quote(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.Quote(this.VisitCreator());
                     if (!string.IsNullOrEmpty(this.IncludeCustomer()))
-                        str = str + " " + StringExtensions.InvokeStub("/zippassword=" + this.IncludeCustomer());
+                        str = str + " " + StringExtensions.Quote("/zippassword=" + this.IncludeCustomer());
                     // Normal is omitted because ParseArguments and the constructor both default to
                     // Normal.
                     if (this.NewCustomer() != PageObject.CompressionLevels.Normal)
-                        str = str + " " + StringExtensions.InvokeStub("/compressionlevel=" + PageObject.ResolveFilter(this.NewCustomer()));
+                        str = str + " " + StringExtensions.Quote("/compressionlevel=" + PageObject.ResolveFilter(this.NewCustomer()));
                 }
                 else
                     throw new System.Exception("Invalid task");
@@ -736,11 +736,11 @@ namespace Renci.Consumers
             // Mode 1 means content only, 2 means names only, 3 means both. This matches what
             // ParseArguments assigns for each flag.
             if (this.AssetCustomer() == 1)
-                str = str + " " + StringExtensions.InvokeStub("/encryptContent=" + this.EncryptionPassword);
+                str = str + " " + StringExtensions.Quote("/encryptContent=" + this.EncryptionPassword);
             else if (this.AssetCustomer() == 2)
-                str = str + " " + StringExtensions.InvokeStub("/encryptName=" + this.EncryptionPassword);
+                str = str + " " + StringExtensions.Quote("/encryptName=" + this.EncryptionPassword);
             else if (this.AssetCustomer() == 3)
-                str = str + " " + StringExtensions.InvokeStub("/encrypt=" + this.EncryptionPassword);
+                str = str + " " + StringExtensions.Quote("/encrypt=" + this.EncryptionPassword);
             // These options are appended only after a verb exists, so a task with no operation
             // still ends up empty and is rejected.
             if (str.Length > 0 && this.SendEmail)
@@ -748,11 +748,11 @@ namespace Renci.Consumers
             if (!this.Overwrite)
                 str += " /S";
             if (str.Length > 0 && this.EnableLog && this.PostCreator().Length > 0)
-                str = str + " " + StringExtensions.InvokeStub("/logfile=" + this.PostCreator());
+                str = str + " " + StringExtensions.Quote("/logfile=" + this.PostCreator());
             if (str.Length > 0 && !string.IsNullOrEmpty(this.RemoveCreator()))
-                str = str + " " + StringExtensions.InvokeStub("/pre=" + this.RemoveCreator());
+                str = str + " " + StringExtensions.Quote("/pre=" + this.RemoveCreator());
             if (str.Length > 0 && this.ConcatCustomer() && this.LoginCustomer().Length > 0)
-                str = str + " " + StringExtensions.InvokeStub("/speedlimit=" + this.LoginCustomer());
+                str = str + " " + StringExtensions.Quote("/speedlimit=" + this.LoginCustomer());
             if (str.Length == 0)
                 throw new System.Exception("Invalid task");
             string str1 = ScheduledTask.EncryptArguments(str);
@@ -762,7 +762,7 @@ namespace Renci.Consumers
             // a check value. The check value is AssetStub of the plain options, encrypted with
             // this install's token plus the arguments key. CalcCreator rebuilds both to verify the
             // task.
-            str = "runscheduledtask " + StringExtensions.InvokeStub(str1) + " " + StringExtensions.InvokeStub(FieldAdvisor.PatchReader(s, key));
+            str = "runscheduledtask " + StringExtensions.Quote(str1) + " " + StringExtensions.Quote(FieldAdvisor.PatchReader(s, key));
             return str;
         }
 

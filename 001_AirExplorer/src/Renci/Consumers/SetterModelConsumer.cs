@@ -90,9 +90,9 @@ namespace Renci.Consumers
         private string ExcludeWriter(QueueUtilsInstance key)
         {
             // The duplicate key combines the endpoint pair with the name, lower-cased when
-            // StartWriter is true, and then passes it through ChangeStub, so names that differ
+            // StartWriter is true, and then passes it through NormalizeFormC, so names that differ
             // only in case or normalisation give the same key.
-            return (WriteWriter(key.CreateWriter(), key.CalcWriter()) + (key.StartWriter() ? key.UpdateWriter().ToLower() : key.UpdateWriter())).ChangeStub();
+            return (WriteWriter(key.CreateWriter(), key.CalcWriter()) + (key.StartWriter() ? key.UpdateWriter().ToLower() : key.UpdateWriter())).NormalizeFormC();
         }
         private void CollectWriter(AirExplorer.Serialization.ExceptionDispatcherSerializer param, AirExplorer.Serialization.ExceptionDispatcherSerializer col, AirExplorer.Serialization.ExceptionDispatcherSerializer consumer)
         {

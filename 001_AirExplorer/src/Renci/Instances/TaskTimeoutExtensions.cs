@@ -13,7 +13,7 @@ namespace Renci.Instances
         /// is not done within the span. The inner task is not cancelled, and faults come back
         /// wrapped in AggregateException.
         /// </summary>
-        public static Task<T> CompareCallback<T>(this Task<T> param, TimeSpan counter)
+        public static Task<T> WithTimeout<T>(this Task<T> param, TimeSpan counter)
         {
 
             return Task.Factory.StartNew(() =>

@@ -48,7 +48,7 @@ namespace Renci.Instances
         /// Accepts either a bare part object or one wrapped in a "part" member; a missing key or a
         /// non-string sha1 or part_id throws.
         /// </summary>
-        public static UploadPart AssetEvent(string task)
+        public static UploadPart FromJson(string task)
         {
             var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
 
@@ -65,7 +65,7 @@ namespace Renci.Instances
 
             return new UploadPart(param);
         }
-        public string LogoutEvent()
+        public string ToJson()
         {
             // Built by hand with no escaping, so part_id and sha1 are written as they stand; a
             // quote or backslash in either would break the JSON.

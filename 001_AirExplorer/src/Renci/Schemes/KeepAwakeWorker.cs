@@ -38,12 +38,12 @@ namespace Renci.Schemes
             m_worker.Start();
         }
 
-        public void PublishProducer()
+        public void ReportActivity()
         {
             _lastActivity = DateTime.Now;
         }
 
-        public void TestProducer()
+        public void Stop()
         {
             // Set before the pulse so the woken worker sees it and leaves its loop.
             _stopRequested = true;
@@ -63,7 +63,7 @@ namespace Renci.Schemes
 
             while (!_stopRequested)
             {
-                // With _lastActivity at MinValue, nothing is held until the first PublishProducer
+                // With _lastActivity at MinValue, nothing is held until the first ReportActivity
                 // call.
                 if (DateTime.Now - _lastActivity < new TimeSpan(0, 0, 5))
                 {
@@ -86,7 +86,7 @@ namespace Renci.Schemes
                     // Rechecked under the lock so a stop that lands before the wait is not missed.
                     if (!_stopRequested)
                     {
-                        // Returns after five seconds or at once when TestProducer pulses, so a
+                        // Returns after five seconds or at once when Stop pulses, so a
                         // stop takes effect without the full delay.
                         Monitor.Wait(_syncRoot, TimeSpan.FromSeconds(5));
                     }

@@ -19,21 +19,21 @@ namespace Renci.Schemes
             this.List = new List<Renci.Instances.UploadPart>();
         }
 
-        public void SelectEvent(List<Renci.Instances.UploadPart> res)
+        public void AddRange(List<Renci.Instances.UploadPart> res)
         {
             foreach (Renci.Instances.UploadPart instance in res)
             {
-                this.CloneEvent(instance);
+                this.Add(instance);
             }
         }
 
-        public void DefineEvent(string spec)
+        public void AddFromJson(string spec)
         {
-            Renci.Instances.UploadPart info = Renci.Instances.UploadPart.AssetEvent(spec);
-            this.CloneEvent(info);
+            Renci.Instances.UploadPart info = Renci.Instances.UploadPart.FromJson(spec);
+            this.Add(info);
         }
 
-        private void CloneEvent(Renci.Instances.UploadPart value)
+        private void Add(Renci.Instances.UploadPart value)
         {
             // Replacing any part at the same offset keeps a retried chunk from being listed twice.
             this.List.RemoveAll(d => d.offset == value.offset);
@@ -45,20 +45,20 @@ namespace Renci.Schemes
         /// True when a part starting at the given offset has already been recorded, which lets an
         /// upload skip it.
         /// </summary>
-        public bool InsertEvent(long version_i)
+        public bool ContainsOffset(long version_i)
         {
             return this.List.Any(delegate(Renci.Instances.UploadPart c) {
                 return c.offset == version_i;
             });
         }
 
-        public long PopEvent()
+        public long TotalSize()
         {
             // Total bytes across the recorded parts; an empty list gives 0.
             return this.List.Sum(c => c.size);
         }
 
-        public string SearchEvent(DateTime config)
+        public string ToCommitJson(DateTime config)
         {
             string str = "{\"parts\": [";
             // The timestamp is written in local time with its UTC offset, for example
@@ -76,7 +76,7 @@ namespace Renci.Schemes
                     str = str + ", ";
                 }
                 flag = false;
-                str = str + instance.LogoutEvent();
+                str = str + instance.ToJson();
             }
             return (str + str2);
         }

@@ -120,7 +120,7 @@ namespace Renci.Writers
             var provider = new byte[64];
             writer_const.GetBytes(provider);
 
-            var reader = connectionInstance.RegisterParser(provider);
+            var reader = connectionInstance.Transform(provider);
             writer.Write(reader);
 
             var arg = new MD5CryptoServiceProvider();
@@ -160,7 +160,7 @@ namespace Renci.Writers
                 provider = copyArray;
             }
 
-            copyArray = connectionInstance.RegisterParser(provider);
+            copyArray = connectionInstance.Transform(provider);
 
             Buffer.BlockCopy(copyArray, 0, info, indexOf_b, read_m);
 

@@ -13,13 +13,13 @@ namespace Renci.Writers
         /// and comp.
         /// </summary>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        int InterruptBatchCollection([In] uint lastY, out IntPtr cust, out uint comp);
+        int Next([In] uint lastY, out IntPtr cust, out uint comp);
 
-        void RemoveBatchCollection([In] uint info_high);
+        void Skip([In] uint info_high);
 
-        void LoginBatchCollection();
+        void Reset();
 
         [return: MarshalAs(UnmanagedType.Interface)]
-        IEnumWorkItems RegisterBatchCollection();
+        IEnumWorkItems Clone();
     }
 }

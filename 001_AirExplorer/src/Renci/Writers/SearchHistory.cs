@@ -20,7 +20,7 @@ namespace Renci.Writers
             return TestAdvisableParameter == null;
         }
 
-        public static SearchHistory MapAdapter()
+        public static SearchHistory GetInstance()
         {
             return m_ResolverStrategy;
         }
@@ -44,7 +44,7 @@ namespace Renci.Writers
         /// add one search key
         /// </summary>
         /// <param name="setup">query key</param>
-        public void InvokeAdapter(string setup)
+        public void Add(string setup)
         {
             // Removing an existing copy first keeps entries distinct. A repeated query moves to
             // the front instead of appearing twice. The match is case-sensitive.
@@ -75,7 +75,7 @@ namespace Renci.Writers
             AppSettings.GetInstance().configStore.Save();
         }
 
-        public void ChangeAdapter(int first_length)
+        public void RemoveAt(int first_length)
         {
             // An index outside the list throws before anything is saved, so the stored settings
             // stay unchanged.
