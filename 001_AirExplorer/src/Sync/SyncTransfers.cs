@@ -377,7 +377,7 @@ namespace AirExplorer.Core
         /// <summary>The name without its suffix decrypted, when its "-vrfy-" check holds; else null.</summary>
         internal static string DecryptName(string name, string suffix, string password)
         {
-            string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(suffix, ""), password, false);
+            string decoded = Renci.Common.StringEncryption.Decrypt(name.Replace("_", "+").Replace("-", "/").Replace(suffix, ""), password, false);
             return decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : null;
         }
 
@@ -489,7 +489,7 @@ namespace AirExplorer.Core
         /// <summary>The name encrypted with its "-vrfy-" check, in the characters a path takes.</summary>
         public string Encode(string name)
         {
-            return Renci.Common.FieldAdvisor.PatchReader(name + "-vrfy-", Password).Replace("+", "_").Replace("/", "-");
+            return Renci.Common.StringEncryption.Encrypt(name + "-vrfy-", Password).Replace("+", "_").Replace("/", "-");
         }
     }
 

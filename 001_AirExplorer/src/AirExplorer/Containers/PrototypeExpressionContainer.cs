@@ -135,7 +135,7 @@ namespace AirExplorer.Containers
                 {
                     string folderPath = Path.GetDirectoryName(ident);
                     shortFileName = shortFileName.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "");
-                    shortFileName = Renci.Common.FieldAdvisor.PopReader(shortFileName, PassWord, false);
+                    shortFileName = Renci.Common.StringEncryption.Decrypt(shortFileName, PassWord, false);
                     if (shortFileName.EndsWith("-vrfy-"))
                     {
                         shortFileName = shortFileName.Remove(shortFileName.Length - 6);

@@ -168,7 +168,7 @@ namespace AirExplorer.Core
 					if (countdown-- <= 0)
 					{
 						countdown = 180;
-						Renci.Instances.CustomerClient.CheckBroadcaster().ReadBroadcaster();
+						Renci.Instances.BandwidthScheduler.GetInstance().ApplyLimits();
 					}
 				}
 			}

@@ -276,7 +276,7 @@ namespace AirExplorer.Expressions
                     }
                     else
                     {
-                        this.m_IndexerIdentifier = FieldAdvisor.PatchReader(this.m_IndexerIdentifier + "-vrfy-", this.comparatorIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
+                        this.m_IndexerIdentifier = StringEncryption.Encrypt(this.m_IndexerIdentifier + "-vrfy-", this.comparatorIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
                     }
                 }
                 if (this._AuthenticationIdentifier == null)

@@ -507,7 +507,7 @@ namespace AirExplorer.Lists
                     string name = Path.GetFileName(Destination);
                     string dir = Path.GetDirectoryName(Destination);
                     name = name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "");
-                    name = FieldAdvisor.PopReader(name, password, false);
+                    name = StringEncryption.Decrypt(name, password, false);
                     if (name.EndsWith("-vrfy-"))
                     {
                         name = name.Remove(name.Length - 6);

@@ -328,7 +328,7 @@ namespace AirExplorer.Properties
           // Runs on the first pass and then every 300 passes, which is about a minute at the
           // normal 200 ms sleep.
           countdown = 300;
-          CustomerClient.CheckBroadcaster().ReadBroadcaster();
+          BandwidthScheduler.GetInstance().ApplyLimits();
         }
         countdown--;
 

@@ -560,7 +560,7 @@ namespace AirExplorer.Properties {/// <summary>Describes the Accounts.xml schema
 
                     // The XML is encrypted with the given password before it is written.
                     // CountException reverses this with the same password.
-                    output = Renci.Common.FieldAdvisor.PatchReader(output, ord);
+                    output = Renci.Common.StringEncryption.Encrypt(output, ord);
 
                     File.WriteAllText(init, output);
 
@@ -581,7 +581,7 @@ namespace AirExplorer.Properties {/// <summary>Describes the Accounts.xml schema
 
             try {
                 output =
-                    Renci.Common.FieldAdvisor.PopReader(File.ReadAllText(ident), cont, true);
+                    Renci.Common.StringEncryption.Decrypt(File.ReadAllText(ident), cont, true);
 
                 document = new XmlDocument();
                 document.XmlResolver = null;

@@ -38,26 +38,26 @@ namespace AirExplorer.Properties {
 				global::AirExplorer.Listeners.FacadeIdentifier.InitStub();
 				return;
 			}
-			// All five bandwidth keys lead to the same ReadBroadcaster call, so limits and the
+			// All five bandwidth keys lead to the same ApplyLimits call, so limits and the
 			// scheduler are reapplied together. Other keys are stored without any side effect.
 			if(reg.Key=="EnableDownloadSpeedLimit") {
-				global::Renci.Instances.CustomerClient.CheckBroadcaster().ReadBroadcaster();
+				global::Renci.Instances.BandwidthScheduler.GetInstance().ApplyLimits();
 				return;
 			}
 			if(reg.Key=="DownloadSpeedLimit") {
-				global::Renci.Instances.CustomerClient.CheckBroadcaster().ReadBroadcaster();
+				global::Renci.Instances.BandwidthScheduler.GetInstance().ApplyLimits();
 				return;
 			}
 			if(reg.Key=="EnableUploadSpeedLimit") {
-				global::Renci.Instances.CustomerClient.CheckBroadcaster().ReadBroadcaster();
+				global::Renci.Instances.BandwidthScheduler.GetInstance().ApplyLimits();
 				return;
 			}
 			if(reg.Key=="UploadSpeedLimit") {
-				global::Renci.Instances.CustomerClient.CheckBroadcaster().ReadBroadcaster();
+				global::Renci.Instances.BandwidthScheduler.GetInstance().ApplyLimits();
 				return;
 			}
 			if(reg.Key=="EnableBandwidthScheduller") {
-				global::Renci.Instances.CustomerClient.CheckBroadcaster().ReadBroadcaster();
+				global::Renci.Instances.BandwidthScheduler.GetInstance().ApplyLimits();
 				return;
 			}
         }

@@ -99,7 +99,7 @@ namespace AirExplorer.Resolver {
                 } else if (s.StartsWith("/speedlimit=")) {
                     string text3 = s.Substring(12);
                     PrepareItem("Applying bandwidth config file settings: " + text3, false);
-                    CustomerClient.CheckBroadcaster().ComputeBroadcaster(text3, true);
+                    BandwidthScheduler.GetInstance().LoadTables(text3, true);
                 } else if (s.StartsWith("/compareonlydiff")) {
                     activationItem = LogCompareEvents.ShowDifferences;
                 } else if (s.StartsWith("/compareonly")) {
@@ -179,7 +179,7 @@ namespace AirExplorer.Resolver {
                             // "/speedlimit=" is applied but not added to the removal list, so it
                             // stays in the task's arguments and can shift the positional values
                             // read below.
-                            CustomerClient.CheckBroadcaster().ComputeBroadcaster(text3, true);
+                            BandwidthScheduler.GetInstance().LoadTables(text3, true);
                         }
                     }
 

@@ -1018,7 +1018,7 @@ namespace AirExplorer.Roles
                 {
                     string extension = info.Name.EndsWith(".cloudencoded2") ? ".cloudencoded2" : ".cl2";
                     //Store extension in the encoded name to be accessed while basic changes (move, rename, etc.)
-                    pol = FieldAdvisor.PatchReader(pol + "-vrfy-",
+                    pol = StringEncryption.Encrypt(pol + "-vrfy-",
                         consumer).Replace("+", "_").Replace("/", "-") + extension;
                 }
             }

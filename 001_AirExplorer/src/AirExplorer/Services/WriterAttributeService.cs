@@ -7,7 +7,7 @@ namespace AirExplorer.Services
     class WriterAttributeService
     {
         long refAdvisor;
-        Renci.Schemes.ConnectionObserverSchema _CollectionAdvisor;
+        Renci.Schemes.SlidingWindowThrottle _CollectionAdvisor;
 
         #region Singleton 
 
@@ -23,9 +23,9 @@ namespace AirExplorer.Services
 
         private WriterAttributeService()
         {
-            var brs = CustomerClient.CheckBroadcaster();
-            long vstart = brs.CollectBroadcaster();
-            _CollectionAdvisor = new Renci.Schemes.ConnectionObserverSchema(vstart, 40960);
+            var brs = BandwidthScheduler.GetInstance();
+            long vstart = brs.GetUploadLimit();
+            _CollectionAdvisor = new Renci.Schemes.SlidingWindowThrottle(vstart, 40960);
         }
 
         internal static bool PostAdvisableStrategy() {
@@ -35,13 +35,13 @@ namespace AirExplorer.Services
         #endregion
 
         public void RestartReader(int info_Position) {
-            _CollectionAdvisor.CloneReader(info_Position);
+            _CollectionAdvisor.Throttle(info_Position);
         }
 
         public void AssetReader(bool isdef, int vis_start) {
             refAdvisor = vis_start;
             if (!isdef) refAdvisor = 0;
-            _CollectionAdvisor.DefineReader(refAdvisor);
+            _CollectionAdvisor.SetLimit(refAdvisor);
         }
     }
 

@@ -134,7 +134,7 @@ namespace AirExplorer.Structs
                 m_IndexerIdentifier = Path.GetFileName(Source) + ".zip";
 
                 // With encryption the remote name gets a suffix. The second form runs the name
-                // through PatchReader with "-vrfy-" appended, then maps '+' to '_' and '/' to '-'
+                // through Encrypt with "-vrfy-" appended, then maps '+' to '_' and '/' to '-'
                 // so the result holds no path separator.
                 if (readerIdentifier && !string.IsNullOrEmpty(comparatorIdentifier))
                 {
@@ -142,7 +142,7 @@ namespace AirExplorer.Structs
                         m_IndexerIdentifier += ".cloudencoded";
                     else
                     {
-                        m_IndexerIdentifier = FieldAdvisor.PatchReader(m_IndexerIdentifier + "-vrfy-", comparatorIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
+                        m_IndexerIdentifier = StringEncryption.Encrypt(m_IndexerIdentifier + "-vrfy-", comparatorIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
                     }
                 }
                 // The destination is resolved only once. Later runs of the same task reuse

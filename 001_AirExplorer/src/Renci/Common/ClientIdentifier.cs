@@ -362,7 +362,7 @@ namespace Renci.Common
 							// With encrypted names, the name plus a marker is encrypted and then
 							// made path-safe by swapping '+' and '/', which base64 output can
 							// contain.
-							text2 = FieldAdvisor.PatchReader(text2 + "-vrfy-", prototypeIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
+							text2 = StringEncryption.Encrypt(text2 + "-vrfy-", prototypeIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
 						}
 					}
 					m_DataIdentifier = 0;

@@ -1014,7 +1014,7 @@ namespace Renci.Common
 				// Appends a fixed marker before encrypting so that decoding can recognise a
 				// correct key. "+" and "/" are replaced with "_" and "-" to keep the result valid
 				// as a file name, and ".cl2" marks it as encoded.
-				return FieldAdvisor.PatchReader(info + "-vrfy-", second).Replace("+", "_").Replace("/", "-") + ".cl2";
+				return StringEncryption.Encrypt(info + "-vrfy-", second).Replace("+", "_").Replace("/", "-") + ".cl2";
 			}
 		}
 
@@ -1153,7 +1153,7 @@ namespace Renci.Common
 					// wrong key leaves the encoded name as it is.
 					if (uriSegment.EndsWith(".cloudencoded2") || uriSegment.EndsWith(".cl2"))
 					{
-						string decoded = FieldAdvisor.PopReader(uriSegment.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "").Replace(".cl2", ""), cont, false);
+						string decoded = StringEncryption.Decrypt(uriSegment.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "").Replace(".cl2", ""), cont, false);
 
 						if (decoded.EndsWith("-vrfy-"))
 						{

@@ -130,7 +130,7 @@ namespace Renci.Common
             }
 
             string dest = info.Replace("_", "+").Replace("-", "/").Replace(".cl2", "");
-            dest = FieldAdvisor.PopReader(dest, attr, false);
+            dest = StringEncryption.Decrypt(dest, attr, false);
             // Only a result ending in the "-vrfy-" marker counts as decrypted; the 6 marker
             // characters are cut off. Any other result falls back to the name as stored, so a
             // wrong password leaves names unchanged.

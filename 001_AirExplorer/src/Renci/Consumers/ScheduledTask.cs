@@ -762,23 +762,23 @@ namespace Renci.Consumers
             // a check value. The check value is AssetStub of the plain options, encrypted with
             // this install's token plus the arguments key. CalcCreator rebuilds both to verify the
             // task.
-            str = "runscheduledtask " + StringExtensions.Quote(str1) + " " + StringExtensions.Quote(FieldAdvisor.PatchReader(s, key));
+            str = "runscheduledtask " + StringExtensions.Quote(str1) + " " + StringExtensions.Quote(StringEncryption.Encrypt(s, key));
             return str;
         }
 
         private static string EncryptArguments(string key)
         {
-            return FieldAdvisor.PatchReader(key, "<ARGUMENTS_KEY>");
+            return StringEncryption.Encrypt(key, "<ARGUMENTS_KEY>");
         }
 
         internal static List<string> CalcCreator(string instance, string result)
         {
-            string reader = FieldAdvisor.PopReader(instance, "<ARGUMENTS_KEY>", false);
+            string reader = StringEncryption.Decrypt(instance, "<ARGUMENTS_KEY>", false);
             string s = AppInfo.ComputeMd5Hash(reader);
             // Returns null, so nothing is parsed, when the check value does not match the
             // AssetStub of the decrypted options. This covers arguments that were edited by hand
             // and tasks written under a different "Sntoken".
-            return !(FieldAdvisor.PopReader(result, ScheduledTask.ReflectCreator() + "<ARGUMENTS_KEY>", false) != s) ? ScheduledTask.InsertCreator(reader).ToList<string>() : null;
+            return !(StringEncryption.Decrypt(result, ScheduledTask.ReflectCreator() + "<ARGUMENTS_KEY>", false) != s) ? ScheduledTask.InsertCreator(reader).ToList<string>() : null;
         }
 
         /// <summary>

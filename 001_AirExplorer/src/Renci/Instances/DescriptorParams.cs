@@ -664,7 +664,7 @@ namespace Renci.Instances
                     // The stored name is base64-like: "_" and "-" are mapped back to "+" and "/"
                     // and the ".cloudencoded2" or ".cl2" suffix is stripped before decrypting with
                     // the account password.
-                    string name2 = FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "").Replace(".cl2", ""), LogoutPage().Account.Password, false);
+                    string name2 = StringEncryption.Decrypt(name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "").Replace(".cl2", ""), LogoutPage().Account.Password, false);
                     // A decrypted name must end with the "-vrfy-" marker; without it the
                     // decryption is treated as failed and the raw stored name is shown instead.
                     if (name2.EndsWith("-vrfy-"))

@@ -848,13 +848,13 @@ namespace Renci.Writers
 			// out only on OK, so Cancel leaves the current schedule as it was.
 			using (var bandwithEditor = new MockClient(false, ""))
 			{
-				bandwithEditor.VerifyIssuer(CustomerClient.CheckBroadcaster().CancelBroadcaster().InitIssuer());
+				bandwithEditor.VerifyIssuer(BandwidthScheduler.GetInstance().GetTables().InitIssuer());
 				if (bandwithEditor.ShowDialog() == DialogResult.OK)
 				{
-					CustomerClient.CheckBroadcaster().RunBroadcaster(bandwithEditor.AwakeIssuer());
+					BandwidthScheduler.GetInstance().SetTables(bandwithEditor.AwakeIssuer());
 					// The schedule is written to bandwidth.xml in the folder returned by
 					// PopInvocation, right away, independent of the dialog's own OK or Cancel.
-					CustomerClient.CheckBroadcaster().CancelBroadcaster().DefineIssuer(Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "bandwidth.xml"));
+					BandwidthScheduler.GetInstance().GetTables().DefineIssuer(Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "bandwidth.xml"));
 				}
 			}
 		}

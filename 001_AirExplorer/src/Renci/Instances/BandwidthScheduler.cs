@@ -9,19 +9,19 @@ namespace Renci.Instances
     /// Holds the active bandwidth tables and pushes the limit in effect to the upload and download
     /// services.
     /// </summary>
-    class CustomerClient
+    class BandwidthScheduler
     {
         private RequestCandidateProperty m_Tables;
         private bool m_ForceScheduler;
-        private static CustomerClient s_Instance = new CustomerClient();
-        private static CustomerClient s_Override;
+        private static BandwidthScheduler s_Instance = new BandwidthScheduler();
+        private static BandwidthScheduler s_Override;
         /// <summary>
         /// True only while no override instance is set.
         /// </summary>
         internal static bool CallAdvisableDatabase() { return s_Override == null; }
         #region Properties
         [System.Runtime.CompilerServices.SpecialName]
-        public RequestCandidateProperty CancelBroadcaster()
+        public RequestCandidateProperty GetTables()
         {
             return m_Tables;
         }
@@ -29,14 +29,14 @@ namespace Renci.Instances
         /// Setting new tables applies the current hour's limits right away.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        public void RunBroadcaster(RequestCandidateProperty spec)
+        public void SetTables(RequestCandidateProperty spec)
         {
             m_Tables = spec;
-            ReadBroadcaster();
+            ApplyLimits();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public static CustomerClient CheckBroadcaster()
+        public static BandwidthScheduler GetInstance()
         {
             return s_Instance;
         }
@@ -46,7 +46,7 @@ namespace Renci.Instances
         /// Loads bandwidth.xml from the settings folder; a missing or unreadable file gives an
         /// empty week, meaning unlimited.
         /// </summary>
-        public CustomerClient()
+        public BandwidthScheduler()
         {
             this.m_ForceScheduler = false;
             var localPath = Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "bandwidth.xml");
@@ -57,20 +57,20 @@ namespace Renci.Instances
         /// When ispred is true the schedule wins over the fixed limits in the settings until this
         /// is called again with false.
         /// </summary>
-        public void ComputeBroadcaster(string value, bool ispred)
+        public void LoadTables(string value, bool ispred)
         {
             this.m_ForceScheduler = ispred;
-            // RunBroadcaster already applies the limits, so the ReadBroadcaster call below repeats
+            // SetTables already applies the limits, so the ApplyLimits call below repeats
             // it; that is harmless because nothing changes when the limits already match.
-            this.RunBroadcaster(RequestCandidateProperty.PrintIssuer(value));
-            this.ReadBroadcaster();
+            this.SetTables(RequestCandidateProperty.PrintIssuer(value));
+            this.ApplyLimits();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public int CollectBroadcaster()
+        public int GetUploadLimit()
         {
             if (this.m_ForceScheduler)
-                return this.CancelBroadcaster().RegisterIssuer();
+                return this.GetTables().RegisterIssuer();
 
             // Precedence: forced schedule, then fixed upload limit, then the scheduler if enabled,
             // otherwise 0 (unlimited).
@@ -78,23 +78,23 @@ namespace Renci.Instances
             if (AppSettings.GetInstance().configStore.GetBool("EnableUploadSpeedLimit"))
                 bandwidthLimit = AppSettings.GetInstance().configStore.GetInt("UploadSpeedLimit");
             else if (AppSettings.GetInstance().configStore.GetBool("EnableBandwidthScheduller", false))
-                bandwidthLimit = this.CancelBroadcaster().RegisterIssuer();
+                bandwidthLimit = this.GetTables().RegisterIssuer();
 
             return bandwidthLimit;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public int ResolveBroadcaster()
+        public int GetDownloadLimit()
         {
             if (this.m_ForceScheduler)
-                return this.CancelBroadcaster().NewIssuer();
+                return this.GetTables().NewIssuer();
 
             // Same precedence as the upload limit, using the download settings.
             int downloadLimit = 0;
             if (AppSettings.GetInstance().configStore.GetBool("EnableDownloadSpeedLimit"))
                 downloadLimit = AppSettings.GetInstance().configStore.GetInt("DownloadSpeedLimit");
             else if (AppSettings.GetInstance().configStore.GetBool("EnableBandwidthScheduller", false))
-                downloadLimit = this.CancelBroadcaster().NewIssuer();
+                downloadLimit = this.GetTables().NewIssuer();
 
             return downloadLimit;
         }
@@ -102,9 +102,9 @@ namespace Renci.Instances
         /// <summary>
         /// Must run again when the hour changes, since limits are read only for the current hour.
         /// </summary>
-        public void ReadBroadcaster()
+        public void ApplyLimits()
         {
-            var bandwidthLimit = this.CollectBroadcaster();
+            var bandwidthLimit = this.GetUploadLimit();
             // Changes and logs the limit only when it differs, so repeated calls stay quiet.
             if (UploadThrottle.GetInstance().GetLimit() != bandwidthLimit)
             {
@@ -113,7 +113,7 @@ namespace Renci.Instances
                 Log.Instance.DoLog(Log.LogImportance.Normal, $"Changing upload speed limit to {(bandwidthLimit <= 0 ? "unlimited" : AppInfo.FormatSpeed(bandwidthLimit * 1024L))}");
             }
 
-            var downloadLimit = this.ResolveBroadcaster();
+            var downloadLimit = this.GetDownloadLimit();
             if (DownloadThrottle.GetInstance().GetLimit() != downloadLimit)
             {
                 DownloadThrottle.GetInstance().Configure(downloadLimit > 0, downloadLimit);

@@ -6,11 +6,11 @@ using System.Text;
 
 namespace Renci.Common
 {
-    internal static class FieldAdvisor
+    internal static class StringEncryption
     {
         static readonly byte[] m_SerializerAdvisor = Encoding.ASCII.GetBytes("PLACEHOLDER_IV16");
 
-        public static string PatchReader(string res, string visitor)
+        public static string Encrypt(string res, string visitor)
         {
             byte[] pwd = System.Text.Encoding.UTF8.GetBytes(res);
             PasswordDeriveBytes pwdDB = new PasswordDeriveBytes(visitor, null);
@@ -29,7 +29,7 @@ namespace Renci.Common
             }
         }
 
-        public static string PopReader(string key, string ord, bool isrule = false)
+        public static string Decrypt(string key, string ord, bool isrule = false)
         {
 
             try

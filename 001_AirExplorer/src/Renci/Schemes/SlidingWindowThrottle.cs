@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace Renci.Schemes
 {
-    internal class ConnectionObserverSchema
+    internal class SlidingWindowThrottle
     {
         SortedDictionary<int, int> templateAdvisor;
         long _SystemAdvisor; 
@@ -14,15 +14,15 @@ namespace Renci.Schemes
         int _ImporterAdvisor;
         bool m_ThreadAdvisor;
 
-        public ConnectionObserverSchema(long vstart, int version_pred)
+        public SlidingWindowThrottle(long vstart, int version_pred)
         {
             templateAdvisor = new SortedDictionary<int, int>();
             
-            DefineReader(vstart);
+            SetLimit(vstart);
             _ImporterAdvisor = version_pred;
         }
 
-        public void DefineReader(long insert_INSTANCEAt)
+        public void SetLimit(long insert_INSTANCEAt)
         {
 
             if (_SystemAdvisor != insert_INSTANCEAt * 1024)
@@ -33,7 +33,7 @@ namespace Renci.Schemes
             }
         }
 
-        public void CloneReader(int indexOf_asset)
+        public void Throttle(int indexOf_asset)
         {
             if (_SystemAdvisor <= 0 || indexOf_asset <= 0) return;
 
