@@ -41,7 +41,7 @@ namespace Renci.Common
 		private StatusPredicate m_FieldIdentifier;
 		private bool serializerIdentifier;
 		private DateTime paramIdentifier;
-		private BroadcasterObserverSchema helperIdentifier;
+		private CircularBufferStream helperIdentifier;
 		private IssuerObserverSchema processorIdentifier;
 		private DefinitionTokenizer m_DescriptorIdentifier;
 		private bool _MapperIdentifier;
@@ -211,7 +211,7 @@ namespace Renci.Common
 		private void AddComparator(object config)
 		{
 			SetReg("");
-			helperIdentifier = new BroadcasterObserverSchema(262144);
+			helperIdentifier = new CircularBufferStream(262144);
 			long m_LengthIdentifier = 0L;
 			// Reset before each attempt; it is set when one side of the pipe is cancelled, so a
 			// later error can be reported as a cancellation.

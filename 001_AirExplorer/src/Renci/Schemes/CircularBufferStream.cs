@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace Renci.Schemes
 {
-    internal sealed class BroadcasterObserverSchema : Stream
+    internal sealed class CircularBufferStream : Stream
     {
         private readonly object _AccountInstance = new object();
         private byte[] _PoolInstance;
@@ -63,7 +63,7 @@ namespace Renci.Schemes
             this.listenerDatabase = verifyparam;
         }
 
-        public BroadcasterObserverSchema(int instance_High)
+        public CircularBufferStream(int instance_High)
         {
             _PoolInstance = new byte[instance_High];
             m_ObserverDatabase = false;
