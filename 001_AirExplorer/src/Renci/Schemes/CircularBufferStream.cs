@@ -7,199 +7,199 @@ namespace Renci.Schemes
 {
     internal sealed class CircularBufferStream : Stream
     {
-        private readonly object _AccountInstance = new object();
-        private byte[] _PoolInstance;
-        private volatile int _PublisherInstance;
-        private volatile int _InfoInstance;
-        private volatile bool m_ProxyInstance;
-        private bool m_ObserverDatabase;
-        private readonly EventWaitHandle _FactoryDatabase = new EventWaitHandle(false, EventResetMode.ManualReset);
-        private readonly EventWaitHandle _UtilsDatabase = new EventWaitHandle(true, EventResetMode.ManualReset);
-        private bool _ModelDatabase;
-        private long _TokenDatabase;
-        private long _AttributeDatabase;
-        private bool listenerDatabase;
+        private readonly object syncRoot = new object();
+        private byte[] data;
+        private volatile int readIndex;
+        private volatile int bufferedCount;
+        private volatile bool writingCompleted;
+        private bool closed;
+        private readonly EventWaitHandle dataAvailable = new EventWaitHandle(false, EventResetMode.ManualReset);
+        private readonly EventWaitHandle spaceAvailable = new EventWaitHandle(true, EventResetMode.ManualReset);
+        private bool canSeek;
+        private long position;
+        private long totalWritten;
+        private bool disposed;
 
-        public int CalcParser()
+        public int GetCapacity()
         {
-            return _PoolInstance.Length;
+            return data.Length;
         }
 
         public override bool CanRead => true;
         public override bool CanWrite => true;
 
-        public void PatchParser()
+        public void EnableSeek()
         {
-            _ModelDatabase = true;
+            canSeek = true;
         }
 
-        public override bool CanSeek => _ModelDatabase;
+        public override bool CanSeek => canSeek;
 
         public override long Position
         {
-            get { return _TokenDatabase; }
+            get { return position; }
             set
             {
-                if (value != _TokenDatabase)
+                if (value != position)
                     throw new NotSupportedException();
             }
         }
 
-        public long CreateParser()
+        public long GetTotalWritten()
         {
-            return _AttributeDatabase;
+            return totalWritten;
         }
 
-        private long m_ExpressionDatabase = -1;
-        public override long Length => this.m_ExpressionDatabase;
+        private long length = -1;
+        public override long Length => this.length;
 
-        public bool VerifyParser()
+        public bool GetIsDisposed()
         {
-            return listenerDatabase;
+            return disposed;
         }
 
-        private void DestroyParser(bool verifyparam)
+        private void SetIsDisposed(bool value)
         {
-            this.listenerDatabase = verifyparam;
+            this.disposed = value;
         }
 
-        public CircularBufferStream(int instance_High)
+        public CircularBufferStream(int capacity)
         {
-            _PoolInstance = new byte[instance_High];
-            m_ObserverDatabase = false;
+            data = new byte[capacity];
+            closed = false;
         }
 
-        public override int Read(byte[] reference, int cfg, int indexOfres)
+        public override int Read(byte[] buffer, int offset, int count)
         {
-            if (reference == null)
+            if (buffer == null)
                 throw new ArgumentNullException("buffer");
 
-            if (cfg < 0 || cfg > reference.Length)
+            if (offset < 0 || offset > buffer.Length)
                 throw new ArgumentOutOfRangeException("offset");
 
-            if ((cfg + indexOfres) > reference.Length)
+            if ((offset + count) > buffer.Length)
             {
                 throw new ArgumentOutOfRangeException("count");
             }
 
-            var params_err = 0;
+            var read = 0;
 
-            while (params_err != indexOfres)
+            while (read != count)
             {
-                if (m_ProxyInstance && (_InfoInstance == 0))
+                if (writingCompleted && (bufferedCount == 0))
                     break;
 
-                if (VerifyParser())
+                if (GetIsDisposed())
                     throw new ObjectDisposedException("CircularBufferStream");
 
-                _FactoryDatabase.WaitOne();
+                dataAvailable.WaitOne();
 
-                if (m_ObserverDatabase)
+                if (closed)
                     return 0;
 
-                lock (_AccountInstance)
+                lock (syncRoot)
                 {
-                    var err_to = (_PublisherInstance + _InfoInstance) % _PoolInstance.Length;
+                    var writeIndex = (readIndex + bufferedCount) % data.Length;
 
-                    int num_col;
+                    int available;
 
-                    if (_InfoInstance == 0)
-                        num_col = 0;
-                    else if (_InfoInstance == _PoolInstance.Length)
-                        num_col = _PoolInstance.Length - _PublisherInstance;
-                    else if (_PublisherInstance < err_to)
-                        num_col = err_to - _PublisherInstance;
+                    if (bufferedCount == 0)
+                        available = 0;
+                    else if (bufferedCount == data.Length)
+                        available = data.Length - readIndex;
+                    else if (readIndex < writeIndex)
+                        available = writeIndex - readIndex;
                     else
-                        num_col = _PoolInstance.Length - _PublisherInstance;
+                        available = data.Length - readIndex;
 
-                    var err_obj = Math.Min(num_col, indexOfres - params_err);
+                    var chunk = Math.Min(available, count - read);
 
-                    Buffer.BlockCopy(_PoolInstance, _PublisherInstance, reference, cfg + params_err, err_obj);
+                    Buffer.BlockCopy(data, readIndex, buffer, offset + read, chunk);
 
-                    params_err += err_obj;
-                    _TokenDatabase += err_obj;
-                    _InfoInstance -= err_obj;
-                    _PublisherInstance += err_obj;
-                    _PublisherInstance %= _PoolInstance.Length;
+                    read += chunk;
+                    position += chunk;
+                    bufferedCount -= chunk;
+                    readIndex += chunk;
+                    readIndex %= data.Length;
 
-                    if (_InfoInstance == 0)
-                        _FactoryDatabase.Reset();
+                    if (bufferedCount == 0)
+                        dataAvailable.Reset();
 
-                    if (_InfoInstance < _PoolInstance.Length)
-                        _UtilsDatabase.Set();
+                    if (bufferedCount < data.Length)
+                        spaceAvailable.Set();
                 }
             }
 
-            return params_err;
+            return read;
         }
 
-        public override void Write(byte[] first, int insert_POLAt, int max_util)
+        public override void Write(byte[] buffer, int offset, int count)
         {
-            if (first == null)
+            if (buffer == null)
                 throw new ArgumentNullException("buffer");
 
-            if (insert_POLAt < 0 || insert_POLAt > first.Length)
+            if (offset < 0 || offset > buffer.Length)
                 throw new ArgumentOutOfRangeException("offset");
 
-            if (max_util + insert_POLAt > first.Length)
+            if (count + offset > buffer.Length)
                 throw new ArgumentOutOfRangeException("count");
 
-            var err_str = 0;
+            var written = 0;
 
-            while (err_str != max_util)
+            while (written != count)
             {
-                if (VerifyParser())
+                if (GetIsDisposed())
                     throw new ObjectDisposedException("CircularBufferStream");
 
-                _UtilsDatabase.WaitOne();
+                spaceAvailable.WaitOne();
 
-                if (m_ObserverDatabase)
+                if (closed)
                     return;
 
-                lock (_AccountInstance)
+                lock (syncRoot)
                 {
-                    var err_trace = (_PublisherInstance + _InfoInstance) % _PoolInstance.Length;
+                    var writeIndex = (readIndex + bufferedCount) % data.Length;
 
-                    int params_dest;
+                    int free;
 
-                    if (_InfoInstance == _PoolInstance.Length)
-                        params_dest = 0;
-                    else if (_InfoInstance == 0)
+                    if (bufferedCount == data.Length)
+                        free = 0;
+                    else if (bufferedCount == 0)
                     {
-                        _PublisherInstance = 0;
-                        err_trace = 0;
-                        params_dest = _PoolInstance.Length;
+                        readIndex = 0;
+                        writeIndex = 0;
+                        free = data.Length;
                     }
-                    else if (err_trace < _PublisherInstance)
-                        params_dest = _PublisherInstance - err_trace;
+                    else if (writeIndex < readIndex)
+                        free = readIndex - writeIndex;
                     else
-                        params_dest = _PoolInstance.Length - err_trace;
+                        free = data.Length - writeIndex;
 
-                    var num_objy = Math.Min(params_dest, max_util - err_str);
+                    var chunk = Math.Min(free, count - written);
 
-                    Buffer.BlockCopy(first, insert_POLAt + err_str, _PoolInstance, err_trace, num_objy);
+                    Buffer.BlockCopy(buffer, offset + written, data, writeIndex, chunk);
 
-                    err_str += num_objy;
-                    _AttributeDatabase += num_objy;
-                    _InfoInstance += num_objy;
+                    written += chunk;
+                    totalWritten += chunk;
+                    bufferedCount += chunk;
 
-                    if (_InfoInstance == _PoolInstance.Length)
-                        _UtilsDatabase.Reset();
+                    if (bufferedCount == data.Length)
+                        spaceAvailable.Reset();
 
-                    if (_InfoInstance > 0)
-                        _FactoryDatabase.Set();
+                    if (bufferedCount > 0)
+                        dataAvailable.Set();
                 }
             }
         }
 
-        public void PopParser()
+        public void CompleteWriting()
         {
             try
             {
-                this.m_ProxyInstance = true;
+                this.writingCompleted = true;
 
-                if (!VerifyParser())
-                    _FactoryDatabase.Set();
+                if (!GetIsDisposed())
+                    dataAvailable.Set();
             }
             catch
             {
@@ -207,14 +207,14 @@ namespace Renci.Schemes
             }
         }
 
-        public override void SetLength(long icounter)
+        public override void SetLength(long value)
         {
-            this.m_ExpressionDatabase = icounter;
+            this.length = value;
         }
 
-        public override long Seek(long no_reference, SeekOrigin reg)
+        public override long Seek(long offset, SeekOrigin origin)
         {
-            if (no_reference != this.Position)
+            if (offset != this.Position)
             {
                 throw new NotSupportedException();
             }
@@ -226,19 +226,19 @@ namespace Renci.Schemes
         {
         }
 
-        protected override void Dispose(bool setres)
+        protected override void Dispose(bool disposing)
         {
-            this.m_ObserverDatabase = true;
-            this._PoolInstance = null;
+            this.closed = true;
+            this.data = null;
 
             try
             {
-                if (!VerifyParser())
+                if (!GetIsDisposed())
                 {
-                    _FactoryDatabase.Set();
-                    _FactoryDatabase.Close();
-                    _UtilsDatabase.Set();
-                    _UtilsDatabase.Close();
+                    dataAvailable.Set();
+                    dataAvailable.Close();
+                    spaceAvailable.Set();
+                    spaceAvailable.Close();
                 }
             }
             catch
@@ -247,8 +247,8 @@ namespace Renci.Schemes
             }
             finally
             {
-                this.DestroyParser(true);
-                base.Dispose(setres);
+                this.SetIsDisposed(true);
+                base.Dispose(disposing);
             }
         }
     }
