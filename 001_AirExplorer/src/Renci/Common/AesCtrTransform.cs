@@ -5,62 +5,62 @@ namespace Renci.Common
 {
     class AesCtrTransform
     {
-        private long _ResolverInstance;
-        byte[] serverInstance, mockInstance;
+        private long _counter;
+        byte[] _key, _nonce;
 
-        public AesCtrTransform(byte[] reference, byte[] caller)
+        public AesCtrTransform(byte[] key, byte[] nonce)
         {
-            serverInstance = reference;
-            mockInstance = caller;
+            _key = key;
+            _nonce = nonce;
         }
 
-        public byte[] Transform(byte[] spec)
+        public byte[] Transform(byte[] data)
         {
-            var parser = new byte[spec.Length];
+            var result = new byte[data.Length];
 
-            using (var accepting = Aes.Create("AesManaged"))
+            using (var aes = Aes.Create("AesManaged"))
             {
-                accepting.Mode = CipherMode.ECB;
-                accepting.Padding = PaddingMode.None;
-                accepting.Key = serverInstance;
+                aes.Mode = CipherMode.ECB;
+                aes.Padding = PaddingMode.None;
+                aes.Key = _key;
 
-                var buildid = accepting.BlockSize / 8;
-                var provider = mockInstance;
+                var blockSize = aes.BlockSize / 8;
+                var nonce = _nonce;
 
-                using (var encrypt_provider = accepting.CreateEncryptor(accepting.Key, accepting.IV))
-                    for (long i = (spec.Length / buildid) + ((spec.Length % buildid) > 0 ? 1 : 0), j = 0L; j < i; j++)
+                using (var encryptor = aes.CreateEncryptor(aes.Key, aes.IV))
+                    for (long i = (data.Length / blockSize) + ((data.Length % blockSize) > 0 ? 1 : 0), j = 0L; j < i; j++)
                     {
-                        var typeReg = new byte[buildid];
-                        var providerKey = new byte[buildid];
+                        var keystream = new byte[blockSize];
+                        var counterBlock = new byte[blockSize];
 
-                        provider.CopyTo(providerKey, 0);
-                        var refBinding = BitConverter.GetBytes(_ResolverInstance);
+                        nonce.CopyTo(counterBlock, 0);
+                        var counterBytes = BitConverter.GetBytes(_counter);
 
-                        Array.Reverse(refBinding);
-                        refBinding.CopyTo(providerKey, buildid - 8);
+                        Array.Reverse(counterBytes);
+                        counterBytes.CopyTo(counterBlock, blockSize - 8);
 
-                        encrypt_provider.TransformBlock(providerKey, 0, buildid, typeReg, 0);
+                        encryptor.TransformBlock(counterBlock, 0, blockSize, keystream, 0);
 
-                        var of_result = (int)j * buildid;
-                        Xor(spec, of_result, typeReg).CopyTo(parser, of_result);
-                        _ResolverInstance++;
+                        var offset = (int)j * blockSize;
+                        Xor(data, offset, keystream).CopyTo(result, offset);
+                        _counter++;
                     }
 
-                accepting.Clear();
+                aes.Clear();
             }
 
-            return parser;
+            return result;
         }
 
-        private static byte[] Xor(byte[] ident, int ID_ivk, byte[] filter)
+        private static byte[] Xor(byte[] input, int offset, byte[] keystream)
         {
-            var _value = new byte[Math.Min(ident.Length - ID_ivk, filter.Length)];
+            var result = new byte[Math.Min(input.Length - offset, keystream.Length)];
 
             var i = 0;
-            for (var end_length = _value.Length; i < end_length; i++)
-                _value[i] = (byte)(ident[ID_ivk + i] ^ filter[i]);
+            for (var length = result.Length; i < length; i++)
+                result[i] = (byte)(input[offset + i] ^ keystream[i]);
 
-            return _value;
+            return result;
         }
     }
 }

@@ -8,17 +8,17 @@ namespace Renci.Common
 {
     internal static class StringEncryption
     {
-        static readonly byte[] m_SerializerAdvisor = Encoding.ASCII.GetBytes("PLACEHOLDER_IV16");
+        static readonly byte[] Vector = Encoding.ASCII.GetBytes("PLACEHOLDER_IV16");
 
-        public static string Encrypt(string res, string visitor)
+        public static string Encrypt(string plainText, string phrase)
         {
-            byte[] pwd = System.Text.Encoding.UTF8.GetBytes(res);
-            PasswordDeriveBytes pwdDB = new PasswordDeriveBytes(visitor, null);
+            byte[] pwd = System.Text.Encoding.UTF8.GetBytes(plainText);
+            PasswordDeriveBytes pwdDB = new PasswordDeriveBytes(phrase, null);
             byte[] key = pwdDB.GetBytes(32);
             using (RijndaelManaged aes = new RijndaelManaged())
             {
                 aes.Mode = CipherMode.CBC;
-                using (var encryptor = aes.CreateEncryptor(key, m_SerializerAdvisor))
+                using (var encryptor = aes.CreateEncryptor(key, Vector))
                 using (var ms = new MemoryStream())
                 using (var cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
                 {
@@ -29,22 +29,22 @@ namespace Renci.Common
             }
         }
 
-        public static string Decrypt(string key, string ord, bool isrule = false)
+        public static string Decrypt(string encodedText, string phrase, bool throwOnError = false)
         {
 
             try
             {
-                byte[] code = System.Convert.FromBase64String(key);
-                PasswordDeriveBytes pwdDB = new PasswordDeriveBytes(ord, null);
+                byte[] encryptedData = System.Convert.FromBase64String(encodedText);
+                PasswordDeriveBytes pwdDB = new PasswordDeriveBytes(phrase, null);
                 byte[] decryptKey = pwdDB.GetBytes(32);
                 using (RijndaelManaged aes = new RijndaelManaged())
                 {
                     aes.Mode = CipherMode.CBC;
-                    using (var decryptor = aes.CreateDecryptor(decryptKey, m_SerializerAdvisor))
-                    using (var ms = new MemoryStream(code))
+                    using (var decryptor = aes.CreateDecryptor(decryptKey, Vector))
+                    using (var ms = new MemoryStream(encryptedData))
                     using (var cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                     {
-                        byte[] plainByteArray = new byte[code.Length];
+                        byte[] plainByteArray = new byte[encryptedData.Length];
                         int decryptCout = cs.Read(plainByteArray, 0, plainByteArray.Length);
                         return Encoding.UTF8.GetString(plainByteArray, 0, decryptCout);
                     }
@@ -52,8 +52,8 @@ namespace Renci.Common
             }
             catch
             {
-                if (isrule) throw;
-                return key;
+                if (throwOnError) throw;
+                return encodedText;
             }
         }
     }

@@ -29,9 +29,9 @@ namespace Renci.Instances
         /// Setting new tables applies the current hour's limits right away.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        public void SetTables(RequestCandidateProperty spec)
+        public void SetTables(RequestCandidateProperty tables)
         {
-            m_Tables = spec;
+            m_Tables = tables;
             ApplyLimits();
         }
 
@@ -54,15 +54,15 @@ namespace Renci.Instances
         }
 
         /// <summary>
-        /// When ispred is true the schedule wins over the fixed limits in the settings until this
+        /// When force is true the schedule wins over the fixed limits in the settings until this
         /// is called again with false.
         /// </summary>
-        public void LoadTables(string value, bool ispred)
+        public void LoadTables(string path, bool force)
         {
-            this.m_ForceScheduler = ispred;
+            this.m_ForceScheduler = force;
             // SetTables already applies the limits, so the ApplyLimits call below repeats
             // it; that is harmless because nothing changes when the limits already match.
-            this.SetTables(RequestCandidateProperty.PrintIssuer(value));
+            this.SetTables(RequestCandidateProperty.PrintIssuer(path));
             this.ApplyLimits();
         }
 

@@ -4,15 +4,15 @@ namespace Renci.Instances
     using System.Collections.Generic;
 
     /// <summary>
-    /// Lazily mapped sequence: each enumeration starts a fresh pass over init, and token runs only
+    /// Lazily mapped sequence: each enumeration starts a fresh pass over source, and selector runs only
     /// when an item's Current is read.
     /// </summary>
     internal class MappedEnumerable<T, TT> : IEnumerable<TT>
     {
-        internal MappedEnumerable(IEnumerable<T> init, Func<T, TT> token)
+        internal MappedEnumerable(IEnumerable<T> source, Func<T, TT> selector)
         {
-            this._RepositoryRegistry = init;
-            this.connectionRegistry = token;
+            this.source = source;
+            this.selector = selector;
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -25,8 +25,8 @@ namespace Renci.Instances
             return new MappedEnumerator<T, TT>(this);
         }
 
-        internal IEnumerable<T> _RepositoryRegistry;
+        internal IEnumerable<T> source;
 
-        internal Func<T, TT> connectionRegistry;
+        internal Func<T, TT> selector;
     }
 }

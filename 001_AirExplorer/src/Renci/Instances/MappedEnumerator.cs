@@ -6,26 +6,26 @@ namespace Renci.Instances
 
     internal class MappedEnumerator<T, TT> : IEnumerator<TT>
     {
-        internal MappedEnumerator(MappedEnumerable<T, TT> init)
+        internal MappedEnumerator(MappedEnumerable<T, TT> enumerable)
         {
-            this._AccountRegistry = init._RepositoryRegistry.GetEnumerator();
-            this._PoolRegistry = init.connectionRegistry;
+            this._source = enumerable.source.GetEnumerator();
+            this._selector = enumerable.selector;
         }
 
         public bool MoveNext()
         {
             // Clearing the flag before advancing makes the next Current read map the new source
             // item instead of returning the previous result.
-            this._PublisherRegistry = false;
-            this.infoRegistry = default(TT);
-            return this._AccountRegistry.MoveNext();
+            this._mapped = false;
+            this._current = default(TT);
+            return this._source.MoveNext();
         }
 
         public void Reset()
         {
-            this._PublisherRegistry = false;
-            this.infoRegistry = default(TT);
-            this._AccountRegistry.Reset();
+            this._mapped = false;
+            this._current = default(TT);
+            this._source.Reset();
         }
 
         object IEnumerator.Current
@@ -42,13 +42,13 @@ namespace Renci.Instances
             {
                 // The mapping runs at most once per position; repeated reads return the cached
                 // value, and items never read are never mapped.
-                if (!this._PublisherRegistry)
+                if (!this._mapped)
                 {
-                    this.infoRegistry = this._PoolRegistry(this._AccountRegistry.Current);
-                    this._PublisherRegistry = true;
+                    this._current = this._selector(this._source.Current);
+                    this._mapped = true;
                 }
 
-                return this.infoRegistry;
+                return this._current;
             }
         }
 
@@ -61,13 +61,13 @@ namespace Renci.Instances
             return CalculateReflectiveConsumer == null;
         }
 
-        private Func<T, TT> _PoolRegistry;
+        private Func<T, TT> _selector;
 
-        private IEnumerator<T> _AccountRegistry;
+        private IEnumerator<T> _source;
 
-        private bool _PublisherRegistry;
+        private bool _mapped;
 
-        private TT infoRegistry;
+        private TT _current;
 
         internal static object CalculateReflectiveConsumer;
     }

@@ -13,18 +13,18 @@ namespace Renci.Instances
         /// is not done within the span. The inner task is not cancelled, and faults come back
         /// wrapped in AggregateException.
         /// </summary>
-        public static Task<T> WithTimeout<T>(this Task<T> param, TimeSpan counter)
+        public static Task<T> WithTimeout<T>(this Task<T> task, TimeSpan timeout)
         {
 
             return Task.Factory.StartNew(() =>
             {
-                if (!param.Wait((int)counter.TotalMilliseconds))
+                if (!task.Wait((int)timeout.TotalMilliseconds))
                 {
                     TimeoutException te = new TimeoutException();
                     throw new WebException(te.Message, te, WebExceptionStatus.Timeout, null);
                 }
 
-                return param.Result;
+                return task.Result;
             });
         }
     }

@@ -11,10 +11,10 @@ namespace Renci.Instances
     class UploadPart : IComparable<UploadPart>
     {
         // Fields
-        private string m_IndexerRegistry;
-        private string m_StubRegistry;
-        private long filterRegistry;
-        private long _ExporterRegistry;
+        private string m_Sha1;
+        private string m_PartId;
+        private long m_Offset;
+        private long m_Size;
 
         // Methods
         public UploadPart(Dictionary<string, object> param)
@@ -48,11 +48,11 @@ namespace Renci.Instances
         /// Accepts either a bare part object or one wrapped in a "part" member; a missing key or a
         /// non-string sha1 or part_id throws.
         /// </summary>
-        public static UploadPart FromJson(string task)
+        public static UploadPart FromJson(string json)
         {
             var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
 
-            Dictionary<string, object> obj = serializer.Deserialize<Dictionary<string, object>>(task);
+            Dictionary<string, object> obj = serializer.Deserialize<Dictionary<string, object>>(json);
             Dictionary<string, object> param;
             if (obj.ContainsKey("part"))
             {
@@ -73,11 +73,11 @@ namespace Renci.Instances
         }
 
         // Properties
-        public string sha1 { get { return this.m_IndexerRegistry; } set { this.m_IndexerRegistry = value; } }
-        public string part_id { get { return this.m_StubRegistry; } set { this.m_StubRegistry = value; } }
+        public string sha1 { get { return this.m_Sha1; } set { this.m_Sha1 = value; } }
+        public string part_id { get { return this.m_PartId; } set { this.m_PartId = value; } }
 
-        public long offset { get { return this.filterRegistry; } set { this.filterRegistry = value; } }
+        public long offset { get { return this.m_Offset; } set { this.m_Offset = value; } }
 
-        public long size { get { return this._ExporterRegistry; } set { this._ExporterRegistry = value; } }
+        public long size { get { return this.m_Size; } set { this.m_Size = value; } }
     }
 }

@@ -8,73 +8,73 @@ namespace Renci.Schemes
 {
     internal class SlidingWindowThrottle
     {
-        SortedDictionary<int, int> templateAdvisor;
-        long _SystemAdvisor; 
-        long requestAdvisor;  
-        int _ImporterAdvisor;
-        bool m_ThreadAdvisor;
+        SortedDictionary<int, int> bytesPerTick;
+        long bytesPerSecond; 
+        long bytesInWindow;  
+        int maxBurst;
+        bool limitChanged;
 
-        public SlidingWindowThrottle(long vstart, int version_pred)
+        public SlidingWindowThrottle(long kilobytesPerSecond, int burst)
         {
-            templateAdvisor = new SortedDictionary<int, int>();
+            bytesPerTick = new SortedDictionary<int, int>();
             
-            SetLimit(vstart);
-            _ImporterAdvisor = version_pred;
+            SetLimit(kilobytesPerSecond);
+            maxBurst = burst;
         }
 
-        public void SetLimit(long insert_INSTANCEAt)
+        public void SetLimit(long kilobytesPerSecond)
         {
 
-            if (_SystemAdvisor != insert_INSTANCEAt * 1024)
+            if (bytesPerSecond != kilobytesPerSecond * 1024)
             {
-                _SystemAdvisor = insert_INSTANCEAt * 1024;
-                m_ThreadAdvisor = true;
-                requestAdvisor = 0;
+                bytesPerSecond = kilobytesPerSecond * 1024;
+                limitChanged = true;
+                bytesInWindow = 0;
             }
         }
 
-        public void Throttle(int indexOf_asset)
+        public void Throttle(int bytes)
         {
-            if (_SystemAdvisor <= 0 || indexOf_asset <= 0) return;
+            if (bytesPerSecond <= 0 || bytes <= 0) return;
 
             lock (this)
             {
-                if (m_ThreadAdvisor)
+                if (limitChanged)
                 {
-                    m_ThreadAdvisor = false;
-                    templateAdvisor.Clear();
+                    limitChanged = false;
+                    bytesPerTick.Clear();
                 }
 
                 int curTimeTick = Environment.TickCount;
-                requestAdvisor += indexOf_asset;
+                bytesInWindow += bytes;
                 int limitMinTimeTick = (int)(curTimeTick - 1000);
                 List<int> removeList = new List<int>();
-                foreach (var item in templateAdvisor)
+                foreach (var item in bytesPerTick)
                 {
                     int timeTick;
                     if ((timeTick = item.Key) >= limitMinTimeTick) break;
                     removeList.Add(timeTick);
-                    this.requestAdvisor -= item.Value;
+                    this.bytesInWindow -= item.Value;
                 }
                 foreach (var item in removeList)
                 {
-                    templateAdvisor.Remove(item);
+                    bytesPerTick.Remove(item);
                 }
-                if (templateAdvisor.ContainsKey(curTimeTick))
-                    templateAdvisor[(int)curTimeTick] = templateAdvisor[(int)curTimeTick] + indexOf_asset;
+                if (bytesPerTick.ContainsKey(curTimeTick))
+                    bytesPerTick[(int)curTimeTick] = bytesPerTick[(int)curTimeTick] + bytes;
                 else
-                    templateAdvisor[(int)curTimeTick] = indexOf_asset;
+                    bytesPerTick[(int)curTimeTick] = bytes;
                 
                 int toTimeTick = curTimeTick;
-                int fromTimeTick = templateAdvisor.ElementAt(0).Key;
+                int fromTimeTick = bytesPerTick.ElementAt(0).Key;
 
                 var timeElapseMs = toTimeTick - fromTimeTick;
 
                 if (timeElapseMs <= 0) return;
-                if (requestAdvisor * 1000 / (long)timeElapseMs <= _SystemAdvisor) return;
-                var needSleepTimeMs = (int)(requestAdvisor * 1000 / _SystemAdvisor - timeElapseMs);
+                if (bytesInWindow * 1000 / (long)timeElapseMs <= bytesPerSecond) return;
+                var needSleepTimeMs = (int)(bytesInWindow * 1000 / bytesPerSecond - timeElapseMs);
 
-                int maxSleepTimeMs = (int)(_ImporterAdvisor * 1000 / _SystemAdvisor);
+                int maxSleepTimeMs = (int)(maxBurst * 1000 / bytesPerSecond);
 
                 if (needSleepTimeMs > maxSleepTimeMs && maxSleepTimeMs > 0)
                     needSleepTimeMs = maxSleepTimeMs;

@@ -11,7 +11,7 @@ namespace Renci.Schemes
     internal class UploadPartList
     {
         // Fields
-        private List<Renci.Instances.UploadPart> valRegistry;
+        private List<Renci.Instances.UploadPart> m_Parts;
 
         // Methods
         public UploadPartList()
@@ -19,17 +19,17 @@ namespace Renci.Schemes
             this.List = new List<Renci.Instances.UploadPart>();
         }
 
-        public void AddRange(List<Renci.Instances.UploadPart> res)
+        public void AddRange(List<Renci.Instances.UploadPart> parts)
         {
-            foreach (Renci.Instances.UploadPart instance in res)
+            foreach (Renci.Instances.UploadPart instance in parts)
             {
                 this.Add(instance);
             }
         }
 
-        public void AddFromJson(string spec)
+        public void AddFromJson(string json)
         {
-            Renci.Instances.UploadPart info = Renci.Instances.UploadPart.FromJson(spec);
+            Renci.Instances.UploadPart info = Renci.Instances.UploadPart.FromJson(json);
             this.Add(info);
         }
 
@@ -45,10 +45,10 @@ namespace Renci.Schemes
         /// True when a part starting at the given offset has already been recorded, which lets an
         /// upload skip it.
         /// </summary>
-        public bool ContainsOffset(long version_i)
+        public bool ContainsOffset(long offset)
         {
             return this.List.Any(delegate(Renci.Instances.UploadPart c) {
-                return c.offset == version_i;
+                return c.offset == offset;
             });
         }
 
@@ -58,12 +58,12 @@ namespace Renci.Schemes
             return this.List.Sum(c => c.size);
         }
 
-        public string ToCommitJson(DateTime config)
+        public string ToCommitJson(DateTime modified)
         {
             string str = "{\"parts\": [";
             // The timestamp is written in local time with its UTC offset, for example
             // 2024-03-05T14:07:09+01:00.
-            string str2 = "], \"attributes\": {\"content_modified_at\":\"" + config.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture) + "\"} }";
+            string str2 = "], \"attributes\": {\"content_modified_at\":\"" + modified.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture) + "\"} }";
             // Sorting by offset puts the parts in file order, whatever order they finished in.
             this.List.Sort();
             bool flag = true;
@@ -82,7 +82,7 @@ namespace Renci.Schemes
         }
 
         // Properties
-        public List<Renci.Instances.UploadPart> List { get { return this.valRegistry; } private set { this.valRegistry = value; } }
+        public List<Renci.Instances.UploadPart> List { get { return this.m_Parts; } private set { this.m_Parts = value; } }
 
     }
 }

@@ -7,12 +7,12 @@ namespace Renci.Writers
 {
     class EncryptingStream : Stream
     {
-        private Stream _StateInstance;
-        private bool m_SpecificationInstance;
-        private string _ItemInstance;
-        private byte[] m_BroadcasterInstance;
-        private MemoryStream _IssuerInstance;
-        private Common.AesCtrTransform connectionInstance;
+        private Stream _source;
+        private bool _encrypt;
+        private string _password;
+        private byte[] _key;
+        private MemoryStream _header;
+        private Common.AesCtrTransform _cipher;
 
         public override bool CanRead => true;
 
@@ -28,7 +28,7 @@ namespace Renci.Writers
 
         public override long Length
         {
-            get { return 96L + _StateInstance.Length; }
+            get { return 96L + _source.Length; }
         }
 
         public override void Flush()
@@ -40,140 +40,140 @@ namespace Renci.Writers
         {
             get
             {
-                long _EventInstance = 0;
+                long position = 0;
 
-                if (_IssuerInstance != null)
-                    _EventInstance = _IssuerInstance.Position;
+                if (_header != null)
+                    position = _header.Position;
 
-                if (_StateInstance != null)
-                    _EventInstance += _StateInstance.Position;
+                if (_source != null)
+                    position += _source.Position;
 
-                return _EventInstance;
+                return position;
             }
             set { throw new NotImplementedException(); }
         }
 
-        public override void SetLength(long valuePosition)
+        public override void SetLength(long value)
         {
             throw new NotImplementedException();
         }
 
-        public override void Write(byte[] init, int b, int position_pool)
+        public override void Write(byte[] buffer, int offset, int count)
         {
             throw new NotImplementedException();
         }
 
-        public override long Seek(long end_init, SeekOrigin vis)
+        public override long Seek(long offset, SeekOrigin origin)
         {
             throw new NotImplementedException();
         }
 
-        public void DefineParser()
+        public void Rewind()
         {
-            _StateInstance.Seek(0, SeekOrigin.Begin);
+            _source.Seek(0, SeekOrigin.Begin);
 
-            CloneParser();
+            InitCipher();
         }
 
-        public bool SearchParser()
+        public bool CanRewind()
         {
-            return _StateInstance?.CanSeek ?? false;
+            return _source?.CanSeek ?? false;
         }
 
-        public EncryptingStream(Stream setup, bool isvisitor, string role)
+        public EncryptingStream(Stream source, bool encrypt, string password)
         {
-            _StateInstance = setup;
-            m_SpecificationInstance = isvisitor;
-            _ItemInstance = role;
+            _source = source;
+            _encrypt = encrypt;
+            _password = password;
 
-            CloneParser();
+            InitCipher();
         }
 
-        private void CloneParser()
+        private void InitCipher()
         {
-            if (m_SpecificationInstance)
+            if (_encrypt)
             {
-                var _ReferenceInstance = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+                var salt = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
-                var definerKey = new PasswordDeriveBytes(_ItemInstance, _ReferenceInstance);
-                m_BroadcasterInstance = definerKey.GetBytes(32);
+                var keyDerivation = new PasswordDeriveBytes(_password, salt);
+                _key = keyDerivation.GetBytes(32);
 
-                var invoker = new byte[] { m_BroadcasterInstance[2], m_BroadcasterInstance[1], m_BroadcasterInstance[4], m_BroadcasterInstance[3], m_BroadcasterInstance[5], m_BroadcasterInstance[6], m_BroadcasterInstance[7], m_BroadcasterInstance[8], 0, 0, 0, 0, 0, 0, 0, 0 };
+                var nonce = new byte[] { _key[2], _key[1], _key[4], _key[3], _key[5], _key[6], _key[7], _key[8], 0, 0, 0, 0, 0, 0, 0, 0 };
 
-                connectionInstance = new Common.AesCtrTransform(m_BroadcasterInstance, invoker);
+                _cipher = new Common.AesCtrTransform(_key, nonce);
 
-                InsertParser();
+                WriteHeader();
             }
         }
 
-        private void InsertParser()
+        private void WriteHeader()
         {
-            _IssuerInstance = new MemoryStream();
-            var writer = new BinaryWriter(_IssuerInstance);
+            _header = new MemoryStream();
+            var writer = new BinaryWriter(_header);
 
             const long magic = 58261948629778432L;
             writer.Write(magic);
 
             writer.Write(1L);
 
-            var writer_const = RandomNumberGenerator.Create();
+            var rng = RandomNumberGenerator.Create();
             var provider = new byte[64];
-            writer_const.GetBytes(provider);
+            rng.GetBytes(provider);
 
-            var reader = connectionInstance.Transform(provider);
-            writer.Write(reader);
+            var encrypted = _cipher.Transform(provider);
+            writer.Write(encrypted);
 
-            var arg = new MD5CryptoServiceProvider();
-            var args = arg.ComputeHash(provider, 0, provider.Length);
+            var md5 = new MD5CryptoServiceProvider();
+            var hash = md5.ComputeHash(provider, 0, provider.Length);
 
-            writer.Write(args);
+            writer.Write(hash);
 
-            _IssuerInstance.Seek(0L, SeekOrigin.Begin);
+            _header.Seek(0L, SeekOrigin.Begin);
         }
 
-        public override int Read(byte[] info, int indexOf_b, int consumersize)
+        public override int Read(byte[] buffer, int offset, int count)
         {
-            if (!m_SpecificationInstance)
-                return _StateInstance.Read(info, indexOf_b, consumersize);
+            if (!_encrypt)
+                return _source.Read(buffer, offset, count);
 
-            int read_m;
+            int read;
 
-            if (_IssuerInstance != null && (_IssuerInstance.Position < _IssuerInstance.Length))
+            if (_header != null && (_header.Position < _header.Length))
             {
-                read_m = _IssuerInstance.Read(info, indexOf_b, consumersize);
+                read = _header.Read(buffer, offset, count);
 
-                if ((_IssuerInstance.Position >= _IssuerInstance.Length) && (read_m < consumersize))
-                    return read_m + Read(info, indexOf_b + read_m, (consumersize - read_m));
+                if ((_header.Position >= _header.Length) && (read < count))
+                    return read + Read(buffer, offset + read, (count - read));
 
-                return read_m;
+                return read;
             }
 
-            var provider = new byte[consumersize];
+            var provider = new byte[count];
             byte[] copyArray;
 
-            if ((read_m = _StateInstance.Read(provider, 0, consumersize)) < consumersize)
+            if ((read = _source.Read(provider, 0, count)) < count)
             {
-                copyArray = new byte[read_m];
+                copyArray = new byte[read];
 
-                Buffer.BlockCopy(provider, 0, copyArray, 0, read_m);
+                Buffer.BlockCopy(provider, 0, copyArray, 0, read);
 
                 provider = copyArray;
             }
 
-            copyArray = connectionInstance.Transform(provider);
+            copyArray = _cipher.Transform(provider);
 
-            Buffer.BlockCopy(copyArray, 0, info, indexOf_b, read_m);
+            Buffer.BlockCopy(copyArray, 0, buffer, offset, read);
 
-            return read_m;
+            return read;
         }
 
         public override void Close()
         {
-            if (_IssuerInstance != null)
-                _IssuerInstance.Close();
+            if (_header != null)
+                _header.Close();
 
-            if (_StateInstance != null)
-                _StateInstance.Close();
+            if (_source != null)
+                _source.Close();
         }
     }
 }
