@@ -5,13 +5,13 @@ using Renci.Common;
 namespace AirExplorer.Classes
 {
     /// <summary>
-    /// Wraps ConfigurationStrategy so the rounded text box can sit on a ToolStrip. Every member
+    /// Wraps RoundedTextBox so the rounded text box can sit on a ToolStrip. Every member
     /// forwards to the hosted control.
     /// </summary>
     public class SchemaAnnotationClass : ToolStripControlHost
 
     {
-        public SchemaAnnotationClass() : base(new ConfigurationStrategy())
+        public SchemaAnnotationClass() : base(new RoundedTextBox())
 
         {
 
@@ -32,14 +32,14 @@ namespace AirExplorer.Classes
         public Color CompareAdapter()
 
         {
-            return LoginAdapter().CollectStatus();
+            return LoginAdapter().GetBorderColor();
 
         }
 
         public void CallAdapter(Color color)
 
         {
-            LoginAdapter().RemoveStatus(color);
+            LoginAdapter().SetBorderColor(color);
             LoginAdapter().Invalidate();
 
         }
@@ -47,14 +47,14 @@ namespace AirExplorer.Classes
         public int PrintAdapter()
 
         {
-            return LoginAdapter().CountStatus();
+            return LoginAdapter().GetBorderWidth();
 
         }
 
         public void InitAdapter(int offset_setup)
 
         {
-            LoginAdapter().RevertStatus(offset_setup);
+            LoginAdapter().SetBorderWidth(offset_setup);
             LoginAdapter().Invalidate();
 
         }
@@ -62,12 +62,12 @@ namespace AirExplorer.Classes
         /// <summary>
         /// Ignores the proposed size and always reports the hosted control's stored preferred size.
         /// </summary>
-        public override Size GetPreferredSize(Size info) => LoginAdapter().ConcatAdapter();
+        public override Size GetPreferredSize(Size info) => LoginAdapter().GetStoredPreferredSize();
 
         /// <summary>
-        /// This cast relies on the constructor always passing a ConfigurationStrategy. Any other
+        /// This cast relies on the constructor always passing a RoundedTextBox. Any other
         /// hosted control would make it null.
         /// </summary>
-        private ConfigurationStrategy LoginAdapter() => Control as ConfigurationStrategy;
+        private RoundedTextBox LoginAdapter() => Control as RoundedTextBox;
     }
 }

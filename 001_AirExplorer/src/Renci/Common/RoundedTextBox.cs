@@ -10,100 +10,100 @@ namespace Renci.Common
     /// panel's size is derived from the border width and the stored preferred size, not set
     /// directly.
     /// </summary>
-    public class ConfigurationStrategy : Panel
+    public class RoundedTextBox : Panel
 
     {
-        private TextBox eventStrategy;
-        private int m_ConsumerStrategy = 1;
-        private Color printerStrategy = Color.Black;
-        private int attrStrategy = 1;
-        private Size _ExceptionStrategy = new Size(200, 23);
+        private TextBox textBox;
+        private int cornerRadius = 1;
+        private Color borderColor = Color.Black;
+        private int borderWidth = 1;
+        private Size preferredSize = new Size(200, 23);
 
-        public TextBox TextBox => eventStrategy;
+        public TextBox TextBox => textBox;
 
         public int CornerRadius
         {
-            get { return m_ConsumerStrategy; }
+            get { return cornerRadius; }
             // Layout is recomputed before Invalidate so the repaint uses the new bounds. The same
             // order is kept in every setter.
             set
             {
-                m_ConsumerStrategy = value;
-                ForgotStatus();
+                cornerRadius = value;
+                UpdateLayout();
                 Invalidate();
             }
         }
 
-        public Color CollectStatus() => printerStrategy;
+        public Color GetBorderColor() => borderColor;
 
-        public void RemoveStatus( Color last)
+        public void SetBorderColor( Color last)
 
         {
 
-            printerStrategy = last;
-            ForgotStatus();
+            borderColor = last;
+            UpdateLayout();
             Invalidate();
 
         }
 
-        public int CountStatus() => attrStrategy;
+        public int GetBorderWidth() => borderWidth;
         
-        public void RevertStatus(int start_setup)
+        public void SetBorderWidth(int start_setup)
 
         {
-            attrStrategy = start_setup;
-            ForgotStatus();
+            borderWidth = start_setup;
+            UpdateLayout();
             Invalidate();
         }
 
-        public Size ConcatAdapter() => _ExceptionStrategy;
+        public Size GetStoredPreferredSize() => preferredSize;
 
-        public void PushAdapter(Size v)
+        public void SetStoredPreferredSize(Size v)
 
         {
 
-            _ExceptionStrategy = v;
-            ForgotStatus();
+            preferredSize = v;
+            UpdateLayout();
             Invalidate();
 
         }
 
-        public ConfigurationStrategy()
+        public RoundedTextBox()
         {
-            // The inner TextBox must exist before ForgotStatus runs, because that method reads its
+            // The inner TextBox must exist before UpdateLayout runs, because that method reads its
             // Height.
-            eventStrategy = new TextBox();
-            Controls.Add(eventStrategy);
-            ForgotStatus();
+            textBox = new TextBox();
+            Controls.Add(textBox);
+            UpdateLayout();
 
         }
 
-        private void ForgotStatus()
+        private void UpdateLayout()
         {
             // Centers the TextBox vertically in the preferred height. For example, a height of 23
             // and a TextBox height of 20 give Floor(11.5 - 10) = 1.
-            double dteventStrategy = Math.Floor(_ExceptionStrategy.Height / 2.0 - eventStrategy.Height / 2.0);
+            double dteventStrategy = Math.Floor(preferredSize.Height / 2.0 - textBox.Height / 2.0);
 
-            eventStrategy.BackColor = Color.White;
-            eventStrategy.BorderStyle = BorderStyle.None;
-            eventStrategy.Multiline = false;
-            eventStrategy.Top = (int)dteventStrategy;
+            textBox.BackColor = Color.White;
+            textBox.BorderStyle = BorderStyle.None;
+            textBox.Multiline = false;
+            textBox.Top = (int)dteventStrategy;
             // The TextBox is inset by the border width plus 2 px on the left. Its width leaves the
             // border on both sides plus 2 px. For example, 200 - 1*2 - 2 = 196.
-            eventStrategy.Left = CountStatus() + 2;
-            eventStrategy.Width = _ExceptionStrategy.Width - (CountStatus() * 2) - 2;
+            textBox.Left = GetBorderWidth() + 2;
+            textBox.Width = preferredSize.Width - (GetBorderWidth() * 2) - 2;
 
             // The final Height comes from the TextBox plus the border on top and bottom, not from
             // the stored preferred height. For example, 20 + 1*2 = 22.
-            Height = (int)(eventStrategy.Height + CountStatus() * 2);
-            Width = (int)(_ExceptionStrategy.Width);
+            Height = (int)(textBox.Height + GetBorderWidth() * 2);
+            Width = (int)(preferredSize.Width);
         }
 
         protected override void OnPaint(PaintEventArgs key)
         {
             // With a zero or negative radius or border width, nothing is drawn and only the base
             // painting runs.
-            if (m_ConsumerStrategy > 0 && attrStrategy > 0)
+            if (cornerRadius > 0 && borderWidth > 0)
             {
                 Graphics branchStrategy = key.Graphics;
                 branchStrategy.SmoothingMode = SmoothingMode.AntiAlias;
@@ -112,17 +112,17 @@ namespace Renci.Common
                 
                 // The rectangle shrinks by the border width so the pen stroke on the right and
                 // bottom edges stays inside the client area.
-                Rectangle bounds = new Rectangle(mask.X, mask.Y, mask.Width - CountStatus(), mask.Height - CountStatus());
+                Rectangle bounds = new Rectangle(mask.X, mask.Y, mask.Width - GetBorderWidth(), mask.Height - GetBorderWidth());
 
                 // The fill uses the TextBox's back color so the rounded area matches the text
                 // field. The fill comes first so the border is drawn over its edge.
-                using (Brush backgroundBrush = new SolidBrush(eventStrategy.BackColor))
+                using (Brush backgroundBrush = new SolidBrush(textBox.BackColor))
                 {
-                    RunStatus(branchStrategy, backgroundBrush, bounds, CornerRadius);
+                    FillRoundedRectangle(branchStrategy, backgroundBrush, bounds, CornerRadius);
                 }
-                using (Pen borderPen = new Pen(CollectStatus(), CountStatus()))
+                using (Pen borderPen = new Pen(GetBorderColor(), GetBorderWidth()))
                 {
-                    ComputeStatus(branchStrategy, borderPen, bounds, CornerRadius);
+                    DrawRoundedRectangle(branchStrategy, borderPen, bounds, CornerRadius);
                 }
             }
             // Base painting runs last, so Paint event handlers draw over the border.
@@ -133,7 +133,7 @@ namespace Renci.Common
         /// Builds a closed rounded-rectangle path. The last argument is the corner radius, so each
         /// arc is 2*radius wide. The caller owns the returned path and disposes it.
         /// </summary>
-        private GraphicsPath InterruptStatus(int info_size, int pred_count, int length_util, int info2high, float def3)
+        private GraphicsPath CreateRoundedRectanglePath(int info_size, int pred_count, int length_util, int info2high, float def3)
         {
             GraphicsPath control = new GraphicsPath();
 
@@ -150,32 +150,32 @@ namespace Renci.Common
             return control;
         }
 
-        private void ComputeStatus(Graphics reference, Pen connection, Rectangle control, float ivk2)
+        private void DrawRoundedRectangle(Graphics reference, Pen connection, Rectangle control, float ivk2)
         {
-            GraphicsPath path = InterruptStatus(control.X, control.Y, control.Width, control.Height, ivk2);
+            GraphicsPath path = CreateRoundedRectanglePath(control.X, control.Y, control.Width, control.Height, ivk2);
             reference.DrawPath(connection, path);
             path.Dispose();
         }
 
-        private void ReadStatus(Graphics config, Pen caller, int sumtag, int ivk2_High, int connection3_Position, int flags_param4, float item5)
+        private void DrawRoundedRectangle(Graphics config, Pen caller, int sumtag, int ivk2_High, int connection3_Position, int flags_param4, float item5)
 
         {
-            GraphicsPath path = InterruptStatus(sumtag, ivk2_High, connection3_Position, flags_param4, item5);
+            GraphicsPath path = CreateRoundedRectanglePath(sumtag, ivk2_High, connection3_Position, flags_param4, item5);
             config.DrawPath(caller, path);
             path.Dispose();
         }
 
-        private void CancelStatus(Graphics asset, Brush result, int util_offset, int last2, int sum_pred3, int ivk4low, float t5)
+        private void FillRoundedRectangle(Graphics asset, Brush result, int util_offset, int last2, int sum_pred3, int ivk4low, float t5)
 
         {
-            GraphicsPath path = InterruptStatus(util_offset, last2, sum_pred3, ivk4low, t5);
+            GraphicsPath path = CreateRoundedRectanglePath(util_offset, last2, sum_pred3, ivk4low, t5);
             asset.FillPath(result, path);
             path.Dispose();
         }
 
-        private void RunStatus(Graphics v, Brush token, Rectangle template, float attr2)
+        private void FillRoundedRectangle(Graphics v, Brush token, Rectangle template, float attr2)
         {
-            GraphicsPath path = InterruptStatus(template.X, template.Y, template.Width, template.Height, attr2);
+            GraphicsPath path = CreateRoundedRectanglePath(template.X, template.Y, template.Width, template.Height, attr2);
             v.FillPath(token, path);
             path.Dispose();
         }
