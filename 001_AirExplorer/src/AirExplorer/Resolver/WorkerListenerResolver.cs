@@ -222,12 +222,12 @@ namespace AirExplorer.Resolver {
             } else if (commandName == "download") {
                 res = ReaderInterpreterListener.CloneItem(argument1, argument2, argument3, argument4);
             } else if (commandName == "transfer") {
-                res = ValRequest.SelectItem(argument1, argument2, argument3, argument4, conflictOption, argument5);
+                res = TransferCommand.TransferItem(argument1, argument2, argument3, argument4, conflictOption, argument5);
             } else if (commandName == "accounts") {
                 setupLoggingLevel2 = false;
                 res = PolicyListenerResolver.ReadSpecification(argument1);
             } else if (commandName == "delete") {
-                res = FactoryModelSchema.AssetItem(argument1, argument2);
+                res = DeleteCommand.DeleteItem(argument1, argument2);
             } else if (commandName == "rename") {
                 res = StubRequest.PrintItem(argument1, argument2, argument3);
             } else if (commandName == "copy") {
@@ -237,7 +237,7 @@ namespace AirExplorer.Resolver {
             } else if (commandName == "mkdir") {
                 res = InterceptorTokenLicense.CompareItem(argument1, argument2);
             } else if (commandName == "dir") {
-                res = ComparatorRequest.LogoutItem(argument1, argument2, argument3, argument4);
+                res = DirectoryCommand.ListItems(argument1, argument2, argument3, argument4);
             } else if (commandName == "quota") {
                 res = IndexerRequest.IncludeItem(argument1);
             } else if (commandName == "startsync") {

@@ -25,9 +25,9 @@ namespace AirExplorer.Structs
 
 			rows.Add (new string[] { AirExplorer.Listeners.StructInterpreterListener.Name, AirExplorer.Listeners.StructInterpreterListener.Description });
 			
-			rows.Add (new string[] { Renci.Schemes.FactoryModelSchema.Name, Renci.Schemes.FactoryModelSchema.Description });
+			rows.Add (new string[] { Renci.Schemes.DeleteCommand.Name, Renci.Schemes.DeleteCommand.Description });
 			
-			rows.Add (new string[] { Renci.Common.ComparatorRequest.Name, Renci.Common.ComparatorRequest.Description });
+			rows.Add (new string[] { Renci.Common.DirectoryCommand.Name, Renci.Common.DirectoryCommand.Description });
 			
 			rows.Add (new string[] { AirExplorer.Listeners.ReaderInterpreterListener.Name, AirExplorer.Listeners.ReaderInterpreterListener.Description });
 		
@@ -43,7 +43,7 @@ namespace AirExplorer.Structs
 			
 			rows.Add (new string[] { CloudSyncCli.SyncCommand.CommandName, CloudSyncCli.SyncCommand.Description });
 			
-			rows.Add (new string[] { Renci.Schemes.ValRequest.Name, Renci.Schemes.ValRequest.Description });
+			rows.Add (new string[] { Renci.Schemes.TransferCommand.Name, Renci.Schemes.TransferCommand.Description });
 			
 			rows.Add (new string[] { AirExplorer.Serialization.MerchantDispatcherSerializer.Name, AirExplorer.Serialization.MerchantDispatcherSerializer.Description });
 			

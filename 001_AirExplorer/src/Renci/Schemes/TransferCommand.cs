@@ -11,7 +11,7 @@ using CloudClient.CmdLine;
 
 namespace Renci.Schemes
 {
-    class ValRequest
+    class TransferCommand
     {
         public static string Description = "Transfers a file from one cloud to another.";
         public static string Name = "transfer";
@@ -20,7 +20,7 @@ namespace Renci.Schemes
         /// Returns OK unless resolution, encryption setup or the transfer fails. The result of the
         /// transfer itself comes from RemoveSpecification.
         /// </summary>
-        public static CmdError SelectItem(string asset, string ivk, string filter, string ivk2, string second3, string caller4)
+        public static CmdError TransferItem(string asset, string ivk, string filter, string ivk2, string second3, string caller4)
         {
             var returnCode = CmdError.OK;
             if (!String.IsNullOrEmpty(ivk) && !String.IsNullOrEmpty(asset) && !String.IsNullOrEmpty(filter) && !String.IsNullOrEmpty(ivk2))

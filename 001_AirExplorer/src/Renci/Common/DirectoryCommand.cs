@@ -9,12 +9,12 @@ namespace Renci.Common
 	/// <summary>
 	/// Command-line "dir": lists one folder, or the whole tree below it when "/s" is given.
 	/// </summary>
-	class ComparatorRequest
+	class DirectoryCommand
 	{
 
 		public static string Description = "Lists all the files and folders in a cloud server folder.";
 		public static string Name = "dir";
-		public static CloudClient.CmdLine.CmdError LogoutItem (string arg1, string arg2, string arg3, string arg4)
+		public static CloudClient.CmdLine.CmdError ListItems (string arg1, string arg2, string arg3, string arg4)
 		{
 			CloudClient.CmdLine.CmdError lError = CloudClient.CmdLine.CmdError.OK;
 

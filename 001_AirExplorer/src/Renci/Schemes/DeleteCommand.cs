@@ -6,12 +6,12 @@ namespace Renci.Schemes
 	/// <summary>
 	/// Command-line "delete": removes the file or folder at a path in the named cloud account.
 	/// </summary>
-	class FactoryModelSchema
+	class DeleteCommand
 	{
 
 		public static string Description = "Deletes a file or a folder in a cloud server.";
 		public static string Name = "delete";
-		public static CloudClient.CmdLine.CmdError AssetItem (string arg1, string arg2)
+		public static CloudClient.CmdLine.CmdError DeleteItem (string arg1, string arg2)
 		{
 			CloudClient.CmdLine.CmdError lError = CloudClient.CmdLine.CmdError.OK;
 			
