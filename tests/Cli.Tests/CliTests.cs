@@ -462,7 +462,7 @@ namespace Cli.Tests
             BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.AddOrReplace(entry);
             BBOOKGPEGMDOOCKGDFEHJHPPLIKHLAPMJGAC.SyncTaskManager.Instance.Save();
             var task = new Renci.Consumers.ScheduledTask { Operation = Renci.Consumers.ScheduledTask.OperationTypes.Sync };
-            task.StartCreator("planned");
+            task.SetSyncName("planned");
             string line = (string)typeof(Renci.Consumers.ScheduledTask).GetMethod("BuildArguments", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(task, null);
             var r = Run(AppInfo.SplitArguments(line));
             Assert.True(r.Code == 0, r.Output);

@@ -117,8 +117,8 @@ namespace Scheduler.Tests
         /// <summary>The scheduled program's arguments as the command-line program decodes them.</summary>
         static string Decoded(Task task)
         {
-            string[] arguments = ScheduledTask.InsertCreator(((ExecAction)task.Definition.Actions[0]).Arguments).ToArray();
-            return string.Join("|", ScheduledTask.CalcCreator(arguments[1], arguments[2]));
+            string[] arguments = ScheduledTask.SplitArguments(((ExecAction)task.Definition.Actions[0]).Arguments).ToArray();
+            return string.Join("|", ScheduledTask.DecodeArguments(arguments[1], arguments[2]));
         }
 
         static string Rows(FormSchedule view)
@@ -161,7 +161,7 @@ namespace Scheduler.Tests
             Task task = Stored("Nightly");
             Console.WriteLine("decoded " + Decoded(task));
             ScheduledTask loaded = new ScheduledTask(task);
-            Console.WriteLine("loaded " + loaded.Operation + " " + loaded.StopCreator() + " " + loaded.Enabled);
+            Console.WriteLine("loaded " + loaded.Operation + " " + loaded.GetSyncName() + " " + loaded.Enabled);
         }
 
         /// <summary>Behind the licence check: an upload to the FTP server's Backups folder run by the window's queue; "Schedule this
@@ -207,7 +207,7 @@ namespace Scheduler.Tests
             }
             ICloudFile file = Kernel.Instance.GetOrCreateManager(other).GetFolder("ROOT/Backups").GetFileByName(Path.GetFileName(local));
             ScheduledTask copy = ScheduledTask.From(QueuedTransfers.CopyFile(manager, file, manager.GetFolder("ROOT/Backups")));
-            Console.WriteLine("copy from other " + (copy.FlushCreator() == other.Id) + " to " + (copy.PublishCreator() == account.Id));
+            Console.WriteLine("copy from other " + (copy.GetSourceAccountId() == other.Id) + " to " + (copy.GetDestinationAccountId() == account.Id));
             window.Close();
         }
 
@@ -330,15 +330,15 @@ namespace Scheduler.Tests
             foreach (uint[] pair in new[] { new uint[] { 0, 5 }, new uint[] { 5, 0 }, new uint[] { 5, 7 }, new uint[] { 5, 5 } })
             {
                 ScheduledTask task = new ScheduledTask { Name = "Copy " + pair[0] + " " + pair[1], Overwrite = pair[0] != 5 || pair[1] != 5 };
-                task.AddCreator(pair[0]);
-                task.TestCreator(pair[1]);
-                task.ValidateCreator("/from");
-                task.AwakeCreator("/to");
-                task.SortCreator(true);
-                Console.WriteLine("saved " + task.CreateCreator() + " " + Decoded(Stored(task.Name)));
+                task.SetSourceAccountId(pair[0]);
+                task.SetDestinationAccountId(pair[1]);
+                task.SetSource("/from");
+                task.SetDestination("/to");
+                task.SetInteractiveLogon(true);
+                Console.WriteLine("saved " + task.Save() + " " + Decoded(Stored(task.Name)));
             }
-            string[] arguments = ScheduledTask.InsertCreator(((ExecAction)Stored("Copy 0 5").Definition.Actions[0]).Arguments).ToArray();
-            Console.WriteLine("edited " + (ScheduledTask.CalcCreator(ScheduledTask.InsertCreator(((ExecAction)Stored("Copy 5 0").Definition.Actions[0]).Arguments).ToArray()[1], arguments[2]) == null));
+            string[] arguments = ScheduledTask.SplitArguments(((ExecAction)Stored("Copy 0 5").Definition.Actions[0]).Arguments).ToArray();
+            Console.WriteLine("edited " + (ScheduledTask.DecodeArguments(ScheduledTask.SplitArguments(((ExecAction)Stored("Copy 5 0").Definition.Actions[0]).Arguments).ToArray()[1], arguments[2]) == null));
 
             using (OnDialogs(form =>
             {
@@ -359,9 +359,9 @@ namespace Scheduler.Tests
             using (OnDialogs(form => false))
             {
                 ScheduledTask logon = new ScheduledTask { Name = "At logon", Operation = ScheduledTask.OperationTypes.Sync };
-                logon.StartCreator("Photos");
+                logon.SetSyncName("Photos");
                 logon.Trigger = new LogonTrigger();
-                Console.WriteLine("logon saved " + logon.CreateCreator() + " " + Stored("At logon").Definition.Principal.LogonType);
+                Console.WriteLine("logon saved " + logon.Save() + " " + Stored("At logon").Definition.Principal.LogonType);
             }
         }
 

@@ -286,41 +286,41 @@ namespace AirExplorer.Annotations
             // Accounts are selected before any path is filled in, because selecting a different
             // account clears its path box (see AccountMenuItem_Click). Reversing the order would
             // blank the loaded paths.
-            SelectAccount(menuButtonSource, def.FlushCreator());
-            SelectAccount(menuButtonDestination, def.PublishCreator());
+            SelectAccount(menuButtonSource, def.GetSourceAccountId());
+            SelectAccount(menuButtonDestination, def.GetDestinationAccountId());
             // The zip source menu holds only the local computer entry (localOnly), so id 0 is the
             // only valid choice.
             SelectAccount(menuButtonSourceZip, 0u);
-            SelectAccount(menuButtonDestinationZip, def.PublishCreator());
+            SelectAccount(menuButtonDestinationZip, def.GetDestinationAccountId());
             comboBoxOperation.SelectedValue = def.Operation;
             if (def.Operation == ScheduledTask.OperationTypes.Copy)
             {
-                textBoxSourcePath.Text = def.DisableCreator();
-                textBoxDestinationPath.Text = def.VisitCreator();
+                textBoxSourcePath.Text = def.GetSource();
+                textBoxDestinationPath.Text = def.GetDestination();
             }
             else if (def.Operation == ScheduledTask.OperationTypes.ZipUpload)
             {
-                textBoxSourceZip.Text = def.DisableCreator();
-                textBoxDestinationZip.Text = def.VisitCreator();
-                zipOptions.ConcatExporter(def.NewCustomer());
-                zipOptions.Password = def.IncludeCustomer();
+                textBoxSourceZip.Text = def.GetSource();
+                textBoxDestinationZip.Text = def.GetDestination();
+                zipOptions.ConcatExporter(def.GetCompressionLevel());
+                zipOptions.Password = def.GetZipPassword();
             }
             checkBoxEnableLog.Checked = def.EnableLog;
-            textBoxLogLocation.Text = def.PostCreator();
+            textBoxLogLocation.Text = def.GetLogFile();
             textBoxSchedule.Text = def.Trigger?.ToString();
-            textBoxNextExecutionTime.Text = ScheduledTask.FindCreator(def.PopCustomer());
-            textBoxLastExecutionTime.Text = ScheduledTask.FindCreator(def.UpdateCustomer());
+            textBoxNextExecutionTime.Text = ScheduledTask.FormatRunTime(def.GetNextRunTime());
+            textBoxLastExecutionTime.Text = ScheduledTask.FormatRunTime(def.GetLastRunTime());
             checkBoxOverwrite.Checked = def.Overwrite;
             textBoxName.Text = def.Name;
-            textBoxSync.Text = def.StopCreator();
+            textBoxSync.Text = def.GetSyncName();
             checkBoxTaskEnabled.Checked = def.Enabled;
-            radioButtonNotLoggedOn.Checked = def.MoveCreator();
-            radioButtonOnlyLoggedOn.Checked = !def.MoveCreator();
-            textBoxReportFile.Text = def.CheckCreator();
-            checkBoxSaveReport.Checked = def.CancelCreator();
+            radioButtonNotLoggedOn.Checked = def.GetInteractiveLogon();
+            radioButtonOnlyLoggedOn.Checked = !def.GetInteractiveLogon();
+            textBoxReportFile.Text = def.GetReportFile();
+            checkBoxSaveReport.Checked = def.GetCreateReport();
             checkBoxEmail.Checked = def.SendEmail;
-            checkBoxEncrypt.Checked = def.AssetCustomer() > 0;
-            encryptionMode = def.AssetCustomer();
+            checkBoxEncrypt.Checked = def.GetEncryptionMode() > 0;
+            encryptionMode = def.GetEncryptionMode();
             encryptionPassword = def.EncryptionPassword;
             // The handler is attached only after Checked has been set from the task. Attaching it
             // earlier would open the password dialog while a task is just being loaded.
@@ -328,22 +328,22 @@ namespace AirExplorer.Annotations
             comboBoxTaskPriority.SelectedValue = def.Priority;
             // The box is shown ticked only when the limit flag is set and a limit value is also
             // stored.
-            checkBoxLimitBandWidth.Checked = def.ConcatCustomer() ? !string.IsNullOrEmpty(def.LoginCustomer()) : false;
+            checkBoxLimitBandWidth.Checked = def.GetLimitSpeed() ? !string.IsNullOrEmpty(def.GetSpeedLimit()) : false;
             // A command starting with "net use" is shown as a localized description rather than as
             // raw text. Any other command has its doubled quotes collapsed for display, e.g.
             // ""C:\a b"" becomes "C:\a b".
-            if (def.RemoveCreator() != null && def.RemoveCreator().StartsWith("net use"))
+            if (def.GetPreCommand() != null && def.GetPreCommand().StartsWith("net use"))
             {
                 textBoxRunSysCommand.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
             }
             else
             {
-                textBoxRunSysCommand.Text = def.RemoveCreator()?.Replace("\"\"", "\"");
+                textBoxRunSysCommand.Text = def.GetPreCommand()?.Replace("\"\"", "\"");
             }
             task = def;
             try
             {
-                if (!string.IsNullOrEmpty(def.PostCreator()))
+                if (!string.IsNullOrEmpty(def.GetLogFile()))
                 {
                     // A log file that is missing or unreadable leaves the log view empty instead
                     // of failing the load.
@@ -386,20 +386,20 @@ namespace AirExplorer.Annotations
             // The "yyyMMdd" pattern gives a four-digit year for any year from 1000 on, so the
             // stamp is always eight digits. For example, 5 March 2024 becomes "20240305". That
             // width matches the "????????" wildcard used further down.
-            string text = task.PostCreator().Replace("{DATE}", DateTime.Now.ToString("yyyMMdd", CultureInfo.InvariantCulture));
+            string text = task.GetLogFile().Replace("{DATE}", DateTime.Now.ToString("yyyMMdd", CultureInfo.InvariantCulture));
             // If today's file does not exist yet, this falls back to the file named for the last
             // run date. It only does so when a last run date exists and differs from the fixed
             // date tested here.
-            if (!File.Exists(text) && task.UpdateCustomer().HasValue && task.UpdateCustomer() != new DateTime(1999, 11, 30))
+            if (!File.Exists(text) && task.GetLastRunTime().HasValue && task.GetLastRunTime() != new DateTime(1999, 11, 30))
             {
-                text = task.PostCreator().Replace("{DATE}", task.UpdateCustomer().Value.ToString("yyyMMdd", CultureInfo.InvariantCulture));
+                text = task.GetLogFile().Replace("{DATE}", task.GetLastRunTime().Value.ToString("yyyMMdd", CultureInfo.InvariantCulture));
             }
             if (!File.Exists(text))
             {
                 try
                 {
-                    string directoryName = Path.GetDirectoryName(task.PostCreator());
-                    string fileName = Path.GetFileName(task.PostCreator());
+                    string directoryName = Path.GetDirectoryName(task.GetLogFile());
+                    string fileName = Path.GetFileName(task.GetLogFile());
                     // This is the last resort: every name where {DATE} stands for exactly eight
                     // characters. Sorting those names as text puts the newest yyyyMMdd stamp last,
                     // e.g. "log-20240305" before "log-20240412". Any failure here, such as a
@@ -551,35 +551,35 @@ namespace AirExplorer.Annotations
             task.Operation = (ScheduledTask.OperationTypes)comboBoxOperation.SelectedValue;
             if (task.Operation == ScheduledTask.OperationTypes.ZipUpload)
             {
-                task.ValidateCreator(textBoxSourceZip.Text);
-                task.AwakeCreator(textBoxDestinationZip.Text);
-                task.AddCreator((uint)menuButtonSourceZip.Tag);
-                task.TestCreator((uint)menuButtonDestinationZip.Tag);
-                task.PrintCustomer(zipOptions.Password);
-                task.RegisterCustomer(zipOptions.RateExporter());
+                task.SetSource(textBoxSourceZip.Text);
+                task.SetDestination(textBoxDestinationZip.Text);
+                task.SetSourceAccountId((uint)menuButtonSourceZip.Tag);
+                task.SetDestinationAccountId((uint)menuButtonDestinationZip.Tag);
+                task.SetZipPassword(zipOptions.Password);
+                task.SetCompressionLevel(zipOptions.RateExporter());
             }
             else
             {
-                task.ValidateCreator(textBoxSourcePath.Text);
-                task.AwakeCreator(textBoxDestinationPath.Text);
-                task.AddCreator((uint)menuButtonSource.Tag);
-                task.TestCreator((uint)menuButtonDestination.Tag);
+                task.SetSource(textBoxSourcePath.Text);
+                task.SetDestination(textBoxDestinationPath.Text);
+                task.SetSourceAccountId((uint)menuButtonSource.Tag);
+                task.SetDestinationAccountId((uint)menuButtonDestination.Tag);
             }
             task.EnableLog = checkBoxEnableLog.Checked;
-            task.ResetCreator(textBoxLogLocation.Text);
-            task.RunCreator(checkBoxSaveReport.Checked);
+            task.SetLogFile(textBoxLogLocation.Text);
+            task.SetCreateReport(checkBoxSaveReport.Checked);
             task.SendEmail = checkBoxEmail.Checked;
-            task.ExcludeCreator(textBoxReportFile.Text);
+            task.SetReportFile(textBoxReportFile.Text);
             task.Overwrite = checkBoxOverwrite.Checked;
             task.Name = textBoxName.Text;
-            task.StartCreator(textBoxSync.Text);
+            task.SetSyncName(textBoxSync.Text);
             task.Enabled = checkBoxTaskEnabled.Checked;
-            task.SortCreator(radioButtonOnlyLoggedOn.Checked);
+            task.SetInteractiveLogon(radioButtonOnlyLoggedOn.Checked);
             task.EncryptionPassword = encryptionPassword;
-            task.LogoutCustomer(encryptionMode);
-            task.PushCustomer(checkBoxLimitBandWidth.Checked);
+            task.SetEncryptionMode(encryptionMode);
+            task.SetLimitSpeed(checkBoxLimitBandWidth.Checked);
             task.Priority = (ProcessPriorityClass)comboBoxTaskPriority.SelectedValue;
-            return task.CreateCreator();
+            return task.Save();
         }
 
         private void buttonBrowseLog_Click(object sender, EventArgs e)
@@ -662,7 +662,7 @@ namespace AirExplorer.Annotations
         {
             try
             {
-                if (!string.IsNullOrEmpty(task.PostCreator()))
+                if (!string.IsNullOrEmpty(task.GetLogFile()))
                 {
                     // This opens the resolved log file with the application the shell associates
                     // with it. Errors are ignored.
@@ -713,7 +713,7 @@ namespace AirExplorer.Annotations
         {
             // Generated file names follow the task name only once a task has been loaded and the
             // check on the task allows it.
-            if (task != null && task.InterruptCreator())
+            if (task != null && task.GetIsNew())
             {
                 UpdateLogFileName();
                 UpdateReportFileName();
@@ -726,7 +726,7 @@ namespace AirExplorer.Annotations
             {
                 // An empty log path is first filled with the default path. It is then renamed to
                 // include the task name.
-                textBoxLogLocation.Text = ScheduledTask.RegisterCreator();
+                textBoxLogLocation.Text = ScheduledTask.GetDefaultLogFile();
                 UpdateLogFileName();
             }
         }
@@ -774,26 +774,26 @@ namespace AirExplorer.Annotations
             {
                 // An empty report path is first filled with the default path. It is then renamed
                 // to include the task name.
-                textBoxReportFile.Text = ScheduledTask.SelectCreator();
+                textBoxReportFile.Text = ScheduledTask.GetDefaultReportFile();
                 UpdateReportFileName();
             }
         }
 
         private void buttonEditSysCommand_Click(object sender, EventArgs e)
         {
-            using (AirExplorer.Properties.CodeCandidateProperty codeCandidateProperty = new AirExplorer.Properties.CodeCandidateProperty(task.RemoveCreator()))
+            using (AirExplorer.Properties.CodeCandidateProperty codeCandidateProperty = new AirExplorer.Properties.CodeCandidateProperty(task.GetPreCommand()))
             {
                 if (codeCandidateProperty.ShowDialog() == DialogResult.OK)
                 {
                     // The command is written to the task at once, not in Save.
-                    task.ResolveCreator(codeCandidateProperty.InstantiateCreator());
-                    if (task.RemoveCreator() != null && task.RemoveCreator().StartsWith("net use"))
+                    task.SetPreCommand(codeCandidateProperty.InstantiateCreator());
+                    if (task.GetPreCommand() != null && task.GetPreCommand().StartsWith("net use"))
                     {
                         textBoxRunSysCommand.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
                     }
                     else
                     {
-                        textBoxRunSysCommand.Text = task.RemoveCreator().Replace("\"\"", "\"");
+                        textBoxRunSysCommand.Text = task.GetPreCommand().Replace("\"\"", "\"");
                     }
                 }
             }
@@ -836,12 +836,12 @@ namespace AirExplorer.Annotations
 
         private void buttonEditBandwidth_Click(object sender, EventArgs e)
         {
-            using (MockClient mockClient = new MockClient(true, task.LoginCustomer()))
+            using (MockClient mockClient = new MockClient(true, task.GetSpeedLimit()))
             {
                 if (mockClient.ShowDialog() == DialogResult.OK)
                 {
                     // The bandwidth limit is written to the task at once, not in Save.
-                    task.QueryCustomer(mockClient.StartIssuer());
+                    task.SetSpeedLimit(mockClient.StartIssuer());
                 }
             }
         }

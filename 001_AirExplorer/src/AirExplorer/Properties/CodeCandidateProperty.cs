@@ -55,7 +55,7 @@ namespace AirExplorer.Properties
         }
         private void LoadCommand()
         {
-            List<string> initCommandParts = ScheduledTask.InsertCreator(InstantiateCreator()).ToList();
+            List<string> initCommandParts = ScheduledTask.SplitArguments(InstantiateCreator()).ToList();
             // Only text that splits into at least "net", "use", a drive and a path is shown as a
             // network drive; anything else goes into the raw command box.
             if (initCommandParts.Count >= 4 && initCommandParts[0] == "net" && initCommandParts[1] == "use")

@@ -158,7 +158,7 @@ namespace AirExplorer.Resolver {
             // its own /logfile, /pre and /emailresult entries override the ones given on the
             // command line.
             if (commandName == "runscheduledtask") {
-                scheduledTaskSetup = ScheduledTask.CalcCreator(argument1, argument2);
+                scheduledTaskSetup = ScheduledTask.DecodeArguments(argument1, argument2);
                 if (scheduledTaskSetup != null) {
                     commandName = scheduledTaskSetup[0];
                     List<string> argumentsToRemove = new List<string>();

@@ -100,7 +100,7 @@ namespace Renci.Consumers
             var columns = new[]
             {
                 task.Name, task.State.ToString(),
-                task.Definition.Triggers[0]?.ToString(), ScheduledTask.FindCreator(task.NextRunTime), ScheduledTask.FindCreator(task.LastRunTime)
+                task.Definition.Triggers[0]?.ToString(), ScheduledTask.FormatRunTime(task.NextRunTime), ScheduledTask.FormatRunTime(task.LastRunTime)
             };
             var item = new ListViewItem(columns);
             item.Tag = task;

@@ -58,42 +58,42 @@ namespace Renci.Consumers
             }
         }
 
-        public string DisableCreator()
+        public string GetSource()
         {
             return this._source;
         }
 
-        public void ValidateCreator(string value)
+        public void SetSource(string value)
         {
             this._source = value;
         }
 
-        public string VisitCreator()
+        public string GetDestination()
         {
             return this._destination;
         }
 
-        public void AwakeCreator(string value)
+        public void SetDestination(string value)
         {
             this._destination = value;
         }
 
-        public string StopCreator()
+        public string GetSyncName()
         {
             return this._syncName;
         }
 
-        public void StartCreator(string value)
+        public void SetSyncName(string value)
         {
             this._syncName = value;
         }
 
-        public string PostCreator()
+        public string GetLogFile()
         {
             return this._logFile;
         }
 
-        public void ResetCreator(string value)
+        public void SetLogFile(string value)
         {
             this._logFile = value;
         }
@@ -134,22 +134,22 @@ namespace Renci.Consumers
             }
         }
 
-        public uint FlushCreator()
+        public uint GetSourceAccountId()
         {
             return this._sourceAccountId;
         }
 
-        public void AddCreator(uint value)
+        public void SetSourceAccountId(uint value)
         {
             this._sourceAccountId = value;
         }
 
-        public uint PublishCreator()
+        public uint GetDestinationAccountId()
         {
             return this._destinationAccountId;
         }
 
-        public void TestCreator(uint value)
+        public void SetDestinationAccountId(uint value)
         {
             this._destinationAccountId = value;
         }
@@ -166,17 +166,17 @@ namespace Renci.Consumers
             }
         }
 
-        public bool MoveCreator()
+        public bool GetInteractiveLogon()
         {
             return this._interactiveLogon;
         }
 
-        public void SortCreator(bool value)
+        public void SetInteractiveLogon(bool value)
         {
             this._interactiveLogon = value;
         }
 
-        public bool InterruptCreator()
+        public bool GetIsNew()
         {
             return this._isNew;
         }
@@ -186,32 +186,32 @@ namespace Renci.Consumers
             this._isNew = value;
         }
 
-        public bool CancelCreator()
+        public bool GetCreateReport()
         {
             return this._createReport;
         }
 
-        public void RunCreator(bool value)
+        public void SetCreateReport(bool value)
         {
             this._createReport = value;
         }
 
-        public string CheckCreator()
+        public string GetReportFile()
         {
             return this._reportFile;
         }
 
-        public void ExcludeCreator(string value)
+        public void SetReportFile(string value)
         {
             this._reportFile = value;
         }
 
-        public string RemoveCreator()
+        public string GetPreCommand()
         {
             return this._preCommand;
         }
 
-        public void ResolveCreator(string value)
+        public void SetPreCommand(string value)
         {
             this._preCommand = value;
         }
@@ -228,32 +228,32 @@ namespace Renci.Consumers
             }
         }
 
-        public bool ConcatCustomer()
+        public bool GetLimitSpeed()
         {
             return this._limitSpeed;
         }
 
-        public void PushCustomer(bool value)
+        public void SetLimitSpeed(bool value)
         {
             this._limitSpeed = value;
         }
 
-        public string LoginCustomer()
+        public string GetSpeedLimit()
         {
             return this._speedLimit;
         }
 
-        public void QueryCustomer(string value)
+        public void SetSpeedLimit(string value)
         {
             this._speedLimit = value;
         }
 
-        public int AssetCustomer()
+        public int GetEncryptionMode()
         {
             return this._encryptionMode;
         }
 
-        public void LogoutCustomer(int value)
+        public void SetEncryptionMode(int value)
         {
             this._encryptionMode = value;
         }
@@ -270,22 +270,22 @@ namespace Renci.Consumers
             }
         }
 
-        public string IncludeCustomer()
+        public string GetZipPassword()
         {
             return this._zipPassword;
         }
 
-        public void PrintCustomer(string value)
+        public void SetZipPassword(string value)
         {
             this._zipPassword = value;
         }
 
-        public PageObject.CompressionLevels NewCustomer()
+        public PageObject.CompressionLevels GetCompressionLevel()
         {
             return this._compressionLevel;
         }
 
-        public void RegisterCustomer(PageObject.CompressionLevels value)
+        public void SetCompressionLevel(PageObject.CompressionLevels value)
         {
             this._compressionLevel = value;
         }
@@ -321,7 +321,7 @@ namespace Renci.Consumers
         /// <summary>
         /// Null when no registered task backs this instance.
         /// </summary>
-        public DateTime? UpdateCustomer()
+        public DateTime? GetLastRunTime()
         {
             return this._task?.LastRunTime;
         }
@@ -329,7 +329,7 @@ namespace Renci.Consumers
         /// <summary>
         /// Null when no registered task backs this instance.
         /// </summary>
-        public DateTime? PopCustomer()
+        public DateTime? GetNextRunTime()
         {
             return this._task?.NextRunTime;
         }
@@ -346,33 +346,33 @@ namespace Renci.Consumers
             Trigger productInstance = new DailyTrigger((short)1);
             productInstance.StartBoundary = DateTime.Today.AddHours(1.0);
             this._definition.Triggers.Add(productInstance);
-            this.AddCreator(0U);
-            this.TestCreator(0U);
+            this.SetSourceAccountId(0U);
+            this.SetDestinationAccountId(0U);
             this.Overwrite = true;
             this.SetIsNew(true);
             this.EnableLog = true;
             this.Enabled = true;
             this.Priority = this._definition.Settings.Priority;
-            this.SortCreator(false);
-            this.PushCustomer(false);
-            this.QueryCustomer("");
+            this.SetInteractiveLogon(false);
+            this.SetLimitSpeed(false);
+            this.SetSpeedLimit("");
             // The log and report paths keep the literal "{DATE}" text in the file name.
-            this.ResetCreator(ScheduledTask.RegisterCreator());
-            this.RunCreator(false);
-            this.ExcludeCreator(ScheduledTask.SelectCreator());
+            this.SetLogFile(ScheduledTask.GetDefaultLogFile());
+            this.SetCreateReport(false);
+            this.SetReportFile(ScheduledTask.GetDefaultReportFile());
             this.SendEmail = false;
-            this.LogoutCustomer(0);
+            this.SetEncryptionMode(0);
             this.EncryptionPassword = "";
-            this.RegisterCustomer(PageObject.CompressionLevels.Normal);
-            this.PrintCustomer("");
+            this.SetCompressionLevel(PageObject.CompressionLevels.Normal);
+            this.SetZipPassword("");
         }
 
-        public static string RegisterCreator()
+        public static string GetDefaultLogFile()
         {
             return System.IO.Path.Combine(System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "Logs"), "ScheduledTasksLog-{DATE}.txt");
         }
 
-        public static string SelectCreator()
+        public static string GetDefaultReportFile()
         {
             return System.IO.Path.Combine(System.IO.Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "Logs"), "SyncReport-{DATE}.html");
         }
@@ -387,9 +387,9 @@ namespace Renci.Consumers
             this._definition = value.Definition;
             this.Name = this._definition.RegistrationInfo.Description;
             this.Enabled = this._task.Enabled;
-            // Password logon is recorded through SortCreator. This value picks the registration
-            // branch in CreateCreator.
-            this.SortCreator(this._task.Definition.Principal.LogonType == TaskLogonType.Password);
+            // Password logon is recorded through SetInteractiveLogon. This value picks the registration
+            // branch in Save.
+            this.SetInteractiveLogon(this._task.Definition.Principal.LogonType == TaskLogonType.Password);
             this.Priority = this._definition.Settings.Priority;
             if (this._definition.Actions.Count > 0 && this._definition.Actions[0].ActionType == TaskActionType.Execute)
             {
@@ -411,10 +411,10 @@ namespace Renci.Consumers
                 testsModelConsumer = new ScheduledTask();
                 testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
                 // A copy stays in one account, so both sides use the same id.
-                testsModelConsumer.AddCreator(task.Account.Id.Value);
-                testsModelConsumer.TestCreator(task.Account.Id.Value);
-                testsModelConsumer.AwakeCreator(task.Destination);
-                testsModelConsumer.ValidateCreator(task.Source);
+                testsModelConsumer.SetSourceAccountId(task.Account.Id.Value);
+                testsModelConsumer.SetDestinationAccountId(task.Account.Id.Value);
+                testsModelConsumer.SetDestination(task.Destination);
+                testsModelConsumer.SetSource(task.Source);
                 testsModelConsumer.Overwrite = true;
             }
             else if (task.Operation != CloudClient.TaskOperation.Download)
@@ -424,33 +424,33 @@ namespace Renci.Consumers
                     testsModelConsumer = new ScheduledTask();
                     testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
                     // Upload reads from local disk, so the source account is 0.
-                    testsModelConsumer.AddCreator(0U);
-                    testsModelConsumer.TestCreator(task.Account.Id.Value);
-                    testsModelConsumer.AwakeCreator(task.Destination);
-                    testsModelConsumer.ValidateCreator(task.Source);
+                    testsModelConsumer.SetSourceAccountId(0U);
+                    testsModelConsumer.SetDestinationAccountId(task.Account.Id.Value);
+                    testsModelConsumer.SetDestination(task.Destination);
+                    testsModelConsumer.SetSource(task.Source);
                     testsModelConsumer.Overwrite = true;
                 }
                 else if (task.Operation == CloudClient.TaskOperation.ZipUpload)
                 {
                     testsModelConsumer = new ScheduledTask();
                     testsModelConsumer.Operation = ScheduledTask.OperationTypes.ZipUpload;
-                    testsModelConsumer.AddCreator(0U);
-                    testsModelConsumer.TestCreator(task.Account.Id.Value);
-                    testsModelConsumer.AwakeCreator(task.Destination);
-                    testsModelConsumer.ValidateCreator(task.Source);
+                    testsModelConsumer.SetSourceAccountId(0U);
+                    testsModelConsumer.SetDestinationAccountId(task.Account.Id.Value);
+                    testsModelConsumer.SetDestination(task.Destination);
+                    testsModelConsumer.SetSource(task.Source);
                     testsModelConsumer.Overwrite = true;
-                    testsModelConsumer.RegisterCustomer(task.ZipOptions.RateExporter());
-                    testsModelConsumer.PrintCustomer(task.ZipOptions.Password);
+                    testsModelConsumer.SetCompressionLevel(task.ZipOptions.RateExporter());
+                    testsModelConsumer.SetZipPassword(task.ZipOptions.Password);
                 }
                 else if (task.Operation == CloudClient.TaskOperation.Transfer)
                 {
                     testsModelConsumer = new ScheduledTask();
                     testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
                     // A transfer reads from the other account it names.
-                    testsModelConsumer.AddCreator(task.SourceAccount.Id.Value);
-                    testsModelConsumer.TestCreator(task.Account.Id.Value);
-                    testsModelConsumer.AwakeCreator(task.Destination);
-                    testsModelConsumer.ValidateCreator(task.Source);
+                    testsModelConsumer.SetSourceAccountId(task.SourceAccount.Id.Value);
+                    testsModelConsumer.SetDestinationAccountId(task.Account.Id.Value);
+                    testsModelConsumer.SetDestination(task.Destination);
+                    testsModelConsumer.SetSource(task.Source);
                     testsModelConsumer.Overwrite = true;
                 }
             }
@@ -458,11 +458,11 @@ namespace Renci.Consumers
             {
                 testsModelConsumer = new ScheduledTask();
                 testsModelConsumer.Operation = ScheduledTask.OperationTypes.Copy;
-                testsModelConsumer.AddCreator(task.Account.Id.Value);
+                testsModelConsumer.SetSourceAccountId(task.Account.Id.Value);
                 // Download writes to local disk, so the destination account is 0.
-                testsModelConsumer.TestCreator(0U);
-                testsModelConsumer.AwakeCreator(task.Destination);
-                testsModelConsumer.ValidateCreator(task.Source);
+                testsModelConsumer.SetDestinationAccountId(0U);
+                testsModelConsumer.SetDestination(task.Destination);
+                testsModelConsumer.SetSource(task.Source);
                 testsModelConsumer.Overwrite = true;
             }
             return testsModelConsumer;
@@ -473,7 +473,7 @@ namespace Renci.Consumers
         /// the last separator is always yielded. So "" gives one empty string, "a  b" gives "a", ""
         /// and "b", and a trailing separator gives a final "".
         /// </summary>
-        public static IEnumerable<string> DefineCreator(string param, Func<char, bool> ivk)
+        public static IEnumerable<string> Split(string param, Func<char, bool> ivk)
         {
             string init = param;
             int startIndex1 = 0;
@@ -497,7 +497,7 @@ namespace Renci.Consumers
             yield return init.Substring(startIndex1);
         }
 
-        public static string CloneCreator(string init, char second)
+        public static string StripEnclosing(string init, char second)
         {
             // Strips only when the same char is at both ends and the length is at least 2. A lone
             // quote is returned unchanged.
@@ -509,17 +509,17 @@ namespace Renci.Consumers
         /// quotes and drops empty pieces. For example, runsavedsync "My Sync" /S gives
         /// runsavedsync, My Sync and /S.
         /// </summary>
-        internal static IEnumerable<string> InsertCreator(string res)
+        internal static IEnumerable<string> SplitArguments(string res)
         {
             bool inQuotes = false;
             // inQuotes is captured by the lambda and flips on every quote character, so an
             // unbalanced quote keeps the rest of the string in one piece.
-            return ScheduledTask.DefineCreator(res, c =>
+            return ScheduledTask.Split(res, c =>
             {
                 if (c == '"')
                     inQuotes = !inQuotes;
                 return !inQuotes && c == ' ';
-            }).Select(s => ScheduledTask.CloneCreator(s.Trim(), '"')).Where(s => !string.IsNullOrEmpty(s));
+            }).Select(s => ScheduledTask.StripEnclosing(s.Trim(), '"')).Where(s => !string.IsNullOrEmpty(s));
         }
 
         /// <summary>
@@ -528,72 +528,72 @@ namespace Renci.Consumers
         /// </summary>
         private void ParseArguments(string ident)
         {
-            List<string> list = InsertCreator(ident).ToList<string>();
+            List<string> list = SplitArguments(ident).ToList<string>();
             if (list.Count < 3 || !(list[0] == "runscheduledtask"))
                 return;
-            List<string> stringList = ScheduledTask.CalcCreator(list[1], list[2]);
+            List<string> stringList = ScheduledTask.DecodeArguments(list[1], list[2]);
             if (stringList == null)
                 return;
             // Logging and speed limit start off, so only the flags actually present switch them
             // on. Without this reset, the constructor's EnableLog=true would survive a task saved
             // without /logfile.
             this.EnableLog = false;
-            this.PushCustomer(false);
+            this.SetLimitSpeed(false);
             List<string> stringList1 = new List<string>();
             foreach (string str in stringList)
             {
                 if (str.StartsWith("/logfile="))
                 {
-                    this.ResetCreator(str.Substring("/logfile=".Length));
+                    this.SetLogFile(str.Substring("/logfile=".Length));
                     this.EnableLog = true;
                     stringList1.Add(str);
                 }
                 if (str.StartsWith("/reportfile="))
                 {
-                    this.ExcludeCreator(str.Substring("/reportfile=".Length));
-                    this.RunCreator(true);
+                    this.SetReportFile(str.Substring("/reportfile=".Length));
+                    this.SetCreateReport(true);
                 }
                 if (str.StartsWith("/pre="))
                 {
-                    this.ResolveCreator(str.Substring("/pre=".Length));
+                    this.SetPreCommand(str.Substring("/pre=".Length));
                     stringList1.Add(str);
                 }
                 if (str.StartsWith("/emailresult"))
                     this.SendEmail = true;
                 if (str.StartsWith("/encrypt="))
                 {
-                    this.LogoutCustomer(3);
+                    this.SetEncryptionMode(3);
                     this.EncryptionPassword = str.Substring(str.IndexOf("=") + 1);
                     stringList1.Add(str);
                 }
                 if (str.StartsWith("/encrypt="))
                 {
-                    this.LogoutCustomer(3);
+                    this.SetEncryptionMode(3);
                     this.EncryptionPassword = str.Substring(str.IndexOf("=") + 1);
                     stringList1.Add(str);
                 }
                 if (str.StartsWith("/encryptName="))
                 {
-                    this.LogoutCustomer(2);
+                    this.SetEncryptionMode(2);
                     this.EncryptionPassword = str.Substring(str.IndexOf("=") + 1);
                     stringList1.Add(str);
                 }
                 if (str.StartsWith("/encryptContent="))
                 {
-                    this.LogoutCustomer(1);
+                    this.SetEncryptionMode(1);
                     this.EncryptionPassword = str.Substring(str.IndexOf("=") + 1);
                     stringList1.Add(str);
                 }
                 if (str.StartsWith("/speedlimit="))
                 {
-                    this.QueryCustomer(str.Substring("/speedlimit=".Length));
-                    if (!string.IsNullOrEmpty(this.LoginCustomer()))
-                        this.PushCustomer(true);
+                    this.SetSpeedLimit(str.Substring("/speedlimit=".Length));
+                    if (!string.IsNullOrEmpty(this.GetSpeedLimit()))
+                        this.SetLimitSpeed(true);
                 }
                 if (str.StartsWith("/zippassword="))
-                    this.PrintCustomer(str.Substring(str.IndexOf("=") + 1));
+                    this.SetZipPassword(str.Substring(str.IndexOf("=") + 1));
                 if (str.StartsWith("/compressionlevel="))
-                    this.RegisterCustomer(PageObject.RemoveFilter(str.Substring(str.IndexOf("=") + 1)));
+                    this.SetCompressionLevel(PageObject.RemoveFilter(str.Substring(str.IndexOf("=") + 1)));
             }
             // Removes the collected flags so that the positional values start at index 0. The
             // other option flags stay in the list, but BuildArguments always appends options after
@@ -608,42 +608,42 @@ namespace Renci.Consumers
             if (stringList[0] == "runsavedsync")
             {
                 this.Operation = ScheduledTask.OperationTypes.Sync;
-                this.StartCreator(stringList[1]);
+                this.SetSyncName(stringList[1]);
             }
             else if (stringList[0] == "upload")
             {
                 this.Operation = ScheduledTask.OperationTypes.Copy;
-                this.AddCreator(0U);
-                this.ValidateCreator(stringList[1]);
-                this.TestCreator(uint.Parse(stringList[2]));
-                this.AwakeCreator(stringList[3]);
+                this.SetSourceAccountId(0U);
+                this.SetSource(stringList[1]);
+                this.SetDestinationAccountId(uint.Parse(stringList[2]));
+                this.SetDestination(stringList[3]);
             }
             else if (stringList[0] == "zipupload")
             {
                 this.Operation = ScheduledTask.OperationTypes.ZipUpload;
-                this.AddCreator(0U);
-                this.ValidateCreator(stringList[1]);
-                this.TestCreator(uint.Parse(stringList[2]));
-                this.AwakeCreator(stringList[3]);
+                this.SetSourceAccountId(0U);
+                this.SetSource(stringList[1]);
+                this.SetDestinationAccountId(uint.Parse(stringList[2]));
+                this.SetDestination(stringList[3]);
                 // A stored level of None is raised to Normal, so a zip upload always compresses.
-                if (this.NewCustomer() == PageObject.CompressionLevels.None)
-                    this.RegisterCustomer(PageObject.CompressionLevels.Normal);
+                if (this.GetCompressionLevel() == PageObject.CompressionLevels.None)
+                    this.SetCompressionLevel(PageObject.CompressionLevels.Normal);
             }
             else if (stringList[0] == "download")
             {
                 this.Operation = ScheduledTask.OperationTypes.Copy;
-                this.TestCreator(0U);
-                this.AddCreator(uint.Parse(stringList[1]));
-                this.ValidateCreator(stringList[2]);
-                this.AwakeCreator(stringList[3]);
+                this.SetDestinationAccountId(0U);
+                this.SetSourceAccountId(uint.Parse(stringList[1]));
+                this.SetSource(stringList[2]);
+                this.SetDestination(stringList[3]);
             }
             else if (stringList[0] == "transfer")
             {
                 this.Operation = ScheduledTask.OperationTypes.Copy;
-                this.AddCreator(uint.Parse(stringList[1]));
-                this.ValidateCreator(stringList[2]);
-                this.TestCreator(uint.Parse(stringList[3]));
-                this.AwakeCreator(stringList[4]);
+                this.SetSourceAccountId(uint.Parse(stringList[1]));
+                this.SetSource(stringList[2]);
+                this.SetDestinationAccountId(uint.Parse(stringList[3]));
+                this.SetDestination(stringList[4]);
             }
             else
             {
@@ -651,12 +651,12 @@ namespace Renci.Consumers
                 if (!(stringList[0] == "copy"))
                     return;
                 this.Operation = ScheduledTask.OperationTypes.Copy;
-                this.AddCreator(uint.Parse(stringList[1]));
-                this.ValidateCreator(stringList[2]);
+                this.SetSourceAccountId(uint.Parse(stringList[1]));
+                this.SetSource(stringList[2]);
                 // "copy" stays within one account, so the destination account is the same as the
                 // source.
-                this.TestCreator(this.FlushCreator());
-                this.AwakeCreator(stringList[3]);
+                this.SetDestinationAccountId(this.GetSourceAccountId());
+                this.SetDestination(stringList[3]);
             }
         }
 
@@ -690,56 +690,56 @@ namespace Renci.Consumers
             string str = "";
             if (this.Operation == ScheduledTask.OperationTypes.Sync)
             {
-                str = str + "runsavedsync " + StringExtensions.Quote(this.StopCreator());
-                if (this.CancelCreator())
-                    str = str + " " + StringExtensions.Quote("/reportfile=" + this.CheckCreator());
+                str = str + "runsavedsync " + StringExtensions.Quote(this.GetSyncName());
+                if (this.GetCreateReport())
+                    str = str + " " + StringExtensions.Quote("/reportfile=" + this.GetReportFile());
             }
             else if (this.Operation == ScheduledTask.OperationTypes.Copy)
             {
-                if (!string.IsNullOrEmpty(this.DisableCreator()) && !string.IsNullOrEmpty(this.VisitCreator()))
+                if (!string.IsNullOrEmpty(this.GetSource()) && !string.IsNullOrEmpty(this.GetDestination()))
                 {
                     // The verb comes from the two account ids. With 0 as local: 0 and 5 gives
                     // upload, 5 and 0 gives download, 5 and 7 gives transfer, 5 and 5 gives copy.
                     // 0 and 0 also falls to "copy 0 …".
-                    if (this.FlushCreator() == 0U && this.PublishCreator() > 0U)
-                        str = str + "upload " + StringExtensions.Quote(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.Quote(this.VisitCreator());
-                    else if (this.FlushCreator() > 0U && this.PublishCreator() == 0U)
-                        str = str + "download " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + StringExtensions.Quote(this.VisitCreator());
-                    else if (this.FlushCreator() > 0U && this.PublishCreator() > 0U)
+                    if (this.GetSourceAccountId() == 0U && this.GetDestinationAccountId() > 0U)
+                        str = str + "upload " + StringExtensions.Quote(this.GetSource()) + " " + this.GetDestinationAccountId().ToString() + " " + StringExtensions.Quote(this.GetDestination());
+                    else if (this.GetSourceAccountId() > 0U && this.GetDestinationAccountId() == 0U)
+                        str = str + "download " + this.GetSourceAccountId().ToString() + " " + StringExtensions.Quote(this.GetSource()) + " " + StringExtensions.Quote(this.GetDestination());
+                    else if (this.GetSourceAccountId() > 0U && this.GetDestinationAccountId() > 0U)
                     {
-                        if (this.FlushCreator() != this.PublishCreator())
-                            str = str + "transfer " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.Quote(this.VisitCreator());
+                        if (this.GetSourceAccountId() != this.GetDestinationAccountId())
+                            str = str + "transfer " + this.GetSourceAccountId().ToString() + " " + StringExtensions.Quote(this.GetSource()) + " " + this.GetDestinationAccountId().ToString() + " " + StringExtensions.Quote(this.GetDestination());
                         else
-                            str = str + "copy " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + StringExtensions.Quote(this.VisitCreator());
+                            str = str + "copy " + this.GetSourceAccountId().ToString() + " " + StringExtensions.Quote(this.GetSource()) + " " + StringExtensions.Quote(this.GetDestination());
                     }
-                    else if (this.FlushCreator() == 0U && this.PublishCreator() == 0U)
-                        str = str + "copy " + this.FlushCreator().ToString() + " " + StringExtensions.Quote(this.DisableCreator()) + " " + StringExtensions.Quote(this.VisitCreator());
+                    else if (this.GetSourceAccountId() == 0U && this.GetDestinationAccountId() == 0U)
+                        str = str + "copy " + this.GetSourceAccountId().ToString() + " " + StringExtensions.Quote(this.GetSource()) + " " + StringExtensions.Quote(this.GetDestination());
                 }
                 else
                     throw new System.Exception("Invalid task");
             }
             else if (this.Operation == ScheduledTask.OperationTypes.ZipUpload)
             {
-                if (!string.IsNullOrEmpty(this.DisableCreator()) && !string.IsNullOrEmpty(this.VisitCreator()))
+                if (!string.IsNullOrEmpty(this.GetSource()) && !string.IsNullOrEmpty(this.GetDestination()))
                 {
-                    str = str + "zipupload " + StringExtensions.Quote(this.DisableCreator()) + " " + this.PublishCreator().ToString() + " " + StringExtensions.Quote(this.VisitCreator());
-                    if (!string.IsNullOrEmpty(this.IncludeCustomer()))
-                        str = str + " " + StringExtensions.Quote("/zippassword=" + this.IncludeCustomer());
+                    str = str + "zipupload " + StringExtensions.Quote(this.GetSource()) + " " + this.GetDestinationAccountId().ToString() + " " + StringExtensions.Quote(this.GetDestination());
+                    if (!string.IsNullOrEmpty(this.GetZipPassword()))
+                        str = str + " " + StringExtensions.Quote("/zippassword=" + this.GetZipPassword());
                     // Normal is omitted because ParseArguments and the constructor both default to
                     // Normal.
-                    if (this.NewCustomer() != PageObject.CompressionLevels.Normal)
-                        str = str + " " + StringExtensions.Quote("/compressionlevel=" + PageObject.ResolveFilter(this.NewCustomer()));
+                    if (this.GetCompressionLevel() != PageObject.CompressionLevels.Normal)
+                        str = str + " " + StringExtensions.Quote("/compressionlevel=" + PageObject.ResolveFilter(this.GetCompressionLevel()));
                 }
                 else
                     throw new System.Exception("Invalid task");
             }
             // Mode 1 means content only, 2 means names only, 3 means both. This matches what
             // ParseArguments assigns for each flag.
-            if (this.AssetCustomer() == 1)
+            if (this.GetEncryptionMode() == 1)
                 str = str + " " + StringExtensions.Quote("/encryptContent=" + this.EncryptionPassword);
-            else if (this.AssetCustomer() == 2)
+            else if (this.GetEncryptionMode() == 2)
                 str = str + " " + StringExtensions.Quote("/encryptName=" + this.EncryptionPassword);
-            else if (this.AssetCustomer() == 3)
+            else if (this.GetEncryptionMode() == 3)
                 str = str + " " + StringExtensions.Quote("/encrypt=" + this.EncryptionPassword);
             // These options are appended only after a verb exists, so a task with no operation
             // still ends up empty and is rejected.
@@ -747,20 +747,20 @@ namespace Renci.Consumers
                 str += " /emailresult";
             if (!this.Overwrite)
                 str += " /S";
-            if (str.Length > 0 && this.EnableLog && this.PostCreator().Length > 0)
-                str = str + " " + StringExtensions.Quote("/logfile=" + this.PostCreator());
-            if (str.Length > 0 && !string.IsNullOrEmpty(this.RemoveCreator()))
-                str = str + " " + StringExtensions.Quote("/pre=" + this.RemoveCreator());
-            if (str.Length > 0 && this.ConcatCustomer() && this.LoginCustomer().Length > 0)
-                str = str + " " + StringExtensions.Quote("/speedlimit=" + this.LoginCustomer());
+            if (str.Length > 0 && this.EnableLog && this.GetLogFile().Length > 0)
+                str = str + " " + StringExtensions.Quote("/logfile=" + this.GetLogFile());
+            if (str.Length > 0 && !string.IsNullOrEmpty(this.GetPreCommand()))
+                str = str + " " + StringExtensions.Quote("/pre=" + this.GetPreCommand());
+            if (str.Length > 0 && this.GetLimitSpeed() && this.GetSpeedLimit().Length > 0)
+                str = str + " " + StringExtensions.Quote("/speedlimit=" + this.GetSpeedLimit());
             if (str.Length == 0)
                 throw new System.Exception("Invalid task");
             string str1 = ScheduledTask.EncryptArguments(str);
             string s = AppInfo.ComputeMd5Hash(str);
-            string key = ScheduledTask.ReflectCreator() + "<ARGUMENTS_KEY>";
+            string key = ScheduledTask.GetInstallToken() + "<ARGUMENTS_KEY>";
             // The scheduled command is "runscheduledtask", then the encrypted option string, then
             // a check value. The check value is AssetStub of the plain options, encrypted with
-            // this install's token plus the arguments key. CalcCreator rebuilds both to verify the
+            // this install's token plus the arguments key. DecodeArguments rebuilds both to verify the
             // task.
             str = "runscheduledtask " + StringExtensions.Quote(str1) + " " + StringExtensions.Quote(StringEncryption.Encrypt(s, key));
             return str;
@@ -771,14 +771,14 @@ namespace Renci.Consumers
             return StringEncryption.Encrypt(key, "<ARGUMENTS_KEY>");
         }
 
-        internal static List<string> CalcCreator(string instance, string result)
+        internal static List<string> DecodeArguments(string instance, string result)
         {
             string reader = StringEncryption.Decrypt(instance, "<ARGUMENTS_KEY>", false);
             string s = AppInfo.ComputeMd5Hash(reader);
             // Returns null, so nothing is parsed, when the check value does not match the
             // AssetStub of the decrypted options. This covers arguments that were edited by hand
             // and tasks written under a different "Sntoken".
-            return !(StringEncryption.Decrypt(result, ScheduledTask.ReflectCreator() + "<ARGUMENTS_KEY>", false) != s) ? ScheduledTask.InsertCreator(reader).ToList<string>() : null;
+            return !(StringEncryption.Decrypt(result, ScheduledTask.GetInstallToken() + "<ARGUMENTS_KEY>", false) != s) ? ScheduledTask.SplitArguments(reader).ToList<string>() : null;
         }
 
         /// <summary>
@@ -786,7 +786,7 @@ namespace Renci.Consumers
         /// value is generated, stored and saved at once. If that setting is lost, every existing
         /// task fails verification.
         /// </summary>
-        internal static string ReflectCreator()
+        internal static string GetInstallToken()
         {
             string str = Utils.UnProtectString(AppSettings.GetInstance().configStore.GetString("Sntoken", ""));
             if (string.IsNullOrEmpty(str))
@@ -800,7 +800,7 @@ namespace Renci.Consumers
             return str;
         }
 
-        public bool CreateCreator()
+        public bool Save()
         {
             try
             {
@@ -830,24 +830,24 @@ namespace Renci.Consumers
                 }
                 // These two settings are forced off only for new tasks. Edited tasks keep their
                 // stored values.
-                if (this.InterruptCreator())
+                if (this.GetIsNew())
                 {
                     this._definition.Settings.DisallowStartIfOnBatteries = false;
                     this._definition.Settings.StopIfGoingOnBatteries = false;
                 }
                 // A logon trigger always runs in the user's session, so no password is requested.
                 if (this._definition.Triggers[0].TriggerType == TaskTriggerType.Logon)
-                    this.SortCreator(true);
+                    this.SetInteractiveLogon(true);
                 // For an edited task whose name changed, the old name is recorded now. It is
                 // deleted only after the new registration succeeds, so a failed save leaves the
                 // old task in place.
                 string text = null;
                 bool flag = false;
-                if (!this.InterruptCreator() && this._task != null && (flag = this.Name != this._task.Name))
+                if (!this.GetIsNew() && this._task != null && (flag = this.Name != this._task.Name))
                     text = this._task.Name;
                 try
                 {
-                    if (this.MoveCreator())
+                    if (this.GetInteractiveLogon())
                     {
                         // With an interactive token and no password, the task runs only while this
                         // user is logged on.
@@ -897,7 +897,7 @@ namespace Renci.Consumers
         /// Returns "" for null, for DateTime.MinValue and for the fixed sentinel date. These are
         /// treated as "never". Otherwise the value uses the current culture's format.
         /// </summary>
-        internal static string FindCreator(DateTime? def)
+        internal static string FormatRunTime(DateTime? def)
         {
             if (def.HasValue && def.Value != DateTime.MinValue && def.Value != new DateTime(1999, 11, 30))
                 return def.ToString();
