@@ -489,8 +489,8 @@ namespace Explorer.Tests
                 foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                 {
                     Console.WriteLine("dialog " + dialog.GetType().Name);
-                    Field<CheckBox>(dialog, "methodRequest").Checked = true;
-                    Field<Button>(dialog, "objectRequest").PerformClick();
+                    Field<CheckBox>(dialog, "checkBoxSaveTasks").Checked = true;
+                    Field<Button>(dialog, "buttonYes").PerformClick();
                 }
             };
             timer.Start();

@@ -134,7 +134,7 @@ namespace ApplicationLauncher
 							return;
 						}
 
-						keepPending = w.UpdateSpecification();
+						keepPending = w.GetSaveTasks();
 					}
 				}
 

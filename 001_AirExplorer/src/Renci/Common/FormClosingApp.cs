@@ -10,32 +10,32 @@ namespace Renci.Common
 	/// </summary>
 	internal class FormClosingApp : Form
 	{
-		private bool tokenizerRequest;
+		private bool saveTasks;
 
-		private System.ComponentModel.IContainer advisorRequest;
+		private System.ComponentModel.IContainer components;
 
-		private Button identifierRequest;
+		private Button buttonNo;
 
-		private Button objectRequest;
+		private Button buttonYes;
 
-		private Label _ParamsRequest;
+		private Label label1;
 
-		private PictureBox refRequest;
+		private PictureBox pictureBox1;
 
-		private CheckBox methodRequest;
+		private CheckBox checkBoxSaveTasks;
 
 		/// <summary>
 		/// True only if Yes was pressed while the save-tasks box was checked. It stays false after
 		/// No, and after closing by the window's own close box.
 		/// </summary>
-		public bool UpdateSpecification()
+		public bool GetSaveTasks()
 		{
-			return tokenizerRequest;
+			return saveTasks;
 		}
 
-		private void PatchSpecification(bool createvalue)
+		private void SetSaveTasks(bool value)
 		{
-			tokenizerRequest = createvalue;
+			saveTasks = value;
 		}
 
 		/// <summary>
@@ -43,99 +43,99 @@ namespace Renci.Common
 		/// </summary>
 		public FormClosingApp()
 		{
-			SearchSpecification();
-			refRequest.Image = System.Drawing.SystemIcons.Question.ToBitmap();
+			InitializeComponent();
+			pictureBox1.Image = System.Drawing.SystemIcons.Question.ToBitmap();
 			Text = AppInfo.GetProductName();
-			identifierRequest.Text = Localizer.GetInstance().Translate("NO");
-			objectRequest.Text = Localizer.GetInstance().Translate("YES");
-			methodRequest.Text = Localizer.GetInstance().Translate("SAVETASKS");
+			buttonNo.Text = Localizer.GetInstance().Translate("NO");
+			buttonYes.Text = Localizer.GetInstance().Translate("YES");
+			checkBoxSaveTasks.Text = Localizer.GetInstance().Translate("SAVETASKS");
 			// The message joins two localized parts with ". " between them.
-			_ParamsRequest.Text = Localizer.GetInstance().Translate("PENDINGTRANSFERS") + ". " + Localizer.GetInstance().Translate("CLOSESURE");
+			label1.Text = Localizer.GetInstance().Translate("PENDINGTRANSFERS") + ". " + Localizer.GetInstance().Translate("CLOSESURE");
 		}
 
 		/// <summary>
 		/// Yes stores the checkbox state before closing. The dialog result itself comes from the
 		/// button's DialogResult property.
 		/// </summary>
-		private void CloneSpecification(object reference, EventArgs visitor)
+		private void buttonYes_Click(object sender, EventArgs e)
 		{
-			PatchSpecification(methodRequest.Checked);
+			SetSaveTasks(checkBoxSaveTasks.Checked);
 			Close();
 		}
 
 		/// <summary>
 		/// No closes without touching the flag, so it keeps its previous value, false by default.
 		/// </summary>
-		private void InsertSpecification(object task, EventArgs connection)
+		private void buttonNo_Click(object sender, EventArgs e)
 		{
 			Close();
 		}
 
-		protected override void Dispose(bool removev)
+		protected override void Dispose(bool disposing)
 		{
-			if (removev && advisorRequest != null)
+			if (disposing && components != null)
 			{
-				advisorRequest.Dispose();
+				components.Dispose();
 			}
-			base.Dispose(removev);
+			base.Dispose(disposing);
 		}
 
-		private void SearchSpecification()
+		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(FormClosingApp));
-			identifierRequest = new Button();
-			objectRequest = new Button();
-			_ParamsRequest = new Label();
-			refRequest = new PictureBox();
-			methodRequest = new CheckBox();
-			((System.ComponentModel.ISupportInitialize)refRequest).BeginInit();
+			buttonNo = new Button();
+			buttonYes = new Button();
+			label1 = new Label();
+			pictureBox1 = new PictureBox();
+			checkBoxSaveTasks = new CheckBox();
+			((System.ComponentModel.ISupportInitialize)pictureBox1).BeginInit();
 			SuspendLayout();
-			identifierRequest.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			buttonNo.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			// Setting DialogResult on the buttons lets ShowDialog return Yes or No to the caller.
-			identifierRequest.DialogResult = System.Windows.Forms.DialogResult.No;
-			identifierRequest.Location = new System.Drawing.Point(325, 111);
-			identifierRequest.Name = "buttonNo";
-			identifierRequest.Size = new System.Drawing.Size(93, 23);
-			identifierRequest.TabIndex = 3;
-			identifierRequest.Text = "No";
-			identifierRequest.UseVisualStyleBackColor = true;
-			identifierRequest.Click += InsertSpecification;
-			objectRequest.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			objectRequest.DialogResult = System.Windows.Forms.DialogResult.Yes;
-			objectRequest.Location = new System.Drawing.Point(226, 111);
-			objectRequest.Name = "buttonYes";
-			objectRequest.Size = new System.Drawing.Size(93, 23);
-			objectRequest.TabIndex = 2;
-			objectRequest.Text = "Yes";
-			objectRequest.UseVisualStyleBackColor = true;
-			objectRequest.Click += CloneSpecification;
-			_ParamsRequest.Anchor = AnchorStyles.Left | AnchorStyles.Right;
-			_ParamsRequest.Location = new System.Drawing.Point(50, 11);
-			_ParamsRequest.Name = "label1";
-			_ParamsRequest.Size = new System.Drawing.Size(368, 32);
-			_ParamsRequest.TabIndex = 0;
-			_ParamsRequest.Text = "There are pending transfers. Are you sure you want to close the software?";
-			_ParamsRequest.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-			refRequest.Location = new System.Drawing.Point(12, 12);
-			refRequest.Name = "pictureBox1";
-			refRequest.Size = new System.Drawing.Size(32, 32);
-			refRequest.TabIndex = 3;
-			refRequest.TabStop = false;
-			methodRequest.AutoSize = true;
-			methodRequest.Location = new System.Drawing.Point(12, 64);
-			methodRequest.Name = "checkBoxSaveTasks";
-			methodRequest.Size = new System.Drawing.Size(323, 17);
-			methodRequest.TabIndex = 1;
-			methodRequest.Text = "Save the tasks list to continue the transfers on the next start up";
-			methodRequest.UseVisualStyleBackColor = true;
+			buttonNo.DialogResult = System.Windows.Forms.DialogResult.No;
+			buttonNo.Location = new System.Drawing.Point(325, 111);
+			buttonNo.Name = "buttonNo";
+			buttonNo.Size = new System.Drawing.Size(93, 23);
+			buttonNo.TabIndex = 3;
+			buttonNo.Text = "No";
+			buttonNo.UseVisualStyleBackColor = true;
+			buttonNo.Click += buttonNo_Click;
+			buttonYes.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			buttonYes.DialogResult = System.Windows.Forms.DialogResult.Yes;
+			buttonYes.Location = new System.Drawing.Point(226, 111);
+			buttonYes.Name = "buttonYes";
+			buttonYes.Size = new System.Drawing.Size(93, 23);
+			buttonYes.TabIndex = 2;
+			buttonYes.Text = "Yes";
+			buttonYes.UseVisualStyleBackColor = true;
+			buttonYes.Click += buttonYes_Click;
+			label1.Anchor = AnchorStyles.Left | AnchorStyles.Right;
+			label1.Location = new System.Drawing.Point(50, 11);
+			label1.Name = "label1";
+			label1.Size = new System.Drawing.Size(368, 32);
+			label1.TabIndex = 0;
+			label1.Text = "There are pending transfers. Are you sure you want to close the software?";
+			label1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			pictureBox1.Location = new System.Drawing.Point(12, 12);
+			pictureBox1.Name = "pictureBox1";
+			pictureBox1.Size = new System.Drawing.Size(32, 32);
+			pictureBox1.TabIndex = 3;
+			pictureBox1.TabStop = false;
+			checkBoxSaveTasks.AutoSize = true;
+			checkBoxSaveTasks.Location = new System.Drawing.Point(12, 64);
+			checkBoxSaveTasks.Name = "checkBoxSaveTasks";
+			checkBoxSaveTasks.Size = new System.Drawing.Size(323, 17);
+			checkBoxSaveTasks.TabIndex = 1;
+			checkBoxSaveTasks.Text = "Save the tasks list to continue the transfers on the next start up";
+			checkBoxSaveTasks.UseVisualStyleBackColor = true;
 			base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
 			base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			base.ClientSize = new System.Drawing.Size(430, 146);
-			base.Controls.Add(methodRequest);
-			base.Controls.Add(refRequest);
-			base.Controls.Add(_ParamsRequest);
-			base.Controls.Add(objectRequest);
-			base.Controls.Add(identifierRequest);
+			base.Controls.Add(checkBoxSaveTasks);
+			base.Controls.Add(pictureBox1);
+			base.Controls.Add(label1);
+			base.Controls.Add(buttonYes);
+			base.Controls.Add(buttonNo);
 			base.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			base.Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
 			MaximizeBox = false;
@@ -144,7 +144,7 @@ namespace Renci.Common
 			base.ShowInTaskbar = false;
 			base.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			Text = "FormClosingApp";
-			((System.ComponentModel.ISupportInitialize)refRequest).EndInit();
+			((System.ComponentModel.ISupportInitialize)pictureBox1).EndInit();
 			ResumeLayout(false);
 			PerformLayout();
 		}
