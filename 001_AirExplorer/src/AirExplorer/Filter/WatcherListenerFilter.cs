@@ -562,7 +562,7 @@ namespace AirExplorer.Filter
         {
           progressForm.Text = str;
           progressForm.Show();
-          if (!PrototypeExpressionContainer.MoveAttr(tag.OrderBatchCreator(), ref parent, new Action<int>(progress => progressForm.CalcState(progress))))
+          if (!PrototypeExpressionContainer.MoveAttr(tag.OrderBatchCreator(), ref parent, new Action<int>(progress => progressForm.SetProgressValue(progress))))
             break;
           progressForm.Close();
         }

@@ -12,70 +12,70 @@ namespace Renci.Consumers
     class FormUpdate : Form
     {
         private System.ComponentModel.IContainer components;
-        private System.Windows.Forms.Button _ConsumerSystem;
-        private System.Windows.Forms.Label printerSystem;
-        private System.Windows.Forms.ProgressBar attrSystem;
-        private string _ContainerSystem;
-        private WebClient _ComposerSystem;
-        private string _VisitorSystem;
-        private string m_ConfigurationSystem;
+        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Label labelInfo;
+        private System.Windows.Forms.ProgressBar progressBar1;
+        private string m_Url;
+        private WebClient m_WebClient;
+        private string m_FilePath;
+        private string m_Arguments;
 
-        public FormUpdate(string value, string second)
+        public FormUpdate(string url, string arguments)
         {
-            _ContainerSystem = value;
-            m_ConfigurationSystem = second;
-            CustomizeState();
-            _ConsumerSystem.Text = Localizer.GetInstance().Translate("CANCEL");
+            m_Url = url;
+            m_Arguments = arguments;
+            InitializeComponent();
+            button1.Text = Localizer.GetInstance().Translate("CANCEL");
             Text = Localizer.GetInstance().Translate("UPDATING");
         }
 
-        private void VerifyState()
+        private void ApplyStyle()
         {
         }
 
-        private void DestroyState(object task, EventArgs vis)
+        private void FormUpdate_Load(object sender, EventArgs e)
         {
-            VerifyState();
-            DisableState();
+            ApplyStyle();
+            StartDownload();
         }
 
-        private void DisableState()
+        private void StartDownload()
         {
-            Uri uri = new Uri(_ContainerSystem);
+            Uri uri = new Uri(m_Url);
             String filename = Path.GetFileName(uri.LocalPath);
             String dir = AppSettings.GetInstance().configStore.GetDataFolder() + "updates/";
             if (!Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }
-            _VisitorSystem = Path.Combine(dir, filename);
-            _ComposerSystem = new WebClient();
-            _ComposerSystem.DownloadProgressChanged += new DownloadProgressChangedEventHandler(VisitState);
-            _ComposerSystem.DownloadFileCompleted += new AsyncCompletedEventHandler(SetState);
-            _ComposerSystem.DownloadFileAsync(new Uri(_ContainerSystem), _VisitorSystem);
+            m_FilePath = Path.Combine(dir, filename);
+            m_WebClient = new WebClient();
+            m_WebClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(OnDownloadProgressChanged);
+            m_WebClient.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
+            m_WebClient.DownloadFileAsync(new Uri(m_Url), m_FilePath);
         }
 
-        private void SetState(object reference, AsyncCompletedEventArgs ivk)
+        private void OnDownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            if (ivk.Cancelled)
+            if (e.Cancelled)
             {
                 try
                 {
-                    File.Delete(_VisitorSystem);
+                    File.Delete(m_FilePath);
                 }
                 catch
                 {
                     //ignore
                 }
             }
-            else if (ivk.Error == null)
+            else if (e.Error == null)
             {
                 // Start new version
-                if (!ivk.Cancelled && ivk.Error == null)
+                if (!e.Cancelled && e.Error == null)
                 {
                     try
                     {
-                        Process.Start(_VisitorSystem, m_ConfigurationSystem);
+                        Process.Start(m_FilePath, m_Arguments);
                     }
                     catch {
                         //ignore
@@ -84,78 +84,78 @@ namespace Renci.Consumers
             }
             else
             {
-                MessageBox.Show("Error downloading the newer version: " + ivk.Error.Message, AppInfo.GetProductName());
+                MessageBox.Show("Error downloading the newer version: " + e.Error.Message, AppInfo.GetProductName());
             }
             Close();
         }
 
-        private void ValidateState(object def, EventArgs map)
+        private void button1_Click(object sender, EventArgs e)
         {
-            if (_ComposerSystem != null)
+            if (m_WebClient != null)
             {
-                _ComposerSystem.CancelAsync();
+                m_WebClient.CancelAsync();
             }
         }
 
-        protected override void Dispose(bool wantres)
+        protected override void Dispose(bool disposing)
         {
-            if (wantres && components != null)
+            if (disposing && components != null)
             {
                 components.Dispose();
             }
-            base.Dispose(wantres);
+            base.Dispose(disposing);
         }
 
-        private void CustomizeState()
+        private void InitializeComponent()
         {
-            _ConsumerSystem = new Button();
-            printerSystem = new Label();
-            attrSystem = new ProgressBar();
+            button1 = new Button();
+            labelInfo = new Label();
+            progressBar1 = new ProgressBar();
             SuspendLayout();
             // 
             // button1
             // 
-            _ConsumerSystem.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
-            _ConsumerSystem.Location = new System.Drawing.Point(274, 65);
-            _ConsumerSystem.Name = "button1";
-            _ConsumerSystem.Size = new System.Drawing.Size(75, 23);
-            _ConsumerSystem.TabIndex = 2;
-            _ConsumerSystem.Text = "Cancel";
-            _ConsumerSystem.UseVisualStyleBackColor = true;
-            _ConsumerSystem.Click += new System.EventHandler(ValidateState);
+            button1.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+            button1.Location = new System.Drawing.Point(274, 65);
+            button1.Name = "button1";
+            button1.Size = new System.Drawing.Size(75, 23);
+            button1.TabIndex = 2;
+            button1.Text = "Cancel";
+            button1.UseVisualStyleBackColor = true;
+            button1.Click += new System.EventHandler(button1_Click);
             // 
             // labelInfo
             // 
-            printerSystem.AutoSize = true;
-            printerSystem.Location = new System.Drawing.Point(12, 9);
-            printerSystem.Name = "labelInfo";
-            printerSystem.Size = new System.Drawing.Size(161, 13);
-            printerSystem.TabIndex = 0;
-            printerSystem.Text = "Downloading the latest version...";
+            labelInfo.AutoSize = true;
+            labelInfo.Location = new System.Drawing.Point(12, 9);
+            labelInfo.Name = "labelInfo";
+            labelInfo.Size = new System.Drawing.Size(161, 13);
+            labelInfo.TabIndex = 0;
+            labelInfo.Text = "Downloading the latest version...";
             // 
             // progressBar1
             // 
-            attrSystem.Location = new System.Drawing.Point(15, 35);
-            attrSystem.Name = "progressBar1";
-            attrSystem.Size = new System.Drawing.Size(334, 14);
-            attrSystem.Step = 1;
-            attrSystem.TabIndex = 1;
+            progressBar1.Location = new System.Drawing.Point(15, 35);
+            progressBar1.Name = "progressBar1";
+            progressBar1.Size = new System.Drawing.Size(334, 14);
+            progressBar1.Step = 1;
+            progressBar1.TabIndex = 1;
             // 
             // FormUpdate
             // 
             AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(361, 100);
-            Controls.Add(attrSystem);
-            Controls.Add(printerSystem);
-            Controls.Add(_ConsumerSystem);
+            Controls.Add(progressBar1);
+            Controls.Add(labelInfo);
+            Controls.Add(button1);
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
             Name = "FormUpdate";
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             Text = "Downloading update";
-            Load += new System.EventHandler(DestroyState);
+            Load += new System.EventHandler(FormUpdate_Load);
             ResumeLayout(false);
             PerformLayout();
 
@@ -163,10 +163,10 @@ namespace Renci.Consumers
 
 
 
-        private void VisitState(object instance, DownloadProgressChangedEventArgs cont)
+        private void OnDownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            printerSystem.Text = AppInfo.FormatProgress(cont.BytesReceived, cont.TotalBytesToReceive);
-            attrSystem.Value = cont.ProgressPercentage;
+            labelInfo.Text = AppInfo.FormatProgress(e.BytesReceived, e.TotalBytesToReceive);
+            progressBar1.Value = e.ProgressPercentage;
         }
     }
 }

@@ -6,87 +6,87 @@ namespace Renci.Instances
     public class FormProgress : Form
     {
         private System.ComponentModel.IContainer components;
-        private System.Windows.Forms.ProgressBar m_ContextSystem;
-        private System.Windows.Forms.Label rulesSystem;
+        private System.Windows.Forms.ProgressBar progressBar1;
+        private System.Windows.Forms.Label labelTitle;
 
-        public FormProgress(string first)
+        public FormProgress(string text)
         {
-            this.FindState();
-            this.rulesSystem.Text = first;
+            this.InitializeComponent();
+            this.labelTitle.Text = text;
         }
 
-        public void CalcState(int previous_config)
+        public void SetProgressValue(int value)
         {
             if (this.InvokeRequired)
             {
 
                 this.Invoke((System.Action)(() =>
                 {
-                    this.CalcState(previous_config);
+                    this.SetProgressValue(value);
                 })
                 );
             }
             else
             {
-                if (previous_config < 0)
+                if (value < 0)
                 {
-                    this.m_ContextSystem.Style = ProgressBarStyle.Marquee;
+                    this.progressBar1.Style = ProgressBarStyle.Marquee;
                 }
                 else
                 {
-                    this.m_ContextSystem.Value = previous_config;
+                    this.progressBar1.Value = value;
                 }
             }
         }
 
-        private void ReflectState()
+        private void ApplyStyle()
         {
         }
 
-        private void CreateState(object init, System.EventArgs map)
+        private void FormProgress_Load(object sender, System.EventArgs e)
         {
-            ReflectState();
+            ApplyStyle();
         }
 
-        protected override void Dispose(bool includeitem)
+        protected override void Dispose(bool disposing)
         {
-            if (includeitem && components != null)
+            if (disposing && components != null)
             {
                 components.Dispose();
             }
-            base.Dispose(includeitem);
+            base.Dispose(disposing);
 
         }
 
-        private void FindState()
+        private void InitializeComponent()
         {
-            m_ContextSystem = new System.Windows.Forms.ProgressBar();
-            rulesSystem = new System.Windows.Forms.Label();
+            progressBar1 = new System.Windows.Forms.ProgressBar();
+            labelTitle = new System.Windows.Forms.Label();
             SuspendLayout();
             // 
             // progressBar1
             // 
-            m_ContextSystem.Location = new System.Drawing.Point(13, 30);
-            m_ContextSystem.Name = "progressBar1";
-            m_ContextSystem.Size = new System.Drawing.Size(276, 23);
-            m_ContextSystem.TabIndex = 0;
+            progressBar1.Location = new System.Drawing.Point(13, 30);
+            progressBar1.Name = "progressBar1";
+            progressBar1.Size = new System.Drawing.Size(276, 23);
+            progressBar1.TabIndex = 0;
             // 
             // labelTitle
             // 
-            rulesSystem.AutoSize = true;
-            rulesSystem.Location = new System.Drawing.Point(13, 11);
-            rulesSystem.Name = "labelTitle";
-            rulesSystem.Size = new System.Drawing.Size(35, 13);
-            rulesSystem.TabIndex = 1;
-            rulesSystem.Text = "label1";
+            labelTitle.AutoSize = true;
+            labelTitle.Location = new System.Drawing.Point(13, 11);
+            labelTitle.Name = "labelTitle";
+            labelTitle.Size = new System.Drawing.Size(35, 13);
+            labelTitle.TabIndex = 1;
+            labelTitle.Text = "label1";
             // 
             // FormProgress
             // 
             AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(313, 65);
-            Controls.Add(rulesSystem);
-            Controls.Add(m_ContextSystem);
+            Controls.Add(labelTitle);
+            Controls.Add(progressBar1);
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
@@ -95,7 +95,7 @@ namespace Renci.Instances
             ShowInTaskbar = false;
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             Text = "Progress";
-            Load += new System.EventHandler(CreateState);
+            Load += new System.EventHandler(FormProgress_Load);
             ResumeLayout(false);
             PerformLayout();
 
