@@ -111,12 +111,12 @@ namespace Sync.Tests
 
             // Behind the check, as the menu does it: the dialog, then the window compares the chosen pair.
             var dialog = new jvTgeOIspFOJ3YdwsGB.LoadSyncDialog();
-            ListBox list = Field<ListBox>(dialog, "_IteratorRef");
+            ListBox list = Field<ListBox>(dialog, "listBox1");
             Assert.Equal(new[] { "Weekly", "Nightly" }, list.Items.Cast<string>());
             list.SelectedItem = "Nightly";
-            Assert.Equal(p.local, Field<Label>(dialog, "m_PropertyRef").Text);
+            Assert.Equal(p.local, Field<Label>(dialog, "labelPathLeft").Text);
             dialog.Show();
-            Field<Button>(dialog, "containerRef").PerformClick();
+            Field<Button>(dialog, "buttonOK").PerformClick();
             Assert.Equal(DialogResult.OK, dialog.DialogResult);
             var form = new SyncForm();
             Pump(seen => Field<DataGridView>(form, "dataGridView").DataSource != null, () =>

@@ -13,66 +13,66 @@ namespace jvTgeOIspFOJ3YdwsGB
     internal class LoadSyncDialog : Form
     {
         #region variables
-        private SyncEntry _MapperRef;
+        private SyncEntry _selectedSync;
         #endregion
 
         #region methods
         [ System.Runtime.CompilerServices.SpecialName ] internal SyncEntry GetSelectedSync()
         {
-            return this._MapperRef;
+            return this._selectedSync;
         }
 
         #endregion
 
         #region methods
-        [ System.Runtime.CompilerServices.SpecialName ] private void StartCustomer(SyncEntry info)
+        [ System.Runtime.CompilerServices.SpecialName ] private void SetSelectedSync(SyncEntry info)
         {
-            this._MapperRef = info;
+            this._selectedSync = info;
         }
         #endregion
 
         public LoadSyncDialog()
         {
-            this.CalculateCustomer();
+            this.InitializeComponent();
             // Designer text is replaced with localized labels, so this must run after
-            // CalculateCustomer has created the controls.
-            this.containerRef.Text = Localizer.GetInstance().Translate("OK");
-            this.mappingRef.Text = Localizer.GetInstance().Translate("CANCEL");
-            this.composerRef.Text = Localizer.GetInstance().Translate("REMOVE");
-            this.dicRef.Text = Localizer.GetInstance().Translate("SELECTSYNC");
+            // InitializeComponent has created the controls.
+            this.buttonOK.Text = Localizer.GetInstance().Translate("OK");
+            this.buttonCancel.Text = Localizer.GetInstance().Translate("CANCEL");
+            this.buttonRemove.Text = Localizer.GetInstance().Translate("REMOVE");
+            this.labelChoose.Text = Localizer.GetInstance().Translate("SELECTSYNC");
             this.Text = Localizer.GetInstance().Translate("LOADSYNC");
-            this.prototypeRef.Text = Localizer.GetInstance().Translate("LEFT");
-            this.m_QueueRef.Text = Localizer.GetInstance().Translate("RIGHT");
-            this.m_VisitorRef.Text = Localizer.GetInstance().Translate("RENAME");
+            this.groupBoxLeft.Text = Localizer.GetInstance().Translate("LEFT");
+            this.groupBoxRight.Text = Localizer.GetInstance().Translate("RIGHT");
+            this.buttonRename.Text = Localizer.GetInstance().Translate("RENAME");
             // The list is filled last so the selection handler sees controls that are already
             // labelled.
-            this.ReflectCustomer();
+            this.FillList();
         }
 
         /// <summary>
         /// Fills the list from the store in its current order and disables the buttons that need a
-        /// selection. Clearing Items raises SelectedIndexChanged, so FindCustomer also runs and
+        /// selection. Clearing Items raises SelectedIndexChanged, so listBox1_SelectedIndexChanged also runs and
         /// disables the up and down buttons.
         /// </summary>
-        private void ReflectCustomer()
+        private void FillList()
         {
-            this._IteratorRef.Items.Clear();
+            this.listBox1.Items.Clear();
             foreach (SyncEntry i in SyncTaskManager.Instance.List)
             {
-                this._IteratorRef.Items.Add(i.Name);
+                this.listBox1.Items.Add(i.Name);
             }
             // The path and server labels keep their last text here; only selecting a new item
             // refreshes them.
-            this.containerRef.Enabled = false;
-            this.composerRef.Enabled = false;
-            this.m_VisitorRef.Enabled = false;
+            this.buttonOK.Enabled = false;
+            this.buttonRemove.Enabled = false;
+            this.buttonRename.Enabled = false;
         }
 
         /// <summary>
         /// The Cancel button already has DialogResult.Cancel set in the designer; this handler sets
         /// the same value again.
         /// </summary>
-        private void CreateCustomer(object key, EventArgs reg)
+        private void buttonCancel_Click(object sender, EventArgs e)
         {
             this.DialogResult = DialogResult.Cancel;
         }
@@ -81,42 +81,42 @@ namespace jvTgeOIspFOJ3YdwsGB
         /// Turns the five selection-dependent buttons on or off and shows the selected setup's
         /// paths and servers.
         /// </summary>
-        private void FindCustomer(object i, EventArgs cust)
+        private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (this._IteratorRef.SelectedItems.Count == 0)
+            if (this.listBox1.SelectedItems.Count == 0)
             {
-                this.containerRef.Enabled = false;
-                this.composerRef.Enabled = false;
-                this.m_VisitorRef.Enabled = false;
-                this.eventRef.Enabled = false;
-                this.m_ConfigurationRef.Enabled = false;
+                this.buttonOK.Enabled = false;
+                this.buttonRemove.Enabled = false;
+                this.buttonRename.Enabled = false;
+                this.buttonUp.Enabled = false;
+                this.buttonDown.Enabled = false;
                 return;
             }
-            this.containerRef.Enabled = true;
-            this.composerRef.Enabled = true;
-            this.m_VisitorRef.Enabled = true;
-            this.eventRef.Enabled = true;
-            this.m_ConfigurationRef.Enabled = true;
+            this.buttonOK.Enabled = true;
+            this.buttonRemove.Enabled = true;
+            this.buttonRename.Enabled = true;
+            this.buttonUp.Enabled = true;
+            this.buttonDown.Enabled = true;
             // The selected list text is the setup's name, so it is looked up again in the store.
-            SyncEntry p = SyncTaskManager.Instance.FindByName(this._IteratorRef.SelectedItem as string);
-            this.m_PropertyRef.Text = p.LeftPath;
+            SyncEntry p = SyncTaskManager.Instance.FindByName(this.listBox1.SelectedItem as string);
+            this.labelPathLeft.Text = p.LeftPath;
             // The left server line falls back to the account when the alias is null or empty,
             // giving "A - B" with B from whichever is set.
-            this.serviceRef.Text = p.LeftProvider + " - " + (string.IsNullOrEmpty(p.LeftAlias) ? p.LeftAccount : p.LeftAlias);
-            this.rulesRef.Text = p.RightPath;
+            this.labelServerLeft.Text = p.LeftProvider + " - " + (string.IsNullOrEmpty(p.LeftAlias) ? p.LeftAccount : p.LeftAlias);
+            this.labelPathRight.Text = p.RightPath;
             // The right server line prefers the alias and uses the account only when the alias is
             // null or empty.
-            this.m_ContextRef.Text = p.RightProvider + " - " + (!string.IsNullOrEmpty(p.RightAlias) ? p.RightAlias : p.RightAccount);
+            this.labelServerRight.Text = p.RightProvider + " - " + (!string.IsNullOrEmpty(p.RightAlias) ? p.RightAlias : p.RightAccount);
         }
 
-        private void VerifyCustomer(object setup, EventArgs counter)
+        private void buttonRemove_Click(object sender, EventArgs e)
         {
-            if (this._IteratorRef.SelectedItems.Count > 0)
+            if (this.listBox1.SelectedItems.Count > 0)
             {
                 // Removal is by name, then the list is rebuilt from the store rather than edited
                 // in place.
-                SyncTaskManager.Instance.Remove(this._IteratorRef.SelectedItem as string);
-                this.ReflectCustomer();
+                SyncTaskManager.Instance.Remove(this.listBox1.SelectedItem as string);
+                this.FillList();
             }
         }
 
@@ -124,24 +124,24 @@ namespace jvTgeOIspFOJ3YdwsGB
         /// OK with nothing selected acts as Cancel; otherwise the chosen setup is stored before
         /// DialogResult is set, because setting it closes a modal dialog.
         /// </summary>
-        private void DestroyCustomer(object task, EventArgs ivk)
+        private void buttonOK_Click(object sender, EventArgs e)
         {
-            if (this._IteratorRef.SelectedItems.Count <= 0)
+            if (this.listBox1.SelectedItems.Count <= 0)
             {
                 DialogResult = DialogResult.Cancel;
                 return;
             }
             // The setup is fetched from the store by name, so the caller gets the store's own
             // entry, not the list text.
-            this.StartCustomer(SyncTaskManager.Instance.FindByName(this._IteratorRef.SelectedItem as string));
+            this.SetSelectedSync(SyncTaskManager.Instance.FindByName(this.listBox1.SelectedItem as string));
             this.DialogResult = DialogResult.OK;
         }
 
-        private void DisableCustomer(object key, EventArgs ord)
+        private void buttonRename_Click(object sender, EventArgs e)
         {
-            if (this._IteratorRef.SelectedItems.Count > 0)
+            if (this.listBox1.SelectedItems.Count > 0)
             {
-                string current = this._IteratorRef.SelectedItem as string;
+                string current = this.listBox1.SelectedItem as string;
                 string text = current;
                 // Rename is applied only when the prompt returns OK, the text changed and is not
                 // empty, and the store accepts it; a false return from Rename leaves the list as
@@ -150,277 +150,277 @@ namespace jvTgeOIspFOJ3YdwsGB
                 {
                     // Rebuilding the list clears the selection, so OK, Remove and Rename go back
                     // to disabled.
-                    this.ReflectCustomer();
+                    this.FillList();
                 }
             }
         }
 
-        private void SetCustomer(object item, EventArgs vis)
+        private void buttonUp_Click(object sender, EventArgs e)
         {
-            if (this._IteratorRef.SelectedItems.Count == 0)
+            if (this.listBox1.SelectedItems.Count == 0)
             {
                 return;
             }
-            // Index and name are read before the move because ReflectCustomer clears the list and
+            // Index and name are read before the move because FillList clears the list and
             // loses the selection.
-            int val = this._IteratorRef.SelectedIndices[0];
-            string k = (string)this._IteratorRef.SelectedItems[0];
+            int val = this.listBox1.SelectedIndices[0];
+            string k = (string)this.listBox1.SelectedItems[0];
             // Move with true moves the setup one place up; the selection then follows it to index
             // val - 1.
             SyncTaskManager.Instance.Move(k, true);
-            this.ReflectCustomer();
+            this.FillList();
             // The first item has no place above it, so after the rebuild nothing is selected.
             if (val > 0)
             {
-                this._IteratorRef.SelectedIndices.Add(val - 1);
+                this.listBox1.SelectedIndices.Add(val - 1);
             }
         }
 
-        private void ValidateCustomer(object res, EventArgs caller)
+        private void buttonDown_Click(object sender, EventArgs args)
         {
-            if (this._IteratorRef.SelectedItems.Count == 0)
+            if (this.listBox1.SelectedItems.Count == 0)
             {
                 return;
             }
-            int p = this._IteratorRef.SelectedIndices[0];
-            string e = (string)this._IteratorRef.SelectedItems[0];
+            int p = this.listBox1.SelectedIndices[0];
+            string e = (string)this.listBox1.SelectedItems[0];
             // Move with false moves the setup one place down, and the selection follows it to
             // p + 1.
             SyncTaskManager.Instance.Move(e, false);
-            this.ReflectCustomer();
+            this.FillList();
             // The last item cannot move further down, so no index is selected after the rebuild.
-            if (p < this._IteratorRef.Items.Count - 1)
+            if (p < this.listBox1.Items.Count - 1)
             {
-                this._IteratorRef.SelectedIndices.Add(p + 1);
+                this.listBox1.SelectedIndices.Add(p + 1);
             }
         }
 
-        private void CustomizeCustomer(object instance, EventArgs cust)
+        private void listBox1_DoubleClick(object sender, EventArgs e)
         {
-            if (this._IteratorRef.SelectedItems.Count == 0)
+            if (this.listBox1.SelectedItems.Count == 0)
             {
                 return;
             }
             // A double-click acts like OK, choosing the selected setup and closing the dialog.
-            this.DestroyCustomer(this.containerRef, cust);
+            this.buttonOK_Click(this.buttonOK, e);
         }
 
         /// <summary>
         /// Disposes the designer component container along with the form when disposing is true.
         /// </summary>
-        protected override void Dispose(bool insertspec)
+        protected override void Dispose(bool disposing)
         {
-            if (insertspec && this._GlobalRef != null)
+            if (disposing && this.components != null)
             {
-                this._GlobalRef.Dispose();
+                this.components.Dispose();
             }
-            base.Dispose(insertspec);
+            base.Dispose(disposing);
         }
 
         #region variables
-        private System.ComponentModel.IContainer _GlobalRef;
-        private ListBox _IteratorRef;
-        private Label dicRef;
-        private GroupBox prototypeRef;
-        private Label serviceRef;
-        private Label m_PropertyRef;
-        private GroupBox m_QueueRef;
-        private Label m_ContextRef;
-        private Label rulesRef;
-        private Button mappingRef;
-        private Button containerRef;
-        private Button composerRef;
-        private Button m_VisitorRef;
-        private Button m_ConfigurationRef;
-        private Button eventRef;
+        private System.ComponentModel.IContainer components;
+        private ListBox listBox1;
+        private Label labelChoose;
+        private GroupBox groupBoxLeft;
+        private Label labelServerLeft;
+        private Label labelPathLeft;
+        private GroupBox groupBoxRight;
+        private Label labelServerRight;
+        private Label labelPathRight;
+        private Button buttonCancel;
+        private Button buttonOK;
+        private Button buttonRemove;
+        private Button buttonRename;
+        private Button buttonDown;
+        private Button buttonUp;
         #endregion
 
         #region methods
         // Windows Form Designer generated code
 
-        private void CalculateCustomer()
+        private void InitializeComponent()
         {
-            this._IteratorRef = new System.Windows.Forms.ListBox();
-            this.dicRef = new System.Windows.Forms.Label();
-            this.prototypeRef = new System.Windows.Forms.GroupBox();
-            this.serviceRef = new System.Windows.Forms.Label();
-            this.m_PropertyRef = new System.Windows.Forms.Label();
-            this.m_QueueRef = new System.Windows.Forms.GroupBox();
-            this.m_ContextRef = new System.Windows.Forms.Label();
-            this.rulesRef = new System.Windows.Forms.Label();
-            this.mappingRef = new System.Windows.Forms.Button();
-            this.containerRef = new System.Windows.Forms.Button();
-            this.composerRef = new System.Windows.Forms.Button();
-            this.m_VisitorRef = new System.Windows.Forms.Button();
-            this.m_ConfigurationRef = new System.Windows.Forms.Button();
-            this.eventRef = new System.Windows.Forms.Button();
-            this.prototypeRef.SuspendLayout();
-            this.m_QueueRef.SuspendLayout();
+            this.listBox1 = new System.Windows.Forms.ListBox();
+            this.labelChoose = new System.Windows.Forms.Label();
+            this.groupBoxLeft = new System.Windows.Forms.GroupBox();
+            this.labelServerLeft = new System.Windows.Forms.Label();
+            this.labelPathLeft = new System.Windows.Forms.Label();
+            this.groupBoxRight = new System.Windows.Forms.GroupBox();
+            this.labelServerRight = new System.Windows.Forms.Label();
+            this.labelPathRight = new System.Windows.Forms.Label();
+            this.buttonCancel = new System.Windows.Forms.Button();
+            this.buttonOK = new System.Windows.Forms.Button();
+            this.buttonRemove = new System.Windows.Forms.Button();
+            this.buttonRename = new System.Windows.Forms.Button();
+            this.buttonDown = new System.Windows.Forms.Button();
+            this.buttonUp = new System.Windows.Forms.Button();
+            this.groupBoxLeft.SuspendLayout();
+            this.groupBoxRight.SuspendLayout();
             this.SuspendLayout();
             // 
             // listBox1
             // 
-            this._IteratorRef.FormattingEnabled = true;
-            this._IteratorRef.Location = new System.Drawing.Point(12, 34);
-            this._IteratorRef.Name = "listBox1";
-            this._IteratorRef.Size = new System.Drawing.Size(358, 173);
-            this._IteratorRef.TabIndex = 1;
-            this._IteratorRef.SelectedIndexChanged += new System.EventHandler(this.FindCustomer);
-            this._IteratorRef.DoubleClick += new System.EventHandler(this.CustomizeCustomer);
+            this.listBox1.FormattingEnabled = true;
+            this.listBox1.Location = new System.Drawing.Point(12, 34);
+            this.listBox1.Name = "listBox1";
+            this.listBox1.Size = new System.Drawing.Size(358, 173);
+            this.listBox1.TabIndex = 1;
+            this.listBox1.SelectedIndexChanged += new System.EventHandler(this.listBox1_SelectedIndexChanged);
+            this.listBox1.DoubleClick += new System.EventHandler(this.listBox1_DoubleClick);
             // 
             // labelChoose
             // 
-            this.dicRef.AutoSize = true;
-            this.dicRef.Location = new System.Drawing.Point(12, 9);
-            this.dicRef.Name = "labelChoose";
-            this.dicRef.Size = new System.Drawing.Size(215, 13);
-            this.dicRef.TabIndex = 0;
-            this.dicRef.Text = "Choose saved synchronization configuration";
+            this.labelChoose.AutoSize = true;
+            this.labelChoose.Location = new System.Drawing.Point(12, 9);
+            this.labelChoose.Name = "labelChoose";
+            this.labelChoose.Size = new System.Drawing.Size(215, 13);
+            this.labelChoose.TabIndex = 0;
+            this.labelChoose.Text = "Choose saved synchronization configuration";
             // 
             // groupBoxLeft
             // 
-            this.prototypeRef.Controls.Add(this.serviceRef);
-            this.prototypeRef.Controls.Add(this.m_PropertyRef);
-            this.prototypeRef.Location = new System.Drawing.Point(12, 213);
-            this.prototypeRef.Name = "groupBoxLeft";
-            this.prototypeRef.Size = new System.Drawing.Size(394, 67);
-            this.prototypeRef.TabIndex = 4;
-            this.prototypeRef.TabStop = false;
-            this.prototypeRef.Text = "Left";
+            this.groupBoxLeft.Controls.Add(this.labelServerLeft);
+            this.groupBoxLeft.Controls.Add(this.labelPathLeft);
+            this.groupBoxLeft.Location = new System.Drawing.Point(12, 213);
+            this.groupBoxLeft.Name = "groupBoxLeft";
+            this.groupBoxLeft.Size = new System.Drawing.Size(394, 67);
+            this.groupBoxLeft.TabIndex = 4;
+            this.groupBoxLeft.TabStop = false;
+            this.groupBoxLeft.Text = "Left";
             // 
             // labelServerLeft
             // 
-            this.serviceRef.AutoSize = true;
-            this.serviceRef.Location = new System.Drawing.Point(7, 42);
-            this.serviceRef.Name = "labelServerLeft";
-            this.serviceRef.Size = new System.Drawing.Size(0, 13);
-            this.serviceRef.TabIndex = 1;
+            this.labelServerLeft.AutoSize = true;
+            this.labelServerLeft.Location = new System.Drawing.Point(7, 42);
+            this.labelServerLeft.Name = "labelServerLeft";
+            this.labelServerLeft.Size = new System.Drawing.Size(0, 13);
+            this.labelServerLeft.TabIndex = 1;
             // 
             // labelPathLeft
             // 
-            this.m_PropertyRef.AutoSize = true;
-            this.m_PropertyRef.Location = new System.Drawing.Point(7, 20);
-            this.m_PropertyRef.Name = "labelPathLeft";
-            this.m_PropertyRef.Size = new System.Drawing.Size(0, 13);
-            this.m_PropertyRef.TabIndex = 0;
+            this.labelPathLeft.AutoSize = true;
+            this.labelPathLeft.Location = new System.Drawing.Point(7, 20);
+            this.labelPathLeft.Name = "labelPathLeft";
+            this.labelPathLeft.Size = new System.Drawing.Size(0, 13);
+            this.labelPathLeft.TabIndex = 0;
             // 
             // groupBoxRight
             // 
-            this.m_QueueRef.Controls.Add(this.m_ContextRef);
-            this.m_QueueRef.Controls.Add(this.rulesRef);
-            this.m_QueueRef.Location = new System.Drawing.Point(12, 286);
-            this.m_QueueRef.Name = "groupBoxRight";
-            this.m_QueueRef.Size = new System.Drawing.Size(394, 67);
-            this.m_QueueRef.TabIndex = 5;
-            this.m_QueueRef.TabStop = false;
-            this.m_QueueRef.Text = "Right";
+            this.groupBoxRight.Controls.Add(this.labelServerRight);
+            this.groupBoxRight.Controls.Add(this.labelPathRight);
+            this.groupBoxRight.Location = new System.Drawing.Point(12, 286);
+            this.groupBoxRight.Name = "groupBoxRight";
+            this.groupBoxRight.Size = new System.Drawing.Size(394, 67);
+            this.groupBoxRight.TabIndex = 5;
+            this.groupBoxRight.TabStop = false;
+            this.groupBoxRight.Text = "Right";
             // 
             // labelServerRight
             // 
-            this.m_ContextRef.AutoSize = true;
-            this.m_ContextRef.Location = new System.Drawing.Point(7, 42);
-            this.m_ContextRef.Name = "labelServerRight";
-            this.m_ContextRef.Size = new System.Drawing.Size(0, 13);
-            this.m_ContextRef.TabIndex = 1;
+            this.labelServerRight.AutoSize = true;
+            this.labelServerRight.Location = new System.Drawing.Point(7, 42);
+            this.labelServerRight.Name = "labelServerRight";
+            this.labelServerRight.Size = new System.Drawing.Size(0, 13);
+            this.labelServerRight.TabIndex = 1;
             // 
             // labelPathRight
             // 
-            this.rulesRef.AutoSize = true;
-            this.rulesRef.Location = new System.Drawing.Point(7, 20);
-            this.rulesRef.Name = "labelPathRight";
-            this.rulesRef.Size = new System.Drawing.Size(0, 13);
-            this.rulesRef.TabIndex = 0;
+            this.labelPathRight.AutoSize = true;
+            this.labelPathRight.Location = new System.Drawing.Point(7, 20);
+            this.labelPathRight.Name = "labelPathRight";
+            this.labelPathRight.Size = new System.Drawing.Size(0, 13);
+            this.labelPathRight.TabIndex = 0;
             // 
             // buttonCancel
             // 
-            this.mappingRef.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.buttonCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             // With this value and CancelButton set, Escape and the Cancel button both end the
             // dialog with Cancel.
-            this.mappingRef.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.mappingRef.Location = new System.Drawing.Point(331, 365);
-            this.mappingRef.Name = "buttonCancel";
-            this.mappingRef.Size = new System.Drawing.Size(75, 23);
-            this.mappingRef.TabIndex = 9;
-            this.mappingRef.Text = "Cancel";
-            this.mappingRef.UseVisualStyleBackColor = true;
-            this.mappingRef.Click += new System.EventHandler(this.CreateCustomer);
+            this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.buttonCancel.Location = new System.Drawing.Point(331, 365);
+            this.buttonCancel.Name = "buttonCancel";
+            this.buttonCancel.Size = new System.Drawing.Size(75, 23);
+            this.buttonCancel.TabIndex = 9;
+            this.buttonCancel.Text = "Cancel";
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
             // 
             // buttonOK
             // 
-            this.containerRef.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.buttonOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             // OK starts disabled and becomes usable only after a setup is selected.
-            this.containerRef.Enabled = false;
-            this.containerRef.Location = new System.Drawing.Point(250, 365);
-            this.containerRef.Name = "buttonOK";
-            this.containerRef.Size = new System.Drawing.Size(75, 23);
-            this.containerRef.TabIndex = 8;
-            this.containerRef.Text = "OK";
-            this.containerRef.UseVisualStyleBackColor = true;
-            this.containerRef.Click += new System.EventHandler(this.DestroyCustomer);
+            this.buttonOK.Enabled = false;
+            this.buttonOK.Location = new System.Drawing.Point(250, 365);
+            this.buttonOK.Name = "buttonOK";
+            this.buttonOK.Size = new System.Drawing.Size(75, 23);
+            this.buttonOK.TabIndex = 8;
+            this.buttonOK.Text = "OK";
+            this.buttonOK.UseVisualStyleBackColor = true;
+            this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
             // 
             // buttonRemove
             // 
-            this.composerRef.Enabled = false;
-            this.composerRef.Location = new System.Drawing.Point(12, 365);
-            this.composerRef.Name = "buttonRemove";
-            this.composerRef.Size = new System.Drawing.Size(75, 23);
-            this.composerRef.TabIndex = 6;
-            this.composerRef.Text = "Remove";
-            this.composerRef.UseVisualStyleBackColor = true;
-            this.composerRef.Click += new System.EventHandler(this.VerifyCustomer);
+            this.buttonRemove.Enabled = false;
+            this.buttonRemove.Location = new System.Drawing.Point(12, 365);
+            this.buttonRemove.Name = "buttonRemove";
+            this.buttonRemove.Size = new System.Drawing.Size(75, 23);
+            this.buttonRemove.TabIndex = 6;
+            this.buttonRemove.Text = "Remove";
+            this.buttonRemove.UseVisualStyleBackColor = true;
+            this.buttonRemove.Click += new System.EventHandler(this.buttonRemove_Click);
             // 
             // buttonRename
             // 
-            this.m_VisitorRef.Enabled = false;
-            this.m_VisitorRef.Location = new System.Drawing.Point(93, 365);
-            this.m_VisitorRef.Name = "buttonRename";
-            this.m_VisitorRef.Size = new System.Drawing.Size(124, 23);
-            this.m_VisitorRef.TabIndex = 7;
-            this.m_VisitorRef.Text = "Rename";
-            this.m_VisitorRef.UseVisualStyleBackColor = true;
-            this.m_VisitorRef.Click += new System.EventHandler(this.DisableCustomer);
+            this.buttonRename.Enabled = false;
+            this.buttonRename.Location = new System.Drawing.Point(93, 365);
+            this.buttonRename.Name = "buttonRename";
+            this.buttonRename.Size = new System.Drawing.Size(124, 23);
+            this.buttonRename.TabIndex = 7;
+            this.buttonRename.Text = "Rename";
+            this.buttonRename.UseVisualStyleBackColor = true;
+            this.buttonRename.Click += new System.EventHandler(this.buttonRename_Click);
             // 
             // buttonDown
             // 
-            this.m_ConfigurationRef.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.m_ConfigurationRef.Enabled = false;
-            this.m_ConfigurationRef.Image = global::CloudClient.Properties.Resources.GetArrowDown();
-            this.m_ConfigurationRef.Location = new System.Drawing.Point(376, 116);
-            this.m_ConfigurationRef.Name = "buttonDown";
-            this.m_ConfigurationRef.Size = new System.Drawing.Size(27, 28);
-            this.m_ConfigurationRef.TabIndex = 3;
-            this.m_ConfigurationRef.UseVisualStyleBackColor = true;
-            this.m_ConfigurationRef.Click += new System.EventHandler(this.ValidateCustomer);
+            this.buttonDown.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.buttonDown.Enabled = false;
+            this.buttonDown.Image = global::CloudClient.Properties.Resources.GetArrowDown();
+            this.buttonDown.Location = new System.Drawing.Point(376, 116);
+            this.buttonDown.Name = "buttonDown";
+            this.buttonDown.Size = new System.Drawing.Size(27, 28);
+            this.buttonDown.TabIndex = 3;
+            this.buttonDown.UseVisualStyleBackColor = true;
+            this.buttonDown.Click += new System.EventHandler(this.buttonDown_Click);
             // 
             // buttonUp
             // 
-            this.eventRef.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.eventRef.Enabled = false;
-            this.eventRef.Image = global::CloudClient.Properties.Resources.GetArrowUp();
-            this.eventRef.Location = new System.Drawing.Point(376, 82);
-            this.eventRef.Name = "buttonUp";
-            this.eventRef.Size = new System.Drawing.Size(27, 28);
-            this.eventRef.TabIndex = 2;
-            this.eventRef.UseVisualStyleBackColor = true;
-            this.eventRef.Click += new System.EventHandler(this.SetCustomer);
+            this.buttonUp.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.buttonUp.Enabled = false;
+            this.buttonUp.Image = global::CloudClient.Properties.Resources.GetArrowUp();
+            this.buttonUp.Location = new System.Drawing.Point(376, 82);
+            this.buttonUp.Name = "buttonUp";
+            this.buttonUp.Size = new System.Drawing.Size(27, 28);
+            this.buttonUp.TabIndex = 2;
+            this.buttonUp.UseVisualStyleBackColor = true;
+            this.buttonUp.Click += new System.EventHandler(this.buttonUp_Click);
             // 
             // FormLoadSync
             // 
-            this.AcceptButton = this.containerRef;
+            this.AcceptButton = this.buttonOK;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.mappingRef;
+            this.CancelButton = this.buttonCancel;
             this.ClientSize = new System.Drawing.Size(415, 400);
-            this.Controls.Add(this.m_ConfigurationRef);
-            this.Controls.Add(this.eventRef);
-            this.Controls.Add(this.m_VisitorRef);
-            this.Controls.Add(this.composerRef);
-            this.Controls.Add(this.containerRef);
-            this.Controls.Add(this.mappingRef);
-            this.Controls.Add(this.m_QueueRef);
-            this.Controls.Add(this.prototypeRef);
-            this.Controls.Add(this.dicRef);
-            this.Controls.Add(this._IteratorRef);
+            this.Controls.Add(this.buttonDown);
+            this.Controls.Add(this.buttonUp);
+            this.Controls.Add(this.buttonRename);
+            this.Controls.Add(this.buttonRemove);
+            this.Controls.Add(this.buttonOK);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.groupBoxRight);
+            this.Controls.Add(this.groupBoxLeft);
+            this.Controls.Add(this.labelChoose);
+            this.Controls.Add(this.listBox1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -428,10 +428,10 @@ namespace jvTgeOIspFOJ3YdwsGB
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Load synchronization";
-            this.prototypeRef.ResumeLayout(false);
-            this.prototypeRef.PerformLayout();
-            this.m_QueueRef.ResumeLayout(false);
-            this.m_QueueRef.PerformLayout();
+            this.groupBoxLeft.ResumeLayout(false);
+            this.groupBoxLeft.PerformLayout();
+            this.groupBoxRight.ResumeLayout(false);
+            this.groupBoxRight.PerformLayout();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
