@@ -69,8 +69,8 @@ namespace Search.Tests
                     // The type dialog: files ending in .txt.
                     Filter("toolStripDropDownButtonType", "Custom", dialog =>
                     {
-                        Field<TextBox>(dialog, "valStrategy").Text = "txt";
-                        Field<Button>(dialog, "_CreatorStrategy").PerformClick();
+                        Field<TextBox>(dialog, "textBox1").Text = "txt";
+                        Field<Button>(dialog, "buttonOK").PerformClick();
                     });
                     Search("report");
                     Console.WriteLine("--");

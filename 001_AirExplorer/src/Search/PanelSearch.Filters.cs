@@ -58,10 +58,10 @@ namespace CloudClient.PanelSearch
                 {
                     if (typeDialog.ShowDialog() == DialogResult.OK)
                     {
-                        if (!String.IsNullOrEmpty(typeDialog.DisableAdapter()))
+                        if (!String.IsNullOrEmpty(typeDialog.GetExtensions()))
                         {
                             // A list of extensions like "jpg, png" becomes ".jpg..png".
-                            toolStripDropDownButtonType.Tag = "." + typeDialog.DisableAdapter().Replace(",", ".").Replace(" ", ".");
+                            toolStripDropDownButtonType.Tag = "." + typeDialog.GetExtensions().Replace(",", ".").Replace(" ", ".");
                             toolStripDropDownButtonType.Text = (sender as ToolStripMenuItem).Text;
                         }
                         else

@@ -279,13 +279,13 @@ namespace Renci.Common
 
                     if (typeDialog.ShowDialog() == DialogResult.OK)
                     {
-                        if (!String.IsNullOrEmpty(typeDialog.DisableAdapter()))
+                        if (!String.IsNullOrEmpty(typeDialog.GetExtensions()))
                         {
 
                             // A list of extensions like "jpg, png" becomes ".jpg..png": commas and
                             // spaces turn into dots and a leading dot is added. The filter stores
                             // this string as the type Tag.
-                            _PolicyStrategy.Tag = "." + typeDialog.DisableAdapter().Replace(",", ".").Replace(" ", ".");
+                            _PolicyStrategy.Tag = "." + typeDialog.GetExtensions().Replace(",", ".").Replace(" ", ".");
                             _PolicyStrategy.Text = (spec as ToolStripMenuItem).Text;
                         }
                         else

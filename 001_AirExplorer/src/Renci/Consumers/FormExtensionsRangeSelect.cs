@@ -10,27 +10,27 @@ namespace Renci.Consumers
     /// </summary>
     public class FormExtensionsRangeSelect : Form
     {
-        private IContainer stubStrategy;
-        private TableLayoutPanel filterStrategy;
-        private Label exporterStrategy;
-        private TextBox valStrategy;
-        private Button pageStrategy;
-        private Button _CreatorStrategy;
+        private IContainer components;
+        private TableLayoutPanel tableLayoutPanel1;
+        private Label label1;
+        private TextBox textBox1;
+        private Button buttonCancel;
+        private Button buttonOK;
 
-        public FormExtensionsRangeSelect(string ident)
+        public FormExtensionsRangeSelect(string extensions)
 
         {
-            DestroyAdapter();
-            Load += new EventHandler(CreateAdapter);
+            InitializeComponent();
+            Load += new EventHandler(ApplyStyle);
             Text = Localization2.Localizer.GetInstance().Translate("SELECTFILEEXTENSIONS");
-            _CreatorStrategy.Text = Localization2.Localizer.GetInstance().Translate("OK");
-            pageStrategy.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
-            exporterStrategy.Text = Localization2.Localizer.GetInstance().Translate("LIMITEXTENSIONS");
+            buttonOK.Text = Localization2.Localizer.GetInstance().Translate("OK");
+            buttonCancel.Text = Localization2.Localizer.GetInstance().Translate("CANCEL");
+            label1.Text = Localization2.Localizer.GetInstance().Translate("LIMITEXTENSIONS");
 
             // A null or empty argument leaves the text box at its default empty text.
-            if (!string.IsNullOrEmpty(ident))
+            if (!string.IsNullOrEmpty(extensions))
             {
-                valStrategy.Text = ident;
+                textBox1.Text = extensions;
 
             }
 
@@ -40,13 +40,13 @@ namespace Renci.Consumers
         /// Stays null until OK is pressed. It then holds the raw text exactly as typed, with no
         /// splitting or trimming.
         /// </summary>
-        private string _IndexerStrategy;
+        private string m_Extensions;
 
-        public string DisableAdapter() => _IndexerStrategy;
+        public string GetExtensions() => m_Extensions;
 
-        private void SetAdapter(string i) => _IndexerStrategy = i;
+        private void SetExtensions(string value) => m_Extensions = value;
 
-        private void CreateAdapter(object item, EventArgs cfg)
+        private void ApplyStyle(object sender, EventArgs e)
         {
             // The colour theme (Renci.Instances.DicUtilsInstance) is not in the build: nothing to apply.
         }
@@ -55,113 +55,113 @@ namespace Renci.Consumers
         /// Runs on Load, when the text box handle can be passed to SendMessage (EM_SETCUEBANNER) with the fixed
         /// message arguments.
         /// </summary>
-        private void FindAdapter(object reference, EventArgs b)
+        private void SetCueBanner(object sender, EventArgs e)
 
           =>
 
-        AirExplorer.NativeMethods.SendMessage(valStrategy.Handle, 5377, (IntPtr)1, System.Runtime.InteropServices.Marshal.StringToHGlobalUni("Example: jpg png avi"));
+        AirExplorer.NativeMethods.SendMessage(textBox1.Handle, 5377, (IntPtr)1, System.Runtime.InteropServices.Marshal.StringToHGlobalUni("Example: jpg png avi"));
 
-        private void VerifyAdapter(object key, EventArgs connection)
+        private void buttonOK_Click(object sender, EventArgs e)
 
         {
             // The text is stored unvalidated. An empty box yields an empty string, not null.
-            SetAdapter(valStrategy.Text);
+            SetExtensions(textBox1.Text);
 
             DialogResult = DialogResult.OK;
             Close();
 
         }
 
-        protected override void Dispose(bool ignoreparam)
+        protected override void Dispose(bool disposing)
 
         {
-            if (ignoreparam && stubStrategy != null)
+            if (disposing && components != null)
             {
-                stubStrategy.Dispose();
+                components.Dispose();
 
             }
 
-            base.Dispose(ignoreparam);
+            base.Dispose(disposing);
 
         }
 
-        private void DestroyAdapter()
+        private void InitializeComponent()
 
         {
-            filterStrategy = new TableLayoutPanel();
-            exporterStrategy = new Label();
-            valStrategy = new TextBox();
-            pageStrategy = new Button();
-            _CreatorStrategy = new Button();
-            filterStrategy.SuspendLayout();
+            tableLayoutPanel1 = new TableLayoutPanel();
+            label1 = new Label();
+            textBox1 = new TextBox();
+            buttonCancel = new Button();
+            buttonOK = new Button();
+            tableLayoutPanel1.SuspendLayout();
             SuspendLayout();
             // 
             // tableLayoutPanel1
             // 
-            filterStrategy.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            filterStrategy.ColumnCount = 1;
+            tableLayoutPanel1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            tableLayoutPanel1.ColumnCount = 1;
             // Row 0 auto-sizes to the wrapped label, row 1 is a fixed 10 px gap, and row 2 holds
             // the 20 px text box.
-            filterStrategy.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-            filterStrategy.Controls.Add(exporterStrategy, 0, 0);
-            filterStrategy.Controls.Add(valStrategy, 0, 2);
-            filterStrategy.Location = new System.Drawing.Point(13, 13);
-            filterStrategy.Name = "tableLayoutPanel1";
-            filterStrategy.RowCount = 3;
-            filterStrategy.RowStyles.Add(new RowStyle());
-            filterStrategy.RowStyles.Add(new RowStyle(SizeType.Absolute, 10F));
-            filterStrategy.RowStyles.Add(new RowStyle(SizeType.Absolute, 20F));
-            filterStrategy.Size = new System.Drawing.Size(260, 77);
-            filterStrategy.TabIndex = 0;
+            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            tableLayoutPanel1.Controls.Add(label1, 0, 0);
+            tableLayoutPanel1.Controls.Add(textBox1, 0, 2);
+            tableLayoutPanel1.Location = new System.Drawing.Point(13, 13);
+            tableLayoutPanel1.Name = "tableLayoutPanel1";
+            tableLayoutPanel1.RowCount = 3;
+            tableLayoutPanel1.RowStyles.Add(new RowStyle());
+            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 10F));
+            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 20F));
+            tableLayoutPanel1.Size = new System.Drawing.Size(260, 77);
+            tableLayoutPanel1.TabIndex = 0;
             // 
             // label1
             // 
-            exporterStrategy.AutoSize = true;
-            exporterStrategy.Location = new System.Drawing.Point(3, 0);
-            exporterStrategy.Name = "label1";
-            exporterStrategy.Size = new System.Drawing.Size(243, 26);
-            exporterStrategy.TabIndex = 0;
-            exporterStrategy.Text = "Limit the search to these file extensions. Separate with an space each extension";
+            label1.AutoSize = true;
+            label1.Location = new System.Drawing.Point(3, 0);
+            label1.Name = "label1";
+            label1.Size = new System.Drawing.Size(243, 26);
+            label1.TabIndex = 0;
+            label1.Text = "Limit the search to these file extensions. Separate with an space each extension";
             // 
             // textBox1
             // 
-            valStrategy.Location = new System.Drawing.Point(3, 39);
-            valStrategy.Name = "textBox1";
-            valStrategy.Size = new System.Drawing.Size(249, 20);
-            valStrategy.TabIndex = 2;
+            textBox1.Location = new System.Drawing.Point(3, 39);
+            textBox1.Name = "textBox1";
+            textBox1.Size = new System.Drawing.Size(249, 20);
+            textBox1.TabIndex = 2;
             // 
             // buttonCancel
             // 
-            pageStrategy.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            pageStrategy.DialogResult = DialogResult.Cancel;
-            pageStrategy.Location = new System.Drawing.Point(193, 96);
-            pageStrategy.Name = "buttonCancel";
-            pageStrategy.Size = new System.Drawing.Size(75, 23);
-            pageStrategy.TabIndex = 10;
-            pageStrategy.Text = "Cancel";
-            pageStrategy.UseVisualStyleBackColor = true;
+            buttonCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            buttonCancel.DialogResult = DialogResult.Cancel;
+            buttonCancel.Location = new System.Drawing.Point(193, 96);
+            buttonCancel.Name = "buttonCancel";
+            buttonCancel.Size = new System.Drawing.Size(75, 23);
+            buttonCancel.TabIndex = 10;
+            buttonCancel.Text = "Cancel";
+            buttonCancel.UseVisualStyleBackColor = true;
             // 
             // buttonOK
             // 
-            _CreatorStrategy.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            _CreatorStrategy.Location = new System.Drawing.Point(112, 96);
-            _CreatorStrategy.Name = "buttonOK";
-            _CreatorStrategy.Size = new System.Drawing.Size(75, 23);
-            _CreatorStrategy.TabIndex = 9;
-            _CreatorStrategy.Text = "OK";
-            _CreatorStrategy.UseVisualStyleBackColor = true;
-            _CreatorStrategy.Click += new EventHandler(VerifyAdapter);
+            buttonOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            buttonOK.Location = new System.Drawing.Point(112, 96);
+            buttonOK.Name = "buttonOK";
+            buttonOK.Size = new System.Drawing.Size(75, 23);
+            buttonOK.TabIndex = 9;
+            buttonOK.Text = "OK";
+            buttonOK.UseVisualStyleBackColor = true;
+            buttonOK.Click += new EventHandler(buttonOK_Click);
             // 
             // FormExtensionsRangeSelect
             // 
-            AcceptButton = _CreatorStrategy;
+            AcceptButton = buttonOK;
             AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
-            CancelButton = pageStrategy;
+            CancelButton = buttonCancel;
             ClientSize = new System.Drawing.Size(280, 131);
-            Controls.Add(pageStrategy);
-            Controls.Add(_CreatorStrategy);
-            Controls.Add(filterStrategy);
+            Controls.Add(buttonCancel);
+            Controls.Add(buttonOK);
+            Controls.Add(tableLayoutPanel1);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
@@ -169,11 +169,11 @@ namespace Renci.Consumers
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             Text = "Select file extensions";
-            // Registered inside DestroyAdapter, before the constructor adds CreateAdapter, so this
+            // Registered inside InitializeComponent, before the constructor adds ApplyStyle, so this
             // handler runs first on Load.
-            Load += new EventHandler(FindAdapter);
-            filterStrategy.ResumeLayout(false);
-            filterStrategy.PerformLayout();
+            Load += new EventHandler(SetCueBanner);
+            tableLayoutPanel1.ResumeLayout(false);
+            tableLayoutPanel1.PerformLayout();
             ResumeLayout(false);
 
         }
