@@ -6,37 +6,37 @@ namespace jvTgeOIspFOJ3YdwsGB
     using System.Windows.Forms;
     public class FormInfo : Form
     {
-        private Uri _IdentifierInstance;
-        private IContainer _ObjectInstance;
-        private WebBrowser _ParamsInstance;
+        private Uri m_Url;
+        private IContainer components;
+        private WebBrowser webBrowser1;
 
-        public FormInfo(Uri spec)
+        public FormInfo(Uri url)
         {
-            PrepareException();
+            InitializeComponent();
             this.ShowInTaskbar = true;
             this.Text = AppInfo.GetProductName();
-            _IdentifierInstance = spec;                   
-            _ParamsInstance.Url = _IdentifierInstance;
-            _ParamsInstance.Navigating += ConcatException;
+            m_Url = url;                   
+            webBrowser1.Url = m_Url;
+            webBrowser1.Navigating += webBrowser1_Navigating;
         }
 
-        private void ConcatException(object setup, WebBrowserNavigatingEventArgs visitor)
+        private void webBrowser1_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
-            if (visitor.Url.ToString() == _IdentifierInstance.ToString())
+            if (e.Url.ToString() == m_Url.ToString())
             {
                 return;
             }
 
-            visitor.Cancel = true;
+            e.Cancel = true;
 
             try
             {
-                string scheme = visitor.Url.Scheme;
+                string scheme = e.Url.Scheme;
                 if (scheme != Uri.UriSchemeHttp && scheme != Uri.UriSchemeHttps && scheme != Uri.UriSchemeMailto)
                 {
                     return;
                 }
-                Process.Start(visitor.Url.ToString());
+                Process.Start(e.Url.ToString());
             }
             catch
             {
@@ -48,32 +48,32 @@ namespace jvTgeOIspFOJ3YdwsGB
 
         }
 
-        protected override void Dispose(bool noasset)
+        protected override void Dispose(bool disposing)
         {
-            if (noasset && (_ObjectInstance != null))
+            if (disposing && (components != null))
             {
-                _ObjectInstance.Dispose();
+                components.Dispose();
             }
-            base.Dispose(noasset);
+            base.Dispose(disposing);
         }
 
-        private void PrepareException()
+        private void InitializeComponent()
         {
-            _ParamsInstance = new WebBrowser();
+            webBrowser1 = new WebBrowser();
             this.SuspendLayout();
-            _ParamsInstance.Dock = System.Windows.Forms.DockStyle.Fill;
-            _ParamsInstance.IsWebBrowserContextMenuEnabled = false;
-            _ParamsInstance.Location = new System.Drawing.Point(0, 0);
-            _ParamsInstance.MinimumSize = new System.Drawing.Size(20, 20);
-            _ParamsInstance.Name = "webBrowser1";
-            _ParamsInstance.ScriptErrorsSuppressed = true;
-            _ParamsInstance.Size = new System.Drawing.Size(544, 311);
-            _ParamsInstance.TabIndex = 0;
-            _ParamsInstance.WebBrowserShortcutsEnabled = false;
+            webBrowser1.Dock = System.Windows.Forms.DockStyle.Fill;
+            webBrowser1.IsWebBrowserContextMenuEnabled = false;
+            webBrowser1.Location = new System.Drawing.Point(0, 0);
+            webBrowser1.MinimumSize = new System.Drawing.Size(20, 20);
+            webBrowser1.Name = "webBrowser1";
+            webBrowser1.ScriptErrorsSuppressed = true;
+            webBrowser1.Size = new System.Drawing.Size(544, 311);
+            webBrowser1.TabIndex = 0;
+            webBrowser1.WebBrowserShortcutsEnabled = false;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(544, 311);
-            this.Controls.Add(this._ParamsInstance);
+            this.Controls.Add(this.webBrowser1);
             this.Name = "FormInfo";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
