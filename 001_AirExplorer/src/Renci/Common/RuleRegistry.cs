@@ -52,7 +52,7 @@ namespace Renci.Common
                         {
                             if (item is TokenRegistry)
                             {
-                                ServerModelConsumer resAux = (item as TokenRegistry).Lock(frmLocker.ChangeItem(), frmLocker.OrderItem());
+                                ServerModelConsumer resAux = (item as TokenRegistry).Lock(frmLocker.GetDuration(), frmLocker.GetDisableDownload());
                                 if (!(bool)resAux) return resAux;
                             }
                         }
