@@ -81,10 +81,10 @@ namespace Renci.Consumers
             {
                 if (fConfig.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    init.PublishServer("Box.EnableChunkedUploads", fConfig.DisableItem().ToString(), false);
-                    init.PublishServer("Box.ParallelChunks", fConfig.CustomizeItem(), false);
-                    init.PublishServer("Box.ChunkRetries", fConfig.CalculateItem(), false);
-                    init.PublishServer("Box.ShowColoredFolders", fConfig.ManageItem(), true);
+                    init.PublishServer("Box.EnableChunkedUploads", fConfig.GetEnableChunkedUploads().ToString(), false);
+                    init.PublishServer("Box.ParallelChunks", fConfig.GetParallelChunks(), false);
+                    init.PublishServer("Box.ChunkRetries", fConfig.GetChunkRetries(), false);
+                    init.PublishServer("Box.ShowColoredFolders", fConfig.GetShowColoredFolders(), true);
                 }
             }
         }
