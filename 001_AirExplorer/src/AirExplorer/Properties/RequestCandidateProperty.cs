@@ -18,7 +18,7 @@ namespace AirExplorer.Properties
     [XmlRoot(ElementName = "bandwidthTables")]
     public class RequestCandidateProperty
     {
-        private ObserverModelSchema m_UploadSpeeds;
+        private UploadSpeedTable m_UploadSpeeds;
         private StatusClient m_DownloadSpeeds;
         /// <summary>
         /// Stored but not serialized, since only public read/write properties go to XML.
@@ -26,7 +26,7 @@ namespace AirExplorer.Properties
         private string m_FilePath;
         #region Properties
         [XmlElement(ElementName = "uploadSpeeds")]
-        public ObserverModelSchema UpdateIssuer
+        public UploadSpeedTable UpdateIssuer
         {
             get
             {
@@ -118,7 +118,7 @@ namespace AirExplorer.Properties
             {
                 RequestCandidateProperty config = new RequestCandidateProperty();
                 config.CreateIssuer(path);
-                config.UpdateIssuer = new ObserverModelSchema();
+                config.UpdateIssuer = new UploadSpeedTable();
                 config.UpdateIssuer.Day = CreateEmptyWeek();
                 config.CalcIssuer = new StatusClient();
                 config.CalcIssuer.Day = CreateEmptyWeek();

@@ -7,7 +7,7 @@ namespace Renci.Schemes
     /// Upload table; only the root name sets it apart.
     /// </summary>
     [XmlRoot(ElementName = "uploadSpeeds")]
-    public class ObserverModelSchema : SetterClient
+    public class UploadSpeedTable : SetterClient
     {
 
     }
