@@ -54,14 +54,14 @@ namespace CloudClient.PanelSearch
             }
             else if (type == SearchHandler.TypeRanges.Custom)
             {
-                using (StatusModelConsumer typeDialog = new StatusModelConsumer(toolStripDropDownButtonType.Tag as string))
+                using (FormExtensionsRangeSelect typeDialog = new FormExtensionsRangeSelect(toolStripDropDownButtonType.Tag as string))
                 {
                     if (typeDialog.ShowDialog() == DialogResult.OK)
                     {
-                        if (!String.IsNullOrEmpty(typeDialog.DisableAdapter()))
+                        if (!String.IsNullOrEmpty(typeDialog.GetExtensions()))
                         {
                             // A list of extensions like "jpg, png" becomes ".jpg..png".
-                            toolStripDropDownButtonType.Tag = "." + typeDialog.DisableAdapter().Replace(",", ".").Replace(" ", ".");
+                            toolStripDropDownButtonType.Tag = "." + typeDialog.GetExtensions().Replace(",", ".").Replace(" ", ".");
                             toolStripDropDownButtonType.Text = (sender as ToolStripMenuItem).Text;
                         }
                         else

@@ -304,7 +304,7 @@ namespace AirExplorer.Core
                     byte[] header = reader.ReadBytes(64);
                     byte[] check = reader.ReadBytes(16);
                     Account account = Kernel.Instance.GetManager(file).Account;
-                    Renci.Common.AdapterInstance cipher;
+                    Renci.Common.AesCtrTransform cipher;
                     lock (passwordLock)
                     {
                         for (; ; account.Password = null)
@@ -315,8 +315,8 @@ namespace AirExplorer.Core
                                 return false;
                             }
                             byte[] key = new PasswordDeriveBytes(password, new byte[13]).GetBytes(32);
-                            cipher = new Renci.Common.AdapterInstance(key, new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 });
-                            if (new MD5CryptoServiceProvider().ComputeHash(cipher.RegisterParser(header)).SequenceEqual(check))
+                            cipher = new Renci.Common.AesCtrTransform(key, new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 });
+                            if (new MD5CryptoServiceProvider().ComputeHash(cipher.Transform(header)).SequenceEqual(check))
                             {
                                 break;
                             }
@@ -329,7 +329,7 @@ namespace AirExplorer.Core
                     for (int count; (count = stream.Read(buffer, 0, buffer.Length)) > 0; written += count)
                     {
                         long read = stream.Position;
-                        byte[] data = cipher.RegisterParser(count < buffer.Length ? buffer.Take(count).ToArray() : buffer);
+                        byte[] data = cipher.Transform(count < buffer.Length ? buffer.Take(count).ToArray() : buffer);
                         stream.Position = written;
                         stream.Write(data, 0, count);
                         stream.Position = read;
@@ -376,7 +376,7 @@ namespace AirExplorer.Core
         /// <summary>The name without its suffix decrypted, when its "-vrfy-" check holds; else null.</summary>
         internal static string DecryptName(string name, string suffix, string password)
         {
-            string decoded = Renci.Common.FieldAdvisor.PopReader(name.Replace("_", "+").Replace("-", "/").Replace(suffix, ""), password, false);
+            string decoded = Renci.Common.StringEncryption.Decrypt(name.Replace("_", "+").Replace("-", "/").Replace(suffix, ""), password, false);
             return decoded.EndsWith("-vrfy-") ? decoded.Remove(decoded.Length - 6) : null;
         }
 
@@ -470,7 +470,7 @@ namespace AirExplorer.Core
 
     /// <summary>
     /// An upload's encryption (the command line's /encryptContent, /encryptName and /encrypt, as the first commit's upload
-    /// task does it): the content behind the 96-byte header of Renci.Writers.CallbackInstance under "name.cloudencoded",
+    /// task does it): the content behind the 96-byte header of Renci.Writers.EncryptingStream under "name.cloudencoded",
     /// with Names under its encrypted name ".cloudencoded2"; with Folders the folders the upload makes get encrypted names.
     /// </summary>
     internal class UploadEncryption
@@ -482,13 +482,13 @@ namespace AirExplorer.Core
         public Stream Encrypt(Stream stream, ref string name)
         {
             name = Names ? Encode(name) + ".cloudencoded2" : name + ".cloudencoded";
-            return new Renci.Writers.CallbackInstance(stream, true, Password);
+            return new Renci.Writers.EncryptingStream(stream, true, Password);
         }
 
         /// <summary>The name encrypted with its "-vrfy-" check, in the characters a path takes.</summary>
         public string Encode(string name)
         {
-            return Renci.Common.FieldAdvisor.PatchReader(name + "-vrfy-", Password).Replace("+", "_").Replace("/", "-");
+            return Renci.Common.StringEncryption.Encrypt(name + "-vrfy-", Password).Replace("+", "_").Replace("/", "-");
         }
     }
 

@@ -28,7 +28,7 @@ namespace AirExplorer.Composer
 	{
 		private AccountTokenList _MethodRegistry;
 		private string _StrategyRegistry = "";
-		MapObserverSchema collectionRegistry;
+		UploadPartList collectionRegistry;
 		long schemaRegistry;
 
 		List<ImporterWrapperItem> _CodeRegistry = null;
@@ -45,7 +45,7 @@ namespace AirExplorer.Composer
 			this._TemplateRegistry = m_SystemRegistry = false;
 			_MethodRegistry = setup;
 			this.State = result5;
-			collectionRegistry = new MapObserverSchema();
+			collectionRegistry = new UploadPartList();
 			_CodeRegistry = new List<ImporterWrapperItem>();
 		}
 
@@ -187,7 +187,7 @@ namespace AirExplorer.Composer
 					string method = _MethodRegistry.SetupMap().ReflectConfiguration(line, receiver);
 					CompareConfiguration(method);
 
-					List<SerializerUtilsInstance> _ServiceUtil = new List<SerializerUtilsInstance>();
+					List<UploadPart> _ServiceUtil = new List<UploadPart>();
 					int helper2Util = 0;
 					int partCount;
 					do
@@ -201,7 +201,7 @@ namespace AirExplorer.Composer
 						partCount = 0;
 						foreach (Dictionary<string, object> entry in entries)
 						{
-							_ServiceUtil.Add(new SerializerUtilsInstance(entry));
+							_ServiceUtil.Add(new UploadPart(entry));
 							partCount++;
 						}
 
@@ -209,10 +209,10 @@ namespace AirExplorer.Composer
 					}
 					while (partCount >= 1000);
 
-					collectionRegistry.SelectEvent(_ServiceUtil);
+					collectionRegistry.AddRange(_ServiceUtil);
 				}
 
-				foreach (SerializerUtilsInstance desUtil in collectionRegistry.List)
+				foreach (UploadPart desUtil in collectionRegistry.List)
 				{
 					if (desUtil.sha1 == null)
 					{
@@ -374,7 +374,7 @@ namespace AirExplorer.Composer
 		{
 			lock (this)
 			{
-				long index = collectionRegistry.PopEvent();
+				long index = collectionRegistry.TotalSize();
 				long processedsize = _CodeRegistry.Sum(c => c.Progress);
 				OrderBatchDescriptor(this, new CustomerSchema(index + processedsize, m_ClassCode, index + processedsize));
 			}
@@ -423,7 +423,7 @@ namespace AirExplorer.Composer
 
 				if (!b.Cancelled && b.Error == null)
 				{
-					collectionRegistry.DefineEvent((asset as ImporterWrapperItem).CloneVisitor());
+					collectionRegistry.AddFromJson((asset as ImporterWrapperItem).CloneVisitor());
 					if (!DefineConfiguration())
 						PrintConfiguration();
 				}
@@ -442,7 +442,7 @@ namespace AirExplorer.Composer
 				while (_CodeRegistry.Count <= m_PredicateRegistry)
 				{
 					long init_count = 0;
-					while (collectionRegistry.InsertEvent(init_count) || InitConfiguration(init_count))
+					while (collectionRegistry.ContainsOffset(init_count) || InitConfiguration(init_count))
 					{
 						// Walk the file in steps of one part size and skip offsets that are
 						// already recorded or still being uploaded by a worker. With 8 MB parts
@@ -476,7 +476,7 @@ namespace AirExplorer.Composer
 				line.Headers.Add(HttpRequestHeader.ContentType, "application/json");
 				line.Headers.Add("Authorization", "Bearer " + _MethodRegistry.SetupMap().AccessToken);
 
-				string collection = collectionRegistry.SearchEvent(m_DefinitionCode);
+				string collection = collectionRegistry.ToCommitJson(m_DefinitionCode);
 				using (SHA1Managed VarCommUtil = new SHA1Managed())
 				{
 					// The commit needs a digest of the whole file, so the stream is rewound first.

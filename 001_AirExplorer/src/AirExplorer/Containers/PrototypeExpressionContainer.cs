@@ -43,7 +43,7 @@ namespace AirExplorer.Containers
                 byte[] hash = binaryReader.ReadBytes(16);
                 byte[] saltValue = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
                 string PassWord = cont;
-                AdapterInstance transform = null;
+                AesCtrTransform transform = null;
                 byte[] plainTextBlob = null;
                 byte[] hashBytes = null;
                 lock (_WrapperInstance)
@@ -65,8 +65,8 @@ namespace AirExplorer.Containers
                         byte[] key = derivedPassword.GetBytes(32);
                         byte[] ivKey = new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 };
 
-                        transform = new AdapterInstance(key, ivKey);
-                        plainTextBlob = transform.RegisterParser(encryFileLength);
+                        transform = new AesCtrTransform(key, ivKey);
+                        plainTextBlob = transform.Transform(encryFileLength);
                         var md5Hash = new MD5CryptoServiceProvider();
 
                         hashBytes = md5Hash.ComputeHash(plainTextBlob, 0, encryFileLength.Length);
@@ -111,7 +111,7 @@ namespace AirExplorer.Containers
                         plainBytes = temp;
                     }
 
-                    plainTextBlob = transform.RegisterParser(plainBytes);
+                    plainTextBlob = transform.Transform(plainBytes);
 
                     encrypFileStream.Seek(sourcepos, SeekOrigin.Begin);
                     encrypFileStream.Write(plainTextBlob, 0, plainTextBlob.Length);
@@ -135,7 +135,7 @@ namespace AirExplorer.Containers
                 {
                     string folderPath = Path.GetDirectoryName(ident);
                     shortFileName = shortFileName.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "");
-                    shortFileName = Renci.Common.FieldAdvisor.PopReader(shortFileName, PassWord, false);
+                    shortFileName = Renci.Common.StringEncryption.Decrypt(shortFileName, PassWord, false);
                     if (shortFileName.EndsWith("-vrfy-"))
                     {
                         shortFileName = shortFileName.Remove(shortFileName.Length - 6);

@@ -558,11 +558,11 @@ namespace AirExplorer.Filter
         if (tag == null)
           continue;
         string str = RuleListenerFilter.MoveTest().InterruptTest("DECRYPT") + " - " + tag.Name;
-        using (ConfigurationUtilsInstance progressForm = new ConfigurationUtilsInstance(str))
+        using (FormProgress progressForm = new FormProgress(str))
         {
           progressForm.Text = str;
           progressForm.Show();
-          if (!PrototypeExpressionContainer.MoveAttr(tag.OrderBatchCreator(), ref parent, new Action<int>(progress => progressForm.CalcState(progress))))
+          if (!PrototypeExpressionContainer.MoveAttr(tag.OrderBatchCreator(), ref parent, new Action<int>(progress => progressForm.SetProgressValue(progress))))
             break;
           progressForm.Close();
         }

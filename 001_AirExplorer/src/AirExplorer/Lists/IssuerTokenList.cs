@@ -402,7 +402,7 @@ namespace AirExplorer.Lists
 
                 string password;
                 byte[] salt, key, iv;
-                AdapterInstance rijndael;
+                AesCtrTransform rijndael;
 
                 byte[] header = writeBinaryReader.ReadBytes(64);
                 byte[] data, pass;
@@ -437,9 +437,9 @@ namespace AirExplorer.Lists
                         key = new PasswordDeriveBytes(password, salt).GetBytes(32);
                         iv = new byte[] { key[2], key[1], key[4], key[3], key[5], key[6], key[7], key[8], 0, 0, 0, 0, 0, 0, 0, 0 };
 
-                        rijndael = new AdapterInstance(key, iv);
+                        rijndael = new AesCtrTransform(key, iv);
 
-                        pass = rijndael.RegisterParser(header);
+                        pass = rijndael.Transform(header);
 
                         MD5CryptoServiceProvider md5Csp = new MD5CryptoServiceProvider();
 
@@ -480,7 +480,7 @@ namespace AirExplorer.Lists
                         buffer = chunk;
                     }
 
-                    data = rijndael.RegisterParser(buffer);
+                    data = rijndael.Transform(buffer);
 
                     writeStream.Seek(writeStreamPos, SeekOrigin.Begin);
                     writeStream.Write(data, 0, data.Length);
@@ -507,7 +507,7 @@ namespace AirExplorer.Lists
                     string name = Path.GetFileName(Destination);
                     string dir = Path.GetDirectoryName(Destination);
                     name = name.Replace("_", "+").Replace("-", "/").Replace(".cloudencoded2", "");
-                    name = FieldAdvisor.PopReader(name, password, false);
+                    name = StringEncryption.Decrypt(name, password, false);
                     if (name.EndsWith("-vrfy-"))
                     {
                         name = name.Remove(name.Length - 6);

@@ -40,7 +40,7 @@ namespace AirExplorer.Properties
     RecordTokenLicense m_Licensor = new RecordTokenLicense();
 
     ClassObserverWriter m_BroadcasterWorker;
-    FacadeObserverSchema m_Observer;
+    KeepAwakeWorker m_Observer;
 
     public static KernelWorker GetInstance()
     {
@@ -64,7 +64,7 @@ namespace AirExplorer.Properties
       }
     }
 
-    public FacadeObserverSchema Observer
+    public KeepAwakeWorker Observer
     {
       get
       {
@@ -93,7 +93,7 @@ namespace AirExplorer.Properties
 
       }
 
-      m_Observer = new FacadeObserverSchema();
+      m_Observer = new KeepAwakeWorker();
     }
 
     public void Start()
@@ -289,7 +289,7 @@ namespace AirExplorer.Properties
 
         if (queuedDownloadsCount > 0 || queuedUploadsCount > 0)
         {
-          m_Observer.PublishProducer();
+          m_Observer.ReportActivity();
         }
 
         InitializerBaseExpression taskToRun;
@@ -328,7 +328,7 @@ namespace AirExplorer.Properties
           // Runs on the first pass and then every 300 passes, which is about a minute at the
           // normal 200 ms sleep.
           countdown = 300;
-          CustomerClient.CheckBroadcaster().ReadBroadcaster();
+          BandwidthScheduler.GetInstance().ApplyLimits();
         }
         countdown--;
 
@@ -338,7 +338,7 @@ namespace AirExplorer.Properties
       // Shutdown runs only after the loop exits on m_Abort, so no task is started while state is
       // saved. Tasks.CloneComparator receives !m_SaveTasks, the inverse of the flag passed to
       // Stop.
-      m_Observer.TestProducer();
+      m_Observer.Stop();
 
       BridgeTokenLicense.CalcProducer().DefineProducer();
 

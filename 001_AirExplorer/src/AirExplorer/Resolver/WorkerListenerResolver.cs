@@ -99,7 +99,7 @@ namespace AirExplorer.Resolver {
                 } else if (s.StartsWith("/speedlimit=")) {
                     string text3 = s.Substring(12);
                     PrepareItem("Applying bandwidth config file settings: " + text3, false);
-                    CustomerClient.CheckBroadcaster().ComputeBroadcaster(text3, true);
+                    BandwidthScheduler.GetInstance().LoadTables(text3, true);
                 } else if (s.StartsWith("/compareonlydiff")) {
                     activationItem = LogCompareEvents.ShowDifferences;
                 } else if (s.StartsWith("/compareonly")) {
@@ -158,7 +158,7 @@ namespace AirExplorer.Resolver {
             // its own /logfile, /pre and /emailresult entries override the ones given on the
             // command line.
             if (commandName == "runscheduledtask") {
-                scheduledTaskSetup = ScheduledTask.CalcCreator(argument1, argument2);
+                scheduledTaskSetup = ScheduledTask.DecodeArguments(argument1, argument2);
                 if (scheduledTaskSetup != null) {
                     commandName = scheduledTaskSetup[0];
                     List<string> argumentsToRemove = new List<string>();
@@ -179,7 +179,7 @@ namespace AirExplorer.Resolver {
                             // "/speedlimit=" is applied but not added to the removal list, so it
                             // stays in the task's arguments and can shift the positional values
                             // read below.
-                            CustomerClient.CheckBroadcaster().ComputeBroadcaster(text3, true);
+                            BandwidthScheduler.GetInstance().LoadTables(text3, true);
                         }
                     }
 
@@ -222,12 +222,12 @@ namespace AirExplorer.Resolver {
             } else if (commandName == "download") {
                 res = ReaderInterpreterListener.CloneItem(argument1, argument2, argument3, argument4);
             } else if (commandName == "transfer") {
-                res = ValRequest.SelectItem(argument1, argument2, argument3, argument4, conflictOption, argument5);
+                res = TransferCommand.TransferItem(argument1, argument2, argument3, argument4, conflictOption, argument5);
             } else if (commandName == "accounts") {
                 setupLoggingLevel2 = false;
                 res = PolicyListenerResolver.ReadSpecification(argument1);
             } else if (commandName == "delete") {
-                res = FactoryModelSchema.AssetItem(argument1, argument2);
+                res = DeleteCommand.DeleteItem(argument1, argument2);
             } else if (commandName == "rename") {
                 res = StubRequest.PrintItem(argument1, argument2, argument3);
             } else if (commandName == "copy") {
@@ -237,7 +237,7 @@ namespace AirExplorer.Resolver {
             } else if (commandName == "mkdir") {
                 res = InterceptorTokenLicense.CompareItem(argument1, argument2);
             } else if (commandName == "dir") {
-                res = ComparatorRequest.LogoutItem(argument1, argument2, argument3, argument4);
+                res = DirectoryCommand.ListItems(argument1, argument2, argument3, argument4);
             } else if (commandName == "quota") {
                 res = IndexerRequest.IncludeItem(argument1);
             } else if (commandName == "startsync") {

@@ -41,7 +41,7 @@ namespace Renci.Common
 		private StatusPredicate m_FieldIdentifier;
 		private bool serializerIdentifier;
 		private DateTime paramIdentifier;
-		private BroadcasterObserverSchema helperIdentifier;
+		private CircularBufferStream helperIdentifier;
 		private IssuerObserverSchema processorIdentifier;
 		private DefinitionTokenizer m_DescriptorIdentifier;
 		private bool _MapperIdentifier;
@@ -211,7 +211,7 @@ namespace Renci.Common
 		private void AddComparator(object config)
 		{
 			SetReg("");
-			helperIdentifier = new BroadcasterObserverSchema(262144);
+			helperIdentifier = new CircularBufferStream(262144);
 			long m_LengthIdentifier = 0L;
 			// Reset before each attempt; it is set when one side of the pipe is cancelled, so a
 			// later error can be reported as a cancellation.
@@ -362,13 +362,13 @@ namespace Renci.Common
 							// With encrypted names, the name plus a marker is encrypted and then
 							// made path-safe by swapping '+' and '/', which base64 output can
 							// contain.
-							text2 = FieldAdvisor.PatchReader(text2 + "-vrfy-", prototypeIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
+							text2 = StringEncryption.Encrypt(text2 + "-vrfy-", prototypeIdentifier).Replace("+", "_").Replace("/", "-") + ".cloudencoded2";
 						}
 					}
 					m_DataIdentifier = 0;
 					if (globalIdentifier && !string.IsNullOrEmpty(prototypeIdentifier))
 					{
-						serializationStream = new CallbackInstance(helperIdentifier, globalIdentifier, prototypeIdentifier);
+						serializationStream = new EncryptingStream(helperIdentifier, globalIdentifier, prototypeIdentifier);
 						// Matches the 96 bytes added to Size, so the upload length is plain size
 						// plus the encryption overhead.
 						m_DataIdentifier = 96;

@@ -44,7 +44,7 @@ namespace Renci.Common
             else
             {
                 // Cancelling the dialog changes nothing and still returns a plain result.
-                using (PrinterUtilsInstance frmLocker = new PrinterUtilsInstance())
+                using (FormLock frmLocker = new FormLock())
                 {
                     if (frmLocker.ShowDialog() == DialogResult.OK)
                     {
@@ -52,7 +52,7 @@ namespace Renci.Common
                         {
                             if (item is TokenRegistry)
                             {
-                                ServerModelConsumer resAux = (item as TokenRegistry).Lock(frmLocker.ChangeItem(), frmLocker.OrderItem());
+                                ServerModelConsumer resAux = (item as TokenRegistry).Lock(frmLocker.GetDuration(), frmLocker.GetDisableDownload());
                                 if (!(bool)resAux) return resAux;
                             }
                         }

@@ -77,14 +77,14 @@ namespace Renci.Consumers
        
         public override void InitBatchCreator(SerializerPredicate init)
         {
-            using (ConsumerUtilsInstance fConfig = new ConsumerUtilsInstance(bool.Parse(init.FillServer("Box.EnableChunkedUploads", "True")), (int)init.TestServer("Box.ParallelChunks", 5), (int)init.TestServer("Box.ChunkRetries", 2), PostConfiguration(init)))
+            using (FormConfigBox fConfig = new FormConfigBox(bool.Parse(init.FillServer("Box.EnableChunkedUploads", "True")), (int)init.TestServer("Box.ParallelChunks", 5), (int)init.TestServer("Box.ChunkRetries", 2), PostConfiguration(init)))
             {
                 if (fConfig.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    init.PublishServer("Box.EnableChunkedUploads", fConfig.DisableItem().ToString(), false);
-                    init.PublishServer("Box.ParallelChunks", fConfig.CustomizeItem(), false);
-                    init.PublishServer("Box.ChunkRetries", fConfig.CalculateItem(), false);
-                    init.PublishServer("Box.ShowColoredFolders", fConfig.ManageItem(), true);
+                    init.PublishServer("Box.EnableChunkedUploads", fConfig.GetEnableChunkedUploads().ToString(), false);
+                    init.PublishServer("Box.ParallelChunks", fConfig.GetParallelChunks(), false);
+                    init.PublishServer("Box.ChunkRetries", fConfig.GetChunkRetries(), false);
+                    init.PublishServer("Box.ShowColoredFolders", fConfig.GetShowColoredFolders(), true);
                 }
             }
         }
@@ -443,7 +443,7 @@ namespace Renci.Consumers
 
             // With setcaller false no browser sign-in is shown and a failure result is returned.
             if(!setcaller)
-                return new MerchantPredicate();
+                return new SessionExpiredError();
 
             return DisableConfiguration();
         }
