@@ -949,8 +949,8 @@ namespace Explorer.Tests
             Kernel.Instance.Start();
             using (OnDialogs(dialog =>
             {
-                ((AirExplorer.Lists.ThreadDatabase)dialog).Password = "pw";
-                ((AirExplorer.Lists.ThreadDatabase)dialog).EncryptFileNames = ((AirExplorer.Lists.ThreadDatabase)dialog).EncryptFolderNames = true;
+                ((AirExplorer.Lists.FormEncryptionSettings)dialog).Password = "pw";
+                ((AirExplorer.Lists.FormEncryptionSettings)dialog).EncryptFileNames = ((AirExplorer.Lists.FormEncryptionSettings)dialog).EncryptFolderNames = true;
                 ((Button)dialog.AcceptButton).PerformClick();
             }))
             {

@@ -431,7 +431,7 @@ namespace Explorer.Tests
         public void EncryptUploads_DroppedFilesArriveEncrypted_ViewOriginalNamesListsThemPlain()
         {
             string output = Run("encrypt");
-            Assert.Contains("dialog ThreadDatabase", output);
+            Assert.Contains("dialog FormEncryptionSettings", output);
             Assert.DoesNotContain(" Error", output);
             Assert.DoesNotContain("entry /a.txt", output);
             Assert.DoesNotContain("local", output);
@@ -447,7 +447,7 @@ namespace Explorer.Tests
         public void ZipUploads_DroppedFolderArrivesAsOneZip()
         {
             string output = Run("zipupload");
-            Assert.Contains("dialog StructSystem", output);
+            Assert.Contains("dialog FormZipOptions", output);
             Assert.Contains("entry /dir.zip", output);
             Assert.DoesNotContain("entry /dir/", output);
             Assert.Contains("zipped b.txt local b", output);
@@ -457,7 +457,7 @@ namespace Explorer.Tests
         public void ZipUploads_EnterInTheDialogKeepsItsSettings()
         {
             string output = Run("zipenter");
-            Assert.Contains("dialog StructSystem", output);
+            Assert.Contains("dialog FormZipOptions", output);
             Assert.Contains("zip True password pw", output);
         }
 

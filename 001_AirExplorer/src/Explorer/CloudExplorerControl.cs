@@ -284,7 +284,7 @@ namespace FileTransfer
         /// <summary>Several selected items are renamed at once in the multi-rename dialog (search for, replace with).</summary>
         public void RenameSeveral(List<ICloudItem> items)
         {
-            using (AirExplorer.Resolver.ProxyListenerResolver dialog = new AirExplorer.Resolver.ProxyListenerResolver())
+            using (AirExplorer.Resolver.FormMultiRename dialog = new AirExplorer.Resolver.FormMultiRename())
             {
                 dialog.InitState(items);
                 dialog.ShowDialog();
@@ -537,7 +537,7 @@ namespace FileTransfer
         {
             if (!encryptButton.Checked)
             {
-                using (AirExplorer.Lists.ThreadDatabase dialog = new AirExplorer.Lists.ThreadDatabase(account.Password, encryptFileNames, encryptFolderNames, account.SavePassword))
+                using (AirExplorer.Lists.FormEncryptionSettings dialog = new AirExplorer.Lists.FormEncryptionSettings(account.Password, encryptFileNames, encryptFolderNames, account.SavePassword))
                 {
                     if (dialog.ShowDialog() == DialogResult.OK)
                     {
@@ -573,7 +573,7 @@ namespace FileTransfer
             zipOptions = null;
             if (!zipButton.Checked)
             {
-                using (AirExplorer.Services.StructSystem dialog = new AirExplorer.Services.StructSystem(null))
+                using (AirExplorer.Services.FormZipOptions dialog = new AirExplorer.Services.FormZipOptions(null))
                 {
                     zipOptions = dialog.ShowDialog() == DialogResult.OK ? dialog.ChangeState() : null;
                 }

@@ -811,17 +811,17 @@ namespace AirExplorer.Annotations
             // encryptionMode counts the enabled options. 0 means off and 1 means encrypted. Each
             // name option adds 1, so encrypting both file and folder names gives 3. The dialog is
             // reopened with the option flags derived from that count.
-            using (ThreadDatabase threadDatabase = new ThreadDatabase(encryptionPassword, encryptionMode > 1, encryptionMode > 2, true, true))
+            using (FormEncryptionSettings encryptionDialog = new FormEncryptionSettings(encryptionPassword, encryptionMode > 1, encryptionMode > 2, true, true))
             {
-                if (threadDatabase.ShowDialog() == DialogResult.OK)
+                if (encryptionDialog.ShowDialog() == DialogResult.OK)
                 {
-                    encryptionPassword = threadDatabase.Password;
+                    encryptionPassword = encryptionDialog.Password;
                     encryptionMode = 1;
-                    if (threadDatabase.EncryptFileNames)
+                    if (encryptionDialog.EncryptFileNames)
                     {
                         encryptionMode++;
                     }
-                    if (threadDatabase.EncryptFolderNames)
+                    if (encryptionDialog.EncryptFolderNames)
                     {
                         encryptionMode++;
                     }
@@ -848,7 +848,7 @@ namespace AirExplorer.Annotations
 
         private void buttonZipParameters_Click(object sender, EventArgs e)
         {
-            using (StructSystem inputForm = new StructSystem(zipOptions))
+            using (FormZipOptions inputForm = new FormZipOptions(zipOptions))
             {
                 if (inputForm.ShowDialog() == DialogResult.OK)
                 {

@@ -225,7 +225,7 @@ namespace AirExplorer.Expressions
                 {
                     // Asks for the password and name options; what the user enters is also saved
                     // back to the account.
-                    ThreadDatabase database = new ThreadDatabase(this.CalcReg().Account.Password, this._ConfigIdentifier, this.regIdentifier, this.CalcReg().Account.PushMock(), false);
+                    FormEncryptionSettings database = new FormEncryptionSettings(this.CalcReg().Account.Password, this._ConfigIdentifier, this.regIdentifier, this.CalcReg().Account.PushMock(), false);
                     if (database.ShowDialog() == DialogResult.OK)
                     {
                         this.CalcReg().Account.Password = database.Password;

@@ -190,7 +190,7 @@ namespace AirExplorer.Resolver
             // encryption is turned off for this run.
             if (visitorIdentifier && eventIdentifier && string.IsNullOrEmpty(m_ConsumerIdentifier))
             {
-                ThreadDatabase conf = new ThreadDatabase(CalcReg().Account.Password, configurationIdentifier, eventIdentifier, CalcReg().Account.PushMock(),false);
+                FormEncryptionSettings conf = new FormEncryptionSettings(CalcReg().Account.Password, configurationIdentifier, eventIdentifier, CalcReg().Account.PushMock(),false);
                 if (conf.ShowDialog() == DialogResult.OK)
                 {
                     CalcReg().Account.Password = conf.Password;

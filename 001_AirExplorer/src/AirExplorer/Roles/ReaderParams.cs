@@ -657,7 +657,7 @@ namespace AirExplorer.Roles
             {
                 List<PrototypeCode> items = VisitPage();
 
-                using (ProxyListenerResolver mrsDialog = new ProxyListenerResolver())
+                using (FormMultiRename mrsDialog = new FormMultiRename())
                 {
                     mrsDialog.InitState(items);
                     mrsDialog.ShowDialog();

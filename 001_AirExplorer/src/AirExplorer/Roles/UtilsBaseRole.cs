@@ -1154,7 +1154,7 @@ namespace AirExplorer.Roles
 			// name-encryption flags but keeps the stored password.
 			if (!toolStripButtonEncrypt.Checked)
 			{
-				ThreadDatabase dialog = new ThreadDatabase(m_Cloud.Account.Password, EncryptFileNames, EncryptFolderNames, m_Cloud.Account.PushMock(), false);
+				FormEncryptionSettings dialog = new FormEncryptionSettings(m_Cloud.Account.Password, EncryptFileNames, EncryptFolderNames, m_Cloud.Account.PushMock(), false);
 				if (dialog.ShowDialog() == DialogResult.OK)
 				{
 					toolStripButtonEncrypt.Checked = true;
@@ -1356,7 +1356,7 @@ namespace AirExplorer.Roles
 			// unchecked.
 			if (!toolStripButtonZipUploads.Checked)
 			{
-				using (StructSystem dialog = new StructSystem(ManageVal()))
+				using (FormZipOptions dialog = new FormZipOptions(ManageVal()))
 				{
 					if (dialog.ShowDialog() == DialogResult.OK)
 					{

@@ -495,7 +495,7 @@ namespace AirExplorer.Structs
                 foreach (PrototypeCode code in j)
                     InstantiateStruct(code);
 
-                using (ProxyListenerResolver p = new ProxyListenerResolver())
+                using (FormMultiRename p = new FormMultiRename())
                 {
                     p.InitState(j);
                     p.ShowDialog();

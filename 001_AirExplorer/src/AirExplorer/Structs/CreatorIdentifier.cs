@@ -166,7 +166,7 @@ namespace AirExplorer.Structs
 			bool flag = this._MessageIdentifier && (this.writerIdentifier || this.processIdentifier) && string.IsNullOrEmpty(this._InitializerIdentifier);
 			if (flag)
 			{
-				ThreadDatabase dialog = new ThreadDatabase(this.CalcReg().Account.Password, this.writerIdentifier, this.processIdentifier, this.CalcReg().Account.PushMock(), false);
+				FormEncryptionSettings dialog = new FormEncryptionSettings(this.CalcReg().Account.Password, this.writerIdentifier, this.processIdentifier, this.CalcReg().Account.PushMock(), false);
 				bool flag2 = dialog.ShowDialog() == DialogResult.OK;
 				if (flag2)
 				{

@@ -179,7 +179,7 @@ namespace Renci.Common
 			// file unencrypted.
 			if (globalIdentifier && (string.IsNullOrEmpty(prototypeIdentifier) || prototypeIdentifier.Length == 0))
 			{
-				using (ThreadDatabase passwordDialog = new ThreadDatabase(CalcReg().Account.Password, iteratorIdentifier, _DicIdentifier, CalcReg().Account.PushMock(), false))
+				using (FormEncryptionSettings passwordDialog = new FormEncryptionSettings(CalcReg().Account.Password, iteratorIdentifier, _DicIdentifier, CalcReg().Account.PushMock(), false))
 				{
 					if (passwordDialog.ShowDialog() == DialogResult.OK)
 					{

@@ -469,7 +469,7 @@ namespace Renci.Schemes
 		/// </summary>
 		private void CustomizeDecorator(object res, EventArgs connection)
 		{
-			using (ThreadDatabase encryptionSettingsDlg = new ThreadDatabase(this.m_WrapperMethod.EncryptionPassword, this.roleMethod > 1, this.roleMethod > 2, true, true))
+			using (FormEncryptionSettings encryptionSettingsDlg = new FormEncryptionSettings(this.m_WrapperMethod.EncryptionPassword, this.roleMethod > 1, this.roleMethod > 2, true, true))
 			{
 				if (encryptionSettingsDlg.ShowDialog() == DialogResult.OK)
 				{

@@ -8,7 +8,7 @@ namespace AirExplorer.Lists
     /// Dialog for the password used to encrypt uploads, with a confirmation box and options to
     /// encrypt file names, encrypt folder names and save the password.
     /// </summary>
-    internal class ThreadDatabase : Form
+    internal class FormEncryptionSettings : Form
     {
         // True when the form is used to set a password: the save option is hidden and an empty password is accepted
         private bool m_AlgoDatabase;
@@ -46,7 +46,7 @@ namespace AirExplorer.Lists
         /// creates. m_AlgoDatabase is assigned only after the check boxes are set, so the
         /// file/folder binding is not applied to the initial values.
         /// </summary>
-        public ThreadDatabase(string v, bool issecond, bool includestate, bool forcespec2, bool skipinstance3 = false) {
+        public FormEncryptionSettings(string v, bool issecond, bool includestate, bool forcespec2, bool skipinstance3 = false) {
             NewMerchant();
             Password = v;
             EncryptFileNames = issecond;

@@ -10,7 +10,7 @@ namespace AirExplorer.Services
     /// Zip settings dialog. It edits the compression level and optional password of a PageObject in
     /// place, and the caller reads the result back through ChangeState.
     /// </summary>
-    internal class StructSystem:Form
+    internal class FormZipOptions:Form
     {
         private PageObject _ReaderSystem;
 
@@ -40,7 +40,7 @@ namespace AirExplorer.Services
         /// A null key is replaced by a new PageObject, so ChangeState never returns null after
         /// construction.
         /// </summary>
-        public StructSystem(PageObject key)
+        public FormZipOptions(PageObject key)
         {
             InvokeState();
             this.Text = Localizer.GetInstance().Translate("ZIPCONFIGURATION");

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace AirExplorer.Resolver
 {
-    class ProxyListenerResolver : Form
+    class FormMultiRename : Form
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.GroupBox _AlgoSystem;
@@ -22,7 +22,7 @@ namespace AirExplorer.Resolver
         private System.Windows.Forms.CheckBox _ServiceSystem;
         private CheckBox _PropertySystem;
 
-        public ProxyListenerResolver()
+        public FormMultiRename()
         {
             this.PopState();
             this.PrintState();
