@@ -251,7 +251,7 @@ namespace Options.Tests
         static void Bandwidth(string path)
         {
             AppSettings.GetInstance().configStore.Load();
-            using (AirExplorer.Listeners.MockClient form = new AirExplorer.Listeners.MockClient(true, path))
+            using (AirExplorer.Listeners.FormBandwidth form = new AirExplorer.Listeners.FormBandwidth(true, path))
             {
                 form.Shown += delegate
                 {

@@ -75,10 +75,10 @@ namespace Scheduler.Tests
         }
 
         /// <summary>The task editor on a task, shown in a window as the editor dialog shows it.</summary>
-        static ContainerValueAnnotation Editor(ScheduledTask task)
+        static ScheduledTaskControl Editor(ScheduledTask task)
         {
             Form host = new Form();
-            ContainerValueAnnotation editor = new ContainerValueAnnotation();
+            ScheduledTaskControl editor = new ScheduledTaskControl();
             host.Controls.Add(editor);
             host.Show();
             editor.GetCandidate(task);
@@ -100,7 +100,7 @@ namespace Scheduler.Tests
         }
 
         /// <summary>Fills the editor as the user does for a saved sync run only while logged on, and saves.</summary>
-        static bool SaveSync(ContainerValueAnnotation editor, string name, string sync)
+        static bool SaveSync(ScheduledTaskControl editor, string name, string sync)
         {
             Field<TextBox>(editor, "textBoxName").Text = name;
             Field<ComboBox>(editor, "comboBoxOperation").SelectedValue = ScheduledTask.OperationTypes.Sync;
@@ -193,7 +193,7 @@ namespace Scheduler.Tests
                 {
                     return false;
                 }
-                ContainerValueAnnotation editor = Field<ContainerValueAnnotation>(form, "schedulledTaskControl1");
+                ScheduledTaskControl editor = Field<ScheduledTaskControl>(form, "schedulledTaskControl1");
                 Console.WriteLine("editor " + Field<TextBox>(editor, "textBoxSourcePath").Text.Replace(local, "LOCAL") + " " + Field<Renci.Common.ContextStrategy>(editor, "menuButtonDestination").Text + " " + Field<TextBox>(editor, "textBoxDestinationPath").Text);
                 Field<TextBox>(editor, "textBoxName").Text = "Upload report";
                 Field<RadioButton>(editor, "radioButtonOnlyLoggedOn").Checked = true;
@@ -221,7 +221,7 @@ namespace Scheduler.Tests
             accounts.LoadXml("<?xml version=\"1.0\"?>\n<CloudAccounts version=\"1.0\"><accounts/></CloudAccounts>");
             accounts.DocumentElement["accounts"].AppendChild(FtpSftp.Tests.FtpServer.AccountFor(port).ExportToXmlElement(accounts.DocumentElement["accounts"]));
             accounts.Save(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AirExplorer", "Accounts.xml"));
-            ContainerValueAnnotation editor = Editor(new ScheduledTask());
+            ScheduledTaskControl editor = Editor(new ScheduledTask());
             Renci.Common.ContextStrategy destination = Field<Renci.Common.ContextStrategy>(editor, "menuButtonDestination");
             editor.GetType().GetMethod("AccountMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { destination.OrderStatus.Items[1], null });
             using (OnDialogs(form => Pick(form, new[] { "/" }.Concat(local.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)).ToArray())))
@@ -257,7 +257,7 @@ namespace Scheduler.Tests
         /// <summary>The schedule button: a weekly trigger on Monday and Wednesday every second week at 07:30.</summary>
         static void Triggers()
         {
-            ContainerValueAnnotation editor = Editor(new ScheduledTask());
+            ScheduledTaskControl editor = Editor(new ScheduledTask());
             using (OnDialogs(form =>
             {
                 if (!(form is ContainerObserverSchema))
@@ -287,7 +287,7 @@ namespace Scheduler.Tests
             SaveSync(Editor(new ScheduledTask()), "Nightly", "Photos");
             foreach (bool enabled in new[] { false, true })
             {
-                ContainerValueAnnotation editor = Editor(new ScheduledTask(Stored("Nightly")));
+                ScheduledTaskControl editor = Editor(new ScheduledTask(Stored("Nightly")));
                 Field<CheckBox>(editor, "checkBoxTaskEnabled").Checked = enabled;
                 editor.Save();
                 FormSchedule view = OpenView();
@@ -372,7 +372,7 @@ namespace Scheduler.Tests
             {
                 ProcessModelConsumer dialog = new ProcessModelConsumer(new ScheduledTask());
                 dialog.Show();
-                ContainerValueAnnotation editor = Field<ContainerValueAnnotation>(dialog, "schedulledTaskControl1");
+                ScheduledTaskControl editor = Field<ScheduledTaskControl>(dialog, "schedulledTaskControl1");
                 Field<TextBox>(editor, "textBoxName").Text = "Nightly";
                 Field<TextBox>(editor, "textBoxSync").Text = "Photos";
                 Call(dialog, "ButtonOK_Click");

@@ -8,7 +8,7 @@ using Localization2;
 using Microsoft.Win32.TaskScheduler;
 
 // What the scheduled-task classes (Renci/Consumers/ManagerModelConsumer = the scheduler view FormSchedule,
-// ProcessModelConsumer and AirExplorer/Annotations/ContainerValueAnnotation = the task editor,
+// ProcessModelConsumer and AirExplorer/Annotations/ScheduledTaskControl = the task editor,
 // TestsModelConsumer = ScheduledTask) call and no file of the tree holds, written from those calls.
 
 namespace Renci.Common

@@ -87,7 +87,7 @@ namespace CloudClient.PanelSearch
                 toolStripDropDownButtonSize.Text = Localizer.GetInstance().Translate("SIZE");
                 return;
             }
-            using (ConnectionTokenList sizeDialog = new ConnectionTokenList())
+            using (FormSizeRangeSelect sizeDialog = new FormSizeRangeSelect())
             {
                 if (sizeDialog.ShowDialog() == DialogResult.OK)
                 {
@@ -113,7 +113,7 @@ namespace CloudClient.PanelSearch
             }
             // Reopening Custom seeds the dialog with the previously chosen {from, to} dates.
             DateTime?[] dates = toolStripDropDownButtonDate.Tag as DateTime?[] ?? new DateTime?[2];
-            using (TemplateCandidateProperty dateDialog = new TemplateCandidateProperty(dates[0], dates[1]))
+            using (FormDateRangeSelect dateDialog = new FormDateRangeSelect(dates[0], dates[1]))
             {
                 if (dateDialog.ShowDialog() == DialogResult.OK)
                 {

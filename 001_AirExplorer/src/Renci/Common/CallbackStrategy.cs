@@ -321,7 +321,7 @@ namespace Renci.Common
             }
             else if (size == TagObserverSchema.SizeRanges.Custom)
             {
-                using (ConnectionTokenList connectionTokenList = new ConnectionTokenList())
+                using (FormSizeRangeSelect connectionTokenList = new FormSizeRangeSelect())
                 {
 
                     if (connectionTokenList.ShowDialog() == DialogResult.OK)
@@ -380,7 +380,7 @@ namespace Renci.Common
                     max = (m_ProxyStrategy.Tag as DateTime?[])[1];
                 }
 
-                using (TemplateCandidateProperty timeProperty = new TemplateCandidateProperty(min, max))
+                using (FormDateRangeSelect timeProperty = new FormDateRangeSelect(min, max))
                 {
                     if (timeProperty.ShowDialog() == DialogResult.OK)
                     {

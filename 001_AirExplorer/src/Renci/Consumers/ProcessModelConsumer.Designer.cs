@@ -10,7 +10,7 @@ namespace Renci.Consumers
     partial class ProcessModelConsumer
     {
         private IContainer components;
-        private ContainerValueAnnotation schedulledTaskControl1;
+        private ScheduledTaskControl schedulledTaskControl1;
         private Button buttonCancel;
         private Button buttonOK;
 
@@ -29,7 +29,7 @@ namespace Renci.Consumers
             ComponentResourceManager resources = new ComponentResourceManager(typeof(ProcessModelConsumer));
             this.buttonCancel = new Button();
             this.buttonOK = new Button();
-            this.schedulledTaskControl1 = new ContainerValueAnnotation();
+            this.schedulledTaskControl1 = new ScheduledTaskControl();
             SuspendLayout();
             // 
             // buttonCancel

@@ -846,7 +846,7 @@ namespace Renci.Writers
 		{
 			// The schedule is edited on a copy taken from InitIssuer. It is applied and written
 			// out only on OK, so Cancel leaves the current schedule as it was.
-			using (var bandwithEditor = new MockClient(false, ""))
+			using (var bandwithEditor = new FormBandwidth(false, ""))
 			{
 				bandwithEditor.VerifyIssuer(CustomerClient.CheckBroadcaster().CancelBroadcaster().InitIssuer());
 				if (bandwithEditor.ShowDialog() == DialogResult.OK)

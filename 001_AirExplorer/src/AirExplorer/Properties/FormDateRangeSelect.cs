@@ -10,7 +10,7 @@ namespace AirExplorer.Properties
     /// Dialog that picks an optional From and To date. An unchecked end yields null, which leaves
     /// that side of the range open.
     /// </summary>
-    public class TemplateCandidateProperty : Form
+    public class FormDateRangeSelect : Form
 
     {
         private IContainer m_GetterStrategy;
@@ -22,7 +22,7 @@ namespace AirExplorer.Properties
         private CheckBox _RegStrategy;
         private CheckBox m_ComparatorStrategy;
 
-        public TemplateCandidateProperty(DateTime? task, DateTime? cust)
+        public FormDateRangeSelect(DateTime? task, DateTime? cust)
 
         {
             // Controls must be created before the localized texts and initial values below are

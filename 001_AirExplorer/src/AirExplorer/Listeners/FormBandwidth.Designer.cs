@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace AirExplorer.Listeners
 {
-    internal partial class MockClient
+    internal partial class FormBandwidth
     {
         #region Methods
 
@@ -23,7 +23,7 @@ namespace AirExplorer.Listeners
 
         private void VisitIssuer()
         {
-            var resources = new ComponentResourceManager(typeof(MockClient));
+            var resources = new ComponentResourceManager(typeof(FormBandwidth));
             _ItemClient = new Button();
             m_BroadcasterClient = new Button();
             issuerClient = new TableLayoutPanel();

@@ -8,7 +8,7 @@ using Localization2;
 
 namespace AirExplorer.Properties
 {
-    public partial class CodeCandidateProperty : Form
+    public partial class FormCustomCommand : Form
     {
         string commandText;
 
@@ -27,7 +27,7 @@ namespace AirExplorer.Properties
         /// <summary>
         /// A null ident is treated as an empty command, which loads as a system command.
         /// </summary>
-        public CodeCandidateProperty(string ident)
+        public FormCustomCommand(string ident)
         {
             InitializeComponent();
 

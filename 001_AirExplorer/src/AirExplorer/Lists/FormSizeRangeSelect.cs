@@ -6,7 +6,7 @@ namespace AirExplorer.Lists
     /// <summary>
     /// Dialog for selecting a file size range
     /// </summary>
-    public class ConnectionTokenList : Form
+    public class FormSizeRangeSelect : Form
     {
         // Minimum size
         private long? m_CustomerStrategy;
@@ -43,7 +43,7 @@ namespace AirExplorer.Lists
         /// <summary>
         /// Controls must be built before the captions and default units below are assigned to them.
         /// </summary>
-        public ConnectionTokenList()
+        public FormSizeRangeSelect()
         {
             this.ManageAdapter();
 

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace AirExplorer.Properties
 {
-    partial class CodeCandidateProperty
+    partial class FormCustomCommand
     {
         private System.ComponentModel.IContainer components;
         private TableLayoutPanel tableLayoutPanel1;

@@ -4,7 +4,7 @@ using Localization2;
 
 namespace AirExplorer.Listeners
 {
-    internal partial class MockClient : Form
+    internal partial class FormBandwidth : Form
     {
         #region Congtructors
 
@@ -13,7 +13,7 @@ namespace AirExplorer.Listeners
         /// result; otherwise the row stays hidden and the caller is expected to supply a schedule
         /// through VerifyIssuer.
         /// </summary>
-        public MockClient(bool movesetup, string result)
+        public FormBandwidth(bool movesetup, string result)
         {
             // Layout must be built before any control text is set, since the controls are created
             // there.

@@ -24,7 +24,7 @@ using CloudClient.Model;
 
 namespace AirExplorer.Annotations
 {
-    internal class ContainerValueAnnotation : UserControl
+    internal class ScheduledTaskControl : UserControl
     {
         private ScheduledTask task;
 
@@ -192,7 +192,7 @@ namespace AirExplorer.Annotations
 
         private Label labelSynchronization;
 
-        public ContainerValueAnnotation()
+        public ScheduledTaskControl()
         {
             InitializeComponent();
             LocalizeControls();
@@ -781,12 +781,12 @@ namespace AirExplorer.Annotations
 
         private void buttonEditSysCommand_Click(object sender, EventArgs e)
         {
-            using (AirExplorer.Properties.CodeCandidateProperty codeCandidateProperty = new AirExplorer.Properties.CodeCandidateProperty(task.RemoveCreator()))
+            using (AirExplorer.Properties.FormCustomCommand commandDialog = new AirExplorer.Properties.FormCustomCommand(task.RemoveCreator()))
             {
-                if (codeCandidateProperty.ShowDialog() == DialogResult.OK)
+                if (commandDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The command is written to the task at once, not in Save.
-                    task.ResolveCreator(codeCandidateProperty.InstantiateCreator());
+                    task.ResolveCreator(commandDialog.InstantiateCreator());
                     if (task.RemoveCreator() != null && task.RemoveCreator().StartsWith("net use"))
                     {
                         textBoxRunSysCommand.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
@@ -836,12 +836,12 @@ namespace AirExplorer.Annotations
 
         private void buttonEditBandwidth_Click(object sender, EventArgs e)
         {
-            using (MockClient mockClient = new MockClient(true, task.LoginCustomer()))
+            using (FormBandwidth bandwidthDialog = new FormBandwidth(true, task.LoginCustomer()))
             {
-                if (mockClient.ShowDialog() == DialogResult.OK)
+                if (bandwidthDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The bandwidth limit is written to the task at once, not in Save.
-                    task.QueryCustomer(mockClient.StartIssuer());
+                    task.QueryCustomer(bandwidthDialog.StartIssuer());
                 }
             }
         }
@@ -1870,7 +1870,7 @@ namespace AirExplorer.Annotations
             comboBoxTaskPriority.Size = new Size(173, 21);
             comboBoxTaskPriority.TabIndex = 7;
             // 
-            // ContainerValueAnnotation
+            // ScheduledTaskControl
             // 
             AutoScaleDimensions = new SizeF(6f, 13f);
             AutoScaleMode = AutoScaleMode.Font;
