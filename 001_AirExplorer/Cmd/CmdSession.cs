@@ -156,7 +156,7 @@ internal static class CommandSession
     /// that is there already goes as the conflict switch says: skipped (reported as the callback's cancelled upload),
     /// uploaded under a free name "name (n).ext", or replaced.
     /// </summary>
-    public static void InterruptGetter(this AccountManager account, string[] paths, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options, AirExplorer.Classes.PageObject zip = null)
+    public static void InterruptGetter(this AccountManager account, string[] paths, ICloudFolder folder, bool unused, bool encryptContent, bool encryptName, bool encryptFileName, string password, ConflictOptions options, AirExplorer.Classes.ZipOptions zip = null)
     {
         int queued = Kernel.Instance.Tasks.GetList().Count;
         AirExplorer.Expressions.TestsBaseExpression callback = taskCallback;
@@ -269,7 +269,7 @@ internal static class CommandSession
     }
 
     /// <summary>
-    /// A local file or folder zipped into the temporary zip folder (AirExplorer/Structs/ManagerObject) and uploaded as
+    /// A local file or folder zipped into the temporary zip folder (AirExplorer/Structs/Zipper) and uploaded as
     /// "name.zip" (the renamed copy's zip-upload task, AirExplorer/Structs/ConfigurationInstance); the archive is deleted
     /// once the upload is done.
     /// </summary>
@@ -277,10 +277,10 @@ internal static class CommandSession
     {
         private readonly ICloudFolder folder;
         private readonly string localPath;
-        private readonly AirExplorer.Classes.PageObject options;
+        private readonly AirExplorer.Classes.ZipOptions options;
         private string archive;
 
-        public ZipUploadTask(ICloudFolder folder, string localPath, AirExplorer.Classes.PageObject options)
+        public ZipUploadTask(ICloudFolder folder, string localPath, AirExplorer.Classes.ZipOptions options)
         {
             this.folder = folder;
             this.localPath = localPath;
@@ -295,7 +295,7 @@ internal static class CommandSession
             State = TaskState.Compressing;
             try
             {
-                archive = new AirExplorer.Structs.ManagerObject().RestartExporter(localPath, options);
+                archive = new AirExplorer.Structs.Zipper().RestartExporter(localPath, options);
             }
             catch (Exception e)
             {
@@ -330,7 +330,7 @@ internal static class CommandSession
 
 namespace AirExplorer.Items
 {
-    /// <summary>The renamed copy's progress of a zip run (AirExplorer/Structs/ManagerObject): the model's transfer progress.</summary>
+    /// <summary>The renamed copy's progress of a zip run (AirExplorer/Structs/Zipper): the model's transfer progress.</summary>
     internal class CustomerSchema : CloudClient.Export.TransferProgressChangedEventArgs
     {
         public CustomerSchema(long transferred, long total, long session) : base(transferred, total, session)

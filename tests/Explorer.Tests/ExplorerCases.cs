@@ -1006,7 +1006,7 @@ namespace Explorer.Tests
             {
                 Switch("ZipUploads");
             }
-            AirExplorer.Classes.PageObject zip = Field<AirExplorer.Classes.PageObject>(Cloud(), "zipOptions");
+            AirExplorer.Classes.ZipOptions zip = Field<AirExplorer.Classes.ZipOptions>(Cloud(), "zipOptions");
             Console.WriteLine("zip " + (zip != null) + " password " + zip?.Password);
         }
 

@@ -36,7 +36,7 @@ namespace FileTransfer
 
         private bool encryptFileNames, encryptFolderNames;
 
-        private AirExplorer.Classes.PageObject zipOptions;
+        private AirExplorer.Classes.ZipOptions zipOptions;
 
         public event PathChangedHandler PathChanged;
 

@@ -6,7 +6,7 @@ using Localization2;
 // The renamed copy's hub FacadeIdentifier, which no file of the tree holds: here only the mail its callers send (the
 // command line's /emailresult, a saved or scheduled sync's report), written from those calls and from the test mail of
 // the mail settings dialog (CloudClient/Forms/FormEmailSettings), whose settings it reads, and the program's id that
-// the command line's zipper (AirExplorer/Structs/ManagerObject.cs) names its temporary folder with. Partial: the hub's
+// the command line's zipper (AirExplorer/Structs/Zipper.cs) names its temporary folder with. Partial: the hub's
 // other members belong to the places that call them.
 
 namespace AirExplorer.Listeners

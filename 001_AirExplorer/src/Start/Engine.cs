@@ -30,7 +30,7 @@ namespace AirExplorer.Core
         public Account SourceAccount { get; set; }
 
         /// <summary>A zip upload's zip options (kept when it is scheduled), else null.</summary>
-        public AirExplorer.Classes.PageObject ZipOptions { get; set; }
+        public AirExplorer.Classes.ZipOptions ZipOptions { get; set; }
 
         /// <summary>The name a transfer gives its copy instead of the file's (the file-exists prompt's keep both), or null.</summary>
         public string NewName { get; set; }

@@ -36,7 +36,7 @@ namespace AirExplorer.Annotations
 
         private string encryptionPassword;
 
-        private PageObject zipOptions;
+        private ZipOptions zipOptions;
 
         private TableLayoutPanel tableLayoutPanel1;
 
@@ -207,7 +207,7 @@ namespace AirExplorer.Annotations
             menuButtonDestination.OrderStatus.Tag = menuButtonDestination;
             ImageLoader.ScaleContextMenu(menuButtonDestination.OrderStatus);
             FillAccountsMenu(menuButtonDestination.OrderStatus);
-            zipOptions = new PageObject();
+            zipOptions = new ZipOptions();
             menuButtonSourceZip.OrderStatus = new ContextMenuStrip();
             menuButtonSourceZip.OrderStatus.Tag = menuButtonSourceZip;
             ImageLoader.ScaleContextMenu(menuButtonSourceZip.OrderStatus);

@@ -101,8 +101,8 @@ namespace AirExplorer.Expressions
             {
                 FileInfo info = new FileInfo(sourcePath);
                 this.Size = info.Length;
-                this.m_FilterIdentifier = FactoryBaseRole.ValidateStub(info);
-                this.exporterIdentifier = FactoryBaseRole.CustomizeStub(info);
+                this.m_FilterIdentifier = FileInfoExtensions.ValidateStub(info);
+                this.exporterIdentifier = FileInfoExtensions.CustomizeStub(info);
                 // Encrypted content is 96 bytes longer than the plain file, e.g. a 1000-byte file
                 // is queued as 1096. The real length is read again from the stream before upload.
                 if (this.readerIdentifier)
@@ -351,8 +351,8 @@ namespace AirExplorer.Expressions
                         if (remoteFile != null)
                         {
                             FileInfo custSource = new FileInfo(this.Source);
-                            DateTime time = FactoryBaseRole.CustomizeStub(custSource);
-                            time = time.AddTicks(-(FactoryBaseRole.CustomizeStub(custSource).Ticks % 0x989680L));
+                            DateTime time = FileInfoExtensions.CustomizeStub(custSource);
+                            time = time.AddTicks(-(FileInfoExtensions.CustomizeStub(custSource).Ticks % 0x989680L));
                             DateTime time2 = time.ToLocalTime();
                             time = remoteFile.WriteMock();
                             time = time.AddTicks(-(remoteFile.WriteMock().Ticks % 0x989680L));

@@ -207,7 +207,7 @@ namespace AirExplorer.Lists
                             DateTime local = configurationAdvisor.WriteMock();
                             local = local.AddTicks(-(configurationAdvisor.WriteMock().Ticks % TimeSpan.TicksPerSecond));
                             DateTime time = local.ToLocalTime();
-                            local = FactoryBaseRole.CustomizeStub(fi);
+                            local = FileInfoExtensions.CustomizeStub(fi);
                             local = local.AddTicks(-(fi.LastWriteTime.Ticks % TimeSpan.TicksPerSecond));
                             if (time <= local.ToLocalTime())
                             {

@@ -11,7 +11,7 @@ namespace AirExplorer.Properties
     {
         private System.ComponentModel.IContainer components;
         private VisitorStrategy translucentPanel1;
-        private CandidateClassComp richTextBoxTransparent1;
+        private RichTextBoxTransparent richTextBoxTransparent1;
         private LinkLabel linkLabel1;
         private Label labelValidUntil;
         private Label labelLicense;
@@ -87,7 +87,7 @@ namespace AirExplorer.Properties
             this.labelValidUntil = new Label();
             this.labelLicense = new Label();
             this.labelVersion = new Label();
-            this.richTextBoxTransparent1 = new CandidateClassComp();
+            this.richTextBoxTransparent1 = new RichTextBoxTransparent();
             this.translucentPanel1.SuspendLayout();
             base.SuspendLayout();
             this.translucentPanel1.BackColor = System.Drawing.Color.Transparent;

@@ -345,7 +345,7 @@ namespace AirExplorer.Properties
       Tasks.SelectComparator(false);
       Tasks.CloneComparator(!m_SaveTasks);
 
-      ManagerObject.PrepareExporter();
+      Zipper.PrepareExporter();
 
       SchemaCandidateProperty.InitParser().CollectException();
       SchemaCandidateProperty.InitParser().ComputeException();

@@ -136,16 +136,16 @@ namespace AirExplorer.Resolver
             else if (info.Source.Size < _ReferenceInstance.Length)
                 _PredicateInstance = $" ({RuleListenerFilter.MoveTest().InterruptTest("BIGGER")})";
 
-            if (info.Source.WriteMock() > FactoryBaseRole.CustomizeStub(_ReferenceInstance))
+            if (info.Source.WriteMock() > FileInfoExtensions.CustomizeStub(_ReferenceInstance))
                 inject_data = $" ({RuleListenerFilter.MoveTest().InterruptTest("NEWER")})";
-            else if (info.Source.WriteMock() < FactoryBaseRole.CustomizeStub(_ReferenceInstance))
+            else if (info.Source.WriteMock() < FileInfoExtensions.CustomizeStub(_ReferenceInstance))
                 _ManagerInstance = $" ({RuleListenerFilter.MoveTest().InterruptTest("NEWER")})";
 
             var of_status =
                 $"{info.Source.Name}\n{info.Source.OrderBatchCreator()}\n{RuleListenerFilter.MoveTest().InterruptTest("FILESIZE")}: {FacadeIdentifier.FillIndexer(info.Source.Size)}{params_id}\n{RuleListenerFilter.MoveTest().InterruptTest("FILEDATE")}: {info.Source.WriteMock()}{inject_data}";
 
             var params_db =
-                $"{_ReferenceInstance.Name}\n{_ReferenceInstance.Directory.FullName}\n{RuleListenerFilter.MoveTest().InterruptTest("FILESIZE")}: {FacadeIdentifier.FillIndexer(_ReferenceInstance.Length)}{_PredicateInstance}\n{RuleListenerFilter.MoveTest().InterruptTest("FILEDATE")}: {FactoryBaseRole.CustomizeStub(_ReferenceInstance)}{_ManagerInstance}";
+                $"{_ReferenceInstance.Name}\n{_ReferenceInstance.Directory.FullName}\n{RuleListenerFilter.MoveTest().InterruptTest("FILESIZE")}: {FacadeIdentifier.FillIndexer(_ReferenceInstance.Length)}{_PredicateInstance}\n{RuleListenerFilter.MoveTest().InterruptTest("FILEDATE")}: {FileInfoExtensions.CustomizeStub(_ReferenceInstance)}{_ManagerInstance}";
 
             var params_arr = sysIO.Path.GetFileName(FacadeIdentifier.WriteIndexer(_ReferenceInstance.FullName));
 

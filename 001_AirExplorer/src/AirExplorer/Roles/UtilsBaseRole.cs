@@ -54,7 +54,7 @@ namespace AirExplorer.Roles
 
 		private SerializerPredicate m_Account;
 
-		private PageObject m_ZipOptions;
+		private ZipOptions m_ZipOptions;
 
 		private IContainer components;
 
@@ -203,12 +203,12 @@ namespace AirExplorer.Roles
 
 		public bool EncryptFolderNames { get; private set; }
 
-		public PageObject ManageVal()
+		public ZipOptions ManageVal()
 		{
 			return m_ZipOptions;
 		}
 
-		private void SetZipOptions(PageObject options)
+		private void SetZipOptions(ZipOptions options)
 		{
 			m_ZipOptions = options;
 		}

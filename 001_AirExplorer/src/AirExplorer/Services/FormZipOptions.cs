@@ -7,18 +7,18 @@ using Localization2;
 namespace AirExplorer.Services
 {
     /// <summary>
-    /// Zip settings dialog. It edits the compression level and optional password of a PageObject in
+    /// Zip settings dialog. It edits the compression level and optional password of a ZipOptions in
     /// place, and the caller reads the result back through ChangeState.
     /// </summary>
     internal class FormZipOptions:Form
     {
-        private PageObject _ReaderSystem;
+        private ZipOptions _ReaderSystem;
 
-        public PageObject ChangeState()
+        public ZipOptions ChangeState()
         {
             return _ReaderSystem;
         }
-        private void MapState(PageObject v)
+        private void MapState(ZipOptions v)
         {
             _ReaderSystem = v;
         }
@@ -37,10 +37,10 @@ namespace AirExplorer.Services
 
 
         /// <summary>
-        /// A null key is replaced by a new PageObject, so ChangeState never returns null after
+        /// A null key is replaced by a new ZipOptions, so ChangeState never returns null after
         /// construction.
         /// </summary>
-        public FormZipOptions(PageObject key)
+        public FormZipOptions(ZipOptions key)
         {
             InvokeState();
             this.Text = Localizer.GetInstance().Translate("ZIPCONFIGURATION");
@@ -53,7 +53,7 @@ namespace AirExplorer.Services
 
             MapState(key);
             if (ChangeState() == null)
-                MapState(new PageObject());
+                MapState(new ZipOptions());
 
             // The order of these items is the mapping used both here and in OrderState: index 0 is
             // BestCompression, 1 is Normal and 2 is BestSpeed. Reordering them changes the level
@@ -70,14 +70,14 @@ namespace AirExplorer.Services
             m_StubSystem.Text = ChangeState().Password;
             m_RegSystem.Text = ChangeState().Password;
 
-            PageObject.CompressionLevels value = ChangeState().RateExporter();
+            ZipOptions.CompressionLevels value = ChangeState().RateExporter();
             // A level outside the three cases leaves the combo with no selection (index -1).
             // OrderState then keeps the existing level unchanged.
             switch (value)
             {
-                case PageObject.CompressionLevels.BestCompression:  _CustomerSystem.SelectedIndex = 0;    break;
-                case PageObject.CompressionLevels.Normal:           _CustomerSystem.SelectedIndex = 1;    break;
-                case PageObject.CompressionLevels.BestSpeed:        _CustomerSystem.SelectedIndex = 2;    break;
+                case ZipOptions.CompressionLevels.BestCompression:  _CustomerSystem.SelectedIndex = 0;    break;
+                case ZipOptions.CompressionLevels.Normal:           _CustomerSystem.SelectedIndex = 1;    break;
+                case ZipOptions.CompressionLevels.BestSpeed:        _CustomerSystem.SelectedIndex = 2;    break;
             }
         }
 
@@ -112,9 +112,9 @@ namespace AirExplorer.Services
 
             switch (_CustomerSystem.SelectedIndex)
             {
-                case 0:    ChangeState().ConcatExporter(PageObject.CompressionLevels.BestCompression);    break;
-                case 1:    ChangeState().ConcatExporter(PageObject.CompressionLevels.Normal);              break;
-                case 2:    ChangeState().ConcatExporter(PageObject.CompressionLevels.BestSpeed);           break;
+                case 0:    ChangeState().ConcatExporter(ZipOptions.CompressionLevels.BestCompression);    break;
+                case 1:    ChangeState().ConcatExporter(ZipOptions.CompressionLevels.Normal);              break;
+                case 2:    ChangeState().ConcatExporter(ZipOptions.CompressionLevels.BestSpeed);           break;
             }
             DialogResult = DialogResult.OK;
         }

@@ -291,7 +291,7 @@ namespace AirExplorer.Services
                             foreach (var destination2 in directoryInfos)
                             {
                                 var destination = new InitializerAttributeService(destination2.FullName, this);
-                                destination.CheckMock(ProducerBaseExpression.AwakeStub(destination2));
+                                destination.CheckMock(DirectoryInfoExtensions.AwakeStub(destination2));
                                 descriptors.Add(destination);
                             }
                         this.VisitTests(descriptors);

@@ -57,17 +57,17 @@ namespace AirExplorer.Services
                         last3 = last3.Substring(last3.IndexOf("=") + 1);
                     }
 
-                    PageObject extraData = new PageObject() { Password = pred2 };
+                    ZipOptions extraData = new ZipOptions() { Password = pred2 };
                     // Normal is set first as the default. Only "1" or "3" override it, so "2", an
                     // empty value or anything else stays Normal.
-                    extraData.ConcatExporter(PageObject.CompressionLevels.Normal);
+                    extraData.ConcatExporter(ZipOptions.CompressionLevels.Normal);
                     if (last3 == "1")
                     {
-                        extraData.ConcatExporter(PageObject.CompressionLevels.BestSpeed);
+                        extraData.ConcatExporter(ZipOptions.CompressionLevels.BestSpeed);
                     }
                     else if (last3 == "3")
                     {
-                        extraData.ConcatExporter(PageObject.CompressionLevels.BestCompression);
+                        extraData.ConcatExporter(ZipOptions.CompressionLevels.BestCompression);
                     }
 
                     // A path containing * or ? is treated as folder\pattern. Only the folder part

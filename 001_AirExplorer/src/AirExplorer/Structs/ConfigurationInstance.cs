@@ -24,18 +24,18 @@ namespace AirExplorer.Structs
         /// <summary>
         /// The compress
         /// </summary>
-        private ManagerObject _EventInstance;
+        private Zipper _EventInstance;
         /// <summary>
         /// The temporary information
         /// </summary>
         private string _ConsumerInstance;
-        private PageObject printerInstance;
+        private ZipOptions printerInstance;
 
         /// <summary>
         /// Gets the compression settings.
         /// </summary>
-        /// <returns>PageObject.</returns>
-        public PageObject ManageException()
+        /// <returns>ZipOptions.</returns>
+        public ZipOptions ManageException()
         {
             return printerInstance;
         }
@@ -55,7 +55,7 @@ namespace AirExplorer.Structs
         /// <param name="ident8">The ident8.</param>
         /// <param name="setup9">The setup9.</param>
         /// <param name="ivk10">The compression settings.</param>
-        public ConfigurationInstance(AccountTokenList asset, string attr, AdvisorDatabase dir, DefinitionTokenizer var12, InitializerBaseExpression caller3, bool ispol4, bool isinit5, bool isinstance6, bool isvisitor7, string ident8, string setup9, PageObject ivk10)
+        public ConfigurationInstance(AccountTokenList asset, string attr, AdvisorDatabase dir, DefinitionTokenizer var12, InitializerBaseExpression caller3, bool ispol4, bool isinit5, bool isinstance6, bool isvisitor7, string ident8, string setup9, ZipOptions ivk10)
                  : base(asset, attr, dir, var12, caller3, ispol4, isinit5, isinstance6, isvisitor7, ident8, setup9)
         {
             Operation = TaskOperation.ZipUpload;
@@ -64,14 +64,14 @@ namespace AirExplorer.Structs
             // A null argument is replaced with default settings, so ManageException never returns
             // null.
             if (printerInstance == null)
-                printerInstance = new PageObject();
+                printerInstance = new ZipOptions();
 
             // These two fields are filled only when Source is an existing directory.
             if (Directory.Exists(Source))
             {
                 DirectoryInfo sourceDirectory = new DirectoryInfo(Source);
-                m_FilterIdentifier = ProducerBaseExpression.VisitStub(sourceDirectory);
-                exporterIdentifier = ProducerBaseExpression.AwakeStub(sourceDirectory);
+                m_FilterIdentifier = DirectoryInfoExtensions.VisitStub(sourceDirectory);
+                exporterIdentifier = DirectoryInfoExtensions.AwakeStub(sourceDirectory);
             }
         }
 
@@ -82,7 +82,7 @@ namespace AirExplorer.Structs
         {
             // A new compressor is made for each compression run. Its progress events feed the task
             // through StopException.
-            _EventInstance = new ManagerObject();
+            _EventInstance = new Zipper();
             _EventInstance.IncludeExporter(StopException);
         }
 

@@ -217,7 +217,7 @@ namespace Renci.Common
                 {
                     text2 = " (" + RuleListenerFilter.MoveTest().InterruptTest("BIGGER") + ")";
                 }
-                d = FactoryBaseRole.CustomizeStub(fileInfo);
+                d = FileInfoExtensions.CustomizeStub(fileInfo);
                 // Sub-second ticks are dropped before comparing, so times differing by less than a
                 // second, e.g. 12:00:00.4 and 12:00:00.9, do not count as newer. The tick
                 // remainder comes from LastWriteTime while the base value comes from
@@ -230,7 +230,7 @@ namespace Renci.Common
                 {
                     text3 = " (" + RuleListenerFilter.MoveTest().InterruptTest("NEWER") + ")";
                 }
-                else if (FactoryBaseRole.CustomizeStub(fileInfo) < mapperCode.WriteMock())
+                else if (FileInfoExtensions.CustomizeStub(fileInfo) < mapperCode.WriteMock())
                 {
                     text4 = " (" + RuleListenerFilter.MoveTest().InterruptTest("NEWER") + ")";
                 }
@@ -246,7 +246,7 @@ namespace Renci.Common
                 array[8] = "\n";
                 array[9] = RuleListenerFilter.MoveTest().InterruptTest("FILEDATE");
                 array[10] = ": ";
-                d = FactoryBaseRole.CustomizeStub(fileInfo);
+                d = FileInfoExtensions.CustomizeStub(fileInfo);
                 array[11] = d.ToString();
                 array[12] = text3;
                 text5 = string.Concat(array);

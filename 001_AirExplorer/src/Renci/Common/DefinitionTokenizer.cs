@@ -490,7 +490,7 @@ namespace Renci.Common
 		/// upload and the batch records names with ".zip" appended. Paths that no longer exist are
 		/// skipped silently.
 		/// </summary>
-		public void InterruptGetter(string[] setup, AccountTokenList vis, bool usecontrol, bool comparex2, bool isvar13, bool useselection4, string result5, ConflictOptions key6, PageObject selection7)
+		public void InterruptGetter(string[] setup, AccountTokenList vis, bool usecontrol, bool comparex2, bool isvar13, bool useselection4, string result5, ConflictOptions key6, ZipOptions selection7)
 		{
 			try
 			{
@@ -1434,7 +1434,7 @@ namespace Renci.Common
 		/// Handles a drop onto the folder key. Shell files become uploads and cloud items become
 		/// copies or moves.
 		/// </summary>
-		public static void NewAuthentication(AccountTokenList key, DragEventArgs ivk, bool extractconsumer, bool isasset2, bool removesecond3, PageObject cont4)
+		public static void NewAuthentication(AccountTokenList key, DragEventArgs ivk, bool extractconsumer, bool isasset2, bool removesecond3, ZipOptions cont4)
 		{
 			bool isMove = ivk.Effect == DragDropEffects.Move;
 
@@ -1512,7 +1512,7 @@ namespace Renci.Common
 		/// Pastes from the clipboard into config. Cloud items go through DefineAuthentication, and
 		/// local files go through InterruptGetter as uploads.
 		/// </summary>
-		public static void SelectAuthentication(AccountTokenList config, bool isord, bool istemp, bool havecust2, PageObject config3)
+		public static void SelectAuthentication(AccountTokenList config, bool isord, bool istemp, bool havecust2, ZipOptions config3)
 		{
 			// Assumes the clipboard holds a DataObject; when it does not, data is null and the
 			// next line throws.

@@ -41,7 +41,7 @@ namespace Renci.Consumers
         private int _encryptionMode;
         private string _encryptionPassword;
         private string _zipPassword;
-        private PageObject.CompressionLevels _compressionLevel;
+        private ZipOptions.CompressionLevels _compressionLevel;
         private System.Diagnostics.ProcessPriorityClass _priority;
         private TaskDefinition _definition;
         private Task _task;
@@ -280,12 +280,12 @@ namespace Renci.Consumers
             this._zipPassword = value;
         }
 
-        public PageObject.CompressionLevels NewCustomer()
+        public ZipOptions.CompressionLevels NewCustomer()
         {
             return this._compressionLevel;
         }
 
-        public void RegisterCustomer(PageObject.CompressionLevels value)
+        public void RegisterCustomer(ZipOptions.CompressionLevels value)
         {
             this._compressionLevel = value;
         }
@@ -363,7 +363,7 @@ namespace Renci.Consumers
             this.SendEmail = false;
             this.LogoutCustomer(0);
             this.EncryptionPassword = "";
-            this.RegisterCustomer(PageObject.CompressionLevels.Normal);
+            this.RegisterCustomer(ZipOptions.CompressionLevels.Normal);
             this.PrintCustomer("");
         }
 
@@ -593,7 +593,7 @@ namespace Renci.Consumers
                 if (str.StartsWith("/zippassword="))
                     this.PrintCustomer(str.Substring(str.IndexOf("=") + 1));
                 if (str.StartsWith("/compressionlevel="))
-                    this.RegisterCustomer(PageObject.RemoveFilter(str.Substring(str.IndexOf("=") + 1)));
+                    this.RegisterCustomer(ZipOptions.RemoveFilter(str.Substring(str.IndexOf("=") + 1)));
             }
             // Removes the collected flags so that the positional values start at index 0. The
             // other option flags stay in the list, but BuildArguments always appends options after
@@ -626,8 +626,8 @@ namespace Renci.Consumers
                 this.TestCreator(uint.Parse(stringList[2]));
                 this.AwakeCreator(stringList[3]);
                 // A stored level of None is raised to Normal, so a zip upload always compresses.
-                if (this.NewCustomer() == PageObject.CompressionLevels.None)
-                    this.RegisterCustomer(PageObject.CompressionLevels.Normal);
+                if (this.NewCustomer() == ZipOptions.CompressionLevels.None)
+                    this.RegisterCustomer(ZipOptions.CompressionLevels.Normal);
             }
             else if (stringList[0] == "download")
             {
@@ -727,8 +727,8 @@ namespace Renci.Consumers
                         str = str + " " + AnnotationObject.InvokeStub("/zippassword=" + this.IncludeCustomer());
                     // Normal is omitted because ParseArguments and the constructor both default to
                     // Normal.
-                    if (this.NewCustomer() != PageObject.CompressionLevels.Normal)
-                        str = str + " " + AnnotationObject.InvokeStub("/compressionlevel=" + PageObject.ResolveFilter(this.NewCustomer()));
+                    if (this.NewCustomer() != ZipOptions.CompressionLevels.Normal)
+                        str = str + " " + AnnotationObject.InvokeStub("/compressionlevel=" + ZipOptions.ResolveFilter(this.NewCustomer()));
                 }
                 else
                     throw new System.Exception("Invalid task");

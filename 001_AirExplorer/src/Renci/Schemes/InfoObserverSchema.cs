@@ -32,8 +32,8 @@ namespace Renci.Schemes
             connectionCollection = second.FullName;
             Name = second.Name;
             Size = second.Length;
-            CheckMock(FactoryBaseRole.CustomizeStub(second));
-            RemoveMock(FactoryBaseRole.ValidateStub(second));
+            CheckMock(FileInfoExtensions.CustomizeStub(second));
+            RemoveMock(FileInfoExtensions.ValidateStub(second));
             m_TaskCollection = new List<SetterPredicate>();
         }
         /// <summary>

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace AirExplorer.Roles
 {
-    static class FactoryBaseRole
+    static class FileInfoExtensions
     {
         /// <summary>
         /// Any exception reading the date, such as a vanished file or denied access, yields

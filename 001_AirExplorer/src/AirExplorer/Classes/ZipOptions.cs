@@ -7,7 +7,7 @@ namespace AirExplorer.Classes
     /// Options for one compression run. An empty password means the entries are written without
     /// encryption.
     /// </summary>
-    class PageObject
+    class ZipOptions
     {
         private string m_CreatorObject;
         private CompressionLevels customerObject;
@@ -40,31 +40,31 @@ namespace AirExplorer.Classes
             switch (res)
             {
                 case "1":
-                    return PageObject.CompressionLevels.BestSpeed;
+                    return ZipOptions.CompressionLevels.BestSpeed;
                 case "2":
-                    return PageObject.CompressionLevels.Normal;
+                    return ZipOptions.CompressionLevels.Normal;
                 case "3":
-                    return PageObject.CompressionLevels.BestCompression;
+                    return ZipOptions.CompressionLevels.BestCompression;
             }
-            return PageObject.CompressionLevels.Normal;
+            return ZipOptions.CompressionLevels.Normal;
         }
         /// <summary>
         /// Inverse of RemoveFilter, so every level round-trips through its stored text.
         /// </summary>
-        internal static string ResolveFilter(PageObject.CompressionLevels setup)
+        internal static string ResolveFilter(ZipOptions.CompressionLevels setup)
         {
             switch (setup)
             {
-                case PageObject.CompressionLevels.BestCompression:
+                case ZipOptions.CompressionLevels.BestCompression:
                     return "3";
-                case PageObject.CompressionLevels.BestSpeed:
+                case ZipOptions.CompressionLevels.BestSpeed:
                     return "1";
-                case PageObject.CompressionLevels.Normal:
+                case ZipOptions.CompressionLevels.Normal:
                     return "2";
             }
             return "2";
         }
-        public PageObject()
+        public ZipOptions()
         {
             this.Password = "";
             this.ConcatExporter(CompressionLevels.Normal);

@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 namespace AirExplorer.Composer
 {
-    class CandidateClassComp : RichTextBox
+    class RichTextBoxTransparent : RichTextBox
     {
         protected override CreateParams CreateParams
         {

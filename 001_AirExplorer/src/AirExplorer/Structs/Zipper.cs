@@ -14,7 +14,7 @@ namespace AirExplorer.Structs
     /// Zips one file or folder. Cancel only sets a flag, which the copy loop and the FastZip
     /// callbacks poll.
     /// </summary>
-    class ManagerObject
+    class Zipper
     {
         private bool m_WriterObject;
         private string messageObject;
@@ -33,7 +33,7 @@ namespace AirExplorer.Structs
         {
             try
             {
-                string text = ManagerObject.QueryExporter();
+                string text = Zipper.QueryExporter();
                 if (Directory.Exists(text))
                 {
                     Directory.Delete(text, true);
@@ -58,10 +58,10 @@ namespace AirExplorer.Structs
         /// The GUID keeps repeated runs on the same source apart, so "data.csv" becomes "data.csv_"
         /// plus a GUID plus ".zip". The file stream stays open until zipping returns.
         /// </summary>
-        public string RestartExporter(string spec, PageObject pol)
+        public string RestartExporter(string spec, ZipOptions pol)
         {
             string fileName = Path.GetFileName(spec);
-            string text = ManagerObject.QueryExporter();
+            string text = Zipper.QueryExporter();
             Directory.CreateDirectory(text);
             this.messageObject = Path.Combine(
                 text,
@@ -72,7 +72,7 @@ namespace AirExplorer.Structs
             }
             return this.messageObject;
         }
-        public void LoginExporter(string v, PageObject cust, Stream util)
+        public void LoginExporter(string v, ZipOptions cust, Stream util)
         {
             // Clearing the flag here means a Cancel made before the run starts has no effect.
             this.m_WriterObject = false;
@@ -84,7 +84,7 @@ namespace AirExplorer.Structs
             }
             this.AssetExporter(v, cust, util);
         }
-        private void AssetExporter(string info, PageObject ord, Stream rule)
+        private void AssetExporter(string info, ZipOptions ord, Stream rule)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace AirExplorer.Structs
                         // Size is set before PutNextEntry so that Dynamic Zip64 can decide from
                         // the start whether 64-bit headers are needed.
                         zipEntry.Size = length;
-                        zipEntry.DateTime = FactoryBaseRole.CustomizeStub(fileInfo);
+                        zipEntry.DateTime = FileInfoExtensions.CustomizeStub(fileInfo);
                         zipEntry.IsUnicodeText = true;
                         if (!string.IsNullOrEmpty(ord.Password))
                         {
@@ -160,9 +160,9 @@ namespace AirExplorer.Structs
                 }
             }
         }
-        private void LogoutExporter(string setup, PageObject result, Stream helper)
+        private void LogoutExporter(string setup, ZipOptions result, Stream helper)
         {
-            long bytesTotal = ManagerObject.InstantiateExporter(new DirectoryInfo(setup));
+            long bytesTotal = Zipper.InstantiateExporter(new DirectoryInfo(setup));
             long processedBytes = 0L;
             DateTime now = DateTime.MinValue;
             FastZipEvents fastZipEvents = new FastZipEvents();
@@ -232,7 +232,7 @@ namespace AirExplorer.Structs
             for (int i = 0; i < directories.Length; i++)
             {
                 DirectoryInfo value2 = directories[i];
-                num += ManagerObject.InstantiateExporter(value2);
+                num += Zipper.InstantiateExporter(value2);
             }
             return num;
         }

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace AirExplorer.Expressions
 {
-    static class ProducerBaseExpression
+    static class DirectoryInfoExtensions
     {
         /// <summary>
         /// Any exception reading the folder's creation time yields DateTime.MinValue rather than
