@@ -3,7 +3,7 @@ using System.IO;
 using AirExplorer.Core;
 using CloudClient.CmdLine;
 
-// What the command handlers call that writes to the dispatcher's output (AirExplorer/Resolver/WorkerListenerResolver),
+// What the command handlers call that writes to the dispatcher's output (AirExplorer/Resolver/CommandLineDispatcher),
 // which only this program holds; taken out of CmdSession.cs, which the program's cloud pane shares.
 internal static class CommandOutput
 {
@@ -17,7 +17,7 @@ internal static class CommandOutput
         }
         catch (Exception e)
         {
-            AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(e.Message);
+            AirExplorer.Resolver.CommandLineDispatcher.PrepareItem(e.Message);
             return null;
         }
     }
@@ -34,7 +34,7 @@ namespace CloudSyncCli
         /// <summary>Writes the report; the path's macros {DATE}, {DATETIME} and {DATETIMESECONDS} expand as /logfile's do.</summary>
         public static void SaveReport(string path, FolderSync.FolderSyncTask session)
         {
-            File.WriteAllText(AirExplorer.Resolver.WorkerListenerResolver.ExpandDateMacros(path), session.CreateReport());
+            File.WriteAllText(AirExplorer.Resolver.CommandLineDispatcher.ExpandDateMacros(path), session.CreateReport());
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace CloudSyncCli
             {
                 if (compare == CloudClient.Sync.LogCompareEvents.ShowAll || !item.Equal)
                 {
-                    AirExplorer.Resolver.WorkerListenerResolver.PrepareItem(item.GetRelativePath() + "\t" + item.GetSyncActionName(), false);
+                    AirExplorer.Resolver.CommandLineDispatcher.PrepareItem(item.GetRelativePath() + "\t" + item.GetSyncActionName(), false);
                 }
             }
         }

@@ -32,7 +32,7 @@ namespace AirExplorer.Cmd
             {
             }
             // Opened without arguments (the menu passes "help"), the program shows its help.
-            return (int)WorkerListenerResolver.RunSpecification(args.Length == 0 ? new[] { "help" } : args);
+            return (int)CommandLineDispatcher.RunSpecification(args.Length == 0 ? new[] { "help" } : args);
         }
     }
 }

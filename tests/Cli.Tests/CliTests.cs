@@ -264,7 +264,7 @@ namespace Cli.Tests
             string file = Local("limited.bin");
             File.WriteAllBytes(file, new byte[150 * 1024]);
             string schedule = Local("limits.xml");
-            var tables = AirExplorer.Properties.RequestCandidateProperty.PrintIssuer(schedule);
+            var tables = AirExplorer.Properties.BandwidthTables.PrintIssuer(schedule);
             foreach (var day in tables.UpdateIssuer.Day)
                 foreach (var hour in day.RestartIssuer)
                     hour.Value = "25";

@@ -201,7 +201,7 @@ namespace Options.Tests
             string schedule = Path.Combine(NewData(), "limits.taskbandwidth");
             Assert.Contains("result OK file " + schedule, Run("bandwidth \"" + schedule + "\"", NewData()));
             // The hour's limits as the scheduler reads them from the file (Cli.Tests' /speedlimit= applies such a file to an upload).
-            AirExplorer.Properties.RequestCandidateProperty tables = AirExplorer.Properties.RequestCandidateProperty.PrintIssuer(schedule);
+            AirExplorer.Properties.BandwidthTables tables = AirExplorer.Properties.BandwidthTables.PrintIssuer(schedule);
             Assert.Equal(100, tables.RegisterIssuer());
             Assert.Equal(0, tables.NewIssuer());
         }

@@ -49,7 +49,7 @@ namespace CloudSyncCli
                 // close.
                 if (syncType != "Mirror" && syncType != "MirrorUpdate" && syncType != "Bidirectional" && syncType != "Update")
                 {
-                    WorkerListenerResolver.PushItem("Invalid synchronization type {0}, it must be Mirror, Bidirectional, MirrorUpdate or Update", new object[]
+                    CommandLineDispatcher.PushItem("Invalid synchronization type {0}, it must be Mirror, Bidirectional, MirrorUpdate or Update", new object[]
                     {
                         syncType
                     });
@@ -72,7 +72,7 @@ namespace CloudSyncCli
                 }
                 else
                 {
-                    AccountManager saccount = WorkerListenerResolver.CountSpecification(sourceAccount);
+                    AccountManager saccount = CommandLineDispatcher.CountSpecification(sourceAccount);
                     if (saccount == null)
                     {
                         error = "Saved hoster or account not found: " + sourceAccount;
@@ -103,7 +103,7 @@ namespace CloudSyncCli
                     }
                     else
                     {
-                        AccountManager account = WorkerListenerResolver.CountSpecification(targetAccount);
+                        AccountManager account = CommandLineDispatcher.CountSpecification(targetAccount);
                         if (account == null)
                         {
                             error = "Saved hoster or account not found: " + targetAccount;
@@ -121,7 +121,7 @@ namespace CloudSyncCli
                 // AppHost was initialized above, so every exit from here on must close it.
                 if (error != null)
                 {
-                    WorkerListenerResolver.PrepareItem(error, false);
+                    CommandLineDispatcher.PrepareItem(error, false);
                     Kernel.Instance.Stop(false);
                     return CmdError.ERROR;
                 }
@@ -157,7 +157,7 @@ namespace CloudSyncCli
                 // against the two lists drifting apart.
                 if (synchronizationMethod == null)
                 {
-                    WorkerListenerResolver.PrepareItem("Invalid synchronization configuration", false);
+                    CommandLineDispatcher.PrepareItem("Invalid synchronization configuration", false);
                     Kernel.Instance.Stop(false);
                     return CmdError.ERROR;
                 }
@@ -191,7 +191,7 @@ namespace CloudSyncCli
                 if (session != null)
                 {
                     session.UpdateStatistics(null);
-                    WorkerListenerResolver.PrepareItem("Sync tasks: " + session.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetPendingBytes()), false);
+                    CommandLineDispatcher.PrepareItem("Sync tasks: " + session.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetPendingBytes()), false);
                     // Compare only: the compared items and the summary are printed and the command returns without synchronizing.
                     if (compareOnly != LogCompareEvents.No)
                     {
@@ -218,28 +218,28 @@ namespace CloudSyncCli
                 if (emailResult)
                 {
                     string message;
-                    AirExplorer.Listeners.FacadeIdentifier.SendEmail("Synchronization report " + sourceAccount + " - " + targetAccount + " - " + WorkerListenerResolver.CancelSpecification(result), session.CreateReport(), true, out message);
-                    WorkerListenerResolver.PrepareItem(message, false);
+                    AirExplorer.Listeners.FacadeIdentifier.SendEmail("Synchronization report " + sourceAccount + " - " + targetAccount + " - " + CommandLineDispatcher.CancelSpecification(result), session.CreateReport(), true, out message);
+                    CommandLineDispatcher.PrepareItem(message, false);
                 }
                 Kernel.Instance.Stop(false);
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(Description, false);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/compareonly|/compareonlydiff] [/syncrootonly] [/reportfile=<ReportFilePath>]", false);
-                WorkerListenerResolver.PrepareItem("\tLocal | sourceCloud\tChoose Local Computer or Source " + WorkerListenerResolver._AuthenticationRequest, false);
-                WorkerListenerResolver.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud", false);
-                WorkerListenerResolver.PrepareItem("\tLocal | destinationCloud\tChoose Local Computer or Destination " + WorkerListenerResolver._AuthenticationRequest, false);
-                WorkerListenerResolver.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud", false);
-                WorkerListenerResolver.PrepareItem("\tsyncType\t Synchronization type, can be: Mirror Bidirectional MirrorUpdate or Update.", false);
-                WorkerListenerResolver.PrepareItem("\t/enablehash\t Enable hash comparison", false);
-                WorkerListenerResolver.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results", false);
-                WorkerListenerResolver.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences", false);
-                WorkerListenerResolver.PrepareItem("\t/filter=\t Do not sync some files, for example /filter=*.tmp;*.jpg will exclued .tmp and .jpg files", false);
-                WorkerListenerResolver.PrepareItem("\t/donotreadfiltered\t Do not read and compare folders that are filtered", false);
-                WorkerListenerResolver.PrepareItem("\t/syncrootonly\t Synchronize only the root folder, do not synchronize the subfolders", false);
-                WorkerListenerResolver.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} to include the current date in the log file name", false);
-                WorkerListenerResolver.PrepareItem("\tEXAMPLE: startsync local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);
+                CommandLineDispatcher.PrepareItem(Description, false);
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/compareonly|/compareonlydiff] [/syncrootonly] [/reportfile=<ReportFilePath>]", false);
+                CommandLineDispatcher.PrepareItem("\tLocal | sourceCloud\tChoose Local Computer or Source " + CommandLineDispatcher._AuthenticationRequest, false);
+                CommandLineDispatcher.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud", false);
+                CommandLineDispatcher.PrepareItem("\tLocal | destinationCloud\tChoose Local Computer or Destination " + CommandLineDispatcher._AuthenticationRequest, false);
+                CommandLineDispatcher.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud", false);
+                CommandLineDispatcher.PrepareItem("\tsyncType\t Synchronization type, can be: Mirror Bidirectional MirrorUpdate or Update.", false);
+                CommandLineDispatcher.PrepareItem("\t/enablehash\t Enable hash comparison", false);
+                CommandLineDispatcher.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results", false);
+                CommandLineDispatcher.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences", false);
+                CommandLineDispatcher.PrepareItem("\t/filter=\t Do not sync some files, for example /filter=*.tmp;*.jpg will exclued .tmp and .jpg files", false);
+                CommandLineDispatcher.PrepareItem("\t/donotreadfiltered\t Do not read and compare folders that are filtered", false);
+                CommandLineDispatcher.PrepareItem("\t/syncrootonly\t Synchronize only the root folder, do not synchronize the subfolders", false);
+                CommandLineDispatcher.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} to include the current date in the log file name", false);
+                CommandLineDispatcher.PrepareItem("\tEXAMPLE: startsync local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);
             }
             return result;
         }
@@ -252,11 +252,11 @@ namespace CloudSyncCli
         {
             if (finishedSession.GetCompletedCount() >= finishedSession.GetPendingCount())
             {
-                WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDOK"), false);
+                CommandLineDispatcher.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDOK"), false);
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDERROR"), false);
+                CommandLineDispatcher.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDERROR"), false);
             }
             finishedEvent.Set();
         }
@@ -267,7 +267,7 @@ namespace CloudSyncCli
         /// </summary>
         private static void OnSyncProgress(CloudSync.ViewModels.SyncItemViewModel progressSession)
         {
-            WorkerListenerResolver.PrepareItem(session.GetCompletedCount().ToString() + "/" + session.GetPendingCount() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetTransferredBytes()) + "/" + AppInfo.FormatSize(session.GetPendingBytes()), false);
+            CommandLineDispatcher.PrepareItem(session.GetCompletedCount().ToString() + "/" + session.GetPendingCount() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(session.GetTransferredBytes()) + "/" + AppInfo.FormatSize(session.GetPendingBytes()), false);
         }
     }
 }

@@ -28,11 +28,11 @@ namespace SyncRunner
 			// A null or empty name prints usage instead of running anything.
 			if (string.IsNullOrEmpty(syncName))
 			{
-				WorkerListenerResolver.PrepareItem(Description);
-				WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " runsavedsync syncname [/compareonly|/compareonlydiff]");
-				WorkerListenerResolver.PrepareItem("\tsyncname\tName of a synchronization task as saved in Air Explorer GUI");
-				WorkerListenerResolver.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results");
-				WorkerListenerResolver.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences");
+				CommandLineDispatcher.PrepareItem(Description);
+				CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " runsavedsync syncname [/compareonly|/compareonlydiff]");
+				CommandLineDispatcher.PrepareItem("\tsyncname\tName of a synchronization task as saved in Air Explorer GUI");
+				CommandLineDispatcher.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results");
+				CommandLineDispatcher.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences");
 				return CmdError.OK;
 			}
 			SyncEntry savedSync = SyncTaskManager.Instance.FindByName(syncName);
@@ -41,7 +41,7 @@ namespace SyncRunner
 				SavedSyncRunner runner = new SavedSyncRunner(savedSync);
 				return runner.Execute(emailResult, compareOnly);
 			}
-			WorkerListenerResolver.PushItem("Saved syncrhonization {0} not found", new object[]{syncName});
+			CommandLineDispatcher.PushItem("Saved syncrhonization {0} not found", new object[]{syncName});
 			return CmdError.ERROR;
 		}
 
@@ -122,7 +122,7 @@ namespace SyncRunner
 			}
 			if (text != null)
 			{
-				WorkerListenerResolver.PrepareItem(text);
+				CommandLineDispatcher.PrepareItem(text);
 				return CmdError.ERROR;
 			}
 			syncJob = new FolderSyncTask(fileSystemItem, fileSystemItem2);
@@ -137,7 +137,7 @@ namespace SyncRunner
 				// Compare fills the task list and byte totals that the summary line and progress
 				// output read.
 				syncJob.UpdateStatistics(null);
-				WorkerListenerResolver.PrepareItem("Sync tasks: " + syncJob.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(syncJob.GetPendingBytes()));
+				CommandLineDispatcher.PrepareItem("Sync tasks: " + syncJob.GetPendingCount().ToString() + " " + Localizer.GetInstance().Translate("SYNCTASKS") + ". " + AppInfo.FormatSize(syncJob.GetPendingBytes()));
 				// Compare only: the compared items and the summary are printed and the command returns without synchronizing.
 				if (compareOnly != LogCompareEvents.No)
 				{
@@ -158,8 +158,8 @@ namespace SyncRunner
 			if (emailResult)
 			{
 				string message;
-				AirExplorer.Listeners.FacadeIdentifier.SendEmail("Synchronization report " + savedSync.Name + " - " + WorkerListenerResolver.CancelSpecification(result), syncJob.CreateReport(), true, out message);
-				WorkerListenerResolver.PrepareItem(message);
+				AirExplorer.Listeners.FacadeIdentifier.SendEmail("Synchronization report " + savedSync.Name + " - " + CommandLineDispatcher.CancelSpecification(result), syncJob.CreateReport(), true, out message);
+				CommandLineDispatcher.PrepareItem(message);
 			}
 			return result;
 		}
@@ -169,11 +169,11 @@ namespace SyncRunner
 			// Fewer completed than counted tasks is reported as an error ending.
 			if (job.GetCompletedCount() >= job.GetPendingCount())
 			{
-				WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDOK"));
+				CommandLineDispatcher.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDOK"));
 			}
 			else
 			{
-				WorkerListenerResolver.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDERROR"));
+				CommandLineDispatcher.PrepareItem(Localizer.GetInstance().Translate("SYNCENEDERROR"));
 			}
 			// Set last, so the result line is printed before Execute continues.
 			finishedEvent.Set();
@@ -183,7 +183,7 @@ namespace SyncRunner
 		{
 			// Reads the syncJob field rather than the job argument; both refer to the one job this
 			// runner starts.
-			WorkerListenerResolver.PrepareItem(string.Concat(new object[]{syncJob.GetCompletedCount().ToString(), "/", syncJob.GetPendingCount(), " ", Localizer.GetInstance().Translate("SYNCTASKS"), ". ", AppInfo.FormatSize(syncJob.GetTransferredBytes()), "/", AppInfo.FormatSize(syncJob.GetPendingBytes())}));
+			CommandLineDispatcher.PrepareItem(string.Concat(new object[]{syncJob.GetCompletedCount().ToString(), "/", syncJob.GetPendingCount(), " ", Localizer.GetInstance().Translate("SYNCTASKS"), ". ", AppInfo.FormatSize(syncJob.GetTransferredBytes()), "/", AppInfo.FormatSize(syncJob.GetPendingBytes())}));
 		}
 
 		public static string Description;

@@ -15,7 +15,7 @@ namespace AirExplorer.Annotations
 			// Cloud, path and new name are all required; otherwise usage help is printed and OK is
 			// returned.
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1) && !string.IsNullOrEmpty (arg3)) {
-				AirExplorer.Core.AccountManager lProvider = AirExplorer.Resolver.WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = AirExplorer.Resolver.CommandLineDispatcher.CountSpecification (arg1);
 
 				if (lProvider != null) {
 					CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
@@ -27,11 +27,11 @@ namespace AirExplorer.Annotations
 						// RemoveSpecification, not from this call.
 						lProvider.DeleteGetter (lFolder, arg3);
 						
-						AirExplorer.Resolver.WorkerListenerResolver.CollectSpecification ();
-						lError = AirExplorer.Resolver.WorkerListenerResolver.RemoveSpecification ();
+						AirExplorer.Resolver.CommandLineDispatcher.CollectSpecification ();
+						lError = AirExplorer.Resolver.CommandLineDispatcher.RemoveSpecification ();
 						AirExplorer.Core.Kernel.Instance.Stop (false);
 					} else {
-						AirExplorer.Resolver.WorkerListenerResolver.PushItem ("Path not found {0}", arg2);
+						AirExplorer.Resolver.CommandLineDispatcher.PushItem ("Path not found {0}", arg2);
 						
 						return CloudClient.CmdLine.CmdError.ERROR;
 					}
@@ -39,14 +39,14 @@ namespace AirExplorer.Annotations
 					return CloudClient.CmdLine.CmdError.ERROR;
 				
 			} else {
-				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem (Description);
+				AirExplorer.Resolver.CommandLineDispatcher.PrepareItem (Description);
 
-				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem (AirExplorer.Resolver.WorkerListenerResolver.m_InvocationRequest + " rename cloud path newname");
+				AirExplorer.Resolver.CommandLineDispatcher.PrepareItem (AirExplorer.Resolver.CommandLineDispatcher.m_InvocationRequest + " rename cloud path newname");
 
-				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem ("\tcloud\t" + AirExplorer.Resolver.WorkerListenerResolver._AuthenticationRequest);
+				AirExplorer.Resolver.CommandLineDispatcher.PrepareItem ("\tcloud\t" + AirExplorer.Resolver.CommandLineDispatcher._AuthenticationRequest);
 
-				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem ("\tpath\tPath to the source file or folder to rename");
-				AirExplorer.Resolver.WorkerListenerResolver.PrepareItem ("\tnewname\tNew name for the file or folder");
+				AirExplorer.Resolver.CommandLineDispatcher.PrepareItem ("\tpath\tPath to the source file or folder to rename");
+				AirExplorer.Resolver.CommandLineDispatcher.PrepareItem ("\tnewname\tNew name for the file or folder");
 			}
 
 			return lError;

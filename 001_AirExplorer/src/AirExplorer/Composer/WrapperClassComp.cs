@@ -19,14 +19,14 @@ namespace AirExplorer.Composer
 			// All three arguments are required; otherwise usage help is printed and OK is
 			// returned.
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1) && !string.IsNullOrEmpty (arg3)) {
-				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = CommandLineDispatcher.CountSpecification (arg1);
 				if (lProvider == null)
 					return CloudClient.CmdLine.CmdError.ERROR;
 
 				CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
 
 				if (lFolder == null) {
-					WorkerListenerResolver.PushItem ("Path not found {0}", arg2);
+					CommandLineDispatcher.PushItem ("Path not found {0}", arg2);
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 
@@ -38,7 +38,7 @@ namespace AirExplorer.Composer
 					lNewParent = lProvider.PrintAuthentication (arg3);
 
 				if (lNewParent == null) {
-					WorkerListenerResolver.PushItem ("Could not find or create the destination folder {0}", arg3);
+					CommandLineDispatcher.PushItem ("Could not find or create the destination folder {0}", arg3);
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 
@@ -49,8 +49,8 @@ namespace AirExplorer.Composer
 				try {
 
 					lProvider.SortGetter (lFolder, lNewParent);
-					WorkerListenerResolver.CollectSpecification ();
-					lError = WorkerListenerResolver.RemoveSpecification ();
+					CommandLineDispatcher.CollectSpecification ();
+					lError = CommandLineDispatcher.RemoveSpecification ();
 					AirExplorer.Core.Kernel.Instance.Stop (false);
 				} catch {
 					AirExplorer.Core.Kernel.Instance.Stop (false);
@@ -58,16 +58,16 @@ namespace AirExplorer.Composer
 				}
 				
 			} else {
-				WorkerListenerResolver.PrepareItem (Description);
+				CommandLineDispatcher.PrepareItem (Description);
 
-				WorkerListenerResolver.PrepareItem (WorkerListenerResolver.m_InvocationRequest + " move cloud path destinationPath");
+				CommandLineDispatcher.PrepareItem (CommandLineDispatcher.m_InvocationRequest + " move cloud path destinationPath");
 
-				WorkerListenerResolver.PrepareItem ("\tcloud\t" + WorkerListenerResolver._AuthenticationRequest);
+				CommandLineDispatcher.PrepareItem ("\tcloud\t" + CommandLineDispatcher._AuthenticationRequest);
 
  
-				WorkerListenerResolver.PrepareItem ("\tpath\tPath to the source file or folder to move");
+				CommandLineDispatcher.PrepareItem ("\tpath\tPath to the source file or folder to move");
  
-				WorkerListenerResolver.PrepareItem ("\tdestinationPath\tFolder where the file or folder will be moved");
+				CommandLineDispatcher.PrepareItem ("\tdestinationPath\tFolder where the file or folder will be moved");
 			}
 
 			return lError;

@@ -57,7 +57,7 @@ namespace AirExplorer.Licensing
         {
         }
 
-        return (int)WorkerListenerResolver.RunSpecification(args);
+        return (int)CommandLineDispatcher.RunSpecification(args);
       }
       else
       {

@@ -15,7 +15,7 @@ namespace AirExplorer.Licensing
 		{
 			CloudClient.CmdLine.CmdError lError = CloudClient.CmdLine.CmdError.OK;
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1)) {
-				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = CommandLineDispatcher.CountSpecification (arg1);
 				if (lProvider != null) {
 					CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
 					// A folder is created only when nothing exists yet at the path.
@@ -23,16 +23,16 @@ namespace AirExplorer.Licensing
 						// PrintAuthentication returning null means creation failed, which yields
 						// ERROR.
 						if (lProvider.PrintAuthentication (arg2) != null)
-							WorkerListenerResolver.PrepareItem ("Folder created");
+							CommandLineDispatcher.PrepareItem ("Folder created");
 						else {
-							WorkerListenerResolver.PrepareItem ("Folder could not be created");
+							CommandLineDispatcher.PrepareItem ("Folder could not be created");
 							lError = CloudClient.CmdLine.CmdError.ERROR;
 						}
 
 					} else {
 						// An existing path is reported with NOCOPYDONE, not ERROR, so callers can
 						// tell "nothing done" apart from a failure.
-						WorkerListenerResolver.PrepareItem ("Folder already exists");
+						CommandLineDispatcher.PrepareItem ("Folder already exists");
 						return CloudClient.CmdLine.CmdError.NOCOPYDONE;
 					}
 
@@ -40,13 +40,13 @@ namespace AirExplorer.Licensing
 					return CloudClient.CmdLine.CmdError.ERROR;
 				
 			} else {
-				WorkerListenerResolver.PrepareItem (Description);
+				CommandLineDispatcher.PrepareItem (Description);
 
-				WorkerListenerResolver.PrepareItem (WorkerListenerResolver.m_InvocationRequest + " mkdir cloud path");
+				CommandLineDispatcher.PrepareItem (CommandLineDispatcher.m_InvocationRequest + " mkdir cloud path");
 
-				WorkerListenerResolver.PrepareItem ("\tcloud\t" + WorkerListenerResolver._AuthenticationRequest);
+				CommandLineDispatcher.PrepareItem ("\tcloud\t" + CommandLineDispatcher._AuthenticationRequest);
 
-				WorkerListenerResolver.PrepareItem ("\tpath\tFull path that will be created");
+				CommandLineDispatcher.PrepareItem ("\tpath\tFull path that will be created");
 			}
 
 			return lError;

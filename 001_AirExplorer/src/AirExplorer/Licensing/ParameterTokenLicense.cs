@@ -18,7 +18,7 @@ namespace AirExplorer.Licensing
     /// </summary>
     public class ParameterTokenLicense : UserControl
     {
-        private RequestCandidateProperty m_Tables;
+        private BandwidthTables m_Tables;
         private IContainer components = null;
         private DataGridView dataGridViewDownload;
         private NumericUpDown numericUpDownLimit;
@@ -33,7 +33,7 @@ namespace AirExplorer.Licensing
 
         #region Properties
         [System.Runtime.CompilerServices.SpecialName]
-        public RequestCandidateProperty ForgotBroadcaster()
+        public BandwidthTables ForgotBroadcaster()
         {
             return m_Tables;
         }
@@ -121,7 +121,7 @@ namespace AirExplorer.Licensing
         /// Must be called before any button or speed query, since those dereference m_Tables
         /// without a null check.
         /// </summary>
-        public void AddBroadcaster(RequestCandidateProperty config)
+        public void AddBroadcaster(BandwidthTables config)
         {
             m_Tables = config;
             this.RefreshGrids();

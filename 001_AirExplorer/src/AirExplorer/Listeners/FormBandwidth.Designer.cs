@@ -167,7 +167,7 @@ namespace AirExplorer.Listeners
         private Label repositoryClient;
         private TextBox m_ConnectionClient;
         private Button poolClient;
-        private Properties.RequestCandidateProperty m_CallbackClient;
+        private Properties.BandwidthTables m_CallbackClient;
 
         #endregion
     }

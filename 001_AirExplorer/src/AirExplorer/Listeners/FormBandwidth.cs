@@ -28,7 +28,7 @@ namespace AirExplorer.Listeners
             m_ConnectionClient.Text = result;
             if (movesetup)
             {
-                var init = Properties.RequestCandidateProperty.PrintIssuer(result);
+                var init = Properties.BandwidthTables.PrintIssuer(result);
                 VerifyIssuer(init);
             }
         }
@@ -41,7 +41,7 @@ namespace AirExplorer.Listeners
         /// Keeps the schedule for AwakeIssuer and shows it in the control; both steps take the same
         /// instance.
         /// </summary>
-        public void VerifyIssuer(Properties.RequestCandidateProperty init)
+        public void VerifyIssuer(Properties.BandwidthTables init)
         {
             CalculateIssuer(init);
             specificationClient.AddBroadcaster(init);
@@ -138,7 +138,7 @@ namespace AirExplorer.Listeners
         {
             if (SetIssuer())
             {
-                var init = Properties.RequestCandidateProperty.PrintIssuer(m_ConnectionClient.Text);
+                var init = Properties.BandwidthTables.PrintIssuer(m_ConnectionClient.Text);
                 VerifyIssuer(init);
             }
         }
@@ -147,12 +147,12 @@ namespace AirExplorer.Listeners
 
         #region Properties - Instance
 
-        public Properties.RequestCandidateProperty AwakeIssuer()
+        public Properties.BandwidthTables AwakeIssuer()
         {
             return m_CallbackClient;
         }
 
-        private void CalculateIssuer(Properties.RequestCandidateProperty task)
+        private void CalculateIssuer(Properties.BandwidthTables task)
         {
             m_CallbackClient = task;
         }

@@ -29,7 +29,7 @@ namespace AirExplorer.Listeners
                 AirExplorer.Core.AccountManager server;
                 try
                 {
-                    server = WorkerListenerResolver.CountSpecification(value);
+                    server = CommandLineDispatcher.CountSpecification(value);
                     if (server == null)
                     {
                         return CmdError.ERROR;
@@ -38,7 +38,7 @@ namespace AirExplorer.Listeners
                     CloudClient.Model.ICloudItem item = server.LoginAuthentication(pol);
                     if (item == null)
                     {
-                        WorkerListenerResolver.PushItem("Source path not found {0}", pol);
+                        CommandLineDispatcher.PushItem("Source path not found {0}", pol);
                         return CmdError.ERROR;
                     }
 
@@ -47,14 +47,14 @@ namespace AirExplorer.Listeners
                     AirExplorer.Core.Kernel.Instance.Start();
                     // The last argument picks the conflict rule (the usage lists /O, /R and /S)
                     // and is passed to the download as it is resolved.
-                    ConflictOptions options = WorkerListenerResolver.ResolveSpecification(var12);
+                    ConflictOptions options = CommandLineDispatcher.ResolveSpecification(var12);
                     CommandSession.ComputeGetter(new List<CloudClient.Model.ICloudItem>() { item }, util, false, options);
 
-                    WorkerListenerResolver.CollectSpecification();
+                    CommandLineDispatcher.CollectSpecification();
 
                     // The status is read only after CollectSpecification returns, so it reflects
                     // the finished transfers.
-                    result = WorkerListenerResolver.RemoveSpecification();
+                    result = CommandLineDispatcher.RemoveSpecification();
                     AirExplorer.Core.Kernel.Instance.Stop(false);
                 }
                 catch
@@ -65,14 +65,14 @@ namespace AirExplorer.Listeners
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(Description, false);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " download cloud path destinationPath [/O | /R | /S]", false);
-                WorkerListenerResolver.PrepareItem("\tcloud\tSource " + WorkerListenerResolver._AuthenticationRequest, false);
-                WorkerListenerResolver.PrepareItem("\tpath\tPath to the source folder or file in the cloud", false);
-                WorkerListenerResolver.PrepareItem("\tdestinationPath\tPath to a folder where the file(s) will be downloaded, , if the path is not found it will be created", false);
-                WorkerListenerResolver.PrepareItem("\t/O\t overwrite if the file exists, default", false);
-                WorkerListenerResolver.PrepareItem("\t/R\t rename if the file exists", false);
-                WorkerListenerResolver.PrepareItem("\t/S\t skip if the file exists", false);
+                CommandLineDispatcher.PrepareItem(Description, false);
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " download cloud path destinationPath [/O | /R | /S]", false);
+                CommandLineDispatcher.PrepareItem("\tcloud\tSource " + CommandLineDispatcher._AuthenticationRequest, false);
+                CommandLineDispatcher.PrepareItem("\tpath\tPath to the source folder or file in the cloud", false);
+                CommandLineDispatcher.PrepareItem("\tdestinationPath\tPath to a folder where the file(s) will be downloaded, , if the path is not found it will be created", false);
+                CommandLineDispatcher.PrepareItem("\t/O\t overwrite if the file exists, default", false);
+                CommandLineDispatcher.PrepareItem("\t/R\t rename if the file exists", false);
+                CommandLineDispatcher.PrepareItem("\t/S\t skip if the file exists", false);
             }
 
             return result;

@@ -34,27 +34,27 @@ namespace AirExplorer.Listeners {
 							// fails.
 							System.IO.File.Copy(counter, targetFilePath, connection2 != "/S");
 						} else {
-							WorkerListenerResolver.PrepareItem(counter + " not found.", false);
+							CommandLineDispatcher.PrepareItem(counter + " not found.", false);
 
 							return CmdError.ERROR;
 						}
 					} catch (Exception e) {
-						WorkerListenerResolver.PrepareItem(counter + "could not be copied to " + temp + " : " + e.Message, false);
+						CommandLineDispatcher.PrepareItem(counter + "could not be copied to " + temp + " : " + e.Message, false);
 
 						return CmdError.ERROR;
 					}
 
-					WorkerListenerResolver.PrepareItem(counter + " copied to " + temp, false);
+					CommandLineDispatcher.PrepareItem(counter + " copied to " + temp, false);
 					return CmdError.OK;
 				} else {
-					AirExplorer.Core.AccountManager ti = WorkerListenerResolver.CountSpecification(value);
+					AirExplorer.Core.AccountManager ti = CommandLineDispatcher.CountSpecification(value);
 					if (ti == null) {
 						return CmdError.ERROR;
 					}
 
 					CloudClient.Model.ICloudItem pi = ti.LoginAuthentication(counter);
 					if (pi == null) {
-						WorkerListenerResolver.PushItem("Path not found {0}", counter);
+						CommandLineDispatcher.PushItem("Path not found {0}", counter);
 						return CmdError.ERROR;
 					}
 
@@ -70,21 +70,21 @@ namespace AirExplorer.Listeners {
 						// stopped only after every task has finished.
 						AirExplorer.Core.Kernel.Instance.Start();
 
-						ti.MoveGetter(pi, li, WorkerListenerResolver.ResolveSpecification(connection2));
-						WorkerListenerResolver.CollectSpecification();
-						res = WorkerListenerResolver.RemoveSpecification();
+						ti.MoveGetter(pi, li, CommandLineDispatcher.ResolveSpecification(connection2));
+						CommandLineDispatcher.CollectSpecification();
+						res = CommandLineDispatcher.RemoveSpecification();
 						AirExplorer.Core.Kernel.Instance.Stop(false);
 					} else {
-						WorkerListenerResolver.PushItem("Could not find or create the destination folder {0}", temp);
+						CommandLineDispatcher.PushItem("Could not find or create the destination folder {0}", temp);
 						return CmdError.ERROR;
 					}
 				}
 			} else {
-				WorkerListenerResolver.PrepareItem(Description);
-				WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " copy cloud path destinationPath [/O | /S]");
-				WorkerListenerResolver.PrepareItem("\tcloud\t" + WorkerListenerResolver._AuthenticationRequest);
-				WorkerListenerResolver.PrepareItem("\tpath\tPath to the source file or folder to copy");
-				WorkerListenerResolver.PrepareItem("\tdestinationPath\tFolder where the file or folder will be copied");
+				CommandLineDispatcher.PrepareItem(Description);
+				CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " copy cloud path destinationPath [/O | /S]");
+				CommandLineDispatcher.PrepareItem("\tcloud\t" + CommandLineDispatcher._AuthenticationRequest);
+				CommandLineDispatcher.PrepareItem("\tpath\tPath to the source file or folder to copy");
+				CommandLineDispatcher.PrepareItem("\tdestinationPath\tFolder where the file or folder will be copied");
 			}
 
 			return res;
@@ -103,9 +103,9 @@ namespace AirExplorer.Listeners {
 				string filename = System.IO.Path.Combine(visitor.FullName, file.Name);
 				if (!System.IO.File.Exists(filename) | ishelper) {
 					file.CopyTo(filename, ishelper);
-					WorkerListenerResolver.PrepareItem(file.FullName + " copied to " + filename, false);
+					CommandLineDispatcher.PrepareItem(file.FullName + " copied to " + filename, false);
 				} else {
-					WorkerListenerResolver.PrepareItem(file.FullName + " not copied to " + filename + ". File already exists", false);
+					CommandLineDispatcher.PrepareItem(file.FullName + " not copied to " + filename + ". File already exists", false);
 				}
 			}
 		}

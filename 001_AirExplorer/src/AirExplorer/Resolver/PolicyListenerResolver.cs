@@ -19,7 +19,7 @@ namespace AirExplorer.Resolver
             // Check the second instance, can only be "show"
             if (instance != "show" && !string.IsNullOrEmpty(instance))
             {
-                WorkerListenerResolver.PushItem("Unknown parameter {0}", instance);
+                CommandLineDispatcher.PushItem("Unknown parameter {0}", instance);
                 retCode = CmdError.ERROR;
             }
             else
@@ -40,7 +40,7 @@ namespace AirExplorer.Resolver
                 }
 
                 // Show each alias into it
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.RevertSpecification(list, 1), false);
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.RevertSpecification(list, 1), false);
             }
 
             return retCode;

@@ -29,7 +29,7 @@ namespace AirExplorer.Serialization
             bool at_least_one_success = false;
             if (!String.IsNullOrEmpty(reference) && !String.IsNullOrEmpty(result) && !String.IsNullOrEmpty(state))
             {
-                AirExplorer.Core.AccountManager destinationParser = WorkerListenerResolver.CountSpecification(result);
+                AirExplorer.Core.AccountManager destinationParser = CommandLineDispatcher.CountSpecification(result);
                 if (destinationParser != null)
                 {
                     // As with transfer, an encryption switch in the first optional argument takes
@@ -55,7 +55,7 @@ namespace AirExplorer.Serialization
                             }
                             if (encryptionPassword.Length == 0 && String.IsNullOrEmpty(destinationParser.Account.Password))
                             {
-                                WorkerListenerResolver.PrepareItem("Include an encryption password in the command or configure an encryption password for the account with the user interface first");
+                                CommandLineDispatcher.PrepareItem("Include an encryption password in the command or configure an encryption password for the account with the user interface first");
                                 return CmdError.ERROR;
                             }
                         }
@@ -72,13 +72,13 @@ namespace AirExplorer.Serialization
                         string searchPattern = reference.Substring(reference.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                         if (!Directory.Exists(sPath))
                         {
-                            WorkerListenerResolver.PushItem("Source path not found {0}", reference);
+                            CommandLineDispatcher.PushItem("Source path not found {0}", reference);
                             return CmdError.ERROR;
                         }
                     }
                     else if (!File.Exists(reference) && !Directory.Exists(reference))
                     {
-                        WorkerListenerResolver.PushItem("Source path not found {0}", reference);
+                        CommandLineDispatcher.PushItem("Source path not found {0}", reference);
                         return CmdError.ERROR;
                     }
 
@@ -93,7 +93,7 @@ namespace AirExplorer.Serialization
                             item = destinationParser.PrintAuthentication(state);
                         if (item == null)
                         {
-                            WorkerListenerResolver.PushItem("Could not find or create the destination folder {0}", state);
+                            CommandLineDispatcher.PushItem("Could not find or create the destination folder {0}", state);
                             return CmdError.ERROR;
                         }
                     }
@@ -113,7 +113,7 @@ namespace AirExplorer.Serialization
                        if (success)
                        {
                            at_least_one_success = true;
-                           WorkerListenerResolver.PushItem("{0} uploaded successfully", sPath);
+                           CommandLineDispatcher.PushItem("{0} uploaded successfully", sPath);
                        }
                        else
                        {
@@ -121,11 +121,11 @@ namespace AirExplorer.Serialization
                            // which is not counted as an error.
                            if ((TaskState)array[1] == TaskState.Cancelled)
                            {
-                               WorkerListenerResolver.PushItem("File already exists, ignoring upload {0} to {1}", new object[] { sPath, item_.FullPath });
+                               CommandLineDispatcher.PushItem("File already exists, ignoring upload {0} to {1}", new object[] { sPath, item_.FullPath });
                            }
                            else
                            {
-                               WorkerListenerResolver.PushItem("Error uploading {0}", new object[] { sPath });                               
+                               CommandLineDispatcher.PushItem("Error uploading {0}", new object[] { sPath });                               
                                // The callback changes the captured returnCode and
                                // at_least_one_success, which the end of the method turns into
                                // PARTIALERROR.
@@ -148,7 +148,7 @@ namespace AirExplorer.Serialization
                     {                        
                         if (!reference.Contains("*") && !reference.Contains("?"))
                         {
-                            ConflictOptions overwrite = WorkerListenerResolver.ResolveSpecification(value2);
+                            ConflictOptions overwrite = CommandLineDispatcher.ResolveSpecification(value2);
                             destinationParser.InterruptGetter(new string[] { reference }, item, false, encryptContent, encryptContentAndName, encryptContentAndFileName, encryptionPassword, overwrite);
                         }
                         else
@@ -162,20 +162,20 @@ namespace AirExplorer.Serialization
 
                             foreach (string f in files)
                             {
-                                ConflictOptions overwrite = WorkerListenerResolver.ResolveSpecification(value2);
+                                ConflictOptions overwrite = CommandLineDispatcher.ResolveSpecification(value2);
                                 destinationParser.InterruptGetter(new string[] { f }, item, false, encryptContent, encryptContentAndName, encryptContentAndFileName, encryptionPassword, overwrite);
                             }
 
                             foreach (string d in dirs)
                             {
-                                ConflictOptions overwrite = WorkerListenerResolver.ResolveSpecification(value2);
+                                ConflictOptions overwrite = CommandLineDispatcher.ResolveSpecification(value2);
                                 destinationParser.InterruptGetter(new string[] { d }, item, false, encryptContent, encryptContentAndName, encryptContentAndFileName, encryptionPassword, overwrite);
                             }
 
                         }
                         // Waits for the session to finish the queued uploads before stopping.
                         // event_ is set by the callback but is never waited on here.
-                        WorkerListenerResolver.CollectSpecification();
+                        CommandLineDispatcher.CollectSpecification();
                         sessionService.Stop(false);                       
                     }
                     catch
@@ -191,18 +191,18 @@ namespace AirExplorer.Serialization
             }
             else
             {                
-                WorkerListenerResolver.PrepareItem(Description);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " upload source cloud destination [/O | /R | /S] [/encrypt | /encryptName | /encryptContent]");
-                WorkerListenerResolver.PrepareItem("\tsource\tPath to a local file or folder");
-                WorkerListenerResolver.PrepareItem("\tcloud\tTarget " + WorkerListenerResolver._AuthenticationRequest);
-                WorkerListenerResolver.PrepareItem("\tdestination\tPath to the destination folder in the target cloud, if the path is not found it will be created");
-                WorkerListenerResolver.PrepareItem("\t/O\t overwrite if the file exists, default");
-                WorkerListenerResolver.PrepareItem("\t/R\t rename if the file exists");
-                WorkerListenerResolver.PrepareItem("\t/S\t skip if the file exists");
-                WorkerListenerResolver.PrepareItem("\t/encrypt=<encryptionPassword>\t encrypt file content, file name and folders names");
-                WorkerListenerResolver.PrepareItem("\t/encryptName=<encryptionPassword>\t encrypt file content and name");
-                WorkerListenerResolver.PrepareItem("\t/encryptContent=<encryptionPassword>\t encrypt file content");
-                WorkerListenerResolver.PrepareItem("\t/Do not include encryptionPassword to use the configured password for encryptions for the target account");
+                CommandLineDispatcher.PrepareItem(Description);
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " upload source cloud destination [/O | /R | /S] [/encrypt | /encryptName | /encryptContent]");
+                CommandLineDispatcher.PrepareItem("\tsource\tPath to a local file or folder");
+                CommandLineDispatcher.PrepareItem("\tcloud\tTarget " + CommandLineDispatcher._AuthenticationRequest);
+                CommandLineDispatcher.PrepareItem("\tdestination\tPath to the destination folder in the target cloud, if the path is not found it will be created");
+                CommandLineDispatcher.PrepareItem("\t/O\t overwrite if the file exists, default");
+                CommandLineDispatcher.PrepareItem("\t/R\t rename if the file exists");
+                CommandLineDispatcher.PrepareItem("\t/S\t skip if the file exists");
+                CommandLineDispatcher.PrepareItem("\t/encrypt=<encryptionPassword>\t encrypt file content, file name and folders names");
+                CommandLineDispatcher.PrepareItem("\t/encryptName=<encryptionPassword>\t encrypt file content and name");
+                CommandLineDispatcher.PrepareItem("\t/encryptContent=<encryptionPassword>\t encrypt file content");
+                CommandLineDispatcher.PrepareItem("\t/Do not include encryptionPassword to use the configured password for encryptions for the target account");
             }
             // Mixed results become PARTIALERROR. An all-failed upload stays ERROR.
             if (at_least_one_success && returnCode == CmdError.ERROR)

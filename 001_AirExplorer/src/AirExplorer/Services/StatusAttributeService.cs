@@ -33,7 +33,7 @@ namespace AirExplorer.Services
             bool atLeastOk = false;
             if (!string.IsNullOrEmpty(info) && !string.IsNullOrEmpty(pol) && !string.IsNullOrEmpty(proc))
             {
-                AirExplorer.Core.AccountManager server = WorkerListenerResolver.CountSpecification(pol);
+                AirExplorer.Core.AccountManager server = CommandLineDispatcher.CountSpecification(pol);
                 if (server != null)
                 {
                     // If the level switch came first, swap the two so that the positional handling
@@ -76,7 +76,7 @@ namespace AirExplorer.Services
                     {
                         if (!File.Exists(info) && !Directory.Exists(info))
                         {
-                            WorkerListenerResolver.PushItem("Source path not found {0}", info);
+                            CommandLineDispatcher.PushItem("Source path not found {0}", info);
                             return CmdError.ERROR;
                         }
                     }
@@ -88,7 +88,7 @@ namespace AirExplorer.Services
                         string folderPath = info.Substring(0, info.LastIndexOfAny(new[] { '\\', '/' }));
                         if (!Directory.Exists(folderPath))
                         {
-                            WorkerListenerResolver.PushItem("Source path not found {0}", info);
+                            CommandLineDispatcher.PushItem("Source path not found {0}", info);
                             return CmdError.ERROR;
                         }
                     }
@@ -117,18 +117,18 @@ namespace AirExplorer.Services
                             {
                                 if (state == TaskState.Cancelled)
                                 {
-                                    WorkerListenerResolver.PushItem("File already exists, ignoring upload {0} to {1}", local, uploaded.FullPath);
+                                    CommandLineDispatcher.PushItem("File already exists, ignoring upload {0} to {1}", local, uploaded.FullPath);
                                 }
                                 else
                                 {
-                                    WorkerListenerResolver.PushItem("Error uploading {0}", local);
+                                    CommandLineDispatcher.PushItem("Error uploading {0}", local);
                                     returnValue = CmdError.ERROR;
                                 }
                             }
                             else
                             {
                                 atLeastOk = true;
-                                WorkerListenerResolver.PushItem("{0} uploaded successfully", local);
+                                CommandLineDispatcher.PushItem("{0} uploaded successfully", local);
                             }
 
                             // The wait handle is set once every queued task is Completed, Error or
@@ -165,7 +165,7 @@ namespace AirExplorer.Services
                                 }
                             }
 
-                            WorkerListenerResolver.CollectSpecification();
+                            CommandLineDispatcher.CollectSpecification();
                             AirExplorer.Core.Kernel.Instance.Stop(false);
                         }
                         catch
@@ -176,7 +176,7 @@ namespace AirExplorer.Services
                     }
                     else
                     {
-                        WorkerListenerResolver.PushItem("Could not find or create the destination folder {0}", proc);
+                        CommandLineDispatcher.PushItem("Could not find or create the destination folder {0}", proc);
                         return CmdError.ERROR;
                     }
                 }
@@ -187,13 +187,13 @@ namespace AirExplorer.Services
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(Description, false);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " zipupload source cloud destination [/zippassword=<password>] [/compressionlevel=1|2|3]", false);
-                WorkerListenerResolver.PrepareItem("\tsource\tPath to a local file or folder", false);
-                WorkerListenerResolver.PrepareItem("\tcloud\tTarget " + WorkerListenerResolver._AuthenticationRequest, false);
-                WorkerListenerResolver.PrepareItem("\tdestination\tPath to the destination folder in the target cloud, if the path is not found it will be created", false);
-                WorkerListenerResolver.PrepareItem("\t/zippassword=<zipPassword>\t encrypt the zip file with a password", false);
-                WorkerListenerResolver.PrepareItem("\t/compressionlevel=1|2|3\t compression level, default is 2, best compression is 3, fast compression is 1", false);
+                CommandLineDispatcher.PrepareItem(Description, false);
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " zipupload source cloud destination [/zippassword=<password>] [/compressionlevel=1|2|3]", false);
+                CommandLineDispatcher.PrepareItem("\tsource\tPath to a local file or folder", false);
+                CommandLineDispatcher.PrepareItem("\tcloud\tTarget " + CommandLineDispatcher._AuthenticationRequest, false);
+                CommandLineDispatcher.PrepareItem("\tdestination\tPath to the destination folder in the target cloud, if the path is not found it will be created", false);
+                CommandLineDispatcher.PrepareItem("\t/zippassword=<zipPassword>\t encrypt the zip file with a password", false);
+                CommandLineDispatcher.PrepareItem("\t/compressionlevel=1|2|3\t compression level, default is 2, best compression is 3, fast compression is 1", false);
             }
 
             // Mix of successes and failures: ERROR is downgraded to PARTIALERROR. If every upload

@@ -17,29 +17,29 @@ namespace AirExplorer.Structs
 			CloudClient.CmdLine.CmdError lError = CloudClient.CmdLine.CmdError.OK;
 
 			if (!string.IsNullOrEmpty (arg1)) {
-				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = CommandLineDispatcher.CountSpecification (arg1);
 				if (lProvider == null)
 					return CloudClient.CmdLine.CmdError.ERROR;
 				
 				// Connect(true) is required before the provider's Quota and Available values are
 				// read.
 				if (!lProvider.Connect ()) {
-					WorkerListenerResolver.PushItem ("Error connecting to {0}", arg1);
+					CommandLineDispatcher.PushItem ("Error connecting to {0}", arg1);
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 
 				// Each value is printed raw and then formatted by FacadeIdentifier.FillIndexer.
-				WorkerListenerResolver.PushItem ("Quota: \t{0} - {1}", lProvider.Provider.Quota, AppInfo.FormatSize (lProvider.Provider.Quota));
+				CommandLineDispatcher.PushItem ("Quota: \t{0} - {1}", lProvider.Provider.Quota, AppInfo.FormatSize (lProvider.Provider.Quota));
 
-				WorkerListenerResolver.PushItem ("Free space: \t{0} - {1}", lProvider.Provider.Available, AppInfo.FormatSize (lProvider.Provider.Available));
+				CommandLineDispatcher.PushItem ("Free space: \t{0} - {1}", lProvider.Provider.Available, AppInfo.FormatSize (lProvider.Provider.Available));
 				
 			} else {
 				// Without a cloud argument, usage help is printed and OK is returned.
-				WorkerListenerResolver.PrepareItem (Description);
+				CommandLineDispatcher.PrepareItem (Description);
 
-				WorkerListenerResolver.PrepareItem (WorkerListenerResolver.m_InvocationRequest + " quota cloud");
+				CommandLineDispatcher.PrepareItem (CommandLineDispatcher.m_InvocationRequest + " quota cloud");
 
-				WorkerListenerResolver.PrepareItem ("\tcloud\t" + WorkerListenerResolver._AuthenticationRequest);
+				CommandLineDispatcher.PrepareItem ("\tcloud\t" + CommandLineDispatcher._AuthenticationRequest);
 			}
 
 			return lError;

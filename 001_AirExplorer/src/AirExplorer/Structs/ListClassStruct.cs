@@ -49,20 +49,20 @@ namespace AirExplorer.Structs
             CmdError returnValue = CmdError.OK;
             if (string.IsNullOrEmpty(task))
             {
-                WorkerListenerResolver.PrepareItem(Description, false);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " runsavedsync syncname [/compareonly|/compareonlydiff] [/reportfile=<ReportFilePath>]", false);
-                WorkerListenerResolver.PrepareItem("\tsyncname\tName of a synchronization task as saved in " + FacadeIdentifier.CreateStub() + " GUI", false);
-                WorkerListenerResolver.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results", false);
-                WorkerListenerResolver.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences", false);
-                WorkerListenerResolver.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} or {DATETIMESECONDS} to include the current date (and time) in the log file name.", false);
-                WorkerListenerResolver.PrepareItem("\tEXAMPLE: runsavedsync MySavedSync /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);
+                CommandLineDispatcher.PrepareItem(Description, false);
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " runsavedsync syncname [/compareonly|/compareonlydiff] [/reportfile=<ReportFilePath>]", false);
+                CommandLineDispatcher.PrepareItem("\tsyncname\tName of a synchronization task as saved in " + FacadeIdentifier.CreateStub() + " GUI", false);
+                CommandLineDispatcher.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results", false);
+                CommandLineDispatcher.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences", false);
+                CommandLineDispatcher.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} or {DATETIMESECONDS} to include the current date (and time) in the log file name.", false);
+                CommandLineDispatcher.PrepareItem("\tEXAMPLE: runsavedsync MySavedSync /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"", false);
             }
             else
             {
                 RegistryListenerFilter value1 = TestsAttributeService.RestartProcess().ConcatProcess(task);
                 if (value1 == null)
                 {
-                    WorkerListenerResolver.PushItem("Saved syncrhonization {0} not found", task);
+                    CommandLineDispatcher.PushItem("Saved syncrhonization {0} not found", task);
                     returnValue = CmdError.ERROR;
                 }
                 else
@@ -186,7 +186,7 @@ namespace AirExplorer.Structs
                         if (pageRequest != null)
                         {
                             pageRequest.InterruptDecorator(null);
-                            WorkerListenerResolver.PrepareItem("Sync tasks: " + pageRequest.ReflectManager() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(pageRequest.PatchManager()), false);
+                            CommandLineDispatcher.PrepareItem("Sync tasks: " + pageRequest.ReflectManager() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(pageRequest.PatchManager()), false);
 
                             // Compare-only mode returns OK right after printing the comparison
                             // totals, without synchronizing.
@@ -216,8 +216,8 @@ namespace AirExplorer.Structs
                         if (m_DecoratorRequest)
                         {
                             string error2;
-                            FacadeIdentifier.SendEmail("Synchronization report " + _CreatorRequest.Name + " - " + WorkerListenerResolver.CancelSpecification(returnValue), pageRequest.QueryManager(), true, out error2);
-                            WorkerListenerResolver.PrepareItem(error2, false);
+                            FacadeIdentifier.SendEmail("Synchronization report " + _CreatorRequest.Name + " - " + CommandLineDispatcher.CancelSpecification(returnValue), pageRequest.QueryManager(), true, out error2);
+                            CommandLineDispatcher.PrepareItem(error2, false);
                         }
 
                         PredicateCandidateProperty.PublishConfig().Stop(false);
@@ -231,7 +231,7 @@ namespace AirExplorer.Structs
                 }
                 else
                 {
-                    WorkerListenerResolver.PrepareItem(error, false);
+                    CommandLineDispatcher.PrepareItem(error, false);
                     PredicateCandidateProperty.PublishConfig().Stop(false);
 
                     if (!string.IsNullOrEmpty(_CustomerRequest))
@@ -295,11 +295,11 @@ namespace AirExplorer.Structs
         {
             if (value.VerifyManager() >= value.ReflectManager())
             {
-                WorkerListenerResolver.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDOK"), false);
+                CommandLineDispatcher.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDOK"), false);
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDERROR"), false);
+                CommandLineDispatcher.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDERROR"), false);
             }
 
             _MessageRequest.Set();
@@ -310,7 +310,7 @@ namespace AirExplorer.Structs
         /// </summary>
         private void PopItem(QueueUtilsInstance v)
         {
-            WorkerListenerResolver.PrepareItem(pageRequest.VerifyManager().ToString() + "/" + pageRequest.ReflectManager().ToString() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(pageRequest.SetManager()) + "/" + FacadeIdentifier.FillIndexer(pageRequest.PatchManager()), false);
+            CommandLineDispatcher.PrepareItem(pageRequest.VerifyManager().ToString() + "/" + pageRequest.ReflectManager().ToString() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(pageRequest.SetManager()) + "/" + FacadeIdentifier.FillIndexer(pageRequest.PatchManager()), false);
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace AirExplorer.Structs
             }
             catch (Exception ex)
             {
-                WorkerListenerResolver.PrepareItem("Synchronization report could not be saved to " + task + ": " + ex.Message, false);
+                CommandLineDispatcher.PrepareItem("Synchronization report could not be saved to " + task + ": " + ex.Message, false);
             }
         }
 
@@ -400,7 +400,7 @@ namespace AirExplorer.Structs
             }
             catch (Exception ex)
             {
-                WorkerListenerResolver.PrepareItem("Synchronization report could not be saved to " + last + ": " + ex.Message, false);
+                CommandLineDispatcher.PrepareItem("Synchronization report could not be saved to " + last + ": " + ex.Message, false);
             }
         }
 

@@ -12,11 +12,11 @@ namespace AirExplorer.Structs
 		public static CloudClient.CmdLine.CmdError InstantiateItem ()
 		{
 
-			WorkerListenerResolver.PrepareItem (AppInfo.GetProductName() + " command line client help.");
-			WorkerListenerResolver.PrepareItem ("");
-			WorkerListenerResolver.PrepareItem ("Usage: " + AppInfo.GetProgramId() + "Cmd <command> [parameters] /password=<password>");
-			WorkerListenerResolver.PrepareItem ("");
-			WorkerListenerResolver.PrepareItem ("Available commands:");
+			CommandLineDispatcher.PrepareItem (AppInfo.GetProductName() + " command line client help.");
+			CommandLineDispatcher.PrepareItem ("");
+			CommandLineDispatcher.PrepareItem ("Usage: " + AppInfo.GetProgramId() + "Cmd <command> [parameters] /password=<password>");
+			CommandLineDispatcher.PrepareItem ("");
+			CommandLineDispatcher.PrepareItem ("Available commands:");
 			System.Collections.Generic.List<string[]> rows = new System.Collections.Generic.List<string[]> ();
 
 			// Each command class exposes static Name and Description; a new command shows up here
@@ -52,22 +52,22 @@ namespace AirExplorer.Structs
 			
 			// The rows are formatted as a table through RevertSpecification with 1, as in the dir
 			// listing.
-			WorkerListenerResolver.PrepareItem (WorkerListenerResolver.RevertSpecification (rows, 1));
-			WorkerListenerResolver.PrepareItem ("");
-			WorkerListenerResolver.PrepareItem ("/password=<password>\tPassword for the command line configured in the " + AppInfo.GetProductName() + " preferences.");
-			WorkerListenerResolver.PrepareItem ("");
+			CommandLineDispatcher.PrepareItem (CommandLineDispatcher.RevertSpecification (rows, 1));
+			CommandLineDispatcher.PrepareItem ("");
+			CommandLineDispatcher.PrepareItem ("/password=<password>\tPassword for the command line configured in the " + AppInfo.GetProductName() + " preferences.");
+			CommandLineDispatcher.PrepareItem ("");
 			// The date macros are expanded only where the logfile option is processed; this line
 			// only describes them.
-			WorkerListenerResolver.PrepareItem ("/logfile=<logFileName>\tWrite the log lines to a file. It can include the macros {DATE} or {DATETIME} or {DATETIMESECONDS} to include the current date (and time) in the log file name, for example: /logfile=\"C:\\MyLogFolder\\MyLogFile-{DATE}.txt\"");
-			WorkerListenerResolver.PrepareItem ("");
-			WorkerListenerResolver.PrepareItem ("/emailresult\tSends an email with the result of the operation");
-			WorkerListenerResolver.PrepareItem ("");
+			CommandLineDispatcher.PrepareItem ("/logfile=<logFileName>\tWrite the log lines to a file. It can include the macros {DATE} or {DATETIME} or {DATETIMESECONDS} to include the current date (and time) in the log file name, for example: /logfile=\"C:\\MyLogFolder\\MyLogFile-{DATE}.txt\"");
+			CommandLineDispatcher.PrepareItem ("");
+			CommandLineDispatcher.PrepareItem ("/emailresult\tSends an email with the result of the operation");
+			CommandLineDispatcher.PrepareItem ("");
 			
 			// Exit code description
-			WorkerListenerResolver.PrepareItem ("The command exit codes are listed in www.cloudfiles.example/help ");
-			WorkerListenerResolver.PrepareItem ("");
+			CommandLineDispatcher.PrepareItem ("The command exit codes are listed in www.cloudfiles.example/help ");
+			CommandLineDispatcher.PrepareItem ("");
 
-			WorkerListenerResolver.PrepareItem ("Type " + AppInfo.GetProgramId() + "Cmd <command> to get more help about each command specific parameters.");
+			CommandLineDispatcher.PrepareItem ("Type " + AppInfo.GetProgramId() + "Cmd <command> to get more help about each command specific parameters.");
 			// Help always returns OK.
 			return CloudClient.CmdLine.CmdError.OK;
 

@@ -20,12 +20,12 @@ namespace Renci.Common
 
 			// With a missing cloud or path, usage help is printed and OK is returned.
 			if (string.IsNullOrEmpty (arg2) || string.IsNullOrEmpty (arg1)) {
-				WorkerListenerResolver.PrepareItem (Description);
-				WorkerListenerResolver.PrepareItem (WorkerListenerResolver.m_InvocationRequest + " dir cloud path [/s] [/id]");
-				WorkerListenerResolver.PrepareItem ("\tcloud\t" + WorkerListenerResolver._AuthenticationRequest);
-				WorkerListenerResolver.PrepareItem ("\tpath\tFull path of the folder that will be listed");
-				WorkerListenerResolver.PrepareItem ("\t/s\tShow subdirectories");
-				WorkerListenerResolver.PrepareItem ("\t/id\tShow files and folders Id");
+				CommandLineDispatcher.PrepareItem (Description);
+				CommandLineDispatcher.PrepareItem (CommandLineDispatcher.m_InvocationRequest + " dir cloud path [/s] [/id]");
+				CommandLineDispatcher.PrepareItem ("\tcloud\t" + CommandLineDispatcher._AuthenticationRequest);
+				CommandLineDispatcher.PrepareItem ("\tpath\tFull path of the folder that will be listed");
+				CommandLineDispatcher.PrepareItem ("\t/s\tShow subdirectories");
+				CommandLineDispatcher.PrepareItem ("\t/id\tShow files and folders Id");
 				return lError;
 			}
 
@@ -34,7 +34,7 @@ namespace Renci.Common
 			bool lSubFolders = (arg3.ToLower () == "/s" || arg4.ToLower () == "/s");
 			bool lShowIds = (arg3.ToLower () == "/id" || arg4.ToLower () == "/id");
 
-			AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
+			AirExplorer.Core.AccountManager lProvider = CommandLineDispatcher.CountSpecification (arg1);
 			if (lProvider != null) {
 				CloudClient.Model.ICloudFolder lCurrentFolder = lProvider.PushAuthentication (arg2);
 
@@ -58,7 +58,7 @@ namespace Renci.Common
 							// The folder header is printed only in recursive mode, because a
 							// single listing has only one folder.
 							if (lSubFolders) {
-								WorkerListenerResolver.PrepareItem (lFolderLoop.FullPath);
+								CommandLineDispatcher.PrepareItem (lFolderLoop.FullPath);
 							}
 
 							List<string[]> lRows = new List<string[]> ();
@@ -96,23 +96,23 @@ namespace Renci.Common
 							if (lRows.Count > 0) {
 								// RevertSpecification gets the rows and 1; the same call formats
 								// the command table in help.
-								WorkerListenerResolver.PrepareItem (WorkerListenerResolver.RevertSpecification (lRows, 1));
+								CommandLineDispatcher.PrepareItem (CommandLineDispatcher.RevertSpecification (lRows, 1));
 							} else
-								WorkerListenerResolver.PrepareItem ("Folder is empty");
+								CommandLineDispatcher.PrepareItem ("Folder is empty");
 
 							// A blank line separates folder blocks in recursive output.
 							if (lSubFolders)
-								WorkerListenerResolver.PrepareItem ("");
+								CommandLineDispatcher.PrepareItem ("");
 						}
 
 					} catch (Exception lDirException) {
 						lError = CloudClient.CmdLine.CmdError.ERROR;
-						WorkerListenerResolver.PushItem ("Folder could not be refreshed, error: {0}", lDirException.Message);
+						CommandLineDispatcher.PushItem ("Folder could not be refreshed, error: {0}", lDirException.Message);
 
 					}
 
 				} else {
-					WorkerListenerResolver.PushItem ("Path {0} not found", arg2);
+					CommandLineDispatcher.PushItem ("Path {0} not found", arg2);
 					return CloudClient.CmdLine.CmdError.ERROR;
 				}
 

@@ -10,9 +10,9 @@ namespace Renci.Common
     /// </summary>
     public class SetterClient
     {
-        private List<DescriptorWrapperItem> m_Days;
+        private List<BandwidthDay> m_Days;
         [XmlElement(ElementName = "Day")]
-        public List<DescriptorWrapperItem> Day
+        public List<BandwidthDay> Day
         {
             get
             {

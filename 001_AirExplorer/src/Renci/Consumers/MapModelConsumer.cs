@@ -44,7 +44,7 @@ namespace Renci.Consumers
                     init3 != "Bidirectional" &&
                     init3 != "Update")
                 {
-                    WorkerListenerResolver.PushItem("Invalid synchronization type {0}, it must be Mirror, Bidirectional, MirrorUpdate or Update", init3);
+                    CommandLineDispatcher.PushItem("Invalid synchronization type {0}, it must be Mirror, Bidirectional, MirrorUpdate or Update", init3);
                     return CmdError.ERROR;
                 }
 
@@ -71,7 +71,7 @@ namespace Renci.Consumers
                     }
                     else
                     {
-                        sourceParser = WorkerListenerResolver.CountSpecification(value);
+                        sourceParser = CommandLineDispatcher.CountSpecification(value);
                         if (sourceParser != null)
                         {
                             sourceCloudCode = sourceParser.LoginAuthentication(ord);
@@ -101,7 +101,7 @@ namespace Renci.Consumers
                         }
                         else
                         {
-                            DefinitionTokenizer destParser = WorkerListenerResolver.CountSpecification(c);
+                            DefinitionTokenizer destParser = CommandLineDispatcher.CountSpecification(c);
                             if (destParser == null)
                             {
                                 errStr = "Saved hoster or account not found: " + c;
@@ -121,7 +121,7 @@ namespace Renci.Consumers
                     // the first failure.
                     if (errStr != null)
                     {
-                        WorkerListenerResolver.PrepareItem(errStr);
+                        CommandLineDispatcher.PrepareItem(errStr);
                         sessionService.Stop();
 
                         if (!String.IsNullOrEmpty(asset6) && asset6.StartsWith("/reportfile="))
@@ -161,7 +161,7 @@ namespace Renci.Consumers
                     // mapping below drifting out of step with that check.
                     if (testsBaseExpression == null)
                     {
-                        WorkerListenerResolver.PrepareItem("Invalid synchronization configuration");
+                        CommandLineDispatcher.PrepareItem("Invalid synchronization configuration");
                         sessionService.Stop();
 
                         return CmdError.ERROR;
@@ -243,7 +243,7 @@ namespace Renci.Consumers
                     if (filterRequest != null)
                     {
                         filterRequest.InterruptDecorator(null);
-                        WorkerListenerResolver.PrepareItem("Sync tasks: " + filterRequest.ReflectManager() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(filterRequest.PatchManager()));
+                        CommandLineDispatcher.PrepareItem("Sync tasks: " + filterRequest.ReflectManager() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(filterRequest.PatchManager()));
                         // For compare-only runs, init8 is not None: the summary is printed and the
                         // command returns without synchronizing.
                         if (init8 != LogCompareEvents.None)
@@ -275,8 +275,8 @@ namespace Renci.Consumers
                     if (wantdef7)
                     {
                         string resultHTMLBody;
-                        FacadeIdentifier.SendEmail("Synchronization report " + value + " - " + c + " - " + WorkerListenerResolver.CancelSpecification(returnCode), filterRequest.QueryManager(), true, out resultHTMLBody);
-                        WorkerListenerResolver.PrepareItem(resultHTMLBody);
+                        FacadeIdentifier.SendEmail("Synchronization report " + value + " - " + c + " - " + CommandLineDispatcher.CancelSpecification(returnCode), filterRequest.QueryManager(), true, out resultHTMLBody);
+                        CommandLineDispatcher.PrepareItem(resultHTMLBody);
                     }
 
                 }
@@ -289,22 +289,22 @@ namespace Renci.Consumers
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(Description);
+                CommandLineDispatcher.PrepareItem(Description);
                 // Missing required arguments print usage and return ERROR.
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/compareonly|/compareonlydiff] [/syncrootonly] [/reportfile=<ReportFilePath>]");
-                WorkerListenerResolver.PrepareItem("\tLocal | sourceCloud\tChoose Local Computer or Source " + WorkerListenerResolver._AuthenticationRequest);
-                WorkerListenerResolver.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud");
-                WorkerListenerResolver.PrepareItem("\tLocal | destinationCloud\tChoose Local Computer or Destination " + WorkerListenerResolver._AuthenticationRequest);
-                WorkerListenerResolver.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud");
-                WorkerListenerResolver.PrepareItem("\tsyncType\t Synchronization type, can be: Mirror Bidirectional MirrorUpdate or Update.");
-                WorkerListenerResolver.PrepareItem("\t/enablehash\t Enable hash comparison");
-                WorkerListenerResolver.PrepareItem("\t/filter=\t Do not sync some files, for example /filter=\"*.tmp;*.jpg;size>10MB\" will exclude all the .tmp and .jpg files with a size larger than 10 MB");
-                WorkerListenerResolver.PrepareItem("\t/donotreadfiltered\t Do not read and compare folders that are filtered");
-                WorkerListenerResolver.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results");
-                WorkerListenerResolver.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences");
-                WorkerListenerResolver.PrepareItem("\t/syncrootonly\t Synchronize only the root folder, do not synchronize the subfolders");
-                WorkerListenerResolver.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} or {DATETIMESECONDS} to include the current date in the log file name");
-                WorkerListenerResolver.PrepareItem("\tEXAMPLE: startsync Local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"");
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " startsync {Local | sourceCloud} sourcePath {Local | destinationCloud} destinationPath {Mirror | Bidirectional | MirrorUpdate | Update} [/enablehash] [/compareonly|/compareonlydiff] [/syncrootonly] [/reportfile=<ReportFilePath>]");
+                CommandLineDispatcher.PrepareItem("\tLocal | sourceCloud\tChoose Local Computer or Source " + CommandLineDispatcher._AuthenticationRequest);
+                CommandLineDispatcher.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud");
+                CommandLineDispatcher.PrepareItem("\tLocal | destinationCloud\tChoose Local Computer or Destination " + CommandLineDispatcher._AuthenticationRequest);
+                CommandLineDispatcher.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud");
+                CommandLineDispatcher.PrepareItem("\tsyncType\t Synchronization type, can be: Mirror Bidirectional MirrorUpdate or Update.");
+                CommandLineDispatcher.PrepareItem("\t/enablehash\t Enable hash comparison");
+                CommandLineDispatcher.PrepareItem("\t/filter=\t Do not sync some files, for example /filter=\"*.tmp;*.jpg;size>10MB\" will exclude all the .tmp and .jpg files with a size larger than 10 MB");
+                CommandLineDispatcher.PrepareItem("\t/donotreadfiltered\t Do not read and compare folders that are filtered");
+                CommandLineDispatcher.PrepareItem("\t/compareonly\t Do not synchronize, only compare and show the comparison results");
+                CommandLineDispatcher.PrepareItem("\t/compareonlydiff\t Do not synchronize, only compare and show the differences");
+                CommandLineDispatcher.PrepareItem("\t/syncrootonly\t Synchronize only the root folder, do not synchronize the subfolders");
+                CommandLineDispatcher.PrepareItem("\t/reportfile=<ReportFilePath>\tSave in a file an HTML synchronization report. It can include the macros {DATE} or {DATETIME} or {DATETIMESECONDS} to include the current date in the log file name");
+                CommandLineDispatcher.PrepareItem("\tEXAMPLE: startsync Local \"C:\\MyLocalFolder\" MyBoxAccount \"MyBoxFolder\" Mirror /enablehash /reportfile=\"c:\\Logs\\MySavedSync_report_{DATE}.html\"");
                 return CmdError.ERROR;
             }
 
@@ -319,11 +319,11 @@ namespace Renci.Consumers
         {
             if (key.VerifyManager() >= key.ReflectManager())
             {
-                WorkerListenerResolver.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDOK"));
+                CommandLineDispatcher.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDOK"));
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDERROR"));
+                CommandLineDispatcher.PrepareItem(RuleListenerFilter.MoveTest().InterruptTest("SYNCENEDERROR"));
             }
 
             m_ExporterRequest.Set();
@@ -335,7 +335,7 @@ namespace Renci.Consumers
         /// </summary>
         private static void RegisterItem(QueueUtilsInstance ident)
         {
-            WorkerListenerResolver.PrepareItem(filterRequest.VerifyManager() + "/" + filterRequest.ReflectManager() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(filterRequest.SetManager()) + "/" + FacadeIdentifier.FillIndexer(filterRequest.PatchManager()));
+            CommandLineDispatcher.PrepareItem(filterRequest.VerifyManager() + "/" + filterRequest.ReflectManager() + " " + RuleListenerFilter.MoveTest().InterruptTest("SYNCTASKS") + ". " + FacadeIdentifier.FillIndexer(filterRequest.SetManager()) + "/" + FacadeIdentifier.FillIndexer(filterRequest.PatchManager()));
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Renci.Instances
     /// </summary>
     class CustomerClient
     {
-        private RequestCandidateProperty m_Tables;
+        private BandwidthTables m_Tables;
         private bool m_ForceScheduler;
         private static CustomerClient s_Instance = new CustomerClient();
         private static CustomerClient s_Override;
@@ -21,7 +21,7 @@ namespace Renci.Instances
         internal static bool CallAdvisableDatabase() { return s_Override == null; }
         #region Properties
         [System.Runtime.CompilerServices.SpecialName]
-        public RequestCandidateProperty CancelBroadcaster()
+        public BandwidthTables CancelBroadcaster()
         {
             return m_Tables;
         }
@@ -29,7 +29,7 @@ namespace Renci.Instances
         /// Setting new tables applies the current hour's limits right away.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        public void RunBroadcaster(RequestCandidateProperty spec)
+        public void RunBroadcaster(BandwidthTables spec)
         {
             m_Tables = spec;
             ReadBroadcaster();
@@ -50,7 +50,7 @@ namespace Renci.Instances
         {
             this.m_ForceScheduler = false;
             var localPath = Path.Combine(AppSettings.GetInstance().configStore.GetDataFolder(), "bandwidth.xml");
-            this.m_Tables = RequestCandidateProperty.PrintIssuer(localPath);
+            this.m_Tables = BandwidthTables.PrintIssuer(localPath);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Renci.Instances
             this.m_ForceScheduler = ispred;
             // RunBroadcaster already applies the limits, so the ReadBroadcaster call below repeats
             // it; that is harmless because nothing changes when the limits already match.
-            this.RunBroadcaster(RequestCandidateProperty.PrintIssuer(value));
+            this.RunBroadcaster(BandwidthTables.PrintIssuer(value));
             this.ReadBroadcaster();
         }
 

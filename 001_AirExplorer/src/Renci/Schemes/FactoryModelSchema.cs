@@ -18,7 +18,7 @@ namespace Renci.Schemes
 			// Both the cloud and the path are required; if either is null or empty, usage help is
 			// printed and OK is returned.
 			if (!string.IsNullOrEmpty (arg2) && !string.IsNullOrEmpty (arg1)) {
-				AirExplorer.Core.AccountManager lProvider = WorkerListenerResolver.CountSpecification (arg1);
+				AirExplorer.Core.AccountManager lProvider = CommandLineDispatcher.CountSpecification (arg1);
 				if (lProvider != null) {
 					CloudClient.Model.ICloudItem lFolder = lProvider.LoginAuthentication (arg2);
 
@@ -27,23 +27,23 @@ namespace Renci.Schemes
 						// FillGetter or the later calls throw.
 						AirExplorer.Core.Kernel.Instance.Start ();
 						lProvider.FillGetter (lFolder);
-						WorkerListenerResolver.CollectSpecification ();
+						CommandLineDispatcher.CollectSpecification ();
 						// The command's result comes from RemoveSpecification after
 						// CollectSpecification, not from FillGetter itself.
-						lError = WorkerListenerResolver.RemoveSpecification ();
+						lError = CommandLineDispatcher.RemoveSpecification ();
 						AirExplorer.Core.Kernel.Instance.Stop (false);
 					} else {
-						WorkerListenerResolver.PushItem ("Path not found {0}", arg2);
+						CommandLineDispatcher.PushItem ("Path not found {0}", arg2);
 						return CloudClient.CmdLine.CmdError.ERROR;
 					}
 				} else
 					return CloudClient.CmdLine.CmdError.ERROR;
 				
 			} else {
-				WorkerListenerResolver.PrepareItem (Description);
-				WorkerListenerResolver.PrepareItem (WorkerListenerResolver.m_InvocationRequest + " delete cloud path");
-				WorkerListenerResolver.PrepareItem ("\tcloud\t" + WorkerListenerResolver._AuthenticationRequest);
-				WorkerListenerResolver.PrepareItem ("\tpath\tPath to the source file or folder to delete");
+				CommandLineDispatcher.PrepareItem (Description);
+				CommandLineDispatcher.PrepareItem (CommandLineDispatcher.m_InvocationRequest + " delete cloud path");
+				CommandLineDispatcher.PrepareItem ("\tcloud\t" + CommandLineDispatcher._AuthenticationRequest);
+				CommandLineDispatcher.PrepareItem ("\tpath\tPath to the source file or folder to delete");
 			}
 
 			return lError;

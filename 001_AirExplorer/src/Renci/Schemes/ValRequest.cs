@@ -25,18 +25,18 @@ namespace Renci.Schemes
             var returnCode = CmdError.OK;
             if (!String.IsNullOrEmpty(ivk) && !String.IsNullOrEmpty(asset) && !String.IsNullOrEmpty(filter) && !String.IsNullOrEmpty(ivk2))
             {
-                AirExplorer.Core.AccountManager sourceParser = WorkerListenerResolver.CountSpecification(asset);
+                AirExplorer.Core.AccountManager sourceParser = CommandLineDispatcher.CountSpecification(asset);
 
                 if (sourceParser != null)
                 {
                     CloudClient.Model.ICloudItem invocationSource = sourceParser.LoginAuthentication(ivk);
                     if (invocationSource == null)
                     {
-                        WorkerListenerResolver.PushItem("Source path not found {0}", ivk);
+                        CommandLineDispatcher.PushItem("Source path not found {0}", ivk);
                         return CmdError.ERROR;
                     }
 
-                    var destParser = WorkerListenerResolver.CountSpecification(filter);
+                    var destParser = CommandLineDispatcher.CountSpecification(filter);
                     if (destParser != null)
                     {
                         // An existing destination folder is used first. Otherwise one is created
@@ -79,7 +79,7 @@ namespace Renci.Schemes
                                     // account already has one configured.
                                     if (encryptionPassword.Length == 0 && String.IsNullOrEmpty(destParser.Account.Password))
                                     {
-                                        WorkerListenerResolver.PrepareItem("Include an encryption password in the command or configure an encryption password for the account with the user interface first");
+                                        CommandLineDispatcher.PrepareItem("Include an encryption password in the command or configure an encryption password for the account with the user interface first");
                                         return CmdError.ERROR;
                                     }
                                 }
@@ -90,13 +90,13 @@ namespace Renci.Schemes
 
                             try
                             {
-                                ConflictOptions overwrite = WorkerListenerResolver.ResolveSpecification(second3);
+                                ConflictOptions overwrite = CommandLineDispatcher.ResolveSpecification(second3);
                                 destParser.CancelGetter(new List<CloudClient.Model.ICloudItem>() { invocationSource }, item, false, encryptContent, encryptContentAndName, encryptContentAndFileName, encryptionPassword, overwrite);
 
                                 // Waits for the queued transfers before the result is read.
-                                WorkerListenerResolver.CollectSpecification();
+                                CommandLineDispatcher.CollectSpecification();
 
-                                returnCode = WorkerListenerResolver.RemoveSpecification();                                
+                                returnCode = CommandLineDispatcher.RemoveSpecification();                                
 
                                 sessionService.Stop(false);                                
                             }
@@ -108,7 +108,7 @@ namespace Renci.Schemes
                         }
                         else
                         {
-                            WorkerListenerResolver.PushItem("Could not find or create the destination folder {0}", ivk2);
+                            CommandLineDispatcher.PushItem("Could not find or create the destination folder {0}", ivk2);
                             return CmdError.ERROR;
                         }
                     }
@@ -126,19 +126,19 @@ namespace Renci.Schemes
             }
             else
             {
-                WorkerListenerResolver.PrepareItem(Description);
-                WorkerListenerResolver.PrepareItem(WorkerListenerResolver.m_InvocationRequest + " transfer sourceCloud sourcePath destinationCloud destinationPath [/O | /R | /S] [/encrypt | /encryptName | /encryptContent]");
-                WorkerListenerResolver.PrepareItem("\tsourceCloud\tSource " + WorkerListenerResolver._AuthenticationRequest);
-                WorkerListenerResolver.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud");
-                WorkerListenerResolver.PrepareItem("\tdestinationCloud\tDestination " + WorkerListenerResolver._AuthenticationRequest);
-                WorkerListenerResolver.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud");
-                WorkerListenerResolver.PrepareItem("\t/O\t overwrite if the file exists, default");
-                WorkerListenerResolver.PrepareItem("\t/R\t rename if the file exists");
-                WorkerListenerResolver.PrepareItem("\t/S\t skip if the file exists");
-                WorkerListenerResolver.PrepareItem("\t/encrypt=<encryptionPassword>\t encrypt file content, file name and folders names");
-                WorkerListenerResolver.PrepareItem("\t/encryptName=<encryptionPassword>\t encrypt file content and name");
-                WorkerListenerResolver.PrepareItem("\t/encryptContent=<encryptionPassword>\t encrypt file content");
-                WorkerListenerResolver.PrepareItem("\t/Do not include encryptionPassword to use the configured password for encryptions for the target account");
+                CommandLineDispatcher.PrepareItem(Description);
+                CommandLineDispatcher.PrepareItem(CommandLineDispatcher.m_InvocationRequest + " transfer sourceCloud sourcePath destinationCloud destinationPath [/O | /R | /S] [/encrypt | /encryptName | /encryptContent]");
+                CommandLineDispatcher.PrepareItem("\tsourceCloud\tSource " + CommandLineDispatcher._AuthenticationRequest);
+                CommandLineDispatcher.PrepareItem("\tsourcePath\tPath to the source folder or file in the cloud");
+                CommandLineDispatcher.PrepareItem("\tdestinationCloud\tDestination " + CommandLineDispatcher._AuthenticationRequest);
+                CommandLineDispatcher.PrepareItem("\tdestinationPath\tTarget directory in the destination cloud");
+                CommandLineDispatcher.PrepareItem("\t/O\t overwrite if the file exists, default");
+                CommandLineDispatcher.PrepareItem("\t/R\t rename if the file exists");
+                CommandLineDispatcher.PrepareItem("\t/S\t skip if the file exists");
+                CommandLineDispatcher.PrepareItem("\t/encrypt=<encryptionPassword>\t encrypt file content, file name and folders names");
+                CommandLineDispatcher.PrepareItem("\t/encryptName=<encryptionPassword>\t encrypt file content and name");
+                CommandLineDispatcher.PrepareItem("\t/encryptContent=<encryptionPassword>\t encrypt file content");
+                CommandLineDispatcher.PrepareItem("\t/Do not include encryptionPassword to use the configured password for encryptions for the target account");
             }            
 
             return returnCode;

@@ -28,7 +28,7 @@ namespace AirExplorer.Resolver {
     /// Entry point logic for the command-line front end: parses switches, checks the command-line
     /// password, dispatches one command and owns the shared log file state.
     /// </summary>
-    internal class WorkerListenerResolver {
+    internal class CommandLineDispatcher {
         /// <summary>
         /// Underlying log file stream; also the lock object for size checks and writes, and is
         /// replaced whenever the log rotates.
@@ -274,7 +274,7 @@ namespace AirExplorer.Resolver {
             } else {
                 setupLoggingLevel2 = false;
                 Console.WriteLine("Unknown command {0}", commandName);
-                Console.WriteLine("Run " + WorkerListenerResolver.m_InvocationRequest + " help to get a list of commands");
+                Console.WriteLine("Run " + CommandLineDispatcher.m_InvocationRequest + " help to get a list of commands");
                 res = CmdError.ERROR;
             }
 
@@ -511,22 +511,22 @@ namespace AirExplorer.Resolver {
 
                 // Appends to an existing file instead of truncating it, and the file stays
                 // shareable for other readers and writers.
-                WorkerListenerResolver._RegRequest = new FileStream(instance, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-                WorkerListenerResolver._RegRequest.Seek(0, SeekOrigin.End);
+                CommandLineDispatcher._RegRequest = new FileStream(instance, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                CommandLineDispatcher._RegRequest.Seek(0, SeekOrigin.End);
 
                 // Synchronized wrapper because library callbacks may log from several threads.
-                WorkerListenerResolver._ReaderRequest = TextWriter.Synchronized(new StreamWriter(WorkerListenerResolver._RegRequest));
+                CommandLineDispatcher._ReaderRequest = TextWriter.Synchronized(new StreamWriter(CommandLineDispatcher._RegRequest));
             } catch (Exception e) {
-                WorkerListenerResolver._ReaderRequest = null;
+                CommandLineDispatcher._ReaderRequest = null;
                 PrepareItem("Error opening log file " + e.Message, false);
             }
         }
 
         private static void ConcatItem() {
             try {
-                if (WorkerListenerResolver._ReaderRequest != null) {
-                    WorkerListenerResolver._ReaderRequest.Close();
-                    WorkerListenerResolver._ReaderRequest = null;
+                if (CommandLineDispatcher._ReaderRequest != null) {
+                    CommandLineDispatcher._ReaderRequest.Close();
+                    CommandLineDispatcher._ReaderRequest = null;
                 }
             } catch {
             }
@@ -541,30 +541,30 @@ namespace AirExplorer.Resolver {
         /// file-only.
         /// </summary>
         internal static void PrepareItem(string v = "", bool requiresivk = false) {
-            if (WorkerListenerResolver._ReaderRequest != null) {
+            if (CommandLineDispatcher._ReaderRequest != null) {
                 if (AppConfiguration.AppSettings.GetInstance().configStore.GetBool("LogToNewFile", false)) {
-                    lock (WorkerListenerResolver._RegRequest) {
+                    lock (CommandLineDispatcher._RegRequest) {
                         try {
                             // The limit setting is in megabytes: the default 100 gives 104,857,600
                             // bytes.
                             long settingConst = AppConfiguration.AppSettings.GetInstance().configStore.GetLong("LogFileSize", 100) * 1024 * 1024;
                             // Rotation is checked before writing, so the line that crosses the
                             // limit still goes into the old file.
-                            if (WorkerListenerResolver._RegRequest.Length > settingConst) {
-                                WorkerListenerResolver.ConcatItem();
+                            if (CommandLineDispatcher._RegRequest.Length > settingConst) {
+                                CommandLineDispatcher.ConcatItem();
                                 configRequest++;
 
                                 // After rotation the lock object above is still the old stream;
                                 // later callers lock the new one.
-                                WorkerListenerResolver.RateItem(m_StructRequest, configRequest);
+                                CommandLineDispatcher.RateItem(m_StructRequest, configRequest);
                             }
                         } catch (Exception e) {
                             Console.WriteLine(e.ToString());
                         }
 
                         try {
-                            WorkerListenerResolver._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
-                            WorkerListenerResolver._ReaderRequest.Flush();
+                            CommandLineDispatcher._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
+                            CommandLineDispatcher._ReaderRequest.Flush();
                         } catch {
                             try {
                                 Console.WriteLine(DateTime.Now.ToString() + "\t" + v);
@@ -574,8 +574,8 @@ namespace AirExplorer.Resolver {
                     }
                 } else {
                     try {
-                        WorkerListenerResolver._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
-                        WorkerListenerResolver._ReaderRequest.Flush();
+                        CommandLineDispatcher._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
+                        CommandLineDispatcher._ReaderRequest.Flush();
                     } catch {
                         try {
                             Console.WriteLine(DateTime.Now.ToString() + "\t" + v);

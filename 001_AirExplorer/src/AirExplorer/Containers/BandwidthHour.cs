@@ -7,7 +7,7 @@ namespace AirExplorer.Containers
     /// meaning unlimited.
     /// </summary>
     [XmlRoot(ElementName= "Hour")]
-    public class ContextExpressionContainer {
+    public class BandwidthHour {
         private string m_Name;
         private string m_Value;
         [XmlAttribute(AttributeName="Name")]

@@ -7,7 +7,7 @@ namespace AirExplorer.Serialization
     /// Download table; only the root name sets it apart.
     /// </summary>
     [XmlRoot(ElementName = "downloadSpeeds")]
-    public class StatusClient : SetterClient
+    public class DownloadSpeeds : SetterClient
     {
     }
 }

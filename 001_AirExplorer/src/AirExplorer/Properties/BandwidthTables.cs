@@ -16,10 +16,10 @@ namespace AirExplorer.Properties
     /// from.
     /// </summary>
     [XmlRoot(ElementName = "bandwidthTables")]
-    public class RequestCandidateProperty
+    public class BandwidthTables
     {
         private ObserverModelSchema m_UploadSpeeds;
-        private StatusClient m_DownloadSpeeds;
+        private DownloadSpeeds m_DownloadSpeeds;
         /// <summary>
         /// Stored but not serialized, since only public read/write properties go to XML.
         /// </summary>
@@ -39,7 +39,7 @@ namespace AirExplorer.Properties
         }
 
         [XmlElement(ElementName = "downloadSpeeds")]
-        public StatusClient CalcIssuer
+        public DownloadSpeeds CalcIssuer
         {
             get
             {
@@ -70,17 +70,17 @@ namespace AirExplorer.Properties
         /// Builds 7 days of 24 empty hours, for example day "0" with hours "0".."23", which is the
         /// shape every indexer here expects.
         /// </summary>
-        private static List<DescriptorWrapperItem> CreateEmptyWeek()
+        private static List<BandwidthDay> CreateEmptyWeek()
         {
-            List<DescriptorWrapperItem> list = new List<DescriptorWrapperItem>();
+            List<BandwidthDay> list = new List<BandwidthDay>();
 
             for (int i = 0; i < 7; i++)
             {
-                DescriptorWrapperItem day = new DescriptorWrapperItem() { Name = i.ToString() };
-                day.RestartIssuer = new List<ContextExpressionContainer>();
+                BandwidthDay day = new BandwidthDay() { Name = i.ToString() };
+                day.RestartIssuer = new List<BandwidthHour>();
                 for (int j = 0; j < 24; j++)
                 {
-                    ContextExpressionContainer hour = new ContextExpressionContainer() { Name = j.ToString(), Value = "" };
+                    BandwidthHour hour = new BandwidthHour() { Name = j.ToString(), Value = "" };
                     day.RestartIssuer.Add(hour);
                 }
                 list.Add(day);
@@ -90,15 +90,15 @@ namespace AirExplorer.Properties
         }
 
         /// <summary>
-        /// Returns null when the root is not a RequestCandidateProperty, and throws on malformed
+        /// Returns null when the root is not a BandwidthTables, and throws on malformed
         /// XML.
         /// </summary>
-        internal static RequestCandidateProperty IncludeIssuer(string xml)
+        internal static BandwidthTables IncludeIssuer(string xml)
         {
-            XmlSerializer deserializer = new XmlSerializer(typeof(RequestCandidateProperty));
+            XmlSerializer deserializer = new XmlSerializer(typeof(BandwidthTables));
             using (StringReader reader = new StringReader(xml))
             {
-                return deserializer.Deserialize(reader) as RequestCandidateProperty;
+                return deserializer.Deserialize(reader) as BandwidthTables;
             }
         }
 
@@ -106,7 +106,7 @@ namespace AirExplorer.Properties
         /// Any failure, whether a missing file, bad XML or a null result hitting CreateIssuer,
         /// falls back to an empty week with the same path kept.
         /// </summary>
-        internal static RequestCandidateProperty PrintIssuer(string path)
+        internal static BandwidthTables PrintIssuer(string path)
         {
             try
             {
@@ -116,11 +116,11 @@ namespace AirExplorer.Properties
             }
             catch
             {
-                RequestCandidateProperty config = new RequestCandidateProperty();
+                BandwidthTables config = new BandwidthTables();
                 config.CreateIssuer(path);
                 config.UpdateIssuer = new ObserverModelSchema();
                 config.UpdateIssuer.Day = CreateEmptyWeek();
-                config.CalcIssuer = new StatusClient();
+                config.CalcIssuer = new DownloadSpeeds();
                 config.CalcIssuer.Day = CreateEmptyWeek();
                 return config;
             }
@@ -130,7 +130,7 @@ namespace AirExplorer.Properties
         /// A deep copy made by a serialize and deserialize round trip, so the grid can be edited
         /// without touching the live tables.
         /// </summary>
-        internal RequestCandidateProperty InitIssuer()
+        internal BandwidthTables InitIssuer()
         {
             return IncludeIssuer(SerializeToXml());
         }

@@ -9,13 +9,13 @@ namespace AirExplorer.Items
     /// One weekday with its hour slots; Name is the DayOfWeek index as text, Sunday being 0.
     /// </summary>
     [XmlRoot(ElementName = "Day")]
-    public class DescriptorWrapperItem
+    public class BandwidthDay
     {
-        private List<ContextExpressionContainer> m_Hours;
+        private List<BandwidthHour> m_Hours;
         private string m_Name;
 
         [XmlElement(ElementName = "Hour")]
-        public List<ContextExpressionContainer> RestartIssuer
+        public List<BandwidthHour> RestartIssuer
         {
             get
             {
