@@ -295,7 +295,7 @@ internal static class CommandSession
             State = TaskState.Compressing;
             try
             {
-                archive = new AirExplorer.Structs.Zipper().RestartExporter(localPath, options);
+                archive = new AirExplorer.Structs.Zipper().ZipToTempFile(localPath, options);
             }
             catch (Exception e)
             {

@@ -262,7 +262,7 @@ namespace Options.Tests
                     Field<Button>(grid, "buttonSet").PerformClick();
                     Field<Button>(form, "m_BroadcasterClient").PerformClick();
                 };
-                Console.WriteLine("result " + form.ShowDialog() + " file " + form.StartIssuer());
+                Console.WriteLine("result " + form.ShowDialog() + " file " + form.GetConfigFile());
             }
         }
 

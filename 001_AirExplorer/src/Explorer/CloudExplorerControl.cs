@@ -543,7 +543,7 @@ namespace FileTransfer
                     {
                         encryptButton.Checked = true;
                         account.Password = dialog.Password;
-                        account.SavePassword = dialog.UpdateMerchant();
+                        account.SavePassword = dialog.GetSavePassword();
                         encryptFileNames = dialog.EncryptFileNames;
                         encryptFolderNames = dialog.EncryptFolderNames;
                     }

@@ -91,8 +91,8 @@ namespace CloudClient.PanelSearch
             {
                 if (sizeDialog.ShowDialog() == DialogResult.OK)
                 {
-                    long? min = sizeDialog.PostAdapter();
-                    long? max = sizeDialog.EnableAdapter();
+                    long? min = sizeDialog.GetMinimumSize();
+                    long? max = sizeDialog.GetMaximumSize();
                     // Both ends empty means no limit.
                     toolStripDropDownButtonSize.Tag = min == null && max == null ? (object)SearchHandler.SizeRanges.All : new long?[] { min, max };
                     toolStripDropDownButtonSize.Text = min == null && max == null ? Localizer.GetInstance().Translate("SIZE")

@@ -302,7 +302,7 @@ namespace AirExplorer.Annotations
             {
                 textBoxSourceZip.Text = def.DisableCreator();
                 textBoxDestinationZip.Text = def.VisitCreator();
-                zipOptions.ConcatExporter(def.NewCustomer());
+                zipOptions.SetCompressionLevel(def.NewCustomer());
                 zipOptions.Password = def.IncludeCustomer();
             }
             checkBoxEnableLog.Checked = def.EnableLog;
@@ -556,7 +556,7 @@ namespace AirExplorer.Annotations
                 task.AddCreator((uint)menuButtonSourceZip.Tag);
                 task.TestCreator((uint)menuButtonDestinationZip.Tag);
                 task.PrintCustomer(zipOptions.Password);
-                task.RegisterCustomer(zipOptions.RateExporter());
+                task.RegisterCustomer(zipOptions.GetCompressionLevel());
             }
             else
             {
@@ -786,7 +786,7 @@ namespace AirExplorer.Annotations
                 if (commandDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The command is written to the task at once, not in Save.
-                    task.ResolveCreator(commandDialog.InstantiateCreator());
+                    task.ResolveCreator(commandDialog.GetCommandText());
                     if (task.RemoveCreator() != null && task.RemoveCreator().StartsWith("net use"))
                     {
                         textBoxRunSysCommand.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
@@ -841,7 +841,7 @@ namespace AirExplorer.Annotations
                 if (bandwidthDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The bandwidth limit is written to the task at once, not in Save.
-                    task.QueryCustomer(bandwidthDialog.StartIssuer());
+                    task.QueryCustomer(bandwidthDialog.GetConfigFile());
                 }
             }
         }

@@ -9,12 +9,12 @@ namespace AirExplorer.Classes
     /// </summary>
     class ZipOptions
     {
-        private string m_CreatorObject;
-        private CompressionLevels customerObject;
+        private string m_Password;
+        private CompressionLevels m_CompressionLevel;
         public string Password
         {
-            get { return m_CreatorObject; }
-            set { m_CreatorObject = value; }
+            get { return m_Password; }
+            set { m_Password = value; }
         }
         /// <summary>
         /// These values go straight to the deflater as its level, so they must stay valid levels: 1
@@ -27,15 +27,15 @@ namespace AirExplorer.Classes
             Normal = Deflater.DEFAULT_COMPRESSION,
             BestCompression = Deflater.BEST_COMPRESSION,
         }
-        public CompressionLevels RateExporter()
-        { return customerObject; }
-        public void ConcatExporter(CompressionLevels reference)
-        { customerObject = reference; }
+        public CompressionLevels GetCompressionLevel()
+        { return m_CompressionLevel; }
+        public void SetCompressionLevel(CompressionLevels reference)
+        { m_CompressionLevel = reference; }
         /// <summary>
         /// Maps the stored text "1", "2" or "3" to a level. Any other text, including null, falls
         /// back to Normal.
         /// </summary>
-        internal static CompressionLevels RemoveFilter(string res)
+        internal static CompressionLevels ParseCompressionLevel(string res)
         {
             switch (res)
             {
@@ -49,9 +49,9 @@ namespace AirExplorer.Classes
             return ZipOptions.CompressionLevels.Normal;
         }
         /// <summary>
-        /// Inverse of RemoveFilter, so every level round-trips through its stored text.
+        /// Inverse of ParseCompressionLevel, so every level round-trips through its stored text.
         /// </summary>
-        internal static string ResolveFilter(ZipOptions.CompressionLevels setup)
+        internal static string FormatCompressionLevel(ZipOptions.CompressionLevels setup)
         {
             switch (setup)
             {
@@ -67,7 +67,7 @@ namespace AirExplorer.Classes
         public ZipOptions()
         {
             this.Password = "";
-            this.ConcatExporter(CompressionLevels.Normal);
+            this.SetCompressionLevel(CompressionLevels.Normal);
         }
     }
 }

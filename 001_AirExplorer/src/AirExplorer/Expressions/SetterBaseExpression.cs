@@ -229,7 +229,7 @@ namespace AirExplorer.Expressions
                     if (database.ShowDialog() == DialogResult.OK)
                     {
                         this.CalcReg().Account.Password = database.Password;
-                        this.CalcReg().Account.PrepareMock(database.UpdateMerchant());
+                        this.CalcReg().Account.PrepareMock(database.GetSavePassword());
                         this._ConfigIdentifier = database.EncryptFileNames;
                         this.regIdentifier = database.EncryptFolderNames;
                         this.comparatorIdentifier = database.Password;

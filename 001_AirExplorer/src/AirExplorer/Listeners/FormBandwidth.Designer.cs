@@ -21,7 +21,7 @@ namespace AirExplorer.Listeners
             base.Dispose(isinfo);
         }
 
-        private void VisitIssuer()
+        private void InitializeComponent()
         {
             var resources = new ComponentResourceManager(typeof(FormBandwidth));
             _ItemClient = new Button();

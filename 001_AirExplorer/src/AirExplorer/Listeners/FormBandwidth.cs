@@ -11,13 +11,13 @@ namespace AirExplorer.Listeners
         /// <summary>
         /// When movesetup is true the file row is shown and the schedule is loaded from the path in
         /// result; otherwise the row stays hidden and the caller is expected to supply a schedule
-        /// through VerifyIssuer.
+        /// through LoadTables.
         /// </summary>
         public FormBandwidth(bool movesetup, string result)
         {
             // Layout must be built before any control text is set, since the controls are created
             // there.
-            VisitIssuer();
+            InitializeComponent();
             Text = Localizer.GetInstance().Translate("BANDWIDTHSCHEDULER");
             m_BroadcasterClient.Text = Localizer.GetInstance().Translate("OK");
             _ItemClient.Text = Localizer.GetInstance().Translate("CANCEL");
@@ -29,7 +29,7 @@ namespace AirExplorer.Listeners
             if (movesetup)
             {
                 var init = Properties.BandwidthTables.PrintIssuer(result);
-                VerifyIssuer(init);
+                LoadTables(init);
             }
         }
 
@@ -38,12 +38,12 @@ namespace AirExplorer.Listeners
         #region Methods - Instance
 
         /// <summary>
-        /// Keeps the schedule for AwakeIssuer and shows it in the control; both steps take the same
+        /// Keeps the schedule for GetTables and shows it in the control; both steps take the same
         /// instance.
         /// </summary>
-        public void VerifyIssuer(Properties.BandwidthTables init)
+        public void LoadTables(Properties.BandwidthTables init)
         {
-            CalculateIssuer(init);
+            SetTables(init);
             specificationClient.AddBroadcaster(init);
         }
 
@@ -139,7 +139,7 @@ namespace AirExplorer.Listeners
             if (SetIssuer())
             {
                 var init = Properties.BandwidthTables.PrintIssuer(m_ConnectionClient.Text);
-                VerifyIssuer(init);
+                LoadTables(init);
             }
         }
 
@@ -147,17 +147,17 @@ namespace AirExplorer.Listeners
 
         #region Properties - Instance
 
-        public Properties.BandwidthTables AwakeIssuer()
+        public Properties.BandwidthTables GetTables()
         {
             return m_CallbackClient;
         }
 
-        private void CalculateIssuer(Properties.BandwidthTables task)
+        private void SetTables(Properties.BandwidthTables task)
         {
             m_CallbackClient = task;
         }
 
-        public string StartIssuer()
+        public string GetConfigFile()
         {
             return m_ConnectionClient.Text;
         }

@@ -11,7 +11,7 @@ namespace AirExplorer.Lists
     internal class FormEncryptionSettings : Form
     {
         // True when the form is used to set a password: the save option is hidden and an empty password is accepted
-        private bool m_AlgoDatabase;
+        private bool m_SetPasswordMode;
 
         public string Password {
             get { return serializerDatabase.Text; }
@@ -33,26 +33,26 @@ namespace AirExplorer.Lists
         /// <summary>
         /// State of the save-password check box.
         /// </summary>
-        public bool UpdateMerchant() {
+        public bool GetSavePassword() {
             return _PrototypeDatabase.Checked;
         }
 
-        public void PatchMerchant(bool isfirst) {
+        public void SetSavePassword(bool isfirst) {
             _PrototypeDatabase.Checked = isfirst;
         }
 
         /// <summary>
-        /// NewMerchant must run first, because the properties below write to the controls it
-        /// creates. m_AlgoDatabase is assigned only after the check boxes are set, so the
+        /// InitializeComponent must run first, because the properties below write to the controls it
+        /// creates. m_SetPasswordMode is assigned only after the check boxes are set, so the
         /// file/folder binding is not applied to the initial values.
         /// </summary>
         public FormEncryptionSettings(string v, bool issecond, bool includestate, bool forcespec2, bool skipinstance3 = false) {
-            NewMerchant();
+            InitializeComponent();
             Password = v;
             EncryptFileNames = issecond;
             EncryptFolderNames = includestate;
-            PatchMerchant(forcespec2);
-            m_AlgoDatabase = skipinstance3;
+            SetSavePassword(forcespec2);
+            m_SetPasswordMode = skipinstance3;
 
             // Setting mode hides the save option and swaps the prompt text.
             if (skipinstance3) {
@@ -82,7 +82,7 @@ namespace AirExplorer.Lists
         /// empty boxes match and close the dialog.
         /// </summary>
         private void CompareMerchant(object last, System.EventArgs b) {
-            if (serializerDatabase.Text.Length == 0 && !m_AlgoDatabase) {
+            if (serializerDatabase.Text.Length == 0 && !m_SetPasswordMode) {
                 return;
             }
 
@@ -97,7 +97,7 @@ namespace AirExplorer.Lists
         }
 
         /// <summary>
-        /// Load handler, wired in NewMerchant.
+        /// Load handler, wired in InitializeComponent.
         /// </summary>
         private void IncludeMerchant(object v, System.EventArgs reg) {
             CallMerchant();
@@ -108,7 +108,7 @@ namespace AirExplorer.Lists
         /// reverse, so user changes keep folder names tied to file names.
         /// </summary>
         private void PrintMerchant(object item, System.EventArgs vis) {
-            if (m_AlgoDatabase) {
+            if (m_SetPasswordMode) {
                 // Bind check boxes
                 if (_DicDatabase.Checked) {
                     _IteratorDatabase.Checked = true;
@@ -118,7 +118,7 @@ namespace AirExplorer.Lists
 
         private void InitMerchant(object setup, System.EventArgs cont) {
             // In setting mode, unchecking file names clears folder names.
-            if (m_AlgoDatabase && !_IteratorDatabase.Checked) {
+            if (m_SetPasswordMode && !_IteratorDatabase.Checked) {
                 _DicDatabase.Checked = false;
             }
         }
@@ -156,7 +156,7 @@ namespace AirExplorer.Lists
         #endregion
 
         // Initialize component
-        private void NewMerchant() {
+        private void InitializeComponent() {
             this.serializerDatabase = new System.Windows.Forms.TextBox();
             this.m_ParamDatabase = new System.Windows.Forms.Label();
             this.helperDatabase = new System.Windows.Forms.Button();

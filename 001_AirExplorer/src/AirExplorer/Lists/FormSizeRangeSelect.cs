@@ -9,35 +9,35 @@ namespace AirExplorer.Lists
     public class FormSizeRangeSelect : Form
     {
         // Minimum size
-        private long? m_CustomerStrategy;
+        private long? m_MinimumSize;
         /// <summary>
         /// Returns the minimum size in bytes, or null when no minimum was set or the dialog was
         /// cancelled.
         /// </summary>
-        public long? PostAdapter()
+        public long? GetMinimumSize()
         {
-            return m_CustomerStrategy;
+            return m_MinimumSize;
         }
 
-        private void ResetAdapter(long? setup)
+        private void SetMinimumSize(long? setup)
         {
-            this.m_CustomerStrategy = setup;
+            this.m_MinimumSize = setup;
         }
 
         // Maximum size
-        private long? _DecoratorStrategy;
+        private long? m_MaximumSize;
         /// <summary>
         /// Returns the maximum size in bytes, or null when no maximum was set or the dialog was
         /// cancelled.
         /// </summary>
-        public long? EnableAdapter()
+        public long? GetMaximumSize()
         {
-            return _DecoratorStrategy;
+            return m_MaximumSize;
         }
 
-        private void OrderAdapter(long? i)
+        private void SetMaximumSize(long? i)
         {
-            this._DecoratorStrategy = i;
+            this.m_MaximumSize = i;
         }
 
         /// <summary>
@@ -84,10 +84,10 @@ namespace AirExplorer.Lists
                 // The unit index is the exponent: B=0, KB=1, MB=2, GB=3. For example, "5" with MB
                 // gives 5 * 1024^2 = 5,242,880 bytes. This product is computed as a double before
                 // the cast to long.
-                this.ResetAdapter(this._InitializerStrategy.Checked ? (long?)(long.Parse(this.statusStrategy.Text) * Math.Pow(1024, this.m_AdapterStrategy.SelectedIndex)) : null);
+                this.SetMinimumSize(this._InitializerStrategy.Checked ? (long?)(long.Parse(this.statusStrategy.Text) * Math.Pow(1024, this.m_AdapterStrategy.SelectedIndex)) : null);
                 // The power is cast to long before multiplying, so here the product uses long
                 // arithmetic. An unchecked box always yields null.
-                this.OrderAdapter(this.m_TestsStrategy.Checked ? (long?)long.Parse(this.m_ProducerStrategy.Text) * (long)Math.Pow(1024, this._SetterStrategy.SelectedIndex) : null);
+                this.SetMaximumSize(this.m_TestsStrategy.Checked ? (long?)long.Parse(this.m_ProducerStrategy.Text) * (long)Math.Pow(1024, this._SetterStrategy.SelectedIndex) : null);
 
                 // This is set only after both values are stored, so OK never comes with a partial
                 // result.

@@ -15,7 +15,7 @@ namespace AirExplorer.Properties
         [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
         static extern int SendMessage(IntPtr hWnd, int msg, int wParam, [MarshalAs(UnmanagedType.LPWStr)] string lParam);
 
-        public string InstantiateCreator()
+        public string GetCommandText()
         {
             return commandText;
         }
@@ -55,7 +55,7 @@ namespace AirExplorer.Properties
         }
         private void LoadCommand()
         {
-            List<string> initCommandParts = ScheduledTask.InsertCreator(InstantiateCreator()).ToList();
+            List<string> initCommandParts = ScheduledTask.InsertCreator(GetCommandText()).ToList();
             // Only text that splits into at least "net", "use", a drive and a path is shown as a
             // network drive; anything else goes into the raw command box.
             if (initCommandParts.Count >= 4 && initCommandParts[0] == "net" && initCommandParts[1] == "use")
@@ -80,7 +80,7 @@ namespace AirExplorer.Properties
             {
                 radioButtonSystemCommand.Checked = true;
                 radioButtonNetWorkDrive.Checked = false;
-                textBoxCommand.Text = InstantiateCreator();
+                textBoxCommand.Text = GetCommandText();
             }
         }
         private void ButtonOK_Click(object sender, EventArgs e)
@@ -96,10 +96,10 @@ namespace AirExplorer.Properties
                 {
                     // The password is appended only when a user is given, so a password without a
                     // user is dropped.
-                    SetCommandText(InstantiateCreator() + " \"/user:" + textBoxUser.Text.Trim() + "\"");
+                    SetCommandText(GetCommandText() + " \"/user:" + textBoxUser.Text.Trim() + "\"");
                     if (textBoxPassword.Text.Trim().Length > 0)
                     {
-                        SetCommandText(InstantiateCreator() + " \"" + textBoxPassword.Text.Trim() + "\"");
+                        SetCommandText(GetCommandText() + " \"" + textBoxPassword.Text.Trim() + "\"");
                     }
                 }
             }
@@ -110,7 +110,7 @@ namespace AirExplorer.Properties
             }
             // Doubles every quote, e.g. net use Z: "\\s\f" becomes net use Z: ""\\s\f"", the form
             // the constructor expects back.
-            SetCommandText(InstantiateCreator().Replace("\"", "\"\""));
+            SetCommandText(GetCommandText().Replace("\"", "\"\""));
 
             DialogResult = DialogResult.OK;
             Close();

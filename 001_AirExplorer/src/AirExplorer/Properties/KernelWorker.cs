@@ -345,7 +345,7 @@ namespace AirExplorer.Properties
       Tasks.SelectComparator(false);
       Tasks.CloneComparator(!m_SaveTasks);
 
-      Zipper.PrepareExporter();
+      Zipper.DeleteTempFolder();
 
       SchemaCandidateProperty.InitParser().CollectException();
       SchemaCandidateProperty.InitParser().ComputeException();

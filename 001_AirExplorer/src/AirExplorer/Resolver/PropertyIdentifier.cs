@@ -194,7 +194,7 @@ namespace AirExplorer.Resolver
                 if (conf.ShowDialog() == DialogResult.OK)
                 {
                     CalcReg().Account.Password = conf.Password;
-                    CalcReg().Account.PrepareMock(conf.UpdateMerchant());
+                    CalcReg().Account.PrepareMock(conf.GetSavePassword());
                     configurationIdentifier = conf.EncryptFileNames;
                     eventIdentifier = conf.EncryptFolderNames;
                     m_ConsumerIdentifier = conf.Password;

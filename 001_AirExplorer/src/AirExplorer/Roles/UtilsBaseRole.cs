@@ -1159,7 +1159,7 @@ namespace AirExplorer.Roles
 				{
 					toolStripButtonEncrypt.Checked = true;
 					m_Cloud.Account.Password = dialog.Password;
-					m_Cloud.Account.PrepareMock(dialog.UpdateMerchant());
+					m_Cloud.Account.PrepareMock(dialog.GetSavePassword());
 					EncryptFileNames = dialog.EncryptFileNames;
 					EncryptFolderNames = dialog.EncryptFolderNames;
 				}

@@ -70,7 +70,7 @@ namespace AirExplorer.Services
             m_StubSystem.Text = ChangeState().Password;
             m_RegSystem.Text = ChangeState().Password;
 
-            ZipOptions.CompressionLevels value = ChangeState().RateExporter();
+            ZipOptions.CompressionLevels value = ChangeState().GetCompressionLevel();
             // A level outside the three cases leaves the combo with no selection (index -1).
             // OrderState then keeps the existing level unchanged.
             switch (value)
@@ -112,9 +112,9 @@ namespace AirExplorer.Services
 
             switch (_CustomerSystem.SelectedIndex)
             {
-                case 0:    ChangeState().ConcatExporter(ZipOptions.CompressionLevels.BestCompression);    break;
-                case 1:    ChangeState().ConcatExporter(ZipOptions.CompressionLevels.Normal);              break;
-                case 2:    ChangeState().ConcatExporter(ZipOptions.CompressionLevels.BestSpeed);           break;
+                case 0:    ChangeState().SetCompressionLevel(ZipOptions.CompressionLevels.BestCompression);    break;
+                case 1:    ChangeState().SetCompressionLevel(ZipOptions.CompressionLevels.Normal);              break;
+                case 2:    ChangeState().SetCompressionLevel(ZipOptions.CompressionLevels.BestSpeed);           break;
             }
             DialogResult = DialogResult.OK;
         }

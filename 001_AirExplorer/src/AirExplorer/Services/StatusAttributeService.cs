@@ -60,14 +60,14 @@ namespace AirExplorer.Services
                     ZipOptions extraData = new ZipOptions() { Password = pred2 };
                     // Normal is set first as the default. Only "1" or "3" override it, so "2", an
                     // empty value or anything else stays Normal.
-                    extraData.ConcatExporter(ZipOptions.CompressionLevels.Normal);
+                    extraData.SetCompressionLevel(ZipOptions.CompressionLevels.Normal);
                     if (last3 == "1")
                     {
-                        extraData.ConcatExporter(ZipOptions.CompressionLevels.BestSpeed);
+                        extraData.SetCompressionLevel(ZipOptions.CompressionLevels.BestSpeed);
                     }
                     else if (last3 == "3")
                     {
-                        extraData.ConcatExporter(ZipOptions.CompressionLevels.BestCompression);
+                        extraData.SetCompressionLevel(ZipOptions.CompressionLevels.BestCompression);
                     }
 
                     // A path containing * or ? is treated as folder\pattern. Only the folder part

@@ -83,7 +83,7 @@ namespace AirExplorer.Structs
             // A new compressor is made for each compression run. Its progress events feed the task
             // through StopException.
             _EventInstance = new Zipper();
-            _EventInstance.IncludeExporter(StopException);
+            _EventInstance.AddProgressHandler(StopException);
         }
 
         private void StopException(object spec, CustomerSchema connection)
@@ -198,7 +198,7 @@ namespace AirExplorer.Structs
                                 State = CloudClient.TaskState.Compressing;
 
                                 CalculateException();
-                                _ConsumerInstance = _EventInstance.RestartExporter(Source, printerInstance);
+                                _ConsumerInstance = _EventInstance.ZipToTempFile(Source, printerInstance);
                                 // Cleared after compression, so Cancel or Stop no longer reaches
                                 // the finished compressor.
                                 _EventInstance = null;

@@ -171,7 +171,7 @@ namespace AirExplorer.Structs
 				if (flag2)
 				{
 					this.CalcReg().Account.Password = dialog.Password;
-					this.CalcReg().Account.PrepareMock(dialog.UpdateMerchant());
+					this.CalcReg().Account.PrepareMock(dialog.GetSavePassword());
 					this.writerIdentifier = dialog.EncryptFileNames;
 					this.processIdentifier = dialog.EncryptFolderNames;
 					this._InitializerIdentifier = dialog.Password;

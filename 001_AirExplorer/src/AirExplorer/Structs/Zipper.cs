@@ -16,24 +16,24 @@ namespace AirExplorer.Structs
     /// </summary>
     class Zipper
     {
-        private bool m_WriterObject;
-        private string messageObject;
-        private DecoratorObject _ProcessObject;
-        public string CompareExporter()
-        { return messageObject; }
-        public void IncludeExporter(DecoratorObject instance)
-        { _ProcessObject += instance; }
-        public void PrintExporter(DecoratorObject key)
-        { _ProcessObject -= key; }
+        private bool m_Cancelled;
+        private string m_ZipPath;
+        private DecoratorObject m_Progress;
+        public string GetZipPath()
+        { return m_ZipPath; }
+        public void AddProgressHandler(DecoratorObject instance)
+        { m_Progress += instance; }
+        public void RemoveProgressHandler(DecoratorObject key)
+        { m_Progress -= key; }
         /// <summary>
         /// Deletes the whole temporary zip folder with all its contents. Any failure, such as a
         /// file still in use, is ignored.
         /// </summary>
-        public static void PrepareExporter()
+        public static void DeleteTempFolder()
         {
             try
             {
-                string text = Zipper.QueryExporter();
+                string text = Zipper.GetTempFolder();
                 if (Directory.Exists(text))
                 {
                     Directory.Delete(text, true);
@@ -45,9 +45,9 @@ namespace AirExplorer.Structs
         }
         public void Cancel()
         {
-            this.m_WriterObject = true;
+            this.m_Cancelled = true;
         }
-        private static string QueryExporter()
+        private static string GetTempFolder()
         {
             return Path.Combine(
                 Path.GetTempPath(),
@@ -58,33 +58,33 @@ namespace AirExplorer.Structs
         /// The GUID keeps repeated runs on the same source apart, so "data.csv" becomes "data.csv_"
         /// plus a GUID plus ".zip". The file stream stays open until zipping returns.
         /// </summary>
-        public string RestartExporter(string spec, ZipOptions pol)
+        public string ZipToTempFile(string spec, ZipOptions pol)
         {
             string fileName = Path.GetFileName(spec);
-            string text = Zipper.QueryExporter();
+            string text = Zipper.GetTempFolder();
             Directory.CreateDirectory(text);
-            this.messageObject = Path.Combine(
+            this.m_ZipPath = Path.Combine(
                 text,
                 fileName + "_" + Guid.NewGuid().ToString() + ".zip");
-            using (FileStream fileStream = File.Create(this.messageObject))
+            using (FileStream fileStream = File.Create(this.m_ZipPath))
             {
-                this.LoginExporter(spec, pol, fileStream);
+                this.Zip(spec, pol, fileStream);
             }
-            return this.messageObject;
+            return this.m_ZipPath;
         }
-        public void LoginExporter(string v, ZipOptions cust, Stream util)
+        public void Zip(string v, ZipOptions cust, Stream util)
         {
             // Clearing the flag here means a Cancel made before the run starts has no effect.
-            this.m_WriterObject = false;
+            this.m_Cancelled = false;
             // Throws if the path does not exist.
             if ((File.GetAttributes(v) & FileAttributes.Directory) == FileAttributes.Directory)
             {
-                this.LogoutExporter(v, cust, util);
+                this.ZipFolder(v, cust, util);
                 return;
             }
-            this.AssetExporter(v, cust, util);
+            this.ZipSingleFile(v, cust, util);
         }
-        private void AssetExporter(string info, ZipOptions ord, Stream rule)
+        private void ZipSingleFile(string info, ZipOptions ord, Stream rule)
         {
             try
             {
@@ -94,7 +94,7 @@ namespace AirExplorer.Structs
                 {
                     using (ZipOutputStream zipOutputStream = new ZipOutputStream(rule))
                     {
-                        zipOutputStream.SetLevel((int)ord.RateExporter());
+                        zipOutputStream.SetLevel((int)ord.GetCompressionLevel());
                         zipOutputStream.UseZip64 = UseZip64.Dynamic;
                         if (!string.IsNullOrEmpty(ord.Password))
                         {
@@ -133,7 +133,7 @@ namespace AirExplorer.Structs
                             // has been read, so the last report shows the full length.
                             if (DateTime.Now - now > new TimeSpan(0, 0, 1) || stream.Position == stream.Length)
                             {
-                                DecoratorObject handler = _ProcessObject;
+                                DecoratorObject handler = m_Progress;
                                 if (handler != null)
                                 {
                                     handler(this, new CustomerSchema(stream.Position, stream.Length, stream.Position));
@@ -142,7 +142,7 @@ namespace AirExplorer.Structs
                             }
                             // Cancellation is only seen between chunks, so at most one more 512
                             // KiB chunk is written after Cancel.
-                            if (this.m_WriterObject)
+                            if (this.m_Cancelled)
                             {
                                 break;
                             }
@@ -154,15 +154,15 @@ namespace AirExplorer.Structs
             finally
             {
                 // A cancelled run removes the partial archive.
-                if (this.m_WriterObject && this.messageObject != null)
+                if (this.m_Cancelled && this.m_ZipPath != null)
                 {
-                    File.Delete(this.messageObject);
+                    File.Delete(this.m_ZipPath);
                 }
             }
         }
-        private void LogoutExporter(string setup, ZipOptions result, Stream helper)
+        private void ZipFolder(string setup, ZipOptions result, Stream helper)
         {
-            long bytesTotal = Zipper.InstantiateExporter(new DirectoryInfo(setup));
+            long bytesTotal = Zipper.GetFolderSize(new DirectoryInfo(setup));
             long processedBytes = 0L;
             DateTime now = DateTime.MinValue;
             FastZipEvents fastZipEvents = new FastZipEvents();
@@ -180,7 +180,7 @@ namespace AirExplorer.Structs
                 }
                 if (DateTime.Now - now > new TimeSpan(0, 0, 1) || num == bytesTotal)
                 {
-                    DecoratorObject handler = _ProcessObject;
+                    DecoratorObject handler = m_Progress;
                     if (handler != null)
                     {
                         handler(this, new CustomerSchema(num, bytesTotal, num));
@@ -190,10 +190,10 @@ namespace AirExplorer.Structs
 
                 // Clearing ContinueRunning stops FastZip. The three handlers check the flag on
                 // each progress step, file start and file end.
-                pe.ContinueRunning = !this.m_WriterObject;
+                pe.ContinueRunning = !this.m_Cancelled;
             };
-            fastZipEvents.CompletedFile = ((object s, ScanEventArgs pe) => pe.ContinueRunning = !this.m_WriterObject);
-            fastZipEvents.ProcessFile = ((object s, ScanEventArgs pe) => pe.ContinueRunning = !this.m_WriterObject);
+            fastZipEvents.CompletedFile = ((object s, ScanEventArgs pe) => pe.ContinueRunning = !this.m_Cancelled);
+            fastZipEvents.ProcessFile = ((object s, ScanEventArgs pe) => pe.ContinueRunning = !this.m_Cancelled);
             // FastZip's own limit on Progress events. The one-second check above also applies.
             fastZipEvents.ProgressInterval = new TimeSpan(0, 0, 1);
             ZipEntryFactory entryFactory = new ZipEntryFactory
@@ -205,7 +205,7 @@ namespace AirExplorer.Structs
             fastZip.UseZip64 = UseZip64.Dynamic;
             // Keeps empty folders as entries in the archive.
             fastZip.CreateEmptyDirectories = true;
-            fastZip.CompressionLevel = (Deflater.CompressionLevel)result.RateExporter();
+            fastZip.CompressionLevel = (Deflater.CompressionLevel)result.GetCompressionLevel();
             if (!string.IsNullOrEmpty(result.Password))
             {
                 fastZip.EntryEncryptionMethod = ZipEncryptionMethod.AES256;
@@ -219,7 +219,7 @@ namespace AirExplorer.Structs
         /// Sums every file size under the folder recursively and is used as the progress total. An
         /// empty tree gives 0.
         /// </summary>
-        private static long InstantiateExporter(DirectoryInfo value)
+        private static long GetFolderSize(DirectoryInfo value)
         {
             long num = 0L;
             FileInfo[] files = value.GetFiles();
@@ -232,7 +232,7 @@ namespace AirExplorer.Structs
             for (int i = 0; i < directories.Length; i++)
             {
                 DirectoryInfo value2 = directories[i];
-                num += Zipper.InstantiateExporter(value2);
+                num += Zipper.GetFolderSize(value2);
             }
             return num;
         }

@@ -327,8 +327,8 @@ namespace Renci.Common
                     if (connectionTokenList.ShowDialog() == DialogResult.OK)
                     {
                         
-                        long? min = connectionTokenList.PostAdapter();
-                        long? max = connectionTokenList.EnableAdapter();
+                        long? min = connectionTokenList.GetMinimumSize();
+                        long? max = connectionTokenList.GetMaximumSize();
                         // Both ends empty means no limit, so fall back to All and do not store an
                         // empty range.
                         if (min == null && max == null)
@@ -338,17 +338,17 @@ namespace Renci.Common
                         }
                         else
                         {
-                            min = connectionTokenList.PostAdapter();
-                            max = connectionTokenList.EnableAdapter();
+                            min = connectionTokenList.GetMinimumSize();
+                            max = connectionTokenList.GetMaximumSize();
                             string text =
                                 max == null
-                                    ? RuleListenerFilter.MoveTest().DeleteTest("LARGERTHAN", FacadeIdentifier.FillIndexer(connectionTokenList.PostAdapter().Value))
-                                    : min == null ? RuleListenerFilter.MoveTest().DeleteTest("SMALLERTHAN", FacadeIdentifier.FillIndexer(connectionTokenList.EnableAdapter().Value))
-                                    : FacadeIdentifier.FillIndexer(connectionTokenList.PostAdapter().Value) + " - " + FacadeIdentifier.FillIndexer(connectionTokenList.EnableAdapter().Value);
+                                    ? RuleListenerFilter.MoveTest().DeleteTest("LARGERTHAN", FacadeIdentifier.FillIndexer(connectionTokenList.GetMinimumSize().Value))
+                                    : min == null ? RuleListenerFilter.MoveTest().DeleteTest("SMALLERTHAN", FacadeIdentifier.FillIndexer(connectionTokenList.GetMaximumSize().Value))
+                                    : FacadeIdentifier.FillIndexer(connectionTokenList.GetMinimumSize().Value) + " - " + FacadeIdentifier.FillIndexer(connectionTokenList.GetMaximumSize().Value);
                             // Custom size is kept as {min, max}, with either end allowed to be
                             // null. For example {1048576, null} is labelled with the LARGERTHAN
                             // text for the formatted minimum.
-                            m_WorkerStrategy.Tag = new long?[] { connectionTokenList.PostAdapter(), connectionTokenList.EnableAdapter() };
+                            m_WorkerStrategy.Tag = new long?[] { connectionTokenList.GetMinimumSize(), connectionTokenList.GetMaximumSize() };
                             m_WorkerStrategy.Text = text;
                         }
                     }

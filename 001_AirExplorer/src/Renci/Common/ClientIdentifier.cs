@@ -184,7 +184,7 @@ namespace Renci.Common
 					if (passwordDialog.ShowDialog() == DialogResult.OK)
 					{
 						CalcReg().Account.Password = passwordDialog.Password;
-						CalcReg().Account.PrepareMock(passwordDialog.UpdateMerchant());
+						CalcReg().Account.PrepareMock(passwordDialog.GetSavePassword());
 						iteratorIdentifier = passwordDialog.EncryptFileNames;
 						_DicIdentifier = passwordDialog.EncryptFolderNames;
 						prototypeIdentifier = passwordDialog.Password;

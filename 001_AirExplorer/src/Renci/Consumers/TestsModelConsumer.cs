@@ -439,7 +439,7 @@ namespace Renci.Consumers
                     testsModelConsumer.AwakeCreator(task.Destination);
                     testsModelConsumer.ValidateCreator(task.Source);
                     testsModelConsumer.Overwrite = true;
-                    testsModelConsumer.RegisterCustomer(task.ZipOptions.RateExporter());
+                    testsModelConsumer.RegisterCustomer(task.ZipOptions.GetCompressionLevel());
                     testsModelConsumer.PrintCustomer(task.ZipOptions.Password);
                 }
                 else if (task.Operation == CloudClient.TaskOperation.Transfer)
@@ -593,7 +593,7 @@ namespace Renci.Consumers
                 if (str.StartsWith("/zippassword="))
                     this.PrintCustomer(str.Substring(str.IndexOf("=") + 1));
                 if (str.StartsWith("/compressionlevel="))
-                    this.RegisterCustomer(ZipOptions.RemoveFilter(str.Substring(str.IndexOf("=") + 1)));
+                    this.RegisterCustomer(ZipOptions.ParseCompressionLevel(str.Substring(str.IndexOf("=") + 1)));
             }
             // Removes the collected flags so that the positional values start at index 0. The
             // other option flags stay in the list, but BuildArguments always appends options after
@@ -728,7 +728,7 @@ namespace Renci.Consumers
                     // Normal is omitted because ParseArguments and the constructor both default to
                     // Normal.
                     if (this.NewCustomer() != ZipOptions.CompressionLevels.Normal)
-                        str = str + " " + AnnotationObject.InvokeStub("/compressionlevel=" + ZipOptions.ResolveFilter(this.NewCustomer()));
+                        str = str + " " + AnnotationObject.InvokeStub("/compressionlevel=" + ZipOptions.FormatCompressionLevel(this.NewCustomer()));
                 }
                 else
                     throw new System.Exception("Invalid task");

@@ -848,10 +848,10 @@ namespace Renci.Writers
 			// out only on OK, so Cancel leaves the current schedule as it was.
 			using (var bandwithEditor = new FormBandwidth(false, ""))
 			{
-				bandwithEditor.VerifyIssuer(CustomerClient.CheckBroadcaster().CancelBroadcaster().InitIssuer());
+				bandwithEditor.LoadTables(CustomerClient.CheckBroadcaster().CancelBroadcaster().InitIssuer());
 				if (bandwithEditor.ShowDialog() == DialogResult.OK)
 				{
-					CustomerClient.CheckBroadcaster().RunBroadcaster(bandwithEditor.AwakeIssuer());
+					CustomerClient.CheckBroadcaster().RunBroadcaster(bandwithEditor.GetTables());
 					// The schedule is written to bandwidth.xml in the folder returned by
 					// PopInvocation, right away, independent of the dialog's own OK or Cancel.
 					CustomerClient.CheckBroadcaster().CancelBroadcaster().DefineIssuer(Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "bandwidth.xml"));
