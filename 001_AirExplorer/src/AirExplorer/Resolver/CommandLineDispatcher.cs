@@ -216,30 +216,30 @@ namespace AirExplorer.Resolver {
             if (commandName == "runsavedsync") {
                 res = SyncRunner.SavedSyncRunner.Run(argument1, flag, activationItem);
             } else if (commandName == "upload") {
-                res = MerchantDispatcherSerializer.DefineItem(argument1, argument2, argument3, argument4, conflictOption);
+                res = UploadCommand.DefineItem(argument1, argument2, argument3, argument4, conflictOption);
             } else if (commandName == "zipupload") {
-                res = StatusAttributeService.InsertItem(argument1, argument2, argument3, argument4, conflictOption);
+                res = ZipUploadCommand.InsertItem(argument1, argument2, argument3, argument4, conflictOption);
             } else if (commandName == "download") {
-                res = ReaderInterpreterListener.CloneItem(argument1, argument2, argument3, argument4);
+                res = DownloadCommand.CloneItem(argument1, argument2, argument3, argument4);
             } else if (commandName == "transfer") {
                 res = ValRequest.SelectItem(argument1, argument2, argument3, argument4, conflictOption, argument5);
             } else if (commandName == "accounts") {
                 setupLoggingLevel2 = false;
-                res = PolicyListenerResolver.ReadSpecification(argument1);
+                res = AccountsCommand.ReadSpecification(argument1);
             } else if (commandName == "delete") {
                 res = FactoryModelSchema.AssetItem(argument1, argument2);
             } else if (commandName == "rename") {
-                res = StubRequest.PrintItem(argument1, argument2, argument3);
+                res = RenameCommand.PrintItem(argument1, argument2, argument3);
             } else if (commandName == "copy") {
-                res = StructInterpreterListener.QueryItem(argument1, argument2, argument3, argument4);
+                res = CopyCommand.QueryItem(argument1, argument2, argument3, argument4);
             } else if (commandName == "move") {
-                res = WrapperClassComp.CallItem(argument1, argument2, argument3);
+                res = MoveCommand.CallItem(argument1, argument2, argument3);
             } else if (commandName == "mkdir") {
                 res = InterceptorTokenLicense.CompareItem(argument1, argument2);
             } else if (commandName == "dir") {
                 res = ComparatorRequest.LogoutItem(argument1, argument2, argument3, argument4);
             } else if (commandName == "quota") {
-                res = IndexerRequest.IncludeItem(argument1);
+                res = QuotaCommand.IncludeItem(argument1);
             } else if (commandName == "startsync") {
                 // For startsync the three trailing slots are position-independent: "/enablehash",
                 // "/filter..." and "/reportfile..." may appear in any of them, and the first match
@@ -270,7 +270,7 @@ namespace AirExplorer.Resolver {
                 res = CloudSyncCli.SyncCommand.StartSync(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11, flag, activationItem, donotreadfiltered, syncRootOnly);
             } else if (commandName == "help") {
                 setupLoggingLevel2 = false;
-                res = MapClassStruct.InstantiateItem();
+                res = HelpCommand.InstantiateItem();
             } else {
                 setupLoggingLevel2 = false;
                 Console.WriteLine("Unknown command {0}", commandName);

@@ -11,7 +11,7 @@ namespace AirExplorer.Listeners
     /// Command-line "download" command. Name is the word typed on the command line and Description
     /// heads the usage text.
     /// </summary>
-    class ReaderInterpreterListener
+    class DownloadCommand
     {
         public static string Name = "download";
         public static string Description = "Downloads a file or a folder to a local folder.";

@@ -3,7 +3,7 @@ namespace AirExplorer.Annotations
 	/// <summary>
 	/// Command-line "rename": gives a file or folder a new name in place.
 	/// </summary>
-	class StubRequest
+	class RenameCommand
 	{
 
 		public static string Description = "Renames a file or a folder in a cloud server.";

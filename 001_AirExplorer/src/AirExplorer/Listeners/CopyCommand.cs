@@ -10,7 +10,7 @@ namespace AirExplorer.Listeners {
 	/// The "copy" command, working either on the local file system or within a single cloud
 	/// account.
 	/// </summary>
-	class StructInterpreterListener {
+	class CopyCommand {
 		public static string Description = "Copies a file or a folder to another location in a cloud server.";
 
 		public static string Name = "copy";

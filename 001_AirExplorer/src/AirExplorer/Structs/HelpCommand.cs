@@ -7,7 +7,7 @@ namespace AirExplorer.Structs
 	/// Prints the general help: usage, one row per command with its Name and Description, and the
 	/// global options.
 	/// </summary>
-	class MapClassStruct
+	class HelpCommand
 	{
 		public static CloudClient.CmdLine.CmdError InstantiateItem ()
 		{
@@ -21,23 +21,23 @@ namespace AirExplorer.Structs
 
 			// Each command class exposes static Name and Description; a new command shows up here
 			// only if a row is added for it.
-			rows.Add (new string[] { AirExplorer.Resolver.PolicyListenerResolver.Name, AirExplorer.Resolver.PolicyListenerResolver.Description });
+			rows.Add (new string[] { AirExplorer.Resolver.AccountsCommand.Name, AirExplorer.Resolver.AccountsCommand.Description });
 
-			rows.Add (new string[] { AirExplorer.Listeners.StructInterpreterListener.Name, AirExplorer.Listeners.StructInterpreterListener.Description });
+			rows.Add (new string[] { AirExplorer.Listeners.CopyCommand.Name, AirExplorer.Listeners.CopyCommand.Description });
 			
 			rows.Add (new string[] { Renci.Schemes.FactoryModelSchema.Name, Renci.Schemes.FactoryModelSchema.Description });
 			
 			rows.Add (new string[] { Renci.Common.ComparatorRequest.Name, Renci.Common.ComparatorRequest.Description });
 			
-			rows.Add (new string[] { AirExplorer.Listeners.ReaderInterpreterListener.Name, AirExplorer.Listeners.ReaderInterpreterListener.Description });
+			rows.Add (new string[] { AirExplorer.Listeners.DownloadCommand.Name, AirExplorer.Listeners.DownloadCommand.Description });
 		
 			rows.Add (new string[] { AirExplorer.Licensing.InterceptorTokenLicense.Name, AirExplorer.Licensing.InterceptorTokenLicense.Description });
 						
-			rows.Add (new string[] { AirExplorer.Composer.WrapperClassComp.Name, AirExplorer.Composer.WrapperClassComp.Description });
+			rows.Add (new string[] { AirExplorer.Composer.MoveCommand.Name, AirExplorer.Composer.MoveCommand.Description });
 						
-			rows.Add (new string[] { AirExplorer.Structs.IndexerRequest.Name, AirExplorer.Structs.IndexerRequest.Description });
+			rows.Add (new string[] { AirExplorer.Structs.QuotaCommand.Name, AirExplorer.Structs.QuotaCommand.Description });
 			
-			rows.Add (new string[] { AirExplorer.Annotations.StubRequest.Name, AirExplorer.Annotations.StubRequest.Description });
+			rows.Add (new string[] { AirExplorer.Annotations.RenameCommand.Name, AirExplorer.Annotations.RenameCommand.Description });
 									
 			rows.Add (new string[] { SyncRunner.SavedSyncRunner.CommandName, SyncRunner.SavedSyncRunner.Description });
 			
@@ -45,9 +45,9 @@ namespace AirExplorer.Structs
 			
 			rows.Add (new string[] { Renci.Schemes.ValRequest.Name, Renci.Schemes.ValRequest.Description });
 			
-			rows.Add (new string[] { AirExplorer.Serialization.MerchantDispatcherSerializer.Name, AirExplorer.Serialization.MerchantDispatcherSerializer.Description });
+			rows.Add (new string[] { AirExplorer.Serialization.UploadCommand.Name, AirExplorer.Serialization.UploadCommand.Description });
 			
-			rows.Add (new string[] { AirExplorer.Services.StatusAttributeService.Name, AirExplorer.Services.StatusAttributeService.Description });
+			rows.Add (new string[] { AirExplorer.Services.ZipUploadCommand.Name, AirExplorer.Services.ZipUploadCommand.Description });
 			
 			
 			// The rows are formatted as a table through RevertSpecification with 1, as in the dir

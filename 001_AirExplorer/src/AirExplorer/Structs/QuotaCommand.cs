@@ -7,7 +7,7 @@ namespace AirExplorer.Structs
 	/// <summary>
 	/// Command-line "quota": shows the account's total and free space.
 	/// </summary>
-	class IndexerRequest
+	class QuotaCommand
 	{
 
 		public static string Description = "Shows the used and free space in a cloud server.";

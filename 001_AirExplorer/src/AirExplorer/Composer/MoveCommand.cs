@@ -7,7 +7,7 @@ namespace AirExplorer.Composer
 	/// Command-line "move": moves a file or folder into a destination folder, creating the
 	/// destination if it is missing.
 	/// </summary>
-	class WrapperClassComp
+	class MoveCommand
 	{
 
 		public static string Description = "Moves a file or a folder to another location in a cloud server.";

@@ -17,7 +17,7 @@ namespace AirExplorer.Services
     /// Command-line "zipupload" command. It zips local files or folders and uploads them to a cloud
     /// folder.
     /// </summary>
-    class StatusAttributeService
+    class ZipUploadCommand
     {
         public static string Name = "zipupload";
         public static string Description = "Zip and upload a file or a folder to a cloud server.";

@@ -14,7 +14,7 @@ using System.Linq;
 
 namespace AirExplorer.Serialization
 {
-    class MerchantDispatcherSerializer
+    class UploadCommand
     {
         public static string Description = "Uploads a file or a folder to a cloud server.";
         public static string Name = "upload";

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace AirExplorer.Resolver
 {
-    class PolicyListenerResolver
+    class AccountsCommand
     {
         public static string Description = "Lists all the accounts defined in " + AppInfo.GetProductName() + ".";
         public static string Name = "accounts";
