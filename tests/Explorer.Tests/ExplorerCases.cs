@@ -949,8 +949,8 @@ namespace Explorer.Tests
             Kernel.Instance.Start();
             using (OnDialogs(dialog =>
             {
-                ((AirExplorer.Lists.ThreadDatabase)dialog).Password = "pw";
-                ((AirExplorer.Lists.ThreadDatabase)dialog).EncryptFileNames = ((AirExplorer.Lists.ThreadDatabase)dialog).EncryptFolderNames = true;
+                ((AirExplorer.Lists.FormEncryptionSettings)dialog).Password = "pw";
+                ((AirExplorer.Lists.FormEncryptionSettings)dialog).EncryptFileNames = ((AirExplorer.Lists.FormEncryptionSettings)dialog).EncryptFolderNames = true;
                 ((Button)dialog.AcceptButton).PerformClick();
             }))
             {
@@ -1006,7 +1006,7 @@ namespace Explorer.Tests
             {
                 Switch("ZipUploads");
             }
-            AirExplorer.Classes.PageObject zip = Field<AirExplorer.Classes.PageObject>(Cloud(), "zipOptions");
+            AirExplorer.Classes.ZipOptions zip = Field<AirExplorer.Classes.ZipOptions>(Cloud(), "zipOptions");
             Console.WriteLine("zip " + (zip != null) + " password " + zip?.Password);
         }
 

@@ -87,12 +87,12 @@ namespace CloudClient.PanelSearch
                 toolStripDropDownButtonSize.Text = Localizer.GetInstance().Translate("SIZE");
                 return;
             }
-            using (ConnectionTokenList sizeDialog = new ConnectionTokenList())
+            using (FormSizeRangeSelect sizeDialog = new FormSizeRangeSelect())
             {
                 if (sizeDialog.ShowDialog() == DialogResult.OK)
                 {
-                    long? min = sizeDialog.PostAdapter();
-                    long? max = sizeDialog.EnableAdapter();
+                    long? min = sizeDialog.GetMinimumSize();
+                    long? max = sizeDialog.GetMaximumSize();
                     // Both ends empty means no limit.
                     toolStripDropDownButtonSize.Tag = min == null && max == null ? (object)SearchHandler.SizeRanges.All : new long?[] { min, max };
                     toolStripDropDownButtonSize.Text = min == null && max == null ? Localizer.GetInstance().Translate("SIZE")
@@ -113,7 +113,7 @@ namespace CloudClient.PanelSearch
             }
             // Reopening Custom seeds the dialog with the previously chosen {from, to} dates.
             DateTime?[] dates = toolStripDropDownButtonDate.Tag as DateTime?[] ?? new DateTime?[2];
-            using (TemplateCandidateProperty dateDialog = new TemplateCandidateProperty(dates[0], dates[1]))
+            using (FormDateRangeSelect dateDialog = new FormDateRangeSelect(dates[0], dates[1]))
             {
                 if (dateDialog.ShowDialog() == DialogResult.OK)
                 {

@@ -7,7 +7,7 @@ namespace AirExplorer.Licensing
     class SchemaAdvisor
     {
         long _StrategyAdvisor;
-        Renci.Schemes.ConnectionObserverSchema m_CodeAdvisor;
+        Renci.Schemes.SlidingWindowThrottle m_CodeAdvisor;
 
         #region Singleton 
         private static SchemaAdvisor ChangeAdvisableStrategy;
@@ -28,9 +28,9 @@ namespace AirExplorer.Licensing
 
         private SchemaAdvisor()
         {
-            var brs = CustomerClient.CheckBroadcaster();
+            var brs = BandwidthScheduler.CheckBroadcaster();
             long vstart = brs.ResolveBroadcaster();
-            m_CodeAdvisor = new Renci.Schemes.ConnectionObserverSchema(vstart, 4096);
+            m_CodeAdvisor = new Renci.Schemes.SlidingWindowThrottle(vstart, 4096);
         }
         #endregion
 

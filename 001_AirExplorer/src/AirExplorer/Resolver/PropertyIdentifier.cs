@@ -190,11 +190,11 @@ namespace AirExplorer.Resolver
             // encryption is turned off for this run.
             if (visitorIdentifier && eventIdentifier && string.IsNullOrEmpty(m_ConsumerIdentifier))
             {
-                ThreadDatabase conf = new ThreadDatabase(CalcReg().Account.Password, configurationIdentifier, eventIdentifier, CalcReg().Account.PushMock(),false);
+                FormEncryptionSettings conf = new FormEncryptionSettings(CalcReg().Account.Password, configurationIdentifier, eventIdentifier, CalcReg().Account.PushMock(),false);
                 if (conf.ShowDialog() == DialogResult.OK)
                 {
                     CalcReg().Account.Password = conf.Password;
-                    CalcReg().Account.PrepareMock(conf.UpdateMerchant());
+                    CalcReg().Account.PrepareMock(conf.GetSavePassword());
                     configurationIdentifier = conf.EncryptFileNames;
                     eventIdentifier = conf.EncryptFolderNames;
                     m_ConsumerIdentifier = conf.Password;

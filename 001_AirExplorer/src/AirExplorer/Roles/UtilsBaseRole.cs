@@ -54,7 +54,7 @@ namespace AirExplorer.Roles
 
 		private SerializerPredicate m_Account;
 
-		private PageObject m_ZipOptions;
+		private ZipOptions m_ZipOptions;
 
 		private IContainer components;
 
@@ -203,12 +203,12 @@ namespace AirExplorer.Roles
 
 		public bool EncryptFolderNames { get; private set; }
 
-		public PageObject ManageVal()
+		public ZipOptions ManageVal()
 		{
 			return m_ZipOptions;
 		}
 
-		private void SetZipOptions(PageObject options)
+		private void SetZipOptions(ZipOptions options)
 		{
 			m_ZipOptions = options;
 		}
@@ -1154,12 +1154,12 @@ namespace AirExplorer.Roles
 			// name-encryption flags but keeps the stored password.
 			if (!toolStripButtonEncrypt.Checked)
 			{
-				ThreadDatabase dialog = new ThreadDatabase(m_Cloud.Account.Password, EncryptFileNames, EncryptFolderNames, m_Cloud.Account.PushMock(), false);
+				FormEncryptionSettings dialog = new FormEncryptionSettings(m_Cloud.Account.Password, EncryptFileNames, EncryptFolderNames, m_Cloud.Account.PushMock(), false);
 				if (dialog.ShowDialog() == DialogResult.OK)
 				{
 					toolStripButtonEncrypt.Checked = true;
 					m_Cloud.Account.Password = dialog.Password;
-					m_Cloud.Account.PrepareMock(dialog.UpdateMerchant());
+					m_Cloud.Account.PrepareMock(dialog.GetSavePassword());
 					EncryptFileNames = dialog.EncryptFileNames;
 					EncryptFolderNames = dialog.EncryptFolderNames;
 				}
@@ -1356,7 +1356,7 @@ namespace AirExplorer.Roles
 			// unchecked.
 			if (!toolStripButtonZipUploads.Checked)
 			{
-				using (StructSystem dialog = new StructSystem(ManageVal()))
+				using (FormZipOptions dialog = new FormZipOptions(ManageVal()))
 				{
 					if (dialog.ShowDialog() == DialogResult.OK)
 					{

@@ -179,12 +179,12 @@ namespace Renci.Common
 			// file unencrypted.
 			if (globalIdentifier && (string.IsNullOrEmpty(prototypeIdentifier) || prototypeIdentifier.Length == 0))
 			{
-				using (ThreadDatabase passwordDialog = new ThreadDatabase(CalcReg().Account.Password, iteratorIdentifier, _DicIdentifier, CalcReg().Account.PushMock(), false))
+				using (FormEncryptionSettings passwordDialog = new FormEncryptionSettings(CalcReg().Account.Password, iteratorIdentifier, _DicIdentifier, CalcReg().Account.PushMock(), false))
 				{
 					if (passwordDialog.ShowDialog() == DialogResult.OK)
 					{
 						CalcReg().Account.Password = passwordDialog.Password;
-						CalcReg().Account.PrepareMock(passwordDialog.UpdateMerchant());
+						CalcReg().Account.PrepareMock(passwordDialog.GetSavePassword());
 						iteratorIdentifier = passwordDialog.EncryptFileNames;
 						_DicIdentifier = passwordDialog.EncryptFolderNames;
 						prototypeIdentifier = passwordDialog.Password;

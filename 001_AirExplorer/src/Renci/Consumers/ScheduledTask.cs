@@ -41,7 +41,7 @@ namespace Renci.Consumers
         private int _encryptionMode;
         private string _encryptionPassword;
         private string _zipPassword;
-        private PageObject.CompressionLevels _compressionLevel;
+        private ZipOptions.CompressionLevels _compressionLevel;
         private System.Diagnostics.ProcessPriorityClass _priority;
         private TaskDefinition _definition;
         private Task _task;
@@ -280,12 +280,12 @@ namespace Renci.Consumers
             this._zipPassword = value;
         }
 
-        public PageObject.CompressionLevels GetCompressionLevel()
+        public ZipOptions.CompressionLevels GetCompressionLevel()
         {
             return this._compressionLevel;
         }
 
-        public void SetCompressionLevel(PageObject.CompressionLevels value)
+        public void SetCompressionLevel(ZipOptions.CompressionLevels value)
         {
             this._compressionLevel = value;
         }
@@ -363,7 +363,7 @@ namespace Renci.Consumers
             this.SendEmail = false;
             this.SetEncryptionMode(0);
             this.EncryptionPassword = "";
-            this.SetCompressionLevel(PageObject.CompressionLevels.Normal);
+            this.SetCompressionLevel(ZipOptions.CompressionLevels.Normal);
             this.SetZipPassword("");
         }
 
@@ -439,7 +439,7 @@ namespace Renci.Consumers
                     testsModelConsumer.SetDestination(task.Destination);
                     testsModelConsumer.SetSource(task.Source);
                     testsModelConsumer.Overwrite = true;
-                    testsModelConsumer.SetCompressionLevel(task.ZipOptions.RateExporter());
+                    testsModelConsumer.SetCompressionLevel(task.ZipOptions.GetCompressionLevel());
                     testsModelConsumer.SetZipPassword(task.ZipOptions.Password);
                 }
                 else if (task.Operation == CloudClient.TaskOperation.Transfer)
@@ -593,7 +593,7 @@ namespace Renci.Consumers
                 if (str.StartsWith("/zippassword="))
                     this.SetZipPassword(str.Substring(str.IndexOf("=") + 1));
                 if (str.StartsWith("/compressionlevel="))
-                    this.SetCompressionLevel(PageObject.RemoveFilter(str.Substring(str.IndexOf("=") + 1)));
+                    this.SetCompressionLevel(ZipOptions.ParseCompressionLevel(str.Substring(str.IndexOf("=") + 1)));
             }
             // Removes the collected flags so that the positional values start at index 0. The
             // other option flags stay in the list, but BuildArguments always appends options after
@@ -626,8 +626,8 @@ namespace Renci.Consumers
                 this.SetDestinationAccountId(uint.Parse(stringList[2]));
                 this.SetDestination(stringList[3]);
                 // A stored level of None is raised to Normal, so a zip upload always compresses.
-                if (this.GetCompressionLevel() == PageObject.CompressionLevels.None)
-                    this.SetCompressionLevel(PageObject.CompressionLevels.Normal);
+                if (this.GetCompressionLevel() == ZipOptions.CompressionLevels.None)
+                    this.SetCompressionLevel(ZipOptions.CompressionLevels.Normal);
             }
             else if (stringList[0] == "download")
             {
@@ -727,8 +727,8 @@ namespace Renci.Consumers
                         str = str + " " + StringExtensions.Quote("/zippassword=" + this.GetZipPassword());
                     // Normal is omitted because ParseArguments and the constructor both default to
                     // Normal.
-                    if (this.GetCompressionLevel() != PageObject.CompressionLevels.Normal)
-                        str = str + " " + StringExtensions.Quote("/compressionlevel=" + PageObject.ResolveFilter(this.GetCompressionLevel()));
+                    if (this.GetCompressionLevel() != ZipOptions.CompressionLevels.Normal)
+                        str = str + " " + StringExtensions.Quote("/compressionlevel=" + ZipOptions.FormatCompressionLevel(this.GetCompressionLevel()));
                 }
                 else
                     throw new System.Exception("Invalid task");

@@ -846,12 +846,12 @@ namespace Renci.Writers
 		{
 			// The schedule is edited on a copy taken from InitIssuer. It is applied and written
 			// out only on OK, so Cancel leaves the current schedule as it was.
-			using (var bandwithEditor = new MockClient(false, ""))
+			using (var bandwithEditor = new FormBandwidth(false, ""))
 			{
-				bandwithEditor.VerifyIssuer(BandwidthScheduler.GetInstance().GetTables().InitIssuer());
+				bandwithEditor.LoadTables(BandwidthScheduler.GetInstance().GetTables().InitIssuer());
 				if (bandwithEditor.ShowDialog() == DialogResult.OK)
 				{
-					BandwidthScheduler.GetInstance().SetTables(bandwithEditor.AwakeIssuer());
+					BandwidthScheduler.GetInstance().SetTables(bandwithEditor.GetTables());
 					// The schedule is written to bandwidth.xml in the folder returned by
 					// PopInvocation, right away, independent of the dialog's own OK or Cancel.
 					BandwidthScheduler.GetInstance().GetTables().DefineIssuer(Path.Combine(StrategyCandidateProperty.AddAuthentication()._TokenizerTokenizer.PopInvocation(), "bandwidth.xml"));

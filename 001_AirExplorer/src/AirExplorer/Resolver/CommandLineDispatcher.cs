@@ -28,7 +28,7 @@ namespace AirExplorer.Resolver {
     /// Entry point logic for the command-line front end: parses switches, checks the command-line
     /// password, dispatches one command and owns the shared log file state.
     /// </summary>
-    internal class WorkerListenerResolver {
+    internal class CommandLineDispatcher {
         /// <summary>
         /// Underlying log file stream; also the lock object for size checks and writes, and is
         /// replaced whenever the log rotates.
@@ -216,30 +216,30 @@ namespace AirExplorer.Resolver {
             if (commandName == "runsavedsync") {
                 res = SyncRunner.SavedSyncRunner.Run(argument1, flag, activationItem);
             } else if (commandName == "upload") {
-                res = MerchantDispatcherSerializer.DefineItem(argument1, argument2, argument3, argument4, conflictOption);
+                res = UploadCommand.DefineItem(argument1, argument2, argument3, argument4, conflictOption);
             } else if (commandName == "zipupload") {
-                res = StatusAttributeService.InsertItem(argument1, argument2, argument3, argument4, conflictOption);
+                res = ZipUploadCommand.InsertItem(argument1, argument2, argument3, argument4, conflictOption);
             } else if (commandName == "download") {
-                res = ReaderInterpreterListener.CloneItem(argument1, argument2, argument3, argument4);
+                res = DownloadCommand.CloneItem(argument1, argument2, argument3, argument4);
             } else if (commandName == "transfer") {
                 res = TransferCommand.TransferItem(argument1, argument2, argument3, argument4, conflictOption, argument5);
             } else if (commandName == "accounts") {
                 setupLoggingLevel2 = false;
-                res = PolicyListenerResolver.ReadSpecification(argument1);
+                res = AccountsCommand.ReadSpecification(argument1);
             } else if (commandName == "delete") {
                 res = DeleteCommand.DeleteItem(argument1, argument2);
             } else if (commandName == "rename") {
-                res = StubRequest.PrintItem(argument1, argument2, argument3);
+                res = RenameCommand.PrintItem(argument1, argument2, argument3);
             } else if (commandName == "copy") {
-                res = StructInterpreterListener.QueryItem(argument1, argument2, argument3, argument4);
+                res = CopyCommand.QueryItem(argument1, argument2, argument3, argument4);
             } else if (commandName == "move") {
-                res = WrapperClassComp.CallItem(argument1, argument2, argument3);
+                res = MoveCommand.CallItem(argument1, argument2, argument3);
             } else if (commandName == "mkdir") {
                 res = InterceptorTokenLicense.CompareItem(argument1, argument2);
             } else if (commandName == "dir") {
                 res = DirectoryCommand.ListItems(argument1, argument2, argument3, argument4);
             } else if (commandName == "quota") {
-                res = IndexerRequest.IncludeItem(argument1);
+                res = QuotaCommand.IncludeItem(argument1);
             } else if (commandName == "startsync") {
                 // For startsync the three trailing slots are position-independent: "/enablehash",
                 // "/filter..." and "/reportfile..." may appear in any of them, and the first match
@@ -270,11 +270,11 @@ namespace AirExplorer.Resolver {
                 res = CloudSyncCli.SyncCommand.StartSync(argument1, argument2, argument3, argument4, conflictOption, text9, text10, text11, flag, activationItem, donotreadfiltered, syncRootOnly);
             } else if (commandName == "help") {
                 setupLoggingLevel2 = false;
-                res = MapClassStruct.InstantiateItem();
+                res = HelpCommand.InstantiateItem();
             } else {
                 setupLoggingLevel2 = false;
                 Console.WriteLine("Unknown command {0}", commandName);
-                Console.WriteLine("Run " + WorkerListenerResolver.m_InvocationRequest + " help to get a list of commands");
+                Console.WriteLine("Run " + CommandLineDispatcher.m_InvocationRequest + " help to get a list of commands");
                 res = CmdError.ERROR;
             }
 
@@ -511,22 +511,22 @@ namespace AirExplorer.Resolver {
 
                 // Appends to an existing file instead of truncating it, and the file stays
                 // shareable for other readers and writers.
-                WorkerListenerResolver._RegRequest = new FileStream(instance, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-                WorkerListenerResolver._RegRequest.Seek(0, SeekOrigin.End);
+                CommandLineDispatcher._RegRequest = new FileStream(instance, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                CommandLineDispatcher._RegRequest.Seek(0, SeekOrigin.End);
 
                 // Synchronized wrapper because library callbacks may log from several threads.
-                WorkerListenerResolver._ReaderRequest = TextWriter.Synchronized(new StreamWriter(WorkerListenerResolver._RegRequest));
+                CommandLineDispatcher._ReaderRequest = TextWriter.Synchronized(new StreamWriter(CommandLineDispatcher._RegRequest));
             } catch (Exception e) {
-                WorkerListenerResolver._ReaderRequest = null;
+                CommandLineDispatcher._ReaderRequest = null;
                 PrepareItem("Error opening log file " + e.Message, false);
             }
         }
 
         private static void ConcatItem() {
             try {
-                if (WorkerListenerResolver._ReaderRequest != null) {
-                    WorkerListenerResolver._ReaderRequest.Close();
-                    WorkerListenerResolver._ReaderRequest = null;
+                if (CommandLineDispatcher._ReaderRequest != null) {
+                    CommandLineDispatcher._ReaderRequest.Close();
+                    CommandLineDispatcher._ReaderRequest = null;
                 }
             } catch {
             }
@@ -541,30 +541,30 @@ namespace AirExplorer.Resolver {
         /// file-only.
         /// </summary>
         internal static void PrepareItem(string v = "", bool requiresivk = false) {
-            if (WorkerListenerResolver._ReaderRequest != null) {
+            if (CommandLineDispatcher._ReaderRequest != null) {
                 if (AppConfiguration.AppSettings.GetInstance().configStore.GetBool("LogToNewFile", false)) {
-                    lock (WorkerListenerResolver._RegRequest) {
+                    lock (CommandLineDispatcher._RegRequest) {
                         try {
                             // The limit setting is in megabytes: the default 100 gives 104,857,600
                             // bytes.
                             long settingConst = AppConfiguration.AppSettings.GetInstance().configStore.GetLong("LogFileSize", 100) * 1024 * 1024;
                             // Rotation is checked before writing, so the line that crosses the
                             // limit still goes into the old file.
-                            if (WorkerListenerResolver._RegRequest.Length > settingConst) {
-                                WorkerListenerResolver.ConcatItem();
+                            if (CommandLineDispatcher._RegRequest.Length > settingConst) {
+                                CommandLineDispatcher.ConcatItem();
                                 configRequest++;
 
                                 // After rotation the lock object above is still the old stream;
                                 // later callers lock the new one.
-                                WorkerListenerResolver.RateItem(m_StructRequest, configRequest);
+                                CommandLineDispatcher.RateItem(m_StructRequest, configRequest);
                             }
                         } catch (Exception e) {
                             Console.WriteLine(e.ToString());
                         }
 
                         try {
-                            WorkerListenerResolver._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
-                            WorkerListenerResolver._ReaderRequest.Flush();
+                            CommandLineDispatcher._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
+                            CommandLineDispatcher._ReaderRequest.Flush();
                         } catch {
                             try {
                                 Console.WriteLine(DateTime.Now.ToString() + "\t" + v);
@@ -574,8 +574,8 @@ namespace AirExplorer.Resolver {
                     }
                 } else {
                     try {
-                        WorkerListenerResolver._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
-                        WorkerListenerResolver._ReaderRequest.Flush();
+                        CommandLineDispatcher._ReaderRequest.WriteLine(DateTime.Now.ToString() + "\t" + v);
+                        CommandLineDispatcher._ReaderRequest.Flush();
                     } catch {
                         try {
                             Console.WriteLine(DateTime.Now.ToString() + "\t" + v);

@@ -24,7 +24,7 @@ using CloudClient.Model;
 
 namespace AirExplorer.Annotations
 {
-    internal class ContainerValueAnnotation : UserControl
+    internal class ScheduledTaskControl : UserControl
     {
         private ScheduledTask task;
 
@@ -36,7 +36,7 @@ namespace AirExplorer.Annotations
 
         private string encryptionPassword;
 
-        private PageObject zipOptions;
+        private ZipOptions zipOptions;
 
         private TableLayoutPanel tableLayoutPanel1;
 
@@ -192,7 +192,7 @@ namespace AirExplorer.Annotations
 
         private Label labelSynchronization;
 
-        public ContainerValueAnnotation()
+        public ScheduledTaskControl()
         {
             InitializeComponent();
             LocalizeControls();
@@ -207,7 +207,7 @@ namespace AirExplorer.Annotations
             menuButtonDestination.OrderStatus.Tag = menuButtonDestination;
             ImageLoader.ScaleContextMenu(menuButtonDestination.OrderStatus);
             FillAccountsMenu(menuButtonDestination.OrderStatus);
-            zipOptions = new PageObject();
+            zipOptions = new ZipOptions();
             menuButtonSourceZip.OrderStatus = new ContextMenuStrip();
             menuButtonSourceZip.OrderStatus.Tag = menuButtonSourceZip;
             ImageLoader.ScaleContextMenu(menuButtonSourceZip.OrderStatus);
@@ -302,7 +302,7 @@ namespace AirExplorer.Annotations
             {
                 textBoxSourceZip.Text = def.GetSource();
                 textBoxDestinationZip.Text = def.GetDestination();
-                zipOptions.ConcatExporter(def.GetCompressionLevel());
+                zipOptions.SetCompressionLevel(def.GetCompressionLevel());
                 zipOptions.Password = def.GetZipPassword();
             }
             checkBoxEnableLog.Checked = def.EnableLog;
@@ -556,7 +556,7 @@ namespace AirExplorer.Annotations
                 task.SetSourceAccountId((uint)menuButtonSourceZip.Tag);
                 task.SetDestinationAccountId((uint)menuButtonDestinationZip.Tag);
                 task.SetZipPassword(zipOptions.Password);
-                task.SetCompressionLevel(zipOptions.RateExporter());
+                task.SetCompressionLevel(zipOptions.GetCompressionLevel());
             }
             else
             {
@@ -781,12 +781,12 @@ namespace AirExplorer.Annotations
 
         private void buttonEditSysCommand_Click(object sender, EventArgs e)
         {
-            using (AirExplorer.Properties.CodeCandidateProperty codeCandidateProperty = new AirExplorer.Properties.CodeCandidateProperty(task.GetPreCommand()))
+            using (AirExplorer.Properties.FormCustomCommand commandDialog = new AirExplorer.Properties.FormCustomCommand(task.GetPreCommand()))
             {
-                if (codeCandidateProperty.ShowDialog() == DialogResult.OK)
+                if (commandDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The command is written to the task at once, not in Save.
-                    task.SetPreCommand(codeCandidateProperty.InstantiateCreator());
+                    task.SetPreCommand(commandDialog.GetCommandText());
                     if (task.GetPreCommand() != null && task.GetPreCommand().StartsWith("net use"))
                     {
                         textBoxRunSysCommand.Text = Localizer.GetInstance().Translate("CONNECTNETWORKDRIVE");
@@ -811,17 +811,17 @@ namespace AirExplorer.Annotations
             // encryptionMode counts the enabled options. 0 means off and 1 means encrypted. Each
             // name option adds 1, so encrypting both file and folder names gives 3. The dialog is
             // reopened with the option flags derived from that count.
-            using (ThreadDatabase threadDatabase = new ThreadDatabase(encryptionPassword, encryptionMode > 1, encryptionMode > 2, true, true))
+            using (FormEncryptionSettings encryptionDialog = new FormEncryptionSettings(encryptionPassword, encryptionMode > 1, encryptionMode > 2, true, true))
             {
-                if (threadDatabase.ShowDialog() == DialogResult.OK)
+                if (encryptionDialog.ShowDialog() == DialogResult.OK)
                 {
-                    encryptionPassword = threadDatabase.Password;
+                    encryptionPassword = encryptionDialog.Password;
                     encryptionMode = 1;
-                    if (threadDatabase.EncryptFileNames)
+                    if (encryptionDialog.EncryptFileNames)
                     {
                         encryptionMode++;
                     }
-                    if (threadDatabase.EncryptFolderNames)
+                    if (encryptionDialog.EncryptFolderNames)
                     {
                         encryptionMode++;
                     }
@@ -836,19 +836,19 @@ namespace AirExplorer.Annotations
 
         private void buttonEditBandwidth_Click(object sender, EventArgs e)
         {
-            using (MockClient mockClient = new MockClient(true, task.GetSpeedLimit()))
+            using (FormBandwidth bandwidthDialog = new FormBandwidth(true, task.GetSpeedLimit()))
             {
-                if (mockClient.ShowDialog() == DialogResult.OK)
+                if (bandwidthDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The bandwidth limit is written to the task at once, not in Save.
-                    task.SetSpeedLimit(mockClient.StartIssuer());
+                    task.SetSpeedLimit(bandwidthDialog.GetConfigFile());
                 }
             }
         }
 
         private void buttonZipParameters_Click(object sender, EventArgs e)
         {
-            using (StructSystem inputForm = new StructSystem(zipOptions))
+            using (FormZipOptions inputForm = new FormZipOptions(zipOptions))
             {
                 if (inputForm.ShowDialog() == DialogResult.OK)
                 {
@@ -1870,7 +1870,7 @@ namespace AirExplorer.Annotations
             comboBoxTaskPriority.Size = new Size(173, 21);
             comboBoxTaskPriority.TabIndex = 7;
             // 
-            // ContainerValueAnnotation
+            // ScheduledTaskControl
             // 
             AutoScaleDimensions = new SizeF(6f, 13f);
             AutoScaleMode = AutoScaleMode.Font;

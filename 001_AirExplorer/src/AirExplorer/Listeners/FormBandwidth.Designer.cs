@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace AirExplorer.Listeners
 {
-    internal partial class MockClient
+    internal partial class FormBandwidth
     {
         #region Methods
 
@@ -21,9 +21,9 @@ namespace AirExplorer.Listeners
             base.Dispose(isinfo);
         }
 
-        private void VisitIssuer()
+        private void InitializeComponent()
         {
-            var resources = new ComponentResourceManager(typeof(MockClient));
+            var resources = new ComponentResourceManager(typeof(FormBandwidth));
             _ItemClient = new Button();
             m_BroadcasterClient = new Button();
             issuerClient = new TableLayoutPanel();
@@ -167,7 +167,7 @@ namespace AirExplorer.Listeners
         private Label repositoryClient;
         private TextBox m_ConnectionClient;
         private Button poolClient;
-        private Properties.RequestCandidateProperty m_CallbackClient;
+        private Properties.BandwidthTables m_CallbackClient;
 
         #endregion
     }

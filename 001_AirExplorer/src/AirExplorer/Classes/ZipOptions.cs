@@ -7,14 +7,14 @@ namespace AirExplorer.Classes
     /// Options for one compression run. An empty password means the entries are written without
     /// encryption.
     /// </summary>
-    class PageObject
+    class ZipOptions
     {
-        private string m_CreatorObject;
-        private CompressionLevels customerObject;
+        private string m_Password;
+        private CompressionLevels m_CompressionLevel;
         public string Password
         {
-            get { return m_CreatorObject; }
-            set { m_CreatorObject = value; }
+            get { return m_Password; }
+            set { m_Password = value; }
         }
         /// <summary>
         /// These values go straight to the deflater as its level, so they must stay valid levels: 1
@@ -27,47 +27,47 @@ namespace AirExplorer.Classes
             Normal = Deflater.DEFAULT_COMPRESSION,
             BestCompression = Deflater.BEST_COMPRESSION,
         }
-        public CompressionLevels RateExporter()
-        { return customerObject; }
-        public void ConcatExporter(CompressionLevels reference)
-        { customerObject = reference; }
+        public CompressionLevels GetCompressionLevel()
+        { return m_CompressionLevel; }
+        public void SetCompressionLevel(CompressionLevels reference)
+        { m_CompressionLevel = reference; }
         /// <summary>
         /// Maps the stored text "1", "2" or "3" to a level. Any other text, including null, falls
         /// back to Normal.
         /// </summary>
-        internal static CompressionLevels RemoveFilter(string res)
+        internal static CompressionLevels ParseCompressionLevel(string res)
         {
             switch (res)
             {
                 case "1":
-                    return PageObject.CompressionLevels.BestSpeed;
+                    return ZipOptions.CompressionLevels.BestSpeed;
                 case "2":
-                    return PageObject.CompressionLevels.Normal;
+                    return ZipOptions.CompressionLevels.Normal;
                 case "3":
-                    return PageObject.CompressionLevels.BestCompression;
+                    return ZipOptions.CompressionLevels.BestCompression;
             }
-            return PageObject.CompressionLevels.Normal;
+            return ZipOptions.CompressionLevels.Normal;
         }
         /// <summary>
-        /// Inverse of RemoveFilter, so every level round-trips through its stored text.
+        /// Inverse of ParseCompressionLevel, so every level round-trips through its stored text.
         /// </summary>
-        internal static string ResolveFilter(PageObject.CompressionLevels setup)
+        internal static string FormatCompressionLevel(ZipOptions.CompressionLevels setup)
         {
             switch (setup)
             {
-                case PageObject.CompressionLevels.BestCompression:
+                case ZipOptions.CompressionLevels.BestCompression:
                     return "3";
-                case PageObject.CompressionLevels.BestSpeed:
+                case ZipOptions.CompressionLevels.BestSpeed:
                     return "1";
-                case PageObject.CompressionLevels.Normal:
+                case ZipOptions.CompressionLevels.Normal:
                     return "2";
             }
             return "2";
         }
-        public PageObject()
+        public ZipOptions()
         {
             this.Password = "";
-            this.ConcatExporter(CompressionLevels.Normal);
+            this.SetCompressionLevel(CompressionLevels.Normal);
         }
     }
 }

@@ -4,20 +4,20 @@ using Localization2;
 
 namespace AirExplorer.Listeners
 {
-    internal partial class MockClient : Form
+    internal partial class FormBandwidth : Form
     {
         #region Congtructors
 
         /// <summary>
         /// When movesetup is true the file row is shown and the schedule is loaded from the path in
         /// result; otherwise the row stays hidden and the caller is expected to supply a schedule
-        /// through VerifyIssuer.
+        /// through LoadTables.
         /// </summary>
-        public MockClient(bool movesetup, string result)
+        public FormBandwidth(bool movesetup, string result)
         {
             // Layout must be built before any control text is set, since the controls are created
             // there.
-            VisitIssuer();
+            InitializeComponent();
             Text = Localizer.GetInstance().Translate("BANDWIDTHSCHEDULER");
             m_BroadcasterClient.Text = Localizer.GetInstance().Translate("OK");
             _ItemClient.Text = Localizer.GetInstance().Translate("CANCEL");
@@ -28,8 +28,8 @@ namespace AirExplorer.Listeners
             m_ConnectionClient.Text = result;
             if (movesetup)
             {
-                var init = Properties.RequestCandidateProperty.PrintIssuer(result);
-                VerifyIssuer(init);
+                var init = Properties.BandwidthTables.PrintIssuer(result);
+                LoadTables(init);
             }
         }
 
@@ -38,12 +38,12 @@ namespace AirExplorer.Listeners
         #region Methods - Instance
 
         /// <summary>
-        /// Keeps the schedule for AwakeIssuer and shows it in the control; both steps take the same
+        /// Keeps the schedule for GetTables and shows it in the control; both steps take the same
         /// instance.
         /// </summary>
-        public void VerifyIssuer(Properties.RequestCandidateProperty init)
+        public void LoadTables(Properties.BandwidthTables init)
         {
-            CalculateIssuer(init);
+            SetTables(init);
             specificationClient.AddBroadcaster(init);
         }
 
@@ -138,8 +138,8 @@ namespace AirExplorer.Listeners
         {
             if (SetIssuer())
             {
-                var init = Properties.RequestCandidateProperty.PrintIssuer(m_ConnectionClient.Text);
-                VerifyIssuer(init);
+                var init = Properties.BandwidthTables.PrintIssuer(m_ConnectionClient.Text);
+                LoadTables(init);
             }
         }
 
@@ -147,17 +147,17 @@ namespace AirExplorer.Listeners
 
         #region Properties - Instance
 
-        public Properties.RequestCandidateProperty AwakeIssuer()
+        public Properties.BandwidthTables GetTables()
         {
             return m_CallbackClient;
         }
 
-        private void CalculateIssuer(Properties.RequestCandidateProperty task)
+        private void SetTables(Properties.BandwidthTables task)
         {
             m_CallbackClient = task;
         }
 
-        public string StartIssuer()
+        public string GetConfigFile()
         {
             return m_ConnectionClient.Text;
         }
