@@ -28,22 +28,22 @@ namespace AirExplorer.Licensing
 
         private SchemaAdvisor()
         {
-            var brs = BandwidthScheduler.CheckBroadcaster();
-            long vstart = brs.ResolveBroadcaster();
+            var brs = BandwidthScheduler.GetInstance();
+            long vstart = brs.GetDownloadLimit();
             m_CodeAdvisor = new Renci.Schemes.SlidingWindowThrottle(vstart, 4096);
         }
         #endregion
 
         public void IncludeReader(int positionkey)
         {
-            m_CodeAdvisor.CloneReader(positionkey);
+            m_CodeAdvisor.Throttle(positionkey);
         }
 
         public void PrintReader(bool readparam, int mean_connection)
         {
             _StrategyAdvisor = mean_connection;
             if (!readparam) _StrategyAdvisor = 0;
-            m_CodeAdvisor.DefineReader(_StrategyAdvisor);
+            m_CodeAdvisor.SetLimit(_StrategyAdvisor);
         }
     }
     #endregion  
