@@ -93,6 +93,26 @@ namespace Sync.Tests
         }
 
         [Fact]
+        public void OptionsDialog_KeepsTheHashBoxTheUserSet_WhenTheModeChanges()
+        {
+            using (var dialog = new FileSync.UI.SyncConfigForm())
+            {
+                dialog.LoadOptions(new AirExplorer.Synchronization.DefaultSyncOptions(), true);
+                // Its mode buttons are wired when it is first shown.
+                dialog.Show();
+                for (int i = 0; i < 25; i++) { Application.DoEvents(); Thread.Sleep(20); }
+                CheckBox hash = Field<CheckBox>(dialog, "checkBoxCompare");
+                bool wanted = !hash.Checked;
+                hash.Checked = wanted;
+                Field<RadioButton>(dialog, "radioButtonUpdate").PerformClick();
+                Assert.IsType<AirExplorer.Synchronization.UpdateSyncConfig>(dialog.currentOptions);
+                Assert.Equal(wanted, hash.Checked);
+                Field<Button>(dialog, "buttonOK").PerformClick();
+                Assert.Equal(wanted, dialog.currentOptions.CompareHash);
+            }
+        }
+
+        [Fact]
         public void LoadSavedSync_ListsTheSavedSyncs_AndLoadsTheChosenOneIntoTheWindow()
         {
             AppSettings.GetInstance().configStore.Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));

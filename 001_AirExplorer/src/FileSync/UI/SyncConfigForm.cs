@@ -278,15 +278,16 @@ namespace FileSync.UI
             Close();
         }
         /// <summary>
-        /// Switching modes creates a fresh options object. Filter and CompareHash are saved first
-        /// and copied across so the user's choices survive the switch. The Tag values "0" to "4"
-        /// set in the designer must match these cases. A tag with no case keeps the current object.
+        /// Switching modes creates a fresh options object. The filter and the state of the hash
+        /// checkbox are saved first and copied across so the user's choices survive the switch.
+        /// The Tag values "0" to "4" set in the designer must match these cases. A tag with no
+        /// case keeps the current object.
         /// </summary>
         private void radioButtonMode_Click(object sender, EventArgs e)
         {
             var radioButton = (RadioButton)sender;
             string filter = currentOptions.Filter;
-            bool hashCompare = currentOptions.CompareHash;
+            bool hashCompare = checkBoxCompare.Checked;
             switch ((string)radioButton.Tag)
             {
                 case "0":
