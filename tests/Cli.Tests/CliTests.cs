@@ -463,10 +463,26 @@ namespace Cli.Tests
             SyncTasks.SyncTaskManager.Instance.Save();
             var task = new Renci.Consumers.ScheduledTask { Operation = Renci.Consumers.ScheduledTask.OperationTypes.Sync };
             task.SetSyncName("planned");
-            string line = (string)typeof(Renci.Consumers.ScheduledTask).GetMethod("BuildArguments", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(task, null);
-            var r = Run(AppInfo.SplitArguments(line));
+            var build = typeof(Renci.Consumers.ScheduledTask).GetMethod("BuildArguments", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var r = Run(AppInfo.SplitArguments((string)build.Invoke(task, null)));
             Assert.True(r.Code == 0, r.Output);
             Assert.Equal("scheduled", File.ReadAllText(F.Ftp.Disk("planned/planned.txt")));
+            // A planned zip upload with a speed limit: the limit is a switch, not the zip's password.
+            string accounts = Path.Combine(CliFixture.Config, AppInfo.GetProductName(), "Accounts.xml");
+            var doc = new XmlDocument();
+            doc.Load(accounts);
+            ((XmlElement)doc.SelectSingleNode("//account[@DisplayName='ftp']")).SetAttribute("Id", "4242");
+            doc.Save(accounts);
+            var zip = new Renci.Consumers.ScheduledTask { Operation = Renci.Consumers.ScheduledTask.OperationTypes.ZipUpload };
+            zip.SetSource(Path.Combine(left, "planned.txt"));
+            zip.SetDestinationAccountId(4242);
+            zip.SetDestination("ROOT/plannedzip");
+            zip.SetLimitSpeed(true);
+            zip.SetSpeedLimit(Local("limits.xml"));
+            r = Run(AppInfo.SplitArguments((string)build.Invoke(zip, null)));
+            Assert.True(r.Code == 0, r.Output);
+            using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipFile(F.Ftp.Disk("plannedzip/planned.txt.zip")))
+                Assert.False(archive.GetEntry("planned.txt").IsCrypted);
             var forged = Run("runscheduledtask", "abc", "def");
             Assert.Equal(4, forged.Code);
             Assert.Contains("Invalid scheduled task definition", forged.Output);

@@ -176,10 +176,8 @@ namespace AirExplorer.Resolver {
                         } else if (s.StartsWith("/speedlimit=")) {
                             string text3 = s.Substring(12);
                             PrepareItem("Applying bandwidth config file settings: " + text3, false);
-                            // "/speedlimit=" is applied but not added to the removal list, so it
-                            // stays in the task's arguments and can shift the positional values
-                            // read below.
                             BandwidthScheduler.GetInstance().LoadTables(text3, true);
+                            argumentsToRemove.Add(s);
                         }
                     }
 
