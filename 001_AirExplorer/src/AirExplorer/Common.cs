@@ -613,7 +613,7 @@ namespace AirExplorer
             // RemoveEmptyEntries keeps runs of spaces from producing empty arguments.
             string[] _args = (new string(parmChars)).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
-            for (int _index = 0; _index < _args.Length; _index++, _index++)
+            for (int _index = 0; _index < _args.Length; _index++)
             {
                 string argument = _args[_index];
                 if (argument.StartsWith("\"") && argument.EndsWith("\""))

@@ -98,7 +98,6 @@ namespace Breadcrumbs
             synchronizeButton.Content = refreshimage;
             synchronizeButton.Name = "Button";
             synchronizeButton.Click += SynchronizeButton_Click;
-            breadCrumbBar.Buttons.Add(synchronizeButton);
 
             imageAddToBookmarks = new Image
             {
@@ -140,8 +139,6 @@ namespace Breadcrumbs
             SetBackEnabled(false);
             SetForwardEnabled(false);
 
-            // synchronizeButton was already added above, so this is a second addition of the same
-            // instance.
             breadCrumbBar.Buttons.Add(addToBookmarksButton);
             breadCrumbBar.Buttons.Add(synchronizeButton);
 

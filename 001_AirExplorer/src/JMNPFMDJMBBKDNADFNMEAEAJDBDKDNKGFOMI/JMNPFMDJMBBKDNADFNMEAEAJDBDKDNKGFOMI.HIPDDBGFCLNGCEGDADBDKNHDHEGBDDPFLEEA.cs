@@ -106,9 +106,8 @@ namespace JMNPFMDJMBBKDNADFNMEAEAJDBDKDNKGFOMI
     // These are called from non-UI threads
     private void UpdateVirtualListSize(int newSize)
     {
-      // Checked before marshalling so that repeated notifications of an unchanged size cost no
-      // cross-thread call.
-      if (this.listViewTasks.VirtualListSize == newSize)
+      // Checked on the UI thread only: a size still queued there may differ from the current one.
+      if (!this.InvokeRequired && this.listViewTasks.VirtualListSize == newSize)
         return;
 
       if (this.InvokeRequired)

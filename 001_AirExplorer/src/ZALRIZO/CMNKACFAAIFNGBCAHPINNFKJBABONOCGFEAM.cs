@@ -154,7 +154,7 @@ namespace ZALRIZO
                 NDKFMOAKGCNJAIHJPHHHOKHMBHGONFJGACLH key = new NDKFMOAKGCNJAIHJPHHHOKHMBHGONFJGACLH();
                 if (key.ShowDialog() == DialogResult.OK)
                 {
-                    KOAELAPLPKHBKIGNLEAPIMCBDIKEDPAGOPCJ().Account.Password = key.DHOBILFFPIBABJHHJKPOCMPDEPHIBICHAGFI();
+                    password = KOAELAPLPKHBKIGNLEAPIMCBDIKEDPAGOPCJ().Account.Password = key.DHOBILFFPIBABJHHJKPOCMPDEPHIBICHAGFI();
                 }
                 else
                 {

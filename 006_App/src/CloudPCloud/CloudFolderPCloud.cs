@@ -140,10 +140,10 @@ namespace CloudPCloud
 			{
 				DateTime parsed;
 				DateTime.TryParse((string)properties["modifydate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
-				base.CreatedTime = parsed;
+				base.UpdatedTime = parsed;
 
 				DateTime.TryParse((string)properties["createdate"], null, System.Globalization.DateTimeStyles.RoundtripKind, out parsed);
-				base.UpdatedTime = parsed;
+				base.CreatedTime = parsed;
 			}
 
 			if (properties.ContainsKey("fileSize"))

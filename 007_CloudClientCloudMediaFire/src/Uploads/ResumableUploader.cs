@@ -83,7 +83,7 @@ namespace Uploads
 
 
                 String resumableUploadUrl = "https://www.mediafire.com/api/resumable/upload/resumable_resize_post.php";
-                String resumableParams = "file_size=" +m_Size + "filename=" + HttpUtility.UrlEncode(m_Filename)+"&created="+HttpUtility.UrlEncode(UTCTime)+ "&unit_hash="+hash+ "&folder_key=" +m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
+                String resumableParams = "file_size=" +m_Size + "&filename=" + HttpUtility.UrlEncode(m_Filename)+"&created="+HttpUtility.UrlEncode(UTCTime)+ "&unit_hash="+hash+ "&folder_key=" +m_ParentFolder.Id + "&response_format=json&session_token=" + (m_ParentFolder.CloudProvider as CloudProviderMediaFire).GetSessionToken() + "&debug=1";
                 WebClient c = new WebClient();
                 string st = c.UploadString(resumableUploadUrl, resumableParams);
                 // Any response that lacks the text "Success" counts as failure, and the caller

@@ -82,9 +82,7 @@ namespace AirExplorer.Composer
             }
 
             krbTabControl1.SelectedTab = page;
-            // This call is the same one used to detach the handler in TryClosePage; it is left as
-            // written.
-            search.RemoveAdapter(Completed);
+            search.ChangeWorker += Completed;
         }
 
         // Update the title and icon of the tab whose search control reported a connected client

@@ -181,7 +181,8 @@ internal
 			// Cleared so that a handle from an earlier run is never written to.
 			editHandle = IntPtr.Zero;
 			// Options become flag bits just before the call, so setters take effect on the next
-			// RunDialog.
+			// RunDialog. The bits of an earlier run are cleared first; the mode bits stay.
+			flags &= ~(2 | 64 | 512 | 16 | 16384);
 			if (includeFiles) {
 				flags |= 2;
 				}

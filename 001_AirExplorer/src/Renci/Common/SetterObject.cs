@@ -200,8 +200,8 @@ namespace Renci.Common
 			try
 			{
 				// Nothing to do when the size is unchanged, which also avoids a needless cache
-				// flush.
-				if (this.m_ServerObject.VirtualListSize == assetsize)
+				// flush. Checked on the UI thread only: a size still queued there may differ.
+				if (!this.InvokeRequired && this.m_ServerObject.VirtualListSize == assetsize)
 				{
 					return;
 				}
