@@ -418,9 +418,13 @@ namespace Stubs
 
         private static byte[] Part(HttpListenerContext context, byte[] body, long size)
         {
-            // One part: its headers end at the first blank line, and its data is the next size bytes.
+            // One part: its headers end at the first blank line, and its data runs to the line break
+            // before the closing delimiter; it must hold the size bytes announced.
+            string type = context.Request.ContentType;
+            byte[] close = Encoding.ASCII.GetBytes("\r\n--" + type.Substring(type.IndexOf("boundary=") + 9) + "--");
             int start = IndexOf(body, Encoding.ASCII.GetBytes("\r\n\r\n")) + 4;
-            if (start < 4 || start + size > body.Length) throw new ApiError(400, 120, "Malformed upload body");
+            int end = IndexOf(body, close);
+            if (start < 4 || end - start != size) throw new ApiError(400, 120, "Malformed upload body");
             return body.Skip(start).Take((int)size).ToArray();
         }
 

@@ -551,6 +551,17 @@ namespace Cli.Tests
             Assert.Contains("badftp", written);
             Assert.Contains("Executing command: touch", written);
             Assert.True(File.Exists(marker));
+
+            // A pre-command that fills its error pipe before its output ends runs to its end
+            // (the timeout only stops one that hangs).
+            string script = Local("loud.sh"), log2 = Local("loud-{DATE}.log");
+            File.WriteAllText(script, "i=0; while [ $i -lt 20000 ]; do echo \"error line $i\" >&2; i=$((i+1)); done; echo pre-done\n");
+            r = Run("accounts", Pw, "/logfile=" + log2, "/pre=timeout 30 sh " + script);
+            Assert.True(r.Code == 0, r.Output);
+            written = File.ReadAllText(log2.Replace("{DATE}", DateTime.Now.ToString("yyyMMdd")));
+            Assert.Contains("pre-done", written);
+            Assert.Contains("error line 19999", written);
+            Assert.Contains("badftp", written);
         }
 
         [Fact]

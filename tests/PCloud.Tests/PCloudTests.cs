@@ -211,6 +211,11 @@ namespace PCloud.Tests
             Assert.Equal(Bytes(9), File.ReadAllBytes(Path.Combine(server.Root, name, "Dest", "c.txt")));
             Assert.Equal(Bytes(33), File.ReadAllBytes(Path.Combine(server.Root, name, "Dest", "Src", "Inner", "deep.bin")));
             Assert.True(File.Exists(Path.Combine(server.Root, name, "c.txt")));
+
+            // A file in the destination holds the folder's name, so no target folder can be made.
+            File.WriteAllBytes(Path.Combine(server.Root, name, "Dest", "Inner"), Bytes(2));
+            Assert.True(dest.Refresh());
+            Assert.False(folder.GetSubfolderByName("Src").GetSubfolderByName("Inner").Copy(dest));
         }
 
         [Fact]

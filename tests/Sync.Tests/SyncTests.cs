@@ -132,6 +132,22 @@ namespace Sync.Tests
             Assert.Equal(0, stats.FailedFiles);
         }
 
+        /// <summary>A folder deleted with what it holds reports each item under it as done, so the window redraws those rows too.</summary>
+        [Fact]
+        public void Mirror_DeletingAFolder_ReportsEachItemUnderIt()
+        {
+            var p = Pair();
+            Directory.CreateDirectory(Path.Combine(p.remote, "extra"));
+            Write(Path.Combine(p.remote, "extra"), "x.txt", "x", DateTime.UtcNow);
+            Assert.True(p.right.Refresh());
+            FolderSyncTask task = Compare(p.left, p.right, new DefaultSyncOptions());
+            var reported = new List<CloudSync.ViewModels.SyncItemViewModel>();
+            task.ItemCompleted += item => { lock (reported) reported.Add(item); };
+            Run(task);
+            Assert.False(Directory.Exists(Path.Combine(p.remote, "extra")));
+            Assert.Contains(task.Items["/extra/x.txt"], reported);
+        }
+
         /// <summary>Cloud to local: a folder only on the cloud side is made in the local folder, with its files.</summary>
         [Fact]
         public void Mirror_FromTheCloud_MakesACloudOnlySubfolderLocally()

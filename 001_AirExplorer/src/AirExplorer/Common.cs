@@ -335,8 +335,13 @@ namespace AirExplorer
                 System.Windows.Int32Rect.Empty,
                 System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions()
                 );
+            // The image holds its own copy of the pixels, so the GDI handle is released here.
+            DeleteObject(ptr);
             return img;
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(System.IntPtr hObject);
 
         internal static string GetUniqueFileName(string filePath)
         {

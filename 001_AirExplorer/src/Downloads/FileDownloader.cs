@@ -224,15 +224,16 @@ internal class FileDownloader
 				Thread.Sleep(TimeSpan.FromMilliseconds(GetThrottleDelay()));
 			}
 			int num = responseStream.EndRead(result);
+			// The chunk is written before it is counted, so a failed write is never taken for a
+			// complete download.
+			outputStream.Write(buffer, 0, num);
 			bytesReceived += num;
 			sessionBytesReceived += num;
 			if (progressChanged != null)
 			{
-				// Progress is raised before the chunk is written, and also once with zero bytes at
-				// the end.
+				// Progress is raised after each chunk, and also once with zero bytes at the end.
 				progressChanged(this, new TransferProgressChangedEventArgs(bytesReceived, totalBytes, sessionBytesReceived));
 			}
-			outputStream.Write(buffer, 0, num);
 			// EndRead returning 0 marks end of stream; only then is the file finalised.
 			if (num > 0)
 			{

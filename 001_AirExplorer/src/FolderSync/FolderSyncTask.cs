@@ -608,7 +608,7 @@ namespace FolderSync {
                 }
 
                 if (ItemCompleted != null) {
-                    ItemCompleted(item);
+                    ItemCompleted(keyval.Value);
                 }
             }
         }

@@ -219,6 +219,13 @@ namespace ZALRIZO
                         State = HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.Cancelled;
                         return;
                 }
+
+                // A Cancel or Pause made while the task was getting its link ends the worker before any
+                // upload starts.
+                if (State != HHGKJGMGLIEBLAJPPJFNNNPKMCCLOOHPEGAA.GettingLink)
+                {
+                    return;
+                }
                 
                 FileStream fileStream = new FileStream(Source, FileMode.Open, FileAccess.Read, FileShare.Read);
 

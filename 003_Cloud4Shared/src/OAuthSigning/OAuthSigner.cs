@@ -51,140 +51,150 @@ namespace OAuthSigning
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string BuildAuthQuery()
         {
-            // When this check is true, the dictionary left by an earlier build is reused, so one
-            // of the builders must have run first.
-            if (!yb.StringResolver.L5G(20))
+            // SyncRoot is held as in BuildSignedQueryLocked, so the shared Parameters and token
+            // secret are never written by two builds at once.
+            lock (SyncRoot)
             {
-                Parameters = new Dictionary<string, string>
+                // When this check is true, the dictionary left by an earlier build is reused, so one
+                // of the builders must have run first.
+                if (!yb.StringResolver.L5G(20))
                 {
+                    Parameters = new Dictionary<string, string>
                     {
-                    yb.StringResolver.M50(2572),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2572),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2604),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2604),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2644),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2644),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2670),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2670),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2704),
-                    yb.StringResolver.M50(2752)
-                },
+                        {
+                        yb.StringResolver.M50(2704),
+                        yb.StringResolver.M50(2752)
+                    },
 
-                    {
-                    yb.StringResolver.M50(2774),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2774),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(1658),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(1658),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2808),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2808),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2840),
-                    yb.StringResolver.M50(2870)
+                        {
+                        yb.StringResolver.M50(2840),
+                        yb.StringResolver.M50(2870)
+                    }
+                    };
+                    // These two keys are removed, so they are neither signed nor sent.
+                    Parameters.Remove(yb.StringResolver.M50(1658));
+                    Parameters.Remove(yb.StringResolver.M50(2808));
+                    Parameters[yb.StringResolver.M50(2572)] = CloudClientCloud4Shared.CloudProvider4Shared.RequestTokenConsumerKey;
+                    Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.ConsumerKey;
                 }
-                };
-                // These two keys are removed, so they are neither signed nor sent.
-                Parameters.Remove(yb.StringResolver.M50(1658));
-                Parameters.Remove(yb.StringResolver.M50(2808));
-                Parameters[yb.StringResolver.M50(2572)] = CloudClientCloud4Shared.CloudProvider4Shared.RequestTokenConsumerKey;
-                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.ConsumerKey;
-            }
 
-            // The nonce and timestamp must be set before the signature, because ComputeSignature
-            // reads the current Parameters.
-            Parameters[yb.StringResolver.M50(2644)] = CreateNonce();
-            Parameters[yb.StringResolver.M50(2774)] = GetTimestamp();
-            Parameters[yb.StringResolver.M50(2670)] = ComputeSignature(yb.StringResolver.M50(1352), yb.StringResolver.M50(612));
-            return yb.StringResolver.M50(2880) + FormatParameters();
+                // The nonce and timestamp must be set before the signature, because ComputeSignature
+                // reads the current Parameters.
+                Parameters[yb.StringResolver.M50(2644)] = CreateNonce();
+                Parameters[yb.StringResolver.M50(2774)] = GetTimestamp();
+                Parameters[yb.StringResolver.M50(2670)] = ComputeSignature(yb.StringResolver.M50(1352), yb.StringResolver.M50(612));
+                return yb.StringResolver.M50(2880) + FormatParameters();
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string BuildSignedQuery(string token, string tokenSecret, string url)
         {
-            string result;
-            if (!yb.StringResolver.L5G(24))
+            // SyncRoot is held as in BuildSignedQueryLocked, so the shared Parameters and token
+            // secret are never written by two builds at once.
+            lock (SyncRoot)
             {
-                Parameters = new Dictionary<string, string>
+                string result;
+                if (!yb.StringResolver.L5G(24))
                 {
+                    Parameters = new Dictionary<string, string>
                     {
-                    yb.StringResolver.M50(2572),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2572),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2604),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2604),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2644),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2644),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2670),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2670),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2704),
-                    yb.StringResolver.M50(2752)
-                },
+                        {
+                        yb.StringResolver.M50(2704),
+                        yb.StringResolver.M50(2752)
+                    },
 
-                    {
-                    yb.StringResolver.M50(2774),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2774),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(1658),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(1658),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2808),
-                    ""
-                },
+                        {
+                        yb.StringResolver.M50(2808),
+                        ""
+                    },
 
-                    {
-                    yb.StringResolver.M50(2840),
-                    yb.StringResolver.M50(2870)
+                        {
+                        yb.StringResolver.M50(2840),
+                        yb.StringResolver.M50(2870)
+                    }
+                    };
+                    // The secret is stored only when the dictionary is rebuilt. Otherwise, the secret
+                    // from an earlier call keeps signing.
+                    SetTokenSecret(tokenSecret);
+                    Parameters.Remove(yb.StringResolver.M50(2572));
+                    Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.ConsumerKey;
+                    // The nonce is refreshed only on rebuild. The timestamp, token and signature below
+                    // change on every call.
+                    Parameters[yb.StringResolver.M50(2644)] = CreateNonce();
                 }
-                };
-                // The secret is stored only when the dictionary is rebuilt. Otherwise, the secret
-                // from an earlier call keeps signing.
-                SetTokenSecret(tokenSecret);
-                Parameters.Remove(yb.StringResolver.M50(2572));
-                Parameters[yb.StringResolver.M50(2604)] = CloudClientCloud4Shared.CloudProvider4Shared.ConsumerKey;
-                // The nonce is refreshed only on rebuild. The timestamp, token and signature below
-                // change on every call.
-                Parameters[yb.StringResolver.M50(2644)] = CreateNonce();
-            }
 
-            Parameters[yb.StringResolver.M50(2774)] = GetTimestamp();
-            Parameters[yb.StringResolver.M50(1658)] = token;
-            Parameters[yb.StringResolver.M50(2670)] = ComputeSignature(yb.StringResolver.M50(2896), yb.StringResolver.M50(612));
-            result = yb.StringResolver.M50(2880) + FormatParameters();
-            return result;
+                Parameters[yb.StringResolver.M50(2774)] = GetTimestamp();
+                Parameters[yb.StringResolver.M50(1658)] = token;
+                Parameters[yb.StringResolver.M50(2670)] = ComputeSignature(yb.StringResolver.M50(2896), yb.StringResolver.M50(612));
+                result = yb.StringResolver.M50(2880) + FormatParameters();
+                return result;
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -124,8 +124,9 @@ namespace App.Files
 
         public override CloudResult Rename(string newName)
         {
-            // Without a parent the entry is treated as the root and cannot be renamed.
-            if (_Parent == null)
+            // Without a parent or a parent id the entry is treated as the root and cannot be
+            // renamed; an entry whose parent object is not built yet still has its parent id.
+            if (_Parent == null && Parent_Id == null)
                 return false;
 
             try
@@ -156,7 +157,7 @@ namespace App.Files
 
         public override CloudResult Delete()
         {
-            if (_Parent == null)
+            if (_Parent == null && Parent_Id == null)
                 return false;
 
             using (WebClient wc = new WebClient())

@@ -360,6 +360,9 @@ namespace App.Folders
                 }
 
                 ICloudFolder targetFolder = ((CloudFolder)destination).GetSubfolderByName(Name);
+                // Without the target subfolder (its creation failed) nothing can be copied.
+                if (targetFolder == null)
+                    return false;
 
                 // File copy results are ignored; only subfolder results affect the return value.
                 foreach (ICloudFile file in Files)    //copy files that are not folders

@@ -168,11 +168,12 @@ namespace Transfers
         private string m_Boundary;
 
         /// <summary>
-        /// Writes the closing boundary before the base class reads the response.
+        /// Writes the closing boundary, on its own line after the data, before the base class reads
+        /// the response.
         /// </summary>
         protected override void m_FinishUpload()
         {
-            byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("--" + m_Boundary + "--\r\n");
+            byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + m_Boundary + "--");
             m_UploadStream.Write(boundarybytes, 0, boundarybytes.Length);
             base.m_FinishUpload();
         }

@@ -392,8 +392,9 @@ namespace Uploads
 
         protected override void m_FinishUpload()
         {
-            // This closing boundary must match the length already counted in ContentLength.
-            byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("--" + m_Boundary + "--\r\n");
+            // This closing boundary, on its own line after the unit, must match the length already
+            // counted in ContentLength.
+            byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + m_Boundary + "--");
             m_UploadStream.Write(boundarybytes, 0, boundarybytes.Length);
             try
             {

@@ -63,22 +63,31 @@ namespace CloudClientHiDrive
                     return;
                 }
 
-                using (WebClient wc = new WebClient())
+                try
                 {
-                    wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-                    wc.Encoding = System.Text.Encoding.UTF8;
-                    string result = wc.UploadString("https://www.hidrive.strato.com/oauth2/token", "client_id=" + CloudProviderHiDrive.ClientId + "&client_secret=" + CloudProviderHiDrive.ClientSecret + "&code=" + code + "&grant_type=authorization_code");
-                    var dic = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
+                    using (WebClient wc = new WebClient())
+                    {
+                        wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                        wc.Encoding = System.Text.Encoding.UTF8;
+                        string result = wc.UploadString("https://www.hidrive.strato.com/oauth2/token", "client_id=" + CloudProviderHiDrive.ClientId + "&client_secret=" + CloudProviderHiDrive.ClientSecret + "&code=" + code + "&grant_type=authorization_code");
+                        var dic = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(result);
 
-                    Tokens = new Dictionary<string, string>();
-                    // The token reply must hold all three keys, or the indexer throws.
-                    Tokens.Add("access_token", dic["access_token"].ToString());
-                    Tokens.Add("expires_in", dic["expires_in"].ToString());
-                    Tokens.Add("refresh_token", dic["refresh_token"].ToString());
+                        Tokens = new Dictionary<string, string>();
+                        // The token reply must hold all three keys, or the indexer throws.
+                        Tokens.Add("access_token", dic["access_token"].ToString());
+                        Tokens.Add("expires_in", dic["expires_in"].ToString());
+                        Tokens.Add("refresh_token", dic["refresh_token"].ToString());
 
-                    // The window closes through the timer two seconds later, not straight from
-                    // inside the browser's event handler.
-                    timer1.Enabled = true;
+                        // The window closes through the timer two seconds later, not straight from
+                        // inside the browser's event handler.
+                        timer1.Enabled = true;
+                    }
+                }
+                catch
+                {
+                    // A failed or incomplete token reply stores nothing and leaves the window open,
+                    // as a code that can't be extracted does.
+                    Tokens = null;
                 }
             }
         }

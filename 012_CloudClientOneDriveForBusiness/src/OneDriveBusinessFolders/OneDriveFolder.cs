@@ -391,7 +391,7 @@ namespace OneDriveBusinessFolders
                 try
                 {
                     string sContent = "{\"parentReference\": { \"id\" : \"" + folder.Id + "\" }}";
-                    Dictionary<string, object> folderPropertiesJson = ((CloudProviderOneDriveForBusiness)CloudProvider).Gk("/drives/me/items/" + Id,
+                    Dictionary<string, object> folderPropertiesJson = ((CloudProviderOneDriveForBusiness)CloudProvider).Gk(BuildItemPath(),
                                                                                                                 sContent,
                                                                                                                 "PATCH");
                     //Updating the properties :

@@ -766,15 +766,15 @@ namespace AirExplorer.Filter
 
     protected override void OnKeyDown(System.Windows.Forms.KeyEventArgs spec)
     {
-      // Ctrl+E is handed to MessageErrorDic.OrderStub. Shift+Insert and Ctrl+Insert work as
+      // Ctrl+E is handed to MessageErrorDic.OrderStub. Ctrl+Insert and Shift+Insert work as
       // alternate copy and paste keys, as in Explorer.
       if (spec.KeyData == (Keys.E | Keys.Control))
         MessageErrorDic.OrderStub((Control) this);
-      if (spec.KeyData == (Keys.C | Keys.Control) || spec.KeyData == (Keys.Insert | Keys.Shift))
+      if (spec.KeyData == (Keys.C | Keys.Control) || spec.KeyData == (Keys.Insert | Keys.Control))
         this.DefineInitializer((object) this, (EventArgs) null);
       if (spec.KeyData == (Keys.X | Keys.Control))
         this.UpdateInitializer((object) this, (EventArgs) null);
-      if (spec.KeyData == (Keys.V | Keys.Control) || spec.KeyData == (Keys.Insert | Keys.Control))
+      if (spec.KeyData == (Keys.V | Keys.Control) || spec.KeyData == (Keys.Insert | Keys.Shift))
         this.InsertInitializer((object) this, (EventArgs) null);
       if (spec.KeyData == Keys.Delete)
         this.SelectInitializer((object) this, (EventArgs) null);

@@ -342,8 +342,9 @@ namespace AirExplorer.Resolver {
                 StreamReader standardError = p.StandardError;
                 StreamWriter standardInput = p.StandardInput;
                 string text;
-                // All standard output is read before standard error; a process that fills the
-                // error pipe first can block until its output ends.
+                // Standard error is drained while standard output is read, so a process that
+                // fills the error pipe first cannot block; its lines are logged after the output.
+                System.Threading.Tasks.Task<string> errorText = standardError.ReadToEndAsync();
                 while (!sr.EndOfStream) {
                     text = sr.ReadLine();
                     if (!string.IsNullOrEmpty(text)) {
@@ -351,8 +352,9 @@ namespace AirExplorer.Resolver {
                     }
                 }
 
-                while (!standardError.EndOfStream) {
-                    text = standardError.ReadLine();
+                StringReader errorLines = new StringReader(errorText.Result);
+                while (errorLines.Peek() >= 0) {
+                    text = errorLines.ReadLine();
                     if (!string.IsNullOrEmpty(text)) {
                         PrepareItem(text, false);
                     }

@@ -224,15 +224,17 @@ namespace AirExplorer.Resolver
 					Thread.Sleep(TimeSpan.FromMilliseconds(this.ViewInvocation()));
 				}
 				int num = this.input.EndRead(result);
+				// The chunk is written before it is counted, so a failed write is never taken for
+				// a complete download.
+				this.output.Write(this.buffer, 0, num);
 				this.received += (long)num;
 				this.sessionReceived += (long)num;
-				// Progress is raised before the chunk is written, with the running total, the full
+				// Progress is raised after the chunk is written, with the running total, the full
 				// size and this session's count.
 				if (this.progressHandler != null)
 				{
 					this.progressHandler(this, new CustomerSchema(this.received, this.totalLength, this.sessionReceived));
 				}
-				this.output.Write(this.buffer, 0, num);
 				// A zero-byte read marks the end of the body; only then are the streams closed and
 				// completion raised.
 				if (num > 0)

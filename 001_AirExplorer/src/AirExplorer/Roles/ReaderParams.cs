@@ -1201,11 +1201,11 @@ namespace AirExplorer.Roles
                 MessageErrorDic.OrderStub(this);
             }
 
-            // The second keys value matches a Shift combination with the same numeric value; it
-            // triggers copy too.
+            // The second keys value is Ctrl+Insert (Insert has the value of the four keys OR'ed);
+            // it triggers copy too, and Shift+Insert pastes.
             if (instance.KeyData == (Keys.Control | Keys.C) ||
                 instance.KeyData == (Keys.LButton |
-                    Keys.MButton | Keys.Back | Keys.Space | Keys.Shift))
+                    Keys.MButton | Keys.Back | Keys.Space | Keys.Control))
                 AwakePage(this, instance);
 
             if (instance.KeyData == (Keys.Control | Keys.X))
@@ -1213,7 +1213,7 @@ namespace AirExplorer.Roles
 
             if (instance.KeyData == (Keys.Control | Keys.V) ||
                 instance.KeyData == (Keys.LButton |
-                    Keys.MButton | Keys.Back | Keys.Space | Keys.Control))
+                    Keys.MButton | Keys.Back | Keys.Space | Keys.Shift))
                 CustomizePage(this, instance);
 
             if (instance.KeyData == Keys.Delete)

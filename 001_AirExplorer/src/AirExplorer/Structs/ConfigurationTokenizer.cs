@@ -1061,7 +1061,7 @@ namespace AirExplorer.Structs
             if (res.KeyData == (Keys.E | Keys.Control))
                 MessageErrorDic.OrderStub(this);
 
-            if (res.KeyData == (Keys.C | Keys.Control) || res.KeyData == (Keys.Insert | Keys.Shift))
+            if (res.KeyData == (Keys.C | Keys.Control) || res.KeyData == (Keys.Insert | Keys.Control))
                 ConcatStruct(this, null);
 
             if (res.KeyData == (Keys.X | Keys.Control))

@@ -182,9 +182,9 @@ internal
 			editHandle = IntPtr.Zero;
 			// Options become flag bits just before the call, so setters take effect on the next
 			// RunDialog. The bits of an earlier run are cleared first; the mode bits stay.
-			flags &= ~(2 | 64 | 512 | 16 | 16384);
+			flags &= ~(16384 | 64 | 512 | 16 | 256);
 			if (includeFiles) {
-				flags |= 2;
+				flags |= 16384;
 				}
 			if (useNewStyle) {
 				flags |= 64;
@@ -196,7 +196,7 @@ internal
 				flags |= 16;
 				}
 			if (showUsageHint) {
-				flags |= 16384;
+				flags |= 256;
 				}
 			// The dialog needs an STA thread. The check runs only while cross-thread call checks
 			// are on.

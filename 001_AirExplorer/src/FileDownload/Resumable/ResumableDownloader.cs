@@ -181,15 +181,15 @@ namespace FileDownload.Resumable
                     Thread.Sleep (TimeSpan.FromMilliseconds (Delay));
                 }
                 int read = this.responseStream.EndRead (result);
+                // The chunk is written before it is counted, so a failed write is never taken for
+                // a complete download.
+                this.outputStream.Write (this.buffer, 0, read);
                 this.bytesReceived += read;
                 this.sessionBytes += read;
                 if (this.progressChanged != null)
                 {
-                    // Progress fires before the write, so a handler sees the count including bytes
-                    // not yet on disk.
                     this.progressChanged (this, new CloudClient.Export.TransferProgressChangedEventArgs (this.bytesReceived, this.totalBytes, this.sessionBytes));
                 }
-                this.outputStream.Write (this.buffer, 0, read);
                 // A zero-byte read marks the end of the body; the zero-length write above does
                 // nothing in that case.
                 if (read > 0)

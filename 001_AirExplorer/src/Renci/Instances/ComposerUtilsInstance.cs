@@ -141,14 +141,14 @@ namespace Renci.Instances
             try
             {
                 int read = _ConnectionPredicate.EndRead(spec);
+                // The chunk is written before it is counted, so a failed write is never taken for
+                // a complete transfer.
+                resolverPredicate.Write(poolPredicate, 0, read);
                 accountPredicate += read;
                 m_PublisherPredicate += read;
 
-                // Progress is raised before the write, so listeners see the count including bytes
-                // not yet written.
                 ConnectBatchProxy(this, new CustomerSchema(accountPredicate, m_ProxyPredicate, m_PublisherPredicate));
 
-                resolverPredicate.Write(poolPredicate, 0, read);
                 PostBatchProxy(read);
 
                 // A read of 0 means end of stream. Only then are the response and stream closed

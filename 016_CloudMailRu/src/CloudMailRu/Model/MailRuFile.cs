@@ -128,7 +128,7 @@ namespace CloudMailRu.Model
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public override CloudResult Delete()
@@ -245,7 +245,10 @@ namespace CloudMailRu.Model
             // Only successful downloads are cached. A null result leads to a new request on every
             // call.
             if (this.thumbnail != null) { return this.thumbnail; }
-            string extension = this.Name.Substring(this.Name.LastIndexOf(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(732))).ToLower();
+            int extensionStart = this.Name.LastIndexOf(PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(732));
+            // A name with no extension gets no thumbnail and makes no request.
+            if (extensionStart < 0) { return null; }
+            string extension = this.Name.Substring(extensionStart).ToLower();
             string formats = PFMLOBGADFNADABGDNPCLBMNFOCCPNDHMAPE.MKOLEEFLKFCEGENGHNLAICIFIAEFLIIBAEAC.BGHLCEILAKPBHKFFFMHFAGFBALLHJNHGGCBG(738);
 
             // This is a substring test on the format list, not an exact match on the extension.
