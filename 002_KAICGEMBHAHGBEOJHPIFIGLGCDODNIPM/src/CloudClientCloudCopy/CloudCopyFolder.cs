@@ -314,7 +314,7 @@ namespace CloudClientCloudCopy
 			WebClient webClient = new WebClient();
 			try
 			{
-				string text = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id) + "?target=" + OAuthSigner.UrlEncode(target.Id + "/") + base.Name;
+				string text = "https://api.cloudme.com/v1/files/move/" + Uri.EscapeUriString(base.Id) + "?target=" + OAuthSigner.UrlEncode(target.Id + "/" + base.Name);
 				string authorization = OAuthSigner.GetAuthorizationHeader((base.CloudProvider as CloudProviderCopy).GetAccessToken(), (base.CloudProvider as CloudProviderCopy).GetAccessTokenSecret(), text, "POST");
 				webClient.Encoding = Encoding.UTF8;
 				webClient.Headers.Add("User-Agent", "CloudCopy 1.0");

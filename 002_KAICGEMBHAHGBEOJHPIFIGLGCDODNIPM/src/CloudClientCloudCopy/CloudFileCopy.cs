@@ -205,9 +205,9 @@ namespace CloudClientCloudCopy
             WebClient w = new WebClient();
             try
             {
-                // The target is the destination folder id plus the separator. That part is
-                // URL-encoded, while the name is appended after it unencoded.
-                string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(358) + OAuthSigner.UrlEncode(new_parent.Id + StringTable.Get(178)) + this.Name;
+                // The target is the destination folder id, the separator and the name, URL-encoded
+                // together.
+                string URL = StringTable.Get(0) + Uri.EscapeUriString(this.Id) + StringTable.Get(358) + OAuthSigner.UrlEncode(new_parent.Id + StringTable.Get(178) + this.Name);
 
                 var authorization = OAuthSigner.GetAuthorizationHeader(((CloudProviderCopy)CloudProvider).GetAccessToken(), ((CloudProviderCopy)CloudProvider).GetAccessTokenSecret(), URL, StringTable.Get(300));
                 w.Encoding = Encoding.UTF8;

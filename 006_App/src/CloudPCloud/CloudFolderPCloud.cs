@@ -497,9 +497,9 @@ namespace CloudPCloud
 
 		public override void OpenInWebBrowser()
 		{
-			string url = _properties["fileUrl"] as string;
 			try
 			{
+				string url = _properties["fileUrl"] as string;
 				Uri uri;
 				// Only absolute http or https URLs are launched; anything else is ignored
 				// silently.

@@ -290,7 +290,7 @@ namespace CloudMediaFire
 				byte[] headerBytes = Encoding.UTF8.GetBytes(header);
 				m_HTTPRequest = (HttpWebRequest)HttpWebRequest.Create(url);
 				m_HTTPRequest.Headers.Add("X-File-Name", m_Filename);
-				m_HTTPRequest.Headers.Add("x-filedrop-key", m_FileHash);
+				m_HTTPRequest.Headers.Add("x-filehash", m_FileHash);
 				m_HTTPRequest.Headers.Add("X-Filesize", m_Size.ToString());
 				m_HTTPRequest.Headers.Add("x-unit-id", m_CurrentUnit.ToString());
 				m_HTTPRequest.Headers.Add("x-unit-size", length.ToString());

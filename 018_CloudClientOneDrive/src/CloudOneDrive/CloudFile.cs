@@ -247,8 +247,8 @@ namespace CloudOneDrive
 
                 webClient.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                 string response = webClient.UploadString(
-                    BASE + this.Id + "?access_token=" + (this.CloudProvider as CloudProviderOneDrive).GetAccessToken(),
-                    "PUT",
+                    BASE + this.Id + "/copy?access_token=" + (this.CloudProvider as CloudProviderOneDrive).GetAccessToken(),
+                    "POST",
                     body);
 
                 // Generate a file
